@@ -1,0 +1,22 @@
+using Unity.Burst;
+using Unity.Burst.Intrinsics;
+using Unity.Mathematics;
+using UnityEngine;
+using Microsoft.Geospatial;
+using _Absorber.Core.Jobs.Utils;
+using _Absorber.Infrastructure.Jobs.LateUpdateJobs;
+using _Absorber.Core.Jobs.Structs;
+using _Absorber.Infrastructure.Jobs.Wrappers;
+
+namespace _Absorber.Infrastructure.Jobs.Utils.JobWrappers
+{
+    /// <summary>
+    /// Binds MatchPositionJob to its element data for an owner component.
+    /// </summary>
+    public class MatchPositionJobWrapper : JobWrapperBase<MatchPositionJob, MatchPositionJobElement>
+    {
+        public MatchPositionJobWrapper(Component owner, MatchPositionJobElement data) : base(owner, data)
+        {
+        }
+    }
+}

@@ -1,0 +1,35 @@
+using _Absorber.Core.BindablePath.Timing;
+using _Absorber.Core.DataCaching;
+using _Absorber.Core.Devices.Messages.MessageStructs;
+using _Absorber.OsProto;
+using Absorber.Protocol;
+using Google.Protobuf;
+using Unity.Netcode;
+
+namespace _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.CameraInformation
+{
+    public class DeviceCameraInformationMessageHandler : DeviceMessageHandler
+    {
+        public override MessageId MessageType => MessageId.CameraInformation;
+
+        /// <summary>
+        /// Any other message type makes cameraInformation null and throws.
+        /// </summary>
+        protected override INetworkSerializable MessageProcessor(IMessage msg)
+        {
+            var cameraInformation = msg as global::Absorber.Protocol.CameraInformation;
+            return new NetworkedCameraInformation
+            {
+                cameraModel = cameraInformation.CameraModel,
+                cameraMode = cameraInformation.CameraMode,
+                displayType = cameraInformation.DisplayType,
+                horizontalFov = cameraInformation.HorizontalFov,
+                verticalFov = cameraInformation.VerticalFov,
+                videoFormat = cameraInformation.VideoFormat,
+                videoWidth = cameraInformation.VideoWidth,
+                videoHeight = cameraInformation.VideoHeight,
+                laserDistance = cameraInformation.LaserDistance
+            };
+        }
+    }
+}

@@ -1,0 +1,34 @@
+using _Absorber.Core.Devices.Messages.MessageStructs;
+using _Absorber.Core.Utility.MathUtils;
+using _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.Abstract;
+using Google.Protobuf;
+using Unity.Netcode;
+using UnityEngine;
+
+namespace _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.MountRotation
+{
+    public class DeviceMountMessageHandler : DeviceMessageHandler
+    {
+        public override Absorber.Protocol.MessageId MessageType => Absorber.Protocol.MessageId.Mount;
+
+        protected override INetworkSerializable MessageProcessor(IMessage msg)
+        {
+            var pm = (Absorber.Protocol.MountRotation)msg;
+
+            var rot = new Quaternion()
+            {
+                w = pm.Qw,
+                x = pm.Qx,
+                y = pm.Qy,
+                z = pm.Qz
+            };
+
+            NetworkedQuaternion idM = new()
+            {
+                rotation = ConversionHelper.OsprotoToUnityQuaternion(rot)
+            };
+
+            return idM;
+        }
+    }
+}

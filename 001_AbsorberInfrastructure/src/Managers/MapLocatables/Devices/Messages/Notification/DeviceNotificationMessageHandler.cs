@@ -1,0 +1,32 @@
+using _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages;
+using _Absorber.Core.Devices.Messages.MessageStructs;
+using _Absorber.Core.Extensions.Logging;
+using _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.Abstract;
+using _Absorber.Infrastructure.Managers.MapLocatables.Devices.SeveritySwapper.Abstract;
+using Absorber.Protocol;
+using Google.Protobuf;
+using Unity.Netcode;
+using UnityEngine;
+using Severity = _Absorber.Core.Devices.Messages.MessageStructs.Severity;
+
+namespace _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.Notification
+{
+    public class DeviceNotificationMessageHandler : DeviceMessageHandler
+    {
+        public override MessageId MessageType => MessageId.Notification;
+
+        protected override INetworkSerializable MessageProcessor(IMessage msg)
+        {
+            var m = (Absorber.Protocol.Notification)msg;
+
+            // Passes the protocol severity through as a byte, so the numeric values of both enums
+            // must stay aligned.
+            NetworkedSeverity nm = new()
+            {
+                severity = (Severity)(byte)m.Severity
+            };
+
+            return nm;
+        }
+    }
+}

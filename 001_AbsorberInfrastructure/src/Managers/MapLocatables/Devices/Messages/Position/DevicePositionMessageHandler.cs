@@ -1,0 +1,67 @@
+using _Absorber.Core.Extensions.Logging;
+using _Absorber.Core.GeoidHeightsDotNet;
+using _Absorber.Core.Network.Primatives;
+using _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.Abstract;
+using _Absorber.Infrastructure.Managers.MapLocatables.Devices.Unity;
+using _Absorber.Infrastructure.Maps.ActiveMap;
+using Google.Protobuf;
+using Microsoft.Extensions.Logging;
+using Unity.Netcode;
+using ZLogger;
+
+namespace _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.Position
+{
+    [AbsLog]
+    public class DevicePositionMessageHandler : DeviceMessageHandler
+    {
+        public override Absorber.Protocol.MessageId MessageType => Absorber.Protocol.MessageId.Position;
+
+        public override void InitMessageHandler(UnityDevice unityDevice)
+        {
+            base.InitMessageHandler(unityDevice);
+            // Read once per init, so changing whether the active map is ellipsoidal only takes
+            // effect after the handler is initialised again.
+            _useGeodeticOffset = ActiveMap.Current.IsMapEllipsoid;
+            _sampledMsl = default;
+        }
+
+        public override void OnReset()
+        {
+            base.OnReset();
+            _sampledMsl = default;
+        }
+
+        protected override INetworkSerializable MessageProcessor(IMessage msg)
+        {
+            if (msg is not Absorber.Protocol.Position op)
+            {
+                Logger.ZLogWarning($"Could not parse IMessage into a Position message!");
+                // Early exit if cannot parse
+                var idMl = default(NetworkLocation);
+                // A message of the wrong type produces the default location, and the receiver
+                // ignores that value.
+                return idMl;
+            }
+
+            if (_useGeodeticOffset)
+            {
+                // The geoid undulation at this latitude and longitude is added to the altitude,
+                // moving it between height references; for example, 100 m plus 30 m gives 130 m.
+                _sampledMsl = GeoidHeights.Undulation(op.Latitude, op.Longitude);
+            }
+
+
+            NetworkLocation idM = new()
+            {
+                Latitude = op.Latitude,
+                Longitude = op.Longitude,
+                Altitude = (float)(op.Altitude + _sampledMsl)
+            };
+
+            return idM;
+        }
+
+        private double _sampledMsl;
+        private bool _useGeodeticOffset;
+    }
+}

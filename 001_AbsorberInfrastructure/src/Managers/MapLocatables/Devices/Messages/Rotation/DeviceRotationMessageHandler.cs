@@ -1,0 +1,33 @@
+using _Absorber.Core.Devices.Messages.MessageStructs;
+using _Absorber.Core.Utility.MathUtils;
+using _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.Abstract;
+using Google.Protobuf;
+using Unity.Mathematics;
+using Unity.Netcode;
+using UnityEngine;
+
+namespace _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.Rotation
+{
+    public class DeviceRotationMessageHandler : DeviceMessageHandler
+    {
+        public override Absorber.Protocol.MessageId MessageType => Absorber.Protocol.MessageId.Rotation;
+
+        protected override INetworkSerializable MessageProcessor(IMessage msg)
+        {
+            var pm = (Absorber.Protocol.Rotation)msg;
+
+            NetworkedQuaternion idM = new()
+            {
+                rotation = ConversionHelper.OsprotoToUnityQuaternion(new Quaternion()
+                {
+                    w = pm.Qw,
+                    x = pm.Qx,
+                    y = pm.Qy,
+                    z = pm.Qz
+                })
+            };
+
+            return idM;
+        }
+    }
+}

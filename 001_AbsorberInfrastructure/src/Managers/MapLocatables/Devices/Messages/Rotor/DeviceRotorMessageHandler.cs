@@ -1,0 +1,38 @@
+using _Absorber.Core.Devices.Messages.MessageStructs;
+using _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.Abstract;
+using Google.Protobuf;
+using Unity.Netcode;
+using UnityEngine;
+
+namespace _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.Rotor
+{
+    /// <summary>
+    /// Copies the eight motor RPM channels from the protocol message into a struct that can be sent
+    /// over the network.
+    /// </summary>
+    public class DeviceRotorMessageHandler : DeviceMessageHandler
+    {
+        public override Absorber.Protocol.MessageId MessageType => Absorber.Protocol.MessageId.Rotor;
+
+        protected override INetworkSerializable MessageProcessor(IMessage msg)
+        {
+            // A direct cast, so a message of any other type throws here instead of returning a
+            // default.
+            var pm = (Absorber.Protocol.MotorsRpm)msg;
+
+            NetworkedMotorsRpm idM = new()
+            {
+                Channel1 = pm.Channel1,
+                Channel2 = pm.Channel2,
+                Channel3 = pm.Channel3,
+                Channel4 = pm.Channel4,
+                Channel5 = pm.Channel5,
+                Channel6 = pm.Channel6,
+                Channel7 = pm.Channel7,
+                Channel8 = pm.Channel8
+            };
+
+            return idM;
+        }
+    }
+}

@@ -1,0 +1,24 @@
+using _Absorber.Core.Devices.Messages.MessageStructs;
+using _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.Abstract;
+using Absorber.Protocol;
+using Google.Protobuf;
+using Unity.Netcode;
+
+namespace _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.SensorState
+{
+    public class DeviceSensorStateMessageHandler : DeviceMessageHandler
+    {
+        public override MessageId MessageType => MessageId.SsSensorState;
+
+        protected override INetworkSerializable MessageProcessor(IMessage msg)
+        {
+            // The result of as is dereferenced without a check, so any other message type throws
+            // NullReferenceException.
+            var sensorState = msg as SensorState;
+            return new NetworkedSensorState
+            {
+                sensorState = (State)(int)sensorState.State
+            };
+        }
+    }
+}

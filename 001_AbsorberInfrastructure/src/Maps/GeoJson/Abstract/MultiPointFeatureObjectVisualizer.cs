@@ -1,0 +1,99 @@
+using System;
+using System.Collections.Generic;
+using _Absorber.Core.Extensions.Logging;
+using _Absorber.Core.ObjectPool;
+using _Absorber.Core.ObjectPool.Abstract;
+using _Absorber.Core.ObjectPool.BasicComponents;
+using Microsoft.Extensions.Logging;
+using NetTopologySuite.Features;
+using NetTopologySuite.Geometries;
+using UnityEngine;
+using AbsLogAttribute = _Absorber.Core.Extensions.Logging.AbsLogAttribute;
+using Debug = UnityEngine.Debug;
+
+namespace _Absorber.Infrastructure.Maps.GeoJson.Abstract
+{
+    
+    /// <summary>
+    /// Draws a MultiPoint feature as one pooled child object per point.
+    /// </summary>
+    [AbsLog]
+    public abstract class MultiPointFeatureObjectVisualizer : FeatureObjectVisualizer
+    {
+        [SerializeField]
+        private MultiPointFeatureObjectPointVisualizer pointPrefab = null;
+
+        private MultiPoint _geometry;
+
+        protected override void CreateVisualization(IFeature feature)
+        {
+            _geometry = feature.Geometry as MultiPoint;
+            // Non-MultiPoint geometry is logged and produces no points. A single Point does not
+            // match here.
+            if(_geometry == null)
+            {
+                Logger.Error(this, "Attempted to create a MultiPoint visualizer on non MultiPoint data!");
+                return;
+            }
+
+            for(int i = 0; i < _geometry.NumGeometries; i++)
+            {
+                var curGeom = _geometry.GetGeometryN(i);
+                // The points are tied to this object's kill, so they return to the pool on
+                // KillFeature. KillVisualization does not release them, so an UpdateFeature adds a
+                // new set alongside the old one.
+                var newPoint = MultiPointFeatureObjectVisualizerPools.GetInstance(this, pointPrefab);
+                newPoint.Init(this, i);
+                SetupPointInstance(curGeom, i, newPoint);
+            }
+        }
+
+        protected abstract void SetupPointInstance(Geometry position, int index, MultiPointFeatureObjectPointVisualizer point);
+
+        protected override void KillVisualization()
+        {
+            _geometry = null;
+        }
+
+        #region Pool
+
+        private static class MultiPointFeatureObjectVisualizerPools
+        {
+            /// <summary>
+            /// One pool per prefab, shared by every visualizer that uses that prefab. Pools are
+            /// never removed.
+            /// </summary>
+            private static Dictionary<MultiPointFeatureObjectPointVisualizer, KillableComponentPool<MultiPointFeatureObjectPointVisualizer>> _pools =
+                new Dictionary<MultiPointFeatureObjectPointVisualizer, KillableComponentPool<MultiPointFeatureObjectPointVisualizer>>();
+
+            public static MultiPointFeatureObjectPointVisualizer GetInstance(IKillable owner, MultiPointFeatureObjectPointVisualizer prefab)
+            {
+                if (!_pools.ContainsKey(prefab))
+                {
+                    _pools[prefab] = new KillableComponentPool<MultiPointFeatureObjectPointVisualizer>(10, prefab.gameObject, null, "MultiPointFeatureObjectPointVisualizerInstance", true);
+                }
+
+                return _pools[prefab].GetWithReleaseOnKill(owner);
+            }
+        }
+
+        #endregion
+
+        #region Logging
+
+        [RuntimeInitializeOnLoadMethod(RuntimeInitializeLoadType.SubsystemRegistration)]
+        private static void OnRuntimeInitializeOnLoadMethod()
+        {
+            // supply new logger to lambda if already evaluated
+            if (_loggerLazy.IsValueCreated)
+            {
+                _loggerLazy = new Lazy<ILogger>(() => ZLog.GetLogger<MultiPointFeatureObjectVisualizer>());
+            }
+        }
+
+        private static Lazy<ILogger> _loggerLazy = new(() => ZLog.GetLogger<MultiPointFeatureObjectVisualizer>());
+        private static ILogger Logger => _loggerLazy.Value;
+
+        #endregion
+    }
+}

@@ -1,0 +1,73 @@
+using System.Linq;
+using System.Threading.Tasks;
+using _Absorber.Core.Maps.GeoJson.Core;
+using _Absorber.Core.Maps.Locations;
+using _Absorber.Infrastructure.Maps.Region.Feature.Abstract;
+using _Absorber.Infrastructure.Maps.Region.Polygon;
+using _Absorber.Settings.Raw;
+using NetTopologySuite.Features;
+using UnityEngine;
+
+namespace _Absorber.Infrastructure.Maps.Region.Feature.Impl
+{
+    [CreateAssetMenu(fileName = "MapRegionData", menuName = "ScriptableObjects/Map/MapRegionData", order = 3)]
+    public class MapRegion : MapFeature
+    {
+        public TriangulatedPolygon polygonArea;
+
+        /// <summary>
+        /// This is async void, so exceptions are not seen by the caller and the fields update some
+        /// time after the call returns.
+        /// </summary>
+        public async void LoadPointsFromFile(string jsonName)
+        {
+
+            MapRegion result = await LoadFromFile(jsonName);
+            if (result == null)
+            {
+                return;
+            }
+
+            featurePoints = result.featurePoints;
+            // The local polygon is rebuilt only when the loaded result has none. Otherwise the
+            // existing polygonArea stays unchanged.
+            if (result.polygonArea == null)
+            {
+                polygonArea = CreateInstance<TriangulatedPolygon>();
+                polygonArea.LoadLocationFromList(featurePoints);
+            }
+        }
+
+        public static async Task<MapRegion> LoadFromFile(string jsonName)
+        {
+            // Files are looked up under a Regions folder inside DataPath.FileServerPath. A missing
+            // file gives null.
+            string fullPath = System.IO.Path.Combine(System.IO.Path.Combine(DataPath.FileServerPath, "Regions"), jsonName);
+            if (!System.IO.File.Exists(fullPath))
+            {
+                return null;
+            }
+            var json = await System.IO.File.ReadAllTextAsync(fullPath);
+
+            {
+                // The coordinates of every feature's geometry are merged into one list of points.
+                // Y becomes latitude and Z becomes longitude.
+                var points = json
+                    .Deserialize()
+                    .SelectMany(x => x.Geometry.Coordinates)
+                    .Select(c => new Location()
+                    {
+                        Latitude = c.Y,
+                        Longitude = c.Z,
+                    })
+                    .ToList();
+                var mr = CreateInstance<MapRegion>();
+                mr.featurePoints = points;
+                mr.polygonArea = CreateInstance<TriangulatedPolygon>();
+                mr.polygonArea.LoadLocationFromList(points);
+                mr.CalculateTileId();
+                return mr;
+            }
+        }
+    }
+}

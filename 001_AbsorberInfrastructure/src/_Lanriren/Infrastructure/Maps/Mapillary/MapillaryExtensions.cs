@@ -1,0 +1,57 @@
+using System.Linq;
+using NetTopologySuite.Features;
+using NetTopologySuite.Geometries;
+
+namespace _Lanriren.Infrastructure.Maps.Mapillary
+{
+    public static class MapillaryExtensions
+    {
+        private const string MapillaryImageKey = "MapillaryImage";
+        private const string PointGeometryKey = "Point";
+        private const string LineGeometryKey = "LineString";
+        /// <summary>
+        /// Throws when Data is null; an empty list gives an empty collection.
+        /// </summary>
+        public static FeatureCollection ToFeatureCollection(this MapillaryImageQueryResult imgQueryResult)
+        {
+            var features = imgQueryResult.Data.Select((x) => ToFeatureObject(x)).ToList();
+            FeatureCollection fc = new FeatureCollection();
+            foreach (var feature in features)
+            {
+                fc.Add(feature);
+            }
+
+            return fc;
+        }
+
+        /// <summary>
+        /// Builds only a point from the first two coordinates, whatever the geometry type, and
+        /// narrows them to float, dropping precision.
+        /// </summary>
+        private static Feature ToFeatureObject(this MapillaryImage img)
+        {
+            float l = (float)img.ComputedGeometry.Coordinates[0],
+                r = (float)img.ComputedGeometry.Coordinates[1];
+            Point geom = new Point(l, r); 
+            var t = new System.Collections.Generic.Dictionary<string, object>()
+            {
+                {"id", img.Id}, 
+            };
+            
+            // The type match ignores case; other types get no AbsTag attribute.
+            if (img.ComputedGeometry.Type.Equals(PointGeometryKey,System.StringComparison.OrdinalIgnoreCase))
+            {
+                t["AbsTag"] = MapillaryImageKey;
+            }
+            else if (img.ComputedGeometry.Type.Equals(LineGeometryKey,System.StringComparison.OrdinalIgnoreCase))
+            {
+                t["AbsTag"] = LineGeometryKey;
+            }
+            
+            var attributes = new AttributesTable(t);
+
+            var feat = new Feature(geom,attributes);
+            return feat;
+        }
+    }
+}

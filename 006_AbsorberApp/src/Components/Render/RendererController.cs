@@ -1,0 +1,60 @@
+using System.Collections.Generic;
+using System.Linq;
+using _Absorber.Core.Events.Absorber;
+using UnityEngine;
+using EventType = _Absorber.Core.Events.EventType;
+
+namespace _Absorber.App.Components.Render
+{
+    /// <summary>
+    /// Swaps child renderers to a copy of the pip material when tracking is lost.
+    /// </summary>
+    public class RendererController : MonoBehaviour
+    {
+        private List<Renderer> _renderers = new();
+
+        [SerializeField] private Material _pipMaterialBase;
+        private Material _pipMat;
+
+        void Awake()
+        {
+            // A copy, so changes to it do not touch the shared base material asset.
+            _pipMat = new Material(_pipMaterialBase);
+            this.GetComponentInParent<AbsorberEventHandler>().SubscribeToEvent(EventType.TrackedObjectLost, OnPipEnabled);
+            this.GetComponentInParent<AbsorberEventHandler>().SubscribeToEvent(EventType.TrackedObjectGain, OnPipDisabled);
+        }
+
+        private void OnDestroy()
+        {
+            // The handler can already be gone during teardown, hence the null-conditional calls.
+            this.GetComponentInParent<AbsorberEventHandler>()?.UnsubscribeToEvent(EventType.TrackedObjectLost, OnPipEnabled);
+            this.GetComponentInParent<AbsorberEventHandler>()?.UnsubscribeToEvent(EventType.TrackedObjectGain, OnPipDisabled);
+        }
+
+        // Start is called before the first frame update
+        void Start()
+        {
+            // Only renderers under this object at Start are collected; children added later are
+            // not affected.
+            _renderers = GetComponentsInChildren<Renderer>().ToList();
+        }
+
+        void OnPipEnabled(AbsorberEventData e)
+        {
+            foreach (Renderer renderer in _renderers)
+            {
+                for (int index = 0; index < renderer.materials.Length; index++)
+                {
+                    renderer.materials[index] = _pipMat;
+                }
+            }
+        }
+
+        void OnPipDisabled(AbsorberEventData e)
+        {
+            foreach (Renderer renderer in _renderers)
+            {
+            }
+        }
+    }
+}

@@ -1,0 +1,88 @@
+using _Absorber.Core.Events.AbsorberUI;
+using _Absorber.Core.Services.XRTools;
+using _Absorber.Core.Singleton;
+using Microsoft.MixedReality.Toolkit.UI;
+using UnityEngine;
+
+namespace _Absorber.App.Components.UI.Menu.Settings_Menu
+{
+    /// <summary>
+    /// Bridges settings UI toggle events to XR tool calls, reading each button's current toggle
+    /// state.
+    /// </summary>
+    [RequireComponent(typeof(PointerBehaviorControls))]
+    public class HelperSettings : MonoBehaviour
+    {
+        [SerializeField] private Interactable _profileButton;
+        [SerializeField] private Interactable _handMeshButton;
+        [SerializeField] private Interactable _handJointButton;
+
+        [SerializeField] private Interactable _handRayButton;
+
+        [SerializeField] private Interactable _dialogButton;
+
+        /// <summary>
+        /// Subscribed in Awake and removed in OnDestroy, so toggles keep working while the object
+        /// is disabled.
+        /// </summary>
+        void Awake()
+        {
+            AbsorberUIEventHandler.Instance.SubscribeToEvent(EventUIType.UI_Toggle_Profiler, ToggleProfiler);
+            AbsorberUIEventHandler.Instance.SubscribeToEvent(EventUIType.UI_Toggle_HandMesh, ToggleHandMesh);
+            AbsorberUIEventHandler.Instance.SubscribeToEvent(EventUIType.UI_Toggle_HandRay, ToggleHandRay);
+            AbsorberUIEventHandler.Instance.SubscribeToEvent(EventUIType.UI_Toggle_Dialog, ToggleDialog);
+            AbsorberUIEventHandler.Instance.SubscribeToEvent(EventUIType.UI_Toggle_Solvers, ToggleSolvers);
+            AbsorberUIEventHandler.Instance.SubscribeToEvent(EventUIType.UI_Toggle_HandJoint, ToggleHandJoints);
+        }
+
+        private void OnDestroy()
+        {
+            AbsorberUIEventHandler.Instance.UnsubscribeToEvent(
+                EventUIType.UI_Toggle_Profiler, ToggleProfiler);
+            AbsorberUIEventHandler.Instance.UnsubscribeToEvent(
+                EventUIType.UI_Toggle_HandMesh, ToggleHandMesh);
+            AbsorberUIEventHandler.Instance.UnsubscribeToEvent(
+                EventUIType.UI_Toggle_HandRay, ToggleHandRay);
+            AbsorberUIEventHandler.Instance.UnsubscribeToEvent(
+                EventUIType.UI_Toggle_Dialog, ToggleDialog);
+            AbsorberUIEventHandler.Instance.UnsubscribeToEvent(
+                EventUIType.UI_Toggle_Solvers, ToggleSolvers);
+            AbsorberUIEventHandler.Instance.UnsubscribeToEvent(
+                EventUIType.UI_Toggle_HandJoint, ToggleHandJoints);
+            
+        }
+
+        /// <summary>
+        /// One button drives both diagnostics and the profiler, so they always switch together.
+        /// </summary>
+        private void ToggleProfiler(AbsorberUIEventData e)
+        {
+            XRToolsInvoker.ToggleDiagnostics(_profileButton.IsToggled);
+            XRToolsInvoker.ToggleProfiler(_profileButton.IsToggled);
+        }
+
+        private void ToggleHandMesh(AbsorberUIEventData e)
+        {
+            XRToolsInvoker.ToggleHandMesh(_handMeshButton.IsToggled);
+        }
+        
+        private void ToggleHandJoints(AbsorberUIEventData e)
+        {
+            XRToolsInvoker.ToggleHandJoint(_handJointButton.IsToggled);
+        }
+
+        private void ToggleHandRay(AbsorberUIEventData e)
+        {
+            // Needs the PointerBehaviorControls guaranteed by RequireComponent above.
+            GetComponent<PointerBehaviorControls>().SetHandRayEnabled(_handRayButton.IsToggled);
+        }
+
+        private void ToggleDialog(AbsorberUIEventData e)
+        {
+        }
+
+        private void ToggleSolvers(AbsorberUIEventData e)
+        {
+        }
+    }
+}

@@ -1,0 +1,50 @@
+using Cysharp.Threading.Tasks;
+using _Absorber.Core.Extensions.SystemExtensions;
+using _Absorber.Infrastructure.Managers.MapLocatables.Devices.Unity;
+using UnityEngine;
+using Cysharp.Threading.Tasks.Linq;
+using UnityEngine.Pool;
+
+namespace _Absorber.App.Components.UI.Menu.Telemetry
+{
+    public class BasicTelemetryMenu : TelemetryMenu
+    {
+        #region Unity Logic
+        [SerializeField] private GameObject[] telemetryElements;
+        [SerializeField] private UnityDevice owner;
+        /// <summary>
+        /// Overwrites the serialized owner with the nearest parent device; stays null if there is
+        /// none.
+        /// </summary>
+        private void Awake()
+        {
+            owner = GetComponentInParent<UnityDevice>();
+        }
+        #endregion
+
+        protected override void SetMenuState(bool state)
+        {
+            foreach (GameObject element in telemetryElements)
+            {
+                element.SetActive(state);
+            }
+        }
+
+        /// <summary>
+        /// Stops a pending hover coroutine during manipulation; the async HideMenu delay is not
+        /// cancelled here.
+        /// </summary>
+        public void OnStartManipulation()
+        {
+            if(activeHover != null)
+                StopCoroutine(activeHover);
+        }
+        
+        public void OnEndManipulation()
+        {
+            // Starts a new delayed hide; earlier delayed hides still run, so the menu may hide
+            // sooner than hideDelay after the last one.
+            HideMenu(destroyCancellationToken).Forget();
+        }
+    }
+}

@@ -1,0 +1,44 @@
+using _Absorber.Core.Extensions.Logging;
+using _Absorber.Core.Services.XRTools;
+using Cysharp.Threading.Tasks;
+using Microsoft.Extensions.Logging;
+using Microsoft.MixedReality.Toolkit;
+using UnityEngine;
+using UnityEngine.XR.Management;
+
+namespace _Absorber.MRTK2App.Utility
+{
+    /// <summary>
+    /// Starts and stops XR through XR Management and the MRTK input system.
+    /// </summary>
+    [AbsLog]
+    public class MrtkXRInjector : IXRServiceInjector
+    {
+        public bool IsInitialized => MixedRealityToolkit.IsInitialized;
+
+        public async UniTask InitializeXR()
+        {
+            if (XRGeneralSettings.Instance.Manager.activeLoader == null)
+            {
+                // Loads only when no loader is active, so calling it again is harmless.
+                await XRGeneralSettings.Instance.Manager.InitializeLoader();
+
+                if (XRGeneralSettings.Instance.Manager.activeLoader == null)
+                    Logger.ZLogError($"Initializing XR Failed. Check log for details.");
+            }
+        }
+
+        public void EnableXR()
+        {
+            // Subsystems start before input is enabled, and DisableXR reverses the order.
+            XRGeneralSettings.Instance.Manager.StartSubsystems();
+            CoreServices.InputSystem.Enable();
+        }
+
+        public void DisableXR()
+        {
+            CoreServices.InputSystem.Disable();
+            XRGeneralSettings.Instance.Manager.StopSubsystems();
+        }
+    }
+}

@@ -1,0 +1,49 @@
+using JetBrains.Annotations;
+using _Absorber.AppUI.ContextOption;
+using _Absorber.Core.Managers.Audio;
+using _Absorber.Core.Utility.Audio;
+using _Absorber.Core.Utility.Map;
+using _Absorber.Core.Validation;
+using _Absorber.Infrastructure.Maps.TilesetManager.Tileset;
+using _Absorber.Infrastructure.Managers.MapLocatables;
+using _Absorber.Core.Repository;
+using _Absorber.AppUI.Utility;
+using _Absorber.Infrastructure.Managers.MapLocatables.Locatable;
+using _Absorber.AppUI.Views;
+using _Absorber.AppUI.Views.Components.SelectableDestroy;
+using _Absorber.Core.Controller.ControllerRepository;
+using _Absorber.Core.Devices.Unity;
+using _Absorber.Core.Devices.Unity.Model;
+using _Absorber.Core.Utility.Async;
+using _Absorber.Infrastructure.Devices.Aircraft.Api;
+using _Absorber.Core.Singleton;
+using _Absorber.Core.Utility.Async.IEnumerable;
+using _Absorber.Core.Utility.Extensions;
+using _Absorber.Infrastructure.Controller.MapLocatableController;
+using _Absorber.Infrastructure.Drone;
+using _Absorber.Infrastructure.Maps.MapEvents;
+using _Absorber.Infrastructure.MapLocatables.Grouping;
+using _Absorber.Infrastructure.Maps.ActiveMap;
+using _Absorber.Infrastructure.Managers.Input;
+using _Absorber.Infrastructure.Managers.Input.InputBlocker;
+using _Absorber.Infrastructure.Managers.Selection;
+using Cysharp.Threading.Tasks;
+using Doozy.Runtime.Signals;
+using UnityEngine.EventSystems;
+
+namespace _Absorber.AppUI.ContextOption {
+	[UsedImplicitly]
+	public class DeleteMapLocatableContextOption : MapLocatableContextOption {
+		public override bool IsValid => _context is not IUnityDevice && !_context.baseBlueprint.IsDynamicBlueprint;
+
+		protected override void ActivateOptionInternal(bool state) {
+			// Only a true activation deletes; false does nothing.
+			if (state) {
+				MapLocatableManager.Instance.DestroyMapLocatable(_context);
+				StaticAudioClipLookup.PlayClip(AudioClipType.Delete);
+				// Focus moves to the map so no UI selection keeps pointing at the destroyed item.
+				EventSystem.current.SetSelectedGameObject(ActiveMap.Current.gameObject);
+			}
+		}
+	}
+}

@@ -1,0 +1,23 @@
+namespace CalriNia.ARES.Systems.SceneManagement
+{
+    public enum MainMenuItemId
+    {
+        /// <summary>
+        /// None is zero and so the default value, which means an unset field of this type reads as
+        /// None.
+        /// </summary>
+        None,
+        Meeting,
+        File,
+        Hierarchy,
+        Interaction,
+        PreferencesOptions,
+        PreferencesQuickToolsHandMenu,
+        PreferencesLicense,
+        PreferencesUsers,
+        PreferencesAbout,
+        Tools,
+        AssemblyExtension,
+        Disconnect,
+    }
+}

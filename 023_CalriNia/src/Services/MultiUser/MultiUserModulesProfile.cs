@@ -1,0 +1,19 @@
+namespace CalriNia.Services.MultiUser
+{
+    using CalriNia.VeldeLin.Core.Extensions.Debugging;
+    using UnityEngine;
+
+    [CreateAssetMenu(
+    menuName = "CalriNia/Services/Multi-User Service/MultiUserModulesProfile",
+    fileName = "DefaultMultiUserModulesProfile",
+    order = 51)]
+    [HelpURL(
+        "https://docs.example/multi-user-service-setup#MultiUserModulesProfile")]
+    public class MultiUserModulesProfile : ScriptableObject
+    {
+        public bool RunSanityCheck()
+        {
+            return true;
+        }
+    }
+}

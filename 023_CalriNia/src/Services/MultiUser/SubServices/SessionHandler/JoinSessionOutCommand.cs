@@ -1,0 +1,16 @@
+using System;
+using cpm_Unity.UdpBroadcast.Src.Files.Commands;
+using CalriNia.Services.MultiUser.Data;
+using Debug = UnityEngine.Debug;
+
+namespace CalriNia.Services.MultiUser.SubServices.SessionHandler
+{
+    public class JoinSessionOutCommand : ReliableOutCommand
+    {
+        public JoinSessionOutCommand(BaseSubService localSessionHandler, int serverConnectionId) : base(localSessionHandler)
+        {
+            CommandIndex = Convert.ToInt32(SessionCommands.JoinSessionRequest);
+            ReceiverIds = new int[] { serverConnectionId };
+        }
+    }
+}

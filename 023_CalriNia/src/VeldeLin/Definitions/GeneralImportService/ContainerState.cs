@@ -1,0 +1,12 @@
+namespace CalriNia.VeldeLin.Definitions.GeneralImportService
+{
+    /// <summary>
+    /// Initialized is 0, the value of an unset ContainerState.
+    /// </summary>
+    public enum ContainerState
+    {
+        Initialized,
+        Pending,
+        Ready
+    }
+}

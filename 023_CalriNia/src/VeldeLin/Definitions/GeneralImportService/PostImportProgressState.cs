@@ -1,0 +1,14 @@
+namespace CalriNia.VeldeLin.Definitions.GeneralImportService
+{
+    /// <summary>
+    /// Started is 0, so an unset state reads as Started.
+    /// </summary>
+    public enum PostImportProgressState
+        {
+            Started,
+            Executing,
+            FinishedSuccessfully,
+            Failed,
+            Canceled
+        }
+}

@@ -1,0 +1,15 @@
+namespace CalriNia.VeldeLin.Definitions.HierarchyService
+{
+    /// <summary>
+    /// Listed from Created to Destroyed; numeric comparisons follow this order.
+    /// </summary>
+    public enum HierarchyStatus
+    {
+        Created,
+        Initialized,
+        Ready,
+        FinishedImport,
+        BeforeDestroy,
+        Destroyed
+    }
+}

@@ -1,0 +1,11 @@
+namespace CalriNia.VeldeLin.Definitions.ObjectInteractionService.ManipulationService
+{
+    /// <summary>
+    /// ScaleByDistance is 0, the value of an unset BoundsType.
+    /// </summary>
+    public enum BoundsType
+    {
+        ScaleByDistance,
+        ScaleByObjects
+    }
+}

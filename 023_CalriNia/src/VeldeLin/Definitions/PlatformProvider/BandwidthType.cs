@@ -1,0 +1,11 @@
+namespace CalriNia.VeldeLin.Definitions.PlatformProvider
+{
+    /// <summary>
+    /// Default is 0, the value of an unset BandwidthType.
+    /// </summary>
+    public enum BandwidthType
+    {
+        Default,
+        WithDepthBuffer
+    }
+}

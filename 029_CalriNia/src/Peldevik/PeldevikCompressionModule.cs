@@ -1,0 +1,99 @@
+using System;
+using System.IO;
+using ICSharpCode.SharpZipLib.Core;
+using ICSharpCode.SharpZipLib.Zip;
+
+namespace CalriNia.Peldevik
+{
+    /// <summary>
+    /// This module compresses and decompresses bytes.
+    /// </summary>
+    public static class PeldevikCompressionModule
+    {
+        /// <summary>
+        /// Compresses the given bytes.
+        /// </summary>
+        /// <param name="compressionLevel">Values [0-9].</param>
+        public static byte[] Compress(byte[] input, int compressionLevel = 3)
+        {
+            byte[] returnData;
+
+            using (var outputStream = new MemoryStream())
+            {
+                using (var inputStream = new MemoryStream(input))
+                {
+                    using (var s = new ZipOutputStream(outputStream))
+                    {
+                        s.SetLevel(compressionLevel);      //0 - store only to 9 - means best compression
+                        var fileName = "peldevik file";
+
+                        var theEntry = new ZipEntry(fileName) 
+                        { 
+                            DateTime = DateTime.Now 
+                        };
+
+                        s.PutNextEntry(theEntry);
+
+                        var buffer = new byte[4096];
+                        StreamUtils.Copy(inputStream, s, buffer);
+                        s.CloseEntry();
+
+                        s.IsStreamOwner = false;
+                    }
+                }
+
+                outputStream.Position = 0;
+                returnData = outputStream.ToArray();
+            }
+            
+            return returnData;
+        }
+
+        public static ArraySegment<byte> Compress(ArraySegment<byte> input)
+        {
+            var output = Compress(input.Array);
+
+            return new ArraySegment<byte>(output);
+        }
+
+        public static ArraySegment<byte> Decompress(ArraySegment<byte> input, int startOffset = 0)
+        {
+            var compressedBytes = Decompress(input.Array);
+
+            return new ArraySegment<byte>(compressedBytes, startOffset, compressedBytes.Length);
+        }
+
+        /// <summary>
+        /// Decompresses the given bytes.
+        /// </summary>
+        public static byte[] Decompress(byte[] input)
+        {
+            byte[] returnData;
+
+            using (var outputStream = new MemoryStream())
+            {
+                using (var inputStream = new MemoryStream(input))
+                {
+                    using (var s = new ZipInputStream(inputStream))
+                    {
+                        while (true)
+                        {
+                            var theEntry = s.GetNextEntry();
+                            if (theEntry == null) break;
+
+                            var fileName = theEntry.Name;
+
+                            var buffer = new byte[4096];
+                            StreamUtils.Copy(s, outputStream, buffer);
+                        }
+                    }
+                }
+
+                outputStream.Position = 0;
+                returnData = outputStream.ToArray();
+            }
+            
+            return returnData;
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using System;
+
+namespace _Absorber.Core.Config
+{
+    /// <summary>
+    /// Server is 0, so HasFlag(Server) is always true and a Server mode can't be combined or tested
+    /// as a bit.
+    /// </summary>
+    [Flags]
+    public enum ApplicationMode
+    {
+        Server = 0x00,
+        ARClient = 0x01,
+        UIClient = 0x02,
+        SoloClient = 0x04
+    }
+}

@@ -1,0 +1,45 @@
+using _Absorber.Core.ObjectPool.Abstract;
+using _Absorber.Core.ObjectPool.BasicComponents;
+using Cysharp.Threading.Tasks;
+using System;
+using UnityEngine;
+
+namespace _Absorber.Core.Extensions.Killable
+{
+    public static class KillableExtensions
+    {
+        /// <summary>
+        /// All components finish KillableAwake before any gets KillableStart, which waits for the
+        /// LastUpdate timing of a later frame.
+        /// </summary>
+        public static async UniTaskVoid InitializeKillableComponents(IKillableComponent[] components)
+        {
+            foreach (var comp in components)
+            {
+                comp.KillableAwake();
+            }
+            await UniTask.Yield(PlayerLoopTiming.LastUpdate);
+            foreach (var comp in components)
+            {
+                comp.KillableStart();
+            }
+        }
+        public static async UniTaskVoid InitializeKillableComponentController(KillableComponentController controller)
+        {
+            controller.KillableAwake();
+            await UniTask.Yield(PlayerLoopTiming.LastUpdate);
+            controller.KillableStart();
+        }
+        public static void InitializeControllerFromKillable(KillableComponentController controller, IKillable owner)
+        {
+            // The handler is never removed, so killing the owner again calls KillableDestroy
+            // again.
+            owner.OnKill += (k) =>
+            {
+                controller.KillableDestroy();
+            };
+            // Fire-and-forget: this returns before KillableStart runs.
+            InitializeKillableComponentController(controller).Forget();
+        }
+    }
+}

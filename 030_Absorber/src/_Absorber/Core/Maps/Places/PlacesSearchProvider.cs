@@ -1,0 +1,11 @@
+namespace _Absorber.Core.Maps.Places
+{
+    /// <summary>
+    /// Places search backends.
+    /// </summary>
+    public enum PlacesSearchProvider
+    {
+        WfsSearch,
+        Google
+    }
+}

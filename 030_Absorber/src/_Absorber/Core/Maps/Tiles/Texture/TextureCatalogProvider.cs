@@ -1,0 +1,11 @@
+namespace _Absorber.Core.Maps.Tiles.Texture
+{
+    /// <summary>
+    /// Catalog used to find texture layers.
+    /// </summary>
+    public enum TextureCatalogProvider
+    {
+        None,
+        MapColonies
+    }
+}

@@ -1,0 +1,37 @@
+using _Absorber.Core.Popup.Abstract;
+using _Absorber.Core.Utility.Extensions;
+using Doozy.Runtime.Signals;
+
+namespace _Absorber.Core.Popup {
+    public static class PopupExtensions {
+        private const float ShortDuration   = 1f;
+        private const float RegularDuration = 3f;
+        private const float LongDuration    = 5f;
+
+        public static void Show(this IPopupData data) {
+            // Doozy signals are sent on the main thread, so these helpers may be called from any
+            // thread.
+            AsyncUtils.RunOnMainThread(() => Signal.Send(StreamId.Popup.Run, data));
+        }
+
+        public static void Close(this IPopupData data) {
+            AsyncUtils.RunOnMainThread(() => Signal.Send(StreamId.Popup.Hide, data));
+        }
+        
+        public static void CloseAllPopups() {
+            AsyncUtils.RunOnMainThread(() => Signal.Send(StreamId.Popup.HideAll));
+        }
+
+        /// <summary>
+        /// Durations are in seconds; unknown enum values fall back to the regular duration.
+        /// </summary>
+        public static float GetDuration(this PopupDuration duration) {
+            return duration switch {
+                PopupDuration.Short   => ShortDuration,
+                PopupDuration.Regular => RegularDuration,
+                PopupDuration.Long    => LongDuration,
+                _                     => RegularDuration
+            };
+        }
+    }
+}

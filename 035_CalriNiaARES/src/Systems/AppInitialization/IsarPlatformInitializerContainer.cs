@@ -1,0 +1,29 @@
+using CalriNia.VeldeLin.Core.Application.Configuration;
+using CalriNia.VeldeLin.Definitions.PlatformProvider;
+using CalriNia.VeldeLin.Interfaces;
+using CalriNia.VeldeLin.Interfaces.PlatformProvider;
+using System;
+using Microsoft.MixedReality.Toolkit.Utilities;
+using Microsoft.MixedReality.Toolkit;
+using UnityEngine;
+using Zenject;
+using CalriNia.Services.InputManaging;
+
+namespace CalriNia.ARES.Systems.AppInitialization
+{
+    /// <summary>
+    /// Serializable so the setup can be assigned in the inspector. Only a getter is exposed, so
+    /// code cannot replace it.
+    /// </summary>
+    [Serializable]
+    public class IsarPlatformInitializerContainer
+    {
+        [SerializeField]
+        private CalriNiaPlatformInitializationSetup _setup;
+
+        public CalriNiaPlatformInitializationSetup Setup
+        {
+            get => _setup;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace CalriNia.ARES.Systems.ObjectInteraction
+{
+    public interface IObjectInteractionPanelHandler
+    {
+        void PassContentParentToGUIController(Transform contentParent);
+    }
+}
