@@ -1,0 +1,22 @@
+using System;
+
+// The program's start for the Unity apps. One argument picks the app: absorber, ares or space-launcher.
+// The host joins each app as its start-up classes come into the build.
+public static class Program
+{
+    public static int Main(string[] args)
+    {
+        var app = args.Length > 0 ? args[0] : "";
+        switch (app)
+        {
+            case "absorber":
+            case "ares":
+            case "space-launcher":
+                Console.Error.WriteLine($"player: the start-up classes of '{app}' are not in the build yet");
+                return 1;
+            default:
+                Console.Error.WriteLine("usage: player absorber|ares|space-launcher");
+                return 2;
+        }
+    }
+}
