@@ -1,0 +1,10 @@
+// Stand-in for Unity's UnityEngine.HideInInspector (core module): inspector hint, kept as metadata only.
+using System;
+
+namespace UnityEngine
+{
+    [AttributeUsage(AttributeTargets.Field, AllowMultiple = false, Inherited = true)]
+    public sealed class HideInInspector : Attribute
+    {
+    }
+}

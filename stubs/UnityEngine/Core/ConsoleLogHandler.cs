@@ -1,0 +1,41 @@
+// Stand-in for Unity's default log handler (engine internals): writes log lines to the console (errors to stderr) and raises Application's log events.
+using System;
+
+namespace UnityEngine
+{
+    internal sealed class ConsoleLogHandler : ILogHandler
+    {
+        static readonly object s_Lock = new object();
+
+        public void LogFormat(LogType logType, Object context, string format, params object[] args)
+        {
+            string text = args == null || args.Length == 0 ? format : string.Format(format, args);
+            Write(logType, text, Environment.StackTrace);
+        }
+
+        public void LogException(Exception exception, Object context)
+        {
+            if (exception == null) return;
+            Write(LogType.Exception, $"{exception.GetType().Name}: {exception.Message}", exception.ToString());
+        }
+
+        static void Write(LogType type, string text, string stack)
+        {
+            lock (s_Lock)
+            {
+                var writer = type == LogType.Log ? Console.Out : Console.Error;
+                string prefix = type switch
+                {
+                    LogType.Warning => "[Warning] ",
+                    LogType.Error => "[Error] ",
+                    LogType.Assert => "[Assert] ",
+                    LogType.Exception => "[Exception] ",
+                    _ => ""
+                };
+                writer.WriteLine(prefix + text);
+                if (type == LogType.Exception) writer.WriteLine(stack);
+            }
+            Application.RaiseLog(text, stack, type);
+        }
+    }
+}

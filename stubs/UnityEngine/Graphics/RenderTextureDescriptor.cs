@@ -1,0 +1,35 @@
+// Stand-in for Unity's UnityEngine.RenderTextureDescriptor (core module): render target settings, data only.
+namespace UnityEngine
+{
+    public struct RenderTextureDescriptor
+    {
+        public RenderTextureDescriptor(int width, int height) : this(width, height, RenderTextureFormat.Default, 0) { }
+
+        public RenderTextureDescriptor(int width, int height, RenderTextureFormat colorFormat) : this(width, height, colorFormat, 0) { }
+
+        public RenderTextureDescriptor(int width, int height, RenderTextureFormat colorFormat, int depthBufferBits)
+        {
+            this.width = width;
+            this.height = height;
+            this.colorFormat = colorFormat;
+            this.depthBufferBits = depthBufferBits;
+            volumeDepth = 1;
+            msaaSamples = 1;
+            useMipMap = false;
+            autoGenerateMips = true;
+            sRGB = false;
+            enableRandomWrite = false;
+        }
+
+        public int width { get; set; }
+        public int height { get; set; }
+        public int msaaSamples { get; set; }
+        public int volumeDepth { get; set; }
+        public RenderTextureFormat colorFormat { get; set; }
+        public int depthBufferBits { get; set; }
+        public bool useMipMap { get; set; }
+        public bool autoGenerateMips { get; set; }
+        public bool sRGB { get; set; }
+        public bool enableRandomWrite { get; set; }
+    }
+}

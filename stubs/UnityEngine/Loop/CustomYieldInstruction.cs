@@ -1,0 +1,16 @@
+// Stand-in for Unity's UnityEngine.CustomYieldInstruction (core module): a coroutine waits while keepWaiting is true.
+using System.Collections;
+
+namespace UnityEngine
+{
+    public abstract class CustomYieldInstruction : IEnumerator
+    {
+        public abstract bool keepWaiting { get; }
+
+        public object Current => null;
+
+        public bool MoveNext() => keepWaiting;
+
+        public virtual void Reset() { }
+    }
+}

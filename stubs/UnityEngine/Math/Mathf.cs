@@ -1,0 +1,251 @@
+// Stand-in for Unity's UnityEngine.Mathf (core module): float math helpers with real formulas.
+using System;
+
+namespace UnityEngine
+{
+    public struct Mathf
+    {
+        public const float PI = (float)Math.PI;
+        public const float Infinity = float.PositiveInfinity;
+        public const float NegativeInfinity = float.NegativeInfinity;
+        public const float Deg2Rad = PI * 2f / 360f;
+        public const float Rad2Deg = 1f / Deg2Rad;
+        public static readonly float Epsilon = float.Epsilon;
+
+        public static float Sin(float f) => (float)Math.Sin(f);
+        public static float Cos(float f) => (float)Math.Cos(f);
+        public static float Tan(float f) => (float)Math.Tan(f);
+        public static float Asin(float f) => (float)Math.Asin(f);
+        public static float Acos(float f) => (float)Math.Acos(f);
+        public static float Atan(float f) => (float)Math.Atan(f);
+        public static float Atan2(float y, float x) => (float)Math.Atan2(y, x);
+        public static float Sqrt(float f) => (float)Math.Sqrt(f);
+        public static float Abs(float f) => Math.Abs(f);
+        public static int Abs(int value) => Math.Abs(value);
+        public static float Min(float a, float b) => a < b ? a : b;
+        public static float Min(params float[] values)
+        {
+            if (values.Length == 0) return 0;
+            float m = values[0];
+            for (int i = 1; i < values.Length; i++) if (values[i] < m) m = values[i];
+            return m;
+        }
+        public static int Min(int a, int b) => a < b ? a : b;
+        public static int Min(params int[] values)
+        {
+            if (values.Length == 0) return 0;
+            int m = values[0];
+            for (int i = 1; i < values.Length; i++) if (values[i] < m) m = values[i];
+            return m;
+        }
+        public static float Max(float a, float b) => a > b ? a : b;
+        public static float Max(params float[] values)
+        {
+            if (values.Length == 0) return 0;
+            float m = values[0];
+            for (int i = 1; i < values.Length; i++) if (values[i] > m) m = values[i];
+            return m;
+        }
+        public static int Max(int a, int b) => a > b ? a : b;
+        public static int Max(params int[] values)
+        {
+            if (values.Length == 0) return 0;
+            int m = values[0];
+            for (int i = 1; i < values.Length; i++) if (values[i] > m) m = values[i];
+            return m;
+        }
+        public static float Pow(float f, float p) => (float)Math.Pow(f, p);
+        public static float Exp(float power) => (float)Math.Exp(power);
+        public static float Log(float f, float p) => (float)Math.Log(f, p);
+        public static float Log(float f) => (float)Math.Log(f);
+        public static float Log10(float f) => (float)Math.Log10(f);
+        public static float Ceil(float f) => (float)Math.Ceiling(f);
+        public static float Floor(float f) => (float)Math.Floor(f);
+        public static float Round(float f) => (float)Math.Round(f, MidpointRounding.ToEven);
+        public static int CeilToInt(float f) => (int)Math.Ceiling(f);
+        public static int FloorToInt(float f) => (int)Math.Floor(f);
+        public static int RoundToInt(float f) => (int)Math.Round(f, MidpointRounding.ToEven);
+        public static float Sign(float f) => f >= 0f ? 1f : -1f;
+
+        public static float Clamp(float value, float min, float max)
+        {
+            if (value < min) value = min;
+            else if (value > max) value = max;
+            return value;
+        }
+
+        public static int Clamp(int value, int min, int max)
+        {
+            if (value < min) value = min;
+            else if (value > max) value = max;
+            return value;
+        }
+
+        public static float Clamp01(float value) => value < 0f ? 0f : (value > 1f ? 1f : value);
+
+        public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
+        public static float LerpUnclamped(float a, float b, float t) => a + (b - a) * t;
+
+        public static float LerpAngle(float a, float b, float t)
+        {
+            float delta = Repeat(b - a, 360f);
+            if (delta > 180f) delta -= 360f;
+            return a + delta * Clamp01(t);
+        }
+
+        public static float MoveTowards(float current, float target, float maxDelta)
+        {
+            if (Abs(target - current) <= maxDelta) return target;
+            return current + Sign(target - current) * maxDelta;
+        }
+
+        public static float MoveTowardsAngle(float current, float target, float maxDelta)
+        {
+            float deltaAngle = DeltaAngle(current, target);
+            if (-maxDelta < deltaAngle && deltaAngle < maxDelta) return target;
+            target = current + deltaAngle;
+            return MoveTowards(current, target, maxDelta);
+        }
+
+        public static float SmoothStep(float from, float to, float t)
+        {
+            t = Clamp01(t);
+            t = -2f * t * t * t + 3f * t * t;
+            return to * t + from * (1f - t);
+        }
+
+        public static float Gamma(float value, float absmax, float gamma)
+        {
+            bool negative = value < 0f;
+            float absval = Abs(value);
+            if (absval > absmax) return negative ? -absval : absval;
+            float result = Pow(absval / absmax, gamma) * absmax;
+            return negative ? -result : result;
+        }
+
+        public static bool Approximately(float a, float b)
+            => Abs(b - a) < Max(0.000001f * Max(Abs(a), Abs(b)), Epsilon * 8f);
+
+        public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed)
+            => SmoothDamp(current, target, ref currentVelocity, smoothTime, maxSpeed, Time.deltaTime);
+
+        public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime)
+            => SmoothDamp(current, target, ref currentVelocity, smoothTime, Infinity, Time.deltaTime);
+
+        public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
+        {
+            // Critically damped spring (Game Programming Gems 4, ch. 1.10).
+            smoothTime = Max(0.0001f, smoothTime);
+            float omega = 2f / smoothTime;
+            float x = omega * deltaTime;
+            float exp = 1f / (1f + x + 0.48f * x * x + 0.235f * x * x * x);
+            float change = current - target;
+            float originalTo = target;
+            float maxChange = maxSpeed * smoothTime;
+            change = Clamp(change, -maxChange, maxChange);
+            target = current - change;
+            float temp = (currentVelocity + omega * change) * deltaTime;
+            currentVelocity = (currentVelocity - omega * temp) * exp;
+            float output = target + (change + temp) * exp;
+            if (originalTo - current > 0f == output > originalTo)
+            {
+                output = originalTo;
+                currentVelocity = (output - originalTo) / deltaTime;
+            }
+            return output;
+        }
+
+        public static float SmoothDampAngle(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
+        {
+            target = current + DeltaAngle(current, target);
+            return SmoothDamp(current, target, ref currentVelocity, smoothTime, maxSpeed, deltaTime);
+        }
+
+        public static float SmoothDampAngle(float current, float target, ref float currentVelocity, float smoothTime)
+            => SmoothDampAngle(current, target, ref currentVelocity, smoothTime, Infinity, Time.deltaTime);
+
+        public static float SmoothDampAngle(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed)
+            => SmoothDampAngle(current, target, ref currentVelocity, smoothTime, maxSpeed, Time.deltaTime);
+
+        public static float Repeat(float t, float length) => Clamp(t - Floor(t / length) * length, 0f, length);
+
+        public static float PingPong(float t, float length)
+        {
+            t = Repeat(t, length * 2f);
+            return length - Abs(t - length);
+        }
+
+        public static float InverseLerp(float a, float b, float value)
+        {
+            if (a != b) return Clamp01((value - a) / (b - a));
+            return 0f;
+        }
+
+        public static float DeltaAngle(float current, float target)
+        {
+            float delta = Repeat(target - current, 360f);
+            if (delta > 180f) delta -= 360f;
+            return delta;
+        }
+
+        public static bool IsPowerOfTwo(int value) => value > 0 && (value & (value - 1)) == 0;
+
+        public static int NextPowerOfTwo(int value)
+        {
+            if (value <= 0) return 0;
+            value--;
+            value |= value >> 1; value |= value >> 2; value |= value >> 4; value |= value >> 8; value |= value >> 16;
+            return value + 1;
+        }
+
+        public static int ClosestPowerOfTwo(int value)
+        {
+            int next = NextPowerOfTwo(value);
+            int prev = next >> 1;
+            return value - prev < next - value ? prev : next;
+        }
+
+        public static float PerlinNoise(float x, float y) => Perlin.Noise(x, y);
+
+        public static float GammaToLinearSpace(float value)
+            => value <= 0.04045f ? value / 12.92f : Pow((value + 0.055f) / 1.055f, 2.4f);
+
+        public static float LinearToGammaSpace(float value)
+            => value <= 0.0031308f ? value * 12.92f : 1.055f * Pow(value, 1f / 2.4f) - 0.055f;
+
+        static class Perlin
+        {
+            static readonly int[] P = Build();
+
+            static int[] Build()
+            {
+                var perm = new int[512];
+                var rnd = new System.Random(0);
+                var basePerm = new int[256];
+                for (int i = 0; i < 256; i++) basePerm[i] = i;
+                for (int i = 255; i > 0; i--) { int j = rnd.Next(i + 1); (basePerm[i], basePerm[j]) = (basePerm[j], basePerm[i]); }
+                for (int i = 0; i < 512; i++) perm[i] = basePerm[i & 255];
+                return perm;
+            }
+
+            static float Fade(float t) => t * t * t * (t * (t * 6 - 15) + 10);
+            static float Grad(int hash, float x, float y)
+            {
+                int h = hash & 3;
+                float u = h < 2 ? x : y, v = h < 2 ? y : x;
+                return ((h & 1) == 0 ? u : -u) + ((h & 2) == 0 ? v : -v);
+            }
+
+            public static float Noise(float x, float y)
+            {
+                int xi = (int)Math.Floor(x) & 255, yi = (int)Math.Floor(y) & 255;
+                float xf = x - (float)Math.Floor(x), yf = y - (float)Math.Floor(y);
+                float u = Fade(xf), v = Fade(yf);
+                int aa = P[P[xi] + yi], ab = P[P[xi] + yi + 1], ba = P[P[xi + 1] + yi], bb = P[P[xi + 1] + yi + 1];
+                float x1 = LerpUnclamped(Grad(aa, xf, yf), Grad(ba, xf - 1, yf), u);
+                float x2 = LerpUnclamped(Grad(ab, xf, yf - 1), Grad(bb, xf - 1, yf - 1), u);
+                return Clamp01((LerpUnclamped(x1, x2, v) + 1f) / 2f);
+            }
+        }
+    }
+}
