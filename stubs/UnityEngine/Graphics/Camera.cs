@@ -241,6 +241,7 @@ namespace UnityEngine
         // ---- rendering (nothing is drawn) ----
 
         public void Render() { }
+        public bool SubmitRenderRequest<RequestData>(RequestData renderRequest) => false;
         public void RenderWithShader(Shader shader, string replacementTag) { }
         public void SetReplacementShader(Shader shader, string replacementTag) { }
         public void ResetReplacementShader() { }

@@ -31,6 +31,9 @@ namespace UnityEngine
         static bool s_QuitRequested;
         static int s_ExitCode;
 
+        /// <summary>Engine-side passes that run each frame after Update and coroutines, before LateUpdate (video clocks and the like).</summary>
+        internal static event Action BeforeLateUpdate;
+
         /// <summary>True while a frame is being run (Destroy is then deferred to the end of the frame, as in Unity).</summary>
         public static bool IsInsideLoop => s_LoopDepth > 0;
 
@@ -176,6 +179,8 @@ namespace UnityEngine
                 Invoker.Run();
                 CoroutineRunner.ResumeAfterUpdate();
                 s_Context.Exec();
+                BeforeLateUpdate?.Invoke();
+                Animations.ParentConstraint.EvaluateAll();
                 Lifecycle.CallAll("LateUpdate");
                 CoroutineRunner.ResumeKind(CoroutineRunner.WaitKind.EndOfFrame);
                 FlushDestroyQueue();
