@@ -143,7 +143,7 @@ namespace CalriNia.VeldeLin.Utilities.AppLauncherUtils.Server
         {
             lock (_lockObj)
             {
-                if (msg.Type == ClientRequestType.Register)
+                if (msg.Type == ClientRequestType.Registration)
                 {
                     if (int.TryParse(msg.ClientId, out int clientID))
                     {
