@@ -100,8 +100,8 @@ namespace Tests.AppLauncher
         public void NoClientRegistered_StartsHoloExeFromParentFolder_WhichThenAsksForTheArgs()
         {
             // Under Mono on Linux, Process.Start with UseShellExecute runs a file that has the
-            // execute bit as a program (a managed .exe would be run through mono; a non-executable
-            // native file fails with Win32Exception "Access denied"). So the stand-in client is an
+            // execute bit as a program (a managed .exe is run through mono; any other file without
+            // the bit fails with Win32Exception "Access denied"). So the stand-in client is an
             // executable bash script named HoloClient.exe: it registers with its own pid, sends Focus
             // and writes down what the broker sent, then leaves, which ends the launcher.
             const string script = """
