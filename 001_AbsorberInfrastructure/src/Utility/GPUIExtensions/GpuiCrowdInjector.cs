@@ -14,7 +14,6 @@ using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
 using Sirenix.OdinInspector;
 using Unity.Burst;
-using Unity.Burst.CompilerServices;
 using UnityEngine;
 using URPGPUInstancer;
 using _Absorber.Core.Extensions.Logging;

@@ -1,5 +1,4 @@
 using Unity.Burst;
-using Unity.Burst.Intrinsics;
 using Unity.Mathematics;
 using UnityEngine;
 using Microsoft.Geospatial;

@@ -1,0 +1,31 @@
+// Stand-in for Unity.Collections.NativeArrayExtensions (com.unity.collections): search helpers on native containers.
+using System;
+using System.Collections.Generic;
+
+namespace Unity.Collections
+{
+    public static class NativeArrayExtensions
+    {
+        public static int IndexOf<T, U>(this NativeArray<T> array, U value) where T : struct, IEquatable<U>
+        {
+            for (var i = 0; i < array.Length; i++)
+                if (array[i].Equals(value))
+                    return i;
+            return -1;
+        }
+
+        public static bool Contains<T, U>(this NativeArray<T> array, U value) where T : struct, IEquatable<U> => IndexOf(array, value) != -1;
+
+        public static int IndexOf<T, U>(this NativeList<T> list, U value) where T : unmanaged, IEquatable<U> => IndexOf(list.AsArray(), value);
+
+        public static bool Contains<T, U>(this NativeList<T> list, U value) where T : unmanaged, IEquatable<U> => IndexOf(list.AsArray(), value) != -1;
+
+        public static NativeArray<U> Reinterpret<T, U>(this NativeArray<T> array) where T : struct where U : struct
+        {
+            var bytes = System.Runtime.InteropServices.MemoryMarshal.AsBytes(array.AsSpan());
+            var result = new NativeArray<U>(bytes.Length / System.Runtime.CompilerServices.Unsafe.SizeOf<U>(), Allocator.None);
+            bytes.CopyTo(System.Runtime.InteropServices.MemoryMarshal.AsBytes(result.AsSpan()));
+            return result;
+        }
+    }
+}
