@@ -1,21 +1,33 @@
-// Stand-in for Unity.Collections.NativeArray<T> (Unity engine): a fixed-length buffer with reference semantics, explicit Dispose.
+// Stand-in for Unity.Collections.NativeArray<T> (Unity engine): a fixed-length buffer in native memory with reference semantics, explicit Dispose.
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 using Unity.Jobs;
 
 namespace Unity.Collections
 {
-    public struct NativeArray<T> : IDisposable, IEnumerable<T>, IEquatable<NativeArray<T>> where T : struct
+    public unsafe struct NativeArray<T> : IDisposable, IEnumerable<T>, IEquatable<NativeArray<T>> where T : struct
     {
-        internal T[] m_Buffer;
+        // Unmanaged element types live at m_Buffer; element types holding references live in a GC array behind m_Managed.
+        internal void* m_Buffer;
+        internal IntPtr m_Managed;
         internal int m_Offset;
         internal int m_Length;
         internal Allocator m_AllocatorLabel;
 
         public NativeArray(int length, Allocator allocator, NativeArrayOptions options = NativeArrayOptions.ClearMemory)
         {
-            m_Buffer = NativeBuffer.Allocate<T>(length);
+            if (length < 0)
+                throw new ArgumentOutOfRangeException(nameof(length), "Length must be >= 0");
+            if (allocator <= Allocator.None)
+                throw new ArgumentException("Allocator must be Temp, TempJob, Persistent or a custom allocator", nameof(allocator));
+            m_Buffer = null;
+            m_Managed = IntPtr.Zero;
+            if (NativeBuffer.IsManaged<T>())
+                m_Managed = NativeBuffer.AllocateManaged<T>(length);
+            else
+                m_Buffer = NativeBuffer.Allocate((long)length * Unsafe.SizeOf<T>(), options == NativeArrayOptions.ClearMemory);
             m_Offset = 0;
             m_Length = length;
             m_AllocatorLabel = allocator;
@@ -25,19 +37,21 @@ namespace Unity.Collections
         {
             if (array == null)
                 throw new ArgumentNullException(nameof(array));
-            this = new NativeArray<T>(array.Length, allocator);
-            Array.Copy(array, 0, m_Buffer, 0, array.Length);
+            this = new NativeArray<T>(array.Length, allocator, NativeArrayOptions.UninitializedMemory);
+            array.AsSpan().CopyTo(AsSpan());
         }
 
         public NativeArray(NativeArray<T> array, Allocator allocator)
         {
-            this = new NativeArray<T>(array.Length, allocator);
-            Array.Copy(array.m_Buffer, array.m_Offset, m_Buffer, 0, array.m_Length);
+            this = new NativeArray<T>(array.Length, allocator, NativeArrayOptions.UninitializedMemory);
+            array.AsSpan().CopyTo(AsSpan());
         }
 
-        internal NativeArray(T[] buffer, int offset, int length, Allocator allocator)
+        /// <summary>A view on memory owned elsewhere (a list or a larger array); Allocator.None views do not free it.</summary>
+        internal NativeArray(void* buffer, IntPtr managed, int offset, int length, Allocator allocator)
         {
             m_Buffer = buffer;
+            m_Managed = managed;
             m_Offset = offset;
             m_Length = length;
             m_AllocatorLabel = allocator;
@@ -45,35 +59,57 @@ namespace Unity.Collections
 
         public int Length => m_Length;
 
-        public bool IsCreated => m_Buffer != null;
+        public bool IsCreated => m_Buffer != null || m_Managed != IntPtr.Zero;
 
         public T this[int index]
         {
             get
             {
                 CheckIndex(index);
-                return m_Buffer[m_Offset + index];
+                return AsSpan()[index];
             }
             set
             {
                 CheckIndex(index);
-                m_Buffer[m_Offset + index] = value;
+                AsSpan()[index] = value;
             }
         }
 
         private void CheckIndex(int index)
         {
-            if (m_Buffer == null)
+            if (!IsCreated)
                 throw new ObjectDisposedException("The NativeArray has been deallocated.");
             if ((uint)index >= (uint)m_Length)
                 throw new IndexOutOfRangeException($"Index {index} is out of range of '{m_Length}' Length.");
         }
 
-        internal Span<T> AsSpan() => m_Buffer == null ? Span<T>.Empty : new Span<T>(m_Buffer, m_Offset, m_Length);
+        internal Span<T> AsSpan()
+        {
+            if (m_Managed != IntPtr.Zero)
+                return new Span<T>(NativeBuffer.Managed<T>(m_Managed), m_Offset, m_Length);
+            if (m_Buffer == null)
+                return m_Length == 0 ? Span<T>.Empty : throw new ObjectDisposedException("The NativeArray has been deallocated.");
+            return new Span<T>((byte*)m_Buffer + (long)m_Offset * Unsafe.SizeOf<T>(), m_Length);
+        }
+
+        internal void* GetPointer()
+        {
+            if (m_Managed != IntPtr.Zero)
+                throw new InvalidOperationException($"{typeof(T)} holds managed references and has no native address.");
+            if (m_Buffer == null)
+                throw new ObjectDisposedException("The NativeArray has been deallocated.");
+            return (byte*)m_Buffer + (long)m_Offset * Unsafe.SizeOf<T>();
+        }
 
         public void Dispose()
         {
+            if (m_AllocatorLabel > Allocator.None && m_Offset == 0)
+            {
+                NativeBuffer.Free(m_Buffer);
+                NativeBuffer.FreeManaged(m_Managed);
+            }
             m_Buffer = null;
+            m_Managed = IntPtr.Zero;
             m_Length = 0;
         }
 
@@ -113,7 +149,7 @@ namespace Unity.Collections
         {
             if (start < 0 || length < 0 || start + length > m_Length)
                 throw new ArgumentOutOfRangeException(nameof(start));
-            return new NativeArray<T>(m_Buffer, m_Offset + start, length, m_AllocatorLabel);
+            return new NativeArray<T>(m_Buffer, m_Managed, m_Offset + start, length, Allocator.None);
         }
 
         public static void Copy(NativeArray<T> src, NativeArray<T> dst) => dst.CopyFrom(src);
@@ -137,11 +173,11 @@ namespace Unity.Collections
 
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
 
-        public bool Equals(NativeArray<T> other) => m_Buffer == other.m_Buffer && m_Offset == other.m_Offset && m_Length == other.m_Length;
+        public bool Equals(NativeArray<T> other) => m_Buffer == other.m_Buffer && m_Managed == other.m_Managed && m_Offset == other.m_Offset && m_Length == other.m_Length;
 
         public override bool Equals(object obj) => obj is NativeArray<T> other && Equals(other);
 
-        public override int GetHashCode() => HashCode.Combine(m_Buffer, m_Offset, m_Length);
+        public override int GetHashCode() => HashCode.Combine((IntPtr)m_Buffer, m_Managed, m_Offset, m_Length);
 
         public static bool operator ==(NativeArray<T> left, NativeArray<T> right) => left.Equals(right);
 

@@ -20,12 +20,11 @@ namespace Unity.Collections
 
         public static bool Contains<T, U>(this NativeList<T> list, U value) where T : unmanaged, IEquatable<U> => IndexOf(list.AsArray(), value) != -1;
 
-        public static NativeArray<U> Reinterpret<T, U>(this NativeArray<T> array) where T : struct where U : struct
+        /// <summary>A view of the same memory as elements of type U.</summary>
+        public static unsafe NativeArray<U> Reinterpret<T, U>(this NativeArray<T> array) where T : struct where U : struct
         {
-            var bytes = System.Runtime.InteropServices.MemoryMarshal.AsBytes(array.AsSpan());
-            var result = new NativeArray<U>(bytes.Length / System.Runtime.CompilerServices.Unsafe.SizeOf<U>(), Allocator.None);
-            bytes.CopyTo(System.Runtime.InteropServices.MemoryMarshal.AsBytes(result.AsSpan()));
-            return result;
+            var bytes = (long)array.Length * System.Runtime.CompilerServices.Unsafe.SizeOf<T>();
+            return new NativeArray<U>(array.GetPointer(), IntPtr.Zero, 0, (int)(bytes / System.Runtime.CompilerServices.Unsafe.SizeOf<U>()), Allocator.None);
         }
     }
 }

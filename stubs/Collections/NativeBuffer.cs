@@ -1,28 +1,35 @@
-// Stand-in helper for Unity's native container memory (Unity.Collections): buffers that never move, so pointers to them stay valid.
+// Stand-in helper for Unity's native container memory (Unity.Collections): unmanaged memory that never moves, freed on Dispose.
 using System;
 using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
 
 namespace Unity.Collections
 {
-    internal static class NativeBuffer
+    internal static unsafe class NativeBuffer
     {
-        /// <summary>Allocates an array that the GC never moves (when T holds no references), like Unity's native memory.</summary>
-        public static T[] Allocate<T>(int length)
+        public static void* Allocate(long bytes, bool clear)
         {
-            if (length < 0)
-                throw new ArgumentOutOfRangeException(nameof(length), "Length must be >= 0");
-            return GC.AllocateArray<T>(length, pinned: !RuntimeHelpers.IsReferenceOrContainsReferences<T>());
+            var size = (nuint)Math.Max(bytes, 1);
+            return clear ? NativeMemory.AllocZeroed(size) : NativeMemory.Alloc(size);
         }
 
-        public static unsafe void* AddressOf<T>(T[] array, int offset)
+        public static void Free(void* ptr)
         {
-            if (array == null)
-                throw new ObjectDisposedException("The native container has been deallocated.");
-            if (RuntimeHelpers.IsReferenceOrContainsReferences<T>())
-                throw new InvalidOperationException($"{typeof(T)} holds managed references and has no native address.");
-            if (array.Length == 0)
-                return null;
-            return Unsafe.AsPointer(ref array[offset]);
+            if (ptr != null)
+                NativeMemory.Free(ptr);
+        }
+
+        /// <summary>Types holding managed references cannot live in native memory; they are kept in a GC array behind a handle.</summary>
+        public static bool IsManaged<T>() => RuntimeHelpers.IsReferenceOrContainsReferences<T>();
+
+        public static IntPtr AllocateManaged<T>(int length) => GCHandle.ToIntPtr(GCHandle.Alloc(new T[length]));
+
+        public static T[] Managed<T>(IntPtr handle) => (T[])GCHandle.FromIntPtr(handle).Target;
+
+        public static void FreeManaged(IntPtr handle)
+        {
+            if (handle != IntPtr.Zero)
+                GCHandle.FromIntPtr(handle).Free();
         }
     }
 }

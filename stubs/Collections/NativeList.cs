@@ -1,22 +1,24 @@
-// Stand-in for Unity.Collections.NativeList<T> (com.unity.collections): a growable list with reference semantics, explicit Dispose.
+// Stand-in for Unity.Collections.NativeList<T> (com.unity.collections): a growable list in native memory with reference semantics, explicit Dispose.
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 using Unity.Jobs;
 
 namespace Unity.Collections
 {
-    public struct NativeList<T> : IDisposable, IEnumerable<T> where T : unmanaged
+    public unsafe struct NativeList<T> : IDisposable, IEnumerable<T> where T : unmanaged
     {
         /// <summary>Shared by every copy of the list, as Unity's UnsafeList pointer is.</summary>
-        internal sealed class ListData
+        internal struct ListData
         {
-            public T[] Items;
+            public T* Ptr;
             public int Length;
+            public int Capacity;
             public Allocator Allocator;
         }
 
-        internal ListData m_Data;
+        internal ListData* m_Data;
 
         public NativeList(Allocator allocator) : this(1, allocator)
         {
@@ -24,24 +26,29 @@ namespace Unity.Collections
 
         public NativeList(int initialCapacity, Allocator allocator)
         {
-            m_Data = new ListData { Items = NativeBuffer.Allocate<T>(Math.Max(initialCapacity, 1)), Allocator = allocator };
+            m_Data = (ListData*)NativeBuffer.Allocate(sizeof(ListData), true);
+            m_Data->Capacity = Math.Max(initialCapacity, 1);
+            m_Data->Ptr = (T*)NativeBuffer.Allocate((long)m_Data->Capacity * sizeof(T), true);
+            m_Data->Allocator = allocator;
         }
 
         public bool IsCreated => m_Data != null;
 
-        public bool IsEmpty => Data.Length == 0;
+        public bool IsEmpty => Data->Length == 0;
 
-        private ListData Data => m_Data ?? throw new ObjectDisposedException("The NativeList has been deallocated.");
+        private ListData* Data => m_Data != null ? m_Data : throw new ObjectDisposedException("The NativeList has been deallocated.");
+
+        private Span<T> Items => new Span<T>(Data->Ptr, m_Data->Capacity);
 
         public int Length
         {
-            get => Data.Length;
+            get => Data->Length;
             set => Resize(value, NativeArrayOptions.ClearMemory);
         }
 
         public int Capacity
         {
-            get => Data.Items.Length;
+            get => Data->Capacity;
             set => SetCapacity(value);
         }
 
@@ -50,112 +57,118 @@ namespace Unity.Collections
             get
             {
                 CheckIndex(index);
-                return m_Data.Items[index];
+                return m_Data->Ptr[index];
             }
             set
             {
                 CheckIndex(index);
-                m_Data.Items[index] = value;
+                m_Data->Ptr[index] = value;
             }
         }
 
         private void CheckIndex(int index)
         {
-            if ((uint)index >= (uint)Data.Length)
-                throw new IndexOutOfRangeException($"Index {index} is out of range in NativeList of '{m_Data.Length}' Length.");
+            if ((uint)index >= (uint)Data->Length)
+                throw new IndexOutOfRangeException($"Index {index} is out of range in NativeList of '{m_Data->Length}' Length.");
         }
 
         public ref T ElementAt(int index)
         {
             CheckIndex(index);
-            return ref m_Data.Items[index];
+            return ref m_Data->Ptr[index];
         }
 
         private void EnsureCapacity(int capacity)
         {
-            if (capacity > Data.Items.Length)
-                SetCapacity(Math.Max(capacity, Data.Items.Length * 2));
+            if (capacity > Data->Capacity)
+                SetCapacity(Math.Max(capacity, m_Data->Capacity * 2));
         }
 
         public void SetCapacity(int capacity)
         {
             var data = Data;
-            if (capacity < data.Length)
+            if (capacity < data->Length)
                 throw new ArgumentOutOfRangeException(nameof(capacity));
-            var items = NativeBuffer.Allocate<T>(Math.Max(capacity, 1));
-            Array.Copy(data.Items, items, data.Length);
-            data.Items = items;
+            capacity = Math.Max(capacity, 1);
+            var items = (T*)NativeBuffer.Allocate((long)capacity * sizeof(T), true);
+            new Span<T>(data->Ptr, data->Length).CopyTo(new Span<T>(items, capacity));
+            NativeBuffer.Free(data->Ptr);
+            data->Ptr = items;
+            data->Capacity = capacity;
         }
 
         public void Add(in T value)
         {
-            EnsureCapacity(Data.Length + 1);
-            m_Data.Items[m_Data.Length++] = value;
+            EnsureCapacity(Data->Length + 1);
+            m_Data->Ptr[m_Data->Length++] = value;
         }
 
         public void AddNoResize(T value)
         {
-            if (Data.Length >= m_Data.Items.Length)
+            if (Data->Length >= m_Data->Capacity)
                 throw new InvalidOperationException("NativeList capacity exceeded in AddNoResize.");
-            m_Data.Items[m_Data.Length++] = value;
+            m_Data->Ptr[m_Data->Length++] = value;
         }
 
         public void AddRange(NativeArray<T> array)
         {
-            EnsureCapacity(Data.Length + array.Length);
-            array.AsSpan().CopyTo(m_Data.Items.AsSpan(m_Data.Length));
-            m_Data.Length += array.Length;
+            EnsureCapacity(Data->Length + array.Length);
+            array.AsSpan().CopyTo(Items.Slice(m_Data->Length));
+            m_Data->Length += array.Length;
         }
 
         public void AddReplicate(in T value, int count)
         {
-            EnsureCapacity(Data.Length + count);
+            EnsureCapacity(Data->Length + count);
             for (var i = 0; i < count; i++)
-                m_Data.Items[m_Data.Length++] = value;
+                m_Data->Ptr[m_Data->Length++] = value;
         }
 
         public void InsertRange(int index, int count)
         {
             var data = Data;
-            if (index < 0 || index > data.Length)
+            if (index < 0 || index > data->Length)
                 throw new ArgumentOutOfRangeException(nameof(index));
-            EnsureCapacity(data.Length + count);
-            Array.Copy(data.Items, index, data.Items, index + count, data.Length - index);
-            Array.Clear(data.Items, index, count);
-            data.Length += count;
+            EnsureCapacity(data->Length + count);
+            var items = Items;
+            items.Slice(index, data->Length - index).CopyTo(items.Slice(index + count));
+            items.Slice(index, count).Clear();
+            data->Length += count;
         }
 
         public void RemoveAt(int index)
         {
             CheckIndex(index);
-            Array.Copy(m_Data.Items, index + 1, m_Data.Items, index, m_Data.Length - index - 1);
-            m_Data.Length--;
-            m_Data.Items[m_Data.Length] = default;
+            var items = Items;
+            items.Slice(index + 1, m_Data->Length - index - 1).CopyTo(items.Slice(index));
+            m_Data->Length--;
+            items[m_Data->Length] = default;
         }
 
         public void RemoveAtSwapBack(int index)
         {
             CheckIndex(index);
-            var last = m_Data.Length - 1;
-            m_Data.Items[index] = m_Data.Items[last];
-            m_Data.Items[last] = default;
-            m_Data.Length = last;
+            var last = m_Data->Length - 1;
+            m_Data->Ptr[index] = m_Data->Ptr[last];
+            m_Data->Ptr[last] = default;
+            m_Data->Length = last;
         }
 
         public void RemoveRange(int index, int count)
         {
             var data = Data;
-            if (index < 0 || count < 0 || index + count > data.Length)
+            if (index < 0 || count < 0 || index + count > data->Length)
                 throw new ArgumentOutOfRangeException(nameof(index));
-            Array.Copy(data.Items, index + count, data.Items, index, data.Length - index - count);
-            data.Length -= count;
-            Array.Clear(data.Items, data.Length, count);
+            var items = Items;
+            items.Slice(index + count, data->Length - index - count).CopyTo(items.Slice(index));
+            data->Length -= count;
+            items.Slice(data->Length, count).Clear();
         }
 
         public void Clear()
         {
-            Array.Clear(Data.Items, 0, m_Data.Length);
-            m_Data.Length = 0;
+            Items.Slice(0, m_Data->Length).Clear();
+            m_Data->Length = 0;
         }
 
         public void Resize(int length, NativeArrayOptions options)
@@ -164,31 +177,26 @@ namespace Unity.Collections
             if (length < 0)
                 throw new ArgumentOutOfRangeException(nameof(length));
             EnsureCapacity(length);
-            if (length < data.Length)
-                Array.Clear(data.Items, length, data.Length - length);
-            data.Length = length;
+            if (length < data->Length)
+                Items.Slice(length, data->Length - length).Clear();
+            data->Length = length;
         }
 
         public void ResizeUninitialized(int length) => Resize(length, NativeArrayOptions.UninitializedMemory);
 
         /// <summary>An array view on the list's current buffer (invalid once the list grows, as in Unity).</summary>
-        public NativeArray<T> AsArray() => new NativeArray<T>(Data.Items, 0, m_Data.Length, m_Data.Allocator);
+        public NativeArray<T> AsArray() => new NativeArray<T>(Data->Ptr, IntPtr.Zero, 0, m_Data->Length, Allocator.None);
 
         public NativeArray<T> AsDeferredJobArray() => AsArray();
 
-        public NativeArray<T> ToArray(Allocator allocator)
-        {
-            var result = new NativeArray<T>(Data.Length, allocator);
-            Array.Copy(m_Data.Items, result.m_Buffer, m_Data.Length);
-            return result;
-        }
+        public NativeArray<T> ToArray(Allocator allocator) => new NativeArray<T>(AsArray(), allocator);
 
-        public T[] ToArray() => Data.Items.AsSpan(0, m_Data.Length).ToArray();
+        public T[] ToArray() => AsArray().ToArray();
 
         public void CopyFrom(NativeArray<T> other)
         {
             Resize(other.Length, NativeArrayOptions.UninitializedMemory);
-            other.AsSpan().CopyTo(m_Data.Items);
+            other.AsSpan().CopyTo(Items);
         }
 
         public void CopyFrom(in NativeList<T> other)
@@ -200,8 +208,8 @@ namespace Unity.Collections
         {
             if (m_Data != null)
             {
-                m_Data.Items = Array.Empty<T>();
-                m_Data.Length = 0;
+                NativeBuffer.Free(m_Data->Ptr);
+                NativeBuffer.Free(m_Data);
             }
             m_Data = null;
         }
@@ -212,8 +220,6 @@ namespace Unity.Collections
             Dispose();
             return default;
         }
-
-        public static implicit operator NativeArray<T>(NativeList<T> list) => list.AsArray();
 
         public NativeArray<T>.Enumerator GetEnumerator()
         {

@@ -93,7 +93,7 @@ namespace Unity.Netcode
                 throw new OverflowException("Reading past the end of the buffer");
         }
 
-        private T ReadRaw<T>() where T : unmanaged
+        internal T ReadRaw<T>() where T : unmanaged
         {
             var size = Unsafe.SizeOf<T>();
             Check(size);
@@ -199,7 +199,8 @@ namespace Unity.Netcode
         {
             var items = ReadUnmanagedArray<T>();
             value.Clear();
-            value.AddRange(new NativeArray<T>(items, Allocator.Temp));
+            foreach (var item in items)
+                value.Add(item);
         }
 
         private T[] ReadUnmanagedArray<T>() where T : unmanaged

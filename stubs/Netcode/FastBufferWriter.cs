@@ -116,7 +116,7 @@ namespace Unity.Netcode
 
         internal ReadOnlySpan<byte> WrittenSpan => new ReadOnlySpan<byte>(S.Buffer, 0, Length);
 
-        private void WriteRaw<T>(in T value) where T : unmanaged
+        internal void WriteRaw<T>(in T value) where T : unmanaged
         {
             var size = Unsafe.SizeOf<T>();
             Reserve(size);

@@ -4,12 +4,12 @@ namespace Unity.Collections.LowLevel.Unsafe
     public static unsafe class NativeArrayUnsafeUtility
     {
         public static void* GetUnsafePtr<T>(this NativeArray<T> nativeArray) where T : struct =>
-            NativeBuffer.AddressOf(nativeArray.m_Buffer, nativeArray.m_Offset);
+            nativeArray.GetPointer();
 
         public static void* GetUnsafeReadOnlyPtr<T>(this NativeArray<T> nativeArray) where T : struct =>
-            NativeBuffer.AddressOf(nativeArray.m_Buffer, nativeArray.m_Offset);
+            nativeArray.GetPointer();
 
         public static void* GetUnsafeBufferPointerWithoutChecks<T>(NativeArray<T> nativeArray) where T : struct =>
-            NativeBuffer.AddressOf(nativeArray.m_Buffer, nativeArray.m_Offset);
+            nativeArray.GetPointer();
     }
 }
