@@ -1,0 +1,10 @@
+// Stand-in for Odin Inspector's Sirenix.OdinInspector.HideLabelAttribute: inspector hint; no behaviour at run time.
+using System;
+
+namespace Sirenix.OdinInspector
+{
+    [AttributeUsage(AttributeTargets.All, AllowMultiple = false, Inherited = true)]
+    public sealed class HideLabelAttribute : Attribute
+    {
+    }
+}

@@ -1,0 +1,23 @@
+// Stand-in for UniTask's Cysharp.Threading.Tasks.PlayerLoopTiming: the points of the engine's frame loop a continuation can wait for.
+namespace Cysharp.Threading.Tasks
+{
+    public enum PlayerLoopTiming
+    {
+        Initialization = 0,
+        LastInitialization = 1,
+        EarlyUpdate = 2,
+        LastEarlyUpdate = 3,
+        FixedUpdate = 4,
+        LastFixedUpdate = 5,
+        PreUpdate = 6,
+        LastPreUpdate = 7,
+        Update = 8,
+        LastUpdate = 9,
+        PreLateUpdate = 10,
+        LastPreLateUpdate = 11,
+        PostLateUpdate = 12,
+        LastPostLateUpdate = 13,
+        TimeUpdate = 14,
+        LastTimeUpdate = 15,
+    }
+}
