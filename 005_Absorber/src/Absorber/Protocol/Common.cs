@@ -550,7 +550,7 @@ namespace Absorber.Protocol {
     /// The default is the first SensorType value. Because CameraRgb is the default, it is never
     /// written on the wire and never contributes to the hash.
     /// </summary>
-    private global::Absorber.Protocol.SensorType sensorType_ = global::Absorber.Protocol.SensorType.CameraRgb;
+    private global::Absorber.Protocol.SensorType sensorType_ = global::Absorber.Protocol.SensorType.Other;
 
     /// <summary>Field number for the "count" field.</summary>
     public const int CountFieldNumber = 3;
@@ -672,7 +672,7 @@ namespace Absorber.Protocol {
       int hash = 1;
       if (ScenarioId.Length != 0) hash ^= ScenarioId.GetHashCode();
       // Comparisons are against the enum defaults instead of 0, mirroring WriteTo and MergeFrom.
-      if (SensorType != global::Absorber.Protocol.SensorType.CameraRgb) hash ^= SensorType.GetHashCode();
+      if (SensorType != global::Absorber.Protocol.SensorType.Other) hash ^= SensorType.GetHashCode();
       if (Count != 0) hash ^= Count.GetHashCode();
       if (DistanceBetweenObjects != 0F) hash ^= pbc::ProtobufEqualityComparers.BitwiseSingleEqualityComparer.GetHashCode(DistanceBetweenObjects);
       if (FormationType != global::Absorber.Protocol.SpawnMultiObjectsRequest.Types.Formation.Circle) hash ^= FormationType.GetHashCode();
@@ -693,7 +693,7 @@ namespace Absorber.Protocol {
         output.WriteRawTag(10);
         output.WriteString(ScenarioId);
       }
-      if (SensorType != global::Absorber.Protocol.SensorType.CameraRgb) {
+      if (SensorType != global::Absorber.Protocol.SensorType.Other) {
         // 16 = 2*8+0: the enum is sent as a varint of its integer value.
         output.WriteRawTag(16);
         // The cast keeps any integer, including values with no named member.
@@ -725,7 +725,7 @@ namespace Absorber.Protocol {
       if (ScenarioId.Length != 0) {
         size += 1 + pb::CodedOutputStream.ComputeStringSize(ScenarioId);
       }
-      if (SensorType != global::Absorber.Protocol.SensorType.CameraRgb) {
+      if (SensorType != global::Absorber.Protocol.SensorType.Other) {
         size += 1 + pb::CodedOutputStream.ComputeEnumSize((int) SensorType);
       }
       if (Count != 0) {
@@ -751,7 +751,7 @@ namespace Absorber.Protocol {
       if (other.ScenarioId.Length != 0) {
         ScenarioId = other.ScenarioId;
       }
-      if (other.SensorType != global::Absorber.Protocol.SensorType.CameraRgb) {
+      if (other.SensorType != global::Absorber.Protocol.SensorType.Other) {
         SensorType = other.SensorType;
       }
       if (other.Count != 0) {

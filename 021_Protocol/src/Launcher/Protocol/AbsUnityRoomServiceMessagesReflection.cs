@@ -180,7 +180,7 @@ namespace Launcher.Protocol {
     /// The enum default is the zero value of PlatformType; proto3 treats it as "unset", so it is
     /// never written to the wire and a reader cannot tell an explicit IOS from an absent field.
     /// </summary>
-    private global::Launcher.Protocol.PlatformType type_ = global::Launcher.Protocol.PlatformType.IOS;
+    private global::Launcher.Protocol.PlatformType type_ = global::Launcher.Protocol.PlatformType.Ios;
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
     public global::Launcher.Protocol.PlatformType Type {
       get { return type_; }
@@ -279,7 +279,7 @@ namespace Launcher.Protocol {
       int hash = 1;
       // Fields at their default value are skipped so the hash agrees with Equals for messages that
       // were never set versus set to the default; both contribute nothing.
-      if (Type != global::Launcher.Protocol.PlatformType.IOS) hash ^= Type.GetHashCode();
+      if (Type != global::Launcher.Protocol.PlatformType.Ios) hash ^= Type.GetHashCode();
       if (IP.Length != 0) hash ^= IP.GetHashCode();
       if (RSSIPercentage != 0) hash ^= RSSIPercentage.GetHashCode();
       if (BatteryPercentage != 0) hash ^= BatteryPercentage.GetHashCode();
@@ -298,7 +298,7 @@ namespace Launcher.Protocol {
 
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
     public void WriteTo(pb::CodedOutputStream output) {
-      if (Type != global::Launcher.Protocol.PlatformType.IOS) {
+      if (Type != global::Launcher.Protocol.PlatformType.Ios) {
         // Tag 8 is field 1 with wire type 0 (varint): (1 << 3) | 0 = 8. The same rule gives 18 for
         // field 2 as length-delimited ((2 << 3) | 2), and 24, 32, 40, 48 for the varint fields 3
         // to 6.
@@ -335,7 +335,7 @@ namespace Launcher.Protocol {
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
     public int CalculateSize() {
       int size = 0;
-      if (Type != global::Launcher.Protocol.PlatformType.IOS) {
+      if (Type != global::Launcher.Protocol.PlatformType.Ios) {
         // The leading 1 is the tag size: every field number here is below 16, so each tag fits in
         // a single varint byte. This must stay in step with WriteTo or the output buffer will be
         // sized wrongly.
@@ -372,7 +372,7 @@ namespace Launcher.Protocol {
       }
       // Only non-default values overwrite, so merging a message that carries IOS, zero, empty or
       // false can never reset a field here back to its default.
-      if (other.Type != global::Launcher.Protocol.PlatformType.IOS) {
+      if (other.Type != global::Launcher.Protocol.PlatformType.Ios) {
         Type = other.Type;
       }
       if (other.IP.Length != 0) {
