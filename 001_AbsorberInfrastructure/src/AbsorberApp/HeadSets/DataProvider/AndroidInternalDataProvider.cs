@@ -119,7 +119,7 @@ namespace _Absorber.Infrastructure.AbsorberApp.HeadSets.DataProvider
 					SerialNumber = headset.SerialNum,
 					Name = headsetName
 				};
-				headset.ProcessMessage(MessageId.Ident,msg);
+				headset.ProcessMessage(MessageId.OsprotoIdentification,msg);
 			}
 		}
 		
@@ -148,7 +148,7 @@ namespace _Absorber.Infrastructure.AbsorberApp.HeadSets.DataProvider
 							Heading   = compass.trueHeading
 						};
 
-						headset.ProcessMessage(MessageId.Position, msg);
+						headset.ProcessMessage(MessageId.OsprotoPosition, msg);
 						
 					}
 				}
@@ -176,7 +176,7 @@ namespace _Absorber.Infrastructure.AbsorberApp.HeadSets.DataProvider
 						};
 						
 
-						headset.ProcessMessage(MessageId.RotationQuaternion, msg);
+						headset.ProcessMessage(MessageId.OsprotoRotation, msg);
 						
 					}
 				}

@@ -48,8 +48,8 @@ namespace _Absorber.Infrastructure.AbsorberApp.HeadSets.DataProvider
 			// The handlers are attached only after LinkDevice succeeds, so there is nothing to
 			// detach before that.
 			if(_deviceData == null) return;
-			_deviceData.MessageEventDictionary[MessageId.Position] -= PositionUpdate;
-			_deviceData.MessageEventDictionary[MessageId.RotationQuaternion] -= RotationUpdate;
+			_deviceData.MessageEventDictionary[MessageId.OsprotoPosition] -= PositionUpdate;
+			_deviceData.MessageEventDictionary[MessageId.OsprotoRotation] -= RotationUpdate;
 		}
 
 		private async void LinkDevice(CancellationToken token)
@@ -71,8 +71,8 @@ namespace _Absorber.Infrastructure.AbsorberApp.HeadSets.DataProvider
 
 			// If cancellation arrives while the delay is not running, the loop exits with
 			// _deviceData still null and these lines throw.
-			_deviceData.MessageEventDictionary[MessageId.Position] += PositionUpdate;
-			_deviceData.MessageEventDictionary[MessageId.RotationQuaternion] += RotationUpdate;
+			_deviceData.MessageEventDictionary[MessageId.OsprotoPosition] += PositionUpdate;
+			_deviceData.MessageEventDictionary[MessageId.OsprotoRotation] += RotationUpdate;
 		}
 		
 		/// <summary>
@@ -95,7 +95,7 @@ namespace _Absorber.Infrastructure.AbsorberApp.HeadSets.DataProvider
 					SerialNumber    = headset.SerialNum,
 
 				};
-				headset.ProcessMessage(MessageId.Ident,msg);
+				headset.ProcessMessage(MessageId.OsprotoIdentification,msg);
 			}
 		}
 
@@ -107,7 +107,7 @@ namespace _Absorber.Infrastructure.AbsorberApp.HeadSets.DataProvider
 		{
 			// A message that is not a Position is forwarded as null.
 			var positionMsg = msg as Position;
-			headset.ProcessMessage(MessageId.Position, positionMsg);
+			headset.ProcessMessage(MessageId.OsprotoPosition, positionMsg);
 		}
 
 		/// <summary>
@@ -117,7 +117,7 @@ namespace _Absorber.Infrastructure.AbsorberApp.HeadSets.DataProvider
 		protected void RotationUpdate(IMessage msg)
 		{
 
-			headset.ProcessMessage(MessageId.RotationQuaternion, msg);
+			headset.ProcessMessage(MessageId.OsprotoRotation, msg);
 		}
 	}
 }

@@ -78,7 +78,7 @@ namespace _Absorber.Infrastructure.AbsorberApp.HeadSets.DataProvider
 					SerialNumber    = headset.SerialNum,
 					Name            = headsetName
 				};
-				headset.ProcessMessage(MessageId.Ident,msg);
+				headset.ProcessMessage(MessageId.OsprotoIdentification,msg);
 			}
 		}
 
@@ -100,7 +100,7 @@ namespace _Absorber.Infrastructure.AbsorberApp.HeadSets.DataProvider
 					Voltage             = -1f
 				};
 
-				headset.ProcessMessage(MessageId.BatteryStatus, msg);
+				headset.ProcessMessage(MessageId.OsprotoBatteryStatus, msg);
 				
 			}
 		}
@@ -118,7 +118,7 @@ namespace _Absorber.Infrastructure.AbsorberApp.HeadSets.DataProvider
 				if (_lastMessage != null)
 				{
 					
-					headset.ProcessMessage(MessageId.Position, _lastMessage);
+					headset.ProcessMessage(MessageId.OsprotoPosition, _lastMessage);
 
 					// The heading becomes a rotation around the Z axis only, e.g. 90 degrees gives
 					// a quarter turn about Z.
@@ -132,7 +132,7 @@ namespace _Absorber.Infrastructure.AbsorberApp.HeadSets.DataProvider
 						Qw = orientation.w
 					};
 					
-					headset.ProcessMessage(MessageId.RotationQuaternion, quatMsg);
+					headset.ProcessMessage(MessageId.OsprotoRotation, quatMsg);
 					_lastMessage = null;
 				}
 				

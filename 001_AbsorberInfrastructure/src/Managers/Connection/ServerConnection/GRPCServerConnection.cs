@@ -119,107 +119,107 @@ namespace _Absorber.Infrastructure.Managers.Connection.ServerConnection
 
             switch((RequestRoutes)req.metadata["route"])
             {
-                case RequestRoutes.DroneTakeoffRoute:
+                case RequestRoutes.Takeoff:
                     {
                         resp.message = await clients.DroneClient.TakeoffAsync(req.message as TakeoffRequest,cancellationToken:token);
                         break;
                     }
-                case RequestRoutes.DroneLandRoute:
+                case RequestRoutes.Land:
                     {
                         resp.message = await clients.DroneClient.LandAsync(req.message as LandRequest,cancellationToken:token);
                         break;
                     }
-                case RequestRoutes.DroneHoldRoute:
+                case RequestRoutes.Hold:
                     {
                         resp.message = await clients.DroneClient.HoldAsync(req.message as HoldRequest, cancellationToken: token);
                         break;
                     }
-                case RequestRoutes.DroneRtlRoute:
+                case RequestRoutes.Rtl:
                     {
                         resp.message = await clients.DroneClient.RtlAsync(req.message as RtlRequest, cancellationToken: token);
                         break;
                     }
-                case RequestRoutes.DroneGoToLocationRoute:
+                case RequestRoutes.GoToLocation:
                     {
                         resp.message = await clients.DroneClient.GoToLocationAsync(req.message as GoToLocationRequest, cancellationToken: token);
                         break;
                     }
-                case RequestRoutes.DroneGimbalRotationRoute:
+                case RequestRoutes.GimbalRotation:
                     {
                         resp.message = await clients.DroneClient.GimbalRotationAsync(req.message as GimbalRotationRequest, cancellationToken: token);
                         break;
                     }
-                case RequestRoutes.DroneSetGimbalRoiRoute:
+                case RequestRoutes.SetGimbalRoi:
                     {
                         resp.message = await clients.DroneClient.SetGimbalROIAsync(req.message as SetGimbalROIRequest, cancellationToken: token);
                         break;
                     }
-                case RequestRoutes.VelvonoTrackActivationRoute:
+                case RequestRoutes.TrackActivation:
                     {
                         resp.message = await clients.VelvonoClient.TrackActivationAsync(req.message as TrackActivationRequest, cancellationToken: token);
                         break;
                     }
-                case RequestRoutes.VelvonoEngageActivationRoute:
+                case RequestRoutes.EngageActivation:
                     {
                         resp.message = await clients.VelvonoClient.EngageActivationAsync(req.message as EngageActivationRequest, cancellationToken: token);
                         break;
                     }
-                case RequestRoutes.SimulationPlayScenarioRoute:
+                case RequestRoutes.PlayScenario:
                     {
                         resp.message = await clients.SimClient.PlayScenarioAsync(req.message as PlayScenarioRequest, cancellationToken: token);
                         break;
                     }
-                case RequestRoutes.SimulationPauseScenarioRoute:
+                case RequestRoutes.PauseScenario:
                     {
                         resp.message = await clients.SimClient.PauseScenarioAsync(req.message as PauseScenarioRequest, cancellationToken: token);
                         break;
                     }
-                case RequestRoutes.SimulationStopScenarioRoute:
+                case RequestRoutes.StopScenario:
                     {
                         resp.message = await clients.SimClient.StopScenarioAsync(req.message as StopScenarioRequest, cancellationToken: token);
                         break;
                     }
-                case RequestRoutes.SimulationRestartScenarioRoute:
+                case RequestRoutes.RestartScenario:
                     {
                         resp.message = await clients.SimClient.RestartScenarioAsync(req.message as RestartScenarioRequest, cancellationToken: token);
                         break;
                     }
-                case RequestRoutes.SimulationSpawnObjectRoute:
+                case RequestRoutes.SpawnObject:
                     {
                         resp.message = await clients.SimClient.SpawnObjectAsync(req.message as SpawnObjectRequest, cancellationToken: token);
                         break;
                     }
-                case RequestRoutes.SimulationMoveObjectRoute:
+                case RequestRoutes.MoveObject:
                     {
                         resp.message = await clients.SimClient.MoveObjectAsync(req.message as MoveObjectRequest, cancellationToken: token);
                         break;
                     }
-                case RequestRoutes.SimulationDespawnObjectRoute:
+                case RequestRoutes.DespawnObject:
                     {
                         resp.message = await clients.SimClient.DespawnObjectAsync(req.message as DespawnObjectRequest, cancellationToken: token);
                         break;
                     }
-                case RequestRoutes.CameraControlPtzRoute:
+                case RequestRoutes.PtzControl:
                     {
                         resp.message = await clients.CamClient.ControlPTZAsync(req.message as PtzControlRequest, cancellationToken: token);
                         break;
                     }
-                case RequestRoutes.CameraPlayVideoRoute:
+                case RequestRoutes.PlayVideo:
                     {
                         resp.message = await clients.CamClient.PlayVideoAsync(req.message as PlayVideoRequest, cancellationToken: token);
                         break;
                     }
-                case RequestRoutes.CameraStopVideoRoute:
+                case RequestRoutes.StopVideo:
                     {
                         resp.message = await clients.CamClient.StopVideoAsync(req.message as StopVideoRequest, cancellationToken: token);
                         break;
                     }
-                case RequestRoutes.SimulationIsAliveRoute:
+                case RequestRoutes.IsAlive:
                     {
                         resp.message = await clients.SimClient.IsAliveAsync(req.message as IsAliveRequest, cancellationToken: token);
                         break;
                     }
-                case RequestRoutes.SimulationArtilleryStrikeRoute:
+                case RequestRoutes.ArtilleryStrike:
                     {
                         resp.message = await clients.SimClient.ArtilleryStrikeAsync(req.message as ArtilleryStrikeRequest, cancellationToken: token);
                         break;

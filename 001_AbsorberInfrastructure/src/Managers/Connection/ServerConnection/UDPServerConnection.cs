@@ -25,7 +25,7 @@ namespace _Absorber.Infrastructure.Managers.Connection.ServerConnection
 {
     using Microsoft.Extensions.Logging;
 
-    using MessageId = Absorber.Protocol.MessageId;
+    using MessageId = global::Absorber.Protocol.MessageId;
 
     /// <summary>
     /// UDP transport for collector packets: one socket listens on the subscription port for all

@@ -71,7 +71,7 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Request
                 Frame = CoordinateFrame.Egm2008
             };
 
-            MonoBehaviourSingleton<ConnectionUnityWrapper>.Instance.SendRequest(RequestRoutes.GotToLocation, device.DeviceData, request);
+            MonoBehaviourSingleton<ConnectionUnityWrapper>.Instance.SendRequest(RequestRoutes.GoToLocation, device.DeviceData, request);
         }
 
         public static void SendGimbalRequest(this UnityDevice device, Quaternion rotation)
@@ -89,7 +89,7 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Request
                 Qw = oldRot.value.w
             };
 
-            MonoBehaviourSingleton<ConnectionUnityWrapper>.Instance.SendRequest(RequestRoutes.Gimbal, device.DeviceData, request);
+            MonoBehaviourSingleton<ConnectionUnityWrapper>.Instance.SendRequest(RequestRoutes.GimbalRotation, device.DeviceData, request);
         }
 
         /// <summary>
@@ -106,7 +106,7 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Request
                 DeviceId = device.GetDeviceIdWithoutPrefix()
             };
 
-            MonoBehaviourSingleton<ConnectionUnityWrapper>.Instance.SendRequest(RequestRoutes.SetRoi, device.DeviceData, request);
+            MonoBehaviourSingleton<ConnectionUnityWrapper>.Instance.SendRequest(RequestRoutes.SetGimbalRoi, device.DeviceData, request);
         }
 
         /// <summary>
@@ -274,7 +274,7 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Request
             int port = MonoBehaviourSingleton<ApplicationSettingsManager>.Instance.Settings.ServerSettings.IMessageRequestPort;
             IPEndPoint destination = new IPEndPoint(IPAddress.Parse(ip), port);
 
-            connection.SendRequest(RequestRoutes.DespawnEntity, destination, request);
+            connection.SendRequest(RequestRoutes.DespawnObject, destination, request);
 
         }
         /// <summary>
@@ -298,7 +298,7 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Request
             int port = MonoBehaviourSingleton<ApplicationSettingsManager>.Instance.Settings.ServerSettings.IMessageRequestPort;
             IPEndPoint destination = new IPEndPoint(IPAddress.Parse(ip), port);
 
-            connection.SendRequest(RequestRoutes.MoveEntity, destination, request);
+            connection.SendRequest(RequestRoutes.MoveObject, destination, request);
         }
         public static void SendSpawnObjectRequest(this ConnectionUnityWrapper connection, Location loc, float heading, string objectModel, string scenarioId, string entityID)
         {
@@ -318,7 +318,7 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Request
             int port = MonoBehaviourSingleton<ApplicationSettingsManager>.Instance.Settings.ServerSettings.IMessageRequestPort;
             IPEndPoint destination = new IPEndPoint(IPAddress.Parse(ip), port);
 
-            connection.SendRequest(RequestRoutes.SpawnEntity, destination, request);
+            connection.SendRequest(RequestRoutes.SpawnObject, destination, request);
 
         }
         /// <summary>

@@ -26,9 +26,9 @@ namespace _Absorber.App.Components.UI.Legacy
         private void Update()
         {
             // Until a battery message arrives, the text is left as it was.
-            if (_data.CurrentMessageDictionary.ContainsKey(MessageId.BatteryStatus))
+            if (_data.CurrentMessageDictionary.ContainsKey(MessageId.OsprotoBatteryStatus))
             { 
-                var messageData = _data.CurrentMessageDictionary[MessageId.BatteryStatus] as global::Absorber.Protocol.BatteryStatus;
+                var messageData = _data.CurrentMessageDictionary[MessageId.OsprotoBatteryStatus] as global::Absorber.Protocol.BatteryStatus;
                 // The "0" format rounds to a whole percent.
                 _textMesh.text = messageData.RemainingPercentage.ToString("0") + "%";
             }

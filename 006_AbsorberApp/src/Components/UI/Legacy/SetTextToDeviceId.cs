@@ -23,7 +23,7 @@ namespace _Absorber.App.Components.UI.Legacy
         /// </summary>
         private void Update()
         {
-            var messageData = _device.DeviceData.CurrentMessageDictionary[MessageId.Identification] as global::Absorber.Protocol.Identification;
+            var messageData = _device.DeviceData.CurrentMessageDictionary[MessageId.OsprotoIdentification] as global::Absorber.Protocol.Identification;
             // An empty name falls back to the device id.
             _textMesh.text = messageData.Name == "" ? _device.DeviceId : messageData.Name;
         }

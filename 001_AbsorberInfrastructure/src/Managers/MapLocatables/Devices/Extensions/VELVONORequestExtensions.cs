@@ -13,13 +13,13 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Devices.Extensions
         public static void SendTrackRequest(this UnityDevice device)
         {
             var request = new TrackActivationRequest{ DeviceId = device.DeviceId };
-            MonoBehaviourSingleton<ConnectionUnityWrapper>.Instance.SendRequest(RequestRoutes.DeviceTrack, device.DeviceData, request);
+            MonoBehaviourSingleton<ConnectionUnityWrapper>.Instance.SendRequest(RequestRoutes.TrackActivation, device.DeviceData, request);
         }
         
         public static void SendEngageRequest(this UnityDevice device)
         {
             var request = new EngageActivationRequest{ DeviceId = device.DeviceId };
-            MonoBehaviourSingleton<ConnectionUnityWrapper>.Instance.SendRequest(RequestRoutes.DeviceEngage, device.DeviceData, request);
+            MonoBehaviourSingleton<ConnectionUnityWrapper>.Instance.SendRequest(RequestRoutes.EngageActivation, device.DeviceData, request);
         }
     }
 }

@@ -71,7 +71,7 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Devices.Unity
             // Only timeouts are logged; every other result is ignored.
             switch (resp.Result)
             {
-                case Result.Timedout:
+                case Result.Timeout:
                     Logger.ZLogWarning($"Timeout on {route} with {resp.Description}!");
                     break;
             }

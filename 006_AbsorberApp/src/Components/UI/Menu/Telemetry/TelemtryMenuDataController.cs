@@ -390,14 +390,14 @@ namespace _Absorber.App.Components.UI.Menu.Telemetry
             StartTimer();
             SetupLog();
             //enter messages existing setup
-            if (_owner.DeviceData.CurrentMessageDictionary.ContainsKey(MessageId.GpsStatus) && _owner.DeviceData.CurrentMessageDictionary[MessageId.GpsStatus] != null)
+            if (_owner.DeviceData.CurrentMessageDictionary.ContainsKey(MessageId.OsprotoGpsStatus) && _owner.DeviceData.CurrentMessageDictionary[MessageId.OsprotoGpsStatus] != null)
             {
-                SetSatelliteStatus(_owner.DeviceData.CurrentMessageDictionary[MessageId.GpsStatus] as global::Absorber.Protocol.GpsStatus);
+                SetSatelliteStatus(_owner.DeviceData.CurrentMessageDictionary[MessageId.OsprotoGpsStatus] as global::Absorber.Protocol.GpsStatus);
             }
 
-            if (_owner.DeviceData.CurrentMessageDictionary.ContainsKey(MessageId.CommunicationStatus) && _owner.DeviceData.CurrentMessageDictionary[MessageId.CommunicationStatus] != null)
+            if (_owner.DeviceData.CurrentMessageDictionary.ContainsKey(MessageId.OsprotoCommunicationStatus) && _owner.DeviceData.CurrentMessageDictionary[MessageId.OsprotoCommunicationStatus] != null)
             {
-                var temp = _owner.DeviceData.CurrentMessageDictionary[MessageId.CommunicationStatus] as global::Absorber.Protocol.CommunicationStatus;
+                var temp = _owner.DeviceData.CurrentMessageDictionary[MessageId.OsprotoCommunicationStatus] as global::Absorber.Protocol.CommunicationStatus;
                 SetConnectionStatus(temp.LinkQuality.ToString());
             }
         }
@@ -430,7 +430,7 @@ namespace _Absorber.App.Components.UI.Menu.Telemetry
 
             switch (notification.Severity)
             {
-                case global::Absorber.Protocol.Severity.Fatal:
+                case global::Absorber.Protocol.Severity.Critical:
                     SetEstimatorStatusImage("error");
                     break;
                 case global::Absorber.Protocol.Severity.Error:
@@ -439,7 +439,7 @@ namespace _Absorber.App.Components.UI.Menu.Telemetry
                 case global::Absorber.Protocol.Severity.Warning:
                     SetEstimatorStatusImage("warning");
                     break;
-                case global::Absorber.Protocol.Severity.Info:
+                case global::Absorber.Protocol.Severity.Inforamtion:
                     SetEstimatorStatusImage("valid");
                     break;
             }
@@ -735,7 +735,7 @@ namespace _Absorber.App.Components.UI.Menu.Telemetry
 
                         switch (item.Key)
                         {
-                            case MessageId.IdentificationId:
+                            case MessageId.OsprotoIdentification:
                                 if (InDebugMode)
                                 {
                                     Logger.Debug(this, $"identification : value: {item.Value} First.Value: {item.Value} deviceId : {_owner.DeviceId}");
@@ -744,7 +744,7 @@ namespace _Absorber.App.Components.UI.Menu.Telemetry
                                 MessageIdentificationHandler(item.Value);
                                 break;
 
-                            case MessageId.CommunicationStatus:
+                            case MessageId.OsprotoCommunicationStatus:
                                 if (InDebugMode)
                                 {
                                     Logger.Debug(this, $"communicationstatus : value: {item.Value} First.Value: {item.Value} deviceId : {_owner.DeviceId}");
@@ -753,7 +753,7 @@ namespace _Absorber.App.Components.UI.Menu.Telemetry
                                 MessageCommunicationStatusHandler(item.Value);
                                 break;
 
-                            case MessageId.GpsStatus:
+                            case MessageId.OsprotoGpsStatus:
                                 if (InDebugMode)
                                 {
                                     Logger.Debug(this, $"gpsstatus : value: {item.Value} First.Value: {item.Value} deviceId : {_owner.DeviceId}");
@@ -761,14 +761,14 @@ namespace _Absorber.App.Components.UI.Menu.Telemetry
 
                                 MessageGPSStatusHandler(item.Value);
                                 break;
-                            case MessageId.Notification:
+                            case MessageId.OsprotoNotification:
                                 if (InDebugMode)
                                 {
                                     Logger.Debug(this, $"notification : value: {item.Value} First.Value: {item.Value} deviceId : {_owner.DeviceId}");
                                 }
                                 MessageNotificationHandler(item.Value);
                                 break;
-                            case MessageId.SensorState:
+                            case MessageId.OsprotoSensorState:
                                 if (InDebugMode)
                                 {
                                     Logger.Debug(this, $"sensorstate : value: {item.Value} First.Value: {item.Value} deviceId : {_owner.DeviceId}");
@@ -776,7 +776,7 @@ namespace _Absorber.App.Components.UI.Menu.Telemetry
 
                                 MessageSensorStateHandler(item.Value);
                                 break;
-                            case MessageId.BatteryStatus:
+                            case MessageId.OsprotoBatteryStatus:
                                 if (InDebugMode)
                                 {
                                     Logger.Debug(this, $"batterystatus : value: {item.Value} First.Value: {item.Value} deviceId : {_owner.DeviceId}");

@@ -15,7 +15,7 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.Anima
         /// <summary>
         /// Routed by the PlayerState key, which carries both posture and movement.
         /// </summary>
-        public override MessageId MessageType => MessageId.PlayerState;
+        public override MessageId MessageType => MessageId.OsprotoPlayerState;
 
         protected override INetworkSerializable MessageProcessor(IMessage msg)
         {

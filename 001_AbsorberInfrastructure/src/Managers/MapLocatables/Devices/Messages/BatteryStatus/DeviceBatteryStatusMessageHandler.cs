@@ -10,7 +10,7 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.Batte
 {
     public class DeviceBatteryStatusMessageHandler : DeviceMessageHandler
     {
-        public override MessageId MessageType => MessageId.BatteryStatus;
+        public override MessageId MessageType => MessageId.OsprotoBatteryStatus;
 
         protected override INetworkSerializable MessageProcessor(IMessage msg)
         {

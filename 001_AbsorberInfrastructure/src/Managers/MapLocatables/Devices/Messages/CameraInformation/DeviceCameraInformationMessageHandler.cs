@@ -10,7 +10,7 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.Camer
 {
     public class DeviceCameraInformationMessageHandler : DeviceMessageHandler
     {
-        public override MessageId MessageType => MessageId.CameraInformation;
+        public override MessageId MessageType => MessageId.OsprotoCameraInformation;
 
         /// <summary>
         /// Any other message type makes cameraInformation null and throws.

@@ -13,7 +13,7 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.Damag
 {
     public class DamageStateMessageHandler : DeviceMessageHandler
     {
-        public override MessageId MessageType => MessageId.EntityDamageState;
+        public override MessageId MessageType => MessageId.OsprotoEntityDamageState;
 
         /// <summary>
         /// Returns null for any other message type rather than throwing.

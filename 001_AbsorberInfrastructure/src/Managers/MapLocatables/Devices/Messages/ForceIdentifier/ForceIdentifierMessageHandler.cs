@@ -11,7 +11,7 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.Force
 {
     public class ForceIdentifierMessageHandler : DeviceMessageHandler
     {
-        public override MessageId MessageType => MessageId.EntityForceIdentifier;
+        public override MessageId MessageType => MessageId.OsprotoEntityForceIdentifier;
 
         /// <summary>
         /// The enum is narrowed to a byte, so values above 255 wrap.

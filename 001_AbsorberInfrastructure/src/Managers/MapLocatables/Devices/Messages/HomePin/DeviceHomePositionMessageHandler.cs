@@ -30,7 +30,7 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.HomeP
         private float _sampledMsl;
         private bool _useGeodeticOffset;
         
-        public override MessageId MessageType => MessageId.HomePosition;
+        public override MessageId MessageType => MessageId.OsprotoHomePosition;
 
         [RuntimeInitializeOnLoadMethod(RuntimeInitializeLoadType.SubsystemRegistration)]
         private static void OnRuntimeInitializeOnLoadMethod()

@@ -9,11 +9,11 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.Mount
 {
     public class DeviceMountMessageHandler : DeviceMessageHandler
     {
-        public override Absorber.Protocol.MessageId MessageType => Absorber.Protocol.MessageId.Mount;
+        public override global::Absorber.Protocol.MessageId MessageType => global::Absorber.Protocol.MessageId.OsprotoMountRotation;
 
         protected override INetworkSerializable MessageProcessor(IMessage msg)
         {
-            var pm = (Absorber.Protocol.MountRotation)msg;
+            var pm = (global::Absorber.Protocol.MountRotation)msg;
 
             var rot = new Quaternion()
             {

@@ -13,7 +13,7 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.Notif
 {
     public class DeviceNotificationMessageHandler : DeviceMessageHandler
     {
-        public override MessageId MessageType => MessageId.Notification;
+        public override MessageId MessageType => MessageId.OsprotoNotification;
 
         protected override INetworkSerializable MessageProcessor(IMessage msg)
         {

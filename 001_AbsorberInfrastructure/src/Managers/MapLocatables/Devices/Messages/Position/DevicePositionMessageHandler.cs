@@ -14,7 +14,7 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.Posit
     [AbsLog]
     public class DevicePositionMessageHandler : DeviceMessageHandler
     {
-        public override Absorber.Protocol.MessageId MessageType => Absorber.Protocol.MessageId.Position;
+        public override global::Absorber.Protocol.MessageId MessageType => global::Absorber.Protocol.MessageId.OsprotoPosition;
 
         public override void InitMessageHandler(UnityDevice unityDevice)
         {
@@ -33,7 +33,7 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.Posit
 
         protected override INetworkSerializable MessageProcessor(IMessage msg)
         {
-            if (msg is not Absorber.Protocol.Position op)
+            if (msg is not global::Absorber.Protocol.Position op)
             {
                 Logger.ZLogWarning($"Could not parse IMessage into a Position message!");
                 // Early exit if cannot parse

@@ -10,11 +10,11 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.Rotat
 {
     public class DeviceRotationMessageHandler : DeviceMessageHandler
     {
-        public override Absorber.Protocol.MessageId MessageType => Absorber.Protocol.MessageId.Rotation;
+        public override global::Absorber.Protocol.MessageId MessageType => global::Absorber.Protocol.MessageId.OsprotoRotation;
 
         protected override INetworkSerializable MessageProcessor(IMessage msg)
         {
-            var pm = (Absorber.Protocol.Rotation)msg;
+            var pm = (global::Absorber.Protocol.Rotation)msg;
 
             NetworkedQuaternion idM = new()
             {

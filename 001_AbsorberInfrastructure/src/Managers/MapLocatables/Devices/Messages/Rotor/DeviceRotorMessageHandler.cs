@@ -12,13 +12,13 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.Rotor
     /// </summary>
     public class DeviceRotorMessageHandler : DeviceMessageHandler
     {
-        public override Absorber.Protocol.MessageId MessageType => Absorber.Protocol.MessageId.Rotor;
+        public override global::Absorber.Protocol.MessageId MessageType => global::Absorber.Protocol.MessageId.OsprotoMotorsRpm;
 
         protected override INetworkSerializable MessageProcessor(IMessage msg)
         {
             // A direct cast, so a message of any other type throws here instead of returning a
             // default.
-            var pm = (Absorber.Protocol.MotorsRpm)msg;
+            var pm = (global::Absorber.Protocol.MotorsRpm)msg;
 
             NetworkedMotorsRpm idM = new()
             {

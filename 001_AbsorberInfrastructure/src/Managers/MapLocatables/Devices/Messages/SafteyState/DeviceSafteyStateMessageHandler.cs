@@ -8,7 +8,7 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.Safte
 {
     public class DeviceSafteyStateMessageHandler : DeviceMessageHandler
     {
-        public override MessageId MessageType => MessageId.SsSafetyState;
+        public override MessageId MessageType => MessageId.OsprotoSafetyStatus;
 
         protected override INetworkSerializable MessageProcessor(IMessage msg)
         {

@@ -8,7 +8,7 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.Senso
 {
     public class DeviceSensorStateMessageHandler : DeviceMessageHandler
     {
-        public override MessageId MessageType => MessageId.SsSensorState;
+        public override MessageId MessageType => MessageId.OsprotoSensorState;
 
         protected override INetworkSerializable MessageProcessor(IMessage msg)
         {

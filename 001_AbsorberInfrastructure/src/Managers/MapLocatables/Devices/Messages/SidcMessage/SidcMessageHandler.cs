@@ -15,7 +15,7 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.SidcM
     {
         private static Lazy<ILogger> _loggerLazy = new Lazy<ILogger>(ZLog.GetLogger<SidcMessageHandler>);
 
-        public override MessageId MessageType => MessageId.SsidcMessage;
+        public override MessageId MessageType => MessageId.OsprotoSymbolIdentificationCode;
 
         protected override INetworkSerializable MessageProcessor(IMessage msg)
         {

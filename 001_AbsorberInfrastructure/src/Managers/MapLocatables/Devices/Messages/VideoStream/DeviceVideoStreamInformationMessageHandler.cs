@@ -13,7 +13,7 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.Video
     {
         private bool _forceOffline = false;
         
-        public override MessageId MessageType => MessageId.VsVideoStreamInformation;
+        public override MessageId MessageType => MessageId.OsprotoVideoStreamInformation;
 
         public void Start()
         {
