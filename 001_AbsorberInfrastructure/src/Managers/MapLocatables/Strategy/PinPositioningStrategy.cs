@@ -7,7 +7,7 @@ using _Absorber.Infrastructure.Maps.ActiveMap;
 using _Absorber.Infrastructure.Maps.Extensions;
 using _Absorber.Infrastructure.Managers.MapLocatables.Service;
 using _Absorber.Infrastructure.Managers.MapLocatables.Strategy.Abstract;
-using Absorber.OsProto;
+using _Absorber.OsProto;
 using Cysharp.Threading.Tasks;
 using Microsoft.Extensions.Logging;
 using Microsoft.Geospatial;

@@ -3,7 +3,6 @@ using _Absorber.AbsLogger;
 using _Absorber.Core.Debugging;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Network.Utils;
-using Absorber.Protocol.NetworkMessages.Types;
 using Cysharp.Threading.Tasks;
 using JetBrains.Annotations;
 using Microsoft.Extensions.Logging;
