@@ -45,6 +45,11 @@ namespace UnityEngine
                 var c = base.CreateObjectContract(objectType);
                 if (!objectType.IsAbstract && !typeof(Object).IsAssignableFrom(objectType))
                     c.DefaultCreator = () => Activator.CreateInstance(objectType, true);
+                if (typeof(ISerializationCallbackReceiver).IsAssignableFrom(objectType))
+                {
+                    c.OnSerializingCallbacks.Add((o, ctx) => ((ISerializationCallbackReceiver)o).OnBeforeSerialize());
+                    c.OnDeserializedCallbacks.Add((o, ctx) => ((ISerializationCallbackReceiver)o).OnAfterDeserialize());
+                }
                 return c;
             }
 
@@ -116,6 +121,7 @@ namespace UnityEngine
             if (obj is Object o && !(o is MonoBehaviour) && !(o is ScriptableObject))
                 throw new ArgumentException("JsonUtility.ToJson does not support engine types.");
             CheckObjectType(obj.GetType());
+            (obj as ISerializationCallbackReceiver)?.OnBeforeSerialize();
             var serializer = JsonSerializer.Create(Settings(prettyPrint));
             var sw = new System.IO.StringWriter(System.Globalization.CultureInfo.InvariantCulture);
             using (var writer = new JsonTextWriter(sw) { Formatting = prettyPrint ? Formatting.Indented : Formatting.None, IndentChar = ' ', Indentation = 4 })
@@ -176,6 +182,7 @@ namespace UnityEngine
                     throw new ArgumentException($"JSON parse error: invalid value for field '{f.Name}'.", e);
                 }
             }
+            (target as ISerializationCallbackReceiver)?.OnAfterDeserialize();
         }
     }
 }

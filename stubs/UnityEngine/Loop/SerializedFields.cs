@@ -18,10 +18,11 @@ namespace UnityEngine
         {
             return s_Cache.GetOrAdd(type, t =>
             {
-                var list = new List<FieldInfo>();
+                var perType = new List<List<FieldInfo>>();
                 for (var cur = t; cur != null && cur != typeof(object); cur = cur.BaseType)
                 {
                     if (cur.Assembly == typeof(Object).Assembly && IsEngineBase(cur)) break;
+                    var own = new List<FieldInfo>();
                     foreach (var f in cur.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
                         if (f.IsInitOnly || f.IsLiteral || f.IsNotSerialized) continue;
@@ -29,10 +30,13 @@ namespace UnityEngine
                         if (!f.IsPublic && !marked) continue;
                         if (!marked && f.IsDefined(typeof(CompilerGeneratedAttribute), false)) continue;
                         if (!IsSerializableType(f.FieldType) && !f.IsDefined(typeof(SerializeReference), true)) continue;
-                        list.Add(f);
+                        own.Add(f);
                     }
+                    own.Sort((a, b) => a.MetadataToken.CompareTo(b.MetadataToken));
+                    perType.Add(own);
                 }
-                list.Reverse();
+                perType.Reverse();
+                var list = perType.SelectMany(x => x).ToList();
                 return list.ToArray();
             });
         }

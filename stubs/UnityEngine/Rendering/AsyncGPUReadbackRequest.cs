@@ -15,6 +15,7 @@ namespace UnityEngine.Rendering
 
         public void Update() { }
         public void WaitForCompletion() { }
+        public Unity.Collections.NativeArray<T> GetData<T>(int layer = 0) where T : struct => throw new InvalidOperationException("AsyncGPUReadback: the request has an error (no GPU in this player).");
     }
 
     public static class AsyncGPUReadback
@@ -43,5 +44,26 @@ namespace UnityEngine.Rendering
         }
 
         public static void WaitAllRequests() { }
+
+        public static AsyncGPUReadbackRequest RequestIntoNativeArray<T>(ref Unity.Collections.NativeArray<T> output, ComputeBuffer src, Action<AsyncGPUReadbackRequest> callback = null) where T : struct
+        {
+            var r = new AsyncGPUReadbackRequest();
+            callback?.Invoke(r);
+            return r;
+        }
+
+        public static AsyncGPUReadbackRequest RequestIntoNativeArray<T>(ref Unity.Collections.NativeArray<T> output, GraphicsBuffer src, Action<AsyncGPUReadbackRequest> callback = null) where T : struct
+        {
+            var r = new AsyncGPUReadbackRequest();
+            callback?.Invoke(r);
+            return r;
+        }
+
+        public static AsyncGPUReadbackRequest RequestIntoNativeArray<T>(ref Unity.Collections.NativeArray<T> output, Texture src, int mipIndex = 0, Action<AsyncGPUReadbackRequest> callback = null) where T : struct
+        {
+            var r = new AsyncGPUReadbackRequest();
+            callback?.Invoke(r);
+            return r;
+        }
     }
 }
