@@ -364,6 +364,23 @@ namespace UnityEngine
         public static GameObject[] FindGameObjectsWithTag(string tag)
             => AllSceneGameObjects().Where(g => g.activeInHierarchy && g.CompareTag(tag)).ToArray();
 
+        public static GameObject CreatePrimitive(PrimitiveType type)
+        {
+            var go = new GameObject(type.ToString());
+            go.AddComponent<MeshFilter>().sharedMesh = PrimitiveMeshes.Create(type);
+            go.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
+            switch (type)
+            {
+                case PrimitiveType.Sphere: go.AddComponent<SphereCollider>(); break;
+                case PrimitiveType.Capsule: go.AddComponent<CapsuleCollider>(); break;
+                case PrimitiveType.Cylinder: go.AddComponent<CapsuleCollider>(); break;
+                case PrimitiveType.Plane:
+                case PrimitiveType.Quad: go.AddComponent<MeshCollider>().sharedMesh = go.GetComponent<MeshFilter>().sharedMesh; break;
+                default: go.AddComponent<BoxCollider>(); break;
+            }
+            return go;
+        }
+
         internal override void DestroyNow()
         {
             if (m_Destroyed) return;

@@ -4,8 +4,11 @@ using UnityEngine.Experimental.Rendering;
 
 namespace UnityEngine
 {
-    public sealed class Texture2D : Texture
+    public sealed unsafe class Texture2D : Texture
     {
+        byte* m_RawNative;
+        int m_RawNativeLength;
+
         internal Color32[] m_Pixels;
         TextureFormat m_Format;
         bool m_MipChain;
@@ -169,7 +172,50 @@ namespace UnityEngine
 
         public void SetPixels32(int x, int y, int blockWidth, int blockHeight, Color32[] colors, int miplevel) => SetPixels32(x, y, blockWidth, blockHeight, colors);
 
-        public void Apply() => IncrementUpdateCount();
+        public void Apply()
+        {
+            if (m_RawNative != null)
+            {
+                var bytes = new byte[m_RawNativeLength];
+                System.Runtime.InteropServices.Marshal.Copy((IntPtr)m_RawNative, bytes, 0, bytes.Length);
+                if (bytes.Length >= width * height * BytesPerPixel(m_Format)) LoadRawTextureData(bytes);
+            }
+            IncrementUpdateCount();
+        }
+
+        /// <summary>A view of the texture's raw data (as Unity: writes show after Apply). The memory lives until the texture is destroyed.</summary>
+        public Unity.Collections.NativeArray<T> GetRawTextureData<T>() where T : struct
+        {
+            byte[] raw = GetRawTextureData();
+            if (m_RawNative == null || m_RawNativeLength != raw.Length)
+            {
+                if (m_RawNative != null) System.Runtime.InteropServices.NativeMemory.Free(m_RawNative);
+                m_RawNative = (byte*)System.Runtime.InteropServices.NativeMemory.Alloc((nuint)Math.Max(1, raw.Length));
+                m_RawNativeLength = raw.Length;
+            }
+            System.Runtime.InteropServices.Marshal.Copy(raw, 0, (IntPtr)m_RawNative, raw.Length);
+            int size = System.Runtime.CompilerServices.Unsafe.SizeOf<T>();
+            return new Unity.Collections.NativeArray<T>(m_RawNative, IntPtr.Zero, 0, raw.Length / size, Unity.Collections.Allocator.None);
+        }
+
+        public void LoadRawTextureData<T>(Unity.Collections.NativeArray<T> data) where T : struct
+        {
+            int size = System.Runtime.CompilerServices.Unsafe.SizeOf<T>();
+            var bytes = new byte[data.Length * size];
+            var src = Unity.Collections.LowLevel.Unsafe.NativeArrayUnsafeUtility.GetUnsafeReadOnlyPtr(data);
+            System.Runtime.InteropServices.Marshal.Copy((IntPtr)src, bytes, 0, bytes.Length);
+            LoadRawTextureData(bytes);
+        }
+
+        internal override void DestroyNow()
+        {
+            if (m_RawNative != null)
+            {
+                System.Runtime.InteropServices.NativeMemory.Free(m_RawNative);
+                m_RawNative = null;
+            }
+            base.DestroyNow();
+        }
 
         public void Apply(bool updateMipmaps) => Apply();
 
