@@ -215,7 +215,7 @@ namespace UnityEngine
             foreach (var go in SelfAndDescendants(includeInactive))
             {
                 var c = go.GetComponent(type);
-                if (c != null && (includeInactive || !(c is Behaviour b) || true)) return c;
+                if (c != null) return c;
             }
             return null;
         }

@@ -6,6 +6,12 @@ namespace UnityEngine
         Mesh m_Mesh;
         bool m_Owned;
 
+        internal override void CopyEngineStateFrom(Component source)
+        {
+            base.CopyEngineStateFrom(source);
+            m_Owned = false;
+        }
+
         public Mesh sharedMesh
         {
             get => m_Mesh;

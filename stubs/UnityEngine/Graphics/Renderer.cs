@@ -13,6 +13,13 @@ namespace UnityEngine
         MaterialPropertyBlock m_Block;
 
         public bool enabled { get => m_Enabled; set => m_Enabled = value; }
+
+        internal override void CopyEngineStateFrom(Component source)
+        {
+            base.CopyEngineStateFrom(source);
+            m_InstancedMaterials = false;
+            m_Block = m_Block?.Copy();
+        }
         public bool isVisible => m_Enabled && gameObject != null && gameObject.activeInHierarchy;
         public bool forceRenderingOff { get; set; }
         public ShadowCastingMode shadowCastingMode { get; set; } = ShadowCastingMode.On;

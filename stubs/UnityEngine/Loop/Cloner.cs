@@ -87,7 +87,7 @@ namespace UnityEngine
                 var clone = (Component)Activator.CreateInstance(c.GetType(), true);
                 if (clone is Behaviour b && c is Behaviour sb) b.m_Enabled = sb.m_Enabled;
                 go.AttachComponent(clone);
-                clone.CopyEngineStateFrom(c);
+                if (!(c is MonoBehaviour)) clone.CopyEngineStateFrom(c);
                 map[c] = clone;
             }
             foreach (var child in src.transform.Children())
