@@ -2,6 +2,7 @@
 using System;
 using System.Globalization;
 using System.Reflection;
+using Peppermint.DataBinding.Internal;
 
 namespace Peppermint.DataBinding
 {
@@ -29,9 +30,11 @@ namespace Peppermint.DataBinding
             None = 0,
             DisableConversion = 1,
             ResetTargetValue = 2,
+            IgnoreSourceFilter = 4,
+            // The target member is written through its set method only (it may have no getter).
+            SetMethod = 8,
         }
 
-        const BindingFlags MemberFlags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.FlattenHierarchy;
 
         readonly string sourcePath;
         readonly string[] sourceSegments;
@@ -103,8 +106,8 @@ namespace Peppermint.DataBinding
             if (targetNotifier != null) targetNotifier.PropertyChanged -= OnTargetPropertyChanged;
             if ((flags & ControlFlags.ResetTargetValue) != 0 && mode != BindingMode.OneWayToSource)
             {
-                var member = FindMember(target.GetType(), targetPath);
-                if (member != null) SetMember(target, member, DefaultOf(MemberType(member)));
+                var member = MemberAccessor.FindMember(target.GetType(), targetPath);
+                if (member != null) MemberAccessor.SetMember(target, member, DefaultOf(MemberAccessor.MemberType(member)));
             }
             sourceNotifier = null;
             targetNotifier = null;
@@ -113,7 +116,8 @@ namespace Peppermint.DataBinding
 
         void OnSourcePropertyChanged(object sender, string propertyName)
         {
-            if (propertyName == null || propertyName == sourceSegments[0]) UpdateTarget();
+            // With IgnoreSourceFilter every change of the source refreshes the target.
+            if ((flags & ControlFlags.IgnoreSourceFilter) != 0 || propertyName == null || propertyName == sourceSegments[0]) UpdateTarget();
         }
 
         void OnTargetPropertyChanged(object sender, string propertyName)
@@ -126,14 +130,14 @@ namespace Peppermint.DataBinding
         {
             if (!IsBound || updating) return;
             if (!TryGetSourceOwner(out var owner, out var sourceMember)) return;
-            var targetMember = FindMember(target.GetType(), targetPath)
+            var targetMember = MemberAccessor.FindMember(target.GetType(), targetPath)
                                ?? throw new InvalidOperationException("Binding: target '" + target.GetType().Name + "' has no member '" + targetPath + "'.");
-            var value = GetMember(owner, sourceMember);
-            var converted = ConvertValue(value, MemberType(targetMember), false);
+            var value = MemberAccessor.GetMember(owner, sourceMember);
+            var converted = ConvertValue(value, MemberAccessor.MemberType(targetMember), false);
             updating = true;
             try
             {
-                SetMember(target, targetMember, converted);
+                MemberAccessor.SetMember(target, targetMember, converted);
             }
             finally
             {
@@ -146,14 +150,14 @@ namespace Peppermint.DataBinding
         {
             if (!IsBound || updating) return;
             if (!TryGetSourceOwner(out var owner, out var sourceMember)) return;
-            var targetMember = FindMember(target.GetType(), targetPath)
+            var targetMember = MemberAccessor.FindMember(target.GetType(), targetPath)
                                ?? throw new InvalidOperationException("Binding: target '" + target.GetType().Name + "' has no member '" + targetPath + "'.");
-            var value = GetMember(target, targetMember);
-            var converted = ConvertValue(value, MemberType(sourceMember), true);
+            var value = MemberAccessor.GetMember(target, targetMember);
+            var converted = ConvertValue(value, MemberAccessor.MemberType(sourceMember), true);
             updating = true;
             try
             {
-                SetMember(owner, sourceMember, converted);
+                MemberAccessor.SetMember(owner, sourceMember, converted);
             }
             finally
             {
@@ -169,12 +173,12 @@ namespace Peppermint.DataBinding
             for (var i = 0; i < sourceSegments.Length; i++)
             {
                 if (owner == null) return false;
-                member = FindMember(owner.GetType(), sourceSegments[i]);
+                member = MemberAccessor.FindMember(owner.GetType(), sourceSegments[i]);
                 if (member == null)
                 {
                     throw new InvalidOperationException("Binding: source '" + owner.GetType().Name + "' has no member '" + sourceSegments[i] + "' (path '" + sourcePath + "').");
                 }
-                if (i < sourceSegments.Length - 1) owner = GetMember(owner, member);
+                if (i < sourceSegments.Length - 1) owner = MemberAccessor.GetMember(owner, member);
             }
             return true;
         }
@@ -208,47 +212,5 @@ namespace Peppermint.DataBinding
         }
 
         static object DefaultOf(Type type) => type.IsValueType ? Activator.CreateInstance(type) : null;
-
-        static MemberInfo FindMember(Type type, string name)
-        {
-            for (var t = type; t != null; t = t.BaseType)
-            {
-                var property = t.GetProperty(name, MemberFlags | BindingFlags.DeclaredOnly);
-                if (property != null) return property;
-                var field = t.GetField(name, MemberFlags | BindingFlags.DeclaredOnly);
-                if (field != null) return field;
-            }
-            return null;
-        }
-
-        static Type MemberType(MemberInfo member) => member is PropertyInfo p ? p.PropertyType : ((FieldInfo)member).FieldType;
-
-        static object GetMember(object owner, MemberInfo member)
-        {
-            if (member is PropertyInfo p)
-            {
-                var getter = p.GetGetMethod(true) ?? throw new InvalidOperationException("Binding: property '" + p.Name + "' cannot be read.");
-                return getter.Invoke(owner, null);
-            }
-            return ((FieldInfo)member).GetValue(owner);
-        }
-
-        static void SetMember(object owner, MemberInfo member, object value)
-        {
-            if (member is PropertyInfo p)
-            {
-                var setter = p.GetSetMethod(true) ?? throw new InvalidOperationException("Binding: property '" + p.Name + "' cannot be written.");
-                try
-                {
-                    setter.Invoke(owner, new[] { value });
-                }
-                catch (TargetInvocationException e) when (e.InnerException != null)
-                {
-                    System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
-                }
-                return;
-            }
-            ((FieldInfo)member).SetValue(owner, value);
-        }
     }
 }

@@ -14,7 +14,17 @@ namespace Peppermint.DataBinding
             this.canExecute = canExecute;
         }
 
-        public bool CanExecute() => canExecute == null || canExecute();
+        /// <summary>A command tied to an owner: once an owning engine object is destroyed the command no longer executes.</summary>
+        public DelegateCommand(Action execute, Func<bool> canExecute, object owner) : this(execute, canExecute)
+        {
+            Owner = owner;
+        }
+
+        public object Owner { get; }
+
+        bool OwnerAlive => !(Owner is UnityEngine.Object unityObject) || unityObject != null;
+
+        public bool CanExecute() => OwnerAlive && (canExecute == null || canExecute());
 
         public void Execute()
         {

@@ -21,10 +21,14 @@ namespace Cysharp.Threading.Tasks
         static readonly ConcurrentQueue<Func<bool>>[] pendingLoopItems = CreateQueues<Func<bool>>();
         static readonly List<Func<bool>>[] loopItems = CreateLists();
         static readonly object fallbackGate = new object();
+        static readonly object runGate = new object();
 
         public static int MainThreadId => mainThreadId;
 
-        public static bool IsMainThread => mainThreadId == -1 || Thread.CurrentThread.ManagedThreadId == mainThreadId;
+        public static bool IsMainThread => mainThreadId == -1 ? UnityEngine.Engine.IsMainThread || !HasEngine : Thread.CurrentThread.ManagedThreadId == mainThreadId;
+
+        // The engine has run frames (a player or a test drives it).
+        static bool HasEngine => UnityEngine.Time.frameCount > 0;
 
         public static bool HasMainThread => mainThreadId != -1;
 
@@ -40,7 +44,7 @@ namespace Cysharp.Threading.Tasks
         public static void Initialize()
         {
             mainThreadId = Thread.CurrentThread.ManagedThreadId;
-            unitySynchronizationContext = SynchronizationContext.Current;
+            unitySynchronizationContext = UnityEngine.Engine.MainThreadContext;
             isInjected = true;
             lock (fallbackGate)
             {
@@ -51,6 +55,11 @@ namespace Cysharp.Threading.Tasks
 
         /// <summary>Called by the engine's frame loop at each timing of each frame, on the main thread.</summary>
         public static void RunTiming(PlayerLoopTiming timing)
+        {
+            lock (runGate) RunTimingCore(timing);
+        }
+
+        static void RunTimingCore(PlayerLoopTiming timing)
         {
             if (timing == PlayerLoopTiming.Initialization) Interlocked.Increment(ref frameCount);
             var index = (int)timing;
@@ -112,9 +121,12 @@ namespace Cysharp.Threading.Tasks
             }
         }
 
-        // Without an engine loop (no player running) the timings are run by a timer, one "frame" every 16 ms.
+        // The engine's frame loop runs the timings through two hidden runner objects; without an engine
+        // loop (no player running) a timer runs them, one "frame" every 16 ms.
         static void EnsureFallback()
         {
+            if (Internal.PlayerLoopRunners.Exist) return;
+            if (Internal.PlayerLoopRunners.Ensure()) return;
             if (isInjected || fallbackTimer != null) return;
             lock (fallbackGate)
             {

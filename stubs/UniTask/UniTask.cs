@@ -57,8 +57,6 @@ namespace Cysharp.Threading.Tasks
 
         public Task AsTask() => task ?? Task.CompletedTask;
 
-        public static implicit operator UniTask(Task task) => new UniTask(task);
-
         public override string ToString() => "(" + Status + ")";
 
         internal static UniTaskStatus ToStatus(Task t)

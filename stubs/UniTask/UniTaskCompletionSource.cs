@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 
 namespace Cysharp.Threading.Tasks
 {
-    public class UniTaskCompletionSource
+    public class UniTaskCompletionSource : IPromise
     {
         readonly TaskCompletionSource<bool> source = new TaskCompletionSource<bool>();
 
@@ -16,6 +16,12 @@ namespace Cysharp.Threading.Tasks
         public UniTaskStatus UnsafeGetStatus() => UniTask.ToStatus(source.Task);
 
         public bool TrySetResult() => source.TrySetResult(true);
+
+        public void GetResult(short token)
+        {
+            if (!source.Task.IsCompleted) throw new InvalidOperationException("UniTaskCompletionSource: not yet completed.");
+            source.Task.GetAwaiter().GetResult();
+        }
 
         public bool TrySetCanceled(CancellationToken cancellationToken = default)
             => cancellationToken.IsCancellationRequested ? source.TrySetCanceled(cancellationToken) : source.TrySetCanceled();

@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 
 namespace Cysharp.Threading.Tasks
 {
-    public class UniTaskCompletionSource<T>
+    public class UniTaskCompletionSource<T> : IPromise<T>
     {
         readonly TaskCompletionSource<T> source = new TaskCompletionSource<T>();
 
@@ -16,6 +16,13 @@ namespace Cysharp.Threading.Tasks
         public UniTaskStatus UnsafeGetStatus() => UniTask.ToStatus(source.Task);
 
         public bool TrySetResult(T result) => source.TrySetResult(result);
+
+        /// <summary>The result of a completed source (throws its exception or cancellation otherwise).</summary>
+        public T GetResult(short token)
+        {
+            if (!source.Task.IsCompleted) throw new InvalidOperationException("UniTaskCompletionSource: not yet completed.");
+            return source.Task.GetAwaiter().GetResult();
+        }
 
         public bool TrySetCanceled(CancellationToken cancellationToken = default)
             => cancellationToken.IsCancellationRequested ? source.TrySetCanceled(cancellationToken) : source.TrySetCanceled();

@@ -52,8 +52,6 @@ namespace Cysharp.Threading.Tasks
 
         public static implicit operator UniTask(UniTask<T> self) => new UniTask(self.task);
 
-        public static implicit operator UniTask<T>(Task<T> task) => new UniTask<T>(task);
-
         public override string ToString() => task == null ? "(" + result + ")" : "(" + Status + ")";
 
         public readonly struct Awaiter : ICriticalNotifyCompletion

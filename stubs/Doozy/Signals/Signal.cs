@@ -66,6 +66,10 @@ namespace Doozy.Runtime.Signals
         public static bool Send<T>(Enum streamId, T signalValue, string message = "")
             => SignalsService.SendSignal(SignalsService.CategoryOf(streamId), streamId.ToString(), signalValue, message);
 
+        public static bool Send(SignalStream stream, string message = "") => stream != null && stream.SendSignal(message);
+
+        public static bool Send<T>(SignalStream stream, T signalValue, string message = "") => stream != null && stream.SendSignal(signalValue, message);
+
         public static bool Send(Guid streamKey, string message = "")
         {
             var stream = SignalsService.FindStream(streamKey);

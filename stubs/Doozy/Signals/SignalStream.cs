@@ -43,6 +43,12 @@ namespace Doozy.Runtime.Signals
             }
         }
 
+        // Stream handles of the project's stream database, named Category_Name as Doozy's generator names them
+        // (the generated members cannot be added to this class from the project's assembly).
+        public static SignalStream UI_ClientMapCursor => SignalsService.GetStream("UI", "ClientMapCursor");
+        public static SignalStream Styles_AbsorberZoomButtons => SignalsService.GetStream("Styles", "AbsorberZoomButtons");
+        public static SignalStream Favorite_OnFavoritesPanelRequested => SignalsService.GetStream("Favorite", "OnFavoritesPanelRequested");
+
         public static SignalStream Get(string streamCategory, string streamName) => SignalsService.GetStream(streamCategory, streamName);
 
         public static SignalStream Get(Enum streamId) => SignalsService.GetStream(streamId);
