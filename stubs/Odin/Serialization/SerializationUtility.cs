@@ -15,12 +15,20 @@ namespace Sirenix.Serialization
         }
 
         public static void SerializeValue<T>(T value, Stream stream, DataFormat format, SerializationContext context = null)
-            => WriteRoot(new GraphWriter().Write(value, typeof(T)), stream, format);
+            => Guard("serialization of " + typeof(T).Name, () =>
+            {
+                WriteRoot(new GraphWriter().Write(value, typeof(T)), stream, format);
+                return true;
+            });
 
         public static byte[] SerializeValueWeak(object value, DataFormat format = DataFormat.Binary, SerializationContext context = null)
         {
             using var stream = new MemoryStream();
-            WriteRoot(new GraphWriter().Write(value, typeof(object)), stream, format);
+            Guard("serialization of " + (value?.GetType().Name ?? "null"), () =>
+            {
+                WriteRoot(new GraphWriter().Write(value, typeof(object)), stream, format);
+                return true;
+            });
             return stream.ToArray();
         }
 
@@ -42,7 +50,7 @@ namespace Sirenix.Serialization
 
         public static T DeserializeValue<T>(Stream stream, DataFormat format, DeserializationContext context = null)
         {
-            var value = new GraphReader().Read(ReadRoot(stream, format), typeof(T));
+            var value = Guard("deserialization of " + typeof(T).Name, () => new GraphReader().Read(ReadRoot(stream, format), typeof(T)));
             return value == null ? default : (T)value;
         }
 
@@ -57,7 +65,7 @@ namespace Sirenix.Serialization
         public static object DeserializeValueWeak(byte[] bytes, DataFormat format = DataFormat.Binary, DeserializationContext context = null)
         {
             using var stream = new MemoryStream(bytes, false);
-            return new GraphReader().Read(ReadRoot(stream, format), typeof(object));
+            return Guard("deserialization", () => new GraphReader().Read(ReadRoot(stream, format), typeof(object)));
         }
 
         /// <summary>A deep copy made by a round trip through the binary format.</summary>
@@ -65,6 +73,22 @@ namespace Sirenix.Serialization
         {
             if (source == null) return null;
             return DeserializeValueWeak(SerializeValueWeak(source));
+        }
+
+        /// <summary>Runs a (de)serialization step; a failure inside it aborts the whole call with SerializationAbortException.</summary>
+        static T Guard<T>(string what, Func<T> step)
+        {
+            try
+            {
+                return step();
+            }
+            catch (Exception e) when (e is InvalidDataException || e is EndOfStreamException || e is InvalidOperationException
+                                      || e is System.Text.Json.JsonException || e is InvalidCastException || e is FormatException
+                                      || e is OverflowException || e is ArgumentException || e is MissingMethodException
+                                      || e is System.Reflection.TargetInvocationException || e is NotSupportedException)
+            {
+                throw new SerializationAbortException("Odin serializer: " + what + " aborted: " + e.Message, e);
+            }
         }
 
         static void WriteRoot(SerializationNode root, Stream stream, DataFormat format)
