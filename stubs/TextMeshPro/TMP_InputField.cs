@@ -1,0 +1,230 @@
+// Stand-in for Unity's TMPro.TMP_InputField (TextMeshPro): a selectable TextMeshPro text input: text, caret, selection, validation and edit events.
+using System;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+namespace TMPro
+{
+    public class TMP_InputField : Selectable, IPointerClickHandler, ISubmitHandler
+    {
+        public enum ContentType
+        {
+            Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom
+        }
+
+        public enum LineType
+        {
+            SingleLine, MultiLineSubmit, MultiLineNewline
+        }
+
+        public enum CharacterValidation
+        {
+            None, Digit, Integer, Decimal, Alphanumeric, Name, Regex, EmailAddress, CustomValidator
+        }
+
+        [Serializable]
+        public class SubmitEvent : UnityEvent<string>
+        {
+        }
+
+        [Serializable]
+        public class OnChangeEvent : UnityEvent<string>
+        {
+        }
+
+        [Serializable]
+        public class SelectionEvent : UnityEvent<string>
+        {
+        }
+
+        private readonly TextEditBuffer m_Buffer = new TextEditBuffer();
+        private bool m_Focused;
+
+        [SerializeField] protected TMP_Text m_TextComponent;
+        [SerializeField] protected Graphic m_Placeholder;
+
+        public TMP_Text textComponent
+        {
+            get => m_TextComponent;
+            set
+            {
+                m_TextComponent = value;
+                UpdateLabel();
+            }
+        }
+
+        public Graphic placeholder
+        {
+            get => m_Placeholder;
+            set
+            {
+                m_Placeholder = value;
+                UpdateLabel();
+            }
+        }
+
+        public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
+        public SubmitEvent onSubmit { get; set; } = new SubmitEvent();
+        public SelectionEvent onSelect { get; set; } = new SelectionEvent();
+        public SelectionEvent onDeselect { get; set; } = new SelectionEvent();
+        public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
+        public ContentType contentType { get; set; }
+        public LineType lineType { get; set; }
+        public CharacterValidation characterValidation { get; set; }
+        public TMP_InputValidator inputValidator { get; set; }
+        public bool readOnly { get; set; }
+        public bool richText { get; set; } = true;
+        public bool multiLine => lineType != LineType.SingleLine;
+        public bool isFocused => m_Focused;
+        public bool shouldHideMobileInput { get; set; }
+        public bool onFocusSelectAll { get; set; } = true;
+        public bool resetOnDeActivation { get; set; } = true;
+
+        public int characterLimit
+        {
+            get => m_Buffer.characterLimit;
+            set => m_Buffer.characterLimit = value;
+        }
+
+        public string text
+        {
+            get => m_Buffer.text;
+            set => SetText(value, true);
+        }
+
+        public int stringPosition
+        {
+            get => m_Buffer.caret;
+            set => m_Buffer.MoveTo(value);
+        }
+
+        public int caretPosition
+        {
+            get => m_Buffer.caret;
+            set => m_Buffer.MoveTo(value);
+        }
+
+        public int selectionAnchorPosition
+        {
+            get => m_Buffer.anchor;
+            set => m_Buffer.anchor = value;
+        }
+
+        public int selectionFocusPosition
+        {
+            get => m_Buffer.caret;
+            set => m_Buffer.caret = value;
+        }
+
+        public int selectionStringAnchorPosition
+        {
+            get => m_Buffer.anchor;
+            set => m_Buffer.anchor = value;
+        }
+
+        public int selectionStringFocusPosition
+        {
+            get => m_Buffer.caret;
+            set => m_Buffer.caret = value;
+        }
+
+        public void SetTextWithoutNotify(string input) => SetText(input, false);
+
+        protected virtual void SetText(string value, bool sendCallback = true)
+        {
+            value ??= string.Empty;
+            if (characterLimit > 0 && value.Length > characterLimit)
+                value = value.Substring(0, characterLimit);
+            if (m_Buffer.text == value)
+                return;
+            m_Buffer.text = value;
+            UpdateLabel();
+            if (sendCallback)
+                onValueChanged.Invoke(value);
+        }
+
+        /// <summary>Types one character at the caret, through the validator, as a key press would.</summary>
+        protected char Validate(string text, int pos, char ch)
+        {
+            if (inputValidator != null)
+            {
+                string t = text;
+                int p = pos;
+                return inputValidator.Validate(ref t, ref p, ch);
+            }
+            return ch;
+        }
+
+        public void ActivateInputField()
+        {
+            if (!IsActive() || !IsInteractable())
+                return;
+            m_Focused = true;
+            if (onFocusSelectAll)
+                m_Buffer.SelectAll();
+        }
+
+        public void DeactivateInputField(bool clearSelection = false)
+        {
+            if (!m_Focused)
+                return;
+            m_Focused = false;
+            if (clearSelection)
+                m_Buffer.MoveTo(m_Buffer.caret);
+            onEndEdit.Invoke(m_Buffer.text);
+        }
+
+        public void MoveTextEnd(bool shift)
+        {
+            if (shift) m_Buffer.caret = m_Buffer.text.Length;
+            else m_Buffer.MoveTo(m_Buffer.text.Length);
+        }
+
+        public void MoveTextStart(bool shift)
+        {
+            if (shift) m_Buffer.caret = 0;
+            else m_Buffer.MoveTo(0);
+        }
+
+        public void ForceLabelUpdate() => UpdateLabel();
+
+        protected void UpdateLabel()
+        {
+            if (m_TextComponent != null)
+                m_TextComponent.text = contentType == ContentType.Password ? new string('*', m_Buffer.text.Length) : m_Buffer.text;
+            if (m_Placeholder != null)
+                m_Placeholder.enabled = string.IsNullOrEmpty(m_Buffer.text);
+        }
+
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (eventData.button != PointerEventData.InputButton.Left)
+                return;
+            ActivateInputField();
+        }
+
+        public virtual void OnSubmit(BaseEventData eventData)
+        {
+            if (!IsActive() || !IsInteractable())
+                return;
+            onSubmit.Invoke(m_Buffer.text);
+            DeactivateInputField();
+        }
+
+        public override void OnSelect(BaseEventData eventData)
+        {
+            base.OnSelect(eventData);
+            onSelect.Invoke(m_Buffer.text);
+            ActivateInputField();
+        }
+
+        public override void OnDeselect(BaseEventData eventData)
+        {
+            DeactivateInputField();
+            base.OnDeselect(eventData);
+            onDeselect.Invoke(m_Buffer.text);
+        }
+    }
+}

@@ -1,0 +1,37 @@
+// Stand-in for Unity's UnityEngine.UIElements.PointerCaptureHelper (UI Toolkit): which element holds each pointer; the capturing element receives that pointer's events.
+using System.Collections.Generic;
+
+namespace UnityEngine.UIElements
+{
+    public static class PointerCaptureHelper
+    {
+        private static readonly Dictionary<int, IEventHandler> s_Captures = new Dictionary<int, IEventHandler>();
+
+        public static bool HasPointerCapture(this IEventHandler handler, int pointerId)
+        {
+            return handler != null && s_Captures.TryGetValue(pointerId, out IEventHandler h) && ReferenceEquals(h, handler);
+        }
+
+        public static void CapturePointer(this IEventHandler handler, int pointerId)
+        {
+            if (handler != null)
+                s_Captures[pointerId] = handler;
+        }
+
+        public static void ReleasePointer(this IEventHandler handler, int pointerId)
+        {
+            if (HasPointerCapture(handler, pointerId))
+                s_Captures.Remove(pointerId);
+        }
+
+        public static IEventHandler GetCapturingElement(this IPanel panel, int pointerId)
+        {
+            return s_Captures.TryGetValue(pointerId, out IEventHandler h) ? h : null;
+        }
+
+        public static void ReleasePointer(this IPanel panel, int pointerId)
+        {
+            s_Captures.Remove(pointerId);
+        }
+    }
+}
