@@ -25,11 +25,22 @@ namespace UnityEngine.UIElements
         public FocusController focusController { get; }
         public bool isDirty => true;
 
-        /// <summary>One frame of the panel: scheduled items, then the repaint pass (generateVisualContent).</summary>
+        /// <summary>One frame of the panel: scheduled items, the layout pass (first geometry and custom styles of new elements), then the repaint pass (generateVisualContent).</summary>
         internal void Update()
         {
             VisualElementScheduler.UpdatePanel(this);
+            Layout(visualTree);
             Repaint(visualTree);
+        }
+
+        private static void Layout(VisualElement e)
+        {
+            e.ResolveAfterAttach();
+            foreach (VisualElement child in e.hierarchy.Children())
+            {
+                if (child.panel != null)
+                    Layout(child);
+            }
         }
 
         private static void Repaint(VisualElement e)

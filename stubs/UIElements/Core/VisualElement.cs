@@ -29,6 +29,7 @@ namespace UnityEngine.UIElements
 
         internal readonly uint controlid = ++s_NextControlId;
         internal bool isDirtyRepaint = true;
+        internal bool pendingFirstLayout;
 
         public VisualElement()
         {
@@ -299,6 +300,7 @@ namespace UnityEngine.UIElements
             if (newPanel != null)
             {
                 isDirtyRepaint = true;
+                pendingFirstLayout = true;
                 using (AttachToPanelEvent e = AttachToPanelEvent.GetPooled(old, newPanel))
                 {
                     e.target = this;
@@ -468,6 +470,7 @@ namespace UnityEngine.UIElements
             _layout = value;
             if (_panel != null)
             {
+                pendingFirstLayout = false;
                 using (GeometryChangedEvent e = GeometryChangedEvent.GetPooled(old, value))
                 {
                     e.target = this;
@@ -588,6 +591,28 @@ namespace UnityEngine.UIElements
         public void MarkDirtyRepaint()
         {
             isDirtyRepaint = true;
+        }
+
+        /// <summary>
+        /// The panel's layout pass for an element that joined the panel: its custom styles are resolved
+        /// and its first geometry is reported (the stand-in has no layout engine, so the rect is the one
+        /// the inline style or host gave it).
+        /// </summary>
+        internal void ResolveAfterAttach()
+        {
+            if (!pendingFirstLayout)
+                return;
+            pendingFirstLayout = false;
+            using (CustomStyleResolvedEvent e = CustomStyleResolvedEvent.GetPooled())
+            {
+                e.target = this;
+                SendEvent(e);
+            }
+            using (GeometryChangedEvent e = GeometryChangedEvent.GetPooled(Rect.zero, _layout))
+            {
+                e.target = this;
+                SendEvent(e);
+            }
         }
 
         internal void Repaint()

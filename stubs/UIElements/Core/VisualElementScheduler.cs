@@ -45,6 +45,7 @@ namespace UnityEngine.UIElements
             private long _startMs;
             private long _delayMs;
             private long _intervalMs;
+            private bool _every;
             private long _durationMs = -1;
             private long _lastRunMs;
             private Func<bool> _until;
@@ -89,6 +90,7 @@ namespace UnityEngine.UIElements
             public IVisualElementScheduledItem Every(long intervalMs)
             {
                 _intervalMs = intervalMs;
+                _every = true;
                 return this;
             }
 
@@ -119,7 +121,7 @@ namespace UnityEngine.UIElements
                 _lastRunMs = now;
                 _ranOnce = true;
                 _action(state);
-                bool repeating = _intervalMs > 0 || _until != null || _durationMs >= 0;
+                bool repeating = _every || _until != null || _durationMs >= 0;
                 if (!repeating || (_durationMs >= 0 && now - _startMs - _delayMs >= _durationMs))
                     Pause();
             }
