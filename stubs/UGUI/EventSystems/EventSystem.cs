@@ -39,9 +39,6 @@ namespace UnityEngine.EventSystems
 
         public bool isFocused { get; internal set; } = true;
 
-        /// <summary>Where the pointer is, in screen pixels; the host sets it (the input module would).</summary>
-        public Vector2? pointerPosition { get; set; }
-
         public void SetSelectedGameObject(GameObject selected) => SetSelectedGameObject(selected, new BaseEventData(this));
 
         public void SetSelectedGameObject(GameObject selected, BaseEventData pointer)
@@ -100,14 +97,15 @@ namespace UnityEngine.EventSystems
 
         public bool IsPointerOverGameObject() => IsPointerOverGameObject(-1);
 
-        /// <summary>Whether a raycaster finds an object under the pointer position the host reported.</summary>
+        /// <summary>Whether a raycaster finds an object under the mouse (the Input System's current mouse, as the UI input module reads it).</summary>
         public bool IsPointerOverGameObject(int pointerId)
         {
             if (currentInputModule != null && currentInputModule.IsPointerOverGameObject(pointerId))
                 return true;
-            if (pointerPosition == null)
+            UnityEngine.InputSystem.Mouse mouse = UnityEngine.InputSystem.Mouse.current;
+            if (mouse == null)
                 return false;
-            var data = new PointerEventData(this) { pointerId = pointerId, position = pointerPosition.Value };
+            var data = new PointerEventData(this) { pointerId = pointerId, position = mouse.position.ReadValue() };
             var results = new List<RaycastResult>();
             RaycastAll(data, results);
             return results.Count > 0;
