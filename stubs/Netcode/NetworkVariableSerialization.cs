@@ -48,11 +48,21 @@ namespace Unity.Netcode
                 duplicatedValue = value;
                 return;
             }
-            using var writer = new FastBufferWriter(256, Allocator.Temp, int.MaxValue);
-            var copy = value;
-            Write(writer, ref copy);
-            using var reader = new FastBufferReader(writer, Allocator.Temp);
-            Read(reader, ref duplicatedValue);
+            try
+            {
+                using var writer = new FastBufferWriter(256, Allocator.Temp, int.MaxValue);
+                var copy = value;
+                Write(writer, ref copy);
+                using var reader = new FastBufferReader(writer, Allocator.Temp);
+                var duplicate = default(T);
+                Read(reader, ref duplicate);
+                duplicatedValue = duplicate;
+            }
+            catch (ArgumentException)
+            {
+                // No serializer for this type: the copy shares the value, as an unserializable type has no wire form to copy through.
+                duplicatedValue = value;
+            }
         }
     }
 }

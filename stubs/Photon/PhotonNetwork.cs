@@ -74,6 +74,7 @@ namespace Photon.Pun
                     _connecting = false;
                 ForEach<IConnectionCallbacks>(c => c.OnDisconnected(DisconnectCause.DnsExceptionOnConnect));
             });
+            PhotonHandler.EnsureRunning();
             return true;
         }
 

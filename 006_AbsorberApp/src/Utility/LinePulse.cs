@@ -6,7 +6,6 @@ using _Absorber.Infrastructure.Maps.Jobs;
 using _Absorber.Infrastructure.Maps.Region.Abstract;
 using _Absorber.Infrastructure.Maps.Region.Component;
 using _Absorber.Infrastructure.Maps.Region.Data;
-using JobIt.Runtime.Abstractions;
 using JobIt.Runtime.Impl;
 using Unity.Collections;
 using UnityEngine;

@@ -12,7 +12,6 @@ using _Absorber.Infrastructure.Maps.ActiveMap;
 using _Absorber.Infrastructure.Managers.AbstractMapInterfaces;
 using _Absorber.Infrastructure.Managers.MapLocatables.Service;
 using JobIt.Runtime.Abstract;
-using JobIt.Runtime.Enum;
 using Microsoft.Geospatial;
 using Unity.Burst;
 using Unity.Collections;

@@ -8,8 +8,6 @@ using _Absorber.Core.Utility.MathUtils;
 using _Absorber.Infrastructure.Jobs.Utils.JobWrappers;
 using _Absorber.Infrastructure.Maps.ActiveMap;
 using JobIt.Runtime.Abstract;
-using JobIt.Runtime.Abstract.Interfaces;
-using JobIt.Runtime.Utils;
 using Unity.Burst;
 using Unity.Collections;
 using Unity.Jobs;

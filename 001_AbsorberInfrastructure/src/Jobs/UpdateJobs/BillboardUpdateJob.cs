@@ -1,7 +1,6 @@
 using _Absorber.Core.Jobs.Structs;
 using _Absorber.Core.Jobs.Utility;
 using JobIt.Runtime.Abstract;
-using JobIt.Runtime.Abstract.Interfaces;
 using Unity.Burst;
 using Unity.Collections;
 using Unity.Jobs;

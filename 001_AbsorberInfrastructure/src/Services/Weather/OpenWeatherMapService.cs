@@ -11,7 +11,6 @@ using Cysharp.Threading.Tasks;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
 using System.Threading;
-using DMS.JobIt;
 using Unity.Netcode;
 
 namespace _Absorber.Infrastructure.Services.Weather
@@ -165,7 +164,7 @@ namespace _Absorber.Infrastructure.Services.Weather
             base.__initializeRpcs();
         }
 
-        protected internal override string __getTypeName()
+        protected override string __getTypeName()
         {
             return nameof(OpenWeatherMapService);
         }

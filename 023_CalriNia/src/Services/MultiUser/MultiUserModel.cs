@@ -3,7 +3,7 @@ namespace CalriNia.Services.MultiUser
     using System.Collections.Generic;
     using CalriNia.VeldeLin.Core.Application;
     using Peppermint.DataBinding;
-    using Photon.Pun;
+    using global::Photon.Pun;
     using Zenject;
 
     /// <summary>

@@ -1,7 +1,7 @@
 using System.Runtime.CompilerServices;
 using _Absorber.Core.Jobs.Structs;
 using _Absorber.Infrastructure.Jobs.UpdateJobs;
-using _Absorber.Infrastructure.Jobs.Wrappers;
+using JobIt.Runtime.Abstract;
 using UnityEngine;
 
 namespace _Absorber.Infrastructure.Jobs.Utils.JobWrappers

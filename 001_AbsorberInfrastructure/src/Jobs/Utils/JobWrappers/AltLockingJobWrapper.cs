@@ -4,7 +4,7 @@ using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Jobs.Structs;
 using _Absorber.Core.Network.Primatives;
 using _Absorber.Infrastructure.Jobs.LateUpdateJobs;
-using _Absorber.Infrastructure.Jobs.Wrappers;
+using JobIt.Runtime.Abstract;
 using Microsoft.Extensions.Logging;
 using Microsoft.Geospatial;
 using UnityEngine;

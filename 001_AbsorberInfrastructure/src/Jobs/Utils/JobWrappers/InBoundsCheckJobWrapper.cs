@@ -3,7 +3,7 @@ using _Absorber.Core.Jobs.Utils;
 using _Absorber.Infrastructure.Jobs.UpdateJobs;
 using UnityEngine;
 using _Absorber.Core.Jobs.Structs;
-using _Absorber.Infrastructure.Jobs.Wrappers;
+using JobIt.Runtime.Abstract;
 using Unity.Collections;
 
 namespace _Absorber.Infrastructure.Jobs.Utils.JobWrappers

@@ -4,7 +4,7 @@ using _Absorber.Infrastructure.Jobs.UpdateJobs;
 using UnityEngine;
 using _Absorber.Core.Jobs.Structs;
 using Cysharp.Threading.Tasks;
-using _Absorber.Infrastructure.Jobs.Wrappers;
+using JobIt.Runtime.Abstract;
 
 namespace _Absorber.Infrastructure.Jobs.Utils.JobWrappers
 {

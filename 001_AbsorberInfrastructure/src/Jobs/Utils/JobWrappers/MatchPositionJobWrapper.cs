@@ -5,7 +5,7 @@ using Microsoft.Geospatial;
 using _Absorber.Core.Jobs.Utils;
 using _Absorber.Infrastructure.Jobs.LateUpdateJobs;
 using _Absorber.Core.Jobs.Structs;
-using _Absorber.Infrastructure.Jobs.Wrappers;
+using JobIt.Runtime.Abstract;
 
 namespace _Absorber.Infrastructure.Jobs.Utils.JobWrappers
 {

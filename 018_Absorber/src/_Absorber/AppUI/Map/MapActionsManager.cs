@@ -18,7 +18,6 @@ using _Absorber.Infrastructure.Network.Map;
 using System;
 using System.Threading;
 using Cysharp.Threading.Tasks;
-using DMS.JobIt;
 using Microsoft.Extensions.Logging;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -14,7 +14,6 @@ using _Absorber.Infrastructure.Managers.Privileges;
 using _Absorber.Infrastructure.Managers.SaveAndLoad;
 using _Absorber.Repositories.Managers.Users;
 using Cysharp.Threading.Tasks;
-using DMS.JobIt;
 using Grpc.Core;
 using Launcher.Protocol;
 using Microsoft.Extensions.Logging;

@@ -14,8 +14,6 @@ using _Absorber.Core.Services.Definition;
 using _Absorber.Core.Utility.UriTemplate;
 using Cysharp.Threading.Tasks;
 using Cysharp.Threading.Tasks.Linq;
-using DMS.JobIt.Core;
-using DMS.JobIt.Transports.HTTP;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json.Linq;
 using UnityEngine;

@@ -19,8 +19,6 @@ using _Absorber.Infrastructure.Utility.UriTemplate;
 using _Absorber.Core.HttpClient.DnsClient;
 using _Absorber.Core.HttpClient;
 using Cysharp.Threading.Tasks;
-using DMS.JobIt.Core;
-using DMS.JobIt.Transports.HTTP;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json.Linq;
 using UnityEngine;

@@ -9,7 +9,6 @@ using _Absorber.Core.Network.Primatives;
 using _Absorber.Core.Singleton;
 using _Absorber.Infrastructure.Maps.ActiveMap;
 using _Absorber.Infrastructure.UI.ContextMenu;
-using DMS.JobIt.Runtime.Extensions;
 using Microsoft.Extensions.Logging;
 using System;
 using Ulink.Runtime;

@@ -6,8 +6,6 @@ using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Services.Abstract;
 using _Absorber.Core.Maps.Tiles.Texture;
 using Cysharp.Threading.Tasks;
-using DMS.JobIt.Core;
-using DMS.JobIt.Transports.HTTP;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json.Linq;
 using UnityEngine;

@@ -1,0 +1,89 @@
+// Stand-in for Unity.Netcode.CustomMessagingManager (Netcode for GameObjects): named and unnamed messages between the
+// peers of this process; a message for the local server or a local client reaches the local handlers on the next frame.
+using System;
+using System.Collections.Generic;
+using Unity.Collections;
+
+namespace Unity.Netcode
+{
+    public class CustomMessagingManager
+    {
+        public delegate void UnnamedMessageDelegate(ulong clientId, FastBufferReader reader);
+
+        public delegate void HandleNamedMessageDelegate(ulong senderClientId, FastBufferReader messagePayload);
+
+        public event UnnamedMessageDelegate OnUnnamedMessage;
+
+        private readonly NetworkManager m_NetworkManager;
+        private readonly Dictionary<string, HandleNamedMessageDelegate> m_NamedHandlers = new Dictionary<string, HandleNamedMessageDelegate>();
+
+        internal CustomMessagingManager(NetworkManager networkManager)
+        {
+            m_NetworkManager = networkManager;
+        }
+
+        public void RegisterNamedMessageHandler(string name, HandleNamedMessageDelegate callback) => m_NamedHandlers[name] = callback;
+
+        public void UnregisterNamedMessageHandler(string name) => m_NamedHandlers.Remove(name);
+
+        public void SendUnnamedMessage(ulong clientId, FastBufferWriter messageBuffer, NetworkDelivery networkDelivery = NetworkDelivery.ReliableSequenced) =>
+            Deliver(clientId, messageBuffer, reader => OnUnnamedMessage?.Invoke(SenderId, reader));
+
+        public void SendUnnamedMessage(IReadOnlyList<ulong> clientIds, FastBufferWriter messageBuffer, NetworkDelivery networkDelivery = NetworkDelivery.ReliableSequenced)
+        {
+            foreach (var clientId in clientIds)
+                SendUnnamedMessage(clientId, messageBuffer, networkDelivery);
+        }
+
+        public void SendUnnamedMessageToAll(FastBufferWriter messageBuffer, NetworkDelivery networkDelivery = NetworkDelivery.ReliableSequenced)
+        {
+            RequireServer();
+            SendUnnamedMessage(m_NetworkManager.ConnectedClientsIds, messageBuffer, networkDelivery);
+        }
+
+        public void SendNamedMessage(string messageName, ulong clientId, FastBufferWriter messageStream, NetworkDelivery networkDelivery = NetworkDelivery.ReliableSequenced) =>
+            Deliver(clientId, messageStream, reader =>
+            {
+                if (m_NamedHandlers.TryGetValue(messageName, out var handler))
+                    handler(SenderId, reader);
+            });
+
+        public void SendNamedMessage(string messageName, IReadOnlyList<ulong> clientIds, FastBufferWriter messageStream, NetworkDelivery networkDelivery = NetworkDelivery.ReliableSequenced)
+        {
+            foreach (var clientId in clientIds)
+                SendNamedMessage(messageName, clientId, messageStream, networkDelivery);
+        }
+
+        public void SendNamedMessageToAll(string messageName, FastBufferWriter messageStream, NetworkDelivery networkDelivery = NetworkDelivery.ReliableSequenced)
+        {
+            RequireServer();
+            SendNamedMessage(messageName, m_NetworkManager.ConnectedClientsIds, messageStream, networkDelivery);
+        }
+
+        /// <summary>Sender as seen by the receiver: the server, or the local client when this peer is only a client.</summary>
+        private ulong SenderId => m_NetworkManager.IsServer ? NetworkManager.ServerClientId : m_NetworkManager.LocalClientId;
+
+        private void RequireServer()
+        {
+            if (!m_NetworkManager.IsServer)
+                throw new InvalidOperationException("Clients cannot send messages to all clients; only the server can.");
+        }
+
+        /// <summary>Copies the message now and hands it to the local receiver on the next frame, if the target is in this process.</summary>
+        private void Deliver(ulong clientId, FastBufferWriter messageBuffer, Action<FastBufferReader> receive)
+        {
+            if (!m_NetworkManager.IsListening)
+                throw new NotListeningException("The NetworkManager is not listening; start a server, host or client first.");
+            var toLocalServer = clientId == NetworkManager.ServerClientId && m_NetworkManager.IsServer;
+            var toLocalClient = m_NetworkManager.IsServer && m_NetworkManager.ConnectedClients.ContainsKey(clientId);
+            if (!toLocalServer && !toLocalClient)
+                return;
+            var bytes = messageBuffer.ToArray();
+            m_NetworkManager.Enqueue(() =>
+            {
+                using var reader = new FastBufferReader(bytes, Allocator.Temp);
+                receive(reader);
+            });
+        }
+    }
+}
