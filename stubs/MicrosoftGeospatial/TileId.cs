@@ -41,7 +41,8 @@ namespace Microsoft.Geospatial
 
         private long Key => _key == 0 ? 1 : _key;
 
-        public long ToKey() => Key;
+        /// <summary>The quadkey, one digit per level (the same text as ToString).</summary>
+        public string ToKey() => ToString();
 
         public TilePosition ToTilePosition()
         {
