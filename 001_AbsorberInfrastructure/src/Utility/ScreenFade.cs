@@ -4,7 +4,7 @@ using _Absorber.Infrastructure.Maps.ActiveMap;
 using _Absorber.Infrastructure.Managers.ApplicationSettings;
 using _Absorber.Infrastructure.Managers.Scenes;
 using Cysharp.Threading.Tasks;
-using Doozy.Runtime.Signals.StreamId;
+using static Doozy.Runtime.Signals.StreamId;
 using Plugins.Doozy.Runtime.SignalUtility;
 using UnityEngine;
 

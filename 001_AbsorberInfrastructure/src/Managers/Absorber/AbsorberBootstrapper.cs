@@ -3,7 +3,7 @@ using System.Linq;
 using System.Net;
 using System.Runtime.CompilerServices;
 using System.Threading;
-using Absorber.Settings.Templates;
+using _Absorber.Settings.Templates;
 using Cysharp.Threading.Tasks;
 using Doozy.Runtime.Signals;
 using Microsoft.Extensions.Logging;

@@ -1,4 +1,4 @@
-using Doozy.Runtime.Signals.StreamId;
+using static Doozy.Runtime.Signals.StreamId;
 using Plugins.Doozy.Runtime.SignalUtility;
 using UnityEngine;
 using UnityEngine.Events;

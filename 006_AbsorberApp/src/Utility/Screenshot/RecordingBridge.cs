@@ -6,7 +6,7 @@ using _Absorber.Core.Popup.Abstract;
 using _Absorber.Core.Utility.Platform;
 using _Absorber.Infrastructure.Popup;
 using Cysharp.Threading.Tasks;
-using Doozy.Runtime.Signals.StreamId;
+using static Doozy.Runtime.Signals.StreamId;
 using Plugins.Doozy.Runtime.SignalUtility;
 using Plugins.UnityClientPlugins.AVProMovieCapture.Runtime.Utility;
 using Sirenix.OdinInspector;

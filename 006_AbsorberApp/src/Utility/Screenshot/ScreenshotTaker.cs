@@ -1,5 +1,5 @@
 using Cysharp.Threading.Tasks;
-using Doozy.Runtime.Signals.StreamId;
+using static Doozy.Runtime.Signals.StreamId;
 using Microsoft.MixedReality.Toolkit.Utilities.Solvers;
 using Plugins.Doozy.Runtime.SignalUtility;
 using Sirenix.OdinInspector;

@@ -49,7 +49,7 @@ namespace _Absorber.MRTK2App.Interactables.Simulation
         private GameObject foldoutGroupObject;
 
         [SerializeField]
-        private ModuleFlags activationFlags = ModuleFlags.Simulation;
+        private ModuleFlags activationFlags = ModuleFlags.SimulationModule;
 
         private bool _moduleFlagOn = false;
 

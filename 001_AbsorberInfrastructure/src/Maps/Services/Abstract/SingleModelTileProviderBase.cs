@@ -82,7 +82,7 @@ namespace _Absorber.Infrastructure.Maps.Services.Abstract
                 // to BadRequest when there is no response at all.
                 if (resp == null || !resp.IsSuccessStatusCode)
                 {
-                    Logger.ZLogWarning($"Failed contact endpoint {_formatter?.FormatExample()} for service {LayerDefinition.Name}: {resp?.StatusCode ?? HttpStatusCode.BadRequest}");
+                    Logger.ZLogWarning($"Failed contact endpoint {_formatter?.FormatExample()} for service {LayerDefinition.ServiceName}: {resp?.StatusCode ?? HttpStatusCode.BadRequest}");
                     StateChanged?.Invoke(ServiceState.Error);
                     return;
                 }

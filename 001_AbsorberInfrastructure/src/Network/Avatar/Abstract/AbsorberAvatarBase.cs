@@ -21,7 +21,7 @@ using Plugins.Doozy.Runtime.SignalUtility;
 using System;
 using System.Linq;
 using System.Threading;
-using Doozy.Runtime.Signals.StreamId;
+using static Doozy.Runtime.Signals.StreamId;
 using Unity.Netcode;
 using UnityEngine;
 using UnityEngine.AddressableAssets;

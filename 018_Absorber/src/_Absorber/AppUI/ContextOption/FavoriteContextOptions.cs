@@ -7,7 +7,7 @@ using _Absorber.Infrastructure.Maps.ActiveMap;
 using _Absorber.Infrastructure.Popup;
 using _Absorber.Infrastructure.UI.ContextMenu;
 using Doozy.Runtime.Signals;
-using Doozy.Runtime.Signals.StreamId;
+using static Doozy.Runtime.Signals.StreamId;
 using UnityEngine;
 
 namespace _Absorber.AppUI.ContextOption

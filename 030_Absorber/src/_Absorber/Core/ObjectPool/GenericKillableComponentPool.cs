@@ -16,7 +16,7 @@ namespace _Absorber.Core.ObjectPool
     /// </summary>
     [AbsLog]
     [Obsolete]
-    public class GenericKillableComponentPool : MonoBehaviourPool
+    public partial class GenericKillableComponentPool : MonoBehaviourPool
     {
         /// <summary>
         /// Per owner, the objects handed out through GetWithReleaseOnKill; an owner has an entry

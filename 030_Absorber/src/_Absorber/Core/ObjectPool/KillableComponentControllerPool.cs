@@ -15,7 +15,7 @@ namespace _Absorber.Core.ObjectPool
     // - Keeps track of controllers count per owner
     // - KillableComponentController - holds the killable per recycled gameobject (when fetching, this object is returned)
     [AbsLog]
-    public class KillableComponentControllerPool : MonoBehaviourComponentPool<KillableComponentController>
+    public partial class KillableComponentControllerPool : MonoBehaviourComponentPool<KillableComponentController>
     {
         /// <summary>
         /// Maps handed-out objects back to their controllers; Release by GameObject depends on it.

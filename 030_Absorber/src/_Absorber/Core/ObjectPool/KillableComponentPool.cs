@@ -10,7 +10,7 @@ namespace _Absorber.Core.ObjectPool
     /// Typed front end over a controller pool; the prefab must already carry TComponent.
     /// </summary>
     [AbsLog]
-    public class KillableComponentPool<TComponent> where TComponent : Component, IKillableComponent
+    public partial class KillableComponentPool<TComponent> where TComponent : Component, IKillableComponent
     {
         private readonly KillableComponentControllerPool _pool;
 

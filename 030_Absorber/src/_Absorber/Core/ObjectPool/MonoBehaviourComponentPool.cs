@@ -9,7 +9,7 @@ namespace _Absorber.Core.ObjectPool
     /// it.
     /// </summary>
     [AbsLog]
-    public class MonoBehaviourComponentPool<T> : MonoBehaviourPool where T : Component
+    public partial class MonoBehaviourComponentPool<T> : MonoBehaviourPool where T : Component
     {
         public MonoBehaviourComponentPool(int initializeSize = 0) 
             : base(initializeSize) { }

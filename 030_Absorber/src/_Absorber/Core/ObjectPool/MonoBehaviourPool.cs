@@ -10,7 +10,7 @@ namespace _Absorber.Core.ObjectPool
     /// Inherit from this to create pools for specific MonoBehaviour types
     /// </summary>
     [AbsLog]
-    public class MonoBehaviourPool : ObjectPool<GameObject>
+    public partial class MonoBehaviourPool : ObjectPool<GameObject>
     {
         /// <summary>
         /// The prefab used to create objects for the pool

@@ -18,7 +18,7 @@ namespace _Absorber.Core.ObjectPool
     /// created manually.
     /// </summary>
     [AbsLog]
-    public class ObjectPool<T> : IAbsorberObjectPool<T> where T : class
+    public partial class ObjectPool<T> : IAbsorberObjectPool<T> where T : class
     {
         /// <summary>
         /// Normally created/stored as POOLED

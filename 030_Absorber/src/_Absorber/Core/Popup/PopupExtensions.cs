@@ -11,15 +11,15 @@ namespace _Absorber.Core.Popup {
         public static void Show(this IPopupData data) {
             // Doozy signals are sent on the main thread, so these helpers may be called from any
             // thread.
-            AsyncUtils.RunOnMainThread(() => Signal.Send(StreamId.Popup.Run, data));
+            AsyncUtils.RunOnMainThread(() => Signal.Send(StreamId.Popup.Open, data));
         }
 
         public static void Close(this IPopupData data) {
-            AsyncUtils.RunOnMainThread(() => Signal.Send(StreamId.Popup.Hide, data));
+            AsyncUtils.RunOnMainThread(() => Signal.Send(StreamId.Popup.Close, data));
         }
         
         public static void CloseAllPopups() {
-            AsyncUtils.RunOnMainThread(() => Signal.Send(StreamId.Popup.HideAll));
+            AsyncUtils.RunOnMainThread(() => Signal.Send(StreamId.Popup.CloseAll));
         }
 
         /// <summary>

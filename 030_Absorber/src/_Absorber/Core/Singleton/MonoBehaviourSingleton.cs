@@ -19,7 +19,7 @@ namespace _Absorber.Core.Singleton
     /// Unlike the ScriptableObject equivalent you can't call BuildInstance from 'Awake'. The Instance must be called from a later point in the
     /// life-cycle of the application like 'Start'.</summary>
     [AbsLog]
-    public class MonoBehaviourSingleton<T> : SerializedMonoBehaviour where T : SerializedMonoBehaviour
+    public partial class MonoBehaviourSingleton<T> : SerializedMonoBehaviour where T : SerializedMonoBehaviour
     {
         /// <summary>
         /// One static field per closed generic type, so each T has its own instance.

@@ -16,7 +16,7 @@ namespace _Absorber.Core.Singleton
     /// life cycle is called before 'OnEnable' for ScriptableObjectSingleton. For a in build scriptable
     /// object use as scriptable object resource and instance via AssetDatabase.</summary>
     [AbsLog]
-    public class ScriptableObjectSingleton<T> : SerializedScriptableObject where T : SerializedScriptableObject
+    public partial class ScriptableObjectSingleton<T> : SerializedScriptableObject where T : SerializedScriptableObject
     {
         /// <summary>
         /// One static field per T.

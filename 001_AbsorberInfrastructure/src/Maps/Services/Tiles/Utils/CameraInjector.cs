@@ -1,7 +1,7 @@
 using System;
 using _Absorber.Infrastructure.Maps.ActiveMap;
 using Cysharp.Threading.Tasks;
-using Doozy.Runtime.Signals.StreamId;
+using static Doozy.Runtime.Signals.StreamId;
 using Plugins.Doozy.Runtime.SignalUtility;
 using UnityEngine;
 

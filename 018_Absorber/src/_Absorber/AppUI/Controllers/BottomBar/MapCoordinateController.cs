@@ -3,7 +3,7 @@ using _Absorber.AppUI.Builder.Elements.CompoundComponents;
 using _Absorber.AppUI.Utility;
 using _Absorber.Core.Network.Primatives;
 using Doozy.Runtime.Signals;
-using Doozy.Runtime.Signals.StreamId;
+using static Doozy.Runtime.Signals.StreamId;
 using JetBrains.Annotations;
 using Plugins.Doozy.Runtime.SignalUtility;
 using Ulink.Runtime;

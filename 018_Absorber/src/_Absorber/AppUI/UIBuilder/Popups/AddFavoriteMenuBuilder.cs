@@ -5,7 +5,7 @@ using _Absorber.Core.Popup;
 using _Absorber.Core.Popup.Abstract;
 using Plugins.Doozy.Runtime.SignalUtility;
 using UnityEngine;
-using Doozy.Runtime.Signals.StreamId;
+using static Doozy.Runtime.Signals.StreamId;
 
 namespace _Absorber.AppUI.UIBuilder.Popups
 {

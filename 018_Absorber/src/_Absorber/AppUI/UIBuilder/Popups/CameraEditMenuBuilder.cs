@@ -19,7 +19,7 @@ using _Absorber.Infrastructure.Managers.MapLocatables.Locatable;
 using _Absorber.Infrastructure.Managers.SaveAndLoad;
 using Cysharp.Threading.Tasks;
 using Doozy.Runtime.Signals;
-using Doozy.Runtime.Signals.StreamId;
+using static Doozy.Runtime.Signals.StreamId;
 using Microsoft.Extensions.Logging;
 using UnityEngine;
 

@@ -20,7 +20,7 @@ using _Absorber.Infrastructure.Network.FeatureCollections;
 using CoordinateSharp;
 using Cysharp.Threading.Tasks;
 using Plugins.Doozy.Runtime.SignalUtility;
-using Doozy.Runtime.Signals.StreamId;
+using static Doozy.Runtime.Signals.StreamId;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Localization;

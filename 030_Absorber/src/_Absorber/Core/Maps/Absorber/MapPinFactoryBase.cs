@@ -6,7 +6,7 @@ using UnityEngine;
 
 namespace _Absorber.Core.Maps.Absorber
 {
-    [_Absorber.Core.Extensions.Logging.AbsLog("")]
+    [AbsLog("")]
     public abstract class MapPinFactoryBase : IMapPinFactory
     {
         protected GameObject PinPrefab { get; private set; }

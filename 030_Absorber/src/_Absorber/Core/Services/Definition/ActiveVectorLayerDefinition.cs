@@ -1,8 +1,6 @@
-using CodeGen.AbsServiceGenerator;
 using JetBrains.Annotations;
 using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json.Linq;
-using RedpointGames.SourceGeneratorMonitoring;
 
 namespace _Absorber.Core.Services.Definition
 {

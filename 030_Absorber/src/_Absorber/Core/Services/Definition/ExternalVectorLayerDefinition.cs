@@ -1,10 +1,8 @@
 using _Absorber.Core.Maps.Features;
 using _Absorber.Core.Services.Abstract;
 using _Absorber.Core.Services.IO;
-using CodeGen.AbsServiceGenerator;
 using JetBrains.Annotations;
 using Microsoft.Extensions.DependencyInjection;
-using RedpointGames.SourceGeneratorMonitoring;
 
 namespace _Absorber.Core.Services.Definition
 {

@@ -1,8 +1,6 @@
-using CodeGen.AbsServiceGenerator;
 using Cysharp.Threading.Tasks;
 using JetBrains.Annotations;
 using Microsoft.Extensions.DependencyInjection;
-using RedpointGames.SourceGeneratorMonitoring;
 
 namespace _Absorber.Core.Services.Definition
 {

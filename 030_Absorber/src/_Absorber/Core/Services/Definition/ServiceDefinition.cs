@@ -1,8 +1,6 @@
-using CodeGen.AbsServiceGenerator;
 using JetBrains.Annotations;
 using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json;
-using RedpointGames.SourceGeneratorMonitoring;
 using System;
 
 namespace _Absorber.Core.Services.Definition

@@ -1,7 +1,5 @@
-using CodeGen.AbsServiceGenerator;
 using JetBrains.Annotations;
 using Microsoft.Extensions.DependencyInjection;
-using RedpointGames.SourceGeneratorMonitoring;
 
 namespace _Absorber.Core.Services.Definition
 {

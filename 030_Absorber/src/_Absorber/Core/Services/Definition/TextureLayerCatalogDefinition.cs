@@ -1,8 +1,6 @@
 using _Absorber.Core.Maps.Tiles.Texture;
-using CodeGen.AbsServiceGenerator;
 using JetBrains.Annotations;
 using Microsoft.Extensions.DependencyInjection;
-using RedpointGames.SourceGeneratorMonitoring;
 
 namespace _Absorber.Core.Services.Definition
 {

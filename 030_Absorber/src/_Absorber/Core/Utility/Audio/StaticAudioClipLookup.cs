@@ -14,7 +14,7 @@ namespace _Absorber.Core.Utility.Audio
     /// StaticAudioClipLookup and sit in a Resources folder.
     /// </summary>
     [AbsLog]
-    public class StaticAudioClipLookup : ScriptableObjectSingleton<StaticAudioClipLookup>
+    public partial class StaticAudioClipLookup : ScriptableObjectSingleton<StaticAudioClipLookup>
     {
         [OdinSerialize]
         public Dictionary<AudioClipType, AudioClip> AudioClipLookup { get; private set; } = new Dictionary<AudioClipType, AudioClip>();

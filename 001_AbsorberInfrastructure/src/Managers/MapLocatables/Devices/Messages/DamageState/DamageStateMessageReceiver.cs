@@ -54,7 +54,7 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.Damag
             
             // Only DEAD sets Die, and nothing here clears it, so a later state change leaves the
             // death animation on.
-            if (_animator != null && newValue.damageState == _Absorber.Core.Devices.Messages.MessageStructs.DamageState.DEAD)
+            if (_animator != null && newValue.damageState == _Absorber.Core.Devices.Messages.MessageStructs.DamageState.Destroyed)
                 _animator.SetBool(Die, true);
         }
     }

@@ -44,15 +44,15 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.Notif
 
             switch (newValue.severity)
             {
-                // Only EXTREME flashes; CAUTION and WARNING show a steady aura, and any other
+                // Only Critical flashes; Warning and Error show a steady aura, and any other
                 // value hides the aura.
-                case Severity.EXTREME:
+                case Severity.Critical:
                     severityControllers.ForEach(x => x.SetAura(selectedMat, true, true));
                     break;
-                case Severity.CAUTION:
+                case Severity.Warning:
                     severityControllers.ForEach(x => x.SetAura(selectedMat, isFlash: false, isEnabled: true));
                     break;
-                case Severity.WARNING:
+                case Severity.Error:
                     severityControllers.ForEach(x => x.SetAura(selectedMat, isFlash: false, isEnabled: true));
                     break;
                 default:
@@ -131,7 +131,7 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.Notif
             // peer.
             MessageDataNetworkVariable.Value = new NetworkedSeverity
             {
-                severity = Severity.NONE,
+                severity = Severity.Debug,
                 IsTimedOut = true
             };
         }

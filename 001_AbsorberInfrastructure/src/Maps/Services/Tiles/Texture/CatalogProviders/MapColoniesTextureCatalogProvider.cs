@@ -247,7 +247,7 @@ namespace _Absorber.Infrastructure.Maps.Services.Tiles.Texture.CatalogProviders
                     ValidationResponse = "",
                     ApiKey = definition.ApiKey,
                     Provider = definition.LayerProvider,
-                    Type = ServiceProvider.ServiceType.TEXTURE
+                    Type = ServiceProvider.ServiceType.TextureLayer
                 };
                 
                 foreach (XmlNode childNode in documentElement.ChildNodes)

@@ -13,7 +13,6 @@ using _Absorber.Core.Services.Definition;
 using _Absorber.Settings.Raw;
 using Cysharp.Threading.Tasks;
 using Microsoft.Extensions.Logging;
-using RedpointGames.SourceGeneratorMonitoring;
 using SQLite;
 using SQLitePCL;
 using UnityEngine;

@@ -4,7 +4,7 @@ using _Absorber.Core.Singleton;
 using _Absorber.Infrastructure.Maps.ActiveMap;
 using _Absorber.Infrastructure.Maps.Extensions;
 using Cysharp.Threading.Tasks;
-using Doozy.Runtime.Signals.StreamId;
+using static Doozy.Runtime.Signals.StreamId;
 using Plugins.Doozy.Runtime.SignalUtility;
 using System;
 using System.Threading;

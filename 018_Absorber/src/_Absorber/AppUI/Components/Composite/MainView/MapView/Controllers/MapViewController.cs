@@ -1,7 +1,7 @@
 using System;
 using _Absorber.Core.Events;
 using _Absorber.Core.Extensions.Logging;
-using Doozy.Runtime.Signals.StreamId;
+using static Doozy.Runtime.Signals.StreamId;
 using JetBrains.Annotations;
 using Plugins.Doozy.Runtime.SignalUtility;
 using UnityEngine;

@@ -2,7 +2,7 @@ using _Absorber.AppUI.Components.Field.CompositeFields.AdjustmentScroller;
 using _Absorber.Infrastructure.Maps.ActiveMap;
 using _Absorber.Infrastructure.Managers.Network.Utility;
 using Cysharp.Threading.Tasks;
-using Doozy.Runtime.Signals.StreamId;
+using static Doozy.Runtime.Signals.StreamId;
 using JetBrains.Annotations;
 using Plugins.Doozy.Runtime.SignalUtility;
 using System;

@@ -1,0 +1,29 @@
+using System;
+
+namespace _Absorber.Settings.Templates
+{
+    [Serializable]
+    public class ServerSettings
+    {
+        /// <summary>
+        /// Netcode server address and port.
+        /// </summary>
+        public string ServerIP;
+        public ushort ServerPort;
+
+        /// <summary>
+        /// Device and simulator link: messages arrive on IMessageListenPort, requests go to
+        /// SimulationIP on IMessageRequestPort.
+        /// </summary>
+        public string SimulationIP;
+        public int IMessageListenPort;
+        public int IMessageRequestPort;
+
+        public int HttpTimeOutSeconds;
+
+        /// <summary>
+        /// Treats the app as offline (no internet services) whatever the connection check says.
+        /// </summary>
+        public bool ForceOffline;
+    }
+}
