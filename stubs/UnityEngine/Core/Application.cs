@@ -134,9 +134,12 @@ namespace UnityEngine
 
         internal static void RaiseDeepLink(string url) => deepLinkActivated?.Invoke(url);
 
+        internal static bool HasLogListeners => logMessageReceived != null || logMessageReceivedThreaded != null;
+
         internal static void RaiseLog(string condition, string stackTrace, LogType type)
         {
-            try { logMessageReceived?.Invoke(condition, stackTrace, type); } catch { }
+            if (Engine.IsMainThreadOrUnset)
+                try { logMessageReceived?.Invoke(condition, stackTrace, type); } catch { }
             try { logMessageReceivedThreaded?.Invoke(condition, stackTrace, type); } catch { }
         }
     }

@@ -10,7 +10,7 @@ namespace UnityEngine
         public void LogFormat(LogType logType, Object context, string format, params object[] args)
         {
             string text = args == null || args.Length == 0 ? format : string.Format(format, args);
-            Write(logType, text, Environment.StackTrace);
+            Write(logType, text, Application.HasLogListeners ? Environment.StackTrace : "");
         }
 
         public void LogException(Exception exception, Object context)

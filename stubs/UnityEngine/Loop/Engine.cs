@@ -44,6 +44,8 @@ namespace UnityEngine
         /// <summary>The main-thread SynchronizationContext (installed on the thread that first calls Boot/Tick/EnsureMainThread).</summary>
         public static SynchronizationContext MainThreadContext => EnsureMainThread();
 
+        internal static bool IsMainThreadOrUnset => s_Context == null || Thread.CurrentThread.ManagedThreadId == s_Context.MainThreadId;
+
         public static bool IsMainThread => s_Context != null && Thread.CurrentThread.ManagedThreadId == s_Context.MainThreadId;
 
         public static SynchronizationContext EnsureMainThread()
