@@ -117,6 +117,15 @@ namespace UnityEngine
             s_PendingString = "";
         }
 
+        internal static void ResetState()
+        {
+            s_Held.Clear(); s_Down.Clear(); s_Up.Clear(); s_PendingDown.Clear(); s_PendingUp.Clear();
+            s_Axes.Clear(); s_Touches.Clear();
+            s_InputString = s_PendingString = "";
+            mousePosition = Vector3.zero;
+            mouseScrollDelta = Vector2.zero;
+        }
+
         internal static void EndFrame()
         {
             mouseScrollDelta = Vector2.zero;

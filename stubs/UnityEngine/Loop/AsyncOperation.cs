@@ -55,6 +55,8 @@ namespace UnityEngine
         /// <summary>Finishes the operation on the next frame after running work (on the main thread).</summary>
         internal static void CompleteNextFrame(AsyncOperation op, Action work) => s_NextFrame.Add((op, work));
 
+        internal static void ResetPending() => s_NextFrame.Clear();
+
         internal static void ProcessPending()
         {
             if (s_NextFrame.Count == 0) return;

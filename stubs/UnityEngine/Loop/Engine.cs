@@ -290,6 +290,8 @@ namespace UnityEngine
             Invoker.Reset();
             SceneManager.Reset();
             Time.Reset();
+            Input.ResetState();
+            AsyncOperation.ResetPending();
             s_QuitRequested = false;
             s_QuitFinished = false;
             s_ExitCode = 0;
