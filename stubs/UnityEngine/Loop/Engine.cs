@@ -9,8 +9,12 @@
 //                                                 end-of-frame coroutines, deferred Destroy.
 //   Engine.RunUntilQuit()                      -> ticks at Application.targetFrameRate (60 if unset) until Application.Quit(code); returns the code.
 //   Engine.Reset()                             -> destroys every object and clears time, scenes and queues (between tests).
+//   Engine.SimulatedRealtime = true            -> realtimeSinceStartup follows the Tick(dt) clock (deterministic tests).
+//   Engine.SetFocus(bool) / SetPause(bool)     -> OnApplicationFocus / OnApplicationPause to every script.
+//   Input.Simulate*/SetAxis, Screen.width/...  -> device state the host or a test sets; read by scripts in the next frame.
 // To give a component its inspector fields before Awake, build its GameObject inactive, add components, set fields, then SetActive(true).
-// Engine.CreatePrefab(name) makes a template GameObject outside every scene (no life cycle) for Instantiate.
+// Engine.CreatePrefab(name) makes a template GameObject outside every scene (no life cycle) for Instantiate;
+// Resources.Register(path, obj) makes it loadable by Resources.Load; LayerMask.SetLayerName names the project's layers.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -38,6 +42,10 @@ namespace UnityEngine
         public static bool IsInsideLoop => s_LoopDepth > 0;
 
         public static bool QuitRequested => s_QuitRequested;
+
+        /// <summary>When true, Time.realtimeSinceStartup advances only with the unscaled frame times given to Tick (deterministic tests);
+        /// when false (default) it is the real clock, as in Unity.</summary>
+        public static bool SimulatedRealtime { get; set; }
 
         public static int ExitCode => s_ExitCode;
 
@@ -149,6 +157,7 @@ namespace UnityEngine
                 Time.s_FrameCount++;
                 Time.s_UnscaledDeltaTime = deltaTime;
                 Time.s_UnscaledTime += deltaTime;
+                Time.s_SimulatedRealtime += deltaTime;
                 Time.s_DeltaTime = deltaTime * Time.timeScale;
                 Time.s_Time += Time.s_DeltaTime;
                 Time.s_SmoothDeltaTime = Time.s_SmoothDeltaTime == 0 ? Time.s_DeltaTime : Time.s_SmoothDeltaTime * 0.8f + Time.s_DeltaTime * 0.2f;

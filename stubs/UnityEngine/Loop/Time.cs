@@ -35,8 +35,9 @@ namespace UnityEngine
         public static float maximumParticleDeltaTime { get; set; } = 0.03f;
         public static int frameCount => s_FrameCount;
         public static int renderedFrameCount => s_FrameCount;
-        public static float realtimeSinceStartup => (float)s_Clock.Elapsed.TotalSeconds;
-        public static double realtimeSinceStartupAsDouble => s_Clock.Elapsed.TotalSeconds;
+        public static float realtimeSinceStartup => (float)realtimeSinceStartupAsDouble;
+        public static double realtimeSinceStartupAsDouble => Engine.SimulatedRealtime ? s_SimulatedRealtime : s_Clock.Elapsed.TotalSeconds;
+        internal static double s_SimulatedRealtime;
         public static float timeSinceLevelLoad => (float)(s_Time - s_LevelLoadTime);
         public static double timeSinceLevelLoadAsDouble => s_Time - s_LevelLoadTime;
         public static bool inFixedTimeStep => s_InFixedTimeStep;
@@ -54,6 +55,7 @@ namespace UnityEngine
             s_Time = s_UnscaledTime = s_FixedTime = s_FixedUnscaledTime = s_LevelLoadTime = 0;
             s_DeltaTime = s_UnscaledDeltaTime = s_SmoothDeltaTime = 0;
             s_FrameCount = 0;
+            s_SimulatedRealtime = 0;
             s_TimeScale = 1f;
             s_InFixedTimeStep = false;
         }
