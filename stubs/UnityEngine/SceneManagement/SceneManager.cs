@@ -176,13 +176,26 @@ namespace UnityEngine.SceneManagement
 
         public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
 
-        public static void LoadScene(string sceneName, LoadSceneMode mode) => LoadNow(Resolve(sceneName), mode);
+        public static void LoadScene(string sceneName, LoadSceneMode mode) => LoadNextFrame(Resolve(sceneName), mode);
 
         public static Scene LoadScene(string sceneName, LoadSceneParameters parameters) => LoadNow(Resolve(sceneName), parameters.loadSceneMode);
 
         public static void LoadScene(int sceneBuildIndex) => LoadScene(sceneBuildIndex, LoadSceneMode.Single);
 
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) => LoadNow(Resolve(sceneBuildIndex), mode);
+        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) => LoadNextFrame(Resolve(sceneBuildIndex), mode);
+
+        /// <summary>As in Unity, a scene asked for during a frame loads at the start of the next frame; outside the frame loop (host start-up) it loads at once.</summary>
+        static void LoadNextFrame(Definition def, LoadSceneMode mode)
+        {
+            if (def == null) return;
+            if (!Engine.IsInsideLoop)
+            {
+                LoadNow(def, mode);
+                return;
+            }
+            var op = new AsyncOperation();
+            s_Pending.Add((op, () => LoadNow(def, mode)));
+        }
 
         public static Scene LoadScene(int sceneBuildIndex, LoadSceneParameters parameters) => LoadNow(Resolve(sceneBuildIndex), parameters.loadSceneMode);
 
