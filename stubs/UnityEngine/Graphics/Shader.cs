@@ -74,6 +74,16 @@ namespace UnityEngine
         public static void SetGlobalFloatArray(int nameID, float[] values) => SetGlobal(nameID, values);
         public static void SetGlobalVectorArray(string name, Vector4[] values) => SetGlobal(PropertyToID(name), values);
         public static void SetGlobalVectorArray(int nameID, Vector4[] values) => SetGlobal(nameID, values);
+        public static void SetGlobalMatrixArray(string name, Matrix4x4[] values) => SetGlobal(PropertyToID(name), values);
+        public static void SetGlobalMatrixArray(int nameID, Matrix4x4[] values) => SetGlobal(nameID, values);
+        public static void SetGlobalMatrixArray(string name, System.Collections.Generic.List<Matrix4x4> values) => SetGlobal(PropertyToID(name), values?.ToArray());
+        public static void SetGlobalMatrixArray(int nameID, System.Collections.Generic.List<Matrix4x4> values) => SetGlobal(nameID, values?.ToArray());
+        public static Matrix4x4[] GetGlobalMatrixArray(string name) => GetGlobal<Matrix4x4[]>(PropertyToID(name));
+        public static Matrix4x4[] GetGlobalMatrixArray(int nameID) => GetGlobal<Matrix4x4[]>(nameID);
+        public static void SetGlobalBuffer(string name, ComputeBuffer value) => SetGlobal(PropertyToID(name), value);
+        public static void SetGlobalBuffer(int nameID, ComputeBuffer value) => SetGlobal(nameID, value);
+        public static void SetGlobalBuffer(string name, GraphicsBuffer value) => SetGlobal(PropertyToID(name), value);
+        public static void SetGlobalBuffer(int nameID, GraphicsBuffer value) => SetGlobal(nameID, value);
         public static float GetGlobalFloat(string name) => GetGlobal<float>(PropertyToID(name));
         public static float GetGlobalFloat(int nameID) => GetGlobal<float>(nameID);
         public static int GetGlobalInt(string name) => (int)GetGlobal<float>(PropertyToID(name));

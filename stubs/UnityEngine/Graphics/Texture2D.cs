@@ -66,6 +66,22 @@ namespace UnityEngine
 
         public TextureFormat format => m_Format;
 
+        /// <summary>A texture over a native GPU texture; with no GPU here it is a plain CPU texture of that size (the native pointer is kept, not read).</summary>
+        public static Texture2D CreateExternalTexture(int width, int height, TextureFormat format, bool mipChain, bool linear, IntPtr nativeTex)
+        {
+            var t = new Texture2D(width, height, format, mipChain, linear);
+            t.m_External = nativeTex;
+            return t;
+        }
+
+        public void UpdateExternalTexture(IntPtr nativeTex)
+        {
+            m_External = nativeTex;
+            IncrementUpdateCount();
+        }
+
+        IntPtr m_External;
+
         public override int mipmapCount => m_MipChain ? 1 + (int)Math.Floor(Math.Log(Math.Max(1, Math.Max(width, height)), 2)) : 1;
 
         public bool alphaIsTransparency { get; set; }

@@ -225,6 +225,11 @@ namespace UnityEngine
 
         internal static void RequestQuit(int exitCode)
         {
+            if (!IsMainThreadOrUnset)
+            {
+                s_Context.Post(_ => RequestQuit(exitCode), null);
+                return;
+            }
             if (s_QuitRequested) return;
             if (!Application.RaiseWantsToQuit()) return;
             s_ExitCode = exitCode;
@@ -240,6 +245,11 @@ namespace UnityEngine
             s_QuitFinished = true;
             Lifecycle.BroadcastToAll("OnApplicationQuit", null);
             Application.RaiseQuitting();
+            // As when Unity's player shuts down: every object in every scene is disabled and destroyed.
+            foreach (var root in SceneManager.AllRootObjects().ToArray())
+                if (!root.m_Destroyed) Object.DestroyImmediate(root);
+            foreach (var o in Object.LiveObjects().OfType<ScriptableObject>().ToArray())
+                Object.DestroyImmediate(o);
         }
 
         internal static void Schedule(double due, Action action) => s_Scheduled.Add((due, action));
