@@ -18,10 +18,9 @@ namespace UnityEngine.UIElements
             {
                 if (m_PanelSettings == value)
                     return;
-                bool attached = _root != null && _root.panel != null;
                 Detach();
                 m_PanelSettings = value;
-                if (attached)
+                if (_root != null && isActiveAndEnabled)
                     Attach();
             }
         }

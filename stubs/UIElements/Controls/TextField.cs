@@ -36,16 +36,6 @@ namespace UnityEngine.UIElements
             }
         }
 
-        public override string value
-        {
-            get => base.value;
-            set
-            {
-                base.value = value;
-                text = rawValue;
-            }
-        }
-
         public override void SetValueWithoutNotify(string newValue)
         {
             base.SetValueWithoutNotify(newValue ?? string.Empty);

@@ -54,7 +54,7 @@ namespace UnityEngine.UIElements
         /// <summary>Turns the current text into the value, as Enter or losing focus does.</summary>
         internal void CommitText()
         {
-            if (isReadOnly)
+            if (isReadOnly || m_UpdatingText)
                 return;
             TValueType parsed = m_TextInputBase.ToValue(text);
             value = parsed;
