@@ -19,8 +19,6 @@ using _Absorber.Infrastructure.Utility.UriTemplate;
 using _Absorber.Core.HttpClient.DnsClient;
 using _Absorber.Core.HttpClient;
 using Cysharp.Threading.Tasks;
-using DMS.JobIt.Core;
-using DMS.JobIt.Transports.HTTP;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
@@ -247,7 +245,7 @@ namespace _Absorber.Infrastructure.Maps.Services.Tiles.Texture.CatalogProviders
                     ValidationResponse = "",
                     ApiKey = definition.ApiKey,
                     Provider = definition.LayerProvider,
-                    Type = ServiceProvider.ServiceType.TEXTURE
+                    Type = ServiceProvider.ServiceType.TextureLayer
                 };
                 
                 foreach (XmlNode childNode in documentElement.ChildNodes)
