@@ -76,6 +76,7 @@ namespace TMPro
         public TMP_InputValidator inputValidator { get; set; }
         public bool readOnly { get; set; }
         public bool richText { get; set; } = true;
+        public TouchScreenKeyboardType keyboardType { get; set; }
         public bool multiLine => lineType != LineType.SingleLine;
         public bool isFocused => m_Focused;
         public bool shouldHideMobileInput { get; set; }
@@ -189,6 +190,24 @@ namespace TMPro
         }
 
         public void ForceLabelUpdate() => UpdateLabel();
+
+        /// <summary>Applies one keyboard event to the text, as typing into the focused field does; typed characters go through the validator.</summary>
+        public void ProcessEvent(Event e)
+        {
+            if (readOnly || !IsInteractable())
+                return;
+            bool changed = m_Buffer.Apply(e, multiLine, c => Validate(m_Buffer.text, m_Buffer.caret, c), out bool submit);
+            if (changed)
+            {
+                UpdateLabel();
+                onValueChanged.Invoke(m_Buffer.text);
+            }
+            if (submit)
+            {
+                onSubmit.Invoke(m_Buffer.text);
+                DeactivateInputField();
+            }
+        }
 
         protected void UpdateLabel()
         {

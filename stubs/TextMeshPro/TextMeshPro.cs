@@ -5,6 +5,8 @@ namespace TMPro
 {
     public class TextMeshPro : TMP_Text
     {
+        public new Renderer renderer => GetComponent<Renderer>();
+
         public int sortingOrder { get; set; }
     }
 }

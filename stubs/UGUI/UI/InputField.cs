@@ -145,6 +145,36 @@ namespace UnityEngine.UI
 
         public void ForceLabelUpdate() => UpdateLabel();
 
+        /// <summary>Applies one keyboard event to the text, as typing into the focused field does.</summary>
+        public void ProcessEvent(Event e)
+        {
+            if (readOnly || !IsInteractable())
+                return;
+            bool changed = m_Buffer.Apply(e, multiLine, c => ValidateChar(c), out bool submit);
+            if (changed)
+            {
+                UpdateLabel();
+                onValueChanged.Invoke(m_Buffer.text);
+            }
+            if (submit)
+            {
+                onSubmit.Invoke(m_Buffer.text);
+                DeactivateInputField();
+            }
+        }
+
+        private char ValidateChar(char c)
+        {
+            switch (contentType)
+            {
+                case ContentType.IntegerNumber: return char.IsDigit(c) || (c == '-' && m_Buffer.caret == 0) ? c : '\0';
+                case ContentType.DecimalNumber: return char.IsDigit(c) || c == '.' || c == ',' || (c == '-' && m_Buffer.caret == 0) ? c : '\0';
+                case ContentType.Alphanumeric: return char.IsLetterOrDigit(c) ? c : '\0';
+                case ContentType.Pin: return char.IsDigit(c) ? c : '\0';
+                default: return c;
+            }
+        }
+
         protected void UpdateLabel()
         {
             if (m_TextComponent != null)

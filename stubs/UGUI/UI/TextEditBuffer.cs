@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.UI.TextEditBuffer (uGUI): the text, caret and selection of an input field, shared by the uGUI and TextMeshPro input fields.
+// Stand-in helper for Unity's input fields (uGUI, TextMeshPro): the text, caret and selection of a field and the editing keys, shared by InputField and TMP_InputField.
 using System;
 
 namespace UnityEngine.UI
@@ -80,6 +80,60 @@ namespace UnityEngine.UI
                 return;
             m_Text = m_Text.Remove(m_Caret - 1, 1);
             MoveTo(m_Caret - 1);
+        }
+
+        /// <summary>
+        /// Applies one key event as a focused input field would: editing keys, caret moves, typed
+        /// characters (through the validator; a validator returning '\0' drops the character).
+        /// Returns whether the text changed; submit is set for Return in a single-line field.
+        /// </summary>
+        public bool Apply(Event e, bool multiLine, Func<char, char> validate, out bool submit)
+        {
+            submit = false;
+            if (e == null || e.type != EventType.KeyDown)
+                return false;
+            string before = m_Text;
+            bool shift = e.shift;
+            switch (e.keyCode)
+            {
+                case KeyCode.Backspace:
+                    Backspace();
+                    return before != m_Text;
+                case KeyCode.Delete:
+                    Delete();
+                    return before != m_Text;
+                case KeyCode.LeftArrow:
+                    if (shift) caret = m_Caret - 1;
+                    else MoveTo(hasSelection ? Math.Min(m_Caret, m_Anchor) : m_Caret - 1);
+                    return false;
+                case KeyCode.RightArrow:
+                    if (shift) caret = m_Caret + 1;
+                    else MoveTo(hasSelection ? Math.Max(m_Caret, m_Anchor) : m_Caret + 1);
+                    return false;
+                case KeyCode.Home:
+                    if (shift) caret = 0; else MoveTo(0);
+                    return false;
+                case KeyCode.End:
+                    if (shift) caret = m_Text.Length; else MoveTo(m_Text.Length);
+                    return false;
+                case KeyCode.Return:
+                case KeyCode.KeypadEnter:
+                    if (!multiLine)
+                    {
+                        submit = true;
+                        return false;
+                    }
+                    break;
+            }
+            char c = e.character;
+            if (c == '\0' || (char.IsControl(c) && c != '\n'))
+                return false;
+            if (validate != null)
+                c = validate(c);
+            if (c == '\0')
+                return false;
+            Insert(c.ToString());
+            return before != m_Text;
         }
 
         public void Delete()

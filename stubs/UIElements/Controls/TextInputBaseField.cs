@@ -68,6 +68,8 @@ namespace UnityEngine.UIElements
 
         public bool hideMobileInput { get; set; }
 
+        public TouchScreenKeyboardType keyboardType { get; set; }
+
         public int maxLength { get; set; } = -1;
 
         public bool isDelayed { get; set; }
