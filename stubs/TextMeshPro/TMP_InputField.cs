@@ -24,6 +24,8 @@ namespace TMPro
             None, Digit, Integer, Decimal, Alphanumeric, Name, Regex, EmailAddress, CustomValidator
         }
 
+        public delegate char OnValidateInput(string text, int charIndex, char addedChar);
+
         [Serializable]
         public class SubmitEvent : UnityEvent<string>
         {
@@ -74,6 +76,7 @@ namespace TMPro
         public LineType lineType { get; set; }
         public CharacterValidation characterValidation { get; set; }
         public TMP_InputValidator inputValidator { get; set; }
+        public OnValidateInput onValidateInput { get; set; }
         public bool readOnly { get; set; }
         public bool richText { get; set; } = true;
         public TouchScreenKeyboardType keyboardType { get; set; }
@@ -146,15 +149,11 @@ namespace TMPro
                 onValueChanged.Invoke(value);
         }
 
-        /// <summary>Types one character at the caret, through the validator, as a key press would.</summary>
+        /// <summary>Checks one typed character with the onValidateInput callback, if set.</summary>
         protected char Validate(string text, int pos, char ch)
         {
-            if (inputValidator != null)
-            {
-                string t = text;
-                int p = pos;
-                return inputValidator.Validate(ref t, ref p, ch);
-            }
+            if (onValidateInput != null)
+                return onValidateInput(text, pos, ch);
             return ch;
         }
 
@@ -196,6 +195,22 @@ namespace TMPro
         {
             if (readOnly || !IsInteractable())
                 return;
+            if (onValidateInput == null && inputValidator != null && e != null && e.type == EventType.KeyDown
+                && e.character != '\0' && !char.IsControl(e.character))
+            {
+                // A custom validator inserts the accepted character itself and moves the caret.
+                m_Buffer.DeleteSelection();
+                string t = m_Buffer.text;
+                int p = m_Buffer.caret;
+                if (inputValidator.Validate(ref t, ref p, e.character) != '\0' && t != m_Buffer.text)
+                {
+                    m_Buffer.text = t;
+                    m_Buffer.MoveTo(p);
+                    UpdateLabel();
+                    onValueChanged.Invoke(m_Buffer.text);
+                }
+                return;
+            }
             bool changed = m_Buffer.Apply(e, multiLine, c => Validate(m_Buffer.text, m_Buffer.caret, c), out bool submit);
             if (changed)
             {
