@@ -7,7 +7,7 @@ namespace Unity.Collections
     public static class FixedStringMethods
     {
         /// <summary>Copies as many whole UTF-8 characters of s as fit; reports Truncation if some did not.</summary>
-        public static unsafe CopyError CopyFromTruncated<T>(ref T fs, string s) where T : unmanaged, INativeList<byte>, IUTF8Bytes
+        public static unsafe CopyError CopyFromTruncated<T>(ref this T fs, string s) where T : unmanaged, INativeList<byte>, IUTF8Bytes
         {
             s ??= string.Empty;
             var bytes = Encoding.UTF8.GetBytes(s);
@@ -29,14 +29,14 @@ namespace Unity.Collections
             return error;
         }
 
-        public static CopyError CopyFrom<T>(ref T fs, string s) where T : unmanaged, INativeList<byte>, IUTF8Bytes
+        public static CopyError CopyFrom<T>(ref this T fs, string s) where T : unmanaged, INativeList<byte>, IUTF8Bytes
         {
             if (s != null && Encoding.UTF8.GetByteCount(s) > fs.Capacity)
                 return CopyError.Truncation;
             return CopyFromTruncated(ref fs, s);
         }
 
-        public static unsafe FormatError Append<T>(ref T fs, string s) where T : unmanaged, INativeList<byte>, IUTF8Bytes
+        public static unsafe FormatError Append<T>(ref this T fs, string s) where T : unmanaged, INativeList<byte>, IUTF8Bytes
         {
             var bytes = Encoding.UTF8.GetBytes(s ?? string.Empty);
             var start = fs.Length;
@@ -49,7 +49,7 @@ namespace Unity.Collections
             return FormatError.None;
         }
 
-        internal static unsafe string ConvertToString<T>(ref T fs) where T : unmanaged, INativeList<byte>, IUTF8Bytes
+        public static unsafe string ConvertToString<T>(this T fs) where T : unmanaged, INativeList<byte>, IUTF8Bytes
         {
             return Encoding.UTF8.GetString(fs.GetUnsafePtr(), fs.Length);
         }

@@ -117,6 +117,15 @@ namespace Unity.Collections
             m_Data->Length += array.Length;
         }
 
+        public void AddRangeNoResize(NativeList<T> list)
+        {
+            if (Data->Length + list.Length > m_Data->Capacity)
+                throw new InvalidOperationException("NativeList capacity exceeded in AddRangeNoResize.");
+            AddRange(list.AsArray());
+        }
+
+        public void AddRange(NativeList<T> list) => AddRange(list.AsArray());
+
         public void AddReplicate(in T value, int count)
         {
             EnsureCapacity(Data->Length + count);

@@ -191,16 +191,28 @@ namespace Unity.Netcode
 
         public void ReadValueSafe<T>(out NativeArray<T> value, Allocator allocator) where T : unmanaged
         {
-            var items = ReadUnmanagedArray<T>();
-            value = new NativeArray<T>(items, allocator);
+            var count = ReadRaw<int>();
+            value = new NativeArray<T>(count, allocator);
+            for (var i = 0; i < count; i++)
+            {
+                T item = default;
+                NetworkVariableSerialization<T>.Read(this, ref item);
+                value[i] = item;
+            }
         }
 
         public void ReadValueSafeInPlace<T>(ref NativeList<T> value, ForGeneral unused = default) where T : unmanaged
         {
-            var items = ReadUnmanagedArray<T>();
+            var count = ReadRaw<int>();
+            if (!value.IsCreated)
+                value = new NativeList<T>(Math.Max(count, 1), Allocator.Persistent);
             value.Clear();
-            foreach (var item in items)
+            for (var i = 0; i < count; i++)
+            {
+                T item = default;
+                NetworkVariableSerialization<T>.Read(this, ref item);
                 value.Add(item);
+            }
         }
 
         private T[] ReadUnmanagedArray<T>() where T : unmanaged

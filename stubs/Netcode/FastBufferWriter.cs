@@ -227,10 +227,15 @@ namespace Unity.Netcode
 
         public void WriteValue<T>(T[] value, ForStructs unused = default) where T : unmanaged, INetworkSerializeByMemcpy => WriteUnmanagedArray(value);
 
+        /// <summary>int count, then each element as NetworkVariableSerialization&lt;T&gt; writes it.</summary>
         public void WriteValueSafe<T>(NativeArray<T> value, ForGeneral unused = default) where T : unmanaged
         {
             WriteRaw(value.Length);
-            WriteSpan<T>(value.AsSpan());
+            for (var i = 0; i < value.Length; i++)
+            {
+                var item = value[i];
+                NetworkVariableSerialization<T>.Write(this, ref item);
+            }
         }
 
         public void WriteValueSafe<T>(NativeList<T> value, ForGeneral unused = default) where T : unmanaged => WriteValueSafe(value.AsArray());
