@@ -92,7 +92,7 @@ namespace Unity.Netcode
                 m_EventInProgress = false;
                 var scene = SceneManager.GetSceneByName(sceneName);
                 if (m_NetworkManager.IsServer)
-                    m_NetworkManager.SpawnManager.SpawnSceneObjects();
+                    m_NetworkManager.SpawnManager.SpawnSceneObjects(scene);
                 foreach (var clientId in clients.Count == 0 ? new List<ulong> { NetworkManager.ServerClientId } : clients)
                 {
                     RaiseSceneEvent(new SceneEvent { SceneEventType = SceneEventType.LoadComplete, SceneName = sceneName, LoadSceneMode = loadSceneMode, Scene = scene, ClientId = clientId });

@@ -29,13 +29,18 @@ namespace Unity.Netcode
 
         public List<NetworkObject> GetClientOwnedObjects(ulong clientId) => SpawnedObjectsList.Where(o => o.OwnerClientId == clientId).ToList();
 
-        /// <summary>Spawns the NetworkObjects already placed in the loaded scenes (as a server does when it starts or loads a scene).</summary>
-        internal void SpawnSceneObjects()
+        /// <summary>
+        /// Spawns the NetworkObjects placed in the loaded scenes when the server starts, or in one scene when the server
+        /// has loaded it (the host builds its scenes in code, so every object present then counts as placed in the scene).
+        /// </summary>
+        internal void SpawnSceneObjects(Scene? onlyScene = null)
         {
             var sceneObjects = Object.FindObjectsByType<NetworkObject>(FindObjectsSortMode.None);
             foreach (var networkObject in sceneObjects)
             {
                 if (networkObject == null || networkObject.IsSpawned)
+                    continue;
+                if (onlyScene.HasValue && networkObject.gameObject.scene != onlyScene.Value)
                     continue;
                 Spawn(networkObject, NetworkManager.ServerClientId, false, true, true);
             }
