@@ -9,7 +9,7 @@ namespace Unity.Netcode
 {
     public abstract class NetworkBehaviour : MonoBehaviour
     {
-        internal readonly List<NetworkVariableBase> NetworkVariableFields = new List<NetworkVariableBase>();
+        protected readonly List<NetworkVariableBase> NetworkVariableFields = new List<NetworkVariableBase>();
 
         private NetworkObject m_NetworkObject;
         private bool m_VariablesInitialized;
