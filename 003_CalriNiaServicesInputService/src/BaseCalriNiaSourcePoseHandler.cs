@@ -1,6 +1,7 @@
 using CalriNia.VeldeLin.Core.Mediators;
 using CalriNia.VeldeLin.Definitions.InputService;
 using Microsoft.MixedReality.Toolkit.Input;
+using Microsoft.MixedReality.Toolkit.Utilities;
 using UnityEngine;
 
 namespace CalriNia.Services.InputService {

@@ -2,7 +2,6 @@ using CalriNia.VeldeLin.Core.Services;
 using CalriNia.VeldeLin.Definitions.UserManagementService;
 
 using Microsoft.MixedReality.Toolkit;
-using Microsoft.MixedReality.Toolkit.Services;
 using Microsoft.MixedReality.Toolkit.Utilities;
 
 using UnityEngine;

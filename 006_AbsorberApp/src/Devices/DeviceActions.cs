@@ -41,7 +41,7 @@ namespace _Absorber.App.Devices
                 config.GetComponentInChildren<TMP_Text>().text = action.ButtonLabel;
                 // The lambda captures this iteration's action, so each button raises its own event
                 // type; the handler is looked up at click time.
-                button.GetComponent<Interactable>().OnClick.AddListener(() =>
+                button.GetComponent<Microsoft.MixedReality.Toolkit.UI.Interactable>().OnClick.AddListener(() =>
                 {
                     GetComponentInParent<AbsorberEventHandler>().InvokeEvent(action.EventType, null);
                 });

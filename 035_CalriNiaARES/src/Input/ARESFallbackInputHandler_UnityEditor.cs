@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 
-using Microsoft.MixedReality.Toolkit.CoreServices;
+using Microsoft.MixedReality.Toolkit;
 using Microsoft.MixedReality.Toolkit.Input;
 using Microsoft.MixedReality.Toolkit.Utilities;
 

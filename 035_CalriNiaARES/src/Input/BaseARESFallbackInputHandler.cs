@@ -4,7 +4,7 @@ using System.Linq;
 using CalriNia.VeldeLin.Definitions.InputService;
 using CalriNia.Services.InputService;
 
-using Microsoft.MixedReality.Toolkit.CoreServices;
+using Microsoft.MixedReality.Toolkit;
 using Microsoft.MixedReality.Toolkit.Input;
 using Microsoft.MixedReality.Toolkit.Utilities;
 

@@ -12,12 +12,12 @@ namespace _Absorber.App.Utility.Events
 {
     public class AbsorberUIEventTrigger : MonoBehaviour
     {
-        private Interactable _interactable;
+        private Microsoft.MixedReality.Toolkit.UI.Interactable _interactable;
         private PinchSlider _slider;
         
         private void Awake()
         {
-            _interactable = GetComponent<Interactable>();
+            _interactable = GetComponent<Microsoft.MixedReality.Toolkit.UI.Interactable>();
             _slider = GetComponent<PinchSlider>();
         }
 

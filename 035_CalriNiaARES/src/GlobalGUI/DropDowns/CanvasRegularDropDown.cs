@@ -13,7 +13,6 @@ using UnityEngine.EventSystems;
 using UnityEngine.Localization.Components;
 using UnityEngine.UI;
 using Zenject;
-using BaseEventData = Microsoft.MixedReality.Toolkit.Input.BaseEventData;
 
 namespace CalriNia.ARES.GlobalGUI.DropDowns
 {

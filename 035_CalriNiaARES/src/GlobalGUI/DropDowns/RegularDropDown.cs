@@ -8,7 +8,6 @@ using Microsoft.MixedReality.Toolkit.Input;
 using TMPro;
 using UnityEngine;
 using Zenject;
-using BaseEventData = Microsoft.MixedReality.Toolkit.Input.BaseEventData;
 using Unity.Mathematics;
 
 namespace CalriNia.ARES.GlobalGUI.DropDowns

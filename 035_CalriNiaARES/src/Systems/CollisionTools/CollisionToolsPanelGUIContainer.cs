@@ -1,5 +1,6 @@
 using CalriNia.VeldeLin.Core.GUI;
 using Microsoft.MixedReality.Toolkit;
+using Microsoft.MixedReality.Toolkit.Utilities;
 using System;
 using UnityEngine;
 using CalriNia.ARES.Systems.CollisionTools;

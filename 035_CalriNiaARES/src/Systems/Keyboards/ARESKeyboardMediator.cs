@@ -17,7 +17,6 @@ using CalriNia.VeldeLin.Core.Systems;
 using Microsoft.MixedReality.Toolkit;
 using Microsoft.MixedReality.Toolkit.Boundary;
 using Microsoft.MixedReality.Toolkit.Input;
-using Microsoft.MixedReality.Toolkit.Input.UnityInputSystem;
 using Microsoft.MixedReality.Toolkit.UI;
 using Zenject;
 using UnityEngine;

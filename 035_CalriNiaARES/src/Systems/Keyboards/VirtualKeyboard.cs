@@ -11,7 +11,6 @@ using Microsoft.MixedReality.Toolkit.Input;
 using Microsoft.MixedReality.Toolkit;
 using UnityEngine;
 using Microsoft.MixedReality.Toolkit.Utilities;
-using Microsoft.MixedReality.Toolkit.Input.UnityInputSystem;
 using Microsoft.MixedReality.Toolkit.UI;
 
 namespace CalriNia.ARES.Systems.Keyboards

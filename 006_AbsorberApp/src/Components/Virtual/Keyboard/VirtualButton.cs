@@ -13,7 +13,7 @@ using UnityEngine.Events;
 
 namespace _Absorber.App.Components.Virtual.Keyboard
 {
-    [RequireComponent(typeof(Interactable))]
+    [RequireComponent(typeof(Microsoft.MixedReality.Toolkit.UI.Interactable))]
     public class VirtualButton : MonoBehaviour
     {
         [SerializeField] private bool displayButtonValue = true;
@@ -45,7 +45,7 @@ namespace _Absorber.App.Components.Virtual.Keyboard
         [SerializeField] private string newIconName;
         [SerializeField] private string originalIconName;
 
-        private Interactable _interactableComponent;
+        private Microsoft.MixedReality.Toolkit.UI.Interactable _interactableComponent;
         private ButtonConfigHelper _configHelper;
 
         private ButtonData CurrentValue =>
@@ -60,7 +60,7 @@ namespace _Absorber.App.Components.Virtual.Keyboard
         {
             audioSource = GetComponent<StaticAudioSource>();
             _configHelper = GetComponent<ButtonConfigHelper>();
-            _interactableComponent = GetComponent<Interactable>();
+            _interactableComponent = GetComponent<Microsoft.MixedReality.Toolkit.UI.Interactable>();
 
             _configHelper?.OnClick.AddListener(Press);
             _configHelper?.OnClick.AddListener(RaiseVisualChange);

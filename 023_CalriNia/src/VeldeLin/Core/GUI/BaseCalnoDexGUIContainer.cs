@@ -30,7 +30,7 @@ namespace CalriNia.VeldeLin.Core.GUI
         /// Not serialized here, so it is empty until set at runtime. The mediator calls
         /// PassParametersToParentClassContainer before reading it or GUIProfile.
         /// </summary>
-        [NonSerialized] [Microsoft.MixedReality.Toolkit.ImplementsAttribute(typeof(IGuiController), Microsoft.MixedReality.Toolkit.Utilities.TypeGrouping.None)]
+        [NonSerialized] [Microsoft.MixedReality.Toolkit.Utilities.ImplementsAttribute(typeof(IGuiController), Microsoft.MixedReality.Toolkit.Utilities.TypeGrouping.None)]
         protected Microsoft.MixedReality.Toolkit.Utilities.SystemType _GUIController;
         public Microsoft.MixedReality.Toolkit.Utilities.SystemType GUIController
         {

@@ -10,7 +10,6 @@ using CalriNia.VeldeLin.Definitions.Localization;
 using CalriNia.VeldeLin.Definitions.Serialization;
 using CalriNia.VeldeLin.Definitions.UserManagementService;
 using Microsoft.MixedReality.Toolkit;
-using Microsoft.MixedReality.Toolkit.Services.InputSystem.Utilities;
 using Microsoft.MixedReality.Toolkit.Utilities;
 using UnityEngine;
 using UnityEngine.Assertions;

@@ -20,7 +20,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Annotation
         [SerializeField] protected GameObject _drawObject;
         [SerializeField] protected ObjectManipulator _objectManipulator;
         [SerializeField] protected NearInteractionGrabbable _nearInteractionGrabbable;
-        protected BoundsControl.BoundsControl _boundsControl;
+        protected Microsoft.MixedReality.Toolkit.UI.BoundsControl.BoundsControl _boundsControl;
 
         protected Transform _cursorTransform;
         protected bool _isDrawing;
@@ -99,7 +99,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Annotation
             SetAnnotationThickness();
 
             SetFirstPoint(cursorTransform.position);
-            _boundsControl = GetComponentInChildren<BoundsControl.BoundsControl>();
+            _boundsControl = GetComponentInChildren<Microsoft.MixedReality.Toolkit.UI.BoundsControl.BoundsControl>();
         }
 
         public virtual void RecalculateBound()
@@ -154,7 +154,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Annotation
         public virtual void InitializeOnData(object annotationDataItem, int drawCounter)
         {
             name = DrawobjectName + " " + drawCounter.ToString();
-            _boundsControl = GetComponentInChildren<BoundsControl.BoundsControl>();
+            _boundsControl = GetComponentInChildren<Microsoft.MixedReality.Toolkit.UI.BoundsControl.BoundsControl>();
 
             EndDrawing();
         }

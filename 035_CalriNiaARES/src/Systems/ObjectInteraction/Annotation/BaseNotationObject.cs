@@ -20,7 +20,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Annotation
         [SerializeField] private DeleteButtonBehaviour _deleteButton;
         [SerializeField] protected ObjectManipulator _objectManipulator;
         [SerializeField] protected NearInteractionGrabbable _nearInteractionGrabbable;
-        protected BoundsControl.BoundsControl _boundsControl;
+        protected Microsoft.MixedReality.Toolkit.UI.BoundsControl.BoundsControl _boundsControl;
 
         protected Transform _cursorTransform;
         protected bool _isDrawing;
@@ -48,7 +48,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Annotation
             _cursorTransform = cursorTransform;
 
             SetFirstPoint(cursorTransform.position);
-            _boundsControl = GetComponentInChildren<BoundsControl.BoundsControl>();
+            _boundsControl = GetComponentInChildren<Microsoft.MixedReality.Toolkit.UI.BoundsControl.BoundsControl>();
         }
 
         protected virtual void SetFirstPoint(Vector3 firstPoint)

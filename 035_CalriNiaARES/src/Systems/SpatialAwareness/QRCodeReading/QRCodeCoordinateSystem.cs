@@ -4,9 +4,9 @@ using UnityEngine;
 namespace CalriNia.ARES.Systems.SpatialAwareness.QRCodeReading {
     public class QRCodeCoordinateSystem : MonoBehaviour {
         float physicalSize;
-        QRCode _qrCode;
+        Microsoft.MixedReality.QR.QRCode _qrCode;
 
-        public QRCode QRCode
+        public Microsoft.MixedReality.QR.QRCode QRCode
         {
             get => _qrCode;
             set

@@ -76,7 +76,7 @@ namespace _Absorber.App.Components.Absorber.Model.Components
                 videoPlayerWindow.ToggleHeadLock();
                 // Clicking the window raises MovePublished on the owner, which runs ToggleVideo
                 // again and so closes the window.
-                videoPlayerWindow.GetComponentInChildren<Interactable>().OnClick.AddListener(() =>
+                videoPlayerWindow.GetComponentInChildren<Microsoft.MixedReality.Toolkit.UI.Interactable>().OnClick.AddListener(() =>
                 {
                     owner.GetComponent<AbsorberEventHandler>().InvokeEvent(EventType.MovePublished, null);
                 });

@@ -29,7 +29,7 @@ namespace _Absorber.App.Components.UI.Menu.Settings_Menu
         [SerializeField] private ObjectManipulator headerBar;
 
         private StaticAudioSource _headerAudioSource;
-        private Interactable pinInteractable;
+        private Microsoft.MixedReality.Toolkit.UI.Interactable pinInteractable;
         private StaticAudioSource _pinAudioSource;
 
         public Action ManipulationStart;
@@ -43,7 +43,7 @@ namespace _Absorber.App.Components.UI.Menu.Settings_Menu
             get
             {
                 if (pinInteractable == null)
-                    pinInteractable = pinButton.GetComponent<Interactable>();
+                    pinInteractable = pinButton.GetComponent<Microsoft.MixedReality.Toolkit.UI.Interactable>();
                 if (pinInteractable == null) return false;
                 return pinInteractable.IsToggled;
             }

@@ -13,13 +13,13 @@ namespace _Absorber.App.Components.UI.Menu.Settings_Menu
     [RequireComponent(typeof(PointerBehaviorControls))]
     public class HelperSettings : MonoBehaviour
     {
-        [SerializeField] private Interactable _profileButton;
-        [SerializeField] private Interactable _handMeshButton;
-        [SerializeField] private Interactable _handJointButton;
+        [SerializeField] private Microsoft.MixedReality.Toolkit.UI.Interactable _profileButton;
+        [SerializeField] private Microsoft.MixedReality.Toolkit.UI.Interactable _handMeshButton;
+        [SerializeField] private Microsoft.MixedReality.Toolkit.UI.Interactable _handJointButton;
 
-        [SerializeField] private Interactable _handRayButton;
+        [SerializeField] private Microsoft.MixedReality.Toolkit.UI.Interactable _handRayButton;
 
-        [SerializeField] private Interactable _dialogButton;
+        [SerializeField] private Microsoft.MixedReality.Toolkit.UI.Interactable _dialogButton;
 
         /// <summary>
         /// Subscribed in Awake and removed in OnDestroy, so toggles keep working while the object

@@ -24,7 +24,7 @@ namespace _Absorber.App.Components.UI.Menu.Settings_Menu
         public (int hours, int minutes) simulationTime;
 
         private const string HEALTH_LAYER = "device_health";
-        [SerializeField] private Interactable healthBarToggle;
+        [SerializeField] private Microsoft.MixedReality.Toolkit.UI.Interactable healthBarToggle;
 
         private void Awake()
         {

@@ -17,7 +17,7 @@ namespace _Absorber.App.Components.UI.Menu.Settings_Menu
         [Serializable]
         public struct TabPanelModel
         {
-            public Interactable tabButton;
+            public Microsoft.MixedReality.Toolkit.UI.Interactable tabButton;
             public ModuleFlags showFlags;
             public GameObject tabPanel;
         }

@@ -1,0 +1,60 @@
+// Stand-in for MRTK2's Microsoft.MixedReality.Toolkit.UI.ToolTip: a text tooltip with a content parent and an optional connector.
+using UnityEngine;
+
+namespace Microsoft.MixedReality.Toolkit.UI
+{
+    public class ToolTip : MonoBehaviour
+    {
+        [SerializeField]
+        private string toolTipText = "New Tooltip";
+
+        [SerializeField]
+        private bool showBackground = true;
+
+        [SerializeField]
+        private bool showConnector = true;
+
+        [SerializeField]
+        private int fontSize = 30;
+
+        [SerializeField]
+        private GameObject contentParent = null;
+
+        [SerializeField]
+        private ToolTipAttachPoint attachPointType = ToolTipAttachPoint.Closest;
+
+        public string ToolTipText
+        {
+            get => toolTipText;
+            set => toolTipText = value;
+        }
+
+        public bool ShowBackground
+        {
+            get => showBackground;
+            set => showBackground = value;
+        }
+
+        public bool ShowConnector
+        {
+            get => showConnector;
+            set => showConnector = value;
+        }
+
+        public int FontSize
+        {
+            get => fontSize;
+            set => fontSize = value;
+        }
+
+        public ToolTipAttachPoint PivotType
+        {
+            get => attachPointType;
+            set => attachPointType = value;
+        }
+
+        public Transform ContentParentTransform => contentParent != null ? contentParent.transform : transform;
+
+        public Vector3 AnchorPosition => transform.position;
+    }
+}
