@@ -29,6 +29,9 @@ namespace DG.Tweening
         internal Sequence parent;
         internal bool finishedInSequence;
 
+        /// <summary>Raised once when the tween completes (true) or is killed before completing (false).</summary>
+        internal event System.Action<bool> Ended;
+
         protected Tween()
         {
             DOTweenManager.Register(this);
@@ -100,7 +103,15 @@ namespace DG.Tweening
         {
             complete = true;
             onComplete?.Invoke();
+            RaiseEnded(true);
             if (autoKill) KillInternal();
+        }
+
+        private void RaiseEnded(bool completed)
+        {
+            var ended = Ended;
+            Ended = null;
+            ended?.Invoke(completed);
         }
 
         internal void KillInternal()
@@ -109,6 +120,7 @@ namespace DG.Tweening
             active = false;
             playing = false;
             onKill?.Invoke();
+            RaiseEnded(complete);
             DOTweenManager.Unregister(this);
         }
 
