@@ -8,6 +8,7 @@ namespace CalriNia.Isar.Native
     public struct IsarConnectionInfo
     {
         public IsarVersion remoteVersion;
+        public IsarDeviceType remoteDeviceType;
         public CodecType codecInUse;
         public IsarRenderConfig renderConfig;
     }

@@ -13,6 +13,10 @@ namespace CalriNia.Isar.Native
         IsarDeviceType_Tablet_Android,
         IsarDeviceType_Tablet_IOS,
         HOLOINKER,
-        VARJO
+        VARJO,
+        Quest,
+        iOS,
+        Android,
+        SpectatorServer
     }
 }

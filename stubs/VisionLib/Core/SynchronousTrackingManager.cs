@@ -6,6 +6,9 @@ namespace Visometry.VisionLib.SDK.Core
         /// <summary>Number of frames handed in since start.</summary>
         public int PushedFrames { get; private set; }
 
+        /// <summary>Ready to take frames once the native tracker runs; never here.</summary>
+        public bool IsReady => false;
+
         public void Push(Frame frame) => PushedFrames++;
     }
 }
