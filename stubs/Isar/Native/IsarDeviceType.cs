@@ -7,6 +7,7 @@ namespace CalriNia.Isar.Native
         Local,
         Remote,
         MixedReality,
+        AR,
         OpenXR,
         HoloLens2,
         IsarDeviceType_MixedReality_HoloLens2 = HoloLens2,

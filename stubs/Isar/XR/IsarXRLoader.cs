@@ -1,0 +1,29 @@
+// Stand-in for the Isar SDK's CalriNia.Isar.IsarXRLoader (streaming SDK, XR loader): the XR loader that serves the remote client; no client ever connects, so the connection stays Disconnected.
+using System;
+using CalriNia.Isar.Native;
+using UnityEngine.XR.Management;
+
+namespace CalriNia.Isar
+{
+    public class IsarXRLoader : XRLoader
+    {
+        public event Action<IsarConnectionState> ConnectionStateChanged;
+
+        /// <summary>Signalling settings used instead of the project settings when set.</summary>
+        public SignalingConfig SignalingConfigOverride { get; set; }
+
+        public IsarConnectionState ConnectionState { get; private set; } = IsarConnectionState.Disconnected;
+
+        /// <summary>Name of the connected client; null while none is connected.</summary>
+        public string RemoteName { get; private set; }
+
+        /// <summary>What was negotiated with the connected client; null while none is connected.</summary>
+        public IsarConnectionInfo? ConnectionInfo { get; private set; }
+
+        public long Bitrate { get; private set; }
+
+        public void SetBitrate(long bitrate) => Bitrate = bitrate;
+
+        public override T GetLoadedSubsystem<T>() => null;
+    }
+}
