@@ -1,15 +1,7 @@
 using System;
-using Absorber.Settings;
 using UnityEngine;
 
-public interface IServiceDefinition
-{
-    /// <summary>
-    /// Selects which kind of service provider this definition describes.
-    /// </summary>
-    ServiceProvider.ServiceType Type { get; set; }
-    string ServiceName { get; set; }
-}
+// IServiceDefinition is declared once, in 030 ServiceProvider/IServiceDefinition.cs.
 
 public static class ContentProvider
 {

@@ -1,6 +1,6 @@
 using _Absorber.Core.Network;
 using _Absorber.Infrastructure.Managers.Network.Utility;
-using UnityNetcodePerformanceTools.NetcodeTypes;
+using static UnityNetcodePerformanceTools.NetcodeTypes;
 
 namespace _Absorber.Infrastructure.Managers.Network.MapLocatable
 {

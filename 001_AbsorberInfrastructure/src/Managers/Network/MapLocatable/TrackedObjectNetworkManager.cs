@@ -12,7 +12,6 @@ using JobIt.Runtime.Impl.JobScheduler;
 using Unity.Netcode;
 using UnityEngine;
 using ZLogger;
-using AbsLogAttribute = _Absorber.Core.Logging.Attributes.AbsLogAttribute;
 
 namespace _Absorber.Infrastructure.Managers.Network.MapLocatable
 {

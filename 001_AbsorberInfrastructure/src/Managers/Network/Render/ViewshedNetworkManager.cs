@@ -23,7 +23,7 @@ using UnityEngine.Scripting;
 namespace _Absorber.Infrastructure.Managers.Network.Render
 {
     #line hidden
-    [Absorber.Core.Logging.AbsLogAttribute("")]
+    [AbsLog("")]
     public class ViewshedNetworkManager : AbsorberNetworkSingleton<ViewshedNetworkManager>
     {
         [SerializeField] private NetworkObject viewshedPrefab;

@@ -21,7 +21,6 @@ using Microsoft.Extensions.Logging;
 using NetTopologySuite.Features;
 using NetTopologySuite.Geometries;
 using UnityEngine;
-using AbsLogAttribute = _Absorber.Core.Extensions.Logging.AbsLogAttribute;
 using Debug = UnityEngine.Debug;
 using JobScheduler = JobIt.Runtime.Impl.JobScheduler;
 using Location = _Absorber.Core.Maps.Locations.Location;

@@ -9,7 +9,6 @@ using _Absorber.Infrastructure.Managers.MapLocatables.Service;
 using Microsoft.Extensions.Logging;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using AbsLogAttribute = _Absorber.Core.Extensions.Logging.AbsLogAttribute;
 using Debug = UnityEngine.Debug;
 
 

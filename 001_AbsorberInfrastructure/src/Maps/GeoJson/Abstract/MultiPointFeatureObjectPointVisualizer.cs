@@ -3,7 +3,6 @@ using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.ObjectPool.Abstract;
 using Microsoft.Extensions.Logging;
 using UnityEngine;
-using AbsLogAttribute = _Absorber.Core.Extensions.Logging.AbsLogAttribute;
 using Debug = UnityEngine.Debug;
 
 namespace _Absorber.Infrastructure.Maps.GeoJson.Abstract

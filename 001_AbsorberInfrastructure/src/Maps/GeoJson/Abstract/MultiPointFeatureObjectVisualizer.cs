@@ -8,7 +8,6 @@ using Microsoft.Extensions.Logging;
 using NetTopologySuite.Features;
 using NetTopologySuite.Geometries;
 using UnityEngine;
-using AbsLogAttribute = _Absorber.Core.Extensions.Logging.AbsLogAttribute;
 using Debug = UnityEngine.Debug;
 
 namespace _Absorber.Infrastructure.Maps.GeoJson.Abstract

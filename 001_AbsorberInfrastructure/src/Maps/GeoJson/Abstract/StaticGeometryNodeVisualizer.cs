@@ -9,7 +9,6 @@ using Microsoft.Extensions.Logging;
 using Microsoft.Geospatial;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using AbsLogAttribute = _Absorber.Core.Extensions.Logging.AbsLogAttribute;
 using Debug = UnityEngine.Debug;
 
 namespace _Absorber.Infrastructure.Maps.GeoJson.Abstract

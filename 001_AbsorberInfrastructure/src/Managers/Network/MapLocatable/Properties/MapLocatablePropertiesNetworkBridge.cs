@@ -10,7 +10,6 @@ using Unity.Collections;
 using Unity.Netcode;
 using UnityEngine;
 using ZLogger;
-using AbsLogAttribute = _Absorber.Core.Logging.Attributes.AbsLogAttribute;
 
 namespace _Absorber.Infrastructure.Managers.Network.MapLocatable.Properties
 {

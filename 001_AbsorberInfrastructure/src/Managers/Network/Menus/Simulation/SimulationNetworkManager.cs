@@ -17,7 +17,7 @@ using UnityEngine.Scripting;
 namespace _Absorber.Infrastructure.Managers.Network.Menus.Simulation
 {
     #line hidden
-    [Absorber.Core.Logging.AbsLogAttribute("")]
+    [AbsLog("")]
     public class SimulationNetworkManager : AbsorberNetworkSingleton<SimulationNetworkManager>
     {
         [NonSerialized] private NetworkVariable<bool> _isPlaying = new NetworkVariable<bool>();

@@ -15,7 +15,6 @@ using _Absorber.Core.HttpClient.DnsClient;
 using _Absorber.Core.Utility.UriTemplate;
 using _Absorber.Infrastructure.Maps.GeoJson.Abstract;
 
-using AbsLogAttribute = _Absorber.Core.Extensions.Logging.AbsLogAttribute;
 using Cysharp.Threading.Tasks;
 using JetBrains.Annotations;
 using Microsoft.Extensions.Logging;

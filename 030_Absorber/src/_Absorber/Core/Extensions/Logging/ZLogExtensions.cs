@@ -1,5 +1,6 @@
 using System;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using UnityEngine;
 using System.Runtime.CompilerServices;
 using ZLogger;

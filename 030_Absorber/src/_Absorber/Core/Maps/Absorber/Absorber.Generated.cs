@@ -9,7 +9,6 @@ namespace _Absorber.Core.Maps.Absorber {
     #pragma warning disable 3016
 
     [System.CodeDom.Compiler.GeneratedCode("NJsonSchema", "9.10.13.0 (Newtonsoft.Json v9.0.0.0)")]
-    [global::MemoryPack.MemoryPackable(global::MemoryPack.GenerateType.Object)]
     public class Properties : global::MemoryPack.IMemoryPackable<Properties>, MemoryPack.IMemoryPackFormatterRegister
     {
         [global::Newtonsoft.Json.JsonProperty("maximum", Required = global::Newtonsoft.Json.Required.Always)]
@@ -57,7 +56,7 @@ namespace _Absorber.Core.Maps.Absorber {
 
         /// <summary>Serializes Maximum -> 0, Minimum -> 1, Extensions -> 2</summary>
         [global::MemoryPack.Internal.Preserve]
-        public static void Serialize(scoped ref global::MemoryPack.MemoryPackWriter writer, scoped ref Properties? value)
+        public static void Serialize<TBufferWriter>(ref global::MemoryPack.MemoryPackWriter<TBufferWriter> writer, scoped ref Properties? value) where TBufferWriter : System.Buffers.IBufferWriter<byte>
         {
             if (value == null)
             {
@@ -134,7 +133,7 @@ namespace _Absorber.Core.Maps.Absorber {
         sealed class PropertiesFormatter : global::MemoryPack.MemoryPackFormatter<Properties>
         {
             [global::MemoryPack.Internal.Preserve]
-            public override void Serialize(ref global::MemoryPack.MemoryPackWriter writer, scoped ref Properties? value)
+            public override void Serialize<TBufferWriter>(ref global::MemoryPack.MemoryPackWriter<TBufferWriter> writer, scoped ref Properties? value)
                 => Properties.Serialize(ref writer, ref value);
         
             [global::MemoryPack.Internal.Preserve]
@@ -144,7 +143,6 @@ namespace _Absorber.Core.Maps.Absorber {
     }
 
     [System.CodeDom.Compiler.GeneratedCode("NJsonSchema", "9.10.13.0 (Newtonsoft.Json v9.0.0.0)")]
-    [global::MemoryPack.MemoryPackable(global::MemoryPack.GenerateType.Object)]
     public class BoundingVolume : global::MemoryPack.IMemoryPackable<BoundingVolume>, MemoryPack.IMemoryPackFormatterRegister
     {
         [global::Newtonsoft.Json.JsonProperty("box", Required = global::Newtonsoft.Json.Required.DisallowNull, NullValueHandling = global::Newtonsoft.Json.NullValueHandling.Ignore)]
@@ -251,7 +249,7 @@ namespace _Absorber.Core.Maps.Absorber {
 
         /// <summary>SerializesBox -> 0, Region -> 1, Sphere -> 2, Extensions -> 3</summary>
         [global::MemoryPack.Internal.Preserve]
-        public static void Serialize(scoped ref global::MemoryPack.MemoryPackWriter writer, scoped ref BoundingVolume? value)
+        public static void Serialize<TBufferWriter>(ref global::MemoryPack.MemoryPackWriter<TBufferWriter> writer, scoped ref BoundingVolume? value) where TBufferWriter : System.Buffers.IBufferWriter<byte>
         {
             if (value == null)
             {
@@ -341,7 +339,7 @@ namespace _Absorber.Core.Maps.Absorber {
         sealed class BoundingVolumeFormatter : global::MemoryPack.MemoryPackFormatter<BoundingVolume>
         {
             [global::MemoryPack.Internal.Preserve]
-            public override void Serialize(ref global::MemoryPack.MemoryPackWriter writer, scoped ref BoundingVolume? value)
+            public override void Serialize<TBufferWriter>(ref global::MemoryPack.MemoryPackWriter<TBufferWriter> writer, scoped ref BoundingVolume? value)
                 => BoundingVolume.Serialize(ref writer, ref value);
         
             [global::MemoryPack.Internal.Preserve]
@@ -351,7 +349,6 @@ namespace _Absorber.Core.Maps.Absorber {
     }
 
     [System.CodeDom.Compiler.GeneratedCode("NJsonSchema", "9.10.13.0 (Newtonsoft.Json v9.0.0.0)")]
-    [global::MemoryPack.MemoryPackable(global::MemoryPack.GenerateType.Object)]
     public class TileContent : global::MemoryPack.IMemoryPackable<TileContent>, MemoryPack.IMemoryPackFormatterRegister
     {
         [global::Newtonsoft.Json.JsonProperty("boundingVolume", Required = global::Newtonsoft.Json.Required.DisallowNull, NullValueHandling = global::Newtonsoft.Json.NullValueHandling.Ignore)]
@@ -406,7 +403,7 @@ namespace _Absorber.Core.Maps.Absorber {
 
         /// <summary>Serializes BoundingVolume -> 0, Uri -> 1, Url -> 2, Extensions -> 3</summary>
         [global::MemoryPack.Internal.Preserve]
-        public static void Serialize(scoped ref global::MemoryPack.MemoryPackWriter writer, scoped ref TileContent? value)
+        public static void Serialize<TBufferWriter>(ref global::MemoryPack.MemoryPackWriter<TBufferWriter> writer, scoped ref TileContent? value) where TBufferWriter : System.Buffers.IBufferWriter<byte>
         {
             if (value == null)
             {
@@ -496,7 +493,7 @@ namespace _Absorber.Core.Maps.Absorber {
         sealed class TileContentFormatter : global::MemoryPack.MemoryPackFormatter<TileContent>
         {
             [global::MemoryPack.Internal.Preserve]
-            public override void Serialize(ref global::MemoryPack.MemoryPackWriter writer, scoped ref TileContent? value)
+            public override void Serialize<TBufferWriter>(ref global::MemoryPack.MemoryPackWriter<TBufferWriter> writer, scoped ref TileContent? value)
                 => TileContent.Serialize(ref writer, ref value);
         
             [global::MemoryPack.Internal.Preserve]

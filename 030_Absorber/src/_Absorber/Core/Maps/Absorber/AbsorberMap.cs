@@ -3,7 +3,6 @@ using System.Threading;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Maps.Locations;
 using _Absorber.Core.Maps.Pins.Abstract;
-using _Absorber.Core.Models;
 using _Absorber.Core.Services.Abstract;
 using _Absorber.Core.Services.Definition;
 using Cysharp.Threading.Tasks;

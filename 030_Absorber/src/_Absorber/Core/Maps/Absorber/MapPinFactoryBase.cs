@@ -2,6 +2,7 @@ using System;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Maps.Pins.Abstract;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using UnityEngine;
 
 namespace _Absorber.Core.Maps.Absorber

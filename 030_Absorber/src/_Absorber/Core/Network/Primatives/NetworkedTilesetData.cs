@@ -1,5 +1,4 @@
 using System;
-using _Absorber.Core.Database;
 using _Absorber.Core.Utility.MathUtils;
 using Microsoft.Geospatial;
 using Unity.Collections;

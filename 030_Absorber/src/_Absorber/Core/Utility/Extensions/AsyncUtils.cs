@@ -1,6 +1,5 @@
 using System;
 using System.Threading;
-using _Absorber.Core.Extensions.Attributes;
 using _Absorber.Core.Extensions.Logging;
 using Cysharp.Threading.Tasks;
 using Microsoft.Extensions.Logging;

@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
-using _Absorber.Core.Extensions.Attributes;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Settings.Raw;
 using Microsoft.Extensions.Logging;

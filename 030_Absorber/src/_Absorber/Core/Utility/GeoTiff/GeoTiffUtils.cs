@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using BitMiracle.LibTiff.Classic;
-using _Absorber.Core.Extensions.Attributes;
 using _Absorber.Core.Extensions.Logging;
 using Microsoft.Extensions.Logging;
 using UnityEngine;

@@ -8,6 +8,7 @@ using _Absorber.Core.Network.Primatives;
 using CoordinateSharp;
 using GeographicLib;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Microsoft.Geospatial;
 using Unity.Mathematics;
 using UnityEngine;

@@ -2,9 +2,9 @@
 
 using System;
 using System.Net.NetworkInformation;
-using _Absorber.Core.Attributes;
 using _Absorber.Core.Extensions.Logging;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using UnityEngine;
 using ZLogger;
 

@@ -1,6 +1,6 @@
 using Microsoft.Geospatial;
 using Microsoft.Extensions.Logging;
-using _Absorber.Core.Attributes;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using _Absorber.Core.Extensions.Logging;
 using UnityEngine;
 using System;

@@ -20,7 +20,7 @@ using Unity.Netcode;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.Serialization;
-using UnityNetcodePerformanceTools.NetcodeTypes;
+using static UnityNetcodePerformanceTools.NetcodeTypes;
 
 namespace _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.HomePin
 {

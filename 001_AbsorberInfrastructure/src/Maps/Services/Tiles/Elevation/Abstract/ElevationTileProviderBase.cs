@@ -13,7 +13,6 @@ using Cysharp.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using ZLinq;
 using ZLogger;
-using AbsLogAttribute = Absorber.Core.Utility.LogUtil.AbsLogAttribute;
 using Object = UnityEngine.Object;
 using UnityEngine.Networking;
 

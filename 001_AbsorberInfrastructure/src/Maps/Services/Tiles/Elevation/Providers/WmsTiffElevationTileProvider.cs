@@ -18,7 +18,6 @@ using Microsoft.Extensions.Logging;
 using Microsoft.Geospatial;
 using UnityEngine.Networking;
 using ZLogger;
-using AbsLogAttribute = Absorber.Core.Utility.LogUtil.AbsLogAttribute;
 
 namespace _Absorber.Infrastructure.Maps.Services.Tiles.Elevation.Providers
 {

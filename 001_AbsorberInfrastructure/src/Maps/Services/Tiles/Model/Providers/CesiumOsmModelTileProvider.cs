@@ -20,7 +20,7 @@ using UnityEngine;
 
 namespace _Absorber.Infrastructure.Maps.Services.Tiles.Model.Providers
 {
-    [Absorber.Settings.AbsLog()]
+    [AbsLog()]
     public class CesiumOsmModelTileProvider : IModelTileProvider
     {
         /// <summary>

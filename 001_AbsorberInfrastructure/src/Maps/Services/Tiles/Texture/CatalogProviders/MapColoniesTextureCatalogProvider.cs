@@ -26,7 +26,7 @@ using UnityEngine.Networking;
 
 namespace _Absorber.Infrastructure.Maps.Services.Tiles.Texture.CatalogProviders
 {
-    [Absorber.Settings.AbsLog()]
+    [AbsLog()]
     public class MapColoniesTextureCatalogProvider : ITextureCatalogProvider
     {
         private readonly TextureLayerCatalogDefinition _definition;

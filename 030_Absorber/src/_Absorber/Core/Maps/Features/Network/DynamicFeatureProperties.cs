@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 using System.Text;
 using Unity.Netcode;
 using _Absorber.Core.Utility;
-using UnityNetcodePerformanceTools.NetcodeTypes;
+using static UnityNetcodePerformanceTools.NetcodeTypes;
 
 namespace _Absorber.Core.Maps.Features.Network
 {

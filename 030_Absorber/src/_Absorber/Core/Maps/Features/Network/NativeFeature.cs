@@ -4,10 +4,7 @@ using Microsoft.Maps.Unity;
 using Unity.Collections;
 using Unity.Netcode;
 using Utf8StringInterpolation;
-using _Absorber.Core.Maps.Features.Serializers;
-using _Absorber.Core.Pooled;
 using _Absorber.Core.Utility;
-using _Absorber.Core.Pooling;
 
 namespace _Absorber.Core.Maps.Features.Network
 {

@@ -4,51 +4,8 @@ using Cysharp.Threading.Tasks;
 
 namespace _Absorber.Core.Maps.Features.Sequence
 {
-    /// <summary>
-    /// Sequence controllers are used to take a sequence of image metadata and move the application forwards and
-    /// backwards through the sequence, changing the current and next image metadata as it goes.
-    /// The first image in the sequence is the <b>needed first image</b>, and the rest of the sequence should be pre-loaded
-    /// by relying on the the current image getting updated to the next one, and then pre-fetching the next image again.
-    /// </summary>
-    public interface ISequenceController
-    {
-        public bool IsAtStartOfSequence { get; }
-        public bool IsAtEndOfSequence { get; }
+    // ISequenceController and ISequenceController<T> are declared in ISequenceController.cs.
 
-        public UniTask LoadSequence(string imageId, string sequenceId, CancellationToken token = default);
-
-        public UniTask<string> GetCurrentImageUrl(CancellationToken token = default);
-        public UniTask<string> GetNextImageUrl(CancellationToken token = default);
-        public UniTask<string> GetPreviousImageUrl(CancellationToken token = default);
-
-        public Location GetCurrentImageLocation();
-        public float GetCurrentImageAzimuth();
-    }
-    
-    public interface ISequenceController<T> : ISequenceController
-    {
-        public T? CurrentImageMetadata { get; }
-        public T? NextImageMetadata { get; }
-        
-        public T? PreviousImageMetadata { get; }
-        
-        public int CurrentSequencePosition { get; }
-
-        /// <summary>
-        /// Hides the string-based overload; implementers supply both, one from metadata and one
-        /// from ids.
-        /// </summary>
-        new public UniTask LoadSequence(T imageMetadata, CancellationToken token = default);
-        
-        public UniTask<T?> GetNextMetadataInSequence(T imageMetadata, CancellationToken token = default);
-
-        public UniTask<T?> GetPreviousMetadataInSequence(T imageMetadata, CancellationToken token = default);
-
-        public UniTask MoveToNextImage(CancellationToken token = default);
-        
-        public UniTask MoveToPreviousImage(CancellationToken token = default);
-    }
-    
     public abstract class SequenceControllerBase<T> : ISequenceController<T>
     {
         public virtual T? CurrentImageMetadata { get; protected set; }

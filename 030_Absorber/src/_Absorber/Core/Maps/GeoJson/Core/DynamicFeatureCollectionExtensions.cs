@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using _Absorber.Core.Attributes;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Maps.Features.Network;
 using _Absorber.Core.Network.Primatives;
@@ -45,7 +44,7 @@ namespace _Absorber.Core.Maps.GeoJson.Core {
         private const int MaxSimplifierIterations = 1;
         private const double SimplifierDecimationFactor = 2;
         
-        private static readonly System.Lazy<Random> Random = new (() => new Random());
+        private static readonly System.Lazy<System.Random> Random = new (() => new System.Random());
         
         public static async UniTask<string> ToGeoJsonString(
             this System.Collections.Generic.IEnumerable<DynamicFeature> collection,

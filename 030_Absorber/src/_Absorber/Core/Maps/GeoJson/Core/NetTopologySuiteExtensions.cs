@@ -16,6 +16,7 @@ using Newtonsoft.Json;
 using UnityEngine;
 using ZLogger;
 using ILogger = Microsoft.Extensions.Logging.ILogger;
+using Location = _Absorber.Core.Maps.Locations.Location;
 
 namespace _Absorber.Core.Maps.GeoJson.Core
 {

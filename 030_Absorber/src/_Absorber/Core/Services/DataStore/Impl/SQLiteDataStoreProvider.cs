@@ -13,6 +13,7 @@ using _Absorber.Core.Services.Definition;
 using _Absorber.Settings.Raw;
 using Cysharp.Threading.Tasks;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using SQLite;
 using SQLitePCL;
 using UnityEngine;

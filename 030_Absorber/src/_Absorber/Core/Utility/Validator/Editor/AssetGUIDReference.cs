@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
-using _Absorber.Core.Attributes;
 using _Absorber.Core.Extensions.Logging;
 using Cysharp.Threading.Tasks;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using UnityEngine;
 
 namespace _Absorber.Core.Utility.Validator.Editor
