@@ -9,7 +9,7 @@ namespace _Absorber.App.Components.Utility
     /// Unity ILogger that appends every message with a timestamp to a file and forwards it to
     /// Unity's default logger.
     /// </summary>
-    public class DebugTimeStamps : UnityEngine.ILogger
+    public class DebugTimeStamps : ILogger
     {
         public static DebugTimeStamps Logger { get; } = new();
         
