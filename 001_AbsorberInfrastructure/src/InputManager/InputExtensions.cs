@@ -4,6 +4,7 @@ using _Absorber.Core.Services.Camera;
 using _Absorber.Core.Singleton;
 using _Absorber.Core.Extensions.Logging;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using System;
 using ZLogger;
 

@@ -13,6 +13,7 @@ using System.Globalization;
 using _Absorber.Core.Extensions.Logging;
 using Cysharp.Threading.Tasks;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using UnityEngine;
 using ZLinq;
 

@@ -4,6 +4,7 @@ using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Singleton;
 using _Absorber.Infrastructure.UI.ContextMenu;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using UnityEngine;
 
 namespace _Absorber.Infrastructure.Utility

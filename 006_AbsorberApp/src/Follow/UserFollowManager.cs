@@ -6,6 +6,7 @@ using _Absorber.Core.User;
 using Cysharp.Threading.Tasks;
 using Doozy.Runtime.Signals;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -2,6 +2,7 @@ using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Network.Utils;
 using _Absorber.Core.Singleton;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using System;
 using UnityEngine;
 

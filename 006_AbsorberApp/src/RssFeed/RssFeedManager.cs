@@ -14,6 +14,7 @@ using _Absorber.Infrastructure.Popup;
 using _Absorber.Infrastructure.Scene.Lazy;
 using Cysharp.Threading.Tasks;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using UnityEngine;
 
 namespace _Absorber.App.RssFeed

@@ -6,6 +6,7 @@ using _Absorber.App.Utility.Animations;
 using _Absorber.Infrastructure.Animations;
 using Cysharp.Threading.Tasks;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using UnityEngine;
 
 namespace _Absorber.App.Utility

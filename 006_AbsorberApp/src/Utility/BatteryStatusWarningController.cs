@@ -12,6 +12,7 @@ using _Absorber.Infrastructure.Managers.Network;
 using _Absorber.Infrastructure.Popup;
 using Cysharp.Threading.Tasks;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Unity.Netcode;
 using UnityEngine;
 using ZLogger;

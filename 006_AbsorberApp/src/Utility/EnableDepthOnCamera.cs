@@ -2,6 +2,7 @@ using System;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Log.Attachments;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using UnityEngine;
 
 namespace _Absorber.App.Utility

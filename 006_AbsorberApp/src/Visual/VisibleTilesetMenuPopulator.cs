@@ -11,6 +11,7 @@ using _Absorber.Core.Singleton;
 using _Absorber.Infrastructure.Managers.Map;
 using Cysharp.Threading.Tasks;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using TMPro;
 using Unity.Collections;
 using Unity.Netcode;

@@ -5,6 +5,7 @@ using Cysharp.Threading.Tasks;
 using _Absorber.Core.Services.Camera;
 using _Absorber.Infrastructure.Managers.Scenes;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using UnityEngine;
 using UnityEngine.Serialization;
 using ZLogger;

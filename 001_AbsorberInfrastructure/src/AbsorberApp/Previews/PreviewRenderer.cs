@@ -1,6 +1,7 @@
 using Absorber.Core.Attributes;
 using _Absorber.Core.Extensions.Logging;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using System;
 using JetBrains.Annotations;
 using UnityEngine;

@@ -7,6 +7,7 @@ using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Managers.Absorber;
 using Cysharp.Threading.Tasks;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using UnityEngine;
 using ZLogger;
 

@@ -8,6 +8,7 @@ using _Absorber.Core.Testing;
 using Cysharp.Threading.Tasks;
 using Doozy.Runtime.Signals;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Plugins.Doozy.Runtime.SignalUtility;
 using UnityEngine;
 using UnityEngine.Experimental.Rendering;

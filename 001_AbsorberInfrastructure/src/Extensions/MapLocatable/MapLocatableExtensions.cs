@@ -2,6 +2,7 @@ using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Maps.Locatable;
 using _Absorber.Infrastructure.Managers.MapLocatables.Locatable;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using System;
 using UnityEngine;
 

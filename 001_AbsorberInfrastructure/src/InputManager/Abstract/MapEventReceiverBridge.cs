@@ -1,6 +1,7 @@
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Maps.Absorber;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using System;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -10,6 +10,7 @@ using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Services.Camera;
 using _Absorber.Core.Singleton;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 
 namespace _Absorber.Infrastructure.Jobs.LateUpdateJobs
 {

@@ -7,6 +7,7 @@ using _Absorber.Infrastructure.Managers.MapLocatables.Service;
 using _Absorber.Infrastructure.Managers.MapLocatables.Strategy.Abstract;
 using JobIt.Runtime.Abstract;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Unity.Burst;
 using Unity.Collections;
 using Unity.Jobs;

@@ -13,6 +13,7 @@ using _Absorber.Infrastructure.Maps.ActiveMap;
 using _Absorber.Infrastructure.Maps.Extensions;
 using _Absorber.Core.Extensions.Logging;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 
 namespace _Absorber.Infrastructure.Jobs.LateUpdateJobs
 {

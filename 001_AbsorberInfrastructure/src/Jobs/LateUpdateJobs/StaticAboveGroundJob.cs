@@ -12,6 +12,7 @@ using _Absorber.Infrastructure.Maps.ActiveMap;
 using _Absorber.Core.Maps.Jobs;
 using _Absorber.Core.Extensions.Logging;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using System;
 
 namespace _Absorber.Infrastructure.Jobs.LateUpdateJobs

@@ -7,6 +7,7 @@ using _Absorber.Settings.Templates;
 using Cysharp.Threading.Tasks;
 using Doozy.Runtime.Signals;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Sirenix.OdinInspector;
 using Sirenix.Serialization;
 using Unity.Multiplayer;

@@ -10,6 +10,7 @@ using _Absorber.Core.Network;
 using _Absorber.Core.Network.Primatives;
 using _Absorber.Core.Utility.MathUtils;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using UnityEngine.Serialization;
 using _Absorber.Core.Managers.Scene;
 using Cysharp.Threading.Tasks;

@@ -13,6 +13,7 @@ using _Absorber.Infrastructure.Utility.Platform;
 using _Absorber.Settings.Raw;
 using _Absorber.Settings.Templates;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.Localization.Settings;

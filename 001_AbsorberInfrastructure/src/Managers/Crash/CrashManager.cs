@@ -8,6 +8,7 @@ using _Absorber.Settings.Raw;
 using _Absorber.Infrastructure.Managers.Network;
 using Cysharp.Threading.Tasks;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Unity.Netcode;
 using UnityEngine;
 using ZLogger;

@@ -16,6 +16,7 @@ using _Absorber.Infrastructure.Services.Provider;
 using Cysharp.Threading.Tasks;
 using Doozy.Runtime.Signals;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Unity.Collections;
 using Unity.Netcode;
 using UnityEngine;

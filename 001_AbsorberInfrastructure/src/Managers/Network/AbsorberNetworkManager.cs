@@ -14,6 +14,7 @@ using _Absorber.Settings.Network;
 using _Absorber.Settings.Templates;
 using Cysharp.Threading.Tasks;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -13,6 +13,7 @@ using _Absorber.Infrastructure.Managers.MapLocatables.Service;
 using _Absorber.Infrastructure.Managers.SaveAndLoad;
 using Cysharp.Threading.Tasks;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Unity.Mathematics;
 using Unity.Netcode;
 using UnityEngine;

@@ -19,6 +19,7 @@ using _Absorber.Infrastructure.Managers.Network.MapLocatable;
 using _Absorber.Infrastructure.Managers.Network.Render;
 using Cysharp.Threading.Tasks;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using UnityEngine;
 
 namespace _Absorber.Infrastructure.MapLocatables.LocatableCamera

@@ -12,6 +12,7 @@ using _Absorber.Infrastructure.Managers.Network.Maps;
 using _Absorber.Infrastructure.Managers.Network.Utility;
 using Cysharp.Threading.Tasks;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Unity.Mathematics;
 using UnityEngine;
 using UnityEngine.EventSystems;

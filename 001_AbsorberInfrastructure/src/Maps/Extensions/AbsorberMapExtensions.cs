@@ -7,6 +7,7 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using Cysharp.Threading.Tasks;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using ZLogger;
 using _Absorber.Core;
 using _Absorber.Core.Singleton;

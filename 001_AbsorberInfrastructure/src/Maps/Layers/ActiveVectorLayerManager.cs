@@ -9,6 +9,7 @@ using _Absorber.Infrastructure.Maps.Services;
 using _Absorber.Infrastructure.Maps.Services.Tiles.Layers.Abstract;
 using _Absorber.Infrastructure.Managers.Network.Maps.Layers;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Unity.Netcode;
 using UnityEngine;
 

@@ -19,6 +19,7 @@ using _Absorber.Infrastructure.Managers.MapLocatables.Tooltip.Display;
 using _Absorber.Infrastructure.Managers.MapLocatables.Tooltip.Factory;
 using Assets._Absorber.Infrastructure.Maps.Layers;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Placeholder.App.Common.Utils.ObjectPool;
 using Sirenix.OdinInspector;
 using Sirenix.Serialization;

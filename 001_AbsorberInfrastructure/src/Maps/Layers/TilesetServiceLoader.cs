@@ -16,6 +16,7 @@ using Absorber.Settings;
 using Cysharp.Threading.Tasks;
 using Cysharp.Threading.Tasks.Linq;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Microsoft.Geospatial;
 using UnityEngine;
 using ZLinq;

@@ -7,6 +7,7 @@ using _Absorber.Core.Services.Logging;
 using _Absorber.Settings.Raw;
 using Cysharp.Threading.Tasks;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Microsoft.Geospatial;
 using UnityEngine;
 

@@ -11,6 +11,7 @@ using _Absorber.Infrastructure.Managers.MapLocatables.Locatable;
 using Cysharp.Threading.Tasks;
 using JetBrains.Annotations;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using UnityEngine;
 using ZLogger;
 using EventType = _Absorber.Core.Events.EventType;

@@ -12,6 +12,7 @@ using Cysharp.Threading.Tasks;
 using JetBrains.Annotations;
 using JobIt.Runtime.Impl.JobScheduler;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Unity.Netcode;
 using UnityEngine;
 

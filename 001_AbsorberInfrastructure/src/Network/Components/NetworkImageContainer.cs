@@ -8,6 +8,7 @@ using _Absorber.Core.Utils;
 using _Absorber.Infrastructure.Network;
 using Cysharp.Threading.Tasks;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using TMPro;
 using Unity.Collections;
 using Unity.Netcode;

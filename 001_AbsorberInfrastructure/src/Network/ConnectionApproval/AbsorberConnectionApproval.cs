@@ -4,6 +4,7 @@ using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Singleton;
 using _Absorber.Infrastructure.Managers.ApplicationSettings;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Sirenix.OdinInspector;
 using Unity.Netcode;
 using UnityEngine;

@@ -5,6 +5,7 @@ using _Absorber.Core.Singleton;
 using _Absorber.Infrastructure.Managers.ApplicationSettings;
 using Cysharp.Threading.Tasks;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Unity.Netcode;
 using Unity.Netcode.Transports.UTP;
 using UnityEngine;

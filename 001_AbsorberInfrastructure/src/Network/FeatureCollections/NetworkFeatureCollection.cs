@@ -13,6 +13,7 @@ using _Absorber.Infrastructure.Maps.GeoJson.DynamicFeatures;
 using _Absorber.Infrastructure.Network.FeatureCollections.NetworkFeatureCoordination;
 using Cysharp.Threading.Tasks;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Unity.Collections;
 using Unity.Netcode;
 using UnityEngine;

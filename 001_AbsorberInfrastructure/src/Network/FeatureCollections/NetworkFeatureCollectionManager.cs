@@ -15,6 +15,7 @@ using _Absorber.Infrastructure.Network.FeatureCollections.Utils;
 using _Absorber.Infrastructure.Services.Provider;
 using Cysharp.Threading.Tasks;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Unity.Netcode;
 using UnityEngine;
 

@@ -2,6 +2,7 @@ using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Input.Abstract;
 using _Absorber.Infrastructure.Visual;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

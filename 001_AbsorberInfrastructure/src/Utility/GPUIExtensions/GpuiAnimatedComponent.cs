@@ -4,6 +4,7 @@ using _Absorber.Infrastructure.Managers.MapLocatables.Factory.Abstract;
 using Cysharp.Threading.Tasks;
 using GPUInstancer;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Unity.Mathematics;
 using Unity.Netcode;
 using UnityEngine;

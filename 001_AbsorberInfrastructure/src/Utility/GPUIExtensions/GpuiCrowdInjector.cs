@@ -11,6 +11,7 @@ using Cysharp.Threading.Tasks;
 using GPUInstancer;
 using JetBrains.Annotations;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Newtonsoft.Json;
 using Sirenix.OdinInspector;
 using Unity.Burst;

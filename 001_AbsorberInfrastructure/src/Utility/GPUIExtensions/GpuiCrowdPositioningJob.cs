@@ -4,6 +4,7 @@ using _Absorber.Infrastructure.Visual;
 using GPUInstancer;
 using JobIt.Runtime.Abstract;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Unity.Burst;
 using Unity.Collections;
 using Unity.Jobs;

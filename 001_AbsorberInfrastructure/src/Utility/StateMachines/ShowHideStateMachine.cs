@@ -1,6 +1,7 @@
 #nullable enable
 
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using System;
 using System.Threading;
 using _Absorber.Core.Extensions.Logging;

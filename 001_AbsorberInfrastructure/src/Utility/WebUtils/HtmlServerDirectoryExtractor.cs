@@ -5,6 +5,7 @@ using System.Text.RegularExpressions;
 using _Absorber.Core.Extensions.Logging;
 using HtmlAgilityPack;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using UnityEngine;
 using JetBrains.Annotations;
 using ZLogger;

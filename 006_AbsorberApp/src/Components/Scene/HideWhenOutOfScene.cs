@@ -13,6 +13,7 @@ using _Absorber.Infrastructure.Managers.ViewerState;
 using _Absorber.Infrastructure.Maps.Region.Component;
 using Cysharp.Threading.Tasks;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Microsoft.MixedReality.Toolkit;
 using Unity.Netcode;
 using UnityEngine;

@@ -21,6 +21,7 @@ using _Absorber.Infrastructure.Utility.StateMachines;
 using Cysharp.Threading.Tasks;
 using JetBrains.Annotations;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Unity.Collections;
 using UnityEngine;
 using ZLog = _Absorber.Core.Extensions.Logging.ZLog;

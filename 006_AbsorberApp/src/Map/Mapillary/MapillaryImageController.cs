@@ -4,6 +4,7 @@ using _Absorber.Core.ObjectPool.Abstract;
 using _Absorber.Infrastructure.Maps.GeoJson.Impl;
 using Cysharp.Threading.Tasks;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Sirenix.OdinInspector;
 using UnityEngine;
 using ZLog = _Absorber.Core.Extensions.Logging.ZLog;

@@ -13,6 +13,7 @@ using _Absorber.Infrastructure.Managers.MapLocatables.Match;
 using _Absorber.App.Markers.Utility;
 using JobIt.Runtime.Impl.JobScheduler;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using TMPro;
 using UnityEngine;
 using _Absorber.Core.Network.MapLocatable;

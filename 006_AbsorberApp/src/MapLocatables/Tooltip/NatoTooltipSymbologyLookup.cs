@@ -6,6 +6,7 @@ using _Absorber.Core.Services.Logging.Attributes;
 using _Absorber.Core.Services.Logging.Utility;
 using _Absorber.Core.Services.NatoSymbology;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Sirenix.OdinInspector;
 using Sirenix.Serialization;
 using UnityEngine;

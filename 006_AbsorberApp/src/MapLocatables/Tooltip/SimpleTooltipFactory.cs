@@ -9,6 +9,7 @@ using _Absorber.Core.Services.Logging.Utility;
 using _Absorber.Infrastructure.Managers.MapLocatables.Factory.Abstract;
 using _Absorber.Infrastructure.Managers.MapLocatables.Locatable;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Sirenix.Serialization;
 using UnityEngine;
 using UnityEngine.TextCore.Text;

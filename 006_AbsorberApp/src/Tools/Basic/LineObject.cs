@@ -1,6 +1,7 @@
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Infrastructure.Managers.Network.MapLocatable;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Microsoft.MixedReality.Toolkit.UI;
 using System;
 using System.Collections.Generic;

@@ -4,6 +4,7 @@ using System.Linq;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Infrastructure.Visual.Abstractions;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using UnityEngine;
 using ZLogger;
 

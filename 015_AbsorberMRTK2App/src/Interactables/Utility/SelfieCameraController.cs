@@ -7,6 +7,7 @@ using _Absorber.Infrastructure.Utility;
 using _Absorber.MRTK2App.Interactables.Impl;
 using Cysharp.Threading.Tasks;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Unity.Netcode;
 using UnityEngine;
 

@@ -21,6 +21,7 @@ using _Absorber.Infrastructure.Maps.ActiveMap;
 using _Absorber.MRTK2App.Interactables.Impl;
 using Cysharp.Threading.Tasks;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Microsoft.MixedReality.Toolkit.Input;
 using Microsoft.MixedReality.Toolkit.UI;
 using Unity.Netcode;

@@ -9,6 +9,7 @@ using _Absorber.Infrastructure.Maps.ActiveMap.Markers;
 using _Absorber.Infrastructure.Maps.MapSDK.MapController.Abstract;
 using _Absorber.MRTK2App.Interactables.Map.Zoom;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Microsoft.MixedReality.Toolkit;
 using Microsoft.MixedReality.Toolkit.Input;
 using Microsoft.MixedReality.Toolkit.Utilities;

@@ -6,6 +6,7 @@ using _Absorber.Core.Network.Primatives;
 using _Absorber.Infrastructure.Jobs.LateUpdateJobs;
 using JobIt.Runtime.Abstract;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Microsoft.Geospatial;
 using UnityEngine;
 

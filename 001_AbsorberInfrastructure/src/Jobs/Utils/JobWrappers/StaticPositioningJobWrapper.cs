@@ -7,6 +7,7 @@ using _Absorber.Core.Services.MapService.Data;
 using _Absorber.Infrastructure.Jobs.LateUpdateJobs;
 using JobIt.Runtime.Abstract;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Microsoft.Geospatial;
 using System;
 using UnityEngine;

@@ -5,6 +5,7 @@ using _Absorber.Core.Network.Primatives;
 using _Absorber.Core.Singleton;
 using _Absorber.Infrastructure.Managers.AlignmentAdjustment;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Unity.Netcode;
 using UnityEngine;
 

@@ -6,6 +6,7 @@ using _Absorber.Core.ObjectPool.Abstract;
 using _Absorber.Core.Maps.Locatable;
 using _Absorber.Infrastructure.Managers.MapLocatables.Locatable;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using UnityEngine;
 using UnityEngine.EventSystems;
 

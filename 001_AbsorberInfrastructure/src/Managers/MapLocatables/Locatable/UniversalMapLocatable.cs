@@ -19,6 +19,7 @@ using _Absorber.Infrastructure.Managers.Network.Render;
 using _Absorber.Infrastructure.Managers.Selection;
 using _Absorber.Infrastructure.UI.ContextMenu;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using UnityEngine;
 
 namespace _Absorber.Infrastructure.Managers.MapLocatables.Locatable

@@ -11,6 +11,7 @@ using _Absorber.Infrastructure.Managers.MapLocatables.Service;
 using Absorber.Protocol;
 using _Absorber.Settings.Templates;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using System;
 using System.Net;
 using Unity.Mathematics;

@@ -10,6 +10,7 @@ using _Absorber.Infrastructure.Managers.MapLocatables.Strategy.Abstract;
 using _Absorber.OsProto;
 using Cysharp.Threading.Tasks;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Microsoft.Geospatial;
 using UnityEngine;
 

@@ -10,6 +10,7 @@ using _Absorber.Infrastructure.Managers.Absorber;
 using _Absorber.Infrastructure.Managers.MapLocatables.Locatable;
 using _Absorber.Infrastructure.Managers.MapLocatables.Service;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using UnityEngine;
 
 namespace _Absorber.Infrastructure.Managers.Marker.Manager

@@ -3,6 +3,7 @@ using System.Threading;
 using _Absorber.Core.Extensions.Logging;
 using Cysharp.Threading.Tasks;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Unity.Netcode;
 using Unity.Netcode.Components;
 using UnityEngine;

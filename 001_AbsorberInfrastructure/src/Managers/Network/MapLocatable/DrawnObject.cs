@@ -18,6 +18,7 @@ using _Absorber.Infrastructure.Managers.Network.Tools;
 using Cysharp.Threading.Tasks;
 using Cysharp.Threading.Tasks.Linq;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Unity.Netcode;
 using UnityEngine;
 

@@ -6,6 +6,7 @@ using _Absorber.Core.Extensions.Logging;
 using Sirenix.OdinInspector;
 using _Absorber.Core.LogulatorEx;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using UnityEngine;
 using Unity.Netcode;
 using _Absorber.Core.Maps.Absorber;

@@ -6,6 +6,7 @@ using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Managers.Session;
 using _Absorber.Core.Network;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Sirenix.Utilities;
 using Unity.Collections;
 using Unity.Netcode;

@@ -5,6 +5,7 @@ using _Absorber.Core.Extensions.Logging;
 using _Absorber.Infrastructure.Managers.MapLocatables.Locatable;
 using Cysharp.Threading.Tasks;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Unity.Collections;
 using Unity.Netcode;
 using UnityEngine;

@@ -3,6 +3,7 @@ using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Network.Utils;
 using _Absorber.Infrastructure.Managers.ApplicationSettings;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Unity.Netcode;
 using UnityEngine;
 

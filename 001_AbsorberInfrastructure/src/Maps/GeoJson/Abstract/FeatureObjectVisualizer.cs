@@ -18,6 +18,7 @@ using _Absorber.Infrastructure.Maps.GeoJson.Core;
 using _Absorber.Infrastructure.Managers.MapLocatables.Service;
 using _Absorber.Infrastructure.Managers.Network.Render;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using NetTopologySuite.Features;
 using NetTopologySuite.Geometries;
 using UnityEngine;

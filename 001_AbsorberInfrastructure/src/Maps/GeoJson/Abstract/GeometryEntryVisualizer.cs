@@ -7,6 +7,7 @@ using _Absorber.Core.Singleton;
 using _Absorber.Core.Utility.Audio;
 using _Absorber.Infrastructure.Managers.MapLocatables.Service;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Debug = UnityEngine.Debug;

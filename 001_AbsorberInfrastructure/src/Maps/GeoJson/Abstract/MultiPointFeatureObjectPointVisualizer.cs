@@ -2,6 +2,7 @@ using System;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.ObjectPool.Abstract;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using UnityEngine;
 using Debug = UnityEngine.Debug;
 

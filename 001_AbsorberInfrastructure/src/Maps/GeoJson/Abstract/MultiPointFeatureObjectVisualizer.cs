@@ -5,6 +5,7 @@ using _Absorber.Core.ObjectPool;
 using _Absorber.Core.ObjectPool.Abstract;
 using _Absorber.Core.ObjectPool.BasicComponents;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using NetTopologySuite.Features;
 using NetTopologySuite.Geometries;
 using UnityEngine;

@@ -6,6 +6,7 @@ using _Absorber.Core.Network.Primatives;
 using _Absorber.Core.ObjectPool.Abstract;
 using _Absorber.Infrastructure.Jobs.Utils.JobWrappers;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Microsoft.Geospatial;
 using UnityEngine;
 using UnityEngine.EventSystems;

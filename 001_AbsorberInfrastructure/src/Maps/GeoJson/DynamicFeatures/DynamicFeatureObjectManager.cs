@@ -6,6 +6,7 @@ using _Absorber.Core.Managers.Absorber;
 using _Absorber.Core.Managers.Session;
 using _Absorber.Infrastructure.Network.FeatureCollections;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using UnityEngine;
 using UnityEngine.Serialization;
 using ZLinq;

@@ -9,6 +9,7 @@ using _Absorber.Infrastructure.Maps.GeoJson.DynamicFeatures.Visualizers;
 using _Absorber.Infrastructure.Network.FeatureCollections;
 using _Absorber.Infrastructure.UI.ContextMenu;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using UnityEngine.EventSystems;
 using UnityEngine.Serialization;
 

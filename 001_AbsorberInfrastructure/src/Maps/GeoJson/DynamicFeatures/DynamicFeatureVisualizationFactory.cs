@@ -2,6 +2,7 @@ using _Absorber.Core.ObjectPool;
 using _Absorber.Core.Singleton;
 using _Absorber.Core.Extensions.Logging;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using System;
 using _Absorber.Core.Maps.Features.Network;
 using UnityEngine;

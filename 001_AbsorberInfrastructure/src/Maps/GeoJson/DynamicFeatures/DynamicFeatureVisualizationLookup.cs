@@ -8,6 +8,7 @@ using _Absorber.Core.Singleton;
 using _Absorber.Infrastructure.Maps.GeoJson.DynamicFeatures.Visualizers;
 using JetBrains.Annotations;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Sirenix.Serialization;
 using UnityEngine;
 using ZLogger;

@@ -7,6 +7,7 @@ using _Absorber.Core.Singleton;
 using _Absorber.Infrastructure.Maps.GeoJson.DynamicFeatures.Visualizers;
 using JetBrains.Annotations;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using UnityEngine;
 using ZLogger;
 

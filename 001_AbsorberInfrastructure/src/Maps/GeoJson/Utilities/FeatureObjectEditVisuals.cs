@@ -8,6 +8,7 @@ using _Absorber.Core.Singleton;
 using _Absorber.Infrastructure.Maps.GeoJson.Abstract;
 using Absorber.Settings;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Sirenix.OdinInspector;
 using Sirenix.Serialization;
 using UnityEngine;

@@ -6,6 +6,7 @@ using Cysharp.Threading.Tasks;
 using Sirenix.Serialization;
 using _Absorber.Settings.Raw;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using UnityEngine;
 using UnityEngine.Networking;
 using ZLogger;

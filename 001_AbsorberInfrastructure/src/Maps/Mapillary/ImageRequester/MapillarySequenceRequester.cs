@@ -4,6 +4,7 @@ using System.Threading;
 using _Absorber.Core.Extensions.Logging;
 using Cysharp.Threading.Tasks;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.Networking;

@@ -3,6 +3,7 @@ using _Absorber.Core.Services.Abstract;
 using _Absorber.Core.Services.Definition;
 using Cysharp.Threading.Tasks;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using System;
 using System.Threading;
 using Unity.Netcode;

@@ -6,6 +6,7 @@ using _Absorber.Core.Services.Definition;
 using _Absorber.Infrastructure.Services.Provider;
 using Cysharp.Threading.Tasks;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using UnityEngine;
 
 namespace _Absorber.Infrastructure.Maps.Services.Abstract

@@ -11,6 +11,7 @@ using _Absorber.Infrastructure.Services;
 using _Absorber.Infrastructure.SqliteDB;
 using Cysharp.Threading.Tasks;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using UnityEngine;
 
 namespace _Absorber.Infrastructure.Maps.Services.Abstract

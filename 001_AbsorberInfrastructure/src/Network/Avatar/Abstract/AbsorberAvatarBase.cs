@@ -17,6 +17,7 @@ using _Absorber.Infrastructure.Network.Avatar.Impl;
 using _Absorber.Infrastructure.Visual;
 using Cysharp.Threading.Tasks;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Plugins.Doozy.Runtime.SignalUtility;
 using System;
 using System.Linq;

@@ -6,6 +6,7 @@ using _Absorber.Core.Network.Utils;
 using Cysharp.Threading.Tasks;
 using JetBrains.Annotations;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Sirenix.OdinInspector;
 using Unity.Netcode;
 using UnityEngine;

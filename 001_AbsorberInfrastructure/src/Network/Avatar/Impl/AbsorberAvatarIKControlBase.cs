@@ -5,6 +5,7 @@ using _Absorber.Core.Extensions.Logging;
 using _Absorber.Infrastructure.Network.Avatar.Abstract;
 using Cysharp.Threading.Tasks;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using UnityEngine;
 
 namespace _Absorber.Infrastructure.Network.Avatar.Impl

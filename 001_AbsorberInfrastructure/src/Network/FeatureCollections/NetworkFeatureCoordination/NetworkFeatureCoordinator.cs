@@ -2,6 +2,7 @@ using System;
 using _Absorber.Core.Extensions.Logging;
 using Cysharp.Threading.Tasks;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Unity.Netcode;
 using UnityEngine;
 

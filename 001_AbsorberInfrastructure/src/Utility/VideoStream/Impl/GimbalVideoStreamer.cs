@@ -19,6 +19,7 @@ using Plugins.Doozy.Runtime.SignalUtility;
 using Doozy.Runtime.Signals;
 using JobIt.Runtime.Impl.JobScheduler;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Unity.Collections;
 using Unity.Netcode;
 using UnityEngine;

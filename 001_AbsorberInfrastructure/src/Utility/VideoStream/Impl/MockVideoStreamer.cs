@@ -7,6 +7,7 @@ using _Absorber.Infrastructure.Managers.MapLocatables.Locatable;
 using _Absorber.Infrastructure.Managers.MapLocatables.Match;
 using _Absorber.Infrastructure.Utility.VideoStream.Abstract;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using UnityEngine;
 using UnityEngine.Events;
 

@@ -10,6 +10,7 @@ using _Absorber.Infrastructure.Utility.VideoStream.Abstract;
 using Cysharp.Threading.Tasks;
 using Doozy.Runtime.Signals;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Unity.Netcode;
 using UnityEngine;
 

@@ -15,6 +15,7 @@ using _Absorber.Infrastructure.Managers.MapLocatables.Locatable;
 using _Absorber.Infrastructure.Managers.MapLocatables.Service;
 using _Absorber.Infrastructure.Maps.ActiveMap;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using TMPro;
 using Unity.Collections;
 using UnityEngine;

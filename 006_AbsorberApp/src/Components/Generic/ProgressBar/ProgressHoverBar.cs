@@ -4,6 +4,7 @@ using _Absorber.Core.Extensions.Logging;
 using _Absorber.Infrastructure.Managers.MapLocatables.Match;
 using _Absorber.Infrastructure.Utility.StateMachines;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Unity.Collections;
 using UnityEngine;
 using UnityEngine.Events;

@@ -5,6 +5,7 @@ using _Absorber.Core.Network;
 using _Absorber.Infrastructure.Managers.Network.Render;
 using JetBrains.Annotations;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using UnityEngine;
 using ZLog = _Absorber.Core.Extensions.Logging.ZLog;
 

@@ -2,6 +2,7 @@ using System;
 using _Absorber.Core.Attributes;
 using _Absorber.Core.Maps.Pins.Abstract;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using UnityEngine;
 using ZLog = _Absorber.Core.Extensions.Logging.ZLog;
 

@@ -6,6 +6,7 @@ using _Absorber.Core.Maps.Pins.Abstract;
 using _Absorber.Core.ObjectPool;
 using JetBrains.Annotations;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Microsoft.Geospatial;
 using UnityEngine;
 using ZLog = _Absorber.Core.Extensions.Logging.ZLog;

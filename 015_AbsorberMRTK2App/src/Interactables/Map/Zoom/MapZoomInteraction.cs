@@ -15,6 +15,7 @@ using Microsoft.MixedReality.Toolkit.Utilities;
 using UnityEngine;
 using _Absorber.Core.Popup;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 
 namespace _Absorber.MRTK2App.Interactables.Map.Zoom
 {

@@ -8,6 +8,7 @@ using _Absorber.AppUI.Builder.Elements.Attribution;
 using Doozy.Runtime.Signals;
 using JetBrains.Annotations;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Plugins.Doozy.Runtime.SignalUtility;
 using Ulink.Runtime;
 using UnityEngine;

@@ -20,6 +20,7 @@ using Cysharp.Threading.Tasks;
 using Cysharp.Threading.Tasks.Linq;
 using Doozy.Runtime.Signals;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Plugins.Doozy.Runtime.SignalUtility;
 using UnityEngine;
 using UnityEngine.InputSystem;

@@ -11,6 +11,7 @@ using _Absorber.Infrastructure.Maps.Extensions;
 using _Absorber.Infrastructure.UI.ContextMenu;
 using Doozy.Runtime.Signals;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using UnityEngine;
 using UnityEngine.EventSystems;
 

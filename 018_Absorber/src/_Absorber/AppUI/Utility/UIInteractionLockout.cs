@@ -3,6 +3,7 @@ using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Singleton;
 using _Absorber.Infrastructure.InputManager.ActionMaps;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using UnityEngine;
 using UnityEngine.UIElements;
 

@@ -7,6 +7,7 @@ using Cysharp.Threading.Tasks;
 using Grpc.Core;
 using Launcher.Protocol;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using UnityEngine;
 using ZLogger;
 

@@ -7,6 +7,7 @@ using _Absorber.Infrastructure.Managers.MapLocatables.Factory.Blueprint;
 using Absorber.Protocol;
 using Cysharp.Threading.Tasks;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.ResourceManagement.AsyncOperations;

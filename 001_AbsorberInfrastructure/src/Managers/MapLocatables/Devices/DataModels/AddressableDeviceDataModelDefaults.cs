@@ -5,6 +5,7 @@ using _Absorber.Infrastructure.Devices.Converters;
 using _Absorber.Infrastructure.Managers.MapLocatables.Factory.Blueprint;
 using Absorber.Protocol;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Sirenix.OdinInspector;
 using Sirenix.Serialization;
 using UnityEngine;

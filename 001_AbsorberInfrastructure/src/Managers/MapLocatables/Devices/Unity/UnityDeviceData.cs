@@ -9,6 +9,7 @@ using _Absorber.OsProto;
 using Absorber.Protocol;
 using Google.Protobuf;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using UnityEngine;
 using ZLogger;
 

@@ -16,6 +16,7 @@ using _Absorber.Infrastructure.Managers.MapLocatables.Match;
 using _Absorber.Infrastructure.Managers.Network.Render;
 using Cysharp.Threading.Tasks;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using UnityEngine;
 using UnityEngine.Events;
 using ZLogger;

@@ -5,6 +5,7 @@ using _Absorber.Infrastructure.Managers.MapLocatables.Devices.Universal;
 using _Absorber.Infrastructure.Managers.MapLocatables.Factory.Blueprint;
 using _Absorber.Infrastructure.Managers.MapLocatables.Locatable;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using UnityEngine;
 using ZLogger;
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Absorber.Infrastructure.Utility.Extensions;
 using Cysharp.Threading.Tasks;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using NetcodePerformanceTools;
 using Sirenix.OdinInspector;
 using Sirenix.Serialization;

@@ -8,6 +8,7 @@ using _Absorber.Infrastructure.AbsorberApp.ToolBox;
 using _Absorber.Infrastructure.Managers.ApplicationSettings;
 using _Absorber.Infrastructure.UI.ContextMenu;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Sirenix.OdinInspector;
 using Sirenix.Serialization;
 using UnityEngine;

@@ -19,6 +19,7 @@ using _Absorber.Infrastructure.Managers.SaveAndLoad;
 using Absorber.Logger;
 using Cysharp.Threading.Tasks;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Unity.Netcode;
 using UnityEngine;
 using UnityEngine.SceneManagement;

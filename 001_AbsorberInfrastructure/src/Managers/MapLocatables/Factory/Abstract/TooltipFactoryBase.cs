@@ -4,6 +4,7 @@ using _Absorber.Core.ObjectPool.Abstract;
 using _Absorber.Core.Services.NatoSymbology;
 using Absorber.Logger;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using UnityEngine;
 
 namespace _Absorber.Infrastructure.Managers.MapLocatables.Factory.Abstract

@@ -5,6 +5,7 @@ using _Absorber.Core.Network.Primatives;
 using _Absorber.Core.Utility.MathUtils;
 using JetBrains.Annotations;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using UnityEngine;
 using ZLogger;
 

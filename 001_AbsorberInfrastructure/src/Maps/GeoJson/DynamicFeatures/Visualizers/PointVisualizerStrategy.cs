@@ -6,6 +6,7 @@ using _Absorber.Infrastructure.Jobs.Utils.JobWrappers;
 using Cysharp.Threading.Tasks;
 using JetBrains.Annotations;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using TMPro;
 using Unity.Collections;
 using UnityEngine;

@@ -11,6 +11,7 @@ using _Absorber.Infrastructure.Managers.Network.Maps.Layers;
 using _Absorber.Infrastructure.Maps.Services.Tiles.Layers.Abstract;
 using JetBrains.Annotations;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Sirenix.OdinInspector;
 using Unity.Netcode;
 using UnityEngine;

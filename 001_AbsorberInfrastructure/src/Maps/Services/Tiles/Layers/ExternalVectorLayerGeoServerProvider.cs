@@ -18,6 +18,7 @@ using _Absorber.Infrastructure.Maps.GeoJson.Abstract;
 using Cysharp.Threading.Tasks;
 using JetBrains.Annotations;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using UnityEngine;
 using NetTopologySuite.Features;
 using NetTopologySuite.IO;

@@ -11,6 +11,7 @@ using _Absorber.Core.Utility.UriTemplate;
 using _Absorber.Infrastructure.Maps.GeoJson.Manager;
 using Cysharp.Threading.Tasks;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using UnityEngine;
 using IServiceProvider = _Absorber.Core.Services.Definition.IServiceProvider;
 

@@ -2,6 +2,7 @@ using _Absorber.Core.Extensions.Logging;
 using Absorber.Infrastructure.Maps.OnlineMaps.Extern;
 using _Absorber.Infrastructure.Managers.Utility;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using System;
 using TMPro;
 using UnityEngine;

@@ -10,6 +10,7 @@ using _Absorber.Infrastructure.Managers.Network.Maps.Layers;
 using _Absorber.Infrastructure.Maps.Layers;
 using Cysharp.Threading.Tasks;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using UnityEngine;
 
 namespace _Absorber.App.Components.UI.Menu.Layers

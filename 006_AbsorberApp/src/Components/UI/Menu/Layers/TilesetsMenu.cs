@@ -15,6 +15,7 @@ using _Absorber.Infrastructure.Utility.ContentPopulator;
 using _Absorber.Infrastructure.Visual.Abstractions;
 using Cysharp.Threading.Tasks;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Unity.Netcode;
 using UnityEngine;
 using ZLinq;

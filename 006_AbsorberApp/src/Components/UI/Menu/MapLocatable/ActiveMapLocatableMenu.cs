@@ -24,6 +24,7 @@ using _Absorber.Infrastructure.Visual.Abstractions;
 using _Absorber.Infrastructure.Visual.List.Abstract;
 using Cysharp.Threading.Tasks;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using UnityEngine;
 
 namespace _Absorber.App.Components.UI.Menu.MapLocatable

@@ -6,6 +6,7 @@ using _Absorber.Core.Utility;
 using _Absorber.Infrastructure.Maps.ActiveMap;
 using _Absorber.Infrastructure.Managers.MapLocatables.Locatable;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using TMPro;
 using UnityEngine;
 

@@ -23,6 +23,7 @@ using _Absorber.Infrastructure.Visual.ContextMenu;
 using Crosstales.FB;
 using Cysharp.Threading.Tasks;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Microsoft.Maps.Unity;
 using Sirenix.OdinInspector;
 using UnityEngine;

@@ -9,6 +9,7 @@ using _Absorber.Core.Singleton;
 using _Absorber.Core.Utility.Editor.AttributeNamers;
 using _Absorber.Infrastructure.Managers.MapLocatables.Locatable;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using UnityEngine;
 
 namespace _Absorber.App.Components.UI.Menu.RenameMenu

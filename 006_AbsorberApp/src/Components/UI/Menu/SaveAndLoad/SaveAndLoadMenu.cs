@@ -17,6 +17,7 @@ using _Absorber.Infrastructure.Utility;
 using _Absorber.Infrastructure.Visual.Abstractions;
 using Cysharp.Threading.Tasks;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Sirenix.OdinInspector;
 using UnityEngine;
 

@@ -9,6 +9,7 @@ using _Absorber.Infrastructure.Managers.MapLocatables.Locatable;
 using _Absorber.Infrastructure.Network;
 using _Absorber.Infrastructure.Utility.ContentPopulator;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Microsoft.MixedReality.Toolkit.Utilities;
 using UnityEngine;
 using ZLogger;

@@ -4,6 +4,7 @@ using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Popup;
 using Doozy.Runtime.Signals;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Plugins.Doozy.Runtime.SignalUtility;
 using UnityEngine;
 using IPopupData = _Absorber.Core.Popup.Abstract.IPopupData;

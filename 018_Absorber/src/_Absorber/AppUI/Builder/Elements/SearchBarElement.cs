@@ -6,6 +6,7 @@ using _Absorber.AppUI.Builder.Elements.Locale;
 using _Absorber.AppUI.Utility.Element;
 using _Absorber.Core.Extensions.Logging;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Ulink.Runtime;
 using UnityEngine;
 using UnityEngine.Localization;

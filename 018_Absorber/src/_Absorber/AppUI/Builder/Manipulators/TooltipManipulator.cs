@@ -4,6 +4,7 @@ using _Absorber.AppUI.Builder.Elements.CompoundComponents;
 using _Absorber.AppUI.Utility.Style;
 using _Absorber.Core.Extensions.Logging;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using UnityEngine;
 using UnityEngine.Localization;
 using UnityEngine.Localization.Settings;

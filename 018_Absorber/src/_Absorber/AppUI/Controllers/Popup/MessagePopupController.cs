@@ -10,6 +10,7 @@ using _Absorber.Core.Popup;
 using _Absorber.Infrastructure.Popup;
 using JetBrains.Annotations;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Ulink.Runtime;
 using UnityEngine;
 using UnityEngine.UIElements;

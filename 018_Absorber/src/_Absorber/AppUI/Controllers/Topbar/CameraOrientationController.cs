@@ -6,6 +6,7 @@ using _Absorber.Core.Singleton;
 using Doozy.Runtime.Signals;
 using JetBrains.Annotations;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using UnityEngine;
 using UnityEngine.Events;
 

@@ -6,6 +6,7 @@ using _Absorber.Core.Singleton;
 using _Absorber.Infrastructure.Managers.ApplicationSettings;
 using JetBrains.Annotations;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Ulink.Runtime;
 using UnityEngine;
 using UnityEngine.Localization;

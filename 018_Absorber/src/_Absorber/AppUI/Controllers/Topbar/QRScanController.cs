@@ -6,6 +6,7 @@ using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Popup;
 using _Absorber.Infrastructure.Managers.Application;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Ulink.Runtime;
 using UnityEngine;
 using UnityEngine.UIElements;

@@ -6,6 +6,7 @@ using _Absorber.Infrastructure.Managers.Session.CacheClasses;
 using _Absorber.Infrastructure.Popup;
 using JetBrains.Annotations;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Ulink.Runtime;
 using UnityEngine;
 using UnityEngine.Localization;

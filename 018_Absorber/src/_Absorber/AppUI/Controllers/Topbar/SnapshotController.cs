@@ -3,6 +3,7 @@ using _Absorber.Core.Extensions.Logging;
 using Doozy.Runtime.Signals;
 using JetBrains.Annotations;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Ulink.Runtime;
 using UnityEngine;
 using UnityEngine.UIElements;

@@ -8,6 +8,7 @@ using _Absorber.Core.Services.Definition;
 using _Absorber.Infrastructure.Managers.Network.Maps.Layers;
 using _Absorber.Infrastructure.Managers.Network.Maps.Layers.Abstract;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Ulink.Runtime;
 using Unity.Netcode;
 using UnityEngine;

@@ -21,6 +21,7 @@ using Cysharp.Threading.Tasks;
 using Doozy.Runtime.Signals;
 using static Doozy.Runtime.Signals.StreamId;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using UnityEngine;
 
 namespace _Absorber.AppUI.UIBuilder.Popups

@@ -6,6 +6,7 @@ using _Absorber.AppUI.Utility.Style;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Utility.EditorUtilities.SerializeInterface;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Sirenix.OdinInspector;
 using UnityEngine;
 using UnityEngine.Localization;

@@ -7,6 +7,7 @@ using _Absorber.AppUI.Utility.Style;
 using _Absorber.Core.Extensions.Logging;
 using JetBrains.Annotations;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Ulink.Runtime;
 using UnityEngine;
 using UnityEngine.UIElements;

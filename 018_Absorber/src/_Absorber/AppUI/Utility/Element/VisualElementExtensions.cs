@@ -10,6 +10,7 @@ using _Absorber.AppUI.Utility.Style;
 using _Absorber.Core.Extensions.Logging;
 using JetBrains.Annotations;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using UnityEngine;
 using UnityEngine.Localization;
 using UnityEngine.Localization.Settings;

@@ -16,6 +16,7 @@ using _Absorber.Infrastructure.Maps.ActiveMap;
 using UnityEngine;
 using UnityEngine.Scripting;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Sirenix.OdinInspector;
 using ZLogger;
 

@@ -6,6 +6,7 @@ using _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.Abstract;
 using _Absorber.Infrastructure.Managers.MapLocatables.Locatable;
 using _Absorber.Infrastructure.Managers.MapLocatables.Match;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Sirenix.OdinInspector;
 using Unity.Netcode;
 using UnityEngine;

@@ -9,6 +9,7 @@ using _Absorber.Infrastructure.Utility.VideoStream.Abstract;
 using _Absorber.Infrastructure.Utility.VideoStream.Impl;
 using Absorber.Repositories.Attributes;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Doozy.Runtime.Signals;
 using Plugins.Doozy.Runtime.SignalUtility;
 using UnityEngine;

@@ -6,6 +6,7 @@ using _Absorber.Core.Network.MapLocatable;
 using _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.Abstract;
 using Absorber.Repositories.Attributes;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Unity.Collections;
 using Unity.Netcode;
 using UnityEngine;

@@ -11,6 +11,7 @@ using _Absorber.Infrastructure.Extensions.MapLocatable;
 using _Absorber.Infrastructure.Managers.MapLocatables.Locatable;
 using Cysharp.Threading.Tasks;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Newtonsoft.Json;
 using UnityEngine;
 

@@ -15,6 +15,7 @@ using _Absorber.Infrastructure.Managers.MapLocatables.Factory.Abstract;
 using _Absorber.Infrastructure.Managers.MapLocatables.Locatable;
 using Cysharp.Threading.Tasks;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Sirenix.OdinInspector;
 using Sirenix.Serialization;
 using System;

@@ -12,6 +12,7 @@ using _Absorber.Core.Utility.UriTemplate;
 using _Absorber.Infrastructure.Maps.Services.Tiles.Elevation.Abstract;
 using Cysharp.Threading.Tasks;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Microsoft.Geospatial;
 using UnityEngine;
 using ZLinq;

@@ -1,5 +1,6 @@
 using System;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using UnityEngine;
 using _Absorber.Infrastructure.Maps.Services.Tiles.Elevation.Abstract;
 using _Absorber.Core.Extensions.Logging;

@@ -3,6 +3,7 @@ using System.Net;
 using System.Threading;
 using Cysharp.Threading.Tasks;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Microsoft.Geospatial;
 using UnityEngine;
 using ZLogger;

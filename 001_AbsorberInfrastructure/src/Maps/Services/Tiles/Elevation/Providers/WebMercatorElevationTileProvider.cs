@@ -3,6 +3,7 @@ using System.Net;
 using System.Threading;
 using Cysharp.Threading.Tasks;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using UnityEngine;
 using ZLogger;
 using _Absorber.Infrastructure.Maps.Services.Tiles.Elevation.Abstract;

@@ -12,6 +12,7 @@ using _Absorber.Infrastructure.Services.Provider;
 using Cysharp.Threading.Tasks;
 using JetBrains.Annotations;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Sirenix.OdinInspector;
 using Unity.Netcode;
 using UnityEngine;

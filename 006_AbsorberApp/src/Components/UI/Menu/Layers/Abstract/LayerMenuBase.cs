@@ -15,6 +15,7 @@ using Absorber.Log;
 using Absorber.Log.Attributes;
 using Cysharp.Threading.Tasks;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using UnityEngine;
 using UnityEngine.Serialization;
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using _Absorber.Core.Maps.Tiles.Texture;
 using _Absorber.Core.Extensions.Logging;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Sirenix.OdinInspector;
 using Sirenix.Serialization;
 using UnityEngine;

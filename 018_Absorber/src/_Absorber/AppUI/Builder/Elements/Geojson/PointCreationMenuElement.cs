@@ -5,6 +5,7 @@ using _Absorber.AppUI.Builder.Elements.Locale;
 using _Absorber.AppUI.Builder.Elements.Visual;
 using _Absorber.Core.Extensions.Logging;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using UnityEngine;
 using UnityEngine.UIElements;
 using UnityEngine.Localization;

@@ -6,6 +6,7 @@ using _Absorber.AppUI.Builder.Elements.Toggle;
 using _Absorber.AppUI.Builder.Elements.Visual;
 using _Absorber.Core.Extensions.Logging;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using UnityEngine;
 using UnityEngine.UIElements;
 using JetBrains.Annotations;

@@ -4,6 +4,7 @@ using _Absorber.AppUI.Builder.Elements.Visual;
 using _Absorber.AppUI.Utility.Element;
 using _Absorber.Core.Extensions.Logging;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using System;
 using UnityEngine;
 using UnityEngine.Localization;

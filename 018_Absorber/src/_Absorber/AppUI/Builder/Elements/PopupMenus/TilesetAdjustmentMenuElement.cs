@@ -11,6 +11,7 @@ using _Absorber.AppUI.Utility.Style;
 using _Absorber.Core.Extensions.Logging;
 using JetBrains.Annotations;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using System;
 using UnityEngine;
 using UnityEngine.Localization;

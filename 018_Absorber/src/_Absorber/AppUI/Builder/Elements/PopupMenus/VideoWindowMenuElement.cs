@@ -8,6 +8,7 @@ using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Popup;
 using JetBrains.Annotations;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using UnityEngine;
 using UnityEngine.UIElements;
 using ZLogger;

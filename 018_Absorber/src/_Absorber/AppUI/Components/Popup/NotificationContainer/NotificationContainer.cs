@@ -9,6 +9,7 @@ using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Logger.LogFormat;
 using JetBrains.Annotations;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Ulink.Runtime;
 using UnityEngine;
 using UnityEngine.UIElements;

@@ -1,6 +1,7 @@
 using System;
 using _Absorber.Core.Extensions.Logging;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using UnityEngine.UIElements;
 using UnityEngine;
 using ZLogger;

@@ -10,6 +10,7 @@ using _Absorber.Core.Singleton;
 using _Absorber.Infrastructure.Maps.ActiveMap;
 using _Absorber.Infrastructure.UI.ContextMenu;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using System;
 using Ulink.Runtime;
 using UnityEngine;

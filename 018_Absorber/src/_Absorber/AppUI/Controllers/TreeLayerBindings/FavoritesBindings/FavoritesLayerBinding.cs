@@ -8,6 +8,7 @@ using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Network;
 using _Absorber.Core.Network.Primatives;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Unity.Netcode;
 using UnityEngine;
 using UnityEngine.UIElements;

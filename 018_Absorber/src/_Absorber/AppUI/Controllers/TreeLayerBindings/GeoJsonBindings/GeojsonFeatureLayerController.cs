@@ -5,6 +5,7 @@ using _Absorber.Core.Maps.Features.Network;
 using _Absorber.Infrastructure.Network.FeatureCollections;
 using _Absorber.Infrastructure.UI.ContextMenu;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using System;
 using System.Collections.Generic;
 using Ulink.Runtime;

@@ -9,6 +9,7 @@ using _Absorber.Infrastructure.Maps.Region.Feature.Impl;
 using _Absorber.Core.Utility.MathUtils;
 using GPUInstancer;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Unity.Collections;
 using Unity.Collections.LowLevel.Unsafe;
 using Unity.Jobs;

@@ -2,6 +2,7 @@ using System;
 using System.Threading;
 using Unity.Mathematics;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using UnityEngine;
 using _Absorber.Core.HttpClient.Cache;
 using _Absorber.Core.HttpClient.DnsClient;

@@ -9,6 +9,7 @@ using _Absorber.AppUI.Utility.Element;
 using _Absorber.Core.Extensions.Logging;
 using Ulink.Runtime;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using UnityEngine;
 using UnityEngine.UIElements;
 using ZLogger;
