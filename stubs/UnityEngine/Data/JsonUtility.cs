@@ -121,20 +121,59 @@ namespace UnityEngine
             if (obj is Object o && !(o is MonoBehaviour) && !(o is ScriptableObject))
                 throw new ArgumentException("JsonUtility.ToJson does not support engine types.");
             CheckObjectType(obj.GetType());
-            (obj as ISerializationCallbackReceiver)?.OnBeforeSerialize();
-            var serializer = JsonSerializer.Create(Settings(prettyPrint));
             var sw = new System.IO.StringWriter(System.Globalization.CultureInfo.InvariantCulture);
             using (var writer = new JsonTextWriter(sw) { Formatting = prettyPrint ? Formatting.Indented : Formatting.None, IndentChar = ' ', Indentation = 4 })
-            {
-                writer.WriteStartObject();
-                foreach (var f in SerializedFields.Of(obj.GetType()))
-                {
-                    writer.WritePropertyName(f.Name);
-                    serializer.Serialize(writer, f.GetValue(obj), f.FieldType);
-                }
-                writer.WriteEndObject();
-            }
+                WriteObject(writer, obj, 0);
             return sw.ToString();
+        }
+
+        // Unity's writer: null strings become "", null lists [], null serializable objects a default object, engine objects {"instanceID":N}; depth stops at 10.
+        static void WriteObject(JsonWriter w, object obj, int depth)
+        {
+            (obj as ISerializationCallbackReceiver)?.OnBeforeSerialize();
+            w.WriteStartObject();
+            foreach (var f in SerializedFields.Of(obj.GetType()))
+            {
+                w.WritePropertyName(f.Name);
+                WriteValue(w, f.GetValue(obj), f.FieldType, depth + 1);
+            }
+            w.WriteEndObject();
+        }
+
+        static void WriteValue(JsonWriter w, object value, Type type, int depth)
+        {
+            if (type == typeof(string)) { w.WriteValue((string)value ?? ""); return; }
+            if (type.IsEnum) { w.WriteValue(Convert.ToInt64(value)); return; }
+            if (type == typeof(float)) { w.WriteValue((float)value); return; }
+            if (type == typeof(double)) { w.WriteValue((double)value); return; }
+            if (type == typeof(bool)) { w.WriteValue((bool)value); return; }
+            if (type == typeof(char)) { w.WriteValue((int)(char)value); return; }
+            if (type == typeof(ulong)) { w.WriteValue((ulong)value); return; }
+            if (type.IsPrimitive) { w.WriteValue(Convert.ToInt64(value)); return; }
+            if (typeof(Object).IsAssignableFrom(type))
+            {
+                w.WriteStartObject();
+                w.WritePropertyName("instanceID");
+                w.WriteValue(value is Object o && o ? o.GetInstanceID() : 0);
+                w.WriteEndObject();
+                return;
+            }
+            if (type.IsArray || (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)))
+            {
+                Type et = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
+                w.WriteStartArray();
+                if (value is System.Collections.IEnumerable items && depth <= 10)
+                    foreach (var item in items) WriteValue(w, item, et, depth + 1);
+                w.WriteEndArray();
+                return;
+            }
+            if (depth > 10) { w.WriteStartObject(); w.WriteEndObject(); return; }
+            if (value == null)
+            {
+                try { value = Activator.CreateInstance(type, true); }
+                catch { w.WriteStartObject(); w.WriteEndObject(); return; }
+            }
+            WriteObject(w, value, depth);
         }
 
         public static T FromJson<T>(string json) => (T)FromJson(json, typeof(T));
