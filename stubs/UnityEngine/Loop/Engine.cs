@@ -3,7 +3,8 @@
 // How a host uses it:
 //   Engine.SetPaths(root)                      -> Application.dataPath/persistentDataPath/streamingAssetsPath/temporaryCachePath
 //                                                 become real folders under root (created); Resources.Load reads root/Resources.
-//   Engine.RegisterScene("Main", scene => ...)  -> what a scene holds: the callback builds its GameObjects (SceneManager.LoadScene runs it).
+//   Engine.RegisterScene("Main", scene => ...)  -> what a scene holds: the callback builds its GameObjects (SceneManager.LoadScene runs it);
+//                                                 as when Unity loads a scene, Awake/OnEnable run after the callback, once all objects exist.
 //   Engine.Boot(assemblies, "Main")            -> runs [RuntimeInitializeOnLoadMethod] methods in their load order around loading the first scene.
 //   Engine.Tick() / Engine.Tick(dt)            -> one frame: Start, FixedUpdate, Update, Invoke, coroutines, main-thread posts, LateUpdate,
 //                                                 end-of-frame coroutines, deferred Destroy.
@@ -143,7 +144,10 @@ namespace UnityEngine
             var now = DateTime.UtcNow;
             float dt = s_LastTick == default ? 1f / 60f : (float)(now - s_LastTick).TotalSeconds;
             s_LastTick = now;
-            return Tick(Math.Min(dt, Time.maximumDeltaTime));
+            if (Time.captureDeltaTime > 0f) dt = Time.captureDeltaTime;
+            else if (Time.captureFramerate > 0) dt = 1f / Time.captureFramerate;
+            else dt = Math.Min(dt, Time.maximumDeltaTime);
+            return Tick(dt);
         }
 
         /// <summary>One frame that advances the clock by deltaTime seconds (unscaled). Returns false once Application.Quit was called.</summary>

@@ -55,10 +55,23 @@ namespace UnityEngine
 
         static bool IsLive(GameObject go) => go != null && !go.m_Destroyed && !go.IsPrefabAsset && go.activeInHierarchy;
 
+        /// <summary>While a scene is being built, Awake/OnEnable wait until all its objects exist (as when Unity loads a scene).</summary>
+        static int s_Suspended;
+
+        internal static void Suspend() => s_Suspended++;
+
+        internal static void Resume(System.Collections.Generic.IEnumerable<GameObject> roots)
+        {
+            if (--s_Suspended > 0) return;
+            foreach (var root in roots.ToArray())
+                if (IsLive(root)) ActiveInHierarchyChanged(root, true);
+        }
+
         // ---- creation and activation ----
 
         internal static void ComponentAdded(Component c)
         {
+            if (s_Suspended > 0) return;
             if (c is MonoBehaviour mb && IsLive(c.gameObject))
                 ActivateBehaviour(mb);
         }
@@ -91,6 +104,7 @@ namespace UnityEngine
         internal static void ActiveInHierarchyChanged(GameObject root, bool nowActive)
         {
             if (root.IsPrefabAsset) return;
+            if (nowActive && s_Suspended > 0) return;
             var all = root.SelfAndDescendants(true).ToArray();
             if (nowActive)
             {
@@ -245,6 +259,7 @@ namespace UnityEngine
 
         internal static void Reset()
         {
+            s_Suspended = 0;
             s_Behaviours.Clear();
             s_StartQueue.Clear();
             s_Snapshot = Array.Empty<MonoBehaviour>();

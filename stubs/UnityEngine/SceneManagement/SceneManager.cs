@@ -240,6 +240,7 @@ namespace UnityEngine.SceneManagement
             var scene = new Scene(data.Handle);
             int previousPopulating = s_Populating;
             s_Populating = data.Handle;
+            Lifecycle.Suspend();
             try
             {
                 def.Populate?.Invoke(scene);
@@ -251,6 +252,7 @@ namespace UnityEngine.SceneManagement
             finally
             {
                 s_Populating = previousPopulating;
+                Lifecycle.Resume(data.Roots);
             }
             if (mode == LoadSceneMode.Single || s_Active == 0 || !s_Scenes.ContainsKey(s_Active))
             {
