@@ -299,6 +299,7 @@ namespace UnityEngine
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             bool any = false;
+            if (!activeInHierarchy) return;
             foreach (var c in LiveComponents())
                 if (c is MonoBehaviour mb && Messages.Send(mb, methodName, value)) any = true;
             if (!any && options == SendMessageOptions.RequireReceiver)
