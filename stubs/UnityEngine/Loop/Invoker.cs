@@ -44,7 +44,6 @@ namespace UnityEngine
             {
                 if (e.Cancelled || e.Due > now) continue;
                 if (e.Target == null || e.Target.m_Destroyed) { e.Cancelled = true; continue; }
-                if (!e.Target.gameObject.activeInHierarchy && e.Repeat <= 0) { continue; }
                 if (e.Repeat > 0) e.Due += e.Repeat;
                 else e.Cancelled = true;
                 Messages.CallMaybeCoroutine(e.Target, e.Method);
