@@ -57,6 +57,9 @@ namespace UnityEngine
 
         public static bool IsMainThread => s_Context != null && Thread.CurrentThread.ManagedThreadId == s_Context.MainThreadId;
 
+        /// <summary>The main-thread context once the engine has one (null before any Boot/Tick/EnsureMainThread).</summary>
+        internal static SynchronizationContext ContextIfStarted => s_Context;
+
         public static SynchronizationContext EnsureMainThread()
         {
             if (s_Context == null)

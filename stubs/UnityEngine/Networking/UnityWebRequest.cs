@@ -103,7 +103,8 @@ namespace UnityEngine.Networking
             if (m_Sent) throw new InvalidOperationException("UnityWebRequest has already been sent; cannot begin sending the request again");
             m_Sent = true;
             m_Operation = new UnityWebRequestAsyncOperation(this);
-            var ctx = Engine.MainThreadContext;
+            // Finished on the engine's main thread (next frame); with no engine running yet, on the I/O thread itself.
+            var ctx = Engine.ContextIfStarted;
             m_Cts = new CancellationTokenSource();
             if (timeout > 0) m_Cts.CancelAfter(TimeSpan.FromSeconds(timeout));
             var token = m_Cts.Token;
@@ -114,7 +115,8 @@ namespace UnityEngine.Networking
                 Outcome outcome;
                 try { outcome = await Run(body, contentType, token).ConfigureAwait(false); }
                 catch (Exception e) { outcome = new Outcome { Result = Result.ConnectionError, Error = e.Message }; }
-                ctx.Post(_ => Finish(outcome), null);
+                if (ctx != null) ctx.Post(_ => Finish(outcome), null);
+                else Finish(outcome);
             });
             return m_Operation;
         }
