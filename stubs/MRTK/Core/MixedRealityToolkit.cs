@@ -21,7 +21,23 @@ namespace Microsoft.MixedReality.Toolkit
         private readonly List<IMixedRealityService> services = new List<IMixedRealityService>();
         private bool servicesInitialized;
 
-        public static MixedRealityToolkit Instance => activeInstance;
+        /// <summary>The active toolkit; before any toolkit's Awake the one in the scene is found and becomes active.</summary>
+        public static MixedRealityToolkit Instance
+        {
+            get
+            {
+                if (activeInstance == null)
+                {
+                    MixedRealityToolkit found = FindObjectOfType<MixedRealityToolkit>();
+                    if (found != null)
+                    {
+                        activeInstance = found;
+                    }
+                }
+
+                return activeInstance;
+            }
+        }
 
         public static bool IsInitialized => activeInstance != null && activeInstance.servicesInitialized;
 
@@ -171,6 +187,11 @@ namespace Microsoft.MixedReality.Toolkit
 
         private void InitializeServices()
         {
+            if (servicesInitialized)
+            {
+                return;
+            }
+
             if (activeProfile.IsInputSystemEnabled)
             {
                 MixedRealityInputSystemProfile inputProfile = activeProfile.InputSystemProfile;

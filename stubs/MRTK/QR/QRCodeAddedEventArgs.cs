@@ -1,4 +1,4 @@
-// Stand-in for Microsoft.MixedReality.QR.QRCodeAddedEventArgs, QRCodeUpdatedEventArgs and QRCodeRemovedEventArgs: the code of a watcher event.
+// Stand-in for Microsoft.MixedReality.QR.QRCodeAddedEventArgs: the code of a watcher's Added event.
 using System;
 
 namespace Microsoft.MixedReality.QR
@@ -6,20 +6,6 @@ namespace Microsoft.MixedReality.QR
     public class QRCodeAddedEventArgs : EventArgs
     {
         public QRCodeAddedEventArgs(QRCode code) => Code = code;
-
-        public QRCode Code { get; }
-    }
-
-    public class QRCodeUpdatedEventArgs : EventArgs
-    {
-        public QRCodeUpdatedEventArgs(QRCode code) => Code = code;
-
-        public QRCode Code { get; }
-    }
-
-    public class QRCodeRemovedEventArgs : EventArgs
-    {
-        public QRCodeRemovedEventArgs(QRCode code) => Code = code;
 
         public QRCode Code { get; }
     }

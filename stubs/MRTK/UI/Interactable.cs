@@ -45,7 +45,6 @@ namespace Microsoft.MixedReality.Toolkit.UI
         private readonly InteractableStates states = new InteractableStates();
         private int currentDimension;
         private bool isEnabled = true;
-        private bool started;
 
         public InteractableStates StateManager => states;
 
@@ -116,12 +115,11 @@ namespace Microsoft.MixedReality.Toolkit.UI
             get => ButtonMode == SelectionModes.Toggle && CurrentDimension > 0;
             set
             {
-                if (ButtonMode != SelectionModes.Toggle)
+                // Only a two-dimension (toggle) Interactable has a toggled state.
+                if (ButtonMode == SelectionModes.Toggle)
                 {
-                    NumOfDimensions = 2;
+                    CurrentDimension = value ? 1 : 0;
                 }
-
-                CurrentDimension = value ? 1 : 0;
             }
         }
 
@@ -270,7 +268,6 @@ namespace Microsoft.MixedReality.Toolkit.UI
 
         protected virtual void Start()
         {
-            started = true;
             SetState(InteractableStates.InteractableStateEnum.Toggled, IsToggled);
         }
 
@@ -333,7 +330,6 @@ namespace Microsoft.MixedReality.Toolkit.UI
             if (!CanInteract()) return;
             HasPress = true;
             SetState(InteractableStates.InteractableStateEnum.Pressed, true);
-            eventData?.Use();
         }
 
         public void OnPointerDragged(MixedRealityPointerEventData eventData)

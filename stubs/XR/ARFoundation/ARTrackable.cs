@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.XR.ARFoundation.ARTrackable<TSessionRelativeData, TTrackable>: the scene component of an AR trackable.
+// Stand-in for Unity's UnityEngine.XR.ARFoundation.ARTrackable: the scene component of an AR trackable.
 using UnityEngine.XR.ARSubsystems;
 
 namespace UnityEngine.XR.ARFoundation
@@ -19,24 +19,5 @@ namespace UnityEngine.XR.ARFoundation
         public abstract TrackingState trackingState { get; }
 
         public bool pending { get; internal set; }
-    }
-
-    public abstract class ARTrackable<TSessionRelativeData, TTrackable> : ARTrackable
-        where TSessionRelativeData : struct, ITrackable
-        where TTrackable : ARTrackable<TSessionRelativeData, TTrackable>
-    {
-        public TSessionRelativeData sessionRelativeData { get; private set; }
-
-        public override TrackableId trackableId => sessionRelativeData.trackableId;
-
-        public override TrackingState trackingState => sessionRelativeData.trackingState;
-
-        /// <summary>Takes new session-relative data and moves the object to its pose.</summary>
-        protected internal virtual void SetSessionRelativeData(TSessionRelativeData data)
-        {
-            sessionRelativeData = data;
-            transform.localPosition = data.pose.position;
-            transform.localRotation = data.pose.rotation;
-        }
     }
 }
