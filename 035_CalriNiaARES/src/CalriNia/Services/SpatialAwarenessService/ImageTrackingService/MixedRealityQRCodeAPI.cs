@@ -127,7 +127,7 @@ namespace CalriNia.Services.SpatialAwarenessService.ImageTrackingService
         /// QRCodeAdded means that the QRCode Tracker has detected a new QRcode in the space.
         /// The added event is only sent through once the enumeration is complete.
         /// </summary>
-        private static void EnqueueQRCodeAdded(object sender, QRCodeAddedEventArgs e)
+        private static void EnqueueQRCodeAdded(object sender, Microsoft.MixedReality.QR.QRCodeAddedEventArgs e)
         {
             // Added events that arrive before enumeration completes are dropped, not queued. Codes
             // known at startup therefore reach listeners only through Updated events.
@@ -141,7 +141,7 @@ namespace CalriNia.Services.SpatialAwarenessService.ImageTrackingService
         /// Invoked when the existing QR Code is updated.
         /// The updated event is always sent through.
         /// </summary>
-        private static void EnqueueQRCodeUpdated(object sender, QRCodeUpdatedEventArgs e)
+        private static void EnqueueQRCodeUpdated(object sender, Microsoft.MixedReality.QR.QRCodeUpdatedEventArgs e)
         {
             // Queued regardless of enumeration, so an update can arrive for a code whose Added
             // event was dropped.
@@ -152,7 +152,7 @@ namespace CalriNia.Services.SpatialAwarenessService.ImageTrackingService
         /// Invoked when the existing QR Code is removed.
         /// The removed event is always sent through.
         /// </summary>
-        private static void EnqueueQRCodeRemoved(object sender, QRCodeRemovedEventArgs e)
+        private static void EnqueueQRCodeRemoved(object sender, Microsoft.MixedReality.QR.QRCodeRemovedEventArgs e)
         {
             _pendingActions.Enqueue(new ActionData(ActionData.Type.Removed, e.Code));
         }
