@@ -1,14 +1,17 @@
 // Stand-in for MRTK2's Microsoft.MixedReality.Toolkit.Utilities.SystemType: a serializable type reference that resolves its type by name.
 using System;
 using System.Reflection;
+using UnityEngine;
 
 namespace Microsoft.MixedReality.Toolkit.Utilities
 {
     [Serializable]
     public sealed class SystemType
     {
+        [SerializeField]
         private string reference = string.Empty;
 
+        [NonSerialized]
         private Type type;
 
         public SystemType(string assemblyQualifiedClassName)
