@@ -11,12 +11,6 @@ namespace Microsoft.MixedReality.Toolkit.Utilities.Solvers
         [SerializeField]
         private Vector3 worldOffset = Vector3.zero;
 
-        [SerializeField]
-        private bool useAngleStepping = false;
-
-        [SerializeField]
-        private int tetherAngleSteps = 6;
-
         public Vector3 LocalOffset
         {
             get => localOffset;
@@ -27,18 +21,6 @@ namespace Microsoft.MixedReality.Toolkit.Utilities.Solvers
         {
             get => worldOffset;
             set => worldOffset = value;
-        }
-
-        public bool UseAngleStepping
-        {
-            get => useAngleStepping;
-            set => useAngleStepping = value;
-        }
-
-        public int TetherAngleSteps
-        {
-            get => tetherAngleSteps;
-            set => tetherAngleSteps = Mathf.Clamp(value, 2, 24);
         }
 
         public override void SolverUpdate()

@@ -16,16 +16,10 @@ namespace Microsoft.MixedReality.Toolkit.Utilities.Solvers
         private float maxDistance = 2f;
 
         [SerializeField]
-        private float minViewDegrees = 0f;
-
-        [SerializeField]
         private float maxViewDegrees = 30f;
 
         [SerializeField]
         private float aspectV = 1f;
-
-        [SerializeField]
-        private bool ignoreAngleClamp = false;
 
         [SerializeField]
         private bool ignoreDistanceClamp = false;
@@ -57,12 +51,6 @@ namespace Microsoft.MixedReality.Toolkit.Utilities.Solvers
             set => maxDistance = value;
         }
 
-        public float MinViewDegrees
-        {
-            get => minViewDegrees;
-            set => minViewDegrees = value;
-        }
-
         public float MaxViewDegrees
         {
             get => maxViewDegrees;
@@ -73,12 +61,6 @@ namespace Microsoft.MixedReality.Toolkit.Utilities.Solvers
         {
             get => aspectV;
             set => aspectV = value;
-        }
-
-        public bool IgnoreAngleClamp
-        {
-            get => ignoreAngleClamp;
-            set => ignoreAngleClamp = value;
         }
 
         public bool IgnoreDistanceClamp

@@ -10,9 +10,6 @@ namespace Microsoft.MixedReality.Toolkit.UI
         private string mainLabelText = string.Empty;
 
         [SerializeField]
-        private string seeItSayItLabelText = string.Empty;
-
-        [SerializeField]
         private Interactable interactable = null;
 
         private Texture quadIcon;
@@ -22,12 +19,6 @@ namespace Microsoft.MixedReality.Toolkit.UI
         {
             get => mainLabelText;
             set => mainLabelText = value;
-        }
-
-        public string SeeItSayItLabelText
-        {
-            get => seeItSayItLabelText;
-            set => seeItSayItLabelText = value;
         }
 
         public UnityEvent OnClick

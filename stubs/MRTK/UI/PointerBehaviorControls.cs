@@ -11,15 +11,5 @@ namespace Microsoft.MixedReality.Toolkit.UI
         {
             PointerUtils.SetHandRayPointerBehavior(isEnabled ? PointerBehavior.Default : PointerBehavior.AlwaysOff, Handedness.Any);
         }
-
-        public void SetHandGrabEnabled(bool isEnabled)
-        {
-            PointerUtils.SetHandGrabPointerBehavior(isEnabled ? PointerBehavior.Default : PointerBehavior.AlwaysOff, Handedness.Any);
-        }
-
-        public void SetHandPokeEnabled(bool isEnabled)
-        {
-            PointerUtils.SetHandPokePointerBehavior(isEnabled ? PointerBehavior.Default : PointerBehavior.AlwaysOff, Handedness.Any);
-        }
     }
 }

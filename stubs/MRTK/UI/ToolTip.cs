@@ -9,9 +9,6 @@ namespace Microsoft.MixedReality.Toolkit.UI
         private string toolTipText = "New Tooltip";
 
         [SerializeField]
-        private bool showBackground = true;
-
-        [SerializeField]
         private bool showConnector = true;
 
         [SerializeField]
@@ -20,19 +17,10 @@ namespace Microsoft.MixedReality.Toolkit.UI
         [SerializeField]
         private GameObject contentParent = null;
 
-        [SerializeField]
-        private ToolTipAttachPoint attachPointType = ToolTipAttachPoint.Closest;
-
         public string ToolTipText
         {
             get => toolTipText;
             set => toolTipText = value;
-        }
-
-        public bool ShowBackground
-        {
-            get => showBackground;
-            set => showBackground = value;
         }
 
         public bool ShowConnector
@@ -47,14 +35,6 @@ namespace Microsoft.MixedReality.Toolkit.UI
             set => fontSize = value;
         }
 
-        public ToolTipAttachPoint PivotType
-        {
-            get => attachPointType;
-            set => attachPointType = value;
-        }
-
         public Transform ContentParentTransform => contentParent != null ? contentParent.transform : transform;
-
-        public Vector3 AnchorPosition => transform.position;
     }
 }

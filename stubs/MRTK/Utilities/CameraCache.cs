@@ -31,10 +31,5 @@ namespace Microsoft.MixedReality.Toolkit.Utilities
                 return cachedCamera = main;
             }
         }
-
-        public static void UpdateCachedMainCamera(Camera camera)
-        {
-            cachedCamera = camera;
-        }
     }
 }

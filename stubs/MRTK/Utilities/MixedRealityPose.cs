@@ -47,13 +47,6 @@ namespace Microsoft.MixedReality.Toolkit.Utilities
 
         public Vector3 Forward => rotation * Vector3.forward;
 
-        public Vector3 Up => rotation * Vector3.up;
-
-        public Vector3 Right => rotation * Vector3.right;
-
-        public static MixedRealityPose operator +(MixedRealityPose left, MixedRealityPose right)
-            => new MixedRealityPose(left.Position + right.Position, left.Rotation * right.Rotation);
-
         public static bool operator ==(MixedRealityPose left, MixedRealityPose right) => left.Equals(right);
 
         public static bool operator !=(MixedRealityPose left, MixedRealityPose right) => !left.Equals(right);

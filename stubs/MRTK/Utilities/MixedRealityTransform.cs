@@ -17,12 +17,6 @@ namespace Microsoft.MixedReality.Toolkit.Utilities
             this.scale = scale;
         }
 
-        public static MixedRealityTransform NewRotate(Quaternion rotation) => new MixedRealityTransform(Vector3.zero, rotation, Vector3.one);
-
-        public static MixedRealityTransform NewScale(Vector3 scale) => new MixedRealityTransform(Vector3.zero, Quaternion.identity, scale);
-
-        public static MixedRealityTransform NewTranslate(Vector3 position) => new MixedRealityTransform(position, Quaternion.identity, Vector3.one);
-
         [SerializeField]
         private MixedRealityPose pose;
 

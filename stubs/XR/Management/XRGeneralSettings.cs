@@ -8,9 +8,6 @@ namespace UnityEngine.XR.Management
         [SerializeField]
         private XRManagerSettings m_LoaderManagerInstance;
 
-        [SerializeField]
-        private bool m_InitManagerOnStart = true;
-
         public static XRGeneralSettings Instance
         {
             get
@@ -37,10 +34,6 @@ namespace UnityEngine.XR.Management
             }
             set => m_LoaderManagerInstance = value;
         }
-
-        public XRManagerSettings AssignedSettings => Manager;
-
-        public bool InitManagerOnStart => m_InitManagerOnStart;
 
         protected virtual void Awake()
         {

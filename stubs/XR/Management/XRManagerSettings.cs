@@ -8,25 +8,7 @@ namespace UnityEngine.XR.Management
     public sealed class XRManagerSettings : ScriptableObject
     {
         [SerializeField]
-        private bool m_AutomaticLoading = false;
-
-        [SerializeField]
-        private bool m_AutomaticRunning = false;
-
-        [SerializeField]
         private List<XRLoader> m_Loaders = new List<XRLoader>();
-
-        public bool automaticLoading
-        {
-            get => m_AutomaticLoading;
-            set => m_AutomaticLoading = value;
-        }
-
-        public bool automaticRunning
-        {
-            get => m_AutomaticRunning;
-            set => m_AutomaticRunning = value;
-        }
 
         public IReadOnlyList<XRLoader> activeLoaders => m_Loaders;
 
@@ -43,22 +25,6 @@ namespace UnityEngine.XR.Management
 
             if (index < 0 || index >= m_Loaders.Count) m_Loaders.Add(loader);
             else m_Loaders.Insert(index, loader);
-            return true;
-        }
-
-        public bool TryRemoveLoader(XRLoader loader)
-        {
-            return activeLoader != loader && m_Loaders.Remove(loader);
-        }
-
-        public bool TrySetLoaders(List<XRLoader> reorderedLoaders)
-        {
-            if (activeLoader != null)
-            {
-                return false;
-            }
-
-            m_Loaders = new List<XRLoader>(reorderedLoaders ?? new List<XRLoader>());
             return true;
         }
 
