@@ -4,7 +4,7 @@ using UnityEngine;
 
 namespace Sirenix.OdinInspector
 {
-    public abstract class SerializedMonoBehaviour : MonoBehaviour
+    public abstract class SerializedMonoBehaviour : MonoBehaviour, ISerializationCallbackReceiver
     {
         [SerializeField, HideInInspector]
         SerializationData serializationData;
@@ -20,5 +20,9 @@ namespace Sirenix.OdinInspector
         {
             UnitySerializationUtility.DeserializeUnityObject(this, ref serializationData);
         }
+
+        void ISerializationCallbackReceiver.OnBeforeSerialize() => OnBeforeSerialize();
+
+        void ISerializationCallbackReceiver.OnAfterDeserialize() => OnAfterDeserialize();
     }
 }

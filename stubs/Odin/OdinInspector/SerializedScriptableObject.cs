@@ -4,7 +4,7 @@ using UnityEngine;
 
 namespace Sirenix.OdinInspector
 {
-    public abstract class SerializedScriptableObject : ScriptableObject
+    public abstract class SerializedScriptableObject : ScriptableObject, ISerializationCallbackReceiver
     {
         [SerializeField, HideInInspector]
         SerializationData serializationData;
@@ -18,5 +18,9 @@ namespace Sirenix.OdinInspector
         {
             UnitySerializationUtility.DeserializeUnityObject(this, ref serializationData);
         }
+
+        void ISerializationCallbackReceiver.OnBeforeSerialize() => OnBeforeSerialize();
+
+        void ISerializationCallbackReceiver.OnAfterDeserialize() => OnAfterDeserialize();
     }
 }
