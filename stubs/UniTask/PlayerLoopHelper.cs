@@ -138,6 +138,8 @@ namespace Cysharp.Threading.Tasks
         static void RunFallbackFrame()
         {
             if (isInjected) return;
+            // Once the engine runs frames, its runners take over (made on its main thread).
+            if (UnityEngine.Time.frameCount > 0 && Internal.PlayerLoopRunners.Ensure()) return;
             if (Interlocked.Exchange(ref fallbackRunning, 1) == 1) return;
             try
             {

@@ -1,4 +1,5 @@
 // Stand-in for Odin Validator's Sirenix.OdinInspector.SelfValidationResult: the problems an ISelfValidator reports.
+using System;
 using System.Collections.Generic;
 
 namespace Sirenix.OdinInspector
@@ -12,7 +13,7 @@ namespace Sirenix.OdinInspector
             Valid,
         }
 
-        public readonly struct ResultItem
+        public sealed class ResultItem
         {
             public ResultItem(string message, ResultType resultType)
             {
@@ -22,6 +23,17 @@ namespace Sirenix.OdinInspector
 
             public string Message { get; }
             public ResultType ResultType { get; }
+
+            /// <summary>The repair offered for the problem (run by ApplyFixes).</summary>
+            public Action Fix { get; private set; }
+
+            public ResultItem WithFix(Action fix)
+            {
+                Fix = fix;
+                return this;
+            }
+
+            public ResultItem WithFix(string title, Action fix) => WithFix(fix);
         }
 
         readonly List<ResultItem> items = new List<ResultItem>();
@@ -31,6 +43,12 @@ namespace Sirenix.OdinInspector
         public int Count => items.Count;
 
         public bool HasErrors => items.Exists(i => i.ResultType == ResultType.Error);
+
+        /// <summary>Runs the repair of every problem that offers one.</summary>
+        public void ApplyFixes()
+        {
+            foreach (var item in items) item.Fix?.Invoke();
+        }
 
         public ResultItem AddError(string error)
         {
