@@ -1,8 +1,12 @@
 // Stand-in for Zenject's Zenject.SceneContext: runs the scene's installers in Awake (first of the scene's scripts), injects every MonoBehaviour of its scene, resolves NonLazy bindings and starts the life cycle.
+// As in Unity (execution order -9999), the other scripts of the scene get their [Inject] members before their Awake when the
+// scene is built with them inactive and the SceneContext's object is activated first; objects added to the scene while it is
+// still loading are injected when the load ends.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 namespace Zenject
 {
@@ -81,7 +85,24 @@ namespace Zenject
             _container.ResolveRoots();
             var kernel = gameObject.AddComponent<MonoKernel>();
             kernel.Setup(Lifecycle);
+            SceneManager.sceneLoaded += OnSceneLoaded;
             PostResolve?.Invoke();
+        }
+
+        // Objects made after this context while its scene was loading get injected once the load is over.
+        void OnSceneLoaded(Scene scene, LoadSceneMode mode)
+        {
+            if (this == null || scene != gameObject.scene) return;
+            SceneManager.sceneLoaded -= OnSceneLoaded;
+            foreach (var behaviour in GetInjectableMonoBehaviours())
+            {
+                _container.Inject(behaviour);
+            }
+        }
+
+        void OnDestroy()
+        {
+            SceneManager.sceneLoaded -= OnSceneLoaded;
         }
 
         IEnumerable<MonoBehaviour> GetInjectableMonoBehaviours()
