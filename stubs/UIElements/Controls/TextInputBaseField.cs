@@ -54,7 +54,7 @@ namespace UnityEngine.UIElements
         /// <summary>Turns the current text into the value, as Enter or losing focus does.</summary>
         internal void CommitText()
         {
-            if (isReadOnly)
+            if (isReadOnly || m_UpdatingText)
                 return;
             TValueType parsed = m_TextInputBase.ToValue(text);
             value = parsed;
@@ -67,6 +67,8 @@ namespace UnityEngine.UIElements
         public bool autoCorrection { get; set; }
 
         public bool hideMobileInput { get; set; }
+
+        public TouchScreenKeyboardType keyboardType { get; set; }
 
         public int maxLength { get; set; } = -1;
 
