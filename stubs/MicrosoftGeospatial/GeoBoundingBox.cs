@@ -61,6 +61,8 @@ namespace Microsoft.Geospatial
 
         public bool Intersects(LatLon point) => Contains(point);
 
+        public bool Intersects(LatLonAlt point) => Contains(point.LatLon);
+
         public bool Intersects(GeoBoundingBox other) =>
             other.MinLatitude <= MaxLatitude && other.MaxLatitude >= MinLatitude &&
             other.MinLongitude <= MaxLongitude && other.MaxLongitude >= MinLongitude;
