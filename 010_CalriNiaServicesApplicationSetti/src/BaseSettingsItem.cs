@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Serialization;
+using RangeInt = CalriNia.VeldeLin.Utilities.TypeUtils.RangeInt;
 
 namespace CalriNia.Services.ApplicationSettingsProvider
 {

@@ -6,7 +6,6 @@ using System.Xml;
 using System.Xml.Linq;
 using CalriNia.VeldeLin.Definitions.ApplicationSettingsProvider;
 using CalriNia.VeldeLin.Utilities;
-using MultiEnumerators;
 using UnityEngine;
 
 namespace CalriNia.Services.ApplicationSettingsProvider
@@ -74,11 +73,11 @@ namespace CalriNia.Services.ApplicationSettingsProvider
                         break;
                     case SettingsValueTypes.RangeFloat:
                         valueElement = new XAttribute("Value",
-                            ((TypeUtils.RangeFloat)setting.Value.Value).ToString("0.0000000"));
+                            ((CalriNia.VeldeLin.Utilities.TypeUtils.RangeFloat)setting.Value.Value).ToString("0.0000000"));
                         break;
                     case SettingsValueTypes.RangeInt:
                         valueElement = new XAttribute("Value",
-                            ((TypeUtils.RangeInt)setting.Value.Value).ToString("0.0000000"));
+                            ((CalriNia.VeldeLin.Utilities.TypeUtils.RangeInt)setting.Value.Value).ToString("0.0000000"));
                         break;
                     case SettingsValueTypes.Nothing:
                     case SettingsValueTypes.String:
@@ -201,12 +200,12 @@ namespace CalriNia.Services.ApplicationSettingsProvider
                         break;
 
                     case SettingsValueTypes.RangeFloat:
-                        TypeUtils.RangeFloat rangeFloatValue = StringToVector3(value.Value);
+                        CalriNia.VeldeLin.Utilities.TypeUtils.RangeFloat rangeFloatValue = StringToVector3(value.Value);
                         container.TrySetSettingsValue(settingKey, rangeFloatValue);
                         break;
 
                     case SettingsValueTypes.RangeInt:
-                        TypeUtils.RangeInt rangeIntValue = StringToVector3(value.Value);
+                        CalriNia.VeldeLin.Utilities.TypeUtils.RangeInt rangeIntValue = StringToVector3(value.Value);
                         container.TrySetSettingsValue(settingKey, rangeIntValue);
                         break;
 

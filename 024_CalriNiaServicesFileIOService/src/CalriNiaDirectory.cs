@@ -7,7 +7,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using UnityEngine;
 using CalriNia.VeldeLin.Core.Application;
-using CalriNia.VeldeLin.Utilities.FileIOUtils.Exceptions;
 using UnityEngine.Rendering;
 
 namespace CalriNia.Services.FileIOService

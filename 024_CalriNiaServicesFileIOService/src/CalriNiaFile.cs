@@ -1,7 +1,5 @@
 using CalriNia.VeldeLin.Core.Application;
 using CalriNia.VeldeLin.Definitions.FileIOService;
-using CalriNia.VeldeLin.Definitions.CalnoDex;
-using CalriNia.VeldeLin.Log.Logger.CalriNiaLog;
 using CalriNia.VeldeLin.Utilities.FileIOUtils;
 using CalriNia.VeldeLin.Utilities.TypeUtils;
 using System;

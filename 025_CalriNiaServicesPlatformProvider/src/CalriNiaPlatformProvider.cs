@@ -144,11 +144,11 @@ namespace CalriNia.Services.PlatformProvider
             {
                 // Exact, case-sensitive match on the model string. Any other string maps to WMR.
                 case "HoloLens 2 (Microsoft Corporation)":
-                    return CalriNia.VeldeLin.Definitions.PlatformProvider.DeviceModel.HoloLens2;
+                    return CalriNia.VeldeLin.Definitions.PlatformProvider.DeviceModel.HoloLens_2;
                 case "HoloLens (Microsoft Corporation)":
                     return CalriNia.VeldeLin.Definitions.PlatformProvider.DeviceModel.HoloLens1;
                 default:
-                    return CalriNia.VeldeLin.Definitions.PlatformProvider.DeviceModel.WMR;
+                    return CalriNia.VeldeLin.Definitions.PlatformProvider.DeviceModel.WMRHeadset;
             }
         }
 
@@ -165,20 +165,20 @@ namespace CalriNia.Services.PlatformProvider
             // Quest2, and everything else maps to UWPDesktop.
             if(SystemInfo.deviceModel.Contains("Quest"))
             {
-                return CalriNia.VeldeLin.Definitions.PlatformProvider.DeviceModel.Quest2;
+                return CalriNia.VeldeLin.Definitions.PlatformProvider.DeviceModel.OculusQuest;
             }
 
-            return CalriNia.VeldeLin.Definitions.PlatformProvider.DeviceModel.UWPDesktop;
+            return CalriNia.VeldeLin.Definitions.PlatformProvider.DeviceModel.WindowsPC;
         }
 
         private CalriNia.VeldeLin.Definitions.PlatformProvider.DeviceModel GetAndroidDeviceModel()
         {
             if(SystemInfo.deviceModel.Contains("Oculus"))
             {
-                return CalriNia.VeldeLin.Definitions.PlatformProvider.DeviceModel.Quest2;
+                return CalriNia.VeldeLin.Definitions.PlatformProvider.DeviceModel.OculusQuest;
             }
 
-            return CalriNia.VeldeLin.Definitions.PlatformProvider.DeviceModel.Android;
+            return CalriNia.VeldeLin.Definitions.PlatformProvider.DeviceModel.AndroidHandheld;
         }
 
         private ICalriNiaUniqueSystemID GetUniqueSystemID()

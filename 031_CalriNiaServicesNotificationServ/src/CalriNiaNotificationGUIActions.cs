@@ -4,11 +4,9 @@ using UnityEngine;
 
 using Microsoft.MixedReality.Toolkit;
 using Microsoft.MixedReality.Toolkit.Utilities;
-using CalriNia.VeldeLin.Utilities.Singleton;
 using CalriNia.VeldeLin.Core.GUI;
 using CalriNia.VeldeLin.Core.Mediators;
 using CalriNia.VeldeLin.Core.Application;
-using CalriNia.VeldeLin.Utilities.ExtensionMethods;
 using CalriNia.VeldeLin.Core.Services;
 
 using CalriNia.VeldeLin.Definitions.NotificationService;

@@ -4,7 +4,6 @@ using Microsoft.MixedReality.Toolkit;
 using Microsoft.MixedReality.Toolkit.Utilities;
 using CalriNia.VeldeLin.Core.GUI;
 using CalriNia.VeldeLin.Core.Application;
-using CalriNia.VeldeLin.Utilities.UserSpacePositioner;
 
 namespace CalriNia.Services.NotificationService
 {

@@ -8,7 +8,6 @@ using Microsoft.MixedReality.Toolkit.Utilities;
 using CalriNia.VeldeLin.Core.GUI;
 using CalriNia.VeldeLin.Core.Mediators;
 using CalriNia.VeldeLin.Core.Application;
-using CalriNia.VeldeLin.Utilities.ExtensionMethods;
 
 using UnityEngine.SocialPlatforms;
 using CalriNia.VeldeLin.Core.Services;

@@ -33,7 +33,7 @@ namespace CalriNia.Services.UserManagementService
             }
             else
             {
-                _userAccountType = AccountType.standard;
+                _userAccountType = AccountType.Normal;
                 Debug.LogError("Could not retrieve Account Type. Account Set to Standard");
             }
         }

@@ -15,7 +15,6 @@ using CalriNia.VeldeLin.Definitions.FileIOService;
 using CalriNia.VeldeLin.Definitions.GeneralCloudService;
 using CalriNia.VeldeLin.Utilities.FileIOUtils;
 using CalriNia.Services.GeneralCloudService;
-using CalriNia.Services.S3Console;
 using UnityEngine;
 using Debug = UnityEngine.Debug;
 
@@ -290,6 +289,55 @@ namespace CalriNia.Services.AWSService
             var objects = await GetS3BucketContentObjects();
 
             return objects.Any(s3 => s3.Key.Contains(cloudDirectory.FullDisplayPath));
+        }
+
+        /// <inheritdoc />
+        public override async Task<ICalriNiaDirectoryContent> GetDirectoryContent(ICalriNiaCloudDirectory cloudDirectory)
+        {
+            var content = new CalriNiaCloudDirectoryContent();
+            var localTargetDirectory = (cloudDirectory as CalriNiaCloudDirectory)?.LocalTargetDirectory;
+
+            // S3 has no real folders: the direct children are the keys under "<directory>/" up to
+            // the next "/". Sub folders come back as common prefixes, the folder marker itself is
+            // skipped.
+            var prefix = cloudDirectory.FileName.TrimEnd('/') + AWS_PATH_SEPARATOR;
+            var request = new ListObjectsV2Request {BucketName = _multiUserBucketName, Prefix = prefix, Delimiter = AWS_PATH_SEPARATOR};
+
+            try
+            {
+                using (var client = GetAWSClient())
+                {
+                    ListObjectsV2Response response;
+                    do
+                    {
+                        response = await client.ListObjectsV2Async(request);
+
+                        foreach (var commonPrefix in response.CommonPrefixes ?? new List<string>())
+                        {
+                            content.AddDirectory(new CalriNiaCloudDirectory(commonPrefix.TrimEnd('/'), cloudDirectory.PreferredCloudStorageBackend, localTargetDirectory));
+                        }
+
+                        foreach (var s3Object in response.S3Objects ?? new List<S3Object>())
+                        {
+                            if (s3Object.Key == prefix)
+                            {
+                                continue;
+                            }
+
+                            content.AddFile(new CalriNiaCloudFile(_generalCloudService, PreferredCloudBackend.AWS, localTargetDirectory, s3Object.Key, (byte[]) null));
+                        }
+
+                        request.ContinuationToken = response.NextContinuationToken;
+                    } while (response.IsTruncated == true);
+                }
+            }
+            catch (Exception e)
+            {
+                Debug.LogError("Unknown encountered on server. Message: " + e.Message + " when listing " + prefix);
+                return null;
+            }
+
+            return content;
         }
 
         /// <inheritdoc />

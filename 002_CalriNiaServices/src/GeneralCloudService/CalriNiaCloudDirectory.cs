@@ -48,7 +48,7 @@ namespace CalriNia.Services.GeneralCloudService
         /// <summary>
         /// Local directory describing where cloud files are stored
         /// </summary>
-        private readonly ICalriNiaDirectory LocalTargetDirectory = null;
+        internal readonly ICalriNiaDirectory LocalTargetDirectory = null;
 
         /// <summary>
         /// Holds the preferred cloud backend for storing and retrieving data from remote storages 
@@ -276,6 +276,114 @@ namespace CalriNia.Services.GeneralCloudService
             HandleActionInvoke(() => onExist?.Invoke(this, ret, parameters), invokeInMainThread);
 
             return ret;
+        }
+
+        /// <inheritdoc/>
+        public async Task<IOResult<ICalriNiaDirectory>> GetSubDirectoryWithResultAsync(string directoryName)
+        {
+            var result = new IOResult<ICalriNiaDirectory>();
+            var directory = await GetSubDirectoryAsync(directoryName, null, null, null, false);
+            if (directory != null)
+            {
+                result.Succeed(directory);
+            }
+            else
+            {
+                result.Fail($"Could not load the subdirectory {directoryName} of {FullDisplayPath}");
+            }
+            return result;
+        }
+
+        /// <inheritdoc/>
+        public async Task<ICalriNiaFile> GetFileAsync(string                                                           fileName,
+                                                      Action<ICalriNiaDirectory, ICalriNiaFile, FileIOAsyncParameters>           onFileRetrievalSucceeded = null,
+                                                      Action<ICalriNiaDirectory, System.Exception, FileIOAsyncParameters> onFileRetrievalFailed    = null,
+                                                      FileIOAsyncParameters                                        parameters               = null,
+                                                      bool                                                         invokeInMainThread       = true)
+        {
+            if (!_generalCloudService.IsReadyToUse(PreferredCloudStorageBackend))
+            {
+                HandleActionInvoke(() => onFileRetrievalFailed?.Invoke(this, new Exception($"CloudService is not ready to use!"), parameters), invokeInMainThread);
+                return null;
+            }
+
+            // Like GetSubDirectoryAsync: the first listed file whose display name ends with fileName.
+            var content = await _generalCloudService.GetDirectoryContentAsync(this);
+            var file = content?.Files.FirstOrDefault(f => f.DisplayName != null && f.DisplayName.EndsWith(fileName));
+            if (file != null)
+            {
+                HandleActionInvoke(() => onFileRetrievalSucceeded?.Invoke(this, file, parameters), invokeInMainThread);
+                return file;
+            }
+
+            HandleActionInvoke(() => onFileRetrievalFailed?.Invoke(this, new Exception($"Could not load the cloud file: {fileName}"), parameters), invokeInMainThread);
+            return null;
+        }
+
+        /// <inheritdoc/>
+        public async Task<ICalriNiaDirectoryContent> GetDirectoryContentAsync(Action<ICalriNiaDirectory, ICalriNiaDirectoryContent, FileIOAsyncParameters> onDirectoryContentCreationSucceeded = null,
+                                                                              Action<ICalriNiaDirectory, System.Exception, FileIOAsyncParameters>         onDirectoryContentCreationFailed    = null,
+                                                                              FileIOAsyncParameters                                                parameters                          = null,
+                                                                              bool                                                                 invokeInMainThread                  = true)
+        {
+            if (!_generalCloudService.IsReadyToUse(PreferredCloudStorageBackend))
+            {
+                HandleActionInvoke(() => onDirectoryContentCreationFailed?.Invoke(this, new Exception($"CloudService is not ready to use!"), parameters), invokeInMainThread);
+                return null;
+            }
+
+            var content = await _generalCloudService.GetDirectoryContentAsync(this);
+            if (content != null)
+            {
+                HandleActionInvoke(() => onDirectoryContentCreationSucceeded?.Invoke(this, content, parameters), invokeInMainThread);
+                return content;
+            }
+
+            HandleActionInvoke(() => onDirectoryContentCreationFailed?.Invoke(this, new Exception($"Could not list the cloud directory: {FullDisplayPath}"), parameters), invokeInMainThread);
+            return null;
+        }
+
+        /// <inheritdoc/>
+        public async Task<IOResult<ICalriNiaDirectory>> CreateDirectoryWithResultAsync(string directoryName)
+        {
+            var result = new IOResult<ICalriNiaDirectory>();
+            if (!_generalCloudService.IsReadyToUse(PreferredCloudStorageBackend))
+            {
+                result.Fail("CloudService is not ready to use!");
+                return result;
+            }
+
+            var createdDirectory = await _generalCloudService.CreateDirectoryAsync(this, directoryName, LocalTargetDirectory);
+            if (createdDirectory != null)
+            {
+                result.Succeed(createdDirectory);
+            }
+            else
+            {
+                result.Fail($"Could not create the cloud directory {directoryName} in {FullDisplayPath}");
+            }
+            return result;
+        }
+
+        /// <inheritdoc/>
+        public async Task<IOResult> DeleteWithResultAsync()
+        {
+            var result = new IOResult();
+            if (!_generalCloudService.IsReadyToUse(PreferredCloudStorageBackend))
+            {
+                result.Fail("CloudService is not ready to use!");
+                return result;
+            }
+
+            if (await _generalCloudService.DeleteDirectoryAsync(this))
+            {
+                result.Succeed();
+            }
+            else
+            {
+                result.Fail($"Could not delete the cloud directory {FullDisplayPath}");
+            }
+            return result;
         }
 
         /// <summary>

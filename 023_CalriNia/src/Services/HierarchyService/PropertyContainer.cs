@@ -3,12 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using CalriNia.VeldeLin.Core.Application;
 using CalriNia.VeldeLin.Core.Services;
-using CalriNia.VeldeLin.Definitions.ContentCreation;
 using CalriNia.VeldeLin.Definitions.HierarchyService;
-using CalriNia.VeldeLin.Definitions.MultiUserService;
-using CalriNia.VeldeLin.Definitions.SceneSaveLoad;
-using CalriNia.VeldeLin.Library.Attributes;
-using CalriNia.VeldeLin.Library.Common.Extensions.Collections;
 using UnityEngine;
 using Object = UnityEngine.Object;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using CalriNia.VeldeLin.Core.Application;
 using CalriNia.Services.MultiUser.FileSharing;
 using CalriNia.Services.MultiUser.SubServices;
-using CalriNia.Services.MultiUser.SubServices.Extensions;
 using CalriNia.Services.MultiUser.SubServices.SessionHandler;
 
 namespace CalriNia.Services.MultiUser

@@ -2,7 +2,6 @@ namespace CalriNia.Services.MultiUser
 {
     #region
 
-    using ModeChanger;
 
     #endregion
 

@@ -1,6 +1,5 @@
 namespace CalriNia.Services.MultiUser
 {
-    using CalriNia.VeldeLin.Core.Extensions.Debugging;
     using UnityEngine;
 
     [CreateAssetMenu(

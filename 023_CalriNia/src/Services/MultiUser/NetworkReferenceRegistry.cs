@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using CalriNia.VeldeLin.Core.Application;
-using CalriNia.VeldeLin.Hacks.ObjectExtensions.ObjectExtensions;
 using CalriNia.VeldeLin.Utilities.UIntUtils;
 using CalriNia.Services.MultiUser.Modules;
 using UnityEngine;

@@ -1,7 +1,5 @@
-using CalriNia.CalnoDex;
-using CalriNia.CalnoDex.MultiUser;
-using CalriNia.CalnoDex.ReferenceRegistry;
 using CalriNia.Services.MultiUser.FileSharing;
+using CalriNia.Services.MultiUser.SubServices;
 using Sirenix.OdinInspector;
 using Sirenix.Serialization;
 using UnityEngine;

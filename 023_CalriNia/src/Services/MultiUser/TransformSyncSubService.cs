@@ -3,11 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using CalriNia.ARES.Systems.SceneManagement;
 using CalriNia.VeldeLin.Core.Application;
-using CalriNia.VeldeLin.Core.Logging;
-using CalriNia.VeldeLin.Definitions.Networking;
 using CalriNia.VeldeLin.Definitions.Serialization;
-using CalriNia.VeldeLin.Utils;
-using CalriNia.Services.MultiUser.ConnectionServices;
 using CalriNia.Services.MultiUser.SubServices;
 using UnityEngine;
 

@@ -6,7 +6,6 @@ using UnityEngine.Serialization;
 using CalriNia.VeldeLin.Definitions.SceneManagement;
 using CalriNia.VeldeLin.Utilities;
 using Action = System.Action;
-using File = CalriNia.VeldeLin.Structs.File;
 
 namespace CalriNia.ARES.Systems.SceneManagement
 {
@@ -39,7 +38,7 @@ namespace CalriNia.ARES.Systems.SceneManagement
         /// <summary>
         /// Defaults to the Y axis until set.
         /// </summary>
-        public TypeUtils.UpVector                           UpVector              { get; set; } = TypeUtils.UpVector.Y;
+        public CalriNia.VeldeLin.Utilities.TypeUtils.UpVector                           UpVector              { get; set; } = CalriNia.VeldeLin.Utilities.TypeUtils.UpVector.Y;
 
         public SceneFileContainer(FileImportEventArgs importArgs)
         {

@@ -1,7 +1,6 @@
 using System.Linq;
 using CalriNia.ARES.Systems.SceneManagement;
 using CalriNia.VeldeLin.Definitions.FileIOService;
-using CalriNia.VeldeLin.Models;
 using UnityEngine;
 using ArraySegment = System.ArraySegment<byte>;
 

@@ -3,7 +3,6 @@ using System.Net.Sockets;
 namespace CalriNia.Services.MultiUser.FileSharing
 {
     using System.IO;
-    using CalriNia.VeldeLin.Definitions.Private.FileIOService;
 
     /// <summary>
     /// Holds client resources and sends arguments on successful content download.

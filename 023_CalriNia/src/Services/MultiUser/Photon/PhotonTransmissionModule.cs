@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Concurrent;
-using CalriNia.Services.MultiUser.Base;
 using CalriNia.Services.MultiUser.Modules;
 using Photon.Pun;
 using Photon.Realtime;

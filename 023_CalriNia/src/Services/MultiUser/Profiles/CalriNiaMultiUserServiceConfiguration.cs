@@ -1,7 +1,6 @@
 using System;
 using CalriNia.VeldeLin.Core.Services;
 using CalriNia.VeldeLin.Definitions.General;
-using CalriNia.Services.MultiUser.Base;
 using UnityEngine;
 
 namespace CalriNia.Services.MultiUser.Profiles

@@ -52,7 +52,43 @@ namespace CalriNia.VeldeLin.Core.Application
             /// <summary>
             /// Isar packages will be streamed to the Device
             /// </summary>
-            Cloud = 0b_0000_0100
+            Cloud = 0b_0000_0100,
+            /// <summary>
+            /// The app runs as a server instance (e.g. in the cloud)
+            /// </summary>
+            Server = 8,
+            /// <summary>
+            /// A spectator of a cloud session
+            /// </summary>
+            CloudSpectator = 16,
+            /// <summary>
+            /// A spectator of an ISAR stream
+            /// </summary>
+            IsarSpectator = 32,
+            /// <summary>
+            /// ISAR is streamed over the network
+            /// </summary>
+            IsarOverNetwork = 64,
+            /// <summary>
+            /// Mono XR mode
+            /// </summary>
+            MonoXr = 128,
+            /// <summary>
+            /// The Pro edition
+            /// </summary>
+            Pro = 256,
+            /// <summary>
+            /// The Standard edition
+            /// </summary>
+            Standard = 512,
+            /// <summary>
+            /// Started through the signalling communication of a launcher
+            /// </summary>
+            SignalCommunication = 1024,
+            /// <summary>
+            /// Used while the platform integration provider is active
+            /// </summary>
+            DuringPlatformIntegrationProvider = 2048
         }
 
         /// <summary>

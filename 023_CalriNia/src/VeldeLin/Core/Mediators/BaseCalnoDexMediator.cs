@@ -3,7 +3,6 @@ using UnityEngine.EventSystems;
 using System.Collections.Generic;
 using System.Linq;
 using CalriNia.VeldeLin.Core.Application;
-using CalriNia.VeldeLin.Core.Config;
 using CalriNia.VeldeLin.Core.Platform;
 using CalriNia.VeldeLin.Core.Services;
 using CalriNia.VeldeLin.Utilities;

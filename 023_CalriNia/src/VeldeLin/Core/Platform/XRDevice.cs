@@ -56,7 +56,7 @@ namespace CalriNia.VeldeLin.Core.Platform
             // falls through to NotDefined.
             switch (deviceModel)
             {
-                case DeviceModel.HoloLens:
+                case DeviceModel.HoloLens1:
                 case DeviceModel.HoloLens_2:
                     currentDisplayType = DisplayType.HeadMounted3DTransparent;
                     break;

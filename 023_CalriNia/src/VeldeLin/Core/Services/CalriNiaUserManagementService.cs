@@ -1,20 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using CalriNia.VeldeLin.Core.ApplicationPlatform;
 using CalriNia.VeldeLin.Definitions.ApplicationSettingsProvider;
-using CalriNia.VeldeLin.Definitions.ErrorLoggingService;
 using CalriNia.VeldeLin.Definitions.FileIOService;
-using CalriNia.VeldeLin.Definitions.FilteredQueryExporter;
-using CalriNia.VeldeLin.Definitions.Localization;
 using CalriNia.VeldeLin.Definitions.Serialization;
 using CalriNia.VeldeLin.Definitions.UserManagementService;
 using Microsoft.MixedReality.Toolkit;
 using Microsoft.MixedReality.Toolkit.Utilities;
 using UnityEngine;
 using UnityEngine.Assertions;
-using Utility.Extensions;
-using Utility.Types;
 
 namespace CalriNia.VeldeLin.Core.Services
 {

@@ -8,11 +8,6 @@ using UnityEngine.EventSystems;
 
 namespace CalriNia.VeldeLin.Core.Services
 {
-    /// <summary>
-    /// Delegate for input handler registered events.
-    /// </summary>
-    public delegate void InputHandlerRegisteredEvent(object inputHandler, string inputHandlerName, CalriNiaInputHandlerType inputHandlerType, InputHandlerExecutionPriority inputExecutionPriority);
-
     public interface ICalriNiaInputHandlerProvider : IVeldeLinService
     {
         /// <summary>

@@ -17,12 +17,12 @@ namespace CalriNia.VeldeLin.Core.Services
         /// The delegate types are nested in ManipulationService, so this interface depends on that
         /// type.
         /// </summary>
-        public event ManipulationService.ManipulationStartedEvent BeforeManipulationStart;
+        public event CalriNia.VeldeLin.Definitions.ObjectInteractionService.ManipulationService.ManipulationStartedEvent BeforeManipulationStart;
         /// <summary>
         /// The Before prefix on both events names their timing relative to the start and end of a
         /// manipulation.
         /// </summary>
-        public event ManipulationService.ManipulationEndedEvent BeforeManipulationEnd;
+        public event CalriNia.VeldeLin.Definitions.ObjectInteractionService.ManipulationService.ManipulationEndedEvent BeforeManipulationEnd;
 
         /// <summary>
         /// Gets or sets a list of objects that are locked by reference and therefore fail all critical attempts to change them.
@@ -43,12 +43,12 @@ namespace CalriNia.VeldeLin.Core.Services
         /// Starts a manipulation using a specific manipulation context.
         /// </summary>
         /// <param name="manipulationArgs">Arguments of the initially performed manipulation</param>
-        bool StartManipulation(out int toolId, ManipulationService.ManipulationArgs manipulationArgs, ManipulationService.ManipulationEventArgs args, object sender, System.Action afterManipulationEnded = null);
+        bool StartManipulation(out int toolId, CalriNia.VeldeLin.Definitions.ObjectInteractionService.ManipulationService.ManipulationArgs manipulationArgs, CalriNia.VeldeLin.Definitions.ObjectInteractionService.ManipulationService.ManipulationEventArgs args, object sender, System.Action afterManipulationEnded = null);
 
         /// <summary>
         /// Updates a manipulation.
         /// </summary>
-        void UpdateManipulation(int toolId, ManipulationService.ManipulationEventArgs args);
+        void UpdateManipulation(int toolId, CalriNia.VeldeLin.Definitions.ObjectInteractionService.ManipulationService.ManipulationEventArgs args);
 
         /// <summary>
         /// Forces the end of a manipulation.

@@ -1,5 +1,4 @@
 using System;
-using CalriNia.VeldeLin.Definitions.MetadataProviderService;
 
 namespace CalriNia.VeldeLin.Core.Services
 {

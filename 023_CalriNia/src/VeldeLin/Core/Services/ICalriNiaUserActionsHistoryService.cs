@@ -1,8 +1,5 @@
 using System;
-using CalriNia.VeldeLin.Core.ApplicationPlatform;
-using CalriNia.VeldeLin.Definitions.PrefabProvider;
 using CalriNia.VeldeLin.Definitions.UserActionsHistoryService;
-using CalriNia.VeldeLin.Definitions.UserActionsHistoryService.Actions;
 using Microsoft.MixedReality.Toolkit;
 using UnityEngine;
 

@@ -8,7 +8,6 @@ using CalriNia.VeldeLin.Definitions.FileIOService;
 using CalriNia.VeldeLin.Utilities.CoroutineUtils;
 using CalriNia.VeldeLin.Utilities.InterfaceUtils;
 using UnityEngine;
-using Utility;
 
 namespace CalriNia.VeldeLin.Definitions.GeneralImportService
 {

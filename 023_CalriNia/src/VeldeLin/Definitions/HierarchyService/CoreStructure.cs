@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using CalriNia.VeldeLin.Core.Application;
-using CalriNia.VeldeLin.Definitions.CommunicationTypes;
 using CalriNia.VeldeLin.Definitions.Serialization;
 using CalriNia.Services.HierarchyService;
 using UnityEngine;

@@ -16,7 +16,7 @@ namespace CalriNia.VeldeLin.Definitions.Raycast
     /// </summary>
     public class UnityRaycast : ICalriNiaRayCast
     {
-        public void InitializeColliders(List<Transform> rootTransforms, EventHandler<SelectionService.SelectionPreparationEventArgs> progressFeedback)
+        public void InitializeColliders(List<Transform> rootTransforms, EventHandler<SelectionPreparationEventArgs> progressFeedback)
         {
             // Returns at once. The colliders are added over several frames, and progressFeedback
             // reports progress and must not be null.
@@ -99,7 +99,7 @@ namespace CalriNia.VeldeLin.Definitions.Raycast
             return hitObjects;
         }
 
-        private IEnumerator InitializeRootsRoutine(List<Transform> rootTransforms, EventHandler<SelectionService.SelectionPreparationEventArgs> progressFeedback)
+        private IEnumerator InitializeRootsRoutine(List<Transform> rootTransforms, EventHandler<SelectionPreparationEventArgs> progressFeedback)
         {
             // The frame budget is taken once from the previous frame's delta. At 60 fps that is
             // about 16.7 ms, and work yields whenever the stopwatch passes it.
@@ -123,7 +123,7 @@ namespace CalriNia.VeldeLin.Definitions.Raycast
             yield return InitializeCollidersRoutine(rootTransforms, meshRenderers, watch, deltaTime, progressFeedback);
         }
 
-        private IEnumerator InitializeCollidersRoutine(List<Transform> roots, List<MeshRenderer> renderers, Stopwatch watch, float deltaTime, EventHandler<SelectionService.SelectionPreparationEventArgs> progressFeedback)
+        private IEnumerator InitializeCollidersRoutine(List<Transform> roots, List<MeshRenderer> renderers, Stopwatch watch, float deltaTime, EventHandler<SelectionPreparationEventArgs> progressFeedback)
         {
             float done = 0;
             int todo = renderers.Count;

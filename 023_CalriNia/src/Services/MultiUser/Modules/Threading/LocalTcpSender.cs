@@ -1,10 +1,7 @@
 using System.Collections.Concurrent;
 using System.Threading.Tasks;
-using CalriNia.Services.MultiUser.Serialization;
 using System;
 using System.Threading;
-using CalriNia.Services.MultiUser.Commands.Receiver.Base;
-using CalriNia.Services.MultiUser.Commands.Sender;
 
 namespace CalriNia.Services.MultiUser.Modules.Threading
 {

@@ -4,7 +4,6 @@ using System.Net.Sockets;
 using Cysharp.Threading.Tasks;
 using CalriNia.VeldeLin.Core.Application;
 using CalriNia.VeldeLin.Definitions.Serialization;
-using CalriNia.Services.MultiUser.Commands.Receiver.Base;
 using JetBrains.Annotations;
 using Sirenix.Utilities;
 

@@ -3,10 +3,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using CalriNia.Services.MultiUser.Serialization;
 using CalriNia.VeldeLin.Core.Application;
-using CalriNia.Services.MultiUser.Commands.Receiver.Base;
-using CalriNia.Services.MultiUser.Commands.Sender;
 using CalriNia.Services.MultiUser.SubServices.SessionHandler;
 using JetBrains.Annotations;
 

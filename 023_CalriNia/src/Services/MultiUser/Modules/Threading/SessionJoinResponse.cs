@@ -2,7 +2,6 @@ using System;
 using System.Net.Sockets;
 using Cysharp.Threading.Tasks;
 using CalriNia.VeldeLin.Definitions.Serialization;
-using CalriNia.Services.MultiUser.Modules.Serialization;
 
 namespace CalriNia.Services.MultiUser.Modules.Threading
 {

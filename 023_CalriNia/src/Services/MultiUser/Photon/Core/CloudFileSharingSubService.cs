@@ -4,7 +4,6 @@ using CalriNia.VeldeLin.Definitions.Serialization;
 using CalriNia.VeldeLin.Utilities.UIntUtils;
 using CalriNia.Services.MultiUser.FileSharing;
 using CalriNia.Services.MultiUser.SubServices;
-using CalriNia.Services.MultiUser.SubServices.Core;
 using System.Linq;
 
 namespace CalriNia.Services.MultiUser.Photon.Core

@@ -1,7 +1,6 @@
 using CalriNia.VeldeLin.Core.Application;
 using CalriNia.VeldeLin.Definitions.Serialization;
 using CalriNia.Services.MultiUser.SubServices;
-using CalriNia.Services.MultiUser.SubServices.Core;
 using System.Collections.Generic;
 using ExitGames.Client.Photon;
 using Photon.Pun;

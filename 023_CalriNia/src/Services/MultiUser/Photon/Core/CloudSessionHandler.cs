@@ -1,6 +1,5 @@
 using CalriNia.VeldeLin.Core.Application;
 using CalriNia.Services.MultiUser.Modules;
-using CalriNia.Services.MultiUser.Photon.SubServices;
 using System;
 using System.Collections.Generic;
 using System.Linq;

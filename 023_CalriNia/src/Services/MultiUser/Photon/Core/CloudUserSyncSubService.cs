@@ -1,4 +1,3 @@
-using CalriNia.Services.MultiUser.SubServices.UserSync;
 using Photon.Pun;
 using Photon.Realtime;
 using System.Collections.Generic;

@@ -1,6 +1,4 @@
 using System;
-using cpm_Unity.UdpBroadcast.Src.Files.Commands;
-using CalriNia.Services.MultiUser.Data;
 using Debug = UnityEngine.Debug;
 
 namespace CalriNia.Services.MultiUser.SubServices.SessionHandler

@@ -1,6 +1,5 @@
 using System.Net;
 using Cysharp.Threading.Tasks;
-using CalriNia.Services.MultiUser.Data;
 using CalriNia.Services.MultiUser.Modules;
 using CalriNia.Services.MultiUser.Modules.Threading;
 

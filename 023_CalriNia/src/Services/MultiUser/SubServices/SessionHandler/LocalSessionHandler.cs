@@ -2,7 +2,6 @@ using System.Diagnostics;
 using Cysharp.Threading.Tasks;
 using CalriNia.VeldeLin.Core.Application;
 using CalriNia.Services.MultiUser.Modules.Threading;
-using CalriNia.Services.Service;
 using UnityEngine;
 using Debug = UnityEngine.Debug;
 

@@ -7,7 +7,6 @@ using System.Net.Sockets;
 using CalriNia.Services.MultiUser;
 using CalriNia.Services.MultiUser.Modules;
 using CalriNia.Services.MultiUser.Modules.Threading;
-using CalriNia.Services.Service;
 
 
 namespace CalriNia.Services.MultiUser.SubServices.SessionHandler

@@ -8,7 +8,6 @@ using CalriNia.Services.MultiUser.SubServices.SessionHandler;
 using UnityEngine;
 using System.Net.Sockets;
 using CalriNia.Services.MultiUser.Modules;
-using CalriNia.Services.Service;
 
 namespace CalriNia.Services.MultiUser.SubServices.SessionHandler
 {

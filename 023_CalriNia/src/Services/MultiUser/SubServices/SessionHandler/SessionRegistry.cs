@@ -1,5 +1,4 @@
 using CalriNia.Services.MultiUser.Modules.Threading;
-using CalriNia.Services.Service;
 using System.Collections.Generic;
 using System;
 

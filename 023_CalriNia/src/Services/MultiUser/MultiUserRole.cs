@@ -1,0 +1,14 @@
+namespace CalriNia.Services.MultiUser
+{
+    /// <summary>
+    /// Role of a user in a multi-user session.
+    /// </summary>
+    public enum MultiUserRole
+    {
+        None,
+        NotInSession,
+        Host,
+        Client,
+        Server
+    }
+}

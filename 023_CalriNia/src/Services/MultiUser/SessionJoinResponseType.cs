@@ -1,0 +1,14 @@
+namespace CalriNia.Services.MultiUser
+{
+    /// <summary>
+    /// Answer of a host to a join request.
+    /// </summary>
+    public enum SessionJoinResponseType
+    {
+        Accepted,
+        Declined,
+        Aborted,
+        Error,
+        InvalidRequest
+    }
+}

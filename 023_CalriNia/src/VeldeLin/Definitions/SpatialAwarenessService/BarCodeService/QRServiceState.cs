@@ -1,0 +1,14 @@
+namespace CalriNia.VeldeLin.Definitions.SpatialAwarenessService.BarCodeService
+{
+    /// <summary>
+    /// State of the bar-code service.
+    /// </summary>
+    public enum QRServiceState
+    {
+        NotInitialized,
+        NotReady,
+        Initializing,
+        Ready,
+        NotStarted
+    }
+}

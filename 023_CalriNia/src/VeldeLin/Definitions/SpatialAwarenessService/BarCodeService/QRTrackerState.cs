@@ -1,0 +1,16 @@
+namespace CalriNia.VeldeLin.Definitions.SpatialAwarenessService.BarCodeService
+{
+    /// <summary>
+    /// State of a bar-code tracker.
+    /// </summary>
+    public enum QRTrackerState
+    {
+        None,
+        NotInitialized,
+        NotReady,
+        Ready,
+        Tracking,
+        NotSupported,
+        UnknownError
+    }
+}
