@@ -120,7 +120,7 @@ namespace CalriNia.Services.InputService
                 {
                     // Interfaces that do not derive from IEventSystemHandler are skipped, so every
                     // storage key is an event system handler interface.
-                    if (!implementedInterface.HasInterface<IEventSystemHandler>())
+                    if (!InterfaceUtilities.HasInterface<IEventSystemHandler>(implementedInterface))
                         continue;
                     
                     // Add the input handler component to the EventSystem

@@ -32,7 +32,7 @@ namespace CalriNia.Services.InputService {
             // provider exist and the provider is self-initialized. In that case it runs at once
             // with null args, so callbacks must accept null.
             if(CalnoDex.InputService == null || CalnoDex.InputService.InputHandlerProvider == null || !CalnoDex.InputService.InputHandlerProvider.IsSelfInitialized) {
-                CalnoDex.RegisterToServiceInitializationEvents<ICalriNiaInputHandlerProvider>((CalnoDex.ServiceRegistryEventArgs args) => { callback(args); }, CalnoDex.ServiceInitializationEventType.Completion);
+                CalnoDex.RegisterToServiceInitializationEvents<ICalriNiaInputHandlerProvider>((CalnoDex.ServiceRegistryEventArgs args) => { callback(args); }, CalnoDex.ServiceInitializationEventType.InitializationComplete);
             }
             else {
                 callback(null);
@@ -66,7 +66,7 @@ namespace CalriNia.Services.InputService {
         //InputHandler registration methods
         protected void RegisterInputHandlers() {
             // Critical handlers register first, then modal, then fallback.
-            RegisterInputHandlers(InputHandlerExecutionPriority.Critical, _InputHandlerProvider.GetInputHandlerConfigurations(InputHandlerExecutionPriority.Critical));
+            RegisterInputHandlers(InputHandlerExecutionPriority.Global, _InputHandlerProvider.GetInputHandlerConfigurations(InputHandlerExecutionPriority.Global));
             RegisterInputHandlers(InputHandlerExecutionPriority.Modal, _InputHandlerProvider.GetInputHandlerConfigurations(InputHandlerExecutionPriority.Modal));
             RegisterInputHandlers(InputHandlerExecutionPriority.Fallback, _InputHandlerProvider.GetInputHandlerConfigurations(InputHandlerExecutionPriority.Fallback));
         }
@@ -86,7 +86,7 @@ namespace CalriNia.Services.InputService {
             // fallback handlers are pushed onto the MRTK stacks, so the last one pushed is on top.
             // Other priority values are ignored.
             switch (executionPriority) {
-                case InputHandlerExecutionPriority.Critical:
+                case InputHandlerExecutionPriority.Global:
                     // All interfaces are registered against this one component, the first on the
                     // object that implements IEventSystemHandler.
                     IEventSystemHandler inputHandlerComponent = handlerGameObject.GetComponent<IEventSystemHandler>();

@@ -56,17 +56,17 @@ namespace CalriNia.Services.ApplicationSettingsProvider
             { SettingsValueTypes.Int, typeof(int) },
             { SettingsValueTypes.Float, typeof(float) },
             { SettingsValueTypes.Quaternion, typeof(Quaternion) },
-            { SettingsValueTypes.StringValue, typeof(string) },
+            { SettingsValueTypes.String, typeof(string) },
             { SettingsValueTypes.Vector2, typeof(Vector2) },
             { SettingsValueTypes.Vector3, typeof(Vector3) },
             { SettingsValueTypes.RangeInt, typeof(RangeInt) },
             { SettingsValueTypes.RangeFloat, typeof(RangeFloat) },
-            { SettingsValueTypes.Dropdown, typeof(int) },
+            { SettingsValueTypes.Enumeration, typeof(int) },
             { SettingsValueTypes.MultiToggle, typeof(MultiToggle) },
             { SettingsValueTypes.SwitchableMultiToggle, typeof(MultiToggle) },
-            { SettingsValueTypes.MultiEnum, typeof(MultiEnum) },
-            { SettingsValueTypes.ToggleValue, typeof(bool) },
-            { SettingsValueTypes.CustomValue, typeof(string) }
+            { SettingsValueTypes.MultiEnumeration, typeof(MultiEnum) },
+            { SettingsValueTypes.Toggle, typeof(bool) },
+            { SettingsValueTypes.Custom, typeof(string) }
         };
         
         public BaseSettingsItem() 
@@ -125,30 +125,30 @@ namespace CalriNia.Services.ApplicationSettingsProvider
         {
             // Dropdown and Int share IntValue, while Bool and ToggleValue keep separate fields.
             Register<bool>(SettingsValueTypes.Bool, (value) => BoolValue = value);
-            Register<bool>(SettingsValueTypes.ToggleValue, (value) => ToggleValue = value);
+            Register<bool>(SettingsValueTypes.Toggle, (value) => ToggleValue = value);
             Register<int>(SettingsValueTypes.Int, (value) => IntValue = value);
-            Register<int>(SettingsValueTypes.Dropdown, (value) => IntValue = value);
+            Register<int>(SettingsValueTypes.Enumeration, (value) => IntValue = value);
             Register<float>(SettingsValueTypes.Float, (value) => FloatValue = value);
             Register<Quaternion>(SettingsValueTypes.Quaternion, (value) => QuaternionValue = value);
-            Register<string>(SettingsValueTypes.StringValue, (value) => StringValue = value);
+            Register<string>(SettingsValueTypes.String, (value) => StringValue = value);
             Register<Vector2>(SettingsValueTypes.Vector2, (value) => Vector2Value = value);
             Register<Vector3>(SettingsValueTypes.Vector3, (value) => Vector3Value = value);
             Register<RangeInt>(SettingsValueTypes.RangeInt, (value) => RangeIntValue = value);
             Register<RangeFloat>(SettingsValueTypes.RangeFloat, (value) => RangeFloatValue = value);
             Register<MultiToggle>(SettingsValueTypes.MultiToggle, (value) => MultiToggleValue = value);
             Register<MultiToggle>(SettingsValueTypes.SwitchableMultiToggle, (value) => SwitchableMultiToggleValue = value);
-            Register<MultiEnum>(SettingsValueTypes.MultiEnum, (value) => MultiEnumIndexes = value);
-            Register<string>(SettingsValueTypes.CustomValue, (value) => CustomValue = value);
+            Register<MultiEnum>(SettingsValueTypes.MultiEnumeration, (value) => MultiEnumIndexes = value);
+            Register<string>(SettingsValueTypes.Custom, (value) => CustomValue = value);
 
             // These lambdas match the Func<object> overload and box the value; T is not used
             // there.
             Register<bool>(SettingsValueTypes.Bool, () => BoolValue);
-            Register<bool>(SettingsValueTypes.ToggleValue, () => ToggleValue);
+            Register<bool>(SettingsValueTypes.Toggle, () => ToggleValue);
             Register<int>(SettingsValueTypes.Int, () => IntValue);
-            Register<int>(SettingsValueTypes.Dropdown, () => IntValue);
+            Register<int>(SettingsValueTypes.Enumeration, () => IntValue);
             Register<float>(SettingsValueTypes.Float, () => FloatValue);
             Register<Quaternion>(SettingsValueTypes.Quaternion, () => QuaternionValue);
-            Register<string>(SettingsValueTypes.StringValue, () => StringValue);
+            Register<string>(SettingsValueTypes.String, () => StringValue);
             // Button items read StringValue.
             Register<string>(SettingsValueTypes.Button, () => StringValue);
             Register<Vector2>(SettingsValueTypes.Vector2, () => Vector2Value);
@@ -157,8 +157,8 @@ namespace CalriNia.Services.ApplicationSettingsProvider
             Register<RangeFloat>(SettingsValueTypes.RangeFloat, () => RangeFloatValue);
             Register<MultiToggle>(SettingsValueTypes.MultiToggle, () => MultiToggleValue);
             Register<MultiToggle>(SettingsValueTypes.SwitchableMultiToggle, () => SwitchableMultiToggleValue);
-            Register<MultiEnum>(SettingsValueTypes.MultiEnum, () => MultiEnumIndexes);
-            Register<string>(SettingsValueTypes.CustomValue, () => CustomValue);
+            Register<MultiEnum>(SettingsValueTypes.MultiEnumeration, () => MultiEnumIndexes);
+            Register<string>(SettingsValueTypes.Custom, () => CustomValue);
         }
 
         /// <summary> Registers element in mapper to set value as object </summary>

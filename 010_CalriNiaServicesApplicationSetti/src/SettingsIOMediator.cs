@@ -405,7 +405,7 @@ namespace CalriNia.Services.ApplicationSettingsProvider
 
             // Defaults are written to disk only when at least one default file is missing, and
             // then every category is rewritten.
-            var defaultSettingsFilesExist = await SettingsSaveFilesExistAsync(SettingsSavedFileType.Application);
+            var defaultSettingsFilesExist = await SettingsSaveFilesExistAsync(SettingsSavedFileType.Default);
             if (!defaultSettingsFilesExist)
                 await CreateDefaultSettingsAsync();
 
@@ -432,11 +432,11 @@ namespace CalriNia.Services.ApplicationSettingsProvider
             string directory;
             switch (fileType)
             {
-                case SettingsSavedFileType.UserSpecific:
+                case SettingsSavedFileType.User:
                     directory = _userDirectoryPath;
                     CustomSubPath = UserSettingsFolder;
                     break;
-                case SettingsSavedFileType.Application:
+                case SettingsSavedFileType.Default:
                 // Any file type other than UserSpecific resolves to the shared default folder.
                 default:
                     directory = _defaultDirectoryPath;
@@ -461,7 +461,7 @@ namespace CalriNia.Services.ApplicationSettingsProvider
                 });
             }
 
-            bool userSpecificSettingFilesExist = await SettingsSaveFilesExistAsync(SettingsSavedFileType.UserSpecific);
+            bool userSpecificSettingFilesExist = await SettingsSaveFilesExistAsync(SettingsSavedFileType.User);
 
             // If even one category file is missing from the user folder, every category is
             // reloaded from defaults and all user files are overwritten. A single missing file
@@ -483,7 +483,7 @@ namespace CalriNia.Services.ApplicationSettingsProvider
                     });
                 }
 
-                await LoadAllSettingsOnInitialization(SettingsSavedFileType.Application);
+                await LoadAllSettingsOnInitialization(SettingsSavedFileType.Default);
                 // Writing the defaults into the user folder lets the next start take the
                 // user-specific branch.
                 await SaveAllSettingsOnInitialization();
@@ -491,7 +491,7 @@ namespace CalriNia.Services.ApplicationSettingsProvider
             else
             {
                 // User specific settings now available, load and override defaults
-                await LoadAllSettingsOnInitialization(SettingsSavedFileType.UserSpecific);
+                await LoadAllSettingsOnInitialization(SettingsSavedFileType.User);
             }
 
             CalnoDex.EnqueueActionToMainThreadQueue(() =>
@@ -506,7 +506,7 @@ namespace CalriNia.Services.ApplicationSettingsProvider
 
             // Per-category fallback: a missing user file is filled from the default file and saved
             // into the user folder before it is applied.
-            if (await SettingsSaveFileExistsAsync(containerCategory, SettingsSavedFileType.UserSpecific) == false)
+            if (await SettingsSaveFileExistsAsync(containerCategory, SettingsSavedFileType.User) == false)
             {
                 CalnoDex.EnqueueActionToMainThreadQueue(() =>
                 {
@@ -515,12 +515,12 @@ namespace CalriNia.Services.ApplicationSettingsProvider
 
                 // Loaded from defaults and written to the user folder before TrySetContainer runs
                 // below, so the saved file matches what gets applied.
-                setting = await LoadCategorySettingsAsync(containerCategory, SettingsSavedFileType.Application);
-                await SaveSettingsAsync(setting, SettingsSavedFileType.UserSpecific);
+                setting = await LoadCategorySettingsAsync(containerCategory, SettingsSavedFileType.Default);
+                await SaveSettingsAsync(setting, SettingsSavedFileType.User);
             }
             else
             {
-                setting = await LoadCategorySettingsAsync(containerCategory, SettingsSavedFileType.UserSpecific);
+                setting = await LoadCategorySettingsAsync(containerCategory, SettingsSavedFileType.User);
             }
 
             if (SettingsProvider.TrySetContainer(setting, false) == false)
@@ -649,7 +649,7 @@ namespace CalriNia.Services.ApplicationSettingsProvider
         private async Task CreateDefaultSettingsAsync()
         {
             var master = SettingsProvider.GetAllMasterContainers();
-            var directory = await GetSettingsDirectoryAsync(SettingsSavedFileType.Application);
+            var directory = await GetSettingsDirectoryAsync(SettingsSavedFileType.Default);
 
             foreach (var container in master.SelectMany(container => container.SubSettingsContainers.Values))
             {
@@ -756,7 +756,7 @@ namespace CalriNia.Services.ApplicationSettingsProvider
         private async Task SaveAllSettingsOnInitialization()
         {
             var allMasterContainers = SettingsProvider.GetAllMasterContainers();
-            var directory = await GetSettingsDirectoryAsync(SettingsSavedFileType.UserSpecific);
+            var directory = await GetSettingsDirectoryAsync(SettingsSavedFileType.User);
 
             // Iterates key/value pairs, so the container is taken from Value.
             foreach (var container in allMasterContainers.SelectMany(master => master.SubSettingsContainers))
@@ -779,7 +779,7 @@ namespace CalriNia.Services.ApplicationSettingsProvider
             IMasterSettingsContainer masterContainer = guiMediator == "HandMenu" ?
                 SettingsProvider.GetAllMasterContainers()[1] : SettingsProvider.GetAllMasterContainers()[0];
 
-            var directory = await GetSettingsDirectoryAsync(SettingsSavedFileType.UserSpecific);
+            var directory = await GetSettingsDirectoryAsync(SettingsSavedFileType.User);
 
             foreach (var container in masterContainer.SubSettingsContainers)
             {
@@ -800,7 +800,7 @@ namespace CalriNia.Services.ApplicationSettingsProvider
         {
             // Reset applies the default files and then writes them over the user files of the
             // selected master container only.
-            await LoadAllSettingsAsync(SettingsSavedFileType.Application, guiMediator);
+            await LoadAllSettingsAsync(SettingsSavedFileType.Default, guiMediator);
             await SaveAllSettingsAsync(guiMediator);
 
             CalnoDex.EnqueueActionToMainThreadQueue(() =>
@@ -817,7 +817,7 @@ namespace CalriNia.Services.ApplicationSettingsProvider
         {
             // Undo reapplies the user files on disk, discarding unsaved in-memory changes, and
             // writes the same values back.
-            await LoadAllSettingsAsync(SettingsSavedFileType.UserSpecific, guiMediator);
+            await LoadAllSettingsAsync(SettingsSavedFileType.User, guiMediator);
             await SaveAllSettingsAsync(guiMediator);
 
             CalnoDex.EnqueueActionToMainThreadQueue(() =>

@@ -86,7 +86,7 @@ namespace CalriNia.Services.ApplicationSettingsProvider
                     case SettingsValueTypes.MultiToggle:
                         valueElement = new XAttribute("Value", ((MultiToggle)setting.Value.Value).ToString());
                         break;
-                    case SettingsValueTypes.MultiEnum:
+                    case SettingsValueTypes.MultiEnumeration:
                         valueElement = new XAttribute("Value", ((MultiEnum)setting.Value.Value).ToString());
                         break;
                     case SettingsValueTypes.DateTime:
@@ -222,7 +222,7 @@ namespace CalriNia.Services.ApplicationSettingsProvider
                         container.TrySetSettingsValue(settingKey, multiToggleValue);
                         break;
 
-                    case SettingsValueTypes.MultiEnum:
+                    case SettingsValueTypes.MultiEnumeration:
                         if (!MultiEnum.TryParse(value.Value, out MultiEnum multiEnum))
                             continue;
                         container.TrySetSettingsValue(settingKey, multiEnum);

@@ -49,7 +49,7 @@ namespace CalriNia.Services.FileIOService
 				return null;
 			}
 
-			systemPath = CalriNiaFileIOUtilities.NormalizePath(systemPath, isVirtual: false);
+			systemPath = CalriNiaFileIOUtilities.NormalizePath(systemPath, isDisplayPath: false);
 
             // The first prefix that matches wins, so the table must run from specific to general.
             // This relies on the dictionary enumerating in the order entries were added.
@@ -59,7 +59,7 @@ namespace CalriNia.Services.FileIOService
 				string replaced = systemPath.ReplaceStart(_knownFolders[key], key);
 				if (replaced != null)
 				{
-					return CalriNiaFileIOUtilities.NormalizePath(replaced, isVirtual: true);
+					return CalriNiaFileIOUtilities.NormalizePath(replaced, isDisplayPath: true);
 				}
 			}
 
@@ -75,11 +75,11 @@ namespace CalriNia.Services.FileIOService
 				return null;
 			}
 
-			displayPath = CalriNiaFileIOUtilities.NormalizePath(displayPath, isVirtual: true);
+			displayPath = CalriNiaFileIOUtilities.NormalizePath(displayPath, isDisplayPath: true);
 
 			if (displayPath.StartsWith("system\\"))
 			{
-				return CalriNiaFileIOUtilities.NormalizePath(displayPath.ReplaceStart("system\\", ""), isVirtual: true);
+				return CalriNiaFileIOUtilities.NormalizePath(displayPath.ReplaceStart("system\\", ""), isDisplayPath: true);
 			}
 
             var knownFolders = _knownFolders.Keys.ToArray();
@@ -90,7 +90,7 @@ namespace CalriNia.Services.FileIOService
 				string replaced = displayPath.ReplaceStart(key, _knownFolders[key]);
 				if (replaced != null)
 				{
-					return CalriNiaFileIOUtilities.NormalizePath(replaced, isVirtual: true);
+					return CalriNiaFileIOUtilities.NormalizePath(replaced, isDisplayPath: true);
 				}
 			}
 

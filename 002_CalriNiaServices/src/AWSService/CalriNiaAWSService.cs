@@ -17,6 +17,8 @@ using CalriNia.VeldeLin.Utilities.FileIOUtils;
 using CalriNia.Services.GeneralCloudService;
 using UnityEngine;
 using Debug = UnityEngine.Debug;
+using UploadFailedEventArgs = CalriNia.VeldeLin.Definitions.GeneralCloudService.UploadFailedEventArgs;
+using DownloadFailedEventArgs = CalriNia.VeldeLin.Definitions.GeneralCloudService.DownloadFailedEventArgs;
 
 namespace CalriNia.Services.AWSService
 {

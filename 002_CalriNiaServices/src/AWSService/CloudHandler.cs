@@ -8,6 +8,7 @@ using Amazon.S3.Model;
 using Amazon.Util;
 using CalriNia.VeldeLin.Definitions.Serialization;
 using Newtonsoft.Json.Linq;
+using Filter = Amazon.EC2.Model.Filter;
 
 
 

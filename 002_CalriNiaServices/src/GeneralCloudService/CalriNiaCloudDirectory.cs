@@ -76,7 +76,7 @@ namespace CalriNia.Services.GeneralCloudService
             { 
                 // Returns the cached URL when one is set; otherwise asks the cloud service on each
                 // read, and this getter does not store the result.
-                return _presignedUrl ?? _generalCloudService.CreateDownloadURL(this); 
+                return _presignedUrl ?? _generalCloudService.CreateDownloadURL(this, TimeSpan.FromSeconds(120).TotalHours); 
             } 
         }
 

@@ -175,7 +175,7 @@ namespace CalriNia.Services.GeneralCloudService
             // service.
             if (String.IsNullOrWhiteSpace(this._preSignedUrl))
             {
-                this._preSignedUrl = this._generalCloudService.CreateDownloadURL(this);
+                this._preSignedUrl = this._generalCloudService.CreateDownloadURL(this, TimeSpan.FromSeconds(120).TotalHours);
             }
 
             return this._preSignedUrl;

@@ -737,7 +737,7 @@ namespace CalriNia.Services.GeneralCloudService
             }
 
             // default state. We don't need a filter. Return all elements.
-            if (cloudIdentifier == PreferredCloudBackend.Omit)
+            if (cloudIdentifier == PreferredCloudBackend.Default)
             {
                 return true;
             }

@@ -54,7 +54,7 @@ namespace CalriNia.Services.ManipulationService
             _origins.Clear();
             // Shared computes one origin from all objects and gives it to each. Other modes
             // compute an origin per object.
-            if (MultipleObjectBehaviorType == CalriNia.VeldeLin.Definitions.ObjectInteractionService.ManipulationService.MultipleObjectBehaviorType.Shared)
+            if (MultipleObjectBehaviorType == CalriNia.VeldeLin.Definitions.ObjectInteractionService.ManipulationService.MultipleObjectBehaviorType.Simultaneous)
             {
                 var origin = GetManipulationOriginPosition(ReferencePosition.Value, ManipulatedObjects);
 
@@ -92,7 +92,7 @@ namespace CalriNia.Services.ManipulationService
             }
 
             // With every axis locked there is nothing to move, so the update is skipped.
-            if (LockAxes == CalriNia.VeldeLin.Definitions.ObjectInteractionService.ManipulationService.LockAxes.XYZ)
+            if (LockAxes == CalriNia.VeldeLin.Definitions.ObjectInteractionService.ManipulationService.LockAxes.All)
             {
                 Debug.LogWarning("Makes no sense to lock all axes!");
                 return;

@@ -23,7 +23,7 @@ namespace CalriNia.Services.SelectionService
         {
             if (asPreview)
             {
-                element.GetProperty<ElementPreviewSelectedProperty>()?.SetValue(PreviewSelectionState.PreUnselect, true);
+                element.GetProperty<ElementPreviewSelectedProperty>()?.SetValue(PreviewSelectionState.PreviewUnselected, true);
             }
             else
             {
@@ -39,7 +39,7 @@ namespace CalriNia.Services.SelectionService
         {
             if (asPreview)
             {
-                element.GetProperty<ElementPreviewSelectedProperty>()?.SetValue(PreviewSelectionState.PreSelect, true);
+                element.GetProperty<ElementPreviewSelectedProperty>()?.SetValue(PreviewSelectionState.PreviewSelected, true);
             }
             else
             {

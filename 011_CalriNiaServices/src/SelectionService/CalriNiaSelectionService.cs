@@ -410,13 +410,13 @@ namespace CalriNia.Services.SelectionService
             foreach (var element in _currentPreviewSelected)
             {
                 element.GetProperty<ElementPreviewSelectedProperty>()
-                    ?.SetValue(PreviewSelectionState.Normal, true);
+                    ?.SetValue(PreviewSelectionState.None, true);
             }
 
             foreach (var element in _currentPreviewUnSelected)
             {
                 element.GetProperty<ElementPreviewSelectedProperty>()
-                    ?.SetValue(PreviewSelectionState.Normal, true);
+                    ?.SetValue(PreviewSelectionState.None, true);
             }
         }
 

@@ -7,7 +7,7 @@ namespace CalriNia.Services.SelectionService
 {
     public class ReplaceRootSelectionMode : BaseSelectionMode
     {
-        public override SelectionModes Mode => SelectionModes.ReplaceRoot;
+        public override SelectionModes Mode => SelectionModes.RootReplace;
 
         /// <summary>
         /// Selects every root of each tree that a new element belongs to, not the picked elements

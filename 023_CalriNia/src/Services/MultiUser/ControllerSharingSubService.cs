@@ -149,7 +149,7 @@ namespace CalriNia.Services.MultiUser
             var controllerUpdateCommand =
                 new BaseInCommand(Service)
                 {
-                    CommandValue = Convert.ToInt32(ControllerSharingCommands.ControllerUpdateReceived),
+                    CommandValue = Convert.ToByte(ControllerSharingCommands.ControllerUpdateReceived),
                     CommandAction = MultiUser_ReceivedControllerUpdate
                 };
             AddCommand(controllerUpdateCommand);

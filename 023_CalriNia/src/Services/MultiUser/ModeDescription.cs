@@ -10,7 +10,7 @@ namespace CalriNia.Services.MultiUser
         /// </summary>
         public static ModeDescription Create(MultiUserMode mode, MultiUserService service)
         {
-            var subServices = service.CloudSubServices;
+            ModeBasedSubServices subServices = service.CloudSubServices;
             if (mode == MultiUserMode.Local)
             {
                 subServices = service.LocalSubServices;

@@ -119,7 +119,7 @@ namespace CalriNia.Services.MultiUser.FileSharing
             BaseInCommand MultiUserCommand_ReceivedTransformSyncRequest = new BaseInCommand(Service)
             {
                 CommandValue = (int) FileSharingMultiUserCommands.TransformSyncRequest,
-                CommandAction = MultiUserCommand_ReceivedTransformSyncRequest
+                CommandAction = this.MultiUserCommand_ReceivedTransformSyncRequest
             };
             AddCommand(MultiUserCommand_ReceivedTransformSyncRequest);
         }

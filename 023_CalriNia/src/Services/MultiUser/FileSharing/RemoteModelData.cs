@@ -194,7 +194,7 @@ namespace CalriNia.Services.MultiUser.FileSharing
 
         public async Task<byte[]> GetDataFromShareableFileAsync()
         {
-            return await File.OpenBinaryAsync(shareData: true);
+            return await File.OpenBinaryAsync();
         }
 
         public bool IsFileShareableInDemoMode(string demoPath)

@@ -24,7 +24,7 @@ namespace CalriNia.Services.MultiUser.Profiles
 
         [Header("General Settings")]
         [SerializeField]
-        private ServiceVersion _version = new ServiceVersion(2);
+        private ServiceVersion _version = new ServiceVersion(2, 0, 0);
 
          public bool AutoAcceptSessionJoinRequests
         {

@@ -16,6 +16,7 @@ namespace CalriNia.VeldeLin.Definitions.ApplicationSettingsProvider
         SelectionMode,
         ManipulationMode,
         ToolCustomization,
-        VirtualReality
+        VirtualReality,
+        HandMenu
     }
 }

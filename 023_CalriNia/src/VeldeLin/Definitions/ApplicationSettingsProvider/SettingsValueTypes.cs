@@ -20,6 +20,11 @@ namespace CalriNia.VeldeLin.Definitions.ApplicationSettingsProvider
         SwitchableMultiToggle,
         MultiEnumeration,
         Toggle,
-        Custom
+        Custom,
+        Button,
+        Nothing,
+        RadioListBool,
+        RadioListInt,
+        DateTime
     }
 }

@@ -6,6 +6,7 @@ namespace CalriNia.VeldeLin.Definitions.GeneralCloudService
     public enum PreferredCloudBackend
     {
         Default,
-        AWS
+        AWS,
+        AWSAndGoogleStorage
     }
 }

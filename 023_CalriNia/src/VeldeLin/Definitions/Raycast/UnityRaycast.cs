@@ -137,7 +137,7 @@ namespace CalriNia.VeldeLin.Definitions.Raycast
                     watch.Restart();
                     // Progress is only reported at yields. done is a float so the division isn't
                     // truncated; 250 of 1000 gives 0.25.
-                    progressFeedback.Invoke(this, new SelectionService.SelectionPreparationEventArgs(roots, done / todo));
+                    progressFeedback.Invoke(this, new SelectionPreparationEventArgs(roots, done / todo));
                     yield return null;
                 }
                 
@@ -146,7 +146,7 @@ namespace CalriNia.VeldeLin.Definitions.Raycast
             
             // Always sent last, even with no renderers. In that case the loop never divides by
             // zero.
-            progressFeedback.Invoke(this, new SelectionService.SelectionPreparationEventArgs(roots, 1));
+            progressFeedback.Invoke(this, new SelectionPreparationEventArgs(roots, 1));
         }
     }
 }

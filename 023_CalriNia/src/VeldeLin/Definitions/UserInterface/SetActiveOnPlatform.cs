@@ -104,7 +104,7 @@ namespace CalriNia.VeldeLin.Definitions.UserInterface
             if (_targetObjects == null || _targetObjects.Length == 0) return;
             
             // Any state other than On counts as inactive.
-            var isActive = _toState == ActiveState.On;
+            var isActive = _toState == ActiveState.Activate;
             
             _targetObjects.SetEnabled(isActive);
             

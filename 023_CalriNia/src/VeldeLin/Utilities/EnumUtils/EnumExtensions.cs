@@ -46,5 +46,21 @@ namespace CalriNia.VeldeLin.Utilities.EnumUtils
             long combined = flags.Aggregate(0L, (current, flag) => current | Convert.ToInt64(flag));
             return (T)Enum.ToObject(typeof(T), combined);
         }
+
+        /// <summary>
+        /// The enum value with the given underlying value.
+        /// </summary>
+        public static T ToEnum<T>(this byte value) where T : Enum
+        {
+            return (T)Enum.ToObject(typeof(T), value);
+        }
+
+        /// <summary>
+        /// The enum value with the given underlying value.
+        /// </summary>
+        public static T ToEnum<T>(this int value) where T : Enum
+        {
+            return (T)Enum.ToObject(typeof(T), value);
+        }
     }
 }

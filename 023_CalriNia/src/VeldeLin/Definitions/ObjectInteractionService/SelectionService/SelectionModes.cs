@@ -10,6 +10,7 @@ namespace CalriNia.VeldeLin.Definitions.ObjectInteractionService.SelectionServic
         Remove,
         Add,
         RootReplace,
-        None
+        None,
+        Invert
     }
 }
