@@ -185,7 +185,7 @@ public class AssemblyFeatureManager : IDisposable
         {
             DeviceModel.Unknown => false,
             DeviceModel.ML2 => false,
-            DeviceModel.HL1 => false,
+            DeviceModel.HoloLens1 => false,
             _ => true,
         };
     }

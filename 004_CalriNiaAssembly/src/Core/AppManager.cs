@@ -240,7 +240,7 @@ namespace CalriNia.Assembly.Core
         /// The backing field is checked so that Uninitialized is returned when no instance exists.
         /// </summary>
         public static AppMode CurrentAppMode => _instance != null ? Instance._currentAppMode : AppMode.Uninitialized;
-        public static DeviceModel CurrentDevice => Instance != null && Instance._platformManager != null ? Instance._platformManager.ActiveDevice : DeviceModel.Unspecified;
+        public static DeviceModel CurrentDevice => Instance != null && Instance._platformManager != null ? Instance._platformManager.ActiveDevice : DeviceModel.Unknown;
         
         public TrainingDifficulty CurrentTrainingDifficulty
         {
@@ -390,7 +390,7 @@ namespace CalriNia.Assembly.Core
 				{
 					CurrentAssemblySwitched -= StartAutomaticQrCodeAlignmentAsync;
 					_imageTrackingHandler.RealignByQrStarted -= ImageTrackingHandler_RealignByQrStarted;
-					if (newDevice != DeviceModel.Unspecified)
+					if (newDevice != DeviceModel.Unknown)
 						Debug.Log($"Disabling Qr Code Alignment on unsupported Platform <b>'{newDevice}'</b>..");
 					
 					// Only a running alignment is cancelled; its catch handler closes the GUI and
@@ -427,7 +427,7 @@ namespace CalriNia.Assembly.Core
 
             // HoloLens 2 tracks the index distal joint as the fingertip; every other device uses
             // the index tip.
-            CustomHandManager.Instance.SetTrackedTipJoint(newDevice == DeviceModel.MicrosoftHoloLens2 ? TrackedHandJoint.IndexDistalJoint : TrackedHandJoint.IndexTip);
+            CustomHandManager.Instance.SetTrackedTipJoint(newDevice == DeviceModel.HoloLens_2 ? TrackedHandJoint.IndexDistalJoint : TrackedHandJoint.IndexTip);
 
 		}
 

@@ -22,7 +22,7 @@ namespace CalriNia.Assembly.Core
     public static event Action<DeviceModel, DeviceModel> XRDeviceChanged;
 
     // Public Properties
-    public bool IsInitialized => ActiveDevice != DeviceModel.None;
+    public bool IsInitialized => ActiveDevice != DeviceModel.Unknown;
 
     [ShowInInspector]
     [field: SerializeField]
@@ -51,7 +51,7 @@ namespace CalriNia.Assembly.Core
       var deviceModel = _platformProvider.MixedRealityPlatform.ActiveXRDevice.XRDeviceModel;
       // The first report uses None as the previous value, so listeners get an event for the
       // initial device.
-      OnXRDeviceChanged(DeviceModel.None, deviceModel);
+      OnXRDeviceChanged(DeviceModel.Unknown, deviceModel);
 
       HasEventsSubscribed = true;
     }
@@ -86,7 +86,7 @@ namespace CalriNia.Assembly.Core
         if (newFlagList.Count == 0)
           return;
 
-        var newActiveDevice = newFlagList.Aggregate(DeviceModel.None,
+        var newActiveDevice = newFlagList.Aggregate(DeviceModel.Unknown,
           (current, value) => current | (DeviceModel)value);
 
         ActiveDevice = newActiveDevice;
@@ -106,7 +106,7 @@ namespace CalriNia.Assembly.Core
     {
       _platformProvider.XrPlatformChanged -= PlatformProvider_XrPlatformChanged;
 
-      OnXRDeviceChanged(ActiveDevice, DeviceModel.None);
+      OnXRDeviceChanged(ActiveDevice, DeviceModel.Unknown);
 
       HasEventsSubscribed = false;
     }

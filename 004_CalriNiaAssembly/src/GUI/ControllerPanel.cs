@@ -111,7 +111,7 @@ namespace CalriNia.Assembly.GUI
 
 			gameObject.SetActive(false);
 
-			if (AppManager.CurrentDevice == PlatformProvider.DeviceModel.MagicLeapType1)
+			if (AppManager.CurrentDevice == PlatformProvider.DeviceModel.MagicLeap)
 				TryAdjustmentsFromToMagicLeapControllers();
 
 			if (controllerReference != null)
@@ -148,7 +148,7 @@ namespace CalriNia.Assembly.GUI
 		{
 			Vector3 scale = transform.localScale;
 
-			if (AppManager.CurrentDevice == PlatformProvider.DeviceModel.MagicLeapType1)
+			if (AppManager.CurrentDevice == PlatformProvider.DeviceModel.MagicLeap)
 			{
 				_cachedCanvasRotation = _canvas.transform.localRotation;
 				_canvas.transform.localRotation = Quaternion.Euler(Vector3.zero);

@@ -31,12 +31,12 @@ namespace CalriNia.Assembly.Reporting
         /// </summary>
         private static readonly Dictionary<DeviceModel, ImmersiveMode> DeviceToImmersiveModeMap = new()
         {
-            { DeviceModel.HoloLens2, ImmersiveMode.AR },
+            { DeviceModel.HoloLens_2, ImmersiveMode.AR },
             { DeviceModel.QuestPro, ImmersiveMode.VR },
-            { DeviceModel.Quest3, ImmersiveMode.VR},
+            { DeviceModel.MetaQuest3, ImmersiveMode.VR},
             { DeviceModel.ARCore, ImmersiveMode.AR },
             { DeviceModel.ViveXrDevice, ImmersiveMode.VR },
-            { DeviceModel.WindowsMixedReality, ImmersiveMode.VR},
+            { DeviceModel.WMRHeadset, ImmersiveMode.VR},
             { DeviceModel.ARKit, ImmersiveMode.AR},
             { DeviceModel.ARFoundation, ImmersiveMode.AR },
             { DeviceModel.UnsupportedARDevice, ImmersiveMode.AR },

@@ -88,7 +88,7 @@ namespace CalriNia.Services.MultiUser
         /// </summary>
         public void SendControllerUpdate()
         {
-            if(Service.Role == MultiUserRole.None)
+            if(Service.Role == MultiUserRole.NotInSession)
             {
                 return;
             }

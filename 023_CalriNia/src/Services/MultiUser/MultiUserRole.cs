@@ -5,7 +5,6 @@ namespace CalriNia.Services.MultiUser
     /// </summary>
     public enum MultiUserRole
     {
-        None,
         NotInSession,
         Host,
         Client,

@@ -54,8 +54,8 @@ namespace CalriNia.ARES.Systems.AppInitialization
 		private SpectatorView_Facade _spectatorViewFacade;
 
 		[HeaderAttribute("Update Used Isar Device")]
-		[SerializeField] private DeviceModel                      editorIsarMode                  = DeviceModel.HOLOLENS2;
-		private                  DeviceModel                      _currentInitializationPlatform  = DeviceModel.HOLOLENS2;
+		[SerializeField] private DeviceModel                      editorIsarMode                  = DeviceModel.HoloLens_2;
+		private                  DeviceModel                      _currentInitializationPlatform  = DeviceModel.HoloLens_2;
 		private                  IsarPlatformInitializerContainer _targetContainer;
 		[SerializeField] private List<IsarPlatformInitializerContainer> _preconfiguredContainers = new List<IsarPlatformInitializerContainer>();
 

@@ -570,7 +570,7 @@ namespace CalriNia.ARES.Systems.AppWorldManager
             OnModelsReAligned?.Invoke(models);
 
             // If local user is not in session, there is no need to send remote method
-            if (_multiUserService.Role == MultiUserRole.None)
+            if (_multiUserService.Role == MultiUserRole.NotInSession)
             {
                 return;
             }
@@ -597,7 +597,7 @@ namespace CalriNia.ARES.Systems.AppWorldManager
         {
             OnReAlignedDone?.Invoke(reference);
 
-            if (_multiUserService.Role != MultiUserRole.None)
+            if (_multiUserService.Role != MultiUserRole.NotInSession)
             {
                 var parameters = new object[]
                 {

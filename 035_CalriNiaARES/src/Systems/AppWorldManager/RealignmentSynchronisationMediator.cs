@@ -102,7 +102,7 @@ namespace CalriNia.ARES.Systems.AppWorldManager
         private void RPC_RequestStateFromHost(int issuerId)
         {
             // Only host will accept
-            if (_multiUserService.Role != MultiUserRole.Owner)
+            if (_multiUserService.Role != MultiUserRole.Host)
             {
                 return;
             }
@@ -192,7 +192,7 @@ namespace CalriNia.ARES.Systems.AppWorldManager
                 return;
             }
 
-            if (_multiUserService.Role == MultiUserRole.Owner)
+            if (_multiUserService.Role == MultiUserRole.Host)
             {
                 SendCurrentStateToClient();
             }

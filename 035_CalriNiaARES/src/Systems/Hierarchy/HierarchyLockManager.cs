@@ -143,7 +143,7 @@ namespace CalriNia.ARES.Systems.Hierarchy
         /// </summary>
         private void OnRemoteLockPropertyUpdate(bool logUserAction)
         {
-            bool isClient = _multiUserService.Role != MultiUserRole.HOST;
+            bool isClient = _multiUserService.Role != MultiUserRole.Host;
             bool areBeforeLockElementsValid = _beforeLockState is not null;
 
             if (logUserAction && isClient && areBeforeLockElementsValid)
@@ -171,7 +171,7 @@ namespace CalriNia.ARES.Systems.Hierarchy
         /// </summary>
         public void Gui_LockUnlock(HierarchyTreeElement element, bool isToggled)
         {
-            bool isClient = _multiUserService.Role != MultiUserRole.HOST;
+            bool isClient = _multiUserService.Role != MultiUserRole.Host;
             if (isClient)
             {
                 _beforeLockState = new UndoRedoLockChangeContainer
@@ -206,7 +206,7 @@ namespace CalriNia.ARES.Systems.Hierarchy
             // live set would fail if that set changed.
             HashSet<HierarchyTreeElement> lockedElements = new(ElementLockProperty.AllLockElements);
 
-            bool isClient = _multiUserService.Role != MultiUserRole.HOST;
+            bool isClient = _multiUserService.Role != MultiUserRole.Host;
             if (isClient)
             {
                 _beforeLockState = new UndoRedoLockChangeContainer
@@ -265,7 +265,7 @@ namespace CalriNia.ARES.Systems.Hierarchy
 
             _spaceManagerMediator.UpdateListItemsProperties();
             
-            bool isClient = _multiUserService.Role != MultiUserRole.HOST;
+            bool isClient = _multiUserService.Role != MultiUserRole.Host;
             if (isClient)
             {
                 _beforeLockState = new UndoRedoLockChangeContainer

@@ -460,7 +460,7 @@ namespace CalriNia.ARES.Systems.Hierarchy
 				var deviceModel = _platformProvider.MixedRealityPlatform.ActiveXRDevice.XRDeviceModel;
 				// Tracking is offered only on the HL2 and HL2B device models. Any other model
 				// shows the warning and disables the tracking interactables.
-				var isTrackingAvailable = deviceModel == DeviceModel.HL2 || deviceModel == DeviceModel.HL2B;
+				var isTrackingAvailable = deviceModel == DeviceModel.HoloLens_2 || deviceModel == DeviceModel.HL2B;
 				_trackingUiInteractableEnabler.EnableInteractables(isTrackingAvailable);
 				_trackingWarningPanel.SetActive(!isTrackingAvailable);
 			}

@@ -87,7 +87,7 @@ namespace CalriNia.ARES.Systems.Hierarchy
         
         private void MultiUserService_ServerStarted(SessionInfo sessionInfo)
         {
-            if (MultiUserService.Role != MultiUserRole.None)
+            if (MultiUserService.Role != MultiUserRole.NotInSession)
             {
                 
                 // Takes the first snapshot when the session starts, so the first remote change has
@@ -106,7 +106,7 @@ namespace CalriNia.ARES.Systems.Hierarchy
         {
             // A remote change is logged only if it counts as a user action, this client has a
             // multi-user role, and a snapshot exists. Otherwise only the list is refreshed.
-            if (logsUserAction && MultiUserService.Role != MultiUserRole.None&& _beforeActiveState != null)
+            if (logsUserAction && MultiUserService.Role != MultiUserRole.NotInSession&& _beforeActiveState != null)
             {
                 UndoRedoActiveChangeContainer afterActionState = new UndoRedoActiveChangeContainer(ElementActiveProperty.AllActiveElements, ElementActiveProperty.AllInactiveElements);
                 LogUndoableAction(this, _beforeActiveState, afterActionState);
@@ -148,7 +148,7 @@ namespace CalriNia.ARES.Systems.Hierarchy
 
         private void Gui_ToggleActiveState(HierarchyTreeElement element)
         {
-            if (MultiUserService.Role != MultiUserRole.None)
+            if (MultiUserService.Role != MultiUserRole.NotInSession)
             {
                 // The snapshot has to be taken before the toggle, or the logged before and after
                 // states would match.
@@ -159,7 +159,7 @@ namespace CalriNia.ARES.Systems.Hierarchy
             var property = element.GetProperty<ElementActiveProperty>();
             property.Value = !property.Value;
             
-            if (MultiUserService.Role != MultiUserRole.None)
+            if (MultiUserService.Role != MultiUserRole.NotInSession)
             {
                     
                 UndoRedoActiveChangeContainer afterActionState = new UndoRedoActiveChangeContainer(ElementActiveProperty.AllActiveElements, ElementActiveProperty.AllInactiveElements);
@@ -176,7 +176,7 @@ namespace CalriNia.ARES.Systems.Hierarchy
         /// </summary>
         private void LogUndoableAction(object sender, UndoRedoActiveChangeContainer before, UndoRedoActiveChangeContainer after)
         {
-            if (MultiUserService.Role != MultiUserRole.None)
+            if (MultiUserService.Role != MultiUserRole.NotInSession)
             {  
                 var action =
                     new UndoableHierarchyTreeActiveAction(before, after,
@@ -206,7 +206,7 @@ namespace CalriNia.ARES.Systems.Hierarchy
                 element.GetProperty<ElementActiveProperty>().SetValue(false, true);
             }
                 
-            if (MultiUserService.Role != MultiUserRole.None)
+            if (MultiUserService.Role != MultiUserRole.NotInSession)
             {
                 // Takes a new snapshot so that a change after an undo or redo is compared against
                 // the restored state.
@@ -263,7 +263,7 @@ namespace CalriNia.ARES.Systems.Hierarchy
 
         public void Gui_ActivateAll()
         {
-            if (MultiUserService.Role != MultiUserRole.None)
+            if (MultiUserService.Role != MultiUserRole.NotInSession)
             {
                 _beforeActiveState = new UndoRedoActiveChangeContainer(ElementActiveProperty.AllActiveElements, ElementActiveProperty.AllInactiveElements);    
             }            
@@ -281,7 +281,7 @@ namespace CalriNia.ARES.Systems.Hierarchy
             }  
             
             
-            if (MultiUserService.Role != MultiUserRole.None)
+            if (MultiUserService.Role != MultiUserRole.NotInSession)
             {
                 UndoRedoActiveChangeContainer afterActionState = new UndoRedoActiveChangeContainer(ElementActiveProperty.AllActiveElements, ElementActiveProperty.AllInactiveElements);
                 LogUndoableAction(this, _beforeActiveState, afterActionState);
@@ -291,7 +291,7 @@ namespace CalriNia.ARES.Systems.Hierarchy
         
         public void Gui_ShowSelected()
         {
-            if (MultiUserService.Role != MultiUserRole.None)
+            if (MultiUserService.Role != MultiUserRole.NotInSession)
             {
                 _beforeActiveState = new UndoRedoActiveChangeContainer(ElementActiveProperty.AllActiveElements, ElementActiveProperty.AllInactiveElements);
             }
@@ -330,7 +330,7 @@ namespace CalriNia.ARES.Systems.Hierarchy
             
             
             
-            if (MultiUserService.Role != MultiUserRole.None)
+            if (MultiUserService.Role != MultiUserRole.NotInSession)
             {
                 UndoRedoActiveChangeContainer afterActionState = new UndoRedoActiveChangeContainer(ElementActiveProperty.AllActiveElements, ElementActiveProperty.AllInactiveElements);
                 LogUndoableAction(this, _beforeActiveState, afterActionState);

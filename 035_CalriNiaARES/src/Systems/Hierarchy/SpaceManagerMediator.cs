@@ -373,7 +373,7 @@ namespace CalriNia.ARES.Systems.Hierarchy
             // Snapshot taken before image tracking moves the model, used as the undo target.
             _beforeRealignContainer = new UndoRedoRealignChangeContainer(changeRoot);
 
-            if (_multiUserService.Role != MultiUserRole.Standalone)
+            if (_multiUserService.Role != MultiUserRole.NotInSession)
             {
                 // Without a multi-user id the realign is abandoned before subscribing or starting
                 // tracking.
@@ -443,7 +443,7 @@ namespace CalriNia.ARES.Systems.Hierarchy
                 _undoRedoMediator.Actions.LogAction.Invoke(logAction);
             }
 
-            if (_multiUserService.Role != MultiUserRole.Standalone)
+            if (_multiUserService.Role != MultiUserRole.NotInSession)
             {
                 //Let Clients Sync from Host
                 if (!_multiUserService.TryGetIdByReference(model.gameObject, out var id))

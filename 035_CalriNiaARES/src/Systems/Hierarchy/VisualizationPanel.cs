@@ -104,8 +104,8 @@ namespace CalriNia.ARES.Systems.Hierarchy
             EnableOrDisableGui(isToggle);
             // Turning the property on always resets to the lowest x-ray level.
             _visualizationData.HierarchyVisualizationModes = isToggle 
-                ? HierarchyVisualizationModes.X_RAY 
-                : HierarchyVisualizationModes.OFF;
+                ? HierarchyVisualizationModes.XRayLow 
+                : HierarchyVisualizationModes.Off;
 
             ChangeVisualizationMode(_visualizationData);
         }
@@ -139,7 +139,7 @@ namespace CalriNia.ARES.Systems.Hierarchy
                 xrayProperty.HierarchyVisualizationData = newVisualizationData;
 
                 //Allow XRayMode if visualization data is different from OFF
-                xrayProperty.Value = associatedVisualizationMode != HierarchyVisualizationModes.OFF;
+                xrayProperty.Value = associatedVisualizationMode != HierarchyVisualizationModes.Off;
             }
 
             UpdateGui();
@@ -152,8 +152,8 @@ namespace CalriNia.ARES.Systems.Hierarchy
             // Leaving edge-outline mode always returns to the lowest x-ray level, so the
             // previously chosen level is lost.
             _visualizationData.HierarchyVisualizationModes = isToggled 
-                ? HierarchyVisualizationModes.EDGE_OUTLINE 
-                : HierarchyVisualizationModes.X_RAY;
+                ? HierarchyVisualizationModes.EdgeDetection 
+                : HierarchyVisualizationModes.XRayLow;
             
             ChangeVisualizationMode(_visualizationData);
         }
@@ -166,31 +166,31 @@ namespace CalriNia.ARES.Systems.Hierarchy
         {
             // The colour and black-and-white toggles each map their off state to the other mode,
             // so exactly one colour mode is always stored.
-            _visualizationData.XRayColorMode = isToggled ? XRayColorMode.COLOR_MODE : XRayColorMode.BLACK_AND_WHITE_MODE;
+            _visualizationData.XRayColorMode = isToggled ? XRayColorMode.Color : XRayColorMode.BlackNWhite;
             ChangeVisualizationMode(_visualizationData);
         }
 
         private void Gui_XRayBnWModeToggled(bool isToggled)
         {
-            _visualizationData.XRayColorMode = isToggled ? XRayColorMode.BLACK_AND_WHITE_MODE : XRayColorMode.COLOR_MODE;
+            _visualizationData.XRayColorMode = isToggled ? XRayColorMode.BlackNWhite : XRayColorMode.Color;
             ChangeVisualizationMode(_visualizationData);
         }
 
         private void OnXRayLowModeClicked()
         {
-            _visualizationData.HierarchyVisualizationModes = HierarchyVisualizationModes.X_RAY;
+            _visualizationData.HierarchyVisualizationModes = HierarchyVisualizationModes.XRayLow;
             ChangeVisualizationMode(_visualizationData);
         }
 
         private void OnXRayMediumModeClicked()
         {
-            _visualizationData.HierarchyVisualizationModes = HierarchyVisualizationModes.X_RAY_X_RAY;
+            _visualizationData.HierarchyVisualizationModes = HierarchyVisualizationModes.XRayMedium;
             ChangeVisualizationMode(_visualizationData);
         }
 
         private void OnXRayHighModeClicked()
         {
-            _visualizationData.HierarchyVisualizationModes = HierarchyVisualizationModes.X_RAY_X_RAY_X_RAY;
+            _visualizationData.HierarchyVisualizationModes = HierarchyVisualizationModes.XRayHigh;
             ChangeVisualizationMode(_visualizationData);
         }
 
@@ -204,9 +204,9 @@ namespace CalriNia.ARES.Systems.Hierarchy
                 _xRayHighModeSelected.SetActive(false);
                 return;
             }
-            _xRayLowModeSelected.SetActive(mode == HierarchyVisualizationModes.X_RAY);
-            _xRayMediumModeSelected.SetActive(mode == HierarchyVisualizationModes.X_RAY_X_RAY);
-            _xRayHighModeSelected.SetActive(mode == HierarchyVisualizationModes.X_RAY_X_RAY_X_RAY);
+            _xRayLowModeSelected.SetActive(mode == HierarchyVisualizationModes.XRayLow);
+            _xRayMediumModeSelected.SetActive(mode == HierarchyVisualizationModes.XRayMedium);
+            _xRayHighModeSelected.SetActive(mode == HierarchyVisualizationModes.XRayHigh);
         }
 
         private void Gui_XRayModeToggled(bool isToggled)
@@ -214,8 +214,8 @@ namespace CalriNia.ARES.Systems.Hierarchy
             // Switching x-ray off moves the data to EDGE_OUTLINE rather than OFF, and
             // Gui_EdgeOutlineModeToggled does the reverse. Only PropertyButtonToggled sets OFF.
             _visualizationData.HierarchyVisualizationModes = isToggled 
-                ? HierarchyVisualizationModes.X_RAY 
-                : HierarchyVisualizationModes.EDGE_OUTLINE;
+                ? HierarchyVisualizationModes.XRayLow 
+                : HierarchyVisualizationModes.EdgeDetection;
             ChangeVisualizationMode(_visualizationData);
         }
 
@@ -245,11 +245,11 @@ namespace CalriNia.ARES.Systems.Hierarchy
 
                 switch (_visualizationData.HierarchyVisualizationModes)
                 {
-                    case HierarchyVisualizationModes.X_RAY or HierarchyVisualizationModes.X_RAY_X_RAY or HierarchyVisualizationModes.X_RAY_X_RAY_X_RAY:
+                    case HierarchyVisualizationModes.XRayLow or HierarchyVisualizationModes.XRayMedium or HierarchyVisualizationModes.XRayHigh:
                         _xRayModeToggle.SetToggledState(true);
                         break;
-                    case HierarchyVisualizationModes.OFF:
-                    case HierarchyVisualizationModes.EDGE_OUTLINE:
+                    case HierarchyVisualizationModes.Off:
+                    case HierarchyVisualizationModes.EdgeDetection:
                         _xRayModeToggle.SetToggledState(false);
                         break;
                     default:
@@ -259,11 +259,11 @@ namespace CalriNia.ARES.Systems.Hierarchy
 
                 switch (_visualizationData.XRayColorMode)
                 {
-                    case XRayColorMode.BLACK_AND_WHITE_MODE:
+                    case XRayColorMode.BlackNWhite:
                         _xRayBAndWModeToggle.SetToggledState(true);
                         _xRayColorModeToggle.SetToggledState(false);
                         break;
-                    case XRayColorMode.COLOR_MODE:
+                    case XRayColorMode.Color:
                         _xRayColorModeToggle.SetToggledState(true);
                         _xRayBAndWModeToggle.SetToggledState(false);
                         break;
@@ -283,10 +283,10 @@ namespace CalriNia.ARES.Systems.Hierarchy
             {
                 switch (_visualizationData.HierarchyVisualizationModes)
                 {
-                    case HierarchyVisualizationModes.X_RAY or HierarchyVisualizationModes.X_RAY_X_RAY or HierarchyVisualizationModes.X_RAY_X_RAY_X_RAY:
+                    case HierarchyVisualizationModes.XRayLow or HierarchyVisualizationModes.XRayMedium or HierarchyVisualizationModes.XRayHigh:
                         _edgeOutlineModeToggle.SetToggledState(false);
                         break;
-                    case HierarchyVisualizationModes.OFF or HierarchyVisualizationModes.EDGE_OUTLINE:
+                    case HierarchyVisualizationModes.Off or HierarchyVisualizationModes.EdgeDetection:
                         _edgeOutlineModeToggle.SetToggledState(true);
                         break;
                     default:
@@ -313,12 +313,12 @@ namespace CalriNia.ARES.Systems.Hierarchy
             var visualizationModes = visualizationData.HierarchyVisualizationModes;
             var xRayColorMode = visualizationData.XRayColorMode;
 
-            bool isXRayMode = visualizationModes is HierarchyVisualizationModes.X_RAY or HierarchyVisualizationModes.X_RAY_X_RAY or HierarchyVisualizationModes.X_RAY_X_RAY_X_RAY;
-            bool isEdgeOutlineMode = visualizationModes == HierarchyVisualizationModes.EDGE_OUTLINE;
+            bool isXRayMode = visualizationModes is HierarchyVisualizationModes.XRayLow or HierarchyVisualizationModes.XRayMedium or HierarchyVisualizationModes.XRayHigh;
+            bool isEdgeOutlineMode = visualizationModes == HierarchyVisualizationModes.EdgeDetection;
             // isOff is true when the mode is not OFF. The early return below therefore covers both
             // EDGE_OUTLINE and OFF, so the x-ray controls are enabled only for the three x-ray
             // levels.
-            bool isOff = visualizationModes != HierarchyVisualizationModes.OFF;
+            bool isOff = visualizationModes != HierarchyVisualizationModes.Off;
 
             _xRayModeToggle.SetToggledState(isXRayMode);
 
@@ -330,19 +330,19 @@ namespace CalriNia.ARES.Systems.Hierarchy
 
             EnableXrayModeGui(true);
             UpdateLowMediumHighButtons(visualizationModes);
-            _xRayColorModeToggle.SetToggledState(xRayColorMode == XRayColorMode.COLOR_MODE);
-            _xRayBAndWModeToggle.SetToggledState(xRayColorMode == XRayColorMode.BLACK_AND_WHITE_MODE);
+            _xRayColorModeToggle.SetToggledState(xRayColorMode == XRayColorMode.Color);
+            _xRayBAndWModeToggle.SetToggledState(xRayColorMode == XRayColorMode.BlackNWhite);
         }
 
         private void UpdateEdgeOutlineModeGui(HierarchyVisualizationData visualizationData)
         {
 
             var visualizationModes = visualizationData.HierarchyVisualizationModes;
-            var isXRayMode = visualizationModes is HierarchyVisualizationModes.X_RAY or HierarchyVisualizationModes.X_RAY_X_RAY or HierarchyVisualizationModes.X_RAY_X_RAY_X_RAY;
-            bool isEdgeOutlineMode = visualizationModes == HierarchyVisualizationModes.EDGE_OUTLINE;
+            var isXRayMode = visualizationModes is HierarchyVisualizationModes.XRayLow or HierarchyVisualizationModes.XRayMedium or HierarchyVisualizationModes.XRayHigh;
+            bool isEdgeOutlineMode = visualizationModes == HierarchyVisualizationModes.EdgeDetection;
             // Same inverted meaning as in UpdateXrayModeGui: edge-outline controls are enabled
             // only in EDGE_OUTLINE mode.
-            bool isOff = visualizationModes != HierarchyVisualizationModes.OFF;
+            bool isOff = visualizationModes != HierarchyVisualizationModes.Off;
 
             _edgeOutlineModeToggle.SetToggledState(isEdgeOutlineMode);
 

@@ -1445,7 +1445,7 @@ namespace CalriNia.ARES.Systems.SceneManagement
             {
                 _services.CreateNotification(DeleteAllConfirmationContainer);
             }
-            else if (_services.MultiUserService.Role != MultiUserRole.Disconnected && scenes.Count > 0)
+            else if (_services.MultiUserService.Role != MultiUserRole.NotInSession && scenes.Count > 0)
             {
                 _services.CreateNotification(NothingToDeleteAcknowledgementContainer);
             }

@@ -176,7 +176,7 @@ namespace CalriNia.ARES.Systems.Metadata.Multiuser
 
         private void MultiUserService_ConnectionStateChanged(ConnectionState connectionState)
         {
-            if (_multiUserService.IsInSession || _multiUserRole == MultiUserRole.None)
+            if (_multiUserService.IsInSession || _multiUserRole == MultiUserRole.NotInSession)
                 return;
 
             try
@@ -190,7 +190,7 @@ namespace CalriNia.ARES.Systems.Metadata.Multiuser
             }
             finally
             {
-                _multiUserRole = MultiUserRole.None;
+                _multiUserRole = MultiUserRole.NotInSession;
             }
         }
 

@@ -229,7 +229,7 @@ namespace CalriNia.ARES.Systems.MultiUser.SessionHandler
         {
             // The toggle is interactive only while in a session in Peer2Peer mode. In every other
             // state it only shows the value passed in.
-            bool disableToggle = !(_multiUserService.IsInSession && _multiUserService.Mode == MultiUserMode.Peer2Peer);
+            bool disableToggle = !(_multiUserService.IsInSession && _multiUserService.Mode == MultiUserMode.Local);
             _autoAcceptToggleAction.SetToggledState(isEnabled);
             _autoAcceptToggleAction.SetEnabledState(!disableToggle);
         }

@@ -226,7 +226,7 @@ namespace CalriNia.ARES.Systems.MultiUser.SessionHandler
         /// </summary>
         private void InternalAction_BeforeOpened()
         {
-            if (_multiUserService.Mode == MultiUserMode.None)
+            if (_multiUserService.Mode == MultiUserMode.Off)
             {
                 CurrentPanelMode = _sessionType;
             }
@@ -330,7 +330,7 @@ namespace CalriNia.ARES.Systems.MultiUser.SessionHandler
                 case MultiUserMode.Local:
                     _sessionType = SessionConnectionType.Local;
                     break;
-                case MultiUserMode.None:
+                case MultiUserMode.Off:
                     CurrentPanelMode = _sessionType;
                     break;
             }

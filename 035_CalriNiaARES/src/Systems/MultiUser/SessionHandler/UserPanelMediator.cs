@@ -362,6 +362,6 @@ namespace CalriNia.ARES.Systems.MultiUser.SessionHandler
         private void Gui_CloseSession() => MultiUserService.CloseSession();
         private void Gui_LeaveSession() => MultiUserService.LeaveSession();
         private bool Gui_IsMasterUser() => MultiUserService.IsHost;
-        private bool Gui_IsLocalSession() => MultiUserService.IsInSession && MultiUserService.Mode == MultiUserMode.PeerToPeer;
+        private bool Gui_IsLocalSession() => MultiUserService.IsInSession && MultiUserService.Mode == MultiUserMode.Local;
     }
 }

@@ -125,7 +125,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Annotation
 
         private async UniTask RPC_RequestStateFromHost(int issuerId)
         {
-            if (_multiUserService.Role != MultiUserRole.Master)
+            if (_multiUserService.Role != MultiUserRole.Host)
                 return;
 
             var objectsIdToNetMap = await GetObjectToNetworkIdMapAsync(_allAnnotationObjects);

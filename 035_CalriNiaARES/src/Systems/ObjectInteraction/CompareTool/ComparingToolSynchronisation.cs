@@ -130,7 +130,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.CompareTool
         {
             _currentSynchronizedData?.ResetData();
 
-            if (_multiUserService.Role == MultiUserRole.Observer)
+            if (_multiUserService.Role == MultiUserRole.Client)
             {
                 // Prevent reset when joining as a spectator
                 return;

@@ -93,7 +93,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.CrossSection
                 _changedViaWidgetInteraction = value;
 
                 // In single player, only the local flag changes and nothing is sent.
-                if (_multiUserService.Role == MultiUserRole.SinglePlayer)
+                if (_multiUserService.Role == MultiUserRole.NotInSession)
                     return;
 
                 if (_showNetworkLogs)
@@ -374,7 +374,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.CrossSection
         public void SyncTransform()
         {
             // In single player, not even ContainerChanged is raised.
-            if (_multiUserService.Role == MultiUserRole.SinglePlayer)
+            if (_multiUserService.Role == MultiUserRole.NotInSession)
                 return;
 
             if (_multiUserService.IsInSession)

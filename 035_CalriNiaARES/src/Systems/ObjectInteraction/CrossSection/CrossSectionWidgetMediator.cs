@@ -585,7 +585,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.CrossSection {
             ClippingSide clipSide = isClipInside ? ClippingSide.Inside : ClippingSide.Outside;
             // On the host, or outside a session, the before and after copies are taken around the
             // change and logged here directly.
-            if (_multiUserService.Role != MultiUserRole.CLIENT) {
+            if (_multiUserService.Role != MultiUserRole.Client) {
                 CrossSectionToolNetworkData beforeData = new CrossSectionToolNetworkData(widgetContainer);
                 widgetContainer.ClippingSide = clipSide;
                 if (_multiUserService.IsInSession) {
@@ -635,7 +635,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.CrossSection {
 
             // The before snapshot for undo is taken at pick-up and consumed at release. A client
             // delegates it to the host, because only the host logs undo actions.
-            if (_multiUserService.Role != MultiUserRole.CLIENT) {
+            if (_multiUserService.Role != MultiUserRole.Client) {
                 _lastPickedWidgetContainerData[widget.WidgetType] = widgetContainer.ToWidgetNetworkData();
             }
             else {
@@ -656,7 +656,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.CrossSection {
             }
             widgetContainer.UpdateStateMultiuser();
 
-            if (_multiUserService.Role != MultiUserRole.CLIENT) {
+            if (_multiUserService.Role != MultiUserRole.Client) {
                 // An action is logged only if a pick-up snapshot exists. Release without a
                 // pick-up, or after a delete cleared it, logs nothing.
                 if (_lastPickedWidgetContainerData[widgetType] is CrossSectionToolNetworkData beforeData) {
@@ -709,7 +709,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.CrossSection {
                 _activeCrossSectionWidgets.Add(widget.WidgetType, widget);
             }
 
-            if(_multiUserService.Role != MultiUserRole.CLIENT) {
+            if(_multiUserService.Role != MultiUserRole.Client) {
                 // The detach itself becomes the before state for the first release that follows.
                 _lastPickedWidgetContainerData[widgetType] = new CrossSectionToolNetworkData(widgetContainer);
             }
@@ -912,7 +912,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.CrossSection {
 
             // The host path always refreshes the shader. The client path below refreshes it only
             // when isSync is true.
-            if (_multiUserService.Role != MultiUserRole.CLIENT) {
+            if (_multiUserService.Role != MultiUserRole.Client) {
                 CrossSectionToolNetworkData beforeData = new CrossSectionToolNetworkData(widgetContainer);
                 // The container is marked inactive rather than removed, so undo can restore it
                 // from beforeData.
@@ -1059,7 +1059,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.CrossSection {
         /// <param name="crossSectionTypeIndex"></param>
         void RPC_StoreBeforeStateOnHost(int crossSectionTypeIndex) {
             // Only the host keeps undo history. Clients that receive this call ignore it.
-            if(_multiUserService.Role != MultiUserRole.HOST) {
+            if(_multiUserService.Role != MultiUserRole.Host) {
                 return;
             }
 
@@ -1074,7 +1074,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.CrossSection {
         void RPC_LogUserAction(int crossSectionTypeIndex) {
             // The before state must already have been stored by RPC_StoreBeforeStateOnHost.
             // Without it nothing is logged.
-            if (_multiUserService.Role != MultiUserRole.HOST) {
+            if (_multiUserService.Role != MultiUserRole.Host) {
                 return;
             }
 
@@ -1139,7 +1139,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.CrossSection {
 
             // Clients never apply undo themselves. Their actions are logged and replayed on the
             // host.
-            if(_multiUserService.Role == MultiUserRole.CLIENT) {
+            if(_multiUserService.Role == MultiUserRole.Client) {
                 return;
             }
 
@@ -1154,7 +1154,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.CrossSection {
             SetWidgetProperty(widget, toData);
 
             // Only the host pushes the restored transform to the other users.
-            if (_multiUserService.Role == MultiUserRole.HOST) {
+            if (_multiUserService.Role == MultiUserRole.Host) {
                 container.SyncTransform();
             }
         }

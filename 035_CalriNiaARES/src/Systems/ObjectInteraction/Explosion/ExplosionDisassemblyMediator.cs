@@ -142,7 +142,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Explosion
         /// </summary>
         private void OnParamtersChanged(ExplosionParamters paramters, bool synchronize)
         {
-            if (synchronize && _multiUserService.Role != MultiUserRole.Standalone)
+            if (synchronize && _multiUserService.Role != MultiUserRole.NotInSession)
             {
                 _multiUserService.RemoteMethod(this, nameof(RPC_ParamterscChanged), paramters);
             }
@@ -672,7 +672,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Explosion
                 explosionInformation.UpdateExplodedState();
             }
 
-            if (this._multiUserService.Role != MultiUserRole.Standalone)
+            if (this._multiUserService.Role != MultiUserRole.NotInSession)
             {
                 _multiUserService.SyncTransformsHard(selected.Select(element => element.Value.ownReference).ToList());
             }
@@ -748,7 +748,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Explosion
                 selectedExplosionInformation.AssociatedProperty.UpdateExplodedState();
             }
 
-            if (this._multiUserService.Role != MultiUserRole.Standalone)
+            if (this._multiUserService.Role != MultiUserRole.NotInSession)
             {
                 _multiUserService.SyncTransformsHard(explosion.Select(element => element.ownReference).ToList());
                 _multiUserService.SyncTransformsHard(selected.Select(element => element.ModelNode).ToList());

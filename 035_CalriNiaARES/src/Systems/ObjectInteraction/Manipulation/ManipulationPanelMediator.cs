@@ -287,7 +287,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Manipulation
       private void RealignMediator_ModelsReAligned(ICollection<Transform> models)
       {
          Services.ManipulationService.UpdateOriginalTransforms(models);
-         if (Services.MultiUserService.Role != MultiUserRole.Offline)
+         if (Services.MultiUserService.Role != MultiUserRole.NotInSession)
          {
             Services.MultiUserService.SyncTransformsHard(models);
          }
@@ -792,7 +792,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Manipulation
       public void StartMovingInNetwork()
       {
          var multiUserService = Services.MultiUserService;
-         if (multiUserService.Role != MultiUserRole.Offline)
+         if (multiUserService.Role != MultiUserRole.NotInSession)
          {
             multiUserService.RemoteMethod(this, nameof(RPC_RemoteStartedManipulation), multiUserService.LocalConnectionId);
             var smoothSyncedTransforms = _manipulationGuiModel.ObjectsToManipulate.Select(info => info.Transform).ToList();
@@ -863,7 +863,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Manipulation
       public void EndMovingInNetwork(bool logManipulationAction)
       {
          var multiUserService = Services.MultiUserService;
-         if (multiUserService.Role != MultiUserRole.Offline)
+         if (multiUserService.Role != MultiUserRole.NotInSession)
          {
             var smoothSyncedTransforms = _manipulationGuiModel.ObjectsToManipulate
                                                               .Select(i => i.Transform)

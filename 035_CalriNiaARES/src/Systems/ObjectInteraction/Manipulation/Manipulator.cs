@@ -64,7 +64,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Manipulation
 
             // The snapshot is taken only when a multi-user role is set. It becomes the
             // before-state that EndRemoteManipulation logs for undo.
-            if (_manipulationMediator.Services.MultiUserService.Role != MultiUserRole.None)
+            if (_manipulationMediator.Services.MultiUserService.Role != MultiUserRole.NotInSession)
             {
                 var currentBeforeTransformInfos = ManipulationModel.ObjectsToManipulate.Select(
                     obj => new TransformInfo(obj.Transform));
@@ -93,7 +93,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Manipulation
             ManipulationModel.HasWidgetsEnabled = true;
             _manipulationMediator.UpdateGui();
 
-            if (logUserAction && Services.MultiUserService.Role == MultiUserRole.ClientAttached)
+            if (logUserAction && Services.MultiUserService.Role == MultiUserRole.Client)
             {
                 // The after-state reads the current values of the Transforms recorded at start. It
                 // therefore covers exactly the snapshotted objects, even if the selection has

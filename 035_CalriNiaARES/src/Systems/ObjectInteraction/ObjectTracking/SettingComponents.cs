@@ -241,7 +241,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.ObjectTracking
                 ImagePath = _imageDetectionPath.VisionLibUri,
                 IsIsar = _trackingMediator.UseIsar,
                 IsAutoInit = _trackingMediator.UseAutoInit,
-                IsHololens = _trackingMediator.DeviceModel == DeviceModel.HoloLens2,
+                IsHololens = _trackingMediator.DeviceModel == DeviceModel.HoloLens_2,
                 UseCalibration = false
             };
             

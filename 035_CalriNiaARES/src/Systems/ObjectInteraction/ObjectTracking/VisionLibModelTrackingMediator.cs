@@ -94,7 +94,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.ObjectTracking
             _selectionService = CalnoDex.GetService<ICalriNiaSelectionService>();
             _multiUserService = (MultiUserService)CalnoDex.GetService<ICalriNiaMultiUserService>();
              // The device model is always HL2 here.
-             _currentDeviceModel = DeviceModel.HL2;
+             _currentDeviceModel = DeviceModel.HoloLens_2;
             ReInitialize();
         }
 

@@ -348,7 +348,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Selection
         {
             //as we are not using the normal selection startup at this point the work around reinitialize the _beforeSelection 
             //after a session has been created. We need this for logging and syncing new selections.
-            if (this.Services.MultiUserService.Role == MultiUserRole.Standalone)
+            if (this.Services.MultiUserService.Role == MultiUserRole.NotInSession)
             {
                 // Seeds the before snapshot when a session is created, so that the first later
                 // change has a before set to log and sync against.
@@ -921,7 +921,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Selection
 
             //as we are not using the normal selection startup at this point the work around reinitialize the _beforeSelection 
             //after a session has been created. We need this for logging and syncing new selections.
-            if (this.Services.MultiUserService.Role == MultiUserRole.Standalone)
+            if (this.Services.MultiUserService.Role == MultiUserRole.NotInSession)
             {
                 this._beforeSelection = this.Services.SelectionService.CurrentlySelectedHierarchyElements;
             }

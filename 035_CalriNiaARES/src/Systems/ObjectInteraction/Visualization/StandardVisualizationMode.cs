@@ -142,7 +142,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Visualization
                         switch (xRayMode)
                         {
                         // This keeps the root material's own shader, and only the name changes.
-                        case HierarchyVisualizationModes.None:
+                        case HierarchyVisualizationModes.Off:
                             stringBuilder.Append(instance.name);
                             stringBuilder.Append("_Normal");
                             instance.name = stringBuilder.ToString();
@@ -306,7 +306,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Visualization
                         stringBuilder.Append(state);
                         switch (xRayMode)
                         {
-                        case HierarchyVisualizationModes.None:
+                        case HierarchyVisualizationModes.Off:
                             instance.name = stringBuilder.ToString();
                             break;
                         case HierarchyVisualizationModes.XRayHigh:

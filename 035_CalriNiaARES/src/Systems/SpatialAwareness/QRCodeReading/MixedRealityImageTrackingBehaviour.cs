@@ -40,7 +40,7 @@ namespace CalriNia.ARES.Systems.SpatialAwareness.QRCodeReading
                     catch (Exception e)
                     {
                         Debug.LogError($"{nameof(MixedRealityQRTracker)}: exception starting the qrTracker: {e}\n{e.StackTrace}");
-                        _state = QRTrackerState.Error;
+                        _state = QRTrackerState.UnknownError;
                     }
 
                     break;
@@ -74,7 +74,7 @@ namespace CalriNia.ARES.Systems.SpatialAwareness.QRCodeReading
                     catch (Exception e)
                     {
                         Debug.LogError($"{nameof(MixedRealityQRTracker)}: exception stopping the qrTracker: {e}\n{e.StackTrace}");
-                        _state = QRTrackerState.Error;
+                        _state = QRTrackerState.UnknownError;
                     }
 
                     break;
@@ -91,7 +91,7 @@ namespace CalriNia.ARES.Systems.SpatialAwareness.QRCodeReading
             // An unsupported device never requests permission and never gets a watcher.
             if (!QRCodeWatcher.IsSupported())
             {
-                _state = QRTrackerState.Unsupported;
+                _state = QRTrackerState.NotSupported;
                 return;
             }
 
@@ -123,7 +123,7 @@ namespace CalriNia.ARES.Systems.SpatialAwareness.QRCodeReading
             catch (Exception e)
             {
                 Debug.LogWarning($"{e.GetType()} while starting request: {e.Message}\n{e.StackTrace}");
-                _state = QRTrackerState.Error;
+                _state = QRTrackerState.UnknownError;
                 yield break;
             }
 
@@ -142,7 +142,7 @@ namespace CalriNia.ARES.Systems.SpatialAwareness.QRCodeReading
             }
 
             Debug.LogWarning($"Get permission task exited with {accessTask.Status}");
-            _state = QRTrackerState.Error;
+            _state = QRTrackerState.UnknownError;
         }
 
         private void OnPermissionsResult(QRCodeWatcherAccessStatus accessStatus)
@@ -169,7 +169,7 @@ namespace CalriNia.ARES.Systems.SpatialAwareness.QRCodeReading
             catch (Exception exception)
             {
                 Debug.Log($"{nameof(MixedRealityQRTracker)}, exception initializing the qrTracker: {exception}");
-                _state = QRTrackerState.Error;
+                _state = QRTrackerState.UnknownError;
             }
         }
 

@@ -95,8 +95,8 @@ namespace CalriNia.ARES.Systems.SpatialAwareness.QRCodeReading
             switch (State)
             {
                 case QRTrackerState.None:
-                case QRTrackerState.Unsupported:
-                case QRTrackerState.Error:
+                case QRTrackerState.NotSupported:
+                case QRTrackerState.UnknownError:
                     State = State;
                     break;
 

@@ -110,7 +110,7 @@ namespace CalriNia.ARES.Systems.SpatialAwareness.QRCodeReading
             {
                 _initResult = new BarCodeServiceStatusEventArgs(
                     QRServiceState.Initializing,
-                    QRTrackerState.UnsupportedDevice);
+                    QRTrackerState.NotSupported);
             }
 
             // Subscribe before Initialize so a state change raised during Initialize still lands
@@ -172,8 +172,8 @@ namespace CalriNia.ARES.Systems.SpatialAwareness.QRCodeReading
             {
                 Debug.LogError("Could not get bar-code service", this);
                 _initResult = new BarCodeServiceStatusEventArgs(
-                    QRServiceState.Uninitialized,
-                    QRTrackerState.Failed);
+                    QRServiceState.NotInitialized,
+                    QRTrackerState.UnknownError);
                 return false;
             }
 
@@ -212,7 +212,7 @@ namespace CalriNia.ARES.Systems.SpatialAwareness.QRCodeReading
         {
             switch (serviceState)
             {
-                case QRServiceState.Uninitialized:
+                case QRServiceState.NotInitialized:
                     _notificationService.CreateNotification(
                         _trackerNotSupportedNotificationContainer);
                     break;
@@ -239,7 +239,7 @@ namespace CalriNia.ARES.Systems.SpatialAwareness.QRCodeReading
         {
             switch (state)
             {
-                case QRTrackerState.UnsupportedDevice:
+                case QRTrackerState.NotSupported:
                     _notificationService.CreateNotification(
                         _trackerNotSupportedNotificationContainer);
                     goto case QRTrackerState.Deactivated;
@@ -253,7 +253,7 @@ namespace CalriNia.ARES.Systems.SpatialAwareness.QRCodeReading
                     return true;
                 case QRTrackerState.Deactivated:
                     return false;
-                case QRTrackerState.Failed:
+                case QRTrackerState.UnknownError:
                     return false;
                 default:
                     throw new System.ArgumentOutOfRangeException(nameof(state), state, null);
@@ -289,7 +289,7 @@ namespace CalriNia.ARES.Systems.SpatialAwareness.QRCodeReading
             _isScanningActive = true;
 
             if (_barCodeService == null ||
-                _barCodeService.State == QRServiceState.Uninitialized)
+                _barCodeService.State == QRServiceState.NotInitialized)
             {
                 _notificationService.CreateNotification(
                     _trackerNotSupportedNotificationContainer);
@@ -304,7 +304,7 @@ namespace CalriNia.ARES.Systems.SpatialAwareness.QRCodeReading
             if (_barCodeService.State == QRServiceState.Initializing)
             {
                 if (!_trackerConfiguration ||
-                    _initResult.TrackerState == QRTrackerState.UnsupportedDevice)
+                    _initResult.TrackerState == QRTrackerState.NotSupported)
                 {
                     _notificationService.CreateNotification(
                         _trackerNotSupportedNotificationContainer);

@@ -113,9 +113,9 @@ namespace CalriNia.Services.SpatialAwarenessService.BarCodeService
             switch (State)
             {
                 case QRTrackerState.Ready:
-                    State = QRTrackerState.Running;
+                    State = QRTrackerState.Tracking;
                     break;
-                case QRTrackerState.Running:
+                case QRTrackerState.Tracking:
                     Debug.LogWarning("IsarQRCodeScanner: Tracker is already running");
                     State = State;
                     break;
@@ -169,12 +169,12 @@ namespace CalriNia.Services.SpatialAwarenessService.BarCodeService
             // Ready.
             switch (State)
             {
-                case QRTrackerState.Uninitialized:
+                case QRTrackerState.NotInitialized:
                 case QRTrackerState.CreatingTracker:
-                case QRTrackerState.CreationFailed:
+                case QRTrackerState.UnknownError:
                     State = State;
                     return;
-                case QRTrackerState.Running:
+                case QRTrackerState.Tracking:
                     State = QRTrackerState.Ready;
                     break;
             }

@@ -176,7 +176,7 @@ namespace CalriNia.ARES.Systems.Import.CADImport.Progress
             var containerLocalScale = containerRoot.localScale;
             var containerRotation = containerRoot.localRotation;
 
-            if (containerRotation == TransformExtensions.GetOrientation(UpVector.Y) || containerRotation == TransformExtensions.GetOrientation(UpVector.MinusY))
+            if (containerRotation == TransformExtensions.GetOrientation(UpVector.Y) || containerRotation == TransformExtensions.GetOrientation(UpVector.NY))
             {
                 switch (mirrorAxis)
                 {
@@ -191,7 +191,7 @@ namespace CalriNia.ARES.Systems.Import.CADImport.Progress
                         break;
                 }
             }
-            else if (containerRotation == TransformExtensions.GetOrientation(UpVector.Z) || containerRotation == TransformExtensions.GetOrientation(UpVector.MinusZ))
+            else if (containerRotation == TransformExtensions.GetOrientation(UpVector.Z) || containerRotation == TransformExtensions.GetOrientation(UpVector.NZ))
             {
                 switch (mirrorAxis)
                 {
