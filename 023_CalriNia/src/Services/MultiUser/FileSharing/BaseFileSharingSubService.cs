@@ -1,7 +1,6 @@
 using System.Linq;
 using CalriNia.ARES.Systems.SceneManagement;
 using CalriNia.VeldeLin.Definitions.FileIOService;
-using CalriNia.VeldeLin.Models;
 using UnityEngine;
 using ArraySegment = System.ArraySegment<byte>;
 
@@ -120,7 +119,7 @@ namespace CalriNia.Services.MultiUser.FileSharing
             BaseInCommand MultiUserCommand_ReceivedTransformSyncRequest = new BaseInCommand(Service)
             {
                 CommandValue = (int) FileSharingMultiUserCommands.TransformSyncRequest,
-                CommandAction = MultiUserCommand_ReceivedTransformSyncRequest
+                CommandAction = this.MultiUserCommand_ReceivedTransformSyncRequest
             };
             AddCommand(MultiUserCommand_ReceivedTransformSyncRequest);
         }
