@@ -20,10 +20,6 @@ namespace JobIt.Runtime.Abstract
             RegisterToJob();
         }
 
-        public TData CurrentData => currentData;
-
-        public bool IsRegistered => isRegistered;
-
         public void RegisterToJob()
         {
             if (disposed || isRegistered)

@@ -26,8 +26,6 @@ namespace JobIt.Runtime.Abstract
 
         public bool IsDisposed { get; private set; }
 
-        public int Count => m_Owners.Count;
-
         protected abstract void BuildNativeContainers();
 
         protected abstract JobHandle ScheduleJob(JobHandle dependency = default);
@@ -84,8 +82,6 @@ namespace JobIt.Runtime.Abstract
             m_Scheduled = false;
         }
 
-        public bool Contains(Component owner) => owner != null && m_Indices.ContainsKey(owner);
-
         internal bool Register(Component owner, T data)
         {
             if (owner == null || IsDisposed)
@@ -110,21 +106,12 @@ namespace JobIt.Runtime.Abstract
             return true;
         }
 
-        internal bool Update(Component owner, T data)
+        internal bool UpdateData(Component owner, T data)
         {
             if (owner == null || !m_Indices.TryGetValue(owner, out var index))
                 return false;
             EndJob();
             UpdateJobData(index, data);
-            return true;
-        }
-
-        internal bool TryRead(Component owner, out T data)
-        {
-            data = default;
-            if (owner == null || !m_Indices.TryGetValue(owner, out var index))
-                return false;
-            data = ReadJobDataAtIndex(index);
             return true;
         }
 

@@ -7,7 +7,7 @@ using Unity.Collections;
 
 namespace Unity.Jobs.LowLevel.Unsafe
 {
-    public static class JobCompletion
+    internal static class JobCompletion
     {
         private static readonly ConcurrentDictionary<Type, FieldInfo[]> DeallocatedFields = new();
 

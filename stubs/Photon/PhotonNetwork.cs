@@ -116,7 +116,7 @@ namespace Photon.Pun
         }
 
         /// <summary>Runs the callbacks that are due; PhotonHandler calls this once per frame on the main thread.</summary>
-        public static void DispatchPendingCallbacks()
+        internal static void DispatchPendingCallbacks()
         {
             while (true)
             {

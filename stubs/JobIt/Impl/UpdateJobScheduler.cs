@@ -22,13 +22,7 @@ namespace JobIt.Runtime.Impl.JobScheduler
             Find<TJob>() is { } job && job.Withdraw(owner);
 
         public static bool UpdateJobData<TJob, TData>(Component owner, TData data) where TJob : UpdateJob<TData> where TData : struct =>
-            Find<TJob>() is { } job && job.Update(owner, data);
-
-        public static bool TryReadJobData<TJob, TData>(Component owner, out TData data) where TJob : UpdateJob<TData> where TData : struct
-        {
-            data = default;
-            return Find<TJob>() is { } job && job.TryRead(owner, out data);
-        }
+            Find<TJob>() is { } job && job.UpdateData(owner, data);
 
         /// <summary>The job object of this type, or null while no owner has registered with it.</summary>
         public static TJob GetJobObject<TJob, TData>() where TJob : UpdateJob<TData> where TData : struct => Find<TJob>();
