@@ -232,7 +232,12 @@ namespace Unity.Netcode
                 else if (type.IsValueType && !RuntimeHelpers.IsReferenceOrContainsReferences<T>())
                     Call(nameof(InitializeSerializer_UnmanagedByMemcpy), type);
                 else
-                    throw new ArgumentException($"Serialization has not been generated for type {type.FullName}.");
+                {
+                    // Netcode would have refused to generate code for this type: using it on the wire fails, holding it does not.
+                    var message = $"Serialization has not been generated for type {type.FullName}.";
+                    NetworkVariableSerialization<T>.Writer = (FastBufferWriter writer, ref T value) => throw new ArgumentException(message);
+                    NetworkVariableSerialization<T>.Reader = (FastBufferReader reader, ref T value) => throw new ArgumentException(message);
+                }
             }
 
             if (NetworkVariableSerialization<T>.Equality == null)
