@@ -16,6 +16,7 @@ namespace Unity.Collections
             public int Length;
             public int Capacity;
             public Allocator Allocator;
+            public bool Disposed;
         }
 
         internal ListData* m_Data;
@@ -32,11 +33,11 @@ namespace Unity.Collections
             m_Data->Allocator = allocator;
         }
 
-        public bool IsCreated => m_Data != null;
+        public bool IsCreated => m_Data != null && !m_Data->Disposed;
 
         public bool IsEmpty => Data->Length == 0;
 
-        private ListData* Data => m_Data != null ? m_Data : throw new ObjectDisposedException("The NativeList has been deallocated.");
+        private ListData* Data => m_Data != null && !m_Data->Disposed ? m_Data : throw new ObjectDisposedException("The NativeList has been deallocated.");
 
         private Span<T> Items => new Span<T>(Data->Ptr, m_Data->Capacity);
 
@@ -215,10 +216,14 @@ namespace Unity.Collections
 
         public void Dispose()
         {
-            if (m_Data != null)
+            // The small header stays allocated, so copies of this list see that it was disposed.
+            if (m_Data != null && !m_Data->Disposed)
             {
                 NativeBuffer.Free(m_Data->Ptr);
-                NativeBuffer.Free(m_Data);
+                m_Data->Ptr = null;
+                m_Data->Length = 0;
+                m_Data->Capacity = 0;
+                m_Data->Disposed = true;
             }
             m_Data = null;
         }
