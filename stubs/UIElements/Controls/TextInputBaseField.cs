@@ -86,7 +86,7 @@ namespace UnityEngine.UIElements
 
         public bool emojiFallbackSupport { get; set; } = true;
 
-        public bool verticalScrollerVisibility { get; set; }
+        public ScrollerVisibility verticalScrollerVisibility { get; set; } = ScrollerVisibility.Hidden;
 
         public int cursorIndex => textSelection.cursorIndex;
 

@@ -18,6 +18,14 @@ namespace UnityEngine.UIElements
 
         public static Rotate None() => new Rotate(new Angle(0f), Vector3.forward);
 
+        public static implicit operator Rotate(Quaternion quaternion)
+        {
+            quaternion.ToAngleAxis(out float angle, out Vector3 axis);
+            return new Rotate(Angle.Degrees(angle), axis);
+        }
+
+        public Quaternion ToQuaternion() => Quaternion.AngleAxis(angle.ToDegrees(), axis);
+
         public static bool operator ==(Rotate lhs, Rotate rhs) => lhs.Equals(rhs);
         public static bool operator !=(Rotate lhs, Rotate rhs) => !lhs.Equals(rhs);
         public bool Equals(Rotate other) => angle == other.angle && axis == other.axis;
