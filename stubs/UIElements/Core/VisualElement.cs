@@ -293,6 +293,8 @@ namespace UnityEngine.UIElements
                 }
                 if (old.focusController?.focusedElement == this)
                     old.focusController.ClearFocus();
+                if (newPanel == null)
+                    PointerCaptureHelper.ReleaseAll(this);
             }
             _panel = newPanel;
             foreach (VisualElement child in _children.ToArray())

@@ -29,6 +29,19 @@ namespace UnityEngine.UIElements
             return s_Captures.TryGetValue(pointerId, out IEventHandler h) ? h : null;
         }
 
+        /// <summary>An element that leaves its panel gives up the pointers it held.</summary>
+        internal static void ReleaseAll(IEventHandler handler)
+        {
+            var held = new List<int>();
+            foreach (KeyValuePair<int, IEventHandler> kv in s_Captures)
+            {
+                if (ReferenceEquals(kv.Value, handler))
+                    held.Add(kv.Key);
+            }
+            foreach (int id in held)
+                s_Captures.Remove(id);
+        }
+
         public static void ReleasePointer(this IPanel panel, int pointerId)
         {
             s_Captures.Remove(pointerId);
