@@ -117,5 +117,19 @@ namespace UnityEngine.UIElements
         }
 
         protected virtual void UpdateMixedValueContent() { }
+
+        [System.Serializable]
+        public new abstract class UxmlSerializedData : VisualElement.UxmlSerializedData
+        {
+            [SerializeField] private string label;
+            [SerializeField, UxmlIgnore, HideInInspector] private UxmlAttributeFlags label_UxmlAttributeFlags;
+
+            public override void Deserialize(object obj)
+            {
+                base.Deserialize(obj);
+                if (ShouldWriteAttributeValue(label_UxmlAttributeFlags))
+                    ((BaseField<TValueType>)obj).label = label;
+            }
+        }
     }
 }

@@ -91,7 +91,7 @@ namespace UnityEngine.UIElements
         }
 
         [System.Serializable]
-        public new class UxmlSerializedData : VisualElement.UxmlSerializedData
+        public new class UxmlSerializedData : TextElement.UxmlSerializedData
         {
             public override object CreateInstance() => new Button();
         }

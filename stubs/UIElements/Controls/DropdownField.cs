@@ -44,7 +44,7 @@ namespace UnityEngine.UIElements
         }
 
         [Serializable]
-        public new class UxmlSerializedData : VisualElement.UxmlSerializedData
+        public new class UxmlSerializedData : BaseField<string>.UxmlSerializedData
         {
             public override object CreateInstance() => new DropdownField();
         }

@@ -47,7 +47,7 @@ namespace UnityEngine.UIElements
         }
 
         [System.Serializable]
-        public new class UxmlSerializedData : VisualElement.UxmlSerializedData
+        public new class UxmlSerializedData : BaseField<float>.UxmlSerializedData
         {
             public override object CreateInstance() => new FloatField();
         }

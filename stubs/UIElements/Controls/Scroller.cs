@@ -76,5 +76,11 @@ namespace UnityEngine.UIElements
         public void ScrollPageUp(float factor) => value -= factor * (slider.pageSize == 0f ? 1f : slider.pageSize);
 
         public void ScrollPageDown(float factor) => value += factor * (slider.pageSize == 0f ? 1f : slider.pageSize);
+
+        [Serializable]
+        public new class UxmlSerializedData : VisualElement.UxmlSerializedData
+        {
+            public override object CreateInstance() => new Scroller();
+        }
     }
 }

@@ -41,7 +41,7 @@ namespace UnityEngine.UIElements
         }
 
         [Serializable]
-        public new class UxmlSerializedData : VisualElement.UxmlSerializedData
+        public new class UxmlSerializedData : BaseField<float>.UxmlSerializedData
         {
             public override object CreateInstance() => new Slider();
         }

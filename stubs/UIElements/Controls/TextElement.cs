@@ -74,5 +74,21 @@ namespace UnityEngine.UIElements
             float size = resolvedStyle.fontSize;
             return new Vector2((textToMeasure?.Length ?? 0) * size * 0.5f, size);
         }
+
+        [System.Serializable]
+        public new class UxmlSerializedData : VisualElement.UxmlSerializedData
+        {
+            [SerializeField] private string text;
+            [SerializeField, UxmlIgnore, HideInInspector] private UxmlAttributeFlags text_UxmlAttributeFlags;
+
+            public override object CreateInstance() => new TextElement();
+
+            public override void Deserialize(object obj)
+            {
+                base.Deserialize(obj);
+                if (ShouldWriteAttributeValue(text_UxmlAttributeFlags))
+                    ((TextElement)obj).text = text;
+            }
+        }
     }
 }

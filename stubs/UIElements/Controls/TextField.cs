@@ -50,7 +50,7 @@ namespace UnityEngine.UIElements
         }
 
         [System.Serializable]
-        public new class UxmlSerializedData : VisualElement.UxmlSerializedData
+        public new class UxmlSerializedData : BaseField<string>.UxmlSerializedData
         {
             public override object CreateInstance() => new TextField();
         }

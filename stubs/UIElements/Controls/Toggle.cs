@@ -21,7 +21,7 @@ namespace UnityEngine.UIElements
         }
 
         [System.Serializable]
-        public new class UxmlSerializedData : VisualElement.UxmlSerializedData
+        public new class UxmlSerializedData : BaseField<bool>.UxmlSerializedData
         {
             public override object CreateInstance() => new Toggle();
         }
