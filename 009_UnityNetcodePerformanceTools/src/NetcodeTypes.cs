@@ -138,7 +138,7 @@ namespace UnityNetcodePerformanceTools
         /// value is clamped to the half range first, so large inputs arrive as the half limit
         /// rather than infinity.
         /// </summary>
-        public static void SerializeFloatAsHalf<T>(BufferSerializer<T> serializer, ref float value) where T : IReaderWriter
+        public static void SerializeFloatAsHalf<T>(this BufferSerializer<T> serializer, ref float value) where T : IReaderWriter
         {
             {
                 ForceNetworkSerializeByMemcpy<half> unetValue = half.zero;
@@ -159,7 +159,7 @@ namespace UnityNetcodePerformanceTools
         /// ±214.7483647 fit in an int after scaling by 10^7. The cast truncates toward zero.
         /// Example: 51.5074 becomes 515074000 and reads back as 51.5074.
         /// </summary>
-        public static void SerializeDoubleAsIntLL<T>(BufferSerializer<T> serializer, ref double value) where T : IReaderWriter
+        public static void SerializeDoubleAsIntLL<T>(this BufferSerializer<T> serializer, ref double value) where T : IReaderWriter
         {
             ForceNetworkSerializeByMemcpy<int> intValue = 0;
             if (serializer.IsWriter)
@@ -264,7 +264,7 @@ namespace UnityNetcodePerformanceTools
             serializer.SerializeValue(ref value);
         }
 
-        public static void SerializeVector2AsHalf2<T>(BufferSerializer<T> serializer, ref Vector2 value) where T : IReaderWriter
+        public static void SerializeVector2AsHalf2<T>(this BufferSerializer<T> serializer, ref Vector2 value) where T : IReaderWriter
         {
             SerializeFloatAsHalf(serializer, ref value.x);
             SerializeFloatAsHalf(serializer, ref value.y);
@@ -312,7 +312,7 @@ namespace UnityNetcodePerformanceTools
         /// <summary>
         /// Alpha is not sent. The reader always sets it to 1, so transparency is lost.
         /// </summary>
-        public static void SerializeColorAsByte3RGBClamped<T>(BufferSerializer<T> serializer, ref Color value) where T : IReaderWriter
+        public static void SerializeColorAsByte3RGBClamped<T>(this BufferSerializer<T> serializer, ref Color value) where T : IReaderWriter
         {
             SerializeFloatAsByteClamped01(serializer, ref value.r);
             SerializeFloatAsByteClamped01(serializer, ref value.g);

@@ -37,12 +37,12 @@ public class ContourHeightDisplay : SerializedMonoBehaviour
     void Awake()
     {
         contourLayer = ActiveMap.Current.GetComponent<MapContourLineLayer>();
-        AbsorberUIEventHandler.Instance.SubscribeToEvent(EventUIType.MapContourLinesToggle, UpdateContourLinesText);
+        AbsorberUIEventHandler.Instance.SubscribeToEvent(EventUIType.MapContourToggle, UpdateContourLinesText);
     }
 
     private void OnDestroy()
     {
-        AbsorberUIEventHandler.Instance.UnsubscribeToEvent(EventUIType.MapContourLinesToggle, UpdateContourLinesText);
+        AbsorberUIEventHandler.Instance.UnsubscribeToEvent(EventUIType.MapContourToggle, UpdateContourLinesText);
     }
 
     /// <summary>

@@ -64,7 +64,7 @@ namespace _Absorber.MRTK2App.MenuPriority
             // otherwise this handler.
             if(TryGetComponent(out EventTrigger))
             {
-                EventTrigger.InvokeEvent(EventUIType.RegisterMenu,
+                EventTrigger.InvokeEvent(EventUIType.MenuRegister,
                     _menuOnTop == null ? this : _menuOnTop);
             }
             
@@ -74,7 +74,7 @@ namespace _Absorber.MRTK2App.MenuPriority
         {
             if(EventTrigger != null)
             {
-                EventTrigger.InvokeEvent(EventUIType.UnregisterMenu,
+                EventTrigger.InvokeEvent(EventUIType.MenuDeregister,
                     _menuOnTop == null ? this : _menuOnTop);
             }
             

@@ -21,15 +21,15 @@ namespace _Absorber.App.Network.Components
 
         private void Awake()
         {
-            MonoBehaviourSingleton<AbsorberUIEventHandler>.Instance.SubscribeToEvent(EventUIType.NetJoin, Connect);
-            MonoBehaviourSingleton<AbsorberUIEventHandler>.Instance.SubscribeToEvent(EventUIType.NetHost, Host);
+            MonoBehaviourSingleton<AbsorberUIEventHandler>.Instance.SubscribeToEvent(EventUIType.ConnectCall, Connect);
+            MonoBehaviourSingleton<AbsorberUIEventHandler>.Instance.SubscribeToEvent(EventUIType.HostCall, Host);
             SceneState.SceneStateChanged += OnSceneChanged;
         }
 
         private void OnDestroy()
         {
-            MonoBehaviourSingleton<AbsorberUIEventHandler>.Instance.UnsubscribeToEvent(EventUIType.NetJoin, Connect);
-            MonoBehaviourSingleton<AbsorberUIEventHandler>.Instance.UnsubscribeToEvent(EventUIType.NetHost, Host);
+            MonoBehaviourSingleton<AbsorberUIEventHandler>.Instance.UnsubscribeToEvent(EventUIType.ConnectCall, Connect);
+            MonoBehaviourSingleton<AbsorberUIEventHandler>.Instance.UnsubscribeToEvent(EventUIType.HostCall, Host);
             SceneState.SceneStateChanged -= OnSceneChanged;
         }
 

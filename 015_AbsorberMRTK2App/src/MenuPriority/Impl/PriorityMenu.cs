@@ -75,7 +75,7 @@ namespace _Absorber.MRTK2App.MenuPriority.Impl
             
             if(TryGetComponent(out EventTrigger))
             {
-                EventTrigger.InvokeEvent(EventUIType.RegisterMenu, this);
+                EventTrigger.InvokeEvent(EventUIType.MenuRegister, this);
             }
         }
 
@@ -83,7 +83,7 @@ namespace _Absorber.MRTK2App.MenuPriority.Impl
         {
             if(TryGetComponent(out EventTrigger))
             {
-                EventTrigger.InvokeEvent(EventUIType.UnregisterMenu, this);
+                EventTrigger.InvokeEvent(EventUIType.MenuDeregister, this);
             }
         }
         

@@ -210,7 +210,7 @@ namespace _Absorber.App.Components.Virtual.Keyboard
 
         public void HideKeyboard()
         {
-            ActiveKeyboard?.EventTrigger?.InvokeEvent(EventUIType.HideKeyboard, ActiveKeyboard.PriorityMenu);
+            ActiveKeyboard?.EventTrigger?.InvokeEvent(EventUIType.CloseKeyboard, ActiveKeyboard.PriorityMenu);
             ActiveKeyboard?.gameObject.SetActive(false);
             if (ActiveKeyboard != null && ActiveKeyboard.ForceMenuPriority != null)
             {
@@ -260,7 +260,7 @@ namespace _Absorber.App.Components.Virtual.Keyboard
             }
 
             ShowKeyboard(inputField);
-            ActiveKeyboard?.EventTrigger?.InvokeEvent(EventUIType.ShowKeyboard,
+            ActiveKeyboard?.EventTrigger?.InvokeEvent(EventUIType.OpenKeyboard,
                 ActiveKeyboard.PriorityMenu);
         }
 

@@ -141,11 +141,11 @@ namespace _Absorber.App.Components.UI.Menu.DrawingMenu
         {
             AbsorberUIEventData eventData = new AbsorberUIEventData
             {
-                Type = EventUIType.ChangedDrawingColor,
+                Type = EventUIType.ChangeDrawingColor,
                 Data = color
             };
 
-            AbsorberUIEventHandler.Instance.InvokeEvent(EventUIType.ChangedDrawingColor, eventData);
+            AbsorberUIEventHandler.Instance.InvokeEvent(EventUIType.ChangeDrawingColor, eventData);
         }
         
         #region Callbacks

@@ -22,19 +22,19 @@ namespace _Absorber.App.Components.UI.Menu.DrawingMenu
             // Tools are collected once in Awake, so drawing tools added as children later receive
             // no colour or size updates.
             drawingTools = GetComponentsInChildren<DrawingTool>().ToList();
-            AbsorberUIEventHandler.Instance.SubscribeToEvent(EventUIType.ChangedDrawingColor, SetDrawingColor);
-            AbsorberUIEventHandler.Instance.SubscribeToEvent(EventUIType.ChangedDrawingSize, SetDrawingPointSize);
+            AbsorberUIEventHandler.Instance.SubscribeToEvent(EventUIType.ChangeDrawingColor, SetDrawingColor);
+            AbsorberUIEventHandler.Instance.SubscribeToEvent(EventUIType.ChangeDrawingPointSize, SetDrawingPointSize);
         }
 
         private void OnDestroy()
         {
-            AbsorberUIEventHandler.Instance.UnsubscribeToEvent(EventUIType.ChangedDrawingColor, SetDrawingColor);
-            AbsorberUIEventHandler.Instance.UnsubscribeToEvent(EventUIType.ChangedDrawingSize, SetDrawingPointSize);
+            AbsorberUIEventHandler.Instance.UnsubscribeToEvent(EventUIType.ChangeDrawingColor, SetDrawingColor);
+            AbsorberUIEventHandler.Instance.UnsubscribeToEvent(EventUIType.ChangeDrawingPointSize, SetDrawingPointSize);
         }
 
         private void SetDrawingPointSize(AbsorberUIEventData arg0)
         {
-            if (arg0.Type != EventUIType.ChangedDrawingSize)
+            if (arg0.Type != EventUIType.ChangeDrawingPointSize)
             {
                 return;
             }
@@ -58,7 +58,7 @@ namespace _Absorber.App.Components.UI.Menu.DrawingMenu
 
         private void SetDrawingColor(AbsorberUIEventData arg0)
         {
-            if (arg0.Type != EventUIType.ChangedDrawingColor)
+            if (arg0.Type != EventUIType.ChangeDrawingColor)
             {
                 return;
             }

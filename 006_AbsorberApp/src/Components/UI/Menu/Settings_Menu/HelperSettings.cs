@@ -27,28 +27,28 @@ namespace _Absorber.App.Components.UI.Menu.Settings_Menu
         /// </summary>
         void Awake()
         {
-            AbsorberUIEventHandler.Instance.SubscribeToEvent(EventUIType.UI_Toggle_Profiler, ToggleProfiler);
-            AbsorberUIEventHandler.Instance.SubscribeToEvent(EventUIType.UI_Toggle_HandMesh, ToggleHandMesh);
-            AbsorberUIEventHandler.Instance.SubscribeToEvent(EventUIType.UI_Toggle_HandRay, ToggleHandRay);
-            AbsorberUIEventHandler.Instance.SubscribeToEvent(EventUIType.UI_Toggle_Dialog, ToggleDialog);
-            AbsorberUIEventHandler.Instance.SubscribeToEvent(EventUIType.UI_Toggle_Solvers, ToggleSolvers);
-            AbsorberUIEventHandler.Instance.SubscribeToEvent(EventUIType.UI_Toggle_HandJoint, ToggleHandJoints);
+            AbsorberUIEventHandler.Instance.SubscribeToEvent(EventUIType.ProfilerToggle, ToggleProfiler);
+            AbsorberUIEventHandler.Instance.SubscribeToEvent(EventUIType.HandMeshToggle, ToggleHandMesh);
+            AbsorberUIEventHandler.Instance.SubscribeToEvent(EventUIType.HandRayToggle, ToggleHandRay);
+            AbsorberUIEventHandler.Instance.SubscribeToEvent(EventUIType.DialogToggle, ToggleDialog);
+            AbsorberUIEventHandler.Instance.SubscribeToEvent(EventUIType.SolversToggle, ToggleSolvers);
+            AbsorberUIEventHandler.Instance.SubscribeToEvent(EventUIType.HandJointToggle, ToggleHandJoints);
         }
 
         private void OnDestroy()
         {
             AbsorberUIEventHandler.Instance.UnsubscribeToEvent(
-                EventUIType.UI_Toggle_Profiler, ToggleProfiler);
+                EventUIType.ProfilerToggle, ToggleProfiler);
             AbsorberUIEventHandler.Instance.UnsubscribeToEvent(
-                EventUIType.UI_Toggle_HandMesh, ToggleHandMesh);
+                EventUIType.HandMeshToggle, ToggleHandMesh);
             AbsorberUIEventHandler.Instance.UnsubscribeToEvent(
-                EventUIType.UI_Toggle_HandRay, ToggleHandRay);
+                EventUIType.HandRayToggle, ToggleHandRay);
             AbsorberUIEventHandler.Instance.UnsubscribeToEvent(
-                EventUIType.UI_Toggle_Dialog, ToggleDialog);
+                EventUIType.DialogToggle, ToggleDialog);
             AbsorberUIEventHandler.Instance.UnsubscribeToEvent(
-                EventUIType.UI_Toggle_Solvers, ToggleSolvers);
+                EventUIType.SolversToggle, ToggleSolvers);
             AbsorberUIEventHandler.Instance.UnsubscribeToEvent(
-                EventUIType.UI_Toggle_HandJoint, ToggleHandJoints);
+                EventUIType.HandJointToggle, ToggleHandJoints);
             
         }
 

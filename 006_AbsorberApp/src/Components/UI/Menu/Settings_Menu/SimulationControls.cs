@@ -28,10 +28,10 @@ namespace _Absorber.App.Components.UI.Menu.Settings_Menu
 
         private void Awake()
         {
-            AbsorberUIEventHandler.Instance.SubscribeToEvent(EventUIType.ScenarioPlay, Play);
-            AbsorberUIEventHandler.Instance.SubscribeToEvent(EventUIType.ScenarioPause, Pause);
-            AbsorberUIEventHandler.Instance.SubscribeToEvent(EventUIType.ScenarioRestart, Restart);
-            AbsorberUIEventHandler.Instance.SubscribeToEvent(EventUIType.ScenarioStop, Stop);
+            AbsorberUIEventHandler.Instance.SubscribeToEvent(EventUIType.PlaySimulation, Play);
+            AbsorberUIEventHandler.Instance.SubscribeToEvent(EventUIType.PauseSimulation, Pause);
+            AbsorberUIEventHandler.Instance.SubscribeToEvent(EventUIType.RestartSimulation, Restart);
+            AbsorberUIEventHandler.Instance.SubscribeToEvent(EventUIType.StopSimulation, Stop);
             AbsorberUIEventHandler.Instance.SubscribeToEvent(EventUIType.SimulationTimeChange, SetSimulationTime);
 
             // A layer changed by any other source also updates the toggle, so the button reflects
@@ -41,10 +41,10 @@ namespace _Absorber.App.Components.UI.Menu.Settings_Menu
 
         private void OnDestroy()
         {
-            AbsorberUIEventHandler.Instance.UnsubscribeToEvent(EventUIType.ScenarioPlay, Play);
-            AbsorberUIEventHandler.Instance.UnsubscribeToEvent(EventUIType.ScenarioPause, Pause);
-            AbsorberUIEventHandler.Instance.UnsubscribeToEvent(EventUIType.ScenarioRestart, Restart);
-            AbsorberUIEventHandler.Instance.UnsubscribeToEvent(EventUIType.ScenarioStop, Stop);
+            AbsorberUIEventHandler.Instance.UnsubscribeToEvent(EventUIType.PlaySimulation, Play);
+            AbsorberUIEventHandler.Instance.UnsubscribeToEvent(EventUIType.PauseSimulation, Pause);
+            AbsorberUIEventHandler.Instance.UnsubscribeToEvent(EventUIType.RestartSimulation, Restart);
+            AbsorberUIEventHandler.Instance.UnsubscribeToEvent(EventUIType.StopSimulation, Stop);
             AbsorberUIEventHandler.Instance.UnsubscribeToEvent(EventUIType.SimulationTimeChange, SetSimulationTime);
 
             // The manager may already be destroyed during teardown, so its existence is checked
@@ -84,18 +84,18 @@ namespace _Absorber.App.Components.UI.Menu.Settings_Menu
                 if (!playing)
                 {
                     // Play
-                    AbsorberNetworkSingleton<AbsorberUINetworkEventRPC>.Instance.SendOutNetworkedEvent(EventUIType.ScenarioPlay, true);
+                    AbsorberNetworkSingleton<AbsorberUINetworkEventRPC>.Instance.SendOutNetworkedEvent(EventUIType.PlaySimulation, true);
                 }
                 else
                 {
                     // Pause
-                    AbsorberNetworkSingleton<AbsorberUINetworkEventRPC>.Instance.SendOutNetworkedEvent(EventUIType.ScenarioPause, true);
+                    AbsorberNetworkSingleton<AbsorberUINetworkEventRPC>.Instance.SendOutNetworkedEvent(EventUIType.PauseSimulation, true);
                 }
             }
             else
             {
                 // Play
-                AbsorberNetworkSingleton<AbsorberUINetworkEventRPC>.Instance.SendOutNetworkedEvent(EventUIType.ScenarioPlay, true);
+                AbsorberNetworkSingleton<AbsorberUINetworkEventRPC>.Instance.SendOutNetworkedEvent(EventUIType.PlaySimulation, true);
             }
         }
 

@@ -74,7 +74,7 @@ namespace _Absorber.AppUI.Controllers.Geojson {
         private void OnFlowTypeChanged(ChangeEvent<bool> evt) {
             // Ignores change events that bubble up from child elements of the toggle.
             if (MenuElement == null || evt.target != evt.currentTarget) return;
-            var type = evt.newValue ? DynamicFillStyle.Animated : DynamicFillStyle.Solid;
+            var type = evt.newValue ? DynamicFillStyle.LineFlow : DynamicFillStyle.Solid;
             
             // The chosen style is stored as its enum integer for later line creation.
             UserPreferenceInts.Instance.SetPreference(UserPreferenceIntKey.LineFlowAnimationIndex, (int)type);

@@ -138,29 +138,6 @@ namespace _Absorber.Core.Events.AbsorberUI
         LearnCall = 1001,
 
         /// <summary>
-        /// Names the app's parts use for events listed above; each stands for the same number.
-        /// </summary>
-        UI_Toggle_Dialog = DialogToggle,
-        UI_Toggle_Profiler = ProfilerToggle,
-        UI_Toggle_HandMesh = HandMeshToggle,
-        UI_Toggle_HandRay = HandRayToggle,
-        UI_Toggle_Solvers = SolversToggle,
-        UI_Toggle_HandJoint = HandJointToggle,
-        ScenarioPlay = PlaySimulation,
-        ScenarioPause = PauseSimulation,
-        ScenarioStop = StopSimulation,
-        ScenarioRestart = RestartSimulation,
-        ShowKeyboard = OpenKeyboard,
-        HideKeyboard = CloseKeyboard,
-        RegisterMenu = MenuRegister,
-        UnregisterMenu = MenuDeregister,
-        ChangedDrawingColor = ChangeDrawingColor,
-        ChangedDrawingSize = ChangeDrawingPointSize,
-        MapContourLinesToggle = MapContourToggle,
-        NetHost = HostCall,
-        NetJoin = ConnectCall,
-
-        /// <summary>
         /// Events added by the app's parts, from 1100.
         /// </summary>
         ACTIVATE_RECOLOR_MENU = 1100,

@@ -12,7 +12,7 @@ namespace _Absorber.Core.Extensions.Killable
         /// All components finish KillableAwake before any gets KillableStart, which waits for the
         /// LastUpdate timing of a later frame.
         /// </summary>
-        public static async UniTaskVoid InitializeKillableComponents(IKillableComponent[] components)
+        public static async UniTaskVoid InitializeKillableComponents(this IKillableComponent[] components)
         {
             foreach (var comp in components)
             {
@@ -24,13 +24,13 @@ namespace _Absorber.Core.Extensions.Killable
                 comp.KillableStart();
             }
         }
-        public static async UniTaskVoid InitializeKillableComponentController(KillableComponentController controller)
+        public static async UniTaskVoid InitializeKillableComponentController(this KillableComponentController controller)
         {
             controller.KillableAwake();
             await UniTask.Yield(PlayerLoopTiming.LastUpdate);
             controller.KillableStart();
         }
-        public static void InitializeControllerFromKillable(KillableComponentController controller, IKillable owner)
+        public static void InitializeControllerFromKillable(this KillableComponentController controller, IKillable owner)
         {
             // The handler is never removed, so killing the owner again calls KillableDestroy
             // again.

@@ -14,6 +14,12 @@ namespace _Absorber.Core.Managers.Privileges
         Assets = 1 << 1,
         IO = 1 << 2,
         Simulation = 1 << 3,
-        Painting = 1 << 4
+        Painting = 1 << 4,
+        EditMode = 1 << 5,
+
+        /// <summary>
+        /// Every role: what the room owner and a room without restrictions grant.
+        /// </summary>
+        AbsorberPrivileges = Map | Assets | IO | Simulation | Painting | EditMode
     }
 }

@@ -207,7 +207,7 @@ namespace _Absorber.Core.Utility.MathUtils
             return (Math.Log(Math.Tan((lat * Deg2Rad / 2.0) + (Math.PI / 4.0))) * RMajor);
         }
 
-        public static double[] LlaToEcef(LatLonAlt lla)
+        public static double[] LlaToEcef(this LatLonAlt lla)
         {
             return LlaToEcef(lla.LatitudeInRadians, lla.LongitudeInRadians, lla.AltitudeInMeters);
         }

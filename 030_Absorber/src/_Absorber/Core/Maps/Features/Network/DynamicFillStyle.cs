@@ -11,6 +11,7 @@ namespace _Absorber.Core.Maps.Features.Network
     {
         [EnumMember(Value = "Solid")] Solid,
         [EnumMember(Value = "Dots")] Dots,
-        [EnumMember(Value = "Dashes")] Dashes
+        [EnumMember(Value = "Dashes")] Dashes,
+        [EnumMember(Value = "LineFlow")] LineFlow
     }
 }

@@ -293,9 +293,9 @@ namespace _Absorber.Core.Maps.GeoJson.Core {
                 width = strokeWidth;
             }
 
-            // Stroke style is never read from the table; imported features always get SolidFill,
+            // Stroke style is never read from the table; imported features always get Solid,
             // even though export writes the style key.
-            return new DynamicFeatureStrokeProperty(width, DynamicFillStyle.SolidFill);
+            return new DynamicFeatureStrokeProperty(width, DynamicFillStyle.Solid);
         }
 
         private static DynamicFeatureAssetReference ToDynamicFeatureAssetReference(this IAttributesTable table) {
@@ -456,7 +456,7 @@ namespace _Absorber.Core.Maps.GeoJson.Core {
                 table.Add(StrokeWidthKey, strokeProp.StrokeWidth);
             }
             
-            if (strokeProp.StrokeStyle != DynamicFillStyle.None) {
+            if (strokeProp.StrokeStyle != DynamicFillStyle.Solid) {
                 table.Add(StrokeStyleKey, strokeProp.StrokeStyle.ToString());
             }
         }

@@ -77,7 +77,7 @@ namespace _Absorber.Core.Maps.GeoJson.Core
         /// Writes three ordinates and skips null members, using indented output; the local is named
         /// reader but is a writer.
         /// </summary>
-        public static string Serialize(FeatureCollection collection)
+        public static string Serialize(this FeatureCollection collection)
         {
             var reader = new GeoJsonWriter()
             {
@@ -119,7 +119,7 @@ namespace _Absorber.Core.Maps.GeoJson.Core
         /// Mirror of DeserializeAsync: the collection is written on its own thread and the result
         /// is read once the loader reports finished.
         /// </summary>
-        public static async UniTask<string> SerializeAsync(FeatureCollection collection, 
+        public static async UniTask<string> SerializeAsync(this FeatureCollection collection, 
             CancellationToken token)
         {
             ThreadedJsonLoader loader = new ThreadedJsonLoader(collection);

@@ -37,7 +37,7 @@ namespace _Absorber.Core.Services.DataStore.Impl
 
                 // Selects the SQLite build that the connections below rely on; it must run before
                 // any connection opens, hence BeforeSceneLoad.
-                SQLitePCL.raw.SetProvider(new SQLite3Provider_winsqlite3());
+                SQLitePCL.raw.SetProvider(new SQLite3Provider_e_sqlite3());
                 Logger.ZLogInformation($"Loading Sqlite3 cache at location: {_cacheLocation}");
             }
             catch (Exception e)
