@@ -1,4 +1,3 @@
-using _Absorber.Core.Jobs.Abstract;
 using _Absorber.Core.Jobs.Structs;
 using _Absorber.Core.Maps.Locatable;
 using _Absorber.Core.Services.Camera;

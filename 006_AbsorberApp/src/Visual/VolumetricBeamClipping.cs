@@ -1,4 +1,3 @@
-using _Absorber.Core.Extensions.Transform;
 using _Absorber.Core.Singleton;
 using _Absorber.Infrastructure.Maps.ActiveMap;
 using Cysharp.Threading.Tasks;

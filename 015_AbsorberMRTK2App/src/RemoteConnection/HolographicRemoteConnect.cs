@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using _Absorber.Core.Config;
-using _Absorber.Core.Debugging;
 using _Absorber.Core.Events;
 using _Absorber.Core.Events.AbsorberUI;
 using _Absorber.Core.Extensions.FileUtility;

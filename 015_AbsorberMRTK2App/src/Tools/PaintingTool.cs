@@ -13,7 +13,6 @@ using _Absorber.Core.Popup.Abstract;
 using _Absorber.Core.Services.Camera;
 using _Absorber.Core.Singleton;
 using _Absorber.Core.Testing;
-using _Absorber.Core.Utility.Attributes;
 using _Absorber.Core.Utility.Audio;
 using _Absorber.Infrastructure.Managers.MapLocatables.Locatable;
 using _Absorber.Infrastructure.Managers.MapLocatables.Service;

@@ -5,7 +5,6 @@ using _Absorber.Core.Maps.Jobs;
 using _Absorber.Core.Maps.Locatable;
 using _Absorber.Core.Network.Primatives;
 using _Absorber.Core.Services.Camera;
-using _Absorber.Core.Services.Map;
 using _Absorber.Core.Singleton;
 using _Absorber.Infrastructure.Jobs.UpdateJobs;
 using _Absorber.Infrastructure.Maps.ActiveMap;
@@ -22,7 +21,6 @@ using UnityEngine;
 using UnityEngine.Jobs;
 using Cysharp.Threading.Tasks;
 using System.Threading;
-using _Absorber.Core.Utility.Consts;
 using Matrix4x4 = UnityEngine.Matrix4x4;
 
 namespace _Absorber.Infrastructure.Jobs.LateUpdateJobs

@@ -16,7 +16,6 @@ using UnityEngine;
 using ZLogger;
 using _Absorber.Core.Config;
 using _Absorber.Core.Extensions.Logging;
-using _Absorber.Core.Extensions.Tasks;
 using _Absorber.Core.Services.XRTools;
 using _Absorber.Core.Singleton;
 using _Absorber.Core.Testing;

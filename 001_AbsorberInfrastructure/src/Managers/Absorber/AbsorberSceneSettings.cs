@@ -1,7 +1,5 @@
-using _Absorber.Core.Extensions.Matrix;
 using _Absorber.Core.Factories.XRTools.Core;
 using _Absorber.Core.Maps.Absorber;
-using _Absorber.Core.Services.XRTools.Core;
 using _Absorber.Core.Singleton;
 using _Absorber.Infrastructure.Maps.ActiveMap;
 using System;

@@ -1,7 +1,6 @@
 using System;
 using ZLinq;
 using UnityEngine;
-using _Absorber.Core.StratWrappers;
 
 namespace _Absorber.Infrastructure.Managers.AlignmentAdjustment
 {

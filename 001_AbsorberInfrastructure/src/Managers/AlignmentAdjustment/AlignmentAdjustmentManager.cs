@@ -3,7 +3,6 @@ using UnityEngine;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Singleton;
 using _Absorber.Infrastructure.Managers.Absorber;
-using _Absorber.Core.Attributes;
 using _Absorber.Core.Managers.Absorber;
 using _Absorber.Core.Managers.Session;
 using _Absorber.Core.Network;

@@ -3,7 +3,6 @@ using System.IO;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Managers.Absorber;
 using _Absorber.Core.Network;
-using _Absorber.Core.Utilities;
 using _Absorber.Settings.Raw;
 using _Absorber.Infrastructure.Managers.Network;
 using Cysharp.Threading.Tasks;

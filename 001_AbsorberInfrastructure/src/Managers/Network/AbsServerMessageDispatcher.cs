@@ -3,7 +3,6 @@ using System.Linq;
 using _Absorber.Core;
 using _Absorber.Core.Events.AbsorberUI;
 using _Absorber.Core.Extensions.Logging;
-using _Absorber.Core.Logging;
 using _Absorber.Core.Network;
 using _Absorber.Core.Network.Primatives;
 using _Absorber.Core.Singleton;

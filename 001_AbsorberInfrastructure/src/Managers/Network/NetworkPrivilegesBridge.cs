@@ -2,7 +2,6 @@ using System;
 using System.Runtime.CompilerServices;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Managers.Privileges;
-using _Absorber.Core.Managers.ResourceManagement;
 using _Absorber.Core.Network.Utils;
 using Unity.Collections;
 using Unity.Netcode;

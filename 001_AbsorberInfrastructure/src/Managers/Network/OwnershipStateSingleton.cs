@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Managers.Privileges;
-using _Absorber.Core.Managers.ResourceManagement;
 using _Absorber.Core.Network;
 using Unity.Netcode;
 using UnityEngine;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using _Absorber.Core.Events;
 using _Absorber.Core.Extensions.Logging;
-using _Absorber.Core.Extensions.Unity_Extensions;
 using _Absorber.Core.Managers.Absorber;
 using _Absorber.Core.Managers.Scene;
 using _Absorber.Core.Managers.Session;

@@ -1,8 +1,6 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
-using _Absorber.Core.Authentication;
 using _Absorber.Core.Config;
-using _Absorber.Core.DependancyInjection;
 using _Absorber.Core.Events.AbsorberUI;
 using _Absorber.Core.Managers.Absorber;
 using _Absorber.Core.Singleton;

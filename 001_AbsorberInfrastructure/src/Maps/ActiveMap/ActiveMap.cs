@@ -5,7 +5,6 @@ using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Maps.Absorber;
 using _Absorber.Core.Maps.Jobs;
 using _Absorber.Core.Maps.Locations;
-using _Absorber.Core.Network.Components;
 using _Absorber.Infrastructure.Extensions.Locations;
 using _Absorber.Infrastructure.InputManager.Abstract;
 using _Absorber.Infrastructure.Managers.Network.Maps;

@@ -1,9 +1,7 @@
 using System;
-using _Absorber.Core.Maps.Common;
 using _Absorber.Core.Network.Element.Types.Locations;
 using _Absorber.Core.Network.Primatives;
 using _Absorber.Core.Services.Camera;
-using _Absorber.Core.Settings;
 using _Absorber.Core.Singleton;
 using _Absorber.Infrastructure.Extensions.Locations;
 using _Absorber.Infrastructure.Maps.CameraControllers;

@@ -3,7 +3,6 @@ using System.Threading;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Managers.HttpClient;
 using _Absorber.Core.Maps.TextureTiles;
-using _Absorber.Core.Services.Logging;
 using _Absorber.Settings.Raw;
 using Cysharp.Threading.Tasks;
 using Microsoft.Extensions.Logging;

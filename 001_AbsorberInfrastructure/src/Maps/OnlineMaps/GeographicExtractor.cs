@@ -5,7 +5,6 @@ using Microsoft.Geospatial;
 using Cysharp.Threading.Tasks;
 using System.Net.Mime;
 using _Absorber.Core.Extensions;
-using _Absorber.Core.Extensions.Async;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.ObjectPool;
 using _Absorber.Core.Utility.UriTemplate;

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using _Absorber.Core.Attributes;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Maps.ModelTiles.DataTransits;
 using _Absorber.Core.Network.Primatives;

@@ -1,5 +1,4 @@
 using System.Threading;
-using _Absorber.Core.Attributes;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Maps.ModelTiles;
 using _Absorber.Core.Maps.ModelTiles.DataTransits;

@@ -1,4 +1,3 @@
-using _Absorber.Core.Attributes;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Services.Definition;
 using _Absorber.Infrastructure.Maps.Services.Abstract;

@@ -1,10 +1,8 @@
-using _Absorber.Core.Attributes;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Maps.Tiles.Abstract;
 using _Absorber.Core.Maps.Tiles.Texture;
 using _Absorber.Core.Services.Abstract;
 using _Absorber.Core.Services.Definition;
-using _Absorber.Core.Services.Parameters;
 using _Absorber.Core.Settings.Abstract;
 using _Absorber.Infrastructure.Maps.Services.Abstract;
 using _Absorber.Infrastructure.Maps.Services.DataCacheServices;

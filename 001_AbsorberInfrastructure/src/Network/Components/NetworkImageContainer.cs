@@ -4,7 +4,6 @@ using _Absorber.Core;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Managers.HttpClient;
 using _Absorber.Core.Network.Utils;
-using _Absorber.Core.Utils;
 using _Absorber.Infrastructure.Network;
 using Cysharp.Threading.Tasks;
 using Microsoft.Extensions.Logging;

@@ -5,7 +5,6 @@ using _Absorber.Core.Maps.Features.Sequence;
 using _Absorber.Core.Maps.Locations;
 using _Absorber.Core.Network.Primatives;
 using _Absorber.Core.Network.Utils;
-using _Absorber.Core.Singleton.Extensions;
 using _Absorber.Infrastructure.Extensions;
 using _Absorber.Infrastructure.Managers.MapLocatables.Locatable;
 using _Absorber.Infrastructure.Managers.MapLocatables.Match;

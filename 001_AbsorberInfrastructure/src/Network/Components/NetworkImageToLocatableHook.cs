@@ -6,7 +6,6 @@ using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Maps.Features.Sequence;
 using _Absorber.Core.Maps.Locatable;
 using _Absorber.Core.Maps.Locatable.LocatableUtils;
-using _Absorber.Core.Maps.Locatable.Models;
 using _Absorber.Core.Network.MapLocatable;
 using _Absorber.Core.Network.Primatives;
 using _Absorber.Core.Network.Utils;

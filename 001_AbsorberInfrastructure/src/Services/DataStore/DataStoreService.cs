@@ -10,7 +10,6 @@ using _Absorber.Core.Services.Abstract;
 using _Absorber.Core.Services.DataStore.Abstract;
 using _Absorber.Core.Services.DataStore.Impl;
 using _Absorber.Core.Services.Definition;
-using _Absorber.Core.Services.Definition.Attributes;
 using Cysharp.Threading.Tasks;
 using JetBrains.Annotations;
 using ZLogger;

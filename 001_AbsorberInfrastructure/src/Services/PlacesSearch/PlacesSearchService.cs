@@ -2,7 +2,6 @@ using System.Threading;
 using _Absorber.Infrastructure.Maps.Services.Abstract;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Services.Definition;
-using _Absorber.Core.Services.Definition.Attributes;
 using Cysharp.Threading.Tasks;
 using ZLogger;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Services.Abstract;
 using _Absorber.Core.Services.Definition;
-using _Absorber.Core.Services.Definition.Attributes;
 using Sirenix.OdinInspector;
 using Sirenix.Serialization;
 using UnityEngine;

@@ -9,7 +9,6 @@ using _Absorber.Core.HttpClient.DnsClient;
 using _Absorber.Core.Network;
 using _Absorber.Core.Services.Abstract;
 using _Absorber.Core.Services.Definition;
-using _Absorber.Core.Services.Definition.Attributes;
 using _Absorber.Infrastructure.Managers.Network;
 using _Absorber.Settings.Raw;
 using Cysharp.Threading.Tasks;

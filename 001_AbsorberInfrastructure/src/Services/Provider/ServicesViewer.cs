@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Services.Abstract;
-using _Absorber.Core.Services.Definition.Attributes;
 using UnityEngine;
 
 namespace _Absorber.Infrastructure.Services.Provider

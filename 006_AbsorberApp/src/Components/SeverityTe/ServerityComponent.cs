@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using _Absorber.Core.Constants;
 using _Absorber.Core.Events;
 using _Absorber.Infrastructure.AbsorberApp.Model;
 using _Absorber.Infrastructure.Devices.Abstract;

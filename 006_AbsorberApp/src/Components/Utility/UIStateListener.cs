@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using _Absorber.Core.Events.AbsorberUI;
-using _Absorber.Core.Interfaces;
 using _Absorber.Core.Singleton;
 using Microsoft.MixedReality.Toolkit.UI;
 using Sirenix.OdinInspector;

@@ -1,5 +1,4 @@
 using Microsoft.MixedReality.Toolkit.Utilities;
-using _Absorber.Core.Events.Marker;
 using _Absorber.Infrastructure.Managers.MapLocatables.Devices.Universal;
 using UnityEngine;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Threading;
 using _Absorber.App.Components.Generic.ProgressBar;
-using _Absorber.Core.Attributes;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Network;
 using _Absorber.Core.Network.MapLocatable;

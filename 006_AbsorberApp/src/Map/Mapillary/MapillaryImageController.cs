@@ -1,5 +1,4 @@
 using System;
-using _Absorber.Core.Attributes;
 using _Absorber.Core.ObjectPool.Abstract;
 using _Absorber.Infrastructure.Maps.GeoJson.Impl;
 using Cysharp.Threading.Tasks;

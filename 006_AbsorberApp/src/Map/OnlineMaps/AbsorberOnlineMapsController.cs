@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading;
-using _Absorber.Core.Attributes;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Maps;
 using _Absorber.Core.Maps.Absorber;

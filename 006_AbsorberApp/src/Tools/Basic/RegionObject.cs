@@ -1,4 +1,3 @@
-using _Absorber.Core.Extensions.Unity;
 using _Absorber.Core.Maps;
 using _Absorber.Core.Maps.Locatable;
 using _Absorber.Core.Singleton;

@@ -12,7 +12,6 @@ using _Absorber.Core.Maps.Locatable;
 using _Absorber.Core.Network.MapLocatable;
 using _Absorber.Core.ObjectPool.Abstract;
 using _Absorber.Core.Utility;
-using _Absorber.Core.Utility.EditorUtilities.Attributes;
 using _Absorber.Core.Utility.EditorUtilities.SerializeInterface;
 using _Absorber.Infrastructure.Jobs.LateUpdateJobs;
 using _Absorber.Infrastructure.Managers.MapLocatables.Devices.Universal;

@@ -13,8 +13,6 @@ using _Absorber.Infrastructure.Visual.Abstractions;
 using _Absorber.Infrastructure.Visual.UX;
 using _Absorber.MRTK2App.Utility.AbstractionLinks;
 using _Absorber.MRTK2App.Visual;
-using _Absorber.Settings.Enums;
-using _Absorber.Settings.Singleton;
 using Cysharp.Threading.Tasks;
 using Microsoft.Extensions.Logging;
 using UnityEngine;

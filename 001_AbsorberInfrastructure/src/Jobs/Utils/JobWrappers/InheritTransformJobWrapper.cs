@@ -1,5 +1,4 @@
 using System.Runtime.CompilerServices;
-using _Absorber.Core.Jobs.Utils;
 using _Absorber.Infrastructure.Jobs.UpdateJobs;
 using UnityEngine;
 using _Absorber.Core.Jobs.Structs;

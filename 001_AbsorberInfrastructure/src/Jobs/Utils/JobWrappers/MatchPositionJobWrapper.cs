@@ -2,7 +2,6 @@ using Unity.Burst;
 using Unity.Mathematics;
 using UnityEngine;
 using Microsoft.Geospatial;
-using _Absorber.Core.Jobs.Utils;
 using _Absorber.Infrastructure.Jobs.LateUpdateJobs;
 using _Absorber.Core.Jobs.Structs;
 using JobIt.Runtime.Abstract;

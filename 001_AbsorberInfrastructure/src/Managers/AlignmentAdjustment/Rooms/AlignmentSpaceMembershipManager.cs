@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using _Absorber.Core.Attributes;
 using _Absorber.Core.Events.AbsorberUI;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Network;

@@ -1,5 +1,4 @@
 using System;
-using _Absorber.Core.Attributes;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Network.Primatives;
 using _Absorber.Core.Singleton;

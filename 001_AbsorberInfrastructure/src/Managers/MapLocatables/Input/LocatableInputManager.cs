@@ -4,7 +4,6 @@ using System.Threading;
 using Cysharp.Threading.Tasks;
 using _Absorber.Core.Events;
 using _Absorber.Core.Extensions.Logging;
-using _Absorber.Core.Managers.LocatableCoords;
 using _Absorber.Core.Network;
 using _Absorber.Core.Network.Primatives;
 using _Absorber.Core.ObjectPool.Abstract;

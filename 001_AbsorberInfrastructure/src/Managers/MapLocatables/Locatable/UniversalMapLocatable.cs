@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using System.Threading;
-using _Absorber.Core.Attributes;
 using _Absorber.Core.Events.Absorber;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Maps.Locations;

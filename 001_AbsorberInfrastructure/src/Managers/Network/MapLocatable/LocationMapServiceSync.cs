@@ -8,7 +8,6 @@ using _Absorber.Infrastructure.Managers.MapLocatables.Locatable;
 using _Absorber.Infrastructure.Managers.MapLocatables.Service;
 using _Absorber.Infrastructure.Managers.Network.Utility;
 using _Absorber.Infrastructure.Managers.Scenes;
-using _Absorber.Settings.Enum;
 using Cysharp.Threading.Tasks;
 using Sirenix.OdinInspector;
 using Sirenix.Serialization;

@@ -1,15 +1,9 @@
 using System ;
 using _Absorber.Core.Maps.Locations ;
-using _Absorber.Core.Math;
-using _Absorber.Core.Network.Debugging;
-using _Absorber.Core.Network.Extensions;
-using _Absorber.Core.Network.Foundation;
 using _Absorber.Core.Network.Primatives;
 using _Absorber.Core.Network.Utils ;
-using _Absorber.Core.Network.Variables;
 using _Absorber.Core.Simulation.Maps;
 using _Absorber.Core.Singleton;
-using _Absorber.Core.Utilities;
 using _Absorber.Core.Utilities.Extensions;
 using _Absorber.Infrastructure.Loading.LoadingManager;
 using _Absorber.Infrastructure.Loading.Requests;

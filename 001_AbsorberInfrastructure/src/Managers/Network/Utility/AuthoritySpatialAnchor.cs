@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.CompilerServices;
 using _Absorber.Core.Extensions.Logging;
-using _Absorber.Core.Managers.ResourceManagement;
 using _Absorber.Core.Network;
 using Unity.Collections;
 using Unity.Netcode;

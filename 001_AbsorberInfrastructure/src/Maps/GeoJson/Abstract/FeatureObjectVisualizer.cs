@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using _Absorber.Core.Extensions.Killable;
 using _Absorber.Core.Extensions.Logging;
-using _Absorber.Core.Extensions.Maps;
 using _Absorber.Core.Jobs.Structs;
 using _Absorber.Core.Maps.GeoJson;
 using _Absorber.Core.Maps.GeoJson.Core;

@@ -1,4 +1,3 @@
-using _Absorber.Core.Attributes;
 using _Absorber.Infrastructure.Maps.GeoJson.Abstract;
 using UnityEngine;
 using UnityEngine.EventSystems;

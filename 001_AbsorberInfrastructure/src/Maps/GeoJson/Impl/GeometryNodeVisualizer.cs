@@ -1,4 +1,3 @@
-using _Absorber.Core.Attributes;
 using _Absorber.Core.Extensions;
 using _Absorber.Core.Network.Primatives;
 using _Absorber.Core.Singleton;

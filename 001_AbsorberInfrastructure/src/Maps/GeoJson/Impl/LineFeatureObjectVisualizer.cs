@@ -1,4 +1,3 @@
-using _Absorber.Core.Attributes;
 using _Absorber.Core.Maps.GeoJson.Core;
 using _Absorber.Core.Maps.Locations;
 using _Absorber.Core.Utility;

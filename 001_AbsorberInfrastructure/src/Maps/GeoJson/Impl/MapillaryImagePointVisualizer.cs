@@ -1,5 +1,4 @@
 using System.Threading;
-using _Absorber.Core.Attributes;
 using _Absorber.Core.Extensions;
 using _Absorber.Core.Maps.GeoJson.Core;
 using _Absorber.Core.Maps.Locations;

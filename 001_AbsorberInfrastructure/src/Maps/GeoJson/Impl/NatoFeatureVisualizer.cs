@@ -1,10 +1,8 @@
 using System;
-using _Absorber.Core.Attributes;
 using _Absorber.Core.Entities.Mapping;
 using _Absorber.Core.Extensions;
 using _Absorber.Core.Maps.GeoJson.Core;
 using _Absorber.Core.Maps.Locations;
-using _Absorber.Core.Models;
 using _Absorber.Core.Network.Primatives;
 using _Absorber.Core.Services.NatoSymbology;
 using _Absorber.Core.Singleton;

@@ -5,7 +5,6 @@ using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.HttpClient.DnsClient;
 using _Absorber.Core.Maps.Features.Network;
 using _Absorber.Core.Maps.GeoJson.Core;
-using _Absorber.Core.Maps.GeoJson.Open;
 using _Absorber.Core.Utility.Extensions;
 using _Absorber.Infrastructure.Maps.GeoJson.Abstract;
 using Cysharp.Threading.Tasks;

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using _Absorber.Core.Extensions.Logging;
-using _Absorber.Core.Maps.Extensions;
 using _Absorber.Core.Services.Definition;
 using _Absorber.Core.Singleton;
 using _Absorber.Infrastructure.Maps.ActiveMap;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using _Absorber.Core.Maps.Features.GeoJson;
 using _Absorber.Core.Maps.GeoJson.Core;
 using _Absorber.Core.Singleton;
 using _Absorber.Infrastructure.Maps.GeoJson.Abstract;

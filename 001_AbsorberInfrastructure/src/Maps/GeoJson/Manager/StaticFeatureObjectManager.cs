@@ -9,8 +9,6 @@ using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Managers.Absorber;
 using _Absorber.Core.Managers.Session;
 using _Absorber.Core.Maps.GeoJson.Core;
-using _Absorber.Core.Maps.GeoJson.Settings;
-using _Absorber.Core.Utility.Attributes;
 using _Absorber.Infrastructure.Extensions.Locations;
 using _Absorber.Infrastructure.Maps.ActiveMap;
 using _Absorber.Infrastructure.Maps.GeoJson.Abstract;

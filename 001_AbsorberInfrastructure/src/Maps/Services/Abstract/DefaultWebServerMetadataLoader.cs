@@ -5,7 +5,6 @@ using _Absorber.Core.Extensions.Logging;
 using _Absorber.Infrastructure.Services.DataStore;
 using _Absorber.Core.HttpClient.DnsClient;
 using _Absorber.Core.Maps.Absorber;
-using _Absorber.Core.Metadata;
 using _Absorber.Core.Network.Primatives;
 using _Absorber.Core.Utility.Extensions;
 using _Absorber.Core.Utility.MathUtils;

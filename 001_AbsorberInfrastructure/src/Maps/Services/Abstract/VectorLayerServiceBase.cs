@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Threading;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Maps.Features;
-using _Absorber.Core.Maps.Geo;
 using _Absorber.Core.Services.Definition;
 using _Absorber.Core.Services.IO;
 using _Absorber.Infrastructure.Maps.Io;

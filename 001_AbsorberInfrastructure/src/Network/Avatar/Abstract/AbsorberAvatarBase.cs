@@ -1,4 +1,3 @@
-using _Absorber.Core.Annotations;
 using _Absorber.Core.Config;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Network.Primatives;

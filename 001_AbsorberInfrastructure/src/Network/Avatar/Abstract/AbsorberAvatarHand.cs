@@ -1,6 +1,5 @@
 using System;
 using _Absorber.AbsLogger;
-using _Absorber.Core.Debugging;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Network.Utils;
 using Cysharp.Threading.Tasks;

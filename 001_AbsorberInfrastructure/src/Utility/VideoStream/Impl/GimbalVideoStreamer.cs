@@ -1,13 +1,11 @@
 using System;
 using System.Threading;
-using _Absorber.Core.Attributes;
 using _Absorber.Core.Devices.Messages.MessageStructs;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Jobs.Structs;
 using _Absorber.Core.Logging.Attributes;
 using _Absorber.Core.Maps.Locatable;
 using _Absorber.Core.Network.Utils;
-using _Absorber.Core.Structs;
 using _Absorber.Infrastructure.Devices.Gimbal;
 using _Absorber.Infrastructure.Jobs.LateUpdateJobs;
 using _Absorber.Infrastructure.Managers.MapLocatables.Devices.Universal;

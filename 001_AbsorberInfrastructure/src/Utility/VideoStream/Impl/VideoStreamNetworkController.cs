@@ -1,6 +1,5 @@
 using System;
 using System.Threading;
-using _Absorber.Core.Attributes;
 using _Absorber.Core.Devices.Messages.MessageStructs;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Logging.Attributes;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using _Absorber.App.UI.VideoWindow;
 using _Absorber.App.Visual.Abstractions;
-using _Absorber.Core.CustomAttributes;
 using _Absorber.Core.ObjectPool;
 using _Absorber.Core.ObjectPool.Abstract;
 using _Absorber.Core.Popup;

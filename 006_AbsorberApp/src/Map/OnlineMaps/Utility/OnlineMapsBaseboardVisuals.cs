@@ -1,4 +1,3 @@
-using _Absorber.Core.Attributes;
 using UnityEngine;
 
 namespace _Absorber.App.Map.OnlineMaps.Utility

@@ -1,6 +1,5 @@
 using System;
 using System.Text.RegularExpressions;
-using _Absorber.Core.Attributes;
 using _Absorber.Core.Network;
 using _Absorber.Infrastructure.Managers.Network.Render;
 using JetBrains.Annotations;

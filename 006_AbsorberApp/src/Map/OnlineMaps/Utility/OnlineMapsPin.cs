@@ -1,5 +1,4 @@
 using System;
-using _Absorber.Core.Attributes;
 using _Absorber.Core.Maps.Pins.Abstract;
 using Microsoft.Extensions.Logging;
 using UnityEngine;

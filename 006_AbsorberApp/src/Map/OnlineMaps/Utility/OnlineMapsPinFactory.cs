@@ -1,6 +1,5 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
-using _Absorber.Core.Attributes;
 using _Absorber.Core.Maps.Absorber;
 using _Absorber.Core.Maps.Pins.Abstract;
 using _Absorber.Core.ObjectPool;

@@ -5,7 +5,6 @@ using _Absorber.Core.Maps.Locations;
 using _Absorber.Core.Network;
 using _Absorber.Core.Network.Primatives;
 using _Absorber.Core.ObjectPool.Abstract;
-using _Absorber.Core.ObjectPool.Utility;
 using _Absorber.Infrastructure.Managers.MapLocatables.Factory.Abstract;
 using _Absorber.Infrastructure.Managers.MapLocatables.Locatable;
 using _Absorber.Infrastructure.Managers.MapLocatables.Service;

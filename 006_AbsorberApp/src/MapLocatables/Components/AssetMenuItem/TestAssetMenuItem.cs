@@ -1,6 +1,5 @@
 using System;
 using _Absorber.Core.ObjectPool.Abstract;
-using _Absorber.Core.ObjectPool.Utility;
 using _Absorber.Infrastructure.Managers.MapLocatables.Factory;
 using _Absorber.Infrastructure.Managers.MapLocatables.Factory.Abstract;
 using _Absorber.Infrastructure.Managers.MapLocatables.Locatable;

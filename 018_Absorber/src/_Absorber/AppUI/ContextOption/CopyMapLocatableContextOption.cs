@@ -1,8 +1,6 @@
 using JetBrains.Annotations;
 using _Absorber.Core.Devices.Unity;
-using _Absorber.Core.Managers.MapLocatable;
 using _Absorber.Core.Network.Primatives;
-using _Absorber.Core.Validation;
 using _Absorber.Infrastructure.MapLocatables.Grouping;
 using _Absorber.Infrastructure.Managers.SaveAndLoad;
 using _Absorber.Infrastructure.Utility.Clipboard;

@@ -2,8 +2,6 @@ using System.Linq;
 using JetBrains.Annotations;
 using _Absorber.Core.Managers.Selection;
 using _Absorber.Core.Network;
-using _Absorber.Core.Singletons;
-using _Absorber.Core.Validation;
 using _Absorber.Infrastructure.Devices.Aircraft;
 using _Absorber.Infrastructure.Geometry.GeoSpatial;
 using _Absorber.Infrastructure.MapLocatables.Grouping;

@@ -1,6 +1,5 @@
 using Cysharp.Threading.Tasks;
 using JetBrains.Annotations;
-using _Absorber.Core.Managers.MapLocatable;
 using _Absorber.Infrastructure.Devices.Gimbal;
 using _Absorber.Infrastructure.MapLocatables.LocatableCamera;
 using _Absorber.Infrastructure.Maps.ActiveMap;

@@ -6,7 +6,6 @@ using _Absorber.Core.Network;
 using _Absorber.Core.Network.MapLocatable;
 using _Absorber.Core.Network.Primatives;
 using _Absorber.Core.Network.Utils;
-using _Absorber.Core.Utility.Attributes;
 using _Absorber.Core.Utility.MathUtils;
 using _Absorber.Infrastructure.AbsorberApp.ToolBox;
 using _Absorber.Infrastructure.Managers.Device;

@@ -1,5 +1,4 @@
 using System;
-using _Absorber.Core.Extensions.Maths;
 using _Absorber.Core.Maps.Locatable;
 using _Absorber.Core.Network.Primatives;
 using _Absorber.Infrastructure.Maps.ActiveMap;

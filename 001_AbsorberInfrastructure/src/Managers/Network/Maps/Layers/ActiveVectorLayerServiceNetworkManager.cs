@@ -7,7 +7,6 @@ using Absorber.Protocol;
 using Cysharp.Threading.Tasks;
 using Microsoft.Extensions.Logging;
 using UnityEngine;
-using _Absorber.Core.Services.Commands;
 
 namespace _Absorber.Infrastructure.Managers.Network.Maps.Layers
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Threading;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Maps.ActiveFeatures;
-using _Absorber.Core.Maps.Extensions;
 using _Absorber.Core.Maps.Features;
 using _Absorber.Core.Network;
 using _Absorber.Core.Singleton;

@@ -1,7 +1,6 @@
 using _Absorber.Core.Jobs.Structs;
 using _Absorber.Core.Maps.Features.Network;
 using _Absorber.Core.Maps.GeoJson.Core;
-using _Absorber.Core.Maps.GeoJson.Properties;
 using _Absorber.Core.Maps.Locatable;
 using _Absorber.Core.Network.Primatives;
 using _Absorber.Core.ObjectPool.Abstract;

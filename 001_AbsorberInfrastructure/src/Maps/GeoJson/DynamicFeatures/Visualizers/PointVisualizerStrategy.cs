@@ -1,7 +1,6 @@
 using System.Threading;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Maps.Features.Network;
-using _Absorber.Core.Maps.GeoJson.Properties;
 using _Absorber.Infrastructure.Jobs.Utils.JobWrappers;
 using Cysharp.Threading.Tasks;
 using JetBrains.Annotations;

@@ -1,5 +1,4 @@
 using _Absorber.Infrastructure.Managers.Network.Render;
-using _Absorber.Core.Attributes;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Maps.Features.Network;
 using _Absorber.Core.Network.Primatives;

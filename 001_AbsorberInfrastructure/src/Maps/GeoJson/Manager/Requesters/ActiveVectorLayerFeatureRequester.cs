@@ -5,7 +5,6 @@ using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Maps.ActiveFeatures;
 using _Absorber.Core.Maps.Features;
 using _Absorber.Core.Maps.GeoJson.Core;
-using _Absorber.Core.Utility.Attributes;
 using _Absorber.Core.Utility.Extensions;
 using Cysharp.Threading.Tasks;
 using Microsoft.Extensions.Logging;

@@ -7,7 +7,6 @@ using _Absorber.Core.ObjectPool.Abstract;
 using JetBrains.Annotations;
 using _Absorber.Infrastructure.Jobs.UpdateJobs;
 using _Absorber.Infrastructure.Managers.MapLocatables.Locatable;
-using _Absorber.Settings.Prefabs;
 using Cysharp.Threading.Tasks;
 using JobIt.Runtime.Impl;
 using UnityEngine;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Network;
-using _Absorber.Core.Network.Core;
 using _Absorber.Core.Services.Definition;
 using _Absorber.Core.Singleton;
 using _Absorber.App.Components.UI.Menu.Layers.Abstract;

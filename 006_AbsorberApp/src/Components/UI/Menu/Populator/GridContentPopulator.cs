@@ -4,8 +4,6 @@ using System.Threading;
 using _Absorber.App.Components.UI.Receiver.Abstract;
 using _Absorber.App.Interactable;
 using _Absorber.App.Visual.Abstractions;
-using _Absorber.Core.Attributes;
-using _Absorber.Core.Visual;
 using _Absorber.Infrastructure.Utility;
 using _Absorber.Infrastructure.Visual.Abstractions;
 using Cysharp.Threading.Tasks;

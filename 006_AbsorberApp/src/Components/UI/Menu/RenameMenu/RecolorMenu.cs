@@ -1,6 +1,5 @@
 using _Absorber.App.Components.UI.Menu.DrawingMenu;
 using _Absorber.App.Utility;
-using _Absorber.Core.Attributes;
 using _Absorber.Core.Events.AbsorberUI;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Network.MapLocatable;

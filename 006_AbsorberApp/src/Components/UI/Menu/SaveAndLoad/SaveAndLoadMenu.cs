@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using _Absorber.App.Visual.Abstractions;
-using _Absorber.Core.Attributes;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Network;
 using _Absorber.Core.Popup;

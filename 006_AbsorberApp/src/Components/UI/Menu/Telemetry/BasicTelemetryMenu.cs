@@ -1,5 +1,4 @@
 using Cysharp.Threading.Tasks;
-using _Absorber.Core.Extensions.SystemExtensions;
 using _Absorber.Infrastructure.Managers.MapLocatables.Devices.Unity;
 using UnityEngine;
 using Cysharp.Threading.Tasks.Linq;

@@ -1,7 +1,6 @@
 using System;
 using _Absorber.App.Interactable.Network;
 using _Absorber.App.Visual.Abstractions;
-using _Absorber.Core.CustomAttributes;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Infrastructure.AbsorberApp.ToolBox.ToolBoxEntry;
 using _Absorber.Infrastructure.Managers.MapLocatables.Factory.Abstract;

@@ -7,8 +7,6 @@ using _Absorber.App.Components.UI.Menu.Populator;
 using _Absorber.App.Visual.Abstractions;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Services;
-using _Absorber.Core.Services.Load;
-using _Absorber.Core.Services.Unload;
 using _Absorber.Core.Singleton;
 using _Absorber.Core.Utility.EditorUtilities.SerializeInterface;
 using _Absorber.Core.Utility.PriorityHelper;

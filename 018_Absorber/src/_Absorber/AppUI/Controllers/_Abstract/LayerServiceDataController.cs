@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using _Absorber.AppUI.Utility;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Services;
-using _Absorber.Core.Services.Bases;
 using _Absorber.Core.Services.Definition;
 using _Absorber.Infrastructure.Managers.Network.Maps.Layers;
 using _Absorber.Infrastructure.Managers.Network.Maps.Layers.Abstract;

@@ -7,7 +7,6 @@ using _Absorber.AppUI.Builder.Elements.PopupMenus;
 using _Absorber.AppUI.Components.Field.CompositeFields.CameraSettingsComposite;
 using _Absorber.AppUI.Controllers.Popup.MenuPopup;
 using _Absorber.AppUI.Views;
-using _Absorber.Core.Attributes;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Network.MapLocatable;
 using _Absorber.Core.Network.Primatives;

@@ -1,6 +1,5 @@
 using System;
 using System.Text.Json.Serialization;
-using _Absorber.Core.Attributes;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Maps.Locatable;
 using _Absorber.Core.Maps.Locatable.LocatableUtils;

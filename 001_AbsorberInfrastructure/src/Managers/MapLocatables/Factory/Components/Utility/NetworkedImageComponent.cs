@@ -1,4 +1,3 @@
-using _Absorber.Core.Attributes;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Maps.Features.Sequence;
 using _Absorber.Core.Maps.Locatable;

@@ -8,7 +8,6 @@ using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.HttpClient;
 using _Absorber.Core.Maps.ModelTiles;
 using _Absorber.Core.Network.Primatives;
-using _Absorber.Core.Network.Services;
 using _Absorber.Core.Services.Abstract;
 using _Absorber.Core.Services.Definition;
 using _Absorber.Core.Utility.UriTemplate;

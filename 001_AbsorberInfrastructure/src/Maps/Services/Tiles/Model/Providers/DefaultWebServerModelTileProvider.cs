@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Threading;
 using _Absorber.Core.Extensions.Logging;
-using _Absorber.Core.Maps.Abstract;
 using _Absorber.Core.Maps.ModelTiles;
 using _Absorber.Core.Network.Primatives;
 using _Absorber.Core.Services.Abstract;

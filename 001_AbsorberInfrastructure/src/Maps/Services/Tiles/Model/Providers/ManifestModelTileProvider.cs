@@ -5,7 +5,6 @@ using System.Net.Http;
 using System.Threading;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.HttpClient.DnsClient;
-using _Absorber.Core.Maps.Abstract;
 using _Absorber.Core.Maps.ModelTiles;
 using _Absorber.Core.Network.Primatives;
 using _Absorber.Core.Services.Abstract;

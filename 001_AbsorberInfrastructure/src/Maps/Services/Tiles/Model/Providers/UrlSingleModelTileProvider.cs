@@ -1,9 +1,7 @@
 using _Absorber.Core.Services.Definition;
 using _Absorber.Core.Utility.UriTemplate;
 using _Absorber.Infrastructure.Maps.Services.Abstract;
-using _Absorber.Core.HttpClient.Cache;
 using _Absorber.Core.HttpClient.DnsClient;
-using _Absorber.Settings.Systems;
 
 namespace _Absorber.Infrastructure.Maps.Services.Tiles.Model.Providers
 {

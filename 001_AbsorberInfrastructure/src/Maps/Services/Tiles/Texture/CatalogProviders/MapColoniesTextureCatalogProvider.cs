@@ -11,7 +11,6 @@ using System.Xml;
 using System.Xml.Linq;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Maps.Tiles.Texture;
-using _Absorber.Core.Primatives;
 using _Absorber.Core.Services.Abstract;
 using _Absorber.Core.Services.Definition;
 using _Absorber.Core.Utility.UriTemplate;

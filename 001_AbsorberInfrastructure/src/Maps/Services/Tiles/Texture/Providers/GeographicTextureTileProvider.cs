@@ -1,6 +1,5 @@
 using System.Threading;
 using _Absorber.Core.Services.Definition;
-using _Absorber.Core.Utils;
 using Cysharp.Threading.Tasks;
 using Microsoft.Geospatial;
 using Microsoft.Extensions.Logging;

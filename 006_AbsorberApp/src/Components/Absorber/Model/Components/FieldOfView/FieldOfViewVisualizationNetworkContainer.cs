@@ -21,7 +21,6 @@ using _Absorber.Infrastructure.Managers.MapLocatables.Devices.Universal;
 using _Absorber.Infrastructure.Managers.MapLocatables.Locatable;
 using _Absorber.Infrastructure.Managers.MapLocatables.Match;
 using _Absorber.Infrastructure.Managers.Network.Render;
-using _Absorber.Settings.Prefabs;
 using JobIt.Runtime.Impl;
 using Microsoft.Extensions.Logging;
 using Unity.Netcode;

@@ -3,7 +3,6 @@ using _Absorber.AppUI.Builder.Elements.Fields;
 using _Absorber.AppUI.Utility;
 using _Absorber.AppUI.Utility.Element;
 using _Absorber.AppUI.Utility.Style;
-using _Absorber.Core.Attributes;
 using _Absorber.Core.Extensions.Logging;
 using ZLogger;
 using JetBrains.Annotations;

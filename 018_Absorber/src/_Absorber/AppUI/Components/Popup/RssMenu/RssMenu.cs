@@ -4,7 +4,6 @@ using _Absorber.AppUI.Builder.Elements.Buttons;
 using _Absorber.AppUI.Builder.Elements.Locale;
 using _Absorber.AppUI.Utility;
 using _Absorber.AppUI.Utility.Element;
-using _Absorber.Core.Utility.Color;
 using Doozy.Runtime.UIElements.Extensions;
 using UnityEngine;
 using UnityEngine.UIElements;

@@ -11,7 +11,6 @@ using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Network;
 using _Absorber.Core.Popup;
 using _Absorber.Core.Popup.Abstract;
-using _Absorber.Core.Time;
 using _Absorber.Infrastructure.Managers;
 using _Absorber.Infrastructure.Managers.SaveAndLoad;
 using _Absorber.Infrastructure.Popup;

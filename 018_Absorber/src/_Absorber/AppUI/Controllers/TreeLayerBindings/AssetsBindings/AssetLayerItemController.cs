@@ -1,7 +1,6 @@
 using System;
 using _Absorber.AppUI.Builder.Elements.Lists;
 using _Absorber.App.MapLocatables.Tooltip;
-using _Absorber.Core.Devices.Abstract;
 using _Absorber.Core.Devices.Messages.MessageStructs;
 using _Absorber.Core.Maps.Locations;
 using _Absorber.Core.Network.MapLocatable;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using _Absorber.AppUI.Builder.Elements.Lists;
 using _Absorber.AppUI.Controllers._Abstract;
-using _Absorber.Core.Attributes;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Maps.Locations;
 using _Absorber.Core.Network.Primatives;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using _Absorber.AppUI.Components.Feedbacks.Label;
 using _Absorber.AppUI.Controllers._Abstract;
-using _Absorber.Core.Attributes;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Network;
 using _Absorber.Core.Network.Primatives;

@@ -15,7 +15,6 @@ using Unity.Jobs;
 using UnityEngine;
 using UnityEngine.Serialization;
 using Random = UnityEngine.Random;
-using _Absorber.Core.Attributes;
 using _Absorber.Core.Extensions.Logging;
 using Unity.Burst;
 using ZLogger;

@@ -3,7 +3,6 @@ using System.Threading;
 using Unity.Mathematics;
 using Microsoft.Extensions.Logging;
 using UnityEngine;
-using _Absorber.Core.HttpClient.Cache;
 using _Absorber.Core.HttpClient.DnsClient;
 using _Absorber.Core.Network.Primatives;
 using _Absorber.Core.Utility.Extensions;

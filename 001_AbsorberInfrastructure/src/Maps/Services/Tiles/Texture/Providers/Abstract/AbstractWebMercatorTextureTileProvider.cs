@@ -12,7 +12,6 @@ using UnityEngine;
 using System.Threading;
 using _Absorber.Core.HttpClient;
 using _Absorber.Core.Maps.Tiles;
-using _Absorber.Core.Primatives;
 using _Absorber.Core.Services.Definition;
 using _Absorber.Core.Utility.UriTemplate;
 using _Absorber.Infrastructure.Utility.UriTemplate;
