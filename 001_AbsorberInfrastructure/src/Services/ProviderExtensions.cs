@@ -25,15 +25,15 @@ namespace _Absorber.Infrastructure.Services
             provider switch
             {
                 ElevationProvider.Empty => new EmptyTerrainElevationTileProvider(definition),
-                ElevationProvider.Local => new LocalFileElevationTileProvider(definition),
+                ElevationProvider.LocalFile => new LocalFileElevationTileProvider(definition),
                 ElevationProvider.WebMercator => new WebMercatorElevationTileProvider(definition),
                 ElevationProvider.MapColonies => new MapColoniesElevationTileProvider(definition),
                 ElevationProvider.Terrarium => new TerrariumElevationProvider(definition),
                 ElevationProvider.Google => new GoogleElevationTileProvider(definition),
                 ElevationProvider.MapBox => new MapBoxElevationTileProvider(definition),
-                ElevationProvider.Geographic => new GeographicTerrainElevationTileProvider(definition),
-                ElevationProvider.WCSTiff => new WcsTiffElevationTileProvider(definition),
-                ElevationProvider.TMSTiff => new WmsTiffElevationTileProvider(definition),
+                ElevationProvider.Terrain => new GeographicTerrainElevationTileProvider(definition),
+                ElevationProvider.GeoserverWcs => new WcsTiffElevationTileProvider(definition),
+                ElevationProvider.GeoserverWms => new WmsTiffElevationTileProvider(definition),
                 _ => new LocalFileElevationTileProvider(definition)
             };
 
@@ -41,7 +41,7 @@ namespace _Absorber.Infrastructure.Services
             provider switch
             {
                 TextureProvider.Empty => new EmptyTextureTileProvider(),
-                TextureProvider.Local => new LocalFileTextureTileProvider(),
+                TextureProvider.LocalFile => new LocalFileTextureTileProvider(),
                 TextureProvider.WebMercator => new WebMercatorTextureTileProvider(definition),
                 TextureProvider.Google => new GoogleTextureTileProvider(definition),
                 TextureProvider.Geographic => new GeographicTextureTileProvider(definition),
@@ -52,7 +52,7 @@ namespace _Absorber.Infrastructure.Services
             provider switch
             {
                 OverlayLayerProvider.Mapillary => new MapillaryPbfLoader(definition),
-                OverlayLayerProvider.Osm => new OsmFeatureRequester(definition),
+                OverlayLayerProvider.StreetLabels => new OsmFeatureRequester(definition),
                 _ => throw new ArgumentOutOfRangeException(nameof(provider), provider, null)
             };
 
@@ -68,7 +68,7 @@ namespace _Absorber.Infrastructure.Services
             provider switch
             {
                 ModelTileProvider.Manifest => new ManifestModelTileProvider(definition),
-                ModelTileProvider.Default => new DefaultWebServerModelTileProvider(definition),
+                ModelTileProvider.WebServer => new DefaultWebServerModelTileProvider(definition),
                 ModelTileProvider.MapColonies => new MapColoniesModelTileProvider(definition),
                 _ => throw new ArgumentOutOfRangeException(nameof(provider), provider, null)
             };
@@ -77,7 +77,7 @@ namespace _Absorber.Infrastructure.Services
             provider switch
             {
                 SingleModelProvider.GoogleEarth => new GoogleEarthModelTileProvider(definition),
-                SingleModelProvider.Cesium => new CesiumOsmModelTileProvider(definition),
+                SingleModelProvider.CesiumAsset => new CesiumOsmModelTileProvider(definition),
                 SingleModelProvider.Url => new UrlSingleModelTileProvider(definition),
                 _ => throw new ArgumentOutOfRangeException(nameof(provider), provider, null)
             };

@@ -79,7 +79,7 @@ namespace _Absorber.Infrastructure.Maps.Services.Tiles.Elevation
         {
             return serviceList.Where(service => service.State == ServiceState.Running).Where(service =>
                     service.Definition.Provider !=
-                    Core.Maps.Tiles.Elevation.ElevationProvider.Disable)
+                    Core.Maps.Tiles.Elevation.ElevationProvider.None)
                 .OrderBy(service => service.Priority)
                 .FirstOrDefault();
         }

@@ -10,6 +10,11 @@ namespace _Absorber.Core.Maps.Features
         Manifest,
         File,
         GeoServer,
-        Url
+        Url,
+
+        /// <summary>
+        /// No provider: the layer loads nothing.
+        /// </summary>
+        None
     }
 }

@@ -8,6 +8,7 @@ namespace _Absorber.Core.Maps.Features
     public enum OverlayLayerProvider
     {
         Mapillary,
-        StreetLabels
+        StreetLabels,
+        OpenWeather
     }
 }

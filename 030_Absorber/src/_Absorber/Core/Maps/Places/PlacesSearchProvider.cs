@@ -6,6 +6,12 @@ namespace _Absorber.Core.Maps.Places
     public enum PlacesSearchProvider
     {
         WfsSearch,
-        Google
+        Google,
+
+        /// <summary>
+        /// No search provider.
+        /// </summary>
+        None,
+        ExternalUrl
     }
 }

@@ -14,6 +14,11 @@ namespace _Absorber.Core.Maps.Tiles.Elevation
         MapBox,
         Terrain,
         GeoserverWcs,
-        GeoserverWms
+        GeoserverWms,
+
+        /// <summary>
+        /// Empty elevation tiles, from the empty terrain provider.
+        /// </summary>
+        Empty
     }
 }

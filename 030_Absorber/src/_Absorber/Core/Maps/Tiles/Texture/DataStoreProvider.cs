@@ -6,6 +6,11 @@ namespace _Absorber.Core.Maps.Tiles.Texture
     public enum DataStoreProvider
     {
         None,
-        SQLite
+        SQLite,
+
+        /// <summary>
+        /// Items kept by the server and shared over the network.
+        /// </summary>
+        Net
     }
 }

@@ -9,6 +9,11 @@ namespace _Absorber.Core.Maps.Tiles.Texture
         LocalFile = 0,
         WebMercator,
         Google,
-        Geographic
+        Geographic,
+
+        /// <summary>
+        /// Empty imagery tiles, from the empty texture provider.
+        /// </summary>
+        Empty
     }
 }
