@@ -7,6 +7,7 @@ using _Absorber.Core.Network.Utils;
 using _Absorber.Infrastructure.Network;
 using Cysharp.Threading.Tasks;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using TMPro;
 using Unity.Collections;
 using Unity.Netcode;

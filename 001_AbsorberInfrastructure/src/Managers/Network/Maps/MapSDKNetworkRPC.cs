@@ -5,6 +5,7 @@ using System.Threading;
 using _Absorber.Core.Extensions.Logging;
 using Sirenix.OdinInspector;
 using Microsoft.Extensions.Logging;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using UnityEngine;
 using Unity.Netcode;
 using _Absorber.Core.Maps.Absorber;
