@@ -4,7 +4,6 @@ using Unity.Mathematics;
 using Microsoft.Extensions.Logging;
 using ILogger = Microsoft.Extensions.Logging.ILogger;
 using UnityEngine;
-using _Absorber.Core.HttpClient.Cache;
 using _Absorber.Core.HttpClient.DnsClient;
 using _Absorber.Core.Network.Primatives;
 using _Absorber.Core.Utility.Extensions;
