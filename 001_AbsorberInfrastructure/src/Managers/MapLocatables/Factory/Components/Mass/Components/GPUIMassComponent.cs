@@ -16,7 +16,6 @@ using Unity.Jobs;
 using UnityEngine;
 using UnityEngine.Serialization;
 using Random = UnityEngine.Random;
-using _Absorber.Core.Attributes;
 using _Absorber.Core.Extensions.Logging;
 using Unity.Burst;
 using ZLogger;
