@@ -329,25 +329,25 @@ namespace _Absorber.Infrastructure.Managers.ApplicationSettings
                         Settings.PlayerSettings.PlayerName = value;
                         break;
 
-                    case CommandLineArgsWrapper.Args.LaunchAsServer:
+                    case CommandLineArgsWrapper.Args.HideDebugGUI:
                         Settings.HideDebugGUI = true;
                         break;
 
-                    case CommandLineArgsWrapper.Args.LaunchAsClient:
+                    case CommandLineArgsWrapper.Args.Host:
                         Settings.PlayerSettings.IsHost = true;
                         break;
 
-                    case CommandLineArgsWrapper.Args.ForceOffline:
+                    case CommandLineArgsWrapper.Args.Offline:
                         Settings.ServerSettings.ForceOffline = true;
                         _allowConnectionUpdate = false;
                         break;
 
-                    case CommandLineArgsWrapper.Args.HlBitRate:
+                    case CommandLineArgsWrapper.Args.HololensBitRate:
                         if (uint.TryParse(value, out var bitrate))
                             Settings.PlayerSettings.HololensBitRate = bitrate;
                         break;
 
-                    case CommandLineArgsWrapper.Args.HlVideoCodec:
+                    case CommandLineArgsWrapper.Args.HololensVideoCodec:
                         Settings.PlayerSettings.HololensVideoCodec = value;
                         break;
 
@@ -356,12 +356,12 @@ namespace _Absorber.Infrastructure.Managers.ApplicationSettings
                             _roomId = roomId;
                         break;
 
-                    case CommandLineArgsWrapper.Args.UserId:
+                    case CommandLineArgsWrapper.Args.Guid:
                         if (uint.TryParse(value, out var userId))
                             _userId = userId;
                         break;
 
-                    case CommandLineArgsWrapper.Args.RoomNameId:
+                    case CommandLineArgsWrapper.Args.RoomName:
                         _roomName = value;
                         break;
 
@@ -388,7 +388,7 @@ namespace _Absorber.Infrastructure.Managers.ApplicationSettings
                         Settings.Language = Language.ToString();
                         break;
                     
-                    case CommandLineArgsWrapper.Args.ServiceUrl:
+                    case CommandLineArgsWrapper.Args.Services:
                         Settings.ShareableSettings.ServicesUrl = value;
                         break;
                     
