@@ -5,7 +5,6 @@ using _Absorber.Core.Services.Camera;
 using _Absorber.Core.Singleton;
 using _Absorber.Infrastructure.AbsorberApp.Model;
 using _Absorber.Infrastructure.Jobs.UpdateJobs;
-using _Absorber.Infrastructure.Managers.MapLocatables.Devices.Tooltip.Attachers;
 using _Absorber.Infrastructure.Managers.MapLocatables.Locatable;
 using _Absorber.Infrastructure.Managers.MapLocatables.Match;
 using Cysharp.Threading.Tasks;

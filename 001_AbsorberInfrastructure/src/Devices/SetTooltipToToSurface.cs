@@ -1,6 +1,5 @@
 using _Absorber.Core.Jobs.Structs;
 using _Absorber.Infrastructure.Jobs.UpdateJobs;
-using _Absorber.Infrastructure.Managers.MapLocatables.Devices.Tooltip.Attachers;
 using _Absorber.Infrastructure.Managers.MapLocatables.Devices.Utility;
 using JobIt.Runtime.Impl.JobScheduler;
 using Sirenix.OdinInspector;

@@ -1,5 +1,4 @@
 using System;
-using Absorber.CoreRuntime.Extensions;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Infrastructure.Managers.MapLocatables.Devices.Universal;
 using _Absorber.Infrastructure.Utility.ColorMaps;

@@ -7,7 +7,6 @@ using JobIt.Runtime.Impl.JobScheduler;
 using Sirenix.OdinInspector;
 using UnityEngine;
 using UnityEngine.Rendering;
-using Volumetric.Sample;
 
 namespace _Absorber.App.Jobs
 {

@@ -1,7 +1,6 @@
 using System;
 using Microsoft.MixedReality.Toolkit.Utilities;
 using _Absorber.Core.Singleton;
-using _Absorber.Infrastructure.Networking;
 using UnityEngine;
 namespace _Absorber.App.Obsoloete
 {

@@ -1,14 +1,9 @@
 using _Absorber.Core.Maps.Absorber;
 using _Absorber.Core.Maps.Locatable;
 using _Absorber.Core.Singleton;
-using _Absorber.Infrastructure.Attributes.Data;
-using _Absorber.Infrastructure.Authentication.Server;
-using _Absorber.Infrastructure.Igc;
 using _Absorber.Infrastructure.Managers.MapLocatables;
 using _Absorber.Infrastructure.Managers.MapLocatables.Service;
 using _Absorber.Infrastructure.Maps.ActiveMap;
-using _Absorber.Infrastructure.Maps.ClippingBounds;
-using _Absorber.Infrastructure.Networking;
 using Cysharp.Threading.Tasks;
 using TMPro;
 using UnityEngine;

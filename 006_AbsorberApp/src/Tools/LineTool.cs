@@ -1,7 +1,6 @@
 using _Absorber.Core.Maps.Locations;
 using _Absorber.Infrastructure.Managers.MapLocatables.Locatable;
 using _Absorber.Infrastructure.Managers.Network;
-using _Absorber.Infrastructure.Managers.Network.Builders;
 using _Absorber.Infrastructure.Managers.Network.Tools;
 using Sirenix.OdinInspector;
 using Sirenix.Serialization;

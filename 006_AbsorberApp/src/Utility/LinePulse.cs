@@ -1,11 +1,7 @@
 using System;
 using System.Runtime.CompilerServices;
 using _Absorber.Infrastructure.Maps.Extensions;
-using _Absorber.Infrastructure.Maps.GraphicsPipeline;
-using _Absorber.Infrastructure.Maps.Jobs;
-using _Absorber.Infrastructure.Maps.Region.Abstract;
 using _Absorber.Infrastructure.Maps.Region.Component;
-using _Absorber.Infrastructure.Maps.Region.Data;
 using JobIt.Runtime.Impl;
 using Unity.Collections;
 using UnityEngine;

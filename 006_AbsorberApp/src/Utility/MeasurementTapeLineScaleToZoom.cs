@@ -1,6 +1,5 @@
 using _Absorber.Infrastructure.Maps.ActiveMap;
 using _Absorber.Infrastructure.Maps.Extensions;
-using _Absorber.Infrastructure.Maps.Jobs;
 using _Absorber.Infrastructure.Jobs.UpdateJobs;
 using UnityEngine;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Threading;
 using _Absorber.MRTK2App.MenuPriority.Impl;
-using _Absorber.MRTK2App.Absorber.StateReceiver;
 using _Absorber.App.Utility.Events;
 using _Absorber.Core.Events.AbsorberUI;
 using Cysharp.Threading.Tasks;

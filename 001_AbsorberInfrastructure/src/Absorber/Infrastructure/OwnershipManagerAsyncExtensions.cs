@@ -1,7 +1,7 @@
 using System.Threading.Tasks;
 using Cysharp.Threading.Tasks;
 using System.Threading;
-using Absorber.Infrastructure.Managers.Network.Utility;
+using _Absorber.Infrastructure.Managers.Network.Utility;
 namespace Absorber.Infrastructure
 {
     /// <summary>

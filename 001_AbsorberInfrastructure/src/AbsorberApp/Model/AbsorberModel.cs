@@ -11,8 +11,6 @@ using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Extensions.TransformUtility;
 using _Absorber.Core.Testing;
 using System;
-using Absorber.Core.Attributes;
-using AbsorberLogging.Helpers;
 using DarkTonic.MasterAudio;
 using Doozy.Runtime.Signals;
 using JetBrains.Annotations;

@@ -1,4 +1,3 @@
-using Absorber.Core.Attributes;
 using _Absorber.Core.Extensions.Logging;
 using Microsoft.Extensions.Logging;
 using ILogger = Microsoft.Extensions.Logging.ILogger;

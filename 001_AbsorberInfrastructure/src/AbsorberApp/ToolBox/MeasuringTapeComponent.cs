@@ -1,3 +1,17 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using _Absorber.Core.Extensions.Logging;
+using _Absorber.Infrastructure.Managers.MapLocatables;
+using _Absorber.Infrastructure.Managers.MapLocatables.Factory.Abstract;
+using _Absorber.Infrastructure.Managers.MapLocatables.Locatable;
+using Cysharp.Threading.Tasks;
+using Microsoft.Extensions.Logging;
+using Unity.Netcode;
+using UnityEngine;
+using ZLogger;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
+
 namespace _Absorber.Infrastructure.AbsorberApp.ToolBox {
     [AbsLog("")]
     [CreateAssetMenu(fileName = "MeasuringTape", menuName = "ScriptableObjects/Components/MeasuringTape")]

@@ -1,3 +1,11 @@
+using System;
+using System.Collections.Generic;
+using _Absorber.Core.Extensions.Logging;
+using Cysharp.Threading.Tasks;
+using Microsoft.Extensions.Logging;
+using UnityEngine;
+using ZLogger;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using _Absorber.Core.Extensions.AddressablesUtility;
 using _Absorber.Infrastructure.AbsorberApp.ToolBox.ToolBoxEntry;
 

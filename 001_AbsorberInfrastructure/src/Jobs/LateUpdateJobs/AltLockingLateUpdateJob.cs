@@ -9,7 +9,6 @@ using _Absorber.Core.Services.Map;
 using _Absorber.Core.Singleton;
 using _Absorber.Infrastructure.Jobs.UpdateJobs;
 using _Absorber.Infrastructure.Maps.ActiveMap;
-using _Absorber.Infrastructure.Managers.AbstractMapInterfaces;
 using _Absorber.Infrastructure.Managers.MapLocatables.Service;
 using JobIt.Runtime.Abstract;
 using Microsoft.Geospatial;

@@ -21,12 +21,9 @@ using _Absorber.Core.Extensions.Tasks;
 using _Absorber.Core.Services.XRTools;
 using _Absorber.Core.Singleton;
 using _Absorber.Core.Testing;
-using _Absorber.Infrastructure.Debug.PerformanceTesting.Components;
 using _Absorber.Infrastructure.Managers.ApplicationSettings;
-using _Absorber.Infrastructure.Managers.Debug;
 using _Absorber.Infrastructure.Managers.Scenes;
 using _Absorber.Infrastructure.Managers.ViewerState;
-using _Absorber.Infrastructure.Utils.ThreadedPLS;
 
 namespace _Absorber.Infrastructure.Managers.Absorber
 {

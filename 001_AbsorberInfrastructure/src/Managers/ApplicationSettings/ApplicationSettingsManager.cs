@@ -9,7 +9,6 @@ using _Absorber.Core.Managers.Absorber;
 using _Absorber.Core.Services.License;
 using _Absorber.Core.Submodules.Primitives;
 using _Absorber.Core.Utility.Platform;
-using _Absorber.Infrastructure.Utility.Platform;
 using _Absorber.Settings.Raw;
 using _Absorber.Settings.Templates;
 using Microsoft.Extensions.Logging;

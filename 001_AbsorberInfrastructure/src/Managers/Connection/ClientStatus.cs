@@ -1,4 +1,3 @@
-using _Absorber.Infrastructure.UI.Jobs;
 using UnityEngine;
 
 namespace _Absorber.Infrastructure.Managers.Connection

@@ -16,7 +16,6 @@ using _Absorber.Infrastructure.Managers.MapLocatables.Devices.Unity;
 using _Absorber.Infrastructure.Managers.MapLocatables.Factory.Abstract;
 using _Absorber.Infrastructure.Managers.MapLocatables.Locatable;
 using _Absorber.Infrastructure.Managers.Network;
-using _Absorber.Infrastructure.Managers.Player;
 using _Absorber.Infrastructure.MapLocatables.Grouping;
 using Microsoft.Extensions.Logging;
 using Unity.Netcode;

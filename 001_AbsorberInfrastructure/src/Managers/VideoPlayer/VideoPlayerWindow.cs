@@ -7,7 +7,6 @@ using _Absorber.Infrastructure.Managers.MapLocatables;
 using _Absorber.Infrastructure.Managers.MapLocatables.Devices.Universal;
 using _Absorber.Infrastructure.Managers.MapLocatables.Match;
 using _Absorber.Infrastructure.Managers.MapLocatables.Request;
-using _Absorber.Infrastructure.Managers.MapLocatables.Weather;
 using _Absorber.Infrastructure.Managers.Network;
 using Cysharp.Threading.Tasks;
 using Microsoft.MixedReality.WebRTC.Unity;

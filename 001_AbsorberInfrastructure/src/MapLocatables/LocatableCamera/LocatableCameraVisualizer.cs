@@ -13,7 +13,6 @@ using _Absorber.Infrastructure.Devices.Gimbal;
 using _Absorber.Infrastructure.Extensions.Locations;
 using _Absorber.Infrastructure.Jobs.Utils.JobWrappers;
 using _Absorber.Infrastructure.Managers.MapLocatables.Locatable;
-using _Absorber.Infrastructure.Managers.MapLocatables.Manager;
 using _Absorber.Infrastructure.Managers.MapLocatables.Service;
 using _Absorber.Infrastructure.Managers.Network.MapLocatable;
 using _Absorber.Infrastructure.Managers.Network.Render;

@@ -12,7 +12,7 @@ using _Absorber.Infrastructure.Managers.Map;
 using _Absorber.Infrastructure.Managers.Network.Render;
 using _Absorber.Infrastructure.Maps.Services;
 using _Absorber.Infrastructure.Services.Provider;
-using Absorber.Settings;
+using _Absorber.Settings;
 using Cysharp.Threading.Tasks;
 using Cysharp.Threading.Tasks.Linq;
 using Microsoft.Extensions.Logging;

@@ -1,5 +1,4 @@
 using System;
-using Absorber.Core.Settings;
 using Microsoft.Extensions.Logging;
 using Microsoft.Geospatial;
 using Cysharp.Threading.Tasks;

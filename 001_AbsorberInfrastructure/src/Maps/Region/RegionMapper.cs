@@ -1,8 +1,6 @@
 using _Absorber.Core.Services.Definition;
 using _Absorber.Core.Services.IO;
 using _Absorber.Core.Singleton;
-using _Absorber.Infrastructure.Maps.Geo.Features;
-using _Absorber.Infrastructure.Maps.Io;
 using _Absorber.Infrastructure.Maps.Region.Feature.Impl;
 using System.Collections.Generic;
 using UnityEngine;

@@ -7,7 +7,6 @@ using _Absorber.Core.Services.Definition;
 using _Absorber.Core.Services.Parameters;
 using _Absorber.Core.Settings.Abstract;
 using _Absorber.Infrastructure.Maps.Services.Abstract;
-using _Absorber.Infrastructure.Maps.Services.DataCacheServices;
 using _Absorber.Infrastructure.Services;
 using Cysharp.Threading.Tasks;
 using JetBrains.Annotations;

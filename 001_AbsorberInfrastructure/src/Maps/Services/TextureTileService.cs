@@ -1,5 +1,4 @@
 using System.Threading;
-using _Absorber.Contracts;
 using _Absorber.Core.Maps.Tiles.Texture;
 using _Absorber.Core.Services.Abstract;
 using _Absorber.Core.Services.Definition;

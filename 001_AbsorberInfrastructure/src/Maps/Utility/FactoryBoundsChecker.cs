@@ -1,5 +1,4 @@
 using System;
-using _Absorber.AbsLogger;
 using _Absorber.Core.Events;
 using _Absorber.Core.Events.Absorber;
 using _Absorber.Core.Extensions.Logging;

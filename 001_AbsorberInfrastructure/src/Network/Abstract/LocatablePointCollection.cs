@@ -1,6 +1,5 @@
 using System;
 using System.Threading;
-using _Absorber.AbsLogger;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Jobs.Structs;
 using _Absorber.Core.Jobs.Utility;

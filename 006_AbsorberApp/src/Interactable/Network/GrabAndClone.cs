@@ -6,8 +6,6 @@ using _Absorber.Core.Popup;
 using _Absorber.Core.Singleton;
 using _Absorber.Infrastructure.Managers.MapLocatables;
 using _Absorber.Infrastructure.Managers.MapLocatables.Locatable;
-using _Absorber.Infrastructure.Modes.AddItems.Placeable;
-using _Absorber.Infrastructure.Modes.AddItems.Placeable.Interface;
 using _Absorber.Infrastructure.Network;
 using _Absorber.Infrastructure.Popup;
 using _Absorber.Infrastructure.Utility.ContentPopulator;

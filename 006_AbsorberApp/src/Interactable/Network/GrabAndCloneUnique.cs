@@ -10,8 +10,6 @@ using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Popup;
 using _Absorber.Core.Singleton;
 using _Absorber.Infrastructure.Managers.MapLocatables;
-using _Absorber.Infrastructure.Modes.AddItems.Placeable;
-using _Absorber.Infrastructure.Modes.AddItems.Placeable.Interface;
 using _Absorber.Infrastructure.Network;
 using _Absorber.Infrastructure.Utility.ContentPopulator;
 using Unity.Netcode;

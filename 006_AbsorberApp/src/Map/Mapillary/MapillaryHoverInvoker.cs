@@ -16,7 +16,6 @@ using _Absorber.Infrastructure.Managers.MapLocatables.Match;
 using _Absorber.Infrastructure.Managers.MapLocatables.Service;
 using _Absorber.Infrastructure.Maps.GeoJson.Impl;
 using _Absorber.Infrastructure.Maps.Mapillary.ImageRequester;
-using _Absorber.Infrastructure.Maps.OnlineMaps.Engine;
 using _Absorber.Infrastructure.Utility.StateMachines;
 using Cysharp.Threading.Tasks;
 using JetBrains.Annotations;

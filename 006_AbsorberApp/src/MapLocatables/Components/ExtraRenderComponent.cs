@@ -2,7 +2,6 @@ using _Absorber.Infrastructure.Managers.MapLocatables.Factory.Abstract;
 using _Absorber.Infrastructure.Managers.MapLocatables.Locatable;
 using _Absorber.Core.ObjectPool;
 using _Absorber.Core.ObjectPool.Abstract;
-using DMS.Annotations;
 using UnityEngine;
 
 namespace _Absorber.App.MapLocatables.Components

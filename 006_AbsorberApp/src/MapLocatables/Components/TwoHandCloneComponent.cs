@@ -4,7 +4,6 @@ using _Absorber.Core.ObjectPool.Abstract;
 using _Absorber.Infrastructure.Managers.MapLocatables.Factory;
 using _Absorber.Infrastructure.Managers.MapLocatables.Factory.Abstract;
 using _Absorber.Infrastructure.Managers.MapLocatables.Locatable;
-using _Absorber.Shader_Graphs;
 using Microsoft.MixedReality.Toolkit.UI;
 using UnityEngine;
 using ILogger = Microsoft.Extensions.Logging.ILogger;

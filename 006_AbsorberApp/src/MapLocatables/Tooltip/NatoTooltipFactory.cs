@@ -1,7 +1,6 @@
 #region
 
 using System;
-using _Absorber.Assets.Prefabs.MapLocatables;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Network.MapLocatable;
 using _Absorber.Core.ObjectPool;

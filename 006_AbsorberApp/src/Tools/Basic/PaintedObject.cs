@@ -4,8 +4,6 @@ using System.Threading;
 using _Absorber.Core.Singleton;
 using _Absorber.Infrastructure.Managers.MapLocatables;
 using _Absorber.Infrastructure.Managers.Network.MapLocatable;
-using _Absorber.Infrastructure.Managers.Types;
-using _Absorber.Infrastructure.Networking;
 using Cysharp.Threading.Tasks;
 using Unity.Netcode;
 using UnityEngine;

@@ -1,5 +1,3 @@
-using _Absorber.App._Scripts.Utility.Deactivator;
-using _Absorber.AppClient.Recording.Abstract;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Popup;
 using _Absorber.Core.Popup.Abstract;

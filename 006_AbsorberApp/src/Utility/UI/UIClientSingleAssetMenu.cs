@@ -5,7 +5,6 @@ using _Absorber.Core.ObjectPool.Abstract;
 using _Absorber.Core.Singleton;
 using _Absorber.Infrastructure.Managers.Device;
 using _Absorber.Infrastructure.Managers.MapLocatables;
-using _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.DevicePlayback;
 using _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.VideoStream;
 using _Absorber.Infrastructure.Managers.MapLocatables.Locatable;
 using _Absorber.Infrastructure.Utility.ContentPopulator;

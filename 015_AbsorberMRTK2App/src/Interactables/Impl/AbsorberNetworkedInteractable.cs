@@ -1,7 +1,6 @@
 using System.Threading;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Network.Utils;
-using _Absorber.Infrastructure.Helpers.Editor;
 using _Absorber.Infrastructure.Managers.Network.Utility;
 using _Absorber.MRTK2App.Interactables.Abstract;
 using Microsoft.Extensions.Logging;

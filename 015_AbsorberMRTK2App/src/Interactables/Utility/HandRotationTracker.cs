@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Threading;
 using _Absorber.Core.Managers.Scene;
-using _Absorber.MRTK2App.Map.Handlers;
 using Cysharp.Threading.Tasks;
 using Microsoft.MixedReality.Toolkit.Input;
 using Microsoft.MixedReality.Toolkit.Utilities;

@@ -3,7 +3,6 @@ using _Absorber.App.MenuPriority.Abstract;
 using _Absorber.App.Utility.Events;
 using _Absorber.Core.Events.AbsorberUI;
 using _Absorber.Infrastructure.Maps.ActiveMap;
-using _Absorber.MRTK2App.Absorber.StateReceiver;
 using Microsoft.MixedReality.Toolkit.Utilities.Solvers;
 using Sirenix.OdinInspector;
 using UnityEngine;

@@ -1,3 +1,6 @@
+using System;
+using System.Collections.Generic;
+
 namespace _Absorber.Infrastructure.AbsorberApp.ToolBox.ToolBoxEntry {
     /// <summary>
     /// Entries with layout data come first, then higher priority, then blueprint name, then

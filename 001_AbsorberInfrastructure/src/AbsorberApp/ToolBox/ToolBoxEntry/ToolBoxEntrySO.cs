@@ -1,3 +1,8 @@
+using System.Collections.Generic;
+using _Absorber.Core.Services.Definition;
+using _Absorber.Infrastructure.Managers.MapLocatables.Factory.Abstract;
+using Sirenix.Serialization;
+using UnityEngine;
 using _Absorber.Core.Submodules.Primitives;
 
 namespace _Absorber.Infrastructure.AbsorberApp.ToolBox.ToolBoxEntry {

@@ -1,3 +1,8 @@
+using _Absorber.Core.Extensions.TransformUtility;
+using _Absorber.Core.Utility;
+using Sirenix.OdinInspector;
+using UnityEngine;
+
 namespace _Absorber.Infrastructure.AbsorberApp.ToolBox.ToolBoxEntry {
     public class ToolBoxItemData : SerializedScriptableObject {
         /// <summary>

@@ -1,5 +1,5 @@
 using Absorber.Protocol;
-using Absorber.Settings;
+using _Absorber.Settings;
 using Cysharp.Threading.Tasks;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Managers.ServerConnection;

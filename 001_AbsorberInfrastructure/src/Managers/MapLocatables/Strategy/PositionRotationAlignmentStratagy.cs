@@ -7,7 +7,6 @@ using _Absorber.Core.Managers.Scene;
 using _Absorber.Core.Managers.Session;
 using _Absorber.Core.Singleton;
 using _Absorber.Infrastructure.Managers.AlignmentAdjustment;
-using _Absorber.Infrastructure.Managers.DevelopmentFunctions;
 
 // ReSharper disable once CheckNamespace
 namespace _Absorber.Infrastructure.Managers.MapLocatables.Strategy

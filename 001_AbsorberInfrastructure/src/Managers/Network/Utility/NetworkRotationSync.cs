@@ -10,7 +10,6 @@ using Sirenix.Serialization;
 using _Absorber.Core.Jobs.Structs;
 using _Absorber.Core.Network.Utils;
 using _Absorber.Core.Singleton;
-using _Absorber.Interfaces.Debugging ;
 using _Absorber.Core.Network.Debugging ;
 using _Absorber.Infrastructure.Jobs.UpdateJobs;
 using _Absorber.Infrastructure.Managers.Network.MapLocatable;

@@ -14,7 +14,6 @@ using _Absorber.Core.ObjectPool.BasicComponents;
 using _Absorber.Core.Singleton;
 using _Absorber.Infrastructure.Extensions.Locations;
 using _Absorber.Infrastructure.Jobs.LateUpdateJobs;
-using _Absorber.Infrastructure.Maps.GeoJson.Core;
 using _Absorber.Infrastructure.Managers.MapLocatables.Service;
 using _Absorber.Infrastructure.Managers.Network.Render;
 using Microsoft.Extensions.Logging;

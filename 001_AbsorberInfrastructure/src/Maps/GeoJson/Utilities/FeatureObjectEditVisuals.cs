@@ -6,7 +6,7 @@ using _Absorber.Core.ObjectPool;
 using _Absorber.Core.ObjectPool.Abstract;
 using _Absorber.Core.Singleton;
 using _Absorber.Infrastructure.Maps.GeoJson.Abstract;
-using Absorber.Settings;
+using _Absorber.Settings;
 using Microsoft.Extensions.Logging;
 using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Sirenix.OdinInspector;

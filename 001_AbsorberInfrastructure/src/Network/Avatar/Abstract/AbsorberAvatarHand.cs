@@ -1,5 +1,4 @@
 using System;
-using _Absorber.AbsLogger;
 using _Absorber.Core.Debugging;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Network.Utils;

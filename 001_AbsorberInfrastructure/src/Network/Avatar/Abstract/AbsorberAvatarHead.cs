@@ -1,4 +1,3 @@
-using _Absorber.AbsLogger;
 using _Absorber.Core.Network.Utils;
 using UnityEngine;
 

@@ -2,7 +2,6 @@ using Absorber.Protocol;
 using _Absorber.Core.Events.Absorber;
 using _Absorber.Infrastructure.AbsorberApp.HeadSets.DataProvider.Abstract;
 using _Absorber.Infrastructure.Devices.Abstract;
-using _Absorber.Infrastructure.Managers.Markers.Abstract;
 using _Absorber.Infrastructure.Managers.MapLocatables.Match;
 using Cysharp.Threading.Tasks;
 using UnityEngine;

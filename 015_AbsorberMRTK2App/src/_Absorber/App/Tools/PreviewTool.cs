@@ -14,7 +14,6 @@ using Microsoft.MixedReality.Toolkit.Input;
 using Microsoft.MixedReality.Toolkit.Utilities;
 using UnityEngine;
 using Unity.Netcode;
-using _Absorber.Infrastructure.Interactables.Tools;
 using Microsoft.Extensions.Logging;
 using System;
 using System.Linq;

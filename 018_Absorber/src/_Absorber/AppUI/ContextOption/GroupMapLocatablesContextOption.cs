@@ -4,12 +4,8 @@ using _Absorber.Core.Managers.Selection;
 using _Absorber.Core.Network;
 using _Absorber.Core.Singletons;
 using _Absorber.Core.Validation;
-using _Absorber.Infrastructure.Devices.Aircraft;
-using _Absorber.Infrastructure.Geometry.GeoSpatial;
 using _Absorber.Infrastructure.MapLocatables.Grouping;
 using _Absorber.Infrastructure.Maps.ActiveMap;
-using _Absorber.Infrastructure.Maps.Projectors.ProjectorBufferManager.Buffer;
-using _Absorber.Infrastructure.Maps.TilesetManager.Tileset;
 using _Absorber.Infrastructure.Managers.MapLocatables.Locatable;
 using _Absorber.Infrastructure.Managers.Selection;
 

@@ -4,8 +4,6 @@ using _Absorber.Core.Managers.MapLocatable;
 using _Absorber.Infrastructure.Devices.Gimbal;
 using _Absorber.Infrastructure.MapLocatables.LocatableCamera;
 using _Absorber.Infrastructure.Maps.ActiveMap;
-using _Absorber.Infrastructure.Maps.ImageProjectionMap.VideoProjectionMap;
-using _Absorber.Infrastructure.Maps.Projectors.ProjectorBufferManager.Buffer;
 using _Absorber.Infrastructure.Managers.MapLocatables;
 using _Absorber.Infrastructure.Managers.Network.MapLocatable;
 using Unity.Netcode;

@@ -1,5 +1,4 @@
 using _Absorber.App.Utility;
-using _Absorber.Infrastructure.Maps.TilesetManager.Tileset;
 using _Absorber.Core.Network;
 using _Absorber.Infrastructure.Maps.ActiveMap;
 using Doozy.Runtime.Signals;

@@ -16,7 +16,6 @@ using _Absorber.Infrastructure.Managers.MapLocatables.Service;
 using _Absorber.Infrastructure.Managers.Network.Tools;
 using _Absorber.Infrastructure.Managers.Network.Utility;
 using _Absorber.Infrastructure.Managers.SaveAndLoad;
-using Absorber.Logger;
 using Cysharp.Threading.Tasks;
 using Microsoft.Extensions.Logging;
 using ILogger = Microsoft.Extensions.Logging.ILogger;

@@ -2,7 +2,6 @@ using System;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.ObjectPool.Abstract;
 using _Absorber.Core.Services.NatoSymbology;
-using Absorber.Logger;
 using Microsoft.Extensions.Logging;
 using ILogger = Microsoft.Extensions.Logging.ILogger;
 using UnityEngine;

@@ -16,7 +16,6 @@ using _Absorber.Infrastructure.Managers.MapLocatables.Service;
 using _Absorber.Infrastructure.Managers.Network.Maps.Layers;
 using _Absorber.Infrastructure.Managers.Network.MapLocatable;
 using _Absorber.Infrastructure.Maps.ActiveMap;
-using _Assets.Scripts.AbsorberApp.Infrastructure.Managers.MapLocatables;
 using Cysharp.Threading.Tasks;
 using Microsoft.Extensions.Logging;
 using Unity.Collections;

@@ -1,5 +1,4 @@
 using _Absorber.Core.Extensions.Logging;
-using _Absorber.Infrastructure.Managers.ContextMenu;
 using _Absorber.Infrastructure.Managers.Device;
 using _Absorber.Infrastructure.Managers.Network.Maps.Layers.Abstract;
 using _Absorber.Core.Services.Definition;

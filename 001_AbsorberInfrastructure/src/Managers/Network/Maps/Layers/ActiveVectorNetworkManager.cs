@@ -7,7 +7,7 @@ using _Absorber.Core.Maps.Extensions;
 using _Absorber.Core.Maps.Features;
 using _Absorber.Core.Network;
 using _Absorber.Core.Singleton;
-using _Absorber.Infrastructure.Extensions.Logging;
+using _Absorber.Core.Extensions.Logging;
 using _Absorber.Infrastructure.Maps.ActiveMap;
 using _Absorber.Infrastructure.Maps.Layers;
 using _Absorber.Infrastructure.Managers.MapLocatables.Factory.Abstract;

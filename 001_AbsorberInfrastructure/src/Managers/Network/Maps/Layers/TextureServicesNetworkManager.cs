@@ -1,7 +1,7 @@
 using System;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Services.Definition;
-using _Absorber.Infrastructure.Extensions.Logging;
+using _Absorber.Core.Extensions.Logging;
 using _Absorber.Infrastructure.Managers.Network.Maps.Layers.Abstract;
 using Microsoft.Extensions.Logging;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using _Absorber.Contracts;
 using _Absorber.Core.Maps.Tiles.Texture;
 using _Absorber.Core.Network;
 using _Absorber.Core.Services.Abstract;

@@ -1,15 +1,15 @@
 using System.Linq;
-using _Lanriren.Core.Extensions.Logging;
-using _Lanriren.Core.Maps.ModelTiles;
-using _Lanriren.Core.Maps.Pins.Abstract;
-using _Lanriren.Core.Services.Abstract;
-using _Lanriren.Core.Services.Definition;
-using _Lanriren.Infrastructure.Extensions;
-using _Lanriren.Infrastructure.Maps.ActiveMap;
-using _Lanriren.Infrastructure.Maps.Extensions;
-using _Lanriren.Infrastructure.Maps.Services;
-using _Lanriren.Infrastructure.Services.DataStore;
-using _Lanriren.Infrastructure.Services.Provider;
+using _Absorber.Core.Extensions.Logging;
+using _Absorber.Core.Maps.ModelTiles;
+using _Absorber.Core.Maps.Pins.Abstract;
+using _Absorber.Core.Services.Abstract;
+using _Absorber.Core.Services.Definition;
+using _Absorber.Infrastructure.Extensions;
+using _Absorber.Infrastructure.Maps.ActiveMap;
+using _Absorber.Infrastructure.Maps.Extensions;
+using _Absorber.Infrastructure.Maps.Services;
+using _Absorber.Infrastructure.Services.DataStore;
+using _Absorber.Infrastructure.Services.Provider;
 using Cysharp.Threading.Tasks;
 using Cysharp.Threading.Tasks.Linq;
 using Microsoft.Extensions.Logging;
@@ -19,7 +19,7 @@ using UnityEngine;
 using ZLinq;
 using Logger = Microsoft.Extensions.Logging.ILogger;
 
-namespace _Lanriren.Infrastructure.Maps.MapSDK
+namespace _Absorber.Infrastructure.Maps.MapSDK
 {
     /// <summary>
     /// Editor and debug helper that nudges, rotates and scales a tileset pin's model and saves its

@@ -2,7 +2,7 @@ using System.Linq;
 using NetTopologySuite.Features;
 using NetTopologySuite.Geometries;
 
-namespace _Lanriren.Infrastructure.Maps.Mapillary
+namespace _Absorber.Infrastructure.Maps.Mapillary
 {
     public static class MapillaryExtensions
     {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Newtonsoft.Json;
 using Sirenix.Serialization;
 
-namespace _Lanriren.Infrastructure.Maps.Mapillary
+namespace _Absorber.Infrastructure.Maps.Mapillary
 {
     /// <summary>
     /// Newtonsoft shape of an image query response; only the id and computed geometry of each image

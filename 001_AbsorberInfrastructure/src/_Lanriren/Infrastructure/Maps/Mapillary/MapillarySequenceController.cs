@@ -2,17 +2,17 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using _Lanriren.Core.Extensions.Logging;
-using _Lanriren.Core.Maps.Features.Sequence;
-using _Lanriren.Core.Maps.Locations;
-using _Lanriren.Infrastructure.Maps.ActiveMap;
+using _Absorber.Core.Extensions.Logging;
+using _Absorber.Core.Maps.Features.Sequence;
+using _Absorber.Core.Maps.Locations;
+using _Absorber.Infrastructure.Maps.ActiveMap;
 using Cysharp.Threading.Tasks;
 using Microsoft.Extensions.Logging;
 using Unity.Netcode;
 using ZLinq;
 using ZLogger;
 
-namespace _Lanriren.Infrastructure.Maps.Mapillary
+namespace _Absorber.Infrastructure.Maps.Mapillary
 {
     /// <summary>
     /// Keeps one loaded image sequence and a position in it, and moves the shared map to the

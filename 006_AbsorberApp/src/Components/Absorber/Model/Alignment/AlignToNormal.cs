@@ -1,5 +1,4 @@
 using System;
-using Absorber.CoreRuntime.Extensions;
 using _Absorber.Core.Events.Absorber;
 using _Absorber.Core.Jobs.Structs;
 using _Absorber.Core.Jobs.Utility;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Absorber.CoreRuntime.Extensions;
 using _Absorber.Core.Events.AbsorberUI;
 using JetBrains.Annotations;
 using _Absorber.Core.Singleton;

@@ -1,5 +1,4 @@
 using _Absorber.Core.Extensions.Logging;
-using Absorber.Infrastructure.Maps.OnlineMaps.Extern;
 using _Absorber.Infrastructure.Managers.Utility;
 using Microsoft.Extensions.Logging;
 using ILogger = Microsoft.Extensions.Logging.ILogger;

@@ -21,7 +21,6 @@ using _Absorber.Infrastructure.Popup;
 using _Absorber.Infrastructure.UI.ContextMenu;
 using _Absorber.Infrastructure.Utility.ContentPopulator;
 using _Absorber.Infrastructure.Visual.Abstractions;
-using _Absorber.Infrastructure.Visual.List.Abstract;
 using Cysharp.Threading.Tasks;
 using Microsoft.Extensions.Logging;
 using ILogger = Microsoft.Extensions.Logging.ILogger;

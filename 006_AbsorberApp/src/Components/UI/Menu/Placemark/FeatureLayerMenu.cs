@@ -19,7 +19,6 @@ using _Absorber.Infrastructure.Popup;
 using _Absorber.Infrastructure.UI.ContextMenu;
 using _Absorber.Infrastructure.Utility.ContentPopulator;
 using _Absorber.Infrastructure.Visual.Abstractions;
-using _Absorber.Infrastructure.Visual.ContextMenu;
 using Crosstales.FB;
 using Cysharp.Threading.Tasks;
 using Microsoft.Extensions.Logging;

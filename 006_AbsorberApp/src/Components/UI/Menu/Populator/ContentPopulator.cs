@@ -6,8 +6,6 @@ using _Absorber.App.Components.UI.Receiver.Abstract;
 using _Absorber.App.Visual.Abstractions;
 using _Absorber.Core;
 using _Absorber.Core.Extensions.Logging;
-using _Absorber.Infrastructure.Awaitable;
-using _Absorber.Infrastructure.Managers.MapLocatables.Blueprint.Abstract;
 using _Absorber.Infrastructure.Visual.Abstractions;
 using Cysharp.Threading.Tasks;
 using Sirenix.Serialization;

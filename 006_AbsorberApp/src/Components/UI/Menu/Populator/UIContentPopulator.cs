@@ -2,7 +2,6 @@ using _Absorber.App.Visual.Abstractions;
 using _Absorber.Core.Attributes;
 using _Absorber.Core.Extensions;
 using _Absorber.Core.Visual;
-using _Absorber.Infrastructure.Locale;
 using Cysharp.Threading.Tasks;
 using Microsoft.Extensions.Logging;
 using UnityEngine;

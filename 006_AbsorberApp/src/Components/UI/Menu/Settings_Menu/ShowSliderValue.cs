@@ -1,5 +1,4 @@
 using _Absorber.Core.Singleton;
-using _Absorber.Infrastructure.Debugging.ProfilerUtility;
 using _Absorber.Infrastructure.Managers.ApplicationSettings;
 using Microsoft.MixedReality.Toolkit.UI;
 using TMPro;

@@ -18,7 +18,6 @@ using _Absorber.Infrastructure.AbsorberApp.ToolBox.ToolBoxProvider;
 using _Absorber.Infrastructure.Groups;
 using _Absorber.Infrastructure.Managers.ApplicationSettings;
 using _Absorber.Infrastructure.Managers.Addressable;
-using _Absorber.Infrastructure.Managers.ContentUpdate;
 using _Absorber.Infrastructure.Managers.MapLocatables.Devices.Unity;
 using _Absorber.Infrastructure.Services.Provider;
 using _Absorber.Infrastructure.Utility.ContentPopulator;

@@ -2,7 +2,6 @@ using System;
 using System.Threading;
 using _Absorber.Core.Services.Camera;
 using _Absorber.Core.Singleton;
-using _Absorber.AppUI.Components.Text;
 using _Absorber.AppUI.Utility;
 using Cysharp.Threading.Tasks;
 using JetBrains.Annotations;
@@ -11,7 +10,6 @@ using UnityEngine;
 using UnityEngine.UIElements;
 
 using _Absorber.Infrastructure.Maps.ActiveMap;
-using _Absorber.Infrastructure.Unity.Utility.Components;
 
 namespace _Absorber.AppUI.Controllers.BottomBar
 {

@@ -5,7 +5,6 @@ using _Absorber.AppUI.Builder.Elements.Geojson;
 using _Absorber.AppUI.Utility;
 using _Absorber.Core.Maps.Features.Network;
 using _Absorber.Infrastructure.Maps.GeoJson.Utilities.Tools;
-using _Project.AbsorberUtility.Source.Attributes.Logging;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UIElements;

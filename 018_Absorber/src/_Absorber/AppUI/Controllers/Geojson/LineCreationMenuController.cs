@@ -6,7 +6,6 @@ using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Maps.Features.Network;
 using _Absorber.Core.Maps.GeoJson.Core;
 using _Absorber.Infrastructure.Maps.GeoJson.Utilities.Tools;
-using _Project.AbsorberUtility.Source.Attributes.Logging;
 using Microsoft.Extensions.Logging;
 using UnityEngine;
 using UnityEngine.UIElements;

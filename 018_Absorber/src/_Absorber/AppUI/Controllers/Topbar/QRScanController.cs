@@ -4,7 +4,6 @@ using _Absorber.AppUI.Builder.Elements.Toggle;
 using _Absorber.AppUI.Views;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Popup;
-using _Absorber.Infrastructure.Managers.Application;
 using Microsoft.Extensions.Logging;
 using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Ulink.Runtime;

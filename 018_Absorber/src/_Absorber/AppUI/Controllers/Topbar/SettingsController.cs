@@ -1,8 +1,5 @@
 using System;
 using _Absorber.Core.Extensions.Logging;
-using _Absorber.Infrastructure.Managers.Cache;
-using _Absorber.Infrastructure.Managers.Cache.CacheClasses;
-using _Absorber.Infrastructure.Managers.Session.CacheClasses;
 using _Absorber.Infrastructure.Popup;
 using JetBrains.Annotations;
 using Microsoft.Extensions.Logging;

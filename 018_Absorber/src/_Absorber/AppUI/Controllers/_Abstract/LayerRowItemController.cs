@@ -1,7 +1,6 @@
 using System;
 using _Absorber.AppUI.Utility;
 using _Absorber.Core.Network;
-using _Absorber.Infrastructure.Managers.Network.Maps.Filters;
 using _Absorber.Infrastructure.Managers.Network.Render;
 using Ulink.Runtime;
 using UnityEngine;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using _Absorber.AppUI.Builder.Elements.Locale;
 using _Absorber.AppUI.Builder.Elements.Panel;
-using _Absorber.AppUI.Main.View.DataTree;
 using _Absorber.AppUI.UIBuilder._Abstract;
 using _Absorber.AppUI.Utility;
 using _Absorber.AppUI.Utility.Element;

@@ -1,5 +1,4 @@
 using _Absorber.AppUI.Builder.Elements.PopupMenus;
-using _Absorber.AppUI.Components.Visuals.ImagePair;
 using _Absorber.AppUI.Controllers.Popup.MenuPopup;
 using _Absorber.AppUI.Utility.Style;
 using _Absorber.AppUI.Views;

@@ -4,7 +4,6 @@ using _Absorber.AppUI.UIBuilder._Abstract;
 using _Absorber.AppUI.Utility.Element;
 using _Absorber.AppUI.Utility.Style;
 using _Absorber.Core.Utility.Platform;
-using _Absorber.Infrastructure.AbsorberApp.StreamingAssets;
 using Ulink.Runtime;
 using UnityEngine;
 using UnityEngine.UIElements;

@@ -1,12 +1,9 @@
 using System;
-using _Absorber.AppUI._Common.Lazy;
-using _Absorber.AppUI.Controllers.Base;
 using _Absorber.AppUI.UIBuilder._Abstract;
 using _Absorber.AppUI.UIBuilder._Common.Utils;
 using _Absorber.AppUI.Utility.Element;
 using _Absorber.AppUI.Utility.Style;
 using _Absorber.Infrastructure.AbsorberApp.ToolBox;
-using _Absorber.Infrastructure.AbsorberApp.ToolBox.ToolBoxAsset;
 using _Absorber.Infrastructure.AbsorberApp.ToolBox.ToolBoxEntry;
 using _Absorber.Infrastructure.Groups;
 using JetBrains.Annotations;

@@ -1,8 +1,5 @@
-using _Absorber.AppUI._Common.Lazy;
 using _Absorber.AppUI.Builder.Elements.Lists;
 using _Absorber.AppUI.Controllers;
-using _Absorber.AppUI.Controllers.SLV.RowItem;
-using _Absorber.AppUI.Elements.RowItem;
 using _Absorber.AppUI.UIBuilder._Abstract;
 using _Absorber.AppUI.Utility.Element;
 using UnityEngine;

@@ -1,10 +1,7 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
-using _Absorber.AppUI.Builder.Elements.Controls;
-using _Absorber.AppUI.Builder.Elements.Images;
 using _Absorber.AppUI.Builder.Elements.Visual;
 using _Absorber.AppUI.Builder.Manipulators;
-using _Absorber.AppUI.Builder.Manipulators.CompassElement;
 using _Absorber.AppUI.Components.Button.Manipulators;
 using _Absorber.AppUI.Utility.Style;
 using _Absorber.Core.Extensions.Logging;

@@ -5,9 +5,6 @@ using _Absorber.Core.Managers.BoundaryManager.Behaviours.Boundaries.Strategies.Z
 using _Absorber.Core.Maps.ActiveFeatures;
 using _Absorber.Infrastructure.Managers.MapLocatables.Factory;
 using _Absorber.Infrastructure.Managers.MapLocatables.Factory.Abstract;
-using _Absorber.Infrastructure.Managers.MapLocatables.Factory.BoundaryArea.Extensions;
-using _Absorber.Infrastructure.Managers.MapLocatables.Factory.Extensions;
-using _Absorber.Infrastructure.Maps.Tooltip;
 using MapLocations.Settings.Factory.Extensions;
 using Placeholder.App.Common.Utils.ObjectPool;
 using UnityEngine;

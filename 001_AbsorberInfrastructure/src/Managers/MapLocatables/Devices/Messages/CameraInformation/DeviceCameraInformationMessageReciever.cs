@@ -2,7 +2,6 @@ using _Absorber.Core.BindablePath.Timing;
 using _Absorber.Core.Devices.Messages.MessageStructs;
 using _Absorber.Infrastructure.Devices.Gimbal;
 using _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.Abstract;
-using _Absorber.Infrastructure.Managers.Network.MessageConverter.DeviceMessages;
 using Unity.Netcode;
 
 namespace _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.CameraInformation

@@ -5,7 +5,6 @@ using _Absorber.Core.Events;
 using _Absorber.Core.Events.Absorber;
 using _Absorber.Core.Utility;
 using _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.Abstract;
-using _Absorber.Infrastructure.Managers.Network.MessageConverter.DeviceMessages;
 using Unity.Netcode;
 using UnityEngine;
 using EventType = _Absorber.Core.Events.EventType;

@@ -1,6 +1,5 @@
 using _Absorber.Core.BindablePath.Timing;
 using _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.Abstract;
-using _Absorber.Infrastructure.Managers.Network.MessageConverter.DeviceMessages;
 using _Absorber.Infrastructure.Utility;
 
 namespace _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.EmptyMessage

@@ -4,7 +4,6 @@ using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Services.NatoSymbology;
 using _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.Abstract;
 using Absorber.Protocol;
-using Absorber.Repositories.Attributes;
 using Microsoft.Extensions.Logging;
 using Unity.Netcode;
 

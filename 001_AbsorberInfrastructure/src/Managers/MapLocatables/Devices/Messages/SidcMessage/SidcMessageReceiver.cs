@@ -4,7 +4,6 @@ using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Network.MapLocatable;
 using _Absorber.Core.Services.NatoSymbology;
 using _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.Abstract;
-using Absorber.Repositories.Attributes;
 using Microsoft.Extensions.Logging;
 
 namespace _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.SidcMessage

@@ -7,7 +7,6 @@ using _Absorber.Infrastructure.Managers.MapLocatables.Factory.Abstract;
 using _Absorber.Infrastructure.Managers.MapLocatables.Locatable;
 using _Absorber.Infrastructure.Utility.VideoStream.Abstract;
 using _Absorber.Infrastructure.Utility.VideoStream.Impl;
-using Absorber.Repositories.Attributes;
 using Microsoft.Extensions.Logging;
 using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Doozy.Runtime.Signals;

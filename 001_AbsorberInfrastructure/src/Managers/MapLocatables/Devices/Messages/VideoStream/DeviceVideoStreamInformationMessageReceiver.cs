@@ -4,7 +4,6 @@ using _Absorber.Core.Devices.Messages.MessageStructs;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Network.MapLocatable;
 using _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.Abstract;
-using Absorber.Repositories.Attributes;
 using Microsoft.Extensions.Logging;
 using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Unity.Collections;

@@ -1,7 +1,6 @@
 using _Absorber.Core.Devices.Messages.MessageStructs;
 using _Absorber.Core.Devices.Unity.Messages;
 using _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.Abstract;
-using _Absorber.Infrastructure.Managers.Network.Attributes;
 using Absorber.Protocol;
 using Unity.Netcode;
 using UnityEngine;

@@ -9,7 +9,6 @@ using _Absorber.Core.Services.Definition;
 using _Absorber.Core.Utility.Units;
 using _Absorber.Infrastructure.Maps.ActiveMap;
 using _Absorber.Infrastructure.Maps.Services.Tiles.Elevation.Abstract;
-using _Absorber.Infrastructure.Services.Tiles.Abstract;
 using Cysharp.Threading.Tasks;
 using Microsoft.Geospatial;
 using Unity.Mathematics;

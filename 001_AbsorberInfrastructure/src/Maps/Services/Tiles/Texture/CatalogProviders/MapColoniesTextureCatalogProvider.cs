@@ -15,7 +15,7 @@ using _Absorber.Core.Primatives;
 using _Absorber.Core.Services.Abstract;
 using _Absorber.Core.Services.Definition;
 using _Absorber.Core.Utility.UriTemplate;
-using _Absorber.Infrastructure.Utility.UriTemplate;
+using _Absorber.Core.Utility.UriTemplate;
 using _Absorber.Core.HttpClient.DnsClient;
 using _Absorber.Core.HttpClient;
 using Cysharp.Threading.Tasks;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using Absorber.CoreRuntime.Extensions;
 using _Absorber.Core.ObjectPool.Abstract;
 using _Absorber.Core.Extensions.Logging;
 using Cysharp.Threading.Tasks;

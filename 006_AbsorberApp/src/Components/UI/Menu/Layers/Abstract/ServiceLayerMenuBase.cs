@@ -9,8 +9,6 @@ using _Absorber.Core.Utility.EditorUtilities.SerializeInterface;
 using _Absorber.Infrastructure.Services.Provider;
 using _Absorber.Infrastructure.Utility.ContentPopulator;
 using _Absorber.Infrastructure.Visual.Abstractions;
-using Absorber.Log;
-using Absorber.Log.Attributes;
 using Cysharp.Threading.Tasks;
 using Microsoft.Extensions.Logging;
 using ILogger = Microsoft.Extensions.Logging.ILogger;

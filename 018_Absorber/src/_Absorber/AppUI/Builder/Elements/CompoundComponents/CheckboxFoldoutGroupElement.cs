@@ -1,6 +1,5 @@
 using _Absorber.AppUI.Builder.Elements.Toggle;
 using _Absorber.AppUI.Builder.Elements.Visual;
-using _Absorber.AppUI.Extern;
 using _Absorber.AppUI.Utility;
 using _Absorber.AppUI.Utility.Element;
 using _Absorber.AppUI.Utility.Style;

@@ -1,6 +1,5 @@
 using System;
 using _Absorber.AppUI.Builder.Elements.Buttons;
-using _Absorber.AppUI.Builder.Elements.Label;
 using _Absorber.AppUI.Utility.Element;
 using _Absorber.AppUI.Utility.Style;
 using _Absorber.Core.Extensions.Logging;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using _Absorber.AppUI._Doozy.ProjectScope;
 using _Absorber.AppUI.Builder.Elements.Locale;
 using _Absorber.AppUI.Utility;
 using _Absorber.AppUI.Utility.Element;

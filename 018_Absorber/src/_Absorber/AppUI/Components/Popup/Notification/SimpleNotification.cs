@@ -1,5 +1,4 @@
 using System;
-using _Absorber.AppUI._Doozy.ProjectScope;
 using _Absorber.AppUI.Builder.Elements.Buttons;
 using _Absorber.AppUI.Components.Feedbacks.Label;
 using _Absorber.AppUI.Components.Feedbacks.Label.TimeLabels;

@@ -1,6 +1,5 @@
 using System;
 using _Absorber.AppUI.Components.Popup.VisualHandle;
-using _Absorber.AppUI.Components.Popup.VisualHandle.Provider;
 using _Absorber.AppUI.Utility;
 using _Absorber.AppUI.Utility.Element;
 using JetBrains.Annotations;

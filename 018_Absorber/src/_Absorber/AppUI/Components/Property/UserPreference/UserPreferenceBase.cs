@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using _Absorber.Core.Devices.Unity;
-using Unity.VisualScripting;
 using UnityEngine;
 using UnityEngine.Events;
 

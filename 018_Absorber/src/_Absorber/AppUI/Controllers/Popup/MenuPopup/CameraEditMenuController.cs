@@ -1,11 +1,7 @@
 using System;
 using _Absorber.AppUI.Builder.Elements.PopupMenus;
-using _Absorber.AppUI.Components.Container.ScrollView;
-using _Absorber.AppUI.Components.Drawer;
 using _Absorber.AppUI.Components.Field.CompositeFields.CameraSettingsComposite;
-using _Absorber.AppUI.Components.Field.Toggle;
 using _Absorber.AppUI.Components.Field.Utils;
-using _Absorber.AppUI.Components.Image;
 using _Absorber.AppUI.Utility;
 using _Absorber.Core.Network.Primatives;
 using Ulink.Runtime;

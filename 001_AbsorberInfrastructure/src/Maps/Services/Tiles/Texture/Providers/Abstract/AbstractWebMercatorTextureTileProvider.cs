@@ -15,7 +15,7 @@ using _Absorber.Core.Maps.Tiles;
 using _Absorber.Core.Primatives;
 using _Absorber.Core.Services.Definition;
 using _Absorber.Core.Utility.UriTemplate;
-using _Absorber.Infrastructure.Utility.UriTemplate;
+using _Absorber.Core.Utility.UriTemplate;
 
 namespace _Absorber.Infrastructure.Maps.Services.Tiles.Texture.Providers.Abstract
 {

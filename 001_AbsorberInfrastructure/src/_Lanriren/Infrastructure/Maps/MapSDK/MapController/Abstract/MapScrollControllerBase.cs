@@ -1,6 +1,6 @@
 using UnityEngine;
 
-namespace _Lanriren.Infrastructure.Maps.MapSDK.MapController.Abstract
+namespace _Absorber.Infrastructure.Maps.MapSDK.MapController.Abstract
 {
     /// <summary>
     /// Base for map scroll input; others set ScrollingBlocked to stop the map from scrolling.

@@ -1,13 +1,9 @@
 using _Absorber.AppUI.Components.Field.Control;
-using _Absorber.AppUI.Components.Field.Control.Number.Int;
 using _Absorber.AppUI.Components.Field.Control.Text.DropdownInput;
-using _Absorber.AppUI.Components.Field.Control.Text.TextInput;
 using _Absorber.AppUI.Components.Field.PresetFields;
 using _Absorber.AppUI.Components.Field.Utils;
 using _Absorber.AppUI.Components.Field.Utils.Enums;
-using _Absorber.AppUI.Components.Field.Utils.Resolvers;
 using _Absorber.AppUI.Utility.Element;
-using _Absorber.Assets.Keys;
 using _Absorber.Core.Network.Primatives;
 using UnityEngine;
 using UnityEngine.UIElements;

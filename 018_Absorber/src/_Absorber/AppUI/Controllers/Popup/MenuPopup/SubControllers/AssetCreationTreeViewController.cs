@@ -1,14 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using _Absorber.AppUI.Builder.Elements.PopupMenus.Subelements;
-using _Absorber.AppUI.Builder.Elements.PopupMenus.Subelements.Addressables;
-using _Absorber.AppUI.Builder.Elements.PopupMenus.Subelements.BlueprintGroups;
 using _Absorber.AppUI.Components.Feedbacks.Label;
-using _Absorber.AppUI.Components.Inputs.ToggleSelectTabs;
 using _Absorber.AppUI.UIBuilder._Common.Utils;
 using _Absorber.AppUI.Utility.Element;
-using _Absorber.Infrastructure.AbsorberSpace;
 using _Absorber.Infrastructure.AbsorberApp.ToolBox;
 using UnityEngine;
 using UnityEngine.UIElements;

@@ -1,4 +1,3 @@
-using _Absorber.AppUI.Components.DropDown;
 using _Absorber.AppUI.Controllers._Abstract;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Services.Definition;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using _Absorber.App.Attribution;
 using _Absorber.AppUI.Builder.Elements.Buttons;
 using _Absorber.AppUI.Builder.Elements.PopupMenus;
 using _Absorber.AppUI.Components.Popup.PopupContainer;

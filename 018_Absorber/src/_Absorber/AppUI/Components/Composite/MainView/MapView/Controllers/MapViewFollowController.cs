@@ -1,6 +1,5 @@
 using _Absorber.App.Follow;
 using _Absorber.AppUI.Builder.Elements.CompoundComponents;
-using _Absorber.AppUI.Components.MapView;
 using _Absorber.AppUI.Utility.Style;
 using _Absorber.Core.Singleton;
 using _Absorber.Core.User;

@@ -2,7 +2,6 @@ using _Absorber.AppUI.Utility.Element;
 using _Absorber.AppUI.Utility.Style;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Utility.MathUtils;
-using MapsUI;
 using Microsoft.Extensions.Logging;
 using System;
 using Ulink.Runtime;
