@@ -21,7 +21,7 @@ namespace _Absorber.App.Devices
         [Serializable]
         public struct ActionData
         {
-            public EventType EventType;
+            public _Absorber.Core.Events.EventType EventType;
             public string ButtonLabel;
             public Texture Icon;
             public bool IsToggle;

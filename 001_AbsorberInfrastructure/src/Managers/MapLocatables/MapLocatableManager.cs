@@ -94,7 +94,7 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables
 			_colliderMap.Clear();
 		}
 
-		public UniversalMapLocatable? CheckArea(Vector2 screenPos, Camera camera, LayerMask layerMask)
+		public UniversalMapLocatable? CheckArea(Vector2 screenPos, UnityEngine.Camera camera, LayerMask layerMask)
 		{
 			Ray ray = camera.ScreenPointToRay(screenPos);
 			// Hits are limited to 100 units and to layerMask. A hit on a collider that is not in

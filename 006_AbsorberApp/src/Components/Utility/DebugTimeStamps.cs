@@ -27,7 +27,7 @@ namespace _Absorber.App.Components.Utility
         /// Static so every instance forwards to the handler captured from the first construction.
         /// </summary>
         private static ILogHandler _unityLoggerInterface;
-        private static Logger _unityLogger;
+        private static UnityEngine.Logger _unityLogger;
         private readonly string _loggerDirectory = Path.Combine(Directory.GetCurrentDirectory(), "Logs");
         private const string _loggerFileName = "Absorber.log";
         private const string _loggerPrevFileName = "Absorber_Prev.log";
@@ -45,7 +45,7 @@ namespace _Absorber.App.Components.Utility
             if (_unityLogger == null)
             {
                 _unityLoggerInterface = Debug.unityLogger.logHandler;
-                _unityLogger = new Logger(_unityLoggerInterface);
+                _unityLogger = new UnityEngine.Logger(_unityLoggerInterface);
             }
 
             if (!Directory.Exists(_loggerDirectory))

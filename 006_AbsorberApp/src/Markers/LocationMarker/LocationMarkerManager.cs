@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using _Absorber.App.Components.Absorber.Model.Components.LocationMarkerComponent;
+using static _Absorber.App.Components.Absorber.Model.Components.LocationMarkerComponent;
 using _Absorber.Core.Network;
 using _Absorber.Core.Network.Primatives;
 using _Absorber.Core.Singleton;

@@ -1,4 +1,4 @@
-using _Absorber.App.Components.Absorber.Model.Components.GrabToMoveComponent;
+using static _Absorber.App.Components.Absorber.Model.Components.GrabToMoveComponent;
 using _Absorber.Core.Network.Utils;
 using _Absorber.Infrastructure.Managers.MapLocatables.Factory.Abstract;
 using _Absorber.Infrastructure.Managers.MapLocatables.Locatable;

@@ -35,8 +35,8 @@ namespace _Absorber.Infrastructure.Managers.Connection.ServerConnection
         protected BlockingCollection<IServerConnection.AbsorberRequest> _requestQueue;
         protected CancellationTokenSource tokenSource;
 
-        protected static readonly IMessage timeoutResponce = new GenericResponse { Description = "Message Timeout", Result = Absorber.Protocol.Result.Timeout };
-        protected static readonly IMessage queueFullResponce = new GenericResponse { Description = "Resp Queue Full", Result = Absorber.Protocol.Result.Timeout };
+        protected static readonly IMessage timeoutResponce = new GenericResponse { Description = "Message Timeout", Result = global::Absorber.Protocol.Result.Timeout };
+        protected static readonly IMessage queueFullResponce = new GenericResponse { Description = "Resp Queue Full", Result = global::Absorber.Protocol.Result.Timeout };
 
 
         #endregion

@@ -37,7 +37,7 @@ namespace _Absorber.Infrastructure.Managers.Network.FavoritePlaces
         
         
         private readonly NetworkList<NamedLocation> _sharedLocations = new();
-        private readonly Dictionary<NamedLocation, MapLocatable> _favoritePins = new();
+        private readonly Dictionary<NamedLocation, _Absorber.Infrastructure.Managers.MapLocatables.Locatable.MapLocatable> _favoritePins = new();
         
         private DataStoreService _dataStore;
         private bool _ioDisabled;
@@ -130,7 +130,7 @@ namespace _Absorber.Infrastructure.Managers.Network.FavoritePlaces
         /// Pins are keyed by the exact NamedLocation value, so a lookup only succeeds for a
         /// location identical to a shared entry.
         /// </summary>
-        public bool TryGetFavoritePin(NamedLocation location, out MapLocatable locatable) => _favoritePins.TryGetValue(location, out locatable);
+        public bool TryGetFavoritePin(NamedLocation location, out _Absorber.Infrastructure.Managers.MapLocatables.Locatable.MapLocatable locatable) => _favoritePins.TryGetValue(location, out locatable);
 
         /// <summary>
         /// Call LoadPlaces_ServerRPC on the server to load favorite places.

@@ -15,7 +15,7 @@ namespace _Absorber.Infrastructure.Managers.Network.Utility
     using _Absorber.Core.Managers.Privileges;
     using Core.Network.Utils;
     using _Absorber.Core.Network;
-    using UnityNetcodePerformanceTools.NetcodeTypes;
+    using static UnityNetcodePerformanceTools.NetcodeTypes;
 
     [AbsLog]
     [DisallowMultipleComponent]

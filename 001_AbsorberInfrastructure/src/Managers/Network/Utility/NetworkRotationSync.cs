@@ -14,7 +14,7 @@ using _Absorber.Core.Network.Debugging ;
 using _Absorber.Infrastructure.Jobs.UpdateJobs;
 using _Absorber.Infrastructure.Managers.Network.MapLocatable;
 using _Absorber.Core.Network;
-using UnityNetcodePerformanceTools.NetcodeTypes ;
+using static UnityNetcodePerformanceTools.NetcodeTypes;
 
 namespace _Absorber.Infrastructure.Managers.Network.Utility
 {

@@ -7,6 +7,7 @@ using _Absorber.Core.Utility;
 using _Absorber.Infrastructure.Maps.GeoJson.Abstract;
 using _Absorber.Infrastructure.Managers.MapLocatables.Service;
 using NetTopologySuite.Geometries;
+using Location = _Absorber.Core.Maps.Locations.Location;
 using UnityEngine;
 
 namespace _Absorber.Infrastructure.Maps.GeoJson.Impl

@@ -15,6 +15,7 @@ using _Absorber.Infrastructure.Managers.MapLocatables.Factory.Abstract;
 using _Absorber.Infrastructure.Managers.Network.Render;
 using NetTopologySuite.Features;
 using NetTopologySuite.Geometries;
+using Location = _Absorber.Core.Maps.Locations.Location;
 using UnityEngine;
 
 namespace _Absorber.Infrastructure.Maps.GeoJson.Impl

@@ -10,7 +10,7 @@ namespace _Absorber.Infrastructure.Network.Avatar.Impl
     [AbsLog("")]
     public class AbsorberAvatarRigged : AbsorberAvatarBase
     {
-        [SerializeField] private Avatar avatar;
+        [SerializeField] private UnityEngine.Avatar avatar;
         [SerializeField] private Animator animator;
 
 

@@ -2,6 +2,7 @@ using System;
 using System.Threading;
 using _Absorber.Core.Attributes;
 using _Absorber.Core.Devices.Messages.MessageStructs;
+using MessageStructs = _Absorber.Core.Devices.Messages.MessageStructs;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Jobs.Structs;
 using _Absorber.Core.Logging.Attributes;

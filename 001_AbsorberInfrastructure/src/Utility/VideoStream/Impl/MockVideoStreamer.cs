@@ -1,6 +1,7 @@
 using System;
 using _Absorber.Core.Attributes;
 using _Absorber.Core.Devices.Messages.MessageStructs;
+using MessageStructs = _Absorber.Core.Devices.Messages.MessageStructs;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Logging.Attributes;
 using _Absorber.Infrastructure.Managers.MapLocatables.Locatable;

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using _Absorber.App.Components.Absorber.Model.Components.GrabToMoveComponent;
+using static _Absorber.App.Components.Absorber.Model.Components.GrabToMoveComponent;
 using _Absorber.App.Utility;
 using _Absorber.Core.Events;
 using _Absorber.Core.Extensions.Logging;

@@ -37,8 +37,8 @@ namespace _Absorber.AppUI.UIBuilder.Popups
         private bool _isMenuOpen;
         private bool _isCreating;
 
-        private readonly Plugins.Doozy.Runtime.SignalUtility.SignalProcessor<Popup, (UniversalMapLocatable, bool)> _createProcessor = new (Popup.k_Popup);
-        private readonly Plugins.Doozy.Runtime.SignalUtility.SignalProcessor<Popup, UniversalMapLocatable> _editProcessor = new (Popup.k_Popup);
+        private readonly Plugins.Doozy.Runtime.SignalUtility.SignalProcessor<StreamId.Popup, (UniversalMapLocatable, bool)> _createProcessor = new (StreamId.Popup.k_Popup);
+        private readonly Plugins.Doozy.Runtime.SignalUtility.SignalProcessor<StreamId.Popup, UniversalMapLocatable> _editProcessor = new (StreamId.Popup.k_Popup);
 
         private IPopupData _currentPopup;
 

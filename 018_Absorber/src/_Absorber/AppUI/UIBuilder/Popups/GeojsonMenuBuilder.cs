@@ -48,7 +48,7 @@ namespace _Absorber.AppUI.UIBuilder.Popups
 
         private readonly SignalProcessor<DataStream,
             (NetworkFeatureCollection owner, DynamicFeature? feature)> _openFeatureStream = new(DataStream.DynamicLayer_OpenFeature);
-        private readonly SignalProcessor<Popup, DynamicFeatureGeometryType> _createFeatureStream = new(Popup.Menu_CreateDynamic);
+        private readonly SignalProcessor<Doozy.Runtime.Signals.StreamId.Popup, DynamicFeatureGeometryType> _createFeatureStream = new(Doozy.Runtime.Signals.StreamId.Popup.Menu_CreateDynamic);
         
         [SerializeField] private Texture2D? cursorTexture;
         

@@ -16,7 +16,7 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.Batte
         {
             // The cast assumes only BatteryStatus messages arrive, as MessageType routes this
             // handler to that key alone.
-            var batteryStatus = (Absorber.Protocol.BatteryStatus) msg;
+            var batteryStatus = (global::Absorber.Protocol.BatteryStatus) msg;
             
             // Converts the protobuf battery reading into the replicated struct; a missing
             // remaining time becomes an empty string rather than null, since FixedString32Bytes

@@ -17,7 +17,7 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.Notif
 
         protected override INetworkSerializable MessageProcessor(IMessage msg)
         {
-            var m = (Absorber.Protocol.Notification)msg;
+            var m = (global::Absorber.Protocol.Notification)msg;
 
             // Passes the protocol severity through as a byte, so the numeric values of both enums
             // must stay aligned.

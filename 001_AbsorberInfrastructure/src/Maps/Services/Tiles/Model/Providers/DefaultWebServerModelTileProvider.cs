@@ -15,12 +15,11 @@ using _Absorber.Infrastructure.Services.Provider;
 using Cysharp.Threading.Tasks;
 using Cysharp.Threading.Tasks.Linq;
 using Microsoft.Extensions.Logging;
-using ServiceProvider = _Absorber.Core.Services.Definition.IServiceProvider;
 
 namespace _Absorber.Infrastructure.Maps.Services.Tiles.Model.Providers;
 
 [AbsLog]
-public class DefaultWebServerModelTileProvider : IModelTileProvider, ServiceProvider
+public class DefaultWebServerModelTileProvider : IModelTileProvider, _Absorber.Core.Services.Definition.IServiceProvider
 {
     /// <summary>
     /// Shared by every instance and passed to the metadata loader as its timeout for each request.

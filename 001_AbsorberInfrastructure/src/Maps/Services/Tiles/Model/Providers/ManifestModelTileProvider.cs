@@ -24,13 +24,12 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Unity.Netcode;
 using ZLogger;
-using ServiceProvider = _Absorber.Core.Services.Definition.IServiceProvider;
 
 namespace _Absorber.Infrastructure.Maps.Services.Tiles.Model.Providers;
 
 [AbsLog]
 [UsedImplicitly]
-public class ManifestModelTileProvider : IModelTileProvider, ServiceProvider
+public class ManifestModelTileProvider : IModelTileProvider, _Absorber.Core.Services.Definition.IServiceProvider
 {
     private const string DefaultMaxConcurrentDownloadsVariableName = "MaxConcurrentDownloads";
     private const int DefaultMaxConcurrentDownloads = int.MaxValue;

@@ -5,7 +5,7 @@ using System.Threading;
 using _Absorber.Core.ObjectPool.Abstract;
 using _Absorber.Core.Extensions.Logging;
 using Cysharp.Threading.Tasks;
-using GrabToMoveComponent;
+using static _Absorber.App.Components.Absorber.Model.Components.GrabToMoveComponent;
 using _Absorber.Core.AbsorberApp;
 using _Absorber.Core.Events.Absorber;
 using _Absorber.Core.Jobs.Structs;

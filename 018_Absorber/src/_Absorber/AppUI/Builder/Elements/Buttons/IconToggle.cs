@@ -10,7 +10,7 @@ using UnityEngine.UIElements;
 namespace _Absorber.AppUI.Builder.Elements.Buttons
 {
     [UxmlElement, UsedImplicitly, UlinkController]
-    public partial class IconToggle : Toggle
+    public partial class IconToggle : UnityEngine.UIElements.Toggle
     {
         /// <summary>
         /// Exposed under the standard "picking-mode" name so the checkmark box and the icon sprite

@@ -9,7 +9,7 @@ using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Events;
 using _Absorber.Core.Network;
 using _Absorber.Core.Singleton;
-using _Absorber.Core.Submodules.Primitives.ModuleFlags;
+using _Absorber.Core.Submodules.Primitives;
 using _Absorber.Infrastructure.Managers.ApplicationSettings;
 using _Absorber.Infrastructure.Managers.Connection;
 using _Absorber.Infrastructure.Managers.MapLocatables.Request;
@@ -53,7 +53,7 @@ namespace _Absorber.AppUI.Components.Composite.MainView.Topbar.Controllers
         /// controller is recreated.
         /// </summary>
         bool? _hasSimulationAccess;
-        bool HasSimulationAccess => _hasSimulationAccess ??= AbsorberApplicationSettingsManager.Instance.GetModuleFlags().HasFlag(ModuleFlags.SimulationModule);
+        bool HasSimulationAccess => _hasSimulationAccess ??= ApplicationSettingsManager.Instance.GetModuleFlags().HasFlag(ModuleFlags.SimulationModule);
         CancellationTokenSource _initializeSource;
         
         public bool RuntimeOnly { get; }  
