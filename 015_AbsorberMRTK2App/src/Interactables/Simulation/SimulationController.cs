@@ -11,8 +11,6 @@ using _Absorber.Infrastructure.Managers.MapLocatables.Request;
 using _Absorber.Infrastructure.Managers.Network.Menus.Simulation;
 using _Absorber.Infrastructure.Visual.Abstractions;
 using _Absorber.MRTK2App.Utility.AbstractionLinks;
-using _Absorber.Settings.Enums;
-using _Absorber.Settings.Singleton;
 using Cysharp.Threading.Tasks;
 using Microsoft.Extensions.Logging;
 using UnityEngine;

@@ -74,7 +74,7 @@ namespace _Absorber.MRTK2App.MenuPriority.Impl
             
             if(TryGetComponent(out EventTrigger))
             {
-                EventTrigger.InvokeEvent(EventUIType.RegisterMenu, this);
+                EventTrigger.InvokeEvent(EventUIType.MenuRegister, this);
             }
         }
 
@@ -82,7 +82,7 @@ namespace _Absorber.MRTK2App.MenuPriority.Impl
         {
             if(TryGetComponent(out EventTrigger))
             {
-                EventTrigger.InvokeEvent(EventUIType.UnregisterMenu, this);
+                EventTrigger.InvokeEvent(EventUIType.MenuDeregister, this);
             }
         }
         

@@ -88,7 +88,7 @@ namespace CalriNia.Services.MultiUser
         /// </summary>
         public void SendControllerUpdate()
         {
-            if(Service.Role == MultiUserRole.None)
+            if(Service.Role == MultiUserRole.NotInSession)
             {
                 return;
             }
@@ -149,7 +149,7 @@ namespace CalriNia.Services.MultiUser
             var controllerUpdateCommand =
                 new BaseInCommand(Service)
                 {
-                    CommandValue = Convert.ToInt32(ControllerSharingCommands.ControllerUpdateReceived),
+                    CommandValue = Convert.ToByte(ControllerSharingCommands.ControllerUpdateReceived),
                     CommandAction = MultiUser_ReceivedControllerUpdate
                 };
             AddCommand(controllerUpdateCommand);

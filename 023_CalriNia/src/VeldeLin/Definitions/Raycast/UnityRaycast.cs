@@ -16,7 +16,7 @@ namespace CalriNia.VeldeLin.Definitions.Raycast
     /// </summary>
     public class UnityRaycast : ICalriNiaRayCast
     {
-        public void InitializeColliders(List<Transform> rootTransforms, EventHandler<SelectionService.SelectionPreparationEventArgs> progressFeedback)
+        public void InitializeColliders(List<Transform> rootTransforms, EventHandler<SelectionPreparationEventArgs> progressFeedback)
         {
             // Returns at once. The colliders are added over several frames, and progressFeedback
             // reports progress and must not be null.
@@ -99,7 +99,7 @@ namespace CalriNia.VeldeLin.Definitions.Raycast
             return hitObjects;
         }
 
-        private IEnumerator InitializeRootsRoutine(List<Transform> rootTransforms, EventHandler<SelectionService.SelectionPreparationEventArgs> progressFeedback)
+        private IEnumerator InitializeRootsRoutine(List<Transform> rootTransforms, EventHandler<SelectionPreparationEventArgs> progressFeedback)
         {
             // The frame budget is taken once from the previous frame's delta. At 60 fps that is
             // about 16.7 ms, and work yields whenever the stopwatch passes it.
@@ -123,7 +123,7 @@ namespace CalriNia.VeldeLin.Definitions.Raycast
             yield return InitializeCollidersRoutine(rootTransforms, meshRenderers, watch, deltaTime, progressFeedback);
         }
 
-        private IEnumerator InitializeCollidersRoutine(List<Transform> roots, List<MeshRenderer> renderers, Stopwatch watch, float deltaTime, EventHandler<SelectionService.SelectionPreparationEventArgs> progressFeedback)
+        private IEnumerator InitializeCollidersRoutine(List<Transform> roots, List<MeshRenderer> renderers, Stopwatch watch, float deltaTime, EventHandler<SelectionPreparationEventArgs> progressFeedback)
         {
             float done = 0;
             int todo = renderers.Count;
@@ -137,7 +137,7 @@ namespace CalriNia.VeldeLin.Definitions.Raycast
                     watch.Restart();
                     // Progress is only reported at yields. done is a float so the division isn't
                     // truncated; 250 of 1000 gives 0.25.
-                    progressFeedback.Invoke(this, new SelectionService.SelectionPreparationEventArgs(roots, done / todo));
+                    progressFeedback.Invoke(this, new SelectionPreparationEventArgs(roots, done / todo));
                     yield return null;
                 }
                 
@@ -146,7 +146,7 @@ namespace CalriNia.VeldeLin.Definitions.Raycast
             
             // Always sent last, even with no renderers. In that case the loop never divides by
             // zero.
-            progressFeedback.Invoke(this, new SelectionService.SelectionPreparationEventArgs(roots, 1));
+            progressFeedback.Invoke(this, new SelectionPreparationEventArgs(roots, 1));
         }
     }
 }

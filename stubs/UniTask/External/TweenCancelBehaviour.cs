@@ -1,4 +1,4 @@
-// Stand-in for UniTask's DOTween integration (Cysharp.Threading.Tasks, UniTask.DOTween): what happens to a tween when its await is cancelled.
+// Stand-in for UniTask's DOTween integration, Cysharp.Threading.Tasks.TweenCancelBehaviour: what a canceled await does to its tween and to the await.
 namespace Cysharp.Threading.Tasks
 {
     public enum TweenCancelBehaviour
@@ -11,6 +11,6 @@ namespace Cysharp.Threading.Tasks
         KillAndCancelAwait,
         KillWithCompleteCallbackAndCancelAwait,
         CompleteAndCancelAwait,
-        CompleteWithSequenceCallbackAndCancelAwait
+        CompleteWithSequenceCallbackAndCancelAwait,
     }
 }
