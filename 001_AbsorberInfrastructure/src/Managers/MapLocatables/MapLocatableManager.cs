@@ -16,7 +16,6 @@ using _Absorber.Infrastructure.Managers.MapLocatables.Devices.Unity;
 using _Absorber.Infrastructure.Managers.MapLocatables.Factory.Abstract;
 using _Absorber.Infrastructure.Managers.MapLocatables.Locatable;
 using _Absorber.Infrastructure.Managers.Network;
-using _Absorber.Infrastructure.Managers.Player;
 using _Absorber.Infrastructure.MapLocatables.Grouping;
 using Microsoft.Extensions.Logging;
 using Unity.Netcode;
@@ -95,7 +94,7 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables
 			_colliderMap.Clear();
 		}
 
-		public UniversalMapLocatable? CheckArea(Vector2 screenPos, Camera camera, LayerMask layerMask)
+		public UniversalMapLocatable? CheckArea(Vector2 screenPos, UnityEngine.Camera camera, LayerMask layerMask)
 		{
 			Ray ray = camera.ScreenPointToRay(screenPos);
 			// Hits are limited to 100 units and to layerMask. A hit on a collider that is not in

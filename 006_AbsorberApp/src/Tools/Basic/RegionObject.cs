@@ -1,14 +1,9 @@
 using _Absorber.Core.Maps;
 using _Absorber.Core.Maps.Locatable;
 using _Absorber.Core.Singleton;
-using _Absorber.Infrastructure.Attributes.Data;
-using _Absorber.Infrastructure.Conversions;
 using _Absorber.Infrastructure.Managers.MapLocatables;
 using _Absorber.Infrastructure.Managers.MapLocatables.Service;
 using _Absorber.Infrastructure.Managers.Network.MapLocatable;
-using _Absorber.Infrastructure.Managers.Types;
-using _Absorber.Infrastructure.Networking;
-using _Absorber.Infrastructure.Visuals;
 using CoordinateSharp;
 using Cysharp.Threading.Tasks;
 using Microsoft.Maps.Unity;

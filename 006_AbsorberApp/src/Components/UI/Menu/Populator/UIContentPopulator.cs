@@ -1,6 +1,5 @@
 using _Absorber.App.Visual.Abstractions;
 using _Absorber.Core.Extensions;
-using _Absorber.Infrastructure.Locale;
 using Cysharp.Threading.Tasks;
 using Microsoft.Extensions.Logging;
 using UnityEngine;
