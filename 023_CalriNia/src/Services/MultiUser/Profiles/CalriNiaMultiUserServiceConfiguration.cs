@@ -1,7 +1,6 @@
 using System;
 using CalriNia.VeldeLin.Core.Services;
 using CalriNia.VeldeLin.Definitions.General;
-using CalriNia.Services.MultiUser.Base;
 using UnityEngine;
 
 namespace CalriNia.Services.MultiUser.Profiles
@@ -25,7 +24,7 @@ namespace CalriNia.Services.MultiUser.Profiles
 
         [Header("General Settings")]
         [SerializeField]
-        private ServiceVersion _version = new ServiceVersion(2);
+        private ServiceVersion _version = new ServiceVersion(2, 0, 0);
 
          public bool AutoAcceptSessionJoinRequests
         {
