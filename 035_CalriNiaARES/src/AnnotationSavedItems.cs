@@ -1,14 +1,10 @@
 using System.Collections.Generic;
-using CalriNia.ARES.Systems.Measurement;
 using UnityEngine;
 using CalriNia.ARES.Systems;
 using CalriNia.ARES.Systems.ObjectInteraction.ObjectTracking;
-using CalriNia.VeldeLin.Definitions.ContentProvider;
-using CalriNia.VeldeLin.Definitions.CoordinateSystems;
 
 using CalriNia.VeldeLin.Definitions.Transforms;
 
-using CalriNia.VeldeLin.Definitions.Groups;
 
 using CalriNia.ARES.Systems.ObjectInteraction.Annotation;
 

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using CalriNia.ARES.GlobalGUI.MultiPanelWindow;
 using CalriNia.ARES.Systems.CollisionTools;
+using CalriNia.ARES.Systems.HandToolVisualizer;
 using CalriNia.VeldeLin.Definitions.UserInterface;
 using Microsoft.MixedReality.Toolkit.UI;
 using Microsoft.MixedReality.Toolkit.Utilities;

@@ -1,7 +1,6 @@
 using CalriNia.ARES.Runtime.Systems.IsarIntegration.Audio;
 using CalriNia.ARES.Systems.AppInitialization;
 using CalriNia.ARES.Systems.IsarIntegration;
-using CalriNia.ARES.Systems.LicenceManagement;
 using CalriNia.ARES.Systems.ObjectInteraction.Annotation;
 using CalriNia.ARES.Systems.ObjectInteraction.ObjectTracking;
 using Zenject;

@@ -11,7 +11,7 @@ namespace CalriNia.ARES.GlobalGUI
     public class ObjectScaler : MonoBehaviour
     {
         public bool DeleteOnAwake = true;
-        [Space(10)]
+        [UnityEngine.Space(10)]
         public Vector3 Scale = Vector3.one;
         public Vector3 StandardCornerScale = Vector3.one;
         public Vector3 Offset = Vector3.zero;

@@ -1,5 +1,4 @@
 using CalriNia.AgnostikPai.Core.ControllerMapping.Controller;
-using CalriNia.ARES.Core;
 using CalriNia.VeldeLin.Core.Application;
 using CalriNia.VeldeLin.Core.Mediators;
 using CalriNia.VeldeLin.Core.Platform;

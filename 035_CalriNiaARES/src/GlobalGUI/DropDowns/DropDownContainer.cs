@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using CalriNia.ARES.GlobalGUI.ScrollableLists;
-using CalriNia.VeldeLin.Core.Extensions;
-using CalriNia.VeldeLin.Definitions.Devices;
 using CalriNia.VeldeLin.Definitions.PlatformProvider;
 using TMPro;
 using UnityEngine;

@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using CalriNia.GlobalGUI.ScrollableLists;
-using CalriNia.VeldeLin.Definitions.Settings;
 using CalriNia.VeldeLin.Definitions;
 using CalriNia.VeldeLin.Definitions.UserInterface;
 using CalriNia.VeldeLin.Utilities.TypeUtils;
@@ -284,7 +282,7 @@ namespace CalriNia.ARES.GlobalGUI.ScrollableLists
         private Scrollbar _horizontalScrollbar;
 
         [SerializeField]
-        [Space (10)]
+        [UnityEngine.Space (10)]
         private bool _showScrollButtons;
 
         [SerializeField]

@@ -50,7 +50,7 @@ namespace CalriNia.ARES.GlobalGUI.ScrollableLists
         [SerializeField]
         private Scrollbar _absoluteScrollbarVertical;
         [SerializeField]
-        [Space(10)]
+        [UnityEngine.Space(10)]
         private bool _absoluteScrollbarSupport = true;
         [SerializeField]
         private Scrollbar _relativeScrollbarVertical;
@@ -61,7 +61,7 @@ namespace CalriNia.ARES.GlobalGUI.ScrollableLists
         [SerializeField]
         private float _horizontalScrollSpeed = 10f;
         [SerializeField]
-        [Space(10)]
+        [UnityEngine.Space(10)]
         private Scrollbar _scrollbarHorizontal;
         [SerializeField]
         private bool _showScrollSupportWithLessElements = true;

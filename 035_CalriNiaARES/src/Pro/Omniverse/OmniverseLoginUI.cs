@@ -1,6 +1,5 @@
 using System;
 using CalriNia.VeldeLin.Core.GUI;
-using CalriNia.VeldeLin.Definitions.GUI;
 using CalriNia.Omniverse;
 using Microsoft.Win32;
 using TMPro;

@@ -1,7 +1,6 @@
 using CalriNia.ARES.Systems.ApplicationSettings;
 using CalriNia.Isar.Native;
 using CalriNia.VeldeLin.Core.Application;
-using CalriNia.VeldeLin.Core.Extensions;
 using CalriNia.VeldeLin.Core.Mediators;
 using CalriNia.VeldeLin.Core.Services;
 using System.IO;
@@ -10,8 +9,6 @@ using Cysharp.Threading.Tasks;
 using System;
 using CalriNia.VeldeLin.Core.Platform;
 using CalriNia.VeldeLin.Definitions.ApplicationSettingsProvider;
-using CalriNia.InputService.Runtime;
-using CalriNia.Services.Input;
 using UtilityBox;
 
 namespace CalriNia.ARES.Runtime.Skybox

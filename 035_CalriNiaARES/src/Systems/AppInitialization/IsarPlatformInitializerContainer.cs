@@ -1,13 +1,9 @@
-using CalriNia.VeldeLin.Core.Application.Configuration;
 using CalriNia.VeldeLin.Definitions.PlatformProvider;
-using CalriNia.VeldeLin.Interfaces;
-using CalriNia.VeldeLin.Interfaces.PlatformProvider;
 using System;
 using Microsoft.MixedReality.Toolkit.Utilities;
 using Microsoft.MixedReality.Toolkit;
 using UnityEngine;
 using Zenject;
-using CalriNia.Services.InputManaging;
 
 namespace CalriNia.ARES.Systems.AppInitialization
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using CalriNia.ARES.GlobalGUI.DropDowns;
-using CalriNia.ARES.Runtime.Systems.HandMenuSettings.Scripts.GUIClasses;
 using CalriNia.ARES.Systems.Notifications;
 using CalriNia.VeldeLin.Core.Application;
 using CalriNia.VeldeLin.Core.GUI;

@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using CalriNia.ARES.Utilities.Extensions;
 using CalriNia.ARES.GlobalGUI.DetachableGUIElement;
 using CalriNia.VeldeLin.Core.Application;
 using CalriNia.VeldeLin.Core.GUI;

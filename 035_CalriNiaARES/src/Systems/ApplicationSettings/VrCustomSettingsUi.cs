@@ -5,7 +5,6 @@ using CalriNia.ARES.GlobalGUI.DropDowns;
 using CalriNia.ARES.GlobalGUI.HeaderTabs;
 using CalriNia.ARES.GlobalGUI.Slider;
 using CalriNia.ARES.Systems.ApplicationSettings;
-using CalriNia.Definitions.ApplicationSettingsProvider;
 using CalriNia.Services.ApplicationSettingsProvider;
 using Microsoft.MixedReality.Toolkit.UI;
 using UnityEngine;

@@ -1,3 +1,4 @@
+using CalriNia.ARES.Systems.HandToolVisualizer;
 using CalriNia.VeldeLin.Core.GUI;
 using UnityEngine;
 

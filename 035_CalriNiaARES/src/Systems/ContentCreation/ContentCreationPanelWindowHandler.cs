@@ -1,5 +1,4 @@
 using CalriNia.ARES.GlobalGUI.MultiPanelWindow;
-using CalriNia.ARES.Runtime.Systems.ContentCreation;
 using CalriNia.VeldeLin.Core.GUI;
 using CalriNia.VeldeLin.Utilities.Enums;
 using System.Collections.Generic;

@@ -1,9 +1,6 @@
 using System;
-using CalriNia.ARES.Systems.Boot;
-using CalriNia.ARES.Systems.Boot.StartupActions;
 using CalriNia.VeldeLin.Core.GUI;
 using CalriNia.VeldeLin.Definitions.FileIOService;
-using CalriNia.VeldeLin.Definitions.SceneManagementService;
 using CalriNia.VeldeLin.Definitions.UserManagementService;
 using System.Collections.Generic;
 

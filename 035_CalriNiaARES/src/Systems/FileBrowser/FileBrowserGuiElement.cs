@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Cysharp.Threading.Tasks;
 using System.Linq;
 using CalriNia.Ares.Pro.Omniverse;
-using CalriNia.Core.ApplicationSettings;
 using CalriNia.VeldeLin.Core.GUI;
 using CalriNia.VeldeLin.Definitions.FileIOService;
 using CalriNia.VeldeLin.Definitions.UserInterface;

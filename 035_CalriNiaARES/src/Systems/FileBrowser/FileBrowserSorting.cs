@@ -4,7 +4,6 @@ using System.Linq;
 
 using CalriNia.ARES.Runtime.GlobalGUI.GUIElements;
 
-using CalriNia.VeldeLin.Characteristics;
 using CalriNia.VeldeLin.Definitions.FileIOService;
 using CalriNia.VeldeLin.Definitions.UserInterface;
 using CalriNia.VeldeLin.Utilities;

@@ -26,7 +26,6 @@ using CalriNia.VeldeLin.Core.Mediators;
 using CalriNia.VeldeLin.Core.GUI;
 using CalriNia.VeldeLin.Definitions.InputService;
 using CalriNia.VeldeLin.Definitions.NotificationService;
-using CalriNia.VeldeLin.Definitions.InputService.Constraints;
 
 namespace CalriNia.ARES.Systems.HandMenu
 {

@@ -1,4 +1,3 @@
-using CalriNia.ARES.Common;
 using CalriNia.ARES.Systems.SceneManagement;
 using UnityEngine;
 using Zenject;

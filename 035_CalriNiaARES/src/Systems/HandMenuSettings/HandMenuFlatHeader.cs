@@ -1,5 +1,4 @@
 using CalriNia.ARES.Systems.ApplicationSettings;
-using CalriNia.ARES.Systems.LegacyAppManagement;
 using CalriNia.Services.ApplicationSettingsProvider;
 using TMPro;
 using UnityEngine;

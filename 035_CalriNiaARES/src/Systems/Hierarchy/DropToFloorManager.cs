@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using CalriNia.ARES.Systems.Gui.MRControls;
 using CalriNia.ARES.Systems.ObjectInteraction.Manipulation;
 using CalriNia.ARES.Systems.SceneManagement;
 using CalriNia.ARES.Systems.UserActionsHistory;

@@ -1,5 +1,4 @@
 using CalriNia.ARES.GlobalGUI.ScrollableLists;
-using CalriNia.awareXR.AresServices;
 using CalriNia.VeldeLin.Core.Application;
 using CalriNia.VeldeLin.Core.Platform;
 using CalriNia.VeldeLin.Core.Services;

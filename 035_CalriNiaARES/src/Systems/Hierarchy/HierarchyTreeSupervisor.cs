@@ -1,7 +1,6 @@
 using CalriNia.ARES.Systems.Import.CADImport.Progress;
 using CalriNia.ARES.Systems.ObjectInteraction.Visualization;
 using CalriNia.ARES.Systems.SceneManagement;
-using CalriNia.ARES.Systems.UI.Hierarchy;
 using CalriNia.VeldeLin.Core.Mediators;
 using System;
 using System.Linq;
@@ -9,14 +8,12 @@ using System.Collections.Generic;
 using UnityEngine;
 using CalriNia.VeldeLin.Core.Services;
 using CalriNia.VeldeLin.Definitions.HierarchyService;
-using CalriNia.ARES.Systems.UserInterface.Hierarchy;
 using CalriNia.Services.HierarchyService;
 using Zenject;
 using UnityEngine.Events;
 using CalriNia.VeldeLin.Core.Application;
 using CloudImporter;
 using CalriNia.VeldeLin.Definitions.GeneralImportService;
-using CalriNia.VeldeLin.Core.ModuleProfiles;
 using Cysharp.Threading.Tasks;
 
 namespace CalriNia.ARES.Systems.Hierarchy

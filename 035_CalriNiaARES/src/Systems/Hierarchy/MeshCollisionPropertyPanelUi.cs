@@ -1,5 +1,4 @@
 using CalriNia.ARES.Systems.HandToolVisualizer;
-using CalriNia.VeldeLin.Backend.Services.MultiUserService;
 using CalriNia.VeldeLin.Core.Application;
 using CalriNia.VeldeLin.Core.Services;
 using CalriNia.Services.MultiUser;

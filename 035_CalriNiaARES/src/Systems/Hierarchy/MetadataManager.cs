@@ -27,6 +27,8 @@ using Debug = UnityEngine.Debug;
 
 namespace CalriNia.ARES.Systems.Hierarchy
 {
+    using Metadata = CalriNia.Services.MetadataProviderService.Metadata;
+
     /// <summary>
     /// Holds all loaded Metadata by name, the queues waiting for a scene file to attach to, and the
     /// favorite property names per MetadataProperties Id. It raises events when entries, the

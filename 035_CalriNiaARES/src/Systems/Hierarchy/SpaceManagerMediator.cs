@@ -22,7 +22,6 @@ namespace CalriNia.ARES.Systems.Hierarchy
     using CalriNia.VeldeLin.Core.Mediators;
     using CalriNia.VeldeLin.Core.Services;
     using CalriNia.VeldeLin.Definitions.GeneralImportService;
-    using CalriNia.VeldeLin.Definitions.GUIStack;
     using CalriNia.VeldeLin.Definitions.HierarchyService;
     using CalriNia.VeldeLin.Definitions.UserActionsHistoryService;
     using CalriNia.Services.HierarchyService;

@@ -3,7 +3,6 @@ using System.Linq;
 using CalriNia.ARES.GlobalGUI;
 using CalriNia.ARES.Runtime.GlobalGUI.DataBinding.Binders;
 using CalriNia.VeldeLin.Definitions.UserInterface;
-using VeldeLin.Common.LogService;
 using JetBrains.Annotations;
 using UnityEngine;
 using UnityEngine.Events;

@@ -7,14 +7,12 @@ using CalriNia.VeldeLin.Utilities.EnumUtils;
 using UnityEngine;
 using Zenject;
 using CalriNia.VeldeLin.Core.GUI;
-using CalriNia.VeldeLin.Core.PersistenceContext;
 using CalriNia.VeldeLin.Utilities;
 using UnityEngine.Localization.Settings;
 using CalriNia.ARES.Systems.AppInitialization;
 using CalriNia.ARES.Systems.Localization;
 using CalriNia.VeldeLin.Core.Platform;
 using CalriNia.VeldeLin.Definitions.PlatformProvider;
-using CalriNia.VeldeLin.Core.XRMode;
 using Microsoft.MixedReality.Toolkit;
 using Microsoft.MixedReality.Toolkit.Utilities;
 

@@ -1,5 +1,4 @@
 using System;
-using CalriNia.ARES.Systems.Common.Overlay;
 using Microsoft.MixedReality.Toolkit.Utilities;
 using UnityEngine;
 

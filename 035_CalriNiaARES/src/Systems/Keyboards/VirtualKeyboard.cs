@@ -1,10 +1,6 @@
 using CalriNia.ARES.GlobalGUI.VirtualKeyboard;
-using CalriNia.ARES.GlobalGUI.Files;
 using CalriNia.ARES.GlobalGUI;
 using CalriNia.ARES.Systems.Keyboards;
-using CalriNia.VeldeLin.Core.DataPersistance.Backend;
-using CalriNia.VeldeLin.Core.DataPersistance.Common;
-using CalriNia.VeldeLin.Core.DataPersistance;
 using CalriNia.VeldeLin.Core.GUI;
 using Microsoft.MixedReality.Toolkit.Boundary;
 using Microsoft.MixedReality.Toolkit.Input;

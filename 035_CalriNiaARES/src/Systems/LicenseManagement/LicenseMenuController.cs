@@ -1,4 +1,3 @@
-using CalriNia.ARES.Assemblies.GlobalGUI;
 using CalriNia.ARES.GlobalGUI.DetachableGUIElement;
 using CalriNia.VeldeLin.Core.GUI;
 using UnityEngine;

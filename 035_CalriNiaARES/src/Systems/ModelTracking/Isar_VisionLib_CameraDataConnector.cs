@@ -1,5 +1,4 @@
 using System;
-using CalriNia.ARES.Systems.CameraControl;
 using CalriNia.ARES.Systems.ObjectInteraction.ObjectTracking;
 using CalriNia.Isar.Native;
 using Microsoft.MixedReality.Toolkit;

@@ -1,6 +1,4 @@
 using System.Collections;
-using CalriNia.ARES.CameraControl;
-using CalriNia.ARES.Systems.Mediators.MixedReality;
 using CalriNia.ARES.Systems.Notifications;
 using CalriNia.ARES.Systems.ObjectInteraction;
 using CalriNia.VeldeLin.Core.Application;

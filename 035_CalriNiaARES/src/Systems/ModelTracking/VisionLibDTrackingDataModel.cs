@@ -1,4 +1,3 @@
-using CalriNia.ARES.Core.Common.ValueStorage;
 using CalriNia.ARES.Runtime.GlobalGUI.DataBinding;
 
 using Sirenix.Serialization;

@@ -1,12 +1,9 @@
 using CalriNia.ARES.Runtime.GlobalGUI.DataBinding;
-using CalriNia.ARES.UI.Components.MenuUI.Items.Evdarex;
+using CalriNia.ARES.Systems.ObjectInteraction.ObjectTracking;
 using CalriNia.VeldeLin.Core.Application;
 using CalriNia.VeldeLin.Definitions.HierarchyService;
 using CalriNia.VeldeLin.Definitions.PlatformProvider;
-using CalriNia.VeldeLin.Interfaces;
-using CalriNia.VeldeLin.Interfaces.PlatformProvider;
 using CalriNia.Services.HierarchyService;
-using CalriNia.Services.ModelImporting.Evdarex;
 using CalriNia.Services.MultiUser;
 using Microsoft.MixedReality.Toolkit.Utilities;
 using System;

@@ -1,6 +1,5 @@
 using CalriNia.VeldeLin.Core.Application;
 using CalriNia.VeldeLin.Core.Mediators;
-using CalriNia.Services.AssetManagerService;
 using CalriNia.Services.MultiUser;
 using UnityEngine;
 

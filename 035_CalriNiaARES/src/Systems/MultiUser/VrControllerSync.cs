@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using CalriNia.VeldeLin.Core.Extensions;
 using CalriNia.Services.MultiUser;
 using Microsoft.MixedReality.Toolkit;
 using Microsoft.MixedReality.Toolkit.Input;

@@ -4,10 +4,8 @@ using System.Linq;
 using CalriNia.ARES.GlobalGUI.MultiPanelWindow;
 using CalriNia.ARES.GlobalGUI.ScrollableLists;
 using CalriNia.ARES.GlobalGUI.ScrollableLists.Tests;
-using CalriNia.VeldeLin.Core.Extensions;
 using Microsoft.MixedReality.Toolkit.UI;
 using UnityEngine;
-using UtilityBox.Utilities.Extensions;
 using Object = UnityEngine.Object;
 
 namespace CalriNia.ARES.Systems.MultimediaTool

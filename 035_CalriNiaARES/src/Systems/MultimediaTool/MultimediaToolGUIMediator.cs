@@ -9,17 +9,14 @@ using CalriNia.ARES.Systems.FileBrowser;
 using CalriNia.ARES.Systems.Notifications;
 using CalriNia.ARES.Systems.SceneManagement;
 using CalriNia.VeldeLin.Core.Application;
-using CalriNia.VeldeLin.Core.Extensions;
 using CalriNia.VeldeLin.Core.GUI;
 using CalriNia.VeldeLin.Core.Services;
-using CalriNia.VeldeLin.Definitions.BasePELDEVIK;
 using CalriNia.VeldeLin.Definitions.FileIOService;
 using CalriNia.VeldeLin.Utilities.FileUtils;
 using CalriNia.Services.FileIOService;
 using Microsoft.MixedReality.Toolkit;
 using Microsoft.MixedReality.Toolkit.Utilities;
 using UnityEngine;
-using UtilityBox.Utilities.EventHandling;
 
 namespace CalriNia.ARES.Systems.MultimediaTool
 {

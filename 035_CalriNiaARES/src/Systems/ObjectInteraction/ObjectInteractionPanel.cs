@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using CalriNia.ARES.GlobalGUI.HeaderTabs;
 using CalriNia.ARES.GlobalGUI.MultiPanelWindow;
-using CalriNia.ARES.Systems.Constants;
 using CalriNia.ARES.Systems.UserActionsHistory;
 using CalriNia.VeldeLin.Core.GUI;
 using CalriNia.VeldeLin.Definitions.ObjectInteractionService;

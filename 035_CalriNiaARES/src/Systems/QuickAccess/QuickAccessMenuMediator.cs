@@ -21,8 +21,6 @@ using CalriNia.ARES.Systems.ViewDistance;
 using CalriNia.VeldeLin;
 using CalriNia.VeldeLin.Core.Application;
 using CalriNia.VeldeLin.Core.GUI;
-using CalriNia.VeldeLin.Core.GUI.GUIContainers;
-using CalriNia.VeldeLin.Core.GUI.MediatorViewModelLink;
 using CalriNia.VeldeLin.Core.Mediators;
 using CalriNia.VeldeLin.Core.Platform;
 using CalriNia.VeldeLin.Core.Services;

@@ -1,4 +1,3 @@
-using CalriNia.ARES.Ui;
 using CalriNia.VeldeLin.Utilities.ComponentUtils;
 using UnityEngine;
 using Zenject;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using CalriNia.ARES.DataProvider;
 using CalriNia.VeldeLin.Definitions.Transforms;
 using UnityEngine;
 using Zenject;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using CalriNia.VeldeLin.Definitions.FileIOService;
 using CalriNia.VeldeLin.Definitions.GeneralImportService;
-using CalriNia.VeldeLin.Definitions.Networking;
 using CalriNia.Services.MultiUser;
 using CalriNia.Services.MultiUser.FileSharing;
 using UnityEngine;

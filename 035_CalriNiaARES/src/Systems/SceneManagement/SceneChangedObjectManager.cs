@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using CalriNia.ARES.Systems.Core.Interfaces;
 using CalriNia.ARES.Systems.Hierarchy;
 using CalriNia.VeldeLin.Core.Application;
 using CalriNia.VeldeLin.Core.Services;

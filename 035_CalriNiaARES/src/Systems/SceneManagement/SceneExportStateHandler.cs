@@ -1,5 +1,4 @@
 using CalriNia.ARES.Systems.SceneManagement;
-using CalriNia.ARES.Systems.Utility;
 using UnityEngine;
 
 namespace CalriNia.ARES.Systems.SceneManagement

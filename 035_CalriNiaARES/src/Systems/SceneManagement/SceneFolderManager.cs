@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Cysharp.Threading.Tasks;
-using CalriNia.ARES.Systems.ImportSystem;
 using CalriNia.VeldeLin.Definitions.FileIOService;
 using CalriNia.VeldeLin.Utilities.FileIOUtils;
 using CalriNia.Services.FileIOService;

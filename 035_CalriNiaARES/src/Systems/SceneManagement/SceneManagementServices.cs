@@ -1,5 +1,4 @@
 using Cysharp.Threading.Tasks;
-using CalriNia.ARES.DataProvider;
 using CalriNia.VeldeLin.Core.Application;
 using CalriNia.VeldeLin.Core.Services;
 using Zenject;

@@ -10,7 +10,6 @@ using CalriNia.ARES.Systems.ObjectInteraction.CompareTool;
 using CalriNia.ARES.Systems.ObjectInteraction.StackTool;
 using CalriNia.ARES.Systems.Tools.HandCapture;
 using CalriNia.ARES.Systems.MultimediaTool;
-using CalriNia.DesignReview;
 using CalriNia.VeldeLin.Definitions.FileIOService;
 using CalriNia.VeldeLin.Definitions.GeneralImportService;
 using UnityEngine;

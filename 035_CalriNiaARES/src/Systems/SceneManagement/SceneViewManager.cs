@@ -28,7 +28,6 @@ using CalriNia.VeldeLin.Utilities;
 using CalriNia.Services.ApplicationSettingsProvider;
 using CalriNia.Services.FileIOService;
 using CalriNia.Services.MultiUser;
-using CalriNia.ARES.Tools;
 using CalriNia.ARES.Systems.SceneManagement;
 using JetBrains.Annotations;
 using UnityEngine;

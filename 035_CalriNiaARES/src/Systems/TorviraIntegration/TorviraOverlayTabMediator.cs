@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using Cysharp.Threading.Tasks;
-using CalriNia.ARES.Systems.VisualFeedback.HierarchySiteOperatorOverlay;
 using CalriNia.VeldeLin.Core.Application;
 using CalriNia.VeldeLin.Core.GUI;
 using CalriNia.VeldeLin.Core.Mediators;

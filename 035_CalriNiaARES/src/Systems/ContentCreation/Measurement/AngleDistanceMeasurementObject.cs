@@ -1,4 +1,3 @@
-using CalriNia.ARES.SettingsProvider;
 using CalriNia.VeldeLin.Utilities.FloatUtilities;
 using TMPro;
 using UnityEngine;

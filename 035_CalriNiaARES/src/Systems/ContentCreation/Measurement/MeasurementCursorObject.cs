@@ -1,6 +1,5 @@
 using CalriNia.ARES.Runtime.Systems;
 using CalriNia.VeldeLin.Core.GUI;
-using CalriNia.VeldeLin.Definitions.ScriptableObjects;
 using Microsoft.MixedReality.Toolkit.Utilities;
 using Microsoft.MixedReality.Toolkit.Utilities.Solvers;
 using System;

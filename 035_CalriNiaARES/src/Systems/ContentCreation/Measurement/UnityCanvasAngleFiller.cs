@@ -46,7 +46,7 @@ namespace CalriNia.ARES.Systems.ContentCreation.Measurement
                 signedAngle = 360 + signedAngle;
             }
 
-            transform.Rotate(0, signedAngle, 0, Space.Self);
+            transform.Rotate(0, signedAngle, 0, UnityEngine.Space.Self);
         }
     }
 }

@@ -1,8 +1,5 @@
-using CalriNia.ARES.Systems.Lifecycle;
 using CalriNia.ARES.Systems.LicenseManagement;
-using CalriNia.ARES.Systems.Modules;
 using CalriNia.ARES.Systems.Notifications;
-using CalriNia.ARES.Systems.States;
 using CalriNia.VeldeLin.Core.Application;
 using CalriNia.VeldeLin.Core.Mediators;
 using CalriNia.VeldeLin.Core.Services;
@@ -12,7 +9,6 @@ using CalriNia.VeldeLin.Definitions.GeneralImportService;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using CalriNia.VeldeLin.Core.Services.PlatformIntegrationService;
 using CalriNia.VeldeLin.Utilities.TypeUtils;
 using TypeUtils = CalriNia.VeldeLin.Utilities.TypeUtils;
 using CalriNia.Services.AppWorldService;

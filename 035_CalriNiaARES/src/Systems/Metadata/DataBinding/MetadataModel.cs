@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using CalriNia.ARES.Runtime.GlobalGUI.DataBinding;
 using CalriNia.ARES.Systems.Hierarchy;
-using CalriNia.ARES.Utils;
 using CalriNia.Services.HierarchyService;
 using CalriNia.Services.MetadataProviderService;
 using JetBrains.Annotations;
@@ -12,6 +11,8 @@ using Zenject;
 
 namespace CalriNia.ARES.Systems.Metadata.DataBinding
 {
+    using Metadata = CalriNia.Services.MetadataProviderService.Metadata;
+
     [CreateAssetMenu(menuName = "DataBinding/Models/Metadata Model")]
     public class MetadataModel : SerializedModelBase
     {

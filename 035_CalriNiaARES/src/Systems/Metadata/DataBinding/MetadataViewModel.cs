@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using CalriNia.ARES.Runtime.GlobalGUI.DataBinding;
 using CalriNia.ARES.Systems.Hierarchy;
-using CalriNia.ARES.Utils;
 using CalriNia.Services.MetadataProviderService;
 using JetBrains.Annotations;
 using Peppermint.DataBinding;

@@ -23,6 +23,8 @@ using Debug = UnityEngine.Debug;
 
 namespace CalriNia.ARES.Systems.Metadata.Multiuser
 {
+    using Metadata = CalriNia.Services.MetadataProviderService.Metadata;
+
     public class MetadataSynchronisationManager : MonoBehaviour
     {
         #region Member Variables

@@ -1,7 +1,6 @@
 using Cysharp.Threading.Tasks;
 using CalriNia.ARES.GlobalGUI.ScrollableLists;
 using CalriNia.VeldeLin.Core.GUI;
-using CalriNia.VeldeLin.Core.GUI.Extensions;
 using CalriNia.VeldeLin.Definitions.UserInterface;
 using CalriNia.Services.MultiUser;
 using System.Collections.Generic;

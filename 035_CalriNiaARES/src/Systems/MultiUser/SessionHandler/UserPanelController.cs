@@ -3,7 +3,6 @@ using CalriNia.Isar.CloudSignaling;
 using CalriNia.ARES.GlobalGUI.MultiPanelWindow;
 using CalriNia.ARES.GlobalGUI.DropDowns;
 using CalriNia.VeldeLin.Core.Application;
-using CalriNia.VeldeLin.Core.Common;
 using CalriNia.VeldeLin.Core.GUI;
 using CalriNia.VeldeLin.Core.Services;
 using CalriNia.Services.MultiUser;

@@ -10,7 +10,6 @@ using CalriNia.VeldeLin.Core.Services;
 using CalriNia.Services.MultiUser;
 using Cysharp.Threading.Tasks;
 using CalriNia.VeldeLin.Definitions.Transforms;
-using CalriNia.Services.MultiUser.RemoteReferencing;
 using Sirenix.Serialization;
 using UnityEngine;
 using Zenject;

@@ -117,7 +117,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Annotation
             UpdateCursorPosition();
             UpdateCursorZDistance();
 
-            if (Input.GetMouseButtonDown(0))
+            if (UnityEngine.Input.GetMouseButtonDown(0))
             {
                 if (IsUiPressed())
                 {
@@ -126,7 +126,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Annotation
 
                 _annotationManager.AnnotationStarted();
             }
-            else if (Input.GetMouseButtonUp(0))
+            else if (UnityEngine.Input.GetMouseButtonUp(0))
             {
                 if (IsUiPressed())
                 {
@@ -146,7 +146,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Annotation
 
         private void UpdateCursorZDistance()
         {
-            float scroll = Input.mouseScrollDelta.y;
+            float scroll = UnityEngine.Input.mouseScrollDelta.y;
             CursorZDistance += scroll * MouseScrollSpeed;
             // Ensure annotation plane is clamping within the viewing frustum
             float minZDistance = _mainCamera.nearClipPlane + 0.1f;
@@ -192,7 +192,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Annotation
             }
             _mainCamera.projectionMatrix = overridenProjectionMatrix;
 
-            Vector3 mousePosition = new(Input.mousePosition.x, Input.mousePosition.y, CursorZDistance);
+            Vector3 mousePosition = new(UnityEngine.Input.mousePosition.x, UnityEngine.Input.mousePosition.y, CursorZDistance);
 
             Vector3 mouseViewportPosition = _mainCamera.ScreenToViewportPoint(mousePosition);
 
@@ -213,7 +213,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Annotation
             }
 
             RectTransform videoTransform = _isarOverlayWindow.XrImageRect;
-            Vector2 mousePositionOnScreen = Input.mousePosition;
+            Vector2 mousePositionOnScreen = UnityEngine.Input.mousePosition;
 
             Vector2 localClickPosition;
             RectTransformUtility.ScreenPointToLocalPointInRectangle(videoTransform, mousePositionOnScreen, null,

@@ -1,14 +1,9 @@
 using System.Collections.Generic;
-using CalriNia.ARES.Data;
 using CalriNia.ARES.Input;
 using CalriNia.ARES.Systems.ObjectInteraction.Selection;
 using CalriNia.VeldeLin.Core;
-using CalriNia.VeldeLin.Definitions.ApplicationService.Data;
-using CalriNia.VeldeLin.Definitions.InteractionService.Keyboard;
 using CalriNia.VeldeLin.Definitions.NotificationService;
 using CalriNia.VeldeLin.Definitions.ObjectInteractionService.SelectionService;
-using CalriNia.VeldeLin.Installer.Core;
-using CalriNia.Input;
 using Microsoft.MixedReality.Toolkit;
 using Microsoft.MixedReality.Toolkit.SpatialAwareness;
 using Microsoft.MixedReality.Toolkit.UI;

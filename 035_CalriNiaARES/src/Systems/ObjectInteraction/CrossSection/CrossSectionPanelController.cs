@@ -1,15 +1,12 @@
 using System;
 using System.Collections.Generic;
-using CalriNia.ARES.GlobalGUI.GotoUrl;
 using CalriNia.ARES.GlobalGUI.MultiPanelWindow;
 using CalriNia.ARES.Input;
 using CalriNia.ARES.Systems.Notifications;
-using CalriNia.ARES.Systems.ObjectInteraction.Commons.Definitions;
 using CalriNia.VeldeLin.Core.Application;
 using CalriNia.VeldeLin.Core.GUI;
 using CalriNia.VeldeLin.Core.Services;
 using CalriNia.VeldeLin.Definitions.NotificationService;
-using CalriNia.Input;
 using Microsoft.MixedReality.Toolkit;
 using Microsoft.MixedReality.Toolkit.UI;
 using Microsoft.MixedReality.Toolkit.Utilities;

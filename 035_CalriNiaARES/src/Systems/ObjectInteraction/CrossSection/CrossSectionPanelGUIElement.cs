@@ -4,11 +4,8 @@ using Microsoft.MixedReality.Toolkit.UI;
 using UnityEngine;
 using UtilityBox.MixedReality;
 using Zenject;
-using CalriNia.Input;
 using System.Collections.Generic;
 using CalriNia.ARES.Input;
-using CalriNia.VeldeLin.Definitions.InteractionService;
-using CalriNia.VeldeLin.Definitions.InteractionService.Keyboard;
 
 namespace CalriNia.ARES.Systems.ObjectInteraction.CrossSection
 {

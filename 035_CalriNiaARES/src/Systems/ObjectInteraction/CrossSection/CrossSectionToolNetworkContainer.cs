@@ -1,5 +1,4 @@
 using System;
-using Calrinia.VeldeLin.Utilities.TypeUtils;
 using CalriNia.ARES.Systems.ObjectInteraction.Visualization;
 using CalriNia.Services.MultiUser;
 using Microsoft.MixedReality.Toolkit.UI;

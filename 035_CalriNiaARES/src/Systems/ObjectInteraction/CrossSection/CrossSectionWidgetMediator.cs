@@ -1,14 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using CalriNia.ARES.Systems.ObjectInteraction.CrossSection.CrossSectionMediator;
 using CalriNia.ARES.Systems.ObjectInteraction.Visualization;
 using CalriNia.ARES.Systems.SceneManagement;
 using CalriNia.ARES.Systems.UserActionsHistory;
 using CalriNia.VeldeLin.Core.GUI;
 using CalriNia.VeldeLin.Core.Mediators;
 using CalriNia.VeldeLin.Core.Services;
-using CalriNia.VeldeLin.Definitions.EventHandlers;
 using CalriNia.Services.MultiUser;
 using UnityEngine;
 using UnityEngine.Localization;

@@ -1,10 +1,8 @@
 using System;
 using Course.Presentation.Helpers;
 using Frictionless;
-using CalriNia.ARES.Systems.ObjectInteraction.ModelMeasurement;
 using CalriNia.ARES.Systems.SceneManagement;
 using CalriNia.VeldeLin.Core.Application;
-using CalriNia.VeldeLin.Core.Extensions;
 using CalriNia.VeldeLin.Core.GUI;
 using CalriNia.VeldeLin.Core.Services;
 using Microsoft.MixedReality.Toolkit;

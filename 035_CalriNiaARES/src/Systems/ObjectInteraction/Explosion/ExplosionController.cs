@@ -3,7 +3,6 @@ using CalriNia.ARES.GlobalGUI.DropDowns;
 using CalriNia.ARES.GlobalGUI.ScrollableLists;
 using CalriNia.ARES.GlobalGUI.MultiPanelWindow;
 using CalriNia.VeldeLin.Core.GUI;
-using CalriNia.VeldeLin.Definitions.StaticRegistry;
 using UnityEngine;
 
 namespace CalriNia.ARES.Systems.ObjectInteraction.Explosion

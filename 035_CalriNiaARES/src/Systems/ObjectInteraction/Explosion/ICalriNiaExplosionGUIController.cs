@@ -1,7 +1,6 @@
 using CalriNia.ARES.GlobalGUI.DropDowns;
 using CalriNia.ARES.GlobalGUI.MultiPanelWindow;
 using CalriNia.ARES.GlobalGUI.ScrollableLists;
-using CalriNia.ARES.GlobalGUI.Turntables;
 using CalriNia.VeldeLin.Core.GUI;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,13 +1,8 @@
-using CalriNia.ARES.Definitions.ContentLibrary;
-using CalriNia.ARES.Definitions.ContentLibrary.ResultOptions;
-using CalriNia.ARES.Definitions.ObjectInteractionService.ManipulationService;
 using CalriNia.ARES.Systems.ObjectInteraction.Manipulation;
 using CalriNia.ARES.Systems.ObjectInteraction.Selection;
 using CalriNia.VeldeLin.Definitions.MRTK.BoundingBox;
 using CalriNia.VeldeLin.Definitions.ObjectInteractionService.SelectionService;
-using CalriNia.Services.ContentManagerService;
 using CalriNia.Services.MultiUser;
-using CalriNia.Services.PrefabSpawnerService;
 using UnityEngine;
 using Zenject;
 

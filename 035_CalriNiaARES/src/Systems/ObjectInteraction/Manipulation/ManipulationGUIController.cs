@@ -1,16 +1,12 @@
 using CalriNia.ARES.GlobalGUI.ScrollableLists;
-using CalriNia.ARES.Services.AppConstants;
 using CalriNia.VeldeLin;
 using CalriNia.VeldeLin.Core.GUI;
 using CalriNia.VeldeLin.Definitions.HierarchyService;
 using CalriNia.VeldeLin.Definitions.InputService;
 using CalriNia.VeldeLin.Definitions.ObjectInteractionService.ManipulationService;
 using CalriNia.VeldeLin.Definitions.Serialization;
-using CalriNia.VeldeLin.Utilities.ObjectInteractionUtils.Extensions;
 using CalriNia.VeldeLin.Utilities.ObjectInteractionUtils.ManipulationUtils;
-using CalriNia.Services.AppMode;
 using CalriNia.Services.HierarchyService;
-using CalriNia.Services.Localization;
 using System;
 using System.Collections.Generic;
 using System.Linq;

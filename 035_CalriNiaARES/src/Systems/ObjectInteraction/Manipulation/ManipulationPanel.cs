@@ -32,7 +32,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Manipulation
     {
         #region SERIALIZED_FIELDS
 
-        [Space]
+        [UnityEngine.Space]
         [SerializeField]
         [Tooltip("Visual bounding box settings Holder")]
         private PanelOptionsBundle _showBoundingSettings = default;
@@ -64,7 +64,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Manipulation
         [SerializeField]
         private PanelOptionsBundle axisToggles;
 
-        [SerializeField, Space]
+        [SerializeField, UnityEngine.Space]
         [Tooltip("The toggle for (un)locking the X axis")]
         private Toggle _xButton = default;
 
@@ -76,12 +76,12 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Manipulation
         [Tooltip("The toggle for (un)locking the Z axis")]
         private Toggle _zButton = default;
 
-        [SerializeField, Space]
+        [SerializeField, UnityEngine.Space]
         [Tooltip("The circularToggle for adjusting the ManipulationConstraint")]
         private LabeledCircularToggle _constraintToggle;
         
         [SerializeField]
-        [Space]
+        [UnityEngine.Space]
         [Tooltip("Parent of options related to the snapping constraint in order to de(activate) the entire options")]
         private PanelOptionsBundle _snappingSettings;
         
@@ -94,7 +94,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Manipulation
         private CircularToggle _snappingReferenceToggle;
         
         [SerializeField]
-        [Space]
+        [UnityEngine.Space]
         [Tooltip("Parent of options related to the stepwise constraint in order to de(activate) the entire options")]
         private PanelOptionsBundle _stepwiseSettings;
         
@@ -113,7 +113,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Manipulation
         [Tooltip("The circularToggle for adjusting the ScaleStep")]
         private LabeledCircularToggle _scaleStepToggle;
         
-        [Space]
+        [UnityEngine.Space]
         [SerializeField]
         private PanelOptionsBundle _fixedMoveSettings;
 
@@ -132,7 +132,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Manipulation
         [SerializeField]
         private CalriNiaAction _moveMinusButton;
 
-        [Space]
+        [UnityEngine.Space]
         [SerializeField]
         private PanelOptionsBundle _fixedRotateSettings;
 
@@ -148,7 +148,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Manipulation
         [SerializeField]
         private CalriNiaAction _rotateMinusButton;
 
-        [Space]
+        [UnityEngine.Space]
         [SerializeField]
         private PanelOptionsBundle _fixedScaleSettings;
 
@@ -171,7 +171,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Manipulation
         [Tooltip("Reset button to reset all manipulation")]
         private CalriNiaAction _resetButton = default;
 
-        [SerializeField, Space]
+        [SerializeField, UnityEngine.Space]
         [Tooltip("The circularToggle for adjusting the TapToPlaceRotation type")]
         private LabeledCircularToggle _tapToPlaceRotationToggle;
         #endregion

@@ -49,7 +49,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Manipulation
                 // leave each object one unit along X from its original.
                 manipulatedObject.Transform.position = _originalPositions[manipulatedObject];
                 
-                manipulatedObject.Transform.Translate(constrainedPositionDelta, Space.World);
+                manipulatedObject.Transform.Translate(constrainedPositionDelta, UnityEngine.Space.World);
             }
         }
 

@@ -28,7 +28,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Selection
         private Interactable _applyButton;
         [Tooltip("Widget Prefab to spawn")]
         [SerializeField]
-        [Space]
+        [UnityEngine.Space]
         private MoveableSelectionWidget _prefab; 
 
         /// <summary>

@@ -8,7 +8,6 @@ using Microsoft.MixedReality.Toolkit.Physics;
 using Microsoft.MixedReality.Toolkit.Utilities;
 using UnityEngine;
 using CalriNia.Services.HierarchyService;
-using CalriNia.VeldeLin.Core.Interactivity.Selection;
 using CalriNia.VeldeLin.Definitions;
 using CalriNia.VeldeLin.Definitions.ObjectInteractionService.SelectionService;
 

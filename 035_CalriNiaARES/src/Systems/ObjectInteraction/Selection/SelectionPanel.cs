@@ -1,5 +1,4 @@
 using System.Linq;
-using CalriNia.ARES.Extensions;
 using CalriNia.ARES.GlobalGUI.HeaderTabs;
 using CalriNia.ARES.GlobalGUI.Toggles;
 using CalriNia.VeldeLin.Core.GUI;

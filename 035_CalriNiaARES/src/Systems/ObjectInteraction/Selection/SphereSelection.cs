@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using CalriNia.VeldeLin.Core.DataStructures;
 using System.Linq;
 using CalriNia.VeldeLin.Definitions.ObjectInteractionService.SelectionService;
 using CalriNia.Services.SelectionService;

@@ -1,5 +1,4 @@
 using CalriNia.ARES.Systems.Tools.BoundingBoxWidget;
-using CalriNia.Core.Common;
 using Peppermint.DataBinding;
 using UnityEngine;
 using Zenject;

@@ -1,14 +1,9 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using CalriNia.ARES.LensChangingSystem;
-using CalriNia.ARES.LensChangingSystem.ViewModelProxies;
 using CalriNia.ARES.Systems.ObjectInteraction.Visualization;
-using CalriNia.ARES.Systems.OrientationSystem.SectionChangingSystem;
-using CalriNia.ARES.Utilities;
 using CalriNia.VeldeLin.Definitions.HierarchyService;
 using CalriNia.VeldeLin.Definitions.ObjectInteractionService.SelectionService;
-using CalriNia.VeldeLin.Definitions.SectionChangingService;
 using CalriNia.VeldeLin.Utilities;
 using CalriNia.Services.HierarchyService;
 using JetBrains.Annotations;

@@ -6,8 +6,6 @@ using System.Text;
 using global::VeldeLin.Definitions.HierarchyService;
 using CalriNia.VeldeLin.Definitions.HierarchyService;
 using CalriNia.VeldeLin.Definitions.ObjectInteractionService.SelectionService;
-using CalriNia.VeldeLin.Input.Hands;
-using CalriNia.VeldeLin.Mixed_Reality_Toolkit_Extensions;
 using CalriNia.VeldeLin.Utilities;
 using CalriNia.Services.HierarchyService;
 using Microsoft.MixedReality.Toolkit;

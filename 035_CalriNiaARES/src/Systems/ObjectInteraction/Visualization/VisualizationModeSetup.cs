@@ -1,5 +1,4 @@
 using CalriNia.VeldeLin.Definitions.ObjectInteractionService.SelectionService;
-using CalriNia.VeldeLin.Definitions.ObjectInteractionService.SelectionService.Data;
 using UnityEngine;
 
 namespace CalriNia.ARES.Systems.ObjectInteraction.Visualization

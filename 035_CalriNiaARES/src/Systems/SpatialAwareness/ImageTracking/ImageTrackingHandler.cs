@@ -4,7 +4,6 @@ using System.Linq;
 using CalriNia.VeldeLin.Core.Application;
 using CalriNia.VeldeLin.Core.Mediators;
 using CalriNia.VeldeLin.Core.Services;
-using CalriNia.VeldeLin.Definitions.XRAbstraction;
 using CalriNia.VeldeLin.Definitions.Raycast;
 using CalriNia.VeldeLin.Utilities.TypeUtils;
 using CalriNia.ARES.Systems.AppWorldManager;

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using CalriNia.VeldeLin.Core.GUI;
 using CalriNia.VeldeLin.Definitions.Raycast;
-using CalriNia.VeldeLin.Utilities.AppFunctionality;
 using Microsoft.MixedReality.Toolkit.Input;
 using Microsoft.MixedReality.Toolkit.Utilities;
 using UnityEngine;

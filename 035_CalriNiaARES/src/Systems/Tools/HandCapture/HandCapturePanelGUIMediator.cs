@@ -5,12 +5,10 @@ using CalriNia.ARES.Systems.HandMenuSettings;
 using CalriNia.ARES.Systems.HandToolVisualizer;
 using CalriNia.ARES.Systems.SceneManagement;
 using CalriNia.Services.HierarchyService;
-using CalriNia.Services.HierarchyService.TempMigration;
 using CalriNia.VeldeLin.Core.Application;
 using CalriNia.VeldeLin.Core.GUI;
 using CalriNia.VeldeLin.Core.Services;
 using CalriNia.VeldeLin.Definitions.HierarchyService;
-using CalriNia.VeldeLin.Definitions.HierarchyService.Interfaces;
 using Microsoft.MixedReality.Toolkit.Utilities;
 using System;
 using System.Collections.Generic;
@@ -528,7 +526,7 @@ namespace CalriNia.ARES.Systems.Tools.HandCapture
 
             // A newly tracked hand is shown when the user setting is on or when a hand collision
             // visual is active, the same rule the collision handler uses.
-            bool isEnabled = IsHandMeshVisible ? IsHandMeshVisible : curCollisionType != CollisionVisualType.Off;
+            bool isEnabled = IsHandMeshVisible ? IsHandMeshVisible : curCollisionType != CollisionVisualType.Standard;
 
             ApplyHandMeshVisibilitySetting(isEnabled);
         }
@@ -566,7 +564,7 @@ namespace CalriNia.ARES.Systems.Tools.HandCapture
             if (!isHandMesh) return;
             // When collision visuals turn off, visibility falls back to the user setting. Any
             // other type forces the meshes visible.
-            if(visualType == CollisionVisualType.Off)
+            if(visualType == CollisionVisualType.Standard)
             {
                 ApplyHandMeshVisibilitySetting(IsHandMeshVisible);
                 return;

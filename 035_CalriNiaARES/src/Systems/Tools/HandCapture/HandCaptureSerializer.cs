@@ -2,8 +2,6 @@ using Cysharp.Threading.Tasks;
 using CalriNia.ARES.Systems.MultiUser.FileSharing;
 using CalriNia.ARES.Systems.SceneManagement;
 using CalriNia.Services.FileIOService;
-using CalriNia.Services.FileIOService.Interfaces;
-using CalriNia.VeldeLin.Core.FileIO;
 using CalriNia.VeldeLin.Definitions.FileIOService;
 using Microsoft.MixedReality.Toolkit.Utilities;
 using System;

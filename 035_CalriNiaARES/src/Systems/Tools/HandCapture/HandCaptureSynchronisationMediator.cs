@@ -1,6 +1,5 @@
 using Cysharp.Threading.Tasks;
 using CalriNia.ARES.GlobalGUI.MultiPanelWindow;
-using CalriNia.ARES.SerializationModule;
 using CalriNia.ARES.Systems.MultiUser.HierarchySync;
 using CalriNia.ARES.Systems.SceneManagement;
 using CalriNia.VeldeLin.Core.Application;

@@ -21,7 +21,7 @@ namespace CalriNia.ARES.Runtime.GlobalGUI.DataBinding.Binders
 
         [SerializeField]
         [Tooltip("Gets triggered if the bound List is set or is overwritten with new entries.")]
-        [Space(5f)]
+        [UnityEngine.Space(5f)]
         private UnityEvent _listContentInitialized;
 
         private IDataContext _dataContext;

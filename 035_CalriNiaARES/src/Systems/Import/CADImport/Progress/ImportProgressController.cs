@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using CalriNia.ARES.Systems.Import.Cloud;
 using CalriNia.VeldeLin.Core.GUI;
 using CalriNia.VeldeLin.Definitions.Transforms;
 using UnityEngine;

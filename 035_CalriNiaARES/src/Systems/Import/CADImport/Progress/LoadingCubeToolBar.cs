@@ -4,7 +4,6 @@ using DynamicRaycastSystem;
 using CalriNia.ARES.GlobalGUI.Toggles;
 using CalriNia.VeldeLin.Core.GUI;
 using CalriNia.VeldeLin.Definitions.UserInterface;
-using CalriNia.VeldeLin.Utilities.UI;
 using Microsoft.MixedReality.Toolkit.UI;
 using UnityEngine;
 using Interactable = Microsoft.MixedReality.Toolkit.UI.Interactable;

@@ -2,7 +2,6 @@ using System;
 using System.Globalization;
 using DynamicRaycastSystem;
 using CalriNia.ARES.GlobalGUI.Slider;
-using CalriNia.ARES.Runtime.Systems.FlexibleParts.Algorithms.FlexibleParts.Scripts;
 using CalriNia.ARES.Runtime.Systems.FlexibleParts.Scripts;
 using CalriNia.ARES.Systems.SceneManagement;
 using CalriNia.VeldeLin.Definitions.HierarchyService;
