@@ -8,6 +8,9 @@ using UnityEngine.UI;
 
 namespace CalriNia.ARES.Systems.Hierarchy
 {
+    using SharingButtonState = CalriNia.ARES.Systems.SceneManagement.SceneViewListItem.SharingButtonState;
+    using TerminationButtonState = CalriNia.ARES.Systems.SceneManagement.SceneViewListItem.TerminationButtonState;
+
     public class FileMenuListItem : MonoBehaviour
     {
         [SerializeField]

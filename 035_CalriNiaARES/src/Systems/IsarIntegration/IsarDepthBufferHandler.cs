@@ -24,7 +24,7 @@ namespace CalriNia.ARES.Systems.IsarIntegration
             _guiContainer = _GUIContainers.First();
             IsarOverlayDepthBufferHandlerActions actions = default;
 
-            base.InitializeGuiParameters<IsarOverlayPanelHandlerGUIContainer, IsarOverlayDepthBufferHandlerActions, IIsarOverlayDepthBufferHandlerGUIController>(_guiContainer, ref _guiContainer, ref actions, ref _GUIElementGUIController, false);
+            base.InitializeGuiParameters<IsarOverlayPanelHandlerGUIContainer, IsarOverlayDepthBufferHandlerActions, IIsarOverlayDepthBufferHandlerGUIController>(_guiContainer, out _guiContainer, out actions, out _GUIElementGUIController, false);
         }
 
         public override void OpenGUI()

@@ -22,7 +22,7 @@ namespace CalriNia.ARES.Systems.IsarIntegration
             // First() throws if no GUI container is assigned.
             _guiContainer = _GUIContainers.First();
 
-            base.InitializeGuiParameters<IsarOverlayPanelHandlerGUIContainer, IsarOverlayExitHandlerActions, IIsarOverlayExitHandlerGUIController>(_guiContainer, ref _guiContainer, ref _actions, ref _GUIElementGUIController, false);
+            base.InitializeGuiParameters<IsarOverlayPanelHandlerGUIContainer, IsarOverlayExitHandlerActions, IIsarOverlayExitHandlerGUIController>(_guiContainer, out _guiContainer, out _actions, out _GUIElementGUIController, false);
         }
 
         public override CalriNiaGUIActions SetGuiActions()

@@ -27,7 +27,7 @@ namespace CalriNia.ARES.Systems.IsarIntegration
             _guiContainer = _GUIContainers.First();
             IsarOverlayLiveStreamHandlerActions actions = default;
 
-            base.InitializeGuiParameters<IsarOverlayPanelHandlerGUIContainer, IsarOverlayLiveStreamHandlerActions, IIsarOverlayLiveStreamHandlerGUIController>(_guiContainer, ref _guiContainer, ref actions, ref _liveStreamGuiController, false);
+            base.InitializeGuiParameters<IsarOverlayPanelHandlerGUIContainer, IsarOverlayLiveStreamHandlerActions, IIsarOverlayLiveStreamHandlerGUIController>(_guiContainer, out _guiContainer, out actions, out _liveStreamGuiController, false);
             // The handler subscribes once at initialization, so status changes are forwarded even
             // while the tab is closed. The injected mediator must be set before InitializeSelf
             // runs.

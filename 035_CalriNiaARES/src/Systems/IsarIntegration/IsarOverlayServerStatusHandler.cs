@@ -50,7 +50,7 @@ namespace CalriNia.ARES.Systems.IsarIntegration
             
             _guiContainer = _GUIContainers.First();
             IsarOverlayServerStatusHandlerActions actions = default;
-            InitializeGuiParameters(_guiContainer, ref _guiContainer, ref actions, ref _serverStatusGuiController);
+            InitializeGuiParameters(_guiContainer, out _guiContainer, out actions, out _serverStatusGuiController);
             _serverStatusGuiController.InitializeConnectionStatusInformation(StatusInformationPanel);
 
             _isarPreparation.SignalingPortChanged += IsarPreparation_SignalingPortChanged;

@@ -104,8 +104,8 @@ namespace CalriNia.ARES.Systems.IsarIntegration
             IsarOverlayWindowHandlerActions isarOverlayWindowHandlerActions = default;
 
             // Must run first: it assigns _overlayGuiController, which every later step uses.
-            InitializeGuiParameters(_guiContainer, ref _guiContainer, ref isarOverlayWindowHandlerActions,
-                ref _overlayGuiController);
+            InitializeGuiParameters(_guiContainer, out _guiContainer, out isarOverlayWindowHandlerActions,
+                out _overlayGuiController);
 
             InitializeAppWorldService();
 

@@ -23,7 +23,7 @@ namespace CalriNia.ARES.Systems.IsarIntegration
             IsarOverlayDepthBufferHandlerActions actions = default;
 
             // The action type argument matches the type returned by SetGuiActions.
-            base.InitializeGuiParameters<IsarOverlayPanelHandlerGUIContainer, IsarOverlayDepthBufferHandlerActions, IIsarOverlayPanelHandlerGUIController>(_guiContainer, ref _guiContainer, ref actions, ref _GUIElementGUIController, false);
+            base.InitializeGuiParameters<IsarOverlayPanelHandlerGUIContainer, IsarOverlayDepthBufferHandlerActions, IIsarOverlayPanelHandlerGUIController>(_guiContainer, out _guiContainer, out actions, out _GUIElementGUIController, false);
         }
 
         public override void OpenGUI()

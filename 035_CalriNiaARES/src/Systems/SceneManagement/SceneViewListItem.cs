@@ -309,7 +309,7 @@ namespace CalriNia.ARES.Systems.SceneManagement
         /// </summary>
         private void DeleteButtonClicked() => _listActions.Delete?.Invoke(_value, true);
 
-        private enum SharingButtonState
+        internal enum SharingButtonState
         {
             Share,
             Unshare,
@@ -317,7 +317,7 @@ namespace CalriNia.ARES.Systems.SceneManagement
             None
         }
 
-        private enum TerminationButtonState
+        internal enum TerminationButtonState
         {
             Delete,
             Cancel,
