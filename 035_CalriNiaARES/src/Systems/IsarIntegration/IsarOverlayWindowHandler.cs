@@ -7,14 +7,12 @@ using CalriNia.VeldeLin.Utilities.EnumUtils;
 using UnityEngine;
 using Zenject;
 using CalriNia.VeldeLin.Core.GUI;
-using CalriNia.VeldeLin.Core.PersistenceContext;
 using CalriNia.VeldeLin.Utilities;
 using UnityEngine.Localization.Settings;
 using CalriNia.ARES.Systems.AppInitialization;
 using CalriNia.ARES.Systems.Localization;
 using CalriNia.VeldeLin.Core.Platform;
 using CalriNia.VeldeLin.Definitions.PlatformProvider;
-using CalriNia.VeldeLin.Core.XRMode;
 using Microsoft.MixedReality.Toolkit;
 using Microsoft.MixedReality.Toolkit.Utilities;
 
@@ -106,8 +104,8 @@ namespace CalriNia.ARES.Systems.IsarIntegration
             IsarOverlayWindowHandlerActions isarOverlayWindowHandlerActions = default;
 
             // Must run first: it assigns _overlayGuiController, which every later step uses.
-            InitializeGuiParameters(_guiContainer, ref _guiContainer, ref isarOverlayWindowHandlerActions,
-                ref _overlayGuiController);
+            InitializeGuiParameters(_guiContainer, out _guiContainer, out isarOverlayWindowHandlerActions,
+                out _overlayGuiController);
 
             InitializeAppWorldService();
 
