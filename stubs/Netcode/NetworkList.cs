@@ -40,6 +40,17 @@ namespace Unity.Netcode
             }
         }
 
+        /// <summary>Sets the element at index; with forceUpdate the change is raised even when the value is equal.</summary>
+        public void Set(int index, T value, bool forceUpdate = false)
+        {
+            CheckWrite();
+            var previous = m_List[index];
+            if (!forceUpdate && EqualityComparer<T>.Default.Equals(previous, value))
+                return;
+            m_List[index] = value;
+            Raise(new NetworkListEvent<T> { Type = NetworkListEvent<T>.EventType.Value, Index = index, Value = value, PreviousValue = previous });
+        }
+
         public void Add(T item)
         {
             CheckWrite();
