@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Peppermint.DataBinding;
-using Peppermint.DataBinding.Utilities;
 using UnityEngine;
 using UnityEngine.Serialization;
 using UnityEngine.Localization.Components;

@@ -7,7 +7,6 @@ using _Absorber.AppUI.Utility.Style;
 using _Absorber.Core.Maps.Features.Network;
 using Doozy.Runtime.Signals;
 using Doozy.Runtime.UIElements;
-using Doozy.Runtime.UIElements.Components;
 using Doozy.Runtime.UIElements.Extensions;
 using Sirenix.OdinInspector;
 using Ulink.Runtime;

@@ -5,7 +5,6 @@ using _Absorber.AppUI.Utility.Element;
 using _Absorber.AppUI.Utility.Style;
 using Doozy.Runtime.Signals;
 using Doozy.Runtime.UIElements;
-using Doozy.Runtime.UIElements.Components;
 using Doozy.Runtime.UIElements.Extensions;
 using Sirenix.OdinInspector;
 using Ulink.Runtime;

@@ -1,5 +1,4 @@
 using _Absorber.AppUI.UIBuilder._Abstract;
-using Doozy.Runtime.UIElements.Builder;
 using UnityEngine;
 using UnityEngine.UIElements;
 

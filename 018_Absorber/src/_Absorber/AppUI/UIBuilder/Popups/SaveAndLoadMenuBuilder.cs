@@ -4,7 +4,6 @@ using _Absorber.AppUI.Views;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Popup;
 using _Absorber.Core.Popup.Abstract;
-using Doozy.Runtime.Common.Extensions;
 using Doozy.Runtime.Signals;
 using Microsoft.Extensions.Logging;
 using Plugins.Doozy.Runtime.SignalUtility;

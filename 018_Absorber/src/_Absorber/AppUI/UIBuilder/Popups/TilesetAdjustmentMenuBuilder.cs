@@ -9,7 +9,6 @@ using _Absorber.Core.Popup;
 using _Absorber.Core.Popup.Abstract;
 using _Absorber.Infrastructure.Managers.Map;
 using _Absorber.Infrastructure.Maps.MapSDK;
-using Doozy.Runtime.Common.Extensions;
 using Doozy.Runtime.Signals;
 using Microsoft.Extensions.Logging;
 using Microsoft.Maps.Unity;

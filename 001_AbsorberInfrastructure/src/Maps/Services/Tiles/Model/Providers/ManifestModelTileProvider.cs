@@ -15,7 +15,6 @@ using _Absorber.Infrastructure.Maps.Services.Tiles.Model.Providers.Utils;
 using _Absorber.Infrastructure.Services.DataStore;
 using _Absorber.Infrastructure.Services.Provider;
 using Cysharp.Threading.Tasks;
-using Cysharp.Threading.Tasks.Channels;
 using Cysharp.Threading.Tasks.Linq;
 using JetBrains.Annotations;
 using Microsoft.Extensions.Logging;
