@@ -522,7 +522,7 @@ namespace DynamicRaycastJobs
             float3 _currentPosition = oM.objectMatrix.inverse.MultiplyPoint3x4(currentPosition);
 
             // Create a native list with elements
-            NativeList<DRCHitInfoJob> results = new NativeList<DRCHitInfoJob>(0, Allocator.TempJob);
+            TriLibCore.General.NativeList<DRCHitInfoJob> results = new TriLibCore.General.NativeList<DRCHitInfoJob>(0, Allocator.TempJob);
             // The job needs a valid container in its tags field even when tags are unused. An
             // empty array fills it and is disposed once the job is done.
             NativeArray<int> dummy = new NativeArray<int>(0, Allocator.TempJob);
