@@ -1,7 +1,6 @@
 using System.Threading.Tasks;
 using DG.Tweening;
 using DG.Tweening.Core;
-using DG.Tweening.Plugins.Options;
 using Cysharp.Threading.Tasks;
 using CalriNia.Assembly.Core;
 using CalriNia.Assembly.Core.Definitions;

@@ -1,7 +1,6 @@
 using CalriNia.VeldeLin.Core.Application;
 using CalriNia.VeldeLin.Core.Services;
 using CalriNia.VeldeLin.Definitions.ApplicationSettingsProvider;
-using Calrinia.Stream.Utility;
 using CalriNia.Services.ApplicationSettingsProvider;
 
 using UnityEngine;

@@ -22,7 +22,6 @@ using _Absorber.Core.Devices.Unity;
 using _Absorber.Infrastructure.Devices.Gimbal;
 using _Absorber.Infrastructure.MapLocatables.LocatableCamera;
 using Microsoft.Maps;
-using Microsoft.Maps.Unity.Interfaces.MapLocation;
 
 namespace _Absorber.AppUI.ContextOption {
 	[UsedImplicitly]
