@@ -1,5 +1,4 @@
 using CalriNia.VeldeLin.Core.Platform;
-using CalriNia.Isar.Native.Callbacks;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;

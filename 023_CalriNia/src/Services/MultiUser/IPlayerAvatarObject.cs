@@ -1,0 +1,10 @@
+namespace CalriNia.Services.MultiUser
+{
+    /// <summary>
+    /// An object spawned with a player's avatar that gets the avatar handed over.
+    /// </summary>
+    public interface IPlayerAvatarObject
+    {
+        void Initialize(CalriNiaMultiUserAvatar player);
+    }
+}
