@@ -16,6 +16,12 @@ namespace JobIt.Runtime.Abstract
         private JobHandle m_Handle;
         private bool m_Scheduled;
 
+        /// <summary>The registered owners, in the order of their data elements (owner i owns element i).</summary>
+        protected IReadOnlyList<Component> OwnerList => m_Owners;
+
+        /// <summary>Raised each time a scheduled job has completed, while its results still match OwnerList.</summary>
+        protected event Action OnJobComplete;
+
         /// <summary>Order among the jobs of one phase: lower runs first.</summary>
         protected virtual int JobPriority => 0;
 
@@ -80,6 +86,7 @@ namespace JobIt.Runtime.Abstract
                 return;
             CompleteJob();
             m_Scheduled = false;
+            OnJobComplete?.Invoke();
         }
 
         internal bool Register(Component owner, T data)

@@ -86,7 +86,7 @@ namespace UnityEngine
 
         public bool alphaIsTransparency { get; set; }
 
-        public bool requestedMipmapLevel { get; set; }
+        public int requestedMipmapLevel { get; set; }
 
         public static Texture2D whiteTexture => Solid(new Color32(255, 255, 255, 255));
         public static Texture2D blackTexture => Solid(new Color32(0, 0, 0, 255));

@@ -10,6 +10,7 @@ using UnityEngine.Jobs;
 using System;
 using _Absorber.Core.Maps.Jobs;
 using _Absorber.Infrastructure.Maps.ActiveMap;
+using ActiveMap = _Absorber.Infrastructure.Maps.ActiveMap;
 using _Absorber.Infrastructure.Maps.Extensions;
 using _Absorber.Core.Extensions.Logging;
 using Microsoft.Extensions.Logging;

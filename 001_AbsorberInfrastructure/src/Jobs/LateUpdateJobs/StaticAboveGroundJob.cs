@@ -9,6 +9,7 @@ using Unity.Mathematics;
 using UnityEngine;
 using UnityEngine.Jobs;
 using _Absorber.Infrastructure.Maps.ActiveMap;
+using ActiveMap = _Absorber.Infrastructure.Maps.ActiveMap;
 using _Absorber.Core.Maps.Jobs;
 using _Absorber.Core.Extensions.Logging;
 using Microsoft.Extensions.Logging;

@@ -6,6 +6,7 @@ using Unity.Jobs;
 using UnityEngine;
 using UnityEngine.Jobs;
 using _Absorber.Infrastructure.Maps.ActiveMap;
+using ActiveMap = _Absorber.Infrastructure.Maps.ActiveMap;
 using _Absorber.Core.Maps.Jobs;
 
 namespace _Absorber.Infrastructure.Jobs.LateUpdateJobs

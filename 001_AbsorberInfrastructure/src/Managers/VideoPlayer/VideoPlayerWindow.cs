@@ -77,7 +77,7 @@ namespace _Absorber.Infrastructure.Managers.VideoPlayer
             gimbalCam      = GetComponentInParent<UniversalDevice>().GetComponentInChildren<GimbaledCamera>();
             // These yaws are recorded as a pair so later head yaw changes map to gimbal yaw as
             // offsets from this moment.
-            _initCameraYaw = Camera.main.transform.rotation.eulerAngles.y;
+            _initCameraYaw = UnityEngine.Camera.main.transform.rotation.eulerAngles.y;
             _initGimbalYaw = gimbalCam?.GetGimbalRotation().eulerAngles.y ?? 0;
         }
 
@@ -150,9 +150,9 @@ namespace _Absorber.Infrastructure.Managers.VideoPlayer
 
         protected virtual void SetCameraGimbal(UniversalDevice device)
         {
-            var pitch = Camera.main.transform.rotation.eulerAngles.x;
-            var roll = Camera.main.transform.rotation.eulerAngles.z;
-            var yaw = Camera.main.transform.rotation.eulerAngles.y;
+            var pitch = UnityEngine.Camera.main.transform.rotation.eulerAngles.x;
+            var roll = UnityEngine.Camera.main.transform.rotation.eulerAngles.z;
+            var yaw = UnityEngine.Camera.main.transform.rotation.eulerAngles.y;
                
             // Example: gimbal started at 10 and head at 90; turning the head to 120 requests a
             // gimbal yaw of 40.
@@ -174,7 +174,7 @@ namespace _Absorber.Infrastructure.Managers.VideoPlayer
             var dir = Quaternion.Euler(rot);
             // Uses the current forward before rotating, so the position lags one frame behind the
             // new rotation.
-            transform.SetPositionAndRotation(Camera.main.transform.position + (transform.forward * distToEyes),
+            transform.SetPositionAndRotation(UnityEngine.Camera.main.transform.position + (transform.forward * distToEyes),
                 dir);
         }
     }

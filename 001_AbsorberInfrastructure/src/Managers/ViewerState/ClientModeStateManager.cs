@@ -168,11 +168,11 @@ namespace _Absorber.Infrastructure.Managers.ViewerState
             CurrentApplication &= ~ApplicationMode.XRClient;
             CurrentApplication |= ApplicationMode.UIClient;
 
-            if (Camera.main != null)
+            if (UnityEngine.Camera.main != null)
             {
                 // The desktop view draws the skybox; the headset view switches back to a solid
                 // colour clear in StopUIClient.
-                Camera.main.clearFlags = CameraClearFlags.Skybox;
+                UnityEngine.Camera.main.clearFlags = CameraClearFlags.Skybox;
             }
         }
 
@@ -185,9 +185,9 @@ namespace _Absorber.Infrastructure.Managers.ViewerState
             CurrentApplication &= ~ApplicationMode.UIClient;
 
             SceneTransitionManager.Instance.DisableUIClientMode();
-            if (Camera.main != null)
+            if (UnityEngine.Camera.main != null)
             {
-                Camera.main.clearFlags = CameraClearFlags.Color;
+                UnityEngine.Camera.main.clearFlags = CameraClearFlags.Color;
             }
         }
 

@@ -1,5 +1,4 @@
 using System;
-using _Absorber.Core.Network.Element.Types.Locations;
 using _Absorber.Core.Network.Primatives;
 using _Absorber.Core.Services.Camera;
 using _Absorber.Core.Singleton;

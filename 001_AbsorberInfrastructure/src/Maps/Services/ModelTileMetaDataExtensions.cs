@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using _Absorber.Core.Extensions.Logging;
-using _Absorber.Core.Maps.ModelTiles.DataTransits;
 using _Absorber.Core.Network.Primatives;
 using UnityEngine;
 using ZLogger;

@@ -1,9 +1,7 @@
 using _Absorber.Core.Extensions.Logging;
-using _Absorber.Core.Maps.Tiles.Abstract;
 using _Absorber.Core.Maps.Tiles.Texture;
 using _Absorber.Core.Services.Abstract;
 using _Absorber.Core.Services.Definition;
-using _Absorber.Core.Settings.Abstract;
 using _Absorber.Infrastructure.Maps.Services.Abstract;
 using _Absorber.Infrastructure.Services;
 using Cysharp.Threading.Tasks;

@@ -9,6 +9,7 @@ using _Absorber.Infrastructure.Jobs.UpdateJobs.Interfaces;
 using _Absorber.Infrastructure.Managers.MapLocatables.Locatable;
 using Cysharp.Threading.Tasks;
 using JobIt.Runtime.Impl;
+using JobScheduler = JobIt.Runtime.Impl.JobScheduler;
 using Sirenix.OdinInspector;
 using UnityEngine;
 using UnityEngine.Events;

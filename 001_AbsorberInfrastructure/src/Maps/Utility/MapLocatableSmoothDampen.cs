@@ -3,6 +3,7 @@ using _Absorber.Core.ObjectPool.Abstract;
 using _Absorber.Infrastructure.Jobs.LateUpdateJobs;
 using _Absorber.Infrastructure.Maps.ActiveMap;
 using JobIt.Runtime.Impl;
+using JobScheduler = JobIt.Runtime.Impl.JobScheduler;
 using UnityEngine;
 
 namespace _Absorber.Infrastructure.Maps.Utility

@@ -1,6 +1,7 @@
 using System;
 using JetBrains.Annotations;
 using JobIt.Runtime.Impl;
+using JobScheduler = JobIt.Runtime.Impl.JobScheduler;
 using UnityEngine;
 using _Absorber.Core.Jobs.Structs;
 using _Absorber.Core.ObjectPool.Abstract;

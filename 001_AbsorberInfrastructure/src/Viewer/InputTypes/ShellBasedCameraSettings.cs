@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using _Absorber.Infrastructure.Maps.ActiveMap;
-using Plugins.Maptalks;
 using UnityEngine;
 
 namespace _Absorber.Infrastructure.Viewer.InputTypes

@@ -1,6 +1,5 @@
 using System;
 using _Absorber.Infrastructure.Maps.ActiveMap;
-using Plugins.Maptalks;
 using UnityEngine;
 
 namespace _Absorber.Infrastructure.Viewer.InputTypes

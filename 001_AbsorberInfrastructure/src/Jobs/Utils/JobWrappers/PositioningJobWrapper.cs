@@ -1,5 +1,4 @@
 using _Absorber.Core.Jobs.Utility;
-using _Absorber.Core.Models.Transform.Data;
 using _Absorber.Core.Network.Primatives;
 using JobIt;
 using JobIt.Runtime.Abstract;

@@ -1,9 +1,7 @@
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Jobs.Structs;
 using _Absorber.Core.Jobs.Utility;
-using _Absorber.Core.Models.Transform.Data;
 using _Absorber.Core.Network.Primatives;
-using _Absorber.Core.Services.MapService.Data;
 using _Absorber.Infrastructure.Jobs.LateUpdateJobs;
 using JobIt.Runtime.Abstract;
 using Microsoft.Extensions.Logging;

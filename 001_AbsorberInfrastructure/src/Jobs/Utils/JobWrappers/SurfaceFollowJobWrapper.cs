@@ -1,5 +1,4 @@
 using _Absorber.Core.Jobs.Structs;
-using _Absorber.Core.Models.Transform.Data;
 using _Absorber.Infrastructure.Jobs.LateUpdateJobs;
 using JobIt.Runtime.Abstract;
 using UnityEngine;

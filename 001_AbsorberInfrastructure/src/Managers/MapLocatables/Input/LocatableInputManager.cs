@@ -280,7 +280,7 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Input
 
         private void HandleBeginDrag(PointerEventData data)
         {
-            if (_target == null || Camera.main == null)
+            if (_target == null || UnityEngine.Camera.main == null)
             {
                 return;
             }
@@ -302,7 +302,7 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Input
             // This stores the screen-space offset between the object's altitude-adjusted projected
             // position and the press point. Drag raycasts add it back, so the object keeps its
             // grab offset instead of snapping its centre to the cursor.
-            _dragStartLocation = (Camera.main.WorldToScreenPoint(
+            _dragStartLocation = (UnityEngine.Camera.main.WorldToScreenPoint(
                                      ScriptableObjectSingleton<CamHeightData>.Instance.GetJobData()
                                          .WorldPosToAltPos(_target.RenderContainer.transform.position))) -
                                  (Vector3)_lastClickPosition;

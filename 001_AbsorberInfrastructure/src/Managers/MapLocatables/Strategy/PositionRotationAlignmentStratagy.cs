@@ -2,7 +2,6 @@ using Microsoft.Extensions.Logging;
 using UnityEngine;
 using _Absorber.Core.Events.AbsorberUI;
 using _Absorber.Core.Extensions.Logging;
-using _Absorber.Core.Managers.Events.Service;
 using _Absorber.Core.Managers.Scene;
 using _Absorber.Core.Managers.Session;
 using _Absorber.Core.Singleton;
@@ -61,7 +60,7 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Strategy
 
         private void PlaceObject()
         {
-            var cam = Camera.main.transform;
+            var cam = UnityEngine.Camera.main.transform;
             // One unit in front of the main camera, on the camera's forward axis.
             var desiredPos = cam.position + cam.forward * 1f;
             // Moves the parent, so this object keeps its local offset.

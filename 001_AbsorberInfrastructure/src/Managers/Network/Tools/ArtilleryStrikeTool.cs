@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using _Absorber.Core.Maps.Locations;
 using _Absorber.Core.Network;
 using _Absorber.Core.Network.Primatives;
-using _Absorber.Core.Simulation.Maps;
 using _Absorber.Core.Singleton;
 using _Absorber.Infrastructure.Managers.Connection;
 using _Absorber.Infrastructure.Managers.MapLocatables.Locatable;

@@ -1,5 +1,6 @@
 using System;
 using JobIt.Runtime.Impl;
+using JobScheduler = JobIt.Runtime.Impl.JobScheduler;
 using _Absorber.Core.Maps.ActiveFeatures;
 using _Absorber.Core.Maps.GeoJson;
 using _Absorber.Core.Maps.Locations;

@@ -17,6 +17,7 @@ using Cysharp.Threading.Tasks;
 using Plugins.Doozy.Runtime.SignalUtility;
 using Doozy.Runtime.Signals;
 using JobIt.Runtime.Impl.JobScheduler;
+using JobScheduler = JobIt.Runtime.Impl.JobScheduler;
 using Microsoft.Extensions.Logging;
 using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Unity.Collections;

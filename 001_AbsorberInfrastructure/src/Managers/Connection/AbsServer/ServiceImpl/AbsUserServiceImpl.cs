@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Threading;
 using System.Threading.Tasks;
-using _Absorber.Core.Managers.Connection.AbsServer;
 using Cysharp.Threading.Tasks;
 using Grpc.Core;
 using Launcher.Protocol;

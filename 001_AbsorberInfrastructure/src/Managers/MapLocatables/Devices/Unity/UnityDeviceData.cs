@@ -4,7 +4,6 @@ using System.Linq;
 using System.Net;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Maps.Locations;
-using _Absorber.Core.Runtime.Attributes.Logging;
 using _Absorber.OsProto;
 using Absorber.Protocol;
 using Google.Protobuf;

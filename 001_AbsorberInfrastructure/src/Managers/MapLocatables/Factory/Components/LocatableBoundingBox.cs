@@ -2,7 +2,6 @@ using System;
 using _Absorber.Core.Events;
 using _Absorber.Core.Events.Absorber;
 using _Absorber.Core.ObjectPool.Abstract;
-using _Absorber.Core.Pooling.Pools;
 using _Absorber.Infrastructure.AbsorberApp.Model;
 using _Absorber.Infrastructure.Managers.MapLocatables.Locatable;
 using UnityEngine;

@@ -1,8 +1,6 @@
 using _Absorber.Core.Devices.Messages;
 using _Absorber.Core.Devices.Messages.MessageStructs;
 using _Absorber.Core.Extensions;
-using _Absorber.Core.Logging.Attributes;
-using _Absorber.Core.Managers.MapLocatables.Abstracts;
 using _Absorber.Core.Network.MapLocatable;
 using _Absorber.Core.Network.Utils;
 using _Absorber.Infrastructure.Managers.MapLocatables.Locatable;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using _Absorber.Core.Extensions.Logging;
-using _Absorber.Core.Ignition.Attributes;
 using _Absorber.Core.Network;
 using _Absorber.Core.Services.Abstract;
 using _Absorber.Core.Services.Definition;

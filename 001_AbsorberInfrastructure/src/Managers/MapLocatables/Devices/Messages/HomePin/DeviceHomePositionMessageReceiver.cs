@@ -3,7 +3,6 @@ using System.Threading;
 using _Absorber.Core.Devices;
 using _Absorber.Core.Events;
 using _Absorber.Core.Events.Absorber;
-using _Absorber.Core.Extensions.Unity.UnityObject;
 using _Absorber.Core.Maps.Locations;
 using _Absorber.Core.Network.Primatives;
 using _Absorber.Core.Singleton;

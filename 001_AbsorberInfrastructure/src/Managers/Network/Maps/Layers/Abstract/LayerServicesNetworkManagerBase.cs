@@ -155,8 +155,7 @@ namespace _Absorber.Infrastructure.Managers.Network.Maps.Layers.Abstract
                 Logger.ZLogDebug($"Sending Layer {layerName} : {state} to server");
                 //CLIENT:
                 //Create a new layer data instance then send it to the server
-                var newData = new TStruct();
-                newData.Name = networkLayerName;
+                var newData = new TStruct { Name = networkLayerName };
                 newData.State = state;
 
                 SetLayerState_ServerRPC(newData);
@@ -242,8 +241,7 @@ namespace _Absorber.Infrastructure.Managers.Network.Maps.Layers.Abstract
                 // DefaultServiceIndex, no layer starts on.
                 var defaultServiceActive = !ServiceIsUnique || ii == defaultServiceIndex;
                 var defaultState = ServiceOnByDefault && defaultServiceActive;
-                var newData = new TStruct();
-                newData.Name = service.Definition.ServiceName;
+                var newData = new TStruct { Name = service.Definition.ServiceName };
                 newData.State = defaultState;
                 _layerData.Add(newData);
             }

@@ -1,7 +1,6 @@
 using System;
 using System.Buffers;
 using System.Threading;
-using _Absorber.Core.Ignition.Attributes;
 using _Absorber.Core.Maps.Tiles.Elevation;
 using _Absorber.Core.Services.Abstract;
 using _Absorber.Core.Services.Definition;

@@ -18,7 +18,6 @@ using _Absorber.Core.Services.Definition;
 using _Absorber.Core.Utility.UriTemplate;
 using HttpClient = _Absorber.Core.HttpClient.DnsClient.DnsHttpClient;
 using UnityEngine;
-using _Absorber.Core.Map.Tiles;
 using _Absorber.Core.Maps.Tiles.Elevation;
 
 namespace _Absorber.Infrastructure.Maps.Services.Tiles.Elevation.Providers

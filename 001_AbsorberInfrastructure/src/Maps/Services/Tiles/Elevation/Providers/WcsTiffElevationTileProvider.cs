@@ -9,7 +9,6 @@ using UnityEngine;
 using ZLogger;
 using _Absorber.Infrastructure.Maps.Services.Tiles.Elevation.Abstract;
 using _Absorber.Core.Extensions.Logging;
-using _Absorber.Core.Map.Tiles;
 using _Absorber.Core.Maps.Tiles.Elevation;
 using _Absorber.Core.Services.Abstract;
 using _Absorber.Core.Services.Definition;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using _Absorber.Core.Extensions.Logging;
-using _Absorber.Core.Ignition.Attributes;
 using _Absorber.Core.Managers.Absorber;
 using _Absorber.Core.Services.Abstract;
 using _Absorber.Core.Services.Definition;
@@ -150,6 +149,17 @@ namespace _Absorber.Infrastructure.Maps.Services.Tiles.Layers.Abstract
 
         protected abstract void RegisterToNetworkUpdates();
         protected abstract void DeregisterFromNetworkUpdates();
+
+        /// <summary>
+        /// A layer entry changed in the network list: the matching service is switched as a change
+        /// that came from the network, and listeners of LayerUpdated are told.
+        /// </summary>
+        protected void OnLayerUpdated(NetworkListEvent<TStruct> changeEvent)
+        {
+            var layerName = changeEvent.Value.Name.ToString();
+            ToggleService(layerName, changeEvent.Value.State, true);
+            LayerUpdated?.Invoke(layerName, changeEvent.Value.State);
+        }
 
         #endregion
 
