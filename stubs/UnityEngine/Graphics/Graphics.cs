@@ -16,6 +16,7 @@ namespace UnityEngine
         public static void Blit(Texture source, Material mat) { }
         public static void Blit(Texture source, Material mat, int pass) { }
         public static void Blit(Texture source, RenderTexture dest, Vector2 scale, Vector2 offset) { }
+        public static void Blit(Texture source, RenderTexture dest, int sourceDepthSlice, int destDepthSlice) { }
 
         public static void CopyTexture(Texture src, Texture dst)
         {

@@ -19,10 +19,19 @@ namespace UnityEngine
 
         public RenderTexture(int width, int height, int depth, GraphicsFormat format) : this(width, height, depth, RenderTextureFormat.Default) { }
 
+        public RenderTexture(int width, int height, GraphicsFormat colorFormat, GraphicsFormat depthStencilFormat) : this(width, height, 0, RenderTextureFormat.Default)
+        {
+            graphicsFormat = colorFormat;
+            this.depthStencilFormat = depthStencilFormat;
+        }
+
         public RenderTexture(RenderTextureDescriptor desc) : this(desc.width, desc.height, desc.depthBufferBits, desc.colorFormat)
         {
             volumeDepth = desc.volumeDepth;
             antiAliasing = desc.msaaSamples;
+            dimension = desc.dimension;
+            depthStencilFormat = desc.depthStencilFormat;
+            if (desc.graphicsFormat != GraphicsFormat.None) graphicsFormat = desc.graphicsFormat;
         }
 
         public RenderTexture(RenderTexture textureToCopy) : this(textureToCopy.width, textureToCopy.height, textureToCopy.depth, textureToCopy.format) { }
@@ -31,6 +40,7 @@ namespace UnityEngine
 
         public int depth { get; set; }
         public RenderTextureFormat format { get; set; }
+        public GraphicsFormat depthStencilFormat { get; set; }
         public int volumeDepth { get; set; } = 1;
         public int antiAliasing { get; set; } = 1;
         public bool useMipMap { get; set; }

@@ -1,4 +1,7 @@
 // Stand-in for Unity's UnityEngine.RenderTextureDescriptor (core module): render target settings, data only.
+using UnityEngine.Experimental.Rendering;
+using UnityEngine.Rendering;
+
 namespace UnityEngine
 {
     public struct RenderTextureDescriptor
@@ -19,6 +22,12 @@ namespace UnityEngine
             autoGenerateMips = true;
             sRGB = false;
             enableRandomWrite = false;
+            bindMS = false;
+            memoryless = RenderTextureMemoryless.None;
+            graphicsFormat = GraphicsFormat.None;
+            depthStencilFormat = GraphicsFormat.None;
+            dimension = TextureDimension.Tex2D;
+            mipCount = -1;
         }
 
         public int width { get; set; }
@@ -31,5 +40,11 @@ namespace UnityEngine
         public bool autoGenerateMips { get; set; }
         public bool sRGB { get; set; }
         public bool enableRandomWrite { get; set; }
+        public bool bindMS { get; set; }
+        public RenderTextureMemoryless memoryless { get; set; }
+        public GraphicsFormat graphicsFormat { get; set; }
+        public GraphicsFormat depthStencilFormat { get; set; }
+        public TextureDimension dimension { get; set; }
+        public int mipCount { get; set; }
     }
 }

@@ -27,7 +27,8 @@ namespace UnityEngine
         public Vector2 texelSize => new Vector2(width > 0 ? 1f / width : 0, height > 0 ? 1f / height : 0);
         public uint updateCount { get; protected set; }
         public Hash128 imageContentsHash { get; set; }
-        public virtual GraphicsFormat graphicsFormat => GraphicsFormat.R8G8B8A8_UNorm;
+        public virtual GraphicsFormat graphicsFormat { get; set; } = GraphicsFormat.R8G8B8A8_UNorm;
+        public bool isDataSRGB => graphicsFormat.ToString().Contains("SRGB");
         public static int masterTextureLimit { get; set; }
         public static ulong totalTextureMemory => 0;
         public static bool allowThreadedTextureCreation { get; set; } = true;

@@ -19,6 +19,7 @@ namespace UnityEngine.Rendering
         public void Blit(RenderTargetIdentifier source, RenderTargetIdentifier dest, Material mat) { }
         public void Blit(RenderTargetIdentifier source, RenderTargetIdentifier dest, Material mat, int pass) { }
         public void SetRenderTarget(RenderTargetIdentifier rt) { }
+        public void CopyTexture(RenderTargetIdentifier src, RenderTargetIdentifier dst) { }
         public void ClearRenderTarget(bool clearDepth, bool clearColor, Color backgroundColor) { }
         public void ClearRenderTarget(bool clearDepth, bool clearColor, Color backgroundColor, float depth) { }
         public void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material material) { }

@@ -1,14 +1,14 @@
 using System.Threading;
-using Absorber.Infrastructure.Managers.MapLocatables.Locatable;
-using Absorber.Infrastructure.Utility.VideoStream.Abstract;
-using Absorber.Core.Utility.Extensions;
+using _Absorber.Infrastructure.Managers.MapLocatables.Locatable;
+using _Absorber.Infrastructure.Utility.VideoStream.Abstract;
+using _Absorber.Core.Utility.Extensions;
 
 using Cysharp.Threading.Tasks;
 using RenderHeads.Media.AVProVideo;
 using UnityEngine;
 using ErrorCode = RenderHeads.Media.AVProVideo.ErrorCode;
 using MediaPlayer = RenderHeads.Media.AVProVideo.MediaPlayer;
-using NetworkVideoStreamInformation = Absorber.Core.Devices.Messages.MessageStructs.NetworkVideoStreamInformation;
+using NetworkVideoStreamInformation = _Absorber.Core.Devices.Messages.MessageStructs.NetworkVideoStreamInformation;
 
 namespace Plugins.UnityClientPlugins.AVProVideo
 {

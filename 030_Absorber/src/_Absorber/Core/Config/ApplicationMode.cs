@@ -12,6 +12,7 @@ namespace _Absorber.Core.Config
         Server = 0x00,
         ARClient = 0x01,
         UIClient = 0x02,
-        SoloClient = 0x04
+        SoloClient = 0x04,
+        Administrator = 0x08
     }
 }

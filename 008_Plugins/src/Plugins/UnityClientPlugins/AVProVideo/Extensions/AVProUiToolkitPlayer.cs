@@ -5,7 +5,6 @@ using _Absorber.Core.Extensions.Logging;
 using _Absorber.Infrastructure.Managers.MapLocatables.Locatable;
 using _Absorber.Infrastructure.Utility.VideoStream.Abstract;
 using Microsoft.Extensions.Logging;
-using Plugins.UnityClientPlugins.AVProVideo.Attributes;
 using RenderHeads.Media.AVProVideo;
 using UnityEngine;
 using Cysharp.Threading.Tasks;

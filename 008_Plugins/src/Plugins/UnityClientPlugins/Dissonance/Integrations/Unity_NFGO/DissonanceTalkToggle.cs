@@ -1,10 +1,10 @@
 using System;
 using System.Linq;
 using System.Threading;
-using Absorber.Core.Network.Utils;
-using Absorber.Infrastructure.Managers.AlignmentAdjustment.Rooms;
-using Absorber.Infrastructure.Managers.Scenes;
-using Absorber.Infrastructure.Managers.ViewerState;
+using _Absorber.Core.Network.Utils;
+using _Absorber.Infrastructure.Managers.AlignmentAdjustment.Rooms;
+using _Absorber.Infrastructure.Managers.Scenes;
+using _Absorber.Infrastructure.Managers.ViewerState;
 using Cysharp.Threading.Tasks;
 using Dissonance;
 using Dissonance.Integrations.Unity_NFGO;
@@ -211,7 +211,7 @@ namespace Plugins.UnityClientPlugins.Dissonance.Integrations.Unity_NFGO
             }
 
             //if we are an admin, we want to hear everyone!! So skip this!
-            if (ClientModeStateManager.Instance.CurrentApplication.HasFlag(Absorber.Core.Config.ApplicationMode.Administrator))
+            if (ClientModeStateManager.Instance.CurrentApplication.HasFlag(_Absorber.Core.Config.ApplicationMode.Administrator))
             {
                 return;  //no need to mute this time. We must hear `u a l l`, in order to HALP our students!
             }
