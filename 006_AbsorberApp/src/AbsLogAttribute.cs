@@ -6,7 +6,19 @@ using System;
 [AttributeUsage(AttributeTargets.Class)]
 class AbsLogAttribute : Attribute
 {
-    public AbsLogAttribute(string categoryName = "")
+    public AbsLogAttribute(string categoryName = "", string documentationUrl = null)
     {
     }
+
+    /// <summary>
+    /// False turns the generated logging of the class off.
+    /// </summary>
+    public AbsLogAttribute(bool enabled)
+    {
+    }
+
+    /// <summary>
+    /// True leaves out the logs that would be written on entering and leaving each method.
+    /// </summary>
+    public bool ExcludeDefaultMethodLogs { get; set; }
 }

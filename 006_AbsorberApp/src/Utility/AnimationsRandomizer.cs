@@ -1,7 +1,6 @@
 using System;
 using System.Threading;
 using _Absorber.Core.Extensions.Logging;
-using _Absorber.Core.Log.Attachments;
 using _Absorber.App.Utility.Animations;
 using _Absorber.Infrastructure.Animations;
 using Cysharp.Threading.Tasks;

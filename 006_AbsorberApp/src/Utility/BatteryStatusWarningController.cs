@@ -1,7 +1,6 @@
 using System;
 using System.Threading;
 using _Absorber.Core.Extensions.Logging;
-using _Absorber.Core.Log.Attachments;
 using _Absorber.Core.Network;
 using _Absorber.Core.Network.Primatives;
 using _Absorber.Core.Popup;

@@ -3,6 +3,7 @@ using _Absorber.Core.Jobs.Utility;
 using _Absorber.Core.Testing;
 using _Absorber.Infrastructure.Jobs.UpdateJobs;
 using JobIt.Runtime.Impl;
+using JobScheduler = JobIt.Runtime.Impl.JobScheduler;
 using UnityEngine;
 
 namespace _Absorber.App.Utility

@@ -1,6 +1,5 @@
 using System;
 using _Absorber.Core.Extensions.Logging;
-using _Absorber.Core.Log.Attachments;
 using Microsoft.Extensions.Logging;
 using ILogger = Microsoft.Extensions.Logging.ILogger;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using UnityEngine.Localization;
-using static _Absorber.Core.Extensions.Localization.LocalizationExtensions;
 using UnityEngine.Localization.SmartFormat.PersistentVariables;
 
 namespace _Absorber.App.Utility

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using _Absorber.Core.Attributes.Logging;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Network.Primatives;
 using _Absorber.Core.Network.Utils;

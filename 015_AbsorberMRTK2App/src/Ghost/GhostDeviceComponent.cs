@@ -5,7 +5,6 @@ using _Absorber.App.Components.Absorber.Model.Components;
 using _Absorber.App.Devices.DeviceLink;
 using _Absorber.Core.Extensions.AddressablesUtility;
 using _Absorber.Core.Extensions.Logging;
-using _Absorber.Core.Utilities.Extensions.Threading;
 using _Absorber.Infrastructure.Managers.MapLocatables.Factory.Abstract;
 using _Absorber.Infrastructure.Managers.MapLocatables.Locatable;
 using Microsoft.Extensions.Logging;

@@ -9,7 +9,6 @@ using _Absorber.Core.Events;
 using _Absorber.Core.Events.AbsorberUI;
 using _Absorber.Core.Extensions.FileUtility;
 using _Absorber.Core.Extensions.Logging;
-using _Absorber.Core.Extensions.Unity.MonoBehaviour;
 using _Absorber.Core.Network;
 using _Absorber.Core.Singleton;
 using _Absorber.Core.Testing;

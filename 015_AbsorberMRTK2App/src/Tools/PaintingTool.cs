@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Threading;
 using _Absorber.App.Tools;
 using _Absorber.App.Tools.Basic;
-using _Absorber.Core.Attributes.Custom;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Maps.Locatable;
 using _Absorber.Core.Maps.Locations;

@@ -294,6 +294,14 @@ namespace Microsoft.MixedReality.Toolkit.UI
             }
         }
 
+        /// <summary>
+        /// Receivers are updated every frame as well, so time-based ones (hold) can fire.
+        /// </summary>
+        private void Update()
+        {
+            UpdateReceivers();
+        }
+
         private void UpdateReceivers()
         {
             foreach (InteractableEvent interactableEvent in InteractableEvents.ToArray())

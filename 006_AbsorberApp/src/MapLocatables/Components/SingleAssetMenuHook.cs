@@ -1,6 +1,5 @@
 using _Absorber.App.Components.Generic.ProgressBar;
 using _Absorber.App.Components.UI.Menu;
-using _Absorber.Core.AbsorberBelvodex.Core.Utility.Logging;
 using _Absorber.Core.Events.Absorber;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Network;

@@ -5,7 +5,6 @@ using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Network.MapLocatable;
 using _Absorber.Core.ObjectPool;
 using _Absorber.Core.ObjectPool.Abstract;
-using _Absorber.Core.Services.Logging.Attributes;
 using _Absorber.Core.Services.Logging.Utility;
 using _Absorber.Core.Services.NatoSymbology;
 using _Absorber.Infrastructure.Managers.MapLocatables.Factory.Abstract;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using _Absorber.Core.Extensions.Logging;
-using _Absorber.Core.Services.Logging.Attributes;
 using _Absorber.Core.Services.Logging.Utility;
 using _Absorber.Core.Services.NatoSymbology;
 using Microsoft.Extensions.Logging;

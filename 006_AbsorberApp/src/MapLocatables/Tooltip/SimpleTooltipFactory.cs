@@ -3,7 +3,6 @@ using System;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.ObjectPool;
 using _Absorber.Core.ObjectPool.Abstract;
-using _Absorber.Core.Services.Logging.Attributes;
 using _Absorber.Core.Services.Logging.Utility;
 using _Absorber.Infrastructure.Managers.MapLocatables.Factory.Abstract;
 using _Absorber.Infrastructure.Managers.MapLocatables.Locatable;

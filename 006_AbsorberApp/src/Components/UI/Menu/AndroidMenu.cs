@@ -1,4 +1,3 @@
-using _Absorber.Core.Settings.Device;
 using _Absorber.Infrastructure.AbsorberApp.HeadSets.DataProvider.Abstract;
 using TMPro;
 using UnityEngine;

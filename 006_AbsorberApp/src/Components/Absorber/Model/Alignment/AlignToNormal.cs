@@ -8,6 +8,7 @@ using _Absorber.Infrastructure.Jobs.UpdateJobs;
 using _Absorber.Infrastructure.Managers.MapLocatables.Locatable;
 using Cysharp.Threading.Tasks;
 using JobIt.Runtime.Impl;
+using JobScheduler = JobIt.Runtime.Impl.JobScheduler;
 using UnityEngine;
 using UnityEngine.Events;
 using Object = UnityEngine.Object;

@@ -5,7 +5,6 @@ using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Network.MapLocatable;
 using _Absorber.Core.ObjectPool.Abstract;
 using _Absorber.Core.Singleton;
-using _Absorber.Core.Utility.Editor.AttributeNamers;
 using _Absorber.Infrastructure.Managers.MapLocatables.Locatable;
 using Microsoft.Extensions.Logging;
 using ILogger = Microsoft.Extensions.Logging.ILogger;

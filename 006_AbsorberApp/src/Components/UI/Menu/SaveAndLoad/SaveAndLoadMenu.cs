@@ -8,7 +8,6 @@ using _Absorber.Core.Network;
 using _Absorber.Core.Popup;
 using _Absorber.Core.Popup.Abstract;
 using _Absorber.Core.Utility.Audio;
-using _Absorber.Core.Utility.Editor.AttributeNamers;
 using _Absorber.Core.Utility.EditorUtilities.SerializeInterface;
 using _Absorber.Infrastructure.Managers.SaveAndLoad;
 using _Absorber.Infrastructure.Popup;

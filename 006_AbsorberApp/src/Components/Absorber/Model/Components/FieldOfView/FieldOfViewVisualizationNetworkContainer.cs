@@ -21,6 +21,7 @@ using _Absorber.Infrastructure.Managers.MapLocatables.Locatable;
 using _Absorber.Infrastructure.Managers.MapLocatables.Match;
 using _Absorber.Infrastructure.Managers.Network.Render;
 using JobIt.Runtime.Impl;
+using JobScheduler = JobIt.Runtime.Impl.JobScheduler;
 using Microsoft.Extensions.Logging;
 using Unity.Netcode;
 using UnityEngine;
