@@ -151,7 +151,7 @@ namespace CalriNia.Services.MetadataProviderService
             
             // Registered before parsing is awaited so that an Available event raised during
             // parsing is still handled.
-            _hierarchyService.Register(HierarchyStatus.Available, HierarchyService_HierarchyAvailable);
+            _hierarchyService.Register(HierarchyStatus.Ready, HierarchyService_HierarchyAvailable);
 
             async void HierarchyService_HierarchyAvailable(BaseTreeEventArgs treeEventArgs)
             {
@@ -176,7 +176,7 @@ namespace CalriNia.Services.MetadataProviderService
                 // Parsing gave no usable metadata, so the handler removes itself and stops.
                 if (metadata.ImportState != MetadataImportState.Parsed)
                 {
-                    _hierarchyService.Unregister(HierarchyStatus.Available, HierarchyService_HierarchyAvailable);
+                    _hierarchyService.Unregister(HierarchyStatus.Ready, HierarchyService_HierarchyAvailable);
                     return;
                 }
 
@@ -199,7 +199,7 @@ namespace CalriNia.Services.MetadataProviderService
                 
                 if (rootElement == null)
                 {
-                    _hierarchyService.Unregister(HierarchyStatus.Available, HierarchyService_HierarchyAvailable);
+                    _hierarchyService.Unregister(HierarchyStatus.Ready, HierarchyService_HierarchyAvailable);
                     Debug.LogError($"Could not find the root Node of \"{metadata.Name}\"..");
                     return;
                 }
@@ -214,7 +214,7 @@ namespace CalriNia.Services.MetadataProviderService
                 // instead.
                 var metadataInformation = new Dictionary<Guid, MetadataProperties>(metadata.MetadataInformation);
                 RemapEvdarexGuids(metadataInformation, uuidToGameObjectLookup, leafToIdentifierLookup, ref metadata, allLeaves);
-                _hierarchyService.Unregister(HierarchyStatus.Available, HierarchyService_HierarchyAvailable);
+                _hierarchyService.Unregister(HierarchyStatus.Ready, HierarchyService_HierarchyAvailable);
                 OnMetadataImportStateChanged(metadata, MetadataImportState.Ready);
                 // Raises MetadataReady in a later continuation, separate from the Ready state
                 // change.

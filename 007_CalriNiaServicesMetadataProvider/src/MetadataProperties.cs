@@ -35,7 +35,7 @@ namespace CalriNia.Services.MetadataProviderService
         /// </summary>
         [field: NonSerialized]
         [field: OdinSerialize]
-        public Dictionary<string, MetadataProperty> Properties { get; set; }
+        public Dictionary<string, MetadataProperty> Properties { get; set; } = new Dictionary<string, MetadataProperty>();
 
         /// <summary>
         /// Id of the <see cref="Metadata"/> this instance belongs to.

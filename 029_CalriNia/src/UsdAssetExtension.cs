@@ -5,7 +5,7 @@ using UnityEngine;
 using USD.NET;
 using CalriNia.VeldeLin.Definitions.GeneralImportService;
 using CalriNia.VeldeLin.Utilities.UnityEngineUtils;
-using CalriNia.Services.CADImportService.USD.InputImport;
+using static CalriNia.Services.CADImportService.USD.InputImport;
 
 public class UsdAssetExtension : UsdAsset
 {

@@ -6,7 +6,7 @@ using System.Threading;
 
 namespace evdarex
 {
-    public static class EvdaRexCorePINVOKE
+    public static partial class EvdaRexCorePINVOKE
     {
         private static long _nextHandle = 0x10000;
 

@@ -9,6 +9,7 @@ using CalriNia.VeldeLin.Definitions.FileIOService;
 using CalriNia.VeldeLin.Definitions.Serialization;
 using CalriNia.VeldeLin.Definitions.Transforms;
 using CalriNia.VeldeLin.Utilities;
+using CoroutineUtils = CalriNia.VeldeLin.Utilities.CoroutineUtils;
 using UnityEngine;
 
 namespace CalriNia.Peldevik

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using CalriNia.VeldeLin.Definitions.FileIOService;
 using CalriNia.VeldeLin.Definitions.GeneralImportService;
 using CalriNia.VeldeLin.Definitions.SceneManagement;
-using CalriNia.VeldeLin.Profiling;
 using UnityEngine;
 
 namespace CalriNia.Peldevik

@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using CalriNia.VeldeLin.Core.Application;
 using CalriNia.VeldeLin.Definitions.FileIOService;
 using CalriNia.VeldeLin.Definitions.GeneralImportService;
-using CalriNia.VeldeLin.Definitions.Logging;
 using CalriNia.VeldeLin.Definitions.Serialization;
 using CalriNia.VeldeLin.Utilities.UnityEngineUtils;
 using CalriNia.Services.CADImportService;

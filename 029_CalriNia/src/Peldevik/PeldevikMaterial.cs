@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
-using CalriNia.VeldeLin.Definitions.Interfaces.Serialization;
 using CalriNia.VeldeLin.Definitions.Serialization;
 using CalriNia.Services.MultiUser;
-using CalriNia.Services.RendererService.Serialization;
-using CalriNia.Services.SceneService.Serialization;
 using UnityEngine;
 
 namespace CalriNia.Peldevik

@@ -1,4 +1,5 @@
 using CalriNia.VeldeLin.Utilities;
+using CoroutineUtils = CalriNia.VeldeLin.Utilities.CoroutineUtils;
 
 namespace CalriNia.Peldevik
 {

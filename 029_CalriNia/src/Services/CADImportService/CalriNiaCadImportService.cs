@@ -95,7 +95,7 @@ namespace CalriNia.Services.CADImportService
             // File is null, should never happen
             if (file == null)
             {
-                fileImportEventArgs.RaiseException(new ImportException(ErrorCode.FileNull));
+                fileImportEventArgs.RaiseException(new ImportException(ErrorCode.FileNotFound));
                 fileImportEventArgs.SetState(CustomImportState.Failed);
 
                 return false;
@@ -104,7 +104,7 @@ namespace CalriNia.Services.CADImportService
             // Check if settings are not supported
             if (notSupportedSettings)
             {
-                fileImportEventArgs.RaiseException(new ImportException(ErrorCode.SettingsNotSupported));
+                fileImportEventArgs.RaiseException(new ImportException(ErrorCode.SettingsNotFound));
                 fileImportEventArgs.SetState(CustomImportState.Failed);
 
                 return false;
@@ -113,7 +113,7 @@ namespace CalriNia.Services.CADImportService
             // Check if file type is supported
             if (!TryToSelectSuitableImporter(file.Extension, out var importer))
             {
-                fileImportEventArgs.RaiseException(new ImportException(ErrorCode.FileTypeNotSupported));
+                fileImportEventArgs.RaiseException(new ImportException(ErrorCode.NoSuitableImporter));
                 fileImportEventArgs.SetState(CustomImportState.Failed);
 
                 return false;
@@ -126,7 +126,7 @@ namespace CalriNia.Services.CADImportService
             _cadImportTasks.Add(importTask);
             importTask.StartImportTask();
 
-            RunOnMainThread(() => { HandleImportState(this, startedArgs, CustomImportState.Setup); });
+            RunOnMainThread(() => { HandleImportState(this, startedArgs, CustomImportState.Started); });
 
             return true;
         }
@@ -311,7 +311,7 @@ namespace CalriNia.Services.CADImportService
         {
             // Only Importing progress is forwarded. The Contains check keeps one entry per import
             // until the next LateUpdate.
-            if (args.State == CustomImportState.Importing)
+            if (args.State == CustomImportState.Executing)
                 if (!_currentProgressesToMainThread.Contains(args)) _currentProgressesToMainThread.TryAdd(args);
         }
 

@@ -41,7 +41,7 @@ namespace CalriNia.Services.GeneralImportService
             // custom import configuration. Only the first one is used, and a wrong type or an
             // empty list throws here.
             _configuration = configurationProfile as CalriNiaGeneralImportServiceConfiguration;
-            _cadImportService = new CalriNiaCadImportService(this, _configuration.CustomImportServiceConfigurations[0]);
+            _cadImportService = new CalriNiaCadImportService(this, _configuration.CustomImportServiceConfigurations[0], appServiceInterfaceType);
         }
 
         /// <summary>
@@ -53,7 +53,7 @@ namespace CalriNia.Services.GeneralImportService
         {
             _configuration = profile as CalriNiaGeneralImportServiceConfiguration;
             base.InitializeProfile(profile, appServiceInterfaceType);
-            _cadImportService = new CalriNiaCadImportService(this, _configuration.CustomImportServiceConfigurations[0]);
+            _cadImportService = new CalriNiaCadImportService(this, _configuration.CustomImportServiceConfigurations[0], appServiceInterfaceType);
         }
 
         protected override void Initialize()

@@ -46,13 +46,13 @@ namespace CalriNia.Ares.CadExchangerIntegration
             }
             
             var settings = evdarex.Base_Settings.Default();
-            settings.SetValue(evdarex.Base_Settings.Id.Base_Use_Subprocess, true);
-            settings.SetValue(evdarex.Base_Settings.Id.Base_Setting_UseExceptions, true);
+            settings.SetValue(evdarex.Base_Settings.Id.SubprocessMode, true);
+            settings.SetValue(evdarex.Base_Settings.Id.UseExceptions, true);
 
             // Reads the settings back for the log. False is only the fallback for a missing
             // setting.
-            var subprocessMode = settings.BoolValue(evdarex.Base_Settings.Id.Base_Use_Subprocess, false);
-            var useExceptions = settings.BoolValue(evdarex.Base_Settings.Id.Base_Setting_UseExceptions, false);
+            var subprocessMode = settings.BoolValue(evdarex.Base_Settings.Id.SubprocessMode, false);
+            var useExceptions = settings.BoolValue(evdarex.Base_Settings.Id.UseExceptions, false);
             Debug.Log($"EvdaRex subprocessMode: {subprocessMode}, useExceptions: {useExceptions}");
 
             UniversalConverterHelper.UpdateSystemEnvironment();

@@ -109,7 +109,7 @@ namespace CalriNia.Services.CADImportService.OBJ
             {
                 while (!_loader.ParseFileDone)
                 {
-                    if (FileImportEventArgs.State != CustomImportState.InProgress)
+                    if (FileImportEventArgs.State != CustomImportState.Executing)
                         yield break;
 
                     yield return null;
@@ -127,7 +127,7 @@ namespace CalriNia.Services.CADImportService.OBJ
                 
                 while (!_loader.ObjCreateDone)
                 {
-                    if (FileImportEventArgs.State != CustomImportState.InProgress)
+                    if (FileImportEventArgs.State != CustomImportState.Executing)
                         yield break;
 
                     yield return null;

@@ -53,7 +53,7 @@ namespace CalriNia.Services.CADImportService.USD
 
             // Waits until the service's main-thread Setup report has moved the state on, so stage
             // loading never starts while still in Setup.
-            while (args.FileImportEventArgs.State == CustomImportState.Setup)
+            while (args.FileImportEventArgs.State == CustomImportState.Started)
             {
                 if (args.IsCanceled()) yield break;
                 yield return null;

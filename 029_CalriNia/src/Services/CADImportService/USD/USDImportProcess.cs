@@ -229,7 +229,7 @@ namespace CalriNia.Services.CADImportService.USD
                 sourcePath,
                 localPath,
                 progress: null,
-                cancellationToken: System.Threading.CancellationToken.None,
+                token: System.Threading.CancellationToken.None,
                 copyBehavior: CopyBehavior.Overwrite);
 
             if (res.IsOk())

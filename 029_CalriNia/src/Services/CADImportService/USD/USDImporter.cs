@@ -73,7 +73,7 @@ namespace CalriNia.Services.CADImportService.USD
             if (!_idToImportProcess.ContainsKey(args.ImportId)) return;
 
             // Only Importing progress is forwarded to the service.
-            if (args.State != CustomImportState.Importing) return;
+            if (args.State != CustomImportState.Executing) return;
 
             base.InvokeImportProgressCallback(args);
         }

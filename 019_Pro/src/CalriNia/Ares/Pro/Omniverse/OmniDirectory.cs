@@ -138,7 +138,7 @@ namespace CalriNia.Ares.Pro.Omniverse
 
                 // The container check comes first, so an entry flagged both as having children and
                 // as a file is listed only as a directory.
-                if (flags.HasFlag(ItemFlags.CAN_HAVE_CHILDREN))
+                if (flags.HasFlag(ItemFlags.CanHaveChildren))
                 {
                     //Entry is a directory.
                     var dir = new OmniDirectory(_omniClient, entryBuilder.Uri.AbsolutePath, _serverUrl);
@@ -148,7 +148,7 @@ namespace CalriNia.Ares.Pro.Omniverse
 
                 // Entries that are neither containers nor readable or writeable files are left out
                 // of the result.
-                if (entry.ItemFlags.HasFlag(ItemFlags.READABLE_FILE) || entry.ItemFlags.HasFlag(ItemFlags.WRITEABLE_FILE))
+                if (entry.ItemFlags.HasFlag(ItemFlags.ReadableFile) || entry.ItemFlags.HasFlag(ItemFlags.WriteableFile))
                 {
                     //Entry is a file.
                     var file = new OmniFile(omniClient: _omniClient, name: entry.RelativePath, path: entryBuilder.Uri.AbsolutePath, serverUrl: _serverUrl, sizeInBytes: entry.Size);
@@ -196,7 +196,7 @@ namespace CalriNia.Ares.Pro.Omniverse
             }
         }
 
-        public Task<ICalriNiaDirectory> GetSubDirectoryAsync(string directoryName, Action<ICalriNiaDirectory, ICalriNiaDirectory, FileIOAsyncParameters> onDirectoryRetrievalSucceeded = null, Action<ICalriNiaDirectory, Exception, FileIOAsyncParameters> onDirectoryRetrievalFailed = null, FileIOAsyncParameters parameters = null, bool invokeInMainThread = true)
+        public Task<ICalriNiaDirectory> GetSubDirectoryAsync(string directoryName, Action<ICalriNiaDirectory, FileIOAsyncParameters> onDirectoryRetrievalSucceeded = null, Action<ICalriNiaDirectory, Exception, FileIOAsyncParameters> onDirectoryRetrievalFailed = null, FileIOAsyncParameters parameters = null, bool invokeInMainThread = true)
         {
             throw new NotImplementedException();
         }

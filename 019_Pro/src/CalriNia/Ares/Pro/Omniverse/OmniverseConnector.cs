@@ -98,8 +98,8 @@ namespace CalriNia.Ares.Pro.Omniverse
                 var logLevel = GetOmniClientLogLevel();
                 // Connection status is forwarded through the synchronization context that is
                 // current during OnEnable.
-                Client = new OmniClient(level: logLevel,
-                                statusCallback: (string serverUrl, ConnectionStatus status) =>
+                Client = new OmniClient(logLevel: logLevel,
+                                cb: (string serverUrl, ConnectionStatus status) =>
                                 {
                                     ConnectionStatusChanged?.Invoke(serverUrl, status);
                                 },
@@ -170,7 +170,7 @@ namespace CalriNia.Ares.Pro.Omniverse
                 }
             }
 
-            return LogLevel.WARNING;
+            return LogLevel.Warning;
         }
     }
 }

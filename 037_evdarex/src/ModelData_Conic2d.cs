@@ -1,0 +1,35 @@
+namespace evdarex {
+
+using System;
+using System.Runtime.InteropServices;
+
+/// <summary>
+/// A 2D conic curve placed by a 2D axis.
+/// </summary>
+public class ModelData_Conic2d : ModelData_Curve2d {
+  private HandleRef swigCPtr;
+
+  public ModelData_Conic2d(IntPtr cPtr, bool cMemoryOwn) : base(EvdaRexCorePINVOKE.ModelData_Conic2d_SWIGUpcast(cPtr), cMemoryOwn) {
+    swigCPtr = new HandleRef(this, cPtr);
+  }
+
+  public static HandleRef getCPtr(ModelData_Conic2d obj) {
+    return (obj == null) ? new HandleRef(null, IntPtr.Zero) : obj.swigCPtr;
+  }
+
+  protected override void Dispose(bool disposing) {
+    lock(this) {
+      if (swigCPtr.Handle != IntPtr.Zero) {
+        if (swigCMemOwn) {
+          swigCMemOwn = false;
+          EvdaRexCorePINVOKE.delete_ModelData_Conic2d(swigCPtr);
+        }
+        swigCPtr = new HandleRef(null, IntPtr.Zero);
+      }
+      base.Dispose(disposing);
+    }
+  }
+
+}
+
+}
