@@ -53,7 +53,7 @@ namespace CalriNia.Space.Licensing.Reprise
             {
                 // If the tool cannot start, HostIdFound is never raised and HostId keeps its
                 // previous value.
-                Debug.LogWarning("Could not start RlmUtils: " + e.Message);
+                UnityEngine.Debug.LogWarning("Could not start RlmUtils: " + e.Message);
                 return;
             }
 

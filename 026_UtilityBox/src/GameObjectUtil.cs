@@ -226,7 +226,7 @@
           /// With no children this returns null rather than an empty list, even when
           /// includeRootObject is true.
           /// </summary>
-          public static List<GameObject> FindChildren(GameObject source, bool recurviseSearch = true, bool includeRootObject = false, bool debugLog = false)
+          public static List<GameObject> FindChildren(this GameObject source, bool recurviseSearch = true, bool includeRootObject = false, bool debugLog = false)
           {
               var childrenList = new List<GameObject>();
               if (source.transform.childCount == 0)

@@ -57,6 +57,11 @@ namespace UtilityBox
             return !inputStr.IsNullOrEmpty(debugLog);
         }
 
+        public static bool IsValidString(this string inputStr, bool allowWhitespace, bool debugLog = false)
+        {
+            return inputStr.IsValidString(debugLog) && (allowWhitespace || inputStr.Trim().Length > 0);
+        }
+
         public static bool IsNullOrEmpty(this string inputStr, bool debugLog = false)
         {
             if(inputStr == null)

@@ -756,7 +756,7 @@ namespace UtilityBox
         /// <param name="lookAtDirection"></param>
         /// <param name="lookerForwardVector"></param>
         /// <returns></returns>
-        public static Quaternion LookAtDirection(GameObject looker, Vector3 lookAtDirection, Vector3 lookerForwardVector)
+        public static Quaternion LookAtDirection(this GameObject looker, Vector3 lookAtDirection, Vector3 lookerForwardVector)
         {
             Quaternion rotationFromDirection = Quaternion.LookRotation(lookAtDirection);
 

@@ -207,6 +207,14 @@ namespace UtilityBox
             transform.eulerAngles += rotationOffset;
         }
 
+        /// <summary>
+        /// Turns the transform about y to face lookAtpoint, or to face away from it when isReverse is true.
+        /// </summary>
+        public static void LookAtY(this Transform transform, Vector3 lookAtpoint, bool isReverse, bool isLocal = false)
+        {
+            transform.LookAtY(lookAtpoint, isReverse ? new Vector3(0, 180, 0) : default, isLocal);
+        }
+
 
 
 

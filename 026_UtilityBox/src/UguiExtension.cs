@@ -97,7 +97,7 @@ public static class UGuiUtil
     /// <returns>The screen space coordinate.</returns>
     /// <param name="worldspacePos">Worldspace position.</param>
     /// <param name="sceneCamera">Scene camera.</param>
-    public static Vector2 GetScreenSpaceCoordinate(Vector3 worldspacePos, Camera sceneCamera = null)
+    public static Vector2 GetScreenSpaceCoordinate(this Vector3 worldspacePos, Camera sceneCamera = null)
     {
         // Falls back to Camera.main when no camera is passed.
         if (sceneCamera == null)

@@ -131,7 +131,7 @@ namespace UtilityBox
             return new Vector3(dividend.x / dividedBy, dividend.y / dividedBy, dividend.z / dividedBy);
         }
 
-        public static Vector3 DivideComponents(Vector3 dividend, Vector3 dividedBy)
+        public static Vector3 DivideComponents(this Vector3 dividend, Vector3 dividedBy)
         {
             return new Vector3(dividend.x / dividedBy.x, dividend.y / dividedBy.y, dividend.z / dividedBy.z);
         }

@@ -8,7 +8,7 @@ using Unity.Collections;
 
 namespace DynamicRaycastJobs
 {
-    public enum ObjectType { SkinnedMesh, RigidMesh, Collider }
+    public enum ObjectType { SkinnedMesh, RigidMesh, Collider, SimpleMesh }
 
     /// <summary>
     /// Query target for a static MeshRenderer. Rays, sphere casts and overlaps run as jobs on the

@@ -1,0 +1,10 @@
+namespace UtilityBox
+{
+    /// <summary>
+    /// Easing curve of a tween (see TweenUtil.Ease).
+    /// </summary>
+    public enum EaseType
+    {
+        linear
+    }
+}
