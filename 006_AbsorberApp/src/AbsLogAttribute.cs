@@ -6,6 +6,10 @@ using System;
 [AttributeUsage(AttributeTargets.Class)]
 class AbsLogAttribute : Attribute
 {
+    public AbsLogAttribute(AbsLogScope scope)
+    {
+    }
+
     public AbsLogAttribute(string categoryName = "")
     {
     }

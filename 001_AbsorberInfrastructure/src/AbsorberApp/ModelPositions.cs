@@ -1,4 +1,5 @@
 using _Absorber.Core.Extensions;
+using TransformUtility = _Absorber.Core.Extensions.TransformUtility;
 namespace _Absorber.Infrastructure.AbsorberApp
 {
 	/// <summary>

@@ -14,6 +14,7 @@ using Cysharp.Threading.Tasks;
 using Microsoft.Extensions.Logging;
 using ILogger = Microsoft.Extensions.Logging.ILogger;
 using UnityEngine;
+using ZLogger;
 
 namespace _Absorber.Infrastructure.MapLocatables
 {

@@ -16,6 +16,7 @@ using Microsoft.Extensions.Logging;
 using ILogger = Microsoft.Extensions.Logging.ILogger;
 using UnityEngine;
 using ZLinq;
+using ZLogger;
 
 namespace _Absorber.Infrastructure.RssFeed
 {

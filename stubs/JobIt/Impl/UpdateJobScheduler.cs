@@ -15,11 +15,11 @@ namespace JobIt.Runtime.Impl.JobScheduler
         private static readonly Dictionary<Type, MonoBehaviour> Jobs = new Dictionary<Type, MonoBehaviour>();
         private static GameObject _host;
 
-        public static bool Register<TJob, TData>(Component owner, TData data) where TJob : UpdateJob<TData> where TData : struct =>
-            GetOrCreate<TJob, TData>().Register(owner, data);
+        public static bool Register<TJob, TData>(Component from, TData data) where TJob : UpdateJob<TData> where TData : struct =>
+            GetOrCreate<TJob, TData>().Register(from, data);
 
-        public static bool Withdraw<TJob, TData>(Component owner) where TJob : UpdateJob<TData> where TData : struct =>
-            Find<TJob>() is { } job && job.Withdraw(owner);
+        public static bool Withdraw<TJob, TData>(Component from) where TJob : UpdateJob<TData> where TData : struct =>
+            Find<TJob>() is { } job && job.Withdraw(from);
 
         public static bool UpdateJobData<TJob, TData>(Component owner, TData data) where TJob : UpdateJob<TData> where TData : struct =>
             Find<TJob>() is { } job && job.UpdateData(owner, data);

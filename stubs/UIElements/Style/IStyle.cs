@@ -8,6 +8,7 @@ namespace UnityEngine.UIElements
         StyleEnum<Align> alignSelf { get; set; }
         StyleColor backgroundColor { get; set; }
         StyleBackground backgroundImage { get; set; }
+        StyleBackgroundSize backgroundSize { get; set; }
         StyleColor borderBottomColor { get; set; }
         StyleFloat borderBottomWidth { get; set; }
         StyleLength borderBottomLeftRadius { get; set; }
@@ -53,6 +54,10 @@ namespace UnityEngine.UIElements
         StyleScale scale { get; set; }
         StyleEnum<TextOverflow> textOverflow { get; set; }
         StyleLength top { get; set; }
+        StyleList<TimeValue> transitionDelay { get; set; }
+        StyleList<TimeValue> transitionDuration { get; set; }
+        StyleList<StylePropertyName> transitionProperty { get; set; }
+        StyleList<EasingFunction> transitionTimingFunction { get; set; }
         StyleTranslate translate { get; set; }
         StyleColor unityBackgroundImageTintColor { get; set; }
         StyleFont unityFont { get; set; }

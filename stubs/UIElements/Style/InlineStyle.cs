@@ -20,6 +20,8 @@ namespace UnityEngine.UIElements
 
         public StyleBackground backgroundImage { get; set; } = StyleKeyword.Null;
 
+        public StyleBackgroundSize backgroundSize { get; set; } = StyleKeyword.Null;
+
         public StyleColor borderBottomColor { get; set; } = StyleKeyword.Null;
 
         public StyleFloat borderBottomWidth { get; set; } = StyleKeyword.Null;
@@ -116,6 +118,14 @@ namespace UnityEngine.UIElements
 
         private StyleLength _top = StyleKeyword.Null;
         public StyleLength top { get => _top; set { _top = value; _owner.OnInlineGeometryStyleChanged(); } }
+
+        public StyleList<TimeValue> transitionDelay { get; set; } = StyleKeyword.Null;
+
+        public StyleList<TimeValue> transitionDuration { get; set; } = StyleKeyword.Null;
+
+        public StyleList<StylePropertyName> transitionProperty { get; set; } = StyleKeyword.Null;
+
+        public StyleList<EasingFunction> transitionTimingFunction { get; set; } = StyleKeyword.Null;
 
         public StyleTranslate translate { get; set; } = StyleKeyword.Null;
 

@@ -6,6 +6,7 @@ using System.Text.Json.Nodes;
 using _Absorber.Core.Config;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Managers.Absorber;
+using _Absorber.Core.Services.License;
 using _Absorber.Core.Submodules.Primitives;
 using _Absorber.Core.Utility.Platform;
 using _Absorber.Settings.Raw;

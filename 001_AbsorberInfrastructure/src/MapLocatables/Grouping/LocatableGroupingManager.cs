@@ -17,6 +17,7 @@ using UnityEngine;
 using ZLinq;
 using MapLocatableManager = _Absorber.Infrastructure.Managers.MapLocatables.MapLocatableManager;
 using ZLogExtensions = _Absorber.Core.Extensions.Logging.ZLogExtensions;
+using ZLogger;
 
 
 namespace _Absorber.Infrastructure.MapLocatables.Grouping

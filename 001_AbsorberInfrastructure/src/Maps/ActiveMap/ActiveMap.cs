@@ -15,6 +15,7 @@ using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Unity.Mathematics;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using ZLogger;
 
 namespace _Absorber.Infrastructure.Maps.ActiveMap
 {

@@ -12,6 +12,7 @@ using UnityEngine.Networking;
 using UnityEngine.Rendering;
 using Debug = UnityEngine.Debug;
 using Object = UnityEngine.Object;
+using ZLogger;
 
 namespace _Absorber.Infrastructure.Maps.OnlineMaps
 {

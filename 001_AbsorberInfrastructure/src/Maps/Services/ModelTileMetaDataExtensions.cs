@@ -4,6 +4,7 @@ using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Maps.ModelTiles.DataTransits;
 using _Absorber.Core.Network.Primatives;
 using UnityEngine;
+using ZLogger;
 
 namespace _Absorber.Infrastructure.Maps.Services
 {

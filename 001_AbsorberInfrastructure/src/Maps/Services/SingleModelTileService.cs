@@ -14,6 +14,7 @@ using Cysharp.Threading.Tasks.Linq;
 using JetBrains.Annotations;
 using Microsoft.Geospatial;
 using Newtonsoft.Json;
+using ZLogger;
 
 namespace _Absorber.Infrastructure.Maps.Services
 {

@@ -35,7 +35,7 @@ namespace _Absorber.Infrastructure.Services.Provider
                 Logger.ZLogInformation($"[Services] Registered service of type: {Enum.GetName(typeof(ServiceProvider.ServiceType), type.Type)}");
             }
             
-            public delegate object OrderServices<in T>(IService<T> service) where T : ServiceDefinition;
+            public delegate object OrderServices<T>(IService<T> service) where T : ServiceDefinition;
             public delegate object OrderServices(IService service);
             public static event Action<IService> ServiceAdded;
 

@@ -13,6 +13,7 @@ namespace _Absorber.Infrastructure.UI.ContextMenu
         string Text { get; }
         LocalizedString LocalizedText { get; }
         bool IsActive { get; }
+        bool IsValid { get; }
         void ActivateOption(bool state);
         bool GetCurrentState();
     }

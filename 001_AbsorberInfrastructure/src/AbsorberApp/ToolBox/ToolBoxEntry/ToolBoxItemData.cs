@@ -1,5 +1,6 @@
 using _Absorber.Core.Extensions.TransformUtility;
 using _Absorber.Core.Utility;
+using PriorityHelper = _Absorber.Core.Utility.PriorityHelper;
 using Sirenix.OdinInspector;
 using UnityEngine;
 

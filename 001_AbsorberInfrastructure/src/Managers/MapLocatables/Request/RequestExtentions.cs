@@ -16,6 +16,7 @@ using System;
 using System.Net;
 using Unity.Mathematics;
 using UnityEngine;
+using ZLogger;
 
 namespace _Absorber.Infrastructure.Managers.MapLocatables.Request
 {

@@ -18,6 +18,7 @@ using Microsoft.Geospatial;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
+using ZLogger;
 
 namespace _Absorber.Infrastructure.Maps.Services.Abstract
 {

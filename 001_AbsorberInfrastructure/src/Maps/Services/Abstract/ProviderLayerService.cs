@@ -10,6 +10,7 @@ using Unity.Netcode;
 using UnityEngine;
 using IService = _Absorber.Core.Services.Abstract.IService;
 using IServiceProvider = _Absorber.Core.Services.Definition.IServiceProvider;
+using ZLogger;
 
 namespace _Absorber.Infrastructure.Maps.Services.Abstract
 {

@@ -14,6 +14,7 @@ using Cysharp.Threading.Tasks.Linq;
 using Microsoft.Extensions.Logging;
 using ILogger = Microsoft.Extensions.Logging.ILogger;
 using UnityEngine;
+using ZLogger;
 
 namespace _Absorber.Infrastructure.Maps.Services.Abstract
 {

@@ -380,7 +380,7 @@ namespace _Absorber.Infrastructure.Network.Avatar.Impl
             }
 
             Quaternion targetRotation = currentFinger.rotation * hand.RotationOffset;
-            Quaternion reorientation = hand.Handedness == AbsorberAvatarHand.HandSide.Left
+            Quaternion reorientation = hand.Handedness == IAbsorberAvatarHand.HandType.Left
                 ? LeftHandReorientationRotation
                 : RightHandReorientationRotation;
 

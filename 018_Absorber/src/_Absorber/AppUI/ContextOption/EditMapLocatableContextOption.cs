@@ -1,5 +1,4 @@
 using JetBrains.Annotations;
-using _Absorber.Core.MapLocatables.Primitives.Locatable;
 using _Absorber.Core.Network.Primatives;
 using _Absorber.Core.Utility.Audio;
 using _Absorber.Infrastructure.MapLocatables.Grouping;
@@ -15,9 +14,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Rendering.HighDefinition;
 using _Absorber.App.Utility;
-using _Absorber.Core.Sensors.Eo.CameraInfo;
 using _Absorber.Infrastructure.Managers.Network.MapLocatable;
-using _Absorber.Core.Controller.MapLocatableController;
 using _Absorber.Core.Devices.Unity;
 using _Absorber.Infrastructure.Devices.Gimbal;
 using _Absorber.Infrastructure.MapLocatables.LocatableCamera;

@@ -72,7 +72,7 @@ namespace _Absorber.AppUI.ContextOption
                 new MessagePopup()
                     .SetContent(message)
                     .SetTitle(title)
-                    .SetDuration(PopupDuration.Medium)
+                    .SetDuration(PopupDuration.Regular)
                     .SetOkButton("Ok")
                     .SetMessageType(PopupMessageType.Error)
                     .Show();
@@ -80,7 +80,7 @@ namespace _Absorber.AppUI.ContextOption
                 return;
             }
 
-            Signal.Send(SignalStream.Favorite_OnFavoritesPanelRequested, _context);
+            Signal.Send(StreamId.DataStream.OpenFavoritesEditor, _context);
         }
     }
 
@@ -105,7 +105,7 @@ namespace _Absorber.AppUI.ContextOption
                 new MessagePopup()
                     .SetContent(message)
                     .SetTitle(title)
-                    .SetDuration(PopupDuration.Medium)
+                    .SetDuration(PopupDuration.Regular)
                     .SetOkButton("Ok")
                     .SetMessageType(PopupMessageType.Error)
                     .Show();

@@ -165,7 +165,7 @@ namespace _Absorber.AppUI.ContextOption
 
         private void OnBuildCallback(long arg1, NetworkObjectReference arg2)
         {
-            StaticAudioClipLookup.PlayClip(AudioClipType.Menu_CreateAsset);
+            StaticAudioClipLookup.PlayClip(AudioClipType.PlaceUiElement);
         }
     }
     /*****************************************************************/
@@ -188,7 +188,7 @@ namespace _Absorber.AppUI.ContextOption
                 .SetTitle(Locale_MenuTitles.DeleteAssets)
                 .PerformOnOk(PerformDestroyAllAssets)
                 .SetCancelButton("Cancel")
-                .SetMessageType(PopupMessageType.YesOrNoWarning)
+                .SetMessageType(PopupMessageType.Warning)
                 .Show();
         }
 

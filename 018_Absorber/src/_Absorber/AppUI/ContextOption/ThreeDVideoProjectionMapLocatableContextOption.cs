@@ -42,7 +42,7 @@ namespace _Absorber.AppUI.ContextOption {
 				await UniTask.WaitWhile(() => netcodeTicks < 20);
 				NetworkManager.Singleton.NetworkTickSystem.Tick -= InternalTick;
 
-				_context.UpdateMapLocatableCachedValue(new UnifiedVideoState { state = UnifiedVideoStates.Projected, instanceGuid = _context.InstanceGuid });
+				_context.UpdateMapLocatableCachedValue(new UnifiedVideoState { state = UnifiedVideoStates.Projection, instanceGuid = _context.InstanceGuid });
 
 				void InternalTick() {
 					netcodeTicks++;
@@ -50,7 +50,7 @@ namespace _Absorber.AppUI.ContextOption {
 			} else {
 				// Turning the option off only drops the video back to ready; the context menu
 				// state written above is the only other change.
-				_context.UpdateMapLocatableCachedValue(new UnifiedVideoState { state = UnifiedVideoStates.VideoReady, instanceGuid = _context.InstanceGuid });
+				_context.UpdateMapLocatableCachedValue(new UnifiedVideoState { state = UnifiedVideoStates.LiveVideo, instanceGuid = _context.InstanceGuid });
 			}
 		}
 
@@ -62,7 +62,7 @@ namespace _Absorber.AppUI.ContextOption {
 			var contextMenuState = _context.GetOrCreateMapLocatableCachedValue<ContextMenuState>();
 			var videoWindowState = _context.GetOrCreateMapLocatableCachedValue<VideoWindowState>();
 			var unifiedVideoState = _context.GetOrCreateMapLocatableCachedValue<UnifiedVideoState>();
-			return contextMenuState.LastKnownValue.open && videoWindowState.LastKnownValue.videoWindowOpen && unifiedVideoState.LastKnownValue.state == UnifiedVideoStates.Projected;
+			return contextMenuState.LastKnownValue.open && videoWindowState.LastKnownValue.videoWindowOpen && unifiedVideoState.LastKnownValue.state == UnifiedVideoStates.Projection;
 		}
 	}
 }

@@ -22,6 +22,7 @@ using UnityEngine.InputSystem;
 using UnityEngine.Rendering;
 using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Object = UnityEngine.Object;
+using ZLogger;
 
 namespace _Absorber.AppUI.Map
 {

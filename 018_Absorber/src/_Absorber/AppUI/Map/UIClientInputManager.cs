@@ -161,7 +161,7 @@ namespace _Absorber.AppUI.Map
         private async UniTaskVoid StartAsync()
         {
             // Apply additional client related management during playmode
-            if (ClientModeStateManager.Instance.CurrentApplication.HasFlag(ApplicationMode.uiclient))
+            if (ClientModeStateManager.Instance.CurrentApplication.HasFlag(ApplicationMode.UIClient))
             {
                 EnableUIClientControl();
 
@@ -304,7 +304,7 @@ namespace _Absorber.AppUI.Map
         {
             Logger.Information(this, $"Changed Client Mode to {mode}");
             // uiclient is checked first, so a mode carrying both flags enables client control.
-            if (mode.HasFlag(ApplicationMode.uiclient))
+            if (mode.HasFlag(ApplicationMode.UIClient))
             {
                 EnableUIClientControl();
             }

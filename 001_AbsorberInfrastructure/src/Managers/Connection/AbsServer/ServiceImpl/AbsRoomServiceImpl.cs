@@ -17,6 +17,7 @@ using Microsoft.Extensions.Logging;
 using Unity.Netcode;
 using UnityEngine;
 using ILogger = Microsoft.Extensions.Logging.ILogger;
+using ZLogger;
 
 namespace _Absorber.Infrastructure.Managers.Connection.AbsServer.ServiceImpl
 {

@@ -11,6 +11,7 @@ using ILogger = Microsoft.Extensions.Logging.ILogger;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.ResourceManagement.AsyncOperations;
+using ZLogger;
 
 namespace _Absorber.Infrastructure.Managers.MapLocatables.Devices.DataModels
 {

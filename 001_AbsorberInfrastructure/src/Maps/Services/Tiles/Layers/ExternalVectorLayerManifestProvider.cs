@@ -18,6 +18,7 @@ using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Newtonsoft.Json;
 using UnityEngine;
 using IServiceProvider = _Absorber.Core.Services.Definition.IServiceProvider;
+using ZLogger;
 
 namespace _Absorber.Infrastructure.Maps.Services.Tiles.Layers
 {

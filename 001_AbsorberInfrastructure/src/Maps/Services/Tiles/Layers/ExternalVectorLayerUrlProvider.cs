@@ -14,6 +14,7 @@ using Microsoft.Extensions.Logging;
 using ILogger = Microsoft.Extensions.Logging.ILogger;
 using UnityEngine;
 using IServiceProvider = _Absorber.Core.Services.Definition.IServiceProvider;
+using ZLogger;
 
 namespace _Absorber.Infrastructure.Maps.Services.Tiles.Layers
 {

@@ -59,7 +59,7 @@ namespace _Absorber.AppUI.Controllers.AddressSearch
             new MessagePopup()
                 .SetContent(Locale_Warnings.CoordinatesOutOfBounds)
                 .SetMessageType(PopupMessageType.Error)
-                .SetDuration(PopupDuration.Medium));
+                .SetDuration(PopupDuration.Regular));
 
         private IPopupData OutOfBoundsPopup => LazyPopInfo.Value;
 

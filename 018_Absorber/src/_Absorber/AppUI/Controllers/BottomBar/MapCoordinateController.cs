@@ -28,8 +28,8 @@ namespace _Absorber.AppUI.Controllers.BottomBar
         {
             _mapState = element.Q<MapStateElement>();
             
-            _uIClientCursorPoint = new SignalProcessor<DataStream, Infrastructure.Maps.Extensions.ActiveMapExtensions.MapRaycastResult>(SignalStream.UI_ClientMapCursor);
-            _mapZoom = new SignalProcessor<DataStream, float>(SignalStream.Styles_AbsorberZoomButtons);
+            _uIClientCursorPoint = new SignalProcessor<DataStream, Infrastructure.Maps.Extensions.ActiveMapExtensions.MapRaycastResult>(DataStream.UIClientCursorPoint);
+            _mapZoom = new SignalProcessor<DataStream, float>(DataStream.MapZoom);
         }
 
         public void Bind()

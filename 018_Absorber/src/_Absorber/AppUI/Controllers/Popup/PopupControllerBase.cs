@@ -73,7 +73,7 @@ public abstract class PopupControllerBase<T> : PopupControllerBase
         // custom title overrides the per-type default, and unknown types fall back to Info.
         Popup.Header.LocalizedText = ((ILocalizedPopup)Data).LocalizedCustomTitle ?? Data.Type switch
         {
-            PopupMessageType.Information => Locale_Popup.Info,
+            PopupMessageType.Info => Locale_Popup.Info,
             PopupMessageType.Warning => Locale_Popup.Warning,
             PopupMessageType.Error => Locale_Popup.Error,
             _ => Locale_Popup.Info

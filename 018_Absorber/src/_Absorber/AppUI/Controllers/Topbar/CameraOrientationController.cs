@@ -71,6 +71,6 @@ namespace _Absorber.AppUI.Controllers.Topbar
 		/// <summary>
 		/// Inverted: on sends false, meaning not orthographic.
 		/// </summary>
-		protected override void OnStateChanged(bool isOn) => Signal.Send(StreamCameraController.OrthoGraphic, !isOn);
+		protected override void OnStateChanged(bool isOn) => Signal.Send(StreamId.DataStream.ORTHO_MODE, !isOn);
 	}
 }

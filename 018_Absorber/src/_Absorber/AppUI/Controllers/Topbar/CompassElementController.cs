@@ -60,7 +60,7 @@ namespace _Absorber.AppUI.Controllers.Topbar
 
 		private void OnCompassClicked()
 		{
-			Signal.Send(StreamCompas.PointNorth);
+			Signal.Send(StreamId.CommandStream.RESET_HEADING);
 
 			// Removed focus as a workaround for no hover state.
 			_compass.focusController.focusedElement?.Blur();

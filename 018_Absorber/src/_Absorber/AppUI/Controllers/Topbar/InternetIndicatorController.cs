@@ -23,14 +23,14 @@ namespace _Absorber.AppUI.Controllers.Topbar
 	{
 		private readonly Dictionary<ApplicationSettingsManager.OnlineStatus, StyleEntry> _iconMapping = new()
 		{
-			{ ApplicationSettingsManager.OnlineStatus.Online, Sprite_Feedback.FeedbackOnline },
-			{ ApplicationSettingsManager.OnlineStatus.Offline, Sprite_Feedback.FeedbackOffline }
+			{ ApplicationSettingsManager.OnlineStatus.Connected, Sprite_Feedback.FeedbackOnline },
+			{ ApplicationSettingsManager.OnlineStatus.Disconnected, Sprite_Feedback.FeedbackOffline }
 		};
 
 		private readonly Dictionary<ApplicationSettingsManager.OnlineStatus, LocalizedString> _tooltipMapping = new()
 		{
-			{ ApplicationSettingsManager.OnlineStatus.Online, Locale_Labels.ConnectedIndicator },
-			{ ApplicationSettingsManager.OnlineStatus.Offline, Locale_Labels.DisconnectedIndicator }
+			{ ApplicationSettingsManager.OnlineStatus.Connected, Locale_Labels.ConnectedIndicator },
+			{ ApplicationSettingsManager.OnlineStatus.Disconnected, Locale_Labels.DisconnectedIndicator }
 		};
 
 		private VisualElement _element;
@@ -71,7 +71,7 @@ namespace _Absorber.AppUI.Controllers.Topbar
 		/// </summary>
 		public void Bind()
 		{
-			_icon = new FeedbackIcon<ApplicationSettingsManager.OnlineStatus>(_iconMapping, Locale_TooltipText.InternetIndicator, _tooltipMapping) { State = ApplicationSettingsManager.OnlineStatus.Offline };
+			_icon = new FeedbackIcon<ApplicationSettingsManager.OnlineStatus>(_iconMapping, Locale_TooltipText.InternetIndicator, _tooltipMapping) { State = ApplicationSettingsManager.OnlineStatus.Disconnected };
 			_element.Add(_icon);
 
 			// Subscribe to start/stop indicator

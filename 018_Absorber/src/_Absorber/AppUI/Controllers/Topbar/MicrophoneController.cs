@@ -17,13 +17,13 @@ namespace _Absorber.AppUI.Controllers.Topbar
 			base.Bind();
 
 			// Sends the microphone start/stop signal based on the current state of the toggle.
-			Signal.Send(Element.value ? StreamMicrophone.Start : StreamMicrophone.Stop);
+			Signal.Send(Element.value ? StreamId.DataStream.UnmuteMicrophone : StreamId.DataStream.MuteMicrophone);
 		}
 
 		#endregion
 
 
 		protected override void OnStateChanged(bool isOn)
-			=> Signal.Send(isOn ? StreamMicrophone.Start : StreamMicrophone.Stop);
+			=> Signal.Send(isOn ? StreamId.DataStream.UnmuteMicrophone : StreamId.DataStream.MuteMicrophone);
 	}
 }

@@ -9,6 +9,7 @@ using UnityEngine;
 using UnityEngine.Localization;
 using UnityEngine.UIElements;
 using CommandStream = Doozy.Runtime.Signals.StreamId.CommandStream;
+using ZLogger;
 
 namespace _Absorber.AppUI.Controllers.Topbar;
 

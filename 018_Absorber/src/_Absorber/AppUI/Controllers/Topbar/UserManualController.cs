@@ -9,6 +9,7 @@ using Ulink.Runtime;
 using UnityEngine;
 using UnityEngine.Localization;
 using UnityEngine.UIElements;
+using ZLogger;
 
 namespace _Absorber.AppUI.Controllers.Topbar;
 
@@ -45,7 +46,7 @@ public class UserManualController : IUlinkController
     
     private void OpenUserManual(ClickEvent evt)
     {
-        if (ApplicationSettingsManager.Instance.CurrentOnlineStatus is ApplicationSettingsManager.OnlineStatus.Online)
+        if (ApplicationSettingsManager.Instance.CurrentOnlineStatus is ApplicationSettingsManager.OnlineStatus.Connected)
         {
             OpenOnlineManual();
             return;

@@ -11,7 +11,7 @@ namespace _Absorber.AppUI.UIBuilder.Popups
 {
     public partial class AddFavoriteMenuBuilder : MonoBehaviour
     {
-        private readonly SignalProcessor<DataStream, NamedLocation?> _favoriteAdded = new();
+        private readonly SignalProcessor<DataStream, NamedLocation?> _favoriteAdded = new(DataStream.OpenFavoritesEditor);
         private IPopupData _currentPopup;
         private AddFavoriteMenuController _menuController;
         private AddFavoriteMenuElement _menuVisuals;

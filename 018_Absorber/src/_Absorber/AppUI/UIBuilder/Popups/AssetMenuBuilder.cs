@@ -38,8 +38,8 @@ namespace _Absorber.AppUI.UIBuilder.Popups
     [AbsLog]
     public partial class AssetMenuBuilder : MonoBehaviour
     {
-        private readonly SignalProcessor<StreamId.Popup, NetworkLocation?> _createProcessor = new SignalProcessor<StreamId.Popup, NetworkLocation?>(StreamId.Popup.CreateAsset);
-        private readonly SignalProcessor<StreamId.Popup, UniversalMapLocatable> _editProcessor = new SignalProcessor<StreamId.Popup, UniversalMapLocatable>(StreamId.Popup.EditAsset);
+        private readonly SignalProcessor<StreamId.Popup, NetworkLocation?> _createProcessor = new SignalProcessor<StreamId.Popup, NetworkLocation?>(StreamId.Popup.MapLocatableSelectPopup);
+        private readonly SignalProcessor<StreamId.Popup, UniversalMapLocatable> _editProcessor = new SignalProcessor<StreamId.Popup, UniversalMapLocatable>(StreamId.Popup.MapLocatableEditor);
         private MapLocatableSaveState? _originalState;
         private AssetCreationMenuController _menuController;
         private AssetCreationMenuElement _menuVisuals;

@@ -36,8 +36,8 @@ namespace _Absorber.AppUI.UIBuilder.Popups
         private bool _isMenuOpen;
         private bool _isCreating;
 
-        private readonly Plugins.Doozy.Runtime.SignalUtility.SignalProcessor<StreamId.Popup, (UniversalMapLocatable, bool)> _createProcessor = new (StreamId.Popup.k_Popup);
-        private readonly Plugins.Doozy.Runtime.SignalUtility.SignalProcessor<StreamId.Popup, UniversalMapLocatable> _editProcessor = new (StreamId.Popup.k_Popup);
+        private readonly Plugins.Doozy.Runtime.SignalUtility.SignalProcessor<StreamId.Popup, (UniversalMapLocatable, bool)> _createProcessor = new (StreamId.Popup.MapLocatableMenu);
+        private readonly Plugins.Doozy.Runtime.SignalUtility.SignalProcessor<StreamId.Popup, UniversalMapLocatable> _editProcessor = new (StreamId.Popup.MapLocatableEditor);
 
         private IPopupData _currentPopup;
 

@@ -48,7 +48,7 @@ namespace _Absorber.AppUI.UIBuilder.Popups
 
         private readonly SignalProcessor<DataStream,
             (NetworkFeatureCollection owner, DynamicFeature? feature)> _openFeatureStream = new(DataStream.DynamicLayer_OpenFeature);
-        private readonly SignalProcessor<Doozy.Runtime.Signals.StreamId.Popup, DynamicFeatureGeometryType> _createFeatureStream = new(Doozy.Runtime.Signals.StreamId.Popup.Menu_CreateDynamic);
+        private readonly SignalProcessor<Doozy.Runtime.Signals.StreamId.Popup, DynamicFeatureGeometryType> _createFeatureStream = new(Doozy.Runtime.Signals.StreamId.Popup.CreateGeojson);
         
         [SerializeField] private Texture2D? cursorTexture;
         
@@ -104,7 +104,7 @@ namespace _Absorber.AppUI.UIBuilder.Popups
             }
             
             _isCreating = true;
-            StartPlacemark(DynamicFeatureGeometryType.LineString);
+            StartPlacemark(DynamicFeatureGeometryType.Line);
         }
 
         public void OnPolygonCreationButtonPressed()
@@ -180,7 +180,7 @@ namespace _Absorber.AppUI.UIBuilder.Popups
             var menuTitle = _menuType switch
             {
                 DynamicFeatureGeometryType.Point => PointTitle,
-                DynamicFeatureGeometryType.LineString => LineTitle,
+                DynamicFeatureGeometryType.Line => LineTitle,
                 DynamicFeatureGeometryType.Polygon => PolygonTitle,
                 _ => throw new ArgumentOutOfRangeException()
             };
@@ -189,7 +189,7 @@ namespace _Absorber.AppUI.UIBuilder.Popups
             {
                 DynamicFeatureGeometryType.Point => UserPreferenceColors.Instance.GetPreference(UserPreferenceColorKey.PointColor,
                     PointCreationMenuController.DefaultColor),
-                DynamicFeatureGeometryType.LineString => UserPreferenceColors.Instance.GetPreference(UserPreferenceColorKey.LineColor,
+                DynamicFeatureGeometryType.Line => UserPreferenceColors.Instance.GetPreference(UserPreferenceColorKey.LineColor,
                     LineCreationMenuController.DefaultColor),
                 DynamicFeatureGeometryType.Polygon => UserPreferenceColors.Instance.GetPreference(UserPreferenceColorKey.PolygonColor,
                     PolygonCreationMenuController.DefaultColor),
@@ -201,14 +201,14 @@ namespace _Absorber.AppUI.UIBuilder.Popups
             var pointLabelScale = _menuType switch 
             {
                 DynamicFeatureGeometryType.Point => UserPreferenceFloats.Instance.GetPreference(UserPreferenceFloatKey.PointLabelScale, DefaultUneditableLabelScale),
-                DynamicFeatureGeometryType.LineString => DefaultUneditableLabelScale,
+                DynamicFeatureGeometryType.Line => DefaultUneditableLabelScale,
                 DynamicFeatureGeometryType.Polygon => DefaultUneditableLabelScale,
                 _ => throw new ArgumentOutOfRangeException()
             };;
             
             var strokeWidth = _menuType switch
             {
-                DynamicFeatureGeometryType.LineString => UserPreferenceFloats.Instance.GetPreference(UserPreferenceFloatKey.LineWidth, DefaultUneditableStrokeWidth),
+                DynamicFeatureGeometryType.Line => UserPreferenceFloats.Instance.GetPreference(UserPreferenceFloatKey.LineWidth, DefaultUneditableStrokeWidth),
                 DynamicFeatureGeometryType.Point => DefaultUneditableStrokeWidth,
                 DynamicFeatureGeometryType.Polygon => DefaultUneditableStrokeWidth,
                 _ => throw new ArgumentOutOfRangeException()
@@ -219,7 +219,7 @@ namespace _Absorber.AppUI.UIBuilder.Popups
             var lineStrokeStyleIndex = (byte)UserPreferenceInts.Instance.GetPreference(UserPreferenceIntKey.LineFlowAnimationIndex, (int)DynamicFillStyle.LineFlow);
             var strokeStyle = _menuType switch
             {
-                DynamicFeatureGeometryType.LineString => (DynamicFillStyle)(Enum.IsDefined(typeof(DynamicFillStyle), lineStrokeStyleIndex) ? lineStrokeStyleIndex : (byte)DynamicFillStyle.Solid),
+                DynamicFeatureGeometryType.Line => (DynamicFillStyle)(Enum.IsDefined(typeof(DynamicFillStyle), lineStrokeStyleIndex) ? lineStrokeStyleIndex : (byte)DynamicFillStyle.Solid),
                 DynamicFeatureGeometryType.Point => DynamicFillStyle.Solid,
                 DynamicFeatureGeometryType.Polygon => DynamicFillStyle.Solid,
                 _ => throw new ArgumentOutOfRangeException()
@@ -299,7 +299,7 @@ namespace _Absorber.AppUI.UIBuilder.Popups
             _menuVisuals = _menuType switch
             {
                 DynamicFeatureGeometryType.Point => new PointCreationMenuElement(),
-                DynamicFeatureGeometryType.LineString => new LineCreationMenuElement(),
+                DynamicFeatureGeometryType.Line => new LineCreationMenuElement(),
                 DynamicFeatureGeometryType.Polygon => new PolygonCreationMenuElement(),
                 _ => throw new ArgumentOutOfRangeException()
             };
@@ -307,7 +307,7 @@ namespace _Absorber.AppUI.UIBuilder.Popups
             _menuController = _menuType switch
             {
                 DynamicFeatureGeometryType.Point => new PointCreationMenuController(_currentEditTool, _collectionIdDict.Keys.ToList()),
-                DynamicFeatureGeometryType.LineString => new LineCreationMenuController(_currentEditTool, _collectionIdDict.Keys.ToList()),
+                DynamicFeatureGeometryType.Line => new LineCreationMenuController(_currentEditTool, _collectionIdDict.Keys.ToList()),
                 DynamicFeatureGeometryType.Polygon => new PolygonCreationMenuController(_currentEditTool, _collectionIdDict.Keys.ToList()),
                 _ => throw new ArgumentOutOfRangeException()
             };

@@ -17,7 +17,7 @@ namespace _Absorber.AppUI.UIBuilder.Popups {
     public partial class MapSettingsMenuBuilder : MonoBehaviour {
         
         private readonly SignalProcessor<StreamId.Popup> _editMapSignal =
-            new SignalProcessor<StreamId.Popup>(StreamId.Popup.EditMapSettings);
+            new SignalProcessor<StreamId.Popup>(StreamId.Popup.MapSettingsMenu);
         
         private MapSettingsMenuElement _menuVisuals;
         private IPopupData _currentPopup;

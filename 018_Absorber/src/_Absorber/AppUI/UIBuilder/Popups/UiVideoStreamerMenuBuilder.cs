@@ -93,7 +93,7 @@ private InterfaceReference<IUIVideoPlayer> player;
             _menuVisuals.Header.OnCloseButtonClicked += OnPopupInitiatedClose;
             _menuController.SetMenuName(_menuName);
             var popup = new ResizableElementPopup(_menuVisuals, _menuController, true);
-            popup.SetMessageType(PopupMessageType.Default)
+            popup.SetMessageType(PopupMessageType.None)
                 .SetPosition(PopupPosition.Center);
             // Default size is 600 by 463, and the user can never shrink it below 500 by 318.
             popup.VisualElement?.Height(463).Width(600).MinHeight(318).MinWidth(500).AlignSelf(Align.Center);

@@ -1,5 +1,5 @@
-using _Absorber.Core.BindablePath.Timing;
 using _Absorber.Core.Devices.Messages.MessageStructs;
+using _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.Abstract;
 using _Absorber.OsProto;
 using Absorber.Protocol;
 using Google.Protobuf;

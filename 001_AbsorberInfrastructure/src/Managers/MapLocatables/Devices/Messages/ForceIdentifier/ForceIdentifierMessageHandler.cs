@@ -1,4 +1,3 @@
-using _Absorber.Core.BindablePath.Timing;
 using _Absorber.Core.Devices.Messages.MessageStructs;
 using _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.Abstract;
 using _Absorber.OsProto;

@@ -1,5 +1,4 @@
 using Cysharp.Threading.Tasks;
-using _Absorber.Core.BindablePath.Timing;
 using _Absorber.Core.Devices.Messages.MessageStructs;
 using _Absorber.Core.Extensions;
 using _Absorber.Core.Utility;

@@ -1,5 +1,4 @@
 using System;
-using _Absorber.Core.BindablePath.Timing;
 using _Absorber.Core.Devices.Messages.MessageStructs;
 using _Absorber.Core.Maps.Locations;
 using _Absorber.Core.Network.Primatives;

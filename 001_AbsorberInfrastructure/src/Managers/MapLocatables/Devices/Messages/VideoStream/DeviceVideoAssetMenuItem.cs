@@ -12,6 +12,7 @@ using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Doozy.Runtime.Signals;
 using Plugins.Doozy.Runtime.SignalUtility;
 using UnityEngine;
+using ZLogger;
 
 namespace _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.VideoStream
 {

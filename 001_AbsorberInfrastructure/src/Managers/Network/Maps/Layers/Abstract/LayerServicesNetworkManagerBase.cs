@@ -228,7 +228,7 @@ namespace _Absorber.Infrastructure.Managers.Network.Maps.Layers.Abstract
         private void SetupLayers_ServerOnly()
         {
             //Convert our services to layer data
-            var existingServices = ServiceLocator.GetByType<TDefinition>(order: service => { return service.Priority; }).ToList();
+            var existingServices = ServiceLocator.GetByType<TDefinition>(orderBy: service => { return service.Priority; }).ToList();
             var defaultServiceIndex = DefaultServiceIndex;
             for (int ii = 0; ii < existingServices.Count; ii++)
             {

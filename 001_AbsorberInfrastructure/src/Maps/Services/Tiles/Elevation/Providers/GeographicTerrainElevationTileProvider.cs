@@ -16,6 +16,7 @@ using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Microsoft.Geospatial;
 using UnityEngine;
 using ZLinq;
+using ZLogger;
 
 namespace _Absorber.Infrastructure.Maps.Services.Tiles.Elevation.Providers;
 

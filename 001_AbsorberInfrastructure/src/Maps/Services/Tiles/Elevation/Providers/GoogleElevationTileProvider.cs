@@ -16,6 +16,7 @@ using Microsoft.Extensions.Logging;
 using Microsoft.Geospatial;
 using Newtonsoft.Json;
 using UnityEngine;
+using ZLogger;
 
 namespace _Absorber.Infrastructure.Maps.Services.Tiles.Elevation.Providers
 {

@@ -8,6 +8,7 @@ using _Absorber.Core.Utility.UriTemplate;
 using _Absorber.Infrastructure.Maps.Services.Tiles.Elevation.Abstract;
 using Cysharp.Threading.Tasks;
 using Microsoft.Extensions.Logging;
+using ZLogger;
 
 namespace _Absorber.Infrastructure.Maps.Services.Tiles.Elevation.Providers
 {

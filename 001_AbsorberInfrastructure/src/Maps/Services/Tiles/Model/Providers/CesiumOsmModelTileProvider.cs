@@ -16,6 +16,7 @@ using Cysharp.Threading.Tasks.Linq;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
+using ZLogger;
 
 namespace _Absorber.Infrastructure.Maps.Services.Tiles.Model.Providers
 {

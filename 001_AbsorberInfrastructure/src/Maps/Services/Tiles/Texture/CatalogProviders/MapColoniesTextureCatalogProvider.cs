@@ -22,6 +22,7 @@ using Microsoft.Extensions.Logging;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.Networking;
+using ZLogger;
 
 namespace _Absorber.Infrastructure.Maps.Services.Tiles.Texture.CatalogProviders
 {

@@ -62,7 +62,7 @@ namespace _Absorber.AppUI.Builder.Elements.PopupMenus
             _playButtonImage = new Image()
                 .SetName("abs-video-play-button")
                 .AddClass(Style_Video.RendererPlay).AddClass(Sprite_Video_Controls.Video_controlsPlay);
-            Header.SetPopupType(PopupMessageType.Information);
+            Header.SetPopupType(PopupMessageType.Info);
             Footer.OnMaximize += OnMaximizeButtonPressed;
             Body.AddChildren(_videoTexture, _playButtonImage);
         }

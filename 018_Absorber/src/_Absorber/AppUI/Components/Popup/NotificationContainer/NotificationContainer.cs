@@ -6,7 +6,6 @@ using _Absorber.AppUI.Components.Popup.VisualHandle;
 using _Absorber.AppUI.Components.Popup.VisualHandle.Extensions;
 using _Absorber.AppUI.Utility.Element;
 using _Absorber.Core.Extensions.Logging;
-using _Absorber.Core.Logger.LogFormat;
 using JetBrains.Annotations;
 using Microsoft.Extensions.Logging;
 using ILogger = Microsoft.Extensions.Logging.ILogger;

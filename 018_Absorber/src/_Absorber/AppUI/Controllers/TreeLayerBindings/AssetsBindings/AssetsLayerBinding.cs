@@ -132,7 +132,7 @@ namespace _Absorber.AppUI.Controllers.TreeLayerBindings.AssetsBindings
 
 		private static void PerformDestroyAllToolboxItems()
 		{
-			StaticAudioClipLookup.PlayClip(AudioClipType.Click3);
+			StaticAudioClipLookup.PlayClip(AudioClipType.Click);
 			MapLocatableManager.Instance.DestroyAllToolBoxItems();
 		}
 

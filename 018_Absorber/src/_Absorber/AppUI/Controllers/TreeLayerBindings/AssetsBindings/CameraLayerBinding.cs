@@ -130,7 +130,7 @@ namespace _Absorber.AppUI.Controllers.TreeLayerBindings.AssetsBindings
 		{
 			if (!MonoBehaviourSingleton<MapLocatableManager>.IsBuilt) return;
 
-			StaticAudioClipLookup.PlayClip(AudioClipType.Click3);
+			StaticAudioClipLookup.PlayClip(AudioClipType.Click);
 			// Removes by the metadata key "tag" with the value "camera", which is the same rule
 			// the add filter uses.
 			MapLocatableManager.Instance.DestroyByTag("tag", "camera");

@@ -103,7 +103,7 @@ namespace _Absorber.AppUI.Controllers.TreeLayerBindings.GeoJsonBindings
                 var sprite = feature.Geometry.GeometryType switch
                 {
                     DynamicFeatureGeometryType.Point => Sprite_GeoJSON.GeojsonPoint,
-                    DynamicFeatureGeometryType.LineString => Sprite_GeoJSON.GeojsonLine,
+                    DynamicFeatureGeometryType.Line => Sprite_GeoJSON.GeojsonLine,
                     DynamicFeatureGeometryType.Polygon => Sprite_GeoJSON.GeojsonPolygon,
                     _ => throw new ArgumentOutOfRangeException()
                 };

@@ -19,7 +19,7 @@ namespace _Absorber.AppUI.Controllers.TreeLayerBindings.TilesetBindings
     /// whichever status is currently bound, and do nothing but log an error while unbound.
     /// </summary>
     [AbsLog]
-    public class TilesetLayerItemController : IDisposable
+    public partial class TilesetLayerItemController : IDisposable
     {
         private readonly CheckBoxIconListViewElement _root;
         private readonly ContextOptionGroup _contextGroup;
@@ -62,7 +62,7 @@ namespace _Absorber.AppUI.Controllers.TreeLayerBindings.TilesetBindings
 
             // Is there a change?
 
-            var isCurrentlyVisible = status.isVisible == TilesetPinManager.TileLoadStatus.Loaded;
+            var isCurrentlyVisible = status.isVisible == TilesetPinManager.TileLoadStatus.Shown;
             // Skips the RPC when the requested state already matches, so re-asserting a value does
             // not send a redundant toggle to the server.
             if (isCurrentlyVisible == change)

@@ -59,7 +59,7 @@ namespace _Absorber.AppUI.Builder.Elements.CompoundComponents.Header
             CloseButton.AddClass(Style_Generic.Close);
             // Information is the default, so a new header shows the info icon until another type
             // is set.
-            SetPopupType(PopupMessageType.Information);
+            SetPopupType(PopupMessageType.Info);
         }
         
         private void CloseButtonClicked() => OnCloseButtonClicked?.Invoke();
@@ -78,10 +78,10 @@ namespace _Absorber.AppUI.Builder.Elements.CompoundComponents.Header
         /// </summary>
         public static StyleEntry PopupIcon(PopupMessageType popupType) => popupType switch
         {
-            PopupMessageType.Information => Sprite_Feedback.FeedbackInfo,
+            PopupMessageType.Info => Sprite_Feedback.FeedbackInfo,
             PopupMessageType.Warning => Sprite_Feedback.FeedbackWarning,
             PopupMessageType.Error => Sprite_Feedback.FeedbackError,
-            PopupMessageType.Loading => Style_Generic.Empty,
+            PopupMessageType.None => Style_Generic.Empty,
             _ => throw new ArgumentOutOfRangeException(nameof(popupType), popupType, null)
         };
     }

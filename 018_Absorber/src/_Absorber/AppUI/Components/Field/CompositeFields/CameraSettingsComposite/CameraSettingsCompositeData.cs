@@ -7,7 +7,7 @@ using _Absorber.AppUI.Utility.Element;
 using _Absorber.Core.Network.Primatives;
 using UnityEngine;
 using UnityEngine.UIElements;
-using static _Absorber.AppUI.Components.Field.CompositeFields.CameraSettingsComposite.Style_CameraSettings;
+using static Style_CameraSettingsComposite;
 namespace _Absorber.AppUI.Components.Field.CompositeFields.CameraSettingsComposite
 {
     /// <summary>

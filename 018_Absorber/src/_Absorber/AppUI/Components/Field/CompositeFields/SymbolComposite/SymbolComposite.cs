@@ -7,7 +7,7 @@ using _Absorber.AppUI.Components.Field.Utils.UIDataConvertibles;
 using _Absorber.AppUI.Utility.Element;
 using _Absorber.Core.Services.NatoSymbology;
 using UnityEngine.UIElements;
-using static _Absorber.AppUI.Components.Field.CompositeFields.SymbolComposite.Style_SymbolComposite;
+using static Style_SymbolComposite;
 
 namespace _Absorber.AppUI.Components.Field.CompositeFields.SymbolComposite
 {

@@ -1,6 +1,5 @@
 using _Absorber.AppUI.Controllers._Abstract;
 using _Absorber.Core.Extensions.Logging;
-using _Absorber.Core.Services.Data.Maps.Layers;
 using _Absorber.Core.Services.Definition;
 using _Absorber.Infrastructure.Managers.Network.Maps.Layers;
 using Microsoft.Extensions.Logging;

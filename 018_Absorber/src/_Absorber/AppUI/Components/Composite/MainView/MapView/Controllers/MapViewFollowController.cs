@@ -74,7 +74,7 @@ namespace _Absorber.AppUI.Components.Composite.MainView.MapView.Controllers
             {
                 _followUserOverlay.Color = userStatus.Value.Color;
                 // Shows only the last segment of the followed user's IP as the client number.
-                _followUserOverlay.ClientNumber = userStatus.Value.Platform.IP.ToString().GetLastSegment();
+                _followUserOverlay.ClientNumber = IPExtensions.GetLastSegment(userStatus.Value.Platform.IP.ToString());
                 _followUserOverlay.SetVisibility(UnityEngine.UIElements.Visibility.Visible);
             }
             else

@@ -8,6 +8,7 @@ using Ulink.Runtime;
 using UnityEngine;
 using UnityEngine.Rendering;
 using UnityEngine.UIElements;
+using ZLogger;
 
 namespace _Absorber.AppUI.Components.Composite.MainView.MapView.Controllers
 {
@@ -16,7 +17,7 @@ namespace _Absorber.AppUI.Components.Composite.MainView.MapView.Controllers
     /// data's screen rects in step with the element's layout.
     /// </summary>
     [AbsLog]
-    public class MapViewTextureController : IUlinkController
+    public partial class MapViewTextureController : IUlinkController
     {
         private VisualElement _controllerRoot;
         private VisualElement _clippingElement;

@@ -3,8 +3,8 @@ using _Absorber.AppUI.Builder.Elements.Locale;
 using _Absorber.AppUI.Utility.Element;
 using UnityEngine.Localization;
 using UnityEngine.UIElements;
-using static _Absorber.AppUI.Components.Field.Form.Style.Style_Label;
-using static _Absorber.AppUI.Components.Field.Form.Style.Style_DropdownInput;
+using static Style_Label;
+using static Style_DropdownInput;
 
 namespace _Absorber.AppUI.Components.Field.Control.Text.DropdownInput
 {
