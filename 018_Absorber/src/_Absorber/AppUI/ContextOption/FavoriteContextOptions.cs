@@ -66,8 +66,8 @@ namespace _Absorber.AppUI.ContextOption
         {
             if (!_context.HasValue)
             {
-                const string title = Locale_MenuTitles.NoFavoriteSelected;
-                const string message = Locale_Warnings.MissingFavoriteEdit;
+                var title = Locale_MenuTitles.NoFavoriteSelected;
+                var message = Locale_Warnings.MissingFavoriteEdit;
 
                 new MessagePopup()
                     .SetContent(message)
@@ -99,8 +99,8 @@ namespace _Absorber.AppUI.ContextOption
         {
             if (!_context.HasValue)
             {
-                const string title = Locale_MenuTitles.NoFavoriteSelected;
-                const string message = Locale_Warnings.MissingFavoriteDelete;
+                var title = Locale_MenuTitles.NoFavoriteSelected;
+                var message = Locale_Warnings.MissingFavoriteDelete;
 
                 new MessagePopup()
                     .SetContent(message)
@@ -131,7 +131,7 @@ namespace _Absorber.AppUI.ContextOption
                     FavoritePlacesManager.Instance.Remove(currentData);
                     StaticAudioClipLookup.PlayClip(AudioClipType.RemoveItem);
                 })
-                .SetCancelButton("Cancel", leftSide: false)
+                .SetCancelButton("Cancel")
                 .Show();
         }
     }

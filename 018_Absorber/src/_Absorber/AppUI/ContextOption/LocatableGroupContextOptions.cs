@@ -54,7 +54,7 @@ namespace _Absorber.AppUI.ContextOption
             new MessagePopup()
                 .SetContent(Locale_Warnings.DeleteGroup)
                 .SetTitle(Locale_MenuTitles.DestroyGroup)
-                .SetCancelButton("Cancel", leftSide: false)
+                .SetCancelButton("Cancel")
                 .SetOkButton(Locale_Buttons.Delete)
                 .PerformOnOk(OnDelete)
                 .Show();

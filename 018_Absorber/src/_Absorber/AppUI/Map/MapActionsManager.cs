@@ -23,6 +23,7 @@ using UnityEngine.Rendering;
 using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Object = UnityEngine.Object;
 using ZLogger;
+using MathUtils = _Absorber.Core.Utility.MathUtils;
 
 namespace _Absorber.AppUI.Map
 {

@@ -14,6 +14,7 @@ using Microsoft.Extensions.Logging;
 using ILogger = Microsoft.Extensions.Logging.ILogger;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using MathUtils = _Absorber.Core.Utility.MathUtils;
 
 namespace _Absorber.AppUI.Utility
 {

@@ -253,7 +253,7 @@ namespace _Absorber.AppUI.Controllers.AddressSearch
             try
             {
                 Logger.ZLogTrace($"SearchForAddress starting, looking for {content}");
-                var locations = await ActiveMap.Current.SearchForAddress(content, token: searchCancellationToken);
+                var locations = await ActiveMap.Current.SearchForAddress(content, cancellationToken: searchCancellationToken);
 
                 // Even if the search completed, we don't use the results of it if we were cancelled, and it returns null
                 if (searchCancellationToken.IsCancellationRequested || locations is not { } loc)

@@ -281,7 +281,7 @@ namespace _Absorber.AppUI.UIBuilder.Popups
                 var settings = videoProp.CameraSettings.GetValueOrDefault();
                 // The heading comes from the saved render rotation rather than from the stored
                 // camera settings, so the menu matches how the camera is actually oriented.
-                settings.Heading = state.localRenderRot.eulerAngles.y;                                              
+                settings = settings with { Heading = state.localRenderRot.eulerAngles.y };                                              
                 _menuController.CameraSettings = settings;
             }
             

@@ -321,7 +321,7 @@ namespace _Absorber.AppUI.UIBuilder.Popups
             // Handlers are attached after the popup is built and before Show so no close or create
             // event is missed.
             _currentPopup =
-                new ElementPopup(_menuVisuals, _menuController).SetPosition();
+                new ElementPopup(_menuVisuals, _menuController).SetPosition(PopupPosition.Default);
 
             _currentPopup.ClosePopup += CloseWindow;
             _menuController.CreateFeature += OnCreateOrApplyFeature;

@@ -13,6 +13,7 @@ using Doozy.Runtime.Signals;
 using Microsoft.Extensions.Logging;
 using Plugins.Doozy.Runtime.SignalUtility;
 using Ulink.Runtime;
+using Unity.Collections;
 using UnityEngine;
 using UnityEngine.UIElements;
 
