@@ -11,6 +11,13 @@ class AbsLogAttribute : Attribute
     }
 
     /// <summary>
+    /// The scope of the logs the generator writes around the class's methods.
+    /// </summary>
+    public AbsLogAttribute(AbsLogScope scope)
+    {
+    }
+
+    /// <summary>
     /// False turns the generated logging of the class off.
     /// </summary>
     public AbsLogAttribute(bool enabled)

@@ -36,8 +36,8 @@ namespace _Absorber.AppUI.UIBuilder.Popups
         private bool _isMenuOpen;
         private bool _isCreating;
 
-        private readonly Plugins.Doozy.Runtime.SignalUtility.SignalProcessor<StreamId.Popup, (UniversalMapLocatable, bool)> _createProcessor = new (StreamId.Popup.k_Popup);
-        private readonly Plugins.Doozy.Runtime.SignalUtility.SignalProcessor<StreamId.Popup, UniversalMapLocatable> _editProcessor = new (StreamId.Popup.k_Popup);
+        private readonly Plugins.Doozy.Runtime.SignalUtility.SignalProcessor<StreamId.Popup, (UniversalMapLocatable, bool)> _createProcessor = new (StreamId.Popup.MapLocatableMenu);
+        private readonly Plugins.Doozy.Runtime.SignalUtility.SignalProcessor<StreamId.Popup, UniversalMapLocatable> _editProcessor = new (StreamId.Popup.MapLocatableEditor);
 
         private IPopupData _currentPopup;
 
@@ -281,7 +281,7 @@ namespace _Absorber.AppUI.UIBuilder.Popups
                 var settings = videoProp.CameraSettings.GetValueOrDefault();
                 // The heading comes from the saved render rotation rather than from the stored
                 // camera settings, so the menu matches how the camera is actually oriented.
-                settings.Heading = state.localRenderRot.eulerAngles.y;                                              
+                settings = settings with { Heading = state.localRenderRot.eulerAngles.y };                                              
                 _menuController.CameraSettings = settings;
             }
             
