@@ -1,6 +1,8 @@
-// Stand-in for UniTask's Cysharp.Threading.Tasks.CancellationTokenSourceExtensions: CancelAfterSlim (cancel after a delay).
+// Stand-in for UniTask's Cysharp.Threading.Tasks.CancellationTokenSourceExtensions: CancelAfterSlim (cancel after a delay) and
+// RegisterRaiseCancelOnDestroy (cancel when a component's object is destroyed).
 using System;
 using System.Threading;
+using UnityEngine;
 
 namespace Cysharp.Threading.Tasks
 {
@@ -25,6 +27,20 @@ namespace Cysharp.Threading.Tasks
                 }
             }).Forget();
             return stop;
+        }
+
+        public static void RegisterRaiseCancelOnDestroy(this CancellationTokenSource cts, Component component)
+        {
+            component.GetCancellationTokenOnDestroy().Register(() =>
+            {
+                try
+                {
+                    cts.Cancel();
+                }
+                catch (ObjectDisposedException)
+                {
+                }
+            });
         }
     }
 }

@@ -90,13 +90,13 @@ namespace Cysharp.Threading.Tasks
             public void OnCompleted(Action continuation)
             {
                 if (task == null) continuation();
-                else task.ConfigureAwait(false).GetAwaiter().OnCompleted(continuation);
+                else AwaiterContinuation.Schedule(task, continuation);
             }
 
             public void UnsafeOnCompleted(Action continuation)
             {
                 if (task == null) continuation();
-                else task.ConfigureAwait(false).GetAwaiter().UnsafeOnCompleted(continuation);
+                else AwaiterContinuation.Schedule(task, continuation);
             }
         }
     }

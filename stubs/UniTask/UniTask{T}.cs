@@ -70,13 +70,13 @@ namespace Cysharp.Threading.Tasks
             public void OnCompleted(Action continuation)
             {
                 if (owner.task == null) continuation();
-                else owner.task.ConfigureAwait(false).GetAwaiter().OnCompleted(continuation);
+                else AwaiterContinuation.Schedule(owner.task, continuation);
             }
 
             public void UnsafeOnCompleted(Action continuation)
             {
                 if (owner.task == null) continuation();
-                else owner.task.ConfigureAwait(false).GetAwaiter().UnsafeOnCompleted(continuation);
+                else AwaiterContinuation.Schedule(owner.task, continuation);
             }
         }
     }

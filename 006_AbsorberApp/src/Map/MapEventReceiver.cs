@@ -11,7 +11,7 @@ namespace _Absorber.App.Map
     /// drag without a start.
     /// </summary>
     [AbsLog]
-    public class MapEventReceiver : MapEventReceiverBase
+    public partial class MapEventReceiver : MapEventReceiverBase
     {
         /// <summary>
         /// Holds the button that began the current drag; null means no drag is under way.

@@ -396,7 +396,7 @@ namespace _Absorber.MRTK2App.RemoteConnection
             // The timestamp down to seconds gives each snapshot its own name; two taken within the
             // same second share a name.
             var snapshotFileName = DateTime.Now.ToString("yyyy-MM-dd-HH-mm-ss") + "-Snapshot";
-            MemoryProfiler.TakeSnapshot(Path.Combine(path, snapshotFileName).AddFileExtension(Core.Extensions.FileUtility.FileExtensions.FileEndExtensions.p), OnSnapshotFinish, CaptureFlags.ManagedObjects | CaptureFlags.NativeObjects);
+            MemoryProfiler.TakeSnapshot(Path.Combine(path, snapshotFileName).AddFileExtension(Core.Extensions.FileUtility.FileExtensions.FileEndExtensions.snap), OnSnapshotFinish, CaptureFlags.ManagedObjects | CaptureFlags.NativeObjects);
         }
         
         void OnSnapshotFinish(string path, bool result)

@@ -12,7 +12,7 @@ namespace _Absorber.MRTK2App.Utility
     /// Starts and stops XR through XR Management and the MRTK input system.
     /// </summary>
     [AbsLog]
-    public class MrtkXRInjector : IXRServiceInjector
+    public partial class MrtkXRInjector : IXRServiceInjector
     {
         public bool IsInitialized => MixedRealityToolkit.IsInitialized;
 
@@ -32,12 +32,12 @@ namespace _Absorber.MRTK2App.Utility
         {
             // Subsystems start before input is enabled, and DisableXR reverses the order.
             XRGeneralSettings.Instance.Manager.StartSubsystems();
-            CoreServices.InputSystem.Enable();
+            global::Microsoft.MixedReality.Toolkit.CoreServices.InputSystem.Enable();
         }
 
         public void DisableXR()
         {
-            CoreServices.InputSystem.Disable();
+            global::Microsoft.MixedReality.Toolkit.CoreServices.InputSystem.Disable();
             XRGeneralSettings.Instance.Manager.StopSubsystems();
         }
     }

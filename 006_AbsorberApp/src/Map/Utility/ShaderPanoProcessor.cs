@@ -14,7 +14,7 @@ namespace _Absorber.App.Map.Utility
     /// shader properties instead of rendering.
     /// </summary>
     [AbsLog]
-    public class ShaderPanoProcessor : MonoBehaviour, IPanoramaProcessor
+    public partial class ShaderPanoProcessor : MonoBehaviour, IPanoramaProcessor
     {
         [SerializeField]
         private Material defaultMaterial, panoramaMaterial;

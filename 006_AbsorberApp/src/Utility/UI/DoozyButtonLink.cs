@@ -15,7 +15,7 @@ using Logger = AbsLogAttribute;
 namespace _Absorber.App.Utility.UI
 {
     [Logger]
-    public class DoozyButtonLink : MonoBehaviour, IGenericButton, IKillableComponent, IContentItemBehavior
+    public partial class DoozyButtonLink : MonoBehaviour, IGenericButton, IKillableComponent, IContentItemBehavior
     {
         [SerializeField]
         private UISelectable toggle;

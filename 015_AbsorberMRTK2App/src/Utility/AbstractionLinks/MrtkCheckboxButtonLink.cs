@@ -12,7 +12,7 @@ using _Absorber.Infrastructure.Utility.ContentPopulator;
 namespace _Absorber.MRTK2App.Utility.AbstractionLinks
 {
     [AbsLog]
-    public class MrtkCheckboxButtonLink : MonoBehaviour, IGenericButton, IKillableComponent, IContentItemBehavior
+    public partial class MrtkCheckboxButtonLink : MonoBehaviour, IGenericButton, IKillableComponent, IContentItemBehavior
     {
         [SerializeField] private PressableButton button = null;
         [SerializeField] private Interactable interactable = null;

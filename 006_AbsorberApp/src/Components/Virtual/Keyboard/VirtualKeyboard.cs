@@ -339,7 +339,7 @@ namespace _Absorber.App.Components.Virtual.Keyboard
         private void LanguageChange()
         {
             // Only two languages toggle; any language other than en_US switches to en_US.
-            OnLanguageChange?.Invoke(CurrentLanguage == Language.en_US ? Language.nl_NL : Language.en_US);
+            OnLanguageChange?.Invoke(CurrentLanguage == Language.English ? Language.Hebrew : Language.English);
         }
 
         private void ResetCapsLock()
@@ -427,7 +427,7 @@ namespace _Absorber.App.Components.Virtual.Keyboard
         /// </summary>
         private void LeftArrow()
         {
-            if (CurrentLanguage == Language.en_US)
+            if (CurrentLanguage == Language.English)
             {
                 Left();
                 return;
@@ -438,7 +438,7 @@ namespace _Absorber.App.Components.Virtual.Keyboard
 
         private void RightArrow()
         {
-            if (CurrentLanguage == Language.en_US)
+            if (CurrentLanguage == Language.English)
             {
                 Right();
                 return;

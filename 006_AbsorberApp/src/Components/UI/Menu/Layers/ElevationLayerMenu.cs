@@ -68,7 +68,7 @@ namespace _Absorber.App.Components.UI.Menu.Layers
             await UniTask.WaitUntil(() => MonoBehaviourSingleton<ElevationServiceManager>.Instance.IsInit, cancellationToken: destroyCancellationToken);
         }
 
-        protected override IEnumerable<(string layerName, bool state)> GetLayers()
+        protected override IEnumerable<(string, bool)> GetLayers()
         {
             return MonoBehaviourSingleton<ElevationServiceManager>.Instance.GetLayers();
         }

@@ -44,7 +44,7 @@ namespace _Absorber.App.Components.UI.Menu.Layers
                 cancellationToken: destroyCancellationToken);
         }
 
-        protected override IEnumerable<(string SerivceName, bool IsEnabled)> GetLayers() =>
+        protected override IEnumerable<(string, bool)> GetLayers() =>
             MonoBehaviourSingleton<TextureServiceManager>.Instance.GetLayers();
 
         /// <summary>

@@ -23,6 +23,7 @@ using _Absorber.Infrastructure.Utility.ContentPopulator;
 using _Absorber.Infrastructure.Visual.Abstractions;
 using Cysharp.Threading.Tasks;
 using Microsoft.Extensions.Logging;
+using ZLogger;
 using ILogger = Microsoft.Extensions.Logging.ILogger;
 using UnityEngine;
 
@@ -139,7 +140,7 @@ namespace _Absorber.App.Components.UI.Menu.MapLocatable
             string groupId = locatable is UnityDevice ? _deviceIdentifier : _mapLocatableIdentifier;
             string guid = locatable.InstanceGuid.ToString();
             ContentItemCreationArguments standardButtonData =
-                new ContentItemCreationArguments(itemButtonPrefab, guid, textOverride: GetDeviceName(locatable));
+                new ContentItemCreationArguments(itemButtonPrefab, guid, Text: GetDeviceName(locatable));
 
             // A duplicate guid is rejected before any table or the populator is touched, so a
             // repeat call leaves the existing entry as it is.

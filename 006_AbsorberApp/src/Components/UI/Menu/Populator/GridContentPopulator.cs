@@ -69,7 +69,7 @@ namespace _Absorber.App.Components.UI.Menu.Populator
             }
         }
 
-        public override ContentItem AddGroup(ContentPopulator.ContentGroupCreationArguments creationArguments, bool shown)
+        public override ContentItem AddGroup(_Absorber.Infrastructure.Utility.ContentPopulator.ContentGroupCreationArguments creationArguments, bool shown)
         {
             ContentItem contentItem = base.AddGroup(creationArguments, shown);
             contentItem.ItemBehavior.GameObject.transform.SetParent(groupsContainer);
@@ -119,7 +119,7 @@ namespace _Absorber.App.Components.UI.Menu.Populator
             {
                 // Every filler is built from the same EmptyContentItem template. Each is named by
                 // its index, so the item names stay distinct within the group.
-                TryAddToGroup(groupName, new ContentPopulator.ContentItemCreationArguments(emptyContent, $"filler {i}", null, false, false, null), out ContentItem item);
+                TryAddToGroup(groupName, new _Absorber.Infrastructure.Utility.ContentPopulator.ContentItemCreationArguments(emptyContent, $"filler {i}", null, false, false, null), out ContentItem item);
                 _fillerEmptyObjects.Add(fillerOwner);
             }
 

@@ -23,6 +23,7 @@ using _Absorber.Infrastructure.Visual.Abstractions;
 using _Absorber.Infrastructure.Maps.ActiveMap;
 using Cysharp.Threading.Tasks;
 using Microsoft.Extensions.Logging;
+using ZLogger;
 using UnityEngine;
 
 namespace _Absorber.App.Components.UI.Menu.Toolbox
@@ -95,7 +96,7 @@ namespace _Absorber.App.Components.UI.Menu.Toolbox
         {
             // Both conditions must hold before reading blueprints, since
             // ContentManager.ToolBoxBlueprints is read right after.
-            await UniTask.WaitUntil(() => ActiveMap.ActiveMap.IsValidAndLoaded, cancellationToken: token);
+            await UniTask.WaitUntil(() => ActiveMap.IsValidAndLoaded, cancellationToken: token);
             await UniTask.WaitUntil(()=>ContentManager.IsInitialized, cancellationToken: token);
 
             // WaitUntil throws on cancellation, so this check only covers a cancel that lands
