@@ -6,9 +6,9 @@ using UnityEngine;
 namespace _Absorber.Infrastructure.Utility.ContentPopulator
 {
     /// <summary>
-    /// What a content list needs to create one entry (a single item or a group): the prefab to
-    /// take from the pool, its name, text and image, its first toggle state, and whether and how
-    /// it reacts to a press.
+    /// What a content menu needs to create one entry (an item or a group): the prefab whose
+    /// behaviour is instantiated, its identity, texts, image, initial toggle state, press callback
+    /// and the comparer that orders its children.
     /// </summary>
     public interface IContentItemCreationArguments
     {

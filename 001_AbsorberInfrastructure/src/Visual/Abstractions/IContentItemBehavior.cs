@@ -5,9 +5,9 @@ using UnityEngine;
 namespace _Absorber.Infrastructure.Visual.Abstractions
 {
     /// <summary>
-    /// The component behind one entry of a content list (a button, a toggle, a pooled menu): the
-    /// populator sets it up from its creation arguments, shows its text and image, toggles and
-    /// enables it, and hands it the callbacks for a press and a right click.
+    /// The behaviour of one entry of a content menu (a button, toggle or group header): it is set up
+    /// from its creation arguments, shows a text and images, can be toggled, enabled or disabled,
+    /// and reports presses and right clicks.
     /// </summary>
     public interface IContentItemBehavior
     {
