@@ -9,8 +9,9 @@ public static class Program
         var app = args.Length > 0 ? args[0] : "";
         switch (app)
         {
-            case "absorber":
             case "ares":
+                return CalriNia.Player.Ares.AresStart.Run(args);
+            case "absorber":
             case "space-launcher":
                 Console.Error.WriteLine($"player: the start-up classes of '{app}' are not in the build yet");
                 return 1;

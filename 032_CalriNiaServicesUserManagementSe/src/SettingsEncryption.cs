@@ -54,7 +54,7 @@ namespace CalriNia.Services.UserManagementService
                 using (CryptoStream cryptoStream = new CryptoStream(memoryStream, decryptor, CryptoStreamMode.Read))
                 {
                     decryptedBytes = new byte[cryptBytes.Length];
-                    decryptedRecordLength = cryptoStream.Read(decryptedBytes, 0, decryptedBytes.Length);
+                    decryptedRecordLength = cryptoStream.ReadAtLeast(decryptedBytes, decryptedBytes.Length, throwOnEndOfStream: false);
                     success = true;
                 }
             }

@@ -293,8 +293,26 @@ namespace Zenject
                     }
                     if (value == null)
                     {
-                        value = Create(info, context, extraArgs);
-                        lock (gate) singletons[concrete] = value;
+                        var args = new List<object>(info.Arguments);
+                        if (extraArgs != null) args.AddRange(extraArgs);
+                        if (concrete.IsAbstract || concrete.IsInterface || typeof(UnityEngine.Object).IsAssignableFrom(concrete))
+                        {
+                            value = Create(info, context, extraArgs);
+                            lock (gate) singletons[concrete] = value;
+                        }
+                        else
+                        {
+                            // As in Zenject, the single instance is shared as soon as it is constructed, before its [Inject] fields,
+                            // properties and methods are filled, so those members may refer back to it (field-injection cycles).
+                            value = Construct(concrete, args);
+                            lock (gate) singletons[concrete] = value;
+                            lock (info.Gate)
+                            {
+                                info.CachedValue = value;
+                                info.HasCachedValue = true;
+                            }
+                            InjectCore(value, args);
+                        }
                     }
                 }
                 else
@@ -342,6 +360,14 @@ namespace Zenject
             if (special != null) return special;
 
             var args = extraArgs?.ToList() ?? new List<object>();
+            var instance = Construct(concreteType, args);
+            InjectCore(instance, args);
+            return instance;
+        }
+
+        /// <summary>Calls the constructor with its resolved dependencies; the [Inject] members are filled afterwards.</summary>
+        object Construct(Type concreteType, List<object> args)
+        {
             var ctor = ChooseConstructor(concreteType);
             object instance;
             if (ctor == null)
@@ -367,7 +393,6 @@ namespace Zenject
                     throw;
                 }
             }
-            InjectCore(instance, args);
             return instance;
         }
 

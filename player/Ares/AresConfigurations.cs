@@ -1,0 +1,155 @@
+using System;
+using System.Collections.Generic;
+using CalriNia.Services.ApplicationSettingsProvider;
+using CalriNia.Services.AppWorldService;
+using CalriNia.Services.HierarchyService;
+using CalriNia.Services.InputService;
+using CalriNia.Services.ManipulationService;
+using CalriNia.Services.NotificationService;
+using CalriNia.Services.ObjectInteractionService;
+using CalriNia.Services.SelectionService;
+using CalriNia.Services.SpatialAwarenessService;
+using CalriNia.Services.SpatialAwarenessService.BarCodeService;
+using CalriNia.Services.SpatialAwarenessService.ImageTrackingService;
+using CalriNia.Services.UserActionsHistoryService;
+using CalriNia.Services.UserManagementService;
+using CalriNia.VeldeLin.Core.Application;
+using CalriNia.VeldeLin.Core.Services;
+using CalriNia.VeldeLin.Definitions.UserManagementService;
+using Microsoft.MixedReality.Toolkit;
+using Microsoft.MixedReality.Toolkit.Utilities;
+using UnityEngine;
+
+namespace CalriNia.Player.Ares
+{
+    /// <summary>
+    /// The configuration assets of the ARES scene, built in code (their .asset files are not in the repository):
+    /// the CalnoDexConfiguration and, for each service, the configuration that names its implementation
+    /// (the MRTK SystemType field) with name, priority and main-thread dispatcher flags.
+    /// </summary>
+    public static class AresConfigurations
+    {
+        static readonly System.Reflection.Assembly Scripts = typeof(CalnoDex).Assembly;
+
+        /// <summary>A type of the player scripts by full name (some implementations are internal, as a .asset names them by string).</summary>
+        public static Type ScriptType(string fullName) =>
+            Scripts.GetType(fullName) ?? throw new TypeLoadException($"{fullName} is not in {Scripts.GetName().Name}");
+
+        /// <summary>Creates a service configuration asset of the given type with its common part filled in.</summary>
+        public static T Service<T>(Type implementation, string name, uint priority, string implementationField) where T : BaseCalnoDexServiceConfiguration
+            => (T)Service(typeof(T), implementation, name, priority, implementationField);
+
+        public static BaseCalnoDexServiceConfiguration Service(Type configurationType, Type implementation, string name, uint priority, string implementationField)
+        {
+            var cfg = (BaseCalnoDexServiceConfiguration)ScriptableObject.CreateInstance(configurationType);
+            cfg.name = configurationType.Name;
+            var systemType = new SystemType(implementation);
+            if (implementationField != null) SerializedData.Set(cfg, implementationField, systemType);
+            SerializedData.Set(cfg, "_startMainThreadDispatcherDuringInitialization", true);
+            SerializedData.Set(cfg, "_stopMainThreadDispatcherAfterInitialization", false);
+            cfg.AppServiceConfiguration = new VeldeLinServiceConfiguration(systemType, name, priority, cfg, true, false);
+            return cfg;
+        }
+
+        /// <summary>The CalnoDexConfiguration of the ARES app: the seven mandatory services and the optional services that are switched on.</summary>
+        public static CalnoDexConfiguration Build(AresStartOptions options)
+        {
+            var c = ScriptableObject.CreateInstance<CalnoDexConfiguration>();
+            c.name = "CalnoDexConfiguration";
+            SerializedData.Set(c, "_initializeOnAwake", true);
+
+            // ---- mandatory services ----
+            var platform = Service(ScriptType("CalriNia.Services.PlatformProvider.CalriNiaPlatformProviderConfiguration"),
+                ScriptType("CalriNia.Services.PlatformProvider.CalriNiaPlatformProvider"), "Platform Provider", 0, "_platformProviderImplementation");
+            SerializedData.Set(c, "_platformProviderConfiguration", platform);
+
+            var settings = Service<CalnoDexSettingsProviderConfiguration>(typeof(CalnoDexSettingsProvider), "Application Settings Provider", 1, "_applicationSettingsProviderImplementation");
+            SerializedData.Set(settings, "_settingsContainerConfiguration", MasterContainer("MasterContainer", options.SettingsCategories));
+            SerializedData.Set(settings, "_handMenuSettingsContainerConfiguration", MasterContainer("HandMenuMasterContainer", options.HandMenuSettingsCategories));
+            SerializedData.Set(c, "_applicationSettingsProviderConfiguration", settings);
+
+            var users = Service<CalriNiaUserManagementServiceConfiguration>(typeof(CalriNiaUserManagementService), "User Management Service", 2, "_userManagementServiceImplementation");
+            SerializedData.Set(users, "_userAccountType", new SystemType(typeof(CalriNiaUserAccount)));
+            SerializedData.Set(users, "_credentialType", new SystemType(typeof(BaseCalriNiaCredentials)));
+            SerializedData.Set(users, "_userAccountProperties", new List<UserAccountPropertyTypeContainer>
+            {
+                Property(typeof(IDisplayNameUserAccountProperty), typeof(DisplayName)),
+                Property(typeof(IAccountTypeUserAccountProperty), typeof(AccountTypeProperty)),
+                Property(typeof(IUserDirectoryUserAccountProperty), typeof(UserDirectory)),
+                Property(typeof(IAvatarReferenceUserAccountProperty), typeof(UserAvatarReference)),
+                Property(typeof(IAccountIconReferenceUserAccountProperty), typeof(UserAccountIconReference)),
+            });
+            SerializedData.Set(c, "_userManagementServiceConfiguration", users);
+
+            var world = Service<VeldeLinWorldServiceConfiguration>(typeof(VeldeLinWorldService), "App World Service", 3, "_appWorldServiceImplementation");
+            world.AppWorldPrefab = AppWorldPrefab();
+            SerializedData.Set(c, "_appWorldServiceConfiguration", world);
+
+            var handlers = Service<CalriNiaInputHandlerProviderConfiguration>(typeof(CalriNiaInputHandlerProvider), "Input Handler Provider", 4, "_inputHandlerProviderImplementation");
+            SerializedData.Set(handlers, "_globalInputHandlers", new List<CalriNiaInputHandlerConfiguration>());
+            SerializedData.Set(handlers, "_modalInputHandlers", new List<CalriNiaInputHandlerConfiguration>());
+            SerializedData.Set(handlers, "_fallbackInputHandlers", new List<CalriNiaFallbackInputHandlerConfiguration>());
+            var input = Service<CalriNiaInputServiceConfiguration>(typeof(CalriNiaInputService), "Input Service", 4, "_inputServiceImplementation");
+            SerializedData.Set(input, "_inputHandlerProviderConfiguration", handlers);
+            SerializedData.Set(c, "_inputServiceConfiguration", input);
+
+            var barCode = Service<CalriNiaBarCodeServiceConfiguration>(typeof(CalriNiaBarCodeService), "Bar Code Service", 5, "_barCodeServiceImplementation");
+            var imageTracking = Service<CalriNiaImageTrackingServiceConfiguration>(typeof(CalriNiaImageTrackingService), "Image Tracking Service", 5, "_imageTrackingServiceImplementation");
+            var spatial = Service<CalriNiaSpatialAwarenessServiceConfiguration>(typeof(CalriNiaSpatialAwarenessService), "Spatial Awareness Service", 5, "_spatialAwarenessServiceImplementation");
+            SerializedData.Set(spatial, "_enableBarCodeService", true);
+            SerializedData.Set(spatial, "_barCodeServiceConfiguration", barCode);
+            SerializedData.Set(spatial, "_enableImageTrackingService", true);
+            SerializedData.Set(spatial, "_imageTrackingServiceConfiguration", imageTracking);
+            SerializedData.Set(c, "_spatialAwarenessServiceConfiguration", spatial);
+
+            var notification = Service<CalriNiaNotificationServiceConfiguation>(typeof(CalriNiaNotificationService), "Notification Service", 6, "_notificationServiceImplementation");
+            SerializedData.Set(c, "_notificationServiceConfiguration", notification);
+
+            // ---- optional services (bound by the scene's installer, enabled here) ----
+            var history = Service<CalriNiaUserActionsHistoryServiceConfiguration>(typeof(CalriNiaUserActionsHistoryService), "User Actions History Service", 10, "_userActionsHistoryServiceImplementation");
+            history.UndoSteps = options.UndoSteps;
+            SerializedData.Set(c, "_userActionsHistoryServiceConfiguration", history);
+            SerializedData.Set(c, "_enableUserActionsHistoryService", options.EnableOptionalServices);
+
+            var hierarchy = Service<CalriNiaHierarchyServiceConfiguration>(typeof(CalriNiaHierarchyService), "Hierarchy Service", 11, "_hierarchyServiceImplementation");
+            SerializedData.Set(c, "_hierarchyServiceConfiguration", hierarchy);
+            SerializedData.Set(c, "_enableHierarchyService", options.EnableOptionalServices);
+
+            var selection = Service<CalriNiaSelectionServiceConfiguration>(typeof(CalriNiaSelectionService), "Selection Service", 12, "_selectionServiceImplementation");
+            var manipulation = Service<CalriNiaManipulationServiceConfiguration>(typeof(CalriNiaManipulationService), "Manipulation Service", 12, "_manipulationServiceImplementation");
+            var interaction = Service<CalriNiaObjectInteractionServiceConfiguration>(typeof(CalriNiaObjectInteractionService), "Object Interaction Service", 12, "_objectInteractionServiceImplementation");
+            SerializedData.Set(interaction, "_enableSelectionService", true);
+            SerializedData.Set(interaction, "_selectionServiceConfiguration", selection);
+            SerializedData.Set(interaction, "_enableManipulationService", true);
+            SerializedData.Set(interaction, "_manipulationServiceConfiguration", manipulation);
+            SerializedData.Set(c, "_objectInteractionServiceConfiguration", interaction);
+            SerializedData.Set(c, "_enableObjectInteractionService", options.EnableOptionalServices && options.EnableObjectInteraction);
+
+            return c;
+        }
+
+        static UserAccountPropertyTypeContainer Property(Type interfaceType, Type implementation) => new UserAccountPropertyTypeContainer
+        {
+            UserAccountPropertyInterfaceType = new SystemType(interfaceType),
+            UserAccountPropertyType = new SystemType(implementation),
+        };
+
+        static MasterSettingsContainerConfiguration MasterContainer(string name, List<BaseCategorySettingsContainerConfiguration> categories)
+        {
+            var master = ScriptableObject.CreateInstance<MasterSettingsContainerConfiguration>();
+            master.name = name;
+            SerializedData.Set(master, "_name", name);
+            SerializedData.Set(master, "_subSettingsContainer", categories ?? new List<BaseCategorySettingsContainerConfiguration>());
+            return master;
+        }
+
+        /// <summary>The AppWorld prefab: the world root with the named child roots the app world service looks up.</summary>
+        static AppWorld AppWorldPrefab()
+        {
+            var root = Engine.CreatePrefab(AppWorld.APP_WORLD_ID);
+            foreach (var child in new[] { "Space Objects", "Measurements", "Annotations", "Hand Captures", "Multimedia" })
+                new GameObject(child).transform.SetParent(root.transform, false);
+            return root.AddComponent<AppWorld>();
+        }
+    }
+}

@@ -1,0 +1,80 @@
+using System;
+using CalriNia.Services.ApplicationSettingsProvider;
+using CalriNia.VeldeLin.Core.Application;
+using UnityEngine;
+using Zenject;
+
+namespace CalriNia.Player.Ares
+{
+    /// <summary>A running ARES app: the scene objects the start built, and the frame loop to drive it.</summary>
+    public sealed class AresSession
+    {
+        internal AresSession(AresStartOptions options)
+        {
+            Options = options;
+            // Fire-and-forget tasks of the app (Task.Run without await) fail silently; the player logs what they threw.
+            System.Threading.Tasks.TaskScheduler.UnobservedTaskException += (_, e) =>
+            {
+                Debug.LogError("ARES: a background task failed: " + e.Exception.GetBaseException());
+                e.SetObserved();
+            };
+        }
+
+        public AresStartOptions Options { get; }
+        public SceneContext SceneContext { get; internal set; }
+        public DiContainer Container => SceneContext != null ? SceneContext.Container : null;
+        public CalnoDex CalnoDex { get; internal set; }
+        public CalnoDexConfiguration Configuration { get; internal set; }
+        public SettingsIOMediator SettingsIOMediator { get; internal set; }
+        public CalriNia.Services.UserManagementService.UserManagementMediator UserManagementMediator { get; internal set; }
+        public CalriNia.Services.InputService.InputHandlerMediator InputHandlerMediator { get; internal set; }
+        public Scene035StandIn Scene035StandIn { get; internal set; }
+
+        /// <summary>Runs frames (real time) until the condition holds; false when it does not within the time given or the app quit.</summary>
+        public bool TickUntil(Func<bool> condition, double maxSeconds = 20)
+        {
+            var until = DateTime.UtcNow.AddSeconds(maxSeconds);
+            while (!condition())
+            {
+                if (DateTime.UtcNow > until || !Engine.Tick()) return condition();
+                System.Threading.Thread.Sleep(1);
+            }
+            return true;
+        }
+
+        /// <summary>Runs the given number of frames.</summary>
+        public void Tick(int frames = 1)
+        {
+            for (int i = 0; i < frames; i++) Engine.Tick();
+        }
+
+        /// <summary>Runs frames until CalnoDex has raised its all-services-initialised callbacks.</summary>
+        public bool WaitForAllServicesInitialized(double maxSeconds = 30)
+        {
+            bool raised = CalnoDex.IsInitialized;
+            CalnoDex.RegisterToAllServicesInitializedEvent(_ => raised = true);
+            return TickUntil(() => raised && CalnoDex.IsInitialized, maxSeconds);
+        }
+
+        /// <summary>Names the services CalnoDex still waits for (read from its registry) - for the start's log when start-up stalls.</summary>
+        public string PendingServices()
+        {
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            if (CalnoDex == null) return "no CalnoDex" + (ReferenceEquals(CalnoDex, null) ? "" : " (destroyed)") + $" initialised={VeldeLin.Core.Application.CalnoDex.IsInitialized} frame={Time.frameCount}";
+            var field = typeof(CalnoDex).GetField("_openInitializations", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+            var open = field?.GetValue(CalnoDex) as System.Collections.Generic.IEnumerable<CalriNia.VeldeLin.Core.Services.IVeldeLinService>;
+            if (open == null) return "unknown";
+            var names = new System.Collections.Generic.List<string>();
+            foreach (var s in open) names.Add($"{s.Name} (self-initialised: {s.IsSelfInitialized})");
+            return $"registered: {CalnoDex.AreAllServicesRegistered}; waiting for: " + string.Join(", ", names);
+        }
+
+        public void Quit(int exitCode = 0)
+        {
+            Application.Quit(exitCode);
+            if (!Engine.QuitRequested) return;
+            Engine.Tick();
+        }
+    }
+}

@@ -1,0 +1,133 @@
+using System;
+using System.Collections.Generic;
+using CalriNia.Services.ApplicationSettingsProvider;
+using CalriNia.Services.InputService;
+using CalriNia.Services.UserManagementService;
+using CalriNia.VeldeLin.Core.Application;
+using CalriNia.VeldeLin.Definitions.PlatformProvider;
+using CalriNia.VeldeLin.Utilities.PlatformUtils;
+using Microsoft.MixedReality.Toolkit;
+using UnityEngine;
+using Zenject;
+
+namespace CalriNia.Player.Ares
+{
+    /// <summary>
+    /// The start of the CalriNia ARES app (`player ares`): builds what the ARES scene holds - the MixedRealityToolkit with its
+    /// profile, the Zenject SceneContext with the scene's installers, the scene's mediators and the CalnoDex object with its
+    /// ApplicationConfigurationContainers and CalnoDexConfiguration - loads it through the UnityEngine stand-in's Engine and
+    /// runs the frame loop until CalnoDex reports that all services are initialised (or the app quits).
+    /// </summary>
+    public static class AresStart
+    {
+        public const string SceneName = "ARES";
+
+        /// <summary>The `player ares` entry: start, log, run the frame loop until Application.Quit.</summary>
+        public static int Run(string[] args)
+        {
+            var options = new AresStartOptions();
+            // A player runs in its own folder: relative paths the app writes (024 maps known folders to Windows-style paths,
+            // which are relative names here) land under the root folder.
+            System.IO.Directory.CreateDirectory(options.RootFolder);
+            Environment.CurrentDirectory = options.RootFolder;
+            var session = Start(options);
+            if (!session.WaitForAllServicesInitialized())
+            {
+                Debug.LogError("ARES: CalnoDex did not report all services initialised; " + session.PendingServices());
+                session.Quit(1);
+                return 1;
+            }
+            Debug.Log("ARES: all CalnoDex services are initialised; running the frame loop until quit.");
+            return Engine.RunUntilQuit();
+        }
+
+        /// <summary>Builds the ARES scene and boots the engine with it (the first frames are not run yet).</summary>
+        public static AresSession Start(AresStartOptions options)
+        {
+            Engine.Reset();
+            // CalnoDex's quit flag is static: a start after a quit in the same process begins afresh, as a new player process would.
+            CalnoDex.IsDestroying = false;
+            Engine.SetPaths(options.RootFolder);
+            // The app's known folders (024) and user data sit under the Windows user profile (%userprofile%); the player gives
+            // the process one under its root folder.
+            var userProfile = System.IO.Path.Combine(System.IO.Path.GetFullPath(options.RootFolder), "UserProfile");
+            System.IO.Directory.CreateDirectory(userProfile);
+            Environment.SetEnvironmentVariable("USERPROFILE", userProfile);
+            Environment.SetEnvironmentVariable("userprofile", userProfile); // the code expands %userprofile%; names are case-sensitive here
+            Debug.Log($"ARES: starting in {options.RootFolder}");
+
+            var session = new AresSession(options);
+            Engine.RegisterScene(SceneName, scene => Populate(session));
+            // The ARES parts declare no [RuntimeInitializeOnLoadMethod]: every one in the shared scripts assembly belongs to the
+            // Absorber app (parts 001, 006, 008, 015, 018, 030), which the ARES player does not hold. So no initializer runs,
+            // and the first scene is loaded as the player loads it.
+            Engine.EnsureMainThread();
+            UnityEngine.SceneManagement.SceneManager.LoadScene(SceneName);
+            return session;
+        }
+
+        static void Populate(AresSession session)
+        {
+            var options = session.Options;
+
+            // MixedRealityToolkit with the profile CalnoDex's application configuration assigns.
+            var mrtkProfile = ScriptableObject.CreateInstance<MixedRealityToolkitConfigurationProfile>();
+            mrtkProfile.name = "ARES MRTK Configuration";
+            var mrtkObject = new GameObject("MixedRealityToolkit");
+            mrtkObject.SetActive(false);
+            mrtkObject.AddComponent<MixedRealityToolkit>();
+
+            // Zenject's SceneContext runs the scene's installers and injects the scene before the other scripts wake.
+            var contextObject = new GameObject("SceneContext");
+            contextObject.SetActive(false);
+            var sceneContext = contextObject.AddComponent<SceneContext>();
+            sceneContext.PreInstall += () =>
+            {
+                foreach (var install in options.Installers) install(sceneContext.Container);
+            };
+            session.SceneContext = sceneContext;
+
+            // Scene mediators of the services (010's settings persistence).
+            var mediators = new GameObject("Mediators");
+            mediators.SetActive(false);
+            session.SettingsIOMediator = mediators.AddComponent<SettingsIOMediator>();
+            session.UserManagementMediator = mediators.AddComponent<UserManagementMediator>();
+            session.InputHandlerMediator = mediators.AddComponent<InputHandlerMediator>();
+            if (options.Scene035StandIn)
+            {
+                var setup = ScriptableObject.CreateInstance<CalriNiaPlatformInitializationSetup>();
+                setup.name = options.HeadsetName;
+                SerializedData.Set(setup, "_deviceName", options.HeadsetName);
+                SerializedData.Set(setup, "_deviceModel", options.HeadsetModel);
+                var standIn = mediators.AddComponent<Scene035StandIn>();
+                standIn.HeadsetSetup = setup;
+                session.Scene035StandIn = standIn;
+            }
+
+            // The CalnoDex prefab: the same configuration for every platform container and for both ISAR containers.
+            var configuration = AresConfigurations.Build(options);
+            session.Configuration = configuration;
+            var container = new ApplicationConfigurationContainer();
+            SerializedData.Set(container, "_name", "ARES");
+            SerializedData.Set(container, "_supportedPlatform", new GUIPlatformParameters());
+            SerializedData.Set(container, "_calnoDexConfiguration", configuration);
+            SerializedData.Set(container, "_MRTKConfiguration", mrtkProfile);
+
+            var calnoDexObject = new GameObject(nameof(CalnoDex));
+            calnoDexObject.SetActive(false);
+            var calnoDex = calnoDexObject.AddComponent<CalnoDex>();
+            SerializedData.Set(calnoDex, "_activeApplicationConfiguration", configuration);
+            SerializedData.Set(calnoDex, "_applicationConfigurations", new List<ApplicationConfigurationContainer> { container });
+            SerializedData.Set(calnoDex, "_IsarOnPremiseApplicationConfigurationContainer", container);
+            SerializedData.Set(calnoDex, "_IsarCloudApplicationConfigurationContainer", container);
+            SerializedData.Set(calnoDex, "_mixedRealityToolkit", mrtkObject.GetComponent<MixedRealityToolkit>());
+            session.CalnoDex = calnoDex;
+
+            // Unity wakes the SceneContext first (execution order -9999); the scene's objects follow once they are injected.
+            contextObject.SetActive(true);
+            mrtkObject.SetActive(true);
+            mediators.SetActive(true);
+            calnoDexObject.SetActive(true);
+        }
+    }
+}

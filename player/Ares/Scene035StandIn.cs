@@ -1,0 +1,51 @@
+using System.Collections.Generic;
+using CalriNia.VeldeLin.Core.Application;
+using CalriNia.VeldeLin.Core.Services;
+using CalriNia.VeldeLin.Definitions.ApplicationSettingsProvider;
+using CalriNia.VeldeLin.Definitions.PlatformProvider;
+using UnityEngine;
+
+namespace CalriNia.Player.Ares
+{
+    /// <summary>
+    /// Plays, until part 035 builds, the two ARES scene objects that finish CalnoDex's start-up:
+    /// - IsarPreparationMediator: under ISAR (CalnoDex's detection always ends in OnPremise) the platform provider waits for
+    ///   <see cref="ICalriNiaPlatformProvider.TryInitializeExternal"/> with the head-set set-up; this hands it the configured one.
+    /// - QRCodeReaderHandler / ImageTrackingHandler: give the bar-code and image tracking services their tracker configuration.
+    /// - SettingsManager / HandMenuSettingsWindow (035 BaseSettingsWindow): once the settings provider has initialised itself they
+    ///   hand it the category containers of its two master containers. With no category configured the queues are empty, as 035's
+    ///   code hands over when a master container has no categories.
+    /// Remove it (AresStartOptions.Scene035StandIn = false) once the 035 scene objects are built by the start.
+    /// </summary>
+    public class Scene035StandIn : MonoBehaviour
+    {
+        public CalriNiaPlatformInitializationSetup HeadsetSetup;
+        public CalriNia.VeldeLin.Definitions.SpatialAwarenessService.BarCodeService.IBarCodeTrackerConfiguration BarCodeTrackerConfiguration;
+        public CalriNia.VeldeLin.Definitions.SpatialAwarenessService.ImageTrackingService.IImageTrackerConfiguration ImageTrackerConfiguration;
+
+        /// <summary>Category containers the settings windows hand over (main, hand menu).</summary>
+        public List<ICategorySettingsContainer> SettingsContainers = new List<ICategorySettingsContainer>();
+        public List<ICategorySettingsContainer> HandMenuSettingsContainers = new List<ICategorySettingsContainer>();
+
+        private void Awake()
+        {
+            // QRCodeReaderHandler / ImageTrackingHandler: once the sub-services are registered they are given their tracker
+            // configuration; no tracker of 035 builds yet, so they are given none (the services then report NotInitialized).
+            CalnoDex.RegisterToServiceInitializationEvents<ICalriNiaBarCodeService>(_ => CalnoDex.GetService<ICalriNiaBarCodeService>().Initialize(BarCodeTrackerConfiguration),
+                CalnoDex.ServiceInitializationEventType.SelfInitialization);
+            CalnoDex.RegisterToServiceInitializationEvents<ICalriNiaImageTrackingService>(_ => CalnoDex.GetService<ICalriNiaImageTrackingService>().Initialize(ImageTrackerConfiguration),
+                CalnoDex.ServiceInitializationEventType.SelfInitialization);
+
+            CalnoDex.RegisterToServiceInitializationEvents<ICalriNiaPlatformProvider>(_ =>
+            {
+                if (CalnoDex.IsIsar) CalnoDex.PlatformProvider.TryInitializeExternal(HeadsetSetup);
+            }, CalnoDex.ServiceInitializationEventType.SelfInitialization);
+
+            CalnoDex.RegisterToServiceInitializationEvents<ICalnoDexSettingsProvider>(_ =>
+            {
+                CalnoDex.ApplicationSettingsProvider.InitializeSettingsContainers(new Queue<ICategorySettingsContainer>(SettingsContainers), false);
+                CalnoDex.ApplicationSettingsProvider.InitializeSettingsContainers(new Queue<ICategorySettingsContainer>(HandMenuSettingsContainers), true);
+            }, CalnoDex.ServiceInitializationEventType.SelfInitialization);
+        }
+    }
+}
