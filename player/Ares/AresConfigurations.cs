@@ -86,7 +86,7 @@ namespace CalriNia.Player.Ares
             SerializedData.Set(c, "_appWorldServiceConfiguration", world);
 
             var handlers = Service<CalriNiaInputHandlerProviderConfiguration>(typeof(CalriNiaInputHandlerProvider), "Input Handler Provider", 4, "_inputHandlerProviderImplementation");
-            SerializedData.Set(handlers, "_globalInputHandlers", new List<CalriNiaInputHandlerConfiguration>());
+            SerializedData.Set(handlers, "_globalInputHandlers", new List<CalriNiaInputHandlerConfiguration> { GlobalPointerHandlers() });
             SerializedData.Set(handlers, "_modalInputHandlers", new List<CalriNiaInputHandlerConfiguration>());
             SerializedData.Set(handlers, "_fallbackInputHandlers", new List<CalriNiaFallbackInputHandlerConfiguration>());
             var input = Service<CalriNiaInputServiceConfiguration>(typeof(CalriNiaInputService), "Input Service", 4, "_inputServiceImplementation");
@@ -141,6 +141,17 @@ namespace CalriNia.Player.Ares
             SerializedData.Set(master, "_name", name);
             SerializedData.Set(master, "_subSettingsContainer", categories ?? new List<BaseCategorySettingsContainerConfiguration>());
             return master;
+        }
+
+        /// <summary>The global input handlers: a prefab with 003's global pointer handler, for every platform.</summary>
+        static CalriNiaInputHandlerConfiguration GlobalPointerHandlers()
+        {
+            var prefab = Engine.CreatePrefab("Global Pointer Input Handler");
+            prefab.AddComponent<CalriNiaGlobalPointerInputHandler>();
+            var configuration = new CalriNiaInputHandlerConfiguration();
+            SerializedData.Set(configuration, "_targetPlatforms", new CalriNia.VeldeLin.Utilities.PlatformUtils.GUIPlatformParameters());
+            SerializedData.Set(configuration, "_inputHandlers", new List<GameObject> { prefab });
+            return configuration;
         }
 
         /// <summary>The AppWorld prefab: the world root with the named child roots the app world service looks up.</summary>
