@@ -58,8 +58,8 @@ public class AssemblyFeatureManager : IDisposable
         // and the components are assigned..
         await Task.Yield();
 
-        ControllerModel leftController = _controllerManager.GetControllerByHandedness(Handedness.Left);
-        ControllerModel rightController = _controllerManager.GetControllerByHandedness(Handedness.Right);
+        Controller leftController = _controllerManager.GetControllerByHandedness(Handedness.Left);
+        Controller rightController = _controllerManager.GetControllerByHandedness(Handedness.Right);
 
         _leftControllerPanel.Initialize(leftController);
         _rightControllerPanel.Initialize(rightController);

@@ -365,7 +365,7 @@ namespace CalriNia.Assembly.Attachments
 
         internal void ToggleAttachmentMode()
         {
-            SetAttachmentMode(_attachmentMode == AttachmentMode.Realistic ? AttachmentMode.SelfAssembling : AttachmentMode.Realistic);
+            SetAttachmentMode(_attachmentMode == AttachmentMode.Realistic ? AttachmentMode.Simple : AttachmentMode.Realistic);
         }
 
         internal virtual void OnTrainingModeEnded()

@@ -1,6 +1,5 @@
 using DG.Tweening;
 
-using CalriNia.Assembly.AssemblyData;
 using CalriNia.Assembly.Core;
 using CalriNia.Assembly.InputFeatures;
 using CalriNia.Assembly.Utilities;

@@ -876,7 +876,7 @@ namespace CalriNia.Assembly.Core
 		
 		internal void SetSnappingMode(bool isSimple)
 		{
-			var mode = isSimple ? AttachmentMode.Simple : AttachmentMode.Precise;
+			var mode = isSimple ? AttachmentMode.Simple : AttachmentMode.Realistic;
 			CurrentAssemblyData?.AttachmentManager?.SetAttachmentMode(mode);
 			// The work instructions model is updated even when no assembly is loaded.
 			_workInstructionsModel.AttachmentMode = mode;
@@ -1138,7 +1138,7 @@ namespace CalriNia.Assembly.Core
 			}
 			
 			IsDisplayingToast = true;
-			UtilityBox.Singleton<HudNotification>.Instance.ToastMessageWorldspace.Show(message, msgColor, delay, onFinish);
+			UtilityBox.Singleton2<HudNotification>.Instance.ToastMessageWorldspace.Show(message, msgColor, delay, onFinish);
 			await UniTask.Delay(TimeSpan.FromSeconds(delay + .25f));
 
 			await Task.Yield();

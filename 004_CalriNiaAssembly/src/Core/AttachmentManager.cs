@@ -13,7 +13,6 @@ using CalriNia.Assembly.InputFeatures;
 using CalriNia.Assembly.ModularSystem.Core;
 using CalriNia.Assembly.ModularSystem.Core.Definitions;
 using CalriNia.Assembly.ModularSystem.KinematicObjects;
-using CalriNia.Assembly.ModularSystem.Steps;
 using CalriNia.Assembly.Storage;
 using CalriNia.Assembly.TimeMarkers;
 using CalriNia.Assembly.Tools;
@@ -589,7 +588,7 @@ namespace CalriNia.Assembly.Core
         /// </summary>
         internal void SetAttachmentMode(bool newState)
         {
-            SetAttachmentMode(newState ? AttachmentMode.Training : AttachmentMode.FreeHand);
+            SetAttachmentMode(newState ? AttachmentMode.Simple : AttachmentMode.Realistic);
         }
 
         /// <summary>
@@ -662,7 +661,7 @@ namespace CalriNia.Assembly.Core
 
             foreach (KinematicObject kinematicObject in _assemblyConfigInfo.KinematicObjects)
             {
-                kinematicObject.ResetPoseAsync(setAnimated: false, forceApply: true);
+                kinematicObject.ResetPoseAsync(forced: true, doAnimate: false);
                 kinematicObject.CustomGrabber.SetManipulationEnabledState(false);
             }
             
@@ -1257,7 +1256,7 @@ namespace CalriNia.Assembly.Core
                                   $"<i>\"{detachedItemGameObject.name}\"</i>", detachedItemGameObject);
             if (detachedItem.ToolTipHandler != null)
             {
-                detachedItem.ToolTipHandler.SetToolTip(false);
+                detachedItem.ToolTipHandler.SetToolTip(false, null);
             }
 
             AttachmentData? foundToolTip = _attachedAttachments.FirstOrDefault(attachmentData => attachmentData.Attachable == detachedItem);

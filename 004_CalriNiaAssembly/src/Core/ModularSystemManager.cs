@@ -487,7 +487,7 @@ namespace CalriNia.Assembly.Core
                     {
                         var visualCheck = ( VisualCheck ) step;
                         // Without a saved message type, the Generic type is shown.
-                        MessageType messageType = visualCheckData.MessageTypeToDisplay ?? MessageType.Generic;
+                        MessageType messageType = visualCheckData.MessageTypeToDisplay ?? MessageType.Info;
                         visualCheck.Init(visualCheckData, visualCheckData.CorrectIndex, visualCheckData.TextToBeShown, messageType);
                     }
                     else

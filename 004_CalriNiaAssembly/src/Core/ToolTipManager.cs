@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using CalriNia.Assembly.Attachments;
 using CalriNia.Assembly.Attachments.Screws;
 using CalriNia.Assembly.Core.Definitions;
-using CalriNia.Assembly.Steps;
 using CalriNia.Assembly.ToolTips;
 using Sirenix.OdinInspector;
 using UnityEngine;

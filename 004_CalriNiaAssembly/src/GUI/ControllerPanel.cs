@@ -5,7 +5,6 @@ using Cysharp.Threading.Tasks;
 using CalriNia.Assembly.Core;
 using CalriNia.Assembly.InputFeatures;
 using CalriNia.Assembly.Utilities;
-using CalriNia.Assembly.Utilities.ObjectExtensions;
 using CalriNia.VeldeLin.Definitions;
 using Microsoft.MixedReality.Toolkit.Input;
 using Microsoft.MixedReality.Toolkit.Utilities;

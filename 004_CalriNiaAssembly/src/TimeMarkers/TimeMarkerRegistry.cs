@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using CalriNia.Assembly.Attachments;
+using CalriNia.Assembly.Core;
 using CalriNia.Assembly.Attachments.Screws;
 using CalriNia.Assembly.ModularSystem.Core.Definitions;
 using CalriNia.Assembly.Scripts.DataBinding.MVVM;

@@ -31,8 +31,8 @@ namespace CalriNia.Assembly.TimeMarkers
         private bool _isTrackingStarted;
         private DateTime _currentStartTime;
 
-        private readonly TimeMarker _startTimeMarker = new TimeMarker(time: default, description: "Start");
-        private readonly TimeMarker _endTimeMarker = new TimeMarker(time: default, description: "End");
+        private readonly TimeMarker _startTimeMarker = new TimeMarker(step: default, description: "Start");
+        private readonly TimeMarker _endTimeMarker = new TimeMarker(step: default, description: "End");
         private TimeMarkerRegistry _timeMarkerRegistry;
 
 

@@ -215,7 +215,7 @@ namespace CalriNia.Assembly.ToolTips
             // Screws are always assembled after Attachables, require Index-change event call upon Screw index change
             if (_showOrder
                 && Attachable != null
-                && Attachable.Difficulty == TrainingDifficulty.Beginner
+                && Attachable.Difficulty == TrainingDifficulty.Easy
                 && Attachable.IsNextInOrder
                 && Attachable.AttachableType != AttachedPartType.Screw)
             {

@@ -544,7 +544,7 @@ namespace CalriNia.Assembly.Utilities
         /// <summary>
         /// Overload of called method with MixedRealityPose
         /// </summary>
-        public static void AlignChildren ([NotNull] Transform[] children, MixedRealityPose targetPose)
+        public static void AlignChildren ([NotNull] this Transform[] children, MixedRealityPose targetPose)
         {
             if (children == null)
                 throw new ArgumentNullException(nameof(children));

@@ -34,7 +34,7 @@ public  class Screw : Attachable
    [field: SerializeField]
    internal ScrewStatus ScrewStatus { get; private set; }
    internal ScrewStatus PreviousScrewStatus { get; private set; }
-   private bool IsBeingInteractedWith => ScrewStatus is not (ScrewStatus.None or ScrewStatus.IdleOnDrill or ScrewStatus.Screwed);
+   private bool IsBeingInteractedWith => ScrewStatus is not (ScrewStatus.Idle or ScrewStatus.IdleOnDrill or ScrewStatus.Screwed);
    public ScrewCounterPart OriginalScrew => OriginalInstance ? OriginalInstance.GetComponent<ScrewCounterPart>() : null;
 
    [field: Header("Training Mode Properties")]
@@ -243,7 +243,7 @@ public  class Screw : Attachable
       HandleOrderChange();
 
       // if was attached to a Screw-driver, we need to re-define the new correct Parts
-      if (ScrewStatus is ScrewStatus.None or ScrewStatus.IdleOnDrill && ScrewStatus is not ScrewStatus.Screwed)
+      if (ScrewStatus is ScrewStatus.Idle or ScrewStatus.IdleOnDrill && ScrewStatus is not ScrewStatus.Screwed)
          ScrewBox.ResetScrewIdentification(this);
    }
    private void HandleOrderChange()
@@ -384,7 +384,7 @@ public  class Screw : Attachable
    {
       // The result is taken before the status is reset to Idle. It is true for every status except
       // None and GrabbedWithHand, Idle included.
-      var requiredDetach = ScrewStatus is not ScrewStatus.None and not ScrewStatus.GrabbedWithHand;
+      var requiredDetach = ScrewStatus is not ScrewStatus.Idle and not ScrewStatus.GrabbedWithHand;
 
       if (_isAttached)
          Debug.LogWarning($"Force-Detaching <i>\"{this.name}\"</i>", this.gameObject);

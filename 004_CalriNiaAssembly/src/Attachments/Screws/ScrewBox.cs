@@ -104,7 +104,7 @@ namespace CalriNia.Assembly.Attachments.Screws
         {
             if (ToolTipHandler != null)
             {
-                ToolTipHandler.SetToolTip(false);
+                ToolTipHandler.SetToolTip(false, null);
             }
         }
 
@@ -123,7 +123,7 @@ namespace CalriNia.Assembly.Attachments.Screws
             }
             else 
             {
-                ToolTipHandler.SetToolTip(false);
+                ToolTipHandler.SetToolTip(false, null);
             }
         }
 
@@ -200,7 +200,7 @@ namespace CalriNia.Assembly.Attachments.Screws
             }
             else
             {
-                ToolTipHandler.SetToolTip(false);
+                ToolTipHandler.SetToolTip(false, null);
             }
         }
 

@@ -59,7 +59,7 @@ namespace CalriNia.Assembly.Attachments.Screws
                 ToolTipHandler.SetTargetAttachableAsync(null, true);
                 if (_screwedScrew != null && _screwedScrew.IsTrainingMode)
                 {
-                    ToolTipHandler.SetToolTip(false);
+                    ToolTipHandler.SetToolTip(false, null);
                 }
                 ToolTipHandler.MarkAsDetached();   
             }

@@ -9,7 +9,6 @@ using CalriNia.Assembly.ModularSystem.Core.Definitions;
 using CalriNia.Assembly.ToolTips;
 using CalriNia.Assembly.ToolTips.Definitions;
 using CalriNia.Assembly.Core.Definitions;
-using CalriNia.Assembly.Core.Interactables;
 using CalriNia.Assembly.Utilities;
 using Microsoft.MixedReality.Toolkit.Utilities;
 using System.Reflection;
@@ -302,7 +301,7 @@ namespace CalriNia.Assembly.ModularSystem.Core
             // display enabled.
             ToolTipState =
                 !visibilityAffectors.IsTrainingMode ||
-                visibilityAffectors.Difficulty == TrainingSetting.Noob && visibilityAffectors.ShowOrderVisibility;
+                visibilityAffectors.Difficulty == TrainingDifficulty.Easy && visibilityAffectors.ShowOrderVisibility;
             if (forceUpdate && gameObject.activeInHierarchy)
                 SetToolTipStateAsync(ToolTipState.Value);
         }

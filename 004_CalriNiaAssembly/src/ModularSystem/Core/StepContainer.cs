@@ -391,7 +391,7 @@ namespace CalriNia.Assembly.ModularSystem.Core
             {
                 var currentVisibilityAffectors = AttachmentManager.CurrentToolTipVisibilityAffectors;
                 // Tooltips start visible only on low difficulty with order visibility on.
-                step.ToolTipState = currentVisibilityAffectors is {Difficulty: DifficultyState.Low, ShowOrderVisibility: true};
+                step.ToolTipState = currentVisibilityAffectors is {Difficulty: TrainingDifficulty.Easy, ShowOrderVisibility: true};
             }
         }
 

@@ -12,7 +12,6 @@ using CalriNia.ARES.Systems.Notifications;
 using CalriNia.Assembly.Media;
 using CalriNia.Assembly.ModularSystem.Core;
 using CalriNia.Assembly.ModularSystem.Core.Definitions;
-using CalriNia.Assembly.ModularSystem.Managers;
 using CalriNia.Assembly.ToolTips;
 using CalriNia.Assembly.Utilities;
 using CalriNia.VeldeLin.Core.Application;

@@ -140,7 +140,7 @@ namespace CalriNia.Assembly.ModularSystem.StepVariants
                 string message = "Use the Cleaning Rag for wiping!";
                 Debug.LogWarning(message, gameObject);
 
-                Singleton<AppManager>.Instance.ShowToastAsync(message, infoDuration: 3);
+                Singleton<AppManager>.Instance.ShowToastAsync(message, delay: 3);
 
                 touchedBox.ResetBox();
                 return;

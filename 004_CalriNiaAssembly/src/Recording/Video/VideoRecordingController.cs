@@ -417,7 +417,7 @@ namespace CalriNia.Assembly.Recording.Video
         /// </summary>
         private void SetSaveDirectory(string directoryPath)
         {
-            if(Singleton<VideoCaptureCtrlBase>.instance == null)
+            if(RockVR.Common.Singleton<VideoCaptureCtrlBase>.instance == null)
                 return;
 
             _videoCapture.customPath = true;

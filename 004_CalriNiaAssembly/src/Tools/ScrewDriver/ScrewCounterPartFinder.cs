@@ -116,7 +116,7 @@ namespace CalriNia.Assembly.Tools.ScrewDriver
 
                     // On Easy the guide line shows only toward the correct hole. The event above
                     // still fires for a wrong candidate.
-                    if (_screw.CorrectCounterpart != _possibleCounterPart && _screw.Difficulty == Difficulty.Easy)
+                    if (_screw.CorrectCounterpart != _possibleCounterPart && _screw.Difficulty == CalriNia.Assembly.Core.Definitions.TrainingDifficulty.Easy)
                     {
                         _lineDrawer.HideLines();
                         return;

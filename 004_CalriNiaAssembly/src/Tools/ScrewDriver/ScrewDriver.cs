@@ -213,7 +213,7 @@ namespace CalriNia.Assembly.Tools.ScrewDriver
                     // per second at that point.
                     float progressPercentage = Mathf.Clamp01((float)_screwTimer.ElapsedMilliseconds / _timeToScrewNeeded);
                     float value = _screwingAnimationCurve.Evaluate(progressPercentage) * degreesPerSecond * Time.deltaTime;
-                    ScrewDriverTip.Rotate(value * screwingDirection, Space.Self);
+                    ScrewDriverTip.Rotate(value * screwingDirection, UnityEngine.Space.Self);
                 }
 
                 // Strictly greater, so the finish comes on the first frame after

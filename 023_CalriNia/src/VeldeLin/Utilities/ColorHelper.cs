@@ -4,7 +4,7 @@ namespace CalriNia.VeldeLin.Utilities
 {
     public static class ColorHelper
     {
-    public static Color FromHex(string hexColorCode)
+    public static Color FromHex(this string hexColorCode)
     {
         ColorUtility.TryParseHtmlString(hexColorCode, out var hexColor);
         // Logs when the result is white but the input is not exactly "#ffffff"; the parsed colour

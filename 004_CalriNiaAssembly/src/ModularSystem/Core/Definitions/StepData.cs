@@ -1,6 +1,7 @@
 using System;
 using System.Xml.Serialization;
 using UnityEngine;
+using CalriNia.Assembly.TimeMarkers;
 
 namespace CalriNia.Assembly.ModularSystem.Core.Definitions
 {

@@ -1,12 +1,10 @@
 using Cysharp.Threading.Tasks;
-using CalriNia.ARES.Editor.Serializer;
 using CalriNia.ARES.Runtime.GlobalGUI.DataBinding;
 using CalriNia.ARES.Systems.Notifications;
 using CalriNia.Assembly.Core;
 using CalriNia.Assembly.Core.Definitions;
 using CalriNia.Assembly.Recording.Screenshot;
 using CalriNia.Assembly.Utilities;
-using CalriNia.Core;
 using CalriNia.VeldeLin.Core.Application;
 using CalriNia.VeldeLin.Core.Services;
 using Peppermint.DataBinding;
@@ -229,7 +227,7 @@ namespace CalriNia.Assembly.Scripts.DataBinding.MVVM
                 
                 SetProperty(ref _isPreciseAttachmentEnabled, value);
 
-                AttachmentMode state = value ? AttachmentMode.Realistic : AttachmentMode.WithSnapping;
+                AttachmentMode state = value ? AttachmentMode.Realistic : AttachmentMode.Simple;
                 // Compared with the model so that a value that came from
                 // WorkInstructionsModel_PropertyChanged is not sent back to the app manager.
                 // Precise attachment means snapping off, hence the negation.
