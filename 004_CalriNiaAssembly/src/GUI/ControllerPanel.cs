@@ -14,6 +14,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using HandMenu = CalriNia.ARES.Systems.HandMenu;
 using Random = UnityEngine.Random;
+using PlatformProvider = CalriNia.VeldeLin.Definitions.PlatformProvider;
 
 namespace CalriNia.Assembly.GUI
 {
