@@ -5,7 +5,7 @@ using UtilityBox;
 /// <summary>
 /// Singleton that gives access to the HUD text and to the world-space toast.
 /// </summary>
-public class HudNotification : Singleton<HudNotification>
+public class HudNotification : Singleton2<HudNotification>
 {
     [SerializeField]
     private TextMeshPro _hudText;

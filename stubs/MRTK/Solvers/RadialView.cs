@@ -16,6 +16,9 @@ namespace Microsoft.MixedReality.Toolkit.Utilities.Solvers
         private float maxDistance = 2f;
 
         [SerializeField]
+        private float minViewDegrees = 0f;
+
+        [SerializeField]
         private float maxViewDegrees = 30f;
 
         [SerializeField]
@@ -49,6 +52,12 @@ namespace Microsoft.MixedReality.Toolkit.Utilities.Solvers
         {
             get => maxDistance;
             set => maxDistance = value;
+        }
+
+        public float MinViewDegrees
+        {
+            get => minViewDegrees;
+            set => minViewDegrees = value;
         }
 
         public float MaxViewDegrees

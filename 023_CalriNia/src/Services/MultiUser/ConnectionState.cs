@@ -12,6 +12,10 @@ namespace CalriNia.Services.MultiUser
         ConnectedAsClient,
         CloudConnecting,
         CloudConnected,
-        CloudInSession
+        CloudInSession,
+        Connecting,
+        Connected,
+        CloudSessionCreationPending,
+        CloudSessionJoiningPending,
     }
 }

@@ -8,6 +8,7 @@ namespace CalriNia.Services.MultiUser
         Uninitialized,
         Off,
         Local,
-        Cloud
+        Cloud,
+        SharedClient,
     }
 }

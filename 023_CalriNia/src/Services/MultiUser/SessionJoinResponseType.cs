@@ -9,6 +9,9 @@ namespace CalriNia.Services.MultiUser
         Declined,
         Aborted,
         Error,
-        InvalidRequest
+        InvalidRequest,
+        TimedOut,
+        NoUniqueIdGenerated,
+        Rejected = Declined,
     }
 }

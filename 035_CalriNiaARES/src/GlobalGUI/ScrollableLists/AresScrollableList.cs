@@ -6,7 +6,6 @@ using CalriNia.VeldeLin.Definitions.UserInterface;
 using CalriNia.VeldeLin.Utilities.TypeUtils;
 using UnityEngine;
 using UnityEngine.UI;
-using Utilitybox.Extensions;
 
 namespace CalriNia.ARES.GlobalGUI.ScrollableLists
 {

@@ -7,6 +7,7 @@ namespace CalriNia.ARES.GlobalGUI.ScrollableLists
     using System.Collections.Generic;
 
     using CalriNia.VeldeLin.Utilities;
+    using TypeUtils = CalriNia.VeldeLin.Utilities.TypeUtils;
 
     /// <summary>
     /// Shows a window of a longer list using a fixed pool of row items sized to fit the content

@@ -18,6 +18,7 @@ using UnityEngine;
 using UnityEngine.Localization;
 using UnityEngine.Scripting;
 using Debug = UnityEngine.Debug;
+using TypeUtils = CalriNia.VeldeLin.Utilities.TypeUtils;
 
 namespace CalriNia.ARES.Systems.ApplicationSettings
 {

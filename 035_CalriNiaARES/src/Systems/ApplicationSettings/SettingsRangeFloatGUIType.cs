@@ -5,6 +5,7 @@ using Microsoft.MixedReality.Toolkit.UI;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Serialization;
+using TypeUtils = CalriNia.VeldeLin.Utilities.TypeUtils;
 
 
 namespace CalriNia.ARES.Systems.ApplicationSettings

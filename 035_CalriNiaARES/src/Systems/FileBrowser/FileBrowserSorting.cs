@@ -525,7 +525,7 @@ namespace CalriNia.ARES.Systems.FileBrowser
         private List<FileBrowserListItemContainer> GetFolders(List<FileBrowserListItemContainer> sentContent)
         {
             // The parent-folder entry is left out of the folders that get sorted.
-            return sentContent.Where(x => x.fileCategory == FileUtils.FileCategory.Folder && x.IsParentFolder == false).ToList();
+            return sentContent.Where(x => x.fileCategory == VeldeLin.Utilities.FileUtils.FileCategory.Folder && x.IsParentFolder == false).ToList();
         }
 
         /// <summary>
@@ -535,7 +535,7 @@ namespace CalriNia.ARES.Systems.FileBrowser
         {
             // Everything outside the Folder category counts as a file, whatever its other category
             // is.
-            return sentContent.Where(x => x.fileCategory != FileUtils.FileCategory.Folder).ToList();
+            return sentContent.Where(x => x.fileCategory != VeldeLin.Utilities.FileUtils.FileCategory.Folder).ToList();
         }
 
         /// <summary>
@@ -543,7 +543,7 @@ namespace CalriNia.ARES.Systems.FileBrowser
         /// </summary>
         private List<FileBrowserListItemContainer> GetParentFolder(List<FileBrowserListItemContainer> sentContent)
         {
-            return sentContent.Where(x => x.fileCategory == FileUtils.FileCategory.Folder && x.IsParentFolder).ToList();
+            return sentContent.Where(x => x.fileCategory == VeldeLin.Utilities.FileUtils.FileCategory.Folder && x.IsParentFolder).ToList();
         }
 
         /// <summary>

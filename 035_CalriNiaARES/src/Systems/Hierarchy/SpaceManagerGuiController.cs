@@ -17,7 +17,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
-using VisionLib;
 
 using Zenject;
 

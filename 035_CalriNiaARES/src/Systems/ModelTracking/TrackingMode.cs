@@ -6,6 +6,7 @@ namespace CalriNia.ARES.Systems.ModelTracking
         /// SingleModel is zero, so an unset mode reads as a single model.
         /// </summary>
         SingleModel,
-        AllModels
+        AllModels,
+        Default = SingleModel,
     }
 }

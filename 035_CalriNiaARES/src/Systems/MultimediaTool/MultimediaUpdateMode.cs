@@ -9,6 +9,7 @@ namespace CalriNia.ARES.Systems.MultimediaTool
         /// UpdatePath appears only here. The first three members match AnnotationUpdateMode in name
         /// and value.
         /// </summary>
-        UpdatePath
+        UpdatePath,
+        Create = Added,
     }
 }

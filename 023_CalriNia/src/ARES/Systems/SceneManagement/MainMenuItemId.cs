@@ -19,5 +19,18 @@ namespace CalriNia.ARES.Systems.SceneManagement
         Tools,
         AssemblyExtension,
         Disconnect,
+        RendererMenu,
+        Training,
+        AboutMenu = PreferencesAbout,
+        AssemblyMenu = AssemblyExtension,
+        HandMenu = PreferencesQuickToolsHandMenu,
+        HierarchyMenu = Hierarchy,
+        License = PreferencesLicense,
+        LicenseMenu = PreferencesLicense,
+        MeetingsMenu = Meeting,
+        MultiUserSession = Meeting,
+        SHARING = Meeting,
+        OptionsMenu = PreferencesOptions,
+        UserMenu = PreferencesUsers,
     }
 }

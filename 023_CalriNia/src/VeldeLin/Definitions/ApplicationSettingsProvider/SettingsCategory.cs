@@ -17,6 +17,14 @@ namespace CalriNia.VeldeLin.Definitions.ApplicationSettingsProvider
         ManipulationMode,
         ToolCustomization,
         VirtualReality,
-        HandMenu
+        HandMenu,
+        AppLifecycle,
+        Display,
+        EditorSettings,
+        MxInk,
+        Other,
+        HandMenuSettings = HandMenu,
+        ImportSettings = Import,
+        localization = Language,
     }
 }

@@ -7,6 +7,9 @@ namespace CalriNia.VeldeLin.Definitions.ApplicationSettingsProvider
     {
         Cached,
         User,
-        Default
+        Default,
+        Json,
+        PlayerPrefs,
+        USER = User,
     }
 }

@@ -25,6 +25,22 @@ namespace CalriNia.VeldeLin.Definitions.ApplicationSettingsProvider
         Nothing,
         RadioListBool,
         RadioListInt,
-        DateTime
+        DateTime,
+        Range,
+        ToolCustomization_Button,
+        ToolCustomization_ModelSizePreset,
+        ToolCustomization_Switch,
+        BOOL = Bool,
+        CUSTOM = Custom,
+        ENUMERATION = Enumeration,
+        HEADER = Header,
+        INT = Int,
+        MultipleToggle = MultiToggle,
+        SwitchableMultipleToggle = SwitchableMultiToggle,
+        None = Nothing,
+        SingularToggle = Toggle,
+        Unity_Enum = Enumeration,
+        Unity_Int = Int,
+        Unity_MultiEnum = MultiEnumeration,
     }
 }

@@ -7,6 +7,7 @@ namespace CalriNia.VeldeLin.Definitions.GeneralCloudService
     {
         Default,
         AWS,
-        AWSAndGoogleStorage
+        AWSAndGoogleStorage,
+        Azure,
     }
 }

@@ -7,6 +7,18 @@ namespace CalriNia.VeldeLin.Definitions.GeneralImportService
     {
         Initialized,
         Pending,
-        Ready
+        Ready,
+        Processing,
+        Loading,
+        Loaded,
+        Converted,
+        Confirmed,
+        Progression,
+        Finished,
+        Completed,
+        Removed,
+        None = Initialized,
+        Undefined = Initialized,
+        loaded = Loaded,
     }
 }

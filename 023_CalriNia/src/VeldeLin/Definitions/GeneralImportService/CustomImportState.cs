@@ -10,6 +10,10 @@ namespace CalriNia.VeldeLin.Definitions.GeneralImportService
         ProcedureExecuting,
         FinishedSuccess,
         Failed,
-        Canceled
+        Canceled,
+        Setup,
+        Importing,
+        InProgress,
+        Cancelled = Canceled,
     }
 }

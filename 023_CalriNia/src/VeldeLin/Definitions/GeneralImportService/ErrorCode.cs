@@ -10,6 +10,10 @@ namespace CalriNia.VeldeLin.Definitions.GeneralImportService
         NoSuitableImporter = 300,
         ImportFailedWithEmptyResult = 400,
         ImportFailed = 800,
-        ImportCanceled = 1600
+        ImportCanceled = 1600,
+        Default,
+        FileNull,
+        FileTypeNotSupported,
+        SettingsNotSupported,
     }
 }

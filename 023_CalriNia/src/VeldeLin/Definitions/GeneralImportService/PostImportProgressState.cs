@@ -9,6 +9,8 @@ namespace CalriNia.VeldeLin.Definitions.GeneralImportService
             Executing,
             FinishedSuccessfully,
             Failed,
-            Canceled
+            Canceled,
+            Execute = Executing,
+            Finished = FinishedSuccessfully,
         }
 }

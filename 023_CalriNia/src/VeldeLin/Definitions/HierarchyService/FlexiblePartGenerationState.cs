@@ -13,6 +13,15 @@ namespace CalriNia.VeldeLin.Definitions.HierarchyService
         Flexible,
         Resetting,
         NotApplicable,
-        NotSupported
+        NotSupported,
+        NonUniformScale,
+        UnsupportedModel,
+        UnsupportedCAD,
+        NotGenerated = NotFlexible,
+        InProgress = Generating,
+        Generated = Flexible,
+        ResetInProgress = Resetting,
+        DONE = Flexible,
+        NONE = NotFlexible,
     }
 }

@@ -10,6 +10,16 @@ namespace CalriNia.VeldeLin.Definitions.HierarchyService
         Ready,
         FinishedImport,
         BeforeDestroy,
-        Destroyed
+        Destroyed,
+        Available,
+        BeforeTreeRemoved,
+        Prepared = Created,
+        AfterTreeInitialized = Initialized,
+        TreeReady = Ready,
+        InitializationFinished = FinishedImport,
+        BeforeDestroyed = BeforeDestroy,
+        BeforeTreeDestroyed = BeforeDestroy,
+        TreeBeforeDestroyed = BeforeDestroy,
+        AfterTreeDestroyed = Destroyed,
     }
 }

@@ -19,7 +19,10 @@ namespace CalriNia.VeldeLin.Utilities.FloatUtilities
 	    public enum System
 	    {
 		    NonRetardedUnits,
-		    ImperialerAbfuck
+		    ImperialerAbfuck,
+		    Millimeter,
+		    Metric = NonRetardedUnits,
+		    Imperial = ImperialerAbfuck,
 	    }
 
 	    /// <summary>

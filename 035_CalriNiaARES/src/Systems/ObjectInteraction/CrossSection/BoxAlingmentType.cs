@@ -7,6 +7,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.CrossSection
         /// </summary>
         FreeMode,
         AlignToWorldspace,
-        AlignToModel
+        AlignToModel,
+        Global = AlignToWorldspace,
     }
 }

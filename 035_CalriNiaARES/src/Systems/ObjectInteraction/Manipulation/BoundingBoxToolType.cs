@@ -10,6 +10,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Manipulation
         /// default.
         /// </summary>
         BoundingBoxTool,
-        InspectionTool
+        InspectionTool,
+        BoundingBox = BoundingBoxTool,
     }
 }

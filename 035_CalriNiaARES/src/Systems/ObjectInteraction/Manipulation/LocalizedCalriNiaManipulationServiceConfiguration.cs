@@ -108,9 +108,9 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Manipulation
             // several of these filters appears in each of those lists, possibly at different
             // positions. For example, it might sit at index 0 in the X list and index 1 in the Z
             // list. An entry that passes none of them appears in no list.
-            LocalizedXLockAxes = config.AvailableLockAxes.Where(a => a.Value.IsFlagSet(LockAxes.X)).Cast<LocalizedLockAxesOption>().ToArray();
-            LocalizedYLockAxes = config.AvailableLockAxes.Where(a => a.Value.IsFlagSet(LockAxes.Y)).Cast<LocalizedLockAxesOption>().ToArray();
-            LocalizedZLockAxes = config.AvailableLockAxes.Where(a => a.Value.IsFlagSet(LockAxes.Z)).Cast<LocalizedLockAxesOption>().ToArray();
+            LocalizedXLockAxes = config.AvailableLockAxes.Where(a => a.Value.IsFlagSet(LockAxes.LockX)).Cast<LocalizedLockAxesOption>().ToArray();
+            LocalizedYLockAxes = config.AvailableLockAxes.Where(a => a.Value.IsFlagSet(LockAxes.LockY)).Cast<LocalizedLockAxesOption>().ToArray();
+            LocalizedZLockAxes = config.AvailableLockAxes.Where(a => a.Value.IsFlagSet(LockAxes.LockZ)).Cast<LocalizedLockAxesOption>().ToArray();
             LocalizedConstraintConfigurations = config.AvailableConstraintConfigurations.Cast<LocalizedManipulationConstraintConfiguration>().ToArray();
             LocalizedSnappingModes = config.AvailableSnappingModes.Cast<LocalizedSnappingModeOption>().ToArray();
             LocalizedSnappingReferences = config.AvailableSnappingReferences.Cast<LocalizedSnappingReferenceOption>().ToArray();

@@ -198,7 +198,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Manipulation
         /// </summary>
         private void OnChangeXLockState(object sender, bool setLocked)
         {
-            _guiActions.OnLockAxes?.Invoke(sender, new LockAxesEventArgs(LockAxes.XAxis, setLocked));
+            _guiActions.OnLockAxes?.Invoke(sender, new LockAxesEventArgs(LockAxes.LockX, setLocked));
         }
 
         private void OnChangeBoundingVisual(bool isToggled)
@@ -208,12 +208,12 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Manipulation
 
         private void OnChangeYLockState(object sender, bool setLocked)
         {
-            _guiActions.OnLockAxes?.Invoke(sender, new LockAxesEventArgs(LockAxes.YAxis, setLocked));
+            _guiActions.OnLockAxes?.Invoke(sender, new LockAxesEventArgs(LockAxes.LockY, setLocked));
         }
 
         private void OnChangeZLockState(object sender, bool setLocked)
         {
-            _guiActions.OnLockAxes?.Invoke(sender, new LockAxesEventArgs(LockAxes.ZAxis, setLocked));
+            _guiActions.OnLockAxes?.Invoke(sender, new LockAxesEventArgs(LockAxes.LockZ, setLocked));
         }
 
         /// <summary>
@@ -632,17 +632,17 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Manipulation
         public void UpdateLockAxes(LockAxes lockAxes)
         {
             _xButton.SelectedValue = 
-                lockAxes.IsFlagSet(LockAxes.XAxis) || lockAxes.IsFlagSet(LockAxes.XZ) || lockAxes.IsFlagSet(LockAxes.XY);
+                lockAxes.IsFlagSet(LockAxes.LockX) || lockAxes.IsFlagSet(LockAxes.LockXZ) || lockAxes.IsFlagSet(LockAxes.LockXY);
             _yButton.SelectedValue = 
-                lockAxes.IsFlagSet(LockAxes.YAxis) || lockAxes.IsFlagSet(LockAxes.XY) || lockAxes.IsFlagSet(LockAxes.YZ);
+                lockAxes.IsFlagSet(LockAxes.LockY) || lockAxes.IsFlagSet(LockAxes.LockXY) || lockAxes.IsFlagSet(LockAxes.LockYZ);
             _zButton.SelectedValue = 
-                lockAxes.IsFlagSet(LockAxes.ZAxis) || lockAxes.IsFlagSet(LockAxes.YZ) || lockAxes.IsFlagSet(LockAxes.XZ);
+                lockAxes.IsFlagSet(LockAxes.LockZ) || lockAxes.IsFlagSet(LockAxes.LockYZ) || lockAxes.IsFlagSet(LockAxes.LockXZ);
             
             // An axis toggle is disabled when both other axes are locked, whether by two single
             // flags or by their pair flag. Note that && binds tighter than ||.
-            _xButton.SetDisabled(lockAxes.IsFlagSet(LockAxes.YAxis) && lockAxes.IsFlagSet(LockAxes.ZAxis) || lockAxes.IsFlagSet(LockAxes.YZ));
-            _yButton.SetDisabled(lockAxes.IsFlagSet(LockAxes.XAxis) && lockAxes.IsFlagSet(LockAxes.ZAxis) || lockAxes.IsFlagSet(LockAxes.XZ));
-            _zButton.SetDisabled(lockAxes.IsFlagSet(LockAxes.XAxis) && lockAxes.IsFlagSet(LockAxes.YAxis) || lockAxes.IsFlagSet(LockAxes.XY));
+            _xButton.SetDisabled(lockAxes.IsFlagSet(LockAxes.LockY) && lockAxes.IsFlagSet(LockAxes.LockZ) || lockAxes.IsFlagSet(LockAxes.LockYZ));
+            _yButton.SetDisabled(lockAxes.IsFlagSet(LockAxes.LockX) && lockAxes.IsFlagSet(LockAxes.LockZ) || lockAxes.IsFlagSet(LockAxes.LockXZ));
+            _zButton.SetDisabled(lockAxes.IsFlagSet(LockAxes.LockX) && lockAxes.IsFlagSet(LockAxes.LockY) || lockAxes.IsFlagSet(LockAxes.LockXY));
         }
 
         public void UpdateConstraints(BaseManipulationConstraintConfiguration constraintConfiguration)

@@ -219,15 +219,15 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Manipulation
         {
             if (X)
             {
-                X.enabled = !_lockedAxes.HasFlag(LockAxes.X);
+                X.enabled = !_lockedAxes.HasFlag(LockAxes.LockX);
             }
             if (Y)
             {
-                Y.enabled = !_lockedAxes.HasFlag(LockAxes.Y);
+                Y.enabled = !_lockedAxes.HasFlag(LockAxes.LockY);
             }
             if (Z)
             {
-                Z.enabled = !_lockedAxes.HasFlag(LockAxes.Z);
+                Z.enabled = !_lockedAxes.HasFlag(LockAxes.LockZ);
             }
 
             if (Center)

@@ -53,9 +53,9 @@ namespace CalriNia.ARES.Systems.Tools.HandCapture
         private void OnDisable()
         {
             _handCaptureButton.OnClick.RemoveListener(HandCaptureButton_OnClickCaptureHandMesh);
-            if (Singleton<HudNotification>.Instance)
+            if (Singleton2<HudNotification>.Instance)
             {
-                Singleton<HudNotification>.Instance.EnableHudText(false);
+                Singleton2<HudNotification>.Instance.EnableHudText(false);
             }
             // Stops a running countdown, so no capture fires after the panel is hidden.
             _coroutineHandler.Stop();
@@ -98,11 +98,11 @@ namespace CalriNia.ARES.Systems.Tools.HandCapture
         {
             void OnChange(float curTime)
             {
-                Singleton<HudNotification>.Instance.EnableHudText(true);
+                Singleton2<HudNotification>.Instance.EnableHudText(true);
                 // Adds 1 before truncating. A value of 2.4 shows 3, and anything below 1 shows 1
                 // rather than 0.
                 var countDownTime = (int)(curTime + 1f);
-                Singleton<HudNotification>.Instance.SetHudText(countDownTime.ToString());
+                Singleton2<HudNotification>.Instance.SetHudText(countDownTime.ToString());
             }
 
             // When the mediator reports the hand limit reached or no hands found, no countdown

@@ -21,13 +21,20 @@ namespace CalriNia.ARES.Systems.ContentCreation.Measurement
     {
         Distance,
         Angle,
-        AngleAndDistance
+        AngleAndDistance,
+        AngleDistance = AngleAndDistance,
     }
     
     public enum UpdateMode
     {
         Added,
         Deleted,
-        Updated
+        Updated,
+        Reload,
+        Add = Added,
+        Create = Added,
+        Delete = Deleted,
+        Remove = Deleted,
+        Update = Updated,
     }
 }

@@ -6,6 +6,10 @@ namespace CalriNia.VeldeLin.Definitions.ObjectInteractionService.ManipulationSer
     public enum BoundsType
     {
         ScaleByDistance,
-        ScaleByObjects
+        ScaleByObjects,
+        Dynamic,
+        Static,
+        AxisAligned,
+        ColliderBounds,
     }
 }

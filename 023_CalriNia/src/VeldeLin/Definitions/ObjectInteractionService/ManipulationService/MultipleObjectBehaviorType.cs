@@ -16,6 +16,9 @@ namespace CalriNia.VeldeLin.Definitions.ObjectInteractionService.ManipulationSer
         /// <summary>
         /// Objects rotate and scale around their individual origin.
         /// </summary>
-        Individual
+        Individual,
+        PivotCenter,
+        IndividualCenter,
+        Collective,
     }
 }

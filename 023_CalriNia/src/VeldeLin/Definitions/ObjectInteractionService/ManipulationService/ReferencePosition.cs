@@ -12,6 +12,8 @@ namespace CalriNia.VeldeLin.Definitions.ObjectInteractionService.ManipulationSer
         /// <summary>
         /// Rotation and scaling all revolve around the preselected object.
         /// </summary>
-        Pivot
+        Pivot,
+        World,
+        SelectedObjectCenter = Center,
     }
 }

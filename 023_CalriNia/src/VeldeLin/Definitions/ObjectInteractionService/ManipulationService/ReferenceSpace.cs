@@ -6,6 +6,9 @@ namespace CalriNia.VeldeLin.Definitions.ObjectInteractionService.ManipulationSer
     public enum ReferenceSpace
     {
         Global,
-        Local
+        Local,
+        AppWorld,
+        WorldAxisAligned,
+        Widget,
     }
 }

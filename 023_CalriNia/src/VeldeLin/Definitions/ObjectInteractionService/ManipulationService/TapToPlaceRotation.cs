@@ -20,6 +20,8 @@ namespace CalriNia.VeldeLin.Definitions.ObjectInteractionService.ManipulationSer
         /// <summary>
         /// Do not apply a rotation
         /// </summary>
-        DoNotRotate
+        DoNotRotate,
+        Upright,
+        TrueZero,
     }
 }

@@ -11,6 +11,15 @@ namespace CalriNia.VeldeLin.Definitions.ObjectInteractionService.SelectionServic
         Add,
         RootReplace,
         None,
-        Invert
+        Invert,
+        Unknown,
+        Smart,
+        Wide,
+        PointAndCommit,
+        SelectPointAndCommit,
+        HierachyTreeSelectionPointAndCommit,
+        CompareTool,
+        NoSelection = None,
+        Root = RootReplace,
     }
 }

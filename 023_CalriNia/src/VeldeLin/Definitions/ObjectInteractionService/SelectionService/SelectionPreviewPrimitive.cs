@@ -8,6 +8,8 @@ namespace CalriNia.VeldeLin.Definitions.ObjectInteractionService.SelectionServic
         None,
         Box,
         Sphere,
-        Cyclopse
+        Cyclopse,
+        End,
+        Cube = Box,
     }
 }

@@ -9,6 +9,8 @@ namespace CalriNia.VeldeLin.Definitions.SpatialAwarenessService.BarCodeService
         NotReady,
         Initializing,
         Ready,
-        NotStarted
+        NotStarted,
+        Initialized,
+        ConfigurationProfileMissing,
     }
 }

@@ -11,6 +11,12 @@ namespace CalriNia.VeldeLin.Definitions.SpatialAwarenessService.BarCodeService
         Ready,
         Tracking,
         NotSupported,
-        UnknownError
+        UnknownError,
+        Initialized,
+        CreatingTracker,
+        Paused,
+        Deactivated,
+        PermissionDenied,
+        Denied = PermissionDenied,
     }
 }

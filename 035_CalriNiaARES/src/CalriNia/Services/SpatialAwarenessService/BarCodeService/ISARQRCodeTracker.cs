@@ -17,7 +17,7 @@ namespace CalriNia.Services.SpatialAwarenessService.BarCodeService
     public class ISARQRCodeTracker : IBarCodeTracker
     {
         [Inject]
-        private ARQrCodeTrackerManager _aresQrCodeTrackerManager;
+        private ARESQrCodeTrackerManager _aresQrCodeTrackerManager;
 
         /// <summary>
         /// Codes reported as added. Updates and removals only raise events for codes in this list.
@@ -129,7 +129,7 @@ namespace CalriNia.Services.SpatialAwarenessService.BarCodeService
             // manager.
             if (_aresQrCodeTrackerManager == null)
             {
-                _aresQrCodeTrackerManager = Singleton<AresArSession>.Instance.QrCodeTrackerManager;
+                _aresQrCodeTrackerManager = Singleton2<AresArSession>.Instance.QrCodeTrackerManager;
             }
 
             if (_aresQrCodeTrackerManager != null)
@@ -152,7 +152,7 @@ namespace CalriNia.Services.SpatialAwarenessService.BarCodeService
         {
             if (_aresQrCodeTrackerManager == null)
             {
-                _aresQrCodeTrackerManager = Singleton<AresArSession>.Instance.QrCodeTrackerManager;
+                _aresQrCodeTrackerManager = Singleton2<AresArSession>.Instance.QrCodeTrackerManager;
             }
 
             if (_aresQrCodeTrackerManager != null)

@@ -24,7 +24,7 @@ namespace CalriNia.Services.SpatialAwarenessService.ImageTrackingService
         private ARQrCode _lastUpdatedQRCode;
 
         [Inject]
-        private ARQrCodeTrackerManager _aresQrCodeTrackerManager;
+        private ARESQrCodeTrackerManager _aresQrCodeTrackerManager;
 
         public void Initialize()
         {
@@ -36,7 +36,7 @@ namespace CalriNia.Services.SpatialAwarenessService.ImageTrackingService
             // injection left the field null.
             if (_aresQrCodeTrackerManager == null)
             {
-                _aresQrCodeTrackerManager = UtilityBox.Singleton<AresArSession>.Instance.QrCodeTrackerManager;
+                _aresQrCodeTrackerManager = UtilityBox.Singleton2<AresArSession>.Instance.QrCodeTrackerManager;
             }
 
             if (_aresQrCodeTrackerManager != null)
@@ -56,7 +56,7 @@ namespace CalriNia.Services.SpatialAwarenessService.ImageTrackingService
         {
             if (_aresQrCodeTrackerManager == null)
             {
-                _aresQrCodeTrackerManager = UtilityBox.Singleton<AresArSession>.Instance.QrCodeTrackerManager;
+                _aresQrCodeTrackerManager = UtilityBox.Singleton2<AresArSession>.Instance.QrCodeTrackerManager;
             }
 
             if (_aresQrCodeTrackerManager != null)

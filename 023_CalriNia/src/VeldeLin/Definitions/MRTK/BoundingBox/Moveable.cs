@@ -1,0 +1,28 @@
+using Microsoft.MixedReality.Toolkit.UI;
+using UnityEngine;
+using UnityEngine.Events;
+
+namespace CalriNia.VeldeLin.Definitions.MRTK.BoundingBox
+{
+    /// <summary>
+    /// Drag handle of a widget: an object manipulator that also reports when it is switched on
+    /// or off, so faders and widgets can follow its state.
+    /// </summary>
+    public class Moveable : ObjectManipulator
+    {
+        public UnityEvent OnEnabledEvent = new UnityEvent();
+
+        public UnityEvent OnDisabledEvent = new UnityEvent();
+
+        protected virtual void OnEnable()
+        {
+            OnEnabledEvent?.Invoke();
+        }
+
+        protected override void OnDisable()
+        {
+            base.OnDisable();
+            OnDisabledEvent?.Invoke();
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using CalriNia.Space.Licensing.Reprise;
+
+namespace CalriNia.ARES.Systems.LicenseManagement
+{
+    /// <summary>
+    /// Names for the RLM state keys the licensing service reacts to.
+    /// </summary>
+    public static class RlmErrorCode
+    {
+        public const int LicenseExpired = LicensingConstants.RLM_LICENSE_EXPIRED;
+        public const int ConnectionError = LicensingConstants.RLM_CONNECTION_ERROR_TO_LIC_SERVER;
+        public const int ServerNotReachable = LicensingConstants.RLM_SERVER_NOT_REACHABLE;
+        public const int LicenseExpiresBeforeRoamingPeriodEnds = LicensingConstants.RLM_LICENSE_EXPIRES_BEFORE_ROAM_EXPIRES;
+        public const int NoLicenseFileFound = LicensingConstants.RLM_NO_LICENSE_FILE_FOUND;
+    }
+}
