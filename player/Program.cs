@@ -9,9 +9,10 @@ public static class Program
         var app = args.Length > 0 ? args[0] : "";
         switch (app)
         {
+            case "space-launcher":
+                return SpaceLauncherScene.Run();
             case "absorber":
             case "ares":
-            case "space-launcher":
                 Console.Error.WriteLine($"player: the start-up classes of '{app}' are not in the build yet");
                 return 1;
             default:
