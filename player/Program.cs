@@ -11,8 +11,9 @@ public static class Program
         {
             case "ares":
                 return CalriNia.Player.Ares.AresStart.Run(args);
-            case "absorber":
             case "space-launcher":
+                return SpaceLauncherScene.Run();
+            case "absorber":
                 Console.Error.WriteLine($"player: the start-up classes of '{app}' are not in the build yet");
                 return 1;
             default:
