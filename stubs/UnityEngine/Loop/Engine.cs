@@ -53,7 +53,7 @@ namespace UnityEngine
         /// <summary>The main-thread SynchronizationContext (installed on the thread that first calls Boot/Tick/EnsureMainThread).</summary>
         public static SynchronizationContext MainThreadContext => EnsureMainThread();
 
-        internal static bool IsMainThreadOrUnset => s_Context == null || Thread.CurrentThread.ManagedThreadId == s_Context.MainThreadId;
+        internal static bool IsMainThreadOrUnset => s_Context == null || s_Context.MainThreadId == -1 || Thread.CurrentThread.ManagedThreadId == s_Context.MainThreadId;
 
         public static bool IsMainThread => s_Context != null && Thread.CurrentThread.ManagedThreadId == s_Context.MainThreadId;
 
@@ -64,6 +64,8 @@ namespace UnityEngine
         {
             if (s_Context == null)
                 s_Context = new UnitySynchronizationContext(Thread.CurrentThread.ManagedThreadId);
+            else if (s_Context.MainThreadId == -1)
+                s_Context.MainThreadId = Thread.CurrentThread.ManagedThreadId;
             if (Thread.CurrentThread.ManagedThreadId == s_Context.MainThreadId && SynchronizationContext.Current != s_Context)
                 SynchronizationContext.SetSynchronizationContext(s_Context);
             return s_Context;
@@ -322,6 +324,8 @@ namespace UnityEngine
             s_QuitFinished = false;
             s_ExitCode = 0;
             s_LastTick = default;
+            // The next thread that boots or ticks the engine becomes its main thread; the context stays.
+            if (s_Context != null) s_Context.MainThreadId = -1;
         }
     }
 }

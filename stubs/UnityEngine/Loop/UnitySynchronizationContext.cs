@@ -8,7 +8,7 @@ namespace UnityEngine
     internal sealed class UnitySynchronizationContext : SynchronizationContext
     {
         readonly ConcurrentQueue<(SendOrPostCallback, object, ManualResetEventSlim)> m_Queue = new ConcurrentQueue<(SendOrPostCallback, object, ManualResetEventSlim)>();
-        readonly int m_MainThreadId;
+        int m_MainThreadId;
         internal readonly AutoResetEvent m_Posted = new AutoResetEvent(false);
 
         internal UnitySynchronizationContext(int mainThreadId)
@@ -16,7 +16,8 @@ namespace UnityEngine
             m_MainThreadId = mainThreadId;
         }
 
-        internal int MainThreadId => m_MainThreadId;
+        /// <summary>The frame loop's thread; -1 after Engine.Reset until a thread boots or ticks the engine again.</summary>
+        internal int MainThreadId { get => m_MainThreadId; set => m_MainThreadId = value; }
 
         public override void Post(SendOrPostCallback d, object state)
         {
