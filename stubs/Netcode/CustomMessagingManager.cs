@@ -27,7 +27,21 @@ namespace Unity.Netcode
         public void UnregisterNamedMessageHandler(string name) => m_NamedHandlers.Remove(name);
 
         public void SendUnnamedMessage(ulong clientId, FastBufferWriter messageBuffer, NetworkDelivery networkDelivery = NetworkDelivery.ReliableSequenced) =>
-            Deliver(clientId, messageBuffer, reader => OnUnnamedMessage?.Invoke(SenderId, reader));
+            Deliver(clientId, messageBuffer, reader => InvokeUnnamedMessage(SenderId, reader));
+
+        /// <summary>Every handler of OnUnnamedMessage reads the message from its start.</summary>
+        private void InvokeUnnamedMessage(ulong senderId, FastBufferReader reader)
+        {
+            var handlers = OnUnnamedMessage;
+            if (handlers == null)
+                return;
+            var start = reader.Position;
+            foreach (UnnamedMessageDelegate handler in handlers.GetInvocationList())
+            {
+                reader.Seek(start);
+                handler(senderId, reader);
+            }
+        }
 
         public void SendUnnamedMessage(IReadOnlyList<ulong> clientIds, FastBufferWriter messageBuffer, NetworkDelivery networkDelivery = NetworkDelivery.ReliableSequenced)
         {

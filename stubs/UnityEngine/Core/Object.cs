@@ -192,7 +192,14 @@ namespace UnityEngine
         public static Object[] FindObjectsOfType(Type type) => FindObjectsOfType(type, false);
 
         public static Object[] FindObjectsOfType(Type type, bool includeInactive)
-            => LiveObjects().Where(o => IsSceneObject(o) && Matches(o, type, includeInactive)).ToArray();
+        {
+            var found = LiveObjects().Where(o => IsSceneObject(o) && Matches(o, type, includeInactive)).ToArray();
+            // As in Unity, the array's element type is the requested type, so `as T[]` works on it.
+            if (type == typeof(Object) || !typeof(Object).IsAssignableFrom(type)) return found;
+            var typed = (Object[])Array.CreateInstance(type, found.Length);
+            Array.Copy(found, typed, found.Length);
+            return typed;
+        }
 
         public static T[] FindObjectsOfType<T>() where T : Object => FindObjectsOfType<T>(false);
 

@@ -217,7 +217,7 @@ namespace _Absorber.Core.Maps.Features.Network
             }
 
             return 6
-                   + Marshal.SizeOf<NativeList<NetworkLocation>>()
+                   + Unity.Collections.LowLevel.Unsafe.UnsafeUtility.SizeOf<NativeList<NetworkLocation>>()
                    + arraySize;
         }
     }

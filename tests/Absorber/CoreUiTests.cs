@@ -1,0 +1,68 @@
+using System.Threading;
+using _Absorber.Core.Popup;
+using Doozy.Runtime.Signals;
+using UnityEngine;
+using UnityEngine.Localization;
+using UnityEngine.Localization.Settings;
+using UnityEngine.Localization.Tables;
+using Xunit;
+
+namespace Tests.Absorber
+{
+    // 030's UI plumbing: popup requests over Doozy streams and the generated Locale_* accessors.
+    [Collection(AbsorberEngineCollection.Name)]
+    public class CoreUiTests : AbsorberEngineTest
+    {
+        [Fact]
+        public void PopupRequestsFromAnyThreadReachTheirStream()
+        {
+            var stream = SignalsService.GetStream(StreamId.Popup.CloseAll);
+            int seen = 0;
+            void OnSignal(Signal s) => Interlocked.Increment(ref seen);
+            stream.OnSignal += OnSignal;
+            try
+            {
+                var worker = new Thread(PopupExtensions.CloseAllPopups);
+                worker.Start();
+                worker.Join();
+                for (int i = 0; i < 5 && seen == 0; i++) Engine.Tick(0.02f);
+                Assert.Equal(1, seen);
+            }
+            finally
+            {
+                stream.OnSignal -= OnSignal;
+            }
+
+            Assert.Equal(1f, PopupDuration.Short.GetDuration());
+            Assert.Equal(5f, PopupDuration.Long.GetDuration());
+        }
+
+        [Fact]
+        public void LocaleAccessorsLookUpTheirTableEntryAndFormatArguments()
+        {
+            var english = Locale.CreateLocale("en");
+            var shared = ScriptableObject.CreateInstance<SharedTableData>();
+            shared.TableCollectionName = "Units";
+            shared.TableCollectionNameGuid = new System.Guid("ec9689bf-aeb6-b684-4821-59971dae92f6");
+            shared.AddKey("AreaValue", 1748600631296);
+            shared.AddKey("LengthLabel", 22720032768);
+            var table = ScriptableObject.CreateInstance<StringTable>();
+            table.SharedData = shared;
+            table.LocaleIdentifier = english.Identifier;
+            table.AddEntry(1748600631296, "{0} km²");
+            table.AddEntry(22720032768, "Length");
+            LocalizationSettings.StringDatabase.RegisterTable(table);
+            LocalizationSettings.SelectedLocale = english;
+            try
+            {
+                Assert.Equal("Length", Locale_Units.LengthLabel.GetLocalizedString());
+                Assert.Equal("2.5 km²", Locale_Units.AreaValue.GetLocalizedString(2.5));
+            }
+            finally
+            {
+                LocalizationSettings.StringDatabase.ClearTables();
+                LocalizationSettings.SelectedLocale = null;
+            }
+        }
+    }
+}
