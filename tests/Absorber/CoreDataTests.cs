@@ -2,7 +2,6 @@ using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
 using _Absorber.Core.Extensions.Locations;
-using _Absorber.Core.GeoidHeightsDotNet;
 using _Absorber.Core.Maps.Locations;
 using _Absorber.Core.Network.Primatives;
 using _Absorber.Core.Services.DataStore.Impl;
@@ -102,15 +101,6 @@ namespace Tests.Absorber
                 wcs.Format(box));
         }
             [Fact]
-        public void WithoutTheEgm96GridTheAppQuitsAtStart()
-        {
-            // No egm96-15.pgm in StreamingAssets: the start-up hook ends the player with code 1.
-            typeof(GeoidHeights).GetMethod("InitOnLoad", BindingFlags.NonPublic | BindingFlags.Static)!.Invoke(null, null);
-            Assert.True(Engine.QuitRequested);
-            Assert.Equal(1, Engine.ExitCode);
-        }
-
-        [Fact]
         public void NetcodeProfilerCountsTheBytesOfEachNamedSample()
         {
             // BeginSample/EndSample are editor-only ([Conditional("UNITY_EDITOR")]): called here

@@ -115,5 +115,26 @@ namespace Tests.Absorber
             clone.UpdateValueOfProperty(new MapLocatableCountProperty { Count = 9 });
             Assert.Equal(3, receiver.GetValueOfProperty<MapLocatableCountProperty>().Count);
         }
+            [Fact]
+        public void FeatureCollectionsTravelAsFlatGeobufBytes()
+        {
+            var sent = new FullNetworkFeatureCollection { Features = NetTopologySuiteExtensions.Deserialize(GeoJson) };
+            using var writer = new FastBufferWriter(1024, Allocator.Temp, 1 << 20);
+            writer.WriteNetworkSerializable(in sent);
+            using var reader = new FastBufferReader(writer, Allocator.Temp);
+            reader.ReadNetworkSerializable(out FullNetworkFeatureCollection received);
+
+            Assert.Equal(3, received.Features.Count);
+            Assert.Equal("Polygon", received.Features[1].Geometry.GeometryType);
+            Assert.Equal(0.009, received.Features[1].Geometry.Coordinates[2].X, 9);
+            Assert.Equal(1.0, received.Features[2].Geometry.Coordinate.Y, 9);
+
+            // Bytes that are not FlatGeobuf leave no collection.
+            using var junkWriter = new FastBufferWriter(64, Allocator.Temp);
+            junkWriter.WriteValueSafe(new byte[] { 1, 2, 3, 4 });
+            using var junkReader = new FastBufferReader(junkWriter, Allocator.Temp);
+            junkReader.ReadNetworkSerializable(out FullNetworkFeatureCollection junk);
+            Assert.Null(junk.Features);
+        }
     }
 }

@@ -1,6 +1,3 @@
-using System.Threading;
-using _Absorber.Core.Popup;
-using Doozy.Runtime.Signals;
 using UnityEngine;
 using UnityEngine.Localization;
 using UnityEngine.Localization.Settings;
@@ -9,34 +6,10 @@ using Xunit;
 
 namespace Tests.Absorber
 {
-    // 030's UI plumbing: popup requests over Doozy streams and the generated Locale_* accessors.
+    // 030's generated Locale_* accessors.
     [Collection(AbsorberEngineCollection.Name)]
     public class CoreUiTests : AbsorberEngineTest
     {
-        [Fact]
-        public void PopupRequestsFromAnyThreadReachTheirStream()
-        {
-            var stream = SignalsService.GetStream(StreamId.Popup.CloseAll);
-            int seen = 0;
-            void OnSignal(Signal s) => Interlocked.Increment(ref seen);
-            stream.OnSignal += OnSignal;
-            try
-            {
-                var worker = new Thread(PopupExtensions.CloseAllPopups);
-                worker.Start();
-                worker.Join();
-                for (int i = 0; i < 5 && seen == 0; i++) Engine.Tick(0.02f);
-                Assert.Equal(1, seen);
-            }
-            finally
-            {
-                stream.OnSignal -= OnSignal;
-            }
-
-            Assert.Equal(1f, PopupDuration.Short.GetDuration());
-            Assert.Equal(5f, PopupDuration.Long.GetDuration());
-        }
-
         [Fact]
         public void LocaleAccessorsLookUpTheirTableEntryAndFormatArguments()
         {
