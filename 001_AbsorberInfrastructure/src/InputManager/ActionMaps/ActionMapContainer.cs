@@ -132,7 +132,7 @@ namespace _Absorber.Infrastructure.InputManager.ActionMaps
 		public MapRaycastResult? GetMousePointerLocation()
 		{
 			if(GetMousePointerScreenLocation() is not { } point)return null;
-			var target= RaycastMapFromCanvasPoint(ActiveMap.Current, point);
+			var target= ActiveMap.Current.RaycastMapFromCanvasPoint(point);
 
 			return target;
 		}

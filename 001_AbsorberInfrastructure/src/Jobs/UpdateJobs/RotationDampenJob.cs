@@ -6,6 +6,7 @@ using Unity.Mathematics;
 using UnityEngine;
 using UnityEngine.Jobs;
 using _Absorber.Core.Utility;
+using MathUtils = _Absorber.Core.Utility.MathUtils;
 
 namespace _Absorber.Infrastructure.Jobs.UpdateJobs
 {

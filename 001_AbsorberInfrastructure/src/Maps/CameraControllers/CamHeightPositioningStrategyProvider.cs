@@ -7,6 +7,7 @@ using _Absorber.Core.Utility;
 using _Absorber.Infrastructure.Maps.ActiveMap;
 using Cysharp.Threading.Tasks;
 using UnityEngine;
+using UnityEngine.Rendering;
 using UnityEngine.Rendering.Universal;
 using UnityEngine.TestTools;
 

@@ -5,6 +5,7 @@ using _Absorber.Core.Testing;
 using _Absorber.Infrastructure.Maps.ActiveMap;
 using Cysharp.Threading.Tasks;
 using UnityEngine;
+using UnityEngine.Rendering;
 using UnityEngine.Rendering.Universal;
 
 namespace _Absorber.Infrastructure.Maps.CameraControllers

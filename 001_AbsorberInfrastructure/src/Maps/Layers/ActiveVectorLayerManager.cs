@@ -42,7 +42,7 @@ namespace _Absorber.Infrastructure.Maps.Layers
             return ActiveVectorLayerServiceNetworkManager.Instance.GetLayerState(layerName);
         }
 
-        public override IEnumerable<(string ServiceName, bool IsToggled)> GetLayers()
+        public override IEnumerable<(string, bool)> GetLayers()
         {
             return ActiveVectorLayerServiceNetworkManager.Instance.GetLayers();
         }

@@ -18,7 +18,7 @@ namespace _Absorber.Infrastructure.Maps.Services
         {
             // The provider is built from this service's definition, so its layer settings match
             // the one this service was configured with.
-            var textureProvider = providerType.GetProvider<ITextureTileProvider, TextureLayerDefinition>(Definition);
+            var textureProvider = providerType.GetProvider(Definition);
             // The service state mirrors the provider's, which is what gates the tile getters
             // below; each call adds a new handler to the returned provider.
             textureProvider.StateChanged += (state) => State = state;

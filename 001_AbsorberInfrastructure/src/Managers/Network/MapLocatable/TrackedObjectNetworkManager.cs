@@ -1,7 +1,6 @@
 using System.Threading;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Jobs.Structs;
-using _Absorber.Core.Logging.Attributes;
 using _Absorber.Core.Network;
 using _Absorber.Core.ObjectPool.Abstract;
 using _Absorber.Infrastructure.Jobs.LateUpdateJobs;

@@ -2,9 +2,8 @@ using System ;
 using _Absorber.Core.Maps.Locations ;
 using _Absorber.Core.Network.Primatives;
 using _Absorber.Core.Network.Utils ;
-using _Absorber.Core.Simulation.Maps;
 using _Absorber.Core.Singleton;
-using _Absorber.Core.Utilities.Extensions;
+using _Absorber.Infrastructure.Maps.MapSDK.MapController.Abstract;
 using _Absorber.Infrastructure.Managers.Connection;
 using _Absorber.Infrastructure.Managers.MapLocatables.Locatable;
 using _Absorber.Infrastructure.Managers.MapLocatables.Request;
@@ -41,12 +40,12 @@ namespace _Absorber.Infrastructure.Managers.Network.Tools
             UniTask.Void(async () =>
             {
                 _scrollController = await UniTask.WaitUntil(
-                                (() => Maps.ActiveMap.ActiveMap.Current != null),
+                                (() => global::_Absorber.Infrastructure.Maps.ActiveMap.ActiveMap.Current != null),
                                 cancellationToken: destroyCancellationToken
                             )
                             .TimeoutWithoutException(TimeSpan.FromSeconds(5))
                             .ContinueWith((isTimedOut) => isTimedOut ? null : 
-                                    Maps.ActiveMap.ActiveMap.Current.transform.parent.GetComponentInChildren<MapScrollControllerBase>()
+                                    global::_Absorber.Infrastructure.Maps.ActiveMap.ActiveMap.Current.transform.parent.GetComponentInChildren<MapScrollControllerBase>()
                                     );
             });
 

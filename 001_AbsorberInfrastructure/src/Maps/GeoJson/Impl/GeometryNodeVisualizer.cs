@@ -2,6 +2,7 @@ using _Absorber.Core.Extensions;
 using _Absorber.Core.Network.Primatives;
 using _Absorber.Core.Singleton;
 using _Absorber.Core.Utility;
+using MathUtils = _Absorber.Core.Utility.MathUtils;
 using _Absorber.Infrastructure.Maps.ActiveMap;
 using _Absorber.Infrastructure.Maps.Extensions;
 using _Absorber.Infrastructure.Maps.GeoJson.Abstract;

@@ -3,6 +3,7 @@ using _Absorber.Core.Extensions;
 using _Absorber.Core.Maps.GeoJson.Core;
 using _Absorber.Core.Maps.Locations;
 using _Absorber.Core.Utility;
+using MathUtils = _Absorber.Core.Utility.MathUtils;
 using _Absorber.Infrastructure.Maps.GeoJson.Abstract;
 using _Absorber.Infrastructure.Managers.MapLocatables.Service;
 using NetTopologySuite.Geometries;

@@ -4,7 +4,6 @@ using _Absorber.Core.Devices.Messages.MessageStructs;
 using MessageStructs = _Absorber.Core.Devices.Messages.MessageStructs;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Jobs.Structs;
-using _Absorber.Core.Logging.Attributes;
 using _Absorber.Core.Maps.Locatable;
 using _Absorber.Core.Network.Utils;
 using _Absorber.Infrastructure.Devices.Gimbal;

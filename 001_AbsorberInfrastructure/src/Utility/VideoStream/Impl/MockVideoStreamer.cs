@@ -2,7 +2,6 @@ using System;
 using _Absorber.Core.Devices.Messages.MessageStructs;
 using MessageStructs = _Absorber.Core.Devices.Messages.MessageStructs;
 using _Absorber.Core.Extensions.Logging;
-using _Absorber.Core.Logging.Attributes;
 using _Absorber.Infrastructure.Managers.MapLocatables.Locatable;
 using _Absorber.Infrastructure.Managers.MapLocatables.Match;
 using _Absorber.Infrastructure.Utility.VideoStream.Abstract;

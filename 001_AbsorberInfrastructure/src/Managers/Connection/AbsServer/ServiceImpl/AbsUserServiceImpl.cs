@@ -19,7 +19,7 @@ namespace _Absorber.Infrastructure.Managers.Connection.AbsServer.ServiceImpl
     [AbsLog]
     public class AbsUserServiceImpl : UserService.UserServiceBase
     {
-        private readonly global::_Absorber.Core.Managers.Connection.AbsServer.AbsServer _server;
+        private readonly global::_Absorber.Infrastructure.Managers.Connection.AbsServer.AbsServer _server;
         private static Lazy<ILogger> _loggerLazy = new(() => global::_Absorber.Core.Extensions.Logging.ZLog.GetLogger<AbsUserServiceImpl>());
 
         private static ILogger Logger => _loggerLazy.Value;
@@ -35,7 +35,7 @@ namespace _Absorber.Infrastructure.Managers.Connection.AbsServer.ServiceImpl
                 _loggerLazy = new Lazy<ILogger>(() => global::_Absorber.Core.Extensions.Logging.ZLog.GetLogger<AbsUserServiceImpl>());
         }
 
-        public AbsUserServiceImpl(global::_Absorber.Core.Managers.Connection.AbsServer.AbsServer server)
+        public AbsUserServiceImpl(global::_Absorber.Infrastructure.Managers.Connection.AbsServer.AbsServer server)
         {
             _server = server;
         }

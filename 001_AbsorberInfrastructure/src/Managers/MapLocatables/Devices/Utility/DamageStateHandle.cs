@@ -6,7 +6,6 @@ using _Absorber.Core.Devices.Messages.MessageStructs;
 using _Absorber.Core.Events.Absorber;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.ObjectPool.Abstract;
-using _Absorber.Core.Runtime.Attributes.Logging;
 using _Absorber.Core.Testing;
 using _Absorber.Core.Utility.Audio;
 using _Absorber.Infrastructure.AbsorberApp.Model;

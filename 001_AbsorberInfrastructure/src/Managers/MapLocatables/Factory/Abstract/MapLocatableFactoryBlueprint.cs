@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Services.NatoSymbology;
 using _Absorber.Core.Utility.Enum;
+using Location = _Absorber.Core.Utility.Enum.Location;
+using PositionStrategy = _Absorber.Core.Utility.Enum.PositionStrategy;
 using _Absorber.Infrastructure.AbsorberApp;
 using _Absorber.Infrastructure.AbsorberApp.ToolBox;
 using _Absorber.Infrastructure.Managers.ApplicationSettings;

@@ -113,7 +113,7 @@ namespace _Absorber.Infrastructure.Maps.GeoJson.DynamicFeatures.Visualizers
             var matchRotation = new MatchRotationJobElement
             {
                 child = transform,
-                parent = ActiveMap.Current.transform,
+                parent = ActiveMap.ActiveMap.Current.transform,
             };
             // Rotation matching lasts until DeregisterVisuals withdraws it; Withdraw is only
             // called when _isRegistered is true.
@@ -230,7 +230,7 @@ namespace _Absorber.Infrastructure.Maps.GeoJson.DynamicFeatures.Visualizers
         
         private void UpdateLocation()
         {
-            if (!ActiveMap.IsValidAndLoaded || !_isRegistered)
+            if (!ActiveMap.ActiveMap.IsValidAndLoaded || !_isRegistered)
             {
                 return;
             }

@@ -34,7 +34,7 @@ namespace _Absorber.Infrastructure.Maps.Services.Tiles.Texture
         }
 
         /// <inheritdoc cref="LayerServiceManager{TSingleton,TLayerDefinition,TNetworkLayerData}.GetLayers"/>
-        public override IEnumerable<(string name, bool state)> GetLayers()
+        public override IEnumerable<(string, bool)> GetLayers()
         {
             return AbsorberNetworkSingleton<TextureServicesNetworkManager>.Instance.GetLayers();
         }
