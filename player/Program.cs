@@ -9,9 +9,11 @@ public static class Program
         var app = args.Length > 0 ? args[0] : "";
         switch (app)
         {
-            case "absorber":
             case "ares":
+                return CalriNia.Player.Ares.AresStart.Run(args);
             case "space-launcher":
+                return SpaceLauncherScene.Run();
+            case "absorber":
                 Console.Error.WriteLine($"player: the start-up classes of '{app}' are not in the build yet");
                 return 1;
             default:
