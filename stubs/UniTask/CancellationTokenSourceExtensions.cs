@@ -1,6 +1,7 @@
-// Stand-in for UniTask's Cysharp.Threading.Tasks.CancellationTokenSourceExtensions: CancelAfterSlim (cancel after a delay).
+// Stand-in for UniTask's Cysharp.Threading.Tasks.CancellationTokenSourceExtensions: CancelAfterSlim (cancel after a delay) and RegisterRaiseCancelOnDestroy (cancel when an engine object is destroyed).
 using System;
 using System.Threading;
+using UnityEngine;
 
 namespace Cysharp.Threading.Tasks
 {
@@ -25,6 +26,23 @@ namespace Cysharp.Threading.Tasks
                 }
             }).Forget();
             return stop;
+        }
+
+        public static void RegisterRaiseCancelOnDestroy(this CancellationTokenSource cts, Component component)
+            => RegisterRaiseCancelOnDestroy(cts, component.gameObject);
+
+        public static void RegisterRaiseCancelOnDestroy(this CancellationTokenSource cts, GameObject gameObject)
+        {
+            gameObject.GetCancellationTokenOnDestroy().Register(() =>
+            {
+                try
+                {
+                    cts.Cancel();
+                }
+                catch (ObjectDisposedException)
+                {
+                }
+            });
         }
     }
 }

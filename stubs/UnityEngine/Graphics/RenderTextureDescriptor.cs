@@ -46,5 +46,6 @@ namespace UnityEngine
         public GraphicsFormat depthStencilFormat { get; set; }
         public TextureDimension dimension { get; set; }
         public int mipCount { get; set; }
+        public VRTextureUsage vrUsage { get; set; }
     }
 }

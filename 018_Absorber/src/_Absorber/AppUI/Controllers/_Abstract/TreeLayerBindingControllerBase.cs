@@ -83,7 +83,7 @@ namespace _Absorber.AppUI.Controllers._Abstract
 
             if (_treeRoots.TryGetValue(nextGuid, out var guid))
             {
-                var child = guid.FindBindingInChildren(itemData);
+                var child = guid.FindBindingInChildren(itemData, 0);
                 // The row element is shared across bindings as the user scrolls. userData records
                 // which binding currently owns it, so UnbindItem can release the right one.
                 child?.Bind(item);
@@ -117,7 +117,7 @@ namespace _Absorber.AppUI.Controllers._Abstract
             {
                 _treeRoots.Add(binding.BindingId, binding);
                 
-                var data = new TreeTraversalTarget(binding.BindingId);
+                var data = new TreeTraversalTarget(new[] { binding.BindingId });
 
                 // The root's guid doubles as the TreeView item id, so these ids must be unique
                 // across the roots.

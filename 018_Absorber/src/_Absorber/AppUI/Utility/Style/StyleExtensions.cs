@@ -106,14 +106,15 @@ namespace _Absorber.AppUI.Utility.Style
         public static T JustifyContentSpaceAround<T>(this T element) where T : VisualElement => element.JustifyContent(Justify.SpaceAround);
 
         // ---------- size ----------
+        // A StyleLength takes a length, a number of pixels or a keyword (Null hands the size back to the style sheets).
 
-        public static T Width<T>(this T element, Length width) where T : VisualElement
+        public static T Width<T>(this T element, StyleLength width) where T : VisualElement
         {
             element.style.width = width;
             return element;
         }
 
-        public static T Height<T>(this T element, Length height) where T : VisualElement
+        public static T Height<T>(this T element, StyleLength height) where T : VisualElement
         {
             element.style.height = height;
             return element;
@@ -125,25 +126,25 @@ namespace _Absorber.AppUI.Utility.Style
 
         public static T FullHeight<T>(this T element) where T : VisualElement => element.Height(Length.Percent(100f));
 
-        public static T MinWidth<T>(this T element, Length minWidth) where T : VisualElement
+        public static T MinWidth<T>(this T element, StyleLength minWidth) where T : VisualElement
         {
             element.style.minWidth = minWidth;
             return element;
         }
 
-        public static T MaxWidth<T>(this T element, Length maxWidth) where T : VisualElement
+        public static T MaxWidth<T>(this T element, StyleLength maxWidth) where T : VisualElement
         {
             element.style.maxWidth = maxWidth;
             return element;
         }
 
-        public static T MinHeight<T>(this T element, Length minHeight) where T : VisualElement
+        public static T MinHeight<T>(this T element, StyleLength minHeight) where T : VisualElement
         {
             element.style.minHeight = minHeight;
             return element;
         }
 
-        public static T MaxHeight<T>(this T element, Length maxHeight) where T : VisualElement
+        public static T MaxHeight<T>(this T element, StyleLength maxHeight) where T : VisualElement
         {
             element.style.maxHeight = maxHeight;
             return element;

@@ -111,7 +111,7 @@ namespace _Absorber.AppUI.Controllers.TreeLayerBindings.AssetsBindings
 			var binding = new AssetsLayerItemBinding(View, TreeTraversalTarget, locatable);
 			_backingList[locatable] = binding;
 
-			AddChild(binding, rebuild: rebuild);
+			AddChild(binding, rebuildTree: rebuild);
 		}
 
 		/// <summary>

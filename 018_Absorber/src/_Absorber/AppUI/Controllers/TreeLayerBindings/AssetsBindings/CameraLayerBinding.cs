@@ -107,7 +107,7 @@ namespace _Absorber.AppUI.Controllers.TreeLayerBindings.AssetsBindings
 			var binding = new AssetsLayerItemBinding(View, TreeTraversalTarget, locatable);
 			_backingList[locatable] = binding;
 
-			AddChild(binding, rebuild: rebuild);
+			AddChild(binding, rebuildTree: rebuild);
 		}
 
 		private void OnDestroyAllCameras()

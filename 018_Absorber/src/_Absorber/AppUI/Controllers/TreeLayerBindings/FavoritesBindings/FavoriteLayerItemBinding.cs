@@ -26,7 +26,7 @@ public class FavoriteLayerItemBinding : PooledTreeLayerBindingBase<IconListViewE
     private FavoriteLayerItemController? _controller;
     private readonly ContextOptionGroup? _contextOptions;
 
-    public FavoriteLayerItemBinding(TreeView view, TreeTraversalTarget? parentTarget, NamedLocation location) : base(view, parentTarget)
+    public FavoriteLayerItemBinding(TreeView view, TreeTraversalTarget? parentTarget, NamedLocation location) : base(view, parentTarget.Value)
     {
         _location = location;
         // The result of the lookup is ignored, so when no group is found _contextOptions holds

@@ -24,7 +24,7 @@ namespace _Absorber.AppUI.Controllers.TreeLayerBindings.GeoJsonBindings
     /// Mirrors a networked feature collection as a folder with one child row per feature, fed
     /// through a queue so large collections fill in over several frames.
     /// </summary>
-    public class GeojsonCollectionLayerBinding : PooledTreeLayerBindingBase<CheckBoxIconListViewElement>
+    public partial class GeojsonCollectionLayerBinding : PooledTreeLayerBindingBase<CheckBoxIconListViewElement>
     {
         #region Features
 
@@ -148,7 +148,7 @@ namespace _Absorber.AppUI.Controllers.TreeLayerBindings.GeoJsonBindings
             {
                 // Rebuilds the tree after each child, which scales with the child count on large
                 // collections.
-                RemoveChild(child, rebuild: true);
+                RemoveChild(child, rebuildTree: true);
             }
 
             _childLookup.Clear();

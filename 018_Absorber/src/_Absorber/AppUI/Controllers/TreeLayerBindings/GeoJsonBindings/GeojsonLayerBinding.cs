@@ -56,7 +56,7 @@ public class GeojsonLayerBinding : PooledTreeLayerBindingBase<StyledLabelPlain>
         // A second collection with the same LayerId replaces the lookup entry, but the earlier
         // child stays in the tree.
         _childLookup[collection.LayerId] = layerBinding;
-        AddChild(layerBinding, rebuild: rebuild);
+        AddChild(layerBinding, rebuildTree: rebuild);
     }
 
     private void RemoveCollection(NetworkFeatureCollection collection, bool rebuild = true)

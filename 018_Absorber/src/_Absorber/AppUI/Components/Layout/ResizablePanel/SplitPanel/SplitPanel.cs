@@ -51,7 +51,7 @@ public partial class SplitPanel : VisualElement
 			// Old hitboxes are cleared before one is added, so changing direction never leaves a
 			// stale handle on another edge.
 			_primaryChild.ResetHitboxes();
-			_primaryChild.ResizablePanelProperties = _isHorizontal ? ResizablePanelProperties.Horizontal : ResizablePanelProperties.Vertical;
+			_primaryChild.ResizablePanelProperties = _isHorizontal ? ResizablePanelProperties.Width : ResizablePanelProperties.Height;
 			switch (value)
 			{
 				case SplitPanelDirection.TopToBottom:

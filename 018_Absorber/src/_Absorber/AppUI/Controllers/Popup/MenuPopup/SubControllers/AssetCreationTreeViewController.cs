@@ -18,7 +18,7 @@ namespace _Absorber.AppUI.Controllers.Popup.MenuPopup.SubControllers
 	{
 
 		
-		public event Action<ToolBoxEntry.ToolBoxEntrySO> SelectionChanged;
+		public event Action<_Absorber.Infrastructure.AbsorberApp.ToolBox.ToolBoxEntry.ToolBoxEntrySO> SelectionChanged;
 		
 		
 		public override void Bind()
