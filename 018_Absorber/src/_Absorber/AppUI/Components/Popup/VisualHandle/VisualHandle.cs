@@ -62,7 +62,7 @@ namespace _Absorber.AppUI.Components.Popup.VisualHandle {
 		/// before, and a failed Impl leaves the state as it was.
 		/// </summary>
 		protected bool OpenHandle() {
-			if (State != HandleState.Opened) return false;
+			if (State != HandleState.Initializing) return false;
 			if (!OpenHandleImpl()) return false;
 
 			State = HandleState.Opened;
@@ -99,7 +99,7 @@ namespace _Absorber.AppUI.Components.Popup.VisualHandle {
 			
 			// Still Open here means the handle was never opened, since a close only happens after
 			// Opened.
-			if (State == HandleState.Opened) {
+			if (State == HandleState.Initializing) {
 				Logger.ZLogWarning($"Handle was disposed despite never being opened. Did a handle potentially linger?");
 			}
 		}
