@@ -1,4 +1,5 @@
-// Stand-in for UniTask's Cysharp.Threading.Tasks.CancellationTokenSourceExtensions: CancelAfterSlim (cancel after a delay) and RegisterRaiseCancelOnDestroy (cancel when an engine object is destroyed).
+// Stand-in for UniTask's Cysharp.Threading.Tasks.CancellationTokenSourceExtensions: CancelAfterSlim (cancel after a delay) and
+// RegisterRaiseCancelOnDestroy (cancel when a component's object is destroyed).
 using System;
 using System.Threading;
 using UnityEngine;
@@ -29,11 +30,8 @@ namespace Cysharp.Threading.Tasks
         }
 
         public static void RegisterRaiseCancelOnDestroy(this CancellationTokenSource cts, Component component)
-            => RegisterRaiseCancelOnDestroy(cts, component.gameObject);
-
-        public static void RegisterRaiseCancelOnDestroy(this CancellationTokenSource cts, GameObject gameObject)
         {
-            gameObject.GetCancellationTokenOnDestroy().Register(() =>
+            component.GetCancellationTokenOnDestroy().Register(() =>
             {
                 try
                 {
