@@ -31,7 +31,7 @@ namespace Cysharp.Threading.Tasks
         {
             try
             {
-                await t.ConfigureAwait(false);
+                await new UniTask(t);
                 return false;
             }
             catch (OperationCanceledException)

@@ -38,7 +38,7 @@ namespace Cysharp.Threading.Tasks
         {
             try
             {
-                return (false, await t.ConfigureAwait(false));
+                return (false, await new UniTask<T>(t));
             }
             catch (OperationCanceledException)
             {

@@ -5,6 +5,7 @@ using Microsoft.Extensions.Logging;
 using Microsoft.MixedReality.Toolkit;
 using UnityEngine;
 using UnityEngine.XR.Management;
+using ZLogger;
 
 namespace _Absorber.MRTK2App.Utility
 {
