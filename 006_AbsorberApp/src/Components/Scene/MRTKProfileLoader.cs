@@ -44,11 +44,11 @@ namespace _Absorber.App.Components.Scene
         private void EnableProfileByAppMode(ApplicationMode mode)
         {
             // UI wins when both the UI and AR flags are set; with neither flag no profile is set.
-            if (mode.HasFlag(ApplicationMode.UI))
+            if (mode.HasFlag(ApplicationMode.UIClient))
             {
                 EnableUIClientProfile();
             }
-            else if (mode.HasFlag(ApplicationMode.AR))
+            else if (mode.HasFlag(ApplicationMode.ARClient))
             {
                 EnableARClientProfile();
             }

@@ -27,8 +27,8 @@ namespace _Absorber.App.MapLocatables.Components
             }
             GenericTelemetryMenu component   = menu.GetComponent<GenericTelemetryMenu>();
             // Hover start and end on the locatable drive the telemetry panel's visibility.
-            mapLocatable.EventHandler.SubscribeToEvent(EventType.HoverStart, component.HoverStart);
-            mapLocatable.EventHandler.SubscribeToEvent(EventType.HoverEnded, component.HoverEnded);
+            mapLocatable.EventHandler.SubscribeToEvent(EventType.OnHoverStart, component.HoverStart);
+            mapLocatable.EventHandler.SubscribeToEvent(EventType.OnHoverEnd, component.HoverEnded);
             component.RenderTransform = mapLocatable.RenderContainer.transform;
         }
     

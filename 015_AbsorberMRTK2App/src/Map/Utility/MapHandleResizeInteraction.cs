@@ -40,8 +40,8 @@ namespace _Absorber.MRTK2App.Map.Utility
 			base.Awake();
 
 			_limitPopup = new MessagePopup().SetContent("Limit Reached")
-				.SetMessageType(PopupMessageType.Standard)
-				.SetDuration(PopupDuration.Mid);
+				.SetMessageType(PopupMessageType.Info)
+				.SetDuration(PopupDuration.Regular);
 
 			_ownershipManager = GetComponentInParent<NetworkObjectOwnershipManager>();
 		}

@@ -101,8 +101,8 @@ namespace _Absorber.MRTK2App.Interactables.Map.Zoom
             
             _limitPopup = new MessagePopup()
                 .SetContent("Limit Reached")
-                .SetDuration(PopupDuration.LONG)
-                .SetMessageType(PopupMessageType.WARN);
+                .SetDuration(PopupDuration.Long)
+                .SetMessageType(PopupMessageType.Warning);
         }
 
         private void Start()

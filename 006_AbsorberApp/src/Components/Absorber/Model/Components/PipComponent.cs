@@ -97,8 +97,8 @@ namespace _Absorber.App.Components.Absorber.Model.Components
             {
                 var telemetry = mapLocatable.UIContainer.GetComponentInChildren<GenericTelemetryMenu>();
                 telemetry.PipTransform = pip.transform;
-                mapLocatable.EventHandler.SubscribeToEvent(EventType.HoverStart, telemetry.HoverStart);
-                mapLocatable.EventHandler.SubscribeToEvent(EventType.HoverEnd, telemetry.HoverEnded);
+                mapLocatable.EventHandler.SubscribeToEvent(EventType.OnHoverStart, telemetry.HoverStart);
+                mapLocatable.EventHandler.SubscribeToEvent(EventType.OnHoverEnd, telemetry.HoverEnded);
             }
         }
 
