@@ -63,7 +63,7 @@ namespace CalriNia.Assembly.Attachments
         {
             if (!IsTrainingMode && ToolTipHandler != null) // Freemode -> Both Tooltips present
             {
-                ToolTipHandler.SetToolTip(); // Removing Lock-Hint.
+                ToolTipHandler.SetToolTip(CorrectIndex); // Removing Lock-Hint.
             }
 
             // If still held, the part is Grabbed again and Easy/Medium re-highlight the target;

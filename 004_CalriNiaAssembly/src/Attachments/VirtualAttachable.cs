@@ -240,7 +240,7 @@ namespace CalriNia.Assembly.Attachments
             {
                 Debug.LogWarning($"Force-Detaching <b>'{Index}'</b> <i>\"{name}\"</i>", gameObject);
                 // The tooltip is reset only outside training.
-                if (!IsTrainingMode && ToolTipHandler != null) ToolTipHandler.SetToolTip();
+                if (!IsTrainingMode && ToolTipHandler != null) ToolTipHandler.SetToolTip(CorrectIndex);
                 OnDetached(this, this);
             }
             return result;

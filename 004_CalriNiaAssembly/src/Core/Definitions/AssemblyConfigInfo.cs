@@ -94,7 +94,7 @@ namespace CalriNia.Assembly.Core.Definitions
 
                 // Builds a new list on every access, one counterpart per attachable in the same
                 // order. Shared counterparts appear more than once.
-                return VirtualAttachables.Select(x => x.OriginalCounterPart).ToList();
+                return VirtualAttachables.Select(x => x.OriginalCounterPart as VirtualAttachableCounterPart).ToList();
             }
         }
 
