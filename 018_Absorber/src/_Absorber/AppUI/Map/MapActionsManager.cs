@@ -22,6 +22,8 @@ using UnityEngine.InputSystem;
 using UnityEngine.Rendering;
 using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Object = UnityEngine.Object;
+using ZLogger;
+using MathUtils = _Absorber.Core.Utility.MathUtils;
 
 namespace _Absorber.AppUI.Map
 {
