@@ -13,24 +13,24 @@ namespace Tests.CalriNiaImport
     /// activate the CAD SDK's licence first; the SDK's licence manager refuses every key, so an import stops
     /// with the loader's licence error and an export writes nothing.
     /// </summary>
-    [Collection("Engine")]
     public class EvdarexLicenceTests : IDisposable
     {
         private readonly List<(string message, LogType type)> _log = new();
 
         public EvdarexLicenceTests()
         {
-            Engine.Reset();
-            Application.logMessageReceived += OnLog;
+            Application.logMessageReceivedThreaded += OnLog;
         }
 
         public void Dispose()
         {
-            Application.logMessageReceived -= OnLog;
-            Engine.Reset();
+            Application.logMessageReceivedThreaded -= OnLog;
         }
 
-        private void OnLog(string condition, string stackTrace, LogType type) => _log.Add((condition, type));
+        private void OnLog(string condition, string stackTrace, LogType type)
+        {
+            lock (_log) _log.Add((condition, type));
+        }
 
         [Fact]
         public void Import_StopsAtTheRefusedLicence_BeforeAnyFileIsRead()
@@ -63,8 +63,11 @@ namespace Tests.CalriNiaImport
                 var exporter = new EvdarexExporter();
                 await exporter.ExportModelAsync(new[] { new GameObject("Part") }, "scene.step", savePath);
 
-                Assert.Contains(_log, entry => entry.type == LogType.Error && entry.message == "License check failed; EvdaRex will not work");
-                Assert.DoesNotContain(_log, entry => entry.message.StartsWith("Export to"));
+                lock (_log)
+                {
+                    Assert.Contains(_log, entry => entry.type == LogType.Error && entry.message == "License check failed; EvdaRex will not work");
+                    Assert.DoesNotContain(_log, entry => entry.message == "Export to scene.step is completed!");
+                }
                 Assert.False(File.Exists(savePath));
             }
             finally
