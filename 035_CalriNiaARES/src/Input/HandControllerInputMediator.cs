@@ -1,4 +1,3 @@
-using CalriNia.AgnostikPai.Core.ControllerMapping.Controller;
 using CalriNia.VeldeLin.Core.Application;
 using CalriNia.VeldeLin.Core.Mediators;
 using CalriNia.VeldeLin.Core.Platform;

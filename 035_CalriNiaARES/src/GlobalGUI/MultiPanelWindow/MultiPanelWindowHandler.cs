@@ -1,4 +1,3 @@
-using CalriNia.ARES.GlobalGUI.ARESMainMenu;
 using CalriNia.ARES.Systems.UserActionsHistory;
 using System;
 using System.Collections.Generic;

@@ -20,6 +20,7 @@ using CalriNia.ARES.Runtime.Skybox;
 using CalriNia.Services.MultiUser;
 using CalriNia.VeldeLin.Definitions.ApplicationSettingsProvider;
 using UtilityBox;
+using static UnityEngine.Object;
 
 #endregion
 

@@ -2,7 +2,6 @@ using System;
 
 using CalriNia.VeldeLin.Utilities;
 
-using CalriNia.ARES.Runtime.GlobalGUI.GUIElements;
 using Microsoft.MixedReality.Toolkit.UI;
 
 using UnityEngine;

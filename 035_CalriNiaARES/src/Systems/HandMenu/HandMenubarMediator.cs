@@ -19,7 +19,6 @@ using CalriNia.ARES.Systems.QuickAccess;
 using CalriNia.ARES.Systems.SceneManagement;
 using CalriNia.Services.InputService;
 using CalriNia.Services.HierarchyService;
-using VisionLib.ViewManipulation.InputHandling.ReferenceDistance;
 using CalriNia.VeldeLin.Core.Application;
 using CalriNia.VeldeLin.Core.Services;
 using CalriNia.VeldeLin.Core.Mediators;

@@ -14,7 +14,6 @@ using Microsoft.MixedReality.Toolkit.Utilities;
 using UnityEngine;
 using UtilityBox;
 using Zenject;
-using Core.Services;
 using CalriNia.ARES.Systems.HandMenuSettings;
 
 namespace CalriNia.ARES.Systems.HandToolVisualizer

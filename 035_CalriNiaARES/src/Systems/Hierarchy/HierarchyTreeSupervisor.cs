@@ -12,7 +12,6 @@ using CalriNia.Services.HierarchyService;
 using Zenject;
 using UnityEngine.Events;
 using CalriNia.VeldeLin.Core.Application;
-using CloudImporter;
 using CalriNia.VeldeLin.Definitions.GeneralImportService;
 using Cysharp.Threading.Tasks;
 

@@ -25,6 +25,7 @@ using UnityEngine;
 using CloudHandler = CalriNia.Services.AWSService.CloudHandler;
 using Message = Amazon.SQS.Model.Message;
 using Timer = System.Timers.Timer;
+using Filter = Amazon.EC2.Model.Filter;
 
 namespace CalriNia.ARES.Systems.IsarIntegration
 {

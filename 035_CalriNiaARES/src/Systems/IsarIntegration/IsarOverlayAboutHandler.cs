@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using DynamicRaycastSystem;
 using CalriNia.ARES.Systems.AppInitialization;
 using CalriNia.VeldeLin.Core.Application;
 using CalriNia.VeldeLin.Core.GUI;

@@ -4,7 +4,6 @@ using UnityEngine;
 using Zenject;
 using System.Net;
 using CalriNia.ARES.Systems.AppInitialization;
-using DynamicRaycastSystem;
 using Cysharp.Threading.Tasks;
 using CalriNia.ARES.QRCodeCreation;
 using CalriNia.ARES.Systems.QRCode;

@@ -3,7 +3,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.Localization;
 using CalriNia.ARES.GlobalGUI;
-using UnityUtilityBox.Serialization;
 
 namespace CalriNia.ARES.Systems.LicenseManagement
 {

@@ -2,7 +2,6 @@ using CalriNia.ARES.Runtime.GlobalGUI.DataBinding;
 using Peppermint.DataBinding;
 using Sirenix.Serialization;
 using UnityEngine;
-using Visometry.VisionLib.SDK.CalriNiaIntegration;
 using Zenject;
 
 

@@ -14,7 +14,6 @@ using UnityEngine.Events;
 using Visometry.VisionLib.SDK.Core;
 using Visometry.VisionLib.SDK.Core.API;
 using Visometry.VisionLib.SDK.Core.Details;
-using Visometry.VisionLib.SDK.Core.Enums;
 using Visometry.VisionLib.SDK.Core.Extensions;
 using Zenject;
 using CalriNia.ARES.Systems.SceneManagement;

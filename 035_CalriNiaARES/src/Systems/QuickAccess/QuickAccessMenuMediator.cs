@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Cdm.FileBrowser.FileBrowser.Scripts;
-using Hl.CdmGrabConnect;
 using CalriNia.ARES.Input;
 using CalriNia.ARES.Runtime.Systems;
 using CalriNia.ARES.Systems.AppWorldManager;

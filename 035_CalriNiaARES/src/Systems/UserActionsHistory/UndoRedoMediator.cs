@@ -8,6 +8,7 @@ using CalriNia.VeldeLin.Definitions.UserActionsHistoryService;
 using CalriNia.Services.HierarchyService;
 using CalriNia.Services.MultiUser;
 using UnityEngine;
+using Application = CalriNia.VeldeLin.Core.Application;
 
 namespace CalriNia.ARES.Systems.UserActionsHistory
 {

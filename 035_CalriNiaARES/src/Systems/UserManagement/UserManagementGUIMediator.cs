@@ -6,6 +6,7 @@ using CalriNia.VeldeLin.Core.Services;
 using CalriNia.VeldeLin.Definitions.UserManagementService;
 using CalriNia.Services.UserManagementService;
 using UnityEngine;
+using Application = CalriNia.VeldeLin.Core.Application;
 
 namespace CalriNia.ARES.Systems.UserManagement
 {

@@ -14,6 +14,7 @@ using CalriNia.Services.HierarchyService;
 using CalriNia.Services.MultiUser;
 using CalriNia.Services.MultiUser.FileSharing;
 using UnityEngine;
+using CoroutineUtils = CalriNia.VeldeLin.Utilities.CoroutineUtils;
 
 namespace CalriNia.ARES.Systems.MultiUser.HierarchySync
 {

@@ -1,7 +1,5 @@
 using System;
 using System.Collections;
-using Course.Presentation.DataReview.Experiments;
-using Course.Presentation.Helpers;
 using CalriNia.ARES.Systems.SceneManagement;
 using CalriNia.VeldeLin.Core.Application;
 using CalriNia.VeldeLin.Core.GUI;

@@ -1,6 +1,4 @@
 using System;
-using Course.Presentation.Helpers;
-using Frictionless;
 using CalriNia.ARES.Systems.SceneManagement;
 using CalriNia.VeldeLin.Core.Application;
 using CalriNia.VeldeLin.Core.GUI;

@@ -108,7 +108,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Explosion
             // multi-user and app-world services are never looked up.
             InitializeDependencies();
             
-            _currentParamters.Reset();
+            _currentParamters.Reset(false);
             // The handler is subscribed after Reset, so no change event from Reset is forwarded to
             // other users.
             _currentParamters.OnParamtersChanged += OnParamtersChanged;
@@ -129,7 +129,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Explosion
             _currentSavedExplosionId = GetSelectedImportId();
             if (_currentSavedExplosionId == sceneFileInfo.LocalModelData.ImportID.ToString() || _currentSavedExplosionId.Contains("Null"))
             {
-                _currentParamters.Reset();
+                _currentParamters.Reset(false);
                 _explosionGUIController.UpdateUI(_currentParamters, CanExplode);
 
             }
@@ -150,7 +150,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Explosion
 
         private void RPC_ParamterscChanged(ExplosionParamters paramters)
         {
-            _currentParamters.CopyValuesFrom(paramters);
+            _currentParamters.CopyValuesFrom(paramters, false);
             _explosionGUIController.UpdateUI(_currentParamters, CanExplode);
         }
 
@@ -272,7 +272,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Explosion
             // Parameters follow the model of the selected element. GetCurrentParamters first
             // stores the live values under the previous model's id before loading this one.
             _currentSavedExplosionId = GetSelectedImportId();
-            _currentParamters.CopyValuesFrom(GetCurrentParamters(_currentSavedExplosionId));
+            _currentParamters.CopyValuesFrom(GetCurrentParamters(_currentSavedExplosionId), false);
             _explosionGUIController.UpdateUI(_currentParamters, CanExplode);
             _objectVisualizer.ToggleSelectionShader(dragging || (_currentParamters.Factor <= 0));
         }
@@ -358,7 +358,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Explosion
             // OnEndInteraction, and ResetExplosion logs its own.
             HandleChangedValue(() =>
             {
-                _currentParamters.SetFactor(factor);
+                _currentParamters.SetFactor(factor, true);
             });
             _objectVisualizer.ToggleSelectionShader(dragging || _currentParamters.Factor <= 0);
             _explosionGUIController.UpdateUI(_currentParamters, CanExplode);
@@ -371,7 +371,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Explosion
                 return;
             }
 
-            HandleChangedValue(() => _currentParamters.SetMultiplierSlider(explosionMultiplier));
+            HandleChangedValue(() => _currentParamters.SetMultiplierSlider(explosionMultiplier, true));
             _explosionGUIController.UpdateUI(_currentParamters, CanExplode);
         }
 
@@ -379,7 +379,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Explosion
         {
             // Each toggle is one discrete step and logs its own undo entry. On a client,
             // HandleChangedValue has already asked the host to prepare the before-state.
-            HandleChangedValue(() => _currentParamters.SetX(!_currentParamters.X));
+            HandleChangedValue(() => _currentParamters.SetX(!_currentParamters.X, true));
             _explosionGUIController.UpdateUI(_currentParamters, CanExplode);
             if (this._multiUserService.Role != MultiUserRole.Client)
             {
@@ -393,7 +393,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Explosion
 
         private void ToggleY()
         {
-            HandleChangedValue(() => _currentParamters.SetY(!_currentParamters.Y));
+            HandleChangedValue(() => _currentParamters.SetY(!_currentParamters.Y, true));
             _explosionGUIController.UpdateUI(_currentParamters, CanExplode);
             if (this._multiUserService.Role != MultiUserRole.Client)
             {
@@ -407,7 +407,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Explosion
 
         private void ToggleZ()
         {
-            HandleChangedValue(() => _currentParamters.SetZ(!_currentParamters.Z));
+            HandleChangedValue(() => _currentParamters.SetZ(!_currentParamters.Z, true));
             _explosionGUIController.UpdateUI(_currentParamters, CanExplode);
             if (this._multiUserService.Role != MultiUserRole.Client)
             {
@@ -432,7 +432,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Explosion
                 return;
             }
 
-            HandleChangedValue(() => _currentParamters.SetXDirection(direction));
+            HandleChangedValue(() => _currentParamters.SetXDirection(direction, true));
             _explosionGUIController.UpdateUI(_currentParamters, CanExplode);
             if (this._multiUserService.Role != MultiUserRole.Client)
             {
@@ -452,7 +452,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Explosion
                 return;
             }
 
-            HandleChangedValue(() => _currentParamters.SetYDirection(direction));
+            HandleChangedValue(() => _currentParamters.SetYDirection(direction, true));
             _explosionGUIController.UpdateUI(_currentParamters, CanExplode);
             if (this._multiUserService.Role != MultiUserRole.Client)
             {
@@ -472,7 +472,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Explosion
                 return;
             }
 
-            HandleChangedValue(() => _currentParamters.SetZDirection(direction));
+            HandleChangedValue(() => _currentParamters.SetZDirection(direction, true));
             _explosionGUIController.UpdateUI(_currentParamters, CanExplode);
             if (this._multiUserService.Role != MultiUserRole.Client)
             {
@@ -871,7 +871,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Explosion
                 }
             }
 
-            _currentParamters.Reset();    
+            _currentParamters.Reset(false);    
             importIdParamters = new SavedExplosionParamters(sentImportID, _currentParamters);
             _savedExplosionParamters.Add(importIdParamters);
             return importIdParamters.CurrentParamters;
@@ -919,7 +919,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Explosion
             }
             else
             {
-                _currentParamters.Reset();
+                _currentParamters.Reset(false);
                 _savedExplosionParamters.Add(new SavedExplosionParamters( sentImportID, _currentParamters));
             }
             return;

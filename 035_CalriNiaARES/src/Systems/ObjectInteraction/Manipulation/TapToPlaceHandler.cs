@@ -11,6 +11,7 @@ using Microsoft.MixedReality.Toolkit.Utilities;
 using Microsoft.MixedReality.Toolkit.Utilities.Solvers;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngineUtils = CalriNia.VeldeLin.Utilities.UnityEngineUtils;
 
 namespace CalriNia.ARES.Systems.ObjectInteraction.Manipulation
 {

@@ -1,5 +1,4 @@
 using System;
-using Calrinia.Isar.Ares;
 using CalriNia.Isar;
 using CalriNia.Isar.Native;
 using UnityEngine;

@@ -15,13 +15,11 @@ using CalriNia.ARES.Systems.ObjectInteraction.ObjectTracking.Settings;
 using CalriNia.ARES.Systems.ObjectInteraction.Manipulation;
 using CalriNia.Services.HierarchyService;
 using CalriNia.Services.MultiUser;
-using IsarService;
 using Microsoft.MixedReality.Toolkit.Utilities;
 using UnityEngine;
 using UnityEngine.Events;
 using Visometry.VisionLib.SDK.Core;
 using Visometry.VisionLib.SDK.Core.API.Native;
-using Visometry.VisionLib.SDK.Core.TrackingConfiguration;
 using Zenject;
 
 namespace CalriNia.ARES.Systems.ObjectInteraction.ObjectTracking

@@ -24,6 +24,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Selection
     using VeldeLin.Definitions.ObjectInteractionService.SelectionService;
     using VeldeLin.Definitions.HierarchyService;
     using VeldeLin.Core.Services;
+    using SelectionService = CalriNia.VeldeLin.Definitions.ObjectInteractionService.SelectionService;
 
     /// <inheritdoc cref="GlobalGUI.MultiPanelWindow.BasePanelMediator" />
     /// <summary>

@@ -8,6 +8,7 @@ using CalriNia.VeldeLin.Utilities;
 using CalriNia.Services.HierarchyService;
 using JetBrains.Annotations;
 using UnityEngine;
+using CoroutineUtils = CalriNia.VeldeLin.Utilities.CoroutineUtils;
 
 namespace CalriNia.ARES.Systems.ObjectInteraction.Visualization
 {

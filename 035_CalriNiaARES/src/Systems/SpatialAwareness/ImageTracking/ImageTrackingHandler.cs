@@ -10,7 +10,6 @@ using CalriNia.ARES.Systems.AppWorldManager;
 using CalriNia.ARES.Systems.Notifications;
 using CalriNia.ARES.Systems.SceneManagement;
 using CalriNia.Services.MultiUser;
-using CalriNia.Services.SpatialAwarenessService.ImageTracking;
 using CalriNia.VeldeLin.Definitions.SpatialAwarenessService.ImageTrackingService;
 using CalriNia.VeldeLin.Core.GUI;
 using CalriNia.Services.SpatialAwarenessService.ImageTrackingService;

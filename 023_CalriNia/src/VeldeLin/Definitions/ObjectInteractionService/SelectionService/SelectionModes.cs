@@ -19,6 +19,7 @@ namespace CalriNia.VeldeLin.Definitions.ObjectInteractionService.SelectionServic
         SelectPointAndCommit,
         HierachyTreeSelectionPointAndCommit,
         CompareTool,
+        Range,
         NoSelection = None,
         Root = RootReplace,
     }

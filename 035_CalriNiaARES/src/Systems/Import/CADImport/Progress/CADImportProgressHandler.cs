@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using ARESCadImportService;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Localization;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using DynamicRaycastSystem;
 using CalriNia.ARES.GlobalGUI.Toggles;
 using CalriNia.VeldeLin.Core.GUI;
 using CalriNia.VeldeLin.Definitions.UserInterface;

@@ -1,6 +1,5 @@
 using System;
 using System.Globalization;
-using DynamicRaycastSystem;
 using CalriNia.ARES.GlobalGUI.Slider;
 using CalriNia.ARES.Runtime.Systems.FlexibleParts.Scripts;
 using CalriNia.ARES.Systems.SceneManagement;
