@@ -145,7 +145,7 @@ public class FocusPlaneController : BaseCalnoDexMediator
     public void SetReprojectionModeSetting(bool value)
     {
         // Only writes the setting; it does not touch the display subsystem itself.
-        _settingsProvider.TrySetValueToSettings(ARSETTINGSCONTAINER_KEY, DYNAMIC_FOCUS_PLANE_KEY, value);
+        _settingsProvider.TrySetValueToSettings(ARSETTINGSCONTAINER_KEY, DYNAMIC_FOCUS_PLANE_KEY, value, true);
     }
 
     public void GetReprojectionModeSetting(out bool isSettingAvailable, out bool value)

@@ -52,7 +52,7 @@ namespace CalriNia.ARES.GlobalGUI.HeaderTabs
             if (_image != null)
             {
                 // An Image needs a Sprite, so the texture is converted on every update.
-                _sprite = texture.GetSpriteFromTexture();
+                _sprite = TextureUtil.GetSpriteFromTexture(texture);
                 _image.sprite = _sprite;
             }
         }

@@ -496,7 +496,7 @@ namespace CalriNia.ARES.Systems.ApplicationSettings
         private void SaveSettingsContainer(ICategorySettingsContainer container)
         {
             // Stored in the provider first, then written as a user settings file.
-            SettingsProvider.TrySetContainer(container);
+            SettingsProvider.TrySetContainer(container, true);
             _settingsSaver.SaveSettings(container, SettingsSavedFileType.User);
         }
 
@@ -505,7 +505,7 @@ namespace CalriNia.ARES.Systems.ApplicationSettings
         /// </summary>
         protected virtual void SetSettings<U>(string category, string toolMode, U storedValue)
         {
-            SettingsProvider.TrySetValueToSettings(category, toolMode, storedValue);
+            SettingsProvider.TrySetValueToSettings(category, toolMode, storedValue, true);
         }
 
         // ReSharper disable once RedundantAssignment

@@ -64,7 +64,7 @@ namespace CalriNia.ARES.Systems.CADConversion
 
             // If the name cannot be made short enough for the target path, the export fails
             // without starting.
-            if (!directory.FullSystemPath.TryShortenFileNameIfTooLong(ref peldevikFileName))
+            if (!CalriNiaFileIOUtilities.TryShortenFileNameIfTooLong(directory.FullSystemPath, ref peldevikFileName))
             {
                 conversionData.OnConversionFailed(conversionData.ExportMapping);
                 return;
@@ -144,7 +144,7 @@ namespace CalriNia.ARES.Systems.CADConversion
 
             var fileName = file.DisplayName;
 
-            if (!targetDirectory.FullSystemPath.TryShortenFileNameIfTooLong(ref fileName))
+            if (!CalriNiaFileIOUtilities.TryShortenFileNameIfTooLong(targetDirectory.FullSystemPath, ref fileName))
             {
                 info.OnConversionFailed(info.ExportMapping);
                 return;

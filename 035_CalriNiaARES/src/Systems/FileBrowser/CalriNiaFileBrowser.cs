@@ -23,6 +23,7 @@ using UnityEngine.InputSystem;
 using UtilityBox;
 using UtilityBox.MixedReality;
 using Zenject;
+using CalriNia.VeldeLin.Core.GUI;
 
 namespace CalriNia.ARES.Systems.FileBrowser
 {

@@ -300,7 +300,7 @@ namespace CalriNia.ARES.Systems.FileBrowser
                 }
                 else if (item is OmniFile omniverseFile)
                 {
-                    size = omniverseFile.SizeInBytes;
+                    size = (long)omniverseFile.SizeInBytes;
                 }
 
                 var container = new FileBrowserListItemContainer
@@ -349,7 +349,7 @@ namespace CalriNia.ARES.Systems.FileBrowser
             }
             else if (obj is OmniFile omniverseFile)
             {
-                size = omniverseFile.SizeInBytes;
+                size = (long)omniverseFile.SizeInBytes;
             }
 
             await UniTask.SwitchToMainThread();

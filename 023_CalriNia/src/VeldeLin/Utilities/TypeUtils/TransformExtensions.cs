@@ -36,7 +36,7 @@ namespace CalriNia.VeldeLin.Utilities.TypeUtils
 		/// Returns the rotation that turns the given axis onto world up; an unknown value logs an
 		/// error and returns identity.
 		/// </summary>
-		public static Quaternion GetOrientation(UpVector upvector)
+		public static Quaternion GetOrientation(this UpVector upvector)
 		{
 			Quaternion orientation;
 			switch (upvector)

@@ -4,6 +4,7 @@ using CalriNia.Services.MultiUser;
 using Microsoft.MixedReality.Toolkit.UI;
 using UnityEngine;
 using UnityEngine.Localization;
+using CalriNia.VeldeLin.Utilities.TypeUtils;
 
 namespace CalriNia.ARES.Systems.ObjectInteraction.CrossSection
 {

@@ -1325,10 +1325,10 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.CrossSection {
                 // Id 2 means a type whose enum name contains a digit. For example, Box2 and
                 // Sphere2 are id 2, while Box and Sphere are id 1. The first match in list order
                 // is returned.
-                if (widgetName.IsContainNumber() && idNumber == 2) {
+                if (StringUtil.IsContainNumber(widgetName) && idNumber == 2) {
                     return widget;
                 }
-                if (!widgetName.IsContainNumber() && idNumber == 1) {
+                if (!StringUtil.IsContainNumber(widgetName) && idNumber == 1) {
                     return widget;
                 }
             }

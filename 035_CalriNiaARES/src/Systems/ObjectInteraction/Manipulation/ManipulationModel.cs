@@ -6,7 +6,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Manipulation
 
     using CalriNia.ARES.Systems.ObjectInteraction;
     using CalriNia.VeldeLin.Definitions.ObjectInteractionService.ManipulationService;
-    using CalriNia.VeldeLin.Utilities.FloatUtilities.FloatUtilities;
+    using System = CalriNia.VeldeLin.Utilities.FloatUtilities.FloatUtilities.System;
 
     using UnityEngine.Animations;
 

@@ -873,7 +873,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Selection
             this._interactionStateHandler.ManipulationModel.ManipulationToolTabIndex = -1;
 
             // Change manipulation mode to none, since there are no objects to operate on
-            if (this._interactionStateHandler.PanelMode != ObjectInteractionMode.Select)
+            if (this._interactionStateHandler.PanelMode != ObjectInteractionMode.Selection)
             {
                 int usedOldManipulationIndex = this._interactionStateHandler.ManipulationModel.ManipulationToolTabIndex;
                 this._interactionStateHandler.ChangeToManipulationMode(usedOldManipulationIndex, true);

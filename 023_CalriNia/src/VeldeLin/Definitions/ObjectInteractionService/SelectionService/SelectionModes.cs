@@ -20,6 +20,7 @@ namespace CalriNia.VeldeLin.Definitions.ObjectInteractionService.SelectionServic
         HierachyTreeSelectionPointAndCommit,
         CompareTool,
         Range,
+        Object,
         NoSelection = None,
         Root = RootReplace,
     }
