@@ -24,6 +24,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Selection
     using VeldeLin.Definitions.ObjectInteractionService.SelectionService;
     using VeldeLin.Definitions.HierarchyService;
     using VeldeLin.Core.Services;
+    using SelectionService = CalriNia.VeldeLin.Definitions.ObjectInteractionService.SelectionService;
 
     /// <inheritdoc cref="GlobalGUI.MultiPanelWindow.BasePanelMediator" />
     /// <summary>
@@ -872,7 +873,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Selection
             this._interactionStateHandler.ManipulationModel.ManipulationToolTabIndex = -1;
 
             // Change manipulation mode to none, since there are no objects to operate on
-            if (this._interactionStateHandler.PanelMode != ObjectInteractionMode.Select)
+            if (this._interactionStateHandler.PanelMode != ObjectInteractionMode.Selection)
             {
                 int usedOldManipulationIndex = this._interactionStateHandler.ManipulationModel.ManipulationToolTabIndex;
                 this._interactionStateHandler.ChangeToManipulationMode(usedOldManipulationIndex, true);

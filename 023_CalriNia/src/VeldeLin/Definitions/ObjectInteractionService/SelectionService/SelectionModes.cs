@@ -19,6 +19,8 @@ namespace CalriNia.VeldeLin.Definitions.ObjectInteractionService.SelectionServic
         SelectPointAndCommit,
         HierachyTreeSelectionPointAndCommit,
         CompareTool,
+        Range,
+        Object,
         NoSelection = None,
         Root = RootReplace,
     }
