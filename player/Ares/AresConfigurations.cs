@@ -112,6 +112,10 @@ namespace CalriNia.Player.Ares
             SerializedData.Set(c, "_enableUserActionsHistoryService", options.EnableOptionalServices);
 
             var hierarchy = Service<CalriNiaHierarchyServiceConfiguration>(typeof(CalriNiaHierarchyService), "Hierarchy Service", 11, "_hierarchyServiceImplementation");
+            var treeProfile = ScriptableObject.CreateInstance<HierarchyTreeProfile>();
+            treeProfile.name = "DefaultHierarchyTreeProfile";
+            treeProfile.Properties = Array.Empty<SystemType>();
+            hierarchy.DefaultHierarchyTreeProfile = treeProfile;
             SerializedData.Set(c, "_hierarchyServiceConfiguration", hierarchy);
             SerializedData.Set(c, "_enableHierarchyService", options.EnableOptionalServices);
 
