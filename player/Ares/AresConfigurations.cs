@@ -114,20 +114,43 @@ namespace CalriNia.Player.Ares
             var hierarchy = Service<CalriNiaHierarchyServiceConfiguration>(typeof(CalriNiaHierarchyService), "Hierarchy Service", 11, "_hierarchyServiceImplementation");
             var treeProfile = ScriptableObject.CreateInstance<HierarchyTreeProfile>();
             treeProfile.name = "DefaultHierarchyTreeProfile";
-            treeProfile.Properties = Array.Empty<SystemType>();
+            treeProfile.Properties = new[]
+            {
+                new SystemType(typeof(CalriNia.VeldeLin.Definitions.HierarchyService.ElementSelectedProperty)),
+                new SystemType(typeof(CalriNia.VeldeLin.Definitions.HierarchyService.ElementPreviewSelectedProperty)),
+            };
             hierarchy.DefaultHierarchyTreeProfile = treeProfile;
             SerializedData.Set(c, "_hierarchyServiceConfiguration", hierarchy);
             SerializedData.Set(c, "_enableHierarchyService", options.EnableOptionalServices);
 
             var selection = Service<CalriNiaSelectionServiceConfiguration>(typeof(CalriNiaSelectionService), "Selection Service", 12, "_selectionServiceImplementation");
+            SerializedData.Set(selection, "_rayCast", new SystemType(typeof(CalriNia.VeldeLin.Definitions.Raycast.UnityRaycast)));
+            var pointTool = ScriptableObject.CreateInstance<CalriNia.VeldeLin.Definitions.ObjectInteractionService.SelectionService.BaseSelectionToolConfiguration>();
+            pointTool.name = "Point and Commit Selection";
+            pointTool.ToolType = new SystemType(ScriptType("CalriNia.ARES.Systems.ObjectInteraction.Selection.PointNCommitSelection"));
+            SerializedData.Set(selection, "_availableToolConfigurations", new List<CalriNia.VeldeLin.Definitions.ObjectInteractionService.SelectionService.BaseSelectionToolConfiguration> { pointTool });
+            var modes = new List<CalriNia.VeldeLin.Definitions.ObjectInteractionService.SelectionService.BaseSelectionModeOption>();
+            foreach (var mode in new[] { typeof(ReplaceSelectionMode), typeof(AddSelectionMode), typeof(RemoveSelectionMode), typeof(IntersectSelectionMode) })
+            {
+                var option = (CalriNia.VeldeLin.Definitions.ObjectInteractionService.SelectionService.BaseSelectionModeOption)
+                    ScriptableObject.CreateInstance(ScriptType("CalriNia.ARES.Systems.ObjectInteraction.Selection.LocalizedSelectionModeOption"));
+                option.name = mode.Name;
+                option.SelectionMode = new SystemType(mode);
+                modes.Add(option);
+            }
+            SerializedData.Set(selection, "_availableSelectionModes", modes);
+            var threshold = ScriptableObject.CreateInstance<CalriNia.VeldeLin.Definitions.ObjectInteractionService.SelectionService.SelectionSmartSuggestionThresholdOption>();
+            threshold.name = "Smart Suggestion Threshold";
+            SerializedData.Set(selection, "_availableThresholds", new List<CalriNia.VeldeLin.Definitions.ObjectInteractionService.SelectionService.SelectionSmartSuggestionThresholdOption> { threshold });
             var manipulation = Service<CalriNiaManipulationServiceConfiguration>(typeof(CalriNiaManipulationService), "Manipulation Service", 12, "_manipulationServiceImplementation");
             var interaction = Service<CalriNiaObjectInteractionServiceConfiguration>(typeof(CalriNiaObjectInteractionService), "Object Interaction Service", 12, "_objectInteractionServiceImplementation");
             SerializedData.Set(interaction, "_enableSelectionService", true);
             SerializedData.Set(interaction, "_selectionServiceConfiguration", selection);
-            SerializedData.Set(interaction, "_enableManipulationService", true);
+            // The manipulation service needs its tool, constraint and option assets (18 lists); off until they are configured.
+            SerializedData.Set(interaction, "_enableManipulationService", false);
             SerializedData.Set(interaction, "_manipulationServiceConfiguration", manipulation);
             SerializedData.Set(c, "_objectInteractionServiceConfiguration", interaction);
-            SerializedData.Set(c, "_enableObjectInteractionService", options.EnableOptionalServices && options.EnableObjectInteraction);
+            SerializedData.Set(c, "_enableObjectInteractionService", options.EnableOptionalServices);
 
             return c;
         }

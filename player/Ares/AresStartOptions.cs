@@ -31,8 +31,5 @@ namespace CalriNia.Player.Ares
         public List<BaseCategorySettingsContainerConfiguration> HandMenuSettingsCategories = new List<BaseCategorySettingsContainerConfiguration>();
 
         public int UndoSteps = 20;
-
-        /// <summary>The object interaction service (selection, manipulation) needs its tool and option assets; off until they are configured.</summary>
-        public bool EnableObjectInteraction = false;
     }
 }
