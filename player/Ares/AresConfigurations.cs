@@ -187,7 +187,9 @@ namespace CalriNia.Player.Ares
             var root = Engine.CreatePrefab(AppWorld.APP_WORLD_ID);
             foreach (var child in new[] { "Space Objects", "Measurements", "Annotations", "Hand Captures", "Multimedia" })
                 new GameObject(child).transform.SetParent(root.transform, false);
-            return root.AddComponent<AppWorld>();
+            var world = root.AddComponent<AppWorld>();
+            SerializedData.Set(world, "_indicatorPrefab", Engine.CreatePrefab("Pulsing Indicator"));
+            return world;
         }
     }
 }
