@@ -152,6 +152,15 @@ namespace CalriNia.Player.Ares
             SerializedData.Set(c, "_objectInteractionServiceConfiguration", interaction);
             SerializedData.Set(c, "_enableObjectInteractionService", options.EnableOptionalServices);
 
+            // Cloud storage: the general cloud service routes to its custom backends; here the AWS S3 backend (its endpoint is
+            // AWS's unless the process names another, e.g. AWS_ENDPOINT_URL_S3 for a loopback S3 server).
+            var aws = Service<CalriNia.Services.AWSService.CalriNiaAWSServiceConfiguration>(typeof(CalriNia.Services.AWSService.CalriNiaAWSService), "AWS Service", 20, "_customCloudServiceImplementation");
+            SerializedData.Set(aws, "_rootDirectoryName", options.CloudRootDirectoryName);
+            var cloud = Service<CalriNia.Services.GeneralCloudService.CalriNiaGeneralCloudServiceConfiguration>(typeof(CalriNia.Services.GeneralCloudService.CalriNiaGeneralCloudService), "General Cloud Service", 13, "_generalCloudServiceImplementation");
+            SerializedData.Set(cloud, "_customCloudServiceConfigurations", new List<BaseCalriNiaCustomCloudServiceConfiguration> { aws });
+            SerializedData.Set(c, "_generalCloudServiceConfiguration", cloud);
+            SerializedData.Set(c, "_enableGeneralCloudService", options.EnableOptionalServices);
+
             return c;
         }
 

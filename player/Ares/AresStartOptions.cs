@@ -31,5 +31,8 @@ namespace CalriNia.Player.Ares
         public List<BaseCategorySettingsContainerConfiguration> HandMenuSettingsCategories = new List<BaseCategorySettingsContainerConfiguration>();
 
         public int UndoSteps = 20;
+
+        /// <summary>Root folder name of the cloud storage backend (S3 key prefix).</summary>
+        public string CloudRootDirectoryName = "CalriNia";
     }
 }
