@@ -5,7 +5,6 @@ using Cysharp.Threading.Tasks;
 using CalriNia.Assembly.Core;
 using CalriNia.Assembly.InputFeatures;
 using CalriNia.Assembly.Utilities;
-using CalriNia.Assembly.Utilities.ObjectExtensions;
 using CalriNia.VeldeLin.Definitions;
 using Microsoft.MixedReality.Toolkit.Input;
 using Microsoft.MixedReality.Toolkit.Utilities;
@@ -15,6 +14,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using HandMenu = CalriNia.ARES.Systems.HandMenu;
 using Random = UnityEngine.Random;
+using PlatformProvider = CalriNia.VeldeLin.Definitions.PlatformProvider;
 
 namespace CalriNia.Assembly.GUI
 {

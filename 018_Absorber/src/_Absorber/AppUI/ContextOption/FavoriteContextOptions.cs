@@ -66,13 +66,13 @@ namespace _Absorber.AppUI.ContextOption
         {
             if (!_context.HasValue)
             {
-                const string title = Locale_MenuTitles.NoFavoriteSelected;
-                const string message = Locale_Warnings.MissingFavoriteEdit;
+                var title = Locale_MenuTitles.NoFavoriteSelected;
+                var message = Locale_Warnings.MissingFavoriteEdit;
 
                 new MessagePopup()
                     .SetContent(message)
                     .SetTitle(title)
-                    .SetDuration(PopupDuration.Medium)
+                    .SetDuration(PopupDuration.Regular)
                     .SetOkButton("Ok")
                     .SetMessageType(PopupMessageType.Error)
                     .Show();
@@ -80,7 +80,7 @@ namespace _Absorber.AppUI.ContextOption
                 return;
             }
 
-            Signal.Send(SignalStream.Favorite_OnFavoritesPanelRequested, _context);
+            Signal.Send(StreamId.DataStream.OpenFavoritesEditor, _context);
         }
     }
 
@@ -99,13 +99,13 @@ namespace _Absorber.AppUI.ContextOption
         {
             if (!_context.HasValue)
             {
-                const string title = Locale_MenuTitles.NoFavoriteSelected;
-                const string message = Locale_Warnings.MissingFavoriteDelete;
+                var title = Locale_MenuTitles.NoFavoriteSelected;
+                var message = Locale_Warnings.MissingFavoriteDelete;
 
                 new MessagePopup()
                     .SetContent(message)
                     .SetTitle(title)
-                    .SetDuration(PopupDuration.Medium)
+                    .SetDuration(PopupDuration.Regular)
                     .SetOkButton("Ok")
                     .SetMessageType(PopupMessageType.Error)
                     .Show();
@@ -131,7 +131,7 @@ namespace _Absorber.AppUI.ContextOption
                     FavoritePlacesManager.Instance.Remove(currentData);
                     StaticAudioClipLookup.PlayClip(AudioClipType.RemoveItem);
                 })
-                .SetCancelButton("Cancel", leftSide: false)
+                .SetCancelButton("Cancel")
                 .Show();
         }
     }
