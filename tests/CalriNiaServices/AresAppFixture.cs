@@ -28,12 +28,19 @@ namespace Tests.CalriNiaServices
         public void Dispose()
         {
             Session.Quit();
+            // Clears the quit flag and the scene for the engine's next user in this process.
+            UnityEngine.Engine.Reset();
+            // The fixture's thread drove the loop; the engine's next user in this process makes its own thread the main thread.
+            UnityEngine.Engine.ReleaseMainThread();
+            // CalnoDex's quit flag is static; a CalnoDex made later in this process must wake as in a fresh player.
+            CalnoDex.IsDestroying = false;
             Environment.CurrentDirectory = _previousDirectory;
             try { Directory.Delete(Root, true); } catch (IOException) { } catch (UnauthorizedAccessException) { }
         }
     }
 
-    [CollectionDefinition(Name)]
+    // The engine stand-in is process-wide: this collection runs alone, like the other engine collections.
+    [CollectionDefinition(Name, DisableParallelization = true)]
     public class AresAppCollection : ICollectionFixture<AresAppFixture>
     {
         public const string Name = "ARES app (CalnoDex)";

@@ -69,6 +69,14 @@ namespace UnityEngine
             return s_Context;
         }
 
+        /// <summary>Unbinds the main thread (after Reset, when the thread that drove the loop is done): the next Boot/Tick/EnsureMainThread
+        /// makes the calling thread the main thread, as a fresh player would.</summary>
+        public static void ReleaseMainThread()
+        {
+            if (s_Context != null && SynchronizationContext.Current == s_Context) SynchronizationContext.SetSynchronizationContext(null);
+            s_Context = null;
+        }
+
         /// <summary>Runs every action posted to the main-thread context so far.</summary>
         public static void RunPostedWork() => s_Context?.Exec();
 
