@@ -32,7 +32,7 @@ namespace CalriNia.Player.Ares
 
         public int UndoSteps = 20;
 
-        /// <summary>The object interaction service (selection, manipulation) needs its tool and option assets; off until they are configured.</summary>
-        public bool EnableObjectInteraction = false;
+        /// <summary>Root folder name of the cloud storage backend (S3 key prefix).</summary>
+        public string CloudRootDirectoryName = "CalriNia";
     }
 }
