@@ -9,7 +9,8 @@
 //   Engine.Tick() / Engine.Tick(dt)            -> one frame: Start, FixedUpdate, Update, Invoke, coroutines, main-thread posts, LateUpdate,
 //                                                 end-of-frame coroutines, deferred Destroy.
 //   Engine.RunUntilQuit()                      -> ticks at Application.targetFrameRate (60 if unset) until Application.Quit(code); returns the code.
-//   Engine.Reset()                             -> destroys every object and clears time, scenes and queues (between tests).
+//   Engine.Reset()                             -> destroys every object and clears time, scenes and queues (between tests);
+//                                                 reset from another thread, the next thread that ticks becomes the main thread.
 //   Engine.SimulatedRealtime = true            -> realtimeSinceStartup follows the Tick(dt) clock (deterministic tests).
 //   Engine.SetFocus(bool) / SetPause(bool)     -> OnApplicationFocus / OnApplicationPause to every script.
 //   Input.Simulate*/SetAxis, Screen.width/...  -> device state the host or a test sets; read by scripts in the next frame.
@@ -322,6 +323,9 @@ namespace UnityEngine
             s_QuitFinished = false;
             s_ExitCode = 0;
             s_LastTick = default;
+            // Reset from another thread (tests run on different threads): the next thread that boots or ticks the
+            // engine becomes its main thread.
+            if (!IsMainThreadOrUnset) s_Context = null;
         }
     }
 }
