@@ -9,8 +9,7 @@
 //   Engine.Tick() / Engine.Tick(dt)            -> one frame: Start, FixedUpdate, Update, Invoke, coroutines, main-thread posts, LateUpdate,
 //                                                 end-of-frame coroutines, deferred Destroy.
 //   Engine.RunUntilQuit()                      -> ticks at Application.targetFrameRate (60 if unset) until Application.Quit(code); returns the code.
-//   Engine.Reset()                             -> destroys every object and clears time, scenes and queues (between tests);
-//                                                 reset from another thread, the next thread that ticks becomes the main thread.
+//   Engine.Reset()                             -> destroys every object and clears time, scenes and queues (between tests).
 //   Engine.SimulatedRealtime = true            -> realtimeSinceStartup follows the Tick(dt) clock (deterministic tests).
 //   Engine.SetFocus(bool) / SetPause(bool)     -> OnApplicationFocus / OnApplicationPause to every script.
 //   Input.Simulate*/SetAxis, Screen.width/...  -> device state the host or a test sets; read by scripts in the next frame.
@@ -54,7 +53,7 @@ namespace UnityEngine
         /// <summary>The main-thread SynchronizationContext (installed on the thread that first calls Boot/Tick/EnsureMainThread).</summary>
         public static SynchronizationContext MainThreadContext => EnsureMainThread();
 
-        internal static bool IsMainThreadOrUnset => s_Context == null || Thread.CurrentThread.ManagedThreadId == s_Context.MainThreadId;
+        internal static bool IsMainThreadOrUnset => s_Context == null || s_Context.MainThreadId == -1 || Thread.CurrentThread.ManagedThreadId == s_Context.MainThreadId;
 
         public static bool IsMainThread => s_Context != null && Thread.CurrentThread.ManagedThreadId == s_Context.MainThreadId;
 
@@ -65,6 +64,8 @@ namespace UnityEngine
         {
             if (s_Context == null)
                 s_Context = new UnitySynchronizationContext(Thread.CurrentThread.ManagedThreadId);
+            else if (s_Context.MainThreadId == -1)
+                s_Context.MainThreadId = Thread.CurrentThread.ManagedThreadId;
             if (Thread.CurrentThread.ManagedThreadId == s_Context.MainThreadId && SynchronizationContext.Current != s_Context)
                 SynchronizationContext.SetSynchronizationContext(s_Context);
             return s_Context;
@@ -323,9 +324,8 @@ namespace UnityEngine
             s_QuitFinished = false;
             s_ExitCode = 0;
             s_LastTick = default;
-            // Reset from another thread (tests run on different threads): the next thread that boots or ticks the
-            // engine becomes its main thread.
-            if (!IsMainThreadOrUnset) s_Context = null;
+            // The next thread that boots or ticks the engine becomes its main thread; the context stays.
+            if (s_Context != null) s_Context.MainThreadId = -1;
         }
     }
 }
