@@ -7,11 +7,11 @@ namespace Cysharp.Threading.Tasks.Internal
     {
         internal static bool Exist => EarlyPlayerLoopRunner.Current != null && LatePlayerLoopRunner.Current != null;
 
-        /// <summary>On the engine's main thread: makes the runners now. Elsewhere, once the engine has run a frame: posts that to the main thread. Returns whether the engine drives (or will drive) the timings.</summary>
+        /// <summary>On the engine's main thread (or before any thread is bound to it): makes the runners now. Elsewhere, once the engine has run a frame: posts that to the main thread. Returns whether the engine drives (or will drive) the timings.</summary>
         internal static bool Ensure()
         {
             if (Exist) return true;
-            if (Engine.IsMainThread)
+            if (Engine.IsMainThreadOrUnset)
             {
                 Create();
                 return true;

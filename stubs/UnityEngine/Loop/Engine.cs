@@ -76,7 +76,7 @@ namespace UnityEngine
         public static void ReleaseMainThread()
         {
             if (s_Context != null && SynchronizationContext.Current == s_Context) SynchronizationContext.SetSynchronizationContext(null);
-            s_Context = null;
+            if (s_Context != null) s_Context.MainThreadId = -1;
         }
 
         /// <summary>Runs every action posted to the main-thread context so far.</summary>
