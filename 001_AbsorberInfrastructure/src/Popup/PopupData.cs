@@ -13,7 +13,7 @@ namespace _Absorber.Infrastructure.Popup
     /// </summary>
     public abstract class PopupData : IPopupData
     {
-        public PopupMessageType Type { get; set; } = PopupMessageType.Information;
+        public PopupMessageType Type { get; set; } = PopupMessageType.Info;
         public Action OnOpened { get; set; }
         public Action OnClosed { get; set; }
         public VisualElement VisualElement { get; set; }

@@ -74,7 +74,7 @@ namespace _Absorber.App.RssFeed
             
 
             Logger.ZLogTrace($"[RSSFeed] {nativeMessage}");
-            popup.SetDuration(PopupDuration.Slow).Show();
+            popup.SetDuration(PopupDuration.Long).Show();
         }
 
         private static ILogger Logger => _loggerLazy.Value;

@@ -114,7 +114,7 @@ namespace _Absorber.Infrastructure.Managers.Absorber
         private async UniTaskVoid StartAsync(CancellationToken token)
         {
             AppSettings settings = ApplicationSettingsManager.Instance.Settings;
-            if (ApplicationSettingsManager.Instance.ApplicationMode == ApplicationMode.AR)
+            if (ApplicationSettingsManager.Instance.ApplicationMode == ApplicationMode.ARClient)
             {
                 await ActiveInjector.InitializeXR();
                 ActiveInjector.EnableXR();

@@ -164,7 +164,7 @@ namespace _Absorber.Infrastructure.Maps.Utility
 
             if (_eventHandler != null)
             {
-                _eventHandler.InvokeEvent(active ? EventType.CrossedInsidePlayableArea : EventType.CrossedOutsidePlayableArea);
+                _eventHandler.InvokeEvent(active ? EventType.OnInsideMap : EventType.OnOutsideMap);
             }
 
             (active ? onSetActive : onSetInactive)?.Invoke();

@@ -101,7 +101,7 @@ namespace _Absorber.Infrastructure.Network.ConnectionApproval
             NetworkManager.ConnectionApprovalResponse response)
         {
             // Only the Solo flag matters here; any other mode bits set alongside it still reject.
-            if (!ApplicationSettingsManager.Instance.ApplicationMode.HasFlag(ApplicationMode.Solo))
+            if (!ApplicationSettingsManager.Instance.ApplicationMode.HasFlag(ApplicationMode.SoloClient))
                 return true;
             Logger.ZLogInformation(
                 $"User {request.ClientNetworkId} attempted to join the Solo session. Connection request will be rejected!");

@@ -133,7 +133,7 @@ namespace _Absorber.Infrastructure.Maps.Mapillary.PbfLoader
                 var tilePos = TileOperations.ToTilePosition(tileId);
                 // Online status is read per tile, so a status change partway through the loop can
                 // mix external and local sources within one request.
-                var isOnline = ApplicationSettingsManager.Instance.CurrentOnlineStatus == ApplicationSettingsManager.OnlineStatus.Online;
+                var isOnline = ApplicationSettingsManager.Instance.CurrentOnlineStatus == ApplicationSettingsManager.OnlineStatus.Connected;
                 var url = isOnline ? GetExternalTargetUrl(tilePos) : GetInternalTargetUrl(tilePos);
                 // The local URL is empty when no file server path is configured; those tiles stay
                 // missing and are asked for again on a later request.

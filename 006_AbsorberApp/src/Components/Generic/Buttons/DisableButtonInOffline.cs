@@ -31,7 +31,7 @@ namespace _Absorber.App.Components.Generic.Buttons
         
         private void UpdateButton(ApplicationSettingsManager.OnlineStatus status)
         {
-            if (status == ApplicationSettingsManager.OnlineStatus.Online)
+            if (status == ApplicationSettingsManager.OnlineStatus.Connected)
             {
                 _button.Enable();
                 return;

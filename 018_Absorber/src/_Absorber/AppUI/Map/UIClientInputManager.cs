@@ -308,7 +308,7 @@ namespace _Absorber.AppUI.Map
             {
                 EnableUIClientControl();
             }
-            else if (mode.HasFlag(ApplicationMode.broadcast))
+            else if (mode.HasFlag(ApplicationMode.ARClient))
             {
                 DisableUIClientControl();
             }

@@ -13,6 +13,15 @@ namespace _Absorber.Core.Config
         ARClient = 0x01,
         UIClient = 0x02,
         SoloClient = 0x04,
-        Administrator = 0x08
+        Administrator = 0x08,
+        UIServer = 0x10,
+        DeveloperMode = 0x20,
+        Standard = 0x40,
+        Viewer = 0x80,
+        AbsorberWithStreaming = 0x100,
+        AbsorberWithViewRendering = 0x200,
+        Usable = 0x400,
+        XRClient = ARClient,
+        Client = UIClient
     }
 }

@@ -22,6 +22,22 @@ namespace _Absorber.Core.Events
         ToggleVideo = 1 << 9,
         OnDestroy = 1 << 10,
         OnDespawn = 1 << 11,
-        OnDamaged = 1 << 12
+        OnDamaged = 1 << 12,
+        OnPreDespawn = 1 << 13,
+        OnPreDestroy = 1 << 14,
+        ReceiveKill = 1 << 15,
+        SendKill = 1 << 16,
+        PositionMessage = 1 << 17,
+        DamageStateChange = 1 << 18,
+        DamageStateUpdated = 1 << 19,
+        LocatableWasMoved = 1 << 20,
+        LocatableRotationWasChanged = 1 << 21,
+        LocatableSelectedVisualState = 1 << 22,
+        MapLocatableUpdated = 1 << 23,
+        MAP_LOCATABLE_DESTROYED = 1 << 24,
+        MAP_LOCATABLE_REMOVED = 1 << 25,
+        Enable = 1 << 26,
+        Disable = 1 << 27,
+        NetworkEnd = 1 << 28
     }
 }

@@ -7,6 +7,7 @@ namespace _Absorber.Core.Popup
     {
         Short,
         Regular,
-        Long
+        Long,
+        Forever
     }
 }

@@ -30,6 +30,7 @@ namespace _Absorber.Core.Popup {
                 PopupDuration.Short   => ShortDuration,
                 PopupDuration.Regular => RegularDuration,
                 PopupDuration.Long    => LongDuration,
+                PopupDuration.Forever => float.PositiveInfinity,
                 _                     => RegularDuration
             };
         }

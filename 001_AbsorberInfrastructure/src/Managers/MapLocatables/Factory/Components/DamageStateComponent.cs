@@ -47,7 +47,7 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Factory.Components
             device.EventHandler.SubscribeToEvent(EventType.DamageStateChange,
                 (UnityAction<AbsorberEventData>)(arg0 =>
                 {
-                    var damageState = DamageState.NONE;
+                    var damageState = DamageState.NoDamage;
                     if (arg0.Data is DamageState state) damageState = state;
 
                     stateHandler.UpdateDamageState(damageState);

@@ -6,6 +6,7 @@ using _Absorber.Infrastructure.AbsorberApp.Model;
 using _Absorber.Infrastructure.Managers.MapLocatables.Locatable;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using EventType = _Absorber.Core.Events.EventType;
 
 namespace _Absorber.Infrastructure.Managers.MapLocatables.Factory.Components {
     /// <summary>

@@ -14,6 +14,7 @@ using Cysharp.Threading.Tasks;
 using Unity.Collections;
 using Unity.Netcode;
 using UnityEngine;
+using EventType = _Absorber.Core.Events.EventType;
 
 namespace _Absorber.Infrastructure.Managers.MapLocatables.Factory.Components {
     /// <summary>

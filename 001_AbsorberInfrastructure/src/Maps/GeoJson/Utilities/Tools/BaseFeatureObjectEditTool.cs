@@ -33,7 +33,7 @@ namespace _Absorber.Infrastructure.Maps.GeoJson.Utilities.Tools
             {
                 DynamicFeatureGeometryType.Point => DefaultPointFeatureName,
                 DynamicFeatureGeometryType.Line => DefaultLineFeatureName,
-                DynamicFeatureGeometryType.Ring => DefaultPolygonFeatureName,
+                DynamicFeatureGeometryType.Polygon => DefaultPolygonFeatureName,
                 null => string.Empty,
                 _ => throw new ArgumentOutOfRangeException()
             };
@@ -115,7 +115,7 @@ namespace _Absorber.Infrastructure.Maps.GeoJson.Utilities.Tools
                 case DynamicFeatureGeometryType.Line:
                     break;
 
-                case DynamicFeatureGeometryType.Ring:
+                case DynamicFeatureGeometryType.Polygon:
                     _ringMode = true;
                     break;
 
@@ -252,7 +252,7 @@ namespace _Absorber.Infrastructure.Maps.GeoJson.Utilities.Tools
             var feature = CurrentFeature;
             if (feature is null) return;
 
-            if (CurrentGeometryAltitudeType == DynamicGeometryAltitudeType.Inherited)
+            if (CurrentGeometryAltitudeType == DynamicGeometryAltitudeType.Auto)
             {
                 feature.RecalculateHasAltitude();
                 return;
@@ -262,7 +262,7 @@ namespace _Absorber.Infrastructure.Maps.GeoJson.Utilities.Tools
             // otherwise.
             feature.SetHasAltitude(
                 CurrentGeometryAltitudeType ==
-                DynamicGeometryAltitudeType.ForceRelative);
+                DynamicGeometryAltitudeType.ForceOn);
         }
 
         public virtual void Dispose()

@@ -46,7 +46,7 @@ namespace _Absorber.Infrastructure.Maps.GeoJson.Utilities.Tools
             {
                 DynamicFeatureGeometryType.Point => geometry.Positions.Length == 1,
                 DynamicFeatureGeometryType.Line => geometry.Positions.Length >= 2,
-                DynamicFeatureGeometryType.Ring => geometry.Positions.Length >= 3,
+                DynamicFeatureGeometryType.Polygon => geometry.Positions.Length >= 3,
                 _ => throw new ArgumentOutOfRangeException()
             };
         }

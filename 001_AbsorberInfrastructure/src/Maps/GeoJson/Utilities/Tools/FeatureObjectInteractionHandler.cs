@@ -513,7 +513,7 @@ namespace _Absorber.Infrastructure.Maps.GeoJson.Utilities.Tools
             var deletionLimit = _geometryType switch
             {
                 DynamicFeatureGeometryType.Point => 1,
-                DynamicFeatureGeometryType.LineString => 0,
+                DynamicFeatureGeometryType.Line => 0,
                 DynamicFeatureGeometryType.Polygon => 0,
                 _ => throw new ArgumentOutOfRangeException()
             };

@@ -11,6 +11,10 @@ namespace _Absorber.Core.Jobs.Utility
         Z,
         XZ,
         YZ,
-        Free
+        Free,
+        None,
+        XR,
+        YR,
+        RotationZ
     }
 }

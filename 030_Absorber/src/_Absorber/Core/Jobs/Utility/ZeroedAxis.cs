@@ -8,8 +8,10 @@ namespace _Absorber.Core.Jobs.Utility
     [Flags]
     public enum ZeroedAxis
     {
+        None = 0,
         X = 1 << 0,
         Y = 1 << 1,
-        Z = 1 << 2
+        Z = 1 << 2,
+        XZ = X | Z
     }
 }

@@ -22,6 +22,9 @@ namespace _Absorber.Core.Utility.Audio
         DragEnd,
         AssetTrashed,
         AttachDeviceNew,
-        RemoveDevice
+        RemoveDevice,
+        SelectItem1,
+        SelectItem2,
+        UI_MouseOverCannot
     }
 }

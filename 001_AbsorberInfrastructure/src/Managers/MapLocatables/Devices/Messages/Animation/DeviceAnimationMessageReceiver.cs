@@ -40,7 +40,7 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.Anima
 
             // A dying damage state overrides any posture message, so the death animation cannot be
             // cancelled by a late movement update.
-            if (damageState != null && damageState.CurrentData.damageState == global::_Absorber.Core.Devices.Messages.MessageStructs.DamageState.Dying)
+            if (damageState != null && damageState.CurrentData.damageState == global::_Absorber.Core.Devices.Messages.MessageStructs.DamageState.Destroyed)
             {
                 _animator.SetBool(InMotion, false);
                 _animator.SetBool(InFastMotion, false);
@@ -53,29 +53,29 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.Anima
             
             // Clears kneel before the switch so a state outside the handled cases still leaves
             // kneel off.
-            if (state != AnimationType.Kneel) { _animator.SetBool(InKneel, false); }
+            if (state != AnimationType.Kneeling) { _animator.SetBool(InKneel, false); }
 
             switch (state)
             {
-                case AnimationType.Idle:
+                case AnimationType.UprightStandingStill:
                     _animator.SetBool(InMotion, false);
                     _animator.SetBool(InFastMotion, false);
                     _animator.SetBool(InKneel, false);
                     _animator.SetBool(Die, false);
                      break;
-                 case AnimationType.Walking:
+                 case AnimationType.UprightWalking:
                      _animator.SetBool(InMotion, true);
                      _animator.SetBool(InFastMotion, false);
                      _animator.SetBool(InKneel, false);
                      _animator.SetBool(Die, false);
                      break;
-                 case AnimationType.Running:
+                 case AnimationType.UprightRunning:
                      _animator.SetBool(InFastMotion, true);
                      _animator.SetBool(InMotion, true);
                      _animator.SetBool(InKneel, false);
                      _animator.SetBool(Die, false);
                      break;
-                case AnimationType.Kneel:
+                case AnimationType.Kneeling:
                     _animator.SetBool(InMotion, false);
                     _animator.SetBool(InFastMotion, false);
                     _animator.SetBool(InKneel, true);

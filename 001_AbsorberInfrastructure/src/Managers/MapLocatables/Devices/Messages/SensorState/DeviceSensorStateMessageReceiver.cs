@@ -37,7 +37,7 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.Senso
             if (SensorState != newValue.sensorState && _deviceEventHandler != null)
             {
                 SensorState = newValue.sensorState;
-                _deviceEventHandler.InvokeEvent(EventType.OnSensorStateChange, null);
+                _deviceEventHandler.InvokeEvent(EventType.SensorStateChange, null);
             }            
         }
     }

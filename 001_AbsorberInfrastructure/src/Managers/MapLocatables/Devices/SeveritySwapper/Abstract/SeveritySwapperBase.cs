@@ -8,7 +8,7 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Devices.SeveritySwappe
     public abstract class SeveritySwapperBase : MonoBehaviour
     {
         public float BlinkInterval { get; set; }
-        public abstract void SetAura(Material color, bool isCritical, bool isNotified);
+        public abstract void SetAura(Material color, bool isFlash, bool isEnabled);
         public abstract void SetAuraWidth(float width);
     }
 }
