@@ -137,7 +137,7 @@ namespace CalriNia.Services.SpatialAwarenessService.BarCodeService
                 _aresQrCodeTrackerManager.enabled = true;
                 // StopTracking removes this same handler, so tracking can be started and stopped
                 // again.
-                _aresQrCodeTrackerManager.trackedQrCodesChanged += ARESQrCodeTrackerManager_TrackedQrCodesChanged;
+                _aresQrCodeTrackerManager.TrackedQrCodesChanged += ARESQrCodeTrackerManager_TrackedQrCodesChanged;
             }
             else
             {
@@ -157,7 +157,7 @@ namespace CalriNia.Services.SpatialAwarenessService.BarCodeService
 
             if (_aresQrCodeTrackerManager != null)
             {
-                _aresQrCodeTrackerManager.trackedQrCodesChanged -= ARESQrCodeTrackerManager_TrackedQrCodesChanged;
+                _aresQrCodeTrackerManager.TrackedQrCodesChanged -= ARESQrCodeTrackerManager_TrackedQrCodesChanged;
                 _aresQrCodeTrackerManager.enabled = false;
             }
             else

@@ -44,7 +44,7 @@ namespace CalriNia.Services.SpatialAwarenessService.ImageTrackingService
                 _aresQrCodeTrackerManager.enabled = true;
                 // Each call adds another subscription, so pair every StartTracking with one
                 // StopTracking.
-                _aresQrCodeTrackerManager.trackedQrCodesChanged += ARESQrCodeTrackerManager_TrackedQrCodesChanged;
+                _aresQrCodeTrackerManager.TrackedQrCodesChanged += ARESQrCodeTrackerManager_TrackedQrCodesChanged;
             }
             else
             {
@@ -63,7 +63,7 @@ namespace CalriNia.Services.SpatialAwarenessService.ImageTrackingService
             {
                 // Removes the handler added in StartTracking. Removing a handler that was never
                 // added has no effect.
-                _aresQrCodeTrackerManager.trackedQrCodesChanged -= ARESQrCodeTrackerManager_TrackedQrCodesChanged;
+                _aresQrCodeTrackerManager.TrackedQrCodesChanged -= ARESQrCodeTrackerManager_TrackedQrCodesChanged;
                 _aresQrCodeTrackerManager.enabled = false;
             }
             else
