@@ -291,7 +291,7 @@ namespace _Absorber.Infrastructure.Jobs.LateUpdateJobs
                 
                 var historicalAltPos = useInstantLocation 
                     ? CamHeight.HistoricalWorldPositionToSurfacePosition(localPos, ref MapData) 
-                    : localPos;
+                    : (float3)localPos;
 
                 
                 var altSetPosition = CamHeight.HistoricalElevationToWorldElevation(historicalAltPos, ref MapData);

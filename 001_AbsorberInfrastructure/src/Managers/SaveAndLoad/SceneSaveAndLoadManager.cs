@@ -583,7 +583,7 @@ public partial class SceneSaveAndLoadManager : AbsorberNetworkSingleton<SceneSav
                 cancellationToken: token);
             if(token.IsCancellationRequested) return;
             Logger.Debug(this, "Setting texture layer to " + tex);
-            TextureServicesNetworkManager.Instance.ToggleService(tex, true);
+            TextureServicesNetworkManager.Instance.ToggleService(tex, true, false);
         }
 
         if (string.IsNullOrEmpty(elev)) {
@@ -594,7 +594,7 @@ public partial class SceneSaveAndLoadManager : AbsorberNetworkSingleton<SceneSav
             cancellationToken: token);
         if(token.IsCancellationRequested) return;
         Logger.Debug(this, "Setting elevation layer to " + elev);
-        ElevationServicesNetworkManager.Instance.ToggleService(elev, true);
+        ElevationServicesNetworkManager.Instance.ToggleService(elev, true, false);
     }
 
     #endregion Customized Loading

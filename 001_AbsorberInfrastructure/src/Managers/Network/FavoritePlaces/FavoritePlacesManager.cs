@@ -23,6 +23,7 @@ using _Absorber.Infrastructure.Managers.Scenes;
 using _Absorber.Infrastructure.Services.DataStore;
 using _Absorber.Infrastructure.Services.Provider;
 using _Absorber.Infrastructure.UI.ContextMenu;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 
 namespace _Absorber.Infrastructure.Managers.Network.FavoritePlaces
 {
@@ -229,17 +230,17 @@ namespace _Absorber.Infrastructure.Managers.Network.FavoritePlaces
             // while the in-memory list still syncs to clients.
             if (_ioDisabled)
             {
-                this.Trace("SavePlaces was called with IO disabled");
+                Logger.Trace(this, "SavePlaces was called with IO disabled");
                 return;
             }
             
             if (_dataStore == null)
             {
-                this.Error("Attempted to SaveFavoritePlaces on a null DataStore!");
+                Logger.Error(this, "Attempted to SaveFavoritePlaces on a null DataStore!");
                 return;
             }
             
-            this.Debug("Writing Favorite Places to file...");
+            Logger.Debug(this, "Writing Favorite Places to file...");
 
             // Each place is written under its Name, so two places with the same name map to the
             // same stored item.
@@ -259,21 +260,21 @@ namespace _Absorber.Infrastructure.Managers.Network.FavoritePlaces
             
             if (_dataStore == null)
             {
-                this.Error("Attempted to Load Favorite Places on a null datastore!");
+                Logger.Error(this, "Attempted to Load Favorite Places on a null datastore!");
                 return;
             }
 
-            this.Debug("Loading favorite places from the Datastore!");
+            Logger.Debug(this, "Loading favorite places from the Datastore!");
             // A null result from the data store is treated as a deserialisation failure and leaves
             // the shared list untouched.
             var places = (await _dataStore.GetAllNetworkItems<NamedLocation>())?.ToList();
             if (places == null)
             {
-                this.Error("Could not deserialize favorite places!");
+                Logger.Error(this, "Could not deserialize favorite places!");
                 return;
             }
             
-            this.Debug($"Loaded {places.Count} favorite places");
+            Logger.Debug(this, $"Loaded {places.Count} favorite places");
 
             // Reloads only when the stored count differs from the live count. Equal counts with
             // different contents are kept as they are, so loading never overwrites same-sized live
@@ -282,11 +283,11 @@ namespace _Absorber.Infrastructure.Managers.Network.FavoritePlaces
             {
                 if (_sharedLocations.Count == 0)
                 {
-                    this.Debug($"Loading {places.Count} shared locations from datastore");
+                    Logger.Debug(this, $"Loading {places.Count} shared locations from datastore");
                 }
                 else
                 {
-                    this.Debug($"Found a difference in place count ({places.Count} loaded, but expected {_sharedLocations.Count}), reloading favorite places");
+                    Logger.Debug(this, $"Found a difference in place count ({places.Count} loaded, but expected {_sharedLocations.Count}), reloading favorite places");
                     // Clears before re-adding so that places already in the list are not
                     // duplicated when the stored set replaces it.
                     _sharedLocations.Clear();
@@ -313,13 +314,13 @@ namespace _Absorber.Infrastructure.Managers.Network.FavoritePlaces
         
         private async UniTask Remove_ServerRpc_Async(NamedLocation item)
         {
-            this.Debug($"Got remove request with value {item.Name}");
+            Logger.Debug(this, $"Got remove request with value {item.Name}");
             // ResetDirty is called before each server-side change, so the list's pending delta
             // starts from a clean state for this change.
             _sharedLocations.ResetDirty();
             if (_sharedLocations.Remove(item))
             {
-                this.Debug($"Found entry {item} in list, removing");
+                Logger.Debug(this, $"Found entry {item} in list, removing");
                 
                 // With no data store, for example before services have loaded, only the in-memory
                 // entry is removed.
@@ -347,7 +348,7 @@ namespace _Absorber.Infrastructure.Managers.Network.FavoritePlaces
         [Rpc(SendTo.Server, DeferLocal = true)]
         private void Add_ServerRpc(NamedLocation item)
         {
-            this.Trace($"Got add request {item.Name}");
+            Logger.Trace(this, $"Got add request {item.Name}");
             this._sharedLocations.ResetDirty();
             _sharedLocations.Add(item);
 
@@ -381,13 +382,13 @@ namespace _Absorber.Infrastructure.Managers.Network.FavoritePlaces
         [Rpc(SendTo.Server, DeferLocal = true)]
         private void UpdateLocation_ServerRpc(NamedLocation oldLocation, NamedLocation newLocation)
         {
-            this.Debug($"Got update request with value {oldLocation} to value {newLocation}");
+            Logger.Debug(this, $"Got update request with value {oldLocation} to value {newLocation}");
             _sharedLocations.ResetDirty();
             var index = _sharedLocations.IndexOf(oldLocation);
             // If oldLocation is not present, the request is silently ignored and nothing is saved.
             if (index <= -1) return;
                 
-            this.Debug($"Found entry {oldLocation} in list, replacing with {newLocation}");
+            Logger.Debug(this, $"Found entry {oldLocation} in list, replacing with {newLocation}");
             _sharedLocations.Set(index, newLocation);
             SavePlaces();
         }

@@ -10,7 +10,6 @@ using _Absorber.Core.Jobs.Structs;
 using _Absorber.Core.Network.Primatives;
 using _Absorber.Core.Network.Utils;
 using _Absorber.Core.ObjectPool.Abstract;
-using _Absorber.Core.Physics.Utilities;
 using _Absorber.Infrastructure.Jobs.Utils.JobWrappers;
 using _Absorber.Infrastructure.Managers.MapLocatables.Factory.Abstract;
 using _Absorber.Infrastructure.Managers.MapLocatables.Locatable;

@@ -27,6 +27,9 @@ namespace _Absorber.Infrastructure.Managers.Network.MapLocatable
 
     private readonly NetworkVariable<NetworkObjectReference> _activeFollowTarget = new();
 
+    private static System.Lazy<Microsoft.Extensions.Logging.ILogger> _loggerLazy = new(() => ZLog.GetLogger<TrackedObjectNetworkManager>());
+    private static Microsoft.Extensions.Logging.ILogger Logger => _loggerLazy.Value;
+
     public bool HasCurrentFollowTarget
     {
       get

@@ -42,7 +42,7 @@ namespace _Absorber.Infrastructure.Managers.Connection.AbsServer.ServiceImpl {
             SendMessage(new MessageNotificationResponse() {
                 UserId = message.UserId,
                 RoomId = message.RoomId
-                , NotificationLevel = message.NotificationLevel, Text = message.Text
+                , NotificationLevel = message.NotificationLevel == LogType.Log ? NotificationType.Info : NotificationType.Warning, Text = message.Text
             });
         }
 

@@ -246,6 +246,13 @@ namespace _Absorber.Infrastructure.Managers.Network.Maps.Layers.Abstract
                 _layerData.Add(newData);
             }
         }
+
+        #region Logger
+
+        private static Lazy<Microsoft.Extensions.Logging.ILogger> _loggerLazy = new(() => ZLog.GetLogger<TManager>());
+        private static Microsoft.Extensions.Logging.ILogger Logger => _loggerLazy.Value;
+
+        #endregion
     }
 }
 
