@@ -23,6 +23,9 @@ namespace Unity.Collections
 
         public static implicit operator FixedString64Bytes(string b) => new FixedString64Bytes(b);
 
+        // Widening copy: every FixedString32Bytes fits.
+        public static implicit operator FixedString64Bytes(in FixedString32Bytes fs) => new FixedString64Bytes(fs.ToString());
+
         public int Length
         {
             get => utf8LengthInBytes;

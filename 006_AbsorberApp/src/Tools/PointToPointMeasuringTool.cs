@@ -193,12 +193,12 @@ namespace _Absorber.App.Tools
 
             foreach (var each in _mapLocatables)
             {
-                each.EventHandler.SubscribeToEvent(EventType.POINTER_GRAB_START, (OnGrabStart));
-                each.EventHandler.SubscribeToEvent(EventType.POINTER_GRAB_END, (OnGrabEnd));
-                each.EventHandler.SubscribeToEvent(EventType.GENERIC_DELETION, (OnDespawn));
-                each.EventHandler.SubscribeToEvent(EventType.GENERIC_TOOL_DESPAWN, (OnDespawn));
-                each.EventHandler.SubscribeToEvent(EventType.POINTER_HOVER_START, DisplayMenuOnHover);
-                each.EventHandler.SubscribeToEvent(EventType.POINTER_HOVER_END, HideMenuOnHover);
+                each.EventHandler.SubscribeToEvent(EventType.GrabStart, (OnGrabStart));
+                each.EventHandler.SubscribeToEvent(EventType.GrabEnd, (OnGrabEnd));
+                each.EventHandler.SubscribeToEvent(EventType.OnDestroy, (OnDespawn));
+                each.EventHandler.SubscribeToEvent(EventType.OnDespawn, (OnDespawn));
+                each.EventHandler.SubscribeToEvent(EventType.OnHoverStart, DisplayMenuOnHover);
+                each.EventHandler.SubscribeToEvent(EventType.OnHoverEnd, HideMenuOnHover);
             }
 
             // Grab changes that arrived before setup finished are only applied after the
@@ -330,7 +330,7 @@ namespace _Absorber.App.Tools
             if (!_isAssetAttached.Value)
             {
                 var worldPosition = DeviceManager.Instance.DeviceFactory.BuildLocatable(measuringStartBlueprint,
-                    location);
+                    location, measuringStartBlueprint.name);
                 _mapLocatables.Add(worldPosition);
             }
             else
@@ -353,7 +353,7 @@ namespace _Absorber.App.Tools
             if (token.IsCancellationRequested)
                 return;
 
-            loc = MapLocatableFactory.Instance.BuildLocatable(measuringEndBlueprint, location);
+            loc = MapLocatableFactory.Instance.BuildLocatable(measuringEndBlueprint, location, measuringEndBlueprint.name);
             _mapLocatables.Add(loc);
 
             //sync up color on all locatables
@@ -378,12 +378,12 @@ namespace _Absorber.App.Tools
 
             foreach (var each in _mapLocatables)
             {
-                each.EventHandler.UnsubscribeToEvent(EventType.POINTER_GRAB_START, OnGrabStart);
-                each.EventHandler.UnsubscribeToEvent(EventType.POINTER_GRAB_END, OnGrabEnd);
-                each.EventHandler.UnsubscribeToEvent(EventType.GENERIC_DELETION, OnDespawn);
-                each.EventHandler.UnsubscribeToEvent(EventType.GENERIC_TOOL_DESPAWN, OnDespawn);
-                each.EventHandler.UnsubscribeToEvent(EventType.POINTER_HOVER_START, DisplayMenuOnHover);
-                each.EventHandler.UnsubscribeToEvent(EventType.POINTER_HOVER_END, HideMenuOnHover);
+                each.EventHandler.UnsubscribeToEvent(EventType.GrabStart, OnGrabStart);
+                each.EventHandler.UnsubscribeToEvent(EventType.GrabEnd, OnGrabEnd);
+                each.EventHandler.UnsubscribeToEvent(EventType.OnDestroy, OnDespawn);
+                each.EventHandler.UnsubscribeToEvent(EventType.OnDespawn, OnDespawn);
+                each.EventHandler.UnsubscribeToEvent(EventType.OnHoverStart, DisplayMenuOnHover);
+                each.EventHandler.UnsubscribeToEvent(EventType.OnHoverEnd, HideMenuOnHover);
             }
 
             base.OnNetworkDespawn();

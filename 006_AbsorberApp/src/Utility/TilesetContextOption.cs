@@ -82,7 +82,7 @@ namespace _Absorber.App.Utility {
         /// <summary>
         /// Offered only for loaded tilesets.
         /// </summary>
-        public override bool IsActive => _context.isVisible == TilesetPinManager.TileLoadStatus.loaded;
+        public override bool IsActive => _context.isVisible == TilesetPinManager.TileLoadStatus.Shown;
 
         protected override void ActivateOptionInternal(bool state) {
             // Sends the tile name on the TilesetMenu stream, only on activation.
@@ -108,7 +108,7 @@ namespace _Absorber.App.Utility {
                 var center_lon = !metadata.Latitude_bounds.IsDefault() && !metadata.Longitude_bounds.IsDefault() 
                     ? metadata.Longitude_bounds.Average()*Mathf.Rad2Deg : metadata.LatLonAlt.LongitudeInDegrees;
                 
-                ActiveMap.NetworkRPC.UpdateMapLocationSmooth_ServerRPC(center_lat, center_lon, minZoom, useCloseMode: true, 
+                ActiveMap.NetworkRPC.UpdateMapLocationSmooth_ServerRPC(center_lat, center_lon, minZoom, cancelTrack: true, 
                     1f, -1);
                 // A pin takes priority. The stored location is only a fallback when no pin has
                 // this name.
@@ -117,7 +117,7 @@ namespace _Absorber.App.Utility {
 
             if (AbsorberNetworkSingleton<TilesetNetworkManager>.Instance.TryGetNetworkTilesetLocationByName(_context.tileName.Value, out var location) && location != null) {
                 var _tile = (NetworkLocation)location;
-                ActiveMap.NetworkRPC.UpdateMapLocationSmooth_ServerRPC(_tile.Latitude, _tile.Longitude, minZoom, useCloseMode: true, 
+                ActiveMap.NetworkRPC.UpdateMapLocationSmooth_ServerRPC(_tile.Latitude, _tile.Longitude, minZoom, cancelTrack: true, 
                     1f, -1);
             }
         }
@@ -129,7 +129,7 @@ namespace _Absorber.App.Utility {
         /// Needs the manager to exist and the tile to be unloaded. Sends on any activation call,
         /// whatever state is.
         /// </summary>
-        public override bool IsValid => AbsorberNetworkSingleton<TilesetNetworkManager>.IsBuilt && _context.isVisible == TilesetPinManager.TileLoadStatus.unLoaded;
+        public override bool IsValid => AbsorberNetworkSingleton<TilesetNetworkManager>.IsBuilt && _context.isVisible == TilesetPinManager.TileLoadStatus.Hidden;
 
         protected override void ActivateOptionInternal(bool state) {
             AbsorberNetworkSingleton<TilesetNetworkManager>.Instance.OnTilesetToggle_ServerRpc(true, _context.tileName);
@@ -141,7 +141,7 @@ namespace _Absorber.App.Utility {
         /// <summary>
         /// Mirror of the enable option, for loaded tiles.
         /// </summary>
-        public override bool IsValid => AbsorberNetworkSingleton<TilesetNetworkManager>.IsBuilt && _context.isVisible == TilesetPinManager.TileLoadStatus.loaded;
+        public override bool IsValid => AbsorberNetworkSingleton<TilesetNetworkManager>.IsBuilt && _context.isVisible == TilesetPinManager.TileLoadStatus.Shown;
 
         protected override void ActivateOptionInternal(bool state) {
             AbsorberNetworkSingleton<TilesetNetworkManager>.Instance.OnTilesetToggle_ServerRpc(false, _context.tileName);

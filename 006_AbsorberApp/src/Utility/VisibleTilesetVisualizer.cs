@@ -136,9 +136,9 @@ namespace _Absorber.App.Utility
             // Any status value outside the three known ones throws.
             isLoadedProp.Color = status.isVisible switch
             {
-                TilesetPinManager.TileLoadStatus.Inactive   => InactiveColor,
-                TilesetPinManager.TileLoadStatus.NearActive
-                or TilesetPinManager.TileLoadStatus.Active  => ActiveColor,
+                TilesetPinManager.TileLoadStatus.Hidden   => InactiveColor,
+                TilesetPinManager.TileLoadStatus.InProgress
+                or TilesetPinManager.TileLoadStatus.Shown  => ActiveColor,
                 _ => throw new ArgumentOutOfRangeException(nameof(status), status, null)
             };
             locatable.LocatableProperties.UpdateValueOfProperty(isLoadedProp);

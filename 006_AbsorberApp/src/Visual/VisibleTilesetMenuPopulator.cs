@@ -191,9 +191,9 @@ public partial class VisibleTilesetMenuPopulator : AbsNetworkBehaviour
         // proceed with entry creation
         entry.textElement.text = tile.TileName.ToString();
         // loading = disabled
-        entry.toggle.interactable =  tile.IsVisible != TilesetPinManager.TileLoadStatus.Loading;
+        entry.toggle.interactable =  tile.IsVisible != TilesetPinManager.TileLoadStatus.InProgress;
         // visible = on
-        entry.toggle.SetIsOnWithoutNotify(tile.IsVisible == TilesetPinManager.TileLoadStatus.Visible);
+        entry.toggle.SetIsOnWithoutNotify(tile.IsVisible == TilesetPinManager.TileLoadStatus.Shown);
         // prevent the toggle from spamming while the server is working on it
         entry.toggle.onValueChanged.AddListener((state) =>
         {
@@ -239,13 +239,13 @@ public partial class VisibleTilesetMenuPopulator : AbsNetworkBehaviour
             // are ignored.
             switch (MonoBehaviourSingleton<TilesetPinManager>.Instance.GetTileStatus(tilesetData))
             {
-                case TilesetPinManager.TileLoadStatus.Unloaded:
+                case TilesetPinManager.TileLoadStatus.Hidden:
                     if (state)
                     {
                         MonoBehaviourSingleton<TilesetPinManager>.Instance.ShowTileset(tilesetData);
                     }
                     break;
-                case TilesetPinManager.TileLoadStatus.Visible:
+                case TilesetPinManager.TileLoadStatus.Shown:
                     if (!state)
                     {
                         MonoBehaviourSingleton<TilesetPinManager>.Instance.HideTileset(tilesetData);

@@ -97,8 +97,8 @@ namespace _Absorber.App.Components.Scene
             {
                 _owner.EventHandler.UnsubscribeToEvent(EventType.TrackedObjectLost, Hide);
                 _owner.EventHandler.UnsubscribeToEvent(EventType.TrackedObjectGain, Show);
-                _owner.EventHandler.UnsubscribeToEvent(EventType.GrabbedStart, GrabStart);
-                _owner.EventHandler.UnsubscribeToEvent(EventType.GrabbedEnd, GrabEnd);
+                _owner.EventHandler.UnsubscribeToEvent(EventType.GrabStart, GrabStart);
+                _owner.EventHandler.UnsubscribeToEvent(EventType.GrabEnd, GrabEnd);
             }
 
             _owner = null;
@@ -270,8 +270,8 @@ namespace _Absorber.App.Components.Scene
             
             _owner.EventHandler.SubscribeToEvent(EventType.TrackedObjectLost, Hide);
             _owner.EventHandler.SubscribeToEvent(EventType.TrackedObjectGain, Show);
-            _owner.EventHandler.SubscribeToEvent(EventType.GrabbedStart, GrabStart);
-            _owner.EventHandler.SubscribeToEvent(EventType.GrabbedEnd, GrabEnd);
+            _owner.EventHandler.SubscribeToEvent(EventType.GrabStart, GrabStart);
+            _owner.EventHandler.SubscribeToEvent(EventType.GrabEnd, GrabEnd);
         }
 
         private void SetupRenderTarget()

@@ -102,7 +102,7 @@ namespace _Absorber.App.Map.Mapillary
                 case ShowHideStateMachine.ShowHideState.Shown when success:
                     OnShown();
                     break;
-                case ShowHideStateMachine.ShowHideState.Showing:
+                case ShowHideStateMachine.ShowHideState.Entering:
                     OnEntering();
                     break;
             }

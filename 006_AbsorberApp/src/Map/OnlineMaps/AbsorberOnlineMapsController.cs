@@ -30,7 +30,7 @@ namespace _Absorber.App.Map.OnlineMaps
     /// locations.
     /// </summary>
     [AbsLog]
-    public class AbsorberOnlineMapsController : AbsorberMap
+    public partial class AbsorberOnlineMapsController : AbsorberMap
     {
         [SerializeField]
         global::OnlineMaps                 onlineMap;

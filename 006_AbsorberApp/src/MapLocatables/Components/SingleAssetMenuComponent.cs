@@ -26,7 +26,7 @@ using _Absorber.Core.Utility.Audio;
 
 namespace _Absorber.App.MapLocatables.Components
 {
-    [DMS.Annotations.AbsLog()]
+    [AbsLog()]
     public class SingleAssetMenuComponent : MapLocatableComponent
     {
         [SerializeField] private SingleAssetMenu menuPrefab;
@@ -105,7 +105,7 @@ namespace _Absorber.App.MapLocatables.Components
             {
                 menuInstance.AddButtonToMenu( "" ,null,false,null )?.GameObject.SetActive(false);
             }
-            IGenericButton editButton = menuInstance.AddButtonToMenu( "Edit", editSprite, isToggleable: false,
+            IGenericButton editButton = menuInstance.AddButtonToMenu( "Edit", editSprite, initState: false,
                 t =>
                 {
                     // Two UI events are raised in order: first set the edit target, then toggle
@@ -201,7 +201,7 @@ namespace _Absorber.App.MapLocatables.Components
             // sound when the menu dies through deletion.
             IKillable.KillHandler del = OnMenuInstanceOnOnKill;
             menuInstance.OnKill += del;
-            var deleteButton = menuInstance.AddButtonToMenu( "Delete", deleteSprite, isToggleable: false,
+            var deleteButton = menuInstance.AddButtonToMenu( "Delete", deleteSprite, initState: false,
                 t =>
                 {
                     menuInstance.OnKill -= del;

@@ -125,7 +125,7 @@ namespace _Absorber.App.MapLocatables.Components
             if (!_owner)
                 return;
 
-            _owner.EventHandler.SubscribeToEvent(Core.Events.EventType.Grabbed, HoverStart);
+            _owner.EventHandler.SubscribeToEvent(Core.Events.EventType.GrabStart, HoverStart);
             _owner.EventHandler.SubscribeToEvent(Core.Events.EventType.GrabEnd, HoverEnd);
             _owner.EventHandler.SubscribeToEvent(Core.Events.EventType.TouchExit, HoverEnd);
             _owner.EventHandler.SubscribeToEvent(Core.Events.EventType.Touch, HoverStart);
@@ -140,7 +140,7 @@ namespace _Absorber.App.MapLocatables.Components
             if (!_owner)
                 return;
 
-            _owner.EventHandler.UnsubscribeToEvent(Core.Events.EventType.Grabbed, HoverStart);
+            _owner.EventHandler.UnsubscribeToEvent(Core.Events.EventType.GrabStart, HoverStart);
             _owner.EventHandler.UnsubscribeToEvent(Core.Events.EventType.GrabEnd, HoverEnd);
             _owner.EventHandler.UnsubscribeToEvent(Core.Events.EventType.TouchExit, HoverEnd);
             _owner.EventHandler.UnsubscribeToEvent(Core.Events.EventType.Touch, HoverStart);
@@ -222,7 +222,7 @@ namespace _Absorber.App.MapLocatables.Components
             
             switch (state)
             {
-                case ShowHideStateMachine.ShowHideState.HideStart:
+                case ShowHideStateMachine.ShowHideState.Exiting:
                     // Only a successful transition writes the shared state; ShowMenu and HideMenu
                     // then run from ChangeMenuState on every peer, this one included.
                     if (_currentMenuState != null && success)
@@ -235,7 +235,7 @@ namespace _Absorber.App.MapLocatables.Components
                         _currentMenuState.LastKnownValue = value;
                     }
                     break;
-                case ShowHideStateMachine.ShowHideState.ShowStart:
+                case ShowHideStateMachine.ShowHideState.Entering:
                     if (_currentMenuState != null && success)
                     {
                         var value = _currentMenuState.LastKnownValue;
@@ -244,7 +244,7 @@ namespace _Absorber.App.MapLocatables.Components
                         _currentMenuState.LastKnownValue = value;
                     }
                     break;
-                case ShowHideStateMachine.ShowHideState.Show:
+                case ShowHideStateMachine.ShowHideState.Shown:
                     _hasOpened = true;
                     if (_barInstance != null)
                     {
@@ -348,7 +348,7 @@ namespace _Absorber.App.MapLocatables.Components
 
             // Closing the other menu goes through the shared state, so remote peers close it too.
             if(otherHook != null)
-                otherHook.OnProgressChanged(ShowHideStateMachine.ShowHideState.HideStart, true);
+                otherHook.OnProgressChanged(ShowHideStateMachine.ShowHideState.Exiting, true);
         }
 
         /// <summary>
@@ -425,7 +425,7 @@ namespace _Absorber.App.MapLocatables.Components
         {
             // Publishes a closed state before teardown so peers close this menu; the switch
             // returns early when _owner is already gone.
-            OnProgressChanged(ShowHideStateMachine.ShowHideState.HideStart, true);
+            OnProgressChanged(ShowHideStateMachine.ShowHideState.Exiting, true);
 
             _inactive = true;
             ((IKillableComponent)this).KillableDestroy();

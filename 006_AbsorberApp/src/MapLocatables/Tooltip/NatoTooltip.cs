@@ -226,7 +226,7 @@ namespace _Absorber.App.MapLocatables.Tooltip
                 matchPosition.SetTarget(matchTransform, new Vector3(0f, scalingFactorY, 0f));
                 anchorPoint = _ownerLocatable.RenderContainer.transform;
                 chaserContainerRef = _ownerLocatable.ChaserContainer.transform;
-                _ownerLocatable.RegisterMapLocatableComponent(this,registerWithMapUpdateEvents: true);
+                _ownerLocatable.RegisterMapLocatableComponent(this);
             } else
             {
                 matchPosition.SetTarget(_owner.OwnerObject.transform, new Vector3(0f, scalingFactorY, 0f));
@@ -252,7 +252,7 @@ namespace _Absorber.App.MapLocatables.Tooltip
                     child = boundsBox.transform,
                     parent = anchorPoint,
                     isLocal = false,
-                    axis = _Absorber.Core.Jobs.Utility.ZeroedAxis.Yaw
+                    axis = _Absorber.Core.Jobs.Utility.ZeroedAxis.Y
                 };
                 JobScheduler.UpdateJobScheduler.Register<MatchRotationJob,
                     _Absorber.Core.Jobs.Structs.MatchRotationJobElement>(this,

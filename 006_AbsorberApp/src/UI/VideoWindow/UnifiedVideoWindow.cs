@@ -384,7 +384,7 @@ namespace _Absorber.App.UI.VideoWindow
                     parent = setter,
                     child = follower,
                     isLocal = false,
-                    axis = ZeroedAxis.Pitch,
+                    axis = ZeroedAxis.X,
                 };
                 this.Register<MatchRotationJob, MatchRotationJobElement>(rotationJobElement);
             }

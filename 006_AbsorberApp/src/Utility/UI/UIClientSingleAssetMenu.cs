@@ -18,7 +18,7 @@ using Logger = AbsLogAttribute;
 namespace _Absorber.App.Utility.UI
 {
     [Logger]
-    public class UIClientSingleAssetMenu : SerializedMonoBehaviour, IKillableComponent, IContentItemBehavior
+    public partial class UIClientSingleAssetMenu : SerializedMonoBehaviour, IKillableComponent, IContentItemBehavior
     {
         [SerializeField]
         private TMP_Text buttonText;

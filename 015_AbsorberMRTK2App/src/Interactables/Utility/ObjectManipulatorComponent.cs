@@ -158,10 +158,10 @@ namespace _Absorber.MRTK2App.Interactables.Utility
 
 
             //Environment events
-            manip.OnHoverEntered.AddListener(_ => { mapLocatable.EventHandler.InvokeEvent(EventType.HOVER_ENTER); });
-            manip.OnHoverExited.AddListener(_ => { mapLocatable.EventHandler.InvokeEvent(EventType.HOVER_EXIT); });
-            manip.OnManipulationStarted.AddListener(_ => { mapLocatable.EventHandler.InvokeEvent(EventType.MANIPULATION_START, manip.HostTransform); });
-            manip.OnManipulationEnded.AddListener(_ => { mapLocatable.EventHandler.InvokeEvent(EventType.MANIPULATION_END, manip.HostTransform); });
+            manip.OnHoverEntered.AddListener(_ => { mapLocatable.EventHandler.InvokeEvent(EventType.OnHoverStart); });
+            manip.OnHoverExited.AddListener(_ => { mapLocatable.EventHandler.InvokeEvent(EventType.OnHoverEnd); });
+            manip.OnManipulationStarted.AddListener(_ => { mapLocatable.EventHandler.InvokeEvent(EventType.GrabStart, manip.HostTransform); });
+            manip.OnManipulationEnded.AddListener(_ => { mapLocatable.EventHandler.InvokeEvent(EventType.GrabEnd, manip.HostTransform); });
 
 
             //Sound

@@ -175,8 +175,8 @@ namespace _Absorber.MRTK2App.Map.Markers
 			var eventHandler = Device.GetComponentInParent<AbsorberEventHandler>();
 			eventHandler.SubscribeToEvent(EventType.Hide, _ => gameObject.SetActive(false));
 			eventHandler.SubscribeToEvent(EventType.Show, _ => gameObject.SetActive(true));
-			eventHandler.SubscribeToEvent(EventType.HoverStart, _ => SetLinkVisualRender(true));
-			eventHandler.SubscribeToEvent(EventType.HoverEnd, _ => SetLinkVisualRender(false));
+			eventHandler.SubscribeToEvent(EventType.OnHoverStart, _ => SetLinkVisualRender(true));
+			eventHandler.SubscribeToEvent(EventType.OnHoverEnd, _ => SetLinkVisualRender(false));
 			eventHandler.SubscribeToEvent(EventType.Reset, _ => ResetROIToDefault());
 		}
 
@@ -210,8 +210,8 @@ namespace _Absorber.MRTK2App.Map.Markers
 				// SetDeviceEvents.
 				eventHandler?.UnsubscribeToEvent(EventType.Hide, _ => gameObject.SetActive(false));
 				eventHandler?.UnsubscribeToEvent(EventType.Show, _ => gameObject.SetActive(true));
-				eventHandler?.UnsubscribeToEvent(EventType.HoverStart, _ => SetLinkVisualRender(true));
-				eventHandler?.UnsubscribeToEvent(EventType.HoverEnd, _ => SetLinkVisualRender(false));
+				eventHandler?.UnsubscribeToEvent(EventType.OnHoverStart, _ => SetLinkVisualRender(true));
+				eventHandler?.UnsubscribeToEvent(EventType.OnHoverEnd, _ => SetLinkVisualRender(false));
 				eventHandler?.UnsubscribeToEvent(EventType.Reset, _ => ResetROIToDefault());
 			}
 

@@ -37,6 +37,11 @@ namespace Unity.Netcode
         public IEnumerable<TValue> Values => _entries.Values;
 
         /// <summary>
+        /// Walks the current entries as key/value pairs.
+        /// </summary>
+        public Dictionary<TKey, TValue>.Enumerator GetEnumerator() => _entries.GetEnumerator();
+
+        /// <summary>
         /// Reading a missing key throws KeyNotFoundException; writing adds or replaces it.
         /// </summary>
         public TValue this[TKey key]

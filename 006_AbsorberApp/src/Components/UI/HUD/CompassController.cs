@@ -35,7 +35,7 @@ namespace _Absorber.App.Components.UI.HUD
 			// Pins this HUD to the main camera so the compass follows the wearer's head position
 			// and rotation.
 			GetComponentInParent<MatchPosition>().SetTarget(Camera.main.transform,Vector3.zero);
-			GetComponentInParent<MatchRotation>().SetTarget(Camera.main.transform);
+			GetComponentInParent<MatchRotation>().SetTarget(Camera.main.transform, _Absorber.Core.Jobs.Utility.ZeroedAxis.None);
 			
 			compassWrapper = GetComponentInChildren<BlCompassWrapper>(true);
 			// Starts hidden so no stale heading is shown before the first position event.
@@ -89,15 +89,15 @@ namespace _Absorber.App.Components.UI.HUD
 			await UniTask.WaitUntil(() => _headset.HeadsetEvents != null, PlayerLoopTiming.Update,
 				cancelToken);
 			
-			_headset.HeadsetEvents.SubscribeToEvent(EventType.POSITION_CHANGED, GetPositionFromUsb);
-			_headset.HeadsetEvents.SubscribeToEvent(EventType.GPS_SIGNAL_LOST, OnGPSSignalLost);
+			_headset.HeadsetEvents.SubscribeToEvent(EventType.PositionMessage, GetPositionFromUsb);
+			_headset.HeadsetEvents.SubscribeToEvent(EventType.GPSLost, OnGPSSignalLost);
 		}
 
 		public void OnDisable()
 		{
 			// Null-conditional because the headset or its event hub may never have been found.
-			_headset?.HeadsetEvents?.UnsubscribeToEvent(EventType.POSITION_CHANGED, GetPositionFromUsb);
-			_headset?.HeadsetEvents?.UnsubscribeToEvent(EventType.GPS_SIGNAL_LOST, OnGPSSignalLost);
+			_headset?.HeadsetEvents?.UnsubscribeToEvent(EventType.PositionMessage, GetPositionFromUsb);
+			_headset?.HeadsetEvents?.UnsubscribeToEvent(EventType.GPSLost, OnGPSSignalLost);
 			
 			OnHideOrShowCompass(false);
 		}

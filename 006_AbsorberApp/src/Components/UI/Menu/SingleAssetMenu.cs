@@ -115,7 +115,7 @@ namespace _Absorber.App.Components.UI.Menu
             // later menus reuse it.
             if (!ButtonPools.TryGetValue(buttonPrefab, out _buttonPool))
             {
-                _buttonPool = new KillableComponentControllerPool(5, buttonPrefab, name: buttonPrefab.name);
+                _buttonPool = new KillableComponentControllerPool(5, buttonPrefab, objectName: buttonPrefab.name);
                 ButtonPools[buttonPrefab] = _buttonPool;
             }
 
@@ -220,38 +220,38 @@ namespace _Absorber.App.Components.UI.Menu
             // if both Enable and Disable are set, Disable wins because it runs last.
             var buttonEvent = new IAssetMenuItem.UpdateButtonEvent((targetItem, b) =>
             {
-                if ((b & IAssetMenuItem.ButtonUpdateValueType.UpdateText) ==
-                    IAssetMenuItem.ButtonUpdateValueType.UpdateText)
+                if ((b & IAssetMenuItem.ButtonUpdateValueType.Text) ==
+                    IAssetMenuItem.ButtonUpdateValueType.Text)
                 {
                     button.SetText(targetItem.ItemName);
                 }
 
-                if ((b & IAssetMenuItem.ButtonUpdateValueType.UpdateImage) ==
-                    IAssetMenuItem.ButtonUpdateValueType.UpdateImage)
+                if ((b & IAssetMenuItem.ButtonUpdateValueType.Sprite) ==
+                    IAssetMenuItem.ButtonUpdateValueType.Sprite)
                 {
                     button.SetImage(targetItem.ItemSprite);
                 }
 
-                if ((b & IAssetMenuItem.ButtonUpdateValueType.SetTogglePressed) ==
-                    IAssetMenuItem.ButtonUpdateValueType.SetTogglePressed)
+                if ((b & IAssetMenuItem.ButtonUpdateValueType.On) ==
+                    IAssetMenuItem.ButtonUpdateValueType.On)
                 {
                     button.IsToggled = true;
                 }
 
-                if ((b & IAssetMenuItem.ButtonUpdateValueType.SetToggleUnpressed) ==
-                    IAssetMenuItem.ButtonUpdateValueType.SetToggleUnpressed)
+                if ((b & IAssetMenuItem.ButtonUpdateValueType.Off) ==
+                    IAssetMenuItem.ButtonUpdateValueType.Off)
                 {
                     button.IsToggled = false;
                 }
 
-                if ((b & IAssetMenuItem.ButtonUpdateValueType.Enable) ==
-                    IAssetMenuItem.ButtonUpdateValueType.Enable)
+                if ((b & IAssetMenuItem.ButtonUpdateValueType.SetEnabled) ==
+                    IAssetMenuItem.ButtonUpdateValueType.SetEnabled)
                 {
                     button.Enable();
                 }
 
-                if ((b & IAssetMenuItem.ButtonUpdateValueType.Disable) ==
-                    IAssetMenuItem.ButtonUpdateValueType.Disable)
+                if ((b & IAssetMenuItem.ButtonUpdateValueType.SetDisabled) ==
+                    IAssetMenuItem.ButtonUpdateValueType.SetDisabled)
                 {
                     button.Disable();
                 }

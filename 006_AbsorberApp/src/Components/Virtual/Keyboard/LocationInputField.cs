@@ -11,7 +11,6 @@ using _Absorber.Core.Maps;
 using _Absorber.Core.Maps.Locations;
 using _Absorber.Core.Network;
 using _Absorber.Core.Network.MapLocatable;
-using _Absorber.Core.Network.MapLocatable.Factory.Network;
 using _Absorber.Core.Network.Primatives;
 using _Absorber.Core.Popup;
 using _Absorber.Core.Popup.Abstract;
@@ -456,7 +455,7 @@ namespace _Absorber.App.Components.Virtual.Keyboard
                     directionLocationResults =
                         await ActiveMap.Current
                             .SearchForAddress(content,
-                                searchCancellationToken: searchCancellationToken);
+                                cancellationToken: searchCancellationToken);
 
                 if (searchCancellationToken.IsCancellationRequested)
                     return;

@@ -78,7 +78,7 @@ namespace _Absorber.App.MapLocatables.Components.AssetMenuItem
                 );
             }
             
-            OnButtonUpdated?.Invoke(this, IAssetMenuItem.ButtonUpdateValueType.State);
+            OnButtonUpdated?.Invoke(this, IAssetMenuItem.ButtonUpdateValueType.Off);
         }
         
         public bool GetCurrentState()

@@ -56,7 +56,7 @@ namespace _Absorber.App.MapLocatables.Components.AssetMenuItem
                 return;
             }
 
-            OnButtonUpdated?.Invoke(this, GetCurrentState() ? IAssetMenuItem.ButtonUpdateValueType.SetTrue : IAssetMenuItem.ButtonUpdateValueType.SetFalse);
+            OnButtonUpdated?.Invoke(this, GetCurrentState() ? IAssetMenuItem.ButtonUpdateValueType.On : IAssetMenuItem.ButtonUpdateValueType.Off);
         }
 
         /// <summary>
@@ -65,7 +65,7 @@ namespace _Absorber.App.MapLocatables.Components.AssetMenuItem
         /// </summary>
         private void OnToggle(bool state)
         {
-            OnButtonUpdated?.Invoke(this, state ? IAssetMenuItem.ButtonUpdateValueType.SetTrue : IAssetMenuItem.ButtonUpdateValueType.SetFalse);
+            OnButtonUpdated?.Invoke(this, state ? IAssetMenuItem.ButtonUpdateValueType.On : IAssetMenuItem.ButtonUpdateValueType.Off);
             if (state)
             {
                 AbsorberNetworkSingleton<TrackedObjectNetworkManager>.Instance.RegisterFollowTarget(_owner);

@@ -120,18 +120,18 @@ namespace _Absorber.App.MapLocatables.Components.AssetMenuItem
             {
                 if (hasTool)
                 {
-                    OnButtonUpdated?.Invoke(this, IAssetMenuItem.ButtonUpdateValueType.SetInteractiveAndString);
+                    OnButtonUpdated?.Invoke(this, (IAssetMenuItem.ButtonUpdateValueType.SetEnabled | IAssetMenuItem.ButtonUpdateValueType.Text));
                 }
                 else
                 {
-                    OnButtonUpdated?.Invoke(this, IAssetMenuItem.ButtonUpdateValueType.SetString);
+                    OnButtonUpdated?.Invoke(this, IAssetMenuItem.ButtonUpdateValueType.Text);
                 }
             }
             else
             {
-                OnButtonUpdated?.Invoke(this, IAssetMenuItem.ButtonUpdateValueType.SetInteractiveAndString);
+                OnButtonUpdated?.Invoke(this, (IAssetMenuItem.ButtonUpdateValueType.SetEnabled | IAssetMenuItem.ButtonUpdateValueType.Text));
             }
-            var value = hasTool ? IAssetMenuItem.ButtonUpdateValueType.SetTrue : IAssetMenuItem.ButtonUpdateValueType.SetFalse;
+            var value = hasTool ? IAssetMenuItem.ButtonUpdateValueType.On : IAssetMenuItem.ButtonUpdateValueType.Off;
             OnButtonUpdated?.Invoke(this, value);
         }
 

@@ -7,7 +7,7 @@ namespace _Absorber.Core.Events
     /// it.
     /// </summary>
     [Flags]
-    public enum EventType
+    public enum EventType : long
     {
         OnOutsideMap = 0,
         OnInsideMap = 1 << 0,
@@ -38,6 +38,32 @@ namespace _Absorber.Core.Events
         MAP_LOCATABLE_REMOVED = 1 << 25,
         Enable = 1 << 26,
         Disable = 1 << 27,
-        NetworkEnd = 1 << 28
+        NetworkEnd = 1 << 28,
+        Hover = 1L << 29,
+        Select = 1L << 30,
+        MoveUpdate = 1L << 31,
+        CreateEnd = 1L << 32,
+        MovePublished = 1L << 33,
+        OnPositionSet = 1L << 34,
+        OnTeleport = 1L << 35,
+        Kill = 1L << 36,
+        TrackedObjectLost = 1L << 37,
+        TrackedObjectGain = 1L << 38,
+        PipIn = 1L << 39,
+        PipOut = 1L << 40,
+        RealisticFpv = 1L << 41,
+        Fpv = 1L << 42,
+        UI_FreezeLens = 1L << 43,
+        UI_UnFreezeLens = 1L << 44,
+        SendStartRender = 1L << 45,
+        Touch = 1L << 46,
+        TouchExit = 1L << 47,
+        UIVisible = 1L << 48,
+        UIClosed = 1L << 49,
+        OPTICAL_PIP_ACTIVATE = 1L << 50,
+        OPTICAL_PIP_DEACTIVATE = 1L << 51,
+        Hide = 1L << 52,
+        Show = 1L << 53,
+        Reset = 1L << 54
     }
 }

@@ -32,10 +32,9 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Factory.Components {
         private const string ScenarioId = "0";
         private const string MessageName = "SimulationAction";
         /// <summary>
-        /// The payload is a long instance id plus a 4-byte EventType, which assumes the enum is
-        /// int-sized.
+        /// The payload is a long instance id plus an 8-byte EventType (the enum is long-sized).
         /// </summary>
-        private const int MessageSize = sizeof(long) + sizeof(int);
+        private const int MessageSize = sizeof(long) + sizeof(long);
         private GameObject _aliveHandle;
         
         private async UniTaskVoid InitMessageManager(System.Threading.CancellationToken token) {

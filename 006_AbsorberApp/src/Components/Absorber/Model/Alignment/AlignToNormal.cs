@@ -44,8 +44,8 @@ namespace _Absorber.App.Components.Absorber.Model.Alignment
             _jobOwner = jobOwner == null ? mapLocatable : jobOwner;
             _owner = mapLocatable;
             
-            _owner.EventHandler.SubscribeToEvent(EventType.Hidden, OnOutsideMap);
-            _owner.EventHandler.SubscribeToEvent(EventType.TaskComplete, OnInsideMap);
+            _owner.EventHandler.SubscribeToEvent(EventType.OnOutsideMap, OnOutsideMap);
+            _owner.EventHandler.SubscribeToEvent(EventType.OnInsideMap, OnInsideMap);
             
             _speedFactor = speed;
             _jobData = new AlignToNormalJobData() {

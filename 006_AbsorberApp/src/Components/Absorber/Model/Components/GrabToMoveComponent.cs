@@ -50,8 +50,8 @@ namespace _Absorber.App.Components.Absorber.Model.Components
             public GrabToMoveBehavior(UniversalMapLocatable mapLocatable, LocationAuthority defaultAuth)
             {
                 _owner = mapLocatable;
-                _owner.EventHandler.SubscribeToEvent(EventType.Grabbed, OnGrabStart);
-                _owner.EventHandler.SubscribeToEvent(EventType.Released, OnGrabEnd);
+                _owner.EventHandler.SubscribeToEvent(EventType.GrabStart, OnGrabStart);
+                _owner.EventHandler.SubscribeToEvent(EventType.GrabEnd, OnGrabEnd);
                 _defaultAuthority = defaultAuth;
             }
             
@@ -130,8 +130,8 @@ namespace _Absorber.App.Components.Absorber.Model.Components
             /// </summary>
             public void Dispose()
             {
-                _owner.EventHandler.UnsubscribeToEvent(EventType.Grabbed, OnGrabStart);
-                _owner.EventHandler.UnsubscribeToEvent(EventType.Released, OnGrabEnd);
+                _owner.EventHandler.UnsubscribeToEvent(EventType.GrabStart, OnGrabStart);
+                _owner.EventHandler.UnsubscribeToEvent(EventType.GrabEnd, OnGrabEnd);
             }
         }
     }

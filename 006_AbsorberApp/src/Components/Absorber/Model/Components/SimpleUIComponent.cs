@@ -78,7 +78,7 @@ namespace _Absorber.App.Components.Absorber.Model.Components
             if (_prefabPool == null)
             {
                 _prefabPool = new KillableComponentControllerPool(prewarmAmount, prefabToAttach,
-                    poolRoot: null, prefabToAttach.name);
+                    parent: null, prefabToAttach.name);
             }
         }
 

@@ -265,7 +265,7 @@ namespace _Absorber.App.Components.UI.Menu.Favorites
             ContentItemCreationArguments args = new ContentItemCreationArguments(
                 favoritePrefab.GetComponent<IGenericButton>(),
                 location.Name.ToString(),
-                callback: state =>
+                Pressable: true, OnPressed: state =>
                 {
                     // Any open delete popup is closed whenever a card is toggled, so its OK cannot
                     // act on a selection changed since it was shown.
@@ -280,7 +280,7 @@ namespace _Absorber.App.Components.UI.Menu.Favorites
                         ActiveTerrainMap.NetworkRPC.UpdateMapLocationSmooth_ServerRPC(SelectedLocation.Value.Latitude, SelectedLocation.Value.Longitude, SelectedLocation.Value.Zoom);
                     }
                 },
-                comparer: _comparer);
+                Comparer: _comparer);
             contentPopulator.AddItem(args, out _);
             contentPopulator.Refresh().Forget();
         }

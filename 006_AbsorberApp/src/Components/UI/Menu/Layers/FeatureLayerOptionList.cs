@@ -238,8 +238,8 @@ namespace _Absorber.App.Components.UI.Menu.Layers
                 targetLocation.LongitudeInDegrees,
                 targetZoom,
                 true,
-                duration: 1f,
-                user: -1);
+                timeScale: 1f,
+                curveIndex: -1);
         }
     }
 
@@ -418,8 +418,8 @@ namespace _Absorber.App.Components.UI.Menu.Layers
                 targetLocation.LongitudeInDegrees,
                 targetZoom,
                 true,
-                duration: 1f,
-                user: -1);
+                timeScale: 1f,
+                curveIndex: -1);
         }
     }
 }

@@ -162,7 +162,7 @@ namespace _Absorber.App.Components.UI.Menu.Layers
                 var str = _visualLayers[layer];
                 var itemData =
                     new ContentItemCreationArguments(
-                        itemButtonPrefab.Value, str, initState: button, onValueChange: isOn =>
+                        itemButtonPrefab.Value, str, InitialState: button, Pressable: true, OnPressed: isOn =>
                         {
                             SetInternalLayerState(layer, isOn);
                         });
@@ -187,8 +187,8 @@ namespace _Absorber.App.Components.UI.Menu.Layers
                 new(
                     itemButtonPrefab.Value,
                     AssetsItemName,
-                    initState: assetsLayerState,
-                    onValueChange: isOn =>
+                    InitialState: assetsLayerState, Pressable: true,
+                    OnPressed: isOn =>
                     {
                         AbsorberNetworkSingleton<RenderLayerManager>.Instance.SetAssetsLayer(isOn);
                     });

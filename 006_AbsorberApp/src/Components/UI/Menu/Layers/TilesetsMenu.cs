@@ -124,8 +124,8 @@ namespace _Absorber.App.Components.UI.Menu.Layers
 
             // Create a new entry for the tile
             var args = new ContentItemCreationArguments(singleItemButtonPrefab.Value, tileName,
-                                                        initialState: status,
-                                                        onValueChangedCallback: state => AbsorberNetworkSingleton<RenderLayerManager>.Instance.SetLayerStatus_ServerRPC(tileName, state));
+                                                        InitialState: status, Pressable: true,
+                                                        OnPressed: state => AbsorberNetworkSingleton<RenderLayerManager>.Instance.SetLayerStatus_ServerRPC(tileName, state));
 
             contentPopulator.Value.AddItem(args, out var instance);
             // Recomputed after every insert so indexes stay consistent with the sorted contents.
@@ -143,9 +143,9 @@ namespace _Absorber.App.Components.UI.Menu.Layers
 
             // Create a new entry for the tile
             var args = new ContentItemCreationArguments(itemButtonPrefab.Value, tileStatus.tileName.ToString(),
-                                                        initialState: tileStatus.isVisible ==
-                                                                      TilesetPinManager.TileLoadStatus.Visible,
-                                                        onValueChangedCallback: state =>
+                                                        Pressable: true, InitialState: tileStatus.isVisible ==
+                                                                      TilesetPinManager.TileLoadStatus.Shown,
+                                                        OnPressed: state =>
                                                         {
                                                             // The server decides visibility; the menu reflects
                                                             // it when the tile list update arrives.
@@ -184,20 +184,20 @@ namespace _Absorber.App.Components.UI.Menu.Layers
                 // non-interactable until the tile reaches another state.
                 contentPopulator.Value.SetItemInteractableState(tileStatus.tileName.ToString(),
                                                                 !(tileStatus.isVisible ==
-                                                                  TilesetPinManager.TileLoadStatus.Loaded));
+                                                                  TilesetPinManager.TileLoadStatus.InProgress));
                 contentPopulator.Value.SetItemToggleState(tileStatus.tileName.ToString(),
                                                           tileStatus.isVisible ==
-                                                          TilesetPinManager.TileLoadStatus.Visible);
+                                                          TilesetPinManager.TileLoadStatus.Shown);
                 return;
             }
 
             contentPopulator.Value.SetChildItemInteractableState(_groupIdentifier, tileStatus.tileName.ToString(),
                                                                  !(tileStatus.isVisible ==
-                                                                   TilesetPinManager.TileLoadStatus.Loaded));
+                                                                   TilesetPinManager.TileLoadStatus.InProgress));
 
             contentPopulator.Value.SetChildItemToggleState(_groupIdentifier, tileStatus.tileName.ToString(),
                                                            tileStatus.isVisible ==
-                                                           TilesetPinManager.TileLoadStatus.Visible);
+                                                           TilesetPinManager.TileLoadStatus.Shown);
         }
 
         private async UniTask RemoveTilesetEntry(TilesetNetworkManager.NetcodeTileStatus tileStatus)

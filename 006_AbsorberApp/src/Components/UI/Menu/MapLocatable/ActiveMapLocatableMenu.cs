@@ -231,7 +231,7 @@ namespace _Absorber.App.Components.UI.Menu.MapLocatable
             CachedValue<NetworkedBatteryStatus> batteryStatus = default;
             foreach (var mapLocatable in _locatableToInstanceLookup.Values)
             {
-                if (mapLocatable.TryGetMapLocatableCachedValue(ref batteryStatus))
+                if (mapLocatable.TryGetMapLocatableCachedValue(out batteryStatus))
                 {
                     var level = batteryStatus?.LastKnownValue.remainingPercentage ?? 0f;
                     // A level of zero or below shows no suffix; for example, 57 gives "Name (57%)"

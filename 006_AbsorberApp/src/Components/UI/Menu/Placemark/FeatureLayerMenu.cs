@@ -248,8 +248,8 @@ namespace _Absorber.App.Components.UI.Menu.Placemark
                 collection.LayerId.ToString(),
                 null,
                 false,
-                enableIsOutlineTransition: true,
-                sortingComparer: Comparer);
+                pressable: true,
+                comparer: Comparer);
             
             var group = ContentPopulator.AddGroup(contentCreationArgs);
             if (group == null)

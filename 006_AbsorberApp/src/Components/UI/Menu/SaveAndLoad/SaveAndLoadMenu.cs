@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using _Absorber.App.Utility;
 using _Absorber.App.Visual.Abstractions;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Network;
@@ -167,8 +168,8 @@ namespace _Absorber.App.Components.UI.Menu.SaveAndLoad
             var button = saveCardPrefab.GetComponent<IGenericButton>();
             // Each card is select-mode; toggling it off clears the selection, and any open delete
             // prompt closes because it names the old selection.
-            ContentPopulator.ContentItemCreationArguments arguments = new(button, file, null, selectMode: true,
-                behaviorAction: state =>
+            _Absorber.Infrastructure.Utility.ContentPopulator.ContentItemCreationArguments arguments = new(button, file, null, Pressable: true,
+                OnPressed: state =>
                 {
                     SelectedFile = state ? file : null;
                     _deleteSavePopup?.Close();
@@ -259,15 +260,15 @@ namespace _Absorber.App.Components.UI.Menu.SaveAndLoad
                 // as unknown.
                 var errorMotivation = result.errorType switch
                 {
-                    SceneSaveAndLoadManager.SceneSaveResult.ErrorType.NotReady => Locale_Warnings
+                    SceneSaveAndLoadManager.SceneSaveResult.ErrorType.SceneNotReady => Locale_Warnings
                         .FailedToSaveNotReady,
                     SceneSaveAndLoadManager.SceneSaveResult.ErrorType.InvalidName => Locale_Warnings
                         .FailedToSaveInvalidName,
-                    SceneSaveAndLoadManager.SceneSaveResult.ErrorType.FileIO => Locale_Warnings.FailedToSaveFileIO,
+                    SceneSaveAndLoadManager.SceneSaveResult.ErrorType.FileIOError => Locale_Warnings.FailedToSaveFileIO,
                     SceneSaveAndLoadManager.SceneSaveResult.ErrorType.VersionMismatch => Locale_Warnings
                         .FailedToSaveVersionMismatch,
                     SceneSaveAndLoadManager.SceneSaveResult.ErrorType.None or
-                        SceneSaveAndLoadManager.SceneSaveResult.ErrorType.Unknown => Locale_Warnings
+                        SceneSaveAndLoadManager.SceneSaveResult.ErrorType.Other => Locale_Warnings
                         .FailedToSaveUnknown,
                     _ => throw new ArgumentOutOfRangeException()
                 };

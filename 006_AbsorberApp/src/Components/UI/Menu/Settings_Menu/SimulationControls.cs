@@ -151,25 +151,25 @@ namespace _Absorber.App.Components.UI.Menu.Settings_Menu
         {
             // Every scenario request here targets scenario 0 whatever the event carries.
             MonoBehaviourSingleton<ConnectionUnityWrapper>.Instance
-                .SendPlayScenarioRequest(scenarioID: 0);
+                .SendPlayScenarioRequest(scenarioId: 0);
         }
 
         private void Pause(AbsorberUIEventData e)
         {
             MonoBehaviourSingleton<ConnectionUnityWrapper>.Instance
-                .SendPauseScenarioRequest(scenarioID: 0);
+                .SendPauseScenarioRequest(scenarioId: 0);
         }
 
         private void Restart(AbsorberUIEventData e)
         {
             MonoBehaviourSingleton<ConnectionUnityWrapper>.Instance
-                .SendRestartScenarioRequest(scenarioID: 0);
+                .SendRestartScenarioRequest(scenarioId: 0);
         }
 
         private void Stop(AbsorberUIEventData e)
         {
             MonoBehaviourSingleton<ConnectionUnityWrapper>.Instance
-                .SendStopScenarioRequest(scenarioID: 0);
+                .SendStopScenarioRequest(scenarioId: 0);
         }
     }
 }

@@ -77,7 +77,7 @@ namespace _Absorber.App.Components.UI.Menu.Telemetry
                 }
 
                 var receiver =
-                    _owner.MessageHandlerContainer.GetComponentInChildren(item.TypeBinding.BindedType);
+                    ((_Absorber.Infrastructure.Managers.MapLocatables.Devices.Universal.UniversalDevice)_owner).MessageHandlerContainer.GetComponentInChildren(item.TypeBinding.BindedType);
                 // Only DeviceMessageReceiver subclasses raise OnValueChanged and are read as
                 // IBindableData; other found components keep "N/A".
                 if (receiver == null || !item.TypeBinding.BindedType.IsSubclassOf(typeof(DeviceMessageReceiver)))

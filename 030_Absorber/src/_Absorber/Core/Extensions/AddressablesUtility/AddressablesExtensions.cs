@@ -141,7 +141,7 @@ namespace _Absorber.Core.Extensions.AddressablesUtility
         /// Parent may be null, leaving the instance at scene root; a failed instantiate returns
         /// null.
         /// </summary>
-        public static async UniTask<GameObject> InstantiateAssetAsync(AssetReference reference, Transform parent = null)
+        public static async UniTask<GameObject> InstantiateAssetAsync(this AssetReference reference, Transform parent = null)
         {
             var handle = Addressables.InstantiateAsync(reference, parent);
             await handle;

@@ -30,8 +30,8 @@ namespace _Absorber.App.Components.Absorber.Model.Components.FieldOfView
             {
                 // The pool starts empty and is built lazily on the first init; headless instances
                 // never create it.
-                _cameraPool = new KillableComponentControllerPool(poolRoot: null, initialSize: 0,
-                    prefab: cameraPrefab.gameObject, sceneObjectName: "Camera Pooled Object");
+                _cameraPool = new KillableComponentControllerPool(parent: null, initialSize: 0,
+                    prefab: cameraPrefab.gameObject, objectName: "Camera Pooled Object");
             }
 
             var camera = _cameraPool.Get<LocatableCameraVisualizer>(mapLocatable);

@@ -153,7 +153,7 @@ namespace _Absorber.App.Components.Absorber.Model.Components.FieldOfView
                 }
             }
             
-            _matchRotation.SetTarget(_mapLocatable.RenderContainer.transform);
+            _matchRotation.SetTarget(_mapLocatable.RenderContainer.transform, ZeroedAxis.None);
             _matchRotation.enabled = true;
 
             // Checked after the Match setup, so a container with no providers still follows the
@@ -174,8 +174,8 @@ namespace _Absorber.App.Components.Absorber.Model.Components.FieldOfView
 
             // Providers update only while the locatable is inside the map; Hidden turns updates
             // off again.
-            _mapLocatable.EventHandler.SubscribeToEvent(EventType.TaskComplete, OnInsideMap);
-            _mapLocatable.EventHandler.SubscribeToEvent(EventType.Hidden, OnOutsideMap);
+            _mapLocatable.EventHandler.SubscribeToEvent(EventType.OnInsideMap, OnInsideMap);
+            _mapLocatable.EventHandler.SubscribeToEvent(EventType.OnOutsideMap, OnOutsideMap);
 
             // Unlike the server-only despawn hook, this runs on every non-headless peer to remove
             // the outline and stop following.
@@ -283,8 +283,8 @@ namespace _Absorber.App.Components.Absorber.Model.Components.FieldOfView
             }
             
             _mapLocatable.OnFullyBuilt -= MapLocatableOnOnFullyBuilt;
-            _mapLocatable.EventHandler.UnsubscribeToEvent(EventType.TaskComplete, OnInsideMap);
-            _mapLocatable.EventHandler.UnsubscribeToEvent(EventType.Hidden, OnOutsideMap);
+            _mapLocatable.EventHandler.UnsubscribeToEvent(EventType.OnInsideMap, OnInsideMap);
+            _mapLocatable.EventHandler.UnsubscribeToEvent(EventType.OnOutsideMap, OnOutsideMap);
             
             if (_mapLocatable.RenderModel != null)
             {
