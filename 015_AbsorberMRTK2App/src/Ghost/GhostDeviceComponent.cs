@@ -43,8 +43,8 @@ namespace _Absorber.MRTK2App.Ghost
 
             // The device model is loaded through Addressables under the ghost's manipulator, so
             // dragging the ghost moves the mesh with it.
-            var mesh = await blueprint.ModelData.visual.AssetReference
-                .InstantiateAssetAsync(manipulator.transform);
+            var mesh = await AddressablesExtensions
+                .InstantiateAssetAsync(blueprint.ModelData.visual.AssetReference, manipulator.transform);
             if (mesh == null)
             {
                 Logger.Error(this, "Failed to create mesh from " + blueprint.BlueprintName);

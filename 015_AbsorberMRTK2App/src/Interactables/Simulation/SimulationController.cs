@@ -331,11 +331,11 @@ namespace _Absorber.MRTK2App.Interactables.Simulation
         {
             if (isToggled)
             {
-                MonoBehaviourSingleton<ConnectionUnityWrapper>.Instance.SendPlayScenarioRequest();
+                MonoBehaviourSingleton<ConnectionUnityWrapper>.Instance.SendPlayScenarioRequest(0);
             }
             else
             {
-                MonoBehaviourSingleton<ConnectionUnityWrapper>.Instance.SendPauseScenarioRequest();
+                MonoBehaviourSingleton<ConnectionUnityWrapper>.Instance.SendPauseScenarioRequest(0);
             }
 
             // The local play mode is set as soon as the request is sent; it does not wait for a
@@ -345,7 +345,7 @@ namespace _Absorber.MRTK2App.Interactables.Simulation
         
         private void OnPlay(bool isToggled)
         {
-            MonoBehaviourSingleton<ConnectionUnityWrapper>.Instance.SendPlayScenarioRequest();
+            MonoBehaviourSingleton<ConnectionUnityWrapper>.Instance.SendPlayScenarioRequest(0);
             // The play button sets the playing state regardless of the isToggled argument.
             AbsorberNetworkSingleton<SimulationNetworkManager>.Instance.SetPlayMode(true);
             ToggleButtons(true);
@@ -353,7 +353,7 @@ namespace _Absorber.MRTK2App.Interactables.Simulation
 
         private void OnPause(bool isToggled)
         {
-            MonoBehaviourSingleton<ConnectionUnityWrapper>.Instance.SendPauseScenarioRequest();
+            MonoBehaviourSingleton<ConnectionUnityWrapper>.Instance.SendPauseScenarioRequest(0);
             // The pause button sets the paused state regardless of the isToggled argument.
             AbsorberNetworkSingleton<SimulationNetworkManager>.Instance.SetPlayMode(false);
             ToggleButtons(false);
@@ -394,11 +394,11 @@ namespace _Absorber.MRTK2App.Interactables.Simulation
         {
             // Sends the stop request and shows the paused layout, then sends the same request
             // again one frame later.
-            MonoBehaviourSingleton<ConnectionUnityWrapper>.Instance.SendStopScenarioRequest();
+            MonoBehaviourSingleton<ConnectionUnityWrapper>.Instance.SendStopScenarioRequest(0);
             ToggleButtons(false);
             // One frame passes between the two stop requests.
             await UniTask.DelayFrame(1);
-            MonoBehaviourSingleton<ConnectionUnityWrapper>.Instance.SendStopScenarioRequest();
+            MonoBehaviourSingleton<ConnectionUnityWrapper>.Instance.SendStopScenarioRequest(0);
 
         }
 
@@ -409,7 +409,7 @@ namespace _Absorber.MRTK2App.Interactables.Simulation
         private void OnRestart(bool isToggled)
         {
 
-            MonoBehaviourSingleton<ConnectionUnityWrapper>.Instance.SendRestartScenarioRequest();
+            MonoBehaviourSingleton<ConnectionUnityWrapper>.Instance.SendRestartScenarioRequest(0);
             // A restart leaves the scenario running, so the play mode and buttons switch to
             // playing.
             AbsorberNetworkSingleton<SimulationNetworkManager>.Instance.SetPlayMode(true);

@@ -17,7 +17,7 @@ namespace _Absorber.MRTK2App.UI.Popup
 {
     [RequireComponent(typeof(AbsorberUIEventTrigger))]
     [AbsLog]
-    public class MRTKPopupCreator : PopupCreatorBase
+    public partial class MRTKPopupCreator : PopupCreatorBase
     {
         [SerializeField] private PopupBase messagePopup;
         [SerializeField] private Transform popupArea;

@@ -69,11 +69,11 @@ namespace _Absorber.AppUI.Components.Field.CompositeFields.CameraSettingsComposi
             this.AddChildren(
                 _projectionToggle = new TextToggle {value = false}.AddClass(Style_Field.Row),
                 _headingField     = new AdjustmentFieldElement(new DegreeFieldFormatter(),
-                                                               clampToDimensions: true).AsSingleLabel(Locale_Labels.Heading).AddClass(Style_Field.Row),
+                                                               isRotate: true, isSubField: false).AsSingleLabel(Locale_Labels.Heading).AddClass(Style_Field.Row),
                 _tiltField        = new AdjustmentFieldElement(new DegreeFieldFormatter(),
-                                                               clampToDimensions: true).AsSingleLabel(Locale_Labels.Tilt).AddClass(Style_Field.Row),
+                                                               isRotate: true, isSubField: false).AsSingleLabel(Locale_Labels.Tilt).AddClass(Style_Field.Row),
                 _horizontalFovField = new AdjustmentFieldElement(new DegreeFieldFormatter(),
-                                                                 clampToDimensions: true).AsSingleLabel(Locale_Labels.HorizontalFov).AddClass(Style_Field.Row),
+                                                                 isRotate: true, isSubField: false).AsSingleLabel(Locale_Labels.HorizontalFov).AddClass(Style_Field.Row),
                 _aspectRatioDropdown = LocalizedDropdownPresets.AspectRatioDropdown(Locale_Labels.AspectRatio).AddClass(Style_Field.Row)
             );
 

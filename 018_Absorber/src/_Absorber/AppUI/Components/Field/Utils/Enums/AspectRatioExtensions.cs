@@ -48,7 +48,7 @@ public static class AspectRatioExtensions
 	/// Matching needs exact float equality, so a computed ratio like 1920f/1080f that differs from
 	/// 16f/9f in the last bit falls back to 16:9.
 	/// </summary>
-	public static AspectRatio Parse(float aspectRatio)
+	public static AspectRatio Parse(this float aspectRatio)
 	{
 		return aspectRatio switch
 		       {

@@ -208,20 +208,20 @@ namespace _Absorber.AppUI.Components.Composite.MainView.Topbar.Controllers
             // The request is chosen from the local state before it is flipped; the local flip
             // happens at once, without waiting for the server to reply.
             if (AbsorberNetworkSingleton<SimulationNetworkManager>.Instance.IsPlaying)
-                ConnectionUnityWrapper.Instance.SendPauseScenarioRequest();
+                ConnectionUnityWrapper.Instance.SendPauseScenarioRequest(0);
             else
-                ConnectionUnityWrapper.Instance.SendPlayScenarioRequest();
+                ConnectionUnityWrapper.Instance.SendPlayScenarioRequest(0);
             
             AbsorberNetworkSingleton<SimulationNetworkManager>.Instance.SetPlayMode(!AbsorberNetworkSingleton<SimulationNetworkManager>.Instance.IsPlaying);
         }
         void OnStopClicked()
         {
-            ConnectionUnityWrapper.Instance.SendStopScenarioRequest();
+            ConnectionUnityWrapper.Instance.SendStopScenarioRequest(0);
             AbsorberNetworkSingleton<SimulationNetworkManager>.Instance.SetPlayMode(false);
         }
         void OnResetClicked()
         {
-            ConnectionUnityWrapper.Instance.SendRestartScenarioRequest();
+            ConnectionUnityWrapper.Instance.SendRestartScenarioRequest(0);
             // A restart leaves the simulation playing, so local play mode is set to true.
             AbsorberNetworkSingleton<SimulationNetworkManager>.Instance.SetPlayMode(true);
         }
