@@ -1,5 +1,10 @@
+using System.IO;
+using System.Linq;
 using System.Reflection;
+using System.Text;
+using Microsoft.Geospatial;
 using Plugins;
+using Utils;
 using UnityEngine;
 using UnityEngine.Events;
 using Xunit;
@@ -42,6 +47,39 @@ namespace Tests.Absorber
             Assert.Equal(1, completed);
             Assert.Equal(0, begun);
             Assert.True(alignment.activeSelf);
+        }
+
+        [Fact]
+        public void ElevationTilesTakeEachBucketsLowerQuartileAboveTheGeoidAndAskBingNothingWhenNoBucketIsEmpty()
+        {
+            // A flat geoid 5 m above the ellipsoid, in the grid file the app reads from StreamingAssets.
+            var header = Encoding.ASCII.GetBytes("P5\n# Offset 5\n# Scale 0.003\n4 3\n65535\n");
+            File.WriteAllBytes(Path.Combine(Application.streamingAssetsPath, "egm96-15.pgm"), header.Concat(new byte[4 * 3 * 2]).ToArray());
+
+            var lod = new TileLevelOfDetail(10);
+            var tile = new TilePosition(lod, new LatLon(32.05, 34.85)).ToTileId();
+            var box = TileOperations.CalculateGeoBoundingBox(tile);
+            var inside = new GeoBoundingBox(
+                new LatLon(box.MinLatitude + 0.3 * (box.MaxLatitude - box.MinLatitude), box.MinLongitude + 0.3 * (box.MaxLongitude - box.MinLongitude)),
+                new LatLon(box.MinLatitude + 0.7 * (box.MaxLatitude - box.MinLatitude), box.MinLongitude + 0.7 * (box.MaxLongitude - box.MinLongitude)));
+            var creator = new AltitudeTileCreater(lod, inside, bucketCount: 2);
+
+            // Bucket i (row-major from the north-west) gets heights 100(i+1) + 0, 10, 20, 30.
+            double latStep = (box.MaxLatitude - box.MinLatitude) / 2, lonStep = (box.MaxLongitude - box.MinLongitude) / 2;
+            for (int row = 0; row < 2; row++)
+            for (int col = 0; col < 2; col++)
+            for (int k = 3; k >= 0; k--)
+                creator.SampleLLA(new LatLonAlt(box.MaxLatitude - (row + 0.5) * latStep, box.MinLongitude + (col + 0.5) * lonStep,
+                    100 * (row * 2 + col + 1) + 10 * k));
+
+            var tiles = creator.VoxelTiles().GetAwaiter().GetResult().ToList();
+
+            var only = Assert.Single(tiles);
+            Assert.Equal(tile.ToKey(), only.tileKey);
+            Assert.Equal(2, only.bucketCount);
+            // The geoid is added to every sample; each bucket keeps its lower-quartile height, and no
+            // bucket is left for the elevation service to fill.
+            Assert.Equal(new[] { 115f, 215f, 315f, 415f }, only.altArray.Select(a => (float)System.Math.Round(a, 3)).ToArray());
         }
     }
 }
