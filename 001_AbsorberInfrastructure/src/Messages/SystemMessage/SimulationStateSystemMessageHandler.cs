@@ -22,13 +22,13 @@ namespace _Absorber.Infrastructure.Messages.SystemMessage
                 // Any mode other than Active hides the notice.
                 AbsorberNetworkSingleton<AbsorberUINetworkEventRPC>
                     .Instance
-                    .ToggleEvent(EventUIType.SimulationMessageDisplayEvent, simulationStateMsg.Mode == SimulationState.Types.SimulationMode.Active);
+                    .ToggleEvent(EventUIType.SimulationMessageDisplayEvent, simulationStateMsg.Mode == SimulationState.Types.SimulationMode.Running);
                 
                 return simulationStateMsg.Mode;
             }
             else
             {
-                return SimulationState.Types.SimulationMode.UserDefined;
+                return SimulationState.Types.SimulationMode.NotStarted;
             }
         }
     }

@@ -134,7 +134,7 @@ namespace _Absorber.Infrastructure.Services.DataStore
         {
             // The item is serialized into a NetworkDataStoreItem under cacheKey. bufferSize is the
             // byte size handed to that serialization step, 1024 when not given.
-            NetworkDataStoreItem dataStoreItem = item.GetDataStoreItem(cacheKey, bufferSize);
+            NetworkDataStoreItem dataStoreItem = DataStoreItemExtensions.GetDataStoreItem(item, cacheKey, bufferSize);
 
             return dataStore.AddItem(dataStoreItem);
         }
@@ -143,16 +143,16 @@ namespace _Absorber.Infrastructure.Services.DataStore
         {
             // The key is derived from both cacheKey and T, so the same cacheKey can hold different
             // types side by side.
-            string key = cacheKey.GenerateCacheKey<T>();
+            string key = DataStoreItemExtensions.GenerateCacheKey<T>(cacheKey);
             NetworkDataStoreItem item = await dataStore.GetItem<NetworkDataStoreItem>(key);
 
             // A missing key gives default(T), which is null for reference types.
-            return item is not null ? item.ReadDataStoreItem<T>() : default;
+            return item is not null ? DataStoreItemExtensions.ReadDataStoreItem<T>(item) : default;
         }
 
         public static UniTask RemoveNetworkItem<T>(this DataStoreService dataStore, string cacheKey) where T : Unity.Netcode.INetworkSerializable, new()
         {
-            string key = cacheKey.GenerateCacheKey<T>();
+            string key = DataStoreItemExtensions.GenerateCacheKey<T>(cacheKey);
             return dataStore.RemoveItem<NetworkDataStoreItem>(key);
         }
 

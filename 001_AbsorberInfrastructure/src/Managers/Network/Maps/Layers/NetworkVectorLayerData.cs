@@ -4,7 +4,7 @@ using Unity.Collections;
 
 namespace _Absorber.Infrastructure.Managers.Network.Maps.Layers
 {
-    public struct NetworkVectorLayerData : INetworkLayerData
+    public struct NetworkVectorLayerData : INetworkLayerData, System.IEquatable<NetworkVectorLayerData>
     {
         public FixedString64Bytes Name { get; init; }
         public bool State { get; set; }
