@@ -64,6 +64,15 @@ public abstract class OnlineMapsTiledElevationManager<T> : OnlineMapsElevationMa
         _cache[CacheKey(tile)] = elevations;
     }
 
+    /// <summary>Fills the tile's elevations from the cache; false when the cache has none for it.</summary>
+    protected Cysharp.Threading.Tasks.UniTask<bool> TryLoadFromCacheAsync(Tile tile, CancellationToken token)
+    {
+        if (tile == null || token.IsCancellationRequested || !_cache.TryGetValue(CacheKey(tile), out var cached))
+            return Cysharp.Threading.Tasks.UniTask.FromResult(false);
+        tile.elevations = cached;
+        return Cysharp.Threading.Tasks.UniTask.FromResult(true);
+    }
+
     private string CacheKey(Tile tile) => $"{cachePrefix}{tile.zoom}_{tile.x}_{tile.y}";
 
     protected override float GetElevationValue(double lng, double lat)

@@ -30,6 +30,14 @@ namespace UnityEngine
             mipCount = -1;
         }
 
+        public RenderTextureDescriptor(int width, int height, RenderTextureFormat colorFormat, int depthBufferBits, int mipCount, RenderTextureReadWrite readWrite)
+            : this(width, height, colorFormat, depthBufferBits)
+        {
+            this.mipCount = mipCount;
+            useMipMap = mipCount != 1;
+            sRGB = readWrite != RenderTextureReadWrite.Linear;
+        }
+
         public int width { get; set; }
         public int height { get; set; }
         public int msaaSamples { get; set; }
@@ -47,5 +55,6 @@ namespace UnityEngine
         public TextureDimension dimension { get; set; }
         public int mipCount { get; set; }
         public VRTextureUsage vrUsage { get; set; }
+        public ShadowSamplingMode shadowSamplingMode { get; set; }
     }
 }

@@ -9,6 +9,8 @@ namespace UnityEngine.Networking
         public static UnityWebRequest GetTexture(Uri uri) => GetTexture(uri, false);
         public static UnityWebRequest GetTexture(string uri, bool nonReadable) => new UnityWebRequest(uri, UnityWebRequest.kHttpVerbGET, new DownloadHandlerTexture(!nonReadable), null);
         public static UnityWebRequest GetTexture(Uri uri, bool nonReadable) => new UnityWebRequest(uri, UnityWebRequest.kHttpVerbGET, new DownloadHandlerTexture(!nonReadable), null);
+        public static UnityWebRequest GetTexture(string uri, DownloadedTextureParams parameters) => GetTexture(uri, !parameters.readable);
+        public static UnityWebRequest GetTexture(Uri uri, DownloadedTextureParams parameters) => GetTexture(uri, !parameters.readable);
     }
 
     public static class UnityWebRequestMultimedia

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using _Absorber.Core.Extensions.Logging;
+using _Absorber.Core.Network.Primatives;
 using _Absorber.Infrastructure.Managers.MapLocatables;
 using _Absorber.Infrastructure.Managers.MapLocatables.Factory.Abstract;
 using _Absorber.Infrastructure.Managers.MapLocatables.Locatable;

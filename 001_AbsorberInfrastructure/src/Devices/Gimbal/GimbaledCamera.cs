@@ -89,14 +89,14 @@ namespace _Absorber.Infrastructure.Devices.Gimbal
             if (information.videoWidth > 0 && information.videoHeight > 0)
             {
                 _gimbalSettings.AspectRatio = information.videoWidth/(float)information.videoHeight;
-                _gimbalSettings.FovDegrees = information.verticalFov;
+                _gimbalSettings.FovDegrees = (float)information.verticalFov;
             }
             else
             {
                 // Without a video size, the aspect is taken from the ratio of the two FoV angles,
                 // and half the horizontal FoV is used as the camera's vertical FoV.
-                _gimbalSettings.AspectRatio = information.horizontalFov / (float)information.verticalFov;
-                _gimbalSettings.FovDegrees = information.horizontalFov / 2f;
+                _gimbalSettings.AspectRatio = (float)(information.horizontalFov / (float)information.verticalFov);
+                _gimbalSettings.FovDegrees = (float)(information.horizontalFov / 2f);
             }
 
             GimbalCam.usePhysicalProperties = false;

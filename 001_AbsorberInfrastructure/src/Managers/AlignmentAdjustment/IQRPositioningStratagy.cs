@@ -1,5 +1,5 @@
 using System;
-using AbsorberQRCode;
+using static _Absorber.Infrastructure.Managers.AlignmentAdjustment.AbsorberQRCode;
 using Releases;
 
 namespace _Absorber.Infrastructure.Managers.AlignmentAdjustment

@@ -10,8 +10,6 @@ using _Absorber.Core.Managers.Absorber;
 using _Absorber.Core.Managers.Session;
 using _Absorber.Core.Network;
 using _Absorber.Core.ObjectPool.Abstract;
-using _Absorber.Core.Utility.ContextOptions.Abstract;
-using _Absorber.Core.Utility.ContextOptions.Interface;
 using _Absorber.Infrastructure.Managers.MapLocatables.Devices.Unity;
 using _Absorber.Infrastructure.Managers.MapLocatables.Factory.Abstract;
 using _Absorber.Infrastructure.Managers.MapLocatables.Locatable;

@@ -23,7 +23,7 @@ namespace _Absorber.Infrastructure.Managers.Utility
                 transform.position = bounds.bounds.ClosestPoint(transform.position);
                 transform.position -= offset;
             }
-            else if (result == BoundsRelation.RelationToBounds.Above || result == BoundsRelation.RelationToBounds.Outside)
+            else if (result == BoundsRelation.RelationToBounds.Above || result == BoundsRelation.RelationToBounds.Other)
             {
                 // The ray starts 50 units above the menu, so surfaces slightly above the menu are
                 // still hit.

@@ -25,7 +25,7 @@ using DMath = Unity.Mathematics.math;
 namespace _Absorber.Infrastructure.MapLocatables.Grouping
 {
     [AbsLog("")]
-    public class LocatableGroupingNetworkBridge : AbsNetworkBehaviour
+    public partial class LocatableGroupingNetworkBridge : AbsNetworkBehaviour
     {
         private const double LocalDistanceScaleFactor = 1.0f;
 
@@ -322,7 +322,7 @@ namespace _Absorber.Infrastructure.MapLocatables.Grouping
             var bearing = DMath.degrees(DMath.atan2(orientedAvgPos.x, orientedAvgPos.z));
             var distance = DMath.distance(float2.zero, new float2(orientedAvgPos.x, orientedAvgPos.z));
 
-            var newLoc = ConversionHelper.GetLocationFromOriginAndBearing(owner.MapCoords.ToNetworkLocation(), bearing, distance);
+            var newLoc = ConversionHelper.GetLocationFromOriginAndBearing(owner.MapCoords.ToNetworkLocation(), (double)bearing, distance);
             newLoc.Altitude += avgPos.y;
             
             MonoBehaviourSingleton<LocationMapService>.Instance.UpdateLocation(owner, newLoc);

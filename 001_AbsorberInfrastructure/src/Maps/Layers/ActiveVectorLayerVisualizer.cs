@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using _Absorber.Core.Extensions.Logging;
-using _Absorber.Core.FeaturePipeline.Pipeline.Abstract;
-using _Absorber.Core.FeaturePipeline.Worker.Abstract.Abstract;
 using _Absorber.Core.Maps.ActiveFeatures;
 using _Absorber.Core.Maps.Locations;
 using _Absorber.Core.Network.MapLocatable;
@@ -19,7 +17,6 @@ using _Absorber.App.MapLocatables.Tooltip;
 using Assets._Absorber.Infrastructure.Maps.Layers;
 using Microsoft.Extensions.Logging;
 using ILogger = Microsoft.Extensions.Logging.ILogger;
-using Placeholder.App.Common.Utils.ObjectPool;
 using Sirenix.OdinInspector;
 using Sirenix.Serialization;
 using UnityEngine;

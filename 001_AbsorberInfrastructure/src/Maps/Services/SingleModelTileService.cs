@@ -1,12 +1,9 @@
 using System.Threading;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Maps.ModelTiles;
-using _Absorber.Core.Maps.ModelTiles.DataTransits;
-using _Absorber.Core.Maps.Tiles.Abstract;
 using _Absorber.Core.Network.Primatives;
 using _Absorber.Core.Services.Abstract;
 using _Absorber.Core.Services.Definition;
-using _Absorber.Core.Settings.Abstract;
 using _Absorber.Infrastructure.Maps.Services.Abstract;
 using _Absorber.Infrastructure.Services;
 using Cysharp.Threading.Tasks;

@@ -30,7 +30,7 @@ namespace _Absorber.Infrastructure.Maps.Services
 
         #endregion
         
-        public LocatableUtils.IMapLocatableImageUrlBuilder UrlBuilder { get; private set; }
+        public _Absorber.Core.Maps.Locatable.LocatableUtils.IMapLocatableImageUrlBuilder UrlBuilder { get; private set; }
         
         [field: System.NonSerialized]
         public StreetViewDefinition Definition { get; set; }

@@ -9,7 +9,6 @@ using Unity.Mathematics;
 using Unity.Netcode;
 using UnityEngine;
 using UnityEngine.Serialization;
-using URPGPUInstancer;
 using Quaternion = UnityEngine.Quaternion;
 using UCollections = Unity.Collections;
 using UInputSystem = UnityEngine.InputSystem;

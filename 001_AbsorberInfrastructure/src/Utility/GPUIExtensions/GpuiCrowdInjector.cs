@@ -2,7 +2,6 @@ using System;
 using System.Buffers;
 using _Absorber.Core.Maps;
 using _Absorber.Core.ObjectPool.Abstract;
-using _Absorber.Core.PoolableMono.Primatives;
 using _Absorber.Infrastructure.Managers.Map;
 using _Absorber.Infrastructure.Maps.ActiveMap;
 using Cysharp.Threading.Tasks;
@@ -14,7 +13,6 @@ using Newtonsoft.Json;
 using Sirenix.OdinInspector;
 using Unity.Burst;
 using UnityEngine;
-using URPGPUInstancer;
 using _Absorber.Core.Extensions.Logging;
 
 namespace _Absorber.Infrastructure.Utility.GPUIExtensions

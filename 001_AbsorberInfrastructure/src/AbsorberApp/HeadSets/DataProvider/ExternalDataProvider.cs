@@ -91,7 +91,7 @@ namespace _Absorber.Infrastructure.AbsorberApp.HeadSets.DataProvider
 				{
 					Model           = "UNKOWN",
 					ProtocolVersion = "-1",
-					SensorType      = SensorType.Keyboard,
+					SensorType      = SensorType.Other,
 					SerialNumber    = headset.SerialNum,
 
 				};

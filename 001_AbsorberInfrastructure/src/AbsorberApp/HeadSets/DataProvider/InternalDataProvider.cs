@@ -93,7 +93,7 @@ namespace _Absorber.Infrastructure.AbsorberApp.HeadSets.DataProvider
 				await Task.Delay(System.TimeSpan.FromSeconds(_batteryUpdateDelay),token);
 				
 				
-				var msg = new BatteryStatus
+				var msg = new global::Absorber.Protocol.BatteryStatus
 				{
 					Current             = -1f,
 					RemainingPercentage = SystemInfo.batteryLevel * 100,

@@ -70,7 +70,7 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Request
                 Longitude = ghost.MapCoords.Longitude,
                 Latitude = ghost.MapCoords.Latitude,
                 Altitude = ghost.MapCoords.Altitude - externalOffset,
-                Frame = CoordinateFrame.Egm2008
+                Frame = CoordinateFrame.GlobalMsl
             };
 
             MonoBehaviourSingleton<ConnectionUnityWrapper>.Instance.SendRequest(RequestRoutes.GoToLocation, device.DeviceData, request);

@@ -558,7 +558,7 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Service {
       double otherLatitude) {
       // The distance is divided by 4 before the log, which raises the zoom by 2 compared with
       // using the full diagonal.
-      var dist = longitude.GetDistanceBetweenLocations(latitude, otherLongitude,
+      var dist = ConversionHelper.GetDistanceBetweenLocations(longitude, latitude, otherLongitude,
           otherLatitude) /
         4.0f;
       // When both corners are the same point the distance is zero, which would make the log

@@ -1,5 +1,4 @@
 using Cysharp.Threading.Tasks;
-using InfinityCode.OnlineMapsExamples;
 using System;
 using System.Threading;
 using _Absorber.Core.Extensions.Logging;

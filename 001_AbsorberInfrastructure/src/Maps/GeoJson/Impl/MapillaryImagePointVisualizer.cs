@@ -1,5 +1,6 @@
 using System.Threading;
 using _Absorber.Core.Extensions;
+using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Maps.GeoJson.Core;
 using _Absorber.Core.Maps.Locations;
 using _Absorber.Infrastructure.Maps.GeoJson.Abstract;
@@ -18,7 +19,7 @@ namespace _Absorber.Infrastructure.Maps.GeoJson.Impl
     /// the compass angle, and shows either the panorama mesh or the flat image mesh.
     /// </summary>
     [AbsLog]
-    public class MapillaryImagePointVisualizer : FeatureObjectVisualizer
+    public partial class MapillaryImagePointVisualizer : FeatureObjectVisualizer
     {
         private string _id;
 

@@ -1,6 +1,6 @@
 using System;
-using _Absorber.Core.Entities.Mapping;
 using _Absorber.Core.Extensions;
+using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Maps.GeoJson.Core;
 using _Absorber.Core.Maps.Locations;
 using _Absorber.Core.Network.Primatives;
@@ -22,7 +22,7 @@ namespace _Absorber.Infrastructure.Maps.GeoJson.Impl
     /// Shows a military symbol tooltip at the feature's centroid, built from its sidc attribute.
     /// </summary>
     [AbsLog]
-    public class NatoFeatureVisualizer : FeatureObjectVisualizer
+    public partial class NatoFeatureVisualizer : FeatureObjectVisualizer
     {
         private GameObject _tooltipObject;
         private RenderLayerElement _tooltipRenderLayerElement;

@@ -1,5 +1,6 @@
 using System.Threading;
 using _Absorber.Core.Extensions;
+using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Maps.GeoJson.Core;
 using _Absorber.Core.Maps.Locations;
 using _Absorber.Infrastructure.Maps.GeoJson.Abstract;
@@ -15,7 +16,7 @@ namespace _Absorber.Infrastructure.Maps.GeoJson.Impl
     /// A text label with a colored backplate, placed at a point feature.
     /// </summary>
     [AbsLog]
-    public class PointFeatureObjectVisualizer : FeatureObjectVisualizer
+    public partial class PointFeatureObjectVisualizer : FeatureObjectVisualizer
     {
         [SerializeField]
         private TMP_Text nameLabel;

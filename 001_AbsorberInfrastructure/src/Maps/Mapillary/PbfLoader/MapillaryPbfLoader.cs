@@ -231,7 +231,7 @@ namespace _Absorber.Infrastructure.Maps.Mapillary.PbfLoader
                     PruneFeatureCollection(collection);
                     // Each layer is loaded separately under the same tile id; mip maps let lower
                     // zoom levels reuse this data.
-                    _tileCache.LoadRootTile(tile, collection, loadMipMaps: true);
+                    _tileCache.LoadRootTile(tile, collection, additive: true);
                 }
             }
             catch (UnityWebRequestException)

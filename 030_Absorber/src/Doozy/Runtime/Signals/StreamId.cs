@@ -5,6 +5,12 @@ namespace Doozy.Runtime.Signals
 {
     public static class StreamId
     {
+        public enum Cesium
+        {
+            AddedCamera,
+            RemovedCamera
+        }
+
         public enum CommandStream
         {
             AvatarToggle,

@@ -124,7 +124,7 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Factory.Abstract
         public override void OnNetworkSpawn()
         {
             base.OnNetworkSpawn();
-            owner.RegisterMapLocatableComponent(this, networked: true);
+            owner.RegisterMapLocatableComponent(this);
             if (IsServer)
             {
                 _blueprintGuid.Value = Guid.Empty;

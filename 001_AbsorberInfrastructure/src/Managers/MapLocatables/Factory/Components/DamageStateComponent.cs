@@ -38,7 +38,7 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Factory.Components
             if (PlatformUtils.IsRunningHeadless || device == null)
                 return;
             _prefabPool ??=
-                new KillableComponentPool<DamageStateHandle>(prefabPrewarm, damageStatePrefab.gameObject, name: name);
+                new KillableComponentPool<DamageStateHandle>(prefabPrewarm, damageStatePrefab.gameObject, objectName: name);
             var stateHandler = _prefabPool.GetWithReleaseOnKill(device);
             stateHandler.transform.SetParent(device.UIContainer.transform);
             stateHandler.Init(visualMap, device, matchPositionOffset);

@@ -33,7 +33,7 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Factory.Components
                 return;
 
             _prefabPool ??= new KillableComponentPool<KillableSpriteRenderer>(
-                1, spritePrefab.gameObject, name: $"Forward Indicator Sprite {name}");
+                1, spritePrefab.gameObject, objectName: $"Forward Indicator Sprite {name}");
             var spriteRenderer = _prefabPool.GetWithReleaseOnKill(mapLocatable);
             SetupRenderLayerElement(mapLocatable, spriteRenderer.gameObject);
             // Kept hidden until the render model has loaded and the sprite has been placed.

@@ -1,6 +1,5 @@
 using System.Threading;
 using _Absorber.Core.ObjectPool.Abstract;
-using _Absorber.Core.Pooling.Pools;
 using _Absorber.Core.Singleton;
 using _Absorber.Infrastructure.Managers.Device;
 using _Absorber.Infrastructure.Managers.MapLocatables.Devices.Universal;
@@ -32,7 +31,7 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Factory.Components
             }
             TimeoutBehaviour timeOutBehaviour = new TimeoutBehaviour(timeoutDuration);
             // Each IsAlive message resets the countdown to its full length.
-            device.DeviceData.MessageEventDictionary[MessageId.IsAlive] += timeOutBehaviour.IsAliveCheck;
+            device.DeviceData.MessageEventDictionary[MessageId.OsprotoHeartbeat] += timeOutBehaviour.IsAliveCheck;
 
             timeOutBehaviour.DeviceTimeout(device, device.destroyCancellationToken).Forget();
         }

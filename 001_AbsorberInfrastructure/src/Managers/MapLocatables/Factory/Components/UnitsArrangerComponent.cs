@@ -18,7 +18,7 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Factory.Components
     /// </summary>
     [AbsLog]
     [CreateAssetMenu(fileName = "ModelMultiplier", menuName = "ScriptableObjects/Factory/Components/ModelMultiplier", order = 1)]
-    public class UnitsArrangerComponent : MapLocatableComponent
+    public partial class UnitsArrangerComponent : MapLocatableComponent
     {
         [OdinSerialize] private IUnitsArranger unitsArranger;
         /// <summary>

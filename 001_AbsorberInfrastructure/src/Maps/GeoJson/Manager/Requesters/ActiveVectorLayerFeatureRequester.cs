@@ -79,7 +79,7 @@ namespace _Absorber.Infrastructure.Maps.GeoJson.Manager.Requesters
                 await using var httpStream = await httpClient.GetStreamAsync(Url);
 
                 var watch = Stopwatch.StartNew();
-                var collection = await httpStream.FromStream(token);
+                var collection = await ActiveFeatureCollectionExtensions.FromStream(httpStream, token);
                 watch.Stop();
                 
                 // The timing is logged through AsyncUtils.RunOnMainThread instead of directly

@@ -30,7 +30,7 @@ namespace _Absorber.Infrastructure.Maps.MapSDK
     public class TilesetPinEditTool : SerializedMonoBehaviour
     {
         [SerializeField] private ITilesetPin _pin;
-        private LanrirenMapPinBase _pinBase;
+        private AbsorberMapPinBase _pinBase;
         private bool _setup;
         private DataStoreService _dataStore;
 
@@ -41,7 +41,7 @@ namespace _Absorber.Infrastructure.Maps.MapSDK
         public void Init(ITilesetPin pin)
         {
             _pin = pin;
-            _pinBase = pin.OwnerGameObject.GetComponentInParent<LanrirenMapPinBase>();
+            _pinBase = pin.OwnerGameObject.GetComponentInParent<AbsorberMapPinBase>();
             _dataStore = ServiceLocator.GetByType<DataStoreDefinition>().FirstOrDefault() as DataStoreService;
             AwaitPinUpdate().Forget();
         }
@@ -250,7 +250,7 @@ namespace _Absorber.Infrastructure.Maps.MapSDK
         /// <summary>
         /// invoked when the app goes into playmode, re initializes the loggers so that the class gets the updated settings,
         /// </summary>
-        [RuntimeInitializeOnLoadMethod(runtimeInitializeLoadType: RuntimeInitializeLoadType.SubsystemRegistration)]
+        [RuntimeInitializeOnLoadMethod(RuntimeInitializeLoadType.SubsystemRegistration)]
         static void OnRuntimeInitializeOnLoadMethod()
         {
             // Keeps a logger cached from an earlier play session from outliving the reset of the

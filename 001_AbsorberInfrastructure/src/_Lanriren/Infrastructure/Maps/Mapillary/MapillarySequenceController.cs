@@ -283,7 +283,7 @@ namespace _Absorber.Infrastructure.Maps.Mapillary
         /// <summary>
         /// invoked when the app goes into playmode, re initializes the loggers so that the class gets the updated settings,
         /// </summary>
-        [UnityEngine.RuntimeInitializeOnLoadMethod(runtimeInitializeLoadType: UnityEngine.RuntimeInitializeLoadType.SubsystemRegistration)]
+        [UnityEngine.RuntimeInitializeOnLoadMethod(UnityEngine.RuntimeInitializeLoadType.SubsystemRegistration)]
         static void OnRuntimeInitializeOnLoadMethod()
         {
             // Keeps a logger cached from an earlier play session from outliving the reset of the

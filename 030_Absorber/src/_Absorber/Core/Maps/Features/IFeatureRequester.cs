@@ -10,6 +10,8 @@ namespace _Absorber.Core.Maps.Features
     /// </summary>
     public interface IFeatureRequester : Services.Definition.IServiceProvider
     {
+        event System.Action<Services.Abstract.ServiceState> StateChanged;
+
         string LayerName { get; }
         
         bool Enabled { get; set; }

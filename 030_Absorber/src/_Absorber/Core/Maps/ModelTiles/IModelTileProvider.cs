@@ -10,6 +10,8 @@ namespace _Absorber.Core.Maps.ModelTiles
     /// </summary>
     public interface IModelTileProvider : Services.Definition.IServiceProvider
     {
+        event System.Action<Services.Abstract.ServiceState> StateChanged;
+
         /// <summary>
         /// Entries are nullable, so consumers must skip null items. Cancelling the token ends the
         /// stream.

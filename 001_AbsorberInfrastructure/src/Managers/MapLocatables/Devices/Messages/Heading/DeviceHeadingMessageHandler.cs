@@ -9,14 +9,14 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.Headi
 {
     public class DeviceHeadingMessageHandler : DeviceMessageHandler
     {
-        public override MessageId MessageType => MessageId.HeadingState;
+        public override MessageId MessageType => MessageId.OsprotoPosition;
 
         /// <summary>
         /// Any other message type makes heading null and throws here.
         /// </summary>
         protected override INetworkSerializable MessageProcessor(IMessage msg)
         {
-            var heading = msg as Position;
+            var heading = msg as global::Absorber.Protocol.Position;
             // Only the heading field of the Position message is forwarded.
             return new NetworkedHeading { heading = heading.Heading };
         }

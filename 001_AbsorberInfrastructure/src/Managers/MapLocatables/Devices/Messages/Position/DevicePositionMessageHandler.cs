@@ -12,7 +12,7 @@ using ZLogger;
 namespace _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.Position
 {
     [AbsLog]
-    public class DevicePositionMessageHandler : DeviceMessageHandler
+    public partial class DevicePositionMessageHandler : DeviceMessageHandler
     {
         public override global::Absorber.Protocol.MessageId MessageType => global::Absorber.Protocol.MessageId.OsprotoPosition;
 

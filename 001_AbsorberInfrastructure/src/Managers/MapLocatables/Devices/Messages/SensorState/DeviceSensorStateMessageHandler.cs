@@ -14,10 +14,10 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.Senso
         {
             // The result of as is dereferenced without a check, so any other message type throws
             // NullReferenceException.
-            var sensorState = msg as SensorState;
+            var sensorState = msg as global::Absorber.Protocol.SensorState;
             return new NetworkedSensorState
             {
-                sensorState = (State)(int)sensorState.State
+                sensorState = (_Absorber.Core.Devices.Messages.MessageStructs.State)(int)sensorState.State
             };
         }
     }

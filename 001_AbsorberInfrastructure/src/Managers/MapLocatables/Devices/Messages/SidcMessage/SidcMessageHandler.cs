@@ -4,6 +4,7 @@ using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Services.NatoSymbology;
 using _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.Abstract;
 using Absorber.Protocol;
+using Google.Protobuf;
 using Microsoft.Extensions.Logging;
 using Unity.Netcode;
 

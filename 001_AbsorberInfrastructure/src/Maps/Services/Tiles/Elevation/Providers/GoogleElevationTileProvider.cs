@@ -25,7 +25,7 @@ namespace _Absorber.Infrastructure.Maps.Services.Tiles.Elevation.Providers
     /// one encoded-polyline request.
     /// </summary>
     [AbsLog]
-    public class GoogleElevationTileProvider : ElevationTileProviderBase
+    public partial class GoogleElevationTileProvider : ElevationTileProviderBase
     {
         private readonly DefaultUrlTemplateFormatter _formatter;
         private const int GoogleResolutionMax = 16;

@@ -13,7 +13,7 @@ using ZLogger;
 namespace _Absorber.Infrastructure.Maps.Services.Tiles.Elevation.Providers
 {
     [AbsLog]
-    public class LocalFileElevationTileProvider : ElevationTileProviderBase
+    public partial class LocalFileElevationTileProvider : ElevationTileProviderBase
     {
         /// <summary>
         /// Fixed side length of one local binary tile. It is used only when the definition gives no

@@ -144,7 +144,7 @@ namespace _Absorber.Infrastructure.Maps.Services.Tiles.Elevation.Providers
 
             double left = 0, right = 0, top = 0, bottom = 0;
             TileOperations.CalculateBounds(TileOperations.ToTileId(new TilePosition(new TileLevelOfDetail((short)z), x, y)),
-                ref left, ref right, ref top, ref bottom);
+                out left, out right, out top, out bottom);
             var positions = new LocationPostRequestSchema[TileResolution * TileResolution];
             for (int j = 0; j < TileResolution; j++)
             {

@@ -64,7 +64,7 @@ namespace _Absorber.Core.Maps.GeoJson.Core
         /// Reads all three ordinates so altitude in the GeoJSON survives into Coordinate.Z instead
         /// of being discarded.
         /// </summary>
-        public static FeatureCollection Deserialize(string json)
+        public static FeatureCollection Deserialize(this string json)
         {
             // This sets a static on GeoJsonSerializer, so it affects every other reader in the
             // process, not just this call.
@@ -92,7 +92,7 @@ namespace _Absorber.Core.Maps.GeoJson.Core
         /// Parses on a dedicated thread and polls once per Update until it finishes or the token
         /// fires. Cancellation is swallowed, so a cancelled call returns instead of throwing.
         /// </summary>
-        public static async UniTask<FeatureCollection> DeserializeAsync(string json,
+        public static async UniTask<FeatureCollection> DeserializeAsync(this string json,
             CancellationToken token)
         {
             ThreadedJsonLoader loader = new ThreadedJsonLoader(json);

@@ -8,6 +8,8 @@ namespace _Absorber.Core.Maps.Tiles.Elevation
     /// </summary>
     public interface IElevationTileProvider : Services.Definition.IServiceProvider
     {
+        event System.Action<Services.Abstract.ServiceState> StateChanged;
+
         /// <summary>
         /// Samples per tile side. The data array holds TileResolution squared samples.
         /// </summary>

@@ -9,6 +9,8 @@ namespace _Absorber.Core.Maps.Tiles.Texture
     /// </summary>
     public interface ITextureTileProvider : Services.Definition.IServiceProvider
     {
+        event System.Action<Services.Abstract.ServiceState> StateChanged;
+
         /// <summary>
         /// Returns the encoded bytes. The texture overload decodes them into a Texture2D.
         /// </summary>

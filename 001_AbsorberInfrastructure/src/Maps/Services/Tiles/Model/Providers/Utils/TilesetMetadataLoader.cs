@@ -76,7 +76,7 @@ namespace _Absorber.Infrastructure.Maps.Services.Tiles.Model.Providers.Utils
                     AsyncUtils.RunOnMainThread(() => Logger.ZLogWarning($"{tilesetName} could not deserialize into a schema and cant be loaded!"));
                     return null;
                 }
-                NetworkedTilesetData data = schema.BuildFromTileset(tilesetName);
+                NetworkedTilesetData data = DefaultWebServerMetadataLoader.BuildFromTileset(schema, tilesetName);
                 // A default LatLonAlt is taken to mean the metadata lacks a location, so the
                 // tileset is rejected and never stored.
                 if (data.LatLonAlt == default(Microsoft.Geospatial.LatLonAlt))

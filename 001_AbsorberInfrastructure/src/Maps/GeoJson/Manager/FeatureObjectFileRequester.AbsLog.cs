@@ -1,0 +1,8 @@
+// Output of the [AbsLog] logger generator: LogFilePath, the source path the class logs under.
+namespace _Absorber.Infrastructure.Maps.GeoJson.Manager
+{
+    public partial class FeatureObjectFileRequester
+    {
+        private const string LogFilePath = "Maps/GeoJson/Manager/FeatureObjectFileRequester.cs";
+    }
+}
