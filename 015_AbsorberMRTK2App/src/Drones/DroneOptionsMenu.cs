@@ -209,7 +209,7 @@ namespace _Absorber.MRTK2App.Drones
             if (_receiver == null) return;
             // Only Disarmed enables take-off; every other state enables hold, RTL and land and
             // disables take-off.
-            if (_receiver.SensorState == MessageStructs.State.Disarmed)
+            if (_receiver.SensorState == _Absorber.Core.Devices.Messages.MessageStructs.State.Standby)
             {
                 _buttonDictionary["Takeoff"].Enable();
                 _buttonDictionary["RTL"].Disable();

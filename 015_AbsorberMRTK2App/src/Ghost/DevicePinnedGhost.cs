@@ -271,12 +271,12 @@ namespace _Absorber.MRTK2App.Ghost
                     _goToData.Show();
                     return;
                 }
-                else if (_sensorState.SensorState is State.LANDED)
+                else if (_sensorState.SensorState is State.Standby)
                 {
                     _takeoffData.Show();
                     return;
                 }
-                else if (_sensorState.SensorState is State.HOVERING or State.UNKNOWN or State.TAKING_OFF)
+                else if (_sensorState.SensorState is State.Active or State.Unknown)
                 {
                     _goToData.Show();
                     return;

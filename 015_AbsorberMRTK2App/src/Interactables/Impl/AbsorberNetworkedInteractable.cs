@@ -100,10 +100,9 @@ namespace _Absorber.MRTK2App.Interactables.Impl
         {
             // Non-short-circuit | over the event types. Only denial, loss or a handoff to someone
             // else ends manipulation; Gained and any other event is ignored.
-            if (!(e == NetworkObjectOwnershipManager.OwnershipEventType.Denied
+            if (!(e == NetworkObjectOwnershipManager.OwnershipEventType.MissingRole
                   | e == NetworkObjectOwnershipManager.OwnershipEventType.Lost
-                  | e == NetworkObjectOwnershipManager.OwnershipEventType.ReleasedOut
-                  | e == NetworkObjectOwnershipManager.OwnershipEventType.RequestedOut))
+                  | e == NetworkObjectOwnershipManager.OwnershipEventType.Override))
             {
                 return;
             }

@@ -27,10 +27,9 @@ namespace _Absorber.MRTK2App.Interactables.Utility
         private bool ownershipRequiredForManip = true;
 
         [SerializeField, Tooltip("If the ownership manager receives one of these events, it will stop the ObjectManipulator's current action")]
-        private NetworkObjectOwnershipManager.OwnershipEventType resetFlags = NetworkObjectOwnershipManager.OwnershipEventType.OWNERSHIP_GRANTED |
-                                                                              NetworkObjectOwnershipManager.OwnershipEventType.LOCK_FAILED |
-                                                                              NetworkObjectOwnershipManager.OwnershipEventType.REQUEST_TIMEOUT |
-                                                                              NetworkObjectOwnershipManager.OwnershipEventType.LOCK_LOST;
+        private NetworkObjectOwnershipManager.OwnershipEventType resetFlags = NetworkObjectOwnershipManager.OwnershipEventType.Gained |
+                                                                              NetworkObjectOwnershipManager.OwnershipEventType.MissingRole |
+                                                                              NetworkObjectOwnershipManager.OwnershipEventType.Lost;
 
         private void Awake()
         {

@@ -136,7 +136,7 @@ namespace _Absorber.AppUI.Map
             if (_lastMouseMapPos == null) return;
             // Zoom is still applied locally without write access; the second argument tells the
             // controller whether the change may be shared.
-            _cameraController.Zoom(zoomVector, _ownershipManager.CanWriteData);
+            _cameraController.Zoom(zoomVector, _ownershipManager.CanWriteData, true);
             ReturnOwnershipAfterTimeout(500);
         }
 
@@ -321,8 +321,8 @@ namespace _Absorber.AppUI.Map
         {
             // A rejected or timed-out request leaves pending returns in place, so a timer already
             // running still fires.
-            if (type == NetworkObjectOwnershipManager.OwnershipEventType.Request_Reject ||
-                type == NetworkObjectOwnershipManager.OwnershipEventType.Request_Timeout) return;
+            if (type == NetworkObjectOwnershipManager.OwnershipEventType.MissingRole ||
+                type == NetworkObjectOwnershipManager.OwnershipEventType.AlreadyOwned) return;
 
             // On any response other than a reject or a timeout, the local smoothing is stopped and
             // pending returns are cancelled, so they are scheduled again by the next input.
