@@ -301,7 +301,7 @@ public class FocusPlaneController : BaseCalnoDexMediator
         DynamicRaycastJobs.DRCHitInfo hitInfo = new DynamicRaycastJobs.DRCHitInfo();
         bool didMeshCollide = false;
         float meshHitDistance = float.PositiveInfinity;
-        didMeshCollide = DynamicRaycastJobs.DRCS.RayCast(CreateDRCRay(), MeshRaycastDistance, ref hitInfo);
+        didMeshCollide = DynamicRaycastJobs.DRCS.RayCast(CreateDRCRay(), MeshRaycastDistance, ref hitInfo, true);
         bool pointOfInterestedBehindSurface = false;
         // Debug angle to see if we are still watching 
         float angleWithAir = 0.0f;
@@ -309,7 +309,7 @@ public class FocusPlaneController : BaseCalnoDexMediator
         if (didMeshCollide)
         {
             // Only mesh hits update the remembered point and distance, and re-arm the air point.
-            if (hitInfo.hitObject != null && hitInfo.hitObjectType == DynamicRaycastJobs.ObjectType.Mesh)
+            if (hitInfo.hitObject != null && hitInfo.hitObjectType != DynamicRaycastJobs.ObjectType.Collider)
             {
                 _lastMeshHitPoint = hitInfo.hitPoint;
                 meshHitDistance = Mathf.Abs(Vector3.Distance(_cameraPosition, _lastMeshHitPoint));
