@@ -11,7 +11,7 @@ namespace CalriNia.Isar.ARFoundation
 
         public float physicalSideLength => sessionRelativeData.physicalSideLength;
 
-        public int sessionId => sessionRelativeData.sessionId;
+        public System.Guid sessionId => sessionRelativeData.sessionId;
 
         /// <summary>The decoded text of the code.</summary>
         public string ReadData() => sessionRelativeData.data;

@@ -7,7 +7,7 @@ namespace CalriNia.Isar.ARSubsystems
 {
     public struct XRQrCode : ITrackable
     {
-        public XRQrCode(TrackableId trackableId, Pose pose, TrackingState trackingState, float physicalSideLength, string data, int sessionId = 0)
+        public XRQrCode(TrackableId trackableId, Pose pose, TrackingState trackingState, float physicalSideLength, string data, Guid sessionId = default)
         {
             this.trackableId = trackableId;
             this.pose = pose;
@@ -29,6 +29,7 @@ namespace CalriNia.Isar.ARSubsystems
         /// <summary>The decoded text of the code.</summary>
         public string data { get; }
 
-        public int sessionId { get; }
+        /// <summary>The AR session that saw the code.</summary>
+        public Guid sessionId { get; }
     }
 }

@@ -12,6 +12,9 @@ namespace UnityEngine
             wrapMode = clip != null ? clip.wrapMode : WrapMode.Default;
         }
 
+        /// <summary>Unity's TrackedReference test: an existing state is true.</summary>
+        public static implicit operator bool(AnimationState state) => !ReferenceEquals(state, null);
+
         public AnimationClip clip { get; }
         public string name { get; set; }
         public bool enabled { get; set; }

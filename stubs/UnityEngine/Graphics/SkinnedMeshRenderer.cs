@@ -33,7 +33,7 @@ namespace UnityEngine
     {
         Auto = 0,
         Bone1 = 1,
-        Bones2 = 2,
-        Bones4 = 4
+        Bone2 = 2,
+        Bone4 = 4
     }
 }

@@ -15,5 +15,8 @@ namespace Visometry.VisionLib.SDK.Core
         }
 
         public RenderMode renderMode = RenderMode.Always;
+
+        /// <summary>Seconds over which pose updates are smoothed.</summary>
+        public float smoothTime;
     }
 }

@@ -7,7 +7,7 @@ namespace Visometry.VisionLib.SDK.Core
         public int PushedFrames { get; private set; }
 
         /// <summary>Ready to take frames once the native tracker runs; never here.</summary>
-        public bool IsReady => false;
+        public bool IsReady() => false;
 
         public void Push(Frame frame) => PushedFrames++;
     }

@@ -222,7 +222,7 @@ namespace CalriNia.ARES.GlobalGUI.MultiPanelWindow
 
         protected void Gui_GuiEnabled(object sender, bool isEnabled)
         {
-            SetGuiEnabled(isEnabled);
+            SetGUIEnabled(isEnabled);
         }
 
         /// <summary>

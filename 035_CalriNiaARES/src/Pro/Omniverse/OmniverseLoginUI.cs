@@ -61,7 +61,7 @@ namespace CalriNia.Ares.Pro.Omniverse
                     // A successful connect also closes the saved-credentials list.
                     _omniverseLoginListPanel.SetActive(false);
                 }
-                else if (status == ConnectionStatus.CredentialsViolated)
+                else if (status == ConnectionStatus.AuthFailed)
                 {
                     Debug.Log("Omniverse: If we used saved credentials, delete them because they trash");
                     _loginFailedText.SetActive(true);
@@ -71,7 +71,7 @@ namespace CalriNia.Ares.Pro.Omniverse
                 {
                     _loggingInProgressText.SetActive(true);
                 }
-                else if (status == ConnectionStatus.ConnectionFailure)
+                else if (status == ConnectionStatus.ConnectError)
                 {
                     _loggingInProgressText.SetActive(false);
                     // A connection failure and rejected credentials show the same failure text.

@@ -19,7 +19,7 @@ namespace CalriNia.ARES.Runtime.Skybox
         private FloorColorSelectorHandler _colorSelectorHandler;
 
         private readonly AresSettingSerializer _settingSerializer
-            = new AresSettingSerializer(SettingCategory.VirtualReality.Id);
+            = new AresSettingSerializer(SettingCategory.VirtualReality.Id, null);
 
         private Transform _mainCamera;
 

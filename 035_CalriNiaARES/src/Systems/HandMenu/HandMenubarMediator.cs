@@ -427,7 +427,7 @@ namespace CalriNia.ARES.Systems.HandMenu
                 ((CalriNia.Services.InputService.CalriNiaHandConstraintPalmUp)constraint)
                     .FacingCameraTrackingThreshold = _facingCameraAngleThreshold;
 
-                if (constraint.GetComponent<SolverHandler>().TrackedHandedness == TargetHandedness ||
+                if (((Component)constraint).GetComponent<SolverHandler>().TrackedHandedness == TargetHandedness ||
                     TargetHandedness == Handedness.Both)
                 {
                     _handConstraints.Add(constraint);

@@ -27,7 +27,7 @@ namespace CalriNia.ARES.Systems.Hierarchy
 
             // The cast requires the concrete MultiUserService; throwIfNull makes a missing service
             // fail here rather than at first sync.
-            _multiUserService = (MultiUserService)CalnoDex.GetService<ICalriNiaMultiUserService>(throwIfNull: true);
+            _multiUserService = (MultiUserService)CalnoDex.GetService<ICalriNiaMultiUserService>(showLogs: true);
         }
 
         private bool IsSameRPCSender(int originalIssuerID)

@@ -210,7 +210,7 @@ namespace CalriNia.ARES.Systems.Hierarchy
             {
                 CalnoDex.DebugLog(
                     "Creating hierarchy tree for imported model...", this);
-                await _hierarchyService.CreateTreeFromTransform(rootGameObj.transform);
+                await _hierarchyService.CreateTreeFromTransform(rootGameObj.transform, false);
             }
         }
 

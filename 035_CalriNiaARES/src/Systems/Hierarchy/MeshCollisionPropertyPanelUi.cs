@@ -72,7 +72,7 @@ namespace CalriNia.ARES.Systems.Hierarchy
 		private void SelectOneToggleFromMany_OnToggleChanged(Interactable selectedBtn, int buttonIndex)
 		{
 			var collVisualType = GetCollisionVisualType(buttonIndex);
-			_meshCollisionVisualMediator.SetCollisionVisual(collVisualType);
+			_meshCollisionVisualMediator.SetCollisionVisual(collVisualType, false);
 		}
 
 		/// <summary>

@@ -197,7 +197,7 @@ namespace CalriNia.ARES.Systems.Hierarchy
             NonConfirmedFiles = files;
             // Back to the first page, since the filtered list may now be shorter than the page
             // that was shown.
-            _spaceManagerGuiController.UpdateListElements(pageIndex: 0);
+            _spaceManagerGuiController.UpdateListElements(scrollIndex: 0);
         }
 
         /// <summary>

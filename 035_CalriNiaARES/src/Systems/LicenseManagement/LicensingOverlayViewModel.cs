@@ -222,6 +222,13 @@ namespace CalriNia.ARES.Systems.LicenseManagement
             ResetScriptableObjectValues();
         }
 
+        private void Initialize()
+        {
+            InitializeProperties();
+            InstallCommands();
+            _licensingModel.PropertyChanged += LicensingModel_PropertyChanged;
+        }
+
         private void InitializeProperties()
         {
 

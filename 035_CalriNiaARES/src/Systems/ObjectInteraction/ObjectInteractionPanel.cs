@@ -267,12 +267,12 @@ namespace CalriNia.ARES.Systems.ObjectInteraction
 
         public void SetSelectionTabSelected(int tabIndex)
         {
-            SelectionFlatHeader.SetTabSelected(tabIndex, isSelected:false);
+            SelectionFlatHeader.SetTabSelected(tabIndex, false);
         }
 
         public void SetManipulationTabSelected(int manipulationTabIndex)
         {
-            _manipulationFlatHeader.SetTabSelected(manipulationTabIndex, isSelected:false);
+            _manipulationFlatHeader.SetTabSelected(manipulationTabIndex, false);
         }
 
         public void DeactivateManipulationHeader()

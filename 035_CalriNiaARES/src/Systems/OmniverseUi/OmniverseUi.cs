@@ -202,12 +202,12 @@ namespace CalriNia.ARES.Systems.OmniverseUi
                     break;
                 // NoToken and ConnectionError get the same UI treatment: hide the progress text
                 // and flash the failure message.
-                case ConnectionStatus.NoToken:
+                case ConnectionStatus.AuthFailed:
                     Debug.Log("Omniverse: If we used saved credentials, delete them because they trash");
                     _loggingInProgressText.SetActive(false);
                     StartCoroutine(ShowLoginFailedText());
                     break;
-                case ConnectionStatus.ConnectionError:
+                case ConnectionStatus.ConnectError:
                     _loggingInProgressText.SetActive(false);
                     StartCoroutine(ShowLoginFailedText());
                     break;

@@ -535,7 +535,7 @@ namespace CalriNia.ARES.Systems.QuickAccess
             // controller-camera line, so the menu sits beside the controller. Its length shrinks
             // as that line nears vertical, and the offset shrinks with it.
             Vector3 crossVector = Vector3.Cross(
-                controllerObject.transform.position.GetDirection(_sceneCamera.transform.position), -Vector3.up);
+                UtilityBox.VectorUtil.GetDirection(controllerObject.transform.position, _sceneCamera.transform.position), -Vector3.up);
 
             int operatorAdditionMultiplier = addOrSubtractFlag ? 1 : -1;
 

@@ -235,7 +235,7 @@ namespace CalriNia.ARES.Systems.SceneManagement
                 this.SceneRegistry.AddLocalModel(fileImportEventArgs);
                 if (modelArgs.ShowLoadingCube)
                 {
-                    this.CadImportProgressHandler.ShowLoadingCube(fileImportEventArgs.ImportId);
+                    this.CadImportProgressHandler.ShowLoadingCube(fileImportEventArgs.ImportId, true);
                 }
             }
             else

@@ -217,7 +217,7 @@ namespace CalriNia.ARES.Systems.SceneManagement
             }
             catch (Exception)
             {
-                sceneViewManager.GuiElementController.SetExportPendingPanelActive(isActive: false);
+                sceneViewManager.GuiElementController.SetExportPendingPanelActive(active: false);
                 throw;
             }
         }

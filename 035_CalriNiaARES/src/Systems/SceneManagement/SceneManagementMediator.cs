@@ -491,7 +491,7 @@ namespace CalriNia.ARES.Systems.SceneManagement
         /// </summary>
         public async void SaveSceneAsync(string sceneFileName)
         {
-            await _sceneExporter.ExportSceneAsync(sceneFileName);
+            await _sceneExporter.ExportSceneAsync(sceneFileName, null, null);
         }
 
         public IReadOnlyList<SceneFileContainer> GetAllLoadedModelsContainers()

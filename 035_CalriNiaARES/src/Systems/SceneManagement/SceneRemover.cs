@@ -285,29 +285,27 @@ namespace CalriNia.ARES.Systems.SceneManagement
         {
             AresSceneItem sceneItem = _mediator.SerializationData.ActiveSceneItem;
             ICalriNiaDirectory sceneDirectory = await _mediator.SceneStartDirectory
-                                                               .GetSubDirectoryAsync(sceneItem.Name,
-                                                                                     isSkipEnabled: true);
+                                                               .GetSubDirectoryAsync(sceneItem.Name);
 
-            if (!await sceneDirectory.ExistsAsync(isSkipEnabled: true))
+            if (!await sceneDirectory.ExistsAsync())
             {
                 await RemoveModelAsync(deletionInfo);
                 return;
             }
 
             AresSpaceItem spaceItemCollection = sceneItem.GetSpaceItemCollection();
-            ICalriNiaDirectory spaceDirectory = await sceneDirectory.GetSubDirectoryAsync(spaceItemCollection.Name,
-                                                                                           isSkipEnabled: true);
+            ICalriNiaDirectory spaceDirectory = await sceneDirectory.GetSubDirectoryAsync(spaceItemCollection.Name);
 
-            if (!await spaceDirectory.ExistsAsync(isSkipEnabled: true))
+            if (!await spaceDirectory.ExistsAsync())
             {
                 await RemoveModelAsync(deletionInfo);
                 return;
             }
 
             ICalriNiaDirectory modelDirectory =
-                    await spaceDirectory.GetSubDirectoryAsync(MODELDATA_FOLDER, isSkipEnabled: true);
+                    await spaceDirectory.GetSubDirectoryAsync(MODELDATA_FOLDER);
 
-            if (!await modelDirectory.ExistsAsync(isSkipEnabled: true))
+            if (!await modelDirectory.ExistsAsync())
             {
                 await RemoveModelAsync(deletionInfo);
                 return;
@@ -325,10 +323,9 @@ namespace CalriNia.ARES.Systems.SceneManagement
                                                   .Split('/', '\\')
                                                   .Last();
 
-                ICalriNiaDirectory folder = await modelDirectory.GetSubDirectoryAsync(folderName,
-                                                                                       isSkipEnabled: true);
+                ICalriNiaDirectory folder = await modelDirectory.GetSubDirectoryAsync(folderName);
 
-                bool exists = await folder.ExistsAsync(isSkipEnabled: true);
+                bool exists = await folder.ExistsAsync();
                 deletionInfo.Directory = folder;
                 deletionInfo.HasFoundDirectory = exists;
                 await RemoveModelAsync(deletionInfo);

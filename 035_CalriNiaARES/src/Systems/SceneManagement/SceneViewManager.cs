@@ -276,7 +276,7 @@ namespace CalriNia.ARES.Systems.SceneManagement
             _fileBrowser.DisableSwitchDirectories = _sceneManagementMediator.IsDemo;
             RegisterSceneManagementMediatorEvents();
 
-            base.InitializeGuiParameters(_GUIContainers, out _, out _, out _guiElementController);
+            base.InitializeGuiParameters(_GUIContainers, out SceneViewGUIContainer _, out CalriNiaGUIActions _, out _guiElementController);
             AssignNotificationCallbacks();
 
             _guiElementController.SceneFileMetaData = _sceneFileMetaData;
@@ -361,22 +361,22 @@ namespace CalriNia.ARES.Systems.SceneManagement
         {
             DeleteObjectConfirmationContainer.AssignCallbacksToButtons(Notification_DeleteObjectConfirmed,
                 Notification_DeleteObjectCancelled);
-            NewSceneConfirmationContainer.AssignCallbacksToButtons(Notification_CreateNewSpaceConfirmed);
-            DeleteAllConfirmationContainer.AssignCallbacksToButtons(Notification_DeleteAllConfirmed);
+            NewSceneConfirmationContainer.AssignCallbacksToButtons(Notification_CreateNewSpaceConfirmed, null);
+            DeleteAllConfirmationContainer.AssignCallbacksToButtons(Notification_DeleteAllConfirmed, null);
             LoadSceneConfirmationContainer.AssignCallbacksToButtons(Notification_LoadSpaceConfirmed,
                 Notification_LoadSpaceCancelled);
             _saveEmptySpaceConfirmationNotificationContainer.AssignCallbacksToButtons(
-                Notification_SaveEmptySceneNotificationOK);
+                Notification_SaveEmptySceneNotificationOK, null);
             // A new space over an existing one uses the same confirm handler as a plain new space.
             NewSceneOnAlreadyExistingSpaceConfirmationContainer.AssignCallbacksToButtons(
-                Notification_CreateNewSpaceConfirmed);
+                Notification_CreateNewSpaceConfirmed, null);
             // The four export handlers are passed positionally. Reordering them changes which
             // extension each button selects.
             _exportExtensionConfirmationNotificationContainer.AssignCallbacksToButtons(
                 Notification_ExportToJtNotificationOK,
                 Notification_ExportToStepNotificationOK,
                 Notification_ExportToStlNotificationOK,
-                Notification_ExportToFbxNotificationOK);
+                Notification_ExportToFbxNotificationOK, null);
         }
 
         private void RegisterSceneManagementMediatorEvents()
@@ -1236,7 +1236,7 @@ namespace CalriNia.ARES.Systems.SceneManagement
                 DirectoryChanged = FileBrowser_SceneDirectoryChanged,
                 Anchor = anchor,
                 CloseWindowAfterFileWasPicked = false,
-                FileCategory = FileCategory.Space
+                FileCategory = CalriNia.VeldeLin.Utilities.FileUtils.FileCategory.Space
             };
 
             _fileBrowser.OpenGUI(controlSettings);
@@ -1334,7 +1334,7 @@ namespace CalriNia.ARES.Systems.SceneManagement
                 FilePicked = FileBrowser_PickedModelFile,
                 DirectoryChanged = FileBrowser_DirectoryChanged,
                 Anchor = fileBrowserAnchor,
-                FileCategory = FileCategory.Model
+                FileCategory = CalriNia.VeldeLin.Utilities.FileUtils.FileCategory.Model
             };
             _fileBrowser.OpenGUI(controlSettings);
         }
@@ -1385,7 +1385,7 @@ namespace CalriNia.ARES.Systems.SceneManagement
                 var copyResult =
                     await _omniverseConnector.Value.Client.CopyAsync(omniverseFile.FullSystemPath,  
                         localPath, 
-                        behavior: CopyBehavior.Overwrite);
+                        copyBehavior: CopyBehavior.Overwrite);
                 if (copyResult.IsOk())
                 {
                     DestroyImmediate(tempLoadingCube);

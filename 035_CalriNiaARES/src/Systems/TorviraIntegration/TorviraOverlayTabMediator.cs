@@ -6,6 +6,7 @@ using CalriNia.VeldeLin.Core.Application;
 using CalriNia.VeldeLin.Core.GUI;
 using CalriNia.VeldeLin.Core.Mediators;
 using CalriNia.VeldeLin.Core.Services;
+using CalriNia.ARES.Systems.IsarIntegration;
 using UnityEngine;
 
 namespace CalriNia.ARES.Systems.TorviraIntegration

@@ -34,6 +34,8 @@ namespace CalriNia.VeldeLin.Definitions.PlatformProvider
         HoloLens2_L = 1 << 21,
         HL2B = 1 << 22,
         HL2_MATTE = 1 << 23,
-        HL2_SNOWDUNE = 1 << 24
+        HL2_SNOWDUNE = 1 << 24,
+        /// <summary>Every model: an item for all devices (drop-down items default to it).</summary>
+        Both = ~0
     }
 }

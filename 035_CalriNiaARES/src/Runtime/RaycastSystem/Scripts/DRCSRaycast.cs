@@ -33,7 +33,7 @@ namespace CalriNia.ARES.Runtime.RaycastSystem.Scripts
             var drcRay = new DynamicRaycastJobs.DRCRay(ray);
             var hits = new DynamicRaycastJobs.DRCHitInfo[] { };
             if (!DynamicRaycastJobs.DRCS.RayCastAll(drcRay, distance,
-                    out hits, true, default))
+                    ref hits, true, default(LayerMask)))
                 return false;
             
             // Each hit maps to the transform of the hit renderer, not to the root it was
@@ -48,7 +48,7 @@ namespace CalriNia.ARES.Runtime.RaycastSystem.Scripts
             var drcRay = new DynamicRaycastJobs.DRCRay(ray);
             DynamicRaycastJobs.DRCHitInfo hit = null;
             if (!DynamicRaycastJobs.DRCS.RayCast(drcRay, distance,
-                    out hit, true, default))
+                    ref hit, true, default(LayerMask)))
                 return false;
             
             result = new CalriNiaRayCastHit()
@@ -62,14 +62,14 @@ namespace CalriNia.ARES.Runtime.RaycastSystem.Scripts
         public bool OverlapBox(Vector3 position, Vector3 extends, Quaternion rotation, out Transform[] result)
         {
             DynamicRaycastJobs.DRCM[] hitObjects = null;
-            DynamicRaycastJobs.DRCS.OverlapBox(position, extends, rotation, out hitObjects, true, true);
+            DynamicRaycastJobs.DRCS.OverlapBox(position, extends, rotation, ref hitObjects, true, true);
             return ProcessHit(hitObjects, out result);
         }
 
         public bool OverlapSphere(Vector3 position, float radius, out Transform[] result)
         {
             DynamicRaycastJobs.DRCM[] hitObjects = null;
-            DynamicRaycastJobs.DRCS.OverlapSphere(position, radius, out hitObjects, false, true);
+            DynamicRaycastJobs.DRCS.OverlapSphere(position, radius, ref hitObjects, false, true);
             return ProcessHit(hitObjects, out result);
         }
 

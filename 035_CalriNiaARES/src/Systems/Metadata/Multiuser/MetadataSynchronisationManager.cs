@@ -121,7 +121,7 @@ namespace CalriNia.ARES.Systems.Metadata.Multiuser
             _metadataManager.MetadataAdded += MetadataManager_MetadataAdded;
             _metadataManager.MetadataRemoved += MetadataManager_MetadataRemoved;
 
-            _multiUserService = CalnoDex.GetService<MultiUserService>(bootstrap: true);
+            _multiUserService = CalnoDex.GetService<MultiUserService>();
             _multiUserService.SessionCreated += MultiUserService_SessionCreated;
             _multiUserService.SessionJoined += MultiUserService_SessionJoined;
             _multiUserService.ConnectionStateChanged += MultiUserService_ConnectionStateChanged;
@@ -215,7 +215,7 @@ namespace CalriNia.ARES.Systems.Metadata.Multiuser
 
             UniTask[] tasks = _allMetadata.Values
                .Where(metadata => metadata.ImportState is MetadataImportState.Imported or MetadataImportState.Transformed)
-               .Select(async metadata =>
+               .Select(async UniTask (metadata) =>
                {
                    if (_availableCachedMetadataBytes.TryGetValue(metadata.Id, out byte[] _) == false)
                    {

@@ -414,7 +414,7 @@ namespace CalriNia.ARES.Systems.MultiUser.FileSharing
             
             // The backend is always AWS3Service. The file is attached and loaded as soon as the
             // call returns.
-            var cloudFile = _generalCloudService.GetCloudFileFromUrl(PreferredCloudBackend.AWS3Service,
+            var cloudFile = _generalCloudService.GetCloudFileFromUrl(PreferredCloudBackend.AWS,
                 _receivedFilesDirectory, cloudDownloadUrl,
                 container.SourceFullDisplayPath, hash, sentFileName);
             container.SetFile(cloudFile);
@@ -546,7 +546,7 @@ namespace CalriNia.ARES.Systems.MultiUser.FileSharing
                 }
                 else
                 {
-                    service.RemoveReceivedRemoteContent(sceneFileInfo.RemoteModelData);
+                    service.RemoveReceivedRemoteContent(sceneFileInfo.RemoteModelData, false);
                 }
             }
         }

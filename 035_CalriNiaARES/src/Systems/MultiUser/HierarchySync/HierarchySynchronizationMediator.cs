@@ -662,7 +662,7 @@ namespace CalriNia.ARES.Systems.MultiUser.HierarchySync
                 {
                     var e = new HierarchySyncException(
                         $"The reference object of the Hierarchy Tree with Network ID {treeNetworkID} could not be found",
-                        HierarchySyncException.HierarchySyncExceptionType.ElementReferenceObjectIsNull,
+                        HierarchySyncException.HierarchySyncExceptionType.Tree,
                         treeNetworkID);
 
                     CalnoDex.DebugLogError($"The reference object of the Hierarchy Tree with Network ID {treeNetworkID} could not be found",this);

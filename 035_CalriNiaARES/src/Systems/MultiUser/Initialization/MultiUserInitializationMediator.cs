@@ -79,7 +79,7 @@ namespace CalriNia.ARES.Systems.MultiUser.Initialization
             // On success, TryGetSubService fills _awsService by reference. On failure, nothing is
             // requested.
             if (!CalnoDex.GetService<ICalriNiaGeneralCloudService>()
-                .TryGetSubService<ICalriNiaAWSService>(ref _awsService))
+                .TryGetSubService<ICalriNiaAWSService>(out _awsService))
             {
                 Debug.LogError("Oh no! Could not get AWS Service!");
                 return;

@@ -333,6 +333,10 @@ namespace CalriNia.ARES.Systems.MultiUser.SessionHandler
 
         private void Gui_KickUser(User user) => MultiUserService.KickUser(user);
 
+        // The multi-user service carries no voice channel, so there is nothing to mute: the request is logged.
+        private void Gui_MuteUser(User user) => CalnoDex.DebugLogWarning("Mute: the session has no voice channel.", this);
+        private void Gui_UnmuteUser(User user) => CalnoDex.DebugLogWarning("Unmute: the session has no voice channel.", this);
+
         private void Gui_CancelPendingSessionRequest()
         {
             SessionWindowHandler.ClearIpList();

@@ -589,7 +589,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.CrossSection {
                 if (_multiUserService.IsInSession) {
                     widgetContainer.CurrentOwnerNetworkID = _multiUserService.LocalConnectionId;
                 }
-                widgetContainer.UpdateStateMultiuser(changedViaDeselect: true);
+                widgetContainer.UpdateStateMultiuser();
                 if (isActiveWidget)
                     UpdateShaderVisualizer(widgetContainer);
 
@@ -607,7 +607,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.CrossSection {
                 if (_multiUserService.IsInSession) {
                     widgetContainer.CurrentOwnerNetworkID = _multiUserService.LocalConnectionId;
                 }
-                widgetContainer.UpdateStateMultiuser(changedViaDeselect: true);
+                widgetContainer.UpdateStateMultiuser();
 
                 if (isActiveWidget) {
                     UpdateShaderVisualizer(widgetContainer);
@@ -692,7 +692,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.CrossSection {
             widgetContainer.CurrentScale = widget.transform.lossyScale;
             // isCreateNewWidget tells receivers to instantiate the widget. See the IsNewWidget
             // branch in WidgetContainer_ContainerUpdated.
-            widgetContainer.UpdateStateMultiuser(isCreateNewWidget: true);
+            widgetContainer.UpdateStateMultiuser(isNewWidget: true);
 
             MoveWidgetInActiveAresSpace(widget.transform);
             UpdateShaderVisualizer(widgetContainer);

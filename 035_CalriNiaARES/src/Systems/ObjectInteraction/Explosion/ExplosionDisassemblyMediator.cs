@@ -510,7 +510,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Explosion
         private void OnEndInteraction()
         {
             dragging = false;
-            manipulationMediator.EndMovingInNetwork();
+            manipulationMediator.EndMovingInNetwork(false);
             manipulationMediator.SetWidgetsManipulating(false);
             _objectVisualizer.ToggleSelectionShader(dragging || (_currentParamters.Factor <= 0));
             if (this._multiUserService.Role != MultiUserRole.Client)

@@ -81,10 +81,10 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Manipulation
                 // throws.
                 switch (MultipleObjectBehaviorType)
                 {
-                    case MultipleObjectBehaviorType.SingleRootObject:
+                    case VeldeLin.Definitions.ObjectInteractionService.ManipulationService.MultipleObjectBehaviorType.Simultaneous:
                         originPoint = Widget.transform.position;
                         break;
-                    case MultipleObjectBehaviorType.IndividualRigidBodies:
+                    case VeldeLin.Definitions.ObjectInteractionService.ManipulationService.MultipleObjectBehaviorType.Individual:
                         switch (ReferencePosition)
                         {
                             case VeldeLin.Definitions.ObjectInteractionService.ManipulationService.ReferencePosition.Center:

@@ -351,7 +351,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Manipulation
         private void AddWidgetPositionAndRotation(WidgetInfo info)
         {
             info.Position = ManipulationUtilities.GetManipulationOriginPosition(info.ManipulationModel.ReferencePosition, info.AllManipulatedObjects);
-            if (info.ManipulationModel.ReferenceSpace == BoundingBoxReferenceSpace.Global)
+            if (info.ManipulationModel.ReferenceSpace == ReferenceSpace.Global)
             {
                 info.Rotation = _controller.AppWorld.rotation;
             }
@@ -368,7 +368,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Manipulation
 
             if (widgetPrefab is BoundingBoxWidget boundingBoxWidget)
             {
-                if (model.BoundsType == BoundingVolumeType.Center)
+                if (model.ReferencePosition == ReferencePosition.Center)
                 {
                     widgetPrefab.UpdateTransform(widgetInfo.Position, widgetInfo.Rotation);
                 }

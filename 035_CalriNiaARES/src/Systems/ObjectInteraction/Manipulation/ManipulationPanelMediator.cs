@@ -208,7 +208,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Manipulation
          _realignmentMediator.OnModelsReAligned      += RealignMediator_ModelsReAligned;
          _realignmentMediator.OnReAlignedDone        += RealignmentMediatorRealignDone;
          // The reset callback is attached to the confirmation buttons and is never removed.
-         _resetManipulationConfirmationNotificationContainer.AssignCallbacksToButtons(ResetManipulationConfirmNotifyContainer_ResetAllManipulations);
+         _resetManipulationConfirmationNotificationContainer.AssignCallbacksToButtons(ResetManipulationConfirmNotifyContainer_ResetAllManipulations, null);
       }
 
       private void DeregisterServiceEvents()
@@ -807,7 +807,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Manipulation
       /// </summary>
       public bool HasMultiuserManipulationStarted(ManipulationEventArgs args)
       {
-         return Services.ManipulationService.StartManipulation(ref _currentToolID,
+         return Services.ManipulationService.StartManipulation(out _currentToolID,
                                                                _manipulationGuiModel,
                                                                args,
                                                                this,

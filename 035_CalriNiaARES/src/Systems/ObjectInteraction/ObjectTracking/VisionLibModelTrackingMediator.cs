@@ -104,7 +104,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.ObjectTracking
             // missed.
             _settingComponents.ConfigFileCreated += Settings_ConfigFileCreated;
             _settingComponents.Initialize(this);
-            _settingComponents.EnsureConfigFile();
+            _settingComponents.EnsureConfigFile(true);
         }
 
         /// <summary>

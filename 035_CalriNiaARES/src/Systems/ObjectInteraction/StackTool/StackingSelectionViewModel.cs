@@ -349,7 +349,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.StackTool
 
 			var isBoundingBoxVisible = _stackingTool.DataModel.IsBoundingBoxVisible;
 
-			int modelId = selectedModel.GetImportIdFromTop();
+			var modelId = selectedModel.GetImportIdFromTop();
 			boundingBox.Initialize(_stackToolsMediator.BoxConfiguration);
 			boundingBox.Subscriber(element);
 			// New boxes follow the panel's visibility flag.

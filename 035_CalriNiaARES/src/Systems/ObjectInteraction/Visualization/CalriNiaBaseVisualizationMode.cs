@@ -220,7 +220,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Visualization
         /// <summary>
         /// Preview an example selection visualization.
         /// </summary>
-        public virtual void UpdateSelectionPreview(SelectionService.SelectionPreviewEventData eventData, Color color)
+        public virtual void UpdateSelectionPreview(SelectionPreviewEventData eventData, Color color)
         {
             VisualizationModeSetup.ToggleSimplePreviewMode(true);
 

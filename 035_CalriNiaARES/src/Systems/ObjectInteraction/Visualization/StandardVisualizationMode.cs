@@ -11,7 +11,6 @@ using CalriNia.Services.HierarchyService;
 using Microsoft.MixedReality.Toolkit;
 using Microsoft.MixedReality.Toolkit.Input;
 using UnityEngine;
-using Logger = CalriNia.VeldeLin.Utilities.Logger;
 using CoroutineUtils = CalriNia.VeldeLin.Utilities.CoroutineUtils;
 
 namespace CalriNia.ARES.Systems.ObjectInteraction.Visualization

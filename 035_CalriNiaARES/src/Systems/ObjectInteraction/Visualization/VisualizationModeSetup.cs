@@ -119,7 +119,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Visualization
                     Shader.DisableKeyword(WIDGET_PREVIEW_PRIMITIVE_SPHERE_KEYWORD);
                     Shader.EnableKeyword(WIDGET_PREVIEW_PRIMITIVE_CUBE_KEYWORD);
                     return;
-                case SelectionPreviewPrimitive.Sphere2:
+                case SelectionPreviewPrimitive.Cyclopse:
                     Shader.DisableKeyword(WIDGET_PREVIEW_PRIMITIVE_SPHERE_KEYWORD);
                     Shader.EnableKeyword(WIDGET_PREVIEW_PRIMITIVE_CUBE_KEYWORD);
                     return;

@@ -67,12 +67,12 @@ namespace CalriNia.ARES.Systems.SpatialAwareness.QRCodeReading
                     break;
 
                 case QRTrackerState.Tracking:
-                    Debug.LogWarning($"{nameof(IsarQRCodeScanner)}: Tracker is already running");
+                    Debug.LogWarning($"{nameof(MixedRealityQRTracker)}: Tracker is already running");
                     State = State;
                     break;
 
                 default:
-                    Debug.LogError($"{"{"+nameof(IsarQRCodeScanner)+"}"}: Tracker not ready!");
+                    Debug.LogError($"{"{"+nameof(MixedRealityQRTracker)+"}"}: Tracker not ready!");
                     State = State;
                     break;
             }

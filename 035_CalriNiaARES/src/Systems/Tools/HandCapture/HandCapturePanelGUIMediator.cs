@@ -115,7 +115,7 @@ namespace CalriNia.ARES.Systems.Tools.HandCapture
             InitializeHandAnimationColors();
 
             _hierarchyService =
-                CalnoDex.GetService<IHierarchyService>(null, showErrorOnUndefinedService: true);
+                CalnoDex.GetService<IHierarchyService>(null, showLogs: true);
 
             _meshCollisionVisualMediator.CollisionVisualTypeChanged += MeshCollisionVisualMediator_CollisionVisualTypeChanged;
         }
@@ -644,7 +644,7 @@ namespace CalriNia.ARES.Systems.Tools.HandCapture
             {
                 // Gray is returned when the name has no entry and is passed as the fallback for
                 // parsing.
-                color = HandAnimationColors[animationFileName].JsonToColor(Color.gray);
+                color = ColorUtil.JsonToColor(HandAnimationColors[animationFileName], Color.gray);
             }
             return color;
         }

@@ -152,7 +152,7 @@ namespace CalriNia.ARES.Systems.Tools.HandCapture
         /// The item text carries the countdown in seconds; its integer replaces the 3-second
         /// default.
         /// </summary>
-        private void SelectTimerDropDown_TimeChanged(DropDownItemContainer itemContainer, int index) => _timerTime = itemContainer.Text.GetIntFromString().Value;
+        private void SelectTimerDropDown_TimeChanged(DropDownItemContainer itemContainer, int index) => _timerTime = StringUtil.GetIntFromString(itemContainer.Text).Value;
 
         private void RecordButton_Clicked()
         {
@@ -187,7 +187,7 @@ namespace CalriNia.ARES.Systems.Tools.HandCapture
 
                     HudNotification.Instance.EnableHudText(false);
                 };
-                _coroutineHandler.Start(MiscUtil.RunTimer(_timerTime, onStepChanged, onDone, normalizeSteps: true));
+                _coroutineHandler.Start(MiscUtil.RunTimer(_timerTime, onStepChanged, onDone, isDecrementTimer: true));
             }
         }
 
@@ -348,7 +348,7 @@ namespace CalriNia.ARES.Systems.Tools.HandCapture
 
             await UniTask.SwitchToMainThread();
 
-            var fileName = recordedFileFullPath.GetFileNameFromPath();
+            var fileName = FileIOUtil.GetFileNameFromPath(recordedFileFullPath);
             _handCaptureMediator.RemoveHandAnimationColor(fileName);
 
             // Removal matches by path string; the scroll list is then rebuilt from the remaining
@@ -484,7 +484,7 @@ namespace CalriNia.ARES.Systems.Tools.HandCapture
             {
                 var fullFilePath = _value;
 
-                _listItemName = fullFilePath.GetFileNameFromPath(true, "DefaultName");
+                _listItemName = FileIOUtil.GetFileNameFromPath(fullFilePath, true, "DefaultName");
             }
         }
 

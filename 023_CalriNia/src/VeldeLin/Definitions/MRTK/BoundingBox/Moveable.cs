@@ -1,3 +1,4 @@
+using CalriNia.VeldeLin.Definitions.ObjectInteractionService.ManipulationService;
 using Microsoft.MixedReality.Toolkit.UI;
 using UnityEngine;
 using UnityEngine.Events;
@@ -13,6 +14,22 @@ namespace CalriNia.VeldeLin.Definitions.MRTK.BoundingBox
         public UnityEvent OnEnabledEvent = new UnityEvent();
 
         public UnityEvent OnDisabledEvent = new UnityEvent();
+
+        /// <summary>
+        /// Axes this handle may not move along. Handed to the move-axis constraint on the same
+        /// object, which keeps those coordinates at their value from manipulation start.
+        /// </summary>
+        public LockAxes _ConstraintOnMovement
+        {
+            get => TryGetComponent(out CalriNiaMoveAxisConstraint constraint) ? constraint.ConstraintOnMovement : default;
+            set
+            {
+                if (TryGetComponent(out CalriNiaMoveAxisConstraint constraint))
+                {
+                    constraint.ConstraintOnMovement = value;
+                }
+            }
+        }
 
         protected virtual void OnEnable()
         {

@@ -18,7 +18,6 @@ using Object = UnityEngine.Object;
 using CalriNia.Services.HierarchyService;
 using CalriNia.ARES.Runtime.Systems.FlexibleParts.Scripts.UI;
 using CalriNia.ARES.Systems.Notifications;
-using static CalriNia.Services.SceneManagement.CalriNiaScene;
 using Unity.Mathematics;
 using Zenject;
 

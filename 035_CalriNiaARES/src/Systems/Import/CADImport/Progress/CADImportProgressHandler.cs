@@ -1100,7 +1100,7 @@ namespace CalriNia.ARES.Systems.Import.CADImport.Progress
         //Sets root gameobjects to container -> proper import without errors
         private void ImportService_ImportCompletedSuccessfully(object sender, FileImportEventArgs args)
         {
-            CalnoDex.DebugLog("Import completed successfully", context: this);
+            CalnoDex.DebugLog("Import completed successfully", sender: this);
             var container = _progressContainers.FirstOrDefault(container => container.Arguments.ImportId == args.ImportId);
             if (container == null) return;
 

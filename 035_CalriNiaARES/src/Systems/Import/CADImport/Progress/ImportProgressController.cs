@@ -70,9 +70,9 @@ namespace CalriNia.ARES.Systems.Import.CADImport.Progress
             
             return new ARESObjectLoaderArguments(
                 id: props.ImportId,
-                cubeScale: _profile.CubeScale,
+                scale: _profile.CubeScale,
                 distance: _profile.Distance,
-                releasedCallback: OnCubeDestroyed,
+                onCubeDestroyed: OnCubeDestroyed,
                 toolbarArguments: toolbarArgs);
         }
 

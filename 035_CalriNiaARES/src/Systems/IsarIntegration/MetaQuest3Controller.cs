@@ -1,0 +1,18 @@
+using Microsoft.MixedReality.Toolkit.Input;
+using Microsoft.MixedReality.Toolkit.Utilities;
+using Microsoft.MixedReality.Toolkit.XRSDK.Input;
+
+namespace CalriNia.ARES.Systems.IsarIntegration
+{
+    /// <summary>
+    /// Quest 3 touch controller streamed from the remote headset (device name "Quest 3 Controller").
+    /// </summary>
+    public class MetaQuest3Controller : GenericXRSDKController
+    {
+        public MetaQuest3Controller(TrackingState trackingState, Handedness controllerHandedness,
+            IMixedRealityInputSource inputSource = null, MixedRealityInteractionMapping[] interactions = null)
+            : base(trackingState, controllerHandedness, inputSource, interactions)
+        {
+        }
+    }
+}
