@@ -161,6 +161,15 @@ namespace CalriNia.Player.Ares
             SerializedData.Set(c, "_generalCloudServiceConfiguration", cloud);
             SerializedData.Set(c, "_enableGeneralCloudService", options.EnableOptionalServices);
 
+            // General import (029): the facade with the CAD import service as its one custom import service.
+            var cadImport = (BaseCalriNiaCustomImportServiceConfiguration)Service(ScriptType("CalriNia.Services.CADImportService.CalriNiaCADImportServiceConfiguration"),
+                ScriptType("CalriNia.Services.CADImportService.CalriNiaCadImportService"), "CAD Import Service", 14, null);
+            var import = Service(ScriptType("CalriNia.Services.GeneralImportService.CalriNiaGeneralImportServiceConfiguration"),
+                ScriptType("CalriNia.Services.GeneralImportService.CalriNiaGeneralImportService"), "General Import Service", 14, "_generalImportServiceImplementation");
+            SerializedData.Set(import, "_customImportServiceConfigurations", new List<BaseCalriNiaCustomImportServiceConfiguration> { cadImport });
+            SerializedData.Set(c, "_generalImportServiceConfiguration", import);
+            SerializedData.Set(c, "_enableGeneralImportService", options.EnableOptionalServices);
+
             return c;
         }
 

@@ -21,6 +21,8 @@ namespace CalriNia.Player.Ares
     public static class AresStart
     {
         public const string SceneName = "ARES";
+        /// <summary>The user layer the player names "ImportLayer".</summary>
+        public const int ImportLayer = 8;
 
         /// <summary>The `player ares` entry: start, log, run the frame loop until Application.Quit.</summary>
         public static int Run(string[] args)
@@ -48,6 +50,8 @@ namespace CalriNia.Player.Ares
             // CalnoDex's quit flag is static: a start after a quit in the same process begins afresh, as a new player process would.
             CalnoDex.IsDestroying = false;
             Engine.SetPaths(options.RootFolder);
+            // The project's tag manager (not in the repository) names the layer imported models are put on (029's importers).
+            LayerMask.SetLayerName(ImportLayer, "ImportLayer");
             // The app's known folders (024) and user data sit under the Windows user profile (%userprofile%); the player gives
             // the process one under its root folder.
             var userProfile = System.IO.Path.Combine(System.IO.Path.GetFullPath(options.RootFolder), "UserProfile");

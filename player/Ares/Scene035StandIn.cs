@@ -15,6 +15,9 @@ namespace CalriNia.Player.Ares
     /// - SettingsManager / HandMenuSettingsWindow (035 BaseSettingsWindow): once the settings provider has initialised itself they
     ///   hand it the category containers of its two master containers. With no category configured the queues are empty, as 035's
     ///   code hands over when a master container has no categories.
+    /// - CADFileImporter: once the general import service has initialised itself and the settings provider is complete, it hands
+    ///   the import service the settings of its start extensions (none configured) and completes the service's initialisation;
+    ///   until then CalnoDex waits for the import service.
     /// Remove it (AresStartOptions.Scene035StandIn = false) once the 035 scene objects are built by the start.
     /// </summary>
     public class Scene035StandIn : MonoBehaviour
@@ -46,6 +49,15 @@ namespace CalriNia.Player.Ares
                 CalnoDex.ApplicationSettingsProvider.InitializeSettingsContainers(new Queue<ICategorySettingsContainer>(SettingsContainers), false);
                 CalnoDex.ApplicationSettingsProvider.InitializeSettingsContainers(new Queue<ICategorySettingsContainer>(HandMenuSettingsContainers), true);
             }, CalnoDex.ServiceInitializationEventType.SelfInitialization);
+
+            CalnoDex.RegisterToServiceInitializationEvents<ICalriNiaGeneralImportService>(_ =>
+            {
+                var settingsProvider = CalnoDex.ApplicationSettingsProvider;
+                if (settingsProvider != null && settingsProvider.IsInitialized) CompleteImportService();
+                else CalnoDex.RegisterToServiceInitializationEvents<ICalnoDexSettingsProvider>(__ => CompleteImportService());
+            }, CalnoDex.ServiceInitializationEventType.SelfInitialization);
         }
+
+        private static void CompleteImportService() => CalnoDex.GetService<ICalriNiaGeneralImportService>().OnInitializationCompletedSuccessfully();
     }
 }

@@ -32,5 +32,7 @@ namespace CalriNia.Assembly.GUI
 		{
 			CloseGUI();
 		}
+
+		protected override AssemblyMenuGuiActions CreateGUIActions() => new AssemblyMenuGuiActions { CloseGUI = CloseGUI };
 	}
 }

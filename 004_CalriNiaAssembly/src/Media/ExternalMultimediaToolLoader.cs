@@ -180,10 +180,10 @@ namespace CalriNia.Assembly.Media
             GameObject playerPrefabToSpawn;
             switch (sentItem.Type)
             {
-                case MultimediaItemData.MediaType.OpenCVImage:
+                case MultimediaItemData.MediaType.Image:
                     playerPrefabToSpawn = _ImageReaderPrefab;
                     break;
-                case MultimediaItemData.MediaType.Document:
+                case MultimediaItemData.MediaType.Pdf:
                     playerPrefabToSpawn = _pdfReaderPrefab;
                     break;
                 case MultimediaItemData.MediaType.Video:

@@ -22,7 +22,7 @@ namespace CalriNia.Assembly.Reporting
         {
             Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
             var headerImagePath = System.IO.Path.Combine(UnityEngine.Application.streamingAssetsPath, HEADER_IMAGE_STREAMING_PATH);
-            var font = new PdfSharp.Drawing.XFont(System.Drawing.FontFamily.GenericSansSerif, 16, PdfSharp.Drawing.XFontStyle.Regular);
+            var font = new PdfSharp.Drawing.XFont(System.Drawing.FontFamily.GenericSansSerif.Name, 16, PdfSharp.Drawing.XFontStyleEx.Regular);
             return new PdfSharpWrapper(path, font, headerImagePath);
         }
 

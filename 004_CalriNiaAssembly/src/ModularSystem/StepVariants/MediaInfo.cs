@@ -28,6 +28,7 @@ using Microsoft.MixedReality.Toolkit.UI.BoundsControl;
 using UnityEngine;
 using UnityEngine.Events;
 using Vector3 = UnityEngine.Vector3;
+using FileUtils = CalriNia.VeldeLin.Utilities.FileUtils;
 
 
 namespace CalriNia.Assembly.ModularSystem.StepVariants
@@ -462,7 +463,7 @@ namespace CalriNia.Assembly.ModularSystem.StepVariants
             {
                 MediaSlate.gameObject.SetActive(newState);
 
-                if (newState && _multiMediaType == MultimediaItemData.MediaType.VIDEO)
+                if (newState && _multiMediaType == MultimediaItemData.MediaType.Video)
                 {
                     // The VideoPlayerUI lookup runs after one FixedUpdate tick following
                     // activation.

@@ -34,7 +34,7 @@ namespace CalriNia.Assembly.Reporting.PdfUtils
         private XGraphics _gfx;
         private XFont _font;
         private string _fontFamily;
-        private XFontStyle _fontStyle;
+        private XFontStyleEx _fontStyle;
         private XPen _pen;
 
         #endregion

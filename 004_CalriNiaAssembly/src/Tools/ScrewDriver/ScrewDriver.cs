@@ -310,7 +310,7 @@ namespace CalriNia.Assembly.Tools.ScrewDriver
             CheckAndActivateLooking();
 
             // A screw picked up while the driver is held starts as AttachedAndInUse.
-            ScrewStatus newStatus = IsInUse ? ScrewStatus.AttachedAndInUse : ScrewStatus.AttachedToDrill;
+            ScrewStatus newStatus = IsInUse ? ScrewStatus.AttachedToDrill : ScrewStatus.IdleOnDrill;
             SetStatus(newStatus);
             _attachedScrew.SetStatusAsync(newStatus);
 

@@ -3,6 +3,7 @@ using Cysharp.Threading.Tasks;
 using CalriNia.Assembly.Core;
 using CalriNia.Assembly.InputFeatures;
 using Microsoft.MixedReality.Toolkit;
+using Sirenix.OdinInspector;
 using UnityEngine;
 
 namespace CalriNia.Assembly.Tools.Wiping

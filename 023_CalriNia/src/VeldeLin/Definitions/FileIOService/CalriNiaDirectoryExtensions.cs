@@ -20,8 +20,9 @@ namespace CalriNia.VeldeLin.Definitions.FileIOService
                 return false;
             }
 
+            // A parent that names the directory itself (a path the display mapping cannot shorten) ends the climb.
             var parent = directory.GetParentDirectory();
-            if (parent == null || !await parent.ExistsAsync(createIfNotExists: true))
+            if (parent == null || parent.FullDisplayPath == directory.FullDisplayPath || !await parent.ExistsAsync(createIfNotExists: true))
             {
                 return false;
             }

@@ -13,7 +13,6 @@ using CalriNia.VeldeLin.Utilities.TypeUtils;
 using TypeUtils = CalriNia.VeldeLin.Utilities.TypeUtils;
 using CalriNia.Services.AppWorldService;
 using CalriNia.Services.ApplicationSettingsProvider;
-using Modes = CalriNia.ARES.Systems.Modules.ModuleHandlingManager.Modes;
 
 namespace CalriNia.ARES.Systems.Import.CADImport
 {
@@ -179,7 +178,7 @@ namespace CalriNia.ARES.Systems.Import.CADImport
             {
                 CalnoDex
                     .RegisterToServiceInitializationEvents<VeldeLinWorldService>(
-                        OnAppWorldReady, CalnoDex.ServiceInitializationEventType.InitializeCompleted);
+                        OnAppWorldReady, CalnoDex.ServiceInitializationEventType.InitializationComplete);
             }
         }
 

@@ -1,0 +1,123 @@
+using System;
+using System.Linq;
+using CalriNia.ARES.Systems.Import.CADImport;
+using CalriNia.Peldevik;
+using CalriNia.Services.FileIOService;
+using CalriNia.VeldeLin.Core.Application;
+using CalriNia.VeldeLin.Core.Services;
+using CalriNia.VeldeLin.Definitions.GeneralImportService;
+using CalriNia.VeldeLin.Definitions.SceneManagement;
+using Tests.CalriNiaServices;
+using UnityEngine;
+using UnityEngine.Rendering;
+using Xunit;
+
+namespace Tests.CalriNiaImport
+{
+    /// <summary>
+    /// A scene object tree exported to a zipped .peldevik file (as 035's PeldevikConverter starts the exporter) and imported
+    /// back through the general import service comes back with the same hierarchy, transforms, meshes, sub-meshes,
+    /// materials and PNG texture.
+    /// </summary>
+    [Collection(AresAppCollection.Name)]
+    public class PeldevikRoundTripTests
+    {
+        private readonly AresAppFixture _app;
+        public PeldevikRoundTripTests(AresAppFixture app) => _app = app;
+
+        [Fact]
+        public void ExportedTree_ImportsBackWithMeshesMaterialsTextureAndTransforms()
+        {
+            Assert.True(_app.AllServicesInitialized, _app.Session.PendingServices());
+
+            var texture = new Texture2D(2, 2) { name = "Checker" };
+            texture.SetPixels(new[] { Color.red, Color.green, Color.blue, Color.white });
+            texture.Apply();
+            var shader = Shader.Find("Standard");
+            var painted = new Material(shader) { name = "Painted", color = new Color(1f, 0.5f, 0.25f, 1f), mainTexture = texture };
+            var plain = new Material(shader) { name = "Plain", color = Color.gray };
+
+            var mesh = new Mesh { name = "Bracket" };
+            mesh.vertices = new[] { new Vector3(0, 0, 0), new Vector3(1, 0, 0), new Vector3(1, 1, 0), new Vector3(0, 1, 0), new Vector3(0, 0, 1) };
+            mesh.uv = new[] { new Vector2(0, 0), new Vector2(1, 0), new Vector2(1, 1), new Vector2(0, 1), new Vector2(0.5f, 0.5f) };
+            mesh.subMeshCount = 2;
+            mesh.SetTriangles(new[] { 0, 1, 2, 0, 2, 3 }, 0);
+            mesh.SetTriangles(new[] { 0, 4, 1 }, 1);
+
+            var root = new GameObject("Assembly");
+            root.transform.position = new Vector3(1, 2, 3);
+            var part = new GameObject("Bracket");
+            part.transform.SetParent(root.transform, false);
+            part.transform.localPosition = new Vector3(0, 0.5f, 0);
+            part.transform.localRotation = Quaternion.Euler(0, 90, 0);
+            part.transform.localScale = new Vector3(2, 2, 2);
+            part.AddComponent<MeshFilter>().sharedMesh = mesh;
+            part.AddComponent<MeshRenderer>().sharedMaterials = new[] { painted, plain };
+
+            // Export, zipped at level 9, into a folder that exists (024 maps display paths to Windows-style system paths, which
+            // are names relative to the player's folder here and have no parent it can climb to).
+            var target = new CalriNiaDirectory(@"root\persistentpath\peldevik-export");
+            System.IO.Directory.CreateDirectory(target.FullSystemPath);
+            var exporter = new PeldevikExporter();
+            PeldevikExportArgs exported = null, exportFailed = null;
+            exporter.Completed += a => exported = a;
+            exporter.Failed += a => exportFailed = a;
+            exporter.StartProcessing(new PeldevikExportArgs(new[] { root }, new PeldevikVersion { PeldevikCompressionVersion = 9 }, 0,
+                new SourceImportStates(Array.Empty<Transform>(), Array.Empty<Renderer>()),
+                target, "assembly"));
+            Assert.True(_app.Session.TickUntil(() => exported != null || exportFailed != null, 20));
+            Assert.Null(exportFailed);
+            Assert.NotNull(exported.ResultFile);
+
+            // Import through the general import service, with the default settings CADFileImporter hands over.
+            var importService = CalnoDex.GetService<ICalriNiaGeneralImportService>();
+            importService.SetSettings(".peldevik", new CADImportSettings(Quaternion.identity, Vector2.one, true, Vector3.one));
+            FileImportEventArgs completed = null, failed = null;
+            EventHandler<FileImportEventArgs> onCompleted = (_, a) => completed = a;
+            EventHandler<FileImportEventArgs> onFailed = (_, a) => failed = a;
+            importService.ImportCompletedSuccessfully += onCompleted;
+            importService.ImportFailed += onFailed;
+            try
+            {
+                // The exported file as the file browser names it.
+                Assert.True(importService.TryImport(new CalriNiaFile(@"root\persistentpath\peldevik-export\assembly.peldevik"), out var importArgs));
+                Assert.True(_app.Session.TickUntil(() => completed == importArgs || failed == importArgs, 20));
+                Assert.Null(failed?.Exceptions);
+                Assert.Equal(CustomImportState.FinishedSuccess, importArgs.State);
+
+                var importedRoot = Assert.Single(importArgs.RootGameObjects);
+                Assert.Equal("Assembly", importedRoot.name);
+                var importedPart = Assert.Single(importedRoot.GetComponentsInChildren<MeshFilter>()).gameObject;
+                Assert.Equal("Bracket", importedPart.name);
+                Assert.Same(importedRoot.transform, importedPart.transform.parent);
+                Assert.Equal(new Vector3(0, 0.5f, 0), importedPart.transform.localPosition);
+                Assert.True(Quaternion.Angle(Quaternion.Euler(0, 90, 0), importedPart.transform.localRotation) < 0.01f);
+                Assert.Equal(new Vector3(2, 2, 2), importedPart.transform.localScale);
+
+                var importedMesh = importedPart.GetComponent<MeshFilter>().sharedMesh;
+                Assert.Equal(mesh.vertices, importedMesh.vertices);
+                Assert.Equal(mesh.uv, importedMesh.uv);
+                Assert.Equal(2, importedMesh.subMeshCount);
+                Assert.Equal(new[] { 0, 1, 2, 0, 2, 3 }, importedMesh.GetTriangles(0));
+                Assert.Equal(new[] { 0, 4, 1 }, importedMesh.GetTriangles(1));
+
+                var materials = importedPart.GetComponent<MeshRenderer>().sharedMaterials;
+                Assert.Equal(new[] { "Painted", "Plain" }, materials.Select(m => m.name));
+                Assert.Equal(painted.color, materials[0].color);
+                Assert.Equal(Color.gray, materials[1].color);
+                var importedTexture = Assert.IsType<Texture2D>(materials[0].mainTexture);
+                Assert.Equal(texture.GetPixels(), importedTexture.GetPixels());
+                Assert.Null(materials[1].mainTexture);
+            }
+            finally
+            {
+                importService.ImportCompletedSuccessfully -= onCompleted;
+                importService.ImportFailed -= onFailed;
+                // The app's model root is shared by the tests of this app: the imported model and the source tree go.
+                foreach (var imported in completed?.RootGameObjects ?? new System.Collections.Generic.List<GameObject>()) UnityEngine.Object.Destroy(imported);
+                UnityEngine.Object.Destroy(root);
+                _app.Session.Tick();
+            }
+        }
+    }
+}
