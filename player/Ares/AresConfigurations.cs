@@ -16,6 +16,7 @@ using CalriNia.Services.UserManagementService;
 using CalriNia.VeldeLin.Core.Application;
 using CalriNia.VeldeLin.Core.Services;
 using CalriNia.VeldeLin.Definitions.UserManagementService;
+using CalriNia.VeldeLin.Definitions.ObjectInteractionService.ManipulationService;
 using Microsoft.MixedReality.Toolkit;
 using Microsoft.MixedReality.Toolkit.Utilities;
 using UnityEngine;
@@ -88,7 +89,7 @@ namespace CalriNia.Player.Ares
             var handlers = Service<CalriNiaInputHandlerProviderConfiguration>(typeof(CalriNiaInputHandlerProvider), "Input Handler Provider", 4, "_inputHandlerProviderImplementation");
             SerializedData.Set(handlers, "_globalInputHandlers", new List<CalriNiaInputHandlerConfiguration> { GlobalPointerHandlers() });
             SerializedData.Set(handlers, "_modalInputHandlers", new List<CalriNiaInputHandlerConfiguration>());
-            SerializedData.Set(handlers, "_fallbackInputHandlers", new List<CalriNiaFallbackInputHandlerConfiguration>());
+            SerializedData.Set(handlers, "_fallbackInputHandlers", new List<CalriNiaFallbackInputHandlerConfiguration> { FallbackPointerHandler() });
             var input = Service<CalriNiaInputServiceConfiguration>(typeof(CalriNiaInputService), "Input Service", 4, "_inputServiceImplementation");
             SerializedData.Set(input, "_inputHandlerProviderConfiguration", handlers);
             SerializedData.Set(c, "_inputServiceConfiguration", input);
@@ -143,11 +144,11 @@ namespace CalriNia.Player.Ares
             threshold.name = "Smart Suggestion Threshold";
             SerializedData.Set(selection, "_availableThresholds", new List<CalriNia.VeldeLin.Definitions.ObjectInteractionService.SelectionService.SelectionSmartSuggestionThresholdOption> { threshold });
             var manipulation = Service<CalriNiaManipulationServiceConfiguration>(typeof(CalriNiaManipulationService), "Manipulation Service", 12, "_manipulationServiceImplementation");
+            ManipulationOptions(manipulation);
             var interaction = Service<CalriNiaObjectInteractionServiceConfiguration>(typeof(CalriNiaObjectInteractionService), "Object Interaction Service", 12, "_objectInteractionServiceImplementation");
             SerializedData.Set(interaction, "_enableSelectionService", true);
             SerializedData.Set(interaction, "_selectionServiceConfiguration", selection);
-            // The manipulation service needs its tool, constraint and option assets (18 lists); off until they are configured.
-            SerializedData.Set(interaction, "_enableManipulationService", false);
+            SerializedData.Set(interaction, "_enableManipulationService", true);
             SerializedData.Set(interaction, "_manipulationServiceConfiguration", manipulation);
             SerializedData.Set(c, "_objectInteractionServiceConfiguration", interaction);
             SerializedData.Set(c, "_enableObjectInteractionService", options.EnableOptionalServices);
@@ -162,6 +163,59 @@ namespace CalriNia.Player.Ares
             SerializedData.Set(c, "_enableGeneralCloudService", options.EnableOptionalServices);
 
             return c;
+        }
+
+        /// <summary>The manipulation service's assets: ARES's move, rotate and scale tools, its free and stepwise constraints and every option list
+        /// (the service's sanity check wants one active entry in each).</summary>
+        static void ManipulationOptions(CalriNiaManipulationServiceConfiguration m)
+        {
+            var tools = new List<BaseManipulationToolConfiguration>();
+            foreach (var tool in new[] { "MoveTool", "RotateTool", "ScaleTool" })
+            {
+                var t = ScriptableObject.CreateInstance<CalriNia.ARES.Systems.ObjectInteraction.Manipulation.LocalizedManipulationToolConfiguration>();
+                t.name = tool;
+                t.ToolType = new SystemType(ScriptType("CalriNia.ARES.Systems.ObjectInteraction.Manipulation." + tool));
+                tools.Add(t);
+            }
+            SerializedData.Set(m, "_availableToolConfigurations", tools);
+            var constraints = new List<BaseManipulationConstraintConfiguration>();
+            foreach (var constraint in new[] { "FreeConstraint", "StepwiseConstraint" })
+            {
+                var c = ScriptableObject.CreateInstance<CalriNia.ARES.Systems.ObjectInteraction.Manipulation.LocalizedManipulationConstraintConfiguration>();
+                c.name = constraint;
+                c.Type = new SystemType(ScriptType("CalriNia.ARES.Systems.ObjectInteraction.Manipulation." + constraint));
+                constraints.Add(c);
+            }
+            SerializedData.Set(m, "_availableConstraintConfigurations", constraints);
+            SerializedData.Set(m, "_availableMultipleBehaviorOptions", Options<MultipleObjectBehaviorOption, MultipleObjectBehaviorType>(MultipleObjectBehaviorType.Simultaneous, MultipleObjectBehaviorType.Individual));
+            SerializedData.Set(m, "_availableReferenceSpaces", Options<ReferenceSpaceOption, ReferenceSpace>(ReferenceSpace.Global, ReferenceSpace.Local));
+            SerializedData.Set(m, "_availableBoundsTypes", Options<BoundsTypeOption, BoundsType>(BoundsType.Dynamic));
+            SerializedData.Set(m, "_availableReferencePositions", Options<ReferencePositionOption, ReferencePosition>(ReferencePosition.Center, ReferencePosition.Pivot));
+            SerializedData.Set(m, "_availableLockAxes", Options<LockAxesOption, LockAxes>(LockAxes.LockX, LockAxes.LockY, LockAxes.LockZ));
+            SerializedData.Set(m, "_availableSnappingModes", Options<SnappingModeOption, SnappingMode>(SnappingMode.Object));
+            SerializedData.Set(m, "_availableSnappingReferences", Options<SnappingReferenceOption, SnappingReference>(SnappingReference.Vertex));
+            SerializedData.Set(m, "_availableMoveSteps", Options<StepwiseMoveOption, float>(0.01f, 0.1f));
+            SerializedData.Set(m, "_availableRotationSteps", Options<StepwiseRotateOption, float>(15f, 45f));
+            SerializedData.Set(m, "_availableScaleSteps", Options<StepwiseScaleOption, float>(0.1f, 0.5f));
+            SerializedData.Set(m, "_availableTapToPlaceRotations", Options<TapToPlaceRotationOption, TapToPlaceRotation>(TapToPlaceRotation.GravityAligned));
+            SerializedData.Set(m, "_availableFixedMoveStepsNonRetarded", Options<FixedMoveOption, float>(0.01f, 0.1f, 1f));
+            SerializedData.Set(m, "_availableFixedMoveStepsImperiallyFuckedUp", Options<FixedMoveOption, float>(0.0254f, 0.3048f));
+            SerializedData.Set(m, "_availableFixedRotationSteps", Options<FixedRotateOption, float>(90f));
+            SerializedData.Set(m, "_availableFixedScaleSteps", Options<FixedScaleOption, float>(2f));
+            SerializedData.Set(m, "_availableApplyScaleOptions", Options<ApplyScaleOption, float>(1f));
+        }
+
+        static List<T> Options<T, TValue>(params TValue[] values) where T : CalriNia.VeldeLin.Definitions.UserInterface.BaseToggleOption<TValue>
+        {
+            var options = new List<T>();
+            foreach (var value in values)
+            {
+                var option = ScriptableObject.CreateInstance<T>();
+                option.name = $"{typeof(T).Name} {value}";
+                option.Value = value;
+                options.Add(option);
+            }
+            return options;
         }
 
         static UserAccountPropertyTypeContainer Property(Type interfaceType, Type implementation) => new UserAccountPropertyTypeContainer
@@ -187,6 +241,17 @@ namespace CalriNia.Player.Ares
             var configuration = new CalriNiaInputHandlerConfiguration();
             SerializedData.Set(configuration, "_targetPlatforms", new CalriNia.VeldeLin.Utilities.PlatformUtils.GUIPlatformParameters());
             SerializedData.Set(configuration, "_inputHandlers", new List<GameObject> { prefab });
+            return configuration;
+        }
+
+        /// <summary>The fallback input handler: a prefab with ARES's fallback pointer handler (035), which takes modal priority while pressed.</summary>
+        static CalriNiaFallbackInputHandlerConfiguration FallbackPointerHandler()
+        {
+            var prefab = Engine.CreatePrefab("ARES Fallback Input Handler");
+            prefab.AddComponent(ScriptType("CalriNia.ARES.Input.BaseARESFallbackInputHandler"));
+            var configuration = new CalriNiaFallbackInputHandlerConfiguration();
+            SerializedData.Set(configuration, "_targetPlatforms", new CalriNia.VeldeLin.Utilities.PlatformUtils.GUIPlatformParameters());
+            SerializedData.Set(configuration, "_inputHandler", prefab);
             return configuration;
         }
 

@@ -13,8 +13,7 @@ namespace CalriNia.Player.Ares
     ///   <see cref="ICalriNiaPlatformProvider.TryInitializeExternal"/> with the head-set set-up; this hands it the configured one.
     /// - QRCodeReaderHandler / ImageTrackingHandler: give the bar-code and image tracking services their tracker configuration.
     /// - SettingsManager / HandMenuSettingsWindow (035 BaseSettingsWindow): once the settings provider has initialised itself they
-    ///   hand it the category containers of its two master containers. With no category configured the queues are empty, as 035's
-    ///   code hands over when a master container has no categories.
+    ///   hand it a category container for each category configuration of its two master containers.
     /// Remove it (AresStartOptions.Scene035StandIn = false) once the 035 scene objects are built by the start.
     /// </summary>
     public class Scene035StandIn : MonoBehaviour
@@ -23,9 +22,6 @@ namespace CalriNia.Player.Ares
         public CalriNia.VeldeLin.Definitions.SpatialAwarenessService.BarCodeService.IBarCodeTrackerConfiguration BarCodeTrackerConfiguration;
         public CalriNia.VeldeLin.Definitions.SpatialAwarenessService.ImageTrackingService.IImageTrackerConfiguration ImageTrackerConfiguration;
 
-        /// <summary>Category containers the settings windows hand over (main, hand menu).</summary>
-        public List<ICategorySettingsContainer> SettingsContainers = new List<ICategorySettingsContainer>();
-        public List<ICategorySettingsContainer> HandMenuSettingsContainers = new List<ICategorySettingsContainer>();
 
         private void Awake()
         {
@@ -43,9 +39,19 @@ namespace CalriNia.Player.Ares
 
             CalnoDex.RegisterToServiceInitializationEvents<ICalnoDexSettingsProvider>(_ =>
             {
-                CalnoDex.ApplicationSettingsProvider.InitializeSettingsContainers(new Queue<ICategorySettingsContainer>(SettingsContainers), false);
-                CalnoDex.ApplicationSettingsProvider.InitializeSettingsContainers(new Queue<ICategorySettingsContainer>(HandMenuSettingsContainers), true);
+                var masters = CalnoDex.ApplicationSettingsProvider.GetAllMasterContainers();
+                CalnoDex.ApplicationSettingsProvider.InitializeSettingsContainers(CategoryContainers(masters[0]), false);
+                CalnoDex.ApplicationSettingsProvider.InitializeSettingsContainers(CategoryContainers(masters[1]), true);
             }, CalnoDex.ServiceInitializationEventType.SelfInitialization);
+        }
+
+        /// <summary>As 035 BaseSettingsWindow: one CategorySettingsContainer per category configuration of the master container.</summary>
+        private static Queue<ICategorySettingsContainer> CategoryContainers(IMasterSettingsContainer master)
+        {
+            var containers = new Queue<ICategorySettingsContainer>();
+            foreach (var configuration in master.MasterSettingsContainerConfiguration.DetermineSettingsContainerConfigurations().Values)
+                containers.Enqueue(new CalriNia.ARES.Systems.ApplicationSettings.CategorySettingsContainer(configuration));
+            return containers;
         }
     }
 }

@@ -1,10 +1,14 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
+using CalriNia.Services.FileIOService;
 using CalriNia.VeldeLin.Core.Application;
 using CalriNia.VeldeLin.Core.Services;
+using CalriNia.VeldeLin.Definitions.FileIOService;
 using CalriNia.VeldeLin.Definitions.GeneralCloudService;
+using CalriNia.VeldeLin.Utilities.FileIOUtils;
 using Xunit;
 
 namespace Tests.CalriNiaServices
@@ -22,7 +26,7 @@ namespace Tests.CalriNiaServices
         }
 
         [Fact]
-        public void GeneralCloudRoutesToTheS3BackendWhichUploadsListsSignsAndDeletesOnALoopbackS3Server()
+        public void GeneralCloudRoutesToTheS3BackendWhichUploadsListsSignsDownloadsAndDeletesOnALoopbackS3Server()
         {
             Assert.True(_app.AllServicesInitialized);
             using var s3 = new LoopbackS3Server();
@@ -55,6 +59,20 @@ namespace Tests.CalriNiaServices
                 string url = cloud.CreateDownloadURL(file, 60);
                 Assert.Contains("127.0.0.1:" + new Uri(s3.Endpoint).Port + "/ares-bucket/CalriNia/Spaces/pump.txt?", url);
                 Assert.Contains("X-Amz-Signature=", url);
+
+                // Download: the router sends a file of the AWS backend to the S3 service, which fetches the pre-signed URL and
+                // keeps a copy in the local download folder; a backend no service serves is not found.
+                var local = new CalriNiaDirectory(CalriNiaFileIOUtilities.GetDefaultPath(DefaultPath.PersistentData));
+                var finished = new List<int>();
+                void OnFinished(object sender, DownloadFinishedEventArgs e) => finished.Add(e.TaskId);
+                cloud.DownloadFinishedEvent += OnFinished;
+                // The link is signed for HTTPS (the SDK's default); the loopback S3 server speaks plain HTTP.
+                string link = "http://" + url.Substring(url.IndexOf("://") + 3);
+                var shared = cloud.GetCloudFileFromUrl(PreferredCloudBackend.AWS, local, link, file.FullDisplayPath, "Spaces", "pump.txt");
+                Assert.Equal(content, Run(cloud.DownloadFile(shared)));
+                cloud.DownloadFinishedEvent -= OnFinished;
+                Assert.Single(finished);
+                Assert.Null(cloud.GetCloudFileFromUrl(PreferredCloudBackend.Azure, local, link, file.FullDisplayPath, "Spaces", "pump.txt"));
 
                 Assert.True(Run(cloud.DeleteFileAsync(file)));
                 Assert.Empty(s3.Objects);

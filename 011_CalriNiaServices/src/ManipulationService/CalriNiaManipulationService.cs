@@ -66,7 +66,7 @@ namespace CalriNia.Services.ManipulationService
                     // ToolType needs a constructor taking its configuration. Each instance takes
                     // the next ToolID, so configurations with 2 and 3 instances pre-create ids 0
                     // to 4 on a fresh run.
-                    var tool = (IManipulationTool)Activator.CreateInstance(toolConfiguration.ToolType, toolConfiguration);
+                    var tool = (IManipulationTool)Activator.CreateInstance(toolConfiguration.ToolType, new object[] { toolConfiguration });
                     _toolsPool[toolConfiguration].Push(tool);
                 }
             }
@@ -206,7 +206,7 @@ namespace CalriNia.Services.ManipulationService
             {
                 // Unlimited tools are never pooled. Each start builds a new instance with a new
                 // ToolID.
-                tool = (IManipulationTool)Activator.CreateInstance(manipulationArgs.ToolConfiguration.ToolType, manipulationArgs.ToolConfiguration);
+                tool = (IManipulationTool)Activator.CreateInstance(manipulationArgs.ToolConfiguration.ToolType, new object[] { manipulationArgs.ToolConfiguration });
             }
 
             // alright, we have either reserved a tool or got a new one

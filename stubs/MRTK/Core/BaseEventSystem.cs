@@ -43,6 +43,16 @@ namespace Microsoft.MixedReality.Toolkit
             }
         }
 
+        /// <summary>A handler registered for T also handles the handler interfaces T extends (a handler of a derived pointer interface gets pointer events).</summary>
+        private static IEnumerable<Type> HandlerTypes<T>()
+        {
+            yield return typeof(T);
+            foreach (Type parent in typeof(T).GetInterfaces())
+            {
+                if (parent != typeof(IEventSystemHandler) && typeof(IEventSystemHandler).IsAssignableFrom(parent)) yield return parent;
+            }
+        }
+
         public virtual void RegisterHandler<T>(IEventSystemHandler handler) where T : IEventSystemHandler
         {
             if (handler == null)
@@ -50,23 +60,29 @@ namespace Microsoft.MixedReality.Toolkit
                 return;
             }
 
-            if (!handlersByType.TryGetValue(typeof(T), out var list))
+            foreach (Type type in HandlerTypes<T>())
             {
-                list = new List<IEventSystemHandler>();
-                handlersByType.Add(typeof(T), list);
-            }
+                if (!handlersByType.TryGetValue(type, out var list))
+                {
+                    list = new List<IEventSystemHandler>();
+                    handlersByType.Add(type, list);
+                }
 
-            if (!list.Contains(handler))
-            {
-                list.Add(handler);
+                if (!list.Contains(handler))
+                {
+                    list.Add(handler);
+                }
             }
         }
 
         public virtual void UnregisterHandler<T>(IEventSystemHandler handler) where T : IEventSystemHandler
         {
-            if (handler != null && handlersByType.TryGetValue(typeof(T), out var list))
+            foreach (Type type in HandlerTypes<T>())
             {
-                list.Remove(handler);
+                if (handler != null && handlersByType.TryGetValue(type, out var list))
+                {
+                    list.Remove(handler);
+                }
             }
         }
 

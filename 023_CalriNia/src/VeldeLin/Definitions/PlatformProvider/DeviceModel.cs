@@ -34,6 +34,8 @@ namespace CalriNia.VeldeLin.Definitions.PlatformProvider
         HoloLens2_L = 1 << 21,
         HL2B = 1 << 22,
         HL2_MATTE = 1 << 23,
-        HL2_SNOWDUNE = 1 << 24
+        HL2_SNOWDUNE = 1 << 24,
+        /// <summary>Both device families the menus tell apart: the head-set (HoloLens 2) and the desktop PC (035 drop-down items' default).</summary>
+        Both = HoloLens_2 | WindowsPC
     }
 }

@@ -1,0 +1,57 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading.Tasks;
+using CalriNia.Services.FileIOService;
+using CalriNia.VeldeLin.Definitions.FileIOService;
+using CalriNia.VeldeLin.Utilities.FileIOUtils;
+using Xunit;
+
+namespace Tests.CalriNiaServices
+{
+    [Collection(AresAppCollection.Name)]
+    public class FileIOTests
+    {
+        private readonly AresAppFixture _app;
+        public FileIOTests(AresAppFixture app) => _app = app;
+
+        private T Run<T>(Task<T> task)
+        {
+            Assert.True(_app.Session.TickUntil(() => task.IsCompleted, 10), "file call did not finish");
+            return task.GetAwaiter().GetResult();
+        }
+
+        // 024 keeps paths in the Windows form it was written for (back-slashes, lower case); off Windows such a path is one
+        // relative name (the player runs in its root folder), names are taken in lower case, and a system path does not map back.
+        [Fact]
+        public void KnownFoldersMapToTheUserProfileAndTheirFilesAreWrittenReadRefusedAndDeleted()
+        {
+            Assert.True(_app.AllServicesInitialized);
+            var documents = new CalriNiaDirectory(CalriNiaFileIOUtilities.GetDefaultPath(DefaultPath.Documents));
+            Assert.EndsWith(@"\userprofile\documents\", documents.FullSystemPath);
+            Directory.CreateDirectory(documents.FullSystemPath); // the user's Documents folder, as the OS has it
+            Assert.True(Run(documents.ExistsAsync(invokeInMainThread: false)));
+            // The virtual known-folders directory lists the known folders that exist.
+            var known = Run(((CalriNiaDirectory)CalriNiaDirectory.KNOWNFOLDERS).GetDirectoryContentAsync(invokeInMainThread: false));
+            Assert.Contains(documents, known.Directories);
+
+            byte[] content = Encoding.UTF8.GetBytes("pump assembly v1");
+            Assert.NotNull(Run(documents.CreateBinaryFileAsync("pump.txt", content)));
+            var file = new CalriNiaFile(@"root\knownfolders\documents\pump.txt"); // reached by its display path
+            Assert.True(Run(file.ExistsAsync(invokeInMainThread: false)));
+            Assert.Equal(content, Run(file.OpenBinaryAsync()));
+
+            // A second file of the same name is refused and reported through the failure callback.
+            Exception failure = null;
+            Assert.Null(Run(documents.CreateBinaryFileAsync("pump.txt", content, onFileCreationFailed: (_, e, _) => failure = e, invokeInMainThread: false)));
+            Assert.IsAssignableFrom<IOException>(failure);
+
+            Assert.True(Run(file.DeleteAsync()));
+            Assert.False(new CalriNiaFile(@"root\knownfolders\documents\pump.txt").Exists());
+            // The known folders themselves are essential and are never deleted.
+            Assert.False(Run(documents.DeleteWithResultAsync()).Success);
+            Assert.True(documents.Exists());
+        }
+    }
+}

@@ -1,0 +1,76 @@
+using System.Collections.Generic;
+using CalriNia.VeldeLin.Core.Application;
+using CalriNia.VeldeLin.Core.Services;
+using CalriNia.VeldeLin.Definitions.InputService;
+using Microsoft.MixedReality.Toolkit;
+using Microsoft.MixedReality.Toolkit.Input;
+using Microsoft.MixedReality.Toolkit.Utilities;
+using Microsoft.MixedReality.Toolkit.XRSDK.Input;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.CalriNiaServices
+{
+    [Collection(AresAppCollection.Name)]
+    public class PointerInputTests
+    {
+        private readonly AresAppFixture _app;
+        public PointerInputTests(AresAppFixture app) => _app = app;
+
+        /// <summary>A scene object the pointer can focus (a button, a model): it records the pointer events it receives.</summary>
+        private sealed class Target : MonoBehaviour, IMixedRealityPointerHandler
+        {
+            public readonly List<string> Received = new List<string>();
+            public void OnPointerDown(MixedRealityPointerEventData e) => Received.Add("down");
+            public void OnPointerDragged(MixedRealityPointerEventData e) => Received.Add("drag");
+            public void OnPointerUp(MixedRealityPointerEventData e) => Received.Add("up");
+            public void OnPointerClicked(MixedRealityPointerEventData e) => Received.Add("click");
+        }
+
+        [Fact]
+        public void GlobalHandlerSeesEveryPointerEventAndTheFallbackHandlerHoldsModalPriorityWhilePressed()
+        {
+            Assert.True(_app.AllServicesInitialized);
+            var provider = CalnoDex.GetService<ICalriNiaInputHandlerProvider>();
+            var global = provider.GetInputHandlers<ICalriNiaGlobalPointerInputHandler>()[0];
+            // A handler is kept under the interfaces its own class adds; the fallback handler adds the input-action handler.
+            var fallback = (ICalriNiaPointerInputHandler)Assert.Single(provider.GetInputHandlers<ICalriNiaInputActionHandler>());
+            var seen = new List<string>();
+            var drags = new List<InteractionPointerEventArgs>();
+            global.OnPointerDownEvent += (_, e) => seen.Add("global down");
+            global.OnPointerUpEvent += (_, e) => seen.Add("global up");
+            fallback.OnPointerDownEvent += (_, e) => seen.Add("fallback down");
+            fallback.OnPositionUpdateEvent += (_, e) => drags.Add((InteractionPointerEventArgs)e);
+            fallback.OnPointerUpEvent += (_, e) => seen.Add("fallback up");
+
+            var input = CoreServices.InputSystem;
+            var hand = input.RequestNewGenericInputSource("Right Hand", null, InputSourceType.Hand);
+            var pointer = new GameObject("ShellHandRayPointer").AddComponent<LinePointer>();
+            pointer.Controller = new GenericXRSDKController(TrackingState.Tracked, Handedness.Right, hand);
+            var target = new GameObject("Button").AddComponent<Target>();
+            var select = new MixedRealityInputAction(1, "Select");
+            try
+            {
+                // Pressed on empty space: the fallback handler takes the press and modal priority.
+                input.RaisePointerDown(pointer, select, Handedness.Right, hand);
+                ((PointerResult)pointer.Result).CurrentPointerTarget = target.gameObject;
+                pointer.transform.position = new Vector3(0.1f, 0, 0);
+                input.RaisePointerDragged(pointer, select, Handedness.Right, hand);
+                Assert.Empty(target.Received); // the drag went to the modal handler, not to what the pointer now focuses
+                Assert.Equal(new Vector3(0.1f, 0, 0), Assert.Single(drags).DeltaPointerPosition);
+                input.RaisePointerUp(pointer, select, Handedness.Right, hand);
+                Assert.Equal(new[] { "global down", "fallback down", "global up", "fallback up" }, seen);
+
+                // Released: the modal priority is withdrawn and the focused object gets the pointer again.
+                input.RaisePointerDown(pointer, select, Handedness.Right, hand);
+                Assert.Equal(new[] { "down" }, target.Received);
+                input.RaisePointerUp(pointer, select, Handedness.Right, hand);
+            }
+            finally
+            {
+                Object.Destroy(pointer.gameObject);
+                Object.Destroy(target.gameObject);
+            }
+        }
+    }
+}
