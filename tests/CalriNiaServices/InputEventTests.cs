@@ -5,6 +5,7 @@ using CalriNia.VeldeLin.Definitions.InputService;
 using Microsoft.MixedReality.Toolkit;
 using Microsoft.MixedReality.Toolkit.Input;
 using Microsoft.MixedReality.Toolkit.Utilities;
+using Microsoft.MixedReality.Toolkit.Utilities.Solvers;
 using Microsoft.MixedReality.Toolkit.XRSDK.Input;
 using UnityEngine;
 using Xunit;
@@ -12,10 +13,10 @@ using Xunit;
 namespace Tests.CalriNiaServices
 {
     [Collection(AresAppCollection.Name)]
-    public class PointerInputTests
+    public class InputEventTests
     {
         private readonly AresAppFixture _app;
-        public PointerInputTests(AresAppFixture app) => _app = app;
+        public InputEventTests(AresAppFixture app) => _app = app;
 
         /// <summary>A scene object the pointer can focus (a button, a model): it records the pointer events it receives.</summary>
         private sealed class Target : MonoBehaviour, IMixedRealityPointerHandler
@@ -70,6 +71,45 @@ namespace Tests.CalriNiaServices
             {
                 Object.Destroy(pointer.gameObject);
                 Object.Destroy(target.gameObject);
+            }
+        }
+
+        [Fact]
+        public void PalmUpConstraintReportsTheHandWhosePalmIsDetectedAndLost()
+        {
+            Assert.True(_app.AllServicesInitialized);
+            // The hand menu's palm-up object as its prefab holds it: the solver handler tracks the palm, and the constraint's
+            // activate/deactivate events call the palm detected/lost raisers.
+            var menu = new GameObject("Hand Menu");
+            var handler = menu.AddComponent<SolverHandler>();
+            handler.TrackedTargetType = TrackedObjectType.HandJoint;
+            handler.TrackedHandedness = Handedness.Both;
+            handler.TrackedHandJoint = TrackedHandJoint.Palm;
+            var palmUp = menu.AddComponent<CalriNia.Services.InputService.CalriNiaHandConstraintPalmUp>();
+            palmUp.OnHandActivate.AddListener(palmUp.RaiseHandPalmDetectedEvent);
+            palmUp.OnHandDeactivate.AddListener(palmUp.RaiseHandPalmLostEvent);
+            var events = new List<string>();
+            palmUp.HandPalmDetectedEvent += (_, hand) => events.Add("detected " + hand);
+            palmUp.HandPalmLostEvent += (_, hand) => events.Add("lost " + hand);
+
+            var input = CoreServices.InputSystem;
+            var hand = input.RequestNewGenericInputSource("Left Hand", null, InputSourceType.Hand);
+            var controller = new GenericXRSDKController(TrackingState.Tracked, Handedness.Left, hand);
+            try
+            {
+                input.RaiseSourceDetected(hand, controller);
+                input.RaiseHandJointsUpdated(hand, Handedness.Left, new Dictionary<TrackedHandJoint, MixedRealityPose>
+                    { [TrackedHandJoint.Palm] = new MixedRealityPose(new Vector3(0, 1, 0.3f), Quaternion.identity) });
+                _app.Session.Tick(2);
+                Assert.Equal(new[] { "detected Left" }, events);
+                input.RaiseSourceLost(hand, controller);
+                _app.Session.Tick(2);
+                Assert.Equal(2, events.Count);
+                Assert.StartsWith("lost", events[1]);
+            }
+            finally
+            {
+                Object.Destroy(menu);
             }
         }
     }
