@@ -1,0 +1,99 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using _Absorber.App.Components.Logger.MavUGUI;
+using TMPro;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.Absorber
+{
+    // 001's map and device jobs, through the scene components that run them.
+    [Collection(AbsorberEngineCollection.Name)]
+    public class MapsDevicesTests : AbsorberEngineTest
+    {
+        private static void Inspector(object target, string field, object value) =>
+            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic)!.SetValue(target, value);
+
+        /// <summary>
+        /// A MAVLink 1 GLOBAL_POSITION_INT (#33) frame as a GPS receiver sends it: payload in wire
+        /// order, X.25 checksum over header and payload plus the message's CRC_EXTRA (104).
+        /// </summary>
+        private static byte[] GlobalPositionFrame(byte seq, int lat, int lon, int altMm, ushort hdgCdeg)
+        {
+            var payload = new List<byte>();
+            payload.AddRange(BitConverter.GetBytes(1000u)); // time_boot_ms
+            payload.AddRange(BitConverter.GetBytes(lat));
+            payload.AddRange(BitConverter.GetBytes(lon));
+            payload.AddRange(BitConverter.GetBytes(altMm));
+            payload.AddRange(BitConverter.GetBytes(altMm - 400000)); // relative_alt
+            payload.AddRange(BitConverter.GetBytes((short)0));
+            payload.AddRange(BitConverter.GetBytes((short)0));
+            payload.AddRange(BitConverter.GetBytes((short)0));
+            payload.AddRange(BitConverter.GetBytes(hdgCdeg));
+
+            var frame = new List<byte> { 0xFE, (byte)payload.Count, seq, 1, 1, 33 };
+            frame.AddRange(payload);
+            ushort crc = 0xFFFF;
+            foreach (var b in frame.Skip(1).Append((byte)104))
+            {
+                var tmp = (byte)(b ^ (byte)(crc & 0xFF));
+                tmp ^= (byte)(tmp << 4);
+                crc = (ushort)((crc >> 8) ^ (tmp << 8) ^ (tmp << 3) ^ (tmp >> 4));
+            }
+            frame.Add((byte)(crc & 0xFF));
+            frame.Add((byte)(crc >> 8));
+            return frame.ToArray();
+        }
+
+        private static void RunFrames(Func<bool> until, int maxMs = 3000)
+        {
+            var end = DateTime.UtcNow.AddMilliseconds(maxMs);
+            while (!until() && DateTime.UtcNow < end)
+            {
+                Engine.Tick(0.02f);
+                Thread.Sleep(5);
+            }
+        }
+
+        [Fact]
+        public void MavLinkGlobalPositionFramesBecomeLinesOfTheGpsLoggerAndACorruptFrameIsDropped()
+        {
+            var loggerObject = new GameObject("MavMessageLogger");
+            loggerObject.SetActive(false);
+            var textBox = loggerObject.AddComponent<TextMeshProUGUI>();
+            textBox.text = "";
+            var logger = loggerObject.AddComponent<MavMessageLoggerUGUI>();
+            Inspector(logger, "_textBox", textBox);
+            loggerObject.SetActive(true);
+            Engine.Tick(0.02f);
+
+            var first = GlobalPositionFrame(0, 473977420, 85455940, 500000, 9000);
+            var corrupt = GlobalPositionFrame(1, 320000000, 348000000, 10000, 18000);
+            corrupt[10] ^= 0xFF; // a latitude byte damaged on the wire: the checksum no longer matches
+            var second = GlobalPositionFrame(2, 320500000, 348500000, 12000, 27000);
+            var third = GlobalPositionFrame(3, 321000000, 349000000, 14000, 0);
+            var fourth = GlobalPositionFrame(4, 321500000, 349500000, 16000, 0);
+
+            // The logger parses only while more than 77 bytes are buffered: of these five 36-byte
+            // frames it reads the first, skips the corrupt one and reads the second; the last two wait
+            // for more data.
+            logger.RecieveMavMessage(first.Concat(corrupt).Concat(second).Concat(third).Concat(fourth).ToArray());
+            RunFrames(() => textBox.text.Split('\n', StringSplitOptions.RemoveEmptyEntries).Length >= 2);
+
+            var lines = textBox.text.Split('\n', StringSplitOptions.RemoveEmptyEntries);
+            Assert.Equal(2, lines.Length);
+
+            // Newest first: "lat,lon | alt | heading", degrees from degE7, metres from mm, degrees from cdeg.
+            static double[] Values(string line) => line.Split(new[] { ',', '|' })
+                .Select(v => double.Parse(v.Trim(), CultureInfo.CurrentCulture)).ToArray();
+            var newest = Values(lines[0]);
+            var oldest = Values(lines[1]);
+            Assert.Equal(new[] { 47.3977, 8.5456, 500, 90 }, oldest.Select(v => Math.Round(v, 4)).ToArray());
+            Assert.Equal(new[] { 32.05, 34.85, 12, 270 }, newest.Select(v => Math.Round(v, 4)).ToArray());
+        }
+    }
+}
