@@ -4,7 +4,17 @@ using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
+using System.IO;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
 using _Absorber.App.Components.Logger.MavUGUI;
+using _Absorber.Core.HttpClient;
+using _Absorber.Core.Managers.HttpClient;
+using _Absorber.Infrastructure.Maps.OnlineMaps;
+using _Absorber.Settings.Raw;
+using Cysharp.Threading.Tasks;
+using Microsoft.Geospatial;
 using TMPro;
 using UnityEngine;
 using Xunit;
@@ -94,6 +104,115 @@ namespace Tests.Absorber
             var oldest = Values(lines[1]);
             Assert.Equal(new[] { 47.3977, 8.5456, 500, 90 }, oldest.Select(v => Math.Round(v, 4)).ToArray());
             Assert.Equal(new[] { 32.05, 34.85, 12, 270 }, newest.Select(v => Math.Round(v, 4)).ToArray());
+        }
+    
+        /// <summary>
+        /// The HTTP client the injector asset hands out (the repository has no factory class): plain
+        /// GETs, null for a missing file.
+        /// </summary>
+        private sealed class LoopbackClientFactory : IAbsHttpClientFactory, IAbsHttpClient
+        {
+            private static readonly HttpClient Http = new();
+            public readonly List<string> Requested = new();
+
+            public IAbsHttpClient CreateClient() => this;
+
+            public async UniTask<byte[]> GetAsBytes(string url, CancellationToken token = default)
+            {
+                lock (Requested) Requested.Add(new Uri(url).AbsolutePath);
+                using var response = await Http.GetAsync(url, token);
+                return response.IsSuccessStatusCode ? await response.Content.ReadAsByteArrayAsync(token) : null;
+            }
+
+            public UniTask<string> GetAsString(string url, CancellationToken token = default) => throw new NotSupportedException();
+            public UniTask<Texture2D> GetAsTexture(string url, CancellationToken token = default) => throw new NotSupportedException();
+        }
+
+        /// <summary>A file server on loopback serving the given paths.</summary>
+        private sealed class LoopbackFileServer : IDisposable
+        {
+            private readonly HttpListener _listener = new();
+            public readonly string BaseUrl;
+
+            public LoopbackFileServer(Dictionary<string, byte[]> files)
+            {
+                var probe = new TcpListener(IPAddress.Loopback, 0);
+                probe.Start();
+                var port = ((IPEndPoint)probe.LocalEndpoint).Port;
+                probe.Stop();
+                BaseUrl = $"http://127.0.0.1:{port}";
+                _listener.Prefixes.Add(BaseUrl + "/");
+                _listener.Start();
+                _ = System.Threading.Tasks.Task.Run(async () =>
+                {
+                    while (_listener.IsListening)
+                    {
+                        HttpListenerContext context;
+                        try { context = await _listener.GetContextAsync(); }
+                        catch (Exception) { return; }
+                        if (files.TryGetValue(context.Request.Url!.AbsolutePath, out var body))
+                        {
+                            context.Response.StatusCode = 200;
+                            await context.Response.OutputStream.WriteAsync(body);
+                        }
+                        else context.Response.StatusCode = 404;
+                        context.Response.Close();
+                    }
+                });
+            }
+
+            public void Dispose() => _listener.Close();
+        }
+
+        [Fact]
+        public void ElevationTilesFromTheFileServerGiveTheMapItsHeightsEveryFourthSample()
+        {
+            // Map zoom 13 asks for elevation tiles three levels up (zoom 10).
+            var lat = 32.05;
+            var lon = 34.85;
+            var tile = new TilePosition(new TileLevelOfDetail(10), new LatLon(lat, lon));
+
+            // The server's tile is a 256 x 256 grid of 16-bit heights; the manager keeps every fourth
+            // sample of every fourth row, so only heights on those rows and columns can show up.
+            var grid = new short[256 * 256];
+            for (var r = 0; r < 256; r++)
+            for (var c = 0; c < 256; c++)
+                grid[c + r * 256] = (short)(r % 4 == 0 && c % 4 == 0 ? 1234 : -999);
+            var bytes = new byte[grid.Length * 2];
+            Buffer.BlockCopy(grid, 0, bytes, 0, bytes.Length);
+            using var server = new LoopbackFileServer(new Dictionary<string, byte[]>
+            {
+                [$"/BaseMap/ElevationTiles/10/{tile.X}/{tile.Y}.bin"] = bytes
+            });
+            var fileServerPath = DataPath.FileServerPath;
+            DataPath.FileServerPath = server.BaseUrl;
+            try
+            {
+
+            var factory = new LoopbackClientFactory();
+            var injector = ScriptableObject.CreateInstance<AbsHttpClientInjector>();
+            Inspector(injector, "_defaultFactory", factory);
+            Resources.Register(nameof(AbsHttpClientInjector), injector);
+
+            var mapObject = new GameObject("OnlineAbsorberMap");
+            mapObject.SetActive(false);
+            var map = mapObject.AddComponent<OnlineMaps>();
+            map.zoom = 13;
+            mapObject.AddComponent<FileServerTiledElevationManager>();
+            mapObject.SetActive(true);
+            Engine.Tick(0.02f);
+
+            // The first read starts the download and knows no height yet.
+            Assert.Equal(0f, OnlineMapsElevationManagerBase.GetUnscaledElevation(lon, lat));
+            RunFrames(() => OnlineMapsElevationManagerBase.GetUnscaledElevation(lon, lat) != 0f);
+
+            Assert.Equal(1234f, OnlineMapsElevationManagerBase.GetUnscaledElevation(lon, lat));
+            Assert.Equal(new[] { $"/BaseMap/ElevationTiles/10/{tile.X}/{tile.Y}.bin" }, factory.Requested.Distinct());
+            }
+            finally
+            {
+                DataPath.FileServerPath = fileServerPath;
+            }
         }
     }
 }
