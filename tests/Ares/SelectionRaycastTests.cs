@@ -12,7 +12,7 @@ namespace Tests.Ares
 {
     /// <summary>
     /// The selection tools' ray cast provider of ARES (DRCSRaycast), made as the selection service makes the configured one:
-    /// it prepares the models' meshes over frames through CalnoDex's coroutine runner, then ray and sphere queries name
+    /// it prepares the models' meshes over frames through CalnoDex's coroutine runner, then ray, box and sphere queries name
     /// the part that was hit.
     /// </summary>
     [Collection(AresAppCollection.Name)]
@@ -49,7 +49,7 @@ namespace Tests.Ares
         }
 
         [Fact]
-        public void PreparedModelIsHitByRayAndSphereQueriesOnItsPart()
+        public void PreparedModelIsHitByRayBoxAndSphereQueriesOnItsPart()
         {
             Assert.True(_app.AllServicesInitialized);
             var drcs = new GameObject("DRCS").AddComponent<DRCS>();
@@ -70,6 +70,8 @@ namespace Tests.Ares
                 Assert.True(rayCast.RayCastAll(new Ray(new Vector3(-0.5f, 0.3f, 0), Vector3.forward), 10f, out Transform[] all));
                 Assert.Contains(all, t => t.name == "Cover");
 
+                Assert.True(rayCast.OverlapBox(new Vector3(0.3f, 0.2f, 4), new Vector3(0.2f, 0.2f, 0.2f), Quaternion.identity, out Transform[] inBox));
+                Assert.Contains(inBox, t => t.name == "Cover");
                 Assert.True(rayCast.OverlapSphere(new Vector3(0, 0, 3.8f), 0.3f, out Transform[] inSphere));
                 Assert.Contains(inSphere, t => t.name == "Cover");
                 Assert.False(rayCast.OverlapSphere(new Vector3(0, 0, 9f), 1f, out _));
