@@ -1,5 +1,4 @@
-// Stand-in for MRTK2's Microsoft.MixedReality.Toolkit.UI.ConstraintManager: the component that collects the transform constraints of a
-// manipulated object; here a plain component that callers add and remove.
+// Stand-in for MRTK2's Microsoft.MixedReality.Toolkit.UI.ConstraintManager: the component that holds a manipulated object's transform constraints (no member is called).
 using UnityEngine;
 
 namespace Microsoft.MixedReality.Toolkit.UI

@@ -35,7 +35,7 @@ namespace CalriNia.VeldeLin.Definitions.PlatformProvider
         HL2B = 1 << 22,
         HL2_MATTE = 1 << 23,
         HL2_SNOWDUNE = 1 << 24,
-        /// <summary>Every model: an item for all devices (drop-down items default to it).</summary>
-        Both = ~0
+        /// <summary>Both device families the menus tell apart: the head-set (HoloLens 2) and the desktop PC (035 drop-down items' default).</summary>
+        Both = HoloLens_2 | WindowsPC
     }
 }
