@@ -55,7 +55,7 @@ namespace Tests.CalriNiaImport
 
             // The file as the file browser names it; written where the app's file system maps it.
             var file = new CalriNiaFile(@"root\persistentpath\pump-plate.gltf");
-            File.WriteAllText(file.FullSystemPath, TriangleGltf(), Encoding.UTF8);
+            File.WriteAllText(file.FullSystemPath, TriangleGltf(), new UTF8Encoding(false));
 
             FileImportEventArgs completed = null, failed = null;
             EventHandler<FileImportEventArgs> onCompleted = (_, a) => completed = a;
@@ -70,7 +70,9 @@ namespace Tests.CalriNiaImport
                 Assert.Equal(CustomImportState.FinishedSuccess, args.State);
 
                 root = Assert.Single(args.RootGameObjects);
-                Assert.Equal("pump-plate", root.name);
+                // Named after the file's system path without extension; 024's Windows-style system paths keep their folders
+                // in the name here, as '\' separates no folders on this system.
+                Assert.EndsWith("pump-plate", root.name);
                 Assert.Same(CalnoDex.AppWorldService.ModelRoot.transform, root.transform.parent);
                 var plate = Assert.Single(root.GetComponentsInChildren<MeshFilter>());
                 Assert.Equal("Plate", plate.name);

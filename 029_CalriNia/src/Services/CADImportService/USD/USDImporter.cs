@@ -48,7 +48,7 @@ namespace CalriNia.Services.CADImportService.USD
             var importProcess = new USDImportProcess(Root, _defaultMaterial);
             AddToRegistry(importProcess, fileImportEventArgs);
             importProcess.Initialize(Root, fileImportEventArgs, InvokeImportCompleteSuccessfullyCallback,
-                InvokeImportProgressCallback, InvokeImportCanceledCallback, InvokeImportFailedCallback);
+                InvokeImportProgressCallback, InvokeImportFailedCallback, InvokeImportCanceledCallback);
             importProcess.Start();
         }
 
