@@ -17,6 +17,7 @@ using CalriNia.VeldeLin.Core.Application;
 using CalriNia.VeldeLin.Core.Services;
 using CalriNia.VeldeLin.Definitions.UserManagementService;
 using CalriNia.VeldeLin.Definitions.ObjectInteractionService.ManipulationService;
+using CalriNia.VeldeLin.Definitions.ApplicationSettingsProvider;
 using Microsoft.MixedReality.Toolkit;
 using Microsoft.MixedReality.Toolkit.Utilities;
 using UnityEngine;
@@ -65,7 +66,9 @@ namespace CalriNia.Player.Ares
             SerializedData.Set(c, "_platformProviderConfiguration", platform);
 
             var settings = Service<CalnoDexSettingsProviderConfiguration>(typeof(CalnoDexSettingsProvider), "Application Settings Provider", 1, "_applicationSettingsProviderImplementation");
-            SerializedData.Set(settings, "_settingsContainerConfiguration", MasterContainer("MasterContainer", options.SettingsCategories));
+            var categories = new List<BaseCategorySettingsContainerConfiguration> { MultiUserSettings() };
+            categories.AddRange(options.SettingsCategories);
+            SerializedData.Set(settings, "_settingsContainerConfiguration", MasterContainer("MasterContainer", categories));
             SerializedData.Set(settings, "_handMenuSettingsContainerConfiguration", MasterContainer("HandMenuMasterContainer", options.HandMenuSettingsCategories));
             SerializedData.Set(c, "_applicationSettingsProviderConfiguration", settings);
 
@@ -162,7 +165,47 @@ namespace CalriNia.Player.Ares
             SerializedData.Set(c, "_generalCloudServiceConfiguration", cloud);
             SerializedData.Set(c, "_enableGeneralCloudService", options.EnableOptionalServices);
 
+            // Multi-user: the LAN and Photon profiles and the avatar prefab; no mode starts until the app's session panels ask for one.
+            var multiUser = Service<CalriNia.Services.MultiUser.Profiles.CalriNiaMultiUserServiceConfiguration>(typeof(CalriNia.Services.MultiUser.MultiUserService), "Multi-User Service", 14, "_multiUserServiceImplementation");
+            var local = ScriptableObject.CreateInstance<CalriNia.Services.MultiUser.MultiUserLocalProfile>();
+            local.name = "MultiUserLocalProfile";
+            var photon = ScriptableObject.CreateInstance<Photon.Pun.ServerSettings>();
+            photon.name = "PhotonServerSettings";
+            photon.AppSettings.FixedRegion = "eu";
+            var cloudProfile = ScriptableObject.CreateInstance<CalriNia.Services.MultiUser.MultiUserCloudProfile>();
+            cloudProfile.name = "MultiUserCloudProfile";
+            SerializedData.Set(cloudProfile, "_serverSettings", photon);
+            SerializedData.Set(multiUser, "multiUserLocalConfig", local);
+            SerializedData.Set(multiUser, "multiUserCloudConfig", cloudProfile);
+            SerializedData.Set(multiUser, "_avatarPrefab", Engine.CreatePrefab("Avatar").AddComponent<CalriNia.Services.MultiUser.CalriNiaMultiUserAvatar>());
+            SerializedData.Set(c, "_multiUserServiceConfiguration", multiUser);
+            SerializedData.Set(c, "_enableMultiUserService", options.EnableOptionalServices);
+
             return c;
+        }
+
+        /// <summary>The settings category the multi-user service reads its ports from (values as its LAN profile's defaults).</summary>
+        static BaseCategorySettingsContainerConfiguration MultiUserSettings() => SettingsCategory("MultiUser",
+            ("ConnectionPort", SettingsValueTypes.Int, 18235), ("BroadcastPort", SettingsValueTypes.Int, 18250), ("MaxPortMultiInstances", SettingsValueTypes.Int, 18240),
+            ("MinSharingPort", SettingsValueTypes.Int, 20000), ("MaxSharingPort", SettingsValueTypes.Int, 20050));
+
+        /// <summary>A category of the ARES settings as its .asset holds it (035's CategorySettingsContainerConfiguration with its items).</summary>
+        public static BaseCategorySettingsContainerConfiguration SettingsCategory(string name, params (string key, SettingsValueTypes type, object value)[] items)
+        {
+            var category = ScriptableObject.CreateInstance<CalriNia.ARES.Systems.ApplicationSettings.CategorySettingsContainerConfiguration>();
+            category.name = name;
+            SerializedData.Set(category, "_categoryName", name);
+            var list = new List<CalriNia.ARES.Systems.ApplicationSettings.ARESSettingsItem>();
+            foreach (var (key, type, value) in items)
+            {
+                var item = new CalriNia.ARES.Systems.ApplicationSettings.ARESSettingsItem();
+                SerializedData.Set(item, "_key", key);
+                SerializedData.Set(item, "_settingsValueType", type);
+                item.Value = value;
+                list.Add(item);
+            }
+            SerializedData.Set(category, "_settings", list);
+            return category;
         }
 
         /// <summary>The manipulation service's assets: ARES's move, rotate and scale tools, its free and stepwise constraints and every option list

@@ -14,6 +14,7 @@ namespace CalriNia.Player.Ares
     /// - QRCodeReaderHandler / ImageTrackingHandler: give the bar-code and image tracking services their tracker configuration.
     /// - SettingsManager / HandMenuSettingsWindow (035 BaseSettingsWindow): once the settings provider has initialised itself they
     ///   hand it a category container for each category configuration of its two master containers.
+    /// - MultiUserInitializationMediator: gives the multi-user service the device model, the user's name and the app world.
     /// Remove it (AresStartOptions.Scene035StandIn = false) once the 035 scene objects are built by the start.
     /// </summary>
     public class Scene035StandIn : MonoBehaviour
@@ -36,6 +37,14 @@ namespace CalriNia.Player.Ares
             {
                 if (CalnoDex.IsIsar) CalnoDex.PlatformProvider.TryInitializeExternal(HeadsetSetup);
             }, CalnoDex.ServiceInitializationEventType.SelfInitialization);
+
+            // MultiUserInitializationMediator: hands the multi-user service the device model, the user's name and the app world.
+            CalriNia.Services.MultiUser.MultiUserService MultiUser() => CalnoDex.GetService<ICalriNiaMultiUserService>() as CalriNia.Services.MultiUser.MultiUserService;
+            CalnoDex.RegisterToServiceInitializationEvents<ICalriNiaPlatformProvider>(_ =>
+                MultiUser()?.SetDeviceModel(CalnoDex.PlatformProvider.MixedRealityPlatform.ActiveXRDevice.XRDeviceModel));
+            CalnoDex.RegisterToServiceInitializationEvents<ICalriNiaUserManagementService>(_ =>
+                MultiUser()?.ChangeDisplayName(CalnoDex.UserManagementService.GetCurrentUser()?.Credentials.UserName ?? "Guest"));
+            CalnoDex.RegisterToServiceInitializationEvents<IVeldeLinWorldService>(_ => MultiUser()?.SetAppWorldReference(CalnoDex.AppWorldService.AppWorldTransform));
 
             CalnoDex.RegisterToServiceInitializationEvents<ICalnoDexSettingsProvider>(_ =>
             {

@@ -1,11 +1,8 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
-using CalriNia.ARES.Systems.ApplicationSettings;
 using CalriNia.Player.Ares;
 using CalriNia.VeldeLin.Core.Application;
 using CalriNia.VeldeLin.Definitions.ApplicationSettingsProvider;
-using UnityEngine;
 using Xunit;
 
 namespace Tests.CalriNiaServices
@@ -26,7 +23,7 @@ namespace Tests.CalriNiaServices
             _previousDirectory = Environment.CurrentDirectory;
             Environment.CurrentDirectory = Root;
             var options = new AresStartOptions { RootFolder = Root };
-            options.SettingsCategories.Add(SettingsCategory(SettingsCategoryName,
+            options.SettingsCategories.Add(AresConfigurations.SettingsCategory(SettingsCategoryName,
                 (MeasurementUnitKey, SettingsValueTypes.Int, 0), ("ShowGrid", SettingsValueTypes.Bool, true)));
             Session = AresStart.Start(options);
             AllServicesInitialized = Session.WaitForAllServicesInitialized(60);
@@ -34,25 +31,6 @@ namespace Tests.CalriNiaServices
 
         public const string SettingsCategoryName = "Units";
         public const string MeasurementUnitKey = "MeasurementUnit";
-
-        /// <summary>A category of the ARES settings as its .asset holds it (035's CategorySettingsContainerConfiguration with its items).</summary>
-        private static CategorySettingsContainerConfiguration SettingsCategory(string name, params (string key, SettingsValueTypes type, object value)[] items)
-        {
-            var category = ScriptableObject.CreateInstance<CategorySettingsContainerConfiguration>();
-            category.name = name;
-            SerializedData.Set(category, "_categoryName", name);
-            var list = new List<ARESSettingsItem>();
-            foreach (var (key, type, value) in items)
-            {
-                var item = new ARESSettingsItem();
-                SerializedData.Set(item, "_key", key);
-                SerializedData.Set(item, "_settingsValueType", type);
-                item.Value = value;
-                list.Add(item);
-            }
-            SerializedData.Set(category, "_settings", list);
-            return category;
-        }
 
         public void Dispose()
         {

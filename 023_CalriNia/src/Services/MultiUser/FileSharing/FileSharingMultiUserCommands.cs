@@ -8,6 +8,7 @@ namespace CalriNia.Services.MultiUser.FileSharing
         ReceivedSharedContentRequested,
         ReceivedSharedContentResponse,
         RemoteModelWasDestroyed,
-        TransformSyncRequest
+        // 3 and 4 are the sub-classes' own request and response (FileSharingCommands, CloudFileSharingSubService).
+        TransformSyncRequest = 5
     }
 }
