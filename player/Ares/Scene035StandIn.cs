@@ -17,6 +17,7 @@ namespace CalriNia.Player.Ares
     /// - CADFileImporter: once the general import service has initialised itself and the settings provider is complete, it hands
     ///   the import service the settings of its start extensions (none configured) and completes the service's initialisation;
     ///   until then CalnoDex waits for the import service.
+    /// - MultiUserInitializationMediator: gives the multi-user service the device model, the user's name and the app world.
     /// Remove it (AresStartOptions.Scene035StandIn = false) once the 035 scene objects are built by the start.
     /// </summary>
     public class Scene035StandIn : MonoBehaviour
@@ -39,6 +40,14 @@ namespace CalriNia.Player.Ares
             {
                 if (CalnoDex.IsIsar) CalnoDex.PlatformProvider.TryInitializeExternal(HeadsetSetup);
             }, CalnoDex.ServiceInitializationEventType.SelfInitialization);
+
+            // MultiUserInitializationMediator: hands the multi-user service the device model, the user's name and the app world.
+            CalriNia.Services.MultiUser.MultiUserService MultiUser() => CalnoDex.GetService<ICalriNiaMultiUserService>() as CalriNia.Services.MultiUser.MultiUserService;
+            CalnoDex.RegisterToServiceInitializationEvents<ICalriNiaPlatformProvider>(_ =>
+                MultiUser()?.SetDeviceModel(CalnoDex.PlatformProvider.MixedRealityPlatform.ActiveXRDevice.XRDeviceModel));
+            CalnoDex.RegisterToServiceInitializationEvents<ICalriNiaUserManagementService>(_ =>
+                MultiUser()?.ChangeDisplayName(CalnoDex.UserManagementService.GetCurrentUser()?.Credentials.UserName ?? "Guest"));
+            CalnoDex.RegisterToServiceInitializationEvents<IVeldeLinWorldService>(_ => MultiUser()?.SetAppWorldReference(CalnoDex.AppWorldService.AppWorldTransform));
 
             CalnoDex.RegisterToServiceInitializationEvents<ICalnoDexSettingsProvider>(_ =>
             {
