@@ -85,10 +85,22 @@ namespace CalriNia.Player.Ares
             var contextObject = new GameObject("SceneContext");
             contextObject.SetActive(false);
             var sceneContext = contextObject.AddComponent<SceneContext>();
-            sceneContext.PreInstall += () =>
+            var sceneObjects = new List<GameObject>();
+            var installerTypes = options.SceneInstallers ? SceneInstallers.Available() : new List<System.Type>();
+            if (installerTypes.Count > 0)
             {
-                foreach (var install in options.Installers) install(sceneContext.Container);
-            };
+                var installers = new List<MonoInstaller>();
+                foreach (var type in installerTypes) installers.Add(SceneInstallers.Build(type, contextObject, sceneObjects));
+                sceneContext.Installers = installers;
+                Debug.Log("ARES: the scene installers install the scene: " + string.Join(", ", installerTypes));
+            }
+            else
+            {
+                sceneContext.PreInstall += () =>
+                {
+                    foreach (var install in options.Installers) install(sceneContext.Container);
+                };
+            }
             session.SceneContext = sceneContext;
 
             // Scene mediators of the services (010's settings persistence).
@@ -129,6 +141,7 @@ namespace CalriNia.Player.Ares
 
             // Unity wakes the SceneContext first (execution order -9999); the scene's objects follow once they are injected.
             contextObject.SetActive(true);
+            foreach (var sceneObject in sceneObjects) sceneObject.SetActive(true);
             mrtkObject.SetActive(true);
             mediators.SetActive(true);
             calnoDexObject.SetActive(true);

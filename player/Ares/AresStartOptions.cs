@@ -26,6 +26,12 @@ namespace CalriNia.Player.Ares
         /// <summary>Plays 035's scene objects that finish the start-up until that part builds (see <see cref="Scene035StandIn"/>).</summary>
         public bool Scene035StandIn = true;
 
+        /// <summary>Lets the 035 scene installers (SceneMonoInstaller) install the scene, in place of <see cref="AppServicesInstaller"/>
+        /// (see <see cref="Ares.SceneInstallers"/>). Off until the scene's objects are built with what they need: with only the
+        /// installer's own fields, binding stops at the first object another installer binds (AnnotationMediator needs
+        /// Windows_IsarComponents_Installer's ServerTabAnnotationMediator) and CalnoDex's start fails.</summary>
+        public bool SceneInstallers = false;
+
         /// <summary>Category containers of the two master settings containers.</summary>
         public List<BaseCategorySettingsContainerConfiguration> SettingsCategories = new List<BaseCategorySettingsContainerConfiguration>();
         public List<BaseCategorySettingsContainerConfiguration> HandMenuSettingsCategories = new List<BaseCategorySettingsContainerConfiguration>();
