@@ -14,8 +14,7 @@ public static class Program
             case "space-launcher":
                 return SpaceLauncherScene.Run();
             case "absorber":
-                Console.Error.WriteLine($"player: the start-up classes of '{app}' are not in the build yet");
-                return 1;
+                return Absorber.Player.AbsorberStart.Run(args);
             default:
                 Console.Error.WriteLine("usage: player absorber|ares|space-launcher");
                 return 2;

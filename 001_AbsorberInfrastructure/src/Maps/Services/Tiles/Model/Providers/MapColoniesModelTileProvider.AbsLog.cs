@@ -1,0 +1,20 @@
+// Output of the [AbsLog] logger generator: the class's own Logger.
+using _Absorber.Core.Extensions.Logging;
+
+namespace _Absorber.Infrastructure.Maps.Services.Tiles.Model.Providers
+{
+    public partial class MapColoniesModelTileProvider
+    {
+        private static Microsoft.Extensions.Logging.ILogger Logger => _loggerLazy.Value;
+
+        private static System.Lazy<Microsoft.Extensions.Logging.ILogger> _loggerLazy = new(() => ZLog.GetLogger<MapColoniesModelTileProvider>());
+
+        [UnityEngine.RuntimeInitializeOnLoadMethod(UnityEngine.RuntimeInitializeLoadType.SubsystemRegistration)]
+        private static void OnRuntimeInitializeOnLoadMethod()
+        {
+            // Recreated when it was already built, so a logger from an earlier play session is not reused.
+            if (_loggerLazy.IsValueCreated)
+                _loggerLazy = new System.Lazy<Microsoft.Extensions.Logging.ILogger>(() => ZLog.GetLogger<MapColoniesModelTileProvider>());
+        }
+    }
+}
