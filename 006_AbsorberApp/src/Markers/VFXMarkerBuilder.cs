@@ -49,7 +49,7 @@ namespace _Absorber.App.Markers
             // if this object is destroyed.
             await UniTask.WaitUntil(() => ActiveMap.Current.IsMapFullyLoaded, PlayerLoopTiming.Update, cancelToken);
 
-            var markerProps = new MarkerProperties(vfxPrefab, MarkerType.NARRATIVE);
+            var markerProps = new MarkerProperties(vfxPrefab, MarkerType.NARRATIVE, false);
 
             marker = MonoBehaviourSingleton<MarkerManager>.Instance.CreateNewMarker<StaticMapMarker>(markerProps,
                 markerLoc, "VFX Marker:" + Guid.NewGuid());

@@ -113,7 +113,7 @@ namespace _Absorber.MRTK2App.Drones
             GetComponent<GridObjectCollection>().UpdateCollection();
 
             GetComponentInParent<AbsorberEventHandler>()
-                .SubscribeToEvent(DeviceOptionalEvents.SENSOR_STATE_CHANGE, OnSensorStateChange);
+                .SubscribeToEvent(_Absorber.Core.Events.EventType.SensorStateChange, OnSensorStateChange);
 
             // The sensor receiver is only looked up once the device is fully built, so buttons
             // stay in their prefab state until then.
@@ -123,7 +123,7 @@ namespace _Absorber.MRTK2App.Drones
         private void OnDestroy()
         {
             GetComponentInParent<AbsorberEventHandler>()?
-                .UnsubscribeToEvent(DeviceOptionalEvents.SENSOR_STATE_CHANGE, OnSensorStateChange);
+                .UnsubscribeToEvent(_Absorber.Core.Events.EventType.SensorStateChange, OnSensorStateChange);
         }
 
         private void Owner_OnFullyBuilt()
@@ -183,7 +183,7 @@ namespace _Absorber.MRTK2App.Drones
             DisableConfirmationMenu();
             // RTL also hides the altitude line before the ghost reset.
             GetComponentInParent<AbsorberEventHandler>()
-                .InvokeEvent(DeviceOptionalEvents.ALT_LINE_HIDE);
+                .InvokeEvent(_Absorber.Core.Events.EventType.Hide);
             ResetGhost();
         }
 

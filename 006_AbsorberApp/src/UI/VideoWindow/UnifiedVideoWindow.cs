@@ -120,7 +120,7 @@ namespace _Absorber.App.UI.VideoWindow
             _povCameraPivot.gameObject.SetActive(true);
             if (_isSubscribed)
             {
-                Signal.Send(StreamId.Cesium, StreamIds.CameraStreams.CesiumCameraStartTick, _povCamera);
+                Signal.Send(StreamId.Cesium.CesiumCameraStartTick, _povCamera);
             }
         }
         private void OnDisable()
@@ -129,7 +129,7 @@ namespace _Absorber.App.UI.VideoWindow
             _player.Value.HidePlayer();
             if (_isSubscribed)
             {
-                Signal.Send(StreamId.Cesium, StreamIds.CameraStreams.CesiumCameraEndTick, _povCamera);
+                Signal.Send(StreamId.Cesium.CesiumCameraEndTick, _povCamera);
             }
         }
 
@@ -173,7 +173,7 @@ namespace _Absorber.App.UI.VideoWindow
             _instancePOVRenderTexture.Release();
             if(_isSubscribed)
             {
-                Signal.Send(StreamId.Cesium, StreamIds.CameraStreams.CesiumCameraEndTick, _povCamera);
+                Signal.Send(StreamId.Cesium.CesiumCameraEndTick, _povCamera);
             }
             
             _isSubscribed = false;
@@ -418,7 +418,7 @@ namespace _Absorber.App.UI.VideoWindow
             if (!_isSubscribed) { return; }
             
             _isSubscribed = false;
-            Signal.Send(StreamId.Cesium, StreamIds.CameraStreams.CesiumCameraEndTick, _povCamera);
+            Signal.Send(StreamId.Cesium.CesiumCameraEndTick, _povCamera);
         }
 
         private void ToggleFirstPerson(bool state)
@@ -438,14 +438,14 @@ namespace _Absorber.App.UI.VideoWindow
                 // camera is already ticking.
                 if (_isSubscribed) { return; }
 
-                Signal.Send(StreamId.Cesium, StreamIds.CameraStreams.CesiumCameraStartTick, _povCamera);
+                Signal.Send(StreamId.Cesium.CesiumCameraStartTick, _povCamera);
                 _isSubscribed = true;
             }
             else
             {
                 if (!_isSubscribed) { return; }
 
-                Signal.Send(StreamId.Cesium, StreamIds.CameraStreams.CesiumCameraEndTick, _povCamera);
+                Signal.Send(StreamId.Cesium.CesiumCameraEndTick, _povCamera);
                 _isSubscribed = false;
             }
         }
@@ -465,7 +465,7 @@ namespace _Absorber.App.UI.VideoWindow
 
                 if (_isSubscribed) { return; }
 
-                Signal.Send(StreamId.Cesium, StreamIds.CameraStreams.CesiumCameraStartTick, _povCamera);
+                Signal.Send(StreamId.Cesium.CesiumCameraStartTick, _povCamera);
                 _isSubscribed = true;
             }
             else
@@ -474,7 +474,7 @@ namespace _Absorber.App.UI.VideoWindow
                 // request is then skipped until another path clears the flag.
                 if (!_isSubscribed) { return; }
 
-                Signal.Send(StreamId.Cesium, StreamIds.CameraStreams.CesiumCameraEndTick, _povCamera);
+                Signal.Send(StreamId.Cesium.CesiumCameraEndTick, _povCamera);
             }
         }
 
@@ -485,12 +485,12 @@ namespace _Absorber.App.UI.VideoWindow
                 // Projection shows the live player, which also ends any virtual camera tick.
                 ToggleLiveVideo(true);
                 textureLoader.LoadTexture();
-                Signal.Send(StreamId.MapLocatables, StreamIds.MapLocatableStreams.SelectMapLocatableProjection, (IMapLocatable)Owner);
+                Signal.Send(StreamId.MapLocatables.SelectMapLocatableProjection, (IMapLocatable)Owner);
             }
             else
             {
                 textureLoader.ClearTexture();
-                Signal.Send(StreamId.MapLocatables, StreamIds.MapLocatableStreams.SelectMapLocatableProjection, (IMapLocatable)null);
+                Signal.Send(StreamId.MapLocatables.SelectMapLocatableProjection, (IMapLocatable)null);
             }
         }
 

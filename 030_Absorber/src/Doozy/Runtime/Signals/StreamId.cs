@@ -8,6 +8,8 @@ namespace Doozy.Runtime.Signals
         public enum Cesium
         {
             AddedCamera,
+            CesiumCameraEndTick,
+            CesiumCameraStartTick,
             RemovedCamera
         }
 
@@ -63,6 +65,7 @@ namespace Doozy.Runtime.Signals
             CloseVideoPlayerSignalSignal,
             MapLocatableVideoCanvas,
             PlayStream,
+            SelectMapLocatableProjection,
             SignalResetFloorCamera,
             SignalSetFloorCamera,
             StopStream,
