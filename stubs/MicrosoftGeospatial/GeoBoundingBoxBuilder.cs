@@ -31,6 +31,9 @@ namespace Microsoft.Geospatial
             return this;
         }
 
+        /// <summary>Grows around a point given longitude first, as the project's callers pass it.</summary>
+        public GeoBoundingBoxBuilder Grow(double longitude, double latitude) => Grow(new LatLon(latitude, longitude));
+
         public GeoBoundingBoxBuilder Grow(LatLonAlt point) => Grow(point.LatLon);
 
         public GeoBoundingBoxBuilder Grow(GeoBoundingBox box)

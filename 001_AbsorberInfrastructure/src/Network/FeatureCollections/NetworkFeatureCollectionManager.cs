@@ -45,7 +45,12 @@ namespace _Absorber.Infrastructure.Network.FeatureCollections
             /// <summary>
             /// Determines if the collection is kept updated by a requester
             /// </summary>
-            Dynamic = 1 << 3
+            Dynamic = 1 << 3,
+
+            /// <summary>
+            /// Determines if the collection can be enabled or disabled from the layer menu
+            /// </summary>
+            EditMode = 1 << 4
         }
 
         private static Lazy<ILogger> _loggerLazy = new Lazy<ILogger>(() => ZLog.GetLogger<NetworkFeatureCollectionManager>());

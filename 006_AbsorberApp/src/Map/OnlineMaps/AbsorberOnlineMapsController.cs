@@ -418,7 +418,7 @@ namespace _Absorber.App.Map.OnlineMaps
             // data stream.
             zoom                  = Mathf.Clamp(zoom, GetMinZoom(), GetMaxZoom());
             onlineMap.floatZoom   = zoom;
-            Signal.Send(StreamId.DataStream, zoom, nameof(OnlineMapsController.CurrentZoom));
+            Signal.Send(StreamId.DataStream.MapZoom, zoom, "CurrentZoom");
         }
 
         public override float GetZoomLevel() => onlineMap.floatZoom;
@@ -537,7 +537,7 @@ namespace _Absorber.App.Map.OnlineMaps
 
         async UniTask<Location> GetLocationFromAddressOffline(string address)
         {
-            var locList = await address.SearchForAddressLocationOffline();
+            var locList = await AbsorberMapExtensions.SearchForAddressLocationOffline(address, CancellationToken.None);
 
             if (locList.Count > 0)
                 return locList[0];

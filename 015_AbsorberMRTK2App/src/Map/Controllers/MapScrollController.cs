@@ -5,6 +5,7 @@ using _Absorber.App.Components.UI.HUD.Hands;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Infrastructure.Managers.Network.Utility;
 using _Absorber.Infrastructure.Maps.ActiveMap;
+using _Absorber.Infrastructure.Maps.MapSDK.MapController.Abstract;
 using _Absorber.MRTK2App.Interactables.Map.Zoom;
 using Microsoft.Extensions.Logging;
 using ILogger = Microsoft.Extensions.Logging.ILogger;
