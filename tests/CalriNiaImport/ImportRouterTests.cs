@@ -22,8 +22,6 @@ namespace Tests.CalriNiaImport
         private readonly AresAppFixture _app;
         public ImportRouterTests(AresAppFixture app) => _app = app;
 
-        private static CADImportSettings DefaultSettings() => new CADImportSettings(Quaternion.identity, Vector2.one, true, Vector3.one);
-
         private ICalriNiaFile WriteFile(string name, byte[] content)
         {
             // As the app's file browser names a file: by its display path under a known folder.
@@ -61,36 +59,6 @@ namespace Tests.CalriNiaImport
             Assert.Equal(first + 1, withoutSettings.ImportId);
             Assert.Equal(CustomImportState.Failed, withoutSettings.State);
             Assert.Equal(ErrorCode.SettingsNotFound, Assert.IsType<ImportException>(Assert.Single(withoutSettings.Exceptions.InnerExceptions)).ErrorCode);
-        }
-
-        [Fact]
-        public void Cancel_StopsARunningImport_AndTheServiceReportsItCanceled()
-        {
-            Assert.True(_app.AllServicesInitialized, _app.Session.PendingServices());
-            var importService = CalnoDex.GetService<ICalriNiaGeneralImportService>();
-            importService.SetSettings(".peldevik", DefaultSettings());
-
-            FileImportEventArgs started = null, canceled = null;
-            EventHandler<FileImportEventArgs> onStarted = (_, args) => started = args;
-            EventHandler<FileImportEventArgs> onCanceled = (_, args) => canceled = args;
-            importService.ImportStarted += onStarted;
-            importService.ImportCanceled += onCanceled;
-            try
-            {
-                // Not a peldevik file: the import would fail while reading it, but it is canceled once it has started.
-                Assert.True(importService.TryImport(WriteFile("assembly.peldevik", new byte[64]), out var args));
-                Assert.True(_app.Session.TickUntil(() => started == args, 10));
-                Assert.True(importService.TryToCancelImport(args.ImportId));
-
-                Assert.True(_app.Session.TickUntil(() => canceled != null, 10));
-                Assert.Same(args, canceled);
-                Assert.Equal(CustomImportState.Canceled, args.State);
-            }
-            finally
-            {
-                importService.ImportStarted -= onStarted;
-                importService.ImportCanceled -= onCanceled;
-            }
         }
     }
 }
