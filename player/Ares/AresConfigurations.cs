@@ -66,7 +66,7 @@ namespace CalriNia.Player.Ares
             SerializedData.Set(c, "_platformProviderConfiguration", platform);
 
             var settings = Service<CalnoDexSettingsProviderConfiguration>(typeof(CalnoDexSettingsProvider), "Application Settings Provider", 1, "_applicationSettingsProviderImplementation");
-            var categories = new List<BaseCategorySettingsContainerConfiguration> { MultiUserSettings() };
+            var categories = new List<BaseCategorySettingsContainerConfiguration> { MultiUserSettings(), HeadsetSettings("EditorSettings"), HeadsetSettings("General") };
             categories.AddRange(options.SettingsCategories);
             SerializedData.Set(settings, "_settingsContainerConfiguration", MasterContainer("MasterContainer", categories));
             SerializedData.Set(settings, "_handMenuSettingsContainerConfiguration", MasterContainer("HandMenuMasterContainer", options.HandMenuSettingsCategories));
@@ -99,6 +99,12 @@ namespace CalriNia.Player.Ares
 
             var barCode = Service<CalriNiaBarCodeServiceConfiguration>(typeof(CalriNiaBarCodeService), "Bar Code Service", 5, "_barCodeServiceImplementation");
             var imageTracking = Service<CalriNiaImageTrackingServiceConfiguration>(typeof(CalriNiaImageTrackingService), "Image Tracking Service", 5, "_imageTrackingServiceImplementation");
+            // No tracker configuration assets: 035's QRCodeReaderHandler / ImageTrackingHandler find none for the device and hand the
+            // services none (they then report NotInitialized).
+            SerializedData.Set(barCode, "_barCodeTrackerConfigurationContainers", new List<CalriNia.Services.SpatialAwarenessService.BarCodeService.BarCodeTrackerConfigurationContainer>());
+            SerializedData.Set(barCode, "_ISARBarCodeTrackerConfigurationContainers", new List<CalriNia.Services.SpatialAwarenessService.BarCodeService.BarCodeTrackerConfigurationContainer>());
+            SerializedData.Set(imageTracking, "_imageTrackerConfigurationContainers", new List<CalriNia.Services.SpatialAwarenessService.ImageTrackingService.ImageTrackerConfigurationContainer>());
+            SerializedData.Set(imageTracking, "_ISARImageTrackerConfigurationContainers", new List<CalriNia.Services.SpatialAwarenessService.ImageTrackingService.ImageTrackerConfigurationContainer>());
             var spatial = Service<CalriNiaSpatialAwarenessServiceConfiguration>(typeof(CalriNiaSpatialAwarenessService), "Spatial Awareness Service", 5, "_spatialAwarenessServiceImplementation");
             SerializedData.Set(spatial, "_enableBarCodeService", true);
             SerializedData.Set(spatial, "_barCodeServiceConfiguration", barCode);
@@ -197,6 +203,10 @@ namespace CalriNia.Player.Ares
         static BaseCategorySettingsContainerConfiguration MultiUserSettings() => SettingsCategory("MultiUser",
             ("ConnectionPort", SettingsValueTypes.Int, 18235), ("BroadcastPort", SettingsValueTypes.Int, 18250), ("MaxPortMultiInstances", SettingsValueTypes.Int, 18240),
             ("MinSharingPort", SettingsValueTypes.Int, 20000), ("MaxSharingPort", SettingsValueTypes.Int, 20050));
+
+        /// <summary>The streamed head-set the Isar preparation loads (EditorSettings) and saves (General).</summary>
+        static BaseCategorySettingsContainerConfiguration HeadsetSettings(string category) => SettingsCategory(category,
+            ("StreamSignalingSetting", SettingsValueTypes.String, "HoloLens 2"));
 
         /// <summary>A category of the ARES settings as its .asset holds it (035's CategorySettingsContainerConfiguration with its items).</summary>
         public static BaseCategorySettingsContainerConfiguration SettingsCategory(string name, params (string key, SettingsValueTypes type, object value)[] items)

@@ -30,6 +30,16 @@ namespace CalriNia.Player.Ares
         public CalriNia.Services.InputService.InputHandlerMediator InputHandlerMediator { get; internal set; }
         public Scene035StandIn Scene035StandIn { get; internal set; }
 
+        /// <summary>035's Isar preparation (Windows_IsarComponents_Installer's NonLazy prefab instance).</summary>
+        public CalriNia.ARES.Systems.AppInitialization.IsarPreparationMediator IsarPreparationMediator =>
+            Container.Resolve<CalriNia.ARES.Systems.AppInitialization.IsarPreparationMediator>();
+
+        /// <summary>The scene objects the installers' inspector fields name, by component type (one per type).</summary>
+        public System.Collections.Generic.Dictionary<Type, Component> SceneComponents { get; } = new System.Collections.Generic.Dictionary<Type, Component>();
+
+        /// <summary>The scene's component of the type the installers named.</summary>
+        public T SceneComponent<T>() where T : Component => SceneComponents.TryGetValue(typeof(T), out var c) ? (T)c : null;
+
         /// <summary>Runs frames (real time) until the condition holds; false when it does not within the time given or the app quit.</summary>
         public bool TickUntil(Func<bool> condition, double maxSeconds = 20)
         {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using CalriNia.ARES.Systems.AppInitialization;
 using CalriNia.Services.ApplicationSettingsProvider;
 using CalriNia.Services.InputService;
 using CalriNia.Services.UserManagementService;
@@ -59,6 +60,19 @@ namespace CalriNia.Player.Ares
             Environment.SetEnvironmentVariable("USERPROFILE", userProfile);
             Environment.SetEnvironmentVariable("userprofile", userProfile); // the code expands %userprofile%; names are case-sensitive here
             Debug.Log($"ARES: starting in {options.RootFolder}");
+            // The app's HttpClient calls go through a proxy on loopback that nothing serves (so they fail at once), loopback hosts
+            // excepted: no run reaches an outside host (035's MultiUserInitializationMediator posts to a fixed sign-in URL).
+            System.Net.Http.HttpClient.DefaultProxy = new System.Net.WebProxy("http://127.0.0.1:9", true);
+
+            if (options.SceneInstallers)
+            {
+                if (options.Launcher) LauncherInstall.Install(options.RootFolder);
+                // XR Management set to initialise on start-up with the Isar loader (the remote-rendering XR runtime), as the ARES build is.
+                var xrManager = ScriptableObject.CreateInstance<UnityEngine.XR.Management.XRManagerSettings>();
+                xrManager.TryAddLoader(ScriptableObject.CreateInstance<CalriNia.Isar.IsarXRLoader>());
+                UnityEngine.XR.Management.XRGeneralSettings.Instance.Manager = xrManager;
+                xrManager.InitializeLoaderSync();
+            }
 
             var session = new AresSession(options);
             Engine.RegisterScene(SceneName, scene => Populate(session));
@@ -68,6 +82,29 @@ namespace CalriNia.Player.Ares
             Engine.EnsureMainThread();
             UnityEngine.SceneManagement.SceneManager.LoadScene(SceneName);
             return session;
+        }
+
+        /// <summary>The inspector values of the prefabs the installers instantiate.</summary>
+        static void ConfigurePrefabs(List<MonoInstaller> installers, AresStartOptions options)
+        {
+            foreach (var installer in installers)
+            {
+                if (!(installer is Windows_IsarComponents_Installer isar)) continue;
+                // IsarPreparationMediator: the head-set set-ups it picks from by the remote's name (HoloLens 2 is its fallback).
+                var containers = new List<IsarPlatformInitializerContainer>();
+                foreach (var (name, model) in options.HeadsetSetups)
+                {
+                    var setup = ScriptableObject.CreateInstance<CalriNiaPlatformInitializationSetup>();
+                    setup.name = name;
+                    SerializedData.Set(setup, "_deviceName", name);
+                    SerializedData.Set(setup, "_deviceModel", model);
+                    var container = new IsarPlatformInitializerContainer();
+                    SerializedData.Set(container, "_setup", setup);
+                    containers.Add(container);
+                }
+                SerializedData.Set(isar.IsarPreparationMediatorPrefab, "_preconfiguredContainers", containers);
+                SerializedData.Set(isar.IsarPreparationMediatorPrefab, "_streamToSpaceVersionDataList", new List<StreamToSpaceVersionData>());
+            }
         }
 
         static void Populate(AresSession session)
@@ -81,17 +118,31 @@ namespace CalriNia.Player.Ares
             mrtkObject.SetActive(false);
             mrtkObject.AddComponent<MixedRealityToolkit>();
 
+            // The scene's camera (Windows_IsarComponents_Installer puts the Isar audio manager on Camera.main while installing).
+            var cameraObject = new GameObject("Main Camera") { tag = "MainCamera" };
+            cameraObject.AddComponent<Camera>();
+
+            // Scene mediators of the services (010's settings persistence, 032's user management, 003's input handlers).
+            var mediators = new GameObject("Mediators");
+            mediators.SetActive(false);
+            session.SettingsIOMediator = mediators.AddComponent<SettingsIOMediator>();
+            session.UserManagementMediator = mediators.AddComponent<UserManagementMediator>();
+            session.InputHandlerMediator = mediators.AddComponent<InputHandlerMediator>();
+
             // Zenject's SceneContext runs the scene's installers and injects the scene before the other scripts wake.
             var contextObject = new GameObject("SceneContext");
             contextObject.SetActive(false);
             var sceneContext = contextObject.AddComponent<SceneContext>();
             var sceneObjects = new List<GameObject>();
-            var installerTypes = options.SceneInstallers ? SceneInstallers.Available() : new List<System.Type>();
-            if (installerTypes.Count > 0)
+            if (options.SceneInstallers)
             {
-                var installers = new List<MonoInstaller>();
-                foreach (var type in installerTypes) installers.Add(SceneInstallers.Build(type, contextObject, sceneObjects));
+                var installerTypes = SceneInstallers.Available();
+                session.SceneComponents[typeof(SettingsIOMediator)] = session.SettingsIOMediator;
+                var installers = SceneInstallers.Build(installerTypes, contextObject, sceneObjects, session.SceneComponents);
                 sceneContext.Installers = installers;
+                ConfigurePrefabs(installers, options);
+                // The general import service's completion (see ImportServiceHandOver for why it is not left to 035's CADFileImporter).
+                mediators.AddComponent<ImportServiceHandOver>();
                 Debug.Log("ARES: the scene installers install the scene: " + string.Join(", ", installerTypes));
             }
             else
@@ -100,17 +151,6 @@ namespace CalriNia.Player.Ares
                 {
                     foreach (var install in options.Installers) install(sceneContext.Container);
                 };
-            }
-            session.SceneContext = sceneContext;
-
-            // Scene mediators of the services (010's settings persistence).
-            var mediators = new GameObject("Mediators");
-            mediators.SetActive(false);
-            session.SettingsIOMediator = mediators.AddComponent<SettingsIOMediator>();
-            session.UserManagementMediator = mediators.AddComponent<UserManagementMediator>();
-            session.InputHandlerMediator = mediators.AddComponent<InputHandlerMediator>();
-            if (options.Scene035StandIn)
-            {
                 var setup = ScriptableObject.CreateInstance<CalriNiaPlatformInitializationSetup>();
                 setup.name = options.HeadsetName;
                 SerializedData.Set(setup, "_deviceName", options.HeadsetName);
@@ -119,6 +159,7 @@ namespace CalriNia.Player.Ares
                 standIn.HeadsetSetup = setup;
                 session.Scene035StandIn = standIn;
             }
+            session.SceneContext = sceneContext;
 
             // The CalnoDex prefab: the same configuration for every platform container and for both ISAR containers.
             var configuration = AresConfigurations.Build(options);
