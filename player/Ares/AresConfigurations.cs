@@ -66,7 +66,8 @@ namespace CalriNia.Player.Ares
             SerializedData.Set(c, "_platformProviderConfiguration", platform);
 
             var settings = Service<CalnoDexSettingsProviderConfiguration>(typeof(CalnoDexSettingsProvider), "Application Settings Provider", 1, "_applicationSettingsProviderImplementation");
-            var categories = new List<BaseCategorySettingsContainerConfiguration> { MultiUserSettings(), HeadsetSettings("EditorSettings"), HeadsetSettings("General") };
+            var categories = new List<BaseCategorySettingsContainerConfiguration> { MultiUserSettings(), HeadsetSettings("EditorSettings"), HeadsetSettings("General"),
+                SettingsCategory("VirtualReality") };
             categories.AddRange(options.SettingsCategories);
             SerializedData.Set(settings, "_settingsContainerConfiguration", MasterContainer("MasterContainer", categories));
             SerializedData.Set(settings, "_handMenuSettingsContainerConfiguration", MasterContainer("HandMenuMasterContainer", options.HandMenuSettingsCategories));

@@ -28,7 +28,6 @@ namespace CalriNia.Player.Ares
         public SettingsIOMediator SettingsIOMediator { get; internal set; }
         public CalriNia.Services.UserManagementService.UserManagementMediator UserManagementMediator { get; internal set; }
         public CalriNia.Services.InputService.InputHandlerMediator InputHandlerMediator { get; internal set; }
-        public Scene035StandIn Scene035StandIn { get; internal set; }
 
         /// <summary>035's Isar preparation (Windows_IsarComponents_Installer's NonLazy prefab instance).</summary>
         public CalriNia.ARES.Systems.AppInitialization.IsarPreparationMediator IsarPreparationMediator =>
@@ -59,12 +58,11 @@ namespace CalriNia.Player.Ares
         }
 
         /// <summary>Runs frames until CalnoDex has raised its all-services-initialised callbacks.</summary>
-        public bool WaitForAllServicesInitialized(double maxSeconds = 30)
-        {
-            bool raised = CalnoDex.IsInitialized;
-            CalnoDex.RegisterToAllServicesInitializedEvent(_ => raised = true);
-            return TickUntil(() => raised && CalnoDex.IsInitialized, maxSeconds);
-        }
+        public bool WaitForAllServicesInitialized(double maxSeconds = 30) =>
+            TickUntil(() => AllServicesInitializedRaised && CalnoDex.IsInitialized, maxSeconds);
+
+        /// <summary>Set by the first of CalnoDex's all-services-initialised callbacks (registered by the start before the scene wakes).</summary>
+        public bool AllServicesInitializedRaised { get; internal set; }
 
         /// <summary>Names the services CalnoDex still waits for (read from its registry) - for the start's log when start-up stalls.</summary>
         public string PendingServices()

@@ -50,6 +50,7 @@ namespace CalriNia.Player.Ares
             Engine.Reset();
             // CalnoDex's quit flag is static: a start after a quit in the same process begins afresh, as a new player process would.
             CalnoDex.IsDestroying = false;
+            ClearCalnoDexCallbacks();
             Engine.SetPaths(options.RootFolder);
             // The project's tag manager (not in the repository) names the layer imported models are put on (029's importers).
             LayerMask.SetLayerName(ImportLayer, "ImportLayer");
@@ -64,15 +65,12 @@ namespace CalriNia.Player.Ares
             // excepted: no run reaches an outside host (035's MultiUserInitializationMediator posts to a fixed sign-in URL).
             System.Net.Http.HttpClient.DefaultProxy = new System.Net.WebProxy("http://127.0.0.1:9", true);
 
-            if (options.SceneInstallers)
-            {
-                if (options.Launcher) LauncherInstall.Install(options.RootFolder);
-                // XR Management set to initialise on start-up with the Isar loader (the remote-rendering XR runtime), as the ARES build is.
-                var xrManager = ScriptableObject.CreateInstance<UnityEngine.XR.Management.XRManagerSettings>();
-                xrManager.TryAddLoader(ScriptableObject.CreateInstance<CalriNia.Isar.IsarXRLoader>());
-                UnityEngine.XR.Management.XRGeneralSettings.Instance.Manager = xrManager;
-                xrManager.InitializeLoaderSync();
-            }
+            if (options.Launcher) LauncherInstall.Install(options.RootFolder);
+            // XR Management set to initialise on start-up with the Isar loader (the remote-rendering XR runtime), as the ARES build is.
+            var xrManager = ScriptableObject.CreateInstance<UnityEngine.XR.Management.XRManagerSettings>();
+            xrManager.TryAddLoader(ScriptableObject.CreateInstance<CalriNia.Isar.IsarXRLoader>());
+            UnityEngine.XR.Management.XRGeneralSettings.Instance.Manager = xrManager;
+            xrManager.InitializeLoaderSync();
 
             var session = new AresSession(options);
             Engine.RegisterScene(SceneName, scene => Populate(session));
@@ -82,6 +80,18 @@ namespace CalriNia.Player.Ares
             Engine.EnsureMainThread();
             UnityEngine.SceneManagement.SceneManager.LoadScene(SceneName);
             return session;
+        }
+
+        /// <summary>Empties CalnoDex's static callback queues: a start after a quit in the same process begins afresh, as a new player
+        /// process would (callbacks of a quit session's objects that its queues never ran stay there otherwise).</summary>
+        static void ClearCalnoDexCallbacks()
+        {
+            foreach (var field in typeof(CalnoDex).GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic))
+            {
+                var value = field.GetValue(null);
+                if (value is System.Collections.Concurrent.ConcurrentQueue<Action<CalnoDex.ServiceRegistryEventArgs>> queue) queue.Clear();
+                else if (value is Dictionary<Type, System.Collections.Concurrent.ConcurrentQueue<Action<CalnoDex.ServiceRegistryEventArgs>>> registry) registry.Clear();
+            }
         }
 
         /// <summary>The inspector values of the prefabs the installers instantiate.</summary>
@@ -134,31 +144,14 @@ namespace CalriNia.Player.Ares
             contextObject.SetActive(false);
             var sceneContext = contextObject.AddComponent<SceneContext>();
             var sceneObjects = new List<GameObject>();
-            if (options.SceneInstallers)
-            {
-                var installerTypes = SceneInstallers.Available();
-                session.SceneComponents[typeof(SettingsIOMediator)] = session.SettingsIOMediator;
-                var installers = SceneInstallers.Build(installerTypes, contextObject, sceneObjects, session.SceneComponents);
-                sceneContext.Installers = installers;
-                ConfigurePrefabs(installers, options);
-                // The general import service's completion (see ImportServiceHandOver for why it is not left to 035's CADFileImporter).
-                mediators.AddComponent<ImportServiceHandOver>();
-                Debug.Log("ARES: the scene installers install the scene: " + string.Join(", ", installerTypes));
-            }
-            else
-            {
-                sceneContext.PreInstall += () =>
-                {
-                    foreach (var install in options.Installers) install(sceneContext.Container);
-                };
-                var setup = ScriptableObject.CreateInstance<CalriNiaPlatformInitializationSetup>();
-                setup.name = options.HeadsetName;
-                SerializedData.Set(setup, "_deviceName", options.HeadsetName);
-                SerializedData.Set(setup, "_deviceModel", options.HeadsetModel);
-                var standIn = mediators.AddComponent<Scene035StandIn>();
-                standIn.HeadsetSetup = setup;
-                session.Scene035StandIn = standIn;
-            }
+            var installerTypes = SceneInstallers.Available();
+            session.SceneComponents[typeof(SettingsIOMediator)] = session.SettingsIOMediator;
+            var installers = SceneInstallers.Build(installerTypes, contextObject, sceneObjects, session.SceneComponents);
+            sceneContext.Installers = installers;
+            ConfigurePrefabs(installers, options);
+            // The general import service's completion (see ImportServiceHandOver for why it is not left to 035's CADFileImporter).
+            mediators.AddComponent<ImportServiceHandOver>();
+            Debug.Log("ARES: the scene installers install the scene: " + string.Join(", ", installerTypes));
             session.SceneContext = sceneContext;
 
             // The CalnoDex prefab: the same configuration for every platform container and for both ISAR containers.
@@ -181,10 +174,14 @@ namespace CalriNia.Player.Ares
             session.CalnoDex = calnoDex;
 
             // Unity wakes the SceneContext first (execution order -9999); the scene's objects follow once they are injected.
+            // The start's own watch of "all services initialised" is the first in CalnoDex's queue of those callbacks; the queue runs
+            // them one per frame and stops at the first that throws (as a Unity coroutine does), so what wakes first is served first.
+            CalnoDex.RegisterToAllServicesInitializedEvent(_ => session.AllServicesInitializedRaised = true);
             contextObject.SetActive(true);
+            // The services' own mediators (settings persistence, user management, input handlers) before the 035 scene objects.
+            mediators.SetActive(true);
             foreach (var sceneObject in sceneObjects) sceneObject.SetActive(true);
             mrtkObject.SetActive(true);
-            mediators.SetActive(true);
             calnoDexObject.SetActive(true);
         }
     }

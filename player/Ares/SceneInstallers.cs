@@ -52,6 +52,12 @@ namespace CalriNia.Player.Ares
             typeof(CalriNia.ARES.Systems.Import.CADImport.CADFileImporter),
         };
 
+        /// <summary>Plain scene objects (no mediators) that the mediators' inspectors name and use at start-up.</summary>
+        static readonly Type[] SceneParts =
+        {
+            typeof(CalriNia.ARES.Runtime.Skybox.SkyboxGround),
+        };
+
         /// <summary>Finds the installer types that are in the build.</summary>
         public static List<Type> Available()
         {
@@ -74,7 +80,18 @@ namespace CalriNia.Player.Ares
             var bound = new List<Component>();
             foreach (var type in SceneBindings) bound.Add(SceneComponent(type, sceneRoot, sceneObjects, sceneComponents));
             foreach (var type in SceneObjects) SceneComponent(type, sceneRoot, sceneObjects, sceneComponents);
-            foreach (var component in new List<Component>(sceneComponents.Values)) Link(component, sceneComponents);
+            // Every scene object's inspector references, the objects made for them included.
+            var linked = new HashSet<Component>();
+            for (bool more = true; more;)
+            {
+                more = false;
+                foreach (var component in new List<Component>(sceneComponents.Values))
+                {
+                    if (!linked.Add(component)) continue;
+                    Link(component, type => SceneComponent(type, sceneRoot, sceneObjects, sceneComponents));
+                    more = true;
+                }
+            }
             sceneRoot.GetComponent<SceneContext>().PreInstall += () =>
             {
                 foreach (var component in bound) sceneRoot.GetComponent<SceneContext>().Container.Bind(component.GetType()).FromInstance(component);
@@ -98,14 +115,12 @@ namespace CalriNia.Player.Ares
                     var template = Engine.CreatePrefab(field.Name);
                     if (PrefabCarries.TryGetValue(field.Name, out var carried)) template.AddComponent(carried);
                     field.SetValue(installer, type == typeof(GameObject) ? template : template.GetComponent(type) ?? template.AddComponent(type));
-                    foreach (var prefabComponent in template.GetComponents<Component>()) Link(prefabComponent, sceneComponents);
+                    foreach (var prefabComponent in template.GetComponents<Component>()) Link(prefabComponent, null);
                 }
                 else if (typeof(Component).IsAssignableFrom(type)) field.SetValue(installer, SceneComponent(type, sceneRoot, sceneObjects, sceneComponents));
                 else if (typeof(ScriptableObject).IsAssignableFrom(type))
                 {
-                    var asset = ScriptableObject.CreateInstance(type);
-                    asset.name = field.Name;
-                    field.SetValue(installer, asset);
+                    field.SetValue(installer, Asset(type, field.Name));
                 }
             }
             sceneObjects.Add(installerObject);
@@ -125,9 +140,10 @@ namespace CalriNia.Player.Ares
             return component;
         }
 
-        /// <summary>Sets the object's inspector references to the scene's other objects (as they are dragged in in the editor) and its
-        /// empty inspector lists.</summary>
-        public static void Link(Component component, Dictionary<Type, Component> sceneComponents)
+        /// <summary>Sets the object's inspector references to the scene's mediators and the <see cref="SceneParts"/> (one per type, made
+        /// when missing, as the scene holds each object it names), its assets to blank ones and its empty inspector lists to empty lists.
+        /// A prefab (sceneObject null) names no scene object.</summary>
+        static void Link(Component component, Func<Type, Component> sceneObject)
         {
             for (var type = component.GetType(); type != null && type != typeof(MonoBehaviour); type = type.BaseType)
             {
@@ -141,10 +157,36 @@ namespace CalriNia.Player.Ares
                         field.SetValue(component, field.FieldType.IsArray ? Array.CreateInstance(field.FieldType.GetElementType(), 0) : Activator.CreateInstance(field.FieldType));
                         continue;
                     }
-                    if (!typeof(Component).IsAssignableFrom(field.FieldType) || field.GetValue(component) as Component != null) continue;
-                    if (sceneComponents.TryGetValue(field.FieldType, out var target) && target != component) field.SetValue(component, target);
+                    var fieldType = field.FieldType;
+                    // The inspector's assets (notification containers, profiles): a blank instance where the scene names one.
+                    if (typeof(ScriptableObject).IsAssignableFrom(fieldType) && !fieldType.IsAbstract && !fieldType.ContainsGenericParameters)
+                    {
+                        if (field.GetValue(component) as ScriptableObject == null) field.SetValue(component, Asset(fieldType, field.Name));
+                        continue;
+                    }
+                    if (!typeof(Component).IsAssignableFrom(fieldType) || field.GetValue(component) as Component != null) continue;
+                    if (sceneObject == null || fieldType.IsAbstract || !typeof(CalriNia.VeldeLin.Core.Mediators.BaseCalnoDexMediator).IsAssignableFrom(fieldType)
+                        && Array.IndexOf(SceneParts, fieldType) < 0) continue;
+                    var target = sceneObject(fieldType);
+                    if (target != component) field.SetValue(component, target);
                 }
             }
+        }
+
+        /// <summary>A blank asset of the type; a notification container gets the buttons its kind has (labels left empty).</summary>
+        static ScriptableObject Asset(Type type, string name)
+        {
+            var asset = ScriptableObject.CreateInstance(type);
+            asset.name = name;
+            if (asset is CalriNia.ARES.Systems.Notifications.BaseARESNotificationContainer notification)
+            {
+                // The export choice (SceneViewManager) is a confirmation asset with a button per export format and a cancel button.
+                var count = name == "_exportExtensionConfirmationNotificationContainer" ? 5 : notification.ButtonCount;
+                var buttons = new CalriNia.ARES.Systems.Notifications.ARESNotificationButtonContainer[count];
+                for (int i = 0; i < buttons.Length; i++) buttons[i] = new CalriNia.ARES.Systems.Notifications.ARESNotificationButtonContainer();
+                SerializedData.Set(notification, "_buttonContainer", buttons);
+            }
+            return asset;
         }
 
         static bool IsPrefab(FieldInfo field) =>

@@ -1,3 +1,4 @@
+using System.Linq;
 using CalriNia.VeldeLin.Core.Application;
 using CalriNia.VeldeLin.Core.Platform;
 using CalriNia.VeldeLin.Definitions.PlatformProvider;
@@ -38,10 +39,11 @@ namespace Tests.CalriNiaServices
             }
             finally
             {
-                // Back to the head-set set-up the start handed over, as 035's ISAR preparation does.
+                // Back to the head-set set-up 035's ISAR preparation handed over at start (HoloLens 2).
                 SystemInfo.deviceModel = previousModel;
                 changed = null;
-                provider.TryInitializeExternal(_app.Session.Scene035StandIn.HeadsetSetup);
+                provider.TryInitializeExternal(_app.Session.IsarPreparationMediator.PreconfiguredContainers
+                    .First(c => c.Setup.DeviceName == "HoloLens 2").Setup);
                 _app.Session.TickUntil(() => changed != null, 10);
                 provider.XrPlatformChanged -= OnChanged;
             }
