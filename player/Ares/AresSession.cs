@@ -83,6 +83,8 @@ namespace CalriNia.Player.Ares
             Application.Quit(exitCode);
             if (!Engine.QuitRequested) return;
             Engine.Tick();
+            // The launcher the app started ends once its last client has left: wait for it (its port is fixed, the next start needs it).
+            if (Options.Launcher) LauncherInstall.WaitUntilGone(TimeSpan.FromSeconds(10));
         }
     }
 }

@@ -48,9 +48,11 @@ namespace CalriNia.Player.Ares
         public static AresSession Start(AresStartOptions options)
         {
             Engine.Reset();
-            // CalnoDex's quit flag is static: a start after a quit in the same process begins afresh, as a new player process would.
-            CalnoDex.IsDestroying = false;
-            ClearCalnoDexCallbacks();
+            // CalnoDex keeps its state in statics: a start after a quit in the same process begins afresh, as a new player process would.
+            ResetStatics(typeof(CalnoDex));
+            typeof(CalnoDex).GetProperty(nameof(CalnoDex.IsarUsage)).SetValue(null, CalnoDex.IsarUsageType.None);
+            // 024's known folders are read once per process from the user profile, which each start sets anew.
+            ResetStatics(typeof(CalriNia.Services.FileIOService.PlatformSpecificFolders));
             Engine.SetPaths(options.RootFolder);
             // The project's tag manager (not in the repository) names the layer imported models are put on (029's importers).
             LayerMask.SetLayerName(ImportLayer, "ImportLayer");
@@ -65,7 +67,7 @@ namespace CalriNia.Player.Ares
             // excepted: no run reaches an outside host (035's MultiUserInitializationMediator posts to a fixed sign-in URL).
             System.Net.Http.HttpClient.DefaultProxy = new System.Net.WebProxy("http://127.0.0.1:9", true);
 
-            if (options.Launcher) LauncherInstall.Install(options.RootFolder);
+            if (options.Launcher) LauncherInstall.Install(options.RootFolder, options.LauncherArguments);
             // XR Management set to initialise on start-up with the Isar loader (the remote-rendering XR runtime), as the ARES build is.
             var xrManager = ScriptableObject.CreateInstance<UnityEngine.XR.Management.XRManagerSettings>();
             xrManager.TryAddLoader(ScriptableObject.CreateInstance<CalriNia.Isar.IsarXRLoader>());
@@ -82,15 +84,17 @@ namespace CalriNia.Player.Ares
             return session;
         }
 
-        /// <summary>Empties CalnoDex's static callback queues: a start after a quit in the same process begins afresh, as a new player
-        /// process would (callbacks of a quit session's objects that its queues never ran stay there otherwise).</summary>
-        static void ClearCalnoDexCallbacks()
+        /// <summary>Gives a type's static state its start values (fields to their defaults, read-only collections emptied): a start
+        /// after a quit in the same process begins afresh, as a new player process would (the quit session's services, flags and
+        /// callbacks of its objects stay there otherwise).</summary>
+        static void ResetStatics(Type type)
         {
-            foreach (var field in typeof(CalnoDex).GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic))
+            const System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
+            foreach (var field in type.GetFields(flags))
             {
-                var value = field.GetValue(null);
-                if (value is System.Collections.Concurrent.ConcurrentQueue<Action<CalnoDex.ServiceRegistryEventArgs>> queue) queue.Clear();
-                else if (value is Dictionary<Type, System.Collections.Concurrent.ConcurrentQueue<Action<CalnoDex.ServiceRegistryEventArgs>>> registry) registry.Clear();
+                if (field.IsLiteral) continue;
+                if (!field.IsInitOnly) field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
+                else field.FieldType.GetMethod("Clear", Type.EmptyTypes)?.Invoke(field.GetValue(null), null);
             }
         }
 

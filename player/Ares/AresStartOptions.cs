@@ -26,6 +26,10 @@ namespace CalriNia.Player.Ares
         /// IsarPreparationMediator finish the platform set-up.</summary>
         public bool Launcher = true;
 
+        /// <summary>What StartBroker.bat hands AppLauncher (the files a user opens through the launcher): it forwards them to the app
+        /// joined by '&lt;' once the app has registered and asks again (e.g. on focus).</summary>
+        public List<string> LauncherArguments = new List<string>();
+
         /// <summary>Category containers of the two master settings containers.</summary>
         public List<BaseCategorySettingsContainerConfiguration> SettingsCategories = new List<BaseCategorySettingsContainerConfiguration>();
         public List<BaseCategorySettingsContainerConfiguration> HandMenuSettingsCategories = new List<BaseCategorySettingsContainerConfiguration>();

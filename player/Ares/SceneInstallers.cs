@@ -92,6 +92,14 @@ namespace CalriNia.Player.Ares
                     more = true;
                 }
             }
+            // Unity sets no order among a scene's objects; the player wakes those without a GUI first, so that the mediators the
+            // player cannot give their GUI art (GUI containers and prefabs) come last in CalnoDex's callback queues, which stop at the
+            // first callback that throws.
+            var ordered = System.Linq.Enumerable.ToList(System.Linq.Enumerable.OrderBy(sceneObjects, HasGui));
+            sceneObjects.Clear();
+            sceneObjects.AddRange(ordered);
+            // (A scene being loaded wakes its objects in hierarchy order.)
+            foreach (var sceneObject in ordered) sceneObject.transform.SetAsLastSibling();
             sceneRoot.GetComponent<SceneContext>().PreInstall += () =>
             {
                 foreach (var component in bound) sceneRoot.GetComponent<SceneContext>().Container.Bind(component.GetType()).FromInstance(component);
@@ -188,6 +196,9 @@ namespace CalriNia.Player.Ares
             }
             return asset;
         }
+
+        static bool HasGui(GameObject sceneObject) =>
+            sceneObject.GetComponent<CalriNia.VeldeLin.Core.Mediators.BaseCalriNiaGUIMediator>() != null;
 
         static bool IsPrefab(FieldInfo field) =>
             field.Name.EndsWith("Prefab", StringComparison.Ordinal) || PrefabFields.Contains(field.Name);

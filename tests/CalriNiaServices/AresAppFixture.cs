@@ -23,11 +23,16 @@ namespace Tests.CalriNiaServices
             _previousDirectory = Environment.CurrentDirectory;
             Environment.CurrentDirectory = Root;
             var options = new AresStartOptions { RootFolder = Root };
+            // Files a user opens through the launcher: it hands them to the app after the app's registration, on its next request.
+            foreach (var file in LauncherFiles) File.WriteAllText(Path.Combine(Root, file), "");
+            options.LauncherArguments.AddRange(new[] { Path.Combine(Root, LauncherFiles[0]), "-ignored-flag", Path.Combine(Root, LauncherFiles[1]) });
             options.SettingsCategories.Add(AresConfigurations.SettingsCategory(SettingsCategoryName,
                 (MeasurementUnitKey, SettingsValueTypes.Int, 0), ("ShowGrid", SettingsValueTypes.Bool, true)));
             Session = AresStart.Start(options);
             AllServicesInitialized = Session.WaitForAllServicesInitialized(60);
         }
+
+        public static readonly string[] LauncherFiles = { "pump.obj", "valve.fbx" };
 
         public const string SettingsCategoryName = "Units";
         public const string MeasurementUnitKey = "MeasurementUnit";

@@ -1,4 +1,4 @@
-// Stand-in for the Isar SDK's CalriNia.Isar.IsarXRLoader (streaming SDK, XR loader): the XR loader that serves the remote client; no client ever connects, so the connection stays Disconnected.
+// Stand-in for the Isar SDK's CalriNia.Isar.IsarXRLoader (streaming SDK, XR loader): the XR loader that serves the remote client; no client connects by itself: the host or a test plays one connecting (AcceptRemoteClient).
 using System;
 using CalriNia.Isar.Native;
 using UnityEngine.XR.Management;
@@ -25,5 +25,14 @@ namespace CalriNia.Isar
         public void SetBitrate(long bitrate) => Bitrate = bitrate;
 
         public override T GetLoadedSubsystem<T>() => null;
+
+        /// <summary>A remote client (head-set) connects with the given name and negotiated connection.</summary>
+        public void AcceptRemoteClient(string remoteName, IsarConnectionInfo connectionInfo)
+        {
+            RemoteName = remoteName;
+            ConnectionInfo = connectionInfo;
+            ConnectionState = IsarConnectionState.Connected;
+            ConnectionStateChanged?.Invoke(ConnectionState);
+        }
     }
 }
