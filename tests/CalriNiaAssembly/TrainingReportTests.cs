@@ -1,0 +1,55 @@
+using System;
+using System.IO;
+using CalriNia.Assembly.Reporting;
+using PdfSharp.Fonts;
+using PdfSharp.Pdf.IO;
+using Tests.CalriNiaServices;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.CalriNiaAssembly
+{
+    /// <summary>
+    /// 004's PDF training report, written as ReportGenerator writes it when a training completes (ReportDataWriter over
+    /// PdfSharpWrapper, PDFsharp from NuGet). The writer names its font by System.Drawing's generic sans-serif family, which
+    /// off Windows needs System.Drawing's Unix support (switched on in the test project, over libgdiplus); PDFsharp finds no
+    /// platform fonts off Windows, so the host gives it PDFsharp's own fail-safe font resolver, as a player there would.
+    /// </summary>
+    [Collection(AresAppCollection.Name)]
+    public class TrainingReportTests
+    {
+        // A 1x1 PNG: the header logo the writer reads from StreamingAssets (the asset is not in the repository).
+        private const string LogoPng = "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAIAAACQd1PeAAAADElEQVR4nGP4z8AAAAMBAQDJ/pLvAAAAAElFTkSuQmCC";
+
+        [Fact]
+        public void Report_ForACompletedTraining_IsAPdfWithOnePageOfWorkTimes()
+        {
+            GlobalFontSettings.FontResolver ??= new PdfSharp.Snippets.Font.FailsafeFontResolver();
+            var logo = Path.Combine(Application.streamingAssetsPath, "Assembly", "Calrinia_Space_Logo_Color.png");
+            Directory.CreateDirectory(Path.GetDirectoryName(logo));
+            File.WriteAllBytes(logo, Convert.FromBase64String(LogoPng));
+            var path = Path.Combine(Path.GetTempPath(), "Report_Pump" + Guid.NewGuid().ToString("N") + ".pdf");
+
+            var data = new ReportData
+            {
+                TrainingName = "Pump", UserName = "anna", DisplayName = "Anna", ComputerName = Environment.MachineName,
+                Result = "Success", TotalWorkTime = "4.050 sec.", ImmersiveMode = "AR", Difficulty = "Easy",
+                WorkTimes = new[] { new ReportWorkTimeEntry { PartName = "Bracket", StartTime = "1:00:00 PM", WorkTime = "4.050 sec." } }
+            };
+            data.AddDevice("HoloLens_2");
+            try
+            {
+                var wrapper = ReportDataWriter.CreateNewPdfDocument(path);
+                ReportDataWriter.WriteReportData(data, wrapper);
+                wrapper.Save(argShowAfterSaving: false);
+
+                using var document = PdfReader.Open(path, PdfDocumentOpenMode.Import);
+                Assert.Equal(1, document.PageCount);
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+    }
+}
