@@ -3,7 +3,14 @@ namespace UnityEngine
 {
     public class MeshCollider : Collider
     {
-        public Mesh sharedMesh { get; set; }
+        Mesh _sharedMesh;
+        bool _sharedMeshSet;
+        // Unity gives a mesh collider added beside a MeshFilter that filter's mesh.
+        public Mesh sharedMesh
+        {
+            get => _sharedMeshSet ? _sharedMesh : GetComponent<MeshFilter>()?.sharedMesh;
+            set { _sharedMesh = value; _sharedMeshSet = true; }
+        }
         public bool convex { get; set; }
         public MeshColliderCookingOptions cookingOptions { get; set; } = MeshColliderCookingOptions.CookForFasterSimulation | MeshColliderCookingOptions.EnableMeshCleaning | MeshColliderCookingOptions.WeldColocatedVertices | MeshColliderCookingOptions.UseFastMidphase;
 

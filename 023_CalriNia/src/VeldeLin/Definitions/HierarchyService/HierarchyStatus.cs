@@ -16,7 +16,8 @@ namespace CalriNia.VeldeLin.Definitions.HierarchyService
         Prepared = Created,
         AfterTreeInitialized = Initialized,
         TreeReady = Ready,
-        InitializationFinished = FinishedImport,
+        // The tree's initialization ends in its Finished state, which the service reports as Ready (nothing raises FinishedImport).
+        InitializationFinished = Ready,
         BeforeDestroyed = BeforeDestroy,
         BeforeTreeDestroyed = BeforeDestroy,
         TreeBeforeDestroyed = BeforeDestroy,
