@@ -33,6 +33,10 @@ namespace CalriNia.Services.MultiUser
         [Tooltip("The port on which broadcast data (containing session information is sent or received")]
         private int _broadCastPort = 18250;
 
+        [SerializeField]
+        [Tooltip("The address session broadcasts are sent to (a loopback address keeps discovery on this machine)")]
+        private string _broadCastAddress = "255.255.255.255";
+
         /// <summary>
         /// The default range is inclusive: 20000 to 20050 gives 51 ports.
         /// </summary>
@@ -85,6 +89,12 @@ namespace CalriNia.Services.MultiUser
 
                 _localConnectionPort = value;
             }
+        }
+
+        public string BroadCastAddress
+        {
+            get => _broadCastAddress;
+            set => _broadCastAddress = value;
         }
 
         public int BroadCastPort

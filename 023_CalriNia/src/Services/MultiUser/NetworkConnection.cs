@@ -192,7 +192,8 @@ namespace CalriNia.Services.MultiUser
                 _temporaryHandler.Stop();
                 if (_temporaryHandler.Thread != null)
                 {
-                    _temporaryHandler.Thread?.Abort();
+                    // .NET (unlike Unity's Mono) cannot abort a thread: the stopped handler's thread ends when the client closes.
+                    try { _temporaryHandler.Thread?.Abort(); } catch (System.PlatformNotSupportedException) { }
                 }
                 _temporaryHandler = null;
             }

@@ -132,7 +132,8 @@ namespace CalriNia.Services.MultiUser.Modules.Threading
             // Stop comes first, so the runnable is deregistered and reset before its thread is
             // aborted.
             Stop();
-            _thread?.Abort();
+            // .NET (unlike Unity's Mono) cannot abort a thread: the stopped runnable's thread ends when its socket closes.
+            try { _thread?.Abort(); } catch (PlatformNotSupportedException) { }
             _thread = null;
         }
 

@@ -43,7 +43,7 @@ namespace CalriNia.Services.MultiUser.SubServices.SessionHandler
         public BroadcastSender(MultiUserService service)
         {
             _service = service;
-            _broadCastEndPoint = new IPEndPoint(IPAddress.Broadcast, BroadcastPort);
+            _broadCastEndPoint = new IPEndPoint(IPAddress.Parse(_service.LocalConfig.BroadCastAddress), BroadcastPort);
         }
 
         ~BroadcastSender()

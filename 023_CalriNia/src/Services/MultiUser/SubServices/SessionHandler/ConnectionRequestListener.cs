@@ -88,6 +88,14 @@ namespace CalriNia.Services.MultiUser.SubServices.SessionHandler
         private void AddKeepAlive(TcpClient client)
         {
             var socket = client.Client;
+            if (!RuntimeInformation.IsOSPlatform(OSPlatform.Windows))
+            {
+                // SIO_KEEPALIVE_VALS is a Windows control code: elsewhere the same values are socket options (seconds).
+                socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.KeepAlive, true);
+                socket.SetSocketOption(SocketOptionLevel.Tcp, SocketOptionName.TcpKeepAliveTime, 5);
+                socket.SetSocketOption(SocketOptionLevel.Tcp, SocketOptionName.TcpKeepAliveInterval, 5);
+                return;
+            }
 
             var intsize = Marshal.SizeOf<uint>(0);
             var keepAlive = new byte[intsize * 3];

@@ -42,6 +42,12 @@ namespace CalriNia.Services.MultiUser.SubServices.SessionHandler
 
         public List<SerializedIpAddress> CollectBroadcastSenders()
         {
+            // A loopback broadcast address keeps discovery on this machine: one sender on the loopback address.
+            if (IPAddress.IsLoopback(IPAddress.Parse(_service.LocalConfig.BroadCastAddress)))
+            {
+                AddBroadcastSender(IPAddress.Loopback);
+                return new List<SerializedIpAddress> { new SerializedIpAddress(new IPEndPoint(IPAddress.Loopback, _service.LocalServerPort)) };
+            }
             List<UnicastIPAddressInformationCollection> uniCastAddresses = GetUniCastAddresses();
             List<SerializedIpAddress> localAddresses = new List<SerializedIpAddress>();
             foreach (UnicastIPAddressInformationCollection addressInformation in uniCastAddresses)
