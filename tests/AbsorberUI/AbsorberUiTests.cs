@@ -23,16 +23,6 @@ namespace Tests.AbsorberUI
     [Collection(UiEngineCollection.Name)]
     public class AbsorberUiTests : UiEngineTest
     {
-        private static T Builder<T>(object controller = null) where T : UIElementBuilder
-        {
-            var builder = ScriptableObject.CreateInstance<T>();
-            if (controller != null) SetField(builder, "_controller", controller);
-            return builder;
-        }
-
-        private static void Children(UIElementBuilder parent, params UIElementBuilder[] children)
-            => SetField(parent, "Builders", children.Select(c => new InterfaceReference<IUIElementBuilder> { UnderlyingValue = c }).ToList());
-
         [Fact]
         public void BuildersBuildTheTreeAndTheirControllersBindWhileOnThePanel()
         {

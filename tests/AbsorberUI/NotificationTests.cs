@@ -1,7 +1,11 @@
 using System;
 using System.Diagnostics;
 using System.Threading;
+using _Absorber.AppUI.Components.Popup.Notification;
 using _Absorber.AppUI.Components.Popup.NotificationContainer;
+using _Absorber.AppUI.UIBuilder.Popup;
+using _Absorber.Core.Popup;
+using _Absorber.Infrastructure.Popup;
 using _Absorber.AppUI.Components.Popup.VisualHandle;
 using Ulink.Runtime;
 using UnityEngine;
@@ -43,6 +47,29 @@ namespace Tests.AbsorberUI
             Assert.Null(message.parent);
             Assert.InRange(clock.ElapsedMilliseconds, 150, 3000);
             Assert.Equal(HandleState.Closed, handle.State);
+        }
+
+        [Fact]
+        public void AnAppNotificationOpensInTheNotificationContainerAndClosesAfterItsShortTimeOut()
+        {
+            // The popup view sits in the notification container and hands notifications over to it.
+            var host = new VisualElement();
+            new NotificationContainer().Initialize(host);
+            host.Add(ScriptableObject.CreateInstance<PopupViewBuilder>().Build());
+            NewDocument().rootVisualElement.Add(host);
+
+            new NotificationPopup()
+                .SetContent(Locale_Notifications.StartRecording)
+                .SetDetailedData(new DetailedNotificationPopupData { Timeout = NotificationHandleTimeout.Short })
+                .Show();
+            Frames();
+            var shown = host.Q<SimpleNotification>();
+            Assert.NotNull(shown);
+
+            // Short is five seconds.
+            var clock = Stopwatch.StartNew();
+            Assert.True(RunUntil(() => shown.panel == null, 8000));
+            Assert.InRange(clock.ElapsedMilliseconds, 4500, 8000);
         }
     }
 }

@@ -15,16 +15,10 @@ namespace Tests.AbsorberUI
     [Collection(UiEngineCollection.Name)]
     public class PopupTests : UiEngineTest
     {
-        private static void Frames(int count = 3)
-        {
-            for (int i = 0; i < count; i++) Engine.Tick(0.02f);
-        }
-
         [Fact]
         public void AMessagePopupOpensOnThePopupViewClosesOnOkAndATimedOneClosesWhenItsTimeIsUp()
         {
-            var root = ScriptableObject.CreateInstance<PopupViewBuilder>().Build();
-            NewDocument().rootVisualElement.Add(root);
+            var root = PopupView();
 
             int ok = 0;
             var message = new MessagePopup();

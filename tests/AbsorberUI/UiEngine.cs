@@ -1,7 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
+using System.Threading;
+using _Absorber.AppUI.UIBuilder._Abstract;
+using _Absorber.AppUI.UIBuilder.Popup;
+using _Absorber.Core.Utility.EditorUtilities.SerializeInterface;
 using Doozy.Runtime.Signals;
 using UnityEngine;
 using UnityEngine.UIElements;
@@ -51,6 +56,42 @@ namespace Tests.AbsorberUI
             var document = go.AddComponent<UIDocument>();
             document.panelSettings = ScriptableObject.CreateInstance<PanelSettings>();
             return document;
+        }
+
+        /// <summary>A builder asset as the inspector holds it, with its controller template when it takes one.</summary>
+        protected static T Builder<T>(object controller = null) where T : UIElementBuilder
+        {
+            var builder = ScriptableObject.CreateInstance<T>();
+            if (controller != null) SetField(builder, "_controller", controller);
+            return builder;
+        }
+
+        protected static void Children(UIElementBuilder parent, params UIElementBuilder[] children)
+            => SetField(parent, "Builders", children.Select(c => new InterfaceReference<IUIElementBuilder> { UnderlyingValue = c }).ToList());
+
+        /// <summary>The popup view (018's PopupViewBuilder) on a panel of its own: the app's popups open on it.</summary>
+        protected static VisualElement PopupView()
+        {
+            var root = ScriptableObject.CreateInstance<PopupViewBuilder>().Build();
+            NewDocument().rootVisualElement.Add(root);
+            return root;
+        }
+
+        protected static void Frames(int count = 3)
+        {
+            for (int i = 0; i < count; i++) Engine.Tick(0.02f);
+        }
+
+        /// <summary>Runs frames (real time passing, as the UI scheduler needs) until the condition holds or the time is up.</summary>
+        protected static bool RunUntil(Func<bool> done, int milliseconds = 3000)
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            while (!done() && clock.ElapsedMilliseconds < milliseconds)
+            {
+                Engine.Tick(0.02f);
+                Thread.Sleep(5);
+            }
+            return done();
         }
 
         protected void Listen(Enum streamId)

@@ -42,11 +42,13 @@ namespace _Absorber.Infrastructure.Popup
         
         public NotificationPopup SetContent(string content)
         {
+            Content = content;
             return this;
         }
 
         public NotificationPopup SetContent(LocalizedString content)
         {
+            LocalizedContent = content;
             return this;
         }
 
@@ -55,6 +57,7 @@ namespace _Absorber.Infrastructure.Popup
         /// </summary>
         public NotificationPopup SetDetailedData(DetailedNotificationPopupData data)
         {
+            DetailedData = data;
             return this;
         }
 

@@ -1,0 +1,151 @@
+using System.IO;
+using _Absorber.AppUI.Builder.Elements.Buttons;
+using _Absorber.AppUI.Builder.Elements.PopupMenus;
+using _Absorber.AppUI.Builder.Elements.Popup;
+using _Absorber.AppUI.Components.Composite.MainView.Topbar.Controllers;
+using _Absorber.AppUI.Components.Popup.PopupContainer;
+using _Absorber.AppUI.UIBuilder.Popups;
+using _Absorber.Core.Devices.Messages.MessageStructs;
+using _Absorber.Core.Events;
+using _Absorber.Core.Events.AbsorberUI;
+using _Absorber.Core.Network;
+using _Absorber.Core.Utility.EditorUtilities.SerializeInterface;
+using _Absorber.Infrastructure.Managers.ApplicationSettings;
+using _Absorber.Infrastructure.Managers.SaveAndLoad;
+using _Absorber.Infrastructure.Utility.VideoStream.Abstract;
+using _Absorber.Infrastructure.Utility.VideoStream.Impl;
+using _Absorber.Settings.Raw;
+using Doozy.Runtime.Signals;
+using Plugins.UnityClientPlugins.AVProVideo.Extensions;
+using RenderHeads.Media.AVProVideo;
+using Ulink.Runtime;
+using Unity.Netcode;
+using UnityEngine;
+using UnityEngine.UIElements;
+using Xunit;
+
+namespace Tests.AbsorberUI
+{
+    // 018's menus over the app's managers: the simulation button (licence-gated), the save/load menu over 001's
+    // SceneSaveAndLoadManager and the video window over 008's AVPro player.
+    [Collection(UiEngineCollection.Name)]
+    public class MenuTests : UiEngineTest
+    {
+        private static T Scene<T>(string name, System.Action<T> inspector = null) where T : Component
+        {
+            var go = new GameObject(name);
+            go.SetActive(false);
+            var component = go.AddComponent<T>();
+            inspector?.Invoke(component);
+            go.SetActive(true);
+            return component;
+        }
+
+        [Fact]
+        public void WithoutTheSimulationLicenceTheSimulationButtonStaysDisabledAndOpensNoMenu()
+        {
+            Scene<ApplicationSettingsManager>("ApplicationSettingsManager");
+            // The top bar's popup layer and its simulation button (UXML joins them with their controllers).
+            var bar = new VisualElement();
+            new PopupContainer().Initialize(bar);
+            var button = new IconButton();
+            bar.Add(button);
+            new SimulationController().Initialize(button);
+            NewDocument().rootVisualElement.Add(bar);
+            Frames();
+
+            Assert.False(button.enabledSelf);
+            // The server announcing a running simulation does not enable it: without the module the controller never listens.
+            AbsorberUIEventHandler.Instance.InvokeEvent(EventUIType.NetworkSimulationState, true);
+            Assert.False(button.enabledSelf);
+            Submit(button);
+            Frames();
+            Assert.Null(bar.Q<_Absorber.AppUI.Components.Popup.SimulationMenu.SimulationMenu>());
+        }
+
+        [Fact]
+        public void TheSaveMenuListsTheSavesAndDeletesOneAfterConfirmation()
+        {
+            Scene<ApplicationSettingsManager>("ApplicationSettingsManager");
+            var network = Scene<NetworkManager>("NetworkManager");
+            Frames(1);
+            Assert.True(network.StartHost());
+            var saves = Directory.CreateDirectory(Path.Combine(DataPath.CachedDataPath, "Saves")).FullName;
+            File.WriteAllText(Path.Combine(saves, "Mission1.absv"), "saved");
+            var manager = Scene<SceneSaveAndLoadManager>("SceneSaveAndLoadManager", m => m.gameObject.AddComponent<NetworkObject>());
+            manager.GetComponent<NetworkObject>().Spawn();
+            Scene<SaveAndLoadMenuBuilder>("SaveAndLoadMenuBuilder");
+            var popups = PopupView();
+            Frames();
+
+            // The top bar's save button pings the command stream.
+            Signal.Send(StreamId.CommandStream.OpenSaveMenu);
+            Frames();
+            var menu = popups.Q<SaveAndLoadMenuElement>();
+            Assert.NotNull(menu);
+            Assert.Equal(new[] { "New File", "Mission1" }, menu.MissionsDropdown.choices);
+            // A new file can only be saved: load and delete need an existing one.
+            Assert.False(menu.LoadButton.enabledSelf);
+            Assert.False(menu.DeleteButton.enabledSelf);
+
+            menu.MissionsDropdown.value = "Mission1";
+            Assert.True(menu.DeleteButton.enabledSelf);
+            Submit(menu.DeleteButton);
+            Frames();
+            Assert.True(File.Exists(Path.Combine(saves, "Mission1.absv")), "deleted before confirmation");
+            var confirm = popups.Q<MessagePopupElement>();
+            Submit(confirm.Footer.OkButton);
+            Frames();
+
+            Assert.False(File.Exists(Path.Combine(saves, "Mission1.absv")));
+            Assert.Null(menu.panel); // the menu closes once the delete is sent
+            Assert.DoesNotContain("Mission1", manager.GetSaveFileNames());
+            network.Shutdown();
+        }
+
+        [Fact]
+        public void AVideoSignalOpensTheWindowOnTheStreamAndItsVolumeDrivesThePlayer()
+        {
+            var streamer = new GameObject("VideoStreamer");
+            streamer.SetActive(false);
+            var media = streamer.AddComponent<MediaPlayer>();
+            var resolve = streamer.AddComponent<ResolveToRenderTexture>();
+            resolve.TargetTexture = new RenderTexture(64, 48, 0);
+            var player = streamer.AddComponent<AvProUiToolkitPlayer>();
+            SetField(player, "mediaPlayer", media);
+            SetField(player, "renderResolver", resolve);
+            var builder = streamer.AddComponent<UiVideoStreamerMenuBuilder>();
+            SetField(builder, "player", new InterfaceReference<IUIVideoPlayer> { UnderlyingValue = player });
+            streamer.SetActive(true);
+            var popups = PopupView();
+            Frames();
+
+            // A device starts streaming (VideoStreamNetworkController's signal), then the window is asked for.
+            Signal.Send(StreamId.MapLocatables.VideoData, new VideoStreamNetworkController.VideoStreamSignalData
+            {
+                PlayState = true,
+                OwnerName = "Drone 7",
+                OwnerNetworkId = 3,
+                StreamInfo = new NetworkVideoStreamInformation { VideoStreamUri = "rtsp://127.0.0.1:8554/drone7" }
+            });
+            Signal.Send(StreamId.MapLocatables.CloseVideoPlayerSignalSignal, true);
+            Frames();
+
+            Assert.Equal("rtsp://127.0.0.1:8554/drone7", media.MediaPath.Path);
+            var window = popups.Q<VideoWindowMenuElement>();
+            Assert.NotNull(window);
+            Assert.Equal("Drone 7", window.Header.Label.text);
+            // The slider starts at zero: the player is muted.
+            Assert.True(media.AudioMuted);
+
+            window.Footer.VolumeSlider.value = 0.6f;
+            Assert.Equal(0.6f, media.AudioVolume);
+            Assert.False(media.AudioMuted);
+
+            // The device stops its stream: the window closes.
+            Signal.Send(StreamId.MapLocatables.VideoData, new VideoStreamNetworkController.VideoStreamSignalData { PlayState = false, OwnerNetworkId = 3 });
+            Frames();
+            Assert.Null(window.panel);
+        }
+    }
+}
