@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Application (core module): quit with an exit code, real folders the host sets, log events, platform facts.
+// Stand-in for Unity's UnityEngine.Application (core module): quit with an exit code, real folders the host sets, the player log (Player.log in the persistent folder, as a Windows player writes it), log events, platform facts.
 using System;
 using System.IO;
 
@@ -10,6 +10,7 @@ namespace UnityEngine
         static string s_PersistentDataPath;
         static string s_StreamingAssetsPath;
         static string s_TemporaryCachePath;
+        static string s_ConsoleLogPath;
         internal static bool s_IsFocused = true;
 
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
@@ -47,13 +48,16 @@ namespace UnityEngine
             s_TemporaryCachePath = Path.GetFullPath(temporaryCachePath).Replace('\\', '/');
             foreach (var p in new[] { s_DataPath, s_PersistentDataPath, s_StreamingAssetsPath, s_TemporaryCachePath })
                 Directory.CreateDirectory(p);
+            // A Windows player writes its log to Player.log in the persistent data folder, begun anew at each start.
+            s_ConsoleLogPath = s_PersistentDataPath + "/Player.log";
+            ConsoleLogHandler.OpenLogFile(s_ConsoleLogPath);
         }
 
         public static string dataPath => Ensure(ref s_DataPath, Path.Combine(DefaultRoot, "Data").Replace('\\', '/'));
         public static string persistentDataPath => Ensure(ref s_PersistentDataPath, Path.Combine(DefaultRoot, "Persistent").Replace('\\', '/'));
         public static string streamingAssetsPath => Ensure(ref s_StreamingAssetsPath, Path.Combine(DefaultRoot, "Data", "StreamingAssets").Replace('\\', '/'));
         public static string temporaryCachePath => Ensure(ref s_TemporaryCachePath, Path.Combine(DefaultRoot, "Cache").Replace('\\', '/'));
-        public static string consoleLogPath => "";
+        public static string consoleLogPath => s_ConsoleLogPath ?? "";
 
         public static bool isPlaying => true;
         public static bool isEditor => false;

@@ -21,6 +21,7 @@ namespace CalriNia.ARES.Systems.VersionChecker
 
 
 		[SerializeField] private GameObject _versionCheckerPrefab;
+		[SerializeField] private string _versionUrl = VERSION_URL;
 		private GameObject _versionCheckerPanel;
 
 		[Inject] private WelcomeModel _welcomeModel;
@@ -76,7 +77,7 @@ namespace CalriNia.ARES.Systems.VersionChecker
 		/// </summary>
 		public async UniTask<bool> CheckIfNewVersionAvailableAsync()
 		{
-			using (var webRequest = UnityWebRequest.Get(VERSION_URL))
+			using (var webRequest = UnityWebRequest.Get(_versionUrl))
 			{
 				try
 				{
