@@ -1,5 +1,8 @@
 using System;
+using System.Diagnostics;
 using System.IO;
+using System.Net.Sockets;
+using System.Threading;
 using CalriNia.Player.Ares;
 using CalriNia.VeldeLin.Core.Application;
 using CalriNia.VeldeLin.Definitions.ApplicationSettingsProvider;
@@ -29,12 +32,36 @@ namespace Tests.CalriNiaServices
             AllServicesInitialized = Session.WaitForAllServicesInitialized(60);
         }
 
+        /// <summary>The app's quit asks its runtime broker (AppLauncher from Root/Launcher, on 127.0.0.1:17321) to shut down; it
+        /// must be gone before the next test's launcher binds that port, so one that is still listening after a while is ended.</summary>
+        private void StopBroker()
+        {
+            string launcherDir = Path.Combine(Root, LauncherInstall.FolderName);
+            for (var waited = 0; waited < 100 && BrokerListening(); waited++) Thread.Sleep(100);
+            foreach (var process in Process.GetProcesses())
+            {
+                try
+                {
+                    var cwd = new DirectoryInfo($"/proc/{process.Id}/cwd").ResolveLinkTarget(true)?.FullName;
+                    if (cwd == launcherDir) { process.Kill(true); process.WaitForExit(); }
+                }
+                catch (Exception e) when (e is IOException || e is UnauthorizedAccessException || e is InvalidOperationException) { }
+            }
+        }
+
+        private static bool BrokerListening()
+        {
+            try { using (new TcpClient("127.0.0.1", 17321)) return true; }
+            catch (SocketException) { return false; }
+        }
+
         public const string SettingsCategoryName = "Units";
         public const string MeasurementUnitKey = "MeasurementUnit";
 
         public void Dispose()
         {
             Session.Quit();
+            StopBroker();
             // Clears the quit flag and the scene for the engine's next user in this process.
             UnityEngine.Engine.Reset();
             // The fixture's thread drove the loop; the engine's next user in this process makes its own thread the main thread.
