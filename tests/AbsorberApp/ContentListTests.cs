@@ -20,18 +20,7 @@ namespace Tests.AbsorberApp
     public class ContentListTests
     {
         // The checkbox button prefab as the XR app's asset holds it.
-        private static MrtkCheckboxButtonLink CheckboxPrefab()
-        {
-            var go = Engine.CreatePrefab("Checkbox");
-            go.AddComponent<PressableButton>();
-            var interactable = go.AddComponent<Interactable>();
-            interactable.NumOfDimensions = 2;
-            var link = go.AddComponent<MrtkCheckboxButtonLink>();
-            TestScene.Field(link, "button", go.GetComponent<PressableButton>());
-            TestScene.Field(link, "interactable", interactable);
-            TestScene.Field(link, "buttonText", go.AddComponent<TextMeshPro>());
-            return link;
-        }
+        private static MrtkCheckboxButtonLink CheckboxPrefab() => XrButtons.Link(Engine.CreatePrefab("Checkbox"), toggle: true);
 
         // The menu: a content populator over a grid, with the XR scroller (up/down buttons and a
         // scroll bar) beside it.

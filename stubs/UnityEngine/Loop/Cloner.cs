@@ -24,10 +24,16 @@ namespace UnityEngine
             var root = CloneHierarchy(sourceGo, map);
             root.name = sourceGo.name + "(Clone)";
 
+            // As the engine does, a script that takes serialization callbacks (Odin's serialized
+            // behaviours) writes its own data before the copy and reads it back into the clone.
             foreach (var pair in map.ToArray())
             {
                 if (pair.Key is Component src && !(src is Transform))
+                {
+                    (src as ISerializationCallbackReceiver)?.OnBeforeSerialize();
                     SerializedFields.Copy(src, pair.Value, o => o != null && map.TryGetValue(o, out var m) ? m : o);
+                    (pair.Value as ISerializationCallbackReceiver)?.OnAfterDeserialize();
+                }
             }
 
             var sourceT = sourceGo.transform;

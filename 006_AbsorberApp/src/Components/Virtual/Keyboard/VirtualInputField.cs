@@ -54,7 +54,7 @@ namespace _Absorber.App.Components.Virtual.Keyboard
             if (!_openKeyboardEvent || !interactable)
                 return;
 
-            Signal.Send(StreamId.CommandStream.VirtualInputField, this, "");
+            Signal.Send(StreamId.CommandStream.Keyboard, this, "");
         }
 
         public override void OnDeselect(BaseEventData eventData)
