@@ -39,20 +39,7 @@ namespace Tests.AbsorberApp
             return button;
         }
 
-        // The toolkit object with its configuration profile, inactive until the caller starts it.
-        private static (GameObject toolkit, MixedRealityHandTrackingProfile hands) Toolkit()
-        {
-            var hands = ScriptableObject.CreateInstance<MixedRealityHandTrackingProfile>();
-            var input = ScriptableObject.CreateInstance<MixedRealityInputSystemProfile>();
-            TestScene.Field(input, "handTrackingProfile", hands);
-            var profile = ScriptableObject.CreateInstance<MixedRealityToolkitConfigurationProfile>();
-            profile.IsInputSystemEnabled = true;
-            TestScene.Field(profile, "inputSystemProfile", input);
-
-            var go = TestScene.Inactive("MixedRealityToolkit");
-            TestScene.Field(go.AddComponent<MixedRealityToolkit>(), "activeProfile", profile);
-            return (go, hands);
-        }
+        private static (GameObject toolkit, MixedRealityHandTrackingProfile hands) Toolkit() => XrToolkit.Inactive();
 
         private static void KeepLoaded(ScriptableObject asset)
         {

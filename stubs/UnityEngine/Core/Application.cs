@@ -57,7 +57,7 @@ namespace UnityEngine
 
         public static bool isPlaying => true;
         public static bool isEditor => false;
-        public static bool isBatchMode => true;
+        public static bool isBatchMode => Engine.Headless;
         public static bool isFocused => s_IsFocused;
         public static bool isMobilePlatform => false;
         public static bool isConsolePlatform => false;

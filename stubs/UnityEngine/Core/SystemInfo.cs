@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.SystemInfo (core module): facts of this machine (OS, CPU count, memory, a stable device id); no GPU.
+// Stand-in for Unity's UnityEngine.SystemInfo (core module): facts of this machine (OS, CPU count, memory, a stable device id); no GPU (a headless engine reports the Null device).
 using System;
 using System.Runtime.InteropServices;
 using UnityEngine.Rendering;
@@ -38,7 +38,7 @@ namespace UnityEngine
         public static string graphicsDeviceVersion => "";
         public static int graphicsDeviceID => 0;
         public static int graphicsDeviceVendorID => 0;
-        public static GraphicsDeviceType graphicsDeviceType => GraphicsDeviceType.Null;
+        public static GraphicsDeviceType graphicsDeviceType => Engine.Headless ? GraphicsDeviceType.Null : GraphicsDeviceType.Direct3D11;
         public static int graphicsShaderLevel => 50;
         public static bool graphicsMultiThreaded => false;
         public static bool graphicsUVStartsAtTop => false;

@@ -50,6 +50,11 @@ namespace UnityEngine
 
         public static int ExitCode => s_ExitCode;
 
+        /// <summary>True (default): the engine plays a batch-mode player without a graphics device, as on a server. False: a
+        /// windowed player with a graphics device (Application.isBatchMode false, SystemInfo.graphicsDeviceType not Null),
+        /// though nothing is drawn. Reset sets it back to true.</summary>
+        public static bool Headless { get; set; } = true;
+
         /// <summary>The main-thread SynchronizationContext (installed on the thread that first calls Boot/Tick/EnsureMainThread).</summary>
         public static SynchronizationContext MainThreadContext => EnsureMainThread();
 
@@ -331,6 +336,7 @@ namespace UnityEngine
             s_QuitRequested = false;
             s_QuitFinished = false;
             s_ExitCode = 0;
+            Headless = true;
             s_LastTick = default;
             // The next thread that boots or ticks the engine becomes its main thread; the context stays.
             if (s_Context != null) s_Context.MainThreadId = -1;
