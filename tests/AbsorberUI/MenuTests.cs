@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using _Absorber.AppUI.Builder.Elements.Buttons;
 using _Absorber.AppUI.Builder.Elements.PopupMenus;
@@ -10,7 +11,10 @@ using _Absorber.Core.Events;
 using _Absorber.Core.Events.AbsorberUI;
 using _Absorber.Core.Network;
 using _Absorber.Core.Utility.EditorUtilities.SerializeInterface;
+using _Absorber.Core.Network.Primatives;
 using _Absorber.Infrastructure.Managers.ApplicationSettings;
+using _Absorber.Infrastructure.Managers.Network.FavoritePlaces;
+using _Absorber.Infrastructure.Managers.Network.Render;
 using _Absorber.Infrastructure.Managers.SaveAndLoad;
 using _Absorber.Infrastructure.Utility.VideoStream.Abstract;
 using _Absorber.Infrastructure.Utility.VideoStream.Impl;
@@ -31,16 +35,6 @@ namespace Tests.AbsorberUI
     [Collection(UiEngineCollection.Name)]
     public class MenuTests : UiEngineTest
     {
-        private static T Scene<T>(string name, System.Action<T> inspector = null) where T : Component
-        {
-            var go = new GameObject(name);
-            go.SetActive(false);
-            var component = go.AddComponent<T>();
-            inspector?.Invoke(component);
-            go.SetActive(true);
-            return component;
-        }
-
         [Fact]
         public void WithoutTheSimulationLicenceTheSimulationButtonStaysDisabledAndOpensNoMenu()
         {
@@ -67,13 +61,10 @@ namespace Tests.AbsorberUI
         public void TheSaveMenuListsTheSavesAndDeletesOneAfterConfirmation()
         {
             Scene<ApplicationSettingsManager>("ApplicationSettingsManager");
-            var network = Scene<NetworkManager>("NetworkManager");
-            Frames(1);
-            Assert.True(network.StartHost());
+            var network = StartHost();
             var saves = Directory.CreateDirectory(Path.Combine(DataPath.CachedDataPath, "Saves")).FullName;
             File.WriteAllText(Path.Combine(saves, "Mission1.absv"), "saved");
-            var manager = Scene<SceneSaveAndLoadManager>("SceneSaveAndLoadManager", m => m.gameObject.AddComponent<NetworkObject>());
-            manager.GetComponent<NetworkObject>().Spawn();
+            var manager = Spawned<SceneSaveAndLoadManager>();
             Scene<SaveAndLoadMenuBuilder>("SaveAndLoadMenuBuilder");
             var popups = PopupView();
             Frames();
@@ -146,6 +137,36 @@ namespace Tests.AbsorberUI
             Signal.Send(StreamId.MapLocatables.VideoData, new VideoStreamNetworkController.VideoStreamSignalData { PlayState = false, OwnerNetworkId = 3 });
             Frames();
             Assert.Null(window.panel);
+        }
+
+        [Fact]
+        public void TheFavouriteMenuAddsTheNamedPlaceToTheSharedFavourites()
+        {
+            Scene<ApplicationSettingsManager>("ApplicationSettingsManager");
+            var network = StartHost();
+            Spawned<RenderLayerManager>();
+            var favorites = Spawned<FavoritePlacesManager>();
+            var added = new List<NamedLocation>();
+            favorites.OnListChanged += e => { if (e.Type == NetworkListEvent<NamedLocation>.EventType.Add) added.Add(e.Value); };
+            Scene<AddFavoriteMenuBuilder>("AddFavoriteMenuBuilder");
+            var popups = PopupView();
+            Frames();
+
+            // The map's "add favourite" sends the place to the editor.
+            Signal.Send(StreamId.DataStream.OpenFavoritesEditor, (NamedLocation?)new NamedLocation { Name = "Port", Latitude = 32.82, Longitude = 35.0, Zoom = 14 });
+            Frames();
+            var menu = popups.Q<AddFavoriteMenuElement>();
+            Assert.Equal("Port", menu.LocationName.value);
+            menu.LocationName.value = "Haifa port";
+            Submit(menu.Footer.OkButton);
+            Frames();
+
+            Assert.Null(menu.panel);
+            var place = Assert.Single(added);
+            Assert.Equal("Haifa port", place.Name.ToString());
+            Assert.Equal(32.82, place.Latitude, 6);
+            Assert.Equal(14f, place.Zoom);
+            network.Shutdown();
         }
     }
 }

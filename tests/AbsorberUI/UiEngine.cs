@@ -8,6 +8,7 @@ using _Absorber.AppUI.UIBuilder._Abstract;
 using _Absorber.AppUI.UIBuilder.Popup;
 using _Absorber.Core.Utility.EditorUtilities.SerializeInterface;
 using Doozy.Runtime.Signals;
+using Unity.Netcode;
 using UnityEngine;
 using UnityEngine.UIElements;
 using Xunit;
@@ -75,6 +76,34 @@ namespace Tests.AbsorberUI
             var root = ScriptableObject.CreateInstance<PopupViewBuilder>().Build();
             NewDocument().rootVisualElement.Add(root);
             return root;
+        }
+
+        /// <summary>A scene object: made inactive, given its inspector fields, then woken.</summary>
+        protected static T Scene<T>(string name, Action<T> inspector = null) where T : Component
+        {
+            var go = new GameObject(name);
+            go.SetActive(false);
+            var component = go.AddComponent<T>();
+            inspector?.Invoke(component);
+            go.SetActive(true);
+            return component;
+        }
+
+        /// <summary>The session's Netcode host (one process: server and client 0).</summary>
+        protected static NetworkManager StartHost()
+        {
+            var network = Scene<NetworkManager>("NetworkManager");
+            Frames(1);
+            Assert.True(network.StartHost());
+            return network;
+        }
+
+        /// <summary>A network singleton of the session, spawned by the host.</summary>
+        protected static T Spawned<T>() where T : NetworkBehaviour
+        {
+            var behaviour = Scene<T>(typeof(T).Name, b => b.gameObject.AddComponent<NetworkObject>());
+            behaviour.GetComponent<NetworkObject>().Spawn();
+            return behaviour;
         }
 
         protected static void Frames(int count = 3)
