@@ -1,0 +1,153 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using _Absorber.App.Map.OnlineMaps;
+using _Absorber.App.Map.OnlineMaps.Utility;
+using _Absorber.AppUI.Builder.Elements;
+using _Absorber.AppUI.Builder.Elements.Fields;
+using _Absorber.AppUI.UIBuilder.MainView;
+using _Absorber.Infrastructure.Managers.ApplicationSettings;
+using _Absorber.Infrastructure.Managers.Network;
+using _Absorber.Infrastructure.Managers.Network.MapLocatable;
+using _Absorber.Infrastructure.Managers.Network.Maps;
+using _Absorber.Infrastructure.Managers.Network.Utility;
+using _Absorber.Infrastructure.Maps.ActiveMap;
+using _Absorber.Settings.Raw;
+using Unity.Netcode;
+using UnityEngine;
+using UnityEngine.UIElements;
+using Xunit;
+
+namespace Tests.AbsorberUI
+{
+    // The address search over the session's world map: 006's Online Maps controller under 001's MapSDKNetworkRPC.
+    [Collection(UiEngineCollection.Name)]
+    public class AddressSearchTests : UiEngineTest
+    {
+        private static GameObject Child(GameObject parent, string name)
+        {
+            var child = new GameObject(name);
+            child.transform.SetParent(parent.transform, false);
+            return child;
+        }
+
+        /// <summary>The session as the host holds it: its network managers and the spawned world map.</summary>
+        private static void HostSession()
+        {
+            Scene<ApplicationSettingsManager>("ApplicationSettingsManager");
+            StartHost();
+            var absorberNetwork = new GameObject("AbsorberNetwork");
+            absorberNetwork.SetActive(false);
+            absorberNetwork.AddComponent<NetworkObject>();
+            var privileges = absorberNetwork.AddComponent<NetworkPrivilegesBridge>();
+            SetField(absorberNetwork.AddComponent<AbsorberNetworkManager>(), "privilegesBridge", privileges);
+            absorberNetwork.SetActive(true);
+            absorberNetwork.GetComponent<NetworkObject>().Spawn();
+            Spawned<OwnershipStateSingleton>();
+            var tracked = Scene<TrackedObjectNetworkManager>("TrackedObjectNetworkManager", t =>
+            {
+                SetField(t, "_trackIndicator", new GameObject("TrackIndicator"));
+                t.gameObject.AddComponent<NetworkObject>();
+            });
+            tracked.GetComponent<NetworkObject>().Spawn();
+
+            // The world map: map state RPCs and ownership on the network object, the Online Maps controller below.
+            var root = new GameObject("OnlineAbsorberMap");
+            root.SetActive(false);
+            root.AddComponent<NetworkObject>();
+            root.AddComponent<NetworkObjectOwnershipManager>();
+            root.AddComponent<MapSDKNetworkRPC>();
+            var map = Child(root, "Map");
+            var onlineMapsObject = Child(map, "OnlineMaps");
+            var onlineMaps = onlineMapsObject.AddComponent<global::OnlineMaps>();
+            var tileset = onlineMapsObject.AddComponent<OnlineMapsTileSetControl>();
+            var baseboard = Child(map, "Baseboard");
+            var visuals = baseboard.AddComponent<OnlineMapsBaseboardVisuals>();
+            SetField(visuals, "mapBoundsCollider", baseboard.AddComponent<BoxCollider>());
+            SetField(visuals, "mapInteractionCollider", baseboard.AddComponent<BoxCollider>());
+            var controller = map.AddComponent<AbsorberOnlineMapsController>();
+            SetField(controller, "onlineMap", onlineMaps);
+            SetField(controller, "tilesetControl", tileset);
+            SetField(controller, "visualsControl", visuals);
+            SetField(controller, "mapCenterOffset", Child(map, "MapCenterOffset").transform);
+            SetField(controller, "mapBounds", map.AddComponent<BoxCollider>());
+            SetField(controller, "_customCurves", new List<AnimationCurve>());
+            SetField(controller, "<PinFactory>k__BackingField", new OnlineMapsPinFactory());
+            root.SetActive(true);
+            root.GetComponent<NetworkObject>().Spawn();
+            Frames();
+        }
+
+        [Fact]
+        public void ATypedCoordinateMovesTheSharedMapThere()
+        {
+            HostSession();
+            Assert.False(ActiveMap.IsInvalid);
+            var search = Builder<AddressSearchUIBuilder>().Build();
+            NewDocument().rootVisualElement.Add(search);
+
+            search.Q<DropDownTextField>().value = "32.794 34.989";
+            Submit(search.Q<SearchBarElement>().Children().OfType<Button>().Single());
+
+            bool Arrived()
+            {
+                var center = ActiveMap.Current.GetMapCenterLatLong();
+                return Math.Abs(center.Latitude - 32.794) < 1e-4 && Math.Abs(center.Longitude - 34.989) < 1e-4;
+            }
+            Assert.True(RunUntil(Arrived, 8000), $"the map is at {ActiveMap.Current.GetMapCenterLatLong().Latitude}, {ActiveMap.Current.GetMapCenterLatLong().Longitude}");
+            Assert.Equal(16f, ActiveMap.Current.GetZoomLevel(), 2);
+        }
+
+        [Fact]
+        public void TypedTextGoesToTheGeoServerSearchAndEnterTakesTheFirstPlace()
+        {
+            HostSession();
+            // The offline search asks the GeoServer (loopback here) for OSM places whose names hold the text.
+            const string places = "{\"type\":\"FeatureCollection\",\"features\":[" +
+                "{\"type\":\"Feature\",\"properties\":{\"name\":\"Haifa Port\"},\"geometry\":{\"type\":\"Point\",\"coordinates\":[35.0,32.82]}}," +
+                "{\"type\":\"Feature\",\"properties\":{\"name\":\"Haifa\"},\"geometry\":{\"type\":\"Point\",\"coordinates\":[34.99,32.79]}}]}";
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            using var geoServer = new HttpListener();
+            geoServer.Prefixes.Add($"http://127.0.0.1:{port}/");
+            geoServer.Start();
+            string asked = null;
+            geoServer.BeginGetContext(result =>
+            {
+                var context = geoServer.EndGetContext(result);
+                asked = Uri.UnescapeDataString(context.Request.Url!.Query);
+                var body = Encoding.UTF8.GetBytes(places);
+                context.Response.OutputStream.Write(body);
+                context.Response.Close();
+            }, null);
+            var geoServerPath = DataPath.GeoServerPath;
+            DataPath.GeoServerPath = $"http://127.0.0.1:{port}";
+            try
+            {
+                var search = Builder<AddressSearchUIBuilder>().Build();
+                NewDocument().rootVisualElement.Add(search);
+                var field = search.Q<DropDownTextField>();
+
+                field.value = "Haifa";
+                Assert.True(RunUntil(() => field.choices.Count == 2), "no places were listed");
+                Assert.Contains("typeName=osm:osm_places", asked);
+                Assert.Contains("name_en ilike '%Haifa%'", asked);
+                // The closest name comes first.
+                Assert.Equal(new[] { "Haifa", "Haifa Port" }, field.choices);
+
+                Submit(search.Q<SearchBarElement>().Children().OfType<Button>().Single());
+                Assert.Equal("Haifa", field.value);
+                Assert.True(RunUntil(() => Math.Abs(ActiveMap.Current.GetMapCenterLatLong().Latitude - 32.79) < 1e-4, 8000));
+            }
+            finally
+            {
+                DataPath.GeoServerPath = geoServerPath;
+            }
+        }
+    }
+}
