@@ -7,8 +7,16 @@ using System.Text;
 using _Absorber.App.Map.OnlineMaps;
 using _Absorber.App.Map.OnlineMaps.Utility;
 using _Absorber.AppUI.Builder.Elements;
+using _Absorber.AppUI.Builder.Elements.PopupMenus;
+using _Absorber.AppUI.Components.Popup.Context;
+using _Absorber.AppUI.Components.Popup.PopupContainer;
+using _Absorber.AppUI.ContextOption;
 using _Absorber.AppUI.Builder.Elements.Fields;
 using _Absorber.AppUI.UIBuilder.MainView;
+using _Absorber.AppUI.UIBuilder.Popup;
+using _Absorber.AppUI.UIBuilder.Popups;
+using _Absorber.Core.Network.Primatives;
+using _Absorber.Infrastructure.UI.ContextMenu;
 using _Absorber.Infrastructure.Managers.ApplicationSettings;
 using _Absorber.Infrastructure.Managers.Network;
 using _Absorber.Infrastructure.Managers.Network.MapLocatable;
@@ -18,14 +26,17 @@ using _Absorber.Infrastructure.Maps.ActiveMap;
 using _Absorber.Settings.Raw;
 using Unity.Netcode;
 using UnityEngine;
+using Ulink.Runtime;
 using UnityEngine.UIElements;
+using ContextMenu = _Absorber.AppUI.Components.Popup.Context.ContextMenu;
 using Xunit;
 
 namespace Tests.AbsorberUI
 {
-    // The address search over the session's world map: 006's Online Maps controller under 001's MapSDKNetworkRPC.
+    // The UI over the session's world map (006's Online Maps controller under 001's MapSDKNetworkRPC): the address search
+    // and the map's context menu.
     [Collection(UiEngineCollection.Name)]
-    public class AddressSearchTests : UiEngineTest
+    public class MapSessionTests : UiEngineTest
     {
         private static GameObject Child(GameObject parent, string name)
         {
@@ -148,6 +159,37 @@ namespace Tests.AbsorberUI
             {
                 DataPath.GeoServerPath = geoServerPath;
             }
+        }
+
+        [Fact]
+        public void TheMapContextMenuOffersAFavouriteAtThePointAndOpensItsEditor()
+        {
+            HostSession();
+            // The main view: the popup layer holding the popup view, and the favourite editor's builder.
+            var main = new VisualElement();
+            new PopupContainer().Initialize(main);
+            main.Add(ScriptableObject.CreateInstance<PopupViewBuilder>().Build());
+            NewDocument().rootVisualElement.Add(main);
+            Scene<AddFavoriteMenuBuilder>("AddFavoriteMenuBuilder");
+            Frames();
+
+            // The terrain options of MapContextOptionsInvoker; pasting needs a copied locatable, so it is not offered.
+            var terrain = ScriptableObject.CreateInstance<ContextOptionGroup>();
+            SetField(terrain, "_options", new List<IContextMenuOption> { new CreateFavoriteAtLocation(), new PasteLocatableContextOption() });
+            terrain.ActivateContextOptionsGroup<NetworkLocation?>(new NetworkLocation { Latitude = 32.8, Longitude = 35.01 });
+            Frames();
+
+            var menu = main.Q<ContextMenu>();
+            var item = menu.Q<ContextMenuItem>();
+            Assert.Single(menu.Query<ContextMenuItem>().ToList());
+            Click(item);
+            Frames();
+
+            Assert.Null(menu.panel); // the menu closes on a choice
+            var editor = main.Q<AddFavoriteMenuElement>();
+            Assert.NotNull(editor);
+            Assert.Equal(32.8, editor.CoordinateInput.value.Latitude, 6);
+            Assert.Equal(35.01, editor.CoordinateInput.value.Longitude, 6);
         }
     }
 }
