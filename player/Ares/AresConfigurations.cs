@@ -184,6 +184,8 @@ namespace CalriNia.Player.Ares
             var multiUser = Service<CalriNia.Services.MultiUser.Profiles.CalriNiaMultiUserServiceConfiguration>(typeof(CalriNia.Services.MultiUser.MultiUserService), "Multi-User Service", 14, "_multiUserServiceImplementation");
             var local = ScriptableObject.CreateInstance<CalriNia.Services.MultiUser.MultiUserLocalProfile>();
             local.name = "MultiUserLocalProfile";
+            // The player keeps LAN session discovery on this machine: broadcasts go to the loopback broadcast address.
+            local.BroadCastAddress = "127.255.255.255";
             var photon = ScriptableObject.CreateInstance<Photon.Pun.ServerSettings>();
             photon.name = "PhotonServerSettings";
             photon.AppSettings.FixedRegion = "eu";
@@ -192,7 +194,7 @@ namespace CalriNia.Player.Ares
             SerializedData.Set(cloudProfile, "_serverSettings", photon);
             SerializedData.Set(multiUser, "multiUserLocalConfig", local);
             SerializedData.Set(multiUser, "multiUserCloudConfig", cloudProfile);
-            SerializedData.Set(multiUser, "_avatarPrefab", Engine.CreatePrefab("Avatar").AddComponent<CalriNia.Services.MultiUser.CalriNiaMultiUserAvatar>());
+            SerializedData.Set(multiUser, "_avatarPrefab", AvatarPrefab());
             SerializedData.Set(c, "_multiUserServiceConfiguration", multiUser);
             SerializedData.Set(c, "_enableMultiUserService", options.EnableOptionalServices);
 
@@ -200,6 +202,26 @@ namespace CalriNia.Player.Ares
         }
 
         /// <summary>The settings category the multi-user service reads its ports from (values as its LAN profile's defaults).</summary>
+        /// <summary>The user avatar prefab: its anchors (head, controller, additional objects, the smooth-synced root), the name
+        /// panel and no device/body art; Unity gives its serialized event and lists empty instances.</summary>
+        static CalriNia.Services.MultiUser.CalriNiaMultiUserAvatar AvatarPrefab()
+        {
+            var prefab = Engine.CreatePrefab("Avatar");
+            var avatar = prefab.AddComponent<CalriNia.Services.MultiUser.CalriNiaMultiUserAvatar>();
+            foreach (var anchor in new[] { "_headAnchor", "_controllerAnchor", "_additionalObjectsAnchor", "_additionalObjectsRelativeAnchor", "_smoothSyncTransformAnchor", "_avatarNamePanel" })
+            {
+                var child = new GameObject(anchor.TrimStart('_'));
+                child.transform.SetParent(prefab.transform, false);
+                SerializedData.Set(avatar, anchor, anchor == "_avatarNamePanel" ? (object)child : child.transform);
+            }
+            var nameChanged = typeof(CalriNia.Services.MultiUser.CalriNiaMultiUserAvatar).GetField("_onNameChanged", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+            nameChanged.SetValue(avatar, Activator.CreateInstance(nameChanged.FieldType, true));
+            avatar._deviceAvatars = new List<CalriNia.Services.MultiUser.DeviceAvatar>();
+            avatar._bodyAvatars = new List<CalriNia.Services.MultiUser.DeviceAvatar>();
+            avatar._additionalObjects = new List<CalriNia.Services.MultiUser.DeviceAvatar>();
+            return avatar;
+        }
+
         static BaseCategorySettingsContainerConfiguration MultiUserSettings() => SettingsCategory("MultiUser",
             ("ConnectionPort", SettingsValueTypes.Int, 18235), ("BroadcastPort", SettingsValueTypes.Int, 18250), ("MaxPortMultiInstances", SettingsValueTypes.Int, 18240),
             ("MinSharingPort", SettingsValueTypes.Int, 20000), ("MaxSharingPort", SettingsValueTypes.Int, 20050));

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Cysharp.Threading.Tasks;
 using CalriNia.Player.Ares;
 using CalriNia.Services.MultiUser;
 using CalriNia.Services.MultiUser.Profiles;
@@ -15,7 +16,7 @@ namespace Tests.CalriNiaServices
     /// Two multi-user peers of one ARES app talk over loopback. CalnoDex holds one service per process, so each peer is the
     /// service as the scene installer binds it (its model, user and reference registries), resolved in a sub-container of the
     /// app's SceneContext, given a copy of the app's multi-user configuration and initialised as CalnoDex initialises it.
-    /// Discovery broadcasts go to the loopback broadcast address the local profile names.
+    /// Discovery broadcasts go to the loopback broadcast address the player's local profile names.
     /// </summary>
     [Collection(AresAppCollection.Name)]
     public class MultiUserLocalTests
@@ -47,6 +48,46 @@ namespace Tests.CalriNiaServices
             finally { Shutdown(); }
         }
 
+        [Fact]
+        public void TheHostAcceptsTheGuestsJoinRequestOverTcpAndCallsAMethodOnTheGuestByName()
+        {
+            var host = Peer("Host");
+            var guest = Peer("Guest");
+            try
+            {
+                host.ReceivedJoinSessionRequest += request => request.Accept().Forget();
+                SessionInfo found = null;
+                guest.SessionAdded += session => found = session;
+                OpenSessionAndSearch(host, guest);
+                Assert.True(Pump(() => found != null));
+
+                // Two instances on one machine: the guest's own connection port is not the host's.
+                guest.UpdateConnectionPort(FreePort());
+                guest.RequestJoinSession(found);
+                Assert.True(Pump(() => guest.ConnectionState == ConnectionState.ConnectedAsClient && host.GetAllOtherUserIds().Length == 1));
+                Assert.Equal(ConnectionState.ConnectedAsHost, host.ConnectionState);
+
+                // One object under one network id on each side; the host calls a method of its component by name.
+                var onHost = new GameObject("Part on host");
+                var onGuest = new GameObject("Part on guest");
+                host.RegisterNewNetworkIds(new[] { onHost }, new uint[] { 4242 });
+                guest.RegisterNewNetworkIds(new[] { onGuest }, new uint[] { 4242 });
+                host.RemoteMethod(onHost.transform, nameof(Transform.SetPositionAndRotation), new Vector3(1, 2, 3), Quaternion.identity);
+                Assert.True(Pump(() => onGuest.transform.position == new Vector3(1, 2, 3)));
+                Assert.Equal(Vector3.zero, onHost.transform.position);
+            }
+            finally { Shutdown(); }
+        }
+
+        private static int FreePort()
+        {
+            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
         /// <summary>The host switches to local mode and opens a session; then the guest switches to local mode and searches.</summary>
         private void OpenSessionAndSearch(MultiUserService host, MultiUserService guest)
         {
@@ -69,7 +110,6 @@ namespace Tests.CalriNiaServices
             var configuration = Object.Instantiate((CalriNiaMultiUserServiceConfiguration)_app.Session.Configuration.MultiUserServiceConfiguration);
             var local = Object.Instantiate(configuration.MultiUserLocalConfig);
             SerializedData.Set(configuration, "multiUserLocalConfig", local);
-            local.BroadCastAddress = "127.255.255.255";
 
             peer.Initialize(configuration, typeof(ICalriNiaMultiUserService));
             peer.InitializeSelf();

@@ -156,7 +156,8 @@ namespace CalriNia.Services.MultiUser
 
             // Keeps the peer's address but replaces the port with the one the peer reported for
             // persistent traffic.
-            var remoteEndPoint = (System.Net.IPEndPoint)TcpClient.Client.RemoteEndPoint;
+            // A copy: .NET's socket hands out its own cached end point (Mono's a new one), which must keep the real port.
+            var remoteEndPoint = new System.Net.IPEndPoint(((System.Net.IPEndPoint)TcpClient.Client.RemoteEndPoint).Address, 0);
             remoteEndPoint.Port = remoteConnectionPort;
             RemoteEndPoint = remoteEndPoint;
 
@@ -170,6 +171,8 @@ namespace CalriNia.Services.MultiUser
 
         private async void PersistentTcpHandler_Disconnected(FailedArgs obj)
         {
+            // Closed meanwhile on another thread (the close reports the departure): an exception here would end the process on .NET.
+            if (_persistentTcpHandler == null) return;
             // Unsubscribes so the departure is reported only once.
             _persistentTcpHandler.Disconnected -= PersistentTcpHandler_Disconnected;
 

@@ -19,7 +19,7 @@ namespace CalriNia.Services.MultiUser.Modules
         private readonly HashSet<NetworkConnection> _temporaryConnections = new HashSet<NetworkConnection>();
         private readonly Dictionary<TcpClient, NetworkConnection> _tempTcpConnectionMap = new Dictionary<TcpClient, NetworkConnection>();
 
-        private static int _lastConnectionId;
+        private int _lastConnectionId;
         public int LastConnectionId => _lastConnectionId;
 
         public NetworkConnectionRegistry(MultiUserService service)

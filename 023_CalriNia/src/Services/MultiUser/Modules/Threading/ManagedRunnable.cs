@@ -157,11 +157,15 @@ namespace CalriNia.Services.MultiUser.Modules.Threading
 
         protected virtual void OnDisconnected(FailedArgs args)
         {
+            // A stopped runnable's thread is aborted under Mono and raises nothing more; .NET cannot abort it, so it ends here.
+            if (IsExited) return;
             Disconnected?.Invoke(args);
         }
 
         protected void OnFailed(FailedArgs args)
         {
+            // As above: an aborted thread (Mono) only reports that it stopped.
+            if (IsExited) { OnStopped(); return; }
             string msg;
             if (args.Exception != null)
             {
