@@ -34,11 +34,7 @@ namespace Tests.CalriNiaServices
             var guest = Peer("Guest");
             try
             {
-                SessionInfo found = null;
-                guest.SessionAdded += session => found = session;
-
-                OpenSessionAndSearch(host, guest);
-                Assert.True(Pump(() => found != null));
+                var found = Discover(host, guest);
                 Assert.Equal(host.CurrentSessionInfo.UniqueId, found.UniqueId);
                 Assert.Equal("Host", found.DisplayName);
                 Assert.Equal("127.0.0.1", found.FirstAddress.IP);
@@ -55,28 +51,71 @@ namespace Tests.CalriNiaServices
             var guest = Peer("Guest");
             try
             {
-                host.ReceivedJoinSessionRequest += request => request.Accept().Forget();
-                SessionInfo found = null;
-                guest.SessionAdded += session => found = session;
-                OpenSessionAndSearch(host, guest);
-                Assert.True(Pump(() => found != null));
-
-                // Two instances on one machine: the guest's own connection port is not the host's.
-                guest.UpdateConnectionPort(FreePort());
-                guest.RequestJoinSession(found);
-                Assert.True(Pump(() => guest.ConnectionState == ConnectionState.ConnectedAsClient && host.GetAllOtherUserIds().Length == 1));
+                Join(host, guest);
                 Assert.Equal(ConnectionState.ConnectedAsHost, host.ConnectionState);
 
                 // One object under one network id on each side; the host calls a method of its component by name.
-                var onHost = new GameObject("Part on host");
-                var onGuest = new GameObject("Part on guest");
-                host.RegisterNewNetworkIds(new[] { onHost }, new uint[] { 4242 });
-                guest.RegisterNewNetworkIds(new[] { onGuest }, new uint[] { 4242 });
-                host.RemoteMethod(onHost.transform, nameof(Transform.SetPositionAndRotation), new Vector3(1, 2, 3), Quaternion.identity);
-                Assert.True(Pump(() => onGuest.transform.position == new Vector3(1, 2, 3)));
-                Assert.Equal(Vector3.zero, onHost.transform.position);
+                var onHost = Networked(host, "Part on host", 4242);
+                var onGuest = Networked(guest, "Part on guest", 4242);
+                host.RemoteMethod(onHost, nameof(Transform.SetPositionAndRotation), new Vector3(1, 2, 3), Quaternion.identity);
+                Assert.True(Pump(() => onGuest.position == new Vector3(1, 2, 3)));
+                Assert.Equal(Vector3.zero, onHost.position);
             }
             finally { Shutdown(); }
+        }
+
+        [Fact]
+        public void AHardTransformSyncFromTheGuestMovesTheHostsObjectInItsAppWorld()
+        {
+            var host = Peer("Host");
+            var guest = Peer("Guest");
+            try
+            {
+                Join(host, guest);
+                var onHost = Networked(host, "Model on host", 4343);
+                var onGuest = Networked(guest, "Model on guest", 4343);
+                onGuest.localPosition = new Vector3(0.5f, 0, -2);
+                onGuest.localRotation = Quaternion.Euler(0, 90, 0);
+
+                guest.SyncTransformHard(onGuest);
+                Assert.True(Pump(() => onHost.localPosition == new Vector3(0.5f, 0, -2)));
+                Assert.True(Quaternion.Angle(Quaternion.Euler(0, 90, 0), onHost.localRotation) < 0.01f);
+            }
+            finally { Shutdown(); }
+        }
+
+        /// <summary>The host opens a session; the guest, searching, receives its broadcast.</summary>
+        private SessionInfo Discover(MultiUserService host, MultiUserService guest)
+        {
+            SessionInfo found = null;
+            guest.SessionAdded += session => found = session;
+            host.ChangeMode(MultiUserMode.Local);
+            Assert.True(Pump(() => host.ConnectionState == ConnectionState.LocalSearchingRooms));
+            host.CreateSession();
+            Assert.True(Pump(() => host.ConnectionState == ConnectionState.ConnectedAsHost));
+            guest.ChangeMode(MultiUserMode.Local);
+            Assert.True(Pump(() => found != null));
+            return found;
+        }
+
+        /// <summary>The guest asks to join the session it found; the host (its user, in the app's join dialog) accepts.</summary>
+        private void Join(MultiUserService host, MultiUserService guest)
+        {
+            host.ReceivedJoinSessionRequest += request => request.Accept().Forget();
+            var found = Discover(host, guest);
+            // Two instances on one machine: the guest's own connection port is not the host's.
+            guest.UpdateConnectionPort(FreePort());
+            guest.RequestJoinSession(found);
+            Assert.True(Pump(() => guest.ConnectionState == ConnectionState.ConnectedAsClient && host.GetAllOtherUserIds().Length == 1));
+        }
+
+        /// <summary>An object in the peer's app world under a network id the peers share.</summary>
+        private static Transform Networked(MultiUserService peer, string name, uint networkId)
+        {
+            var gameObject = new GameObject(name);
+            gameObject.transform.SetParent(peer.AppWorld, false);
+            peer.RegisterNewNetworkIds(new[] { gameObject }, new[] { networkId });
+            return gameObject.transform;
         }
 
         private static int FreePort()
@@ -86,16 +125,6 @@ namespace Tests.CalriNiaServices
             int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
             return port;
-        }
-
-        /// <summary>The host switches to local mode and opens a session; then the guest switches to local mode and searches.</summary>
-        private void OpenSessionAndSearch(MultiUserService host, MultiUserService guest)
-        {
-            host.ChangeMode(MultiUserMode.Local);
-            Assert.True(Pump(() => host.ConnectionState == ConnectionState.LocalSearchingRooms));
-            host.CreateSession();
-            Assert.True(Pump(() => host.ConnectionState == ConnectionState.ConnectedAsHost));
-            guest.ChangeMode(MultiUserMode.Local);
         }
 
         private MultiUserService Peer(string name)
@@ -142,8 +171,9 @@ namespace Tests.CalriNiaServices
                 Pump(() => _peers[0].GetAllOtherUserIds().Length == 0);
             }
             if (_peers.Count > 0 && _peers[0].IsInSession) _peers[0].CloseSession();
+            // The host's server and the guest's channels close at once; the services' own stop runs on in the frames that follow.
             foreach (var peer in _peers) peer.Destroy();
-            Pump(() => _peers.TrueForAll(p => p.HasStoppedForShutdown));
+            _app.Session.Tick(5);
         }
     }
 }
