@@ -8,6 +8,7 @@ using CalriNia.VeldeLin.Core.Services;
 using CalriNia.VeldeLin.Definitions.PlatformProvider;
 using UnityEngine;
 using Xunit;
+using Zenject;
 using Object = UnityEngine.Object;
 
 namespace Tests.CalriNiaServices
@@ -133,7 +134,11 @@ namespace Tests.CalriNiaServices
             // made later gets no settings callback (which would set the app's ports), as a service created after start-up.
             _app.Session.Tick(2);
             var container = _app.Session.Container.CreateSubContainer();
-            AppServicesInstaller.Install(container);
+            // A second MultiUserService with its own models, bound as SceneMonoInstaller binds them.
+            container.Bind<MultiUserService>().FromNew().AsSingle();
+            container.Bind<NetworkReferenceRegistry>().FromNew().AsSingle();
+            container.Bind<UserRegistry>().FromNew().AsSingle();
+            container.Bind<MultiUserModel>().FromNew().AsSingle();
             var peer = container.Resolve<MultiUserService>();
 
             var configuration = Object.Instantiate((CalriNiaMultiUserServiceConfiguration)_app.Session.Configuration.MultiUserServiceConfiguration);
