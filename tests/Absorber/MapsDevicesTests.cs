@@ -128,42 +128,6 @@ namespace Tests.Absorber
             public UniTask<Texture2D> GetAsTexture(string url, CancellationToken token = default) => throw new NotSupportedException();
         }
 
-        /// <summary>A file server on loopback serving the given paths.</summary>
-        private sealed class LoopbackFileServer : IDisposable
-        {
-            private readonly HttpListener _listener = new();
-            public readonly string BaseUrl;
-
-            public LoopbackFileServer(Dictionary<string, byte[]> files)
-            {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-                BaseUrl = $"http://127.0.0.1:{port}";
-                _listener.Prefixes.Add(BaseUrl + "/");
-                _listener.Start();
-                _ = System.Threading.Tasks.Task.Run(async () =>
-                {
-                    while (_listener.IsListening)
-                    {
-                        HttpListenerContext context;
-                        try { context = await _listener.GetContextAsync(); }
-                        catch (Exception) { return; }
-                        if (files.TryGetValue(context.Request.Url!.AbsolutePath, out var body))
-                        {
-                            context.Response.StatusCode = 200;
-                            await context.Response.OutputStream.WriteAsync(body);
-                        }
-                        else context.Response.StatusCode = 404;
-                        context.Response.Close();
-                    }
-                });
-            }
-
-            public void Dispose() => _listener.Close();
-        }
-
         [Fact]
         public void ElevationTilesFromTheFileServerGiveTheMapItsHeightsEveryFourthSample()
         {

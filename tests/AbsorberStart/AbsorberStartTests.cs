@@ -1,5 +1,14 @@
 using System.IO;
+using System.Reflection;
+using _Absorber.App.Map.OnlineMaps;
+using _Absorber.Core.Managers.Absorber;
 using _Absorber.Core.Managers.Scene;
+using _Absorber.Core.Utility.FileLock;
+using _Absorber.Core.Utility.MathUtils;
+using _Absorber.Infrastructure.Managers.Absorber;
+using _Absorber.Infrastructure.Managers.AlignmentAdjustment;
+using _Absorber.Infrastructure.Managers.Scenes;
+using _Absorber.Infrastructure.Maps.ActiveMap;
 using _Absorber.Infrastructure.Managers.Network;
 using _Absorber.Core.Network;
 using _Absorber.Core.Singleton;
@@ -14,9 +23,19 @@ namespace Tests.AbsorberStart
 {
     /// <summary>`player absorber` as the tests start it: the same AbsorberStart the program runs, in a folder of its own.</summary>
     [Collection(Tests.Absorber.AbsorberEngineCollection.Name)]
-    public class AbsorberStartTests : System.IDisposable
+    public partial class AbsorberStartTests : System.IDisposable
     {
-        readonly string _root = Path.Combine(Path.GetTempPath(), "absorber-start-" + System.Guid.NewGuid().ToString("N"));
+        // One folder per test process, emptied after each test: the app keeps the path of its boot lock file (in the
+        // persistent data folder) for the life of the process, as a player's data folder never moves.
+        readonly string _root = Path.Combine(Path.GetTempPath(), "absorber-start-" + System.Environment.ProcessId);
+
+        public AbsorberStartTests()
+        {
+            // A start earlier in this process (here or in another test class) fixed that path; the test that owned the
+            // folder may have deleted it, which the app would take for another instance holding the lock (it waits 15 s).
+            var lockPath = (System.Lazy<string>)typeof(BootLockManager).GetField("LockFilePathLazy", BindingFlags.NonPublic | BindingFlags.Static)!.GetValue(null);
+            if (lockPath!.IsValueCreated) Directory.CreateDirectory(Path.GetDirectoryName(lockPath.Value)!);
+        }
 
         public void Dispose()
         {
@@ -27,7 +46,7 @@ namespace Tests.AbsorberStart
 
         /// <summary>The ApplicationSettings.json a user keeps in the persistent data folder (the defaults the app writes,
         /// with the player's host flag).</summary>
-        void WriteSettings(bool isHost)
+        void WriteSettings(bool isHost, string servicesUrl = "http://127.0.0.1:6062/Services.json", int telemetryPort = 12345)
         {
             var settings = new JObject
             {
@@ -37,13 +56,13 @@ namespace Tests.AbsorberStart
                 ["ServerSettings"] = new JObject
                 {
                     ["ServerIP"] = "127.0.0.1", ["ServerPort"] = 7777, ["SimulationIP"] = "127.0.0.1", ["ForceOffline"] = false,
-                    ["IMessageListenPort"] = 12345, ["IMessageRequestPort"] = 81, ["HttpTimeOutSeconds"] = 10
+                    ["IMessageListenPort"] = telemetryPort, ["IMessageRequestPort"] = 81, ["HttpTimeOutSeconds"] = 10
                 },
                 ["ShareableSettings"] = new JObject
                 {
                     ["VideoServerPath"] = "http://127.0.0.1:9997", ["GeoServerPath"] = "http://127.0.0.1:8080",
                     ["FileServerPath"] = "http://127.0.0.1:6062", ["CatalogUrl"] = "http://127.0.0.1:6062/Catalog",
-                    ["ServicesUrl"] = "http://127.0.0.1:6062/Services.json"
+                    ["ServicesUrl"] = servicesUrl
                 },
                 ["HideDebugGUI"] = true,
                 ["Language"] = "english"
@@ -68,6 +87,18 @@ namespace Tests.AbsorberStart
             Assert.True(session.RunUntil(() => MainSceneLoaded()), "the host did not load AbsorberMain");
             Assert.True(NetworkManager.Singleton.IsHost);
             Assert.Equal(AbsorberNetworkManager.ConnectionType.Host, AbsorberNetworkSingleton<AbsorberNetworkManager>.Instance.ConnectionStatus);
+
+            // MapManager spawns the map prefab under the scene's map container and sizes it from the settings (1.78 below the
+            // 2 m maximum); then SceneTransitionManager initialises every session component: the alignment manager takes the
+            // device's own alignment space and, once the scene counts as loaded, the scene's alignment origin.
+            Assert.True(session.RunUntil(() => SceneTransitionManager.Instance.IsSceneReady()), "the map did not load");
+            var map = Assert.IsType<AbsorberOnlineMapsController>(ActiveMap.Current);
+            Assert.Same(AbsorberSceneManager.Instance.MapContainer.transform, map.transform.parent.parent);
+            Assert.True(map.GetComponentInParent<NetworkObject>().IsSpawned);
+            Assert.Equal(new Vector2(1.78f, 1.78f), map.GetMapDimensions());
+            var alignment = MonoBehaviourSingleton<AlignmentAdjustmentManager>.Instance;
+            Assert.True(session.RunUntil(() => alignment.CanAlign), "the alignment manager was not initialised");
+            Assert.Equal(ConversionHelper.GetDeterministicHash(SystemInfo.deviceUniqueIdentifier), alignment.AlignmentSpaceHash);
 
             // The server keeps a crash marker while it runs; a normal quit removes it and ends with code 0.
             var marker = Path.Combine(Application.persistentDataPath, "CrashMarker.txt");

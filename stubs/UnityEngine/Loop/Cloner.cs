@@ -27,7 +27,12 @@ namespace UnityEngine
             foreach (var pair in map.ToArray())
             {
                 if (pair.Key is Component src && !(src is Transform))
+                {
+                    // Instantiate serializes the original and deserializes the copy, so the serialization callbacks run.
+                    Callback(() => (src as ISerializationCallbackReceiver)?.OnBeforeSerialize());
                     SerializedFields.Copy(src, pair.Value, o => o != null && map.TryGetValue(o, out var m) ? m : o);
+                    Callback(() => (pair.Value as ISerializationCallbackReceiver)?.OnAfterDeserialize());
+                }
             }
 
             var sourceT = sourceGo.transform;
@@ -69,6 +74,12 @@ namespace UnityEngine
 
             if (original is Component c) return map[c];
             return root;
+        }
+
+        static void Callback(Action callback)
+        {
+            try { callback(); }
+            catch (Exception e) { Debug.LogException(e); }
         }
 
         static GameObject CloneHierarchy(GameObject src, Dictionary<Object, Object> map)
