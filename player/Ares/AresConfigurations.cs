@@ -66,7 +66,8 @@ namespace CalriNia.Player.Ares
             SerializedData.Set(c, "_platformProviderConfiguration", platform);
 
             var settings = Service<CalnoDexSettingsProviderConfiguration>(typeof(CalnoDexSettingsProvider), "Application Settings Provider", 1, "_applicationSettingsProviderImplementation");
-            var categories = new List<BaseCategorySettingsContainerConfiguration> { MultiUserSettings() };
+            var categories = new List<BaseCategorySettingsContainerConfiguration> { MultiUserSettings(), HeadsetSettings("EditorSettings"), HeadsetSettings("General"),
+                SettingsCategory("VirtualReality") };
             categories.AddRange(options.SettingsCategories);
             SerializedData.Set(settings, "_settingsContainerConfiguration", MasterContainer("MasterContainer", categories));
             SerializedData.Set(settings, "_handMenuSettingsContainerConfiguration", MasterContainer("HandMenuMasterContainer", options.HandMenuSettingsCategories));
@@ -99,6 +100,12 @@ namespace CalriNia.Player.Ares
 
             var barCode = Service<CalriNiaBarCodeServiceConfiguration>(typeof(CalriNiaBarCodeService), "Bar Code Service", 5, "_barCodeServiceImplementation");
             var imageTracking = Service<CalriNiaImageTrackingServiceConfiguration>(typeof(CalriNiaImageTrackingService), "Image Tracking Service", 5, "_imageTrackingServiceImplementation");
+            // No tracker configuration assets: 035's QRCodeReaderHandler / ImageTrackingHandler find none for the device and hand the
+            // services none (they then report NotInitialized).
+            SerializedData.Set(barCode, "_barCodeTrackerConfigurationContainers", new List<CalriNia.Services.SpatialAwarenessService.BarCodeService.BarCodeTrackerConfigurationContainer>());
+            SerializedData.Set(barCode, "_ISARBarCodeTrackerConfigurationContainers", new List<CalriNia.Services.SpatialAwarenessService.BarCodeService.BarCodeTrackerConfigurationContainer>());
+            SerializedData.Set(imageTracking, "_imageTrackerConfigurationContainers", new List<CalriNia.Services.SpatialAwarenessService.ImageTrackingService.ImageTrackerConfigurationContainer>());
+            SerializedData.Set(imageTracking, "_ISARImageTrackerConfigurationContainers", new List<CalriNia.Services.SpatialAwarenessService.ImageTrackingService.ImageTrackerConfigurationContainer>());
             var spatial = Service<CalriNiaSpatialAwarenessServiceConfiguration>(typeof(CalriNiaSpatialAwarenessService), "Spatial Awareness Service", 5, "_spatialAwarenessServiceImplementation");
             SerializedData.Set(spatial, "_enableBarCodeService", true);
             SerializedData.Set(spatial, "_barCodeServiceConfiguration", barCode);
@@ -178,6 +185,8 @@ namespace CalriNia.Player.Ares
             var multiUser = Service<CalriNia.Services.MultiUser.Profiles.CalriNiaMultiUserServiceConfiguration>(typeof(CalriNia.Services.MultiUser.MultiUserService), "Multi-User Service", 14, "_multiUserServiceImplementation");
             var local = ScriptableObject.CreateInstance<CalriNia.Services.MultiUser.MultiUserLocalProfile>();
             local.name = "MultiUserLocalProfile";
+            // The player keeps LAN session discovery on this machine: broadcasts go to the loopback broadcast address.
+            local.BroadCastAddress = "127.255.255.255";
             var photon = ScriptableObject.CreateInstance<Photon.Pun.ServerSettings>();
             photon.name = "PhotonServerSettings";
             photon.AppSettings.FixedRegion = "eu";
@@ -186,7 +195,7 @@ namespace CalriNia.Player.Ares
             SerializedData.Set(cloudProfile, "_serverSettings", photon);
             SerializedData.Set(multiUser, "multiUserLocalConfig", local);
             SerializedData.Set(multiUser, "multiUserCloudConfig", cloudProfile);
-            SerializedData.Set(multiUser, "_avatarPrefab", Engine.CreatePrefab("Avatar").AddComponent<CalriNia.Services.MultiUser.CalriNiaMultiUserAvatar>());
+            SerializedData.Set(multiUser, "_avatarPrefab", AvatarPrefab());
             SerializedData.Set(c, "_multiUserServiceConfiguration", multiUser);
             SerializedData.Set(c, "_enableMultiUserService", options.EnableOptionalServices);
 
@@ -194,9 +203,33 @@ namespace CalriNia.Player.Ares
         }
 
         /// <summary>The settings category the multi-user service reads its ports from (values as its LAN profile's defaults).</summary>
+        /// <summary>The user avatar prefab: its anchors (head, controller, additional objects, the smooth-synced root), the name
+        /// panel and no device/body art; Unity gives its serialized event and lists empty instances.</summary>
+        static CalriNia.Services.MultiUser.CalriNiaMultiUserAvatar AvatarPrefab()
+        {
+            var prefab = Engine.CreatePrefab("Avatar");
+            var avatar = prefab.AddComponent<CalriNia.Services.MultiUser.CalriNiaMultiUserAvatar>();
+            foreach (var anchor in new[] { "_headAnchor", "_controllerAnchor", "_additionalObjectsAnchor", "_additionalObjectsRelativeAnchor", "_smoothSyncTransformAnchor", "_avatarNamePanel" })
+            {
+                var child = new GameObject(anchor.TrimStart('_'));
+                child.transform.SetParent(prefab.transform, false);
+                SerializedData.Set(avatar, anchor, anchor == "_avatarNamePanel" ? (object)child : child.transform);
+            }
+            var nameChanged = typeof(CalriNia.Services.MultiUser.CalriNiaMultiUserAvatar).GetField("_onNameChanged", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+            nameChanged.SetValue(avatar, Activator.CreateInstance(nameChanged.FieldType, true));
+            avatar._deviceAvatars = new List<CalriNia.Services.MultiUser.DeviceAvatar>();
+            avatar._bodyAvatars = new List<CalriNia.Services.MultiUser.DeviceAvatar>();
+            avatar._additionalObjects = new List<CalriNia.Services.MultiUser.DeviceAvatar>();
+            return avatar;
+        }
+
         static BaseCategorySettingsContainerConfiguration MultiUserSettings() => SettingsCategory("MultiUser",
             ("ConnectionPort", SettingsValueTypes.Int, 18235), ("BroadcastPort", SettingsValueTypes.Int, 18250), ("MaxPortMultiInstances", SettingsValueTypes.Int, 18240),
             ("MinSharingPort", SettingsValueTypes.Int, 20000), ("MaxSharingPort", SettingsValueTypes.Int, 20050));
+
+        /// <summary>The streamed head-set the Isar preparation loads (EditorSettings) and saves (General).</summary>
+        static BaseCategorySettingsContainerConfiguration HeadsetSettings(string category) => SettingsCategory(category,
+            ("StreamSignalingSetting", SettingsValueTypes.String, "HoloLens 2"));
 
         /// <summary>A category of the ARES settings as its .asset holds it (035's CategorySettingsContainerConfiguration with its items).</summary>
         public static BaseCategorySettingsContainerConfiguration SettingsCategory(string name, params (string key, SettingsValueTypes type, object value)[] items)

@@ -28,7 +28,16 @@ namespace CalriNia.Player.Ares
         public SettingsIOMediator SettingsIOMediator { get; internal set; }
         public CalriNia.Services.UserManagementService.UserManagementMediator UserManagementMediator { get; internal set; }
         public CalriNia.Services.InputService.InputHandlerMediator InputHandlerMediator { get; internal set; }
-        public Scene035StandIn Scene035StandIn { get; internal set; }
+
+        /// <summary>035's Isar preparation (Windows_IsarComponents_Installer's NonLazy prefab instance).</summary>
+        public CalriNia.ARES.Systems.AppInitialization.IsarPreparationMediator IsarPreparationMediator =>
+            Container.Resolve<CalriNia.ARES.Systems.AppInitialization.IsarPreparationMediator>();
+
+        /// <summary>The scene objects the installers' inspector fields name, by component type (one per type).</summary>
+        public System.Collections.Generic.Dictionary<Type, Component> SceneComponents { get; } = new System.Collections.Generic.Dictionary<Type, Component>();
+
+        /// <summary>The scene's component of the type the installers named.</summary>
+        public T SceneComponent<T>() where T : Component => SceneComponents.TryGetValue(typeof(T), out var c) ? (T)c : null;
 
         /// <summary>Runs frames (real time) until the condition holds; false when it does not within the time given or the app quit.</summary>
         public bool TickUntil(Func<bool> condition, double maxSeconds = 20)
@@ -49,12 +58,11 @@ namespace CalriNia.Player.Ares
         }
 
         /// <summary>Runs frames until CalnoDex has raised its all-services-initialised callbacks.</summary>
-        public bool WaitForAllServicesInitialized(double maxSeconds = 30)
-        {
-            bool raised = CalnoDex.IsInitialized;
-            CalnoDex.RegisterToAllServicesInitializedEvent(_ => raised = true);
-            return TickUntil(() => raised && CalnoDex.IsInitialized, maxSeconds);
-        }
+        public bool WaitForAllServicesInitialized(double maxSeconds = 30) =>
+            TickUntil(() => AllServicesInitializedRaised && CalnoDex.IsInitialized, maxSeconds);
+
+        /// <summary>Set by the first of CalnoDex's all-services-initialised callbacks (registered by the start before the scene wakes).</summary>
+        public bool AllServicesInitializedRaised { get; internal set; }
 
         /// <summary>Names the services CalnoDex still waits for (read from its registry) - for the start's log when start-up stalls.</summary>
         public string PendingServices()

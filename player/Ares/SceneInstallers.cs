@@ -7,14 +7,56 @@ using Zenject;
 namespace CalriNia.Player.Ares
 {
     /// <summary>
-    /// The ARES scene's MonoInstallers (035 SceneMonoInstaller and its siblings) with the scene objects their inspector fields
-    /// name: each field of a component type gets a scene object holding that component (a prefab template, not in the scene,
-    /// for the fields the installer instantiates from prefabs); each field of a ScriptableObject type (view models) gets an
-    /// instance. The objects start inactive and wake with the scene, after the SceneContext has injected them.
+    /// The ARES scene's MonoInstallers (035 SceneMonoInstaller, SelectionInstaller, Windows_IsarComponents_Installer,
+    /// VisionLibTrackerInstaller) with the scene objects their inspector fields name: each field of a component type gets a scene
+    /// object holding that component (one per type, shared by the installers that name it, as one scene object is dragged into
+    /// several inspectors), or a prefab asset (Engine.CreatePrefab), not in the scene, for the fields the installers instantiate from prefabs; each
+    /// field of a ScriptableObject type (view models) gets an instance. The objects start inactive and wake with the scene, after
+    /// the SceneContext has injected them.
     /// </summary>
     public static class SceneInstallers
     {
-        public static readonly string[] Names = { "SceneMonoInstaller" };
+        public static readonly string[] Names =
+        {
+            "SceneMonoInstaller", "SelectionInstaller", "Windows_IsarComponents_Installer",
+            "CalriNia.ARES.Systems.ModelTracking.VisionLibTrackerInstaller", "CalriNia.Services.SpectatorHelpers.SpectatorView_Installer",
+        };
+
+        /// <summary>Fields that hold prefabs the installers instantiate (FromComponentInNewPrefab) though their names do not say so.</summary>
+        static readonly HashSet<string> PrefabFields = new HashSet<string>
+        {
+            "_omniverseConnectorLocator", "AresArSession", "ServerTabAnnotationMediator", "IsarTrackingConfiguration",
+        };
+
+        /// <summary>Prefab fields whose prefab carries a component beside (or, for a GameObject field, instead of) the field's type.</summary>
+        static readonly Dictionary<string, Type> PrefabCarries = new Dictionary<string, Type>
+        {
+            { "SpectatorViewFacade", typeof(global::SpectatorView_Facade) },
+            { "IsarTrackingConfiguration", typeof(CalriNia.ARES.Systems.ModelTracking.VisionLibTrackingController) },
+        };
+
+        /// <summary>Scene objects that no installer field names and that the scene binds itself (a Zenject ZenjectBinding component on
+        /// the object): other scene objects [Inject] them.</summary>
+        public static readonly Type[] SceneBindings =
+        {
+            typeof(CalriNia.ARES.Systems.ContentCreation.Measurement.MeasurementManager),
+        };
+
+        /// <summary>Scene objects that neither an installer field names nor anything injects, but that finish services' start-up:
+        /// the bar-code tracker configuration (QRCodeReaderHandler), the multi-user service's device, user and world
+        /// (MultiUserInitializationMediator) and the general import service's completion (CADFileImporter).</summary>
+        public static readonly Type[] SceneObjects =
+        {
+            typeof(CalriNia.ARES.Systems.SpatialAwareness.QRCodeReading.QRCodeReaderHandler),
+            typeof(CalriNia.ARES.Systems.MultiUser.Initialization.MultiUserInitializationMediator),
+            typeof(CalriNia.ARES.Systems.Import.CADImport.CADFileImporter),
+        };
+
+        /// <summary>Plain scene objects (no mediators) that the mediators' inspectors name and use at start-up.</summary>
+        static readonly Type[] SceneParts =
+        {
+            typeof(CalriNia.ARES.Runtime.Skybox.SkyboxGround),
+        };
 
         /// <summary>Finds the installer types that are in the build.</summary>
         public static List<Type> Available()
@@ -28,35 +70,126 @@ namespace CalriNia.Player.Ares
             return types;
         }
 
-        public static MonoInstaller Build(Type installerType, GameObject sceneRoot, List<GameObject> sceneObjects)
+        /// <summary>Builds the installers of the given types on the scene root; the scene objects they name are added to sceneObjects
+        /// (the scene's components by type in sceneComponents).</summary>
+        public static List<MonoInstaller> Build(IEnumerable<Type> installerTypes, GameObject sceneRoot, List<GameObject> sceneObjects,
+            Dictionary<Type, Component> sceneComponents)
+        {
+            var installers = new List<MonoInstaller>();
+            foreach (var type in installerTypes) installers.Add(Build(type, sceneRoot, sceneObjects, sceneComponents));
+            var bound = new List<Component>();
+            foreach (var type in SceneBindings) bound.Add(SceneComponent(type, sceneRoot, sceneObjects, sceneComponents));
+            foreach (var type in SceneObjects) SceneComponent(type, sceneRoot, sceneObjects, sceneComponents);
+            // Every scene object's inspector references, the objects made for them included.
+            var linked = new HashSet<Component>();
+            for (bool more = true; more;)
+            {
+                more = false;
+                foreach (var component in new List<Component>(sceneComponents.Values))
+                {
+                    if (!linked.Add(component)) continue;
+                    Link(component, type => SceneComponent(type, sceneRoot, sceneObjects, sceneComponents));
+                    more = true;
+                }
+            }
+            sceneRoot.GetComponent<SceneContext>().PreInstall += () =>
+            {
+                foreach (var component in bound) sceneRoot.GetComponent<SceneContext>().Container.Bind(component.GetType()).FromInstance(component);
+            };
+            return installers;
+        }
+
+        static MonoInstaller Build(Type installerType, GameObject sceneRoot, List<GameObject> sceneObjects, Dictionary<Type, Component> sceneComponents)
         {
             var installerObject = new GameObject(installerType.Name);
             installerObject.SetActive(false);
             installerObject.transform.SetParent(sceneRoot.transform, false);
             var installer = (MonoInstaller)installerObject.AddComponent(installerType);
-            foreach (var field in installerType.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
+            foreach (var field in installerType.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             {
+                if (!field.IsPublic && field.GetCustomAttribute<SerializeField>() == null) continue;
                 var type = field.FieldType;
                 if (type.IsAbstract) continue;
-                if (typeof(Component).IsAssignableFrom(type))
+                if (type == typeof(GameObject) && PrefabCarries.ContainsKey(field.Name) || typeof(Component).IsAssignableFrom(type) && IsPrefab(field))
                 {
-                    var holder = new GameObject(field.Name);
-                    holder.SetActive(false);
-                    if (!IsPrefab(field)) { holder.transform.SetParent(sceneRoot.transform, false); sceneObjects.Add(holder); }
-                    field.SetValue(installer, holder.AddComponent(type));
+                    var template = Engine.CreatePrefab(field.Name);
+                    if (PrefabCarries.TryGetValue(field.Name, out var carried)) template.AddComponent(carried);
+                    field.SetValue(installer, type == typeof(GameObject) ? template : template.GetComponent(type) ?? template.AddComponent(type));
+                    foreach (var prefabComponent in template.GetComponents<Component>()) Link(prefabComponent, null);
                 }
+                else if (typeof(Component).IsAssignableFrom(type)) field.SetValue(installer, SceneComponent(type, sceneRoot, sceneObjects, sceneComponents));
                 else if (typeof(ScriptableObject).IsAssignableFrom(type))
                 {
-                    var asset = ScriptableObject.CreateInstance(type);
-                    asset.name = field.Name;
-                    field.SetValue(installer, asset);
+                    field.SetValue(installer, Asset(type, field.Name));
                 }
             }
             sceneObjects.Add(installerObject);
             return installer;
         }
 
+        /// <summary>The scene's object holding a component of the type (made once, inactive until the scene wakes).</summary>
+        public static Component SceneComponent(Type type, GameObject sceneRoot, List<GameObject> sceneObjects, Dictionary<Type, Component> sceneComponents)
+        {
+            if (sceneComponents.TryGetValue(type, out var existing)) return existing;
+            var holder = new GameObject(type.Name);
+            holder.SetActive(false);
+            holder.transform.SetParent(sceneRoot.transform, false);
+            sceneObjects.Add(holder);
+            var component = holder.AddComponent(type);
+            sceneComponents[type] = component;
+            return component;
+        }
+
+        /// <summary>Sets the object's inspector references to the scene's mediators and the <see cref="SceneParts"/> (one per type, made
+        /// when missing, as the scene holds each object it names), its assets to blank ones and its empty inspector lists to empty lists.
+        /// A prefab (sceneObject null) names no scene object.</summary>
+        static void Link(Component component, Func<Type, Component> sceneObject)
+        {
+            for (var type = component.GetType(); type != null && type != typeof(MonoBehaviour); type = type.BaseType)
+            {
+                foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (!field.IsPublic && field.GetCustomAttribute<SerializeField>() == null || field.IsInitOnly) continue;
+                    // Unity's deserialisation leaves no serialized list or array null: an empty inspector list is an empty list.
+                    if (field.GetValue(component) == null && (field.FieldType.IsArray ||
+                        field.FieldType.IsGenericType && field.FieldType.GetGenericTypeDefinition() == typeof(List<>)))
+                    {
+                        field.SetValue(component, field.FieldType.IsArray ? Array.CreateInstance(field.FieldType.GetElementType(), 0) : Activator.CreateInstance(field.FieldType));
+                        continue;
+                    }
+                    var fieldType = field.FieldType;
+                    // The inspector's assets (notification containers, profiles): a blank instance where the scene names one.
+                    if (typeof(ScriptableObject).IsAssignableFrom(fieldType) && !fieldType.IsAbstract && !fieldType.ContainsGenericParameters)
+                    {
+                        if (field.GetValue(component) as ScriptableObject == null) field.SetValue(component, Asset(fieldType, field.Name));
+                        continue;
+                    }
+                    if (!typeof(Component).IsAssignableFrom(fieldType) || field.GetValue(component) as Component != null) continue;
+                    if (sceneObject == null || fieldType.IsAbstract || !typeof(CalriNia.VeldeLin.Core.Mediators.BaseCalnoDexMediator).IsAssignableFrom(fieldType)
+                        && Array.IndexOf(SceneParts, fieldType) < 0) continue;
+                    var target = sceneObject(fieldType);
+                    if (target != component) field.SetValue(component, target);
+                }
+            }
+        }
+
+        /// <summary>A blank asset of the type; a notification container gets the buttons its kind has (labels left empty).</summary>
+        static ScriptableObject Asset(Type type, string name)
+        {
+            var asset = ScriptableObject.CreateInstance(type);
+            asset.name = name;
+            if (asset is CalriNia.ARES.Systems.Notifications.BaseARESNotificationContainer notification)
+            {
+                // The export choice (SceneViewManager) is a confirmation asset with a button per export format and a cancel button.
+                var count = name == "_exportExtensionConfirmationNotificationContainer" ? 5 : notification.ButtonCount;
+                var buttons = new CalriNia.ARES.Systems.Notifications.ARESNotificationButtonContainer[count];
+                for (int i = 0; i < buttons.Length; i++) buttons[i] = new CalriNia.ARES.Systems.Notifications.ARESNotificationButtonContainer();
+                SerializedData.Set(notification, "_buttonContainer", buttons);
+            }
+            return asset;
+        }
+
         static bool IsPrefab(FieldInfo field) =>
-            field.Name.EndsWith("Prefab", StringComparison.Ordinal) || field.Name == "_omniverseConnectorLocator";
+            field.Name.EndsWith("Prefab", StringComparison.Ordinal) || PrefabFields.Contains(field.Name);
     }
 }

@@ -24,14 +24,15 @@ namespace UnityEngine
             var root = CloneHierarchy(sourceGo, map);
             root.name = sourceGo.name + "(Clone)";
 
+            // As the engine does, a script that takes serialization callbacks (Odin's serialized
+            // behaviours) writes its own data before the copy and reads it back into the clone.
             foreach (var pair in map.ToArray())
             {
                 if (pair.Key is Component src && !(src is Transform))
                 {
-                    // Instantiate serializes the original and deserializes the copy, so the serialization callbacks run.
-                    Callback(() => (src as ISerializationCallbackReceiver)?.OnBeforeSerialize());
+                    (src as ISerializationCallbackReceiver)?.OnBeforeSerialize();
                     SerializedFields.Copy(src, pair.Value, o => o != null && map.TryGetValue(o, out var m) ? m : o);
-                    Callback(() => (pair.Value as ISerializationCallbackReceiver)?.OnAfterDeserialize());
+                    (pair.Value as ISerializationCallbackReceiver)?.OnAfterDeserialize();
                 }
             }
 
@@ -74,12 +75,6 @@ namespace UnityEngine
 
             if (original is Component c) return map[c];
             return root;
-        }
-
-        static void Callback(Action callback)
-        {
-            try { callback(); }
-            catch (Exception e) { Debug.LogException(e); }
         }
 
         static GameObject CloneHierarchy(GameObject src, Dictionary<Object, Object> map)

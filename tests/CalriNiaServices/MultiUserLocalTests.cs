@@ -1,0 +1,179 @@
+using System;
+using System.Collections.Generic;
+using Cysharp.Threading.Tasks;
+using CalriNia.Player.Ares;
+using CalriNia.Services.MultiUser;
+using CalriNia.Services.MultiUser.Profiles;
+using CalriNia.VeldeLin.Core.Services;
+using CalriNia.VeldeLin.Definitions.PlatformProvider;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Tests.CalriNiaServices
+{
+    /// <summary>
+    /// Two multi-user peers of one ARES app talk over loopback. CalnoDex holds one service per process, so each peer is the
+    /// service as the scene installer binds it (its model, user and reference registries), resolved in a sub-container of the
+    /// app's SceneContext, given a copy of the app's multi-user configuration and initialised as CalnoDex initialises it.
+    /// Discovery broadcasts go to the loopback broadcast address the player's local profile names.
+    /// </summary>
+    [Collection(AresAppCollection.Name)]
+    public class MultiUserLocalTests
+    {
+        private readonly AresAppFixture _app;
+        private readonly List<MultiUserService> _peers = new List<MultiUserService>();
+
+        public MultiUserLocalTests(AresAppFixture app) => _app = app;
+
+        [Fact]
+        public void AGuestFindsTheHostsSessionByLoopbackBroadcast()
+        {
+            Assert.True(_app.AllServicesInitialized);
+            var host = Peer("Host");
+            var guest = Peer("Guest");
+            try
+            {
+                var found = Discover(host, guest);
+                Assert.Equal(host.CurrentSessionInfo.UniqueId, found.UniqueId);
+                Assert.Equal("Host", found.DisplayName);
+                Assert.Equal("127.0.0.1", found.FirstAddress.IP);
+                Assert.Equal(host.LocalServerPort, found.FirstAddress.Port);
+                Assert.Equal(ConnectionState.LocalSearchingRooms, guest.ConnectionState);
+            }
+            finally { Shutdown(); }
+        }
+
+        [Fact]
+        public void TheHostAcceptsTheGuestsJoinRequestOverTcpAndCallsAMethodOnTheGuestByName()
+        {
+            var host = Peer("Host");
+            var guest = Peer("Guest");
+            try
+            {
+                Join(host, guest);
+                Assert.Equal(ConnectionState.ConnectedAsHost, host.ConnectionState);
+
+                // One object under one network id on each side; the host calls a method of its component by name.
+                var onHost = Networked(host, "Part on host", 4242);
+                var onGuest = Networked(guest, "Part on guest", 4242);
+                host.RemoteMethod(onHost, nameof(Transform.SetPositionAndRotation), new Vector3(1, 2, 3), Quaternion.identity);
+                Assert.True(Pump(() => onGuest.position == new Vector3(1, 2, 3)));
+                Assert.Equal(Vector3.zero, onHost.position);
+            }
+            finally { Shutdown(); }
+        }
+
+        [Fact]
+        public void AHardTransformSyncFromTheGuestMovesTheHostsObjectInItsAppWorld()
+        {
+            var host = Peer("Host");
+            var guest = Peer("Guest");
+            try
+            {
+                Join(host, guest);
+                var onHost = Networked(host, "Model on host", 4343);
+                var onGuest = Networked(guest, "Model on guest", 4343);
+                onGuest.localPosition = new Vector3(0.5f, 0, -2);
+                onGuest.localRotation = Quaternion.Euler(0, 90, 0);
+
+                guest.SyncTransformHard(onGuest);
+                Assert.True(Pump(() => onHost.localPosition == new Vector3(0.5f, 0, -2)));
+                Assert.True(Quaternion.Angle(Quaternion.Euler(0, 90, 0), onHost.localRotation) < 0.01f);
+            }
+            finally { Shutdown(); }
+        }
+
+        /// <summary>The host opens a session; the guest, searching, receives its broadcast.</summary>
+        private SessionInfo Discover(MultiUserService host, MultiUserService guest)
+        {
+            SessionInfo found = null;
+            guest.SessionAdded += session => found = session;
+            host.ChangeMode(MultiUserMode.Local);
+            Assert.True(Pump(() => host.ConnectionState == ConnectionState.LocalSearchingRooms));
+            host.CreateSession();
+            Assert.True(Pump(() => host.ConnectionState == ConnectionState.ConnectedAsHost));
+            guest.ChangeMode(MultiUserMode.Local);
+            Assert.True(Pump(() => found != null));
+            return found;
+        }
+
+        /// <summary>The guest asks to join the session it found; the host (its user, in the app's join dialog) accepts.</summary>
+        private void Join(MultiUserService host, MultiUserService guest)
+        {
+            host.ReceivedJoinSessionRequest += request => request.Accept().Forget();
+            var found = Discover(host, guest);
+            // Two instances on one machine: the guest's own connection port is not the host's.
+            guest.UpdateConnectionPort(FreePort());
+            guest.RequestJoinSession(found);
+            Assert.True(Pump(() => guest.ConnectionState == ConnectionState.ConnectedAsClient && host.GetAllOtherUserIds().Length == 1));
+        }
+
+        /// <summary>An object in the peer's app world under a network id the peers share.</summary>
+        private static Transform Networked(MultiUserService peer, string name, uint networkId)
+        {
+            var gameObject = new GameObject(name);
+            gameObject.transform.SetParent(peer.AppWorld, false);
+            peer.RegisterNewNetworkIds(new[] { gameObject }, new[] { networkId });
+            return gameObject.transform;
+        }
+
+        private static int FreePort()
+        {
+            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        private MultiUserService Peer(string name)
+        {
+            // CalnoDex runs its all-services-initialised callbacks one a frame and ends a frame after the start's own: a peer
+            // made later gets no settings callback (which would set the app's ports), as a service created after start-up.
+            _app.Session.Tick(2);
+            var container = _app.Session.Container.CreateSubContainer();
+            AppServicesInstaller.Install(container);
+            var peer = container.Resolve<MultiUserService>();
+
+            var configuration = Object.Instantiate((CalriNiaMultiUserServiceConfiguration)_app.Session.Configuration.MultiUserServiceConfiguration);
+            var local = Object.Instantiate(configuration.MultiUserLocalConfig);
+            SerializedData.Set(configuration, "multiUserLocalConfig", local);
+
+            peer.Initialize(configuration, typeof(ICalriNiaMultiUserService));
+            peer.InitializeSelf();
+            // As the scene's MultiUserInitializationMediator does once the platform, the user and the app world are known.
+            peer.SetDeviceModel(DeviceModel.HoloLens_2);
+            peer.ChangeDisplayName(name);
+            peer.SetAppWorldReference(new GameObject(name + " AppWorld").transform);
+            Assert.True(Pump(() => peer.IsInitialized));
+            _peers.Add(peer);
+            return peer;
+        }
+
+        /// <summary>Runs the app's frames, forwarding Update/LateUpdate to the peers as CalnoDex forwards them to its services.</summary>
+        private bool Pump(Func<bool> condition) => _app.Session.TickUntil(() =>
+        {
+            foreach (var peer in _peers)
+            {
+                peer.Update();
+                peer.LateUpdate();
+            }
+            return condition();
+        }, 15);
+
+        /// <summary>The guest leaves and the host closes before both shut down, so no connection drops while the services stop.</summary>
+        private void Shutdown()
+        {
+            if (_peers.Count == 2 && _peers[1].IsInSession)
+            {
+                _peers[1].LeaveSession();
+                Pump(() => _peers[0].GetAllOtherUserIds().Length == 0);
+            }
+            if (_peers.Count > 0 && _peers[0].IsInSession) _peers[0].CloseSession();
+            // The host's server and the guest's channels close at once; the services' own stop runs on in the frames that follow.
+            foreach (var peer in _peers) peer.Destroy();
+            _app.Session.Tick(5);
+        }
+    }
+}
