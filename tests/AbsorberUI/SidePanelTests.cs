@@ -5,7 +5,11 @@ using _Absorber.AppUI.UIBuilder;
 using _Absorber.AppUI.UIBuilder._Abstract;
 using _Absorber.AppUI.UIBuilder.MainView;
 using _Absorber.Core.Utility.EditorUtilities.SerializeInterface;
+using _Absorber.Core.Network.Primatives;
+using _Absorber.Infrastructure.Managers.ApplicationSettings;
+using _Absorber.Infrastructure.Managers.Network.FavoritePlaces;
 using _Absorber.Infrastructure.Managers.Network.Render;
+using _Absorber.Infrastructure.Utility;
 using Unity.Netcode;
 using UnityEngine;
 using UnityEngine.UIElements;
@@ -17,20 +21,25 @@ namespace Tests.AbsorberUI
     [Collection(UiEngineCollection.Name)]
     public class SidePanelTests : UiEngineTest
     {
+        /// <summary>A side panel builder whose tree element is a UXML asset holding the TreeView its controller fills.</summary>
+        private static T Panel<T>(object controller) where T : UIElementBuilder
+        {
+            var treeAsset = ScriptableObject.CreateInstance<VisualTreeAsset>();
+            treeAsset.roots.Add(new VisualTreeAsset.Node { elementType = typeof(TreeView) });
+            var tree = Builder<ContainerUIBuilder>();
+            SetField(tree, "baseElement", treeAsset);
+            var panel = Builder<T>(controller);
+            SetField(panel, "treeElementBuilders", new List<InterfaceReference<IUIElementBuilder>> { new() { UnderlyingValue = tree } });
+            return panel;
+        }
+
         [Fact]
         public void TheLayersTreeRowsSwitchTheSharedRenderLayersAndFollowThem()
         {
             var network = StartHost();
             var layers = Spawned<RenderLayerManager>();
 
-            // The panel's tree element: a UXML asset holding the TreeView the controller fills.
-            var treeAsset = ScriptableObject.CreateInstance<VisualTreeAsset>();
-            treeAsset.roots.Add(new VisualTreeAsset.Node { elementType = typeof(TreeView) });
-            var tree = Builder<ContainerUIBuilder>();
-            SetField(tree, "baseElement", treeAsset);
-            var panel = Builder<LayersUIBuilder>(new LayersTreeViewController());
-            SetField(panel, "treeElementBuilders", new List<InterfaceReference<IUIElementBuilder>> { new() { UnderlyingValue = tree } });
-            var root = panel.Build();
+            var root = Panel<LayersUIBuilder>(new LayersTreeViewController()).Build();
             NewDocument().rootVisualElement.Add(root);
             Frames();
 
@@ -48,6 +57,31 @@ namespace Tests.AbsorberUI
             layers.SetLayerOn("camera");
             Frames();
             Assert.True(cameras.value);
+            network.Shutdown();
+        }
+
+        [Fact]
+        public void ThePlacesTreeListsTheSharedFavouritesAsTheyComeAndGo()
+        {
+            Scene<ApplicationSettingsManager>("ApplicationSettingsManager");
+            // The context options asset of Resources that the rows take their menus from.
+            Resources.Register(nameof(DefaultContextOptions), ScriptableObject.CreateInstance<DefaultContextOptions>());
+            var network = StartHost();
+            Spawned<RenderLayerManager>();
+            var favorites = Spawned<FavoritePlacesManager>();
+            var root = Panel<PlacesUIBuilder>(new PlacesTreeViewController()).Build();
+            NewDocument().rootVisualElement.Add(root);
+            Frames();
+
+            var port = new NamedLocation { Name = "Port", Latitude = 32.82, Longitude = 35.0, Zoom = 14 };
+            favorites.Add(port);
+            Frames();
+            root.Q<TreeView>().ExpandAll(); // the user opens the favourites
+            Assert.Single(root.Query<IconListViewElement>().ToList());
+
+            favorites.Remove(port);
+            Frames();
+            Assert.Empty(root.Query<IconListViewElement>().ToList());
             network.Shutdown();
         }
     }
