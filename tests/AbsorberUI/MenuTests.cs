@@ -4,6 +4,7 @@ using _Absorber.AppUI.Builder.Elements.Buttons;
 using _Absorber.AppUI.Builder.Elements.PopupMenus;
 using _Absorber.AppUI.Builder.Elements.Popup;
 using _Absorber.AppUI.Components.Composite.MainView.Topbar.Controllers;
+using _Absorber.AppUI.Components.Composite.MainView.MapView.Controllers;
 using _Absorber.AppUI.Components.Popup.PopupContainer;
 using _Absorber.AppUI.UIBuilder.Popups;
 using _Absorber.Core.Devices.Messages.MessageStructs;
@@ -14,6 +15,7 @@ using _Absorber.Core.Utility.EditorUtilities.SerializeInterface;
 using _Absorber.Core.Network.Primatives;
 using _Absorber.Infrastructure.Managers.ApplicationSettings;
 using _Absorber.Infrastructure.Managers.Network.FavoritePlaces;
+using _Absorber.Infrastructure.Managers.Network.Maps.Layers;
 using _Absorber.Infrastructure.Managers.Network.Render;
 using _Absorber.Infrastructure.Managers.SaveAndLoad;
 using _Absorber.Infrastructure.Utility.VideoStream.Abstract;
@@ -30,8 +32,8 @@ using Xunit;
 
 namespace Tests.AbsorberUI
 {
-    // 018's menus over the app's managers: the simulation button (licence-gated), the save/load menu over 001's
-    // SceneSaveAndLoadManager and the video window over 008's AVPro player.
+    // 018's menus and popups over the app's managers: the simulation button (licence-gated), the save/load menu over 001's
+    // SceneSaveAndLoadManager, the video window over 008's AVPro player, the favourite editor and the map settings menu.
     [Collection(UiEngineCollection.Name)]
     public class MenuTests : UiEngineTest
     {
@@ -166,6 +168,38 @@ namespace Tests.AbsorberUI
             Assert.Equal("Haifa port", place.Name.ToString());
             Assert.Equal(32.82, place.Latitude, 6);
             Assert.Equal(14f, place.Zoom);
+            network.Shutdown();
+        }
+
+        [Fact]
+        public void TheMapSettingsButtonOpensTheLayerMenuWhoseRasterChoiceFollowsTheWorldCoverage()
+        {
+            var attribution = Scene<AttributionManager>("AttributionManager");
+            var network = StartHost();
+            Spawned<TextureServicesNetworkManager>();
+            Spawned<ElevationServicesNetworkManager>();
+            // The map view's popup layer and its settings button (UXML joins them with their controllers).
+            var view = new VisualElement();
+            new PopupContainer().Initialize(view);
+            var button = new IconButton();
+            view.Add(button);
+            new MapSettingsController().Initialize(button);
+            NewDocument().rootVisualElement.Add(view);
+            Frames();
+
+            Submit(button);
+            var menu = view.Q<MapSettingsMenuElement>();
+            Assert.NotNull(menu);
+            Assert.Equal(new[] { "ESPG:4326" }, menu.CoordinateSystemDropdown.choices);
+            Assert.True(menu.RasterDropdown.enabledSelf);
+
+            // World coverage on: the raster layer cannot be picked.
+            attribution.SetWorldCoverageEnabled(true);
+            Assert.False(menu.RasterDropdown.enabledSelf);
+
+            // The button toggles the menu.
+            Submit(button);
+            Assert.Null(menu.panel);
             network.Shutdown();
         }
     }
