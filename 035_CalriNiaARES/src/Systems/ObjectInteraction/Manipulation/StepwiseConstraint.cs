@@ -54,9 +54,9 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Manipulation
         /// <returns> Movement snapped to the configured steps </returns>
         public override float ConstrainMovement(float movement)
         {
-            // Summing first lets small deltas add up instead of each rounding away. Example: step
-            // 0.5 and deltas 0.2, 0.2, 0.2 give totals 0.2, 0.4, 0.6 and return 0, 0.5, 0.5.
-            _actuallyTotalMoved += movement;
+            // The tools pass the offset from the start of the manipulation, so it is taken as the
+            // total. Example: step 0.5 and offsets 0.2, 0.4, 0.6 return 0, 0.5, 0.5.
+            _actuallyTotalMoved = movement;
             return RoundToNearestStep(_actuallyTotalMoved, _moveStep);
         }
         
@@ -67,7 +67,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Manipulation
         /// <returns> Rotation snapped to the configured steps.</returns>
         public override float ConstrainRotation(float rotation)
         {
-            _actuallyTotalRotated += rotation;
+            _actuallyTotalRotated = rotation;
             return RoundToNearestStep(_actuallyTotalRotated, _rotationStep);
         }
 
@@ -90,8 +90,8 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Manipulation
         /// <returns> Movement snapped to the configured steps </returns>
         public override Vector3 ConstrainMovement(Vector3 movement)
         {
-            // Accumulated per component, then each component is snapped on its own.
-            _actuallyMoved += movement;
+            // Each component of the offset from the start is snapped on its own.
+            _actuallyMoved = movement;
             return RoundToNearestStep(_actuallyMoved, _moveStep);
         }
         
