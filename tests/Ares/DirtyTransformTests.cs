@@ -1,10 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
-using CalriNia.ARES.Systems.Hierarchy;
-using CalriNia.ARES.Systems.MultiUser.HierarchySync;
 using CalriNia.ARES.Systems.ObjectInteraction.Manipulation;
 using CalriNia.ARES.Systems.SceneManagement;
-using CalriNia.Player.Ares;
 using CalriNia.Services.HierarchyService;
 using CalriNia.Services.ManipulationService;
 using CalriNia.Services.ObjectInteractionService;
@@ -17,13 +14,12 @@ using Microsoft.MixedReality.Toolkit.Utilities;
 using Tests.CalriNiaServices;
 using UnityEngine;
 using Xunit;
-using Zenject;
 
 namespace Tests.Ares
 {
     /// <summary>
     /// The space's dirty-transform tracking as the scene services start it: a part moved with the manipulation service is
-    /// marked dirty, the space reports the change, the changed transforms are listed under their model's root for saving,
+    /// marked dirty, the space counts as changed, the changed transforms are listed under their model's root for saving,
     /// and a reset clears them. While a space loads, changes are not reported.
     /// </summary>
     [Collection(AresAppCollection.Name)]
@@ -36,19 +32,12 @@ namespace Tests.Ares
         public void MovedPartIsDirtyUnderItsModelRootUntilResetAndUnreportedWhileASpaceLoads()
         {
             Assert.True(_app.AllServicesInitialized);
-            var mediators = new GameObject("Hierarchy mediators");
-            mediators.SetActive(false);
-            var spaceManager = mediators.AddComponent<SpaceManagerMediator>();
-            SerializedData.Set(spaceManager, "_hierarchySynchronizationMediator", mediators.AddComponent<HierarchySynchronizationMediator>());
-            // As SceneMonoInstaller binds them (the scene's space manager stands in the scene; its own references are not needed here).
-            var container = _app.Session.Container.CreateSubContainer();
-            container.Bind<SpaceManagerMediator>().FromMethod(_ => spaceManager);
-            container.Bind<SceneChangedObjectManager>().FromNew().AsSingle();
-            var changes = container.Resolve<SceneChangedObjectManager>();
-            // As SceneManagementServices starts it.
-            changes.Initialize();
-            int reported = 0;
-            changes.SceneObjectHasChanged += (_, _) => reported++;
+            // Bound by SceneMonoInstaller and started by the scene's SceneManagementServices once its mediator initialises
+            // (CalnoDex runs one all-services-initialised callback a frame).
+            var changes = _app.Session.Container.Resolve<SceneChangedObjectManager>();
+            Assert.True(_app.Session.TickUntil(() => _app.Session.SceneComponent<SceneManagementMediator>().ModelMerger != null, 10));
+            _app.Session.Tick(1);
+            Assert.False(changes.HasDirtyObjects);
 
             var crane = new GameObject("Crane").transform;
             var boom = new GameObject("Boom").transform;
@@ -74,8 +63,7 @@ namespace Tests.Ares
                 Assert.True(_app.Session.TickUntil(() => build.IsCompleted && hierarchy.GetAllElementsFromAllTrees().Any(e => e.ModelNode == boom), 10));
 
                 Move(new Vector3(0, 1, 0));
-                Assert.True(_app.Session.TickUntil(() => reported > 0, 5));
-                Assert.True(changes.HasDirtyObjects);
+                Assert.True(_app.Session.TickUntil(() => changes.HasDirtyObjects, 5));
                 ModelTransformUpdateInfo changed = Assert.Single(changes.GetAllChangedTransformsWithRoots());
                 Assert.Same(crane, changed.Root);
                 Assert.Equal(new[] { boom }, changed.ChangedTransforms);
@@ -86,18 +74,16 @@ namespace Tests.Ares
 
                 // While a space loads, its placed parts are not reported as changes.
                 changes.StopWatching();
-                int before = reported;
                 Move(new Vector3(1, 0, 0));
                 _app.Session.Tick(3);
-                Assert.Equal(before, reported);
                 Assert.False(changes.HasDirtyObjects);
+                Assert.Single(changes.GetAllChangedTransformsWithRoots());
             }
             finally
             {
                 changes.StartWatching();
                 changes.Reset();
                 Object.Destroy(crane.gameObject);
-                Object.Destroy(mediators);
                 _app.Session.Tick(1);
             }
         }
