@@ -1,7 +1,13 @@
 using System;
 using System.Collections.Generic;
 using Cysharp.Threading.Tasks;
+using CalriNia.ARES.Systems.SceneManagement;
 using CalriNia.Player.Ares;
+using CalriNia.Services.FileIOService;
+using CalriNia.VeldeLin.Definitions.FileIOService;
+using CalriNia.VeldeLin.Utilities.FileIOUtils;
+using CalriNia.Services.MultiUser.FileSharing;
+using CalriNia.VeldeLin.Definitions.GeneralImportService;
 using CalriNia.Services.MultiUser;
 using CalriNia.Services.MultiUser.Profiles;
 using CalriNia.VeldeLin.Core.Services;
@@ -80,6 +86,38 @@ namespace Tests.CalriNiaServices
                 guest.SyncTransformHard(onGuest);
                 Assert.True(Pump(() => onHost.localPosition == new Vector3(0.5f, 0, -2)));
                 Assert.True(Quaternion.Angle(Quaternion.Euler(0, 90, 0), onHost.localRotation) < 0.01f);
+            }
+            finally { Shutdown(); }
+        }
+
+        [Fact]
+        public void TheGuestReceivesAModelFileTheHostSharesOverTcp()
+        {
+            var host = Peer("Host");
+            var guest = Peer("Guest");
+            try
+            {
+                Join(host, guest);
+                var bytes = new byte[300_000];
+                new System.Random(5).NextBytes(bytes);
+                var documents = new CalriNiaDirectory(CalriNiaFileIOUtilities.GetDefaultPath(DefaultPath.Documents));
+                System.IO.Directory.CreateDirectory(documents.FullSystemPath);
+                System.IO.File.WriteAllBytes(documents.FullSystemPath + "pump.glb", bytes);
+                var file = new CalriNiaFile(@"root\knownfolders\documents\pump.glb");
+                RemoteModelData[] offered = null;
+                byte[] received = null;
+                guest.SharedContentUpdated += content => offered = content;
+                guest.ReceivedSharedContentData += (model, data) => received = data;
+
+                // As the import's sharing step does once a model is imported: the host offers the file under the model's network ids.
+                var import = new FileImportEventArgs(7, "General Import", file, null);
+                host.FileSharing.AddContentToShare(new SceneFileInfo(new SceneFileContainer(import)), new uint[] { 5000 }, file);
+                Assert.True(Pump(() => offered != null && offered.Length == 1));
+                Assert.False(offered[0].IsSelfOwner);
+
+                guest.FileSharing.RequestRemoteContent(offered[0]);
+                Assert.True(Pump(() => received != null));
+                Assert.Equal(bytes, received);
             }
             finally { Shutdown(); }
         }
