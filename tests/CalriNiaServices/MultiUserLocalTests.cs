@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Cysharp.Threading.Tasks;
 using CalriNia.ARES.Systems.SceneManagement;
 using CalriNia.Player.Ares;
@@ -66,6 +67,25 @@ namespace Tests.CalriNiaServices
                 host.RemoteMethod(onHost, nameof(Transform.SetPositionAndRotation), new Vector3(1, 2, 3), Quaternion.identity);
                 Assert.True(Pump(() => onGuest.position == new Vector3(1, 2, 3)));
                 Assert.Equal(Vector3.zero, onHost.position);
+            }
+            finally { Shutdown(); }
+        }
+
+        [Fact]
+        public void EachPeerListsTheOtherUserWithAnAvatarAndFollowsANameChange()
+        {
+            var host = Peer("Host");
+            var guest = Peer("Guest");
+            try
+            {
+                Join(host, guest);
+                string Names(MultiUserService peer) => string.Join(", ", peer.UserRegistry.Users.Select(u => u.DisplayName).OrderBy(n => n));
+                Assert.True(Pump(() => Names(host) == "Guest, Host" && Names(guest) == "Guest, Host"));
+                Assert.Equal("Guest", Assert.Single(host.UserRegistry.OtherUsers).DisplayName);
+                Assert.Contains(host.AppWorld.GetComponentsInChildren<CalriNiaMultiUserAvatar>(true), avatar => avatar.name == "User Avatar: \"Guest\"");
+
+                guest.ChangeDisplayName("Guest (tablet)");
+                Assert.True(Pump(() => Names(host) == "Guest (tablet), Host"));
             }
             finally { Shutdown(); }
         }
