@@ -91,6 +91,34 @@ namespace Tests.CalriNiaServices
         }
 
         [Fact]
+        public void ATreesPropertyChangesReachTheGuestAndTheGuestsStateRequestReachesTheHost()
+        {
+            var host = Peer("Host");
+            var guest = Peer("Guest");
+            try
+            {
+                Join(host, guest);
+                // As 035's HierarchySynchronizationMediator does: the changed values of one property type, per element of a tree.
+                (uint Tree, int Type, Dictionary<uint, byte[]> Values)? changes = null;
+                guest.ReceivedHierarchyPropertyChanges += (tree, type, values) => changes = (tree, type, values);
+                host.HierarchySync.SendHierarchyElementPropertyChanges(77, 2, new Dictionary<uint, byte[]> { [11] = new byte[] { 1 }, [12] = new byte[] { 0, 9 } });
+                Assert.True(Pump(() => changes != null));
+                Assert.Equal(77u, changes.Value.Tree);
+                Assert.Equal(2, changes.Value.Type);
+                Assert.Equal(new byte[] { 1 }, changes.Value.Values[11]);
+                Assert.Equal(new byte[] { 0, 9 }, changes.Value.Values[12]);
+
+                // A client asks the host (whoever owns the tree) for the tree's full state.
+                (uint Tree, int Sender)? request = null;
+                host.HierarchyPropertyStatesRequested += (tree, sender) => request = (tree, sender);
+                guest.HierarchySync.RequestHierarchyPropertyStates(77, treeOwner: 5);
+                Assert.True(Pump(() => request != null));
+                Assert.Equal((77u, guest.LocalConnectionId), request.Value);
+            }
+            finally { Shutdown(); }
+        }
+
+        [Fact]
         public void AHardTransformSyncFromTheGuestMovesTheHostsObjectInItsAppWorld()
         {
             var host = Peer("Host");
