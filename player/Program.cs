@@ -10,6 +10,8 @@ public static class Program
         switch (app)
         {
             case "ares":
+                // 004's PDF training report: PDFsharp finds no platform fonts off Windows; the player gives it PDFsharp's fail-safe resolver.
+                if (!OperatingSystem.IsWindows()) PdfSharp.Fonts.GlobalFontSettings.FontResolver ??= new PdfSharp.Snippets.Font.FailsafeFontResolver();
                 return CalriNia.Player.Ares.AresStart.Run(args);
             case "space-launcher":
                 return SpaceLauncherScene.Run();
