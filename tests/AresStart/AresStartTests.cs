@@ -79,12 +79,18 @@ namespace Tests.AresStartup
             Assert.True(XRGeneralSettings.Instance.Manager.isInitializationComplete);
 
             DeviceModel Model() => CalnoDex.PlatformProvider.MixedRealityPlatform.ActiveXRDevice.XRDeviceModel;
+            // Each set-up saves the head-set's name in the settings (the save finishes later, off the frame).
+            int saved = 0;
+            void OnSaved() => saved++;
+            session.SettingsIOMediator.AllSettingsSaved += OnSaved;
             loader.AcceptRemoteClient("Meta Quest 3", new IsarConnectionInfo());
             Assert.True(session.TickUntil(() => Model() == DeviceModel.MetaQuest3, 10));
             Assert.Equal(IsarConnectionStatus.Connected, session.IsarPreparationMediator.ConnectionStatus);
 
             loader.AcceptRemoteClient("Unknown Glasses", new IsarConnectionInfo());
             Assert.True(session.TickUntil(() => Model() == DeviceModel.HoloLens_2, 10));
+            Assert.True(session.TickUntil(() => saved >= 2, 10));
+            session.SettingsIOMediator.AllSettingsSaved -= OnSaved;
         }
 
         [Fact]
