@@ -7,6 +7,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
+using _Absorber.Core.Managers.Scene;
 using _Absorber.Core.Maps.Tiles.Texture;
 using _Absorber.Core.Network;
 using _Absorber.Core.Services.Abstract;
@@ -26,6 +27,7 @@ using Grpc.Core;
 using Launcher.Protocol;
 using Newtonsoft.Json.Linq;
 using Tests.Absorber;
+using Unity.Netcode;
 using UnityEngine;
 using Xunit;
 using DeviceResponse = Absorber.Protocol.GenericResponse;
@@ -139,7 +141,7 @@ namespace Tests.AbsorberStart
         }
 
         [Fact]
-        public void TheLauncherRenamesTheRoomOverTheAppsGrpcServer()
+        public void TheLauncherRenamesTheRoomAndShutsTheServerDownOverTheAppsGrpcServer()
         {
             // The scene's inspector port of the launcher server (9890 in the app's scene): a free one, so that no other
             // program on this machine answers in its place.
@@ -171,12 +173,19 @@ namespace Tests.AbsorberStart
                 var unknown = Call(client.DisconnectUserAsync(new DisconnectUserRequest { UserId = 42 }, options));
                 Assert.Equal(Result.Error, unknown.Result);
                 Assert.Equal("Could not find Client 42", unknown.Description);
+
+                // User 0 is the server itself: the app stops networking, cleans the session up and quits with code 0.
+                var shutdown = Call(client.DisconnectUserAsync(new DisconnectUserRequest { UserId = 0 }, options));
+                Assert.Equal(Result.Ok, shutdown.Result);
+                Assert.True(session.RunUntil(() => Engine.QuitRequested), "the app did not quit");
+                Assert.Equal(0, Engine.ExitCode);
+                Assert.False(session.NetworkManager.IsListening);
+                Assert.False(SceneState.IsSceneLoaded);
             }
             finally
             {
                 channel.ShutdownAsync().Wait();
             }
-            Assert.Equal(0, session.Quit());
         }
 
         [Fact]
