@@ -26,11 +26,16 @@ namespace Tests.CalriNiaServices
             _previousDirectory = Environment.CurrentDirectory;
             Environment.CurrentDirectory = Root;
             var options = new AresStartOptions { RootFolder = Root };
+            // Files a user opens through the launcher: it hands them to the app after the app's registration, on its next request.
+            foreach (var file in LauncherFiles) File.WriteAllText(Path.Combine(Root, file), "");
+            options.LauncherArguments.AddRange(new[] { Path.Combine(Root, LauncherFiles[0]), "-ignored-flag", Path.Combine(Root, LauncherFiles[1]) });
             options.SettingsCategories.Add(AresConfigurations.SettingsCategory(SettingsCategoryName,
                 (MeasurementUnitKey, SettingsValueTypes.Int, 0), ("ShowGrid", SettingsValueTypes.Bool, true)));
             Session = AresStart.Start(options);
             AllServicesInitialized = Session.WaitForAllServicesInitialized(60);
         }
+
+        public static readonly string[] LauncherFiles = { "pump.obj", "valve.fbx" };
 
         /// <summary>The app's quit asks its runtime broker (AppLauncher from Root/Launcher, on 127.0.0.1:17321) to shut down; it
         /// must be gone before the next test's launcher binds that port, so one that is still listening after a while is ended.</summary>

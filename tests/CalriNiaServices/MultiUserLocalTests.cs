@@ -1,7 +1,14 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Cysharp.Threading.Tasks;
+using CalriNia.ARES.Systems.SceneManagement;
 using CalriNia.Player.Ares;
+using CalriNia.Services.FileIOService;
+using CalriNia.VeldeLin.Definitions.FileIOService;
+using CalriNia.VeldeLin.Utilities.FileIOUtils;
+using CalriNia.Services.MultiUser.FileSharing;
+using CalriNia.VeldeLin.Definitions.GeneralImportService;
 using CalriNia.Services.MultiUser;
 using CalriNia.Services.MultiUser.Profiles;
 using CalriNia.VeldeLin.Core.Services;
@@ -66,6 +73,53 @@ namespace Tests.CalriNiaServices
         }
 
         [Fact]
+        public void EachPeerListsTheOtherUserWithAnAvatarAndFollowsANameChange()
+        {
+            var host = Peer("Host");
+            var guest = Peer("Guest");
+            try
+            {
+                Join(host, guest);
+                string Names(MultiUserService peer) => string.Join(", ", peer.UserRegistry.Users.Select(u => u.DisplayName).OrderBy(n => n));
+                Assert.True(Pump(() => Names(host) == "Guest, Host" && Names(guest) == "Guest, Host"));
+                Assert.Equal("Guest", Assert.Single(host.UserRegistry.OtherUsers).DisplayName);
+                Assert.Contains(host.AppWorld.GetComponentsInChildren<CalriNiaMultiUserAvatar>(true), avatar => avatar.name == "User Avatar: \"Guest\"");
+
+                guest.ChangeDisplayName("Guest (tablet)");
+                Assert.True(Pump(() => Names(host) == "Guest (tablet), Host"));
+            }
+            finally { Shutdown(); }
+        }
+
+        [Fact]
+        public void ATreesPropertyChangesReachTheGuestAndTheGuestsStateRequestReachesTheHost()
+        {
+            var host = Peer("Host");
+            var guest = Peer("Guest");
+            try
+            {
+                Join(host, guest);
+                // As 035's HierarchySynchronizationMediator does: the changed values of one property type, per element of a tree.
+                (uint Tree, int Type, Dictionary<uint, byte[]> Values)? changes = null;
+                guest.ReceivedHierarchyPropertyChanges += (tree, type, values) => changes = (tree, type, values);
+                host.HierarchySync.SendHierarchyElementPropertyChanges(77, 2, new Dictionary<uint, byte[]> { [11] = new byte[] { 1 }, [12] = new byte[] { 0, 9 } });
+                Assert.True(Pump(() => changes != null));
+                Assert.Equal(77u, changes.Value.Tree);
+                Assert.Equal(2, changes.Value.Type);
+                Assert.Equal(new byte[] { 1 }, changes.Value.Values[11]);
+                Assert.Equal(new byte[] { 0, 9 }, changes.Value.Values[12]);
+
+                // A client asks the host (whoever owns the tree) for the tree's full state.
+                (uint Tree, int Sender)? request = null;
+                host.HierarchyPropertyStatesRequested += (tree, sender) => request = (tree, sender);
+                guest.HierarchySync.RequestHierarchyPropertyStates(77, treeOwner: 5);
+                Assert.True(Pump(() => request != null));
+                Assert.Equal((77u, guest.LocalConnectionId), request.Value);
+            }
+            finally { Shutdown(); }
+        }
+
+        [Fact]
         public void AHardTransformSyncFromTheGuestMovesTheHostsObjectInItsAppWorld()
         {
             var host = Peer("Host");
@@ -81,6 +135,38 @@ namespace Tests.CalriNiaServices
                 guest.SyncTransformHard(onGuest);
                 Assert.True(Pump(() => onHost.localPosition == new Vector3(0.5f, 0, -2)));
                 Assert.True(Quaternion.Angle(Quaternion.Euler(0, 90, 0), onHost.localRotation) < 0.01f);
+            }
+            finally { Shutdown(); }
+        }
+
+        [Fact]
+        public void TheGuestReceivesAModelFileTheHostSharesOverTcp()
+        {
+            var host = Peer("Host");
+            var guest = Peer("Guest");
+            try
+            {
+                Join(host, guest);
+                var bytes = new byte[300_000];
+                new System.Random(5).NextBytes(bytes);
+                var documents = new CalriNiaDirectory(CalriNiaFileIOUtilities.GetDefaultPath(DefaultPath.Documents));
+                System.IO.Directory.CreateDirectory(documents.FullSystemPath);
+                System.IO.File.WriteAllBytes(documents.FullSystemPath + "pump.glb", bytes);
+                var file = new CalriNiaFile(@"root\knownfolders\documents\pump.glb");
+                RemoteModelData[] offered = null;
+                byte[] received = null;
+                guest.SharedContentUpdated += content => offered = content;
+                guest.ReceivedSharedContentData += (model, data) => received = data;
+
+                // As the import's sharing step does once a model is imported: the host offers the file under the model's network ids.
+                var import = new FileImportEventArgs(7, "General Import", file, null);
+                host.FileSharing.AddContentToShare(new SceneFileInfo(new SceneFileContainer(import)), new uint[] { 5000 }, file);
+                Assert.True(Pump(() => offered != null && offered.Length == 1));
+                Assert.False(offered[0].IsSelfOwner);
+
+                guest.FileSharing.RequestRemoteContent(offered[0]);
+                Assert.True(Pump(() => received != null));
+                Assert.Equal(bytes, received);
             }
             finally { Shutdown(); }
         }
