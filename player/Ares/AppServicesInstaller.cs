@@ -31,6 +31,8 @@ namespace CalriNia.Player.Ares
             container.Bind<NetworkReferenceRegistry>().FromNew().AsSingle();
             container.Bind<UserRegistry>().FromNew().AsSingle();
             container.Bind<MultiUserModel>().FromNew().AsSingle();
+            // SceneMonoInstaller's keyboard model, which the scene's keyboard mediator (SceneTools) fills.
+            container.Bind<CalriNia.ARES.Systems.Keyboards.VirtualKeyboard>().FromNew().AsSingle();
         }
 
         static void BindIfBuilt<TContract>(DiContainer container, string concreteName)

@@ -134,8 +134,13 @@ namespace CalriNia.Player.Ares
             contextObject.SetActive(false);
             var sceneContext = contextObject.AddComponent<SceneContext>();
             var sceneObjects = new List<GameObject>();
+            // The scene's objects that no installer names (035's small tools).
+            SceneTools.Build(sceneContext, contextObject, sceneObjects, type => (Component)UnityEngine.Object.FindObjectOfType(type, true));
             if (options.SceneInstallers)
             {
+                // The installers' objects link to the tools by type, as the scene's references do.
+                foreach (var tool in contextObject.transform.Find("Tools").GetComponentsInChildren<MonoBehaviour>(true))
+                    session.SceneComponents[tool.GetType()] = tool;
                 var installerTypes = SceneInstallers.Available();
                 session.SceneComponents[typeof(SettingsIOMediator)] = session.SettingsIOMediator;
                 var installers = SceneInstallers.Build(installerTypes, contextObject, sceneObjects, session.SceneComponents);
@@ -143,6 +148,8 @@ namespace CalriNia.Player.Ares
                 ConfigurePrefabs(installers, options);
                 // The general import service's completion (see ImportServiceHandOver for why it is not left to 035's CADFileImporter).
                 mediators.AddComponent<ImportServiceHandOver>();
+                SceneTools.BuildForInstallers(options, contextObject,
+                    type => SceneInstallers.SceneComponent(type, contextObject, sceneObjects, session.SceneComponents));
                 Debug.Log("ARES: the scene installers install the scene: " + string.Join(", ", installerTypes));
             }
             else

@@ -50,6 +50,9 @@ namespace CalriNia.Player.Ares
 
         public int UndoSteps = 20;
 
+        /// <summary>The version check's manifest URL (035 VersionCheckerMediator's inspector value); null keeps the app's own.</summary>
+        public string VersionUrl;
+
         /// <summary>Root folder name of the cloud storage backend (S3 key prefix).</summary>
         public string CloudRootDirectoryName = "CalriNia";
     }

@@ -1,11 +1,15 @@
+using System;
 using System.Collections.Generic;
 using CalriNia.ARES.GlobalGUI.VirtualKeyboard;
+using CalriNia.ARES.Systems.AboutMenu;
+using CalriNia.ARES.Systems.LicenseManagement;
 using CalriNia.ARES.Systems.Keyboards;
 using CalriNia.ARES.Systems.UserActionsHistory;
 using CalriNia.ARES.Systems.ViewDistance;
 using Microsoft.MixedReality.Toolkit.UI;
 using TMPro;
 using UnityEngine;
+using UnityEngine.Rendering.Universal;
 using Zenject;
 
 namespace CalriNia.Player.Ares
@@ -14,7 +18,9 @@ namespace CalriNia.Player.Ares
     /// The ARES scene's objects that no installer field names, with the inspector values their scene file would hold: the
     /// application menu's log-saving button (PlayerLogSaverMediator, bound for injection as the scene's Zenject binding does) and
     /// link opener (URLOpener), the view-distance mediator with its clipping-sphere prefab, the keyboard mediator with the virtual
-    /// keyboard prefab, and the undo/redo front (UndoRedoMediator). They start inactive and wake with the scene, after the
+    /// keyboard prefab, the user account panel and the undo/redo front (UndoRedoMediator); with the 035 installers also the about
+    /// window and the inspector values of installer-named objects that the tools use (the URP assets of
+    /// RenderPipelineRuntimeController, the version check's URL). They start inactive and wake with the scene, after the
     /// SceneContext has injected them.
     /// </summary>
     public static class SceneTools
@@ -27,18 +33,14 @@ namespace CalriNia.Player.Ares
             ("Space", "", KeyType.Space), ("Backspace", "", KeyType.Backspace), ("Enter", "", KeyType.Enter),
         };
 
-        public static void Build(SceneContext sceneContext, GameObject sceneRoot, List<GameObject> sceneObjects)
+        /// <param name="sceneComponent">The scene's object holding a component of the type (made once), for the references
+        /// the tools' inspectors hold.</param>
+        public static void Build(SceneContext sceneContext, GameObject sceneRoot, List<GameObject> sceneObjects, Func<Type, Component> sceneComponent)
         {
             var tools = new GameObject("Tools");
             tools.SetActive(false);
             tools.transform.SetParent(sceneRoot.transform, false);
             sceneObjects.Add(tools);
-            GameObject Child(string name, GameObject parent)
-            {
-                var child = new GameObject(name);
-                child.transform.SetParent(parent.transform, false);
-                return child;
-            }
 
             // Application menu: "save log" and the link buttons.
             var logSaver = Child("PlayerLogSaver", tools).AddComponent<PlayerLogSaverMediator>();
@@ -82,8 +84,84 @@ namespace CalriNia.Player.Ares
             var keyboards = Child("ARESKeyboardMediator", tools).AddComponent<ARESKeyboardMediator>();
             SerializedData.Set(keyboards, "_aresVirtualKeyboard", keyboardPrefab.GetComponent<ARESVirtualKeyboard>());
 
+            // The user account panel: the current user's name and an editable display name with confirm and reset buttons.
+            var accountPanelPrefab = Engine.CreatePrefab("UserAccountPanel");
+            var accountPanel = accountPanelPrefab.AddComponent<CalriNia.ARES.Systems.UserManagement.UserAccountPanel>();
+            GameObject PanelChild(string name)
+            {
+                var child = new GameObject(name);
+                child.transform.SetParent(accountPanelPrefab.transform, false);
+                return child;
+            }
+            SerializedData.Set(accountPanel, "_userNameTextField", PanelChild("UserName").AddComponent<TextMeshProUGUI>());
+            SerializedData.Set(accountPanel, "_displayNameInputField", PanelChild("DisplayName").AddComponent<TMP_InputField>());
+            foreach (var (field, name) in new[] { ("_confirmButtonAction", "Confirm"), ("_resetButtonAction", "Reset") })
+            {
+                var button = PanelChild(name);
+                button.AddComponent<Interactable>();
+                SerializedData.Set(accountPanel, field, button.AddComponent<CalriNia.VeldeLin.Definitions.UserInterface.CalriNiaAction>());
+            }
+            SerializedData.Set(accountPanel, "_successfulDisplayNameChangeContainer",
+                ScriptableObject.CreateInstance<CalriNia.ARES.Systems.Notifications.ARESAcknowledgementNotificationContainer>());
+            var accountProfile = ScriptableObject.CreateInstance<CalriNia.ARES.Systems.UserManagement.UserManagementGUIProfile>();
+            accountProfile.UserAccountPanel = accountPanelPrefab;
+            var accountContainer = new CalriNia.ARES.Systems.UserManagement.ARESUserManagementGUIContainer
+            {
+                _GUIController = new Microsoft.MixedReality.Toolkit.Utilities.SystemType(typeof(CalriNia.ARES.Systems.UserManagement.UserManagementGUIController)),
+                _GUIProfile = accountProfile,
+                GUIDeviceParameters = new CalriNia.VeldeLin.Utilities.PlatformUtils.GUIPlatformParameters(),
+            };
+            var account = Child("UserManagementGUIMediator", tools).AddComponent<CalriNia.ARES.Systems.UserManagement.UserManagementGUIMediator>();
+            SerializedData.Set(account, "_GUIContainers", new List<CalriNia.ARES.Systems.UserManagement.ARESUserManagementGUIContainer> { accountContainer });
+            SerializedData.Set(account, "_userManagementHandler", sceneComponent(typeof(CalriNia.Services.UserManagementService.UserManagementMediator)));
+            SerializedData.Set(account, "_keyboardMediator", keyboards);
+
             // The undo/redo front of the user actions history.
             Child("UndoRedoMediator", tools).AddComponent<UndoRedoMediator>();
+        }
+
+        static GameObject Child(string name, GameObject parent)
+        {
+            var child = new GameObject(name);
+            child.transform.SetParent(parent.transform, false);
+            return child;
+        }
+
+        /// <summary>The tools that use objects the 035 installers name (the licensing service, the render-pipeline controller,
+        /// the version check): built, after <see cref="Build"/>, when the installers install the scene.</summary>
+        public static void BuildForInstallers(AresStartOptions options, GameObject sceneRoot, Func<Type, Component> sceneComponent)
+        {
+            var tools = sceneRoot.transform.Find("Tools").gameObject;
+            // The about window: version and licence state (demo or full), in a detachable window under the app's UI.
+            var aboutWindowPrefab = Engine.CreatePrefab("AboutWindow");
+            aboutWindowPrefab.AddComponent<CalriNia.VeldeLin.Core.GUI.DetachableMenu>();
+            var aboutWindow = aboutWindowPrefab.AddComponent<AboutWindow>();
+            var versionText = new GameObject("Version");
+            versionText.transform.SetParent(aboutWindowPrefab.transform, false);
+            SerializedData.Set(aboutWindow, "_versionInfo", versionText.AddComponent<TextMeshProUGUI>());
+            var licenceText = new GameObject("Licence");
+            licenceText.transform.SetParent(aboutWindowPrefab.transform, false);
+            licenceText.AddComponent<UnityEngine.Localization.Components.LocalizeStringEvent>();
+            SerializedData.Set(aboutWindow, "_licenseInfo", licenceText.AddComponent<TextMeshProUGUI>());
+            SerializedData.Set(aboutWindow, "_fullVersionString", new UnityEngine.Localization.LocalizedString("About", "Full Version"));
+            SerializedData.Set(aboutWindow, "_demoVersionString", new UnityEngine.Localization.LocalizedString("About", "Demo Version"));
+            var aboutProfile = ScriptableObject.CreateInstance<AboutMenuGUIProfile>();
+            aboutProfile.AboutWindowPrefab = aboutWindow;
+            var aboutContainer = new AboutMenuGUIContainer { _GUIController = new Microsoft.MixedReality.Toolkit.Utilities.SystemType(typeof(AboutMenuController)) };
+            SerializedData.Set(aboutContainer, "_GUIProfile", aboutProfile);
+            aboutContainer.GUIDeviceParameters = new CalriNia.VeldeLin.Utilities.PlatformUtils.GUIPlatformParameters();
+            var about = Child("AboutMenuManager", tools).AddComponent<AboutMenuManager>();
+            SerializedData.Set(about, "_GUIContainers", new List<AboutMenuGUIContainer> { aboutContainer });
+            SerializedData.Set(about, "_licenseManager", sceneComponent(typeof(LicensingService)));
+
+            // The render pipeline's two URP assets (standard and Pro), whose depth texture the collision visuals switch.
+            var pipeline = sceneComponent(typeof(CalriNia.ARES.RenderPipelineRuntimeController));
+            SerializedData.Set(pipeline, "_universalRenderPipelineAsset", ScriptableObject.CreateInstance<UniversalRenderPipelineAsset>());
+            SerializedData.Set(pipeline, "_universalRenderPipelineAssetPro", ScriptableObject.CreateInstance<UniversalRenderPipelineAsset>());
+
+            // The version check's manifest URL (the player's setting; the app's own constant when none is given).
+            if (options.VersionUrl != null)
+                SerializedData.Set(sceneComponent(typeof(CalriNia.ARES.Systems.VersionChecker.VersionCheckerMediator)), "_versionUrl", options.VersionUrl);
         }
     }
 }
