@@ -16,6 +16,8 @@ namespace Tests.CalriNiaServices
         public AresSession Session { get; }
         public string Root { get; }
         public bool AllServicesInitialized { get; }
+        /// <summary>The product-versioning server the version check's URL setting points at.</summary>
+        public Tests.AresShell.LoopbackVersionServer VersionServer { get; } = new Tests.AresShell.LoopbackVersionServer();
         private readonly string _previousDirectory;
 
         public AresAppFixture()
@@ -25,7 +27,7 @@ namespace Tests.CalriNiaServices
             Directory.CreateDirectory(Root);
             _previousDirectory = Environment.CurrentDirectory;
             Environment.CurrentDirectory = Root;
-            var options = new AresStartOptions { RootFolder = Root };
+            var options = new AresStartOptions { RootFolder = Root, VersionUrl = VersionServer.Url };
             options.SettingsCategories.Add(AresConfigurations.SettingsCategory(SettingsCategoryName,
                 (MeasurementUnitKey, SettingsValueTypes.Int, 0), ("ShowGrid", SettingsValueTypes.Bool, true)));
             Session = AresStart.Start(options);
@@ -62,6 +64,7 @@ namespace Tests.CalriNiaServices
         {
             Session.Quit();
             StopBroker();
+            VersionServer.Dispose();
             // Clears the quit flag and the scene for the engine's next user in this process.
             UnityEngine.Engine.Reset();
             // The fixture's thread drove the loop; the engine's next user in this process makes its own thread the main thread.
