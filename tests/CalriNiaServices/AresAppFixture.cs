@@ -16,6 +16,8 @@ namespace Tests.CalriNiaServices
         public AresSession Session { get; }
         public string Root { get; }
         public bool AllServicesInitialized { get; }
+        /// <summary>The product-versioning server the version check's URL setting points at.</summary>
+        public Tests.AresShell.LoopbackVersionServer VersionServer { get; } = new Tests.AresShell.LoopbackVersionServer();
         private readonly string _previousDirectory;
 
         public AresAppFixture()
@@ -25,7 +27,7 @@ namespace Tests.CalriNiaServices
             Directory.CreateDirectory(Root);
             _previousDirectory = Environment.CurrentDirectory;
             Environment.CurrentDirectory = Root;
-            var options = new AresStartOptions { RootFolder = Root };
+            var options = new AresStartOptions { RootFolder = Root, VersionUrl = VersionServer.Url };
             // Files a user opens through the launcher: it hands them to the app after the app's registration, on its next request.
             foreach (var file in LauncherFiles) File.WriteAllText(Path.Combine(Root, file), "");
             options.LauncherArguments.AddRange(new[] { Path.Combine(Root, LauncherFiles[0]), "-ignored-flag", Path.Combine(Root, LauncherFiles[1]) });
@@ -67,6 +69,7 @@ namespace Tests.CalriNiaServices
         {
             Session.Quit();
             StopBroker();
+            VersionServer.Dispose();
             // Clears the quit flag and the scene for the engine's next user in this process.
             UnityEngine.Engine.Reset();
             // The fixture's thread drove the loop; the engine's next user in this process makes its own thread the main thread.
