@@ -11,6 +11,7 @@ using CalriNia.Services.MultiUser.FileSharing;
 using CalriNia.VeldeLin.Definitions.GeneralImportService;
 using CalriNia.Services.MultiUser;
 using CalriNia.Services.MultiUser.Profiles;
+using CalriNia.VeldeLin.Core.Application;
 using CalriNia.VeldeLin.Core.Services;
 using CalriNia.VeldeLin.Definitions.PlatformProvider;
 using UnityEngine;
@@ -170,11 +171,32 @@ namespace Tests.CalriNiaServices
             finally { Shutdown(); }
         }
 
+        [Fact]
+        public void ASmoothMoveOfTheHostReachesTheGuestOverUdp()
+        {
+            var host = Peer("Host");
+            var guest = Peer("Guest");
+            try
+            {
+                Join(host, guest);
+                var onHost = Networked(host, "Grabbed on host", 4444);
+                var onGuest = Networked(guest, "Grabbed on guest", 4444);
+
+                // As a manipulation does: smooth updates go out unreliably at the profile's send rate while the object moves.
+                host.StartMovingSmooth(onHost);
+                onHost.localPosition = new Vector3(0, 1.5f, 0.25f);
+                Assert.True(Pump(() => Vector3.Distance(onGuest.localPosition, new Vector3(0, 1.5f, 0.25f)) < 0.001f));
+                host.EndMovingSmooth(onHost);
+            }
+            finally { Shutdown(); }
+        }
+
         /// <summary>The host opens a session; the guest, searching, receives its broadcast.</summary>
         private SessionInfo Discover(MultiUserService host, MultiUserService guest)
         {
+            // Other runs on the machine may broadcast sessions too: the guest takes the host's.
             SessionInfo found = null;
-            guest.SessionAdded += session => found = session;
+            guest.SessionAdded += session => { if (session.UniqueId == host.CurrentSessionInfo?.UniqueId) found = session; };
             host.ChangeMode(MultiUserMode.Local);
             Assert.True(Pump(() => host.ConnectionState == ConnectionState.LocalSearchingRooms));
             host.CreateSession();
@@ -215,9 +237,6 @@ namespace Tests.CalriNiaServices
 
         private MultiUserService Peer(string name)
         {
-            // CalnoDex runs its all-services-initialised callbacks one a frame and ends a frame after the start's own: a peer
-            // made later gets no settings callback (which would set the app's ports), as a service created after start-up.
-            _app.Session.Tick(2);
             var container = _app.Session.Container.CreateSubContainer();
             AppServicesInstaller.Install(container);
             var peer = container.Resolve<MultiUserService>();
@@ -233,6 +252,11 @@ namespace Tests.CalriNiaServices
             peer.ChangeDisplayName(name);
             peer.SetAppWorldReference(new GameObject(name + " AppWorld").transform);
             Assert.True(Pump(() => peer.IsInitialized));
+            // The service reads the multi-user settings in CalnoDex's all-services-initialised callbacks, which run one a frame
+            // while that queue is still being worked off: a probe queued after the peer's own tells that it has run (if it runs).
+            bool probed = false;
+            CalnoDex.RegisterToAllServicesInitializedEvent(_ => probed = true);
+            _app.Session.TickUntil(() => probed, 0.5);
             _peers.Add(peer);
             return peer;
         }
