@@ -1,8 +1,10 @@
+using System.Collections.Generic;
 using System.IO;
 using _Absorber.AppUI.Builder.Elements.Buttons;
 using _Absorber.AppUI.Builder.Elements.PopupMenus;
 using _Absorber.AppUI.Builder.Elements.Popup;
 using _Absorber.AppUI.Components.Composite.MainView.Topbar.Controllers;
+using _Absorber.AppUI.Components.Composite.MainView.MapView.Controllers;
 using _Absorber.AppUI.Components.Popup.PopupContainer;
 using _Absorber.AppUI.UIBuilder.Popups;
 using _Absorber.Core.Devices.Messages.MessageStructs;
@@ -10,7 +12,11 @@ using _Absorber.Core.Events;
 using _Absorber.Core.Events.AbsorberUI;
 using _Absorber.Core.Network;
 using _Absorber.Core.Utility.EditorUtilities.SerializeInterface;
+using _Absorber.Core.Network.Primatives;
 using _Absorber.Infrastructure.Managers.ApplicationSettings;
+using _Absorber.Infrastructure.Managers.Network.FavoritePlaces;
+using _Absorber.Infrastructure.Managers.Network.Maps.Layers;
+using _Absorber.Infrastructure.Managers.Network.Render;
 using _Absorber.Infrastructure.Managers.SaveAndLoad;
 using _Absorber.Infrastructure.Utility.VideoStream.Abstract;
 using _Absorber.Infrastructure.Utility.VideoStream.Impl;
@@ -26,21 +32,11 @@ using Xunit;
 
 namespace Tests.AbsorberUI
 {
-    // 018's menus over the app's managers: the simulation button (licence-gated), the save/load menu over 001's
-    // SceneSaveAndLoadManager and the video window over 008's AVPro player.
+    // 018's menus and popups over the app's managers: the simulation button (licence-gated), the save/load menu over 001's
+    // SceneSaveAndLoadManager, the video window over 008's AVPro player, the favourite editor and the map settings menu.
     [Collection(UiEngineCollection.Name)]
     public class MenuTests : UiEngineTest
     {
-        private static T Scene<T>(string name, System.Action<T> inspector = null) where T : Component
-        {
-            var go = new GameObject(name);
-            go.SetActive(false);
-            var component = go.AddComponent<T>();
-            inspector?.Invoke(component);
-            go.SetActive(true);
-            return component;
-        }
-
         [Fact]
         public void WithoutTheSimulationLicenceTheSimulationButtonStaysDisabledAndOpensNoMenu()
         {
@@ -67,13 +63,10 @@ namespace Tests.AbsorberUI
         public void TheSaveMenuListsTheSavesAndDeletesOneAfterConfirmation()
         {
             Scene<ApplicationSettingsManager>("ApplicationSettingsManager");
-            var network = Scene<NetworkManager>("NetworkManager");
-            Frames(1);
-            Assert.True(network.StartHost());
+            var network = StartHost();
             var saves = Directory.CreateDirectory(Path.Combine(DataPath.CachedDataPath, "Saves")).FullName;
             File.WriteAllText(Path.Combine(saves, "Mission1.absv"), "saved");
-            var manager = Scene<SceneSaveAndLoadManager>("SceneSaveAndLoadManager", m => m.gameObject.AddComponent<NetworkObject>());
-            manager.GetComponent<NetworkObject>().Spawn();
+            var manager = Spawned<SceneSaveAndLoadManager>();
             Scene<SaveAndLoadMenuBuilder>("SaveAndLoadMenuBuilder");
             var popups = PopupView();
             Frames();
@@ -146,6 +139,68 @@ namespace Tests.AbsorberUI
             Signal.Send(StreamId.MapLocatables.VideoData, new VideoStreamNetworkController.VideoStreamSignalData { PlayState = false, OwnerNetworkId = 3 });
             Frames();
             Assert.Null(window.panel);
+        }
+
+        [Fact]
+        public void TheFavouriteMenuAddsTheNamedPlaceToTheSharedFavourites()
+        {
+            Scene<ApplicationSettingsManager>("ApplicationSettingsManager");
+            var network = StartHost();
+            Spawned<RenderLayerManager>();
+            var favorites = Spawned<FavoritePlacesManager>();
+            var added = new List<NamedLocation>();
+            favorites.OnListChanged += e => { if (e.Type == NetworkListEvent<NamedLocation>.EventType.Add) added.Add(e.Value); };
+            Scene<AddFavoriteMenuBuilder>("AddFavoriteMenuBuilder");
+            var popups = PopupView();
+            Frames();
+
+            // The map's "add favourite" sends the place to the editor.
+            Signal.Send(StreamId.DataStream.OpenFavoritesEditor, (NamedLocation?)new NamedLocation { Name = "Port", Latitude = 32.82, Longitude = 35.0, Zoom = 14 });
+            Frames();
+            var menu = popups.Q<AddFavoriteMenuElement>();
+            Assert.Equal("Port", menu.LocationName.value);
+            menu.LocationName.value = "Haifa port";
+            Submit(menu.Footer.OkButton);
+            Frames();
+
+            Assert.Null(menu.panel);
+            var place = Assert.Single(added);
+            Assert.Equal("Haifa port", place.Name.ToString());
+            Assert.Equal(32.82, place.Latitude, 6);
+            Assert.Equal(14f, place.Zoom);
+            network.Shutdown();
+        }
+
+        [Fact]
+        public void TheMapSettingsButtonOpensTheLayerMenuWhoseRasterChoiceFollowsTheWorldCoverage()
+        {
+            var attribution = Scene<AttributionManager>("AttributionManager");
+            var network = StartHost();
+            Spawned<TextureServicesNetworkManager>();
+            Spawned<ElevationServicesNetworkManager>();
+            // The map view's popup layer and its settings button (UXML joins them with their controllers).
+            var view = new VisualElement();
+            new PopupContainer().Initialize(view);
+            var button = new IconButton();
+            view.Add(button);
+            new MapSettingsController().Initialize(button);
+            NewDocument().rootVisualElement.Add(view);
+            Frames();
+
+            Submit(button);
+            var menu = view.Q<MapSettingsMenuElement>();
+            Assert.NotNull(menu);
+            Assert.Equal(new[] { "ESPG:4326" }, menu.CoordinateSystemDropdown.choices);
+            Assert.True(menu.RasterDropdown.enabledSelf);
+
+            // World coverage on: the raster layer cannot be picked.
+            attribution.SetWorldCoverageEnabled(true);
+            Assert.False(menu.RasterDropdown.enabledSelf);
+
+            // The button toggles the menu.
+            Submit(button);
+            Assert.Null(menu.panel);
+            network.Shutdown();
         }
     }
 }
