@@ -4,7 +4,7 @@ using CalriNia.ARES.Systems.ObjectInteraction.Selection;
 using CalriNia.Services.SelectionService;
 using CalriNia.VeldeLin.Core.Application;
 using CalriNia.VeldeLin.Core.Services;
-using CalriNia.VeldeLin.Definitions.HierarchyService;
+using CalriNia.Services.HierarchyService;
 using CalriNia.VeldeLin.Definitions.ObjectInteractionService.SelectionService;
 using Cysharp.Threading.Tasks;
 using Microsoft.MixedReality.Toolkit.Utilities;
@@ -45,19 +45,15 @@ namespace Tests.Ares
             Transform left = Part(rack, "Left", new Vector3(-2, 0, 5));
             Transform right = Part(rack, "Right", new Vector3(2, 0, 5));
             Transform back = Part(rack, "Back", new Vector3(2, 0, 20));
-            bool ready = false;
-            // As the selection panel mediator does: a tree that becomes ready is handed to the selection service,
-            // whose ray cast provider prepares the colliders of its parts.
-            hierarchy.Register(HierarchyStatus.Ready, args =>
-            {
-                if (args.HierarchyTree.GetHierarchyNode(rack) == null) return;
-                selection.OnHierarchyTreeAdded(args.Roots, args.HierarchyTree);
-                ready = true;
-            });
             try
             {
-                hierarchy.CreateTreeFromTransform(rack, false).Forget();
-                Assert.True(_app.Session.TickUntil(() => ready && back.GetComponent<MeshCollider>() != null, 10));
+                var build = hierarchy.CreateTreeFromTransform(rack, false).AsTask();
+                HierarchyTree Tree() => build.IsCompleted ? hierarchy.AllModelTrees.FirstOrDefault(t => t.GetHierarchyNode(rack) != null) : null;
+                Assert.True(_app.Session.TickUntil(() => Tree() != null, 10));
+                // As the selection panel mediator does with a tree that is ready: it is handed to the selection service, whose
+                // ray cast provider prepares the colliders of its parts.
+                selection.OnHierarchyTreeAdded(Tree().Roots, Tree());
+                Assert.True(_app.Session.TickUntil(() => back.GetComponent<MeshCollider>() != null, 10));
 
                 string[] Select<TTool>(Vector3 position, Vector3 scale, Ray ray)
                 {
