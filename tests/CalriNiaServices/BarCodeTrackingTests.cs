@@ -30,7 +30,8 @@ namespace Tests.CalriNiaServices
             // The AR session the installers made from its prefab; the prefab's QR code manager is art the player lacks, so it is added here.
             var session = Singleton2<AresArSession>.Instance;
             Assert.NotNull(session);
-            var manager = session.QrCodeTrackerManager ?? session.gameObject.AddComponent<ARESQrCodeTrackerManager>();
+            bool added = session.QrCodeTrackerManager == null;
+            var manager = added ? session.gameObject.AddComponent<ARESQrCodeTrackerManager>() : session.QrCodeTrackerManager;
 
             var trackerConfiguration = ScriptableObject.CreateInstance<BarCodeTrackerConfiguration>();
             SerializedData.Set(trackerConfiguration, "_barCodeTrackerType", new SystemType(typeof(ISARQRCodeTracker)));
@@ -72,6 +73,11 @@ namespace Tests.CalriNiaServices
             {
                 barCode.OnCodeFound -= Found;
                 barCode.OnCodeLost -= Lost;
+                manager.ApplyChanges(null, null, new[] { id });
+                if (added)
+                {
+                    UnityEngine.Object.DestroyImmediate(manager);
+                }
             }
         }
     }
