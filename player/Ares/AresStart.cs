@@ -66,6 +66,10 @@ namespace CalriNia.Player.Ares
             // The app's HttpClient calls go through a proxy on loopback that nothing serves (so they fail at once), loopback hosts
             // excepted: no run reaches an outside host (035's MultiUserInitializationMediator posts to a fixed sign-in URL).
             System.Net.Http.HttpClient.DefaultProxy = new System.Net.WebProxy("http://127.0.0.1:9", true);
+            // The AWS SDK's EC2 instance-metadata address (a fixed link-local IP that 002's and 035's cloud bootstraps read) and its
+            // service endpoints point at that loopback port too, unless the process names others (e.g. AWS_ENDPOINT_URL_S3).
+            foreach (var name in new[] { "AWS_EC2_METADATA_SERVICE_ENDPOINT", "AWS_ENDPOINT_URL" })
+                if (Environment.GetEnvironmentVariable(name) == null) Environment.SetEnvironmentVariable(name, "http://127.0.0.1:9");
 
             if (options.Launcher) LauncherInstall.Install(options.RootFolder, options.LauncherArguments);
             // XR Management set to initialise on start-up with the Isar loader (the remote-rendering XR runtime), as the ARES build is.
