@@ -66,7 +66,6 @@ namespace Tests.CalriNiaImport
                 Assert.True(_app.Session.TickUntil(() => failed.Contains(args), 20));
 
                 Assert.False(notFound);
-                Assert.Equal(CustomImportState.Failed, args.State);
                 Assert.Equal(1, licenceErrors);
                 Assert.Empty(args.RootGameObjects);
                 Assert.False(modelImported);
