@@ -52,8 +52,7 @@ namespace CalriNia.Player.Ares
 
             // View distance: the clipping sphere spawned under the camera's parent while no remote device streams.
             var viewDistancePrefab = Engine.CreatePrefab("ViewDistanceClipping");
-            var sphere = new GameObject("ClippingSphere");
-            sphere.transform.SetParent(viewDistancePrefab.transform, false);
+            var sphere = Child("ClippingSphere", viewDistancePrefab);
             sphere.AddComponent<MeshFilter>();
             sphere.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Universal Render Pipeline/Unlit")) { name = "ViewDistancePulse" };
             sphere.AddComponent<ViewDistancePulseShaderHandler>();
@@ -69,12 +68,10 @@ namespace CalriNia.Player.Ares
             keyboardPrefab.AddComponent<ARESVirtualKeyboard>().KeyboardManager = manager;
             foreach (var (value, additional, type) in Keys)
             {
-                var key = new GameObject("Key " + value);
-                key.transform.SetParent(keyboardPrefab.transform, false);
+                var key = Child("Key " + value, keyboardPrefab);
                 key.AddComponent<Interactable>();
                 key.AddComponent<CalriNia.VeldeLin.Definitions.UserInterface.CalriNiaAction>();
-                var label = new GameObject("Label");
-                label.transform.SetParent(key.transform, false);
+                var label = Child("Label", key);
                 var script = key.AddComponent<KeyButtonScript>();
                 script.keyType = type;
                 script.keyValue = value;
@@ -87,17 +84,11 @@ namespace CalriNia.Player.Ares
             // The user account panel: the current user's name and an editable display name with confirm and reset buttons.
             var accountPanelPrefab = Engine.CreatePrefab("UserAccountPanel");
             var accountPanel = accountPanelPrefab.AddComponent<CalriNia.ARES.Systems.UserManagement.UserAccountPanel>();
-            GameObject PanelChild(string name)
-            {
-                var child = new GameObject(name);
-                child.transform.SetParent(accountPanelPrefab.transform, false);
-                return child;
-            }
-            SerializedData.Set(accountPanel, "_userNameTextField", PanelChild("UserName").AddComponent<TextMeshProUGUI>());
-            SerializedData.Set(accountPanel, "_displayNameInputField", PanelChild("DisplayName").AddComponent<TMP_InputField>());
+            SerializedData.Set(accountPanel, "_userNameTextField", Child("UserName", accountPanelPrefab).AddComponent<TextMeshProUGUI>());
+            SerializedData.Set(accountPanel, "_displayNameInputField", Child("DisplayName", accountPanelPrefab).AddComponent<TMP_InputField>());
             foreach (var (field, name) in new[] { ("_confirmButtonAction", "Confirm"), ("_resetButtonAction", "Reset") })
             {
-                var button = PanelChild(name);
+                var button = Child(name, accountPanelPrefab);
                 button.AddComponent<Interactable>();
                 SerializedData.Set(accountPanel, field, button.AddComponent<CalriNia.VeldeLin.Definitions.UserInterface.CalriNiaAction>());
             }
@@ -136,11 +127,9 @@ namespace CalriNia.Player.Ares
             var aboutWindowPrefab = Engine.CreatePrefab("AboutWindow");
             aboutWindowPrefab.AddComponent<CalriNia.VeldeLin.Core.GUI.DetachableMenu>();
             var aboutWindow = aboutWindowPrefab.AddComponent<AboutWindow>();
-            var versionText = new GameObject("Version");
-            versionText.transform.SetParent(aboutWindowPrefab.transform, false);
+            var versionText = Child("Version", aboutWindowPrefab);
             SerializedData.Set(aboutWindow, "_versionInfo", versionText.AddComponent<TextMeshProUGUI>());
-            var licenceText = new GameObject("Licence");
-            licenceText.transform.SetParent(aboutWindowPrefab.transform, false);
+            var licenceText = Child("Licence", aboutWindowPrefab);
             licenceText.AddComponent<UnityEngine.Localization.Components.LocalizeStringEvent>();
             SerializedData.Set(aboutWindow, "_licenseInfo", licenceText.AddComponent<TextMeshProUGUI>());
             SerializedData.Set(aboutWindow, "_fullVersionString", new UnityEngine.Localization.LocalizedString("About", "Full Version"));
