@@ -52,10 +52,10 @@ public class AssemblyExtensionInstaller : MonoInstaller
         // WorkInstructionsModel constructor parameter is resolved from the container.
         Container.BindFactory<ModularSystemManager, AssemblyImportData, WorkTimeSystem, WorkTimeSystem.Factory>();
 
-        var modularSystemStepSpawner = _workInstructionsObject.GetComponentInChildren<ModularSystemStepSpawner>();
+        var modularSystemStepSpawner = _workInstructionsObject.GetComponentInChildren<ModularSystemStepSpawner>(true);
         Container.Bind<ModularSystemStepSpawner>().FromInstance(modularSystemStepSpawner).AsSingle();
 
-        var screenshotRecorder = _workInstructionsObject.GetComponentInChildren<ScreenshotRecorder>();
+        var screenshotRecorder = _workInstructionsObject.GetComponentInChildren<ScreenshotRecorder>(true);
         Container.Bind<ScreenshotRecorder>().FromInstance(screenshotRecorder).AsSingle();
 
         Container.Bind<AssemblyExtensionPanelGuiMediator>().FromInstance(AssemblyExtensionPanelGuiMediator).AsSingle();

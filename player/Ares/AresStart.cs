@@ -159,6 +159,7 @@ namespace CalriNia.Player.Ares
             var installers = SceneInstallers.Build(installerTypes, contextObject, sceneObjects, session.SceneComponents);
             sceneContext.Installers = installers;
             ConfigurePrefabs(installers, options);
+            AssemblyExtensionPrefab.Build(installers);
             // The general import service's completion (see ImportServiceHandOver for why it is not left to 035's CADFileImporter).
             mediators.AddComponent<ImportServiceHandOver>();
             SceneTools.BuildForInstallers(options, contextObject,

@@ -131,10 +131,12 @@ namespace Zenject
         public T InjectGameObjectForComponent<T>(GameObject gameObject, IEnumerable<object> extraArgs) where T : Component
             => (T)InjectForComponent(gameObject, typeof(T), extraArgs);
 
-        internal static IEnumerable<MonoBehaviour> InjectableMonoBehaviours(GameObject root)
+        /// <param name="ownContext">False for a parent container: a GameObjectContext on the root then stands for its whole
+        /// hierarchy, which it injects with its own container.</param>
+        internal static IEnumerable<MonoBehaviour> InjectableMonoBehaviours(GameObject root, bool ownContext = false)
         {
             var result = new List<MonoBehaviour>();
-            Collect(root.transform, result, true);
+            Collect(root.transform, result, ownContext);
             return result;
         }
 

@@ -18,7 +18,7 @@ namespace Zenject
             _container.IsInstalling = true;
             InstallInstallers(_container);
             _container.IsInstalling = false;
-            foreach (var behaviour in DiContainer.InjectableMonoBehaviours(gameObject))
+            foreach (var behaviour in DiContainer.InjectableMonoBehaviours(gameObject, true))
             {
                 if (behaviour == this || behaviour is MonoInstallerBase) continue;
                 _container.Inject(behaviour);

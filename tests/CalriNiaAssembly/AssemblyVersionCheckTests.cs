@@ -28,19 +28,6 @@ namespace Tests.CalriNiaAssembly
             return root;
         }
 
-        /// <summary>The ARES scene's HUD (035 HudNotification with its toast), which AppManager's toasts are shown on.</summary>
-        private static ToastMessageWorldspace SceneHudToast()
-        {
-            var hud = UnityEngine.Object.FindObjectOfType<HudNotification>();
-            if (hud == null)
-            {
-                hud = new GameObject("HudNotification").AddComponent<HudNotification>();
-                hud.ToastMessageWorldspace = new GameObject("Toast").AddComponent<ToastMessageWorldspace>();
-                hud.ToastMessageWorldspace.transform.SetParent(hud.transform, false);
-            }
-            return hud.ToastMessageWorldspace;
-        }
-
         private static void WithAppVersion(string appVersion, List<GameObject> roots, Action check)
         {
             var previous = Application.version;
@@ -60,7 +47,7 @@ namespace Tests.CalriNiaAssembly
             // As in the app, the check runs on the main thread under the engine's context: AppManager's toasts (async void)
             // continue on the frame loop, not on the test framework's context, which would wait for them to end.
             Engine.EnsureMainThread();
-            var toast = SceneHudToast();
+            var toast = AssemblyExtensionScene.SceneHudToast();
             var determined = new List<CompatibilityResult>();
             Action<CompatibleAssetType, CompatibilityResult> onDetermined = (_, result) => determined.Add(result);
             CompatibilityManager.CompatibilityDetermined += onDetermined;

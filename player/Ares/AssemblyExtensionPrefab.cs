@@ -1,0 +1,66 @@
+using System.Collections.Generic;
+using CalriNia.Assembly.Core;
+using CalriNia.Assembly.GUI;
+using CalriNia.Assembly.HandMenu;
+using CalriNia.Assembly.Recording.Screenshot;
+using CalriNia.Assembly.Scripts.DataBinding.MVVM;
+using CalriNia.Assembly.Utilities;
+using UnityEngine;
+using Zenject;
+
+namespace CalriNia.Player.Ares
+{
+    /// <summary>
+    /// 004's Assembly Extension prefab, which 035 SceneMonoInstaller instantiates for its AssemblyExtensionZenjectBindingTarget
+    /// field (FromComponentInNewPrefab, NonLazy): on its root the binding target, AppManager with its AssemblyImporter and a
+    /// GameObjectContext whose installers are the target's Zenject binding and AssemblyExtensionInstaller (with the view-model
+    /// assets and the assembly menu's mediator); as children the step spawner and the screenshot recorder the installer finds.
+    /// </summary>
+    public static class AssemblyExtensionPrefab
+    {
+        public static void Build(IEnumerable<MonoInstaller> installers)
+        {
+            foreach (var installer in installers)
+            {
+                // SceneMonoInstaller binds the selection panel's mediator too: with both installers on, AppManager's injection of it
+                // finds two bindings and fails, so the scene's SelectionInstaller component stays disabled.
+                if (installer is SelectionInstaller) installer.enabled = false;
+                if (!(installer is SceneMonoInstaller scene) || scene._assemblyManagerPrefab == null) continue;
+                var prefab = scene._assemblyManagerPrefab.gameObject;
+                prefab.AddComponent<AssemblyImporter>();
+                var appManager = prefab.AddComponent<AppManager>();
+                var controllerPanel = Engine.CreatePrefab("ControllerPanel");
+                // The panel's collider (its width) and a first child holding the warning text.
+                controllerPanel.AddComponent<BoxCollider>();
+                Child("Canvas", controllerPanel).AddComponent<TMPro.TextMeshProUGUI>();
+                controllerPanel.AddComponent<ControllerPanel>();
+                SerializedData.Set(appManager, "_controllerPanelPrefab", controllerPanel);
+                foreach (var field in new[] { "_sequenceSavedNotification", "_sequenceFailedNotification", "_setupIncompleteNotification",
+                             "_setupIncompleteVirtualAttachablesNotification", "_difficultySwitchResetNotification" })
+                    SerializedData.Set(appManager, field, ScriptableObject.CreateInstance<CalriNia.ARES.Systems.Notifications.ARESAcknowledgementNotificationContainer>());
+
+                Child("ModularSystemStepSpawner", prefab).AddComponent<ModularSystemStepSpawner>();
+                Child("ScreenshotRecorder", prefab).AddComponent<ScreenshotRecorder>();
+
+                // The prefab's GameObjectContext: the ZenjectBinding of the target first, then the extension's installer.
+                var context = prefab.AddComponent<GameObjectContext>();
+                var binding = Child("ZenjectBinding", prefab).AddComponent<ZenjectBindingInstaller>();
+                binding.Component = scene._assemblyManagerPrefab;
+                var extension = Child("AssemblyExtensionInstaller", prefab).AddComponent<AssemblyExtensionInstaller>();
+                extension.WorkInstructionsModel = ScriptableObject.CreateInstance<WorkInstructionsModel>();
+                extension.WorkInstructionsPanelViewModel = ScriptableObject.CreateInstance<WorkInstructionsPanelViewModel>();
+                extension.AssemblyHandMenuViewModel = ScriptableObject.CreateInstance<AssemblyHandMenuViewModel>();
+                extension.TimeMarkerViewModel = ScriptableObject.CreateInstance<AssemblyTimeMarkerSubPanelViewModel>();
+                extension.AssemblyExtensionPanelGuiMediator = Child("AssemblyExtensionPanel", prefab).AddComponent<AssemblyExtensionPanelGuiMediator>();
+                context.Installers = new MonoInstaller[] { binding, extension };
+            }
+        }
+
+        static GameObject Child(string name, GameObject parent)
+        {
+            var child = new GameObject(name);
+            child.transform.SetParent(parent.transform, false);
+            return child;
+        }
+    }
+}

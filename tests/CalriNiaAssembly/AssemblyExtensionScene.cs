@@ -1,0 +1,84 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using CalriNia.ARES.Systems.Import.CADImport.Progress;
+using CalriNia.Assembly.Attachments;
+using CalriNia.Assembly.Core;
+using CalriNia.Assembly.Utilities;
+using CalriNia.Services.FileIOService;
+using CalriNia.VeldeLin.Definitions.GeneralImportService;
+using Tests.CalriNiaServices;
+using UnityEngine;
+
+namespace Tests.CalriNiaAssembly
+{
+    /// <summary>
+    /// The ARES app's Assembly Extension (the prefab 035 SceneMonoInstaller instantiates) given an imported assembly model: a
+    /// root with an AssemblyRoot, its version tag in the name and attachable parts, as an assembly asset bundle holds it (the
+    /// engine stand-in reads no bundle). The model reaches 004's AssemblyImporter as the scene's CADImportProgressHandler hands
+    /// over a finished import (its ImportCompleted), which the handler raises once its loader GUI has finished.
+    /// </summary>
+    internal static class AssemblyExtensionScene
+    {
+        static int s_importId = 9000;
+
+        public static GameObject AssemblyModel(string name, params string[] parts)
+        {
+            var root = new GameObject(name);
+            root.AddComponent<AssemblyRoot>();
+            foreach (var part in parts) new GameObject(part).AddComponent<Attachable>().transform.SetParent(root.transform, false);
+            return root;
+        }
+
+        /// <summary>The ARES scene's HUD (035 HudNotification with its toast), which AppManager's toasts are shown on.</summary>
+        public static ToastMessageWorldspace SceneHudToast()
+        {
+            var hud = UnityEngine.Object.FindObjectOfType<HudNotification>();
+            if (hud == null)
+            {
+                hud = new GameObject("HudNotification").AddComponent<HudNotification>();
+                hud.ToastMessageWorldspace = new GameObject("Toast").AddComponent<ToastMessageWorldspace>();
+                hud.ToastMessageWorldspace.transform.SetParent(hud.transform, false);
+            }
+            return hud.ToastMessageWorldspace;
+        }
+
+        /// <summary>The assembly sequence folders (XML trainings, CSV part lists) as the app reads and writes them. On Windows
+        /// "...\Assembly Sequences\" + "XML\" and Path.Combine("...\Assembly Sequences\", "XML"), which the folder set-up uses,
+        /// name one folder; here 024's Windows-style paths are plain relative names, so the folder the app reads is made as such.</summary>
+        public static string SequenceFolder(AssemblyFileIOUtilities.SequenceFileExtension extension)
+        {
+            var path = AssemblyFileIOUtilities.GetSequenceDirectoryPath(extension).FullSystemPath;
+            System.IO.Directory.CreateDirectory(path);
+            return path;
+        }
+
+        /// <summary>A binding of the Assembly Extension prefab's own container (its GameObjectContext, which AssemblyExtensionInstaller fills).</summary>
+        public static T Resolve<T>() =>
+            UnityEngine.Object.FindObjectOfType<AppManager>().GetComponent<Zenject.GameObjectContext>().Container.Resolve<T>();
+
+        /// <summary>Hands the model to the scene's import progress handler's listeners as a finished import and runs frames until
+        /// AppManager has made it the current assembly.</summary>
+        public static AssemblyImportData CompleteImport(AresAppFixture app, GameObject model)
+        {
+            Engine.EnsureMainThread();
+            SceneHudToast();
+            SequenceFolder(AssemblyFileIOUtilities.SequenceFileExtension.XML);
+            var handler = UnityEngine.Object.FindObjectOfType<CADImportProgressHandler>(true);
+            var file = new CalriNiaFile(@"root\persistentpath\" + model.name + ".manifest");
+            var args = new FileImportEventArgs(++s_importId, "UnityAssetBundle", file, null, new HashSet<GameObject> { model });
+            var container = new CADImportProgressContainer(args) { Roots = new List<Transform> { model.transform } };
+            var completed = (EventHandler<CADImportProgressContainer>)typeof(CADImportProgressHandler)
+                .GetField(nameof(CADImportProgressHandler.ImportCompleted), BindingFlags.Instance | BindingFlags.NonPublic).GetValue(handler);
+            // Each listener on its own: 035's scene importer, which needs the hierarchy tree the import service builds for a
+            // real import, fails on this hand-over (logged) and does not keep the others from it.
+            foreach (EventHandler<CADImportProgressContainer> listener in completed.GetInvocationList())
+            {
+                try { listener(handler, container); }
+                catch (Exception e) { Debug.LogException(e); }
+            }
+            app.Session.TickUntil(() => AppManager.CurrentAssemblyData?.ImportId == args.ImportId, 10);
+            return AppManager.CurrentAssemblyData;
+        }
+    }
+}
