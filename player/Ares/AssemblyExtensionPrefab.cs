@@ -32,6 +32,8 @@ namespace CalriNia.Player.Ares
                 var controllerPanel = Engine.CreatePrefab("ControllerPanel");
                 // The panel's collider (its width) and a first child holding the warning text.
                 controllerPanel.AddComponent<BoxCollider>();
+                controllerPanel.AddComponent<Microsoft.MixedReality.Toolkit.Utilities.Solvers.SolverHandler>();
+                controllerPanel.AddComponent<Microsoft.MixedReality.Toolkit.Utilities.Solvers.Orbital>();
                 Child("Canvas", controllerPanel).AddComponent<TMPro.TextMeshProUGUI>();
                 controllerPanel.AddComponent<ControllerPanel>();
                 SerializedData.Set(appManager, "_controllerPanelPrefab", controllerPanel);

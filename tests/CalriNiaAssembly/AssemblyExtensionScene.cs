@@ -4,6 +4,8 @@ using System.Reflection;
 using CalriNia.ARES.Systems.Import.CADImport.Progress;
 using CalriNia.Assembly.Attachments;
 using CalriNia.Assembly.Core;
+using CalriNia.Assembly.Core.Definitions;
+using CalriNia.Assembly.Scripts.DataBinding.MVVM;
 using CalriNia.Assembly.Utilities;
 using CalriNia.Services.FileIOService;
 using CalriNia.VeldeLin.Definitions.GeneralImportService;
@@ -28,6 +30,26 @@ namespace Tests.CalriNiaAssembly
             root.AddComponent<AssemblyRoot>();
             foreach (var part in parts) new GameObject(part).AddComponent<Attachable>().transform.SetParent(root.transform, false);
             return root;
+        }
+
+        /// <summary>A part attached by touch (VirtualAttachable), made from its target in the model (the counterpart, its original
+        /// instance), each with its mesh and material.</summary>
+        public static VirtualAttachable VirtualPart(GameObject model, string name)
+        {
+            var target = MeshObject(name + "_Target", model);
+            target.AddComponent<VirtualAttachableCounterPart>();
+            var part = MeshObject(name, model).AddComponent<VirtualAttachable>();
+            typeof(Attachable).GetField("<OriginalInstance>k__BackingField", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(part, target);
+            return part;
+        }
+
+        static GameObject MeshObject(string name, GameObject parent)
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent.transform, false);
+            go.AddComponent<MeshFilter>().sharedMesh = new Mesh();
+            go.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
+            return go;
         }
 
         /// <summary>The ARES scene's HUD (035 HudNotification with its toast), which AppManager's toasts are shown on.</summary>
@@ -72,13 +94,34 @@ namespace Tests.CalriNiaAssembly
                 .GetField(nameof(CADImportProgressHandler.ImportCompleted), BindingFlags.Instance | BindingFlags.NonPublic).GetValue(handler);
             // Each listener on its own: 035's scene importer, which needs the hierarchy tree the import service builds for a
             // real import, fails on this hand-over (logged) and does not keep the others from it.
-            foreach (EventHandler<CADImportProgressContainer> listener in completed.GetInvocationList())
+            // AppManager makes the new assembly the current one and starts a mode (the default for the first, else the one before).
+            var modeSet = false;
+            EventHandler<AppMode> onSwitched = (_, mode) => modeSet |= mode >= 0;
+            AppManager.AppModeSwitched += onSwitched;
+            try
             {
-                try { listener(handler, container); }
-                catch (Exception e) { Debug.LogException(e); }
+                foreach (EventHandler<CADImportProgressContainer> listener in completed.GetInvocationList())
+                {
+                    try { listener(handler, container); }
+                    catch (Exception e) { Debug.LogException(e); }
+                }
+                app.Session.TickUntil(() => AppManager.CurrentAssemblyData?.ImportId == args.ImportId && modeSet, 10);
+                app.Session.Tick(5);
             }
-            app.Session.TickUntil(() => AppManager.CurrentAssemblyData?.ImportId == args.ImportId, 10);
+            finally
+            {
+                AppManager.AppModeSwitched -= onSwitched;
+            }
             return AppManager.CurrentAssemblyData;
+        }
+
+        /// <summary>Switches the app mode as the work-instructions panel's mode toggles do (its view model).</summary>
+        public static void SwitchMode(AresAppFixture app, AppMode mode)
+        {
+            var panel = Resolve<WorkInstructionsPanelViewModel>();
+            if (mode == AppMode.Admin) panel.IsAdminMode = true;
+            else panel.IsTrainingMode = true;
+            app.Session.Tick(5);
         }
     }
 }

@@ -48,6 +48,12 @@ namespace Tests.CalriNiaAssembly
             // continue on the frame loop, not on the test framework's context, which would wait for them to end.
             Engine.EnsureMainThread();
             var toast = AssemblyExtensionScene.SceneHudToast();
+            // AppManager shows one toast at a time; toasts of imports before are let end first.
+            while (AppManager.Instance.IsDisplayingToast)
+            {
+                Assert.True(_app.Session.TickUntil(() => !AppManager.Instance.IsDisplayingToast, 10));
+                _app.Session.Tick(2);
+            }
             var determined = new List<CompatibilityResult>();
             Action<CompatibleAssetType, CompatibilityResult> onDetermined = (_, result) => determined.Add(result);
             CompatibilityManager.CompatibilityDetermined += onDetermined;
@@ -56,10 +62,13 @@ namespace Tests.CalriNiaAssembly
             {
                 WithAppVersion("2024.0.0.0", roots, () =>
                 {
+                    // The "supported" toast is shown only while no assembly is loaded (other tests of this app may have loaded one).
+                    var before = toast.CurrentMessage;
+                    var expectedToast = AppManager.CurrentAssemblyData == null ? "Assembly Extension supported AssetBundle loaded" : before;
                     roots.Add(ImportedAssembly("AssemblySequence_Pump [v2023.1.1.0]"));
                     Assert.True(CompatibilityManager.CheckAssetBundleCompatibility(roots[^1], out var version, out var result));
                     Assert.Equal((new Version(2023, 1, 1, 0), CompatibilityResult.Compatible), (version, result));
-                    Assert.Equal("Assembly Extension supported AssetBundle loaded", toast.CurrentMessage);
+                    Assert.Equal(expectedToast, toast.CurrentMessage);
 
                     // An older version outside the accepted set is still loaded, with a mismatch warning.
                     roots.Add(ImportedAssembly("AssemblySequence_Pump [v2022.1.0.0]"));
