@@ -5,6 +5,7 @@ using CalriNia.ARES.Systems.Import.CADImport.Progress;
 using CalriNia.Assembly.Attachments;
 using CalriNia.Assembly.Core;
 using CalriNia.Assembly.Core.Definitions;
+using CalriNia.Assembly.InputFeatures;
 using CalriNia.Assembly.Scripts.DataBinding.MVVM;
 using CalriNia.Assembly.Utilities;
 using CalriNia.Services.FileIOService;
@@ -27,7 +28,10 @@ namespace Tests.CalriNiaAssembly
         public static GameObject AssemblyModel(string name, params string[] parts)
         {
             var root = new GameObject(name);
-            root.AddComponent<AssemblyRoot>();
+            // The bundle's serialized AssemblyRoot holds its QR pose handler, without a saved transformation pose.
+            var assemblyRoot = root.AddComponent<AssemblyRoot>();
+            typeof(AssemblyRoot).GetField("<TransformationPoseHandler>k__BackingField", BindingFlags.Instance | BindingFlags.NonPublic)
+                .SetValue(assemblyRoot, new QrTransformationPoseHandler(root.transform, default));
             foreach (var part in parts) new GameObject(part).AddComponent<Attachable>().transform.SetParent(root.transform, false);
             return root;
         }
@@ -37,9 +41,17 @@ namespace Tests.CalriNiaAssembly
         public static VirtualAttachable VirtualPart(GameObject model, string name)
         {
             var target = MeshObject(name + "_Target", model);
-            target.AddComponent<VirtualAttachableCounterPart>();
-            var part = MeshObject(name, model).AddComponent<VirtualAttachable>();
+            Identified(target.AddComponent<VirtualAttachableCounterPart>());
+            var part = Identified(MeshObject(name, model).AddComponent<VirtualAttachable>());
             typeof(Attachable).GetField("<OriginalInstance>k__BackingField", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(part, target);
+            return part;
+        }
+
+        /// <summary>The unique id the bundle's serialized data gives the part, read back as the engine loads it.</summary>
+        static T Identified<T>(T part) where T : IdentifiableBehaviour
+        {
+            typeof(IdentifiableBehaviour).GetField("_serializedGuid", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(part, Guid.NewGuid().ToByteArray());
+            part.OnAfterDeserialize();
             return part;
         }
 
@@ -113,6 +125,27 @@ namespace Tests.CalriNiaAssembly
                 AppManager.AppModeSwitched -= onSwitched;
             }
             return AppManager.CurrentAssemblyData;
+        }
+
+        /// <summary>Authors a training as an admin does: imports an assembly of virtual parts, switches to Admin, touches the parts
+        /// in the given order (a touch attaches one) and exports the sequence from the hand menu (AppManager.Export), which writes
+        /// the training XML and the CSV part list.</summary>
+        public static AssemblyImportData AuthorTraining(AresAppFixture app, string assembly, params string[] touchOrder)
+        {
+            var model = AssemblyModel(assembly + " [v2024.0.0.0]");
+            foreach (var part in touchOrder) VirtualPart(model, part);
+            var data = CompleteImport(app, model);
+            SequenceFolder(AssemblyFileIOUtilities.SequenceFileExtension.CSV);
+            SwitchMode(app, AppMode.Admin);
+            foreach (var part in touchOrder)
+            {
+                model.transform.Find(part).GetComponent<CustomGrabber>().TryingToManipulateStarted.Invoke(null);
+                app.Session.Tick(2);
+            }
+            app.Session.TickUntil(() => data.AttachmentManager.AreAllAttachablesAttached, 5);
+            AppManager.Instance.Export();
+            app.Session.Tick(2);
+            return data;
         }
 
         /// <summary>Switches the app mode as the work-instructions panel's mode toggles do (its view model).</summary>

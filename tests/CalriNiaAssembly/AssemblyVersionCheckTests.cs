@@ -48,8 +48,8 @@ namespace Tests.CalriNiaAssembly
             // continue on the frame loop, not on the test framework's context, which would wait for them to end.
             Engine.EnsureMainThread();
             var toast = AssemblyExtensionScene.SceneHudToast();
-            // AppManager shows one toast at a time; toasts of imports before are let end first.
-            while (AppManager.Instance.IsDisplayingToast)
+            // AppManager shows one toast at a time; toasts of imports before are let end first where the verdict is to be shown.
+            while (AppManager.CurrentAssemblyData == null && AppManager.Instance.IsDisplayingToast)
             {
                 Assert.True(_app.Session.TickUntil(() => !AppManager.Instance.IsDisplayingToast, 10));
                 _app.Session.Tick(2);

@@ -1,21 +1,16 @@
 using System.IO;
 using System.Linq;
-using CalriNia.Assembly.Attachments;
-using CalriNia.Assembly.Core;
 using CalriNia.Assembly.Core.Definitions;
-using CalriNia.Assembly.InputFeatures;
 using CalriNia.Assembly.Utilities;
 using Tests.CalriNiaServices;
-using UnityEngine;
 using Xunit;
 
 namespace Tests.CalriNiaAssembly
 {
     /// <summary>
-    /// 004 part list: in Admin mode, the author touches the virtual parts in assembly order
-    /// (each touch attaches one), then exports the sequence from the hand menu (AppManager.Export): the attachment manager
-    /// writes the part list as CSV (semicolon-separated, header after two empty lines, order numbers from 1) beside the
-    /// training XML.
+    /// 004 part list: in Admin mode the author touches the virtual parts of an imported assembly in assembly order (each touch
+    /// attaches one), then exports the sequence from the hand menu: the attachment manager writes the part list as CSV
+    /// (semicolon-separated, header after two empty lines, order numbers from 1) beside the training XML.
     /// </summary>
     [Collection(AresAppCollection.Name)]
     public class PartListTests
@@ -27,23 +22,11 @@ namespace Tests.CalriNiaAssembly
         public void AdminExport_WritesThePartsInAttachOrder_AsCsv()
         {
             Assert.True(_app.AllServicesInitialized, _app.Session.PendingServices());
-            var model = AssemblyExtensionScene.AssemblyModel("AssemblySequence_Gear [v2024.0.0.0]");
-            foreach (var part in new[] { "Housing", "Shaft", "Lid" }) AssemblyExtensionScene.VirtualPart(model, part);
-            var data = AssemblyExtensionScene.CompleteImport(_app, model);
-            AssemblyExtensionScene.SwitchMode(_app, AppMode.Admin);
-            Assert.Equal(AppMode.Admin, AppManager.CurrentAppMode);
             var csvFolder = AssemblyExtensionScene.SequenceFolder(AssemblyFileIOUtilities.SequenceFileExtension.CSV);
+            AssemblyExtensionScene.AuthorTraining(_app, "AssemblySequence_Gear", "Shaft", "Housing", "Lid");
 
-            foreach (var part in new[] { "Shaft", "Housing", "Lid" })
-            {
-                var grabber = model.transform.Find(part).GetComponent<CustomGrabber>();
-                grabber.TryingToManipulateStarted.Invoke(null);
-                _app.Session.Tick(2);
-            }
-            Assert.True(_app.Session.TickUntil(() => data.AttachmentManager.AreAllAttachablesAttached, 5));
-            AppManager.Instance.Export();
-
-            var csv = Assert.Single(Directory.GetFiles(csvFolder, "*.csv"));
+            // Named after the imported file (024 gives its name in lower case here).
+            var csv = Assert.Single(Directory.GetFiles(csvFolder, "*.csv"), f => f.Contains("assemblysequence_gear", System.StringComparison.OrdinalIgnoreCase));
             var lines = File.ReadAllLines(csv);
             Assert.StartsWith("Assembly Sequence exported:;", lines[0]);
             Assert.Equal(new[] { "", "", "Timestamp;Part ID;Order Nr" }, lines[1..4]);
