@@ -148,6 +148,16 @@ namespace Tests.CalriNiaAssembly
             return data;
         }
 
+        /// <summary>Opens the time-marker UI of the work-instructions panel: its sub-panel view model lists the parts of the current
+        /// assembly's newest training.</summary>
+        public static AssemblyTimeMarkerSubPanelViewModel OpenTimeMarkers(AresAppFixture app)
+        {
+            var markers = Resolve<AssemblyTimeMarkerSubPanelViewModel>();
+            Resolve<WorkInstructionsPanelViewModel>().IsTimeMarkerUiActive = true;
+            app.Session.TickUntil(() => markers.ValidTimeMarkerTargets.Count > 0, 5);
+            return markers;
+        }
+
         /// <summary>Switches the app mode as the work-instructions panel's mode toggles do (its view model).</summary>
         public static void SwitchMode(AresAppFixture app, AppMode mode)
         {

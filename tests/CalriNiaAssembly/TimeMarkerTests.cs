@@ -1,7 +1,6 @@
 using System.Linq;
 using CalriNia.Assembly.Attachments;
 using CalriNia.Assembly.Core;
-using CalriNia.Assembly.Scripts.DataBinding.MVVM;
 using Tests.CalriNiaServices;
 using Xunit;
 
@@ -23,11 +22,7 @@ namespace Tests.CalriNiaAssembly
         {
             Assert.True(_app.AllServicesInitialized, _app.Session.PendingServices());
             var data = AssemblyExtensionScene.AuthorTraining(_app, "AssemblySequence_Crank", "Axle", "Crank", "Handle");
-            var panel = AssemblyExtensionScene.Resolve<WorkInstructionsPanelViewModel>();
-            var markers = AssemblyExtensionScene.Resolve<AssemblyTimeMarkerSubPanelViewModel>();
-
-            panel.IsTimeMarkerUiActive = true;
-            Assert.True(_app.Session.TickUntil(() => markers.ValidTimeMarkerTargets.Count == 3, 5));
+            var markers = AssemblyExtensionScene.OpenTimeMarkers(_app);
             Assert.Equal(new[] { "Axle", "Crank", "Handle" }, markers.ValidTimeMarkerTargets.Select(row => ((Attachable)row.TimeMarkableStep).name));
 
             var crank = markers.ValidTimeMarkerTargets[1];

@@ -18,16 +18,21 @@ namespace Tests.CalriNiaAssembly
     [Collection(AresAppCollection.Name)]
     public class TrainingReportTests
     {
-        // A 1x1 PNG: the header logo the writer reads from StreamingAssets (the asset is not in the repository).
-        private const string LogoPng = "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAIAAACQd1PeAAAADElEQVR4nGP4z8AAAAMBAQDJ/pLvAAAAAElFTkSuQmCC";
-
-        [Fact]
-        public void Report_ForACompletedTraining_IsAPdfWithOnePageOfWorkTimes()
+        /// <summary>What the report needs beside the code: PDFsharp's fail-safe font resolver (PDFsharp finds no platform fonts off
+        /// Windows; the player sets it) and the header logo the writer reads from StreamingAssets (the asset is not in the
+        /// repository: a 1x1 PNG).</summary>
+        internal static void ReportAssets()
         {
             GlobalFontSettings.FontResolver ??= new PdfSharp.Snippets.Font.FailsafeFontResolver();
             var logo = Path.Combine(Application.streamingAssetsPath, "Assembly", "Calrinia_Space_Logo_Color.png");
             Directory.CreateDirectory(Path.GetDirectoryName(logo));
-            File.WriteAllBytes(logo, Convert.FromBase64String(LogoPng));
+            File.WriteAllBytes(logo, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAIAAACQd1PeAAAADElEQVR4nGP4z8AAAAMBAQDJ/pLvAAAAAElFTkSuQmCC"));
+        }
+
+        [Fact]
+        public void Report_ForACompletedTraining_IsAPdfWithOnePageOfWorkTimes()
+        {
+            ReportAssets();
             var path = Path.Combine(Path.GetTempPath(), "Report_Pump" + Guid.NewGuid().ToString("N") + ".pdf");
 
             var data = new ReportData

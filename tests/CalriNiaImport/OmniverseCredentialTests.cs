@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Threading.Tasks;
 using CalriNia.Ares.Pro.Omniverse;
 using CalriNia.VeldeLin.Core.Application;
 using Tests.CalriNiaServices;
@@ -21,19 +20,21 @@ namespace Tests.CalriNiaImport
         public OmniverseCredentialTests(AresAppFixture app) => _app = app;
 
         [Fact]
-        public async Task SavingAPassword_OffWindows_FailsAtDpapi_AndStoresNothing()
+        public void SavingAPassword_OffWindows_FailsAtDpapi_AndStoresNothing()
         {
             Assert.True(_app.AllServicesInitialized, _app.Session.PendingServices());
             var connector = _app.Session.Container.Resolve<OmniverseConnector>();
             const string server = "omniverse://localhost";
-            Assert.Empty(await connector.GetAllSavedUsersPerServerAsync());
+            Assert.Empty(connector.GetAllSavedUsersPerServerAsync().Result);
 
-            await Assert.ThrowsAsync<PlatformNotSupportedException>(() => connector.SaveCredentialsAsync(server, "anna", "secret"));
+            // The store's tasks run on the thread pool: the test waits for them on its own thread and stays the engine's main thread.
+            var refused = Assert.Throws<AggregateException>(() => connector.SaveCredentialsAsync(server, "anna", "secret").Wait());
+            Assert.IsType<PlatformNotSupportedException>(refused.InnerException);
 
-            Assert.Empty(await connector.GetAllSavedUsersPerServerAsync());
-            Assert.Equal("", await connector.GetLastUsedServerUrlAsync());
-            Assert.Null(await connector.RetrievePasswordAsync(server, "anna"));
-            await connector.DeleteCredentialsAsync(server, "anna");
+            Assert.Empty(connector.GetAllSavedUsersPerServerAsync().Result);
+            Assert.Equal("", connector.GetLastUsedServerUrlAsync().Result);
+            Assert.Null(connector.RetrievePasswordAsync(server, "anna").Result);
+            connector.DeleteCredentialsAsync(server, "anna").Wait();
             var users = CalnoDex.UserManagementService;
             var file = Path.Combine(users.UserDirectoryPath, users.GetCurrentUser().Credentials.UserName, "OmniverseCredentials.json");
             Assert.False(File.Exists(file));
