@@ -8,8 +8,8 @@ namespace UnityEngine.Localization
     [Serializable]
     public abstract class LocalizedReference : CustomBinding
     {
-        private TableReference m_TableReference;
-        private TableEntryReference m_TableEntryReference;
+        [SerializeField] private TableReference m_TableReference;
+        [SerializeField] private TableEntryReference m_TableEntryReference;
 
         public TableReference TableReference
         {

@@ -1,0 +1,19 @@
+using System.Reflection;
+using CalriNia.Player.Ares;
+using CalriNia.VeldeLin.Core.Mediators;
+
+namespace Tests.AresShell
+{
+    /// <summary>The scene's CalnoDex mediators initialise one per frame in CalnoDex's all-services-initialised queue (then
+    /// once the input handlers are): a test of one waits for its turn.</summary>
+    public static class SceneMediators
+    {
+        static readonly FieldInfo InputHandlerProvider =
+            typeof(BaseCalnoDexMediator).GetField("_InputHandlerProvider", BindingFlags.Instance | BindingFlags.NonPublic);
+
+        /// <summary>Runs frames until the mediator's Initialize has run (its turn in the queue came with the input handlers ready).</summary>
+        public static bool WaitUntilInitialized(this AresSession session, BaseCalnoDexMediator mediator, double maxSeconds = 20) =>
+            session.TickUntil(() => InputHandlerProvider.GetValue(mediator) is CalriNia.VeldeLin.Core.Services.ICalriNiaInputHandlerProvider provider
+                                    && provider.AreInputHandlersInitialized, maxSeconds);
+    }
+}
