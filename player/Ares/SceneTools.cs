@@ -68,9 +68,7 @@ namespace CalriNia.Player.Ares
             keyboardPrefab.AddComponent<ARESVirtualKeyboard>().KeyboardManager = manager;
             foreach (var (value, additional, type) in Keys)
             {
-                var key = Child("Key " + value, keyboardPrefab);
-                key.AddComponent<Interactable>();
-                key.AddComponent<CalriNia.VeldeLin.Definitions.UserInterface.CalriNiaAction>();
+                var key = Button("Key " + value, keyboardPrefab).gameObject;
                 var label = Child("Label", key);
                 var script = key.AddComponent<KeyButtonScript>();
                 script.keyType = type;
@@ -87,11 +85,7 @@ namespace CalriNia.Player.Ares
             SerializedData.Set(accountPanel, "_userNameTextField", Child("UserName", accountPanelPrefab).AddComponent<TextMeshProUGUI>());
             SerializedData.Set(accountPanel, "_displayNameInputField", Child("DisplayName", accountPanelPrefab).AddComponent<TMP_InputField>());
             foreach (var (field, name) in new[] { ("_confirmButtonAction", "Confirm"), ("_resetButtonAction", "Reset") })
-            {
-                var button = Child(name, accountPanelPrefab);
-                button.AddComponent<Interactable>();
-                SerializedData.Set(accountPanel, field, button.AddComponent<CalriNia.VeldeLin.Definitions.UserInterface.CalriNiaAction>());
-            }
+                SerializedData.Set(accountPanel, field, Button(name, accountPanelPrefab));
             SerializedData.Set(accountPanel, "_successfulDisplayNameChangeContainer",
                 ScriptableObject.CreateInstance<CalriNia.ARES.Systems.Notifications.ARESAcknowledgementNotificationContainer>());
             var accountProfile = ScriptableObject.CreateInstance<CalriNia.ARES.Systems.UserManagement.UserManagementGUIProfile>();
@@ -111,7 +105,15 @@ namespace CalriNia.Player.Ares
             Child("UndoRedoMediator", tools).AddComponent<UndoRedoMediator>();
         }
 
-        static GameObject Child(string name, GameObject parent)
+        /// <summary>A button of a GUI prefab: an MRTK interactable with the CalriNia action the GUI elements hook.</summary>
+        internal static CalriNia.VeldeLin.Definitions.UserInterface.CalriNiaAction Button(string name, GameObject parent)
+        {
+            var button = Child(name, parent);
+            button.AddComponent<Interactable>();
+            return button.AddComponent<CalriNia.VeldeLin.Definitions.UserInterface.CalriNiaAction>();
+        }
+
+        internal static GameObject Child(string name, GameObject parent)
         {
             var child = new GameObject(name);
             child.transform.SetParent(parent.transform, false);
@@ -125,7 +127,14 @@ namespace CalriNia.Player.Ares
             var tools = sceneRoot.transform.Find("Tools").gameObject;
             // The about window: version and licence state (demo or full), in a detachable window under the app's UI.
             var aboutWindowPrefab = Engine.CreatePrefab("AboutWindow");
-            aboutWindowPrefab.AddComponent<CalriNia.VeldeLin.Core.GUI.DetachableMenu>();
+            var detachable = aboutWindowPrefab.AddComponent<CalriNia.VeldeLin.Core.GUI.DetachableMenu>();
+            // The detachable window's title-bar buttons: detach from the hand menu, attach back, close.
+            foreach (var (name, button, action) in new[] { ("Detach", "_detachButton", "_detachButtonAction"), ("Attach", "_attachButton", "_attachButtonAction"), ("Close", null, "_closeButtonAction") })
+            {
+                var buttonAction = Button(name, aboutWindowPrefab);
+                if (button != null) SerializedData.Set(detachable, button, buttonAction.gameObject);
+                SerializedData.Set(detachable, action, buttonAction);
+            }
             var aboutWindow = aboutWindowPrefab.AddComponent<AboutWindow>();
             var versionText = Child("Version", aboutWindowPrefab);
             SerializedData.Set(aboutWindow, "_versionInfo", versionText.AddComponent<TextMeshProUGUI>());
@@ -142,6 +151,8 @@ namespace CalriNia.Player.Ares
             var about = Child("AboutMenuManager", tools).AddComponent<AboutMenuManager>();
             SerializedData.Set(about, "_GUIContainers", new List<AboutMenuGUIContainer> { aboutContainer });
             SerializedData.Set(about, "_licenseManager", sceneComponent(typeof(LicensingService)));
+            // The hand menu routes to the tools' windows above and to the installers' mediators.
+            HandMenuScene.Build(type => tools.GetComponentInChildren(type, true) ?? sceneComponent(type));
 
             // The render pipeline's two URP assets (standard and Pro), whose depth texture the collision visuals switch.
             var pipeline = sceneComponent(typeof(CalriNia.ARES.RenderPipelineRuntimeController));

@@ -15,5 +15,13 @@ namespace Tests.AresShell
         public static bool WaitUntilInitialized(this AresSession session, BaseCalnoDexMediator mediator, double maxSeconds = 20) =>
             session.TickUntil(() => InputHandlerProvider.GetValue(mediator) is CalriNia.VeldeLin.Core.Services.ICalriNiaInputHandlerProvider provider
                                     && provider.AreInputHandlersInitialized, maxSeconds);
+
+        /// <summary>Clicks a GUI button (its MRTK interactable) inside a frame, as input arrives in the app: what the click
+        /// destroys goes at the end of that frame.</summary>
+        public static void Click(this AresSession session, UnityEngine.Component button)
+        {
+            UnityEngine.Engine.MainThreadContext.Post(_ => button.GetComponent<Microsoft.MixedReality.Toolkit.UI.Interactable>().TriggerOnClick(), null);
+            session.Tick();
+        }
     }
 }

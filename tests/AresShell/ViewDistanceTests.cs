@@ -21,6 +21,8 @@ namespace Tests.AresShell
         {
             Assert.True(_app.AllServicesInitialized);
             var viewDistance = Object.FindObjectOfType<ViewDistanceMediator>();
+            Assert.True(_app.Session.WaitUntilInitialized(viewDistance));
+            _app.Session.Tick(); // the clipping sphere's prefab starts in the frame after it is spawned
             var clipping = Object.FindObjectOfType<ViewDistanceClippingManager>();
             Assert.NotNull(clipping);
             var camera = Camera.main;
