@@ -66,11 +66,12 @@ namespace CalriNia.Player.Ares
             SerializedData.Set(c, "_platformProviderConfiguration", platform);
 
             var settings = Service<CalnoDexSettingsProviderConfiguration>(typeof(CalnoDexSettingsProvider), "Application Settings Provider", 1, "_applicationSettingsProviderImplementation");
-            var categories = new List<BaseCategorySettingsContainerConfiguration> { MultiUserSettings(), HeadsetSettings("EditorSettings"), HeadsetSettings("General"),
-                SettingsCategory("VirtualReality") };
+            var categories = AresSettings.Categories();
             categories.AddRange(options.SettingsCategories);
             SerializedData.Set(settings, "_settingsContainerConfiguration", MasterContainer("MasterContainer", categories));
-            SerializedData.Set(settings, "_handMenuSettingsContainerConfiguration", MasterContainer("HandMenuMasterContainer", options.HandMenuSettingsCategories));
+            var handMenuCategories = AresSettings.HandMenuCategories();
+            handMenuCategories.AddRange(options.HandMenuSettingsCategories);
+            SerializedData.Set(settings, "_handMenuSettingsContainerConfiguration", MasterContainer("HandMenuMasterContainer", handMenuCategories));
             SerializedData.Set(c, "_applicationSettingsProviderConfiguration", settings);
 
             var users = Service<CalriNiaUserManagementServiceConfiguration>(typeof(CalriNiaUserManagementService), "User Management Service", 2, "_userManagementServiceImplementation");
@@ -223,14 +224,6 @@ namespace CalriNia.Player.Ares
             return avatar;
         }
 
-        static BaseCategorySettingsContainerConfiguration MultiUserSettings() => SettingsCategory("MultiUser",
-            ("ConnectionPort", SettingsValueTypes.Int, 18235), ("BroadcastPort", SettingsValueTypes.Int, 18250), ("MaxPortMultiInstances", SettingsValueTypes.Int, 18240),
-            ("MinSharingPort", SettingsValueTypes.Int, 20000), ("MaxSharingPort", SettingsValueTypes.Int, 20050));
-
-        /// <summary>The streamed head-set the Isar preparation loads (EditorSettings) and saves (General).</summary>
-        static BaseCategorySettingsContainerConfiguration HeadsetSettings(string category) => SettingsCategory(category,
-            ("StreamSignalingSetting", SettingsValueTypes.String, "HoloLens 2"));
-
         /// <summary>A category of the ARES settings as its .asset holds it (035's CategorySettingsContainerConfiguration with its items).</summary>
         public static BaseCategorySettingsContainerConfiguration SettingsCategory(string name, params (string key, SettingsValueTypes type, object value)[] items)
         {
@@ -347,7 +340,9 @@ namespace CalriNia.Player.Ares
             foreach (var child in new[] { "Space Objects", "Measurements", "Annotations", "Hand Captures", "Multimedia" })
                 new GameObject(child).transform.SetParent(root.transform, false);
             var world = root.AddComponent<AppWorld>();
-            SerializedData.Set(world, "_indicatorPrefab", Engine.CreatePrefab("Pulsing Indicator"));
+            var indicator = Engine.CreatePrefab("Pulsing Indicator");
+            indicator.AddComponent<CalriNia.ARES.Systems.AppWorldManager.AppWorldIndicator>();
+            SerializedData.Set(world, "_indicatorPrefab", indicator);
             return world;
         }
     }

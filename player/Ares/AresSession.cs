@@ -57,9 +57,21 @@ namespace CalriNia.Player.Ares
             for (int i = 0; i < frames; i++) Engine.Tick();
         }
 
-        /// <summary>Runs frames until CalnoDex has raised its all-services-initialised callbacks.</summary>
-        public bool WaitForAllServicesInitialized(double maxSeconds = 30) =>
-            TickUntil(() => AllServicesInitializedRaised && CalnoDex.IsInitialized, maxSeconds);
+        /// <summary>Runs frames until CalnoDex has raised its all-services-initialised callbacks, the scene's mediators' included.</summary>
+        public bool WaitForAllServicesInitialized(double maxSeconds = 30)
+        {
+            if (!TickUntil(() => AllServicesInitializedRaised && CalnoDex.IsInitialized, maxSeconds)) return false;
+            // The queue runs one callback a frame; a queue that stopped (a callback threw) leaves MediatorsInitialized false.
+            for (int frame = 0; frame < QueueFrames && !MediatorsInitialized && Engine.Tick(); frame++) { }
+            return true;
+        }
+
+        /// <summary>Frames the all-services-initialised queue gets to reach the player's watch at its end (one callback a frame).</summary>
+        const int QueueFrames = 500;
+
+        /// <summary>Set when CalnoDex's all-services-initialised queue has run every callback the scene's objects registered as they
+        /// woke (the mediators' initialisation): the queue stops at the first that throws.</summary>
+        public bool MediatorsInitialized { get; internal set; }
 
         /// <summary>Set by the first of CalnoDex's all-services-initialised callbacks (registered by the start before the scene wakes).</summary>
         public bool AllServicesInitializedRaised { get; internal set; }

@@ -41,6 +41,8 @@ namespace CalriNia.Player.Ares
                 return 1;
             }
             Debug.Log("ARES: all CalnoDex services are initialised; running the frame loop until quit.");
+            if (session.MediatorsInitialized) Debug.Log("ARES: the scene's mediators are initialised.");
+            else Debug.LogError("ARES: CalnoDex's all-services-initialised queue stopped before every scene mediator was initialised.");
             return Engine.RunUntilQuit();
         }
 
@@ -161,8 +163,11 @@ namespace CalriNia.Player.Ares
             ConfigurePrefabs(installers, options);
             // The general import service's completion (see ImportServiceHandOver for why it is not left to 035's CADFileImporter).
             mediators.AddComponent<ImportServiceHandOver>();
-            SceneTools.BuildForInstallers(options, contextObject,
-                type => SceneInstallers.SceneComponent(type, contextObject, sceneObjects, session.SceneComponents));
+            Func<Type, Component> sceneComponent = type => SceneInstallers.SceneComponent(type, contextObject, sceneObjects, session.SceneComponents);
+            SceneTools.BuildForInstallers(options, contextObject, sceneComponent);
+            SkyboxScene.Build(contextObject, sceneComponent);
+            HierarchyScene.Build(sceneComponent);
+            GuiScene.Build(System.Linq.Enumerable.SelectMany(sceneObjects, o => o.GetComponentsInChildren<Component>(true)));
             Debug.Log("ARES: the scene installers install the scene: " + string.Join(", ", installerTypes));
             session.SceneContext = sceneContext;
 
@@ -195,6 +200,7 @@ namespace CalriNia.Player.Ares
             foreach (var sceneObject in sceneObjects) sceneObject.SetActive(true);
             mrtkObject.SetActive(true);
             calnoDexObject.SetActive(true);
+            new GameObject(nameof(MediatorsInitializedWatch)).AddComponent<MediatorsInitializedWatch>().Reached = () => session.MediatorsInitialized = true;
         }
     }
 }

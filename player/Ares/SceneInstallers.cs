@@ -35,6 +35,9 @@ namespace CalriNia.Player.Ares
             { "IsarTrackingConfiguration", typeof(CalriNia.ARES.Systems.ModelTracking.VisionLibTrackingController) },
         };
 
+        /// <summary>Prefab fields (GameObject) that the objects instantiate and use no further: a blank prefab stands in for the art.</summary>
+        static readonly HashSet<string> BlankPrefabs = new HashSet<string> { "_trackingUiBar" };
+
         /// <summary>Scene objects that no installer field names and that the scene binds itself (a Zenject ZenjectBinding component on
         /// the object): other scene objects [Inject] them.</summary>
         public static readonly Type[] SceneBindings =
@@ -53,10 +56,7 @@ namespace CalriNia.Player.Ares
         };
 
         /// <summary>Plain scene objects (no mediators) that the mediators' inspectors name and use at start-up.</summary>
-        static readonly Type[] SceneParts =
-        {
-            typeof(CalriNia.ARES.Runtime.Skybox.SkyboxGround),
-        };
+        static readonly Type[] SceneParts = { };
 
         /// <summary>Finds the installer types that are in the build.</summary>
         public static List<Type> Available()
@@ -166,12 +166,20 @@ namespace CalriNia.Player.Ares
                         continue;
                     }
                     var fieldType = field.FieldType;
+                    // Unity's deserialisation leaves no field of a serializable class null either (events, settings groups).
+                    if (field.GetValue(component) == null && IsSerializableClass(fieldType))
+                    {
+                        field.SetValue(component, Activator.CreateInstance(fieldType));
+                        continue;
+                    }
                     // The inspector's assets (notification containers, profiles): a blank instance where the scene names one.
                     if (typeof(ScriptableObject).IsAssignableFrom(fieldType) && !fieldType.IsAbstract && !fieldType.ContainsGenericParameters)
                     {
                         if (field.GetValue(component) as ScriptableObject == null) field.SetValue(component, Asset(fieldType, field.Name));
                         continue;
                     }
+                    if (fieldType == typeof(GameObject) && BlankPrefabs.Contains(field.Name) && field.GetValue(component) as GameObject == null)
+                        field.SetValue(component, Engine.CreatePrefab(field.Name));
                     if (!typeof(Component).IsAssignableFrom(fieldType) || field.GetValue(component) as Component != null) continue;
                     if (sceneObject == null || fieldType.IsAbstract || !typeof(CalriNia.VeldeLin.Core.Mediators.BaseCalnoDexMediator).IsAssignableFrom(fieldType)
                         && Array.IndexOf(SceneParts, fieldType) < 0) continue;
@@ -196,6 +204,10 @@ namespace CalriNia.Player.Ares
             }
             return asset;
         }
+
+        internal static bool IsSerializableClass(Type type) =>
+            type.IsClass && type.IsSerializable && !type.IsAbstract && type != typeof(string) && !typeof(Delegate).IsAssignableFrom(type)
+            && !typeof(UnityEngine.Object).IsAssignableFrom(type) && !type.ContainsGenericParameters && type.GetConstructor(Type.EmptyTypes) != null;
 
         static bool HasGui(GameObject sceneObject) =>
             sceneObject.GetComponent<CalriNia.VeldeLin.Core.Mediators.BaseCalriNiaGUIMediator>() != null;

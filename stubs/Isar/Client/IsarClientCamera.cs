@@ -18,7 +18,12 @@ namespace CalriNia.Isar
         {
             new CameraConfiguration(1920, 1080, 30),
             new CameraConfiguration(1280, 720, 30),
-            new CameraConfiguration(640, 480, 30)
+            new CameraConfiguration(640, 480, 30),
+            // The head-set cameras' further modes (035's webcam handler picks index 12).
+            new CameraConfiguration(2272, 1278, 30), new CameraConfiguration(2272, 1278, 15), new CameraConfiguration(1952, 1100, 30),
+            new CameraConfiguration(1952, 1100, 15), new CameraConfiguration(1504, 846, 30), new CameraConfiguration(1504, 846, 15),
+            new CameraConfiguration(1128, 636, 30), new CameraConfiguration(960, 540, 30), new CameraConfiguration(896, 504, 30),
+            new CameraConfiguration(760, 428, 30), new CameraConfiguration(640, 360, 30), new CameraConfiguration(424, 240, 30),
         };
 
         public static CameraConfiguration DefaultConfiguration => SupportedResolutions[0];
