@@ -105,6 +105,19 @@ namespace CalriNia.Player.Ares
             Child("UndoRedoMediator", tools).AddComponent<UndoRedoMediator>();
         }
 
+        /// <summary>Makes a window prefab detachable from the hand menu (its first GUI element, as the hand menu takes it), with
+        /// the title bar's buttons: detach, attach back, close.</summary>
+        internal static void DetachableWindow(GameObject window)
+        {
+            var detachable = window.AddComponent<CalriNia.VeldeLin.Core.GUI.DetachableMenu>();
+            foreach (var (name, button, action) in new[] { ("Detach", "_detachButton", "_detachButtonAction"), ("Attach", "_attachButton", "_attachButtonAction"), ("Close", null, "_closeButtonAction") })
+            {
+                var buttonAction = Button(name, window);
+                if (button != null) SerializedData.Set(detachable, button, buttonAction.gameObject);
+                SerializedData.Set(detachable, action, buttonAction);
+            }
+        }
+
         /// <summary>A button of a GUI prefab: an MRTK interactable with the CalriNia action the GUI elements hook.</summary>
         internal static CalriNia.VeldeLin.Definitions.UserInterface.CalriNiaAction Button(string name, GameObject parent)
         {
@@ -127,14 +140,7 @@ namespace CalriNia.Player.Ares
             var tools = sceneRoot.transform.Find("Tools").gameObject;
             // The about window: version and licence state (demo or full), in a detachable window under the app's UI.
             var aboutWindowPrefab = Engine.CreatePrefab("AboutWindow");
-            var detachable = aboutWindowPrefab.AddComponent<CalriNia.VeldeLin.Core.GUI.DetachableMenu>();
-            // The detachable window's title-bar buttons: detach from the hand menu, attach back, close.
-            foreach (var (name, button, action) in new[] { ("Detach", "_detachButton", "_detachButtonAction"), ("Attach", "_attachButton", "_attachButtonAction"), ("Close", null, "_closeButtonAction") })
-            {
-                var buttonAction = Button(name, aboutWindowPrefab);
-                if (button != null) SerializedData.Set(detachable, button, buttonAction.gameObject);
-                SerializedData.Set(detachable, action, buttonAction);
-            }
+            DetachableWindow(aboutWindowPrefab);
             var aboutWindow = aboutWindowPrefab.AddComponent<AboutWindow>();
             var versionText = Child("Version", aboutWindowPrefab);
             SerializedData.Set(aboutWindow, "_versionInfo", versionText.AddComponent<TextMeshProUGUI>());
@@ -152,7 +158,9 @@ namespace CalriNia.Player.Ares
             SerializedData.Set(about, "_GUIContainers", new List<AboutMenuGUIContainer> { aboutContainer });
             SerializedData.Set(about, "_licenseManager", sceneComponent(typeof(LicensingService)));
             // The hand menu routes to the tools' windows above and to the installers' mediators.
-            HandMenuScene.Build(type => tools.GetComponentInChildren(type, true) ?? sceneComponent(type));
+            Func<Type, Component> scene = type => tools.GetComponentInChildren(type, true) ?? sceneComponent(type);
+            HandMenuScene.Build(scene);
+            SettingsWindowScene.Build(scene);
 
             // The render pipeline's two URP assets (standard and Pro), whose depth texture the collision visuals switch.
             var pipeline = sceneComponent(typeof(CalriNia.ARES.RenderPipelineRuntimeController));

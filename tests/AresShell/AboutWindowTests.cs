@@ -38,15 +38,14 @@ namespace Tests.AresShell
                 var licence = window.transform.Find("Licence").GetComponent<LocalizeStringEvent>();
                 Assert.Equal("Demo Version", licence.StringReference.TableEntryReference.Key);
 
-                window.GetComponent<DetachableMenu>().Close();
-                _app.Session.Tick(2);
+                _app.Session.InFrame(window.GetComponent<DetachableMenu>().Close);
                 Assert.True(closed);
                 Assert.Null(Object.FindObjectOfType<AboutWindow>());
             }
             finally
             {
                 about.ClosedGui -= OnClosed;
-                if (Object.FindObjectOfType<AboutWindow>() != null) about.CloseGUI();
+                if (Object.FindObjectOfType<AboutWindow>() != null) _app.Session.InFrame(about.CloseGUI);
             }
         }
     }

@@ -16,11 +16,19 @@ namespace Tests.AresShell
             session.TickUntil(() => InputHandlerProvider.GetValue(mediator) is CalriNia.VeldeLin.Core.Services.ICalriNiaInputHandlerProvider provider
                                     && provider.AreInputHandlersInitialized, maxSeconds);
 
+        /// <summary>The GUI's button of that name.</summary>
+        public static CalriNia.VeldeLin.Definitions.UserInterface.CalriNiaAction Button(this UnityEngine.GameObject gui, string name) =>
+            System.Linq.Enumerable.Single(gui.GetComponentsInChildren<CalriNia.VeldeLin.Definitions.UserInterface.CalriNiaAction>(true), a => a.name == name);
+
         /// <summary>Clicks a GUI button (its MRTK interactable) inside a frame, as input arrives in the app: what the click
         /// destroys goes at the end of that frame.</summary>
-        public static void Click(this AresSession session, UnityEngine.Component button)
+        public static void Click(this AresSession session, UnityEngine.Component button) =>
+            session.InFrame(() => button.GetComponent<Microsoft.MixedReality.Toolkit.UI.Interactable>().TriggerOnClick());
+
+        /// <summary>Runs a user's action (a click, an answer) inside the next frame, as input reaches the app.</summary>
+        public static void InFrame(this AresSession session, System.Action action)
         {
-            UnityEngine.Engine.MainThreadContext.Post(_ => button.GetComponent<Microsoft.MixedReality.Toolkit.UI.Interactable>().TriggerOnClick(), null);
+            UnityEngine.Engine.MainThreadContext.Post(_ => action(), null);
             session.Tick();
         }
     }

@@ -1,0 +1,126 @@
+using System;
+using System.Collections.Generic;
+using CalriNia.ARES.GlobalGUI.Toggles;
+using CalriNia.ARES.Systems.ApplicationSettings;
+using CalriNia.ARES.Systems.Notifications;
+using Microsoft.MixedReality.Toolkit.UI;
+using Microsoft.MixedReality.Toolkit.Utilities;
+using TMPro;
+using UnityEngine;
+using UnityEngine.Localization.Components;
+using UnityEngine.UI;
+
+namespace CalriNia.Player.Ares
+{
+    /// <summary>
+    /// The application settings window as the scene holds it: SettingsManager's GUI container with its profile (the detachable
+    /// window with the category tabs' header, the content area and the save and reset buttons; a tab, a content page, a row,
+    /// a row label and the value widgets of bool and int settings) and the notification assets of its questions (reset,
+    /// unsaved changes on close, no user settings found).
+    /// </summary>
+    public static class SettingsWindowScene
+    {
+        /// <param name="sceneComponent">The scene's object of a type (the one already in the scene, else made once).</param>
+        public static void Build(Func<Type, Component> sceneComponent)
+        {
+            var settings = (SettingsManager)sceneComponent(typeof(SettingsManager));
+
+            var window = Engine.CreatePrefab("SettingsWindow");
+            window.AddComponent<RectTransform>();
+            SceneTools.DetachableWindow(window);
+            var element = window.AddComponent<SettingMenuGUIElement>();
+            var header = Rect("Header", window);
+            var flatHeader = header.gameObject.AddComponent<SettingsMenuFlatHeader>();
+            flatHeader.Content = Rect("Tabs", header.gameObject);
+            // The stream types the VR and AR tabs are offered for (serialized lists, empty in this scene).
+            foreach (var types in new[] { "_vrSupportedTypes", "_arSupportedTypes" })
+                SerializedData.Set(flatHeader, types, new List<CalriNia.VeldeLin.Definitions.UserInterface.StreamType>());
+            element.SettingsHeaderParent = header;
+            element.SettingsItemsParent = Rect("Items", window);
+            element.Blocker = Rect("Blocker", window);
+            element.SaveButton = SceneTools.Button("Save", window);
+            element.ResetButton = SceneTools.Button("Reset", window);
+            foreach (var button in new[] { element.SaveButton, element.ResetButton }) button.gameObject.AddComponent<BoxCollider>();
+
+            var tab = Engine.CreatePrefab("ConfigTab");
+            var configTab = tab.AddComponent<ConfigTab>();
+            SerializedData.Set(configTab, "_label", Label("Label", tab));
+            configTab.HighlightedBackground = SceneTools.Child("Highlight", tab);
+            SceneTools.Child("Button", tab).AddComponent<Interactable>();
+
+            var label = Engine.CreatePrefab("SettingsLabel");
+            label.AddComponent<SettingsUiLabel>().TitleLabel = Label("Title", label);
+
+            var profile = ScriptableObject.CreateInstance<SettingMenuGUIProfile>();
+            profile.name = "Settings Menu GUI Profile";
+            SerializedData.Set(profile, "settingMenuGUIElement", element);
+            profile.ConfigTabHeader = tab;
+            profile.ConfigPage = Engine.CreatePrefab("ConfigPage");
+            profile.ConfigPage.AddComponent<RectTransform>();
+            profile.SettingItemContainer = Row("SettingItem");
+            profile.SettingItemContainerForToolCustomization = Row("SettingItemToolCustomization");
+            profile.SettingsLabelPrefab = label;
+            SerializedData.Set(profile, "_settingValueGUITypes", new List<SettingsValueGUIType> { BoolWidget(), IntWidget() });
+
+            var container = new SettingMenuGUIContainer { GUIDeviceParameters = new CalriNia.VeldeLin.Utilities.PlatformUtils.GUIPlatformParameters() };
+            SerializedData.Set(container, "_GUIController", new SystemType(typeof(ARESSettingsGUIController)));
+            SerializedData.Set(container, "_gUIProfile", profile);
+            SerializedData.Set(settings, "_guiContainers", new List<SettingMenuGUIContainer> { container });
+
+            // The questions' assets with their buttons: reset (confirm, decline), unsaved changes on close (save, discard, cancel),
+            // no user settings found (acknowledge).
+            settings.ResetButtonNotification = Notification<ARESConfirmationNotificationContainer>(2);
+            settings.CloseButtonNotification = Notification<ARESCancelConfirmationNotificationContainer>(3);
+            settings.LoadFailedNotification = Notification<ARESAcknowledgementNotificationContainer>(1);
+        }
+
+        static T Notification<T>(int buttons) where T : BaseARESNotificationContainer
+        {
+            var notification = ScriptableObject.CreateInstance<T>();
+            notification.ButtonContainer = new ARESNotificationButtonContainer[buttons];
+            for (int i = 0; i < buttons; i++) notification.ButtonContainer[i] = new ARESNotificationButtonContainer();
+            return notification;
+        }
+
+        /// <summary>A bool setting's widget: a check-mark toggle.</summary>
+        static SettingsValueGUIType BoolWidget()
+        {
+            var widget = Engine.CreatePrefab("SettingsBool");
+            widget.AddComponent<Interactable>();
+            var toggle = SceneTools.Child("Toggle", widget);
+            var checkmark = toggle.AddComponent<CheckmarkToggle>();
+            SerializedData.Set(checkmark, "_interactable", toggle.AddComponent<Interactable>());
+            SerializedData.Set(checkmark, "_checkmark", SceneTools.Child("Checkmark", toggle));
+            return widget.AddComponent<SettingsBoolGUIType>();
+        }
+
+        /// <summary>An int setting's widget: a number input field.</summary>
+        static SettingsValueGUIType IntWidget()
+        {
+            var widget = Engine.CreatePrefab("SettingsInt");
+            var input = SceneTools.Child("Input", SceneTools.Child("InputArea", widget)).AddComponent<TMP_InputField>();
+            var intWidget = widget.AddComponent<SettingsIntGUIType>();
+            intWidget.InputReceiver = input;
+            return intWidget;
+        }
+
+        /// <summary>A row of the content page: label and value side by side.</summary>
+        static SettingsUiRect Row(string name)
+        {
+            var row = Engine.CreatePrefab(name);
+            row.AddComponent<RectTransform>();
+            row.AddComponent<HorizontalLayoutGroup>();
+            return row.AddComponent<SettingsUiRect>();
+        }
+
+        static GameObject Label(string name, GameObject parent)
+        {
+            var label = SceneTools.Child(name, parent);
+            label.AddComponent<TextMeshProUGUI>();
+            label.AddComponent<LocalizeStringEvent>();
+            return label;
+        }
+
+        static RectTransform Rect(string name, GameObject parent) => SceneTools.Child(name, parent).AddComponent<RectTransform>();
+    }
+}
