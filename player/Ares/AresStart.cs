@@ -161,6 +161,7 @@ namespace CalriNia.Player.Ares
             var installers = SceneInstallers.Build(installerTypes, contextObject, sceneObjects, session.SceneComponents);
             sceneContext.Installers = installers;
             ConfigurePrefabs(installers, options);
+            AssemblyExtensionPrefab.Build(installers);
             // The general import service's completion (see ImportServiceHandOver for why it is not left to 035's CADFileImporter).
             mediators.AddComponent<ImportServiceHandOver>();
             Func<Type, Component> sceneComponent = type => SceneInstallers.SceneComponent(type, contextObject, sceneObjects, session.SceneComponents);
