@@ -192,6 +192,51 @@ namespace Tests.CalriNiaServices
             finally { Shutdown(); }
         }
 
+        [Fact]
+        public void TheGuestsHandPoseReachesTheControllerTheHostShowsOnTheGuestsAvatar()
+        {
+            // The scene's controller sharing mediator handed the app's service its device configuration; the peers get the same.
+            var mediator = Object.FindObjectOfType<CalriNia.ARES.Systems.MultiUser.ControllerSharingMediator>();
+            var devices = (ControllerSharingDeviceConfiguration)typeof(CalriNia.ARES.Systems.MultiUser.ControllerSharingMediator)
+                .GetField("_deviceConfiguration", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(mediator);
+            var appSharing = ((MultiUserService)CalnoDex.GetService<ICalriNiaMultiUserService>()).ControllerSharing;
+            var configured = typeof(ControllerSharingSubService).GetField("_deviceConfigurations", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+            Assert.True(_app.Session.TickUntil(() => configured.GetValue(appSharing) == devices, 10));
+            var host = Peer("Host");
+            var guest = Peer("Guest");
+            try
+            {
+                foreach (var peer in _peers) peer.ControllerSharing.Initialize(new ControllerSharingArgs(DeviceModel.HoloLens_2, devices, 0.05f));
+                Join(host, guest);
+                CalriNia.ARES.Systems.MultiUser.DefaultControllerSync Rig(MultiUserService peer, string user) =>
+                    peer.AppWorld.GetComponentsInChildren<CalriNiaMultiUserAvatar>(true).FirstOrDefault(a => a.name == $"User Avatar: \"{user}\"")
+                        ?.GetComponentInChildren<CalriNia.ARES.Systems.MultiUser.DefaultControllerSync>(true);
+                Assert.True(Pump(() => Rig(guest, "Guest") != null && Rig(host, "Host") != null));
+                var local = Rig(guest, "Guest");
+
+                // The guest's right hand is tracked (MRTK raises the source and its pose to the registered rig).
+                var source = new Microsoft.MixedReality.Toolkit.Input.BaseGenericInputSource("Right hand", sourceType: Microsoft.MixedReality.Toolkit.Input.InputSourceType.Hand);
+                var detected = new Microsoft.MixedReality.Toolkit.Input.SourceStateEventData(UnityEngine.EventSystems.EventSystem.current);
+                detected.Initialize(source, new Microsoft.MixedReality.Toolkit.XRSDK.Input.GenericXRSDKController(
+                    Microsoft.MixedReality.Toolkit.Input.TrackingState.Tracked, Microsoft.MixedReality.Toolkit.Utilities.Handedness.Right, source));
+                local.OnSourceDetected(detected);
+                var pose = new Microsoft.MixedReality.Toolkit.Input.InputEventData<Microsoft.MixedReality.Toolkit.Utilities.MixedRealityPose>(UnityEngine.EventSystems.EventSystem.current);
+                pose.Initialize(source, Microsoft.MixedReality.Toolkit.Utilities.Handedness.Right, Microsoft.MixedReality.Toolkit.Input.MixedRealityInputAction.None,
+                    new Microsoft.MixedReality.Toolkit.Utilities.MixedRealityPose(new Vector3(0.2f, -0.3f, 0.4f), Quaternion.Euler(0, 30, 0)));
+                local.OnInputChanged(pose);
+
+                // The host makes the guest's rig under the guest's avatar and moves its right controller there.
+                Transform Right(CalriNia.ARES.Systems.MultiUser.DefaultControllerSync rig) => rig?.transform.Find("RightController");
+                Assert.True(Pump(() => Right(Rig(host, "Guest")) is Transform right
+                    && Vector3.Distance(right.localPosition, Right(local).localPosition) < 0.001f));
+                var remote = Rig(host, "Guest");
+                Assert.True(remote.transform.Find("RightController/RightControllerVisualizer").gameObject.activeSelf);
+                Assert.False(remote.transform.Find("LeftController/LeftControllerVisualizer").gameObject.activeSelf);
+                Assert.False(local.transform.Find("RightController/RightControllerVisualizer").gameObject.activeSelf);
+            }
+            finally { Shutdown(); }
+        }
+
         /// <summary>The host opens a session; the guest, searching, receives its broadcast.</summary>
         private SessionInfo Discover(MultiUserService host, MultiUserService guest)
         {

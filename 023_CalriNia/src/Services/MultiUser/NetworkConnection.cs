@@ -157,7 +157,9 @@ namespace CalriNia.Services.MultiUser
             // Keeps the peer's address but replaces the port with the one the peer reported for
             // persistent traffic.
             // A copy: .NET's socket hands out its own cached end point (Mono's a new one), which must keep the real port.
-            var remoteEndPoint = new System.Net.IPEndPoint(((System.Net.IPEndPoint)TcpClient.Client.RemoteEndPoint).Address, 0);
+            // .NET's parameterless TcpClient is dual-mode (its peer address comes IPv4-mapped); the UDP socket is IPv4.
+            var remoteAddress = ((System.Net.IPEndPoint)TcpClient.Client.RemoteEndPoint).Address;
+            var remoteEndPoint = new System.Net.IPEndPoint(remoteAddress.IsIPv4MappedToIPv6 ? remoteAddress.MapToIPv4() : remoteAddress, 0);
             remoteEndPoint.Port = remoteConnectionPort;
             RemoteEndPoint = remoteEndPoint;
 

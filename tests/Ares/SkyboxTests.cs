@@ -1,0 +1,59 @@
+using CalriNia.ARES.Runtime.Skybox;
+using CalriNia.ARES.Systems.ApplicationSettings;
+using CalriNia.Player.Ares;
+using CalriNia.VeldeLin.Core.Application;
+using Tests.CalriNiaServices;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.Ares
+{
+    /// <summary>
+    /// The VR surroundings: the skybox mediator of the running app hides the floor while no OpenXR device streams; the
+    /// surrounding setting picks a built-in skybox material and shows the floor; a user-image surrounding with no image in the
+    /// Skybox folder falls back to the first built-in skybox; the floor takes the palette colour the setting names.
+    /// </summary>
+    [Collection(AresAppCollection.Name)]
+    public class SkyboxTests
+    {
+        private readonly AresAppFixture _app;
+        public SkyboxTests(AresAppFixture app) => _app = app;
+
+        [Fact]
+        public void TheSurroundingSettingPicksTheSkyboxAndTheFloorTakesTheSettingsColour()
+        {
+            Assert.True(_app.AllServicesInitialized);
+            var skybox = _app.Session.SceneComponent<SkyboxMediator>();
+            Assert.True(_app.Session.TickUntil(() => skybox.SkyboxLoader != null, 10));
+            Assert.False(skybox.Ground.gameObject.activeSelf);
+            var settings = CalnoDex.ApplicationSettingsProvider;
+            string vr = SettingCategory.VirtualReality.Id;
+
+            try
+            {
+                // A built-in surrounding: its material, with the floor under it.
+                Assert.True(settings.TrySetValueToSettings(vr, SettingCategory.VirtualReality.SKYBOX_KEY, 1, true));
+                skybox.SetSkyboxFromPersistentData();
+                Assert.Equal("Skybox Hall", RenderSettings.skybox.name);
+                Assert.True(skybox.Ground.gameObject.activeSelf);
+
+                // The first user image: the custom material shows at once; with no image in the Skybox folder the first built-in
+                // surrounding replaces it.
+                settings.TrySetValueToSettings(vr, SettingCategory.VirtualReality.SKYBOX_KEY, 3, true);
+                skybox.SetSkyboxFromPersistentData();
+                Assert.Same(skybox.CustomSkyboxMaterial, RenderSettings.skybox);
+                Assert.True(_app.Session.TickUntil(() => RenderSettings.skybox != skybox.CustomSkyboxMaterial, 10));
+                Assert.Equal("Skybox Studio", RenderSettings.skybox.name);
+
+                settings.TrySetValueToSettings(vr, SettingCategory.VirtualReality.SKYBOX_GROUND_UI_SELECTED_COLOR, 2, true);
+                skybox.Ground.SetFloorColorBySetting();
+                Assert.Equal(ContentScene.FloorColors[2], skybox.Ground.GetComponent<Renderer>().material.GetColor("_FloorColor"));
+            }
+            finally
+            {
+                settings.TrySetValueToSettings(vr, SettingCategory.VirtualReality.SKYBOX_KEY, 0, true);
+                skybox.SetSkyboxForXrDevice();
+            }
+        }
+    }
+}
