@@ -42,6 +42,7 @@ namespace Absorber.Player
 
             var session = new AbsorberSession(options);
             AbsorberScenes.Register(session);
+            AbsorberContent.Register();
             Engine.Boot(new[] { typeof(AbsorberBootstrapper).Assembly }, AbsorberScenes.StartSceneName);
             return session;
         }

@@ -35,6 +35,9 @@ namespace Tests.AbsorberStart
             // folder may have deleted it, which the app would take for another instance holding the lock (it waits 15 s).
             var lockPath = (System.Lazy<string>)typeof(BootLockManager).GetField("LockFilePathLazy", BindingFlags.NonPublic | BindingFlags.Static)!.GetValue(null);
             if (lockPath!.IsValueCreated) Directory.CreateDirectory(Path.GetDirectoryName(lockPath.Value)!);
+            // A player loads its services once; a start earlier in this process left them marked loaded, which would let this
+            // start's layer managers read the registry before this start's Services.json is in.
+            typeof(_Absorber.Infrastructure.Services.Provider.ServicesLoader).GetField("_loadedServices", BindingFlags.NonPublic | BindingFlags.Static)!.SetValue(null, false);
         }
 
         public void Dispose()
@@ -46,7 +49,8 @@ namespace Tests.AbsorberStart
 
         /// <summary>The ApplicationSettings.json a user keeps in the persistent data folder (the defaults the app writes,
         /// with the player's host flag).</summary>
-        void WriteSettings(bool isHost, string servicesUrl = "http://127.0.0.1:6062/Services.json", int telemetryPort = 12345)
+        void WriteSettings(bool isHost, string servicesUrl = "http://127.0.0.1:6062/Services.json", int telemetryPort = 12345,
+            string catalogUrl = "http://127.0.0.1:6062/Catalog")
         {
             var settings = new JObject
             {
@@ -61,7 +65,7 @@ namespace Tests.AbsorberStart
                 ["ShareableSettings"] = new JObject
                 {
                     ["VideoServerPath"] = "http://127.0.0.1:9997", ["GeoServerPath"] = "http://127.0.0.1:8080",
-                    ["FileServerPath"] = "http://127.0.0.1:6062", ["CatalogUrl"] = "http://127.0.0.1:6062/Catalog",
+                    ["FileServerPath"] = "http://127.0.0.1:6062", ["CatalogUrl"] = catalogUrl,
                     ["ServicesUrl"] = servicesUrl
                 },
                 ["HideDebugGUI"] = true,
@@ -130,25 +134,26 @@ namespace Tests.AbsorberStart
             session.ConnectionApproval.Password = "letmein"; // the scene's inspector value
             Assert.True(session.RunUntil(() => NetworkManager.Singleton.IsHost && NetworkManager.Singleton.ConnectionApprovalCallback != null));
 
-            NetworkManager.ConnectionApprovalResponse Ask(ulong clientId, string password)
-            {
-                var response = new NetworkManager.ConnectionApprovalResponse();
-                NetworkManager.Singleton.ConnectionApprovalCallback(new NetworkManager.ConnectionApprovalRequest
-                {
-                    ClientNetworkId = clientId,
-                    Payload = System.Text.Encoding.UTF8.GetBytes(password)
-                }, response);
-                return response;
-            }
-
-            var wrong = Ask(5, "letmeout");
+            var wrong = AskToJoin(5, "letmeout");
             Assert.False(wrong.Approved);
             Assert.False(wrong.CreatePlayerObject);
             Assert.Equal("Invalid Password!", wrong.Reason);
-            var right = Ask(6, "letmein");
+            var right = AskToJoin(6, "letmein");
             Assert.True(right.Approved);
             Assert.True(right.CreatePlayerObject);
             Assert.Equal(0, session.Quit());
+        }
+
+        /// <summary>A client's connection request with its password bytes, as Netcode hands it to the approval callback.</summary>
+        static NetworkManager.ConnectionApprovalResponse AskToJoin(ulong clientId, string password)
+        {
+            var response = new NetworkManager.ConnectionApprovalResponse();
+            NetworkManager.Singleton.ConnectionApprovalCallback(new NetworkManager.ConnectionApprovalRequest
+            {
+                ClientNetworkId = clientId,
+                Payload = System.Text.Encoding.UTF8.GetBytes(password)
+            }, response);
+            return response;
         }
 
         [Fact]

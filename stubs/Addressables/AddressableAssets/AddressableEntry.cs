@@ -22,6 +22,7 @@ namespace UnityEngine.AddressableAssets
         public Object Asset { get; }
         public HashSet<string> Labels { get; }
 
-        public bool Matches(string key) => key == PrimaryKey || key == InternalId || Labels.Contains(key);
+        /// <summary>A destroyed asset (the engine was reset) is no longer found.</summary>
+        public bool Matches(string key) => (key == PrimaryKey || key == InternalId || Labels.Contains(key)) && !((object)Asset != null && Asset == null);
     }
 }

@@ -23,6 +23,13 @@ namespace UnityEngine.AddressableAssets
             Entries.Add(new AddressableEntry(address, guid ?? address, asset, labels));
         }
 
+        /// <summary>Puts the registered asset at <paramref name="address"/> into a bundle: its location then depends on the bundle's location, as a built catalog lists it.</summary>
+        public static void AddToBundle(string bundle, string address)
+        {
+            foreach (var entry in Entries.Where(e => e.PrimaryKey == address))
+                entry.Dependencies.Add(new AddressableEntry(bundle, bundle, null, null));
+        }
+
         public static IEnumerable<IResourceLocator> ResourceLocators => Locators;
 
         internal static string KeyText(object key) => key switch

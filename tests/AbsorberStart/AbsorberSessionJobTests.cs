@@ -1,0 +1,151 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using _Absorber.Core.Config;
+using _Absorber.Core.Events.AbsorberUI;
+using _Absorber.Core.Managers.Scene;
+using _Absorber.Core.Singleton;
+using _Absorber.Infrastructure.AbsorberApp.ToolBox;
+using _Absorber.Infrastructure.AbsorberApp.ToolBox.ToolBoxProvider;
+using _Absorber.Infrastructure.Managers.Addressable;
+using _Absorber.Infrastructure.Managers.ViewerState;
+using _Absorber.Infrastructure.Maps.ActiveMap;
+using _Absorber.Infrastructure.Maps.Services.Tiles.Elevation;
+using Absorber.Player;
+using Microsoft.MixedReality.Toolkit;
+using Newtonsoft.Json.Linq;
+using Tests.Absorber;
+using Unity.Netcode;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Tests.AbsorberStart
+{
+    /// <summary>001's session jobs (connection approval, client mode, toolbox content, map layers) in the app as `player absorber` starts it.</summary>
+    public partial class AbsorberStartTests
+    {
+        AbsorberSession StartWith(LoopbackFileServer files, bool isHost)
+        {
+            WriteSettings(isHost, files.BaseUrl + "/Services.json", catalogUrl: files.BaseUrl + "/Catalog");
+            var session = global::Absorber.Player.AbsorberStart.Start(new AbsorberStartOptions { RootFolder = _root });
+            // The app takes its catalog address once per process (a player starts once); this process started others.
+            ContentManager.LoadContentUri();
+            return session;
+        }
+
+        static byte[] Utf8(string text) => Encoding.UTF8.GetBytes(text);
+
+        /// <summary>The file server of a session with no services and the content catalog.</summary>
+        static LoopbackFileServer ContentFiles() => new(new Dictionary<string, byte[]>
+        {
+            ["/Services.json"] = Utf8("[]"),
+            ["/catalog_absorber.json"] = Utf8("{}")
+        });
+
+        [Fact]
+        public void ASoloSessionTurnsAwayEveryOtherClientWhateverItsPassword()
+        {
+            var session = StartHost();
+            // `-AppMode SoloClient` on the app's command line (this test process's arguments are not the app's).
+            session.SettingsManager.ApplicationMode |= ApplicationMode.SoloClient;
+
+            var refused = AskToJoin(7, "");
+            Assert.False(refused.Approved);
+            Assert.Equal("Server is running in Solo mode. No connection can be made!", refused.Reason);
+            // The host's own client is let in.
+            Assert.True(AskToJoin(NetworkManager.ServerClientId, "").Approved);
+            Assert.Equal(0, session.Quit());
+        }
+
+        [Fact]
+        public void AUiSoloHostBecomesTheUiClientOnceMapContentAndServicesAreInAndTurnsBackToXrWhenTheSessionEnds()
+        {
+            using var files = ContentFiles();
+            var session = StartWith(files, isHost: false);
+            // `-AppMode UIClient,UIServer` on the app's command line.
+            session.SettingsManager.ApplicationMode = ApplicationMode.UIClient | ApplicationMode.UIServer;
+
+            // The solo host listens on loopback:25565; the UI client waits for the map, the catalog and the services,
+            // then stops XR input and loads the desktop UI's scene.
+            static bool UiSceneLoaded() => SceneManager.GetSceneByName(SceneState.UIClientSceneName).isLoaded;
+            Assert.True(session.RunUntil(UiSceneLoaded), "the UI client scene did not load");
+            Assert.True(NetworkManager.Singleton.IsHost);
+            Assert.Equal(("127.0.0.1", (ushort)25565), (session.Transport.ConnectionData.Address, session.Transport.ConnectionData.Port));
+            Assert.Contains("/catalog_absorber.json", files.Requested);
+            var clientMode = ClientModeStateManager.Instance;
+            Assert.Equal(ApplicationMode.UIClient, clientMode.CurrentApplication & (ApplicationMode.UIClient | ApplicationMode.XRClient));
+            Assert.False(((IMixedRealityServiceState)CoreServices.InputSystem).IsEnabled);
+
+            // The session's disconnect clean-up hands the viewer back to the XR client.
+            AbsorberUIEventHandler.Instance.InvokeEvent(EventUIType.ClientModeChanged, ApplicationMode.ARClient);
+            Assert.True(session.RunUntil(() => !UiSceneLoaded()), "the UI client scene stayed");
+            Assert.Equal(ApplicationMode.XRClient, clientMode.CurrentApplication);
+            Assert.True(((IMixedRealityServiceState)CoreServices.InputSystem).IsEnabled);
+            Assert.Equal(0, session.Quit());
+        }
+
+        [Fact]
+        public void TheToolboxGroupsTheEntriesOfTheServedCatalogAndLoadsTheirBlueprints()
+        {
+            using var files = ContentFiles();
+            var session = StartWith(files, isHost: true);
+
+            // Once the host's session is up, ContentManager loads the catalog from the settings' address (the folder's
+            // catalog_absorber.json) and files each toolbox entry under its bundle's group.
+            Assert.True(session.RunUntil(() => files.Requested.Contains("/catalog_absorber.json") && ContentManager.IsInitialized
+                && ContentManager.ToolBoxBlueprints.Keys.Any(g => g.name == "Markers")), "the catalog's groups were not mapped: "
+                + ContentManager.IsInitialized + string.Join(",", ContentManager.ToolBoxBlueprints.Keys.Select(k => k.name)));
+            var group = ContentManager.ToolBoxBlueprints.Keys.Single(g => g.name == "Markers");
+            var entryId = Assert.Single(ContentManager.ToolBoxBlueprints[group]);
+            Assert.Equal(AbsorberContent.MarkerEntry, entryId.guid);
+
+            var entry = Await(session, ToolBoxEntryProvider.GetToolBoxEntry(entryId));
+            var blueprintId = new BlueprintIdentifier(AbsorberContent.MarkerBlueprint);
+            Assert.Same(entry, ToolBoxEntryProvider.BlueprintToolboxMap[blueprintId]);
+            Assert.Equal(blueprintId, entry.GetBlueprint().BlueprintIdentifier);
+            var blueprint = Await(session, BlueprintsProvider.Instance.GetBlueprint(blueprintId));
+            Assert.Equal(blueprintId, blueprint.BlueprintIdentifier);
+            Assert.Equal("Marker", blueprint.BlueprintName);
+            Assert.Equal(0, session.Quit());
+        }
+
+        [Fact]
+        public void AnElevationLayerSwitchedOnGivesTheWorldMapTheHeightsOfItsTiles()
+        {
+            // The layer's server answers every tile with a 32 x 32 grid of 321 m.
+            var heights = new byte[32 * 32 * 2];
+            for (var i = 0; i < heights.Length; i += 2) BitConverter.TryWriteBytes(heights.AsSpan(i), (short)321);
+            using var files = new LoopbackFileServer(new Dictionary<string, byte[]> { ["/heights.bin"] = heights });
+            var services = new JArray(new JObject
+            {
+                ["Type"] = "ElevationLayer", ["ServiceName"] = "Loopback heights", ["Provider"] = "WebMercator",
+                ["UriTemplate"] = files.BaseUrl + "/heights.bin?tile={z}/{x}/{y}", ["Resolution"] = 32
+            });
+            using var servicesFile = new LoopbackFileServer(new Dictionary<string, byte[]> { ["/Services.json"] = Utf8(services.ToString()) });
+            var session = StartHost(servicesFile.BaseUrl + "/Services.json");
+
+            // Once every service had its time to come up, the layer manager takes toggles (the service reports Ready, not
+            // Running, so the manager switches none on by itself).
+            var layers = MonoBehaviourSingleton<ElevationServiceManager>.Instance;
+            Time.captureDeltaTime = 0.25f;
+            try { Assert.True(session.RunUntil(() => layers.IsInit), "the elevation layers were not set up"); }
+            finally { Time.captureDeltaTime = 0; }
+
+            // Switched on (as the layer menus do), the world map samples the layer's heights.
+            layers.ToggleService("Loopback heights", true, false);
+            var centre = ActiveMap.Current.GetMapCenterLatLong();
+            float Height() => OnlineMapsElevationManagerBase.GetUnscaledElevation(centre.Longitude, centre.Latitude);
+            Assert.True(session.RunUntil(() => Height() != 0f), "the map got no heights: " + string.Join(",", files.Requested));
+            Assert.Equal(321f, Height());
+            Assert.Contains("/heights.bin", files.Requested);
+
+            // Switched off, the shared layer state follows and the map is flat again.
+            layers.ToggleService("Loopback heights", false, false);
+            Assert.Contains(("Loopback heights", false), layers.GetLayers());
+            Assert.True(session.RunUntil(() => Height() == 0f), "the heights stayed");
+            Assert.Equal(0, session.Quit());
+        }
+    }
+}
