@@ -1,8 +1,11 @@
 using System;
+using _Absorber.Core.Utility.Enum.Location;
+using _Absorber.Core.Utility.Enum.PositionStrategy;
 using _Absorber.Infrastructure.AbsorberApp.ToolBox.SaveMapper;
 using _Absorber.Infrastructure.AbsorberApp.ToolBox.ToolBoxEntry;
 using _Absorber.Infrastructure.Groups;
 using _Absorber.Infrastructure.Managers.MapLocatables.Factory.Abstract;
+using _Absorber.Infrastructure.Pools;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 
@@ -11,7 +14,8 @@ namespace Absorber.Player
     /// <summary>
     /// The app's Addressables content (bundles the catalog on the file server lists; their assets are not in the repo):
     /// the toolbox bundle with its group identifier, a marker entry and the marker's blueprint, addressed by their GUIDs
-    /// as ContentManager, ToolBoxEntryProvider and BlueprintsProvider look them up; and the LegacyMapper resource.
+    /// as ContentManager, ToolBoxEntryProvider and BlueprintsProvider look them up; and the resources the toolbox and the
+    /// model pool load (LegacyMapper, AbsorberModelPool and its AbsorberModelSkeleton).
     /// </summary>
     public static class AbsorberContent
     {
@@ -22,6 +26,8 @@ namespace Absorber.Player
         public static void Register()
         {
             Resources.Register("LegacyMapper", ScriptableObject.CreateInstance<LegacyBlueprintSaveMapper>());
+            Resources.Register("AbsorberModelSkeleton", AbsorberLocatables.CreateModelSkeleton());
+            Resources.Register("AbsorberModelPool", ScriptableObject.CreateInstance<AbsorberModelPool>());
 
             var group = ScriptableObject.CreateInstance<AssetGroupIdentifierSO>();
             group.name = "Markers";
@@ -32,6 +38,11 @@ namespace Absorber.Player
             blueprint.name = "Marker";
             AbsorberScenes.Set(blueprint, "_blueprintAddress", MarkerBlueprint);
             AbsorberScenes.Set(blueprint, "blueprintEnglishName", "Marker");
+            blueprint.skeletonPrefab = AbsorberLocatables.CreateMarkerSkeleton();
+            blueprint.components = new();
+            // A local marker: fixed to its place, and moved there by the positioning service itself.
+            blueprint.positionsStrategy = PositioningStrategies.Static;
+            blueprint.defaultLocationAuthority = LocationAuthority.Self;
 
             var entry = ScriptableObject.CreateInstance<ToolBoxEntrySO>();
             entry.name = "Marker entry";

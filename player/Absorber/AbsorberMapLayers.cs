@@ -15,18 +15,8 @@ namespace Absorber.Player
     {
         public static void Populate()
         {
-            var state = new GameObject("MapLayerState");
-            state.SetActive(false);
-            state.AddComponent<NetworkObject>();
-            state.AddComponent<TextureServicesNetworkManager>();
-            state.AddComponent<ElevationServicesNetworkManager>();
-            state.SetActive(true);
-
-            var layers = new GameObject("MapLayers");
-            layers.SetActive(false);
-            layers.AddComponent<TextureServiceManager>();
-            layers.AddComponent<ElevationServiceManager>();
-            layers.SetActive(true);
+            AbsorberScenes.SceneObject("MapLayerState", typeof(NetworkObject), typeof(TextureServicesNetworkManager), typeof(ElevationServicesNetworkManager));
+            AbsorberScenes.SceneObject("MapLayers", typeof(TextureServiceManager), typeof(ElevationServiceManager));
         }
     }
 }

@@ -5,6 +5,15 @@ using System.Text;
 using _Absorber.Core.Config;
 using _Absorber.Core.Events.AbsorberUI;
 using _Absorber.Core.Managers.Scene;
+using _Absorber.Core.Maps.Locations;
+using _Absorber.Core.Network;
+using _Absorber.Core.Network.MapLocatable;
+using _Absorber.Core.Network.Primatives;
+using _Absorber.Infrastructure.Managers.MapLocatables;
+using _Absorber.Infrastructure.Managers.MapLocatables.Factory.Abstract;
+using _Absorber.Infrastructure.Managers.MapLocatables.Locatable;
+using _Absorber.Infrastructure.Managers.MapLocatables.Service;
+using _Absorber.Infrastructure.Managers.Scenes;
 using _Absorber.Core.Singleton;
 using _Absorber.Infrastructure.AbsorberApp.ToolBox;
 using _Absorber.Infrastructure.AbsorberApp.ToolBox.ToolBoxProvider;
@@ -26,10 +35,10 @@ namespace Tests.AbsorberStart
     /// <summary>001's session jobs (connection approval, client mode, toolbox content, map layers) in the app as `player absorber` starts it.</summary>
     public partial class AbsorberStartTests
     {
-        AbsorberSession StartWith(LoopbackFileServer files, bool isHost)
+        AbsorberSession StartWith(LoopbackFileServer files, bool isHost, bool dedicatedServer = false)
         {
             WriteSettings(isHost, files.BaseUrl + "/Services.json", catalogUrl: files.BaseUrl + "/Catalog");
-            var session = global::Absorber.Player.AbsorberStart.Start(new AbsorberStartOptions { RootFolder = _root });
+            var session = global::Absorber.Player.AbsorberStart.Start(new AbsorberStartOptions { RootFolder = _root, DedicatedServer = dedicatedServer });
             // The app takes its catalog address once per process (a player starts once); this process started others.
             ContentManager.LoadContentUri();
             return session;
@@ -145,6 +154,45 @@ namespace Tests.AbsorberStart
             layers.ToggleService("Loopback heights", false, false);
             Assert.Contains(("Loopback heights", false), layers.GetLayers());
             Assert.True(session.RunUntil(() => Height() == 0f), "the heights stayed");
+            Assert.Equal(0, session.Quit());
+        }
+
+        [Fact]
+        public void AToolboxBlueprintPlacedOnTheMapBecomesALocatableThatTheRegistryKnowsAndThePositioningServiceMoves()
+        {
+            // On the dedicated server, which loads no model visuals: a host or client waits for the model pool's model to
+            // load its visual, which the pool never starts (it hands out uninitialised models).
+            using var files = ContentFiles();
+            var session = StartWith(files, isHost: false, dedicatedServer: true);
+            Assert.True(session.RunUntil(() => SceneTransitionManager.Instance.IsSceneReady()), "the map did not load");
+            var blueprint = Await(session, BlueprintsProvider.Instance.GetBlueprint(new BlueprintIdentifier(AbsorberContent.MarkerBlueprint)));
+            var registry = MapLocatableManager.Instance;
+            var added = new List<UniversalMapLocatable>();
+            registry.MapLocatableAddedEvent += added.Add;
+
+            // Placed a little north of the map's centre (as a drop from the toolbox asks the server).
+            var centre = ActiveMap.Current.GetMapCenterLatLong();
+            var place = new Location { Latitude = centre.Latitude + 0.001, Longitude = centre.Longitude };
+            long built = 0;
+            AbsorberNetworkSingleton<MapLocatableFactoryNetworkBridge>.Instance.BuildLocatable(blueprint, place.ToNetworkLocation(), "Marker 1",
+                new MapLocatablePropertiesSerialized(), 0, (guid, _) => built = guid);
+            Assert.True(session.RunUntil(() => built != 0 && added.Count == 1), "the locatable was not built");
+
+            var marker = Assert.Single(added);
+            Assert.Equal("Marker 1", marker.name);
+            Assert.Same(marker, registry.FindMapLocatableByGuid(marker.InstanceGuid));
+            var positions = LocationMapService.Instance;
+            positions.GetMapCoords(marker, out var lat, out var lon, out _, out _);
+            Assert.Equal(place.Latitude, lat, 7);
+            Assert.Equal(place.Longitude, lon, 7);
+            // The positioning job puts the locatable's authority target on the map's world point of its place.
+            var world = positions.MapToWorldPosition(place.ToNetworkLocation());
+            Assert.True(session.RunUntil(() => Vector3.Distance(marker.ChaserTarget.transform.position, world) < 1e-3f),
+                $"the locatable stayed at {marker.ChaserTarget.transform.position}, not {world}");
+
+            registry.DestroyMapLocatable(marker);
+            Assert.True(session.RunUntil(() => !positions.IsLocatableRegistered(marker)), "the locatable stayed registered");
+            Assert.Null(registry.FindMapLocatableByGuid(marker.InstanceGuid));
             Assert.Equal(0, session.Quit());
         }
     }

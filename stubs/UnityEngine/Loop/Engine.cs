@@ -150,7 +150,15 @@ namespace UnityEngine
             RunRuntimeInitializeMethods(RuntimeInitializeLoadType.AfterAssembliesLoaded, list);
             RunRuntimeInitializeMethods(RuntimeInitializeLoadType.BeforeSplashScreen, list);
             RunRuntimeInitializeMethods(RuntimeInitializeLoadType.BeforeSceneLoad, list);
-            if (!string.IsNullOrEmpty(firstScene)) SceneManager.LoadScene(firstScene);
+            if (!string.IsNullOrEmpty(firstScene))
+            {
+                // Unity has the first scene loading when BeforeSceneLoad runs: what those methods create belongs to it.
+                var early = SceneManager.GetActiveScene().GetRootGameObjects();
+                foreach (var go in early) SceneManager.MoveToDontDestroyOnLoad(go);
+                SceneManager.LoadScene(firstScene);
+                foreach (var go in early)
+                    if (go != null) SceneManager.MoveGameObjectToScene(go, SceneManager.GetActiveScene());
+            }
             RunRuntimeInitializeMethods(RuntimeInitializeLoadType.AfterSceneLoad, list);
         }
 

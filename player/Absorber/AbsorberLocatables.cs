@@ -1,0 +1,69 @@
+using _Absorber.Core.Events.Absorber;
+using _Absorber.Infrastructure.AbsorberApp.Model;
+using _Absorber.Infrastructure.InputManager.Handlers;
+using _Absorber.Infrastructure.Managers.MapLocatables;
+using _Absorber.Infrastructure.Managers.MapLocatables.Factory.Abstract;
+using _Absorber.Infrastructure.Managers.MapLocatables.Locatable;
+using _Absorber.Infrastructure.Managers.MapLocatables.Match;
+using _Absorber.Infrastructure.Managers.MapLocatables.Service;
+using _Absorber.Infrastructure.Managers.Network.Render;
+using _Absorber.Infrastructure.Maps.Utility;
+using Unity.Netcode;
+using UnityEngine;
+
+namespace Absorber.Player
+{
+    /// <summary>
+    /// The map locatables' part of the app (its prefabs are not in the repo): AbsorberMain's factory, registry and
+    /// positioning service with the factory's network bridge, the marker skeleton prefab a blueprint builds on, and the
+    /// model skeleton resource the model pool hands out.
+    /// </summary>
+    public static class AbsorberLocatables
+    {
+        public static void Populate()
+        {
+            AbsorberScenes.SceneObject("MapLocatableFactoryNetworkBridge", typeof(NetworkObject), typeof(MapLocatableFactoryNetworkBridge));
+            AbsorberScenes.SceneObject("MapLocatables", typeof(MapLocatableFactory), typeof(MapLocatableManager), typeof(LocationMapService));
+        }
+
+        /// <summary>A local (not networked) locatable: the authority target the positioning service moves, the chaser
+        /// that follows it with the render container, and the locatable's event and pointer handlers.</summary>
+        public static GameObject CreateMarkerSkeleton()
+        {
+            var root = Engine.CreatePrefab("MarkerSkeleton");
+            var events = root.AddComponent<AbsorberEventHandler>();
+            var target = AbsorberScenes.Child(root, "ChaserTarget");
+            var chaser = AbsorberScenes.Child(root, "ChaserContainer");
+            var controller = chaser.AddComponent<ChaserController>();
+            controller.mapDamp = chaser.AddComponent<MapLocatableSmoothDampen>();
+            controller.mapDamp.moveTarget = target.transform;
+            controller.mapMatch = chaser.AddComponent<MatchPosition>();
+            AbsorberScenes.Set(controller.mapMatch, "target", target.transform);
+            controller.worldDamp = chaser.AddComponent<MapLocatableSmoothDampen>();
+            controller.worldDamp.moveTarget = target.transform;
+            var render = AbsorberScenes.Child(chaser, "RenderContainer");
+            render.AddComponent<RenderLayerElement>();
+
+            var locatable = root.AddComponent<UniversalMapLocatable>();
+            var pointer = root.AddComponent<MapLocatablePointerHandler>();
+            AbsorberScenes.Set(pointer, "owner", locatable);
+            AbsorberScenes.Set(locatable, "uiContainer", AbsorberScenes.Child(chaser, "UIContainer"));
+            AbsorberScenes.Set(locatable, "renderContainer", render);
+            AbsorberScenes.Set(locatable, "chaserContainer", chaser);
+            AbsorberScenes.Set(locatable, "chaserTarget", target);
+            AbsorberScenes.Set(locatable, "componentContainer", AbsorberScenes.Child(root, "ComponentContainer"));
+            AbsorberScenes.Set(locatable, "eventHandler", events);
+            AbsorberScenes.Set(locatable, "pointerHandler", pointer);
+            return root;
+        }
+
+        /// <summary>The "AbsorberModelSkeleton" resource: a model with its bounds.</summary>
+        public static GameObject CreateModelSkeleton()
+        {
+            var model = Engine.CreatePrefab("AbsorberModelSkeleton");
+            var bounds = model.AddComponent<BoxCollider>();
+            AbsorberScenes.Set(model.AddComponent<AbsorberModel>(), "<BoxCollider>k__BackingField", bounds);
+            return model;
+        }
+    }
+}
