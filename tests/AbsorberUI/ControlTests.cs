@@ -16,14 +16,6 @@ namespace Tests.AbsorberUI
     [Collection(UiEngineCollection.Name)]
     public class ControlTests : UiEngineTest
     {
-        private static void Pointer<T>(VisualElement target) where T : PointerEventBase<T>, new()
-        {
-            using var evt = PointerEventBase<T>.GetPooled();
-            evt.pointerId = 0;
-            evt.target = target;
-            target.SendEvent(evt);
-        }
-
         private static void Hold(int milliseconds)
         {
             var clock = Stopwatch.StartNew();

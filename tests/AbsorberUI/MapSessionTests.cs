@@ -4,6 +4,8 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using _Absorber.App.Follow;
+using _Absorber.App.Map;
 using _Absorber.App.Map.OnlineMaps;
 using _Absorber.App.Map.OnlineMaps.Utility;
 using _Absorber.AppUI.Builder.Elements;
@@ -11,6 +13,11 @@ using _Absorber.AppUI.Builder.Elements.PopupMenus;
 using _Absorber.AppUI.Components.Popup.Context;
 using _Absorber.AppUI.Components.Popup.PopupContainer;
 using _Absorber.AppUI.ContextOption;
+using _Absorber.AppUI.Builder.Elements.CompoundComponents;
+using _Absorber.AppUI.Components.Composite.MainView.MapView.Controllers;
+using _Absorber.AppUI.Controllers.Follow;
+using _Absorber.Core.Network.Utils;
+using _Absorber.Core.User;
 using _Absorber.AppUI.Builder.Elements.Fields;
 using _Absorber.AppUI.UIBuilder.MainView;
 using _Absorber.AppUI.UIBuilder.Popup;
@@ -19,6 +26,7 @@ using _Absorber.Core.Network.Primatives;
 using _Absorber.Infrastructure.UI.ContextMenu;
 using _Absorber.Infrastructure.Managers.ApplicationSettings;
 using _Absorber.Infrastructure.Managers.Network;
+using _Absorber.Infrastructure.Managers.Network.Render;
 using _Absorber.Infrastructure.Managers.Network.MapLocatable;
 using _Absorber.Infrastructure.Managers.Network.Maps;
 using _Absorber.Infrastructure.Managers.Network.Utility;
@@ -34,7 +42,7 @@ using Xunit;
 namespace Tests.AbsorberUI
 {
     // The UI over the session's world map (006's Online Maps controller under 001's MapSDKNetworkRPC): the address search
-    // and the map's context menu.
+    // the map's context menu and following another user's view.
     [Collection(UiEngineCollection.Name)]
     public class MapSessionTests : UiEngineTest
     {
@@ -87,6 +95,7 @@ namespace Tests.AbsorberUI
             SetField(controller, "mapBounds", map.AddComponent<BoxCollider>());
             SetField(controller, "_customCurves", new List<AnimationCurve>());
             SetField(controller, "<PinFactory>k__BackingField", new OnlineMapsPinFactory());
+            SetField(controller, "<EventReceiver>k__BackingField", baseboard.AddComponent<MapEventReceiver>());
             root.SetActive(true);
             root.GetComponent<NetworkObject>().Spawn();
             Frames();
@@ -190,6 +199,69 @@ namespace Tests.AbsorberUI
             Assert.NotNull(editor);
             Assert.Equal(32.8, editor.CoordinateInput.value.Latitude, 6);
             Assert.Equal(35.01, editor.CoordinateInput.value.Longitude, 6);
+        }
+
+        [Fact]
+        public void TheFollowBarOffersTheOtherUsersAndFollowingOneShowsItsViewInTheOverlayUntilStopped()
+        {
+            HostSession();
+            Spawned<AbsClientStatusManager>();
+            Scene<UserFollowManager>("UserFollowManager");
+            // Another user's avatar: its view camera, registered under the client that owns it.
+            var avatar = new GameObject("Pilot");
+            avatar.SetActive(false);
+            avatar.AddComponent<NetworkObject>();
+            var avatarNetwork = avatar.AddComponent<AbsNetworkBehaviour>();
+            var camera = Child(avatar, "ViewCamera").AddComponent<Camera>();
+            camera.enabled = false;
+            var handler = avatar.AddComponent<UserViewHandler>();
+            SetField(handler, "userViewCamera", camera);
+            SetField(handler, "networkObject", avatarNetwork);
+            avatar.SetActive(true);
+            avatar.GetComponent<NetworkObject>().SpawnWithOwnership(7);
+            // Its status as its heartbeat leaves it on the server.
+            AbsClientStatusManager.Instance.ClientsStatus.Add(7, new NetworkedUserStatus
+            {
+                UserName = "Pilot",
+                Platform = new NetworkedPlatformStatus { IP = "10.0.0.17" },
+                Color = Color.red
+            });
+
+            // The top bar's follow list and the map view's follow overlay.
+            var users = new VisualElement();
+            new FollowPopulatorController().Initialize(users);
+            var overlay = new FollowingUserOverlayElement();
+            new MapViewFollowController().Initialize(overlay);
+            var root = NewDocument().rootVisualElement;
+            root.Add(users);
+            root.Add(overlay);
+
+            // Only the other user gets a button; this host's own status (heartbeat) gets none.
+            Assert.True(RunUntil(() => users.childCount == 1 && AbsClientStatusManager.Instance.ClientsStatus.ContainsKey(0)));
+            Frames();
+            Assert.Equal(1, users.childCount);
+            Assert.Equal(Visibility.Hidden, overlay.style.visibility.value);
+
+            var button = users[0];
+            Pointer<PointerDownEvent>(button);
+            Pointer<PointerUpEvent>(button);
+            Assert.True(camera.enabled);
+            Assert.Equal(1440, camera.targetTexture.width);
+            Assert.Equal(7UL, UserFollowManager.Instance.CurrentFollowTarget);
+            Assert.Equal(Visibility.Visible, overlay.style.visibility.value);
+            Assert.Equal("17", overlay.ClientNumber);
+
+            Submit(overlay.StopFollowButton);
+            Assert.False(camera.enabled);
+            Assert.Null(camera.targetTexture);
+            Assert.Null(UserFollowManager.Instance.CurrentFollowTarget);
+            Assert.Equal(Visibility.Hidden, overlay.style.visibility.value);
+            Assert.False(button.ClassListContains(Style_Button.Pressed.Class));
+
+            // The user leaves: its button goes.
+            AbsClientStatusManager.Instance.ClientsStatus.Remove(7);
+            Frames();
+            Assert.Equal(0, users.childCount);
         }
     }
 }

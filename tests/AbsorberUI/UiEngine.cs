@@ -138,6 +138,14 @@ namespace Tests.AbsorberUI
             element.SendEvent(evt);
         }
 
+        protected static void Pointer<T>(VisualElement target) where T : PointerEventBase<T>, new()
+        {
+            using var evt = PointerEventBase<T>.GetPooled();
+            evt.pointerId = 0;
+            evt.target = target;
+            target.SendEvent(evt);
+        }
+
         protected static void Submit(VisualElement element)
         {
             using var evt = NavigationSubmitEvent.GetPooled();

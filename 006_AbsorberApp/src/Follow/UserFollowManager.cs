@@ -110,6 +110,7 @@ namespace _Absorber.App.Follow
                 usersHandler?.SetToggleState(false, null);
             }
 
+            CurrentFollowTarget = null;
             CurrentRenderTexture = null;
             AnnounceStopFollow();
         }
