@@ -6,10 +6,13 @@ using System.Net.Sockets;
 using System.Text;
 using _Absorber.App.Follow;
 using _Absorber.App.Map;
+using _Absorber.App.Utility;
 using _Absorber.App.Map.OnlineMaps;
 using _Absorber.App.Map.OnlineMaps.Utility;
 using _Absorber.AppUI.Builder.Elements;
+using _Absorber.AppUI.Builder.Elements.Popup;
 using _Absorber.AppUI.Builder.Elements.PopupMenus;
+using _Absorber.AppUI.Components.Field.Utils.Enums;
 using _Absorber.AppUI.Components.Popup.Context;
 using _Absorber.AppUI.Components.Popup.PopupContainer;
 using _Absorber.AppUI.ContextOption;
@@ -22,7 +25,12 @@ using _Absorber.AppUI.Builder.Elements.Fields;
 using _Absorber.AppUI.UIBuilder.MainView;
 using _Absorber.AppUI.UIBuilder.Popup;
 using _Absorber.AppUI.UIBuilder.Popups;
+using _Absorber.Core.Events.AbsorberUI;
+using _Absorber.Core.Managers.Scene;
 using _Absorber.Core.Network.Primatives;
+using _Absorber.Infrastructure.Managers.Map;
+using _Absorber.Infrastructure.Maps.MapSDK;
+using Microsoft.Geospatial;
 using _Absorber.Infrastructure.UI.ContextMenu;
 using _Absorber.Infrastructure.Managers.ApplicationSettings;
 using _Absorber.Infrastructure.Managers.Network;
@@ -42,7 +50,7 @@ using Xunit;
 namespace Tests.AbsorberUI
 {
     // The UI over the session's world map (006's Online Maps controller under 001's MapSDKNetworkRPC): the address search
-    // the map's context menu and following another user's view.
+    // the map's context menu, following another user's view and adjusting a 3D tileset on the map.
     [Collection(UiEngineCollection.Name)]
     public class MapSessionTests : UiEngineTest
     {
@@ -99,6 +107,16 @@ namespace Tests.AbsorberUI
             root.SetActive(true);
             root.GetComponent<NetworkObject>().Spawn();
             Frames();
+        }
+
+        /// <summary>The main view: the popup layer (context menus) holding the popup view (popups).</summary>
+        private static VisualElement MainView()
+        {
+            var main = new VisualElement();
+            new PopupContainer().Initialize(main);
+            main.Add(ScriptableObject.CreateInstance<PopupViewBuilder>().Build());
+            NewDocument().rootVisualElement.Add(main);
+            return main;
         }
 
         [Fact]
@@ -174,11 +192,7 @@ namespace Tests.AbsorberUI
         public void TheMapContextMenuOffersAFavouriteAtThePointAndOpensItsEditor()
         {
             HostSession();
-            // The main view: the popup layer holding the popup view, and the favourite editor's builder.
-            var main = new VisualElement();
-            new PopupContainer().Initialize(main);
-            main.Add(ScriptableObject.CreateInstance<PopupViewBuilder>().Build());
-            NewDocument().rootVisualElement.Add(main);
+            var main = MainView();
             Scene<AddFavoriteMenuBuilder>("AddFavoriteMenuBuilder");
             Frames();
 
@@ -262,6 +276,62 @@ namespace Tests.AbsorberUI
             AbsClientStatusManager.Instance.ClientsStatus.Remove(7);
             Frames();
             Assert.Equal(0, users.childCount);
+        }
+
+        [Fact]
+        public void ATilesetIsMovedLiveFromItsAdjustmentMenuAndCancellingAfterConfirmationPutsItBack()
+        {
+            HostSession();
+            SceneState.IsSceneLoaded = true; // SceneTransitionManager's mark once AbsorberMain is in
+            Spawned<AbsorberUINetworkEventRPC>();
+            // The session's tileset managers with the pin prefab they spawn for a tileset in view.
+            var pinPrefab = Engine.CreatePrefab("TilesetPin");
+            pinPrefab.AddComponent<NetworkObject>();
+            pinPrefab.AddComponent<NetworkedTilesetPin>();
+            var pins = Scene<TilesetPinManager>("TilesetPinManager", m => SetField(m, "tilesetPinPrefab", pinPrefab));
+            Spawned<TilesetNetworkManager>();
+            pins.Init();
+            ActiveMap.Current.CenterMap(32.8, 35.0);
+            ActiveMap.Current.SetZoomLevel(15);
+            // The tileset service loader hands over a tileset of the services and its bounds.
+            var bounds = new GeoBoundingBoxBuilder();
+            bounds.Grow(new LatLon(32.79, 34.99));
+            bounds.Grow(new LatLon(32.81, 35.01));
+            pins.RegisterTileset(new NetworkedTilesetData { tilesetName = "Haifa port", tilesetUrl = "http://127.0.0.1:6062/tiles/haifa/tileset.json", ssMult = 4 },
+                bounds.ToGeoBoundingBox());
+            NetworkedTilesetPin pin = null;
+            Assert.True(RunUntil(() => TilesetNetworkManager.Instance.TryGetNetworkTilesetBehaviourByName("Haifa port", out pin), 5000), "no tileset pin was spawned");
+
+            Scene<TilesetAdjustmentMenuBuilder>("TilesetAdjustmentMenuBuilder");
+            var popups = MainView();
+            // The tileset row's context menu (right click) once the server shows the tileset: "adjust".
+            TilesetNetworkManager.NetcodeTileStatus status = default;
+            Assert.True(RunUntil(() => TilesetNetworkManager.Instance.VisibleTileNames.Count == 1 &&
+                (status = TilesetNetworkManager.Instance.VisibleTileNames[0]).isVisible == TilesetPinManager.TileLoadStatus.Shown, 5000));
+            var options = ScriptableObject.CreateInstance<ContextOptionGroup>();
+            SetField(options, "_options", new List<IContextMenuOption> { new AdjustTilesetContextOption() });
+            options.ActivateContextOptionsGroup(status);
+            Frames();
+            Click(popups.Q<ContextMenuItem>());
+            Frames();
+            var menu = popups.Q<TilesetAdjustmentMenuElement>();
+            Assert.Equal("Haifa port", menu.Header.Label.text);
+            Assert.Equal(Quality.High, menu.QualityDropdown.value); // screen-space error 4
+
+            // East 2 in the menu is the tileset's offset along its model axes, sent as it is typed.
+            menu.LocationAdjustmentElement.value = new Vector3(2, 0, 0);
+            Frames();
+            Assert.Equal(new Vector3(0, 0, 2), pin.PinMetadata.translationOffset);
+
+            // Cancelling a changed tileset asks first; the offset stays until the user agrees.
+            Submit(menu.Footer.CancelButton);
+            Frames();
+            Assert.NotNull(menu.panel);
+            Assert.Equal(new Vector3(0, 0, 2), pin.PinMetadata.translationOffset);
+            Submit(popups.Q<MessagePopupElement>().Footer.OkButton);
+            Frames();
+            Assert.Equal(Vector3.zero, pin.PinMetadata.translationOffset);
+            Assert.Null(menu.panel);
         }
     }
 }

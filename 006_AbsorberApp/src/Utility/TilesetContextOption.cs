@@ -85,9 +85,9 @@ namespace _Absorber.App.Utility {
         public override bool IsActive => _context.isVisible == TilesetPinManager.TileLoadStatus.Shown;
 
         protected override void ActivateOptionInternal(bool state) {
-            // Sends the tile name on the TilesetMenu stream, only on activation.
+            // Sends the tile name on the OnAdjustTileset stream, only on activation.
             if (state)
-                Signal.Send<string>(StreamId.DataStream.TilesetMenu, _context.tileName.Value, "");
+                Signal.Send<string>(StreamId.DataStream.OnAdjustTileset, _context.tileName.Value, "");
         }
     }
 
