@@ -19,6 +19,8 @@ using _Absorber.AppUI.ContextOption;
 using _Absorber.AppUI.Builder.Elements.CompoundComponents;
 using _Absorber.AppUI.Components.Composite.MainView.MapView.Controllers;
 using _Absorber.AppUI.Controllers.Follow;
+using _Absorber.AppUI.Controllers.Topbar;
+using _Absorber.AppUI.Builder.Elements.Visual;
 using _Absorber.Core.Network.Utils;
 using _Absorber.Core.User;
 using _Absorber.AppUI.Builder.Elements.Fields;
@@ -30,6 +32,7 @@ using _Absorber.Core.Managers.Scene;
 using _Absorber.Core.Network.Primatives;
 using _Absorber.Infrastructure.Managers.Map;
 using _Absorber.Infrastructure.Maps.MapSDK;
+using Doozy.Runtime.Signals;
 using Microsoft.Geospatial;
 using _Absorber.Infrastructure.UI.ContextMenu;
 using _Absorber.Infrastructure.Managers.ApplicationSettings;
@@ -50,7 +53,7 @@ using Xunit;
 namespace Tests.AbsorberUI
 {
     // The UI over the session's world map (006's Online Maps controller under 001's MapSDKNetworkRPC): the address search
-    // the map's context menu, following another user's view and adjusting a 3D tileset on the map.
+    // the map's context menu, the compass, following another user's view and adjusting a 3D tileset on the map.
     [Collection(UiEngineCollection.Name)]
     public class MapSessionTests : UiEngineTest
     {
@@ -332,6 +335,23 @@ namespace Tests.AbsorberUI
             Frames();
             Assert.Equal(Vector3.zero, pin.PinMetadata.translationOffset);
             Assert.Null(menu.panel);
+        }
+
+        [Fact]
+        public void TheCompassShowsTheViewsHeadingOverTheMapAndAClickAsksForNorth()
+        {
+            HostSession();
+            // The UI client's camera looks straight down, turned 30 degrees east of the map's north.
+            var camera = new GameObject("MainCamera") { tag = "MainCamera" }.AddComponent<Camera>();
+            camera.transform.rotation = Quaternion.Euler(90f, 30f, 0f);
+            Listen(StreamId.CommandStream.RESET_HEADING);
+            var compass = new CompassElement();
+            new CompassElementController().Initialize(compass);
+            NewDocument().rootVisualElement.Add(compass);
+
+            Assert.True(RunUntil(() => Math.Abs(compass.Heading + 30f) < 0.01f), $"heading {compass.Heading}");
+            Submit(compass.Q<Button>());
+            Assert.Contains(Signals, s => s.stream == nameof(StreamId.CommandStream.RESET_HEADING));
         }
     }
 }

@@ -6,6 +6,12 @@ using _Absorber.AppUI.Builder.Elements.Popup;
 using _Absorber.AppUI.Components.Composite.MainView.Topbar.Controllers;
 using _Absorber.AppUI.Components.Composite.MainView.MapView.Controllers;
 using _Absorber.AppUI.Components.Popup.PopupContainer;
+using _Absorber.AppUI.Components.Popup.Notification;
+using _Absorber.AppUI.Components.Popup.NotificationContainer;
+using _Absorber.App.Utility.Screenshot;
+using _Absorber.Core.Utility.Platform;
+using _Absorber.AppUI.UIBuilder.Popup;
+using Plugins.UnityClientPlugins.AVProMovieCapture.Runtime.Utility;
 using _Absorber.AppUI.UIBuilder.Popups;
 using _Absorber.Core.Devices.Messages.MessageStructs;
 using _Absorber.Core.Events;
@@ -32,8 +38,8 @@ using Xunit;
 
 namespace Tests.AbsorberUI
 {
-    // 018's menus and popups over the app's managers: the simulation button (licence-gated), the save/load menu over 001's
-    // SceneSaveAndLoadManager, the video window over 008's AVPro player, the favourite editor and the map settings menu.
+    // 018's menus and popups over the app's managers: the simulation button (licence-gated), the recording menu over 006's
+    // RecordingBridge, the save/load menu over 001's SceneSaveAndLoadManager, the video window over 008's AVPro player, the favourite editor and the map settings menu.
     [Collection(UiEngineCollection.Name)]
     public class MenuTests : UiEngineTest
     {
@@ -57,6 +63,52 @@ namespace Tests.AbsorberUI
             Submit(button);
             Frames();
             Assert.Null(bar.Q<_Absorber.AppUI.Components.Popup.SimulationMenu.SimulationMenu>());
+        }
+
+        [Fact]
+        public void TheRecordingMenuStartsAndStopsTheRecorderAndTheTopBarButtonShowsIt()
+        {
+            // The recording bridge of the scene with its AVPro recorder and the desktop's folders.
+            Scene<RecordingBridge>("RecordingBridge", b =>
+            {
+                SetField(b, "recorder", b.gameObject.AddComponent<AVProRecorder>());
+                SetField(b, "_platformHooks", new StandalonePlatformFunctions());
+            });
+            // The main view's notification layer with the popup view, and the top bar's popup layer with its capture button.
+            var view = new VisualElement();
+            new NotificationContainer().Initialize(view);
+            view.Add(ScriptableObject.CreateInstance<PopupViewBuilder>().Build());
+            var bar = new VisualElement();
+            new PopupContainer().Initialize(bar);
+            var button = new IconButton();
+            bar.Add(button);
+            new RecordingController().Initialize(button);
+            view.Add(bar);
+            NewDocument().rootVisualElement.Add(view);
+            Frames();
+
+            Pointer<PointerDownEvent>(button);
+            Pointer<PointerUpEvent>(button);
+            var menu = bar.Q<_Absorber.AppUI.Components.Popup.RecordingMenu.RecordingMenu>();
+            Assert.NotNull(menu);
+            Assert.False(button.ClassListContains(Style_Button.Pressed.Class)); // opening the menu records nothing
+
+            var record = menu.Q<IconButton>();
+            Pointer<PointerDownEvent>(record);
+            Pointer<PointerUpEvent>(record);
+            Frames();
+            Assert.True(RecordingBridge.Instance.IsRecording);
+            Assert.True(menu.RecordingStopwatch.IsRunning);
+            Assert.True(button.ClassListContains(Style_Button.Pressed.Class));
+            Assert.True(record.ClassListContains(Style_Button.Pressed.Class));
+            Assert.NotNull(view.Q<SimpleNotification>()); // "recording started"
+
+            Pointer<PointerDownEvent>(record);
+            Pointer<PointerUpEvent>(record);
+            Assert.False(RecordingBridge.Instance.IsRecording);
+            Assert.Null(menu.RecordingStopwatch);
+            Assert.False(button.ClassListContains(Style_Button.Pressed.Class));
+            Assert.False(record.ClassListContains(Style_Button.Pressed.Class));
         }
 
         [Fact]
