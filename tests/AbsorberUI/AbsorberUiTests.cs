@@ -1,5 +1,9 @@
 using System.Linq;
 using _Absorber.AppUI.Builder.Elements.Buttons;
+using _Absorber.AppUI.Builder.Elements.Feedback;
+using _Absorber.AppUI.Builder.Elements.Popup;
+using _Absorber.Infrastructure.Managers.ApplicationSettings;
+using Ulink.Runtime;
 using _Absorber.AppUI.Builder.Elements.Toggle;
 using _Absorber.AppUI.Components.Property.UserPreference;
 using _Absorber.AppUI.Controllers.Topbar;
@@ -89,6 +93,38 @@ namespace Tests.AbsorberUI
             Assert.Equal(Length.Percent(50), indicator.style.left.value);
             Assert.Equal(8f, indicator.style.borderTopRightRadius.value.value);
             Assert.Equal(0f, indicator.style.borderTopLeftRadius.value.value);
+        }
+
+        [Fact]
+        public void TheOnlineIconFollowsTheConnectionTheSettingsReportAndTheQrButtonOpensTheOverlayUntilTapped()
+        {
+            var settings = Scene<ApplicationSettingsManager>("ApplicationSettingsManager");
+            var popups = PopupView();
+            var bar = new VisualElement();
+            var online = new VisualElement();
+            new InternetIndicatorController().Initialize(online);
+            var qr = new IconButton();
+            new QRScanController().Initialize(qr);
+            bar.Add(online);
+            bar.Add(qr);
+            popups.parent.Add(bar);
+
+            var icon = online.Q<FeedbackIcon<ApplicationSettingsManager.OnlineStatus>>();
+            Assert.True(icon.ClassListContains(Sprite_Feedback.FeedbackOffline.Class));
+            // The connection check reports "connected" (4), then anything else (offline).
+            settings.SetOnlineStatus(4);
+            Assert.True(icon.ClassListContains(Sprite_Feedback.FeedbackOnline.Class));
+            Assert.False(icon.ClassListContains(Sprite_Feedback.FeedbackOffline.Class));
+            settings.SetOnlineStatus(0);
+            Assert.True(icon.ClassListContains(Sprite_Feedback.FeedbackOffline.Class));
+
+            Click(qr);
+            Frames();
+            var overlay = popups.Q<QRScanElement>();
+            Assert.NotNull(overlay);
+            Click(overlay);
+            Frames();
+            Assert.Null(overlay.panel);
         }
 
         [Fact]

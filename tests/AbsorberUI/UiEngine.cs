@@ -73,7 +73,9 @@ namespace Tests.AbsorberUI
         /// <summary>The popup view (018's PopupViewBuilder) on a panel of its own: the app's popups open on it.</summary>
         protected static VisualElement PopupView()
         {
-            var root = ScriptableObject.CreateInstance<PopupViewBuilder>().Build();
+            var builder = ScriptableObject.CreateInstance<PopupViewBuilder>();
+            Children(builder); // the asset's (empty) child list
+            var root = builder.Build();
             NewDocument().rootVisualElement.Add(root);
             return root;
         }

@@ -47,11 +47,11 @@ namespace _Absorber.AppUI.Builder.Elements.Feedback
 
                     // States without a mapped tooltip argument get an empty localized string, so
                     // the template always has a "state" variable to resolve.
-                    _tooltipAnchor.LocalizedText.Add("state", _tooltipArgumentsMapping.TryGetValue(_state, out var args) ? args : new LocalizedString());
+                    _tooltipAnchor.LocalizedText["state"] = _tooltipArgumentsMapping.TryGetValue(_state, out var args) ? args : new LocalizedString();
                 }
                 else
                 {
-                    _tooltipAnchor.LocalizedText.Add("state", new LocalizedString());
+                    _tooltipAnchor.LocalizedText["state"] = new LocalizedString();
                 }
 
                 // Refresh is required because changing a variable does not by itself update the
