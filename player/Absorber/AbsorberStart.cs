@@ -36,6 +36,7 @@ namespace Absorber.Player
             Engine.SetPaths(Application.dataPath, Application.persistentDataPath,
                 Path.Combine(AppContext.BaseDirectory, "Absorber", "Data", "StreamingAssets"), Application.temporaryCachePath);
             Directory.CreateDirectory(Application.persistentDataPath);
+            AbsorberResources.Register();
             // Unity's dedicated-server build target (the app checks the platform, not a setting).
             Application.platform = options.DedicatedServer ? RuntimePlatform.LinuxServer : RuntimePlatform.LinuxPlayer;
             Debug.Log($"Absorber: starting in {options.RootFolder}{(options.DedicatedServer ? " as dedicated-server build" : "")}");

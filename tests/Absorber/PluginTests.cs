@@ -1,7 +1,7 @@
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Text;
+using _Absorber.Core.GeoidHeightsDotNet;
 using Microsoft.Geospatial;
 using Plugins;
 using Utils;
@@ -52,9 +52,10 @@ namespace Tests.Absorber
         [Fact]
         public void ElevationTilesTakeEachBucketsLowerQuartileAboveTheGeoidAndAskBingNothingWhenNoBucketIsEmpty()
         {
-            // A flat geoid 5 m above the ellipsoid, in the grid file the app reads from StreamingAssets.
-            var header = Encoding.ASCII.GetBytes("P5\n# Offset 5\n# Scale 0.003\n4 3\n65535\n");
-            File.WriteAllBytes(Path.Combine(Application.streamingAssetsPath, "egm96-15.pgm"), header.Concat(new byte[4 * 3 * 2]).ToArray());
+            // The EGM96 grid the build ships in StreamingAssets (the geoid is loaded once per process, so every test
+            // gives it the same grid).
+            File.Copy(Path.Combine(System.AppContext.BaseDirectory, "Absorber", "Data", "StreamingAssets", "egm96-15.pgm"),
+                Path.Combine(Application.streamingAssetsPath, "egm96-15.pgm"));
 
             var lod = new TileLevelOfDetail(10);
             var tile = new TilePosition(lod, new LatLon(32.05, 34.85)).ToTileId();
@@ -79,7 +80,9 @@ namespace Tests.Absorber
             Assert.Equal(2, only.bucketCount);
             // The geoid is added to every sample; each bucket keeps its lower-quartile height, and no
             // bucket is left for the elevation service to fill.
-            Assert.Equal(new[] { 115f, 215f, 315f, 415f }, only.altArray.Select(a => (float)System.Math.Round(a, 3)).ToArray());
+            var geoid = (float)GeoidHeights.Undulation(box.Center.LatitudeInDegrees, box.Center.LongitudeInDegrees);
+            Assert.Equal(new[] { 110f + geoid, 210f + geoid, 310f + geoid, 410f + geoid }.Select(a => System.Math.Round(a, 3)),
+                only.altArray.Select(a => System.Math.Round(a, 3)));
         }
     }
 }
