@@ -17,8 +17,7 @@ namespace Absorber.Player
             AbsorberScenes.Set(controller, "<PinPrefab>k__BackingField", pin);
 
             // Looks straight down on the map from 2.5 m; the view covers the largest map (2 m across).
-            var depthObject = new GameObject("DepthCamera");
-            depthObject.transform.SetParent(mapObject.transform, false);
+            var depthObject = AbsorberScenes.Child(mapObject, "DepthCamera");
             depthObject.transform.localPosition = new Vector3(0f, 2.5f, 0f);
             depthObject.transform.localRotation = Quaternion.Euler(90f, 0f, 0f);
             var depthCamera = depthObject.AddComponent<Camera>();

@@ -97,7 +97,9 @@ namespace UnityEngine
             }
             if (t.IsValueType)
             {
-                if (t.Assembly == typeof(Object).Assembly || !t.IsDefined(typeof(SerializableAttribute), false)) return value;
+                // Engine structs are plain values; a serializable struct that holds engine objects (Odin's SerializationData)
+                // is copied field by field so that its references point into the copy.
+                if (!t.IsDefined(typeof(SerializableAttribute), false) || t.Assembly == typeof(Object).Assembly && !HoldsEngineObjects(t)) return value;
                 object boxed = value;
                 object result = Activator.CreateInstance(t);
                 CopyInto(boxed, ref result, remap, depth);
@@ -110,6 +112,13 @@ namespace UnityEngine
             CopyInto(value, ref target, remap, depth);
             return target;
         }
+
+        static bool HoldsEngineObjects(Type t) => Of(t).Any(f =>
+        {
+            var ft = f.FieldType.IsArray ? f.FieldType.GetElementType()
+                : f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>) ? f.FieldType.GetGenericArguments()[0] : f.FieldType;
+            return typeof(Object).IsAssignableFrom(ft);
+        });
 
         static void CopyInto(object source, ref object target, Func<Object, Object> remap, int depth)
         {

@@ -1,0 +1,45 @@
+using System.Linq;
+using _Absorber.Core.Popup;
+using _Absorber.Infrastructure.Popup;
+using _Absorber.MRTK2App.UI.Popup.Handler;
+using TMPro;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.AbsorberStart
+{
+    /// <summary>030's popups through the Doozy popup stream, shown by the XR popup creator of `player absorber`.</summary>
+    public partial class AbsorberStartTests
+    {
+        [Fact]
+        public void PopupRequestsOnTheDoozyStreamOpenXrPopupsAndCloseAllClosesThem()
+        {
+            var session = StartHost();
+            var area = GameObject.Find("PopupArea").transform;
+
+            // A message without buttons shows its text in the buttonless layout.
+            var notice = new MessagePopup { Content = "Map loaded" };
+            notice.SetMessageType(PopupMessageType.Info);
+            notice.Show();
+            Assert.True(session.RunUntil(() => notice.IsShowing), "the popup did not open");
+            var shown = Assert.Single(area.GetComponentsInChildren<MessagePopupMRTKHandler>());
+            Assert.Equal("Map loaded", shown.transform.Find("ButtonlessMessage").GetComponent<TextMeshPro>().text);
+            Assert.True(shown.transform.Find("ButtonlessMessage").gameObject.activeSelf);
+            Assert.False(shown.transform.Find("Buttons").gameObject.activeSelf);
+
+            // A question with an ok button shows the buttons.
+            var question = new MessagePopup { Content = "Save the scene?" };
+            question.SetOkButton("Save");
+            question.Show();
+            Assert.True(session.RunUntil(() => question.IsShowing && area.GetComponentsInChildren<MessagePopupMRTKHandler>().Length == 2));
+            var asked = area.GetComponentsInChildren<MessagePopupMRTKHandler>().Single(p => p != shown);
+            Assert.Equal("Save", asked.transform.Find("Buttons/okButton").GetComponent<TextMeshPro>().text);
+            Assert.False(asked.transform.Find("Buttons/cancelButton").gameObject.activeSelf);
+
+            // The app closes every popup from inside a frame (as on the switch to UI-client mode).
+            Engine.MainThreadContext.Post(_ => PopupExtensions.CloseAllPopups(), null);
+            Assert.True(session.RunUntil(() => !notice.IsShowing && !question.IsShowing && area.childCount == 0), "the popups stayed open");
+            Assert.Equal(0, session.Quit());
+        }
+    }
+}
