@@ -4,7 +4,8 @@ using UnityEngine;
 
 public class OnlineMapsTileSetControl : OnlineMapsControlBaseDynamicMesh
 {
-    /// <summary>Size of the map plane in local units; it spans x in [0, x] and z in [-y, 0].</summary>
+    /// <summary>Size of the map plane in local units; it grows from its top-left corner at the origin along -x (east) and
+    /// +z (south), so x spans [-x, 0] and z [0, y] (the map's controller turns it half round about y).</summary>
     public Vector2 sizeInScene = new Vector2(1024, 1024);
 
     public int elevationResolution = 32;
@@ -17,7 +18,7 @@ public class OnlineMapsTileSetControl : OnlineMapsControlBaseDynamicMesh
         m.GetTopLeftPixel(out var tlx, out var tly);
         var x = (px - tlx) / m.width * sizeInScene.x;
         var y = (py - tly) / m.height * sizeInScene.y;
-        return new Vector3((float)x, 0, (float)-y);
+        return new Vector3((float)-x, 0, (float)y);
     }
 
     public Vector3 GetWorldPosition(double lng, double lat) => transform.TransformPoint(LocalPoint(lng, lat));
@@ -50,9 +51,9 @@ public class OnlineMapsTileSetControl : OnlineMapsControlBaseDynamicMesh
         var m = map;
         var local = transform.InverseTransformPoint(position);
         m.GetTopLeftPixel(out var tlx, out var tly);
-        var px = tlx + local.x / sizeInScene.x * m.width;
-        var py = tly - local.z / sizeInScene.y * m.height;
+        var px = tlx - local.x / sizeInScene.x * m.width;
+        var py = tly + local.z / sizeInScene.y * m.height;
         OnlineMapsUtils.PixelToLatLong(px, py, m.floatZoom, out lng, out lat);
-        return local.x >= 0 && local.x <= sizeInScene.x && -local.z >= 0 && -local.z <= sizeInScene.y;
+        return -local.x >= 0 && -local.x <= sizeInScene.x && local.z >= 0 && local.z <= sizeInScene.y;
     }
 }

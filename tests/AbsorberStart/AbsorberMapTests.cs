@@ -52,11 +52,13 @@ namespace Tests.AbsorberStart
             Assert.Equal(32.80f, back.y, 4);
             Assert.Equal(map.GetMapCenterWorldPoint().x, map.LocationToWorldPoint(center).x, 4);
 
-            // A move north runs along the map's z axis, a move east along its x axis.
+            // The map's centre lies over the map object; north is along +z, east along +x.
+            var offCentre = map.GetMapCenterWorldPoint() - map.transform.position;
+            Assert.True(new Vector2(offCentre.x, offCentre.z).magnitude < 1e-3, $"centre {map.GetMapCenterWorldPoint()}");
             var delta = map.CalculateWorldDeltaBetweenLocations(center, north);
-            Assert.True(Math.Abs(delta.z) > 0.1f && Math.Abs(delta.x) < 1e-4, $"delta {delta}");
+            Assert.True(delta.z > 0.1f && Math.Abs(delta.x) < 1e-4, $"delta {delta}");
             var east = map.CalculateWorldDeltaBetweenLocations(center, new Location { Latitude = 32.794, Longitude = 35.0 });
-            Assert.True(Math.Abs(east.x) > 0.1f && Math.Abs(east.z) < 1e-4, $"delta {east}");
+            Assert.True(east.x > 0.1f && Math.Abs(east.z) < 1e-4, $"delta {east}");
 
             // A pin from the map's factory sits on the map at its coordinate, under the map's markers.
             var pin = map.PinFactory.BuildPin();
