@@ -167,7 +167,6 @@ namespace CalriNia.Player.Ares
             mediators.AddComponent<ImportServiceHandOver>();
             Func<Type, Component> sceneComponent = type => SceneInstallers.SceneComponent(type, contextObject, sceneObjects, session.SceneComponents);
             SceneTools.BuildForInstallers(options, contextObject, sceneComponent);
-            SkyboxScene.Build(contextObject, sceneComponent);
             HierarchyScene.Build(sceneComponent);
             GuiScene.Build(System.Linq.Enumerable.SelectMany(sceneObjects, o => o.GetComponentsInChildren<Component>(true)));
             Debug.Log("ARES: the scene installers install the scene: " + string.Join(", ", installerTypes));
