@@ -22,7 +22,9 @@ namespace Tests.AbsorberStart
             var map = ActiveMap.Current;
             var centre = map.GetMapCenterWorldPoint();
 
-            // The UI client's map camera renders into a texture that the panel shows in its right three quarters.
+            // A full-HD screen (an ARES start earlier in the process leaves 1280x720). The UI client's map camera renders into a
+            // texture that the panel shows in its right three quarters.
+            Screen.SetResolution(1920, 1080, false);
             var texture = new RenderTexture(1920, 1080, 24);
             var data = ScriptableObject.CreateInstance<CanvasToTextureRaycasterData>();
             data.PanelRect = new Rect(0, 0, 1920, 1080);
@@ -45,7 +47,7 @@ namespace Tests.AbsorberStart
             SetInspector(raycaster, "priorityList", priorities);
             SetInspector(raycaster, "layersWithBounds", (LayerMask)(1 << 8));
             cameraObject.SetActive(true);
-            new GameObject("EventSystem").AddComponent<EventSystem>();
+            var eventSystem = new GameObject("EventSystem").AddComponent<EventSystem>();
 
             GameObject Marker(string name, Vector3 position)
             {
@@ -64,9 +66,9 @@ namespace Tests.AbsorberStart
             {
                 // The texture pixel that shows the point, then where the panel shows that pixel.
                 var pixel = camera.WorldToScreenPoint(world);
-                var pointer = new PointerEventData(EventSystem.current) { position = new Vector2(480 + pixel.x * 0.75f, pixel.y) };
+                var pointer = new PointerEventData(eventSystem) { position = new Vector2(480 + pixel.x * 0.75f, pixel.y) };
                 var results = new List<RaycastResult>();
-                EventSystem.current.RaycastAll(pointer, results);
+                eventSystem.RaycastAll(pointer, results);
                 return results;
             }
 
