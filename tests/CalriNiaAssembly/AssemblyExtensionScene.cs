@@ -130,10 +130,14 @@ namespace Tests.CalriNiaAssembly
         /// <summary>Authors a training as an admin does: imports an assembly of virtual parts, switches to Admin, touches the parts
         /// in the given order (a touch attaches one) and exports the sequence from the hand menu (AppManager.Export), which writes
         /// the training XML and the CSV part list.</summary>
-        public static AssemblyImportData AuthorTraining(AresAppFixture app, string assembly, params string[] touchOrder)
+        public static AssemblyImportData AuthorTraining(AresAppFixture app, string assembly, params string[] touchOrder) =>
+            AuthorTraining(app, assembly, touchOrder, touchOrder);
+
+        /// <param name="parts">The assembly's parts, of which the admin touches those in touchOrder.</param>
+        public static AssemblyImportData AuthorTraining(AresAppFixture app, string assembly, string[] parts, string[] touchOrder)
         {
             var model = AssemblyModel(assembly + " [v2024.0.0.0]");
-            foreach (var part in touchOrder) VirtualPart(model, part);
+            foreach (var part in parts) VirtualPart(model, part);
             var data = CompleteImport(app, model);
             SequenceFolder(AssemblyFileIOUtilities.SequenceFileExtension.CSV);
             SwitchMode(app, AppMode.Admin);
@@ -142,9 +146,9 @@ namespace Tests.CalriNiaAssembly
                 model.transform.Find(part).GetComponent<CustomGrabber>().TryingToManipulateStarted.Invoke(null);
                 app.Session.Tick(2);
             }
-            app.Session.TickUntil(() => data.AttachmentManager.AreAllAttachablesAttached, 5);
+            app.Session.TickUntil(() => data.AttachmentManager.Unattached.Count == parts.Length - touchOrder.Length, 5);
             AppManager.Instance.Export();
-            app.Session.Tick(2);
+            app.Session.Tick(5);
             return data;
         }
 
