@@ -8,7 +8,7 @@ namespace Absorber.Player
 {
     /// <summary>
     /// The start scene's XR rig and client-mode switch: the MixedRealityToolkit object with its profile (input system on),
-    /// which the XR injector starts and stops, and ClientModeStateManager with the scene's injector (Odin-serialized),
+    /// which the XR injector starts and stops, the main camera, and ClientModeStateManager with the scene's injector (Odin-serialized),
     /// which switches between the UI client and the XR client.
     /// </summary>
     public static class AbsorberClientMode
@@ -22,6 +22,9 @@ namespace Absorber.Player
             toolkit.SetActive(false);
             AbsorberScenes.Set(toolkit.AddComponent<MixedRealityToolkit>(), "activeProfile", profile);
             toolkit.SetActive(true);
+
+            // The view's camera (the XR rig's head; the UI client steers it over the map).
+            new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
 
             var clientMode = managers.AddComponent<ClientModeStateManager>();
             AbsorberScenes.Set(clientMode, "injector", new MrtkXRInjector());

@@ -6,6 +6,8 @@ using _Absorber.Infrastructure.AbsorberApp.ToolBox.ToolBoxEntry;
 using _Absorber.Infrastructure.Groups;
 using _Absorber.Infrastructure.Managers.MapLocatables.Factory.Abstract;
 using _Absorber.Infrastructure.Pools;
+using _Absorber.Infrastructure.InputManager.ActionMaps;
+using _Absorber.Core.Services.Camera;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 
@@ -15,7 +17,7 @@ namespace Absorber.Player
     /// The app's Addressables content (bundles the catalog on the file server lists; their assets are not in the repo):
     /// the toolbox bundle with its group identifier, a marker entry and the marker's blueprint, addressed by their GUIDs
     /// as ContentManager, ToolBoxEntryProvider and BlueprintsProvider look them up; and the resources the toolbox and the
-    /// model pool load (LegacyMapper, AbsorberModelPool and its AbsorberModelSkeleton).
+    /// model pool load (LegacyMapper, AbsorberModelPool and its AbsorberModelSkeleton), and the input and camera-height assets.
     /// </summary>
     public static class AbsorberContent
     {
@@ -28,6 +30,8 @@ namespace Absorber.Player
             Resources.Register("LegacyMapper", ScriptableObject.CreateInstance<LegacyBlueprintSaveMapper>());
             Resources.Register("AbsorberModelSkeleton", AbsorberLocatables.CreateModelSkeleton());
             Resources.Register("AbsorberModelPool", ScriptableObject.CreateInstance<AbsorberModelPool>());
+            Resources.Register("ActionMapContainer", ScriptableObject.CreateInstance<ActionMapContainer>());
+            Resources.Register("CamHeightData", ScriptableObject.CreateInstance<CamHeightData>());
 
             var group = ScriptableObject.CreateInstance<AssetGroupIdentifierSO>();
             group.name = "Markers";

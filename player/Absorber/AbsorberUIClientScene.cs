@@ -60,6 +60,7 @@ namespace Absorber.Player
             document.rootVisualElement.Add(root.Build());
 
             new GameObject("SaveAndLoadMenuBuilder").AddComponent<SaveAndLoadMenuBuilder>();
+            AbsorberMapInput.Populate();
         }
 
         static UIElementBuilder Builder<T>(string name, object controller = null, params UIElementBuilder[] children) where T : UIElementBuilder

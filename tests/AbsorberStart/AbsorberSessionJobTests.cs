@@ -21,7 +21,11 @@ using _Absorber.Infrastructure.Managers.Addressable;
 using _Absorber.Infrastructure.Managers.ViewerState;
 using _Absorber.Infrastructure.Maps.ActiveMap;
 using _Absorber.Infrastructure.Maps.Services.Tiles.Elevation;
+using _Absorber.Infrastructure.InputManager;
+using _Absorber.Infrastructure.InputManager.ActionMaps;
 using Absorber.Player;
+using System.Reflection;
+using UnityEngine.InputSystem;
 using Microsoft.MixedReality.Toolkit;
 using Newtonsoft.Json.Linq;
 using Tests.Absorber;
@@ -53,6 +57,18 @@ namespace Tests.AbsorberStart
             ["/catalog_absorber.json"] = Utf8("{}")
         });
 
+        static bool UiSceneLoaded() => SceneManager.GetSceneByName(SceneState.UIClientSceneName).isLoaded;
+
+        /// <summary>`-AppMode UIClient,UIServer` on the app's command line: the solo host listens on loopback:25565; the UI
+        /// client waits for the map, the catalog and the services, then stops XR input and loads the desktop UI's scene.</summary>
+        AbsorberSession StartUiSoloHost(LoopbackFileServer files)
+        {
+            var session = StartWith(files, isHost: false);
+            session.SettingsManager.ApplicationMode = ApplicationMode.UIClient | ApplicationMode.UIServer;
+            Assert.True(session.RunUntil(UiSceneLoaded), "the UI client scene did not load");
+            return session;
+        }
+
         [Fact]
         public void ASoloSessionTurnsAwayEveryOtherClientWhateverItsPassword()
         {
@@ -72,14 +88,7 @@ namespace Tests.AbsorberStart
         public void AUiSoloHostBecomesTheUiClientOnceMapContentAndServicesAreInAndTurnsBackToXrWhenTheSessionEnds()
         {
             using var files = ContentFiles();
-            var session = StartWith(files, isHost: false);
-            // `-AppMode UIClient,UIServer` on the app's command line.
-            session.SettingsManager.ApplicationMode = ApplicationMode.UIClient | ApplicationMode.UIServer;
-
-            // The solo host listens on loopback:25565; the UI client waits for the map, the catalog and the services,
-            // then stops XR input and loads the desktop UI's scene.
-            static bool UiSceneLoaded() => SceneManager.GetSceneByName(SceneState.UIClientSceneName).isLoaded;
-            Assert.True(session.RunUntil(UiSceneLoaded), "the UI client scene did not load");
+            var session = StartUiSoloHost(files);
             Assert.True(NetworkManager.Singleton.IsHost);
             Assert.Equal(("127.0.0.1", (ushort)25565), (session.Transport.ConnectionData.Address, session.Transport.ConnectionData.Port));
             Assert.Contains("/catalog_absorber.json", files.Requested);
@@ -193,6 +202,26 @@ namespace Tests.AbsorberStart
             registry.DestroyMapLocatable(marker);
             Assert.True(session.RunUntil(() => !positions.IsLocatableRegistered(marker)), "the locatable stayed registered");
             Assert.Null(registry.FindMapLocatableByGuid(marker.InstanceGuid));
+            Assert.Equal(0, session.Quit());
+        }
+
+        [Fact]
+        public void TheUiClientsMoveKeysPanTheSharedMapThroughTheShellCamera()
+        {
+            using var files = ContentFiles();
+            var session = StartUiSoloHost(files);
+            var input = ((InputMapping)typeof(ActionMapContainer).GetField("_controller", BindingFlags.Instance | BindingFlags.NonPublic)!
+                .GetValue(ActionMapContainer.Instance)).asset;
+            var move = input.FindActionMap("WorldMap").FindAction("Move");
+            ActiveMap.Current.GetPosition(out var lon, out var lat);
+
+            // "Up" pressed: the UI client takes the map's ownership, and the step pans the shared map (which way on the
+            // globe follows the camera's heading over the map).
+            move.Trigger(InputActionPhase.Started, Vector2.up);
+            Assert.True(session.RunUntil(() => ActiveMap.NetworkOwnershipManager.CanWriteData), "the UI client got no write access to the map");
+            move.Trigger(InputActionPhase.Performed, Vector2.up);
+            double Moved() { ActiveMap.Current.GetPosition(out var lonNow, out var latNow); return Math.Abs(lonNow - lon) + Math.Abs(latNow - lat); }
+            Assert.True(session.RunUntil(() => Moved() > 1e-3), "the map did not move");
             Assert.Equal(0, session.Quit());
         }
     }

@@ -44,6 +44,9 @@ namespace Tests.AbsorberStart
         {
             if (!Engine.QuitRequested) Application.Quit();
             Engine.Reset();
+            // The content catalog a start loaded stays loaded for the process (a player starts once); later tests in this
+            // process start from a player that has loaded none.
+            typeof(_Absorber.Infrastructure.Managers.Addressable.ContentManager).GetProperty("IsInitialized")!.SetValue(null, false);
             try { Directory.Delete(_root, true); } catch (IOException) { }
         }
 

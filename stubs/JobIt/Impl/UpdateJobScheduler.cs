@@ -24,8 +24,8 @@ namespace JobIt.Runtime.Impl.JobScheduler
         public static bool UpdateJobData<TJob, TData>(Component owner, TData data) where TJob : UpdateJob<TData> where TData : struct =>
             Find<TJob>() is { } job && job.UpdateData(owner, data);
 
-        /// <summary>The job object of this type, or null while no owner has registered with it.</summary>
-        public static TJob GetJobObject<TJob, TData>() where TJob : UpdateJob<TData> where TData : struct => Find<TJob>();
+        /// <summary>The job object of this type, made on first use (its settings hold before any owner registers).</summary>
+        public static TJob GetJobObject<TJob, TData>() where TJob : UpdateJob<TData> where TData : struct => GetOrCreate<TJob, TData>();
 
         private static TJob Find<TJob>() where TJob : MonoBehaviour =>
             Jobs.TryGetValue(typeof(TJob), out var job) && job != null ? (TJob)job : null;
