@@ -51,14 +51,14 @@ namespace _Absorber.Infrastructure.Maps.Region.Feature.Impl
 
             {
                 // The coordinates of every feature's geometry are merged into one list of points.
-                // Y becomes latitude and Z becomes longitude.
+                // Y becomes latitude and X becomes longitude.
                 var points = json
                     .Deserialize()
                     .SelectMany(x => x.Geometry.Coordinates)
                     .Select(c => new Location()
                     {
                         Latitude = c.Y,
-                        Longitude = c.Z,
+                        Longitude = c.X,
                     })
                     .ToList();
                 var mr = CreateInstance<MapRegion>();
