@@ -7,7 +7,6 @@ using _Absorber.Infrastructure.Groups;
 using _Absorber.Infrastructure.Managers.MapLocatables.Factory.Abstract;
 using _Absorber.Infrastructure.Pools;
 using _Absorber.Infrastructure.InputManager.ActionMaps;
-using _Absorber.Core.Services.Camera;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 
@@ -17,7 +16,7 @@ namespace Absorber.Player
     /// The app's Addressables content (bundles the catalog on the file server lists; their assets are not in the repo):
     /// the toolbox bundle with its group identifier, a marker entry and the marker's blueprint, addressed by their GUIDs
     /// as ContentManager, ToolBoxEntryProvider and BlueprintsProvider look them up; and the resources the toolbox and the
-    /// model pool load (LegacyMapper, AbsorberModelPool and its AbsorberModelSkeleton), and the input and camera-height assets.
+    /// model pool load (LegacyMapper, AbsorberModelPool and its AbsorberModelSkeleton), and the input actions asset.
     /// </summary>
     public static class AbsorberContent
     {
@@ -31,7 +30,6 @@ namespace Absorber.Player
             Resources.Register("AbsorberModelSkeleton", AbsorberLocatables.CreateModelSkeleton());
             Resources.Register("AbsorberModelPool", ScriptableObject.CreateInstance<AbsorberModelPool>());
             Resources.Register("ActionMapContainer", ScriptableObject.CreateInstance<ActionMapContainer>());
-            Resources.Register("CamHeightData", ScriptableObject.CreateInstance<CamHeightData>());
 
             var group = ScriptableObject.CreateInstance<AssetGroupIdentifierSO>();
             group.name = "Markers";
