@@ -44,13 +44,16 @@ namespace Tests.AbsorberStart
         {
             if (!Engine.QuitRequested) Application.Quit();
             Engine.Reset();
+            // The content catalog a start loaded stays loaded for the process (a player starts once); later tests in this
+            // process start from a player that has loaded none.
+            typeof(_Absorber.Infrastructure.Managers.Addressable.ContentManager).GetProperty("IsInitialized")!.SetValue(null, false);
             try { Directory.Delete(_root, true); } catch (IOException) { }
         }
 
         /// <summary>The ApplicationSettings.json a user keeps in the persistent data folder (the defaults the app writes,
         /// with the player's host flag).</summary>
         void WriteSettings(bool isHost, string servicesUrl = "http://127.0.0.1:6062/Services.json", int telemetryPort = 12345,
-            string catalogUrl = "http://127.0.0.1:6062/Catalog")
+            string catalogUrl = "http://127.0.0.1:6062/Catalog", string fileServerPath = "http://127.0.0.1:6062")
         {
             var settings = new JObject
             {
@@ -65,7 +68,7 @@ namespace Tests.AbsorberStart
                 ["ShareableSettings"] = new JObject
                 {
                     ["VideoServerPath"] = "http://127.0.0.1:9997", ["GeoServerPath"] = "http://127.0.0.1:8080",
-                    ["FileServerPath"] = "http://127.0.0.1:6062", ["CatalogUrl"] = catalogUrl,
+                    ["FileServerPath"] = fileServerPath, ["CatalogUrl"] = catalogUrl,
                     ["ServicesUrl"] = servicesUrl
                 },
                 ["HideDebugGUI"] = true,
