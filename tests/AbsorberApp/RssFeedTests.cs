@@ -27,7 +27,7 @@ namespace Tests.AbsorberApp
     [Collection(EngineCollection.Name)]
     public class RssFeedTests
     {
-        private sealed class LoopbackServer : IDisposable
+        internal sealed class LoopbackServer : IDisposable
         {
             private readonly HttpListener _listener = new();
             public readonly string BaseUrl;

@@ -1,8 +1,18 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using _Absorber.AppUI.Builder.Elements.Buttons;
 using _Absorber.AppUI.Builder.Elements.PopupMenus;
 using _Absorber.AppUI.Builder.Elements.Popup;
+using _Absorber.AppUI.Builder.Elements.Toggle;
+using _Absorber.App.RssFeed;
+using _Absorber.Core.Services.Definition;
+using _Absorber.Infrastructure.Maps.Services;
+using _Absorber.Infrastructure.Services.Provider;
+using Cysharp.Threading.Tasks;
+using _Absorber.Infrastructure.Managers.Network;
+using Tests.AbsorberApp;
 using _Absorber.AppUI.Components.Composite.MainView.Topbar.Controllers;
 using _Absorber.AppUI.Components.Composite.MainView.MapView.Controllers;
 using _Absorber.AppUI.Components.Popup.PopupContainer;
@@ -39,20 +49,27 @@ using Xunit;
 namespace Tests.AbsorberUI
 {
     // 018's menus and popups over the app's managers: the simulation button (licence-gated), the recording menu over 006's
-    // RecordingBridge, the save/load menu over 001's SceneSaveAndLoadManager, the video window over 008's AVPro player, the favourite editor and the map settings menu.
+    // RecordingBridge, the RSS menu over the served feeds, the save/load menu over 001's SceneSaveAndLoadManager, the video window over 008's AVPro player, the favourite editor and the map settings menu.
     [Collection(UiEngineCollection.Name)]
     public class MenuTests : UiEngineTest
     {
+        /// <summary>A bar's button with its controller, in the bar's popup layer (the UXML joins them).</summary>
+        private static IconButton PopupButton(IUlinkController controller, VisualElement bar)
+        {
+            new PopupContainer().Initialize(bar);
+            var button = new IconButton();
+            bar.Add(button);
+            controller.Initialize(button);
+            return button;
+        }
+
         [Fact]
         public void WithoutTheSimulationLicenceTheSimulationButtonStaysDisabledAndOpensNoMenu()
         {
             Scene<ApplicationSettingsManager>("ApplicationSettingsManager");
             // The top bar's popup layer and its simulation button (UXML joins them with their controllers).
             var bar = new VisualElement();
-            new PopupContainer().Initialize(bar);
-            var button = new IconButton();
-            bar.Add(button);
-            new SimulationController().Initialize(button);
+            var button = PopupButton(new SimulationController(), bar);
             NewDocument().rootVisualElement.Add(bar);
             Frames();
 
@@ -79,10 +96,7 @@ namespace Tests.AbsorberUI
             new NotificationContainer().Initialize(view);
             view.Add(ScriptableObject.CreateInstance<PopupViewBuilder>().Build());
             var bar = new VisualElement();
-            new PopupContainer().Initialize(bar);
-            var button = new IconButton();
-            bar.Add(button);
-            new RecordingController().Initialize(button);
+            var button = PopupButton(new RecordingController(), bar);
             view.Add(bar);
             NewDocument().rootVisualElement.Add(view);
             Frames();
@@ -109,6 +123,59 @@ namespace Tests.AbsorberUI
             Assert.Null(menu.RecordingStopwatch);
             Assert.False(button.ClassListContains(Style_Button.Pressed.Class));
             Assert.False(record.ClassListContains(Style_Button.Pressed.Class));
+        }
+
+        [Fact]
+        public void TheRssMenuListsTheServedFeedsAndSwitchesOneOff()
+        {
+            RssFeedTests.LoopbackServer server = null;
+            server = new RssFeedTests.LoopbackServer(path => path switch
+            {
+                "/Services.json" => "[{\"$type\":\"_Absorber.Core.Services.Definition.RssFeedDefinition, Assembly-CSharp\"," +
+                                    $"\"ServiceName\":\"Base news\",\"Url\":\"{server.BaseUrl}/feed.xml\",\"IntervalMilliseconds\":50}}]",
+                "/feed.xml" => "<rss><channel><item><title>Drill at noon</title><link>http://127.0.0.1/1</link></item></channel></rss>",
+                _ => null
+            });
+            using var _ = server;
+            Directory.CreateDirectory(Application.persistentDataPath);
+            File.WriteAllText(Path.Combine(Application.persistentDataPath, "ApplicationSettings.json"),
+                "{\"ShareableSettings\":{\"ServicesUrl\":\"" + server.BaseUrl + "/Services.json\"}}");
+            Scene<ApplicationSettingsManager>("ApplicationSettingsManager");
+            Scene<ServicesLoader>("ServicesLoader", loader => SetField(loader, "serviceTemplates",
+                typeof(global::Absorber.Player.AbsorberScenes).GetMethod("LoadServiceTemplates", BindingFlags.NonPublic | BindingFlags.Static)!.Invoke(null, null)));
+            Scene<AbsorberNetworkManager>("AbsorberNetwork", n => n.gameObject.AddComponent<NetworkObject>());
+            StartHost();
+            Scene<RssFeedManager>("RssFeedManager");
+            // The top bar's popup layer and its RSS button.
+            var bar = new VisualElement();
+            var button = PopupButton(new RssController(), bar);
+            NewDocument().rootVisualElement.Add(bar);
+
+            RssFeedService Feed() => ServiceLocator.GetByType<RssFeedDefinition>().OfType<RssFeedService>().FirstOrDefault();
+            try
+            {
+                // The button waits for the services; the feed is offered once it has answered.
+                var loaded = false;
+                ServicesLoader.AwaitServicesLoaded().ContinueWith(() => loaded = true).Forget();
+                Assert.True(RunUntil(() => loaded && Feed() is { IsAvailable: true }, 8000));
+                Frames(1);
+                Submit(button);
+                var menu = bar.Q<_Absorber.AppUI.Components.Popup.RssMenu.RssMenu>();
+                Assert.NotNull(menu);
+                var entry = menu.Q<_Absorber.AppUI.Components.Popup.RssMenu.RssMenuEntry>();
+                Assert.Equal("Base news", entry.EntryData.Name);
+                var enabled = entry.Q<TextToggle>();
+                Assert.True(enabled.value);
+
+                enabled.value = false;
+                Assert.False(Feed().IsEnabled);
+                Frames();
+                Assert.NotNull(menu.panel); // the menu stays open while it has the focus
+            }
+            finally
+            {
+                Feed()?.StopRequests();
+            }
         }
 
         [Fact]
@@ -232,10 +299,7 @@ namespace Tests.AbsorberUI
             Spawned<ElevationServicesNetworkManager>();
             // The map view's popup layer and its settings button (UXML joins them with their controllers).
             var view = new VisualElement();
-            new PopupContainer().Initialize(view);
-            var button = new IconButton();
-            view.Add(button);
-            new MapSettingsController().Initialize(button);
+            var button = PopupButton(new MapSettingsController(), view);
             NewDocument().rootVisualElement.Add(view);
             Frames();
 
