@@ -21,7 +21,7 @@ namespace Absorber.Player
     /// <summary>
     /// UIClientScene, the desktop UI of 018 (its UXML and builder assets are not in the repo): the UIDocument with its
     /// PanelView, the root builder tree in its plainest working form (top bar, side bar with the address search, bottom
-    /// bar, popup view), built into the document as the scene starts, and the popup builders the scene holds.
+    /// bar, popup view), built into the document as the scene starts, and the popup builders the scene holds (AbsorberUIPopups).
     /// </summary>
     public static class AbsorberUIClientScene
     {
@@ -36,6 +36,7 @@ namespace Absorber.Player
         public static void Populate()
         {
             EnsureLocales();
+            AbsorberUIPopups.Populate();
             var ui = new GameObject("UIClient");
             ui.SetActive(false);
             var document = ui.AddComponent<UIDocument>();

@@ -27,18 +27,15 @@ using _Absorber.Core.Devices.Messages.MessageStructs;
 using _Absorber.Core.Events;
 using _Absorber.Core.Events.AbsorberUI;
 using _Absorber.Core.Network;
-using _Absorber.Core.Utility.EditorUtilities.SerializeInterface;
 using _Absorber.Core.Network.Primatives;
 using _Absorber.Infrastructure.Managers.ApplicationSettings;
 using _Absorber.Infrastructure.Managers.Network.FavoritePlaces;
 using _Absorber.Infrastructure.Managers.Network.Maps.Layers;
 using _Absorber.Infrastructure.Managers.Network.Render;
 using _Absorber.Infrastructure.Managers.SaveAndLoad;
-using _Absorber.Infrastructure.Utility.VideoStream.Abstract;
 using _Absorber.Infrastructure.Utility.VideoStream.Impl;
 using _Absorber.Settings.Raw;
 using Doozy.Runtime.Signals;
-using Plugins.UnityClientPlugins.AVProVideo.Extensions;
 using RenderHeads.Media.AVProVideo;
 using Ulink.Runtime;
 using Unity.Netcode;
@@ -218,19 +215,9 @@ namespace Tests.AbsorberUI
         [Fact]
         public void AVideoSignalOpensTheWindowOnTheStreamAndItsVolumeDrivesThePlayer()
         {
-            var streamer = new GameObject("VideoStreamer");
-            streamer.SetActive(false);
-            var media = streamer.AddComponent<MediaPlayer>();
-            var resolve = streamer.AddComponent<ResolveToRenderTexture>();
-            resolve.TargetTexture = new RenderTexture(64, 48, 0);
-            var player = streamer.AddComponent<AvProUiToolkitPlayer>();
-            SetField(player, "mediaPlayer", media);
-            SetField(player, "renderResolver", resolve);
-            var builder = streamer.AddComponent<UiVideoStreamerMenuBuilder>();
-            SetField(builder, "player", new InterfaceReference<IUIVideoPlayer> { UnderlyingValue = player });
-            streamer.SetActive(true);
-            var popups = PopupView();
-            Frames();
+            // The UI client scene's video window builder on its AVPro player.
+            var popups = UIClientScene();
+            var media = UnityEngine.Object.FindObjectOfType<MediaPlayer>();
 
             // A device starts streaming (VideoStreamNetworkController's signal), then the window is asked for.
             Signal.Send(StreamId.MapLocatables.VideoData, new VideoStreamNetworkController.VideoStreamSignalData

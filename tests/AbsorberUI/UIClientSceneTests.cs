@@ -2,6 +2,9 @@ using _Absorber.AppUI.Builder.Elements;
 using _Absorber.AppUI.Builder.Elements.Buttons;
 using _Absorber.AppUI.Builder.Elements.CompoundComponents;
 using _Absorber.AppUI.Builder.Elements.Popup;
+using _Absorber.AppUI.Builder.Elements.PopupMenus;
+using _Absorber.Core.Network.Primatives;
+using Doozy.Runtime.Signals;
 using _Absorber.Core.Managers.Scene;
 using _Absorber.Core.Popup;
 using _Absorber.Infrastructure.Popup;
@@ -20,12 +23,7 @@ namespace Tests.AbsorberUI
         [Fact]
         public void TheUIClientSceneBuildsTheDesktopRootAndItsPopupsOpenOnIt()
         {
-            AbsorberScenes.Register(new AbsorberSession(new AbsorberStartOptions()));
-            // What SceneTransitionManager.EnableUIClientMode loads once the map and the services are ready.
-            SceneManager.LoadScene(SceneState.UIClientSceneName, LoadSceneMode.Additive);
-            Frames();
-
-            var root = Object.FindObjectOfType<UIDocument>().rootVisualElement;
+            var root = UIClientScene();
             Assert.NotNull(root.Q<IconToggle>());
             Assert.NotNull(root.Q<SearchBarElement>());
             Assert.NotNull(root.Q<MapStateElement>());
@@ -35,6 +33,27 @@ namespace Tests.AbsorberUI
             new MessagePopup().Show();
             Frames();
             Assert.NotNull(root.Q<MessagePopupElement>());
+        }
+
+        [Fact]
+        public void TheUIClientScenesPopupBuildersOpenTheAssetMenuAtTheMapsPointWithTheSavedAffiliation()
+        {
+            var root = UIClientScene();
+
+            // The map's "add asset" (OpenMapLocatableSelectMenu) at a point: a new asset starts there as a hostile (3)
+            // unit unless the user chose another affiliation before.
+            Signal.Send(StreamId.Popup.MapLocatableSelectPopup, (NetworkLocation?)new NetworkLocation { Latitude = 32.8, Longitude = 35.01 });
+            Frames();
+            var menu = root.Q<AssetCreationMenuElement>();
+            Assert.NotNull(menu);
+            Assert.Equal(32.8, menu.CoordinateField.value.Latitude, 6);
+            Assert.Equal(35.01, menu.CoordinateField.value.Longitude, 6);
+            Assert.Equal(3, (int)menu.SymbolComposite.value.Affiliation);
+
+            // Cancelling a new asset builds nothing and closes the menu.
+            Submit(menu.Footer.CancelButton);
+            Frames();
+            Assert.Null(menu.panel);
         }
     }
 }

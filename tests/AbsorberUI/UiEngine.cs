@@ -7,7 +7,10 @@ using System.Threading;
 using _Absorber.AppUI.UIBuilder._Abstract;
 using _Absorber.AppUI.UIBuilder.Popup;
 using _Absorber.Core.Utility.EditorUtilities.SerializeInterface;
+using _Absorber.Core.Managers.Scene;
+using Absorber.Player;
 using Doozy.Runtime.Signals;
+using UnityEngine.SceneManagement;
 using Unity.Netcode;
 using UnityEngine;
 using UnityEngine.UIElements;
@@ -78,6 +81,16 @@ namespace Tests.AbsorberUI
             var root = builder.Build();
             NewDocument().rootVisualElement.Add(root);
             return root;
+        }
+
+        /// <summary>UIClientScene as `player absorber` loads it in UI-client mode (what SceneTransitionManager.EnableUIClientMode
+        /// loads once the map and the services are ready); returns the root of its document.</summary>
+        protected static VisualElement UIClientScene()
+        {
+            AbsorberScenes.Register(new AbsorberSession(new AbsorberStartOptions()));
+            SceneManager.LoadScene(SceneState.UIClientSceneName, LoadSceneMode.Additive);
+            Frames();
+            return UnityEngine.Object.FindObjectOfType<UIDocument>().rootVisualElement;
         }
 
         /// <summary>A scene object: made inactive, given its inspector fields, then woken.</summary>

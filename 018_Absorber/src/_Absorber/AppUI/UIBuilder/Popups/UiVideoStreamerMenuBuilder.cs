@@ -36,12 +36,17 @@ private InterfaceReference<IUIVideoPlayer> player;
         private string _menuName;
 
         /// <summary>
-        /// Handlers are attached in Awake and never removed here, so they stay subscribed for the
+        /// Handlers are attached in Awake and removed in OnDestroy, so they stay subscribed for the
         /// object's lifetime.
         /// </summary>
         private void Awake() {
             _videoDataSignal.DataReceived += OnVideoData;
             _closeSignal.DataReceived += OnCloseOpenData;
+        }
+
+        private void OnDestroy() {
+            _videoDataSignal.DataReceived -= OnVideoData;
+            _closeSignal.DataReceived -= OnCloseOpenData;
         }
 
         private void OnCloseOpenData(bool state) {
