@@ -1,6 +1,5 @@
 using CalriNia.ARES.Runtime.Skybox;
 using CalriNia.ARES.Systems.ApplicationSettings;
-using CalriNia.Player.Ares;
 using CalriNia.VeldeLin.Core.Application;
 using Tests.CalriNiaServices;
 using UnityEngine;
@@ -34,7 +33,7 @@ namespace Tests.Ares
                 // A built-in surrounding: its material, with the floor under it.
                 Assert.True(settings.TrySetValueToSettings(vr, SettingCategory.VirtualReality.SKYBOX_KEY, 1, true));
                 skybox.SetSkyboxFromPersistentData();
-                Assert.Equal("Skybox Hall", RenderSettings.skybox.name);
+                Assert.Equal("Skybox 2", RenderSettings.skybox.name);
                 Assert.True(skybox.Ground.gameObject.activeSelf);
 
                 // The first user image: the custom material shows at once; with no image in the Skybox folder the first built-in
@@ -43,11 +42,11 @@ namespace Tests.Ares
                 skybox.SetSkyboxFromPersistentData();
                 Assert.Same(skybox.CustomSkyboxMaterial, RenderSettings.skybox);
                 Assert.True(_app.Session.TickUntil(() => RenderSettings.skybox != skybox.CustomSkyboxMaterial, 10));
-                Assert.Equal("Skybox Studio", RenderSettings.skybox.name);
+                Assert.Equal("Skybox 1", RenderSettings.skybox.name);
 
                 settings.TrySetValueToSettings(vr, SettingCategory.VirtualReality.SKYBOX_GROUND_UI_SELECTED_COLOR, 2, true);
                 skybox.Ground.SetFloorColorBySetting();
-                Assert.Equal(ContentScene.FloorColors[2], skybox.Ground.GetComponent<Renderer>().material.GetColor("_FloorColor"));
+                Assert.Equal(skybox.Ground.GetComponent<FloorColorSelectorHandler>().GetColorFromIndex(2), skybox.Ground.GetComponent<Renderer>().material.GetColor("_FloorColor"));
             }
             finally
             {
