@@ -162,11 +162,11 @@ namespace CalriNia.Player.Ares
             var installers = SceneInstallers.Build(installerTypes, contextObject, sceneObjects, session.SceneComponents);
             sceneContext.Installers = installers;
             ConfigurePrefabs(installers, options);
+            AssemblyExtensionPrefab.Build(installers);
             // The general import service's completion (see ImportServiceHandOver for why it is not left to 035's CADFileImporter).
             mediators.AddComponent<ImportServiceHandOver>();
             Func<Type, Component> sceneComponent = type => SceneInstallers.SceneComponent(type, contextObject, sceneObjects, session.SceneComponents);
             SceneTools.BuildForInstallers(options, contextObject, sceneComponent);
-            SkyboxScene.Build(contextObject, sceneComponent);
             HierarchyScene.Build(sceneComponent);
             GuiScene.Build(System.Linq.Enumerable.SelectMany(sceneObjects, o => o.GetComponentsInChildren<Component>(true)));
             Debug.Log("ARES: the scene installers install the scene: " + string.Join(", ", installerTypes));
