@@ -46,7 +46,7 @@ namespace Tests.Ares
 
                 settings.TrySetValueToSettings(vr, SettingCategory.VirtualReality.SKYBOX_GROUND_UI_SELECTED_COLOR, 2, true);
                 skybox.Ground.SetFloorColorBySetting();
-                Assert.Equal(skybox.Ground.GetComponent<FloorColorSelectorHandler>().GetColorFromIndex(2), skybox.Ground.GetComponent<Renderer>().material.GetColor("_FloorColor"));
+                Assert.Equal(skybox.Ground.GetComponentInChildren<FloorColorSelectorHandler>(true).GetColorFromIndex(2), skybox.Ground.GetComponent<Renderer>().material.GetColor("_FloorColor"));
             }
             finally
             {
