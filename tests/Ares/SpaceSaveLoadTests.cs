@@ -16,8 +16,8 @@ namespace Tests.Ares
     /// <summary>
     /// A space as the scene exporter writes it into its `.hls` file and the space importer reads it back: the serializer and
     /// deserializer bound as the ARES scene installer binds them, with the scene's hand-capture, cross-section and metadata
-    /// mediators injected. Name, version, time and the models with their source path come back, and the cross sections
-    /// stored with the space reach the cross-section mediator again.
+    /// mediators injected. Name, version, time and the models with their source path come back, and the cross sections and
+    /// hand snapshots stored with the space reach the cross-section and hand-capture mediators again.
     /// </summary>
     [Collection(AresAppCollection.Name)]
     public class SpaceSaveLoadTests
@@ -58,9 +58,18 @@ namespace Tests.Ares
                 sceneItem.UpdateVersionAndTime("4.2.0", "12/14/2026 02:30:00");
                 crossSections.CrossSectionDataContainer = new CrossSectionDataContainer();
                 int savedCrossSections = crossSections.CrossSectionDataContainer.CrossSectionDataList?.Count ?? 0;
+                // A frozen right hand of the space (what the hand capture panel keeps for it): its mesh, colour and pose.
+                var handMesh = new Mesh { vertices = new[] { Vector3.zero, Vector3.right, Vector3.up }, triangles = new[] { 0, 1, 2 } };
+                var handPose = new GameObject("Hand snapshot").transform;
+                handPose.localPosition = new Vector3(0.1f, 1.2f, 0.4f);
+                handCapture.HandCaptureDataContainer = new HandCaptureDataContainer();
+                handCapture.HandCaptureDataContainer.AddData(new HandCaptureData(handPose, Color.cyan, new UtilityBox.MeshData(handMesh), "hand-1",
+                    Microsoft.MixedReality.Toolkit.Utilities.Handedness.Right));
+                Object.Destroy(handPose.gameObject);
 
                 byte[] hls = await container.Resolve<SceneSerializer>().SerializeBaseItemAsync(sceneItem);
                 crossSections.CrossSectionDataContainer = null;
+                handCapture.HandCaptureDataContainer = null;
                 AresSceneItem loaded = await container.Resolve<SceneDeserializer>().DeserializeSceneAsync(hls);
 
                 Assert.Equal("Hall", loaded.Name);
@@ -73,6 +82,10 @@ namespace Tests.Ares
                 Assert.Equal("Site\\Parts/Pump.fbx", loadedModel.GetItemDisplayPath());
                 Assert.NotNull(crossSections.CrossSectionDataContainer);
                 Assert.Equal(savedCrossSections, crossSections.CrossSectionDataContainer.CrossSectionDataList?.Count ?? 0);
+                HandCaptureData hand = Assert.Single(handCapture.HandCaptureDataContainer.GetList);
+                Assert.Equal(("hand-1", (int)Microsoft.MixedReality.Toolkit.Utilities.Handedness.Right, Color.cyan), (hand.Id, hand.Handedness, hand.HandColor));
+                Assert.Equal(handMesh.vertices, hand.MeshData.MeshVertices);
+                Assert.Equal(new Vector3(0.1f, 1.2f, 0.4f), hand.TransformInfo.LocalPosition);
             }
             finally
             {
