@@ -1,0 +1,61 @@
+using System.Collections.Generic;
+using System.Linq;
+using _Absorber.Infrastructure.Maps.GeoJson.DynamicFeatures;
+using _Absorber.Infrastructure.Network.FeatureCollections;
+using Newtonsoft.Json.Linq;
+using Tests.Absorber;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.AbsorberStart
+{
+    /// <summary>001's vector layers and networked feature collections in the app as `player absorber` starts it.</summary>
+    public partial class AbsorberStartTests
+    {
+        [Fact]
+        public void AUrlVectorLayerOfTheServicesBecomesASharedFeatureCollectionWhosePointsAreDrawn()
+        {
+            var geoJson = new JObject
+            {
+                ["type"] = "FeatureCollection",
+                ["features"] = new JArray(
+                    Point("Alpha", 8.5, 47.4), Point("Bravo", 8.6, 47.5))
+            };
+            using var files = new LoopbackFileServer(new Dictionary<string, byte[]> { ["/points.geojson"] = Utf8(geoJson.ToString()) });
+            var services = new JArray(new JObject
+            {
+                ["Type"] = "ExternalVectorLayer", ["ServiceName"] = "Loopback points", ["Provider"] = "Url",
+                ["UriTemplate"] = files.BaseUrl + "/points.geojson"
+            });
+            using var servicesFile = new LoopbackFileServer(new Dictionary<string, byte[]> { ["/Services.json"] = Utf8(services.ToString()) });
+            var session = StartHost(servicesFile.BaseUrl + "/Services.json");
+
+            // The server makes the layer a shared collection of its own; switched on (as the layer menus do), it downloads
+            // the layer, sends it to the clients in chunks, and the host's client draws one pooled visual per feature.
+            var features = DynamicFeatureObjectManager.Instance;
+            NetworkFeatureCollection Layer() => features.AllFeatureCollections.FirstOrDefault(c => c.LayerName == "Loopback points");
+            Assert.True(session.RunUntil(() => Layer() != null), "the layer got no collection");
+            Layer().DownloadFeatures();
+            Assert.True(session.RunUntil(() => Layer() is { IsInitialized: true } layer && layer.FeatureCollection.Count == 2),
+                "the layer's features did not arrive: " + string.Join(",", files.Requested) + " "
+                + string.Join(",", features.AllFeatureCollections.Select(c => c.LayerName + ":" + c.FeatureCollection.Count)));
+            Assert.Contains("/points.geojson", files.Requested);
+            var layer = Layer();
+            Assert.True(NetworkFeatureCollectionManager.Instance.IsNetworkFeatureCollectionReadOnly(layer.LayerId));
+            Assert.True(NetworkFeatureCollectionManager.Instance.IsNetworkFeatureCollectionDynamic(layer.LayerId));
+            Assert.True(session.RunUntil(() => Names().Count == 2), "the points were not drawn: " + string.Join(",", Names()));
+            Assert.Equal(new[] { "Alpha", "Bravo" }, Names().OrderBy(n => n));
+            Assert.Equal(0, session.Quit());
+        }
+
+        static List<string> Names() => Object.FindObjectsByType<_Absorber.Infrastructure.Maps.GeoJson.DynamicFeatures.Visualizers.PointVisualizerStrategy>(FindObjectsSortMode.None)
+            .Where(p => p.DynamicFeature != null).Select(p => p.GetComponentInChildren<TMPro.TMP_Text>().text).ToList();
+
+        static JObject Point(string name, double lon, double lat) => new()
+        {
+            ["type"] = "Feature",
+            ["properties"] = new JObject { ["name"] = name },
+            ["geometry"] = new JObject { ["type"] = "Point", ["coordinates"] = new JArray(lon, lat) }
+        };
+    }
+}
