@@ -21,6 +21,7 @@ namespace Absorber.Player
             var fieldOfView = ScriptableObject.CreateInstance<FieldOfViewShaderBuffer>();
             fieldOfView.name = nameof(FieldOfViewShaderBuffer);
             Resources.Register(nameof(FieldOfViewShaderBuffer), fieldOfView);
+            AbsorberHttpClient.Register();
         }
     }
 }

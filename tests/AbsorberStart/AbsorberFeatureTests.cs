@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using _Absorber.Infrastructure.Maps.GeoJson.DynamicFeatures;
 using _Absorber.Infrastructure.Network.FeatureCollections;
+using Absorber.Player;
 using Newtonsoft.Json.Linq;
 using Tests.Absorber;
 using UnityEngine;
@@ -45,6 +46,30 @@ namespace Tests.AbsorberStart
             Assert.True(NetworkFeatureCollectionManager.Instance.IsNetworkFeatureCollectionDynamic(layer.LayerId));
             Assert.True(session.RunUntil(() => Names().Count == 2), "the points were not drawn: " + string.Join(",", Names()));
             Assert.Equal(new[] { "Alpha", "Bravo" }, Names().OrderBy(n => n));
+            Assert.Equal(0, session.Quit());
+        }
+
+        [Fact]
+        public void TheStreetLabelsOverlayAsksTheGeoServerForThePlacesInViewAndLabelsThem()
+        {
+            var places = new JObject { ["type"] = "FeatureCollection", ["features"] = new JArray(Point("Zurich", 8.54, 47.37)) };
+            using var geoServer = new LoopbackFileServer(new Dictionary<string, byte[]> { ["/geoserver/wfs"] = Utf8(places.ToString()) });
+            var services = new JArray(new JObject
+            {
+                ["Type"] = "OverlayLayer", ["ServiceName"] = "Street labels", ["Provider"] = "StreetLabels",
+                ["UriTemplate"] = "geoserver/wfs?service=WFS&version=1.0.0&request=GetFeature"
+            });
+            using var servicesFile = new LoopbackFileServer(new Dictionary<string, byte[]> { ["/Services.json"] = Utf8(services.ToString()) });
+            WriteSettings(isHost: true, servicesFile.BaseUrl + "/Services.json", geoServerPath: geoServer.BaseUrl);
+            var session = global::Absorber.Player.AbsorberStart.Start(new AbsorberStartOptions { RootFolder = _root });
+
+            // The feature window of the map's view is asked for the OSM places (the settings' GeoServerPath with the
+            // layer's path), and each place becomes a label visual.
+            static IEnumerable<string> Labels() => Object.FindObjectsByType<_Absorber.Infrastructure.Maps.GeoJson.Impl.PointFeatureObjectVisualizer>(FindObjectsSortMode.None)
+                .Where(v => v.FeatureObject != null).Select(v => v.FeatureName);
+            Assert.True(session.RunUntil(() => Labels().Any()), "no label was drawn: " + string.Join(",", geoServer.Requested));
+            Assert.Equal("Zurich", Assert.Single(Labels()));
+            Assert.Contains("/geoserver/wfs", geoServer.Requested);
             Assert.Equal(0, session.Quit());
         }
 

@@ -53,7 +53,8 @@ namespace Tests.AbsorberStart
         /// <summary>The ApplicationSettings.json a user keeps in the persistent data folder (the defaults the app writes,
         /// with the player's host flag).</summary>
         void WriteSettings(bool isHost, string servicesUrl = "http://127.0.0.1:6062/Services.json", int telemetryPort = 12345,
-            string catalogUrl = "http://127.0.0.1:6062/Catalog", string fileServerPath = "http://127.0.0.1:6062")
+            string catalogUrl = "http://127.0.0.1:6062/Catalog", string fileServerPath = "http://127.0.0.1:6062",
+            string geoServerPath = "http://127.0.0.1:8080")
         {
             var settings = new JObject
             {
@@ -67,7 +68,7 @@ namespace Tests.AbsorberStart
                 },
                 ["ShareableSettings"] = new JObject
                 {
-                    ["VideoServerPath"] = "http://127.0.0.1:9997", ["GeoServerPath"] = "http://127.0.0.1:8080",
+                    ["VideoServerPath"] = "http://127.0.0.1:9997", ["GeoServerPath"] = geoServerPath,
                     ["FileServerPath"] = fileServerPath, ["CatalogUrl"] = catalogUrl,
                     ["ServicesUrl"] = servicesUrl
                 },
