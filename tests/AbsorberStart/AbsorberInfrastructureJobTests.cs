@@ -140,11 +140,10 @@ namespace Tests.AbsorberStart
             }
         }
 
-        [Fact]
-        public void TheLauncherRenamesTheRoomAndShutsTheServerDownOverTheAppsGrpcServer()
+        /// <summary>A host whose launcher server listens on a free loopback port (the scene's inspector port, 9890 in the
+        /// app's scene, so that no other program on this machine answers in its place), and the launcher's channel to it.</summary>
+        AbsorberSession StartWithLauncherServer(out Channel channel)
         {
-            // The scene's inspector port of the launcher server (9890 in the app's scene): a free one, so that no other
-            // program on this machine answers in its place.
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             var port = ((IPEndPoint)probe.LocalEndpoint).Port;
@@ -153,7 +152,14 @@ namespace Tests.AbsorberStart
             var session = global::Absorber.Player.AbsorberStart.Start(new AbsorberStartOptions { RootFolder = _root });
             var dispatcher = UnityEngine.Object.FindFirstObjectByType<AbsServerMessageDispatcher>();
             typeof(AbsServerMessageDispatcher).GetField("port", BindingFlags.Instance | BindingFlags.NonPublic)!.SetValue(dispatcher, port);
-            var channel = new Channel("127.0.0.1", port, ChannelCredentials.Insecure);
+            channel = new Channel("127.0.0.1", port, ChannelCredentials.Insecure);
+            return session;
+        }
+
+        [Fact]
+        public void TheLauncherRenamesTheRoomAndShutsTheServerDownOverTheAppsGrpcServer()
+        {
+            var session = StartWithLauncherServer(out var channel);
             try
             {
                 var client = new UnityRoomService.UnityRoomServiceClient(channel);
