@@ -6,6 +6,7 @@ using _Absorber.Core.Maps.Locations;
 using _Absorber.Core.Singleton;
 using _Absorber.Core.Utility.Enum.Location;
 using _Absorber.Core.Utility.Enum.PositionStrategy;
+using _Absorber.Infrastructure.Devices.Gimbal;
 using _Absorber.Infrastructure.Managers.MapLocatables.Factory.Abstract;
 using _Absorber.Infrastructure.Managers.MapLocatables.Locatable;
 using _Absorber.Infrastructure.Managers.MapLocatables.Match;
@@ -107,6 +108,42 @@ namespace Tests.AbsorberStart
             unit.EventHandler.InvokeEvent(EventType.GrabStart, new AbsorberEventData { Type = EventType.GrabStart, Data = new GameObject("Hand").transform });
             unit.EventHandler.InvokeEvent(EventType.GrabEnd, new AbsorberEventData { Type = EventType.GrabEnd });
             Assert.Equal(1, moved);
+            Assert.Equal(0, session.Quit());
+        }
+
+        [Fact]
+        public void InAWindowedPlayerAUnitHidesBelowItsZoomAndItsFieldOfViewJoinsTheSharedBuffer()
+        {
+            var session = StartHostWithMap();
+            // Both components draw, so they do nothing in a headless player.
+            Engine.Headless = false;
+            var fieldOfView = Engine.CreatePrefab("FieldOfView");
+            var provider = fieldOfView.AddComponent<FoVCamDataProvider>();
+            SetInspector(provider, "depthCam", fieldOfView.AddComponent<Camera>());
+            SetInspector(provider, "depthCamTarget", new RenderTexture(512, 512, 24) { isPowerOfTwo = true });
+            SetInspector(provider, "depthShader", new ComputeShader());
+            var fieldOfViewComponent = Component<FieldOfViewComponent>();
+            SetInspector(fieldOfViewComponent, "FoVPrefab", fieldOfView);
+            var blueprint = Blueprint(Component<HideAtZoomLevelComponent>(), fieldOfViewComponent);
+
+            var map = ActiveMap.Current;
+            map.SetZoomLevel(16);
+            var centre = map.GetMapCenterLatLong();
+            var unit = MonoBehaviourSingleton<MapLocatableFactory>.Instance.BuildLocatable(blueprint,
+                new Location { Latitude = centre.Latitude, Longitude = centre.Longitude }, "Unit 3");
+
+            // The field of view hangs a metre above the unit's model and its camera feeds the gimbals' buffer.
+            var view = unit.RenderContainer.GetComponentInChildren<FoVCamDataProvider>();
+            Assert.Equal(1f, view.transform.localPosition.y, 4);
+            Assert.True(session.RunUntil(() => Shader.GetGlobalFloat("_FoVBufLen") == 1f), "the unit's field of view was not registered");
+
+            // Shown above zoom 12, hidden below it.
+            var render = unit.PrimaryRenderLayerElement;
+            Assert.True(render.ElementStatus);
+            map.SetZoomLevel(10);
+            Assert.True(session.RunUntil(() => !render.ElementStatus), "the unit stayed visible at zoom 10");
+            map.SetZoomLevel(14);
+            Assert.True(session.RunUntil(() => render.ElementStatus), "the unit stayed hidden at zoom 14");
             Assert.Equal(0, session.Quit());
         }
     }
