@@ -25,7 +25,14 @@ namespace Tests.AbsorberStart
     {
         AbsorberSession StartHostWithMap()
         {
-            var session = StartHost();
+            WriteSettings(isHost: true);
+            var session = global::Absorber.Player.AbsorberStart.Start(new AbsorberStartOptions { RootFolder = _root });
+            // The launcher server on a free port: the scene's 9890 may be in use by another program on this machine.
+            var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            probe.Start();
+            SetInspector(UnityEngine.Object.FindFirstObjectByType<_Absorber.Infrastructure.Managers.Network.AbsServerMessageDispatcher>(), "port",
+                ((System.Net.IPEndPoint)probe.LocalEndpoint).Port);
+            probe.Stop();
             Assert.True(session.RunUntil(() => SceneTransitionManager.Instance.IsSceneReady() && ActiveMap.IsValidAndLoaded), "the map did not load");
             return session;
         }
@@ -130,7 +137,7 @@ namespace Tests.AbsorberStart
         [Fact]
         public void TheGeoidComesFromTheEgm96GridTheBuildShips()
         {
-            var session = StartHost();
+            var session = StartHostWithMap();
             // EGM96 at the equator on the prime meridian, and its lowest point, south of India.
             Assert.Equal(17.16, GeoidHeights.Undulation(0, 0), 2);
             Assert.Equal(-106.99, GeoidHeights.Undulation(4.75, 78.75), 2);

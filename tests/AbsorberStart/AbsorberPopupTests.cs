@@ -14,7 +14,7 @@ namespace Tests.AbsorberStart
         [Fact]
         public void PopupRequestsOnTheDoozyStreamOpenXrPopupsAndCloseAllClosesThem()
         {
-            var session = StartHost();
+            var session = StartHostWithMap();
             var area = GameObject.Find("PopupArea").transform;
 
             // A message without buttons shows its text in the buttonless layout.
