@@ -137,7 +137,7 @@ namespace CalriNia.Player.Ares
 
             var selection = Service<CalriNiaSelectionServiceConfiguration>(typeof(CalriNiaSelectionService), "Selection Service", 12, "_selectionServiceImplementation");
             SerializedData.Set(selection, "_rayCast", new SystemType(typeof(CalriNia.VeldeLin.Definitions.Raycast.UnityRaycast)));
-            var pointTool = ScriptableObject.CreateInstance<CalriNia.VeldeLin.Definitions.ObjectInteractionService.SelectionService.BaseSelectionToolConfiguration>();
+            var pointTool = ScriptableObject.CreateInstance<CalriNia.ARES.Systems.ObjectInteraction.Selection.LocalizedSelectionToolConfiguration>();
             pointTool.name = "Point and Commit Selection";
             pointTool.ToolType = new SystemType(ScriptType("CalriNia.ARES.Systems.ObjectInteraction.Selection.PointNCommitSelection"));
             SerializedData.Set(selection, "_availableToolConfigurations", new List<CalriNia.VeldeLin.Definitions.ObjectInteractionService.SelectionService.BaseSelectionToolConfiguration> { pointTool });
@@ -225,7 +225,12 @@ namespace CalriNia.Player.Ares
         }
 
         /// <summary>A category of the ARES settings as its .asset holds it (035's CategorySettingsContainerConfiguration with its items).</summary>
-        public static BaseCategorySettingsContainerConfiguration SettingsCategory(string name, params (string key, SettingsValueTypes type, object value)[] items)
+        public static BaseCategorySettingsContainerConfiguration SettingsCategory(string name, params (string key, SettingsValueTypes type, object value)[] items) =>
+            SettingsCategory(name, null, items);
+
+        /// <param name="setup">Sets an item's further inspector values (e.g. a drop-down's choices).</param>
+        public static BaseCategorySettingsContainerConfiguration SettingsCategory(string name, Action<CalriNia.ARES.Systems.ApplicationSettings.ARESSettingsItem> setup,
+            params (string key, SettingsValueTypes type, object value)[] items)
         {
             var category = ScriptableObject.CreateInstance<CalriNia.ARES.Systems.ApplicationSettings.CategorySettingsContainerConfiguration>();
             category.name = name;
@@ -237,6 +242,7 @@ namespace CalriNia.Player.Ares
                 SerializedData.Set(item, "_key", key);
                 SerializedData.Set(item, "_settingsValueType", type);
                 item.Value = value;
+                setup?.Invoke(item);
                 list.Add(item);
             }
             SerializedData.Set(category, "_settings", list);
@@ -265,17 +271,17 @@ namespace CalriNia.Player.Ares
                 constraints.Add(c);
             }
             SerializedData.Set(m, "_availableConstraintConfigurations", constraints);
-            SerializedData.Set(m, "_availableMultipleBehaviorOptions", Options<MultipleObjectBehaviorOption, MultipleObjectBehaviorType>(MultipleObjectBehaviorType.Simultaneous, MultipleObjectBehaviorType.Individual));
-            SerializedData.Set(m, "_availableReferenceSpaces", Options<ReferenceSpaceOption, ReferenceSpace>(ReferenceSpace.Global, ReferenceSpace.Local));
-            SerializedData.Set(m, "_availableBoundsTypes", Options<BoundsTypeOption, BoundsType>(BoundsType.Dynamic));
-            SerializedData.Set(m, "_availableReferencePositions", Options<ReferencePositionOption, ReferencePosition>(ReferencePosition.Center, ReferencePosition.Pivot));
-            SerializedData.Set(m, "_availableLockAxes", Options<LockAxesOption, LockAxes>(LockAxes.LockX, LockAxes.LockY, LockAxes.LockZ));
-            SerializedData.Set(m, "_availableSnappingModes", Options<SnappingModeOption, SnappingMode>(SnappingMode.Object));
-            SerializedData.Set(m, "_availableSnappingReferences", Options<SnappingReferenceOption, SnappingReference>(SnappingReference.Vertex));
+            SerializedData.Set(m, "_availableMultipleBehaviorOptions", Localized<MultipleObjectBehaviorOption, MultipleObjectBehaviorType>(MultipleObjectBehaviorType.Simultaneous, MultipleObjectBehaviorType.Individual));
+            SerializedData.Set(m, "_availableReferenceSpaces", Localized<ReferenceSpaceOption, ReferenceSpace>(ReferenceSpace.Global, ReferenceSpace.Local));
+            SerializedData.Set(m, "_availableBoundsTypes", Localized<BoundsTypeOption, BoundsType>(BoundsType.Dynamic));
+            SerializedData.Set(m, "_availableReferencePositions", Localized<ReferencePositionOption, ReferencePosition>(ReferencePosition.Center, ReferencePosition.Pivot));
+            SerializedData.Set(m, "_availableLockAxes", Localized<LockAxesOption, LockAxes>(LockAxes.LockX, LockAxes.LockY, LockAxes.LockZ));
+            SerializedData.Set(m, "_availableSnappingModes", Localized<SnappingModeOption, SnappingMode>(SnappingMode.Object));
+            SerializedData.Set(m, "_availableSnappingReferences", Localized<SnappingReferenceOption, SnappingReference>(SnappingReference.Vertex));
             SerializedData.Set(m, "_availableMoveSteps", Options<StepwiseMoveOption, float>(0.01f, 0.1f));
             SerializedData.Set(m, "_availableRotationSteps", Options<StepwiseRotateOption, float>(15f, 45f));
             SerializedData.Set(m, "_availableScaleSteps", Options<StepwiseScaleOption, float>(0.1f, 0.5f));
-            SerializedData.Set(m, "_availableTapToPlaceRotations", Options<TapToPlaceRotationOption, TapToPlaceRotation>(TapToPlaceRotation.GravityAligned));
+            SerializedData.Set(m, "_availableTapToPlaceRotations", Localized<TapToPlaceRotationOption, TapToPlaceRotation>(TapToPlaceRotation.GravityAligned));
             SerializedData.Set(m, "_availableFixedMoveStepsNonRetarded", Options<FixedMoveOption, float>(0.01f, 0.1f, 1f));
             SerializedData.Set(m, "_availableFixedMoveStepsImperiallyFuckedUp", Options<FixedMoveOption, float>(0.0254f, 0.3048f));
             SerializedData.Set(m, "_availableFixedRotationSteps", Options<FixedRotateOption, float>(90f));
@@ -292,6 +298,22 @@ namespace CalriNia.Player.Ares
                 option.name = $"{typeof(T).Name} {value}";
                 option.Value = value;
                 options.Add(option);
+            }
+            return options;
+        }
+
+        /// <summary>The options as ARES's own assets, whose localized subclass 035's GUI configurations cast them to.</summary>
+        static List<T> Localized<T, TValue>(params TValue[] values) where T : CalriNia.VeldeLin.Definitions.UserInterface.BaseToggleOption<TValue>
+        {
+            var localized = ScriptType("CalriNia.ARES.Systems.ObjectInteraction.Manipulation.Localized" + typeof(T).Name
+                .Replace("MultipleObjectBehavior", "MultipleObjectsBehavior"));
+            var options = Options<T, TValue>(values);
+            for (int i = 0; i < options.Count; i++)
+            {
+                var option = (T)ScriptableObject.CreateInstance(localized);
+                option.name = options[i].name;
+                option.Value = options[i].Value;
+                options[i] = option;
             }
             return options;
         }

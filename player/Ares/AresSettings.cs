@@ -16,21 +16,49 @@ namespace CalriNia.Player.Ares
         {
             SettingsCategory("MultiUser",
                 ("ConnectionPort", SettingsValueTypes.Int, 18235), ("BroadcastPort", SettingsValueTypes.Int, 18250), ("MaxPortMultiInstances", SettingsValueTypes.Int, 18240),
-                ("MinSharingPort", SettingsValueTypes.Int, 20000), ("MaxSharingPort", SettingsValueTypes.Int, 20050), ("SpectatorPort", SettingsValueTypes.Int, 10090)),
+                ("MinSharingPort", SettingsValueTypes.Int, 20000), ("MaxSharingPort", SettingsValueTypes.Int, 20050), ("SpectatorPort", SettingsValueTypes.Int, 10090),
+                ("AutoShareFiles", SettingsValueTypes.Bool, false), ("AutoGetSharedFiles", SettingsValueTypes.Bool, false)),
             // The streamed head-set the Isar preparation loads (EditorSettings) and saves (General); the language index (General).
             SettingsCategory("EditorSettings", ("StreamSignalingSetting", SettingsValueTypes.String, "HoloLens 2")),
-            SettingsCategory("General", ("StreamSignalingSetting", SettingsValueTypes.String, "HoloLens 2"), ("Language", SettingsValueTypes.Int, 0)),
+            SettingsCategory("General", ("StreamSignalingSetting", SettingsValueTypes.String, "HoloLens 2"), ("Language", SettingsValueTypes.Int, 0),
+                ("ShowMainMenu", SettingsValueTypes.Bool, true), ("ShowHandMesh", SettingsValueTypes.Bool, true)),
             SettingsCategory("localization", ("Language", SettingsValueTypes.Int, 0)),
-            SettingsCategory("SceneManagement"), SettingsCategory("AugmentedReality"), SettingsCategory("Import"),
+            SettingsCategory("SceneManagement", ("UnitsSystem", SettingsValueTypes.Int, 0)), SettingsCategory("AugmentedReality", ("FokusPlaneToggle", SettingsValueTypes.Bool, false)),
+            SettingsCategory("MxInk", ("MxInkControllerId", SettingsValueTypes.Int, 0)), SettingsCategory("Other", ("AudioStreaming", SettingsValueTypes.Bool, false)), ImportCategory(),
+            // The app world's indicator: an AppWorldVisibility (0 hidden).
+            SettingsCategory("AppLifecycle", ("ShowAppWorldObjectAdvanced", SettingsValueTypes.Int, 0)),
             SettingsCategory("VirtualReality",
                 ("Surrounding", SettingsValueTypes.Int, 0), ("Teleport", SettingsValueTypes.Bool, true), ("FlyNavigation", SettingsValueTypes.Bool, false),
                 ("LockYAxis", SettingsValueTypes.Bool, true), ("FlyMode", SettingsValueTypes.Int, 0), ("SkyboxGroundUiSelectedColor", SettingsValueTypes.Int, 0),
                 ("SkyboxGroundHeight", SettingsValueTypes.Float, 0f)),
-            SettingsCategory("ToolCustomization", ("ViewDistanceMode", SettingsValueTypes.Int, 0)),
+            SettingsCategory("ToolCustomization", ("ViewDistanceMode", SettingsValueTypes.Bool, false)),
             SettingsCategory("HandAttachment", ("HandCaptureUiSelectedColor", SettingsValueTypes.Int, 0), ("HandAnimationUiSelectedColor", SettingsValueTypes.Int, 0)),
             // 035's hand capture keeps its animation colours (JSON) in this category.
             SettingsCategory("MY_SETTINGS", ("HandAnimationColors", SettingsValueTypes.String, "")),
         };
+
+        /// <summary>The formats of the import settings (035 CADImportProgressHandler's key prefixes) and their choices.</summary>
+        static readonly string[] ImportFormats =
+            { "HLCAD", "GLTF", "JT", "OBJ", "FBX", "CATIAV5", "INVENTOR", "PRT", "SOLIDEDGE", "SOLIDWORKS", "STEP", "STL", "USD", "AssetBundle", "Default" };
+        static readonly string[] Scales = { "1", "0.1", "0.01", "0.001" }, UpVectors = { "Y", "Z" }, Units = { "mm", "cm", "m", "in", "ft" };
+
+        /// <summary>The import settings: per format the scale, up vector and unit choices (drop-downs; the first chosen).</summary>
+        static BaseCategorySettingsContainerConfiguration ImportCategory()
+        {
+            var items = new List<(string, SettingsValueTypes, object)>();
+            foreach (var format in ImportFormats)
+                foreach (var key in new[] { "Scale", "UpVector", "ImportUnit" })
+                    items.Add((format + key, SettingsValueTypes.Enumeration, 0));
+            var category = SettingsCategory("Import", item =>
+            {
+                var choices = item.Key.EndsWith("Scale") ? Scales : item.Key.EndsWith("UpVector") ? UpVectors : Units;
+                var entries = new List<CalriNia.ARES.GlobalGUI.DropDowns.DropDownItemContainer>();
+                foreach (var choice in choices)
+                    entries.Add(new CalriNia.ARES.GlobalGUI.DropDowns.DropDownItemContainer { Text = choice, UseLocaID = false, UseIcon = false });
+                item.EnumValue = new CalriNia.ARES.GlobalGUI.DropDowns.DropDownEnum(entries);
+            }, items.ToArray());
+            return category;
+        }
 
         /// <summary>The hand-menu settings' categories: the tool modes each hand-menu row offers (one selected each).</summary>
         public static List<BaseCategorySettingsContainerConfiguration> HandMenuCategories() => new List<BaseCategorySettingsContainerConfiguration>
@@ -38,7 +66,9 @@ namespace CalriNia.Player.Ares
             SettingsCategory("HandMenu",
                 ("SelectionMode", SettingsValueTypes.MultiEnumeration, new MultiEnum(new List<int> { 0 })),
                 ("ManipulationMode", SettingsValueTypes.MultiEnumeration, new MultiEnum(new List<int> { 0 })),
-                ("GeneralMode", SettingsValueTypes.MultiEnumeration, new MultiEnum(new List<int> { 0 }))),
+                ("GeneralMode", SettingsValueTypes.MultiEnumeration, new MultiEnum(new List<int> { 0 })),
+                // The licence's roaming flag and server name (the settings provider keeps them in this category).
+                ("IsRoamingAllowed", SettingsValueTypes.Bool, false), ("LicensingServerName", SettingsValueTypes.String, "")),
         };
     }
 }

@@ -53,8 +53,10 @@ namespace CalriNia.Player.Ares
             // CalnoDex keeps its state in statics: a start after a quit in the same process begins afresh, as a new player process would.
             ResetStatics(typeof(CalnoDex));
             typeof(CalnoDex).GetProperty(nameof(CalnoDex.IsarUsage)).SetValue(null, CalnoDex.IsarUsageType.None);
-            // 024's known folders are read once per process from the user profile, which each start sets anew.
+            // 024's known folders are read once per process from the user profile, which each start sets anew (below), and 035's
+            // scene folders are kept once found.
             ResetStatics(typeof(CalriNia.Services.FileIOService.PlatformSpecificFolders));
+            ResetStatics(typeof(CalriNia.ARES.Systems.SceneManagement.SceneFolderManager));
             Engine.SetPaths(options.RootFolder);
             // The project's tag manager (not in the repository) names the layer imported models are put on (029's importers).
             LayerMask.SetLayerName(ImportLayer, "ImportLayer");
@@ -64,6 +66,8 @@ namespace CalriNia.Player.Ares
             System.IO.Directory.CreateDirectory(userProfile);
             Environment.SetEnvironmentVariable("USERPROFILE", userProfile);
             Environment.SetEnvironmentVariable("userprofile", userProfile); // the code expands %userprofile%; names are case-sensitive here
+            // 024 reads them in CalriNiaDirectory's static constructor, which runs once per process: a later start reads them anew here.
+            CalriNia.Services.FileIOService.PlatformSpecificFolders.InitializeComparableKnownFolders();
             Debug.Log($"ARES: starting in {options.RootFolder}");
             // The app's HttpClient calls go through a proxy on loopback that nothing serves (so they fail at once), loopback hosts
             // excepted: no run reaches an outside host (035's MultiUserInitializationMediator posts to a fixed sign-in URL).
@@ -161,13 +165,16 @@ namespace CalriNia.Player.Ares
             var installers = SceneInstallers.Build(installerTypes, contextObject, sceneObjects, session.SceneComponents);
             sceneContext.Installers = installers;
             ConfigurePrefabs(installers, options);
+            Func<Type, Component> sceneComponent = type => SceneInstallers.SceneComponent(type, contextObject, sceneObjects, session.SceneComponents);
             // The general import service's completion (see ImportServiceHandOver for why it is not left to 035's CADFileImporter).
             mediators.AddComponent<ImportServiceHandOver>();
-            Func<Type, Component> sceneComponent = type => SceneInstallers.SceneComponent(type, contextObject, sceneObjects, session.SceneComponents);
             SceneTools.BuildForInstallers(options, contextObject, sceneComponent);
             SkyboxScene.Build(contextObject, sceneComponent);
             HierarchyScene.Build(sceneComponent);
+            LocalizationScene.Build();
+            NetworkIdentities.Build(sceneComponent, sceneObjects);
             GuiScene.Build(System.Linq.Enumerable.SelectMany(sceneObjects, o => o.GetComponentsInChildren<Component>(true)));
+            TrackingScene.Build(sceneComponent);
             Debug.Log("ARES: the scene installers install the scene: " + string.Join(", ", installerTypes));
             session.SceneContext = sceneContext;
 

@@ -24,9 +24,13 @@ namespace CalriNia.Player.Ares
         /// <summary>How deep prefab components get children for the components they name.</summary>
         const int PrefabDepth = 3;
 
+        /// <summary>GUI mediators left without a container (they run without their GUI): the import progress's loading cube (toolbar
+        /// toggles, cube outline and confirmation) is not built yet, and blank parts cannot drive it.</summary>
+        static readonly Type[] WithoutGui = { typeof(CalriNia.ARES.Systems.Import.CADImport.Progress.CADImportProgressHandler) };
+
         public static void Build(IEnumerable<Component> sceneComponents)
         {
-            foreach (var mediator in sceneComponents.OfType<BaseCalriNiaGUIMediator>().ToList())
+            foreach (var mediator in sceneComponents.OfType<BaseCalriNiaGUIMediator>().Where(m => !WithoutGui.Contains(m.GetType())).ToList())
                 foreach (var field in SerializedFields(mediator.GetType()))
                 {
                     if (!(field.GetValue(mediator) is IList list) || list.Count > 0) continue;
@@ -35,6 +39,18 @@ namespace CalriNia.Player.Ares
                     var container = Container(containerType, mediator.GetType().Name);
                     if (container != null) list.Add(container);
                 }
+        }
+
+        /// <summary>The GUI profile of the mediator's (first) GUI container, for the scene content that fills it further.</summary>
+        public static T Profile<T>(Component mediator) where T : BaseCalnoDexGUIProfile
+        {
+            foreach (var field in SerializedFields(mediator.GetType()))
+                if (field.GetValue(mediator) is IList list && list.Count > 0 && list[0] is BaseCalnoDexGUIContainer container)
+                {
+                    container.PassParametersToParentClassContainer();
+                    return (T)container.GUIProfile;
+                }
+            return null;
         }
 
         /// <summary>A container of the type: every platform, the controller class and a profile with its prefabs.</summary>
@@ -79,7 +95,7 @@ namespace CalriNia.Player.Ares
 
         /// <summary>Gives an object's empty serialized fields what a scene or prefab file would: empty lists, blank assets, new
         /// serializable values, and components (on a new prefab, or on a child of the prefab the object belongs to).</summary>
-        static void Fill(object target, GameObject prefab, int depth)
+        internal static void Fill(object target, GameObject prefab, int depth)
         {
             for (var type = target.GetType(); type != null && type != typeof(MonoBehaviour) && type != typeof(ScriptableObject) && type != typeof(object); type = type.BaseType)
                 foreach (var field in type.GetFields(Instance))
@@ -87,6 +103,15 @@ namespace CalriNia.Player.Ares
                     if (!field.IsPublic && field.GetCustomAttribute<SerializeField>() == null || field.IsInitOnly || field.IsNotSerialized) continue;
                     var fieldType = field.FieldType;
                     var value = field.GetValue(target);
+                    // A class type the inspector picks among those implementing an interface (e.g. a profile's raycast).
+                    if (fieldType == typeof(SystemType) && field.GetCustomAttribute<ImplementsAttribute>() is ImplementsAttribute implements
+                        && (value as SystemType)?.Type == null)
+                    {
+                        var implementation = Scripts.GetTypes().FirstOrDefault(t => !t.IsAbstract && !t.ContainsGenericParameters
+                            && implements.InterfaceType.IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null);
+                        if (implementation != null) field.SetValue(target, new SystemType(implementation));
+                        continue;
+                    }
                     if (value is UnityEngine.Object unityObject ? unityObject != null : value != null) continue;
                     if (fieldType.IsArray) field.SetValue(target, Array.CreateInstance(fieldType.GetElementType(), 0));
                     else if (fieldType.IsGenericType && fieldType.GetGenericTypeDefinition() == typeof(List<>)) field.SetValue(target, Activator.CreateInstance(fieldType));

@@ -43,6 +43,7 @@ namespace CalriNia.Player.Ares
         public static readonly Type[] SceneBindings =
         {
             typeof(CalriNia.ARES.Systems.ContentCreation.Measurement.MeasurementManager),
+            typeof(CalriNia.ARES.Systems.ObjectInteraction.Manipulation.ManipulationPanelMediator),
         };
 
         /// <summary>Scene objects that neither an installer field names nor anything injects, but that finish services' start-up:
@@ -56,7 +57,7 @@ namespace CalriNia.Player.Ares
         };
 
         /// <summary>Plain scene objects (no mediators) that the mediators' inspectors name and use at start-up.</summary>
-        static readonly Type[] SceneParts = { };
+        static readonly Type[] SceneParts = { typeof(CalriNia.ARES.Runtime.Systems.EnableMxInkSettingObserver) };
 
         /// <summary>Finds the installer types that are in the build.</summary>
         public static List<Type> Available()
@@ -77,6 +78,14 @@ namespace CalriNia.Player.Ares
         {
             var installers = new List<MonoInstaller>();
             foreach (var type in installerTypes) installers.Add(Build(type, sceneRoot, sceneObjects, sceneComponents));
+            // SelectionInstaller binds the SelectionPanelMediator that SceneMonoInstaller binds too: in one context every resolve of it
+            // would find two bindings, so the scene holds it in a GameObjectContext of its own (a sub-container of the scene's).
+            var selection = installers.Find(installer => installer.GetType().Name == "SelectionInstaller");
+            if (selection != null)
+            {
+                installers.Remove(selection);
+                selection.gameObject.AddComponent<GameObjectContext>().Installers = new[] { selection };
+            }
             var bound = new List<Component>();
             foreach (var type in SceneBindings) bound.Add(SceneComponent(type, sceneRoot, sceneObjects, sceneComponents));
             foreach (var type in SceneObjects) SceneComponent(type, sceneRoot, sceneObjects, sceneComponents);
@@ -124,6 +133,7 @@ namespace CalriNia.Player.Ares
                     if (PrefabCarries.TryGetValue(field.Name, out var carried)) template.AddComponent(carried);
                     field.SetValue(installer, type == typeof(GameObject) ? template : template.GetComponent(type) ?? template.AddComponent(type));
                     foreach (var prefabComponent in template.GetComponents<Component>()) Link(prefabComponent, null);
+                    GuiScene.Build(template.GetComponents<Component>());
                 }
                 else if (typeof(Component).IsAssignableFrom(type)) field.SetValue(installer, SceneComponent(type, sceneRoot, sceneObjects, sceneComponents));
                 else if (typeof(ScriptableObject).IsAssignableFrom(type))
@@ -151,9 +161,9 @@ namespace CalriNia.Player.Ares
         /// <summary>Sets the object's inspector references to the scene's mediators and the <see cref="SceneParts"/> (one per type, made
         /// when missing, as the scene holds each object it names), its assets to blank ones and its empty inspector lists to empty lists.
         /// A prefab (sceneObject null) names no scene object.</summary>
-        static void Link(Component component, Func<Type, Component> sceneObject)
+        static void Link(object component, Func<Type, Component> sceneObject, int depth = 0)
         {
-            for (var type = component.GetType(); type != null && type != typeof(MonoBehaviour); type = type.BaseType)
+            for (var type = component.GetType(); type != null && type != typeof(MonoBehaviour) && type != typeof(object); type = type.BaseType)
             {
                 foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
@@ -167,9 +177,11 @@ namespace CalriNia.Player.Ares
                     }
                     var fieldType = field.FieldType;
                     // Unity's deserialisation leaves no field of a serializable class null either (events, settings groups).
-                    if (field.GetValue(component) == null && IsSerializableClass(fieldType))
+                    if (IsSerializableClass(fieldType))
                     {
-                        field.SetValue(component, Activator.CreateInstance(fieldType));
+                        if (field.GetValue(component) == null) field.SetValue(component, Activator.CreateInstance(fieldType));
+                        // Its inspector references too (e.g. the mediators a tracking mediator uses).
+                        if (depth < 2) Link(field.GetValue(component), sceneObject, depth + 1);
                         continue;
                     }
                     // The inspector's assets (notification containers, profiles): a blank instance where the scene names one.
@@ -178,8 +190,20 @@ namespace CalriNia.Player.Ares
                         if (field.GetValue(component) as ScriptableObject == null) field.SetValue(component, Asset(fieldType, field.Name));
                         continue;
                     }
-                    if (fieldType == typeof(GameObject) && BlankPrefabs.Contains(field.Name) && field.GetValue(component) as GameObject == null)
-                        field.SetValue(component, Engine.CreatePrefab(field.Name));
+                    if (fieldType == typeof(GameObject) && field.GetValue(component) as GameObject == null && component is Component owner)
+                    {
+                        // A blank prefab for the prefabs the object instantiates; an inactive blank child for the scene object's parts.
+                        if (sceneObject == null || BlankPrefabs.Contains(field.Name) || field.Name.EndsWith("Prefab", StringComparison.OrdinalIgnoreCase))
+                            field.SetValue(component, Engine.CreatePrefab(field.Name));
+                        else
+                        {
+                            var part = new GameObject(field.Name);
+                            part.SetActive(false);
+                            part.transform.SetParent(owner.transform, false);
+                            field.SetValue(component, part);
+                        }
+                        continue;
+                    }
                     if (!typeof(Component).IsAssignableFrom(fieldType) || field.GetValue(component) as Component != null) continue;
                     if (sceneObject == null || fieldType.IsAbstract || !typeof(CalriNia.VeldeLin.Core.Mediators.BaseCalnoDexMediator).IsAssignableFrom(fieldType)
                         && Array.IndexOf(SceneParts, fieldType) < 0) continue;
@@ -194,6 +218,8 @@ namespace CalriNia.Player.Ares
         {
             var asset = ScriptableObject.CreateInstance(type);
             asset.name = name;
+            // The asset file's own values: empty lists, nested blank assets, prefabs for the components it names.
+            GuiScene.Fill(asset, null, 0);
             if (asset is CalriNia.ARES.Systems.Notifications.BaseARESNotificationContainer notification)
             {
                 // The export choice (SceneViewManager) is a confirmation asset with a button per export format and a cancel button.

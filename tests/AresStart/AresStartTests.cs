@@ -1,7 +1,10 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using CalriNia.ARES.Systems.ApplicationSettings;
 using CalriNia.ARES.Systems.CommandLineArgumentParsing;
+using CalriNia.ARES.Systems.HandMenu;
+using CalriNia.ARES.Systems.ObjectInteraction.Visualization;
 using CalriNia.ARES.Systems.IsarIntegration;
 using CalriNia.ARES.Systems.LicenseManagement;
 using CalriNia.ARES.Systems.SceneManagement;
@@ -33,6 +36,14 @@ namespace Tests.AresStartup
             var session = _app.Session;
             Assert.True(_app.AllServicesInitialized, session.PendingServices());
             Assert.True(CalnoDex.IsInitialized);
+            // CalnoDex's all-services-initialised queue ran every scene object's callback (it stops at the first that throws): the
+            // mediators initialised, those with a GUI through the controller their GUI container names.
+            Assert.True(_app.MediatorsInitialized);
+            Assert.True(session.SceneComponent<HandMenubarMediator>().IsInitialized);
+            Assert.NotNull(session.SceneComponent<HandMenubarMediator>().HandMenubarController);
+            Assert.True(session.SceneComponent<SceneViewManager>().IsInitialized);
+            Assert.True(session.SceneComponent<ObjectVisualizer>().IsInitialized);
+            Assert.True(session.SceneComponent<SettingsManager>().IsSettingsInitialized);
             // The services' mediators: settings read, input handlers up, the user logged in.
             Assert.True(session.TickUntil(() => session.SettingsIOMediator.IsInitializationFinished
                                                 && CalnoDex.InputService.InputHandlerProvider.AreInputHandlersInitialized

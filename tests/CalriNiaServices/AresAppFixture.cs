@@ -16,6 +16,8 @@ namespace Tests.CalriNiaServices
         public AresSession Session { get; }
         public string Root { get; }
         public bool AllServicesInitialized { get; }
+        /// <summary>CalnoDex's all-services-initialised queue ran every callback the scene's objects registered (none threw).</summary>
+        public bool MediatorsInitialized => Session.MediatorsInitialized;
         /// <summary>The product-versioning server the version check's URL setting points at.</summary>
         public Tests.AresShell.LoopbackVersionServer VersionServer { get; } = new Tests.AresShell.LoopbackVersionServer();
         private readonly string _previousDirectory;

@@ -1,0 +1,18 @@
+using UnityEngine.Localization;
+using UnityEngine.Localization.Settings;
+
+namespace CalriNia.Player.Ares
+{
+    /// <summary>The project's localization settings: the locales the app offers (its language setting is an index into them).</summary>
+    public static class LocalizationScene
+    {
+        static readonly string[] Codes = { "en", "de" };
+
+        public static void Build()
+        {
+            foreach (var code in Codes)
+                if (LocalizationSettings.AvailableLocales.GetLocale(new LocaleIdentifier(code)) == null)
+                    LocalizationSettings.AvailableLocales.AddLocale(Locale.CreateLocale(code));
+        }
+    }
+}
