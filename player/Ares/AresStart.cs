@@ -160,16 +160,17 @@ namespace CalriNia.Player.Ares
             var sceneObjects = new List<GameObject>();
             // The scene's objects that no installer names (035's small tools).
             SceneTools.Build(sceneContext, contextObject, sceneObjects, type => (Component)UnityEngine.Object.FindObjectOfType(type, true));
+            ContentScene.Build(type => SceneInstallers.SceneComponent(type, contextObject, sceneObjects, session.SceneComponents));
             var installerTypes = SceneInstallers.Available();
             session.SceneComponents[typeof(SettingsIOMediator)] = session.SettingsIOMediator;
             var installers = SceneInstallers.Build(installerTypes, contextObject, sceneObjects, session.SceneComponents);
             sceneContext.Installers = installers;
             ConfigurePrefabs(installers, options);
+            AssemblyExtensionPrefab.Build(installers);
             Func<Type, Component> sceneComponent = type => SceneInstallers.SceneComponent(type, contextObject, sceneObjects, session.SceneComponents);
             // The general import service's completion (see ImportServiceHandOver for why it is not left to 035's CADFileImporter).
             mediators.AddComponent<ImportServiceHandOver>();
             SceneTools.BuildForInstallers(options, contextObject, sceneComponent);
-            SkyboxScene.Build(contextObject, sceneComponent);
             HierarchyScene.Build(sceneComponent);
             LocalizationScene.Build();
             NetworkIdentities.Build(sceneComponent, sceneObjects);

@@ -7,7 +7,10 @@ using System.Threading;
 using _Absorber.AppUI.UIBuilder._Abstract;
 using _Absorber.AppUI.UIBuilder.Popup;
 using _Absorber.Core.Utility.EditorUtilities.SerializeInterface;
+using _Absorber.Core.Managers.Scene;
+using Absorber.Player;
 using Doozy.Runtime.Signals;
+using UnityEngine.SceneManagement;
 using Unity.Netcode;
 using UnityEngine;
 using UnityEngine.UIElements;
@@ -73,9 +76,21 @@ namespace Tests.AbsorberUI
         /// <summary>The popup view (018's PopupViewBuilder) on a panel of its own: the app's popups open on it.</summary>
         protected static VisualElement PopupView()
         {
-            var root = ScriptableObject.CreateInstance<PopupViewBuilder>().Build();
+            var builder = ScriptableObject.CreateInstance<PopupViewBuilder>();
+            Children(builder); // the asset's (empty) child list
+            var root = builder.Build();
             NewDocument().rootVisualElement.Add(root);
             return root;
+        }
+
+        /// <summary>UIClientScene as `player absorber` loads it in UI-client mode (what SceneTransitionManager.EnableUIClientMode
+        /// loads once the map and the services are ready); returns the root of its document.</summary>
+        protected static VisualElement UIClientScene()
+        {
+            AbsorberScenes.Register(new AbsorberSession(new AbsorberStartOptions()));
+            SceneManager.LoadScene(SceneState.UIClientSceneName, LoadSceneMode.Additive);
+            Frames();
+            return UnityEngine.Object.FindObjectOfType<UIDocument>().rootVisualElement;
         }
 
         /// <summary>A scene object: made inactive, given its inspector fields, then woken.</summary>
@@ -136,6 +151,14 @@ namespace Tests.AbsorberUI
             using var evt = ClickEvent.GetPooled();
             evt.target = element;
             element.SendEvent(evt);
+        }
+
+        protected static void Pointer<T>(VisualElement target) where T : PointerEventBase<T>, new()
+        {
+            using var evt = PointerEventBase<T>.GetPooled();
+            evt.pointerId = 0;
+            evt.target = target;
+            target.SendEvent(evt);
         }
 
         protected static void Submit(VisualElement element)
