@@ -1,4 +1,5 @@
 using System;
+using _Absorber.Infrastructure.AbsorberApp;
 using _Absorber.Core.Utility.Enum.Location;
 using _Absorber.Core.Utility.Enum.PositionStrategy;
 using _Absorber.Infrastructure.AbsorberApp.ToolBox.SaveMapper;
@@ -14,7 +15,7 @@ namespace Absorber.Player
 {
     /// <summary>
     /// The app's Addressables content (bundles the catalog on the file server lists; their assets are not in the repo):
-    /// the toolbox bundle with its group identifier, a marker entry and the marker's blueprint, addressed by their GUIDs
+    /// the toolbox bundle with its group identifier, a marker entry, the marker's blueprint and its model's visual, addressed by their GUIDs
     /// as ContentManager, ToolBoxEntryProvider and BlueprintsProvider look them up; and the resources the toolbox and the
     /// model pool load (LegacyMapper, AbsorberModelPool and its AbsorberModelSkeleton), and the input actions asset.
     /// </summary>
@@ -23,6 +24,7 @@ namespace Absorber.Player
         public const string ToolboxBundle = "toolbox_markers";
         public static readonly Guid MarkerEntry = new("5d0f7a52-3b8e-4a61-9c2e-0a1f6b7c8d90");
         public static readonly Guid MarkerBlueprint = new("9e4c2b17-6f3a-4d58-8b0e-1c2d3e4f5a6b");
+        public static readonly Guid MarkerVisual = new("2b7e9c41-8d3f-4a06-b5e1-7c9d0a2f4e63");
 
         public static void Register()
         {
@@ -42,6 +44,14 @@ namespace Absorber.Player
             AbsorberScenes.Set(blueprint, "blueprintEnglishName", "Marker");
             blueprint.skeletonPrefab = AbsorberLocatables.CreateMarkerSkeleton();
             blueprint.components = new();
+            // The marker's model: its visual (a level-of-detail group) is an addressable the model pool's model loads.
+            var model = ScriptableObject.CreateInstance<AbsorberModelDataSO>();
+            AbsorberScenes.Set(model, "visualReference", new AssetReference(MarkerVisual.ToString("N")));
+            AbsorberScenes.Set(model, "Size", Vector3.one);
+            blueprint.SetModelData(model);
+            var visual = Engine.CreatePrefab("MarkerVisual");
+            visual.AddComponent<LODGroup>();
+            visual.AddComponent<AbsorberVisual>();
             // A local marker: fixed to its place, and moved there by the positioning service itself.
             blueprint.positionsStrategy = PositioningStrategies.Static;
             blueprint.defaultLocationAuthority = LocationAuthority.Self;
@@ -53,7 +63,8 @@ namespace Absorber.Player
             Addressables.RegisterAsset("Markers/Group", group, null, "GroupIdentifier");
             Addressables.RegisterAsset("Markers/Marker", entry, MarkerEntry.ToString("N"), "ToolBoxEntry");
             Addressables.RegisterAsset("Markers/MarkerBlueprint", blueprint, MarkerBlueprint.ToString("N"), "Blueprint");
-            foreach (var address in new[] { "Markers/Group", "Markers/Marker", "Markers/MarkerBlueprint" })
+            Addressables.RegisterAsset("Markers/MarkerVisual", visual, MarkerVisual.ToString("N"));
+            foreach (var address in new[] { "Markers/Group", "Markers/Marker", "Markers/MarkerBlueprint", "Markers/MarkerVisual" })
                 Addressables.AddToBundle(ToolboxBundle, address);
         }
     }

@@ -57,12 +57,15 @@ namespace Absorber.Player
             return root;
         }
 
-        /// <summary>The "AbsorberModelSkeleton" resource: a model with its bounds.</summary>
+        /// <summary>The "AbsorberModelSkeleton" resource: a model with its bounds and the anchors a model's data places.</summary>
         public static GameObject CreateModelSkeleton()
         {
             var model = Engine.CreatePrefab("AbsorberModelSkeleton");
             var bounds = model.AddComponent<BoxCollider>();
-            AbsorberScenes.Set(model.AddComponent<AbsorberModel>(), "<BoxCollider>k__BackingField", bounds);
+            var absorberModel = model.AddComponent<AbsorberModel>();
+            AbsorberScenes.Set(absorberModel, "<BoxCollider>k__BackingField", bounds);
+            foreach (var anchor in new[] { "TopAnchorPoint", "BottomAnchorPoint", "ForwardAnchorPoint" })
+                AbsorberScenes.Set(absorberModel, $"<{anchor}>k__BackingField", AbsorberScenes.Child(model, anchor).transform);
             return model;
         }
     }

@@ -133,7 +133,7 @@ namespace Tests.AbsorberStart
         }
 
         [Fact]
-        public void AnElevationLayerSwitchedOnGivesTheWorldMapTheHeightsOfItsTiles()
+        public void AnElevationLayerOfTheServicesComesOnAndGivesTheWorldMapTheHeightsOfItsTiles()
         {
             // The layer's server answers every tile with a 32 x 32 grid of 321 m.
             var heights = new byte[32 * 32 * 2];
@@ -147,15 +147,11 @@ namespace Tests.AbsorberStart
             using var servicesFile = new LoopbackFileServer(new Dictionary<string, byte[]> { ["/Services.json"] = Utf8(services.ToString()) });
             var session = StartHost(servicesFile.BaseUrl + "/Services.json");
 
-            // Once every service had its time to come up, the layer manager takes toggles (the service reports Ready, not
-            // Running, so the manager switches none on by itself).
+            // Once the layer's service is ready, the layer manager switches its first layer on (on by default), and the world
+            // map samples the layer's heights.
             var layers = MonoBehaviourSingleton<ElevationServiceManager>.Instance;
-            Time.captureDeltaTime = 0.25f;
-            try { Assert.True(session.RunUntil(() => layers.IsInit), "the elevation layers were not set up"); }
-            finally { Time.captureDeltaTime = 0; }
-
-            // Switched on (as the layer menus do), the world map samples the layer's heights.
-            layers.ToggleService("Loopback heights", true, false);
+            Assert.True(session.RunUntil(() => layers.IsInit), "the elevation layers were not set up");
+            Assert.Contains(("Loopback heights", true), layers.GetLayers());
             var centre = ActiveMap.Current.GetMapCenterLatLong();
             float Height() => OnlineMapsElevationManagerBase.GetUnscaledElevation(centre.Longitude, centre.Latitude);
             Assert.True(session.RunUntil(() => Height() != 0f), "the map got no heights: " + string.Join(",", files.Requested));
@@ -172,10 +168,9 @@ namespace Tests.AbsorberStart
         [Fact]
         public void AToolboxBlueprintPlacedOnTheMapBecomesALocatableThatTheRegistryKnowsAndThePositioningServiceMoves()
         {
-            // On the dedicated server, which loads no model visuals: a host or client waits for the model pool's model to
-            // load its visual, which the pool never starts (it hands out uninitialised models).
+            // On the host, whose client builds a locatable once the model pool's model has loaded its visual.
             using var files = ContentFiles();
-            var session = StartWith(files, isHost: false, dedicatedServer: true);
+            var session = StartWith(files, isHost: true);
             Assert.True(session.RunUntil(() => SceneTransitionManager.Instance.IsSceneReady()), "the map did not load");
             var blueprint = Await(session, BlueprintsProvider.Instance.GetBlueprint(new BlueprintIdentifier(AbsorberContent.MarkerBlueprint)));
             var registry = MapLocatableManager.Instance;
@@ -192,6 +187,7 @@ namespace Tests.AbsorberStart
 
             var marker = Assert.Single(added);
             Assert.Equal("Marker 1", marker.name);
+            Assert.True(marker.RenderModel.IsLoaded);
             Assert.Same(marker, registry.FindMapLocatableByGuid(marker.InstanceGuid));
             var positions = LocationMapService.Instance;
             positions.GetMapCoords(marker, out var lat, out var lon, out _, out _);

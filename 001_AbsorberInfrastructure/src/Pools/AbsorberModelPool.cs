@@ -41,6 +41,7 @@ namespace _Absorber.Infrastructure.Pools
             }
             // The fallback pool is created with a size of 200 and a null parent.
             _fallbackPool = new KillableComponentPool<AbsorberModel>(200, modelSkeleton, null, "FallbackModel");
+            _modelPools = new AbsorberModelVisualPools();
         }
 
         public void PrewarmModelData(ModelData modelData)
@@ -48,12 +49,11 @@ namespace _Absorber.Infrastructure.Pools
         }
 
         /// <summary>
-        /// Ignores modelData and always returns true.
+        /// Hands out a model of modelData's own pool, initialised for that model data.
         /// </summary>
         public bool TryGetAbsorberModel(ModelData modelData, IKillable owner, out AbsorberModel poolItem)
         {
-            poolItem = _fallbackPool.GetWithReleaseOnKill(owner);
-            return true;
+            return _modelPools.GetPoolItem(modelData, owner, out poolItem);
         }
     }
 }

@@ -8,9 +8,10 @@ namespace _Absorber.Core.Services.Abstract
         Idle,
         Initialized,
         Ready,
-        Running,
-        ServiceIsRunning,
-        Active,
+        // One state under the names its readers use: a service that reports Ready is the running, active one.
+        Running = Ready,
+        ServiceIsRunning = Ready,
+        Active = Ready,
         Enabled,
         Stopped,
         Offline,
