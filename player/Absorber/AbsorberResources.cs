@@ -1,4 +1,6 @@
 using _Absorber.Core.Devices.Gimbal;
+using _Absorber.Core.HttpClient.DnsClient;
+using _Absorber.Core.Managers.HttpClient;
 using _Absorber.Core.Services.Camera;
 using UnityEngine;
 
@@ -7,7 +9,7 @@ namespace Absorber.Player
     /// <summary>
     /// The assets the Absorber build keeps in a Resources folder, which the app's ScriptableObject singletons load by type
     /// name: the terrain height sampler (CamHeightData, with its depth conversion shader) and the gimbals' shared
-    /// field-of-view buffer (FieldOfViewShaderBuffer).
+    /// field-of-view buffer (FieldOfViewShaderBuffer), and the HTTP client injector with the app's client factory.
     /// </summary>
     public static class AbsorberResources
     {
@@ -21,6 +23,10 @@ namespace Absorber.Player
             var fieldOfView = ScriptableObject.CreateInstance<FieldOfViewShaderBuffer>();
             fieldOfView.name = nameof(FieldOfViewShaderBuffer);
             Resources.Register(nameof(FieldOfViewShaderBuffer), fieldOfView);
+
+            var httpClients = ScriptableObject.CreateInstance<AbsHttpClientInjector>();
+            AbsorberScenes.Set(httpClients, "_defaultFactory", new DnsHttpClientFactory());
+            Resources.Register(nameof(AbsHttpClientInjector), httpClients);
         }
     }
 }

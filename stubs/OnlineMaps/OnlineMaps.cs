@@ -1,4 +1,4 @@
-// Stand-in for Infinity Code Online Maps' OnlineMaps component (map plug-in): the map view (centre, zoom, size in pixels, map type) with its corner maths; no tiles are downloaded or drawn.
+// Stand-in for Infinity Code Online Maps' OnlineMaps component (map plug-in): the map view (centre, zoom, size in pixels, map type) with its corner maths and the imagery tiles it asks for; no tiles are downloaded or drawn.
 using System;
 using UnityEngine;
 
@@ -28,6 +28,8 @@ public class OnlineMaps : MonoBehaviour
 
     public OnlineMapsMarker3DManager marker3DManager =>
         _marker3DManager != null ? _marker3DManager : _marker3DManager = GetComponent<OnlineMapsMarker3DManager>() ?? gameObject.AddComponent<OnlineMapsMarker3DManager>();
+
+    public readonly OnlineMapsTileManager tileManager = new OnlineMapsTileManager();
 
     public OnlineMapsProvider.MapType activeType => OnlineMapsProvider.FindMapType(mapType);
 
@@ -124,5 +126,6 @@ public class OnlineMaps : MonoBehaviour
     private void LateUpdate()
     {
         if (needRedraw) Redraw();
+        tileManager.Update(this);
     }
 }

@@ -24,6 +24,7 @@ using _Absorber.Infrastructure.Managers.Addressable;
 using _Absorber.Infrastructure.Managers.ViewerState;
 using _Absorber.Infrastructure.Maps.ActiveMap;
 using _Absorber.Infrastructure.Maps.Services.Tiles.Elevation;
+using _Absorber.Infrastructure.Maps.Services.Tiles.Texture;
 using _Absorber.Infrastructure.InputManager;
 using _Absorber.Infrastructure.InputManager.ActionMaps;
 using Absorber.Player;
@@ -162,6 +163,34 @@ namespace Tests.AbsorberStart
             layers.ToggleService("Loopback heights", false, false);
             Assert.Contains(("Loopback heights", false), layers.GetLayers());
             Assert.True(session.RunUntil(() => Height() == 0f), "the heights stayed");
+            Assert.Equal(0, session.Quit());
+        }
+
+        [Fact]
+        public void AnImageryLayerOfTheServicesComesOnAndTheWorldMapGetsItsTilesFromTheLayersServer()
+        {
+            // The layer's server answers every tile with the same red 4 x 4 image.
+            var red = new Texture2D(4, 4);
+            red.SetPixels(Enumerable.Repeat(Color.red, 16).ToArray());
+            using var files = new LoopbackFileServer(new Dictionary<string, byte[]> { ["/tile.png"] = red.EncodeToPNG() });
+            var services = new JArray(new JObject
+            {
+                ["Type"] = "TextureLayer", ["ServiceName"] = "Loopback imagery", ["Provider"] = "WebMercator",
+                ["UriTemplate"] = files.BaseUrl + "/tile.png?tile={z}/{x}/{y}"
+            });
+            using var servicesFile = new LoopbackFileServer(new Dictionary<string, byte[]> { ["/Services.json"] = Utf8(services.ToString()) });
+            var session = StartHost(servicesFile.BaseUrl + "/Services.json");
+
+            // Once its service is ready, the imagery manager switches the layer on, and the map's view asks it for its tiles.
+            var layers = MonoBehaviourSingleton<TextureServiceManager>.Instance;
+            Assert.True(session.RunUntil(() => layers.IsInit), "the imagery layers were not set up");
+            Assert.Contains(("Loopback imagery", true), layers.GetLayers());
+            var map = ((Component)ActiveMap.Current).GetComponentInChildren<OnlineMaps>();
+            Assert.True(session.RunUntil(() => map.tileManager.tiles.Any() && map.tileManager.tiles.All(t => t.status == OnlineMapsTileStatus.loaded)),
+                "the map's tiles were not loaded: " + string.Join(",", files.Requested));
+            Assert.All(map.tileManager.tiles, tile => Assert.Equal(Color.red, tile.texture.GetPixel(1, 1)));
+            Assert.All(map.tileManager.tiles, tile => Assert.Equal(map.zoom, tile.zoom));
+            Assert.Contains("/tile.png", files.Requested);
             Assert.Equal(0, session.Quit());
         }
 

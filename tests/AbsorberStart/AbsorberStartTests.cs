@@ -38,6 +38,8 @@ namespace Tests.AbsorberStart
             // A player loads its services once; a start earlier in this process left them marked loaded, which would let this
             // start's layer managers read the registry before this start's Services.json is in.
             typeof(_Absorber.Infrastructure.Services.Provider.ServicesLoader).GetField("_loadedServices", BindingFlags.NonPublic | BindingFlags.Static)!.SetValue(null, false);
+            // Nor may it see the services an earlier start registered (layers of other servers under the same names).
+            ((System.Collections.IDictionary)typeof(_Absorber.Infrastructure.Services.Provider.ServiceLocator).GetField("Services", BindingFlags.NonPublic | BindingFlags.Static)!.GetValue(null)!).Clear();
         }
 
         public void Dispose()
