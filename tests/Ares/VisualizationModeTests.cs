@@ -30,7 +30,7 @@ namespace Tests.Ares
         public void XRayLevelsEdgeDetectionAndSelectionSwapTheRenderersMaterial()
         {
             Assert.True(_app.AllServicesInitialized);
-            // The scene's visualizer with the start's visualization profile (player HierarchyScene).
+            // The scene's object visualizer with its visualization profile (the standard mode, its shaders and comparison materials).
             var visualizer = _app.Session.SceneComponent<ObjectVisualizer>();
             Shader xRay = Shader.Find("CalriNia/XRay"), edges = Shader.Find("CalriNia/EdgeDetection");
             var station = new GameObject("Station").transform;
