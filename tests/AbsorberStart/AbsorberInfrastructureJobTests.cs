@@ -15,6 +15,7 @@ using _Absorber.Core.Services.Definition;
 using _Absorber.Core.Singleton;
 using _Absorber.Core.Submodules.Primitives;
 using _Absorber.Infrastructure.Managers.Connection;
+using _Absorber.Infrastructure.Managers.MapLocatables.Request;
 using _Absorber.Infrastructure.Managers.Network;
 using _Absorber.Infrastructure.Managers.SaveAndLoad;
 using _Absorber.Infrastructure.Maps.Services;
@@ -242,6 +243,26 @@ namespace Tests.AbsorberStart
             Assert.True(drone.Calls.TryDequeue(out var call));
             Assert.Equal("/osproto.common.DroneService/Takeoff", call.Path);
             Assert.Equal(new TakeoffRequest { DeviceId = "3:12", RelativeAltitude = 30f }, TakeoffRequest.Parser.ParseFrom(call.Request));
+            Assert.Equal(0, session.Quit());
+        }
+
+        [Fact]
+        public void AScenarioCommandGoesToTheSimulatorOfTheSettings()
+        {
+            // The simulator's command endpoint: port 83 (the app's fixed simulation port) of the settings' SimulationIP.
+            using var simulator = new GrpcWebPeer(83, new DeviceResponse { Result = DeviceResult.Ack, Description = "playing" });
+            var session = StartHost();
+            var answers = new System.Collections.Concurrent.ConcurrentQueue<DeviceResponse>();
+            ConnectionUnityWrapper.Instance.OnResponseRecieved += (_, response) => answers.Enqueue(response);
+
+            ConnectionUnityWrapper.Instance.SendPlayScenarioRequest(7);
+
+            Assert.True(session.RunUntil(() => !answers.IsEmpty), "no answer from the simulator");
+            Assert.True(answers.TryDequeue(out var answer));
+            Assert.Equal("playing", answer.Description);
+            Assert.True(simulator.Calls.TryDequeue(out var call));
+            Assert.EndsWith("/PlayScenario", call.Path);
+            Assert.Equal("7", global::Absorber.Protocol.PlayScenarioRequest.Parser.ParseFrom(call.Request).ScenarioId);
             Assert.Equal(0, session.Quit());
         }
 
