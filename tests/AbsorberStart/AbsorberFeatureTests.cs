@@ -73,6 +73,33 @@ namespace Tests.AbsorberStart
             Assert.Equal(0, session.Quit());
         }
 
+        [Fact]
+        public void TheMapillaryOverlayOfflineAsksTheFileServerForTheVectorTilesOfTheView()
+        {
+            using var files = new LoopbackFileServer(new Dictionary<string, byte[]>());
+            var services = new JArray(new JObject
+            {
+                ["Type"] = "OverlayLayer", ["ServiceName"] = "Street images", ["Provider"] = "Mapillary",
+                ["UriTemplate"] = files.BaseUrl + "/online/", ["ApiKey"] = "key"
+            });
+            using var servicesFile = new LoopbackFileServer(new Dictionary<string, byte[]> { ["/Services.json"] = Utf8(services.ToString()) });
+            WriteSettings(isHost: true, servicesFile.BaseUrl + "/Services.json", fileServerPath: files.BaseUrl);
+            var session = global::Absorber.Player.AbsorberStart.Start(new AbsorberStartOptions { RootFolder = _root });
+            Assert.True(session.RunUntil(() => _Absorber.Infrastructure.Maps.ActiveMap.ActiveMap.IsValidAndLoaded), "the map did not load");
+
+            // Street images start at zoom 14; zoomed in to 15, the app (offline: the settings' online check never passed)
+            // asks the file server for the Mapillary tiles the view covers, at the tile cache's root level 14, never the
+            // online address.
+            var centre = _Absorber.Infrastructure.Maps.ActiveMap.ActiveMap.Current.GetMapCenterLatLong();
+            _Absorber.Infrastructure.Maps.ActiveMap.ActiveMap.NetworkRPC.UpdateMapLocationSmooth_ServerRPC(centre.Latitude, centre.Longitude, 15, cancelTrack: false);
+            var tile = new Microsoft.Geospatial.TilePosition(new Microsoft.Geospatial.TileLevelOfDetail(14),
+                new Microsoft.Geospatial.LatLon(centre.Latitude, centre.Longitude));
+            Assert.True(session.RunUntil(() => files.Requested.Contains($"/Mapillary/14/{tile.X}/{tile.Y}.pbf")),
+                "the centre's tile was not asked for: " + string.Join(",", files.Requested.Distinct()));
+            Assert.DoesNotContain(files.Requested, p => p.StartsWith("/online/"));
+            Assert.Equal(0, session.Quit());
+        }
+
         static List<string> Names() => Object.FindObjectsByType<_Absorber.Infrastructure.Maps.GeoJson.DynamicFeatures.Visualizers.PointVisualizerStrategy>(FindObjectsSortMode.None)
             .Where(p => p.DynamicFeature != null).Select(p => p.GetComponentInChildren<TMPro.TMP_Text>().text).ToList();
 
