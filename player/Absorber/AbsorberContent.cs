@@ -7,6 +7,7 @@ using _Absorber.Infrastructure.Groups;
 using _Absorber.Infrastructure.Managers.MapLocatables.Factory.Abstract;
 using _Absorber.Infrastructure.Pools;
 using _Absorber.Infrastructure.InputManager.ActionMaps;
+using _Absorber.Core.Utility.MathUtils;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 
@@ -29,7 +30,10 @@ namespace Absorber.Player
             Resources.Register("LegacyMapper", ScriptableObject.CreateInstance<LegacyBlueprintSaveMapper>());
             Resources.Register("AbsorberModelSkeleton", AbsorberLocatables.CreateModelSkeleton());
             Resources.Register("AbsorberModelPool", ScriptableObject.CreateInstance<AbsorberModelPool>());
-            Resources.Register("ActionMapContainer", ScriptableObject.CreateInstance<ActionMapContainer>());
+            // The input actions asset, with the map view's canvas-to-texture data (no rects until the map view reports them).
+            var actionMaps = ScriptableObject.CreateInstance<ActionMapContainer>();
+            AbsorberScenes.Set(actionMaps, "raycastData", ScriptableObject.CreateInstance<CanvasToTextureRaycasterData>());
+            Resources.Register("ActionMapContainer", actionMaps);
 
             var group = ScriptableObject.CreateInstance<AssetGroupIdentifierSO>();
             group.name = "Markers";

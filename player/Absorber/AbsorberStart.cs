@@ -44,6 +44,7 @@ namespace Absorber.Player
             var session = new AbsorberSession(options);
             AbsorberScenes.Register(session);
             AbsorberContent.Register();
+            AbsorberFeatures.Register();
             Engine.Boot(new[] { typeof(AbsorberBootstrapper).Assembly }, AbsorberScenes.StartSceneName);
             return session;
         }

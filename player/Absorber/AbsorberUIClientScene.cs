@@ -12,6 +12,7 @@ using _Absorber.AppUI.UIBuilder.Popups;
 using _Absorber.AppUI.Views;
 using _Absorber.Core.Utility.EditorUtilities.SerializeInterface;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.Localization;
 using UnityEngine.Localization.Settings;
 using UnityEngine.UIElements;
@@ -21,7 +22,7 @@ namespace Absorber.Player
     /// <summary>
     /// UIClientScene, the desktop UI of 018 (its UXML and builder assets are not in the repo): the UIDocument with its
     /// PanelView, the root builder tree in its plainest working form (top bar, side bar with the address search, bottom
-    /// bar, popup view), built into the document as the scene starts, and the popup builders the scene holds (AbsorberUIPopups).
+    /// bar, GeoJSON creation buttons, popup view), built into the document as the scene starts, and the popup builders the scene holds (AbsorberUIPopups).
     /// </summary>
     public static class AbsorberUIClientScene
     {
@@ -56,11 +57,14 @@ namespace Absorber.Player
                 Builder<BottomBarBuilder>("BottomBar", null,
                     Builder<MapCoordinateBuilder>("MapCoordinates", new MapCoordinateController()),
                     Builder<EspgLabelBuilder>("Espg")),
+                Builder<GeojsonCreationUIBuilder>("GeojsonCreation"),
                 Builder<PopupViewBuilder>("PopupView"));
             ui.SetActive(true);
             document.rootVisualElement.Add(root.Build());
 
             new GameObject("SaveAndLoadMenuBuilder").AddComponent<SaveAndLoadMenuBuilder>();
+            // The scene's event system: selection and pointer events of the objects on the map.
+            new GameObject("EventSystem").AddComponent<EventSystem>();
             AbsorberMapInput.Populate();
         }
 

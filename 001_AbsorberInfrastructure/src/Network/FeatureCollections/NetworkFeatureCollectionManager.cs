@@ -69,6 +69,7 @@ namespace _Absorber.Infrastructure.Network.FeatureCollections
 
         public override void Awake()
         {
+            base.Awake();
             _layerLookup = new NetworkDictionary<ulong, NetworkBehaviourReference<NetworkFeatureCollection>>();
             _layerFlags = new NetworkDictionary<ulong, FeatureCollectionFlags>();
         }

@@ -1,0 +1,77 @@
+using System.Collections.Generic;
+using _Absorber.Core.Maps.Features.Network;
+using _Absorber.Core.Network;
+using _Absorber.Core.Utility.Audio;
+using _Absorber.Infrastructure.Managers.Network.Render;
+using _Absorber.Infrastructure.Maps.GeoJson.DynamicFeatures;
+using _Absorber.Infrastructure.Maps.GeoJson.DynamicFeatures.Visualizers;
+using _Absorber.Infrastructure.Maps.GeoJson.Impl;
+using _Absorber.Infrastructure.Maps.GeoJson.Utilities;
+using _Absorber.Infrastructure.Network.FeatureCollections;
+using TMPro;
+using Unity.Netcode;
+using UnityEngine;
+using UnityEngine.Events;
+
+namespace Absorber.Player
+{
+    /// <summary>
+    /// AbsorberMain's networked GeoJSON layers (001): the feature-collection manager with its collection prefab (spawned
+    /// through the session's network object pool), the feature object manager that draws them, and the edit-visuals
+    /// resource whose node prefabs mark a feature's vertices while it is created or edited.
+    /// </summary>
+    public static class AbsorberFeatures
+    {
+        public static void Populate()
+        {
+            if (NetworkObjectPool.Singleton == null) AbsorberScenes.SceneObject("NetworkObjectPool", typeof(NetworkObjectPool));
+            AbsorberScenes.SceneObject("DynamicFeatureObjectManager", typeof(DynamicFeatureObjectManager));
+            var collection = Engine.CreatePrefab("NetworkFeatureCollection");
+            collection.AddComponent<NetworkObject>();
+            collection.AddComponent<NetworkFeatureCollection>();
+            var manager = new GameObject("NetworkFeatureCollectionManager");
+            manager.SetActive(false);
+            manager.AddComponent<NetworkObject>();
+            AbsorberScenes.Set(manager.AddComponent<NetworkFeatureCollectionManager>(), "collectionPrefab", collection.GetComponent<NetworkFeatureCollection>());
+            manager.SetActive(true);
+        }
+
+        public static void Register()
+        {
+            var node = Engine.CreatePrefab("GeometryNode").AddComponent<GeometryNodeVisualizer>();
+            var midpoint = Engine.CreatePrefab("GeometryMidpoint").AddComponent<GeometryMidpointVisualizer>();
+            var prefabs = new FeatureObjectEditVisuals.GeometryVisualizerPrefabs { pointVisualizer = node, midpointVisualizer = midpoint };
+            var visuals = ScriptableObject.CreateInstance<FeatureObjectEditVisuals>();
+            AbsorberScenes.Set(visuals, "_visualLookup", new Dictionary<DynamicFeatureGeometryType, FeatureObjectEditVisuals.GeometryVisualizerPrefabs>
+            {
+                [DynamicFeatureGeometryType.Point] = new() { pointVisualizer = node },
+                [DynamicFeatureGeometryType.Line] = prefabs,
+                [DynamicFeatureGeometryType.Polygon] = prefabs
+            });
+            Resources.Register(nameof(FeatureObjectEditVisuals), visuals);
+            // The UI sounds' table (the clips are not in the repo: the placing and deleting sounds stay silent).
+            Resources.Register(nameof(StaticAudioClipLookup), ScriptableObject.CreateInstance<StaticAudioClipLookup>());
+            var lookup = ScriptableObject.CreateInstance<DynamicFeatureVisualizationLookup>();
+            AbsorberScenes.Set(lookup, "_prefabLookup", new Dictionary<DynamicFeatureGeometryType, GameObject> { [DynamicFeatureGeometryType.Point] = CreatePointPrefab() });
+            Resources.Register(nameof(DynamicFeatureVisualizationLookup), lookup);
+        }
+
+        /// <summary>The point feature's prefab: its pin and name plate, scaled together, on the dynamic-point render layer.</summary>
+        static GameObject CreatePointPrefab()
+        {
+            var root = Engine.CreatePrefab("PointFeature");
+            var point = root.AddComponent<PointVisualizerStrategy>();
+            var render = root.AddComponent<RenderLayerElement>();
+            render.RenderStateChangeEvent = new UnityEvent<bool>(); // what Unity's serializer gives the public event
+            AbsorberScenes.Set(point, "renderElement", render);
+            var scale = AbsorberScenes.Child(root, "Scale");
+            AbsorberScenes.Set(point, "scaleContainer", scale);
+            var name = AbsorberScenes.Child(scale, "Name");
+            name.AddComponent<RectTransform>();
+            AbsorberScenes.Set(point, "nameLabel", name.AddComponent<TextMeshPro>());
+            AbsorberScenes.Set(point, "backplateRenderer", AbsorberScenes.Child(scale, "Backplate").AddComponent<MeshRenderer>());
+            AbsorberScenes.Set(point, "pinRenderer", AbsorberScenes.Child(root, "Pin").AddComponent<MeshRenderer>());
+            return root;
+        }
+    }
+}

@@ -1,0 +1,65 @@
+using System.Linq;
+using System.Reflection;
+using _Absorber.AppUI.Builder.Elements.CompoundComponents;
+using _Absorber.AppUI.Builder.Elements.Geojson;
+using _Absorber.Core.Maps.Features.Network;
+using _Absorber.Core.Services.Camera;
+using _Absorber.Infrastructure.InputManager;
+using _Absorber.Infrastructure.InputManager.ActionMaps;
+using _Absorber.Infrastructure.Maps.ActiveMap;
+using _Absorber.Infrastructure.Network.FeatureCollections;
+using UnityEngine;
+using UnityEngine.InputSystem;
+using UnityEngine.InputSystem.LowLevel;
+using UnityEngine.UIElements;
+using Xunit;
+
+namespace Tests.AbsorberStart
+{
+    /// <summary>GeoJSON creation in the UI client of a solo session: 018's creation buttons and GeojsonMenuBuilder over
+    /// 001's networked feature collections.</summary>
+    public partial class AbsorberStartTests
+    {
+        [Fact]
+        public void ThePointButtonPlacesAPointWhereThePointerHitsTheMapAndCreateAddsItToTheSharedLayer()
+        {
+            using var files = ContentFiles();
+            var session = StartUiSoloHost(files);
+            static void Submit(VisualElement button)
+            {
+                using var submit = NavigationSubmitEvent.GetPooled();
+                submit.target = button;
+                button.SendEvent(submit);
+            }
+
+            Assert.True(session.RunUntil(() => ActiveMap.IsValidAndLoaded && CamHeightData.Instance.IsSetup
+                && NetworkFeatureCollectionManager.Instance?.GetDefaultCollection() != null), "the map or the default layer did not come up");
+            var layer = NetworkFeatureCollectionManager.Instance.GetDefaultCollection();
+            var root = Object.FindObjectsOfType<UIDocument>().Select(d => d.rootVisualElement).First(r => r.Q<GeojsonCreationButtonsElement>() != null);
+
+            // The pointer over the middle of the view, where the main camera sees the map.
+            var mouse = InputSystem.AddDevice<Mouse>();
+            InputState.Change(mouse.position, new Vector2(Screen.width / 2f, Screen.height / 2f));
+
+            Submit(root.Q<GeojsonCreationButtonsElement>().CreatePoint);
+            Assert.True(session.RunUntil(() => root.Q<PointCreationMenuElement>() != null, 5), "the point menu did not open");
+            var menu = root.Q<PointCreationMenuElement>();
+
+            // A click on the map puts the point where the pointer's ray meets the map's surface.
+            var input = ((InputMapping)typeof(ActionMapContainer).GetField("_controller", BindingFlags.Instance | BindingFlags.NonPublic)!
+                .GetValue(ActionMapContainer.Instance)).asset;
+            input.FindActionMap("Locatables").FindAction("PointerClick").Trigger(InputActionPhase.Performed);
+            var hit = ActionMapContainer.Instance.GetMousePointerLocation()!.Value.location!.Value;
+
+            Submit(menu.Footer.OkButton);
+            Assert.True(session.RunUntil(() => layer.FeatureCollection.Count == 1), "no feature in the shared layer");
+            var point = layer.FeatureCollection.Single();
+            Assert.Equal(DynamicFeatureGeometryType.Point, point.Geometry.GeometryType);
+            Assert.Equal(hit.Latitude, point.Geometry.Positions[0].Latitude, 6);
+            Assert.Equal(hit.Longitude, point.Geometry.Positions[0].Longitude, 6);
+            Assert.Null(menu.panel);
+            InputSystem.RemoveDevice(mouse);
+            Assert.Equal(0, session.Quit());
+        }
+    }
+}
