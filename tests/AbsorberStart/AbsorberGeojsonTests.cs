@@ -20,18 +20,19 @@ namespace Tests.AbsorberStart
     /// 001's networked feature collections.</summary>
     public partial class AbsorberStartTests
     {
+        /// <summary>A button of the UI pressed (Enter on it, as the panel's navigation sends it).</summary>
+        static void Submit(VisualElement button)
+        {
+            using var submit = NavigationSubmitEvent.GetPooled();
+            submit.target = button;
+            button.SendEvent(submit);
+        }
+
         [Fact]
         public void ThePointButtonPlacesAPointWhereThePointerHitsTheMapAndCreateAddsItToTheSharedLayer()
         {
             using var files = ContentFiles();
             var session = StartUiSoloHost(files);
-            static void Submit(VisualElement button)
-            {
-                using var submit = NavigationSubmitEvent.GetPooled();
-                submit.target = button;
-                button.SendEvent(submit);
-            }
-
             Assert.True(session.RunUntil(() => ActiveMap.IsValidAndLoaded && CamHeightData.Instance.IsSetup
                 && NetworkFeatureCollectionManager.Instance?.GetDefaultCollection() != null), "the map or the default layer did not come up");
             var layer = NetworkFeatureCollectionManager.Instance.GetDefaultCollection();
