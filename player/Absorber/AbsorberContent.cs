@@ -9,6 +9,8 @@ using _Absorber.Infrastructure.Managers.MapLocatables.Factory.Abstract;
 using _Absorber.Infrastructure.Pools;
 using _Absorber.Infrastructure.InputManager.ActionMaps;
 using _Absorber.Core.Utility.MathUtils;
+using _Absorber.AppUI.ContextOption;
+using _Absorber.Infrastructure.UI.ContextMenu;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 
@@ -22,6 +24,14 @@ namespace Absorber.Player
     /// </summary>
     public static class AbsorberContent
     {
+        /// <summary>A context-option group asset with its options.</summary>
+        internal static ContextOptionGroup Options(params IContextMenuOption[] options)
+        {
+            var group = ScriptableObject.CreateInstance<ContextOptionGroup>();
+            group.Options.AddRange(options);
+            return group;
+        }
+
         public const string ToolboxBundle = "toolbox_markers";
         public static readonly Guid MarkerEntry = new("5d0f7a52-3b8e-4a61-9c2e-0a1f6b7c8d90");
         public static readonly Guid MarkerBlueprint = new("9e4c2b17-6f3a-4d58-8b0e-1c2d3e4f5a6b");
@@ -59,6 +69,9 @@ namespace Absorber.Player
             // A local marker: fixed to its place, and moved there by the positioning service itself.
             blueprint.positionsStrategy = PositioningStrategies.Static;
             blueprint.defaultLocationAuthority = LocationAuthority.Self;
+            // Its context menu (018's locatable options).
+            AbsorberScenes.Set(blueprint, "_mapLocatableContextOptions",
+                Options(new EditMapLocatableContextOption(), new CopyMapLocatableContextOption(), new DeleteMapLocatableContextOption()));
 
             var entry = ScriptableObject.CreateInstance<ToolBoxEntrySO>();
             entry.name = "Marker entry";

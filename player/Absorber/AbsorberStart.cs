@@ -37,6 +37,8 @@ namespace Absorber.Player
                 Path.Combine(AppContext.BaseDirectory, "Absorber", "Data", "StreamingAssets"), Application.temporaryCachePath);
             Directory.CreateDirectory(Application.persistentDataPath);
             AbsorberResources.Register();
+            // The project's tag manager (not in the repository) names the layer locatables' bounds are picked on.
+            LayerMask.SetLayerName(9, "ObjectManipulator");
             // Unity's dedicated-server build target (the app checks the platform, not a setting).
             Application.platform = options.DedicatedServer ? RuntimePlatform.LinuxServer : RuntimePlatform.LinuxPlayer;
             Debug.Log($"Absorber: starting in {options.RootFolder}{(options.DedicatedServer ? " as dedicated-server build" : "")}");

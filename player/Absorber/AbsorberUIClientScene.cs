@@ -11,6 +11,10 @@ using _Absorber.AppUI.UIBuilder.Popup;
 using _Absorber.AppUI.UIBuilder.Popups;
 using _Absorber.AppUI.Views;
 using _Absorber.Core.Utility.EditorUtilities.SerializeInterface;
+using _Absorber.AppUI.ContextOption;
+using _Absorber.AppUI.Utility;
+using _Absorber.AppUI.Components.Popup.PopupContainer;
+using Ulink.Runtime;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Localization;
@@ -60,11 +64,20 @@ namespace Absorber.Player
                 Builder<GeojsonCreationUIBuilder>("GeojsonCreation"),
                 Builder<PopupViewBuilder>("PopupView"));
             ui.SetActive(true);
+            // The main view's popup layer (its UXML's): context menus open on it, the popup view inside it.
+            new PopupContainer().Initialize(document.rootVisualElement);
             document.rootVisualElement.Add(root.Build());
 
             new GameObject("SaveAndLoadMenuBuilder").AddComponent<SaveAndLoadMenuBuilder>();
             // The scene's event system: selection and pointer events of the objects on the map.
             new GameObject("EventSystem").AddComponent<EventSystem>();
+            // The map's right click: a locatable's context menu, or the map point's (favourite, paste).
+            var invoker = new GameObject("MapContextOptionsInvoker");
+            invoker.SetActive(false);
+            var options = invoker.AddComponent<MapContextOptionsInvoker>();
+            Set(options, "terrainContextOptions", AbsorberContent.Options(new CreateFavoriteAtLocation(), new PasteLocatableContextOption()));
+            Set(options, "tooltipLayerMask", (LayerMask)LayerMask.GetMask("ObjectManipulator"));
+            invoker.SetActive(true);
             AbsorberMapInput.Populate();
         }
 
