@@ -11,6 +11,7 @@ using _Absorber.Infrastructure.InputManager.ActionMaps;
 using _Absorber.Core.Utility.MathUtils;
 using _Absorber.AppUI.ContextOption;
 using _Absorber.Infrastructure.UI.ContextMenu;
+using _Absorber.Core.Config;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 
@@ -69,6 +70,8 @@ namespace Absorber.Player
             // A local marker: fixed to its place, and moved there by the positioning service itself.
             blueprint.positionsStrategy = PositioningStrategies.Static;
             blueprint.defaultLocationAuthority = LocationAuthority.Self;
+            // A toolbox item (what "delete all" removes).
+            blueprint.metadata["tag"] = AbsConstants.ToolboxTag;
             // Its context menu (018's locatable options).
             AbsorberScenes.Set(blueprint, "_mapLocatableContextOptions",
                 Options(new EditMapLocatableContextOption(), new CopyMapLocatableContextOption(), new DeleteMapLocatableContextOption()));

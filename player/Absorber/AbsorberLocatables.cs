@@ -9,6 +9,7 @@ using _Absorber.Infrastructure.Managers.MapLocatables.Service;
 using _Absorber.Infrastructure.Managers.Network.Render;
 using _Absorber.Infrastructure.Maps.Utility;
 using Unity.Netcode;
+using _Absorber.Infrastructure.MapLocatables.Grouping;
 using UnityEngine;
 
 namespace Absorber.Player
@@ -23,6 +24,8 @@ namespace Absorber.Player
         public static void Populate()
         {
             AbsorberScenes.SceneObject("MapLocatableFactoryNetworkBridge", typeof(NetworkObject), typeof(MapLocatableFactoryNetworkBridge));
+            // The session's locatable groups (the group blueprint's asset is not in the repo: no group is made here).
+            AbsorberScenes.SceneObject("LocatableGroupingManager", typeof(NetworkObject), typeof(LocatableGroupingManager));
             AbsorberScenes.SceneObject("MapLocatables", typeof(MapLocatableFactory), typeof(MapLocatableManager), typeof(LocationMapService));
         }
 
