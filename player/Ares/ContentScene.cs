@@ -52,6 +52,7 @@ namespace CalriNia.Player.Ares
             devices.name = "ControllerSharingDeviceConfiguration";
             SerializedData.Set(devices, "_defaultControllerSetup", defaultSetup);
             SerializedData.Set(sceneComponent(typeof(ControllerSharingMediator)), "_deviceConfiguration", devices);
+            PlaySpaceScene.Build(sceneComponent);
         }
     }
 }
