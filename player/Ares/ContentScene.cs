@@ -53,6 +53,7 @@ namespace CalriNia.Player.Ares
             SerializedData.Set(devices, "_defaultControllerSetup", defaultSetup);
             SerializedData.Set(sceneComponent(typeof(ControllerSharingMediator)), "_deviceConfiguration", devices);
             PlaySpaceScene.Build(sceneComponent);
+            MeasurementScene.Build(sceneComponent);
         }
     }
 }

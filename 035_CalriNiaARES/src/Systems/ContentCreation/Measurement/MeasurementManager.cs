@@ -85,7 +85,7 @@ namespace CalriNia.ARES.Systems.ContentCreation.Measurement
         private ICalnoDexSettingsProvider _settingsProvider;
         private const string SETTINGS_SCENEMANAGEMENT_UNITSYSTEM_KEY = "UnitsSystem";
         private IHierarchyService _hierarchyService;
-        private Dictionary<MeasurementMode, int> _measurementCounterMap;
+        private Dictionary<MeasurementMode, int> _measurementCounterMap = new Dictionary<MeasurementMode, int> { { MeasurementMode.Distance, 1 }, { MeasurementMode.Angle, 1 }, { MeasurementMode.AngleDistance, 1 } };
 
         public FloatUtilities.System GetCurrentUnitsSystem() => _currentUnitsSystem;
 
