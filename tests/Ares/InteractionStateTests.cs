@@ -27,10 +27,8 @@ namespace Tests.Ares
             var scene = new GameObject("Object interaction");
             scene.SetActive(false);
             var handler = scene.AddComponent<ObjectInteractionStateHandler>();
-            // The space's scene management mediator, whose confirmed models the handler listens to.
-            var sceneManagement = new GameObject("Scene management");
-            sceneManagement.SetActive(false);
-            SerializedData.Set(handler, "_sceneManagementMediator", sceneManagement.AddComponent<SceneManagementMediator>());
+            // The scene's scene management mediator, whose confirmed models the handler listens to.
+            SerializedData.Set(handler, "_sceneManagementMediator", _app.Session.SceneComponent<SceneManagementMediator>());
             var announced = new List<InteractionState>();
             handler.StateChanged += state => announced.Add(state.State);
             try
@@ -57,7 +55,6 @@ namespace Tests.Ares
             finally
             {
                 Object.Destroy(scene);
-                Object.Destroy(sceneManagement);
                 _app.Session.Tick(1);
             }
         }
