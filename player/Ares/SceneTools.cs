@@ -126,6 +126,16 @@ namespace CalriNia.Player.Ares
             return button.AddComponent<CalriNia.VeldeLin.Definitions.UserInterface.CalriNiaAction>();
         }
 
+        /// <summary>A check-mark toggle of a GUI prefab (its own interactable).</summary>
+        internal static CalriNia.ARES.GlobalGUI.Toggles.CheckmarkToggle CheckmarkToggle(string name, GameObject parent)
+        {
+            var toggle = Child(name, parent);
+            var checkmark = toggle.AddComponent<CalriNia.ARES.GlobalGUI.Toggles.CheckmarkToggle>();
+            SerializedData.Set(checkmark, "_interactable", toggle.AddComponent<Interactable>());
+            SerializedData.Set(checkmark, "_checkmark", Child("Checkmark", toggle));
+            return checkmark;
+        }
+
         internal static GameObject Child(string name, GameObject parent)
         {
             var child = new GameObject(name);
@@ -161,6 +171,8 @@ namespace CalriNia.Player.Ares
             Func<Type, Component> scene = type => tools.GetComponentInChildren(type, true) ?? sceneComponent(type);
             HandMenuScene.Build(scene);
             SettingsWindowScene.Build(scene);
+            WelcomePanelScene.Build(scene);
+            LicenceWindowScene.Build(scene);
 
             // The render pipeline's two URP assets (standard and Pro), whose depth texture the collision visuals switch.
             var pipeline = sceneComponent(typeof(CalriNia.ARES.RenderPipelineRuntimeController));

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using CalriNia.ARES.GlobalGUI.Toggles;
 using CalriNia.ARES.Systems.ApplicationSettings;
 using CalriNia.ARES.Systems.Notifications;
 using Microsoft.MixedReality.Toolkit.UI;
@@ -87,10 +86,7 @@ namespace CalriNia.Player.Ares
         {
             var widget = Engine.CreatePrefab("SettingsBool");
             widget.AddComponent<Interactable>();
-            var toggle = SceneTools.Child("Toggle", widget);
-            var checkmark = toggle.AddComponent<CheckmarkToggle>();
-            SerializedData.Set(checkmark, "_interactable", toggle.AddComponent<Interactable>());
-            SerializedData.Set(checkmark, "_checkmark", SceneTools.Child("Checkmark", toggle));
+            SceneTools.CheckmarkToggle("Toggle", widget);
             return widget.AddComponent<SettingsBoolGUIType>();
         }
 
