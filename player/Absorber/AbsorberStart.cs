@@ -36,12 +36,14 @@ namespace Absorber.Player
             Engine.SetPaths(Application.dataPath, Application.persistentDataPath,
                 Path.Combine(AppContext.BaseDirectory, "Absorber", "Data", "StreamingAssets"), Application.temporaryCachePath);
             Directory.CreateDirectory(Application.persistentDataPath);
+            AbsorberResources.Register();
             // Unity's dedicated-server build target (the app checks the platform, not a setting).
             Application.platform = options.DedicatedServer ? RuntimePlatform.LinuxServer : RuntimePlatform.LinuxPlayer;
             Debug.Log($"Absorber: starting in {options.RootFolder}{(options.DedicatedServer ? " as dedicated-server build" : "")}");
 
             var session = new AbsorberSession(options);
             AbsorberScenes.Register(session);
+            AbsorberContent.Register();
             Engine.Boot(new[] { typeof(AbsorberBootstrapper).Assembly }, AbsorberScenes.StartSceneName);
             return session;
         }

@@ -156,16 +156,17 @@ namespace CalriNia.Player.Ares
             var sceneObjects = new List<GameObject>();
             // The scene's objects that no installer names (035's small tools).
             SceneTools.Build(sceneContext, contextObject, sceneObjects, type => (Component)UnityEngine.Object.FindObjectOfType(type, true));
+            ContentScene.Build(options, type => SceneInstallers.SceneComponent(type, contextObject, sceneObjects, session.SceneComponents));
             var installerTypes = SceneInstallers.Available();
             session.SceneComponents[typeof(SettingsIOMediator)] = session.SettingsIOMediator;
             var installers = SceneInstallers.Build(installerTypes, contextObject, sceneObjects, session.SceneComponents);
             sceneContext.Installers = installers;
             ConfigurePrefabs(installers, options);
+            AssemblyExtensionPrefab.Build(installers);
             // The general import service's completion (see ImportServiceHandOver for why it is not left to 035's CADFileImporter).
             mediators.AddComponent<ImportServiceHandOver>();
             Func<Type, Component> sceneComponent = type => SceneInstallers.SceneComponent(type, contextObject, sceneObjects, session.SceneComponents);
             SceneTools.BuildForInstallers(options, contextObject, sceneComponent);
-            SkyboxScene.Build(contextObject, sceneComponent);
             HierarchyScene.Build(sceneComponent);
             GuiScene.Build(System.Linq.Enumerable.SelectMany(sceneObjects, o => o.GetComponentsInChildren<Component>(true)));
             Debug.Log("ARES: the scene installers install the scene: " + string.Join(", ", installerTypes));
