@@ -70,8 +70,7 @@ namespace CalriNia.Player.Ares
             SerializedData.Set(handMenu, "_invocationContainers", invocations);
             SerializedData.Set(handMenu, "_manipulationPanelMediator", sceneComponent(typeof(ManipulationPanelMediator)));
             // The disconnect question's asset: its two buttons (confirm, decline).
-            handMenu.DisconnectButtonNotification = ScriptableObject.CreateInstance<ARESConfirmationNotificationContainer>();
-            handMenu.DisconnectButtonNotification.ButtonContainer = new[] { new ARESNotificationButtonContainer(), new ARESNotificationButtonContainer() };
+            handMenu.DisconnectButtonNotification = SceneTools.Notification<ARESConfirmationNotificationContainer>(2);
         }
     }
 }

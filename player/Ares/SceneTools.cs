@@ -126,6 +126,15 @@ namespace CalriNia.Player.Ares
             return button.AddComponent<CalriNia.VeldeLin.Definitions.UserInterface.CalriNiaAction>();
         }
 
+        /// <summary>A notification (question) asset with its buttons, whose answers the scripts hook.</summary>
+        internal static T Notification<T>(int buttons) where T : CalriNia.ARES.Systems.Notifications.BaseARESNotificationContainer
+        {
+            var notification = ScriptableObject.CreateInstance<T>();
+            notification.ButtonContainer = new CalriNia.ARES.Systems.Notifications.ARESNotificationButtonContainer[buttons];
+            for (int i = 0; i < buttons; i++) notification.ButtonContainer[i] = new CalriNia.ARES.Systems.Notifications.ARESNotificationButtonContainer();
+            return notification;
+        }
+
         /// <summary>A check-mark toggle of a GUI prefab (its own interactable).</summary>
         internal static CalriNia.ARES.GlobalGUI.Toggles.CheckmarkToggle CheckmarkToggle(string name, GameObject parent)
         {
@@ -173,6 +182,15 @@ namespace CalriNia.Player.Ares
             SettingsWindowScene.Build(scene);
             WelcomePanelScene.Build(scene);
             LicenceWindowScene.Build(scene);
+            // The app world's realignment: the set-app-world questions (with "everything stays in place" for a host).
+            var realignment = scene(typeof(CalriNia.ARES.Systems.AppWorldManager.RealignmentMediator));
+            SerializedData.Set(realignment, "_setAppWorldCancelConfirmationContainer", Notification<CalriNia.ARES.Systems.Notifications.ARESCancelConfirmationNotificationContainer>(3));
+            SerializedData.Set(realignment, "_setAppWorldConfirmationContainer", Notification<CalriNia.ARES.Systems.Notifications.ARESConfirmationNotificationContainer>(2));
+            // The pointer to the app world's indicator while it is being placed (hidden otherwise).
+            var pointer = Child("AppWorldDirectionalIndicator", tools);
+            pointer.SetActive(false);
+            SerializedData.Set(scene(typeof(CalriNia.ARES.Systems.AppWorldManager.AppWorldManager)), "_directionalIndicator",
+                pointer.AddComponent<Microsoft.MixedReality.Toolkit.Utilities.Solvers.DirectionalIndicator>());
 
             // The render pipeline's two URP assets (standard and Pro), whose depth texture the collision visuals switch.
             var pipeline = sceneComponent(typeof(CalriNia.ARES.RenderPipelineRuntimeController));

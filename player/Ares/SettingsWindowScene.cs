@@ -68,17 +68,9 @@ namespace CalriNia.Player.Ares
 
             // The questions' assets with their buttons: reset (confirm, decline), unsaved changes on close (save, discard, cancel),
             // no user settings found (acknowledge).
-            settings.ResetButtonNotification = Notification<ARESConfirmationNotificationContainer>(2);
-            settings.CloseButtonNotification = Notification<ARESCancelConfirmationNotificationContainer>(3);
-            settings.LoadFailedNotification = Notification<ARESAcknowledgementNotificationContainer>(1);
-        }
-
-        static T Notification<T>(int buttons) where T : BaseARESNotificationContainer
-        {
-            var notification = ScriptableObject.CreateInstance<T>();
-            notification.ButtonContainer = new ARESNotificationButtonContainer[buttons];
-            for (int i = 0; i < buttons; i++) notification.ButtonContainer[i] = new ARESNotificationButtonContainer();
-            return notification;
+            settings.ResetButtonNotification = SceneTools.Notification<ARESConfirmationNotificationContainer>(2);
+            settings.CloseButtonNotification = SceneTools.Notification<ARESCancelConfirmationNotificationContainer>(3);
+            settings.LoadFailedNotification = SceneTools.Notification<ARESAcknowledgementNotificationContainer>(1);
         }
 
         /// <summary>A bool setting's widget: a check-mark toggle.</summary>
