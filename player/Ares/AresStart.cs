@@ -156,6 +156,7 @@ namespace CalriNia.Player.Ares
             var sceneObjects = new List<GameObject>();
             // The scene's objects that no installer names (035's small tools).
             SceneTools.Build(sceneContext, contextObject, sceneObjects, type => (Component)UnityEngine.Object.FindObjectOfType(type, true));
+            SceneTools.Register(contextObject, session.SceneComponents);
             ContentScene.Build(options, type => SceneInstallers.SceneComponent(type, contextObject, sceneObjects, session.SceneComponents));
             var installerTypes = SceneInstallers.Available();
             session.SceneComponents[typeof(SettingsIOMediator)] = session.SettingsIOMediator;

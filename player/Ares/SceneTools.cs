@@ -105,6 +105,14 @@ namespace CalriNia.Player.Ares
             Child("UndoRedoMediator", tools).AddComponent<UndoRedoMediator>();
         }
 
+        /// <summary>Registers the tools as the scene's objects of their types, which the installers' inspector fields name too
+        /// (the scene holds one view-distance mediator and one undo/redo front).</summary>
+        public static void Register(GameObject sceneRoot, Dictionary<Type, Component> sceneComponents)
+        {
+            foreach (var tool in sceneRoot.transform.Find("Tools").GetComponentsInChildren<MonoBehaviour>(true))
+                sceneComponents.TryAdd(tool.GetType(), tool);
+        }
+
         /// <summary>Makes a window prefab detachable from the hand menu (its first GUI element, as the hand menu takes it), with
         /// the title bar's buttons: detach, attach back, close.</summary>
         internal static void DetachableWindow(GameObject window)
