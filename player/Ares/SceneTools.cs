@@ -190,6 +190,7 @@ namespace CalriNia.Player.Ares
             SettingsWindowScene.Build(scene);
             WelcomePanelScene.Build(scene);
             LicenceWindowScene.Build(scene);
+            QuickAccessScene.Build(scene);
             // The app world's realignment: the set-app-world questions (with "everything stays in place" for a host).
             var realignment = scene(typeof(CalriNia.ARES.Systems.AppWorldManager.RealignmentMediator));
             SerializedData.Set(realignment, "_setAppWorldCancelConfirmationContainer", Notification<CalriNia.ARES.Systems.Notifications.ARESCancelConfirmationNotificationContainer>(3));
