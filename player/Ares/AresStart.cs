@@ -157,7 +157,7 @@ namespace CalriNia.Player.Ares
             // The scene's objects that no installer names (035's small tools).
             SceneTools.Build(sceneContext, contextObject, sceneObjects, type => (Component)UnityEngine.Object.FindObjectOfType(type, true));
             SceneTools.Register(contextObject, session.SceneComponents);
-            ContentScene.Build(options, type => SceneInstallers.SceneComponent(type, contextObject, sceneObjects, session.SceneComponents));
+            ContentScene.Build(type => SceneInstallers.SceneComponent(type, contextObject, sceneObjects, session.SceneComponents));
             var installerTypes = SceneInstallers.Available();
             session.SceneComponents[typeof(SettingsIOMediator)] = session.SettingsIOMediator;
             var installers = SceneInstallers.Build(installerTypes, contextObject, sceneObjects, session.SceneComponents);
