@@ -81,6 +81,7 @@ namespace CalriNia.Player.Ares
 
             // The user account panel: the current user's name and an editable display name with confirm and reset buttons.
             var accountPanelPrefab = Engine.CreatePrefab("UserAccountPanel");
+            DetachableWindow(accountPanelPrefab); // the hand menu's user menu
             var accountPanel = accountPanelPrefab.AddComponent<CalriNia.ARES.Systems.UserManagement.UserAccountPanel>();
             SerializedData.Set(accountPanel, "_userNameTextField", Child("UserName", accountPanelPrefab).AddComponent<TextMeshProUGUI>());
             SerializedData.Set(accountPanel, "_displayNameInputField", Child("DisplayName", accountPanelPrefab).AddComponent<TMP_InputField>());

@@ -30,6 +30,7 @@ namespace Tests.AresShell
         {
             Assert.True(_app.AllServicesInitialized);
             var mediator = Object.FindObjectOfType<UserManagementGUIMediator>();
+            Assert.True(_app.Session.WaitUntilInitialized(mediator));
             string previous = DisplayName();
             mediator.OpenGUI();
             var panel = Object.FindObjectOfType<UserAccountPanel>();
@@ -54,7 +55,7 @@ namespace Tests.AresShell
             }
             finally
             {
-                mediator.CloseGUI();
+                _app.Session.InFrame(mediator.CloseGUI);
             }
             Assert.Null(Object.FindObjectOfType<UserAccountPanel>());
         }
