@@ -81,8 +81,7 @@ namespace CalriNia.Player.Ares
 
             // The user account panel: the current user's name and an editable display name with confirm and reset buttons.
             var accountPanelPrefab = Engine.CreatePrefab("UserAccountPanel");
-            // A window the hand menu detaches (its GUI element is the prefab's first, the DetachableMenu).
-            accountPanelPrefab.AddComponent<CalriNia.VeldeLin.Core.GUI.DetachableMenu>();
+            DetachableWindow(accountPanelPrefab); // the hand menu's user menu
             var accountPanel = accountPanelPrefab.AddComponent<CalriNia.ARES.Systems.UserManagement.UserAccountPanel>();
             SerializedData.Set(accountPanel, "_userNameTextField", Child("UserName", accountPanelPrefab).AddComponent<TextMeshProUGUI>());
             SerializedData.Set(accountPanel, "_displayNameInputField", Child("DisplayName", accountPanelPrefab).AddComponent<TMP_InputField>());
@@ -107,6 +106,14 @@ namespace CalriNia.Player.Ares
             Child("UndoRedoMediator", tools).AddComponent<UndoRedoMediator>();
         }
 
+        /// <summary>Registers the tools as the scene's objects of their types, which the installers' inspector fields name too
+        /// (the scene holds one view-distance mediator and one undo/redo front).</summary>
+        public static void Register(GameObject sceneRoot, Dictionary<Type, Component> sceneComponents)
+        {
+            foreach (var tool in sceneRoot.transform.Find("Tools").GetComponentsInChildren<MonoBehaviour>(true))
+                sceneComponents.TryAdd(tool.GetType(), tool);
+        }
+
         /// <summary>Makes a window prefab detachable from the hand menu (its first GUI element, as the hand menu takes it), with
         /// the title bar's buttons: detach, attach back, close.</summary>
         internal static void DetachableWindow(GameObject window)
@@ -126,6 +133,25 @@ namespace CalriNia.Player.Ares
             var button = Child(name, parent);
             button.AddComponent<Interactable>();
             return button.AddComponent<CalriNia.VeldeLin.Definitions.UserInterface.CalriNiaAction>();
+        }
+
+        /// <summary>A notification (question) asset with its buttons, whose answers the scripts hook.</summary>
+        internal static T Notification<T>(int buttons) where T : CalriNia.ARES.Systems.Notifications.BaseARESNotificationContainer
+        {
+            var notification = ScriptableObject.CreateInstance<T>();
+            notification.ButtonContainer = new CalriNia.ARES.Systems.Notifications.ARESNotificationButtonContainer[buttons];
+            for (int i = 0; i < buttons; i++) notification.ButtonContainer[i] = new CalriNia.ARES.Systems.Notifications.ARESNotificationButtonContainer();
+            return notification;
+        }
+
+        /// <summary>A check-mark toggle of a GUI prefab (its own interactable).</summary>
+        internal static CalriNia.ARES.GlobalGUI.Toggles.CheckmarkToggle CheckmarkToggle(string name, GameObject parent)
+        {
+            var toggle = Child(name, parent);
+            var checkmark = toggle.AddComponent<CalriNia.ARES.GlobalGUI.Toggles.CheckmarkToggle>();
+            SerializedData.Set(checkmark, "_interactable", toggle.AddComponent<Interactable>());
+            SerializedData.Set(checkmark, "_checkmark", Child("Checkmark", toggle));
+            return checkmark;
         }
 
         internal static GameObject Child(string name, GameObject parent)
@@ -163,6 +189,18 @@ namespace CalriNia.Player.Ares
             Func<Type, Component> scene = type => tools.GetComponentInChildren(type, true) ?? sceneComponent(type);
             HandMenuScene.Build(scene);
             SettingsWindowScene.Build(scene);
+            WelcomePanelScene.Build(scene);
+            LicenceWindowScene.Build(scene);
+            QuickAccessScene.Build(scene);
+            // The app world's realignment: the set-app-world questions (with "everything stays in place" for a host).
+            var realignment = scene(typeof(CalriNia.ARES.Systems.AppWorldManager.RealignmentMediator));
+            SerializedData.Set(realignment, "_setAppWorldCancelConfirmationContainer", Notification<CalriNia.ARES.Systems.Notifications.ARESCancelConfirmationNotificationContainer>(3));
+            SerializedData.Set(realignment, "_setAppWorldConfirmationContainer", Notification<CalriNia.ARES.Systems.Notifications.ARESConfirmationNotificationContainer>(2));
+            // The pointer to the app world's indicator while it is being placed (hidden otherwise).
+            var pointer = Child("AppWorldDirectionalIndicator", tools);
+            pointer.SetActive(false);
+            SerializedData.Set(scene(typeof(CalriNia.ARES.Systems.AppWorldManager.AppWorldManager)), "_directionalIndicator",
+                pointer.AddComponent<Microsoft.MixedReality.Toolkit.Utilities.Solvers.DirectionalIndicator>());
 
             // The render pipeline's two URP assets (standard and Pro), whose depth texture the collision visuals switch.
             var pipeline = sceneComponent(typeof(CalriNia.ARES.RenderPipelineRuntimeController));
