@@ -1,53 +1,70 @@
 using System.Collections.Generic;
 using _Absorber.Core.Maps.Features.Network;
 using _Absorber.Core.Network;
-using _Absorber.Infrastructure.Managers.Network.Render;
 using _Absorber.Core.ObjectPool.BasicComponents;
+using _Absorber.Core.Utility.Audio;
+using _Absorber.Infrastructure.Managers.Network.Render;
 using _Absorber.Infrastructure.Maps.GeoJson.Abstract;
 using _Absorber.Infrastructure.Maps.GeoJson.DynamicFeatures;
+using _Absorber.Infrastructure.Maps.GeoJson.DynamicFeatures.Visualizers;
 using _Absorber.Infrastructure.Maps.GeoJson.Impl;
 using _Absorber.Infrastructure.Maps.GeoJson.Manager;
-using _Absorber.Infrastructure.Maps.GeoJson.DynamicFeatures.Visualizers;
+using _Absorber.Infrastructure.Maps.GeoJson.Utilities;
 using _Absorber.Infrastructure.Network.FeatureCollections;
 using TMPro;
 using Unity.Netcode;
 using UnityEngine;
+using UnityEngine.Events;
 
 namespace Absorber.Player
 {
     /// <summary>
-    /// AbsorberMain's networked feature collections (their prefabs are not in the repo): the network object pool, the
-    /// collection manager with its collection prefab (which loads the vector layer services on the server), the dynamic
-    /// feature manager that draws every collection's features, and the "DynamicFeatureVisualizationLookup" resource with
-    /// the point visual it pools; the static features (the overlay layers' requests, such as the OSM labels, drawn with the
-    /// visuals of the "FeatureVisualizationMapper" resource and the styles of "OsmCssSelector").
+    /// AbsorberMain's networked GeoJSON layers (001): the feature-collection manager with its collection prefab (spawned
+    /// through the session's network object pool), the feature object manager that draws them, and the edit-visuals
+    /// resource whose node prefabs mark a feature's vertices while it is created or edited; the static features (the
+    /// overlay layers' requests, such as the OSM labels, drawn with the visuals of the "FeatureVisualizationMapper" resource
+    /// and the styles of "OsmCssSelector").
     /// </summary>
     public static class AbsorberFeatures
     {
         public static void Populate()
         {
-            AbsorberScenes.SceneObject("NetworkObjectPool", typeof(NetworkObjectPool));
-            AbsorberScenes.Set(Asset<DynamicFeatureVisualizationLookup>(), "_prefabLookup", new Dictionary<DynamicFeatureGeometryType, GameObject>
-            {
-                [DynamicFeatureGeometryType.Point] = CreatePointVisual()
-            });
+            if (NetworkObjectPool.Singleton == null) AbsorberScenes.SceneObject("NetworkObjectPool", typeof(NetworkObjectPool));
             AbsorberScenes.SceneObject("DynamicFeatureObjectManager", typeof(DynamicFeatureObjectManager));
+            var collection = Engine.CreatePrefab("NetworkFeatureCollection");
+            collection.AddComponent<NetworkObject>();
+            collection.AddComponent<NetworkFeatureCollection>();
+            var manager = new GameObject("NetworkFeatureCollectionManager");
+            manager.SetActive(false);
+            manager.AddComponent<NetworkObject>();
+            AbsorberScenes.Set(manager.AddComponent<NetworkFeatureCollectionManager>(), "collectionPrefab", collection.GetComponent<NetworkFeatureCollection>());
+            manager.SetActive(true);
+            AbsorberScenes.SceneObject("StaticFeatures", typeof(StaticFeatureObjectManager), typeof(FeatureRequesterInjector));
+        }
 
-            var collectionPrefab = Engine.CreatePrefab("NetworkFeatureCollection");
-            collectionPrefab.AddComponent<NetworkObject>();
-            var collection = collectionPrefab.AddComponent<NetworkFeatureCollection>();
-            NetworkManager.Singleton.NetworkConfig.Prefabs.Add(new NetworkPrefab { Prefab = collectionPrefab });
-            var managerObject = new GameObject("NetworkFeatureCollectionManager");
-            managerObject.SetActive(false);
-            managerObject.AddComponent<NetworkObject>();
-            AbsorberScenes.Set(managerObject.AddComponent<NetworkFeatureCollectionManager>(), "collectionPrefab", collection);
-            managerObject.SetActive(true);
+        public static void Register()
+        {
+            var node = Engine.CreatePrefab("GeometryNode").AddComponent<GeometryNodeVisualizer>();
+            var midpoint = Engine.CreatePrefab("GeometryMidpoint").AddComponent<GeometryMidpointVisualizer>();
+            var prefabs = new FeatureObjectEditVisuals.GeometryVisualizerPrefabs { pointVisualizer = node, midpointVisualizer = midpoint };
+            var visuals = ScriptableObject.CreateInstance<FeatureObjectEditVisuals>();
+            AbsorberScenes.Set(visuals, "_visualLookup", new Dictionary<DynamicFeatureGeometryType, FeatureObjectEditVisuals.GeometryVisualizerPrefabs>
+            {
+                [DynamicFeatureGeometryType.Point] = new() { pointVisualizer = node },
+                [DynamicFeatureGeometryType.Line] = prefabs,
+                [DynamicFeatureGeometryType.Polygon] = prefabs
+            });
+            Resources.Register(nameof(FeatureObjectEditVisuals), visuals);
+            // The UI sounds' table (the clips are not in the repo: the placing and deleting sounds stay silent).
+            Resources.Register(nameof(StaticAudioClipLookup), ScriptableObject.CreateInstance<StaticAudioClipLookup>());
+            var lookup = ScriptableObject.CreateInstance<DynamicFeatureVisualizationLookup>();
+            AbsorberScenes.Set(lookup, "_prefabLookup", new Dictionary<DynamicFeatureGeometryType, GameObject> { [DynamicFeatureGeometryType.Point] = CreatePointPrefab() });
+            Resources.Register(nameof(DynamicFeatureVisualizationLookup), lookup);
 
             Asset<FeatureVisualizationMapper>().PrefabMap["OsmLabel"] = CreateLabelVisual();
             // The styles: no tag overrides, and OSM's default style for every class.
             Asset<FeatureVisualizerTagLookup>();
             AbsorberScenes.Set(Asset<OsmCssSelector>(), "defaultStyle", ScriptableObject.CreateInstance<OsmCssStyle>());
-            AbsorberScenes.SceneObject("StaticFeatures", typeof(StaticFeatureObjectManager), typeof(FeatureRequesterInjector));
         }
 
         /// <summary>A Resources asset that the app's ScriptableObject singletons load by type name.</summary>
@@ -72,17 +89,20 @@ namespace Absorber.Player
             return label;
         }
 
-        /// <summary>A point feature's visual: the name label in its scale container, the back plate and the pin.</summary>
-        static GameObject CreatePointVisual()
+        /// <summary>The point feature's prefab: its pin and name plate, scaled together, on the dynamic-point render layer.</summary>
+        static GameObject CreatePointPrefab()
         {
-            var root = Engine.CreatePrefab("DynamicPointVisual");
+            var root = Engine.CreatePrefab("PointFeature");
             var point = root.AddComponent<PointVisualizerStrategy>();
-            AbsorberScenes.Set(point, "renderElement", root.AddComponent<RenderLayerElement>());
-            var scale = AbsorberScenes.Child(root, "ScaleContainer");
+            var render = root.AddComponent<RenderLayerElement>();
+            render.RenderStateChangeEvent = new UnityEvent<bool>(); // what Unity's serializer gives the public event
+            AbsorberScenes.Set(point, "renderElement", render);
+            var scale = AbsorberScenes.Child(root, "Scale");
             AbsorberScenes.Set(point, "scaleContainer", scale);
-            AbsorberScenes.Set(point, "nameLabel", AbsorberScenes.Child(scale, "Name").AddComponent<TextMeshPro>());
-            var plate = AbsorberScenes.Child(scale, "Backplate");
-            AbsorberScenes.Set(point, "backplateRenderer", AbsorberScenes.Child(plate, "Plate").AddComponent<MeshRenderer>());
+            var name = AbsorberScenes.Child(scale, "Name");
+            name.AddComponent<RectTransform>();
+            AbsorberScenes.Set(point, "nameLabel", name.AddComponent<TextMeshPro>());
+            AbsorberScenes.Set(point, "backplateRenderer", AbsorberScenes.Child(scale, "Backplate").AddComponent<MeshRenderer>());
             AbsorberScenes.Set(point, "pinRenderer", AbsorberScenes.Child(root, "Pin").AddComponent<MeshRenderer>());
             return root;
         }

@@ -11,7 +11,12 @@ using _Absorber.AppUI.UIBuilder.Popup;
 using _Absorber.AppUI.UIBuilder.Popups;
 using _Absorber.AppUI.Views;
 using _Absorber.Core.Utility.EditorUtilities.SerializeInterface;
+using _Absorber.AppUI.ContextOption;
+using _Absorber.AppUI.Utility;
+using _Absorber.AppUI.Components.Popup.PopupContainer;
+using Ulink.Runtime;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.Localization;
 using UnityEngine.Localization.Settings;
 using UnityEngine.UIElements;
@@ -21,7 +26,7 @@ namespace Absorber.Player
     /// <summary>
     /// UIClientScene, the desktop UI of 018 (its UXML and builder assets are not in the repo): the UIDocument with its
     /// PanelView, the root builder tree in its plainest working form (top bar, side bar with the address search, bottom
-    /// bar, popup view), built into the document as the scene starts, and the popup builders the scene holds (AbsorberUIPopups).
+    /// bar, GeoJSON creation buttons, popup view), built into the document as the scene starts, and the popup builders the scene holds (AbsorberUIPopups).
     /// </summary>
     public static class AbsorberUIClientScene
     {
@@ -56,11 +61,23 @@ namespace Absorber.Player
                 Builder<BottomBarBuilder>("BottomBar", null,
                     Builder<MapCoordinateBuilder>("MapCoordinates", new MapCoordinateController()),
                     Builder<EspgLabelBuilder>("Espg")),
+                Builder<GeojsonCreationUIBuilder>("GeojsonCreation"),
                 Builder<PopupViewBuilder>("PopupView"));
             ui.SetActive(true);
+            // The main view's popup layer (its UXML's): context menus open on it, the popup view inside it.
+            new PopupContainer().Initialize(document.rootVisualElement);
             document.rootVisualElement.Add(root.Build());
 
             new GameObject("SaveAndLoadMenuBuilder").AddComponent<SaveAndLoadMenuBuilder>();
+            // The scene's event system: selection and pointer events of the objects on the map.
+            new GameObject("EventSystem").AddComponent<EventSystem>();
+            // The map's right click: a locatable's context menu, or the map point's (favourite, paste, delete all).
+            var invoker = new GameObject("MapContextOptionsInvoker");
+            invoker.SetActive(false);
+            var options = invoker.AddComponent<MapContextOptionsInvoker>();
+            Set(options, "terrainContextOptions", AbsorberContent.Options(new CreateFavoriteAtLocation(), new PasteLocatableContextOption(), new DeleteAllAssetsContextOption()));
+            Set(options, "tooltipLayerMask", (LayerMask)LayerMask.GetMask("ObjectManipulator"));
+            invoker.SetActive(true);
             AbsorberMapInput.Populate();
         }
 
