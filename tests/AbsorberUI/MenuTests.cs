@@ -186,6 +186,9 @@ namespace Tests.AbsorberUI
             Scene<SaveAndLoadMenuBuilder>("SaveAndLoadMenuBuilder");
             var popups = PopupView();
             Frames();
+            // The manager has taken in the saves folder before the menu opens, as in a running session (else it would depend
+            // on when its start-up scan ends).
+            manager.GetSaveFileNames();
 
             // The top bar's save button pings the command stream.
             Signal.Send(StreamId.CommandStream.OpenSaveMenu);

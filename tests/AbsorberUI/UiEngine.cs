@@ -38,6 +38,9 @@ namespace Tests.AbsorberUI
             Engine.Reset();
             _root = Path.Combine(Path.GetTempPath(), "absorber-ui-" + Guid.NewGuid().ToString("N"));
             Engine.SetPaths(_root);
+            // A player loads its services once: a load earlier in this process (an Absorber start, the RSS menu's) would let
+            // a controller read the registry before this test's services are in.
+            typeof(_Absorber.Infrastructure.Services.Provider.ServicesLoader).GetField("_loadedServices", BindingFlags.NonPublic | BindingFlags.Static)!.SetValue(null, false);
         }
 
         /// <summary>Sets a serialized field, as the scene or asset would.</summary>
