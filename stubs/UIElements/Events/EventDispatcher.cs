@@ -1,5 +1,4 @@
-// Stand-in for Unity's UnityEngine.UIElements.EventDispatcher (UI Toolkit): routes an event synchronously along the element path;
-// an event sent while another is being dispatched waits in a queue until that one is done, as the panel's dispatcher gate does.
+// Stand-in for Unity's UnityEngine.UIElements.EventDispatcher (UI Toolkit): routes an event synchronously along the element path.
 using System.Collections.Generic;
 
 namespace UnityEngine.UIElements
@@ -15,35 +14,7 @@ namespace UnityEngine.UIElements
                 local.ToLocal(ve);
         }
 
-        [System.ThreadStatic] private static Queue<(EventBase evt, CallbackEventHandler target)> s_Queue;
-        [System.ThreadStatic] private static int s_Depth;
-
         internal static void Dispatch(EventBase evt, CallbackEventHandler target)
-        {
-            s_Queue ??= new Queue<(EventBase, CallbackEventHandler)>();
-            if (s_Depth > 0)
-            {
-                s_Queue.Enqueue((evt, target));
-                return;
-            }
-            s_Depth++;
-            try
-            {
-                Route(evt, target);
-                while (s_Queue.Count > 0)
-                {
-                    var (queued, queuedTarget) = s_Queue.Dequeue();
-                    Route(queued, queuedTarget);
-                }
-            }
-            finally
-            {
-                s_Depth--;
-                s_Queue.Clear();
-            }
-        }
-
-        private static void Route(EventBase evt, CallbackEventHandler target)
         {
             // A captured pointer sends its events to the capturing element.
             if (evt is IPointerEvent pe && PointerCaptureHelper.GetCapturingElement(null, pe.pointerId) is CallbackEventHandler capturing

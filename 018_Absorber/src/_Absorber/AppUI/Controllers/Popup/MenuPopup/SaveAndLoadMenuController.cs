@@ -247,14 +247,14 @@ namespace _Absorber.AppUI.Controllers.Popup.MenuPopup
         {
             var missionList = AbsorberNetworkSingleton<SceneSaveAndLoadManager>.Instance.GetSaveFileNames().ToList();
             missionList.Insert(0, NewFile);
-            _menu.MissionsDropdown.choices = missionList;
-            // Setting the value raises the change callback, and SelectedMissionChanged runs again
-            // below after the dates list has been rebuilt.
-            _menu.MissionsDropdown.value = _initialName;
             // A null date list becomes empty, leaving just N/A, so any real save selected then
             // indexes past the end.
             _lastEditDates = AbsorberNetworkSingleton<SceneSaveAndLoadManager>.Instance.GetSaveDates()?.ToList() ?? new List<string>();
             _lastEditDates.Insert(0, "N/A");
+            _menu.MissionsDropdown.choices = missionList;
+            // Setting the value raises the change callback, and SelectedMissionChanged runs again
+            // below after the dates list has been rebuilt.
+            _menu.MissionsDropdown.value = _initialName;
             SelectedMissionChanged();
         }
 
