@@ -91,6 +91,7 @@ namespace CalriNia.Services.ApplicationSettingsProvider
         /// <returns> The up to date multi toggle map </returns>
         private Dictionary<string, bool> GetMap()
         {
+            if (_keys == null) return null;
             // The map is reused while the counts match. Duplicate keys in _keys make the map
             // smaller than the key list, so it is then rebuilt on every read.
             if (_multiToggleMap != null && _keys.Count == _multiToggleMap.Count)

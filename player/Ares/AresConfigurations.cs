@@ -21,6 +21,7 @@ using CalriNia.VeldeLin.Definitions.ApplicationSettingsProvider;
 using Microsoft.MixedReality.Toolkit;
 using Microsoft.MixedReality.Toolkit.Utilities;
 using UnityEngine;
+using AresManipulation = CalriNia.ARES.Systems.ObjectInteraction.Manipulation;
 
 namespace CalriNia.Player.Ares
 {
@@ -137,7 +138,8 @@ namespace CalriNia.Player.Ares
 
             var selection = Service<CalriNiaSelectionServiceConfiguration>(typeof(CalriNiaSelectionService), "Selection Service", 12, "_selectionServiceImplementation");
             SerializedData.Set(selection, "_rayCast", new SystemType(typeof(CalriNia.VeldeLin.Definitions.Raycast.UnityRaycast)));
-            var pointTool = ScriptableObject.CreateInstance<CalriNia.VeldeLin.Definitions.ObjectInteractionService.SelectionService.BaseSelectionToolConfiguration>();
+            // ARES's selection panel reads its tools as the localized kind.
+            var pointTool = ScriptableObject.CreateInstance<CalriNia.ARES.Systems.ObjectInteraction.Selection.LocalizedSelectionToolConfiguration>();
             pointTool.name = "Point and Commit Selection";
             pointTool.ToolType = new SystemType(ScriptType("CalriNia.ARES.Systems.ObjectInteraction.Selection.PointNCommitSelection"));
             SerializedData.Set(selection, "_availableToolConfigurations", new List<CalriNia.VeldeLin.Definitions.ObjectInteractionService.SelectionService.BaseSelectionToolConfiguration> { pointTool });
@@ -265,17 +267,17 @@ namespace CalriNia.Player.Ares
                 constraints.Add(c);
             }
             SerializedData.Set(m, "_availableConstraintConfigurations", constraints);
-            SerializedData.Set(m, "_availableMultipleBehaviorOptions", Options<MultipleObjectBehaviorOption, MultipleObjectBehaviorType>(MultipleObjectBehaviorType.Simultaneous, MultipleObjectBehaviorType.Individual));
-            SerializedData.Set(m, "_availableReferenceSpaces", Options<ReferenceSpaceOption, ReferenceSpace>(ReferenceSpace.Global, ReferenceSpace.Local));
-            SerializedData.Set(m, "_availableBoundsTypes", Options<BoundsTypeOption, BoundsType>(BoundsType.Dynamic));
-            SerializedData.Set(m, "_availableReferencePositions", Options<ReferencePositionOption, ReferencePosition>(ReferencePosition.Center, ReferencePosition.Pivot));
-            SerializedData.Set(m, "_availableLockAxes", Options<LockAxesOption, LockAxes>(LockAxes.LockX, LockAxes.LockY, LockAxes.LockZ));
-            SerializedData.Set(m, "_availableSnappingModes", Options<SnappingModeOption, SnappingMode>(SnappingMode.Object));
-            SerializedData.Set(m, "_availableSnappingReferences", Options<SnappingReferenceOption, SnappingReference>(SnappingReference.Vertex));
+            SerializedData.Set(m, "_availableMultipleBehaviorOptions", Options<MultipleObjectBehaviorOption, AresManipulation.LocalizedMultipleObjectsBehaviorOption, MultipleObjectBehaviorType>(MultipleObjectBehaviorType.Simultaneous, MultipleObjectBehaviorType.Individual));
+            SerializedData.Set(m, "_availableReferenceSpaces", Options<ReferenceSpaceOption, AresManipulation.LocalizedReferenceSpaceOption, ReferenceSpace>(ReferenceSpace.Global, ReferenceSpace.Local));
+            SerializedData.Set(m, "_availableBoundsTypes", Options<BoundsTypeOption, AresManipulation.LocalizedBoundsTypeOption, BoundsType>(BoundsType.Dynamic));
+            SerializedData.Set(m, "_availableReferencePositions", Options<ReferencePositionOption, AresManipulation.LocalizedReferencePositionOption, ReferencePosition>(ReferencePosition.Center, ReferencePosition.Pivot));
+            SerializedData.Set(m, "_availableLockAxes", Options<LockAxesOption, AresManipulation.LocalizedLockAxesOption, LockAxes>(LockAxes.LockX, LockAxes.LockY, LockAxes.LockZ));
+            SerializedData.Set(m, "_availableSnappingModes", Options<SnappingModeOption, AresManipulation.LocalizedSnappingModeOption, SnappingMode>(SnappingMode.Object));
+            SerializedData.Set(m, "_availableSnappingReferences", Options<SnappingReferenceOption, AresManipulation.LocalizedSnappingReferenceOption, SnappingReference>(SnappingReference.Vertex));
             SerializedData.Set(m, "_availableMoveSteps", Options<StepwiseMoveOption, float>(0.01f, 0.1f));
             SerializedData.Set(m, "_availableRotationSteps", Options<StepwiseRotateOption, float>(15f, 45f));
             SerializedData.Set(m, "_availableScaleSteps", Options<StepwiseScaleOption, float>(0.1f, 0.5f));
-            SerializedData.Set(m, "_availableTapToPlaceRotations", Options<TapToPlaceRotationOption, TapToPlaceRotation>(TapToPlaceRotation.GravityAligned));
+            SerializedData.Set(m, "_availableTapToPlaceRotations", Options<TapToPlaceRotationOption, AresManipulation.LocalizedTapToPlaceRotationOption, TapToPlaceRotation>(TapToPlaceRotation.GravityAligned));
             SerializedData.Set(m, "_availableFixedMoveStepsNonRetarded", Options<FixedMoveOption, float>(0.01f, 0.1f, 1f));
             SerializedData.Set(m, "_availableFixedMoveStepsImperiallyFuckedUp", Options<FixedMoveOption, float>(0.0254f, 0.3048f));
             SerializedData.Set(m, "_availableFixedRotationSteps", Options<FixedRotateOption, float>(90f));
@@ -283,12 +285,16 @@ namespace CalriNia.Player.Ares
             SerializedData.Set(m, "_availableApplyScaleOptions", Options<ApplyScaleOption, float>(1f));
         }
 
-        static List<T> Options<T, TValue>(params TValue[] values) where T : CalriNia.VeldeLin.Definitions.UserInterface.BaseToggleOption<TValue>
+        static List<T> Options<T, TValue>(params TValue[] values) where T : CalriNia.VeldeLin.Definitions.UserInterface.BaseToggleOption<TValue> =>
+            Options<T, T, TValue>(values);
+
+        /// <summary>Option assets of the kind TAsset (ARES's panels read the localized kinds) in the service's list of T.</summary>
+        static List<T> Options<T, TAsset, TValue>(params TValue[] values) where T : CalriNia.VeldeLin.Definitions.UserInterface.BaseToggleOption<TValue> where TAsset : T
         {
             var options = new List<T>();
             foreach (var value in values)
             {
-                var option = ScriptableObject.CreateInstance<T>();
+                var option = ScriptableObject.CreateInstance<TAsset>();
                 option.name = $"{typeof(T).Name} {value}";
                 option.Value = value;
                 options.Add(option);

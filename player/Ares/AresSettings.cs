@@ -16,12 +16,14 @@ namespace CalriNia.Player.Ares
         {
             SettingsCategory("MultiUser",
                 ("ConnectionPort", SettingsValueTypes.Int, 18235), ("BroadcastPort", SettingsValueTypes.Int, 18250), ("MaxPortMultiInstances", SettingsValueTypes.Int, 18240),
-                ("MinSharingPort", SettingsValueTypes.Int, 20000), ("MaxSharingPort", SettingsValueTypes.Int, 20050), ("SpectatorPort", SettingsValueTypes.Int, 10090)),
+                ("MinSharingPort", SettingsValueTypes.Int, 20000), ("MaxSharingPort", SettingsValueTypes.Int, 20050), ("SpectatorPort", SettingsValueTypes.Int, 10090),
+                // The scene panel's (SceneViewManager) automatic sharing and receiving of models in a session.
+                ("AutoShareFiles", SettingsValueTypes.Bool, false), ("AutoGetSharedFiles", SettingsValueTypes.Bool, false)),
             // The streamed head-set the Isar preparation loads (EditorSettings) and saves (General); the language index (General).
             SettingsCategory("EditorSettings", ("StreamSignalingSetting", SettingsValueTypes.String, "HoloLens 2")),
             SettingsCategory("General", ("StreamSignalingSetting", SettingsValueTypes.String, "HoloLens 2"), ("Language", SettingsValueTypes.Int, 0)),
             SettingsCategory("localization", ("Language", SettingsValueTypes.Int, 0)),
-            SettingsCategory("SceneManagement"), SettingsCategory("AugmentedReality"), SettingsCategory("Import"),
+            SettingsCategory("SceneManagement"), SettingsCategory("AugmentedReality"), ImportSettings.Category(),
             SettingsCategory("VirtualReality",
                 ("Surrounding", SettingsValueTypes.Int, 0), ("Teleport", SettingsValueTypes.Bool, true), ("FlyNavigation", SettingsValueTypes.Bool, false),
                 ("LockYAxis", SettingsValueTypes.Bool, true), ("FlyMode", SettingsValueTypes.Int, 0), ("SkyboxGroundUiSelectedColor", SettingsValueTypes.Int, 0),

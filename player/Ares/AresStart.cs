@@ -167,7 +167,9 @@ namespace CalriNia.Player.Ares
             SceneTools.BuildForInstallers(options, contextObject, sceneComponent);
             SkyboxScene.Build(contextObject, sceneComponent);
             HierarchyScene.Build(sceneComponent);
+            ObjectInteractionScene.Build(sceneContext, installers, sceneComponent);
             GuiScene.Build(System.Linq.Enumerable.SelectMany(sceneObjects, o => o.GetComponentsInChildren<Component>(true)));
+            ImportProgressScene.Build(sceneComponent);
             Debug.Log("ARES: the scene installers install the scene: " + string.Join(", ", installerTypes));
             session.SceneContext = sceneContext;
 

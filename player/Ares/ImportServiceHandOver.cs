@@ -10,7 +10,7 @@ namespace CalriNia.Player.Ares
     /// after its start extensions' settings (none configured). That queue is a single coroutine, and the callback before it,
     /// IsarOverlayWindowHandler's (the NonLazy prefab of Windows_IsarComponents_Installer), takes its first GUI container from
     /// the prefab; the player builds no GUI containers for it (prefab art), so it throws and the queue stops before
-    /// CADFileImporter's callback. This does what that callback does once the import service has initialised itself and the
+    /// CADFileImporter's callback. This runs that callback once the import service has initialised itself and the
     /// settings provider is initialised.
     /// </summary>
     public class ImportServiceHandOver : MonoBehaviour
@@ -23,7 +23,11 @@ namespace CalriNia.Player.Ares
             if (import == null || settings == null) { enabled = false; return; }
             if (import.IsInitialized) { enabled = false; return; }
             if (!import.IsSelfInitialized || !settings.IsInitialized) return;
-            import.OnInitializationCompletedSuccessfully();
+            // CADFileImporter's own callback: it takes the settings provider (its import settings per file type come from there) and
+            // completes the import service.
+            var importer = FindObjectOfType<CalriNia.ARES.Systems.Import.CADImport.CADFileImporter>(true);
+            typeof(CalriNia.ARES.Systems.Import.CADImport.CADFileImporter).GetMethod("AllServices_InitializationCompleted",
+                System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(importer, new object[] { null });
             enabled = false;
         }
     }

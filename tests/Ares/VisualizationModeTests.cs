@@ -16,7 +16,7 @@ using Xunit;
 namespace Tests.Ares
 {
     /// <summary>
-    /// The model visualization modes as the object visualizer applies them: once a model's tree is ready the standard mode
+    /// The model visualization modes as the scene's object visualizer applies them: once a model's tree is ready the standard mode
     /// prepares a material instance per state and x-ray level, and a change of an element's x-ray data or selection swaps the
     /// renderer's material for the matching instance (x-ray shader with its level, edge detection with its outline).
     /// </summary>
@@ -30,23 +30,9 @@ namespace Tests.Ares
         public void XRayLevelsEdgeDetectionAndSelectionSwapTheRenderersMaterial()
         {
             Assert.True(_app.AllServicesInitialized);
-            var modeProfile = ScriptableObject.CreateInstance<VisualizationModeProfile>();
+            // The scene's object visualizer as SceneMonoInstaller binds it, with the scene's visualization profile.
+            var visualizer = _app.Session.Container.Resolve<ObjectVisualizer>();
             Shader xRay = Shader.Find("CalriNia/XRay"), edges = Shader.Find("CalriNia/EdgeDetection");
-            SerializedData.Set(modeProfile, "_shader", Shader.Find("CalriNia/Standard"));
-            SerializedData.Set(modeProfile, "_xRayShader", xRay);
-            SerializedData.Set(modeProfile, "_edgeDetectionShader", edges);
-            modeProfile.ComparingAMode = new Material(Shader.Find("CalriNia/CompareA"));
-            modeProfile.ComparingBMode = new Material(Shader.Find("CalriNia/CompareB"));
-            var standardMode = new BaseVisualizationMode();
-            SerializedData.Set(standardMode, "_mode", new SystemType(typeof(StandardVisualizationMode)));
-            SerializedData.Set(standardMode, "_profile", modeProfile);
-            var profile = ScriptableObject.CreateInstance<VisualizationProfile>();
-            SerializedData.Set(profile, "_standardMode", standardMode);
-
-            var visualizerObject = new GameObject("ObjectVisualizer");
-            visualizerObject.SetActive(false);
-            var visualizer = visualizerObject.AddComponent<ObjectVisualizer>();
-            SerializedData.Set(visualizer, "_visualizationProfile", profile);
             var station = new GameObject("Station").transform;
             var pump = GameObject.CreatePrimitive(PrimitiveType.Cube);
             pump.name = "Pump";
@@ -63,7 +49,6 @@ namespace Tests.Ares
             HashSet<HierarchyTreeElement> selected = null;
             try
             {
-                visualizerObject.SetActive(true);
                 Assert.True(_app.Session.TickUntil(() => visualizer.IsInitialized, 10));
                 bool prepared = false;
                 visualizer.OnModeInitializationFinished += (_, roots) => prepared |= roots.Contains(station);
@@ -106,7 +91,6 @@ namespace Tests.Ares
             {
                 if (selected != null) selection.SetDeselectAll(selected, false, false, null, false);
                 Object.Destroy(station.gameObject);
-                Object.Destroy(visualizerObject);
                 _app.Session.Tick(1);
             }
         }
