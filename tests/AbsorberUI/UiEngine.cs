@@ -73,7 +73,9 @@ namespace Tests.AbsorberUI
         /// <summary>The popup view (018's PopupViewBuilder) on a panel of its own: the app's popups open on it.</summary>
         protected static VisualElement PopupView()
         {
-            var root = ScriptableObject.CreateInstance<PopupViewBuilder>().Build();
+            var builder = ScriptableObject.CreateInstance<PopupViewBuilder>();
+            Children(builder); // the asset's (empty) child list
+            var root = builder.Build();
             NewDocument().rootVisualElement.Add(root);
             return root;
         }
@@ -136,6 +138,14 @@ namespace Tests.AbsorberUI
             using var evt = ClickEvent.GetPooled();
             evt.target = element;
             element.SendEvent(evt);
+        }
+
+        protected static void Pointer<T>(VisualElement target) where T : PointerEventBase<T>, new()
+        {
+            using var evt = PointerEventBase<T>.GetPooled();
+            evt.pointerId = 0;
+            evt.target = target;
+            target.SendEvent(evt);
         }
 
         protected static void Submit(VisualElement element)
