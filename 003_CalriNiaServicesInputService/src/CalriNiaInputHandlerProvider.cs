@@ -113,7 +113,7 @@ namespace CalriNia.Services.InputService
                 // Get all implemented interfaces of the handler that derived from IEventSystemHandler
                 var type = componentInstance.GetType();
                 var implementedInterfaces = type
-                    .GetImplementedInterfaces<IEventSystemHandler>();
+                    .GetImplementedInterfaces<IEventSystemHandler>(true);
 
                 // Iterate over the interfaces - if the interface is also a event system handler - register it with the event system
                 foreach (var implementedInterface in implementedInterfaces)

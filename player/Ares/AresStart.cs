@@ -172,6 +172,7 @@ namespace CalriNia.Player.Ares
             ObjectInteractionScene.Build(sceneContext, installers, sceneComponent);
             GuiScene.Build(System.Linq.Enumerable.SelectMany(sceneObjects, o => o.GetComponentsInChildren<Component>(true)));
             ImportProgressScene.Build(sceneComponent);
+            SceneViewScene.Build(sceneComponent);
             Debug.Log("ARES: the scene installers install the scene: " + string.Join(", ", installerTypes));
             session.SceneContext = sceneContext;
 

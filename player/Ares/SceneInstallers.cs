@@ -53,6 +53,8 @@ namespace CalriNia.Player.Ares
             typeof(CalriNia.ARES.Systems.SpatialAwareness.QRCodeReading.QRCodeReaderHandler),
             typeof(CalriNia.ARES.Systems.MultiUser.Initialization.MultiUserInitializationMediator),
             typeof(CalriNia.ARES.Systems.Import.CADImport.CADFileImporter),
+            // The hierarchy trees of imported models and of the space (the import cube waits for them).
+            typeof(CalriNia.ARES.Systems.Hierarchy.HierarchyTreeSupervisor),
         };
 
         /// <summary>Plain scene objects (no mediators) that the mediators' inspectors name and use at start-up.</summary>

@@ -29,6 +29,9 @@ namespace GLTFast
         internal JObject Root { get; private set; }
         internal IMaterialGenerator MaterialGenerator { get; }
 
+        /// <summary>Frames a file's download takes.</summary>
+        const int DownloadFrames = 3;
+
         public bool LoadingDone { get; private set; }
         public bool LoadingError { get; private set; }
 
@@ -39,6 +42,8 @@ namespace GLTFast
             {
                 var path = url.StartsWith("file://", StringComparison.OrdinalIgnoreCase) ? new Uri(url).LocalPath : url;
                 var bytes = await Task.Run(() => File.ReadAllBytes(path), cancellationToken).ConfigureAwait(true);
+                // glTFast's download provider (a UnityWebRequest it polls once a frame) hands the file over some frames later.
+                for (int until = Time.frameCount + DownloadFrames; Time.frameCount < until;) await Task.Yield();
                 Parse(bytes, Path.GetDirectoryName(Path.GetFullPath(path)));
                 LoadingDone = true;
                 return true;

@@ -206,6 +206,7 @@ namespace CalriNia.Services.CADImportService
             // args once, the state reported is the latest one set on it.
             foreach (var progress in _currentProgressesToMainThread)
             {
+                if (progress.State == CustomImportState.FinishedSuccess) continue;
                 if (progress.State is CustomImportState.Failed or CustomImportState.Canceled)
                 {
                     _cadImportTasks.RemoveAll(t => t.ImportArguments.ImportId == progress.ImportId);

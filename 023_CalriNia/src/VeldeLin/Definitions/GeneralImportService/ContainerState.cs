@@ -12,13 +12,14 @@ namespace CalriNia.VeldeLin.Definitions.GeneralImportService
         Loading,
         Loaded,
         Converted,
-        Confirmed,
         Progression,
-        Finished,
         Completed,
         Removed,
         None = Initialized,
         Undefined = Initialized,
         loaded = Loaded,
+        // A model imported and placed in the space: the importer sets Completed, the registry's and scene panel's callers read these.
+        Confirmed = Completed,
+        Finished = Completed,
     }
 }
