@@ -21,11 +21,8 @@ namespace CalriNia.Player.Ares
 
         public static void Build(Func<Type, Component> sceneComponent)
         {
-            var handler = sceneComponent(typeof(CADImportProgressHandler));
-            var containers = (IList)typeof(CADImportProgressHandler).GetField("_GUIContainers", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(handler);
-            foreach (ImportProgressGUIContainer container in containers)
+            foreach (var profile in GuiProfiles.Of<ImportProgressGUIProfile>(sceneComponent(typeof(CADImportProgressHandler))))
             {
-                var profile = container._GUIProfile;
                 var stateType = typeof(ImportProgressGUIProfile).GetNestedType("LocalizedStates", BindingFlags.NonPublic);
                 var states = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(stateType));
                 foreach (CreationStates state in Enum.GetValues(typeof(CreationStates)))

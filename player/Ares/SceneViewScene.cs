@@ -1,6 +1,4 @@
 using System;
-using System.Collections;
-using System.Reflection;
 using CalriNia.ARES.Systems.SceneManagement;
 using UnityEngine;
 
@@ -16,13 +14,8 @@ namespace CalriNia.Player.Ares
 
         public static void Build(Func<Type, Component> sceneComponent)
         {
-            var sceneView = sceneComponent(typeof(SceneViewManager));
-            var containers = (IList)typeof(SceneViewManager).GetField("_GUIContainers", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(sceneView);
-            foreach (SceneViewGUIContainer container in containers)
-            {
-                var profile = (SceneViewGUIProfile)typeof(SceneViewGUIContainer).GetField("_GUIProfile", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(container);
+            foreach (var profile in GuiProfiles.Of<SceneViewGUIProfile>(sceneComponent(typeof(SceneViewManager))))
                 SerializedData.Set(profile.DetachableWindow, "_defaultSpaceName", DefaultSpaceName);
-            }
         }
     }
 }
