@@ -167,7 +167,6 @@ namespace CalriNia.Player.Ares
             mediators.AddComponent<ImportServiceHandOver>();
             Func<Type, Component> sceneComponent = type => SceneInstallers.SceneComponent(type, contextObject, sceneObjects, session.SceneComponents);
             SceneTools.BuildForInstallers(options, contextObject, sceneComponent);
-            SkyboxScene.Build(contextObject, sceneComponent);
             HierarchyScene.Build(sceneComponent);
             ObjectInteractionScene.Build(sceneContext, installers, sceneComponent);
             GuiScene.Build(System.Linq.Enumerable.SelectMany(sceneObjects, o => o.GetComponentsInChildren<Component>(true)));

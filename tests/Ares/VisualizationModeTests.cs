@@ -16,7 +16,7 @@ using Xunit;
 namespace Tests.Ares
 {
     /// <summary>
-    /// The model visualization modes as the scene's object visualizer applies them: once a model's tree is ready the standard mode
+    /// The model visualization modes as the object visualizer applies them: once a model's tree is ready the standard mode
     /// prepares a material instance per state and x-ray level, and a change of an element's x-ray data or selection swaps the
     /// renderer's material for the matching instance (x-ray shader with its level, edge detection with its outline).
     /// </summary>
@@ -30,8 +30,8 @@ namespace Tests.Ares
         public void XRayLevelsEdgeDetectionAndSelectionSwapTheRenderersMaterial()
         {
             Assert.True(_app.AllServicesInitialized);
-            // The scene's object visualizer as SceneMonoInstaller binds it, with the scene's visualization profile.
-            var visualizer = _app.Session.Container.Resolve<ObjectVisualizer>();
+            // The scene's visualizer with the start's visualization profile (player HierarchyScene).
+            var visualizer = _app.Session.SceneComponent<ObjectVisualizer>();
             Shader xRay = Shader.Find("CalriNia/XRay"), edges = Shader.Find("CalriNia/EdgeDetection");
             var station = new GameObject("Station").transform;
             var pump = GameObject.CreatePrimitive(PrimitiveType.Cube);
