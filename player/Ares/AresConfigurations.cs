@@ -21,7 +21,6 @@ using CalriNia.VeldeLin.Definitions.ApplicationSettingsProvider;
 using Microsoft.MixedReality.Toolkit;
 using Microsoft.MixedReality.Toolkit.Utilities;
 using UnityEngine;
-using AresManipulation = CalriNia.ARES.Systems.ObjectInteraction.Manipulation;
 
 namespace CalriNia.Player.Ares
 {
@@ -138,7 +137,6 @@ namespace CalriNia.Player.Ares
 
             var selection = Service<CalriNiaSelectionServiceConfiguration>(typeof(CalriNiaSelectionService), "Selection Service", 12, "_selectionServiceImplementation");
             SerializedData.Set(selection, "_rayCast", new SystemType(typeof(CalriNia.VeldeLin.Definitions.Raycast.UnityRaycast)));
-            // ARES's selection panel reads its tools as the localized kind.
             var pointTool = ScriptableObject.CreateInstance<CalriNia.ARES.Systems.ObjectInteraction.Selection.LocalizedSelectionToolConfiguration>();
             pointTool.name = "Point and Commit Selection";
             pointTool.ToolType = new SystemType(ScriptType("CalriNia.ARES.Systems.ObjectInteraction.Selection.PointNCommitSelection"));
@@ -227,7 +225,12 @@ namespace CalriNia.Player.Ares
         }
 
         /// <summary>A category of the ARES settings as its .asset holds it (035's CategorySettingsContainerConfiguration with its items).</summary>
-        public static BaseCategorySettingsContainerConfiguration SettingsCategory(string name, params (string key, SettingsValueTypes type, object value)[] items)
+        public static BaseCategorySettingsContainerConfiguration SettingsCategory(string name, params (string key, SettingsValueTypes type, object value)[] items) =>
+            SettingsCategory(name, null, items);
+
+        /// <param name="setup">Sets an item's further inspector values (e.g. a drop-down's choices).</param>
+        public static BaseCategorySettingsContainerConfiguration SettingsCategory(string name, Action<CalriNia.ARES.Systems.ApplicationSettings.ARESSettingsItem> setup,
+            params (string key, SettingsValueTypes type, object value)[] items)
         {
             var category = ScriptableObject.CreateInstance<CalriNia.ARES.Systems.ApplicationSettings.CategorySettingsContainerConfiguration>();
             category.name = name;
@@ -239,6 +242,7 @@ namespace CalriNia.Player.Ares
                 SerializedData.Set(item, "_key", key);
                 SerializedData.Set(item, "_settingsValueType", type);
                 item.Value = value;
+                setup?.Invoke(item);
                 list.Add(item);
             }
             SerializedData.Set(category, "_settings", list);
@@ -267,17 +271,17 @@ namespace CalriNia.Player.Ares
                 constraints.Add(c);
             }
             SerializedData.Set(m, "_availableConstraintConfigurations", constraints);
-            SerializedData.Set(m, "_availableMultipleBehaviorOptions", Options<MultipleObjectBehaviorOption, AresManipulation.LocalizedMultipleObjectsBehaviorOption, MultipleObjectBehaviorType>(MultipleObjectBehaviorType.Simultaneous, MultipleObjectBehaviorType.Individual));
-            SerializedData.Set(m, "_availableReferenceSpaces", Options<ReferenceSpaceOption, AresManipulation.LocalizedReferenceSpaceOption, ReferenceSpace>(ReferenceSpace.Global, ReferenceSpace.Local));
-            SerializedData.Set(m, "_availableBoundsTypes", Options<BoundsTypeOption, AresManipulation.LocalizedBoundsTypeOption, BoundsType>(BoundsType.Dynamic));
-            SerializedData.Set(m, "_availableReferencePositions", Options<ReferencePositionOption, AresManipulation.LocalizedReferencePositionOption, ReferencePosition>(ReferencePosition.Center, ReferencePosition.Pivot));
-            SerializedData.Set(m, "_availableLockAxes", Options<LockAxesOption, AresManipulation.LocalizedLockAxesOption, LockAxes>(LockAxes.LockX, LockAxes.LockY, LockAxes.LockZ));
-            SerializedData.Set(m, "_availableSnappingModes", Options<SnappingModeOption, AresManipulation.LocalizedSnappingModeOption, SnappingMode>(SnappingMode.Object));
-            SerializedData.Set(m, "_availableSnappingReferences", Options<SnappingReferenceOption, AresManipulation.LocalizedSnappingReferenceOption, SnappingReference>(SnappingReference.Vertex));
+            SerializedData.Set(m, "_availableMultipleBehaviorOptions", Localized<MultipleObjectBehaviorOption, MultipleObjectBehaviorType>(MultipleObjectBehaviorType.Simultaneous, MultipleObjectBehaviorType.Individual));
+            SerializedData.Set(m, "_availableReferenceSpaces", Localized<ReferenceSpaceOption, ReferenceSpace>(ReferenceSpace.Global, ReferenceSpace.Local));
+            SerializedData.Set(m, "_availableBoundsTypes", Localized<BoundsTypeOption, BoundsType>(BoundsType.Dynamic));
+            SerializedData.Set(m, "_availableReferencePositions", Localized<ReferencePositionOption, ReferencePosition>(ReferencePosition.Center, ReferencePosition.Pivot));
+            SerializedData.Set(m, "_availableLockAxes", Localized<LockAxesOption, LockAxes>(LockAxes.LockX, LockAxes.LockY, LockAxes.LockZ));
+            SerializedData.Set(m, "_availableSnappingModes", Localized<SnappingModeOption, SnappingMode>(SnappingMode.Object));
+            SerializedData.Set(m, "_availableSnappingReferences", Localized<SnappingReferenceOption, SnappingReference>(SnappingReference.Vertex));
             SerializedData.Set(m, "_availableMoveSteps", Options<StepwiseMoveOption, float>(0.01f, 0.1f));
             SerializedData.Set(m, "_availableRotationSteps", Options<StepwiseRotateOption, float>(15f, 45f));
             SerializedData.Set(m, "_availableScaleSteps", Options<StepwiseScaleOption, float>(0.1f, 0.5f));
-            SerializedData.Set(m, "_availableTapToPlaceRotations", Options<TapToPlaceRotationOption, AresManipulation.LocalizedTapToPlaceRotationOption, TapToPlaceRotation>(TapToPlaceRotation.GravityAligned));
+            SerializedData.Set(m, "_availableTapToPlaceRotations", Localized<TapToPlaceRotationOption, TapToPlaceRotation>(TapToPlaceRotation.GravityAligned));
             SerializedData.Set(m, "_availableFixedMoveStepsNonRetarded", Options<FixedMoveOption, float>(0.01f, 0.1f, 1f));
             SerializedData.Set(m, "_availableFixedMoveStepsImperiallyFuckedUp", Options<FixedMoveOption, float>(0.0254f, 0.3048f));
             SerializedData.Set(m, "_availableFixedRotationSteps", Options<FixedRotateOption, float>(90f));
@@ -285,19 +289,31 @@ namespace CalriNia.Player.Ares
             SerializedData.Set(m, "_availableApplyScaleOptions", Options<ApplyScaleOption, float>(1f));
         }
 
-        static List<T> Options<T, TValue>(params TValue[] values) where T : CalriNia.VeldeLin.Definitions.UserInterface.BaseToggleOption<TValue> =>
-            Options<T, T, TValue>(values);
-
-        /// <summary>Option assets of the kind TAsset (ARES's panels read the localized kinds) in the service's list of T.</summary>
-        static List<T> Options<T, TAsset, TValue>(params TValue[] values) where T : CalriNia.VeldeLin.Definitions.UserInterface.BaseToggleOption<TValue> where TAsset : T
+        static List<T> Options<T, TValue>(params TValue[] values) where T : CalriNia.VeldeLin.Definitions.UserInterface.BaseToggleOption<TValue>
         {
             var options = new List<T>();
             foreach (var value in values)
             {
-                var option = ScriptableObject.CreateInstance<TAsset>();
+                var option = ScriptableObject.CreateInstance<T>();
                 option.name = $"{typeof(T).Name} {value}";
                 option.Value = value;
                 options.Add(option);
+            }
+            return options;
+        }
+
+        /// <summary>The options as ARES's own assets, whose localized subclass 035's GUI configurations cast them to.</summary>
+        static List<T> Localized<T, TValue>(params TValue[] values) where T : CalriNia.VeldeLin.Definitions.UserInterface.BaseToggleOption<TValue>
+        {
+            var localized = ScriptType("CalriNia.ARES.Systems.ObjectInteraction.Manipulation.Localized" + typeof(T).Name
+                .Replace("MultipleObjectBehavior", "MultipleObjectsBehavior"));
+            var options = Options<T, TValue>(values);
+            for (int i = 0; i < options.Count; i++)
+            {
+                var option = (T)ScriptableObject.CreateInstance(localized);
+                option.name = options[i].name;
+                option.Value = options[i].Value;
+                options[i] = option;
             }
             return options;
         }

@@ -21,33 +21,31 @@ namespace CalriNia.Player.Ares
 
         public static void Build(Func<Type, Component> sceneComponent)
         {
-            foreach (var profile in GuiProfiles.Of<ImportProgressGUIProfile>(sceneComponent(typeof(CADImportProgressHandler))))
+            var profile = GuiScene.Profile<ImportProgressGUIProfile>(sceneComponent(typeof(CADImportProgressHandler)));
+            var stateType = typeof(ImportProgressGUIProfile).GetNestedType("LocalizedStates", BindingFlags.NonPublic);
+            var states = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(stateType));
+            foreach (CreationStates state in Enum.GetValues(typeof(CreationStates)))
             {
-                var stateType = typeof(ImportProgressGUIProfile).GetNestedType("LocalizedStates", BindingFlags.NonPublic);
-                var states = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(stateType));
-                foreach (CreationStates state in Enum.GetValues(typeof(CreationStates)))
-                {
-                    var entry = Activator.CreateInstance(stateType);
-                    stateType.GetField("State").SetValue(entry, state);
-                    stateType.GetField("LocalizedString").SetValue(entry, new LocalizedString(Table, state.ToString()));
-                    states.Add(entry);
-                }
-                SerializedData.Set(profile, "_localizedStates", states);
-                // The tool bar's circular toggles (scale, up vector, import unit, pivot): plain-text choices (the tool bar hands them
-                // texts), a caption and the two step buttons each.
-                foreach (var toggle in profile.Loader.GetComponentsInChildren<CalriNia.ARES.GlobalGUI.Toggles.CircularToggle>(true))
-                {
-                    SerializedData.Set(toggle, "_localize", false);
-                    foreach (var (field, type) in new[] { ("_text", typeof(TMPro.TextMeshProUGUI)), ("_previousButton", typeof(Interactable)), ("_nextButton", typeof(Interactable)) })
-                    {
-                        var child = new GameObject(field.TrimStart('_'));
-                        child.transform.SetParent(toggle.transform, false);
-                        SerializedData.Set(toggle, field, child.AddComponent(type));
-                    }
-                }
-                foreach (var text in profile.Loader.GetComponentsInChildren<TMPro.TMP_Text>(true))
-                    if (text.GetComponent<LocalizeStringEvent>() == null) text.gameObject.AddComponent<LocalizeStringEvent>();
+                var entry = Activator.CreateInstance(stateType);
+                stateType.GetField("State").SetValue(entry, state);
+                stateType.GetField("LocalizedString").SetValue(entry, new LocalizedString(Table, state.ToString()));
+                states.Add(entry);
             }
+            SerializedData.Set(profile, "_localizedStates", states);
+            // The tool bar's circular toggles (scale, up vector, import unit, pivot): plain-text choices (the tool bar hands them
+            // texts), a caption and the two step buttons each.
+            foreach (var toggle in profile.Loader.GetComponentsInChildren<CalriNia.ARES.GlobalGUI.Toggles.CircularToggle>(true))
+            {
+                SerializedData.Set(toggle, "_localize", false);
+                foreach (var (field, type) in new[] { ("_text", typeof(TMPro.TextMeshProUGUI)), ("_previousButton", typeof(Interactable)), ("_nextButton", typeof(Interactable)) })
+                {
+                    var child = new GameObject(field.TrimStart('_'));
+                    child.transform.SetParent(toggle.transform, false);
+                    SerializedData.Set(toggle, field, child.AddComponent(type));
+                }
+            }
+            foreach (var text in profile.Loader.GetComponentsInChildren<TMPro.TMP_Text>(true))
+                if (text.GetComponent<LocalizeStringEvent>() == null) text.gameObject.AddComponent<LocalizeStringEvent>();
         }
     }
 }

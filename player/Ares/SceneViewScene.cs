@@ -14,8 +14,8 @@ namespace CalriNia.Player.Ares
 
         public static void Build(Func<Type, Component> sceneComponent)
         {
-            foreach (var profile in GuiProfiles.Of<SceneViewGUIProfile>(sceneComponent(typeof(SceneViewManager))))
-                SerializedData.Set(profile.DetachableWindow, "_defaultSpaceName", DefaultSpaceName);
+            var profile = GuiScene.Profile<SceneViewGUIProfile>(sceneComponent(typeof(SceneViewManager)));
+            SerializedData.Set(profile.DetachableWindow, "_defaultSpaceName", DefaultSpaceName);
         }
     }
 }
