@@ -176,6 +176,9 @@ namespace CalriNia.Player.Ares
             LocalizationScene.Build();
             NetworkIdentities.Build(sceneComponent, sceneObjects);
             GuiScene.Build(System.Linq.Enumerable.SelectMany(sceneObjects, o => o.GetComponentsInChildren<Component>(true)));
+            ImportProgressScene.Build(sceneComponent);
+            SceneViewScene.Build(sceneComponent);
+            ObjectInteractionWindow.Build(sceneComponent);
             TrackingScene.Build(sceneComponent);
             Debug.Log("ARES: the scene installers install the scene: " + string.Join(", ", installerTypes));
             session.SceneContext = sceneContext;

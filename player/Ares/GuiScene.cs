@@ -24,9 +24,9 @@ namespace CalriNia.Player.Ares
         /// <summary>How deep prefab components get children for the components they name.</summary>
         const int PrefabDepth = 3;
 
-        /// <summary>GUI mediators left without a container (they run without their GUI): the import progress's loading cube (toolbar
-        /// toggles, cube outline and confirmation) is not built yet, and blank parts cannot drive it.</summary>
-        static readonly Type[] WithoutGui = { typeof(CalriNia.ARES.Systems.Import.CADImport.Progress.CADImportProgressHandler) };
+        /// <summary>GUI mediators left without a container (they run without their GUI); the import progress's loading cube gets the rest
+        /// of its art from ImportProgressScene.</summary>
+        static readonly Type[] WithoutGui = { };
 
         public static void Build(IEnumerable<Component> sceneComponents)
         {
