@@ -26,7 +26,7 @@ namespace Tests.Ares
         public SpaceSaveLoadTests(AresAppFixture app) => _app = app;
 
         [Fact]
-        public async Task SavedSpaceBytesLoadBackWithNameVersionTimeModelsAndCrossSections()
+        public void SavedSpaceBytesLoadBackWithNameVersionTimeModelsAndCrossSections()
         {
             Assert.True(_app.AllServicesInitialized);
             var mediators = new GameObject("Scene mediators");
@@ -67,10 +67,15 @@ namespace Tests.Ares
                     Microsoft.MixedReality.Toolkit.Utilities.Handedness.Right));
                 Object.Destroy(handPose.gameObject);
 
-                byte[] hls = await container.Resolve<SceneSerializer>().SerializeBaseItemAsync(sceneItem);
+                // Driven by the app's frame loop (an awaited continuation would leave the test thread on the engine's context).
+                var save = container.Resolve<SceneSerializer>().SerializeBaseItemAsync(sceneItem);
+                Assert.True(_app.Session.TickUntil(() => save.IsCompleted, 10));
+                byte[] hls = save.Result;
                 crossSections.CrossSectionDataContainer = null;
                 handCapture.HandCaptureDataContainer = null;
-                AresSceneItem loaded = await container.Resolve<SceneDeserializer>().DeserializeSceneAsync(hls);
+                var load = container.Resolve<SceneDeserializer>().DeserializeSceneAsync(hls).AsTask();
+                Assert.True(_app.Session.TickUntil(() => load.IsCompleted, 10));
+                AresSceneItem loaded = load.Result;
 
                 Assert.Equal("Hall", loaded.Name);
                 Assert.Equal("4.2.0", loaded.Version);

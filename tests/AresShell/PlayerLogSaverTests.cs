@@ -45,7 +45,10 @@ namespace Tests.AresShell
                 Assert.Equal(1, asked);
                 string copy = Assert.Single(Directory.GetFiles(folder));
                 Assert.Matches(@"CalriniaSpace_Log_\d\d_\d\d_\d{4}_\d\d_\d\d_\d\d\.log$", copy);
-                Assert.Contains("ARES: starting in", File.ReadAllText(copy));
+                // The copy is written off the main thread: read it once the copying has let go of it.
+                string text = null;
+                Assert.True(_app.Session.TickUntil(() => { try { text = File.ReadAllText(copy); return true; } catch (IOException) { return false; } }, 10));
+                Assert.Contains("ARES: starting in", text);
             }
             finally
             {

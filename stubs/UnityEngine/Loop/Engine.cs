@@ -181,6 +181,9 @@ namespace UnityEngine
         {
             EnsureMainThread();
             if (s_QuitRequested) return false;
+            // The thread that drives the frames works under the main-thread context, even when the loop moved to it from another
+            // thread (an async void method started there then resumes in a frame instead of on that thread's own context).
+            SynchronizationContext.SetSynchronizationContext(s_Context);
             s_LoopDepth++;
             try
             {
