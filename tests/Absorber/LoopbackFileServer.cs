@@ -6,14 +6,17 @@ using System.Net.Sockets;
 
 namespace Tests.Absorber
 {
-    /// <summary>A file server on loopback serving the given paths; it keeps the path of every request.</summary>
+    /// <summary>A file server on loopback serving the given paths (or the bodies a function gives, null for 404); it keeps
+    /// the path of every request.</summary>
     internal sealed class LoopbackFileServer : IDisposable
     {
         private readonly HttpListener _listener = new();
         public readonly string BaseUrl;
         public readonly ConcurrentQueue<string> Requested = new();
 
-        public LoopbackFileServer(Dictionary<string, byte[]> files)
+        public LoopbackFileServer(Dictionary<string, byte[]> files) : this(path => files.TryGetValue(path, out var body) ? body : null) { }
+
+        public LoopbackFileServer(Func<string, byte[]> files)
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
@@ -30,7 +33,8 @@ namespace Tests.Absorber
                     try { context = await _listener.GetContextAsync(); }
                     catch (Exception) { return; }
                     Requested.Enqueue(context.Request.Url!.AbsolutePath);
-                    if (files.TryGetValue(context.Request.Url!.AbsolutePath, out var body))
+                    var body = files(context.Request.Url!.AbsolutePath);
+                    if (body != null)
                     {
                         context.Response.StatusCode = 200;
                         await context.Response.OutputStream.WriteAsync(body);

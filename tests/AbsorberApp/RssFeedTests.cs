@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using _Absorber.App.RssFeed;
@@ -17,6 +15,7 @@ using _Absorber.Infrastructure.Services.Provider;
 using Doozy.Runtime.Signals;
 using Unity.Netcode;
 using UnityEngine;
+using Tests.Absorber;
 using Xunit;
 
 namespace Tests.AbsorberApp
@@ -27,39 +26,6 @@ namespace Tests.AbsorberApp
     [Collection(EngineCollection.Name)]
     public class RssFeedTests
     {
-        internal sealed class LoopbackServer : IDisposable
-        {
-            private readonly HttpListener _listener = new();
-            public readonly string BaseUrl;
-            public int FeedRequests;
-
-            public LoopbackServer(Func<string, string> body)
-            {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-                BaseUrl = $"http://127.0.0.1:{port}";
-                _listener.Prefixes.Add(BaseUrl + "/");
-                _listener.Start();
-                _ = System.Threading.Tasks.Task.Run(async () =>
-                {
-                    while (_listener.IsListening)
-                    {
-                        HttpListenerContext context;
-                        try { context = await _listener.GetContextAsync(); }
-                        catch (Exception) { return; }
-                        var text = body(context.Request.Url!.AbsolutePath);
-                        context.Response.StatusCode = text == null ? 404 : 200;
-                        if (text != null) await context.Response.OutputStream.WriteAsync(Encoding.UTF8.GetBytes(text));
-                        context.Response.Close();
-                    }
-                });
-            }
-
-            public void Dispose() => _listener.Close();
-        }
-
         private static string Item(string title, string link, string date) =>
             $"<item><title>{title}</title><link>{link}</link><guid>{link}</guid><pubDate>{date}</pubDate></item>";
 
@@ -79,17 +45,18 @@ namespace Tests.AbsorberApp
             EngineThread.Run(() =>
             {
                 using var scene = new TestScene();
-                LoopbackServer server = null;
-                server = new LoopbackServer(path => path switch
+                LoopbackFileServer server = null;
+                var feedRequests = 0;
+                server = new LoopbackFileServer(path => (path switch
                 {
                     "/Services.json" => "[{\"$type\":\"_Absorber.Core.Services.Definition.RssFeedDefinition, Assembly-CSharp\"," +
                                         $"\"ServiceName\":\"Base news\",\"Url\":\"{server.BaseUrl}/feed.xml\",\"IntervalMilliseconds\":1}}]",
                     "/feed.xml" => "<rss><channel><language>he</language>" +
-                                   (Interlocked.Increment(ref server.FeedRequests) > 1 ? Item("Gate closed", "http://127.0.0.1/2", "Mon, 14 Dec 2026 10:05:00 GMT") : "") +
+                                   (Interlocked.Increment(ref feedRequests) > 1 ? Item("Gate closed", "http://127.0.0.1/2", "Mon, 14 Dec 2026 10:05:00 GMT") : "") +
                                    Item("Drill at noon", "http://127.0.0.1/1", "Mon, 14 Dec 2026 10:00:00 GMT") +
                                    "</channel></rss>",
                     _ => null
-                });
+                }) is { } text ? Encoding.UTF8.GetBytes(text) : null);
                 using var _ = server;
                 Directory.CreateDirectory(Application.persistentDataPath);
                 File.WriteAllText(Path.Combine(Application.persistentDataPath, "ApplicationSettings.json"),
@@ -122,12 +89,12 @@ namespace Tests.AbsorberApp
                 {
                     Until(scene, () => opened.OfType<NotificationPopup>().Any());
 
-                    Assert.True(server.FeedRequests >= 2);
+                    Assert.True(Volatile.Read(ref feedRequests) >= 2);
                     var popup = Assert.Single(opened.OfType<NotificationPopup>());
                     // A long notification; the first item only marked where the feed stood. (The
                     // notification's content and detail setters store nothing.)
                     Assert.Equal(5f, popup.Duration);
-                    Until(scene, () => server.FeedRequests >= 4);
+                    Until(scene, () => Volatile.Read(ref feedRequests) >= 4);
                     Assert.Single(opened.OfType<NotificationPopup>());
                 }
                 finally

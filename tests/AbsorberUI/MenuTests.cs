@@ -125,14 +125,14 @@ namespace Tests.AbsorberUI
         [Fact]
         public void TheRssMenuListsTheServedFeedsAndSwitchesOneOff()
         {
-            RssFeedTests.LoopbackServer server = null;
-            server = new RssFeedTests.LoopbackServer(path => path switch
+            Tests.Absorber.LoopbackFileServer server = null;
+            server = new Tests.Absorber.LoopbackFileServer(path => (path switch
             {
                 "/Services.json" => "[{\"$type\":\"_Absorber.Core.Services.Definition.RssFeedDefinition, Assembly-CSharp\"," +
                                     $"\"ServiceName\":\"Base news\",\"Url\":\"{server.BaseUrl}/feed.xml\",\"IntervalMilliseconds\":50}}]",
                 "/feed.xml" => "<rss><channel><item><title>Drill at noon</title><link>http://127.0.0.1/1</link></item></channel></rss>",
                 _ => null
-            });
+            }) is { } text ? System.Text.Encoding.UTF8.GetBytes(text) : null);
             using var _ = server;
             Directory.CreateDirectory(Application.persistentDataPath);
             File.WriteAllText(Path.Combine(Application.persistentDataPath, "ApplicationSettings.json"),

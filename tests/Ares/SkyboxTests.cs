@@ -36,11 +36,10 @@ namespace Tests.Ares
                 Assert.Equal("Skybox 2", RenderSettings.skybox.name);
                 Assert.True(skybox.Ground.gameObject.activeSelf);
 
-                // The first user image: the custom material shows at once; with no image in the Skybox folder the first built-in
-                // surrounding replaces it.
+                // The first user image: with no image in the Skybox folder the first built-in surrounding replaces the custom
+                // material (the loader may finish before or after the call returns).
                 settings.TrySetValueToSettings(vr, SettingCategory.VirtualReality.SKYBOX_KEY, 3, true);
                 skybox.SetSkyboxFromPersistentData();
-                Assert.Same(skybox.CustomSkyboxMaterial, RenderSettings.skybox);
                 Assert.True(_app.Session.TickUntil(() => RenderSettings.skybox != skybox.CustomSkyboxMaterial, 10));
                 Assert.Equal("Skybox 1", RenderSettings.skybox.name);
 

@@ -95,7 +95,7 @@ namespace Tests.CalriNiaAssembly
         /// AppManager has made it the current assembly.</summary>
         public static AssemblyImportData CompleteImport(AresAppFixture app, GameObject model)
         {
-            Engine.EnsureMainThread();
+            System.Threading.SynchronizationContext.SetSynchronizationContext(Engine.MainThreadContext);
             SceneHudToast();
             SequenceFolder(AssemblyFileIOUtilities.SequenceFileExtension.XML);
             var handler = UnityEngine.Object.FindObjectOfType<CADImportProgressHandler>(true);

@@ -59,7 +59,7 @@ namespace Tests.CalriNiaImport
             importService.ImportFailed += onFailed;
             importService.ImporterNotFound += onNotFound;
             EvdarexLoader.ModelImported += onModelImported;
-            Application.logMessageReceived += onLog;
+            Application.logMessageReceivedThreaded += onLog;
             try
             {
                 Assert.True(importService.TryImport(file, out var args));
@@ -75,7 +75,7 @@ namespace Tests.CalriNiaImport
                 importService.ImportFailed -= onFailed;
                 importService.ImporterNotFound -= onNotFound;
                 EvdarexLoader.ModelImported -= onModelImported;
-                Application.logMessageReceived -= onLog;
+                Application.logMessageReceivedThreaded -= onLog;
             }
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Threading.Tasks;
 using CalriNia.Ares.Pro.Omniverse;
 using CalriNia.VeldeLin.Core.Application;
 using Tests.CalriNiaServices;
@@ -19,22 +20,34 @@ namespace Tests.CalriNiaImport
         private readonly AresAppFixture _app;
         public OmniverseCredentialTests(AresAppFixture app) => _app = app;
 
+        // The store's work may resume on the main thread: frames run until a task ends, and its fault is thrown as Wait throws it.
+        private T Await<T>(Task<T> task)
+        {
+            Await((Task)task);
+            return task.Result;
+        }
+
+        private void Await(Task task)
+        {
+            Assert.True(_app.Session.TickUntil(() => task.IsCompleted, 10));
+            task.Wait();
+        }
+
         [Fact]
         public void SavingAPassword_OffWindows_FailsAtDpapi_AndStoresNothing()
         {
             Assert.True(_app.AllServicesInitialized, _app.Session.PendingServices());
             var connector = _app.Session.Container.Resolve<OmniverseConnector>();
             const string server = "omniverse://localhost";
-            Assert.Empty(connector.GetAllSavedUsersPerServerAsync().Result);
+            Assert.Empty(Await(connector.GetAllSavedUsersPerServerAsync()));
 
-            // The store's tasks run on the thread pool: the test waits for them on its own thread and stays the engine's main thread.
-            var refused = Assert.Throws<AggregateException>(() => connector.SaveCredentialsAsync(server, "anna", "secret").Wait());
+            var refused = Assert.Throws<AggregateException>(() => Await(connector.SaveCredentialsAsync(server, "anna", "secret")));
             Assert.IsType<PlatformNotSupportedException>(refused.InnerException);
 
-            Assert.Empty(connector.GetAllSavedUsersPerServerAsync().Result);
-            Assert.Equal("", connector.GetLastUsedServerUrlAsync().Result);
-            Assert.Null(connector.RetrievePasswordAsync(server, "anna").Result);
-            connector.DeleteCredentialsAsync(server, "anna").Wait();
+            Assert.Empty(Await(connector.GetAllSavedUsersPerServerAsync()));
+            Assert.Equal("", Await(connector.GetLastUsedServerUrlAsync()));
+            Assert.Null(Await(connector.RetrievePasswordAsync(server, "anna")));
+            Await(connector.DeleteCredentialsAsync(server, "anna"));
             var users = CalnoDex.UserManagementService;
             var file = Path.Combine(users.UserDirectoryPath, users.GetCurrentUser().Credentials.UserName, "OmniverseCredentials.json");
             Assert.False(File.Exists(file));

@@ -349,8 +349,9 @@ namespace UnityEngine
             s_ExitCode = 0;
             Headless = true;
             s_LastTick = default;
-            // The next thread that boots or ticks the engine becomes its main thread; the context stays.
+            // The next thread that boots or ticks the engine becomes its main thread; the context stays, without the work posted to it.
             if (s_Context != null) s_Context.MainThreadId = -1;
+            s_Context?.Clear();
         }
     }
 }

@@ -29,28 +29,36 @@ namespace UnityEngine
             }
         }
 
+        // Locked: a script's work resumed on a pool thread may create or destroy a behaviour while a frame takes the snapshot.
         static void Register(MonoBehaviour mb)
         {
-            s_Behaviours.Add(mb);
-            s_OrderDirty = true;
+            lock (s_Behaviours)
+            {
+                s_Behaviours.Add(mb);
+                s_OrderDirty = true;
+            }
         }
 
         static void Unregister(MonoBehaviour mb)
         {
-            if (s_Behaviours.Remove(mb)) s_OrderDirty = true;
+            lock (s_Behaviours)
+                if (s_Behaviours.Remove(mb)) s_OrderDirty = true;
             s_StartQueue.Remove(mb);
         }
 
         internal static MonoBehaviour[] Behaviours()
         {
-            if (s_OrderDirty)
+            lock (s_Behaviours)
             {
-                s_Snapshot = s_Behaviours.Select((b, i) => (b, i))
-                    .OrderBy(x => ExecutionOrder(x.b.GetType())).ThenBy(x => x.i)
-                    .Select(x => x.b).ToArray();
-                s_OrderDirty = false;
+                if (s_OrderDirty)
+                {
+                    s_Snapshot = s_Behaviours.Select((b, i) => (b, i))
+                        .OrderBy(x => ExecutionOrder(x.b.GetType())).ThenBy(x => x.i)
+                        .Select(x => x.b).ToArray();
+                    s_OrderDirty = false;
+                }
+                return s_Snapshot;
             }
-            return s_Snapshot;
         }
 
         static bool IsLive(GameObject go) => go != null && !go.m_Destroyed && !go.IsPrefabAsset && go.activeInHierarchy;
@@ -260,7 +268,7 @@ namespace UnityEngine
         internal static void Reset()
         {
             s_Suspended = 0;
-            s_Behaviours.Clear();
+            lock (s_Behaviours) s_Behaviours.Clear();
             s_StartQueue.Clear();
             s_Snapshot = Array.Empty<MonoBehaviour>();
             s_OrderDirty = false;

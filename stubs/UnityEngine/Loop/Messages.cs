@@ -53,6 +53,12 @@ namespace UnityEngine
 
         internal static object Invoke(MethodInfo m, object target, object value)
         {
+            // A message runs under the main-thread context, as in Unity, also when a thread under another context (a test's) set the
+            // object active: an async void message then resumes in a frame.
+            var outer = System.Threading.SynchronizationContext.Current;
+            var context = Engine.EnsureMainThread();
+            bool foreign = outer != context;
+            if (foreign) System.Threading.SynchronizationContext.SetSynchronizationContext(context);
             try
             {
                 return m.Invoke(target, Args(m, value));
@@ -66,6 +72,10 @@ namespace UnityEngine
             {
                 Debug.LogException(e, target as Object);
                 return null;
+            }
+            finally
+            {
+                if (foreign) System.Threading.SynchronizationContext.SetSynchronizationContext(outer);
             }
         }
 

@@ -44,6 +44,12 @@ namespace UnityEngine
 
         internal bool HasWork => !m_Queue.IsEmpty;
 
+        /// <summary>Drops what was posted and not run (Engine.Reset: work of the player before does not run in the next one).</summary>
+        internal void Clear()
+        {
+            while (m_Queue.TryDequeue(out var item)) item.Item3?.Set();
+        }
+
         /// <summary>Runs what was posted so far (not what those callbacks post again: that runs in the next pass).</summary>
         internal void Exec()
         {
