@@ -44,9 +44,6 @@ namespace Tests.CalriNiaAssembly
         public void ImportedAssembly_IsTakenWhenItsVersionTagFitsTheAppVersion()
         {
             Assert.True(_app.AllServicesInitialized, _app.Session.PendingServices());
-            // As in the app, the check runs on the main thread under the engine's context: AppManager's toasts (async void)
-            // continue on the frame loop, not on the test framework's context, which would wait for them to end.
-            System.Threading.SynchronizationContext.SetSynchronizationContext(Engine.MainThreadContext);
             var toast = AssemblyExtensionScene.SceneHudToast();
             // AppManager shows one toast at a time; toasts of imports before are let end first where the verdict is to be shown.
             while (AppManager.CurrentAssemblyData == null && AppManager.Instance.IsDisplayingToast)

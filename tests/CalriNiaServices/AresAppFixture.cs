@@ -15,7 +15,18 @@ namespace Tests.CalriNiaServices
     {
         public AresSession Session { get; }
         public string Root { get; }
-        public bool AllServicesInitialized { get; }
+        private readonly bool _allServicesInitialized;
+        /// <summary>Whether the start reached "all services initialised". A test reads it first: from then on its thread works under the
+        /// app's main-thread context, as the app's own calls do (an async void method the test calls resumes in a frame, not on the
+        /// test runner's context, which would wait for it after the test).</summary>
+        public bool AllServicesInitialized
+        {
+            get
+            {
+                SynchronizationContext.SetSynchronizationContext(UnityEngine.Engine.MainThreadContext);
+                return _allServicesInitialized;
+            }
+        }
         /// <summary>CalnoDex's all-services-initialised queue ran every callback the scene's objects registered (none threw).</summary>
         public bool MediatorsInitialized => Session.MediatorsInitialized;
         /// <summary>The product-versioning server the version check's URL setting points at.</summary>
@@ -36,7 +47,7 @@ namespace Tests.CalriNiaServices
             options.SettingsCategories.Add(AresConfigurations.SettingsCategory(SettingsCategoryName,
                 (MeasurementUnitKey, SettingsValueTypes.Int, 0), ("ShowGrid", SettingsValueTypes.Bool, true)));
             Session = AresStart.Start(options);
-            AllServicesInitialized = Session.WaitForAllServicesInitialized(60);
+            _allServicesInitialized = Session.WaitForAllServicesInitialized(60);
         }
 
         public static readonly string[] LauncherFiles = { "pump.obj", "valve.fbx" };
