@@ -289,12 +289,16 @@ namespace CalriNia.Player.Ares
             SerializedData.Set(m, "_availableApplyScaleOptions", Options<ApplyScaleOption, float>(1f));
         }
 
-        static List<T> Options<T, TValue>(params TValue[] values) where T : CalriNia.VeldeLin.Definitions.UserInterface.BaseToggleOption<TValue>
+        static List<T> Options<T, TValue>(params TValue[] values) where T : CalriNia.VeldeLin.Definitions.UserInterface.BaseToggleOption<TValue> =>
+            Options<T, TValue>(typeof(T), values);
+
+        /// <summary>The options as assets of the given class (T or a subclass), named after T and the value.</summary>
+        static List<T> Options<T, TValue>(Type assetType, TValue[] values) where T : CalriNia.VeldeLin.Definitions.UserInterface.BaseToggleOption<TValue>
         {
             var options = new List<T>();
             foreach (var value in values)
             {
-                var option = ScriptableObject.CreateInstance<T>();
+                var option = (T)ScriptableObject.CreateInstance(assetType);
                 option.name = $"{typeof(T).Name} {value}";
                 option.Value = value;
                 options.Add(option);
@@ -303,20 +307,9 @@ namespace CalriNia.Player.Ares
         }
 
         /// <summary>The options as ARES's own assets, whose localized subclass 035's GUI configurations cast them to.</summary>
-        static List<T> Localized<T, TValue>(params TValue[] values) where T : CalriNia.VeldeLin.Definitions.UserInterface.BaseToggleOption<TValue>
-        {
-            var localized = ScriptType("CalriNia.ARES.Systems.ObjectInteraction.Manipulation.Localized" + typeof(T).Name
-                .Replace("MultipleObjectBehavior", "MultipleObjectsBehavior"));
-            var options = Options<T, TValue>(values);
-            for (int i = 0; i < options.Count; i++)
-            {
-                var option = (T)ScriptableObject.CreateInstance(localized);
-                option.name = options[i].name;
-                option.Value = options[i].Value;
-                options[i] = option;
-            }
-            return options;
-        }
+        static List<T> Localized<T, TValue>(params TValue[] values) where T : CalriNia.VeldeLin.Definitions.UserInterface.BaseToggleOption<TValue> =>
+            Options<T, TValue>(ScriptType("CalriNia.ARES.Systems.ObjectInteraction.Manipulation.Localized" + typeof(T).Name
+                .Replace("MultipleObjectBehavior", "MultipleObjectsBehavior")), values);
 
         static UserAccountPropertyTypeContainer Property(Type interfaceType, Type implementation) => new UserAccountPropertyTypeContainer
         {

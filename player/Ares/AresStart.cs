@@ -161,14 +161,14 @@ namespace CalriNia.Player.Ares
             // The scene's objects that no installer names (035's small tools).
             SceneTools.Build(sceneContext, contextObject, sceneObjects, type => (Component)UnityEngine.Object.FindObjectOfType(type, true));
             SceneTools.Register(contextObject, session.SceneComponents);
-            ContentScene.Build(type => SceneInstallers.SceneComponent(type, contextObject, sceneObjects, session.SceneComponents));
+            Func<Type, Component> sceneComponent = type => SceneInstallers.SceneComponent(type, contextObject, sceneObjects, session.SceneComponents);
+            ContentScene.Build(sceneComponent);
             var installerTypes = SceneInstallers.Available();
             session.SceneComponents[typeof(SettingsIOMediator)] = session.SettingsIOMediator;
             var installers = SceneInstallers.Build(installerTypes, contextObject, sceneObjects, session.SceneComponents);
             sceneContext.Installers = installers;
             ConfigurePrefabs(installers, options);
             AssemblyExtensionPrefab.Build(installers);
-            Func<Type, Component> sceneComponent = type => SceneInstallers.SceneComponent(type, contextObject, sceneObjects, session.SceneComponents);
             // The general import service's completion (see ImportServiceHandOver for why it is not left to 035's CADFileImporter).
             mediators.AddComponent<ImportServiceHandOver>();
             SceneTools.BuildForInstallers(options, contextObject, sceneComponent);

@@ -24,13 +24,9 @@ namespace CalriNia.Player.Ares
         /// <summary>How deep prefab components get children for the components they name.</summary>
         const int PrefabDepth = 3;
 
-        /// <summary>GUI mediators left without a container (they run without their GUI); the import progress's loading cube gets the rest
-        /// of its art from ImportProgressScene.</summary>
-        static readonly Type[] WithoutGui = { };
-
         public static void Build(IEnumerable<Component> sceneComponents)
         {
-            foreach (var mediator in sceneComponents.OfType<BaseCalriNiaGUIMediator>().Where(m => !WithoutGui.Contains(m.GetType())).ToList())
+            foreach (var mediator in sceneComponents.OfType<BaseCalriNiaGUIMediator>().ToList())
                 foreach (var field in SerializedFields(mediator.GetType()))
                 {
                     if (!(field.GetValue(mediator) is IList list) || list.Count > 0) continue;
