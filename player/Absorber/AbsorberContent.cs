@@ -45,7 +45,7 @@ namespace Absorber.Player
             Resources.Register("AbsorberModelPool", ScriptableObject.CreateInstance<AbsorberModelPool>());
             // The input actions asset, with the map view's canvas-to-texture data (no rects until the map view reports them).
             var actionMaps = ScriptableObject.CreateInstance<ActionMapContainer>();
-            AbsorberScenes.Set(actionMaps, "raycastData", ScriptableObject.CreateInstance<CanvasToTextureRaycasterData>());
+            AbsorberScenes.Set(actionMaps, "raycastData", AbsorberMapView.RaycastData = ScriptableObject.CreateInstance<CanvasToTextureRaycasterData>());
             Resources.Register("ActionMapContainer", actionMaps);
 
             var group = ScriptableObject.CreateInstance<AssetGroupIdentifierSO>();

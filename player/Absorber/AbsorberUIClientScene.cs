@@ -20,13 +20,20 @@ using UnityEngine.EventSystems;
 using UnityEngine.Localization;
 using UnityEngine.Localization.Settings;
 using UnityEngine.UIElements;
+using _Absorber.App.RssFeed;
+using _Absorber.AppUI.Builder.Elements.Buttons;
+using _Absorber.AppUI.Components.Composite.MainView.Topbar.Controllers;
+using _Absorber.AppUI.Components.Popup.NotificationContainer;
+using _Absorber.AppUI.Controllers.Follow;
 
 namespace Absorber.Player
 {
     /// <summary>
     /// UIClientScene, the desktop UI of 018 (its UXML and builder assets are not in the repo): the UIDocument with its
-    /// PanelView, the root builder tree in its plainest working form (top bar, side bar with the address search, bottom
-    /// bar, GeoJSON creation buttons, popup view), built into the document as the scene starts, and the popup builders the scene holds (AbsorberUIPopups).
+    /// PanelView, the root builder tree in its plainest working form (top bar, side bar with the address search and the
+    /// side panels, bottom bar, GeoJSON creation buttons, popup view), built into the document as the scene starts with
+    /// the UXML's parts around it (map view, info bar, the top bar's menu buttons), the popup builders the scene holds
+    /// (AbsorberUIPopups) and its capture objects (AbsorberCapture).
     /// </summary>
     public static class AbsorberUIClientScene
     {
@@ -42,6 +49,7 @@ namespace Absorber.Player
         {
             EnsureLocales();
             AbsorberUIPopups.Populate();
+            AbsorberCapture.Populate();
             var ui = new GameObject("UIClient");
             ui.SetActive(false);
             var document = ui.AddComponent<UIDocument>();
@@ -56,17 +64,33 @@ namespace Absorber.Player
                     Builder<ButtonUIBuilder>("Snapshot", new SnapshotController()),
                     Builder<IconToggleUIBuilder>("Microphone", new MicrophoneController()),
                     Builder<IconToggleUIBuilder>("Avatar", new UserAvatarController()),
-                    Builder<SwitchUIBuilder>("CameraOrientation", new CameraOrientationController())),
-                Builder<SidebarUIBuilder>("Sidebar", null, Builder<AddressSearchUIBuilder>("AddressSearch")),
+                    Builder<SwitchUIBuilder>("CameraOrientation", new CameraOrientationController()),
+                    Builder<SaveAndLoadUIBuilder>("SaveAndLoad", new SaveAndLoadController()),
+                    Builder<ScanButtonUIBuilder>("QRScan"),
+                    Builder<ButtonUIBuilder>("Settings", new SettingsController()),
+                    Builder<FollowPopulatorBuilder>("Follow", new FollowPopulatorController())),
+                Builder<SidebarUIBuilder>("Sidebar", null, Builder<AddressSearchUIBuilder>("AddressSearch"), AbsorberSidePanels.Build()),
                 Builder<BottomBarBuilder>("BottomBar", null,
                     Builder<MapCoordinateBuilder>("MapCoordinates", new MapCoordinateController()),
                     Builder<EspgLabelBuilder>("Espg")),
                 Builder<GeojsonCreationUIBuilder>("GeojsonCreation"),
                 Builder<PopupViewBuilder>("PopupView"));
-            ui.SetActive(true);
-            // The main view's popup layer (its UXML's): context menus open on it, the popup view inside it.
+            // The main view's popup layer (its UXML's): context menus open on it; the notification layer inside it holds the
+            // popup view, the map view and the info bar; the top bar's UXML buttons (menus that open on the popup layer).
             new PopupContainer().Initialize(document.rootVisualElement);
-            document.rootVisualElement.Add(root.Build());
+            var main = root.Build();
+            new NotificationContainer().Initialize(main);
+            main.Insert(0, AbsorberMapView.Build());
+            main.Insert(1, AbsorberInfobar.Build());
+            var topbar = main.Q("Topbar");
+            topbar.Add(Button("Recording", new RecordingController()));
+            topbar.Add(Button("Rss", new RssController()));
+            topbar.Add(Button("Simulation", new SimulationController()));
+            topbar.Add(Button("Online", new InternetIndicatorController(), new VisualElement()));
+            new GameObject("RssFeedManager").AddComponent<RssFeedManager>();
+            document.rootVisualElement.Add(main);
+            // The document joins its panel as it wakes with the scene, after the scene objects made before it.
+            ui.SetActive(true);
 
             new GameObject("SaveAndLoadMenuBuilder").AddComponent<SaveAndLoadMenuBuilder>();
             // The scene's event system: selection and pointer events of the objects on the map.
@@ -75,13 +99,23 @@ namespace Absorber.Player
             var invoker = new GameObject("MapContextOptionsInvoker");
             invoker.SetActive(false);
             var options = invoker.AddComponent<MapContextOptionsInvoker>();
-            Set(options, "terrainContextOptions", AbsorberContent.Options(new CreateFavoriteAtLocation(), new PasteLocatableContextOption(), new DeleteAllAssetsContextOption()));
+            Set(options, "terrainContextOptions", AbsorberContent.Options(new OpenMapLocatableSelectMenu(), new CreateFavoriteAtLocation(),
+                new PasteLocatableContextOption(), new DeleteAllAssetsContextOption()));
             Set(options, "tooltipLayerMask", (LayerMask)LayerMask.GetMask("ObjectManipulator"));
             invoker.SetActive(true);
             AbsorberMapInput.Populate();
         }
 
-        static UIElementBuilder Builder<T>(string name, object controller = null, params UIElementBuilder[] children) where T : UIElementBuilder
+        /// <summary>A top-bar element of the UXML with its controller (an icon button unless another element is given).</summary>
+        static VisualElement Button(string name, IUlinkController controller, VisualElement element = null)
+        {
+            element ??= new IconButton();
+            element.name = name;
+            controller.Initialize(element);
+            return element;
+        }
+
+        internal static UIElementBuilder Builder<T>(string name, object controller = null, params UIElementBuilder[] children) where T : UIElementBuilder
         {
             var builder = ScriptableObject.CreateInstance<T>();
             builder.name = name;

@@ -15,6 +15,9 @@ namespace Dissonance
         public event Action<VoicePlayerState> OnPlayerStartedSpeaking;
         public event Action<VoicePlayerState> OnPlayerStoppedSpeaking;
 
+        /// <summary>Whether the local microphone is muted (nothing is sent while it is).</summary>
+        public bool IsMuted { get; set; }
+
         public ReadOnlyCollection<VoicePlayerState> Players => _players.AsReadOnly();
 
         public VoicePlayerState FindPlayer(string playerId) => _players.FirstOrDefault(p => p.Name == playerId);

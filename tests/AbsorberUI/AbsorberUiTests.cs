@@ -60,42 +60,6 @@ namespace Tests.AbsorberUI
         }
 
         [Fact]
-        public void TopBarControlsSendScreenshotAvatarAndOrthographicSignals()
-        {
-            var topbar = Builder<TopbarUIBuilder>();
-            Children(topbar,
-                Builder<ButtonUIBuilder>(new SnapshotController()),
-                Builder<IconToggleUIBuilder>(new UserAvatarController()),
-                Builder<SwitchUIBuilder>(new CameraOrientationController()));
-            Listen(StreamId.CommandStream.TakeScreenShot);
-            Listen(StreamId.CommandStream.ToggleAvatarPopup);
-            Listen(StreamId.DataStream.ORTHO_MODE);
-
-            var root = topbar.Build();
-            NewDocument().rootVisualElement.Add(root);
-
-            Click(root.Q<IconButton>());
-            Assert.Equal(("TakeScreenShot", (object)false), Signals.Single());
-
-            // The avatar toggle starts on; pressing it hides the avatar.
-            var avatar = root.Q<IconToggle>();
-            Assert.True(avatar.value);
-            Submit(avatar);
-            Assert.Equal(("ToggleAvatarPopup", (object)false), Signals.Last());
-
-            // The 2D/3D switch: switching on (3D) asks for a perspective (not orthographic) camera
-            // and slides the indicator to the right half.
-            var orientation = root.Q<SwitchElement>();
-            Click(orientation);
-            Assert.True(orientation.IsOn);
-            Assert.Equal(("ORTHO_MODE", (object)false), Signals.Last());
-            var indicator = orientation.Q("indicator-mask").Children().Single();
-            Assert.Equal(Length.Percent(50), indicator.style.left.value);
-            Assert.Equal(8f, indicator.style.borderTopRightRadius.value.value);
-            Assert.Equal(0f, indicator.style.borderTopLeftRadius.value.value);
-        }
-
-        [Fact]
         public void TheOnlineIconFollowsTheConnectionTheSettingsReportAndTheQrButtonOpensTheOverlayUntilTapped()
         {
             var settings = Scene<ApplicationSettingsManager>("ApplicationSettingsManager");

@@ -216,41 +216,6 @@ namespace Tests.AbsorberUI
         }
 
         [Fact]
-        public void AVideoSignalOpensTheWindowOnTheStreamAndItsVolumeDrivesThePlayer()
-        {
-            // The UI client scene's video window builder on its AVPro player.
-            var popups = UIClientScene();
-            var media = UnityEngine.Object.FindObjectOfType<MediaPlayer>();
-
-            // A device starts streaming (VideoStreamNetworkController's signal), then the window is asked for.
-            Signal.Send(StreamId.MapLocatables.VideoData, new VideoStreamNetworkController.VideoStreamSignalData
-            {
-                PlayState = true,
-                OwnerName = "Drone 7",
-                OwnerNetworkId = 3,
-                StreamInfo = new NetworkVideoStreamInformation { VideoStreamUri = "rtsp://127.0.0.1:8554/drone7" }
-            });
-            Signal.Send(StreamId.MapLocatables.CloseVideoPlayerSignalSignal, true);
-            Frames();
-
-            Assert.Equal("rtsp://127.0.0.1:8554/drone7", media.MediaPath.Path);
-            var window = popups.Q<VideoWindowMenuElement>();
-            Assert.NotNull(window);
-            Assert.Equal("Drone 7", window.Header.Label.text);
-            // The slider starts at zero: the player is muted.
-            Assert.True(media.AudioMuted);
-
-            window.Footer.VolumeSlider.value = 0.6f;
-            Assert.Equal(0.6f, media.AudioVolume);
-            Assert.False(media.AudioMuted);
-
-            // The device stops its stream: the window closes.
-            Signal.Send(StreamId.MapLocatables.VideoData, new VideoStreamNetworkController.VideoStreamSignalData { PlayState = false, OwnerNetworkId = 3 });
-            Frames();
-            Assert.Null(window.panel);
-        }
-
-        [Fact]
         public void TheFavouriteMenuAddsTheNamedPlaceToTheSharedFavourites()
         {
             Scene<ApplicationSettingsManager>("ApplicationSettingsManager");

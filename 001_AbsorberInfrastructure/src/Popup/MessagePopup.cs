@@ -25,11 +25,9 @@ namespace _Absorber.Infrastructure.Popup
             return this;
         }
 
-        /// <summary>
-        /// Returns this without storing content, so LocalizedContent stays unset.
-        /// </summary>
         public MessagePopup SetContent(LocalizedString content)
         {
+            LocalizedContent = content;
             return this;
         }
     }

@@ -16,6 +16,8 @@ namespace UnityEngine.UIElements
             visualTree = new PanelRoot { name = "PanelRoot", focusable = false };
             visualTree.AddToClassList("unity-panel");
             visualTree.SetPanel(this);
+            // A player panel fills the screen.
+            visualTree.SetLayout(new Rect(0f, 0f, Screen.width, Screen.height));
         }
 
         public PanelSettings panelSettings { get; }

@@ -246,7 +246,7 @@ namespace _Absorber.AppUI.Map
                 // a surface hit alone leaves the pointer hidden.
                 _onMapSurface = hit.location.HasValue;
 
-                Signal.Send(StreamId.DataStream.LOCATION_PINNED, hit);
+                Signal.Send(StreamId.DataStream.UIClientCursorPoint, hit);
                 TogglePointer();
 
                 // The loop ends when the source is cancelled or replaced with null; cancelling

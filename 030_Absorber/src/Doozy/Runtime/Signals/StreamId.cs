@@ -24,15 +24,12 @@ namespace Doozy.Runtime.Signals
             FollowCamera,
             FollowCameraChanged,
             Keyboard,
-            OpenSaveLoadPopup,
             OpenSaveMenu,
             RESET_HEADING,
             RecordingCameraRequest,
             Screenshot,
             StartClientPipeRecording,
             StopClientPipeRecording,
-            TakeScreenShot,
-            ToggleAvatarPopup,
             VirtualInputField
         }
 
@@ -45,7 +42,6 @@ namespace Doozy.Runtime.Signals
             DynamicLayer_OpenFeature,
             FeatureDetails,
             GameUIToggleDeviceControlPanel,
-            LOCATION_PINNED,
             MapZoom,
             MuteMicrophone,
             ORTHO_MODE,
@@ -85,7 +81,6 @@ namespace Doozy.Runtime.Signals
             CreateGeojson,
             EditAsset,
             EditMapSettings,
-            GroupEdit,
             MapLocatableEditor,
             MapLocatableMenu,
             MapLocatableSelectPopup,

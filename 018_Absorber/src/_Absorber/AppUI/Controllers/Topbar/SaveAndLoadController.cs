@@ -35,6 +35,6 @@ public class SaveAndLoadController : IUlinkController
     private void TakeSnapshot(ClickEvent evt)
     {
         // The empty string is the signal message; only the stream id matters to receivers.
-        Signal.Send(CommandStream.OpenSaveLoadPopup, "");
+        Signal.Send(CommandStream.OpenSaveMenu, "");
     }
 }

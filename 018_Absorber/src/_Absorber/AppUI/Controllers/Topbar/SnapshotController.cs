@@ -42,7 +42,7 @@ public class SnapshotController : IUlinkController
     private void TakeSnapshot(ClickEvent evt)
     {
         // The bool payload is sent as false; its meaning is defined by the signal receiver.
-        Signal.Send(CommandStream.TakeScreenShot, false, "");
+        Signal.Send(CommandStream.Screenshot, false, "");
     }
     
     private static ILogger Logger => _loggerLazy.Value;

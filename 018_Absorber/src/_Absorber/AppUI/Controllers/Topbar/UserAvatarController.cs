@@ -15,12 +15,12 @@ public class UserAvatarController : IconToggleControllerBase
     public override void Bind()
     {
         base.Bind();
-        // Set without notify so binding does not send a ToggleAvatarPopup signal on startup.
+        // Set without notify so binding does not send an AvatarToggle signal on startup.
         Element.SetValueWithoutNotify(true);
     }
 
     protected override void OnStateChanged(bool isOn)
     {
-        Signal.Send(CommandStream.ToggleAvatarPopup, isOn, "");
+        Signal.Send(CommandStream.AvatarToggle, isOn, "");
     }
 }

@@ -94,6 +94,7 @@ namespace _Absorber.AppUI.Controllers._Abstract
 
         public override void Dispose()
         {
+            if (IsDisposed) return;
             base.Dispose();
             _currentBinding?.Dispose();
             // Returns the element to the pool; the row must not be bound again after this.

@@ -21,7 +21,7 @@ namespace _Absorber.AppUI.UIBuilder.Popups {
     [AbsLog]
     public partial class GroupEditMenuBuilder : MonoBehaviour {
         private readonly SignalProcessor<StreamId.Popup, UniversalMapLocatable> _editProcessor =
-            new SignalProcessor<StreamId.Popup, UniversalMapLocatable>(StreamId.Popup.GroupEdit);
+            new SignalProcessor<StreamId.Popup, UniversalMapLocatable>(StreamId.Popup.MapLocatableEditor);
 
         private MapLocatableSaveState? _originalState;
         private GroupEditMenuController _menuController;
