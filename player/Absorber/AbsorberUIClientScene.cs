@@ -58,6 +58,8 @@ namespace Absorber.Player
             Set(view, "document", document);
             Set(view, "ltrTheme", ScriptableObject.CreateInstance<ThemeStyleSheet>());
             Set(view, "rtlTheme", ScriptableObject.CreateInstance<ThemeStyleSheet>());
+            // The map's input is locked while the pointer is over a control of the panel.
+            Set(ui.AddComponent<UIInteractionLockout>(), "targetDocument", document);
 
             var root = Builder<ContainerUIBuilder>("Root", null,
                 Builder<TopbarUIBuilder>("Topbar", null,

@@ -63,10 +63,7 @@ namespace Tests.AbsorberStart
             var registry = MapLocatableManager.Instance;
             var root = Object.FindObjectsOfType<UIDocument>().Select(d => d.rootVisualElement).First(r => r.childCount > 0);
 
-            // A right click where the main camera sees the locatable, on the map view (which makes its canvas-to-texture data
-            // the primary one while it shows; without rects it passes screen points through) under the desktop's mouse.
-            var mouse = InputSystem.AddDevice<Mouse>();
-            CanvasToTextureRaycasterData.PrimaryData = ScriptableObject.CreateInstance<CanvasToTextureRaycasterData>();
+            // A right click where the main camera sees the locatable, on the map view.
             var screen = Camera.main.WorldToScreenPoint(bounds.bounds.center);
             RightClick(screen);
             Assert.True(session.RunUntil(() => root.Q<ContextMenu>() != null, 5), "no context menu opened");
@@ -76,8 +73,6 @@ namespace Tests.AbsorberStart
             Click(items[2]);
             Assert.True(session.RunUntil(() => registry.FindMapLocatableByGuid(marker.InstanceGuid) == null), "the locatable stayed");
             Assert.Null(root.Q<ContextMenu>());
-            CanvasToTextureRaycasterData.PrimaryData = null;
-            InputSystem.RemoveDevice(mouse);
             Assert.Equal(0, session.Quit());
         }
 
@@ -89,21 +84,18 @@ namespace Tests.AbsorberStart
             var (marker, bounds) = MarkerOnTheMap(session);
             var registry = MapLocatableManager.Instance;
             var root = Object.FindObjectsOfType<UIDocument>().Select(d => d.rootVisualElement).First(r => r.childCount > 0);
-            var mouse = InputSystem.AddDevice<Mouse>();
-            CanvasToTextureRaycasterData.PrimaryData = ScriptableObject.CreateInstance<CanvasToTextureRaycasterData>();
 
             // A right click on the bare map beside the locatable: the map point's options, "delete all" last.
             RightClick(Camera.main.WorldToScreenPoint(bounds.bounds.center + new Vector3(0.8f, 0f, 0.8f)));
             Assert.True(session.RunUntil(() => root.Q<ContextMenu>() != null, 5), "no context menu opened");
             Click(root.Q<ContextMenu>().Query<ContextMenuItem>().ToList().Last());
 
-            // The warning asks first; only OK deletes.
+            // The warning asks first, saying what it deletes; only OK deletes.
             Assert.True(session.RunUntil(() => root.Q<MessagePopupElement>() != null, 5), "no confirmation");
+            Assert.Same(Locale_Messages.DeleteAssets, root.Q<MessagePopupElement>().ContentLabel.LocalizedText);
             Assert.NotNull(registry.FindMapLocatableByGuid(marker.InstanceGuid));
             Submit(root.Q<MessagePopupElement>().Footer.OkButton);
             Assert.True(session.RunUntil(() => registry.FindMapLocatableByGuid(marker.InstanceGuid) == null), "the locatable stayed");
-            CanvasToTextureRaycasterData.PrimaryData = null;
-            InputSystem.RemoveDevice(mouse);
             Assert.Equal(0, session.Quit());
         }
     }

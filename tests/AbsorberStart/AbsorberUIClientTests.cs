@@ -21,6 +21,22 @@ using _Absorber.Infrastructure.Maps.Extensions;
 using _Absorber.Settings.Raw;
 using Absorber.Player;
 using Dissonance;
+using _Absorber.App.Follow;
+using _Absorber.App.Utility.Screenshot;
+using _Absorber.AppUI.Builder.Elements.Feedback;
+using _Absorber.AppUI.Builder.Elements.Lists;
+using _Absorber.AppUI.Builder.Elements.Visual;
+using _Absorber.AppUI.Utility;
+using _Absorber.Core.Services.Definition;
+using _Absorber.Core.User;
+using _Absorber.Infrastructure.Managers.ApplicationSettings;
+using _Absorber.Infrastructure.Managers.Network;
+using _Absorber.Infrastructure.Managers.Network.FavoritePlaces;
+using _Absorber.Infrastructure.Managers.Network.Render;
+using _Absorber.Infrastructure.Maps.Services;
+using _Absorber.Infrastructure.Services.Provider;
+using Unity.Netcode;
+using UnityEngine.EventSystems;
 using Doozy.Runtime.Signals;
 using RenderHeads.Media.AVProVideo;
 using _Absorber.Core.Devices.Messages.MessageStructs;
@@ -100,13 +116,18 @@ namespace Tests.AbsorberStart
         }
 
         [Fact]
-        public void TheSnapshotButtonTakesAScreenshotAndNotifiesWhereItWasSaved()
+        public void TheSnapshotButtonTakesAScreenshotAndANotificationSaysWhereItWasSavedUntilItsTimeIsUp()
         {
             using var files = ContentFiles();
             var (session, root) = StartUiOnTheMap(files);
 
             Click(root.Q("Snapshot").Q<IconButton>());
             Assert.True(session.RunUntil(() => root.Q<SimpleNotification>() != null, 5), "no notification");
+            // It closes by itself after its time (ten seconds when the notification names none).
+            var notification = root.Q<SimpleNotification>();
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            Assert.True(session.RunUntil(() => notification.panel == null, 15), "the notification stayed");
+            Assert.InRange(clock.ElapsedMilliseconds, 9000, 15000);
             Assert.Equal(0, session.Quit());
         }
 
@@ -195,6 +216,194 @@ namespace Tests.AbsorberStart
             // The device stops its stream: the window closes.
             Signal.Send(StreamId.MapLocatables.VideoData, new VideoStreamNetworkController.VideoStreamSignalData { PlayState = false, OwnerNetworkId = 3 });
             Assert.True(session.RunUntil(() => window.panel == null, 5), "the window stayed");
+            Assert.Equal(0, session.Quit());
+        }
+
+        /// <summary>A press of the pointer on an element (down, then up on it).</summary>
+        static void Press(VisualElement element)
+        {
+            foreach (var pointer in new EventBase[] { PointerDownEvent.GetPooled(), PointerUpEvent.GetPooled() })
+            {
+                pointer.target = element;
+                element.SendEvent(pointer);
+                pointer.Dispose();
+            }
+        }
+
+        [Fact]
+        public void TheFollowBarOffersAnotherUserAndFollowingShowsItsViewInTheOverlayUntilStopped()
+        {
+            using var files = ContentFiles();
+            var (session, root) = StartUiOnTheMap(files);
+            // Another user joins (the peer's part): its player object, owned by client 7, and the status its heartbeat leaves.
+            var pilot = UnityEngine.Object.Instantiate(NetworkManager.Singleton.NetworkConfig.PlayerPrefab);
+            pilot.GetComponent<NetworkObject>().SpawnWithOwnership(7);
+            Engine.Tick();
+            AbsClientStatusManager.Instance.ClientsStatus.Add(7, new NetworkedUserStatus
+            {
+                UserName = "Pilot", Platform = new NetworkedPlatformStatus { IP = "10.0.0.17" }, Color = Color.red
+            });
+
+            // Only the other user gets a button; this host's own status gets none.
+            var users = root.Q("Follow");
+            Assert.True(session.RunUntil(() => users.childCount == 1 && AbsClientStatusManager.Instance.ClientsStatus.ContainsKey(0), 5), "no follow button");
+            var overlay = root.Q<FollowingUserOverlayElement>();
+            Assert.Equal(Visibility.Hidden, overlay.style.visibility.value);
+            var camera = pilot.GetComponentInChildren<Camera>(true);
+            Press(users[0]);
+            Assert.True(camera.enabled);
+            Assert.Equal(7UL, UserFollowManager.Instance.CurrentFollowTarget);
+            Assert.Equal(Visibility.Visible, overlay.style.visibility.value);
+            Assert.Equal("17", overlay.ClientNumber);
+
+            Submit(overlay.StopFollowButton);
+            Assert.False(camera.enabled);
+            Assert.Null(UserFollowManager.Instance.CurrentFollowTarget);
+            Assert.Equal(Visibility.Hidden, overlay.style.visibility.value);
+            Assert.Equal(0, session.Quit());
+        }
+
+        [Fact]
+        public void TheRecordingMenuStartsAndStopsTheRecorderAndTheTopBarButtonShowsIt()
+        {
+            using var files = ContentFiles();
+            var (session, root) = StartUiOnTheMap(files);
+            var button = root.Q("Recording");
+
+            Press(button);
+            var menu = root.Q<_Absorber.AppUI.Components.Popup.RecordingMenu.RecordingMenu>();
+            Assert.NotNull(menu);
+            Assert.False(button.ClassListContains(Style_Button.Pressed.Class)); // opening the menu records nothing
+
+            var record = menu.Q<IconButton>();
+            Press(record);
+            Assert.True(RecordingBridge.Instance.IsRecording);
+            Assert.True(button.ClassListContains(Style_Button.Pressed.Class));
+            Assert.True(session.RunUntil(() => root.Q<SimpleNotification>() != null, 5), "no \"recording started\"");
+
+            Press(record);
+            Assert.False(RecordingBridge.Instance.IsRecording);
+            Assert.False(button.ClassListContains(Style_Button.Pressed.Class));
+            Assert.Equal(0, session.Quit());
+        }
+
+        [Fact]
+        public void TheRssMenuListsTheServedFeedWhoseItemsAreNotifiedAndSwitchesItOff()
+        {
+            // The feed has a new item from its second answer on (the first item read only marks where the feed stands).
+            LoopbackFileServer server = null;
+            var feedRequests = 0;
+            static string Item(string title, string link) => $"<item><title>{title}</title><link>{link}</link><guid>{link}</guid></item>";
+            server = new LoopbackFileServer(path => (path switch
+            {
+                "/Services.json" => "[{\"$type\":\"_Absorber.Core.Services.Definition.RssFeedDefinition, Assembly-CSharp\"," +
+                                    $"\"ServiceName\":\"Base news\",\"Url\":\"{server.BaseUrl}/feed.xml\",\"IntervalMilliseconds\":1}}]",
+                "/catalog_absorber.json" => "{}",
+                "/feed.xml" => "<rss><channel>" + (System.Threading.Interlocked.Increment(ref feedRequests) > 1 ? Item("Gate closed", "http://127.0.0.1/2") : "")
+                               + Item("Drill at noon", "http://127.0.0.1/1") + "</channel></rss>",
+                _ => null
+            }) is { } text ? System.Text.Encoding.UTF8.GetBytes(text) : null);
+            using var _ = server;
+            var (session, root) = StartUiOnTheMap(server);
+            RssFeedService Feed() => ServiceLocator.GetByType<RssFeedDefinition>().OfType<RssFeedService>().FirstOrDefault();
+            var button = root.Q("Rss");
+
+            // The feed's items come as notifications; the button opens the menu once the services are in.
+            Assert.True(session.RunUntil(() => root.Q<SimpleNotification>() != null && button.enabledSelf, 8), "no feed item or menu");
+            Submit(button);
+            var entry = root.Q<_Absorber.AppUI.Components.Popup.RssMenu.RssMenuEntry>();
+            Assert.Equal("Base news", entry.EntryData.Name);
+            var enabled = entry.Q<TextToggle>();
+            Assert.True(enabled.value);
+            enabled.value = false;
+            Assert.False(Feed().IsEnabled);
+            Feed().StopRequests();
+            Assert.Equal(0, session.Quit());
+        }
+
+        [Fact]
+        public void TheCompassFollowsTheViewTurnedByARightDragAndAClickTurnsItBackNorth()
+        {
+            using var files = ContentFiles();
+            var (session, root) = StartUiOnTheMap(files);
+            var compass = root.Q<CompassElement>();
+            Assert.True(session.RunUntil(() => Math.Abs(compass.Heading) < 0.5f, 5), $"heading {compass.Heading}");
+
+            // A right drag over the map turns the view around the map's centre.
+            var receiver = ActiveMap.EventReceiver;
+            var drag = new PointerEventData(EventSystem.current)
+            {
+                button = PointerEventData.InputButton.Right, position = new Vector2(Screen.width / 2f, Screen.height / 2f), delta = new Vector2(300, 0)
+            };
+            ((IBeginDragHandler)receiver).OnBeginDrag(drag);
+            ((IDragHandler)receiver).OnDrag(drag);
+            ((IEndDragHandler)receiver).OnEndDrag(drag);
+            Assert.True(session.RunUntil(() => Math.Abs(compass.Heading) > 10f, 5), $"heading {compass.Heading}");
+
+            Submit(compass.Q<Button>());
+            Assert.True(session.RunUntil(() => Math.Abs(compass.Heading) < 0.5f, 5), $"heading {compass.Heading}");
+            Assert.Equal(0, session.Quit());
+        }
+
+        [Fact]
+        public void TheQrButtonOpensTheScanOverlayUntilTappedAndTheOnlineIconFollowsTheConnection()
+        {
+            using var files = ContentFiles();
+            var (session, root) = StartUiOnTheMap(files);
+
+            Click(root.Q("QRScan").Q<IconButton>());
+            Assert.True(session.RunUntil(() => root.Q<QRScanElement>() != null, 5), "no scan overlay");
+            var overlay = root.Q<QRScanElement>();
+            Click(overlay);
+            Assert.True(session.RunUntil(() => overlay.panel == null, 5), "the overlay stayed");
+
+            // The connection check reports "connected" (4), then anything else (offline).
+            var icon = root.Q("Online").Q<FeedbackIcon<ApplicationSettingsManager.OnlineStatus>>();
+            session.SettingsManager.SetOnlineStatus(4);
+            Assert.True(icon.ClassListContains(Sprite_Feedback.FeedbackOnline.Class));
+            session.SettingsManager.SetOnlineStatus(0);
+            Assert.True(icon.ClassListContains(Sprite_Feedback.FeedbackOffline.Class));
+            Assert.Equal(0, session.Quit());
+        }
+
+        [Fact]
+        public void TheLayersTreeRowsSwitchTheSharedRenderLayersAndFollowThem()
+        {
+            using var files = ContentFiles();
+            var (session, root) = StartUiOnTheMap(files);
+            var layers = RenderLayerManager.Instance;
+
+            // The visuals layer: assets, cameras, favourite pins and map pins, each with its visibility checkbox.
+            var tree = root.Q("Layers");
+            Assert.True(session.RunUntil(() => tree.Query<CheckBoxIconListViewElement>().ToList().Count >= 4, 5), "no visuals rows");
+            var cameras = tree.Query<CheckBoxIconListViewElement>().ToList()[1];
+            Assert.True(cameras.value);
+            cameras.value = false;
+            Assert.True(session.RunUntil(() => !layers.GetLayerStatus("camera"), 5), "the camera layer stayed on");
+            Assert.True(layers.GetLayerStatus("maplocatable"));
+
+            // Someone else shows the cameras again: the row follows the shared layer.
+            layers.SetLayerOn("camera");
+            Assert.True(session.RunUntil(() => cameras.value, 5), "the row stayed off");
+            Assert.Equal(0, session.Quit());
+        }
+
+        [Fact]
+        public void AFavouriteAddedFromTheMapsMenuJoinsTheSharedPlacesAndThePlacesTree()
+        {
+            using var files = ContentFiles();
+            var (session, root) = StartUiOnTheMap(files);
+
+            MapMenuOption(session, root, 1);
+            Assert.True(session.RunUntil(() => root.Q<AddFavoriteMenuElement>() != null, 5), "the favourite editor did not open");
+            var editor = root.Q<AddFavoriteMenuElement>();
+            editor.LocationName.value = "Haifa port";
+            Submit(editor.Footer.OkButton);
+            Assert.True(session.RunUntil(() => FavoritePlacesManager.Instance.Any(p => p.Name.ToString() == "Haifa port"), 5), "no shared favourite");
+
+            var places = root.Q("Places");
+            places.Q<TreeView>().ExpandAll(); // the user opens the favourites
+            Assert.True(session.RunUntil(() => places.Query<IconListViewElement>().ToList().Count == 1, 5), "the tree does not list it");
             Assert.Equal(0, session.Quit());
         }
     }

@@ -28,11 +28,6 @@ namespace Tests.AbsorberUI
     public abstract class UiEngineTest : IDisposable
     {
         private readonly string _root;
-        private readonly List<(SignalStream stream, Action<Signal> handler)> _listeners = new();
-
-        /// <summary>Every signal seen on the streams a test listens to: stream name and value (null when none).</summary>
-        protected readonly List<(string stream, object value)> Signals = new();
-
         protected UiEngineTest()
         {
             Engine.Reset();
@@ -63,37 +58,6 @@ namespace Tests.AbsorberUI
             var document = go.AddComponent<UIDocument>();
             document.panelSettings = ScriptableObject.CreateInstance<PanelSettings>();
             return document;
-        }
-
-        /// <summary>A builder asset as the inspector holds it, with its controller template when it takes one.</summary>
-        protected static T Builder<T>(object controller = null) where T : UIElementBuilder
-        {
-            var builder = ScriptableObject.CreateInstance<T>();
-            if (controller != null) SetField(builder, "_controller", controller);
-            return builder;
-        }
-
-        protected static void Children(UIElementBuilder parent, params UIElementBuilder[] children)
-            => SetField(parent, "Builders", children.Select(c => new InterfaceReference<IUIElementBuilder> { UnderlyingValue = c }).ToList());
-
-        /// <summary>The popup view (018's PopupViewBuilder) on a panel of its own: the app's popups open on it.</summary>
-        protected static VisualElement PopupView()
-        {
-            var builder = ScriptableObject.CreateInstance<PopupViewBuilder>();
-            Children(builder); // the asset's (empty) child list
-            var root = builder.Build();
-            NewDocument().rootVisualElement.Add(root);
-            return root;
-        }
-
-        /// <summary>UIClientScene as `player absorber` loads it in UI-client mode (what SceneTransitionManager.EnableUIClientMode
-        /// loads once the map and the services are ready); returns the root of its document.</summary>
-        protected static VisualElement UIClientScene()
-        {
-            AbsorberScenes.Register(new AbsorberSession(new AbsorberStartOptions()));
-            SceneManager.LoadScene(SceneState.UIClientSceneName, LoadSceneMode.Additive);
-            Frames();
-            return UnityEngine.Object.FindObjectOfType<UIDocument>().rootVisualElement;
         }
 
         /// <summary>A scene object: made inactive, given its inspector fields, then woken.</summary>
@@ -141,14 +105,6 @@ namespace Tests.AbsorberUI
             return done();
         }
 
-        protected void Listen(Enum streamId)
-        {
-            var stream = SignalsService.GetStream(streamId);
-            Action<Signal> handler = s => Signals.Add((streamId.ToString(), s.hasValue ? s.valueAsObject : null));
-            stream.OnSignal += handler;
-            _listeners.Add((stream, handler));
-        }
-
         protected static void Click(VisualElement element)
         {
             using var evt = ClickEvent.GetPooled();
@@ -173,7 +129,6 @@ namespace Tests.AbsorberUI
 
         public virtual void Dispose()
         {
-            foreach (var (stream, handler) in _listeners) stream.OnSignal -= handler;
             Engine.Reset();
             try { Directory.Delete(_root, true); } catch (IOException) { } catch (UnauthorizedAccessException) { }
         }
