@@ -346,6 +346,33 @@ namespace Tests.AbsorberStart
         }
 
         [Fact]
+        public void ALeftDragOverTheMapViewPansTheSharedMap()
+        {
+            using var files = ContentFiles();
+            var (session, root) = StartUiOnTheMap(files);
+            ActiveMap.Current.GetPosition(out var lon, out var lat);
+
+            // The drag starts where the mouse is over the map (the map view's texture), takes the map's ownership and pans it.
+            var receiver = ActiveMap.EventReceiver;
+            var drag = new PointerEventData(EventSystem.current)
+            {
+                button = PointerEventData.InputButton.Left, position = new Vector2(Screen.width / 2f, Screen.height / 2f)
+            };
+            ((IBeginDragHandler)receiver).OnBeginDrag(drag);
+            Assert.True(session.RunUntil(() => ActiveMap.NetworkOwnershipManager.CanWriteData, 5), "the UI client got no write access to the map");
+            double Moved() { ActiveMap.Current.GetPosition(out var lonNow, out var latNow); return Math.Abs(lonNow - lon) + Math.Abs(latNow - lat); }
+            Assert.True(session.RunUntil(() =>
+            {
+                drag.delta = new Vector2(20, 10);
+                drag.position += drag.delta;
+                ((IDragHandler)receiver).OnDrag(drag);
+                return Moved() > 1e-4;
+            }, 5), "the map did not move");
+            ((IEndDragHandler)receiver).OnEndDrag(drag);
+            Assert.Equal(0, session.Quit());
+        }
+
+        [Fact]
         public void TheQrButtonOpensTheScanOverlayUntilTappedAndTheOnlineIconFollowsTheConnection()
         {
             using var files = ContentFiles();
