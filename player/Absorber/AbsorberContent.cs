@@ -21,7 +21,8 @@ namespace Absorber.Player
     /// The app's Addressables content (bundles the catalog on the file server lists; their assets are not in the repo):
     /// the toolbox bundle with its group identifier, a marker entry, the marker's blueprint and its model's visual, addressed by their GUIDs
     /// as ContentManager, ToolBoxEntryProvider and BlueprintsProvider look them up; and the resources the toolbox and the
-    /// model pool load (LegacyMapper, AbsorberModelPool and its AbsorberModelSkeleton), and the input actions asset.
+    /// model pool load (LegacyMapper, AbsorberModelPool and its AbsorberModelSkeleton), the input actions asset, and the
+    /// blueprints of the camera marker and the locatable group (AbsorberNetworkedLocatables).
     /// </summary>
     public static class AbsorberContent
     {
@@ -37,6 +38,41 @@ namespace Absorber.Player
         public static readonly Guid MarkerEntry = new("5d0f7a52-3b8e-4a61-9c2e-0a1f6b7c8d90");
         public static readonly Guid MarkerBlueprint = new("9e4c2b17-6f3a-4d58-8b0e-1c2d3e4f5a6b");
         public static readonly Guid MarkerVisual = new("2b7e9c41-8d3f-4a06-b5e1-7c9d0a2f4e63");
+        public static readonly Guid CameraBlueprint = new("6a1f3c8e-4b2d-4e7a-9c05-d8e2f1a3b7c4");
+        public static readonly Guid GroupBlueprint = new("c3e8a1d4-7f26-4b90-8a5e-2d4c6b8f0e17");
+
+        /// <summary>The networked blueprints the desktop UI builds (the camera marker, the locatable group), by address.</summary>
+        static readonly System.Collections.Generic.Dictionary<Guid, MapLocatableFactoryBlueprint> Networked = new();
+
+        /// <summary>The map menu's "create camera" with the camera marker's blueprint.</summary>
+        internal static CreateCameraContextOption CameraOption()
+        {
+            var option = new CreateCameraContextOption();
+            AbsorberScenes.Set(option, "cameraBlueprint", Networked[CameraBlueprint]);
+            return option;
+        }
+
+        /// <summary>The locatable group's blueprint (LocatableGroupingManager's).</summary>
+        internal static MapLocatableFactoryBlueprint Group => Networked[GroupBlueprint];
+
+        /// <summary>A blueprint in its plainest form: the marker's model, placed where it is put.</summary>
+        static MapLocatableFactoryBlueprint Blueprint(string name, Guid address)
+        {
+            var blueprint = ScriptableObject.CreateInstance<MapLocatableFactoryBlueprint>();
+            blueprint.name = name;
+            AbsorberScenes.Set(blueprint, "_blueprintAddress", address);
+            AbsorberScenes.Set(blueprint, "blueprintEnglishName", name);
+            blueprint.components = new();
+            var model = ScriptableObject.CreateInstance<AbsorberModelDataSO>();
+            AbsorberScenes.Set(model, "visualReference", new AssetReference(MarkerVisual.ToString("N")));
+            AbsorberScenes.Set(model, "Size", Vector3.one);
+            blueprint.SetModelData(model);
+            blueprint.positionsStrategy = PositioningStrategies.Static;
+            blueprint.defaultLocationAuthority = LocationAuthority.Self;
+            Addressables.RegisterAsset($"Markers/{name}Blueprint", blueprint, address.ToString("N"), "Blueprint");
+            Addressables.AddToBundle(ToolboxBundle, $"Markers/{name}Blueprint");
+            return Networked[address] = blueprint;
+        }
 
         public static void Register()
         {
@@ -86,6 +122,8 @@ namespace Absorber.Player
             Addressables.RegisterAsset("Markers/MarkerVisual", visual, MarkerVisual.ToString("N"));
             foreach (var address in new[] { "Markers/Group", "Markers/Marker", "Markers/MarkerBlueprint", "Markers/MarkerVisual" })
                 Addressables.AddToBundle(ToolboxBundle, address);
+            AbsorberNetworkedLocatables.SetUpCamera(Blueprint("Camera", CameraBlueprint));
+            AbsorberNetworkedLocatables.SetUpGroup(Blueprint("Group", GroupBlueprint));
         }
     }
 }

@@ -31,9 +31,12 @@ namespace Absorber.Player
 
         /// <summary>A local (not networked) locatable: the authority target the positioning service moves, the chaser
         /// that follows it with the render container, and the locatable's event and pointer handlers.</summary>
-        public static GameObject CreateMarkerSkeleton()
+        public static GameObject CreateMarkerSkeleton() => CreateSkeleton<UniversalMapLocatable>("MarkerSkeleton");
+
+        /// <summary>A locatable's skeleton prefab with the locatable of type T.</summary>
+        internal static GameObject CreateSkeleton<T>(string name) where T : UniversalMapLocatable
         {
-            var root = Engine.CreatePrefab("MarkerSkeleton");
+            var root = Engine.CreatePrefab(name);
             var events = root.AddComponent<AbsorberEventHandler>();
             var target = AbsorberScenes.Child(root, "ChaserTarget");
             var chaser = AbsorberScenes.Child(root, "ChaserContainer");
@@ -47,7 +50,7 @@ namespace Absorber.Player
             var render = AbsorberScenes.Child(chaser, "RenderContainer");
             render.AddComponent<RenderLayerElement>();
 
-            var locatable = root.AddComponent<UniversalMapLocatable>();
+            var locatable = root.AddComponent<T>();
             var pointer = root.AddComponent<MapLocatablePointerHandler>();
             AbsorberScenes.Set(pointer, "owner", locatable);
             AbsorberScenes.Set(locatable, "uiContainer", AbsorberScenes.Child(chaser, "UIContainer"));

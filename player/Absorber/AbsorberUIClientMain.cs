@@ -1,5 +1,6 @@
 using _Absorber.Infrastructure.Managers.Network.FavoritePlaces;
 using _Absorber.Infrastructure.Managers.Network.MapLocatable;
+using _Absorber.Infrastructure.MapLocatables.Grouping;
 using Unity.Netcode;
 using UnityEngine;
 
@@ -8,7 +9,7 @@ namespace Absorber.Player
     /// <summary>
     /// AbsorberMain's network objects that the desktop UI's jobs rest on: the tracked-object manager every "go to" and map
     /// move asks to drop its follow target (with its track indicator prefab, whose child follows the surface), and the
-    /// session's shared favourite places.
+    /// session's shared favourite places; the networked locatables' position sync and the grouping manager's group blueprint.
     /// </summary>
     public static class AbsorberUIClientMain
     {
@@ -22,6 +23,9 @@ namespace Absorber.Player
             AbsorberScenes.Set(tracked.AddComponent<TrackedObjectNetworkManager>(), "_trackIndicator", indicator);
             tracked.SetActive(true);
             AbsorberScenes.SceneObject("FavoritePlacesManager", typeof(NetworkObject), typeof(FavoritePlacesManager));
+            // The networked locatables' position sync, and the group blueprint the grouping manager builds groups on.
+            AbsorberScenes.SceneObject("LocationMapServiceSyncManager", typeof(NetworkObject), typeof(LocationMapServiceSyncManager));
+            AbsorberScenes.Set(Object.FindObjectOfType<LocatableGroupingManager>(), "groupBlueprint", AbsorberContent.Group);
         }
     }
 }

@@ -97,12 +97,12 @@ namespace Absorber.Player
             new GameObject("SaveAndLoadMenuBuilder").AddComponent<SaveAndLoadMenuBuilder>();
             // The scene's event system: selection and pointer events of the objects on the map.
             new GameObject("EventSystem").AddComponent<EventSystem>();
-            // The map's right click: a locatable's context menu, or the map point's (favourite, paste, delete all).
+            // The map's right click: a locatable's context menu, or the map point's (add asset, favourite, paste, create camera, delete all).
             var invoker = new GameObject("MapContextOptionsInvoker");
             invoker.SetActive(false);
             var options = invoker.AddComponent<MapContextOptionsInvoker>();
             Set(options, "terrainContextOptions", AbsorberContent.Options(new OpenMapLocatableSelectMenu(), new CreateFavoriteAtLocation(),
-                new PasteLocatableContextOption(), new DeleteAllAssetsContextOption()));
+                new PasteLocatableContextOption(), AbsorberContent.CameraOption(), new DeleteAllAssetsContextOption()));
             Set(options, "tooltipLayerMask", (LayerMask)LayerMask.GetMask("ObjectManipulator"));
             invoker.SetActive(true);
             AbsorberMapInput.Populate();

@@ -21,6 +21,12 @@ using _Absorber.Infrastructure.Maps.Extensions;
 using _Absorber.Settings.Raw;
 using Absorber.Player;
 using Dissonance;
+using _Absorber.Infrastructure.InputManager;
+using _Absorber.Infrastructure.MapLocatables.Grouping;
+using _Absorber.App.Components.Absorber.Model.Components.FieldOfView;
+using _Absorber.Core.Network.MapLocatable;
+using _Absorber.Infrastructure.Managers.MapLocatables;
+using _Absorber.Infrastructure.Managers.MapLocatables.Locatable;
 using _Absorber.App.Follow;
 using _Absorber.App.Utility.Screenshot;
 using _Absorber.AppUI.Builder.Elements.Feedback;
@@ -431,6 +437,108 @@ namespace Tests.AbsorberStart
             var places = root.Q("Places");
             places.Q<TreeView>().ExpandAll(); // the user opens the favourites
             Assert.True(session.RunUntil(() => places.Query<IconListViewElement>().ToList().Count == 1, 5), "the tree does not list it");
+            Assert.Equal(0, session.Quit());
+        }
+
+        /// <summary>"Create camera" on the map's menu at a screen point, its camera menu confirmed under a name; the camera.</summary>
+        UniversalMapLocatable CreateCamera(AbsorberSession session, VisualElement root, Vector2 screen, string name)
+        {
+            var added = new System.Collections.Generic.List<UniversalMapLocatable>();
+            MapLocatableManager.Instance.MapLocatableAddedEvent += added.Add;
+            RightClick(screen);
+            Assert.True(session.RunUntil(() => root.Q<ContextMenu>() != null, 5), "no context menu opened");
+            Click(root.Q<ContextMenu>().Query<ContextMenuItem>().ToList()[2]);
+            Assert.True(session.RunUntil(() => root.Q<CameraEditMenuElement>() != null, 10), "the camera menu did not open");
+            MapLocatableManager.Instance.MapLocatableAddedEvent -= added.Add;
+            var menu = root.Q<CameraEditMenuElement>();
+            menu.NameField.value = name;
+            Submit(menu.Footer.OkButton);
+            Assert.True(session.RunUntil(() => menu.panel == null, 5), "the camera menu stayed");
+            return added.Single();
+        }
+
+        [Fact]
+        public void CreateCameraOnTheMapsMenuBuildsACameraMarkerThatItsMenuNames()
+        {
+            using var files = ContentFiles();
+            var (session, root) = StartUiOnTheMap(files);
+
+            var camera = CreateCamera(session, root, new Vector2(Screen.width * 0.6f, Screen.height * 0.45f), "Gate camera");
+            Assert.True(camera.HasNetworkBridge);
+            Assert.Contains(camera.baseBlueprint.components, c => c is FieldOfViewCameraComponent);
+            Assert.True(session.RunUntil(() => camera.LocatableProperties.TryGetValueOfProperty(out MapLocatableNameProperty name)
+                && name.Name.ToString() == "Gate camera", 5), "the camera kept its name");
+            Assert.Equal(0, session.Quit());
+        }
+
+        [Fact]
+        public void TwoSelectedCamerasAreGroupedFromTheirMenuAndTheGroupsEditorListsThem()
+        {
+            using var files = ContentFiles();
+            var (session, root) = StartUiOnTheMap(files);
+            var first = CreateCamera(session, root, new Vector2(Screen.width * 0.6f, Screen.height * 0.45f), "North");
+            var second = CreateCamera(session, root, new Vector2(Screen.width * 0.4f, Screen.height * 0.55f), "South");
+            Vector3 OnScreen(UniversalMapLocatable locatable) => Camera.main.WorldToScreenPoint(locatable.GetComponentInChildren<BoxCollider>().bounds.center);
+
+            // A click on the first, Ctrl held on a click on the second: both are selected; the second's menu groups them.
+            var input = ((InputMapping)typeof(ActionMapContainer).GetField("_controller", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)!
+                .GetValue(ActionMapContainer.Instance)).asset;
+            var modifier = input.FindActionMap("ActionStack").FindAction("ModifierKeyOne");
+            ((IPointerDownHandler)first.PointerHandler).OnPointerDown(new PointerEventData(EventSystem.current) { position = OnScreen(first) });
+            modifier.Trigger(InputActionPhase.Started);
+            ((IPointerDownHandler)second.PointerHandler).OnPointerDown(new PointerEventData(EventSystem.current) { position = OnScreen(second) });
+            modifier.Trigger(InputActionPhase.Canceled);
+            var groups = new System.Collections.Generic.List<UniversalMapLocatable>();
+            MapLocatableManager.Instance.MapLocatableAddedEvent += l => { if (l is LocatableGrouping) groups.Add(l); };
+            RightClick(OnScreen(second));
+            Assert.True(session.RunUntil(() => root.Q<ContextMenu>() != null, 5), "no context menu opened");
+            Click(root.Q<ContextMenu>().Query<ContextMenuItem>().ToList()[1]);
+            Assert.True(session.RunUntil(() => groups.Count == 1 && groups[0].IsFullyBuilt, 10), "no group was built");
+
+            // The group's own menu: "edit" opens the group editor with its two members.
+            var group = groups[0];
+            Assert.True(session.RunUntil(() => root.Q<ContextMenu>() == null, 5));
+            RightClick(OnScreen(group));
+            Assert.True(session.RunUntil(() => root.Q<ContextMenu>() != null, 5), "no group menu opened");
+            Click(root.Q<ContextMenu>().Query<ContextMenuItem>().ToList()[0]);
+            Assert.True(session.RunUntil(() => root.Q<GroupEditMenuElement>() != null, 5), "the group editor did not open");
+            Assert.Equal(2, ((LocatableGrouping)group).GroupingBridge.BindingSource.Count);
+            Assert.Equal(0, session.Quit());
+        }
+
+        [Fact]
+        public void ACamerasHeadingArrowStepsOnceThenAcceleratesWhileHeldAndTheHeadingIsKept()
+        {
+            using var files = ContentFiles();
+            var (session, root) = StartUiOnTheMap(files);
+            RightClick(new Vector2(Screen.width * 0.6f, Screen.height * 0.45f));
+            Assert.True(session.RunUntil(() => root.Q<ContextMenu>() != null, 5), "no context menu opened");
+            Click(root.Q<ContextMenu>().Query<ContextMenuItem>().ToList()[2]);
+            Assert.True(session.RunUntil(() => root.Q<CameraEditMenuElement>() != null, 10), "the camera menu did not open");
+            var menu = root.Q<CameraEditMenuElement>();
+            var settings = menu.CameraSettingsComposite;
+            var start = settings.value.Heading;
+            var right = settings.Q<AdjustmentFieldElement>().Q("RightButton");
+            void Hold(double seconds) => session.RunUntil(() => false, seconds);
+
+            // A press steps once at once; held past the 400 ms debounce it keeps speeding up.
+            using (var down = PointerDownEvent.GetPooled()) { down.target = right; right.SendEvent(down); }
+            Assert.Equal(start + 1f, settings.value.Heading);
+            Hold(0.25);
+            Assert.Equal(start + 1f, settings.value.Heading);
+            Hold(1.2);
+            using (var up = PointerUpEvent.GetPooled()) { up.target = right; right.SendEvent(up); }
+            var released = settings.value.Heading;
+            Assert.True(released > start + 1f, $"heading {released}");
+            Hold(0.2);
+            Assert.Equal(released, settings.value.Heading);
+
+            // OK keeps the heading as the camera's frustum.
+            var camera = UnityEngine.Object.FindObjectsOfType<UniversalMapLocatable>()
+                .Single(l => l.baseBlueprint != null && l.baseBlueprint.components.Any(c => c is FieldOfViewCameraComponent));
+            Submit(menu.Footer.OkButton);
+            Assert.True(session.RunUntil(() => camera.LocatableProperties.TryGetValueOfProperty(out MapLocatableVideoStreamProperty video)
+                && video.CameraSettings?.Heading == released, 5), "the heading was not kept");
             Assert.Equal(0, session.Quit());
         }
     }
