@@ -124,6 +124,7 @@ namespace Absorber.Player
                 Addressables.AddToBundle(ToolboxBundle, address);
             AbsorberNetworkedLocatables.SetUpCamera(Blueprint("Camera", CameraBlueprint));
             AbsorberNetworkedLocatables.SetUpGroup(Blueprint("Group", GroupBlueprint));
+            AbsorberAvatar.Register();
         }
     }
 }

@@ -155,6 +155,27 @@ namespace Tests.AbsorberStart
         }
 
         [Fact]
+        public void TheAvatarToggleHidesTheUsersAvatarFromTheOthersAndShowsItAgain()
+        {
+            using var files = ContentFiles();
+            var (session, root) = StartUiOnTheMap(files);
+            // This user's avatar on its player object, once its visual (the content's placeholder rig) is in.
+            var avatar = UnityEngine.Object.FindObjectsOfType<_Absorber.Infrastructure.Network.Avatar.Abstract.AbsorberAvatarBase>().Single(a => a.IsOwner);
+            Assert.True(session.RunUntil(() => avatar.GetComponentInChildren<_Absorber.Infrastructure.AddressableLoader.AddressableContentLoader>().IsLoaded, 5), "the avatar did not load");
+            // What the others are told: the avatar's networked visibility.
+            var shown = typeof(_Absorber.Infrastructure.Network.Avatar.Abstract.AbsorberAvatarBase).GetField("_avatarActive", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)!.GetValue(avatar);
+            bool Shown() => (bool)shown.GetType().GetProperty("Value")!.GetValue(shown);
+            Assert.True(Shown());
+
+            var toggle = root.Q("Avatar").Q<IconToggle>();
+            Submit(toggle);
+            Assert.False(Shown());
+            Submit(toggle);
+            Assert.True(Shown());
+            Assert.Equal(0, session.Quit());
+        }
+
+        [Fact]
         public void TheSaveButtonOpensTheSaveMenuWhichDeletesASaveAfterConfirmation()
         {
             using var files = ContentFiles();
@@ -255,7 +276,7 @@ namespace Tests.AbsorberStart
             Assert.True(session.RunUntil(() => users.childCount == 1 && AbsClientStatusManager.Instance.ClientsStatus.ContainsKey(0), 5), "no follow button");
             var overlay = root.Q<FollowingUserOverlayElement>();
             Assert.Equal(Visibility.Hidden, overlay.style.visibility.value);
-            var camera = pilot.GetComponentInChildren<Camera>(true);
+            var camera = pilot.GetComponent<UserViewHandler>().Camera;
             Press(users[0]);
             Assert.True(camera.enabled);
             Assert.Equal(7UL, UserFollowManager.Instance.CurrentFollowTarget);
