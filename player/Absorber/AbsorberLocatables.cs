@@ -24,7 +24,7 @@ namespace Absorber.Player
         public static void Populate()
         {
             AbsorberScenes.SceneObject("MapLocatableFactoryNetworkBridge", typeof(NetworkObject), typeof(MapLocatableFactoryNetworkBridge));
-            // The session's locatable groups (the group blueprint's asset is not in the repo: no group is made here).
+            // The session's locatable groups (their blueprint is set with the desktop UI's parts, AbsorberUIClientMain).
             AbsorberScenes.SceneObject("LocatableGroupingManager", typeof(NetworkObject), typeof(LocatableGroupingManager));
             AbsorberScenes.SceneObject("MapLocatables", typeof(MapLocatableFactory), typeof(MapLocatableManager), typeof(LocationMapService));
         }
