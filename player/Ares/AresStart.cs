@@ -169,8 +169,7 @@ namespace CalriNia.Player.Ares
             sceneContext.Installers = installers;
             ConfigurePrefabs(installers, options);
             AssemblyExtensionPrefab.Build(installers);
-            // The general import service's completion (see ImportServiceHandOver for why it is not left to 035's CADFileImporter).
-            mediators.AddComponent<ImportServiceHandOver>();
+            IsarOverlayScene.Build(installers);
             SceneTools.BuildForInstallers(options, contextObject, sceneComponent);
             HierarchyScene.Build(sceneComponent);
             LocalizationScene.Build();

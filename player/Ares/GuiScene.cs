@@ -123,8 +123,8 @@ namespace CalriNia.Player.Ares
                 }
         }
 
-        /// <summary>A component the object names: a prefab of its own for an asset's field, else the prefab's component of that type
-        /// (made on a child named after the field when the prefab has none).</summary>
+        /// <summary>A component the object names: a prefab of its own for an asset's field, else a child of the prefab named after the
+        /// field (each field its own object, as the art's buttons and toggles are).</summary>
         static Component Component(Type type, GameObject prefab, string name, int depth)
         {
             if (type == typeof(Transform)) return prefab == null ? Engine.CreatePrefab(name).transform : Child(prefab, name).transform;
@@ -138,8 +138,6 @@ namespace CalriNia.Player.Ares
                 Fill(component, root, depth + 1);
                 return component;
             }
-            component = prefab.GetComponentInChildren(type, true);
-            if (component != null) return component;
             var child = Child(prefab, name);
             component = child.AddComponent(type);
             Fill(component, prefab, depth + 1);

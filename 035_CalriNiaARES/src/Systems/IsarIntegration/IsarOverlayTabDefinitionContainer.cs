@@ -1,13 +1,20 @@
 using System;
+using UnityEngine;
+using UnityEngine.Localization;
 
 namespace CalriNia.ARES.Systems.IsarIntegration
 {
     /// <summary>
-    /// Inspector definition of one overlay tab. The window finds a tab by its Type.
+    /// One tab's type, icon and label. The window finds a tab by its Type. A null TabButton falls back to the profile's
+    /// default button.
     /// </summary>
     [Serializable]
     public class IsarOverlayTabDefinitionContainer
     {
         public IsarOverlayTabType Type;
+        public Sprite Icon;
+        public LocalizedString LocalizedString;
+        [Tooltip("Leave this empty, if this Tab uses the Default Tab Button.")]
+        public IsarOverlayWindowTabButton TabButton;
     }
 }

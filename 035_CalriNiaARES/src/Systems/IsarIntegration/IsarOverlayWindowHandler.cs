@@ -105,7 +105,7 @@ namespace CalriNia.ARES.Systems.IsarIntegration
 
             // Must run first: it assigns _overlayGuiController, which every later step uses.
             InitializeGuiParameters(_guiContainer, out _guiContainer, out isarOverlayWindowHandlerActions,
-                out _overlayGuiController);
+                out _overlayGuiController, false);
 
             InitializeAppWorldService();
 
