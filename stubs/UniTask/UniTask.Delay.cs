@@ -1,4 +1,4 @@
-// Stand-in for UniTask's Cysharp.Threading.Tasks.UniTask (waiting part): Yield, NextFrame, DelayFrame, Delay, WaitUntil, WaitWhile; each completes on the engine's frame loop at the asked timing.
+// Stand-in for UniTask's Cysharp.Threading.Tasks.UniTask (waiting part): Yield, NextFrame, DelayFrame, Delay (on game or real time), WaitUntil, WaitWhile; each completes on the engine's frame loop at the asked timing.
 using System;
 using System.Diagnostics;
 using System.Threading;
@@ -59,13 +59,25 @@ namespace Cysharp.Threading.Tasks
             CancellationToken cancellationToken = default, bool cancelImmediately = false)
             => Delay(TimeSpan.FromMilliseconds(millisecondsDelay), delayType, delayTiming, cancellationToken, cancelImmediately);
 
-        /// <summary>Waits the time on the real clock, then completes at the timing of the frame loop.</summary>
+        /// <summary>Waits the time on the clock the type names (the game's scaled or unscaled frame time, counted from the
+        /// next frame on, or the real clock), then completes at the timing of the frame loop.</summary>
         public static UniTask Delay(TimeSpan delayTimeSpan, DelayType delayType, PlayerLoopTiming delayTiming = PlayerLoopTiming.Update,
             CancellationToken cancellationToken = default, bool cancelImmediately = false)
         {
             if (delayTimeSpan < TimeSpan.Zero) throw new ArgumentOutOfRangeException(nameof(delayTimeSpan));
-            var watch = Stopwatch.StartNew();
-            return LoopWait(delayTiming, cancellationToken, cancelImmediately, () => watch.Elapsed >= delayTimeSpan);
+            if (delayType == DelayType.Realtime)
+            {
+                var watch = Stopwatch.StartNew();
+                return LoopWait(delayTiming, cancellationToken, cancelImmediately, () => watch.Elapsed >= delayTimeSpan);
+            }
+            var startFrame = UnityEngine.Time.frameCount;
+            var elapsed = 0.0;
+            return LoopWait(delayTiming, cancellationToken, cancelImmediately, () =>
+            {
+                if (UnityEngine.Time.frameCount == startFrame) return false;
+                elapsed += delayType == DelayType.DeltaTime ? UnityEngine.Time.deltaTime : UnityEngine.Time.unscaledDeltaTime;
+                return elapsed >= delayTimeSpan.TotalSeconds;
+            });
         }
 
         public static UniTask WaitForSeconds(float duration, bool ignoreTimeScale = false, PlayerLoopTiming delayTiming = PlayerLoopTiming.Update,

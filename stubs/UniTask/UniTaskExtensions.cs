@@ -81,7 +81,7 @@ namespace Cysharp.Threading.Tasks
         public static async UniTask Timeout(this UniTask task, TimeSpan timeout, DelayType delayType = DelayType.DeltaTime,
             PlayerLoopTiming timeoutCheckTiming = PlayerLoopTiming.Update, CancellationTokenSource taskCancellationTokenSource = null)
         {
-            if (!await FinishesInTime(task.AsTask(), timeout))
+            if (!await FinishesInTime(task.AsTask(), timeout, delayType, timeoutCheckTiming))
             {
                 taskCancellationTokenSource?.Cancel();
                 throw new TimeoutException("Exceed Timeout:" + timeout);
@@ -93,7 +93,7 @@ namespace Cysharp.Threading.Tasks
             PlayerLoopTiming timeoutCheckTiming = PlayerLoopTiming.Update, CancellationTokenSource taskCancellationTokenSource = null)
         {
             var t = task.AsTask();
-            if (!await FinishesInTime(t, timeout))
+            if (!await FinishesInTime(t, timeout, delayType, timeoutCheckTiming))
             {
                 taskCancellationTokenSource?.Cancel();
                 throw new TimeoutException("Exceed Timeout:" + timeout);
@@ -106,7 +106,7 @@ namespace Cysharp.Threading.Tasks
             PlayerLoopTiming timeoutCheckTiming = PlayerLoopTiming.Update, CancellationTokenSource taskCancellationTokenSource = null)
         {
             var t = task.AsTask();
-            if (!await FinishesInTime(t, timeout))
+            if (!await FinishesInTime(t, timeout, delayType, timeoutCheckTiming))
             {
                 taskCancellationTokenSource?.Cancel();
                 Observe(t);
@@ -128,7 +128,7 @@ namespace Cysharp.Threading.Tasks
             CancellationTokenSource taskCancellationTokenSource = null)
         {
             var t = task.AsTask();
-            if (!await FinishesInTime(t, timeout))
+            if (!await FinishesInTime(t, timeout, delayType, timeoutCheckTiming))
             {
                 taskCancellationTokenSource?.Cancel();
                 Observe(t);
@@ -144,11 +144,11 @@ namespace Cysharp.Threading.Tasks
             }
         }
 
-        static async UniTask<bool> FinishesInTime(Task task, TimeSpan timeout)
+        static async UniTask<bool> FinishesInTime(Task task, TimeSpan timeout, DelayType delayType, PlayerLoopTiming timing)
         {
             if (task.IsCompleted) return true;
             using var cts = new CancellationTokenSource();
-            var delay = UniTask.Delay(timeout, DelayType.Realtime, PlayerLoopTiming.Update, cts.Token).AsTask();
+            var delay = UniTask.Delay(timeout, delayType, timing, cts.Token).AsTask();
             var winner = await Task.WhenAny(task, delay);
             cts.Cancel();
             return winner == task;

@@ -2,6 +2,7 @@ using System;
 using System.Threading;
 using _Absorber.Core.Maps.Locations;
 using _Absorber.Core.Services.Weather.Data;
+using _Absorber.Infrastructure.Managers.ApplicationSettings;
 using Cysharp.Threading.Tasks;
 using Newtonsoft.Json;
 using UnityEngine.Networking;
@@ -11,16 +12,19 @@ namespace _Absorber.Infrastructure.Services.Weather
 {
     public partial class OpenWeatherMapService
     {
-        private const string CurrentWeatherUrl = "https://api.openweathermap.org/data/2.5/weather?lat={0}&lon={1}&units=metric&appid={2}";
+        /// <summary>The current-weather call under the settings' weather server address.</summary>
+        private const string CurrentWeatherUrl = "{0}/data/2.5/weather?lat={1}&lon={2}&units=metric&appid={3}";
 
         /// <summary>
-        /// Asks OpenWeatherMap for the current weather at the location and puts the reading into
-        /// the networked value. A failed request or an unreadable answer keeps the last reading.
+        /// Asks the weather server of the settings for the current weather at the location and puts
+        /// the reading into the networked value. A failed request or an unreadable answer keeps the
+        /// last reading.
         /// </summary>
         private async UniTask ServerLogic(Location location, CancellationToken token)
         {
+            var server = ApplicationSettingsManager.Instance.Settings.ServerSettings.WeatherServerPath?.TrimEnd('/');
             var url = string.Format(System.Globalization.CultureInfo.InvariantCulture, CurrentWeatherUrl,
-                location.Latitude, location.Longitude, _apiKey);
+                server, location.Latitude, location.Longitude, _apiKey);
             using var request = UnityWebRequest.Get(url);
             try
             {

@@ -101,6 +101,7 @@ namespace _Absorber.Infrastructure.Services.Weather
         public override void OnNetworkSpawn()
         {
             base.OnNetworkSpawn();
+            if (IsServer) ServerWeatherLogic(GetCancellationTokenOnDespawn()).Forget();
         }
 
         #endregion
@@ -125,7 +126,9 @@ namespace _Absorber.Infrastructure.Services.Weather
 
         private WeatherData ClientLogic()
         {
-            return null;
+            var data = _data.Value;
+            return new WeatherData(data.Temperature, data.CityName.ToString(), data.WeatherCondition.ToString(), data.Unit,
+                data.WeatherConditionId);
         }
         #region Private Static Properties
 

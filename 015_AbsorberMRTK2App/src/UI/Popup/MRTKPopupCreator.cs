@@ -56,13 +56,6 @@ namespace _Absorber.MRTK2App.UI.Popup
         {
             // Without a prefab in the data, the default message popup is used.
             var popupGameObj = Instantiate(data.Prefab ?? messagePopup.gameObject, popupArea);
-            //We bind the destroy operation to the data so that popups can share the same data, in case of multiple concurrently active popups!
-            data.BindTo(popupGameObj.gameObject, () =>
-            {
-                if(ActivePopups.ContainsKey(data))
-                    ActivePopups.Remove(data);
-            });
-            
             if (!popupGameObj.TryGetComponent<PopupBase>(out var popup))
             {
                 Destroy(popupGameObj);
@@ -84,7 +77,13 @@ namespace _Absorber.MRTK2App.UI.Popup
                 ClosePopup(popup);
                 return;
             }
-            
+
+            //We bind the destroy operation to the data so that popups can share the same data, in case of multiple concurrently active popups!
+            data.BindTo(popupGameObj.gameObject, () =>
+            {
+                if(ActivePopups.ContainsKey(data))
+                    ActivePopups.Remove(data);
+            });
             messagePopupHandler.Initialize(data);
 
             //if duration is set, we create a timer that'll close the again after a set duration

@@ -97,11 +97,14 @@ namespace _Absorber.App.Map.OnlineMaps.Utility
         private void SetAltRef(Microsoft.Geospatial.AltitudeReference reference)
         {
             if (_marker == null) return;
-            // AboveSurface and Relative both map to relative, so reading back after AboveSurface
-            // returns Relative.
+            // Ellipsoid is absolute; Surface, Terrain, AboveSurface and Relative are relative to the
+            // ground, so reading back returns Absolute or Relative.
             _marker.altitudeType = reference switch
             {
                 Microsoft.Geospatial.AltitudeReference.Absolute => OnlineMapsAltitudeType.absolute,
+                Microsoft.Geospatial.AltitudeReference.Ellipsoid => OnlineMapsAltitudeType.absolute,
+                Microsoft.Geospatial.AltitudeReference.Surface => OnlineMapsAltitudeType.relative,
+                Microsoft.Geospatial.AltitudeReference.Terrain => OnlineMapsAltitudeType.relative,
                 Microsoft.Geospatial.AltitudeReference.AboveSurface => OnlineMapsAltitudeType.relative,
                 Microsoft.Geospatial.AltitudeReference.Relative => OnlineMapsAltitudeType.relative,
                 _ => throw new ArgumentOutOfRangeException(nameof(reference), reference, null)

@@ -22,6 +22,12 @@ namespace _Absorber.Settings.Templates
         public int HttpTimeOutSeconds;
 
         /// <summary>
+        /// Address of the weather server the host asks for the map centre's current weather
+        /// (OpenWeatherMap's current-weather API under this address); no default.
+        /// </summary>
+        public string WeatherServerPath;
+
+        /// <summary>
         /// Treats the app as offline (no internet services) whatever the connection check says.
         /// </summary>
         public bool ForceOffline;
