@@ -1,0 +1,27 @@
+using _Absorber.Infrastructure.Managers.Absorber;
+using UnityEngine;
+
+namespace Absorber.Player
+{
+    /// <summary>
+    /// The XR client's part of the Absorber scenes (006, 008, 015), which the app's XR role (`-AppMode DeveloperMode`, or a
+    /// headset's ARClient) starts in: what the start scene, AbsorberMain and the map prefab hold for it, each built by its
+    /// own file.
+    /// </summary>
+    internal static class AbsorberXr
+    {
+        public static void AddToStart(AbsorberBootstrapper bootstrapper)
+        {
+        }
+
+        public static void AddToMain()
+        {
+            AbsorberBatteryWarning.AddToMain();
+        }
+
+        public static void AddToMap(GameObject root, GameObject baseboard)
+        {
+            AbsorberWeather.AddToMap(root, baseboard);
+        }
+    }
+}

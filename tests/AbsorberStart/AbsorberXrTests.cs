@@ -1,0 +1,152 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using _Absorber.App.Components.Weather;
+using _Absorber.App.Utility;
+using _Absorber.Core.Config;
+using _Absorber.Core.Popup;
+using _Absorber.Core.Services.Weather;
+using _Absorber.Infrastructure.Popup;
+using _Absorber.Infrastructure.Managers.Network;
+using _Absorber.Infrastructure.Managers.Scenes;
+using _Absorber.Infrastructure.Maps.ActiveMap;
+using _Absorber.MRTK2App.UI.Popup.Handler;
+using Absorber.Player;
+using Grpc.Core;
+using Launcher.Protocol;
+using Newtonsoft.Json.Linq;
+using Tests.Absorber;
+using TMPro;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.AbsorberStart
+{
+    /// <summary>The XR client's layer (006, 008, 015) in the scenes of `player absorber -AppMode DeveloperMode`.</summary>
+    public partial class AbsorberStartTests
+    {
+        /// <summary>`player absorber -AppMode DeveloperMode` (this test process's arguments are not the app's), with the
+        /// settings the test changes; its launcher server listens on a free loopback port (the scene's 9890 may be taken).</summary>
+        AbsorberSession StartXr(Action<JObject> settings = null) => StartXr(out _, settings);
+
+        AbsorberSession StartXr(out int launcherPort, Action<JObject> settings = null)
+        {
+            WriteSettings(isHost: false);
+            var file = Path.Combine(_root, "Persistent", "ApplicationSettings.json");
+            var json = JObject.Parse(File.ReadAllText(file));
+            settings?.Invoke(json);
+            File.WriteAllText(file, json.ToString());
+            var session = global::Absorber.Player.AbsorberStart.Start(new AbsorberStartOptions { RootFolder = _root });
+            session.SettingsManager.ApplicationMode = ApplicationMode.DeveloperMode;
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            launcherPort = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            SetInspector(UnityEngine.Object.FindFirstObjectByType<AbsServerMessageDispatcher>(), "port", launcherPort);
+            return session;
+        }
+
+        /// <summary>The XR host with its map loaded.</summary>
+        AbsorberSession StartXrWithMap(Action<JObject> settings = null)
+        {
+            var session = StartXr(settings);
+            Assert.True(session.RunUntil(() => SceneTransitionManager.Instance.IsSceneReady() && ActiveMap.IsValidAndLoaded), "the map did not load");
+            return session;
+        }
+
+        /// <summary>Runs frames that each advance the game clock by the step (the app's waits count game time).</summary>
+        static void Advance(float seconds, float step = 0.5f)
+        {
+            for (float t = 0; t < seconds && !Engine.QuitRequested; t += step) Engine.Tick(step);
+        }
+
+        [Fact]
+        public void TheHostAsksTheSettingsWeatherServerForTheMapCentreAndTheMapsPanelShowsTheReading()
+        {
+            using var weather = new LoopbackFileServer(path => path == "/data/2.5/weather"
+                ? Utf8("{\"weather\":[{\"id\":501,\"main\":\"Rain\"}],\"main\":{\"temp\":17.5},\"name\":\"Haifa\"}")
+                : null);
+            var session = StartXrWithMap(s => s["ServerSettings"]!["WeatherServerPath"] = weather.BaseUrl + "/");
+            var panel = ActiveMap.Current.GetComponentInChildren<WeatherDisplayData>(true);
+            string Text(string name) => panel.transform.Find(name).GetComponent<TextMeshPro>().text;
+
+            // The panel reloads the networked reading every 2.5 s.
+            Assert.True(session.RunUntil(() => Text("Temperature") == "17.5°"), "the panel showed no reading");
+            Assert.Equal("Haifa", Text("City"));
+            Assert.Equal("Rain", Text("Condition"));
+            Assert.Equal(WeatherDataBind.WeatherGroups.Rain, panel.CurrentWeather);
+            Assert.True(panel.transform.Find("Pin").gameObject.activeSelf);
+            Assert.Equal(0, session.Quit());
+        }
+
+        [Fact]
+        public void ALowBatteryTheLauncherReportsRaisesTheWarningOnceTheStartUpWaitHasPassedInGameTime()
+        {
+            var session = StartXr(out var port);
+            // The warning's wait starts with AbsorberMain.
+            Assert.True(session.RunUntil(() => UnityEngine.Object.FindFirstObjectByType<BatteryStatusWarningController>() != null), "the session did not start");
+            var started = Time.time;
+            var channel = new Channel("127.0.0.1", port, ChannelCredentials.Insecure);
+            try
+            {
+                var options = new CallOptions(deadline: DateTime.UtcNow.AddSeconds(60)).WithWaitForReady();
+                // The launcher subscribes to the app's push messages (the first one only greets).
+                using var pushes = new LauncherCommService.LauncherCommServiceClient(channel)
+                    .Subscribe(new MessageSubscriptionRequest { LauncherGuid = new LauncherId { Guid = "launcher-1" } }, options);
+                MessageNotificationResponse NextPush()
+                {
+                    var next = pushes.ResponseStream.MoveNext();
+                    Assert.True(session.RunUntil(() => next.IsCompleted), "no push message came");
+                    Assert.True(next.Result);
+                    return pushes.ResponseStream.Current;
+                }
+                Assert.Equal("Got it!", NextPush().Text);
+
+                var call = new UserService.UserServiceClient(channel).UpdateUserStatusAsync(new UserStatus
+                {
+                    UserId = session.SettingsManager.UserId, UserName = "User",
+                    Platform = new PlatformStatus { BatteryPercentage = 15, IP = "127.0.0.1" }
+                }, options);
+                Assert.True(session.RunUntil(() => call.ResponseAsync.IsCompleted), "the launcher's report got no answer");
+                Assert.True(session.RunUntil(() => AbsClientStatusManager.Instance.CurrentStatus.Platform.BatteryPercentage == 15));
+
+                // Nothing is checked in the first 30 s of game time; a wall-clock wait would not pass here.
+                var area = GameObject.Find("PopupArea").transform;
+                Advance(25f - (Time.time - started));
+                Assert.Empty(area.GetComponentsInChildren<MessagePopupMRTKHandler>());
+                Advance(7f);
+                Assert.True(session.RunUntil(() => area.GetComponentsInChildren<MessagePopupMRTKHandler>().Length == 1), "no battery warning");
+                var push = NextPush();
+                Assert.Equal("Headset Battery Low", push.Text);
+                Assert.Equal(NotificationType.Warning, push.NotificationLevel);
+                // The level stays low: the next checks warn no more.
+                Advance(12f);
+                Assert.Single(area.GetComponentsInChildren<MessagePopupMRTKHandler>());
+                Assert.Equal(0, session.Quit());
+            }
+            finally
+            {
+                channel.ShutdownAsync().Wait();
+            }
+        }
+
+        [Fact]
+        public void APopupAskedForTwiceIsShownOnceAndCloseAllStillClosesIt()
+        {
+            var session = StartXrWithMap();
+            var area = GameObject.Find("PopupArea").transform;
+            var notice = new MessagePopup { Content = "Map loaded" };
+            notice.Show();
+            Assert.True(session.RunUntil(() => notice.IsShowing), "the popup did not open");
+            notice.Show();
+            for (var frame = 0; frame < 3; frame++) Engine.Tick();
+            Assert.Single(area.GetComponentsInChildren<MessagePopupMRTKHandler>());
+
+            Engine.MainThreadContext.Post(_ => PopupExtensions.CloseAllPopups(), null);
+            Assert.True(session.RunUntil(() => !notice.IsShowing && area.childCount == 0), "the popup stayed open");
+            Assert.Equal(0, session.Quit());
+        }
+    }
+}
