@@ -17,7 +17,9 @@ namespace Absorber.Player
         {
             var profile = ScriptableObject.CreateInstance<MixedRealityToolkitConfigurationProfile>();
             profile.IsInputSystemEnabled = true;
-            AbsorberScenes.Set(profile, "inputSystemProfile", ScriptableObject.CreateInstance<MixedRealityInputSystemProfile>());
+            var input = ScriptableObject.CreateInstance<MixedRealityInputSystemProfile>();
+            AbsorberScenes.Set(input, "handTrackingProfile", ScriptableObject.CreateInstance<MixedRealityHandTrackingProfile>());
+            AbsorberScenes.Set(profile, "inputSystemProfile", input);
             var toolkit = new GameObject("MixedRealityToolkit");
             toolkit.SetActive(false);
             AbsorberScenes.Set(toolkit.AddComponent<MixedRealityToolkit>(), "activeProfile", profile);

@@ -6,17 +6,26 @@ namespace Absorber.Player
     /// <summary>
     /// The XR client's part of the Absorber scenes (006, 008, 015), which the app's XR role (`-AppMode DeveloperMode`, or a
     /// headset's ARClient) starts in: what the start scene, AbsorberMain and the map prefab hold for it, each built by its
-    /// own file.
+    /// own file. AbsorberMain's XR menus open from the palm-up hand menu.
     /// </summary>
     internal static class AbsorberXr
     {
         public static void AddToStart(AbsorberBootstrapper bootstrapper)
         {
+            AbsorberXrCoreServices.AddToStart();
+            AbsorberVirtualKeyboard.AddToStart();
+            AbsorberLobby.AddToStart();
+            AbsorberRemoting.AddToStart(bootstrapper);
         }
 
         public static void AddToMain()
         {
             AbsorberBatteryWarning.AddToMain();
+            AbsorberZed.AddToMain();
+            AbsorberHandMenu.AddToMain(AbsorberXrSettingsMenu.AddToMain(),
+                ("Layers", AbsorberXrLayersMenu.AddToMain()),
+                ("Saves", AbsorberXrSaveMenu.AddToMain()),
+                ("Simulation", AbsorberXrSimulation.AddToMain()));
         }
 
         public static void AddToMap(GameObject root, GameObject baseboard)

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Events.UnityEvent (core module): listeners added at run time, called in order by Invoke.
+// Stand-in for Unity's UnityEngine.Events.UnityEvent (core module): persistent calls, then the listeners added at run time, called in order by Invoke.
 using System;
 
 namespace UnityEngine.Events
@@ -14,6 +14,7 @@ namespace UnityEngine.Events
 
         public void Invoke()
         {
+            InvokePersistentCalls();
             foreach (var d in Snapshot())
             {
                 ((UnityAction)d)();

@@ -1,4 +1,5 @@
-// Stand-in for Unity's UnityEngine.Events.UnityEventBase (core module): the listener list of a UnityEvent; runtime listeners only (no persistent calls).
+// Stand-in for Unity's UnityEngine.Events.UnityEventBase (core module): the listener list of a UnityEvent: runtime listeners, and the
+// persistent calls a scene or prefab holds (a method of an object, optionally with a string argument), which Instantiate copies.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -9,6 +10,31 @@ namespace UnityEngine.Events
     public abstract class UnityEventBase
     {
         [NonSerialized] readonly List<Delegate> m_Listeners = new List<Delegate>();
+
+        [SerializeField] List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
+
+        [Serializable]
+        class PersistentCall
+        {
+            [SerializeField] public Object m_Target;
+            [SerializeField] public string m_MethodName;
+            [SerializeField] public string m_StringArgument;
+        }
+
+        internal void AddPersistentCall(Object target, string methodName, string stringArgument)
+            => m_PersistentCalls.Add(new PersistentCall { m_Target = target, m_MethodName = methodName, m_StringArgument = stringArgument });
+
+        /// <summary>Calls the persistent calls (Unity calls them before the runtime listeners).</summary>
+        protected void InvokePersistentCalls()
+        {
+            foreach (var call in m_PersistentCalls.ToArray())
+            {
+                if (call.m_Target == null) continue;
+                var withArgument = call.m_StringArgument != null;
+                var method = GetValidMethodInfo(call.m_Target, call.m_MethodName, withArgument ? new[] { typeof(string) } : Type.EmptyTypes);
+                method?.Invoke(call.m_Target, withArgument ? new object[] { call.m_StringArgument } : null);
+            }
+        }
 
         protected void AddDelegate(Delegate d)
         {
@@ -28,11 +54,11 @@ namespace UnityEngine.Events
 
         public void RemoveAllListeners() => m_Listeners.Clear();
 
-        public int GetPersistentEventCount() => 0;
+        public int GetPersistentEventCount() => m_PersistentCalls.Count;
 
-        public Object GetPersistentTarget(int index) => null;
+        public Object GetPersistentTarget(int index) => m_PersistentCalls[index].m_Target;
 
-        public string GetPersistentMethodName(int index) => null;
+        public string GetPersistentMethodName(int index) => m_PersistentCalls[index].m_MethodName;
 
         public void SetPersistentListenerState(int index, UnityEventCallState state) { }
 

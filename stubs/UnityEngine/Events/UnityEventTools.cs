@@ -1,0 +1,12 @@
+// Stand-in for Unity's UnityEditor.Events.UnityEventTools (editor): adds a persistent call to an event, as the inspector does
+// when a scene or prefab is built (the player builds them in code).
+using UnityEngine.Events;
+
+namespace UnityEditor.Events
+{
+    public static class UnityEventTools
+    {
+        public static void AddStringPersistentListener(UnityEventBase unityEvent, UnityAction<string> call, string argument)
+            => unityEvent.AddPersistentCall(call.Target as UnityEngine.Object, call.Method.Name, argument);
+    }
+}
