@@ -31,6 +31,7 @@ namespace Absorber.Player
                 menu.SetActive(false);
                 AbsorberXrButtons.Plain(content, entry, () => menu.SetActive(!menu.activeSelf));
             }
+            content.SetActive(false);
             settings.SetActive(false);
             AbsorberScenes.Set(tracker, "handler", handler);
             AbsorberScenes.Set(tracker, "godModeContent", content);

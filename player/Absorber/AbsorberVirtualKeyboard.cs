@@ -7,9 +7,9 @@ using UnityEngine;
 namespace Absorber.Player
 {
     /// <summary>
-    /// The start scene's virtual keyboard (006) with the keyboard prefabs it spawns (their assets are not in the repo, the
-    /// plainest layouts are built here): the full keyboard (digits, English letters, '.', '-', space; no validation) and
-    /// the numpad (digits and '.', decimal validation), each with shift (full only), backspace, delete, enter and escape.
+    /// The start scene's virtual keyboard (006) with the keyboard prefab it spawns for the scene's fields (its asset is not in
+    /// the repo; the plainest layout is built here): the full keyboard (digits, English letters, '.', '-', space; no
+    /// validation) with shift, backspace, delete, enter and escape.
     /// </summary>
     internal static class AbsorberVirtualKeyboard
     {
@@ -17,18 +17,15 @@ namespace Absorber.Player
         {
             var keys = new List<string>();
             for (var digit = '0'; digit <= '9'; digit++) keys.Add(digit.ToString());
-            var numpadKeys = new List<string>(keys) { "." };
             for (var letter = 'a'; letter <= 'z'; letter++) keys.Add(letter.ToString());
             keys.AddRange(new[] { ".", "-", " " });
 
             var full = Keyboard("Keyboard_Full", KeyboardLayouts.Full, new InputFieldValidationNone(), keys,
                 KeyFunction.Shift, KeyFunction.Backspace, KeyFunction.Delete, KeyFunction.Enter, KeyFunction.Escape);
-            var numpad = Keyboard("Keyboard_Numpad", KeyboardLayouts.Keyboard_Numpad, new InputFieldValidationDecimal(), numpadKeys,
-                KeyFunction.Backspace, KeyFunction.Delete, KeyFunction.Enter, KeyFunction.Escape);
 
             var keyboard = new GameObject("VirtualKeyboard");
             keyboard.SetActive(false);
-            AbsorberScenes.Set(keyboard.AddComponent<VirtualKeyboard>(), "_keyboardReferences", new[] { Reference(full), Reference(numpad) });
+            AbsorberScenes.Set(keyboard.AddComponent<VirtualKeyboard>(), "_keyboardReferences", new[] { Reference(full) });
             keyboard.SetActive(true);
         }
 

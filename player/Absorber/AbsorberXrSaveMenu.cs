@@ -4,13 +4,14 @@ using _Absorber.App.Components.Virtual.Keyboard;
 using _Absorber.Infrastructure.Utility.ContentPopulator;
 using _Absorber.App.Visual.Abstractions;
 using _Absorber.Infrastructure.Visual.Abstractions;
+using Microsoft.MixedReality.Toolkit.UI;
 using UnityEngine;
 
 namespace Absorber.Player
 {
     /// <summary>
     /// AbsorberMain's XR save and load menu (006): the saves as a list of cards, and the form where the user names a new
-    /// save on the virtual keyboard; save, load, delete and add buttons.
+    /// save on the virtual keyboard ("Add" opens it); save, load, delete and add buttons.
     /// </summary>
     internal static class AbsorberXrSaveMenu
     {
@@ -36,7 +37,14 @@ namespace Absorber.Player
             AbsorberScenes.Set(menu, "saveFile", AbsorberXrButtons.Ref<IGenericButton>(AbsorberXrButtons.Child(form, "Save")));
             AbsorberScenes.Set(menu, "loadFile", AbsorberXrButtons.Ref<IGenericButton>(AbsorberXrButtons.Child(menuObject, "Load")));
             AbsorberScenes.Set(menu, "deleteFile", AbsorberXrButtons.Ref<IGenericButton>(AbsorberXrButtons.Child(menuObject, "Delete")));
-            AbsorberScenes.Set(menu, "addFile", AbsorberXrButtons.Ref<IGenericButton>(AbsorberXrButtons.Child(menuObject, "Add")));
+            // "Add" turns the menu to the new-save form.
+            var add = AbsorberXrButtons.Child(menuObject, "Add");
+            add.GetComponent<Interactable>().OnClick.AddListener(() =>
+            {
+                list.SetActive(false);
+                form.SetActive(true);
+            });
+            AbsorberScenes.Set(menu, "addFile", AbsorberXrButtons.Ref<IGenericButton>(add));
             AbsorberScenes.Set(menu, "saveName", name);
             AbsorberScenes.Set(menu, "saveFileContainer", form);
             AbsorberScenes.Set(menu, "filesContainer", list);

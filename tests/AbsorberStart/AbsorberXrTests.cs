@@ -9,10 +9,14 @@ using _Absorber.Core.Config;
 using _Absorber.Core.Popup;
 using _Absorber.Core.Services.Weather;
 using _Absorber.Infrastructure.Popup;
+using _Absorber.Infrastructure.Managers.Addressable;
 using _Absorber.Infrastructure.Managers.Network;
 using _Absorber.Infrastructure.Managers.Scenes;
 using _Absorber.Infrastructure.Maps.ActiveMap;
+using _Absorber.MRTK2App.RemoteConnection;
 using _Absorber.MRTK2App.UI.Popup.Handler;
+using _Absorber.Infrastructure.Managers.Absorber;
+using Microsoft.MixedReality.OpenXR.Remoting;
 using Absorber.Player;
 using Grpc.Core;
 using Launcher.Protocol;
@@ -29,17 +33,21 @@ namespace Tests.AbsorberStart
     {
         /// <summary>`player absorber -AppMode DeveloperMode` (this test process's arguments are not the app's), with the
         /// settings the test changes; its launcher server listens on a free loopback port (the scene's 9890 may be taken).</summary>
-        AbsorberSession StartXr(Action<JObject> settings = null) => StartXr(out _, settings);
+        AbsorberSession StartXr(Action<JObject> settings = null, LoopbackFileServer files = null) => StartXr(out _, settings, files);
 
-        AbsorberSession StartXr(out int launcherPort, Action<JObject> settings = null)
+        /// <summary>The same, with the services and the content catalog of the file server when one is given.</summary>
+        AbsorberSession StartXr(out int launcherPort, Action<JObject> settings = null, LoopbackFileServer files = null)
         {
-            WriteSettings(isHost: false);
+            if (files != null) WriteSettings(isHost: false, files.BaseUrl + "/Services.json", catalogUrl: files.BaseUrl + "/Catalog");
+            else WriteSettings(isHost: false);
             var file = Path.Combine(_root, "Persistent", "ApplicationSettings.json");
             var json = JObject.Parse(File.ReadAllText(file));
             settings?.Invoke(json);
             File.WriteAllText(file, json.ToString());
             var session = global::Absorber.Player.AbsorberStart.Start(new AbsorberStartOptions { RootFolder = _root });
             session.SettingsManager.ApplicationMode = ApplicationMode.DeveloperMode;
+            // The app takes its catalog address once per process (a player starts once); this process started others.
+            if (files != null) ContentManager.LoadContentUri();
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             launcherPort = ((IPEndPoint)probe.LocalEndpoint).Port;
@@ -49,9 +57,9 @@ namespace Tests.AbsorberStart
         }
 
         /// <summary>The XR host with its map loaded.</summary>
-        AbsorberSession StartXrWithMap(Action<JObject> settings = null)
+        AbsorberSession StartXrWithMap(Action<JObject> settings = null, LoopbackFileServer files = null)
         {
-            var session = StartXr(settings);
+            var session = StartXr(settings, files);
             Assert.True(session.RunUntil(() => SceneTransitionManager.Instance.IsSceneReady() && ActiveMap.IsValidAndLoaded), "the map did not load");
             return session;
         }
@@ -146,6 +154,51 @@ namespace Tests.AbsorberStart
 
             Engine.MainThreadContext.Post(_ => PopupExtensions.CloseAllPopups(), null);
             Assert.True(session.RunUntil(() => !notice.IsShowing && area.childCount == 0), "the popup stayed open");
+            Assert.Equal(0, session.Quit());
+        }
+
+        [Fact]
+        public void InAWindowedPlayerRemotingConnectsToTheSettingsHeadsetAndQuitsWithCode5WhenItNeverAnswers()
+        {
+            var session = StartXr(s =>
+            {
+                s["PlayerSettings"]!["HololensIpAddress"] = "127.0.0.1";
+                s["PlayerSettings"]!["HololensBitRate"] = 12000;
+                s["PlayerSettings"]!["HololensVideoCodec"] = "H264";
+            });
+            Engine.Headless = false;
+            // One attempt, given two seconds (the scene's inspector values allow more).
+            var panel = UnityEngine.Object.FindFirstObjectByType<HolographicRemoteConnect>();
+            SetInspector(panel, "MaxRetryAttempts", 0);
+            SetInspector(panel, "RemotingTimeout", 2);
+
+            // No Holographic Remoting player answers here: once the attempts are used up the app quits with exit code 5.
+            Assert.True(session.RunUntil(() => Engine.QuitRequested), "the app did not give up on the headset");
+            Assert.Equal(5, Engine.ExitCode);
+            var configuration = (RemotingConnectConfiguration)typeof(HolographicRemoteConnect)
+                .GetField("remotingConfiguration", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)!.GetValue(panel);
+            Assert.Equal(("127.0.0.1", 12000u, RemotingVideoCodec.H264),
+                (configuration.RemoteHostName, configuration.MaxBitrateKbps, configuration.VideoCodec));
+            // The display device was never reported ready to the bootstrapper.
+            Assert.False((bool)typeof(AbsorberBootstrapper).GetField("_deviceStatusReady", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)!
+                .GetValue(session.Bootstrapper));
+        }
+
+        [Fact]
+        public void WithoutTheZedPlugInTheRigIsSwitchedOffSoTheTetheredMapToggleShowsTheSharedZedVisualsOnlyUntilTheRigIsChecked()
+        {
+            var session = StartXrWithMap();
+            var rig = UnityEngine.Object.FindFirstObjectByType<ZEDManager>(FindObjectsInactive.Include).gameObject;
+            Assert.False(rig.activeSelf);
+            Assert.True(GameObject.Find("ZedReadyCheck").transform.Find("AlignmentHelpers").gameObject.activeSelf);
+            var mesh = GameObject.Find("ZedVisuals").transform.Find("Visuals/ZedMesh").gameObject;
+            Assert.False(mesh.activeSelf);
+
+            var general = OpenSettings(session).transform.Find("GeneralPanel").gameObject;
+            XrHand.Press(general, "TetheredMap");
+            Assert.True(mesh.activeSelf);
+            // The owner publishes every half second whether its rig runs; it does not.
+            Assert.True(session.RunUntil(() => !mesh.activeSelf), "the ZED visuals stayed");
             Assert.Equal(0, session.Quit());
         }
     }
