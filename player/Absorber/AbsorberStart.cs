@@ -46,6 +46,7 @@ namespace Absorber.Player
             var session = new AbsorberSession(options);
             AbsorberScenes.Register(session);
             AbsorberContent.Register();
+            AbsorberXr.Register();
             AbsorberFeatures.Register();
             Engine.Boot(new[] { typeof(AbsorberBootstrapper).Assembly }, AbsorberScenes.StartSceneName);
             return session;

@@ -10,6 +10,13 @@ namespace Absorber.Player
     /// </summary>
     internal static class AbsorberXr
     {
+        /// <summary>The XR layer's content and resources.</summary>
+        public static void Register()
+        {
+            AbsorberBoundingBoxes.Register();
+            AbsorberUnits.Register();
+        }
+
         public static void AddToStart(AbsorberBootstrapper bootstrapper)
         {
             AbsorberXrCoreServices.AddToStart();
@@ -20,6 +27,7 @@ namespace Absorber.Player
 
         public static void AddToMain()
         {
+            AbsorberBoundingBoxes.AddToMain();
             AbsorberBatteryWarning.AddToMain();
             AbsorberZed.AddToMain();
             AbsorberHandMenu.AddToMain(AbsorberXrSettingsMenu.AddToMain(),

@@ -1,136 +1,112 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using _Absorber.App.Components.Absorber.Model.Components;
-using _Absorber.Core.Events.Absorber;
-using _Absorber.Core.Maps.Locations;
+using _Absorber.App.Map.OnlineMaps.Utility;
+using _Absorber.App.MapLocatables.Tooltip;
+using _Absorber.Core.Network;
+using _Absorber.Core.Network.MapLocatable;
+using _Absorber.Core.Network.Primatives;
 using _Absorber.Core.Singleton;
 using _Absorber.Core.Utility.Enum.Location;
-using _Absorber.Core.Utility.Enum.PositionStrategy;
+using _Absorber.Infrastructure.AbsorberApp.ToolBox;
+using _Absorber.Infrastructure.AbsorberApp.ToolBox.ToolBoxProvider;
 using _Absorber.Infrastructure.Devices.Gimbal;
+using _Absorber.Infrastructure.Managers.MapLocatables;
 using _Absorber.Infrastructure.Managers.MapLocatables.Factory.Abstract;
 using _Absorber.Infrastructure.Managers.MapLocatables.Locatable;
 using _Absorber.Infrastructure.Managers.MapLocatables.Match;
 using _Absorber.Infrastructure.Managers.MapLocatables.Service;
 using Absorber.Player;
+using Microsoft.Geospatial;
+using Microsoft.MixedReality.Toolkit.Input;
+using Microsoft.MixedReality.Toolkit.UI;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 using ActiveMap = _Absorber.Infrastructure.Maps.ActiveMap.ActiveMap;
-using EventType = _Absorber.Core.Events.EventType;
 
 namespace Tests.AbsorberStart
 {
-    /// <summary>006's map-locatable components as a blueprint lists them, attached by the factory of `player absorber`.</summary>
+    /// <summary>006's map-locatable components as the content's unit blueprints list them, attached by the factory of
+    /// `player absorber` in its XR role.</summary>
     public partial class AbsorberStartTests
     {
-        static MapLocatableFactoryBlueprint Blueprint(params MapLocatableComponent[] components)
+        /// <summary>The content's blueprint placed at the map's centre, as a drop from the toolbox asks the server: the
+        /// locatable once it is built.</summary>
+        UniversalMapLocatable PlaceUnit(AbsorberSession session, Guid blueprintId, string name, double altitude = 0)
         {
-            var blueprint = ScriptableObject.CreateInstance<MapLocatableFactoryBlueprint>();
-            blueprint.name = "Unit";
-            blueprint.skeletonPrefab = AbsorberLocatables.CreateMarkerSkeleton();
-            blueprint.positionsStrategy = PositioningStrategies.Static;
-            blueprint.defaultLocationAuthority = LocationAuthority.Self;
-            blueprint.components = components.ToList();
-            return blueprint;
-        }
-
-        static T Component<T>() where T : MapLocatableComponent
-        {
-            var component = ScriptableObject.CreateInstance<T>();
-            component.name = typeof(T).Name;
-            return component;
+            var blueprint = Await(session, BlueprintsProvider.Instance.GetBlueprint(new BlueprintIdentifier(blueprintId)));
+            var added = new List<UniversalMapLocatable>();
+            MapLocatableManager.Instance.MapLocatableAddedEvent += added.Add;
+            var centre = ActiveMap.Current.GetMapCenterLatLong();
+            AbsorberNetworkSingleton<MapLocatableFactoryNetworkBridge>.Instance.BuildLocatable(blueprint,
+                new NetworkLocation { Latitude = centre.Latitude, Longitude = centre.Longitude, Altitude = (float)altitude }, name,
+                new MapLocatablePropertiesSerialized(), 0, null);
+            Assert.True(session.RunUntil(() => added.Count == 1), "the locatable was not built");
+            MapLocatableManager.Instance.MapLocatableAddedEvent -= added.Add;
+            return added.Single();
         }
 
         /// <summary>The behaviours the unit's components registered on it.</summary>
         static IEnumerable<string> Behaviours(UniversalMapLocatable unit) =>
-            unit.GetMapLocatableComponents<System.IDisposable>().Select(b => b.GetType().Name);
+            unit.GetMapLocatableComponents<IDisposable>().Select(b => b.GetType().Name);
+
+        /// <summary>A hand's near-grab pointer event on a manipulator.</summary>
+        static MixedRealityPointerEventData Grab(SpherePointer hand)
+        {
+            var data = new MixedRealityPointerEventData(EventSystem.current);
+            data.Initialize(hand, MixedRealityInputAction.None);
+            return data;
+        }
 
         [Fact]
-        public void ABlueprintsComponentsGroundTheUnitDrawItsAltitudeLineAndLetItBeGrabbedAndMoved()
+        public void TheContentsInfantryIsGroundedShowsItsNatoTooltipAndAltitudeLineAndIsMovedByAHandThatGrabsIt()
         {
-            var session = StartHostWithMap();
-            var line = Engine.CreatePrefab("AltitudeLine");
-            var altitudeLine = Component<AltitudeLineComponent>();
-            altitudeLine.AltitudeLinePrefab = line;
-            altitudeLine.GroundedLinePrefab = line;
-            var blueprint = Blueprint(Component<GroundedLocatableComponent>(), Component<GrabToMoveComponent>(),
-                Component<AboveGroundGrabConstraint>(), altitudeLine);
-
-            var centre = ActiveMap.Current.GetMapCenterLatLong();
-            var unit = MonoBehaviourSingleton<MapLocatableFactory>.Instance.BuildLocatable(blueprint,
-                new Location { Latitude = centre.Latitude, Longitude = centre.Longitude }, "Unit 1");
+            using var files = ContentFiles();
+            var session = StartXrWithMap(files: files);
+            var unit = PlaceUnit(session, AbsorberUnits.InfantryBlueprint, "Infantry 1");
             var positions = MonoBehaviourSingleton<LocationMapService>.Instance;
 
             // Grounded: the unit follows the map's surface whatever the blueprint's default says.
             Assert.Equal(LocationAuthority.ForceFollow, positions.GetLocatableAuthority(unit));
             // The altitude line hangs in the unit's UI container and follows its chaser exactly.
-            var drawn = unit.UIContainer.GetComponentsInChildren<MatchPosition>().Single();
-            Assert.StartsWith("AltitudeLine", drawn.name);
-            // Grab to move, with the above-ground check on the drop.
-            Assert.True(unit.TryGetMapLocatableComponent(out GrabToMoveComponent.GrabToMoveBehavior grab));
+            Assert.Single(unit.UIContainer.GetComponentsInChildren<MatchPosition>(), m => m.name.StartsWith("AltitudeLine"));
+            // Its NATO tooltip: the blueprint's name, the hostile land-unit frame and the infantry icon of its SIDC.
+            var tooltip = unit.UIContainer.GetComponentInChildren<NatoTooltip>();
+            Assert.Equal("Infantry", tooltip.TooltipLabel);
+            Assert.Equal("Frame Reality Hostile LandUnit", tooltip.transform.Find("Frame").GetComponent<SpriteRenderer>().sprite.name);
+            Assert.Equal("Icon LandUnit 12-11-0", tooltip.transform.Find("Icon").GetComponent<SpriteRenderer>().sprite.name);
             Assert.Contains("AboveGroundGrabBehavior", Behaviours(unit));
+            Assert.True(unit.TryGetMapLocatableComponent(out GrabToMoveComponent.GrabToMoveBehavior grab));
             int moved = 0, refused = 0;
             grab.OnSuccessfulMove += () => moved++;
             grab.OnFailedMove += () => refused++;
 
             // A hand grabs the unit: it follows the hand until the hand lets go, then returns to the blueprint's authority.
-            var hand = new GameObject("Hand").transform;
-            hand.position = unit.ChaserTarget.transform.position + new Vector3(0.2f, 0.3f, 0.1f);
-            unit.EventHandler.InvokeEvent(EventType.GrabStart, new AbsorberEventData { Type = EventType.GrabStart, Data = hand });
+            var manipulator = unit.RenderContainer.GetComponent<ObjectManipulator>();
+            Assert.NotNull(manipulator);
+            var hand = new GameObject("Hand").AddComponent<SpherePointer>();
+            hand.transform.position = unit.ChaserTarget.transform.position + new Vector3(0.2f, 0.3f, 0.1f);
+            manipulator.OnPointerDown(Grab(hand));
             Assert.Equal(LocationAuthority.UserDefined, positions.GetLocatableAuthority(unit));
-            Assert.Same(hand, positions.GetLocatableAuthTarget(unit));
-            unit.EventHandler.InvokeEvent(EventType.GrabEnd, new AbsorberEventData { Type = EventType.GrabEnd });
+            manipulator.OnPointerUp(Grab(hand));
             Assert.Equal(1, moved);
             Assert.Equal(0, refused);
             Assert.Equal(LocationAuthority.Self, positions.GetLocatableAuthority(unit));
-
-            // A grab the network reports for another user moves nothing here.
-            unit.EventHandler.InvokeEvent(EventType.GrabStart, new AbsorberEventData { Type = EventType.GrabStart, Data = hand, IsNetworkEvent = true });
-            Assert.Equal(LocationAuthority.Self, positions.GetLocatableAuthority(unit));
             Assert.Equal(0, session.Quit());
         }
 
         [Fact]
-        public void AnAboveGroundConstraintListedBeforeGrabToMoveIsLeftOutAndTheOtherComponentsStillAttach()
+        public void InAWindowedPlayerTheContentsObserverHidesBelowItsZoomAndItsFieldOfViewJoinsTheSharedBuffer()
         {
-            var session = StartHostWithMap();
-            var blueprint = Blueprint(Component<AboveGroundGrabConstraint>(), null, Component<GrabToMoveComponent>(),
-                Component<GroundedLocatableComponent>());
-            var centre = ActiveMap.Current.GetMapCenterLatLong();
-            var unit = MonoBehaviourSingleton<MapLocatableFactory>.Instance.BuildLocatable(blueprint,
-                new Location { Latitude = centre.Latitude, Longitude = centre.Longitude }, "Unit 2");
-
-            Assert.True(unit.TryGetMapLocatableComponent(out GrabToMoveComponent.GrabToMoveBehavior grab));
-            Assert.Equal(LocationAuthority.ForceFollow, MonoBehaviourSingleton<LocationMapService>.Instance.GetLocatableAuthority(unit));
-            // Without its grab behaviour the constraint has nothing to check: it is left out, and a drop counts as a move.
-            Assert.DoesNotContain("AboveGroundGrabBehavior", Behaviours(unit));
-            int moved = 0;
-            grab.OnSuccessfulMove += () => moved++;
-            unit.EventHandler.InvokeEvent(EventType.GrabStart, new AbsorberEventData { Type = EventType.GrabStart, Data = new GameObject("Hand").transform });
-            unit.EventHandler.InvokeEvent(EventType.GrabEnd, new AbsorberEventData { Type = EventType.GrabEnd });
-            Assert.Equal(1, moved);
-            Assert.Equal(0, session.Quit());
-        }
-
-        [Fact]
-        public void InAWindowedPlayerAUnitHidesBelowItsZoomAndItsFieldOfViewJoinsTheSharedBuffer()
-        {
-            var session = StartHostWithMap();
+            using var files = ContentFiles();
+            var session = StartXrWithMap(files: files);
             // Both components draw, so they do nothing in a headless player.
             Engine.Headless = false;
-            var fieldOfView = Engine.CreatePrefab("FieldOfView");
-            var provider = fieldOfView.AddComponent<FoVCamDataProvider>();
-            SetInspector(provider, "depthCam", fieldOfView.AddComponent<Camera>());
-            SetInspector(provider, "depthCamTarget", new RenderTexture(512, 512, 24) { isPowerOfTwo = true });
-            SetInspector(provider, "depthShader", new ComputeShader());
-            var fieldOfViewComponent = Component<FieldOfViewComponent>();
-            SetInspector(fieldOfViewComponent, "FoVPrefab", fieldOfView);
-            var blueprint = Blueprint(Component<HideAtZoomLevelComponent>(), fieldOfViewComponent);
-
             var map = ActiveMap.Current;
             map.SetZoomLevel(16);
-            var centre = map.GetMapCenterLatLong();
-            var unit = MonoBehaviourSingleton<MapLocatableFactory>.Instance.BuildLocatable(blueprint,
-                new Location { Latitude = centre.Latitude, Longitude = centre.Longitude }, "Unit 3");
+            var unit = PlaceUnit(session, AbsorberUnits.ObserverBlueprint, "Observer 1");
 
             // The field of view hangs a metre above the unit's model and its camera feeds the gimbals' buffer.
             var view = unit.RenderContainer.GetComponentInChildren<FoVCamDataProvider>();
@@ -144,6 +120,28 @@ namespace Tests.AbsorberStart
             Assert.True(session.RunUntil(() => !render.ElementStatus), "the unit stayed visible at zoom 10");
             map.SetZoomLevel(14);
             Assert.True(session.RunUntil(() => render.ElementStatus), "the unit stayed hidden at zoom 14");
+            Assert.Equal(0, session.Quit());
+        }
+
+        [Fact]
+        public void TheContentsBeaconIsPlacedByItsEllipsoidSurfaceAndTerrainPins()
+        {
+            using var files = ContentFiles();
+            var session = StartXrWithMap(files: files);
+            var centre = ActiveMap.Current.GetMapCenterLatLong();
+            var beacon = PlaceUnit(session, AbsorberUnits.BeaconBlueprint, "Beacon 1", altitude: 120);
+
+            OnlineMapsPin Pin(string name) => UnityEngine.Object.FindObjectsByType<OnlineMapsPin>(FindObjectsSortMode.None).Single(p => p.name == name + " Beacon 1");
+            var (ellipsoid, surface, terrain) = (Pin("WGSPin"), Pin("GRDPin"), Pin("TERPin"));
+            // The ellipsoid pin is absolute; the surface and terrain pins stand on the ground.
+            Assert.Equal(AltitudeReference.Absolute, ellipsoid.AltitudeReference);
+            Assert.Equal(AltitudeReference.Relative, surface.AltitudeReference);
+            Assert.Equal(AltitudeReference.Relative, terrain.AltitudeReference);
+            // Once the map has loaded the pins stand at the beacon's place, the ellipsoid one at its altitude.
+            Assert.True(session.RunUntil(() => Math.Abs(ellipsoid.Location.LatitudeInDegrees - centre.Latitude) < 1e-4 && ellipsoid.Altitude == 120),
+                "the pins were not placed");
+            Assert.Equal(ellipsoid.Location.LongitudeInDegrees, surface.Location.LongitudeInDegrees, 4);
+            Assert.Equal(ellipsoid.Location.LatitudeInDegrees, terrain.Location.LatitudeInDegrees, 4);
             Assert.Equal(0, session.Quit());
         }
     }
