@@ -29,6 +29,8 @@ namespace Absorber.Player
         {
             AbsorberBoundingBoxes.AddToMain();
             AbsorberBatteryWarning.AddToMain();
+            AbsorberRssFeeds.AddToMain();
+            AbsorberLocationMarkers.AddToMain();
             AbsorberZed.AddToMain();
             AbsorberHandMenu.AddToMain(AbsorberXrSettingsMenu.AddToMain(),
                 ("Layers", AbsorberXrLayersMenu.AddToMain()),

@@ -122,8 +122,8 @@ namespace Tests.AbsorberStart
 
             Assert.True(session.RunUntil(() => Shader.GetGlobalFloat("_FoVBufLen") == 1f), "the camera was not registered");
             Assert.Equal(1, Shader.GetGlobalInt("_HasFoV"));
-            // Clip distances in real-world metres, scaled with the gimbal (1 % here).
-            Assert.Equal(50f, depthCamera.farClipPlane, 3);
+            // Clip distances in real-world metres, scaled with the gimbal (1 % here), set late in the frame of a render.
+            Assert.True(session.RunUntil(() => Math.Abs(depthCamera.farClipPlane - 50f) < 1e-3), "the clip distances were not scaled");
             Assert.Equal(0.02f, depthCamera.nearClipPlane, 4);
             Assert.True(session.RunUntil(() => Shader.GetGlobalMatrixArray("_FoVCamMatrixArr")[0] == depthCamera.projectionMatrix * depthCamera.worldToCameraMatrix));
             Assert.Equal(FieldOfViewShaderBuffer.MaxDepthCameras, Shader.GetGlobalMatrixArray("_FoVCamMatrixArr").Length);

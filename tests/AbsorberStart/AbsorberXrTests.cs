@@ -1,6 +1,15 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Collections.Generic;
+using System.Threading;
+using _Absorber.App.Markers.LocationMarker;
+using _Absorber.Core.Popup.Abstract;
+using _Absorber.Core.Services.Definition;
+using _Absorber.Infrastructure.Maps.Services;
+using _Absorber.Infrastructure.Services.Provider;
+using _Absorber.Settings.Raw;
+using Doozy.Runtime.Signals;
 using System.Net;
 using System.Net.Sockets;
 using _Absorber.App.Components.Weather;
@@ -199,6 +208,60 @@ namespace Tests.AbsorberStart
             Assert.True(mesh.activeSelf);
             // The owner publishes every half second whether its rig runs; it does not.
             Assert.True(session.RunUntil(() => !mesh.activeSelf), "the ZED visuals stayed");
+            Assert.Equal(0, session.Quit());
+        }
+
+        static string Item(string title, string link, string date) =>
+            $"<item><title>{title}</title><link>{link}</link><guid>{link}</guid><pubDate>{date}</pubDate></item>";
+
+        [Fact]
+        public void ANewItemOfAServedRssFeedBecomesANotificationOnce()
+        {
+            // The first item read only marks where the feed stands; the one after it is news.
+            LoopbackFileServer server = null;
+            var feedRequests = 0;
+            server = new LoopbackFileServer(path => path switch
+            {
+                "/Services.json" => Utf8("[{\"$type\":\"_Absorber.Core.Services.Definition.RssFeedDefinition, Assembly-CSharp\"," +
+                                         $"\"ServiceName\":\"Base news\",\"Url\":\"{server.BaseUrl}/feed.xml\",\"IntervalMilliseconds\":1}}]"),
+                "/feed.xml" => Utf8("<rss><channel><language>he</language>" +
+                                    (Interlocked.Increment(ref feedRequests) > 1 ? Item("Gate closed", "http://127.0.0.1/2", "Mon, 14 Dec 2026 10:05:00 GMT") : "") +
+                                    Item("Drill at noon", "http://127.0.0.1/1", "Mon, 14 Dec 2026 10:00:00 GMT") + "</channel></rss>"),
+                _ => null
+            });
+            using var _ = server;
+            var opened = new List<IPopupData>();
+            SignalStream.Get(StreamId.Popup.Open).OnSignal += signal => { if (signal.TryGetValue(out IPopupData data)) opened.Add(data); };
+            var session = StartXrWithMap(files: server);
+            try
+            {
+                Assert.True(session.RunUntil(() => opened.OfType<NotificationPopup>().Any()), "no notification");
+                Assert.True(Volatile.Read(ref feedRequests) >= 2);
+                // A long notification.
+                Assert.Equal(5f, Assert.Single(opened.OfType<NotificationPopup>()).Duration);
+                Assert.True(session.RunUntil(() => Volatile.Read(ref feedRequests) >= 4));
+                Assert.Single(opened.OfType<NotificationPopup>());
+                Assert.Equal(0, session.Quit());
+            }
+            finally
+            {
+                ServiceLocator.GetByType<RssFeedDefinition>().OfType<RssFeedService>().ToList().ForEach(feed => feed.StopRequests());
+            }
+        }
+
+        [Fact]
+        public void OnItsFirstStartTheServerSeedsTheLocationMarkerCacheWithATemplateLayer()
+        {
+            var session = StartXrWithMap();
+            var file = Path.Combine(DataPath.CachedDataPath, "LocationsData.json");
+            Assert.True(session.RunUntil(() => File.Exists(file)), "no marker cache was written");
+            var layers = _Absorber.Settings.Json.JsonSerializer.LoadFromJson<Dictionary<string, LocationMarkerManager.Layer>>(file);
+            var (name, layer) = Assert.Single(layers);
+            Assert.Equal("testLayer", name);
+            var template = Assert.Single(layer.Markers);
+            Assert.Equal(("Template Marker", ""), (template.name, template.text));
+            // The template has no text, so nothing is shared with the clients.
+            Assert.Equal(0, LocationMarkerManager.Instance.networkMarkers.Count);
             Assert.Equal(0, session.Quit());
         }
     }
