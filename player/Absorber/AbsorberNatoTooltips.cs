@@ -69,7 +69,8 @@ namespace Absorber.Player
             AbsorberScenes.Set(tooltip, "matchPosition", go.AddComponent<MatchPosition>());
             AbsorberScenes.Set(tooltip, "pointToPoint", go.AddComponent<PointToPointLineRender>());
             go.AddComponent<KillableComponentController>();
-            go.AddComponent<RenderLayerElement>();
+            // The tooltip follows its unit's render layer (the inspector's event is empty).
+            go.AddComponent<RenderLayerElement>().RenderStateChangeEvent = new UnityEngine.Events.UnityEvent<bool>();
             // What the user grabs to move the unit by its tooltip.
             var bounds = AbsorberScenes.Child(go, "Bounds");
             bounds.AddComponent<BoxCollider>();

@@ -15,7 +15,7 @@ namespace Absorber.Player
     /// <summary>
     /// Unit blueprints of the app's content (in the toolbox bundle, addressed by their GUIDs; their assets are not in the
     /// repo), each listing 006's locatable components as its asset would: an infantry unit (grounded, grabbed to move
-    /// but not below ground, with its altitude line and NATO tooltip), an observer (hidden below zoom 12, with its field of
+    /// but not below ground, with its altitude line, NATO tooltip and asset menu), an observer (hidden below zoom 12, with its field of
     /// view) and a beacon placed by map pins.
     /// </summary>
     public static class AbsorberUnits
@@ -36,7 +36,7 @@ namespace Absorber.Player
             AbsorberScenes.Set(tooltip, "_tooltipFactory", AbsorberNatoTooltips.CreateFactory(InfantryCode));
             AbsorberScenes.Set(tooltip, "_objectManipulatorInjection", new ObjectManipulatorComponent());
             var infantry = Blueprint("Infantry", InfantryBlueprint, PositioningStrategies.Static, Component<GroundedLocatableComponent>(),
-                Component<GrabToMoveComponent>(), Component<AboveGroundGrabConstraint>(), altitudeLine, tooltip);
+                Component<GrabToMoveComponent>(), Component<AboveGroundGrabConstraint>(), altitudeLine, tooltip, AbsorberAssetMenu.CreateComponent());
             infantry.canBeManipulated = true;
             infantry.symbolIdentificationCode = InfantryCode;
 

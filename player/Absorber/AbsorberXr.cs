@@ -14,6 +14,7 @@ namespace Absorber.Player
         public static void Register()
         {
             AbsorberBoundingBoxes.Register();
+            AbsorberAssetMenu.Register();
             AbsorberUnits.Register();
         }
 
@@ -28,6 +29,7 @@ namespace Absorber.Player
         public static void AddToMain()
         {
             AbsorberBoundingBoxes.AddToMain();
+            AbsorberAssetMenu.AddToMain();
             AbsorberBatteryWarning.AddToMain();
             AbsorberRssFeeds.AddToMain();
             AbsorberLocationMarkers.AddToMain();

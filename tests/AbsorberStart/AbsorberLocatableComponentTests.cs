@@ -2,7 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using _Absorber.App.Components.Absorber.Model.Components;
+using _Absorber.App.Components.UI.Menu;
 using _Absorber.App.Map.OnlineMaps.Utility;
+using _Absorber.MRTK2App.Utility.AbstractionLinks;
+using RenderHeads.Media.AVProVideo;
 using _Absorber.App.MapLocatables.Tooltip;
 using _Absorber.Core.Network;
 using _Absorber.Core.Network.MapLocatable;
@@ -142,6 +145,37 @@ namespace Tests.AbsorberStart
                 "the pins were not placed");
             Assert.Equal(ellipsoid.Location.LongitudeInDegrees, surface.Location.LongitudeInDegrees, 4);
             Assert.Equal(ellipsoid.Location.LatitudeInDegrees, terrain.Location.LatitudeInDegrees, 4);
+            Assert.Equal(0, session.Quit());
+        }
+
+        [Fact]
+        public void HeldInTheHandTheInfantryOpensItsAssetMenuWhosePovWindowPlaysTheUnitsVideoStream()
+        {
+            using var files = ContentFiles();
+            var session = StartXrWithMap(files: files);
+            var unit = PlaceUnit(session, AbsorberUnits.InfantryBlueprint, "Infantry 1");
+            // The unit's stream address comes with its shared properties.
+            const string uri = "rtsp://127.0.0.1:8554/infantry1";
+            unit.LocatableProperties.UpdateValueOfProperty(new MapLocatableVideoStreamProperty { VideoUrl = uri });
+
+            // Held for more than a second, the unit fills its progress bar and opens its menu.
+            var manipulator = unit.RenderContainer.GetComponent<ObjectManipulator>();
+            var hand = new GameObject("Hand").AddComponent<SpherePointer>();
+            hand.transform.position = unit.ChaserTarget.transform.position;
+            manipulator.OnPointerDown(Grab(hand));
+            Advance(2f, 0.1f);
+            Assert.True(session.RunUntil(() => unit.UIContainer.GetComponentInChildren<SingleAssetMenu>() != null), "the asset menu did not open");
+            manipulator.OnPointerUp(Grab(hand));
+            var menu = unit.UIContainer.GetComponentInChildren<SingleAssetMenu>();
+            var media = menu.GetComponentInChildren<MediaPlayer>(true);
+            var opened = new List<string>();
+            media.Events.AddListener((player, type, _) => { if (type == MediaPlayerEvent.EventType.Error) opened.Add(player.MediaPath.Path); });
+
+            // The POV button opens the video window on the unit's live stream (the AVPro stand-in has no decoder: the open fails).
+            menu.GetComponentsInChildren<MrtkCheckboxButtonLink>().Single(b => b.name == "Button: POV").TriggerClick();
+            Assert.True(session.RunUntil(() => opened.Contains(uri)), "the stream was not opened");
+            Assert.True(menu.VideoWindow.transform.Find("WindowHolder").gameObject.activeSelf);
+            Assert.True(menu.VideoWindow.GetComponentInChildren<MrtkCheckboxButtonLink>().IsToggled);
             Assert.Equal(0, session.Quit());
         }
     }
