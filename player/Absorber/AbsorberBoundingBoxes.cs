@@ -15,9 +15,9 @@ namespace Absorber.Player
         {
             var prefab = Engine.CreatePrefab("LocatableBoundingBox");
             AddBox(prefab);
-            var component = ScriptableObject.CreateInstance<BoundingBoxComponent>();
-            AbsorberScenes.Set(component, "boundingBoxPrefab", prefab);
-            Resources.Register("BoundingBoxComponent", component);
+            // Its Awake fills the box pool from the prefab.
+            Resources.Register("BoundingBoxComponent",
+                Engine.CreateAsset<BoundingBoxComponent>("BoundingBoxComponent", asset => AbsorberScenes.Set(asset, "boundingBoxPrefab", prefab)));
         }
 
         public static void AddToMain() =>

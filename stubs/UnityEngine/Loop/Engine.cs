@@ -116,6 +116,16 @@ namespace UnityEngine
             return go;
         }
 
+        /// <summary>Makes a ScriptableObject as an asset loads: its serialized fields are set first, then Awake/OnEnable run.</summary>
+        public static T CreateAsset<T>(string name, Action<T> fields) where T : ScriptableObject
+        {
+            var asset = (T)Activator.CreateInstance(typeof(T), true);
+            asset.name = name;
+            fields(asset);
+            Lifecycle.ScriptableObjectCreated(asset);
+            return asset;
+        }
+
         /// <summary>Runs the [RuntimeInitializeOnLoadMethod] methods of one load type found in the given assemblies.</summary>
         public static void RunRuntimeInitializeMethods(RuntimeInitializeLoadType loadType, IEnumerable<Assembly> assemblies)
         {
