@@ -134,7 +134,8 @@ namespace Tests.AbsorberStart
                 Advance(25f - (Time.time - started));
                 Assert.Empty(area.GetComponentsInChildren<MessagePopupMRTKHandler>());
                 Advance(7f);
-                Assert.True(session.RunUntil(() => area.GetComponentsInChildren<MessagePopupMRTKHandler>().Length == 1), "no battery warning");
+                // Within a few real seconds: far less than the 30 s a wall-clock wait would take.
+                Assert.True(session.RunUntil(() => area.GetComponentsInChildren<MessagePopupMRTKHandler>().Length == 1, 3), "no battery warning");
                 var push = NextPush();
                 Assert.Equal("Headset Battery Low", push.Text);
                 Assert.Equal(NotificationType.Warning, push.NotificationLevel);
