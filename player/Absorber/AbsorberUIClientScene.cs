@@ -20,7 +20,6 @@ using UnityEngine.EventSystems;
 using UnityEngine.Localization;
 using UnityEngine.Localization.Settings;
 using UnityEngine.UIElements;
-using _Absorber.App.RssFeed;
 using _Absorber.AppUI.Builder.Elements.Buttons;
 using _Absorber.AppUI.Components.Composite.MainView.Topbar.Controllers;
 using _Absorber.AppUI.Components.Popup.NotificationContainer;
@@ -89,7 +88,6 @@ namespace Absorber.Player
             topbar.Add(Button("Rss", new RssController()));
             topbar.Add(Button("Simulation", new SimulationController()));
             topbar.Add(Button("Online", new InternetIndicatorController(), new VisualElement()));
-            new GameObject("RssFeedManager").AddComponent<RssFeedManager>();
             document.rootVisualElement.Add(main);
             // The document joins its panel as it wakes with the scene, after the scene objects made before it.
             ui.SetActive(true);

@@ -315,19 +315,15 @@ namespace Tests.AbsorberStart
         }
 
         [Fact]
-        public void TheRssMenuListsTheServedFeedWhoseItemsAreNotifiedAndSwitchesItOff()
+        public void TheRssMenuListsTheServedFeedAndSwitchesItOff()
         {
-            // The feed has a new item from its second answer on (the first item read only marks where the feed stands).
             LoopbackFileServer server = null;
-            var feedRequests = 0;
-            static string Item(string title, string link) => $"<item><title>{title}</title><link>{link}</link><guid>{link}</guid></item>";
             server = new LoopbackFileServer(path => (path switch
             {
                 "/Services.json" => "[{\"$type\":\"_Absorber.Core.Services.Definition.RssFeedDefinition, Assembly-CSharp\"," +
-                                    $"\"ServiceName\":\"Base news\",\"Url\":\"{server.BaseUrl}/feed.xml\",\"IntervalMilliseconds\":1}}]",
+                                    $"\"ServiceName\":\"Base news\",\"Url\":\"{server.BaseUrl}/feed.xml\",\"IntervalMilliseconds\":50}}]",
                 "/catalog_absorber.json" => "{}",
-                "/feed.xml" => "<rss><channel>" + (System.Threading.Interlocked.Increment(ref feedRequests) > 1 ? Item("Gate closed", "http://127.0.0.1/2") : "")
-                               + Item("Drill at noon", "http://127.0.0.1/1") + "</channel></rss>",
+                "/feed.xml" => "<rss><channel><item><title>Drill at noon</title><link>http://127.0.0.1/1</link></item></channel></rss>",
                 _ => null
             }) is { } text ? System.Text.Encoding.UTF8.GetBytes(text) : null);
             using var _ = server;
@@ -335,8 +331,8 @@ namespace Tests.AbsorberStart
             RssFeedService Feed() => ServiceLocator.GetByType<RssFeedDefinition>().OfType<RssFeedService>().FirstOrDefault();
             var button = root.Q("Rss");
 
-            // The feed's items come as notifications; the button opens the menu once the services are in.
-            Assert.True(session.RunUntil(() => root.Q<SimpleNotification>() != null && button.enabledSelf, 8), "no feed item or menu");
+            // The button opens the menu once the services are in.
+            Assert.True(session.RunUntil(() => button.enabledSelf, 8), "the RSS button stayed off");
             Submit(button);
             var entry = root.Q<_Absorber.AppUI.Components.Popup.RssMenu.RssMenuEntry>();
             Assert.Equal("Base news", entry.EntryData.Name);
