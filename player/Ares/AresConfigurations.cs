@@ -101,10 +101,10 @@ namespace CalriNia.Player.Ares
 
             var barCode = Service<CalriNiaBarCodeServiceConfiguration>(typeof(CalriNiaBarCodeService), "Bar Code Service", 5, "_barCodeServiceImplementation");
             var imageTracking = Service<CalriNiaImageTrackingServiceConfiguration>(typeof(CalriNiaImageTrackingService), "Image Tracking Service", 5, "_imageTrackingServiceImplementation");
-            // No tracker configuration assets: 035's QRCodeReaderHandler / ImageTrackingHandler find none for the device and hand the
-            // services none (they then report NotInitialized).
-            SerializedData.Set(barCode, "_barCodeTrackerConfigurationContainers", new List<CalriNia.Services.SpatialAwarenessService.BarCodeService.BarCodeTrackerConfigurationContainer>());
-            SerializedData.Set(barCode, "_ISARBarCodeTrackerConfigurationContainers", new List<CalriNia.Services.SpatialAwarenessService.BarCodeService.BarCodeTrackerConfigurationContainer>());
+            // 035's QRCodeReaderHandler hands the bar-code service the tracker configured for the device (no image tracker
+            // configuration assets: ImageTrackingHandler finds none and the service reports NotInitialized).
+            SerializedData.Set(barCode, "_barCodeTrackerConfigurationContainers", BarCodeTrackers.Containers(typeof(CalriNia.ARES.Systems.SpatialAwareness.QRCodeReading.MixedRealityQRTracker)));
+            SerializedData.Set(barCode, "_ISARBarCodeTrackerConfigurationContainers", BarCodeTrackers.Containers(typeof(ISARQRCodeTracker)));
             SerializedData.Set(imageTracking, "_imageTrackerConfigurationContainers", new List<CalriNia.Services.SpatialAwarenessService.ImageTrackingService.ImageTrackerConfigurationContainer>());
             SerializedData.Set(imageTracking, "_ISARImageTrackerConfigurationContainers", new List<CalriNia.Services.SpatialAwarenessService.ImageTrackingService.ImageTrackerConfigurationContainer>());
             var spatial = Service<CalriNiaSpatialAwarenessServiceConfiguration>(typeof(CalriNiaSpatialAwarenessService), "Spatial Awareness Service", 5, "_spatialAwarenessServiceImplementation");
@@ -181,6 +181,12 @@ namespace CalriNia.Player.Ares
             SerializedData.Set(import, "_customImportServiceConfigurations", new List<BaseCalriNiaCustomImportServiceConfiguration> { cadImport });
             SerializedData.Set(c, "_generalImportServiceConfiguration", import);
             SerializedData.Set(c, "_enableGeneralImportService", options.EnableOptionalServices);
+
+            // Metadata (007): the provider service the scene installer binds; the metadata manager maps imported models' metadata through it.
+            var metadata = Service<CalriNia.Services.MetadataProviderService.CalriNiaMetadataProviderServiceConfiguration>(
+                typeof(CalriNia.Services.MetadataProviderService.CalriniaMetadataProviderService), "Metadata Provider Service", 15, "_metadataServiceImplementation");
+            SerializedData.Set(c, "_metadataServiceConfiguration", metadata);
+            SerializedData.Set(c, "_enableMetadataService", options.EnableOptionalServices);
 
             // Multi-user: the LAN and Photon profiles and the avatar prefab; no mode starts until the app's session panels ask for one.
             var multiUser = Service<CalriNia.Services.MultiUser.Profiles.CalriNiaMultiUserServiceConfiguration>(typeof(CalriNia.Services.MultiUser.MultiUserService), "Multi-User Service", 14, "_multiUserServiceImplementation");

@@ -22,7 +22,6 @@ namespace CalriNia.Player.Ares
             SettingsCategory("EditorSettings", ("StreamSignalingSetting", SettingsValueTypes.String, "HoloLens 2")),
             SettingsCategory("General", ("StreamSignalingSetting", SettingsValueTypes.String, "HoloLens 2"), ("Language", SettingsValueTypes.Int, 0),
                 ("ShowMainMenu", SettingsValueTypes.Bool, true), ("ShowHandMesh", SettingsValueTypes.Bool, true)),
-            SettingsCategory("localization", ("Language", SettingsValueTypes.Int, 0)),
             SettingsCategory("SceneManagement", ("UnitsSystem", SettingsValueTypes.Int, 0)), SettingsCategory("AugmentedReality", ("FokusPlaneToggle", SettingsValueTypes.Bool, false)),
             SettingsCategory("MxInk", ("MxInkControllerId", SettingsValueTypes.Int, 0)), SettingsCategory("Other", ("AudioStreaming", SettingsValueTypes.Bool, false)), ImportCategory(),
             // The app world's indicator: an AppWorldVisibility (0 hidden).
@@ -68,7 +67,11 @@ namespace CalriNia.Player.Ares
                 ("ManipulationMode", SettingsValueTypes.MultiEnumeration, new MultiEnum(new List<int> { 0 })),
                 ("GeneralMode", SettingsValueTypes.MultiEnumeration, new MultiEnum(new List<int> { 0 })),
                 // The licence's roaming flag and server name (the settings provider keeps them in this category).
-                ("IsRoamingAllowed", SettingsValueTypes.Bool, false), ("LicensingServerName", SettingsValueTypes.String, "")),
+                ("IsRoamingAllowed", SettingsValueTypes.Bool, false), ("LicensingServerName", SettingsValueTypes.String, ""),
+                // The start-up panels: the welcome panel and the new-version notice are shown until the user turns them off; the
+                // last online version the notice was shown for.
+                ("ShowWelcomePanel", SettingsValueTypes.Bool, true), ("ShowVersionChecker", SettingsValueTypes.Bool, true),
+                ("LastAvailableVersionId", SettingsValueTypes.String, "")),
         };
     }
 }

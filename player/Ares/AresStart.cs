@@ -138,6 +138,7 @@ namespace CalriNia.Player.Ares
             // MixedRealityToolkit with the profile CalnoDex's application configuration assigns.
             var mrtkProfile = ScriptableObject.CreateInstance<MixedRealityToolkitConfigurationProfile>();
             mrtkProfile.name = "ARES MRTK Configuration";
+            SceneUnderstandingProfile.Configure(mrtkProfile);
             var mrtkObject = new GameObject("MixedRealityToolkit");
             mrtkObject.SetActive(false);
             mrtkObject.AddComponent<MixedRealityToolkit>();
@@ -169,11 +170,13 @@ namespace CalriNia.Player.Ares
             sceneContext.Installers = installers;
             ConfigurePrefabs(installers, options);
             AssemblyExtensionPrefab.Build(installers);
+            BarCodeTrackers.ArSession(installers);
             // The general import service's completion (see ImportServiceHandOver for why it is not left to 035's CADFileImporter).
             mediators.AddComponent<ImportServiceHandOver>();
             SceneTools.BuildForInstallers(options, contextObject, sceneComponent);
             HierarchyScene.Build(sceneComponent);
             LocalizationScene.Build();
+            FlexiblePartsResources.Register();
             NetworkIdentities.Build(sceneComponent, sceneObjects);
             GuiScene.Build(System.Linq.Enumerable.SelectMany(sceneObjects, o => o.GetComponentsInChildren<Component>(true)));
             ImportProgressScene.Build(sceneComponent);

@@ -10,7 +10,7 @@ namespace CalriNia.Player.Ares
 {
     /// <summary>
     /// The quick-access hand menu as the scene holds it: QuickAccessMenuMediator's GUI container with the menu prefab (a
-    /// button per tool - general, manipulation, selection and view-distance rows - and the rows' panels).
+    /// button per tool - general, manipulation, selection and view-distance rows - and the rows' panels; injected when made).
     /// </summary>
     public static class QuickAccessScene
     {
@@ -18,6 +18,8 @@ namespace CalriNia.Player.Ares
         public static void Build(Func<Type, Component> sceneComponent)
         {
             var prefab = Engine.CreatePrefab("QuickAccessMenu");
+            // The controller instantiates the menu outside the container: the prefab's auto-injecter injects it from the scene's.
+            prefab.AddComponent<Zenject.ZenAutoInjecter>();
             var menu = prefab.AddComponent<QuickAccessMenu>();
             var basePanel = SceneTools.Child("quickAccessBasePanel", prefab);
             SerializedData.Set(menu, "_quickAccessBasePanel", basePanel);

@@ -204,7 +204,7 @@ namespace Microsoft.MixedReality.Toolkit
 
             if (activeProfile.IsSpatialAwarenessSystemEnabled)
             {
-                RegisterService<IMixedRealitySpatialAwarenessSystem>(new MixedRealitySpatialAwarenessSystem(null));
+                RegisterService<IMixedRealitySpatialAwarenessSystem>(new MixedRealitySpatialAwarenessSystem(activeProfile.SpatialAwarenessSystemProfile));
             }
 
             if (activeProfile.IsTeleportSystemEnabled)

@@ -17,6 +17,9 @@ namespace Microsoft.MixedReality.Toolkit
         private bool enableSpatialAwarenessSystem = false;
 
         [SerializeField]
+        private SpatialAwareness.MixedRealitySpatialAwarenessSystemProfile spatialAwarenessSystemProfile;
+
+        [SerializeField]
         private bool enableTeleportSystem = true;
 
         [SerializeField]
@@ -41,6 +44,12 @@ namespace Microsoft.MixedReality.Toolkit
         {
             get => enableSpatialAwarenessSystem;
             set => enableSpatialAwarenessSystem = value;
+        }
+
+        public SpatialAwareness.MixedRealitySpatialAwarenessSystemProfile SpatialAwarenessSystemProfile
+        {
+            get => spatialAwarenessSystemProfile;
+            internal set => spatialAwarenessSystemProfile = value;
         }
 
         public bool IsTeleportSystemEnabled

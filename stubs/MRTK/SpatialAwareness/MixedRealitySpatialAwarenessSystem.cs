@@ -1,4 +1,5 @@
-// Stand-in for MRTK2's Microsoft.MixedReality.Toolkit.SpatialAwareness.MixedRealitySpatialAwarenessSystem: holds observers and their parent object.
+// Stand-in for MRTK2's Microsoft.MixedReality.Toolkit.SpatialAwareness.MixedRealitySpatialAwarenessSystem: holds observers (made from its profile's
+// observer configurations when it initializes) and their parent object.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -47,6 +48,28 @@ namespace Microsoft.MixedReality.Toolkit.SpatialAwareness
         public void ClearObservations()
         {
             foreach (var observer in GetDataProviders<IMixedRealitySpatialAwarenessObserver>()) observer.ClearObservations();
+        }
+
+        public override void Initialize()
+        {
+            if (ConfigurationProfile is MixedRealitySpatialAwarenessSystemProfile profile)
+                foreach (var configuration in profile.ObserverConfigurations)
+                    AddObserver((IMixedRealityDataProvider)System.Activator.CreateInstance(configuration.ComponentType.Type,
+                        this, configuration.ComponentName, configuration.Priority, configuration.ObserverProfile));
+            foreach (IMixedRealityDataProvider observer in observers) observer.Initialize();
+            base.Initialize();
+        }
+
+        public override void Enable()
+        {
+            foreach (IMixedRealityDataProvider observer in observers) observer.Enable();
+            base.Enable();
+        }
+
+        public override void Disable()
+        {
+            foreach (IMixedRealityDataProvider observer in observers) observer.Disable();
+            base.Disable();
         }
 
         public override void Update()

@@ -125,7 +125,7 @@ namespace CalriNia.ARES.Systems.Localization
                 return;
             }
 
-            _settingsIOMediator.SaveSettings(categorySettings, SettingsSavedFileType.Json);
+            _settingsIOMediator.SaveSettings(categorySettings, SettingsSavedFileType.User);
         }
 
         /// <summary>
@@ -135,7 +135,7 @@ namespace CalriNia.ARES.Systems.Localization
         private void LoadLanguage()
         {
 #pragma warning disable CS0618
-            IParsedSettingsContainer parsedSettingsContainer = _settingsService.GetParsedSettingsContainer(SettingsCategory.localization.ToString());
+            IParsedSettingsContainer parsedSettingsContainer = _settingsService.GetParsedSettingsContainer(LANGUAGE_CATEGORY);
 #pragma warning restore CS0618
 
             GetLanguageFromSettingsContainer(parsedSettingsContainer);

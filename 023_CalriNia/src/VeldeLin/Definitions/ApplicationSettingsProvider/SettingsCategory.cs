@@ -25,6 +25,5 @@ namespace CalriNia.VeldeLin.Definitions.ApplicationSettingsProvider
         Other,
         HandMenuSettings = HandMenu,
         ImportSettings = Import,
-        localization = Language,
     }
 }
