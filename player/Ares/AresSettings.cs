@@ -62,7 +62,8 @@ namespace CalriNia.Player.Ares
         /// <summary>The hand-menu settings' categories: the tool modes each hand-menu row offers (one selected each).</summary>
         public static List<BaseCategorySettingsContainerConfiguration> HandMenuCategories() => new List<BaseCategorySettingsContainerConfiguration>
         {
-            SettingsCategory("HandMenu",
+            // The window shows the tool-mode rows; the other values are kept for the licence window and the start-up panels.
+            SettingsCategory("HandMenu", item => SerializedData.Set(item, "_exposed", item.Key.EndsWith("Mode")),
                 ("SelectionMode", SettingsValueTypes.MultiEnumeration, new MultiEnum(new List<int> { 0 })),
                 ("ManipulationMode", SettingsValueTypes.MultiEnumeration, new MultiEnum(new List<int> { 0 })),
                 ("GeneralMode", SettingsValueTypes.MultiEnumeration, new MultiEnum(new List<int> { 0 })),

@@ -174,6 +174,8 @@ namespace CalriNia.Player.Ares
             // The general import service's completion (see ImportServiceHandOver for why it is not left to 035's CADFileImporter).
             mediators.AddComponent<ImportServiceHandOver>();
             SceneTools.BuildForInstallers(options, contextObject, sceneComponent);
+            SessionWindowScene.Build(sceneComponent);
+            HandMenuSettingsScene.Build(sceneComponent);
             HierarchyScene.Build(sceneComponent);
             LocalizationScene.Build();
             FlexiblePartsResources.Register();

@@ -74,7 +74,7 @@ namespace CalriNia.Player.Ares
         }
 
         /// <summary>A bool setting's widget: a check-mark toggle.</summary>
-        static SettingsValueGUIType BoolWidget()
+        internal static SettingsValueGUIType BoolWidget()
         {
             var widget = Engine.CreatePrefab("SettingsBool");
             widget.AddComponent<Interactable>();
@@ -93,7 +93,7 @@ namespace CalriNia.Player.Ares
         }
 
         /// <summary>A row of the content page: label and value side by side.</summary>
-        static SettingsUiRect Row(string name)
+        internal static SettingsUiRect Row(string name)
         {
             var row = Engine.CreatePrefab(name);
             row.AddComponent<RectTransform>();
@@ -101,7 +101,7 @@ namespace CalriNia.Player.Ares
             return row.AddComponent<SettingsUiRect>();
         }
 
-        static GameObject Label(string name, GameObject parent)
+        internal static GameObject Label(string name, GameObject parent)
         {
             var label = SceneTools.Child(name, parent);
             label.AddComponent<TextMeshProUGUI>();
@@ -109,6 +109,6 @@ namespace CalriNia.Player.Ares
             return label;
         }
 
-        static RectTransform Rect(string name, GameObject parent) => SceneTools.Child(name, parent).AddComponent<RectTransform>();
+        internal static RectTransform Rect(string name, GameObject parent) => SceneTools.Child(name, parent).AddComponent<RectTransform>();
     }
 }
