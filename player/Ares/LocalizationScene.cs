@@ -10,6 +10,8 @@ namespace CalriNia.Player.Ares
 
         public static void Build()
         {
+            // A start after a quit in the same process finds the quit session's locale assets destroyed (a new process has none).
+            LocalizationSettings.AvailableLocales.Locales.RemoveAll(locale => locale == null);
             foreach (var code in Codes)
                 if (LocalizationSettings.AvailableLocales.GetLocale(new LocaleIdentifier(code)) == null)
                     LocalizationSettings.AvailableLocales.AddLocale(Locale.CreateLocale(code));

@@ -7,7 +7,7 @@ using Xunit;
 namespace Tests.AresShell
 {
     /// <summary>
-    /// The welcome panel: as the licence server refuses the check-out it shows its demo section.
+    /// The welcome panel: it opens at start and, as the licence server refuses the check-out, shows its demo section.
     /// Its "activate licence" command closes it and opens the licence window, whose closing brings the welcome panel back.
     /// </summary>
     [Collection(AresAppCollection.Name)]
@@ -25,9 +25,8 @@ namespace Tests.AresShell
             var welcome = _app.Session.Container.Resolve<WelcomePanelMediator>();
             var licensing = _app.Session.Container.Resolve<LicensingService>();
             var licenceWindow = _app.Session.Container.Resolve<LicenseMenuManager>();
-            Assert.True(_app.Session.WaitUntilInitialized(welcome));
-            _app.Session.InFrame(welcome.OpenGUI);
-            Assert.NotNull(Panel());
+            // It opens by itself once the app is ready (the HandMenu settings say to show it at start; no newer version is out).
+            Assert.True(_app.Session.TickUntil(() => Panel() != null, 20));
             Assert.True(licensing.IsDemoMode);
             Assert.True(Panel().transform.Find("DemoSection").gameObject.activeSelf);
             Assert.False(Panel().transform.Find("LicensedSection").gameObject.activeSelf);

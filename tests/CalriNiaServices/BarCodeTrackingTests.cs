@@ -2,12 +2,9 @@ using System;
 using System.Collections.Generic;
 using CalriNia.Isar.ARFoundation;
 using CalriNia.Isar.ARSubsystems;
-using CalriNia.Player.Ares;
-using CalriNia.Services.SpatialAwarenessService.BarCodeService;
 using CalriNia.VeldeLin.Core.Application;
 using CalriNia.VeldeLin.Core.Services;
 using CalriNia.VeldeLin.Definitions.SpatialAwarenessService.BarCodeService;
-using Microsoft.MixedReality.Toolkit.Utilities;
 using UnityEngine;
 using UnityEngine.XR.ARSubsystems;
 using UtilityBox;
@@ -27,14 +24,11 @@ namespace Tests.CalriNiaServices
             Assert.True(_app.AllServicesInitialized);
             var barCode = CalnoDex.GetService<ICalriNiaBarCodeService>();
 
-            // The AR session the installers made from its prefab; the prefab's QR code manager is art the player lacks, so it is added here.
+            // The AR session the installers made from its prefab, with its QR code tracker manager.
             var session = Singleton2<AresArSession>.Instance;
             Assert.NotNull(session);
-            bool added = session.QrCodeTrackerManager == null;
-            var manager = added ? session.gameObject.AddComponent<ARESQrCodeTrackerManager>() : session.QrCodeTrackerManager;
-
-            var trackerConfiguration = ScriptableObject.CreateInstance<BarCodeTrackerConfiguration>();
-            SerializedData.Set(trackerConfiguration, "_barCodeTrackerType", new SystemType(typeof(ISARQRCodeTracker)));
+            var manager = session.QrCodeTrackerManager;
+            Assert.NotNull(manager);
 
             var events = new List<string>();
             void Found(object sender, BarCodeTrackingEventArgs e) => events.Add("found " + e.DecodedString);
@@ -45,8 +39,7 @@ namespace Tests.CalriNiaServices
             var code = new XRQrCode(id, Pose.identity, TrackingState.Tracking, 0.1f, "PART-033");
             try
             {
-                // As 035's QRCodeReaderHandler does with the device's configuration: the service builds the configured tracker.
-                barCode.Initialize(trackerConfiguration);
+                // At start 035's QRCodeReaderHandler handed the service the tracker configured for the streamed device.
                 Assert.Equal(QRServiceState.Ready, barCode.State);
                 Assert.Equal(QRTrackerState.Ready, barCode.TrackerState);
 
@@ -74,10 +67,6 @@ namespace Tests.CalriNiaServices
                 barCode.OnCodeFound -= Found;
                 barCode.OnCodeLost -= Lost;
                 manager.ApplyChanges(null, null, new[] { id });
-                if (added)
-                {
-                    UnityEngine.Object.DestroyImmediate(manager);
-                }
             }
         }
     }
