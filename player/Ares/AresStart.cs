@@ -183,6 +183,7 @@ namespace CalriNia.Player.Ares
             GuiScene.Build(System.Linq.Enumerable.SelectMany(sceneObjects, o => o.GetComponentsInChildren<Component>(true)));
             ImportProgressScene.Build(sceneComponent);
             SceneViewScene.Build(sceneComponent);
+            FileBrowserScene.Build(sceneComponent);
             ObjectInteractionWindow.Build(sceneComponent);
             TrackingScene.Build(sceneComponent);
             Debug.Log("ARES: the scene installers install the scene: " + string.Join(", ", installerTypes));

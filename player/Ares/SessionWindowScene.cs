@@ -49,7 +49,7 @@ namespace CalriNia.Player.Ares
                 var panelPrefab = Engine.CreatePrefab(element.Name);
                 var panelElement = panelPrefab.AddComponent(element);
                 GuiScene.Fill(panelElement, panelPrefab, 1);
-                Interactables(panelPrefab);
+                GuiPrefabs.Interactables(panelPrefab);
                 GuiContainer(mediator, controller, panelElement);
                 GuiScene.Fill(mediator, mediator.gameObject, 0);
                 // The session panels' connection-state icons and names (an asset with its list, empty here).
@@ -86,13 +86,6 @@ namespace CalriNia.Player.Ares
                     list.Add(container);
                     field.SetValue(mediator, list);
                 }
-        }
-
-        /// <summary>The prefab's buttons: each CalriNia action on its MRTK interactable.</summary>
-        static void Interactables(GameObject prefab)
-        {
-            foreach (var action in prefab.GetComponentsInChildren<CalriNia.VeldeLin.Definitions.UserInterface.CalriNiaAction>(true))
-                if (action.GetComponent<Microsoft.MixedReality.Toolkit.UI.Interactable>() == null) action.gameObject.AddComponent<Microsoft.MixedReality.Toolkit.UI.Interactable>();
         }
 
         /// <summary>The panel's notification assets, each with the buttons of its kind.</summary>

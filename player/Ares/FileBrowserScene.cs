@@ -1,0 +1,32 @@
+using System;
+using CalriNia.ARES.Systems.FileBrowser;
+using CalriNia.ARES.Systems.Hierarchy;
+using UnityEngine;
+
+namespace CalriNia.Player.Ares
+{
+    /// <summary>
+    /// The file browser window as its art holds it: the browser base of CalriNiaFileBrowser's GUI profile is a detachable panel
+    /// with the browser element (its path header, file list, bookmarks, buttons and toggles blank; the icon material) and the path header with its part and separator prefabs.
+    /// </summary>
+    public static class FileBrowserScene
+    {
+        public static void Build(Func<Type, Component> sceneComponent)
+        {
+            var profile = GuiScene.Profile<FileBrowserGUIProfile>(sceneComponent(typeof(CalriNiaFileBrowser)));
+            profile.BrowserBase = GuiPrefabs.Prefab("FileBrowser", typeof(DetachablePanel), typeof(FileBrowserGuiElement));
+            // The files' icons: the material each category's icon is drawn with (the icons themselves are blank).
+            SerializedData.Set(profile.BrowserBase.GetComponent<FileBrowserGuiElement>(), "_baseIconMaterial",
+                new Material(Shader.Find("Universal Render Pipeline/Unlit")) { name = "FileIcon" });
+            profile.DefaultIcon = new Texture2D(1, 1) { name = "DefaultFileIcon" };
+            // The path header: a part per folder of the path (its name, a button to go there) and a separator after each.
+            profile.PathText = GuiPrefabs.Prefab("FilePath", typeof(FilePathGUIBehaviour));
+            var path = profile.PathText.GetComponent<FilePathGUIBehaviour>();
+            path.PathPartPrefab = GuiPrefabs.Prefab("FilePathPart", typeof(RectTransform), typeof(FilePathTextPart));
+            var button = SceneTools.Child("Button", path.PathPartPrefab);
+            button.AddComponent<BoxCollider>();
+            button.AddComponent<Microsoft.MixedReality.Toolkit.UI.Interactable>();
+            path.PathSeperatorPrefab = Engine.CreatePrefab("FilePathSeparator");
+        }
+    }
+}

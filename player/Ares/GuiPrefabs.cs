@@ -1,0 +1,38 @@
+using System;
+using CalriNia.ARES.GlobalGUI.ScrollableLists;
+using CalriNia.VeldeLin.Definitions.UserInterface;
+using Microsoft.MixedReality.Toolkit.UI;
+using UnityEngine;
+
+namespace CalriNia.Player.Ares
+{
+    /// <summary>
+    /// Blank GUI prefabs as the art holds them: the components a controller looks up on the prefab's root (in the order the
+    /// controller takes them), each with the children its inspector names (<see cref="GuiScene.Fill"/>), every button an MRTK
+    /// interactable, and the scrollable lists' row prefab.
+    /// </summary>
+    public static class GuiPrefabs
+    {
+        public static GameObject Prefab(string name, params Type[] components)
+        {
+            var prefab = Engine.CreatePrefab(name);
+            foreach (var type in components) GuiScene.Fill(prefab.AddComponent(type), prefab, 1);
+            Interactables(prefab);
+            return prefab;
+        }
+
+        /// <summary>The prefab's buttons: each CalriNia action on its MRTK interactable.</summary>
+        public static void Interactables(GameObject prefab)
+        {
+            foreach (var action in prefab.GetComponentsInChildren<CalriNiaAction>(true))
+                if (action.GetComponent<Interactable>() == null) action.gameObject.AddComponent<Interactable>();
+        }
+
+        /// <summary>Gives the prefab's scrollable lists their row prefab (a blank one of the row class).</summary>
+        public static void ListRows(GameObject prefab, Type row)
+        {
+            foreach (var list in prefab.GetComponentsInChildren<AresScrollableList>(true))
+                SerializedData.Set(list, "_listItemPrefab", Prefab(row.Name, row).GetComponent(row));
+        }
+    }
+}

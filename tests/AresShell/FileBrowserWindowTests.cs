@@ -1,0 +1,40 @@
+using CalriNia.ARES.Systems.FileBrowser;
+using CalriNia.ARES.Systems.WelcomePanel;
+using Tests.CalriNiaServices;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.AresShell
+{
+    /// <summary>
+    /// The file browser: the welcome panel's "import model" closes the panel and opens the browser window where the panel was;
+    /// its close button closes it and brings the welcome panel back.
+    /// </summary>
+    [Collection(AresAppCollection.Name)]
+    public class FileBrowserWindowTests
+    {
+        private readonly AresAppFixture _app;
+        public FileBrowserWindowTests(AresAppFixture app) => _app = app;
+
+        [Fact]
+        public void ImportModelOpensTheBrowserAndItsCloseButtonReturnsToTheWelcomePanel()
+        {
+            Assert.True(_app.AllServicesInitialized);
+            var welcome = _app.Session.Container.Resolve<WelcomePanelMediator>();
+            Assert.True(_app.Session.WaitUntilInitialized(welcome));
+            var viewModel = Object.FindObjectOfType<SceneMonoInstaller>().WelcomePanelViewModel;
+
+            _app.Session.InFrame(() => viewModel.ImportModelCommand.Execute());
+            _app.Session.Tick();
+            var browser = Object.FindObjectOfType<FileBrowserGuiElement>();
+            Assert.NotNull(browser);
+            Assert.Null(Object.FindObjectOfType<WelcomePanel>());
+
+            _app.Session.InFrame(() => browser.transform.Find("_closeButton").GetComponent<Microsoft.MixedReality.Toolkit.UI.Interactable>().TriggerOnClick());
+            _app.Session.Tick();
+            Assert.Null(Object.FindObjectOfType<FileBrowserGuiElement>());
+            Assert.True(_app.Session.TickUntil(() => Object.FindObjectOfType<WelcomePanel>() != null, 5));
+            _app.Session.InFrame(welcome.CloseWelcomePanel);
+        }
+    }
+}
