@@ -184,6 +184,7 @@ namespace CalriNia.Player.Ares
             ImportProgressScene.Build(sceneComponent);
             SceneViewScene.Build(sceneComponent);
             FileBrowserScene.Build(sceneComponent);
+            SpaceManagerScene.Build(sceneComponent);
             ObjectInteractionWindow.Build(sceneComponent);
             TrackingScene.Build(sceneComponent);
             Debug.Log("ARES: the scene installers install the scene: " + string.Join(", ", installerTypes));

@@ -1,5 +1,4 @@
 using System;
-using CalriNia.ARES.GlobalGUI.ScrollableLists;
 using CalriNia.VeldeLin.Definitions.UserInterface;
 using Microsoft.MixedReality.Toolkit.UI;
 using UnityEngine;
@@ -21,6 +20,16 @@ namespace CalriNia.Player.Ares
             return prefab;
         }
 
+        /// <summary>Fills every component of the prefab (and those the filling adds, a few levels down) as <see cref="Prefab"/> does.</summary>
+        public static void FillAll(GameObject prefab)
+        {
+            var filled = new System.Collections.Generic.HashSet<Component>();
+            for (int pass = 0; pass < 3; pass++)
+                foreach (var component in prefab.GetComponentsInChildren<MonoBehaviour>(true))
+                    if (filled.Add(component)) GuiScene.Fill(component, prefab, 1);
+            Interactables(prefab);
+        }
+
         /// <summary>The prefab's buttons: each CalriNia action on its MRTK interactable.</summary>
         public static void Interactables(GameObject prefab)
         {
@@ -28,11 +37,11 @@ namespace CalriNia.Player.Ares
                 if (action.GetComponent<Interactable>() == null) action.gameObject.AddComponent<Interactable>();
         }
 
-        /// <summary>Gives the prefab's scrollable lists their row prefab (a blank one of the row class).</summary>
-        public static void ListRows(GameObject prefab, Type row)
+        /// <summary>Gives the prefab's scrollable lists of the list class their row prefab (a blank one of the row class).</summary>
+        public static void ListRows(GameObject prefab, Type list, Type row)
         {
-            foreach (var list in prefab.GetComponentsInChildren<AresScrollableList>(true))
-                SerializedData.Set(list, "_listItemPrefab", Prefab(row.Name, row).GetComponent(row));
+            foreach (var scrollableList in prefab.GetComponentsInChildren(list, true))
+                SerializedData.Set(scrollableList, "_listItemPrefab", Prefab(row.Name, row).GetComponent(row));
         }
     }
 }

@@ -39,10 +39,13 @@ namespace CalriNia.Player.Ares
 
             // Its tabs (header tab and panel): local and cloud sessions, the session's users, the session settings.
             var tabs = new List<SessionPanelHandlerContainer>();
-            foreach (var (mode, panel, controller, element) in new[] { (SessionConnectionType.Local, typeof(LocalSessionPanelMediator), typeof(LocalSessionPanelController), typeof(LocalSessionPanel)),
-                         (SessionConnectionType.Cloud, typeof(CloudSessionPanelMediator), typeof(CloudSessionPanelController), typeof(CloudSessionPanel)),
-                         (SessionConnectionType.SessionPlayer, typeof(UserPanelMediator), typeof(UserPanelController), typeof(SessionUserPanel)),
-                         (SessionConnectionType.SessionSettings, typeof(SessionSettingsPanelMediator), typeof(SessionSettingsPanelController), typeof(SessionSettingsPanel)) })
+            foreach (var (mode, panel, controller, element, row) in new[]
+                     {
+                         (SessionConnectionType.Local, typeof(LocalSessionPanelMediator), typeof(LocalSessionPanelController), typeof(LocalSessionPanel), typeof(SessionListItem)),
+                         (SessionConnectionType.Cloud, typeof(CloudSessionPanelMediator), typeof(CloudSessionPanelController), typeof(CloudSessionPanel), typeof(SessionListItem)),
+                         (SessionConnectionType.SessionPlayer, typeof(UserPanelMediator), typeof(UserPanelController), typeof(SessionUserPanel), typeof(UserListItem)),
+                         (SessionConnectionType.SessionSettings, typeof(SessionSettingsPanelMediator), typeof(SessionSettingsPanelController), typeof(SessionSettingsPanel), null),
+                     })
             {
                 var mediator = sceneComponent(panel);
                 Notifications(mediator);
@@ -50,6 +53,8 @@ namespace CalriNia.Player.Ares
                 var panelElement = panelPrefab.AddComponent(element);
                 GuiScene.Fill(panelElement, panelPrefab, 1);
                 GuiPrefabs.Interactables(panelPrefab);
+                // The sessions found (or the session's users), a row each.
+                if (row != null) GuiPrefabs.ListRows(panelPrefab, typeof(CalriNia.ARES.GlobalGUI.ScrollableLists.AresScrollableList), row);
                 GuiContainer(mediator, controller, panelElement);
                 GuiScene.Fill(mediator, mediator.gameObject, 0);
                 // The session panels' connection-state icons and names (an asset with its list, empty here).

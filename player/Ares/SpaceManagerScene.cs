@@ -1,0 +1,57 @@
+using System;
+using System.Collections.Generic;
+using CalriNia.ARES.GlobalGUI.DropDowns;
+using CalriNia.ARES.Systems.Hierarchy;
+using UnityEngine;
+using Zenject;
+
+namespace CalriNia.Player.Ares
+{
+    /// <summary>
+    /// The hierarchy window (the hand menu's hierarchy entry) as its art holds it: SpaceManagerMediator's GUI profile names a
+    /// window that is a detachable menu first (the hand menu takes the window's first GUI element) with the space manager element
+    /// beside it (its lists, panels, buttons and tab browsing blank), injected from the scene when the controller instantiates it.
+    /// </summary>
+    public static class SpaceManagerScene
+    {
+        public static void Build(Func<Type, Component> sceneComponent)
+        {
+            var profile = GuiScene.Profile<SpaceManagerGuiProfile>(sceneComponent(typeof(SpaceManagerMediator)));
+            var window = Engine.CreatePrefab("SpaceManager");
+            window.AddComponent<ZenAutoInjecter>();
+            SceneTools.DetachableWindow(window);
+            var element = window.AddComponent<SpaceManagerGuiElement>();
+            // The selection-mode and filter drop-downs' choices (an entry per mode, labelled with its name).
+            element.SelectionDropDownContainers = Choices<SelectionModeType>();
+            element.FilterDropDownContainers = Choices<HierarchyFilterModeType>();
+            // The property panel beside the list: a detachable panel of its own.
+            var properties = SceneTools.Child("PropertyPanel", window);
+            properties.AddComponent<DetachablePanel>();
+            SerializedData.Set(element, "_propertyPanel", properties.AddComponent<PropertyPanelGuiElement>());
+            GuiPrefabs.FillAll(window);
+            // Each drop-down's list of choices.
+            foreach (var dropDown in window.GetComponentsInChildren<CalriNia.ARES.GlobalGUI.DropDowns.CanvasRegularDropDown>(true))
+                SceneTools.Child("List", dropDown.gameObject).AddComponent<CalriNia.ARES.GlobalGUI.DropDowns.UpdateDropDownList>();
+            GuiPrefabs.FillAll(window);
+            // The rows: a hierarchy element per row of the tree list, an entry per row of a drop-down.
+            GuiPrefabs.ListRows(window, typeof(CalriNia.ARES.GlobalGUI.ScrollableLists.AresScrollableList), typeof(ElementObjectBehaviour));
+            GuiPrefabs.ListRows(window, typeof(CalriNia.ARES.GlobalGUI.ScrollableLists.ScrollableList), typeof(CanvasDropdownListItem));
+            // A tab per model in the space (its button and label, the collider fitted to it while it is enabled).
+            profile.TabGameObject = GuiPrefabs.Prefab("HierarchyTab", typeof(CanvasHeaderTab));
+            foreach (var tab in new[] { profile.TabGameObject, window })
+                foreach (var header in tab.GetComponentsInChildren<CanvasHeaderTab>(true))
+                    header.gameObject.AddComponent<Microsoft.MixedReality.Toolkit.UX.RectTransformColliderFitter>();
+            foreach (var browse in new[] { "BrowseButtonPrevious", "BrowseButtonNext" })
+                SceneTools.Button("Button", (GameObject)typeof(SpaceManagerGuiElement).GetField(browse).GetValue(element));
+            GuiPrefabs.Interactables(window);
+            profile.SpaceManagerPrefab = element;
+        }
+
+        static List<DropDownItemContainer> Choices<T>() where T : Enum
+        {
+            var choices = new List<DropDownItemContainer>();
+            foreach (var name in Enum.GetNames(typeof(T))) choices.Add(new DropDownItemContainer { Text = name, UseLocaID = false, UseIcon = false });
+            return choices;
+        }
+    }
+}
