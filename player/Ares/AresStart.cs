@@ -185,6 +185,7 @@ namespace CalriNia.Player.Ares
             SceneViewScene.Build(sceneComponent);
             FileBrowserScene.Build(sceneComponent);
             SpaceManagerScene.Build(sceneComponent);
+            MultimediaScene.Build(sceneComponent);
             ObjectInteractionWindow.Build(sceneComponent);
             TrackingScene.Build(sceneComponent);
             Debug.Log("ARES: the scene installers install the scene: " + string.Join(", ", installerTypes));

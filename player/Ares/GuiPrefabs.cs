@@ -41,7 +41,12 @@ namespace CalriNia.Player.Ares
         public static void ListRows(GameObject prefab, Type list, Type row)
         {
             foreach (var scrollableList in prefab.GetComponentsInChildren(list, true))
-                SerializedData.Set(scrollableList, "_listItemPrefab", Prefab(row.Name, row).GetComponent(row));
+            {
+                // A row's rectangle (the list lays its rows out by their size).
+                var rowPrefab = Prefab(row.Name, typeof(RectTransform), row);
+                rowPrefab.GetComponent<RectTransform>().sizeDelta = new Vector2(100, 10);
+                SerializedData.Set(scrollableList, "_listItemPrefab", rowPrefab.GetComponent(row));
+            }
         }
     }
 }
