@@ -171,8 +171,7 @@ namespace CalriNia.Player.Ares
             ConfigurePrefabs(installers, options);
             AssemblyExtensionPrefab.Build(installers);
             BarCodeTrackers.ArSession(installers);
-            // The general import service's completion (see ImportServiceHandOver for why it is not left to 035's CADFileImporter).
-            mediators.AddComponent<ImportServiceHandOver>();
+            IsarOverlayScene.Build(installers);
             SceneTools.BuildForInstallers(options, contextObject, sceneComponent);
             SessionWindowScene.Build(sceneComponent);
             HandMenuSettingsScene.Build(sceneComponent);
