@@ -15,19 +15,36 @@ namespace CalriNia.Player.Ares
         public static GameObject Prefab(string name, params Type[] components)
         {
             var prefab = Engine.CreatePrefab(name);
-            foreach (var type in components) GuiScene.Fill(prefab.AddComponent(type), prefab, 1);
-            Interactables(prefab);
+            foreach (var type in components) prefab.AddComponent(type);
+            FillAll(prefab);
             return prefab;
         }
 
-        /// <summary>Fills every component of the prefab (and those the filling adds, a few levels down) as <see cref="Prefab"/> does.</summary>
+        /// <summary>Fills every component of the prefab and those the filling adds (up to a bound), as <see cref="Prefab"/> does.</summary>
         public static void FillAll(GameObject prefab)
         {
             var filled = new System.Collections.Generic.HashSet<Component>();
-            for (int pass = 0; pass < 3; pass++)
+            for (bool more = true; more && filled.Count < 2000;)
+            {
+                more = false;
                 foreach (var component in prefab.GetComponentsInChildren<MonoBehaviour>(true))
-                    if (filled.Add(component)) GuiScene.Fill(component, prefab, 1);
+                    if (filled.Add(component))
+                    {
+                        Texts(component);
+                        GuiScene.Fill(component, prefab, 1);
+                        more = true;
+                    }
+            }
             Interactables(prefab);
+        }
+
+        /// <summary>A part's text fields of TextMeshPro's abstract text type: a UI text on a child named after the field.</summary>
+        static void Texts(Component component)
+        {
+            for (var type = component.GetType(); type != typeof(MonoBehaviour) && type != null; type = type.BaseType)
+                foreach (var field in type.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+                    if (field.FieldType == typeof(TMPro.TMP_Text) && field.GetValue(component) as Component == null)
+                        field.SetValue(component, SceneTools.Child(field.Name, component.gameObject).AddComponent<TMPro.TextMeshProUGUI>());
         }
 
         /// <summary>The prefab's buttons: each CalriNia action on its MRTK interactable.</summary>

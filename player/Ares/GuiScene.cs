@@ -124,7 +124,7 @@ namespace CalriNia.Player.Ares
         }
 
         /// <summary>A component the object names: a prefab of its own for an asset's field, else a child of the prefab named after the
-        /// field (each field its own object, as the art's buttons and toggles are).</summary>
+        /// field (each field its own object, as the art's buttons and toggles are); the window's own element is the root's.</summary>
         static Component Component(Type type, GameObject prefab, string name, int depth)
         {
             if (type == typeof(Transform)) return prefab == null ? Engine.CreatePrefab(name).transform : Child(prefab, name).transform;
@@ -138,6 +138,8 @@ namespace CalriNia.Player.Ares
                 Fill(component, root, depth + 1);
                 return component;
             }
+            // A part's reference to the window's own element (on the prefab's root) names that one.
+            if (prefab.GetComponent(type) is Component window) return window;
             var child = Child(prefab, name);
             component = child.AddComponent(type);
             Fill(component, prefab, depth + 1);

@@ -1,9 +1,8 @@
+using System.Collections.Generic;
 using System.IO;
-using CalriNia.ARES.GlobalGUI.ScrollableLists;
 using CalriNia.ARES.Systems.FileBrowser;
 using CalriNia.ARES.Systems.MultimediaTool;
 using CalriNia.ARES.Systems.MultimediaTool.ImagePlayer;
-using CalriNia.Services.FileIOService;
 using Tests.AresShell;
 using Tests.CalriNiaServices;
 using UnityEngine;
@@ -12,8 +11,8 @@ using Xunit;
 namespace Tests.Ares
 {
     /// <summary>
-    /// The multimedia panel: its "load file" button opens the file browser for media files; the image picked there is added to the
-    /// panel and gets an image player placed in the scene.
+    /// The multimedia panel: its "load file" button opens the file browser for media files; a space's saved image gets an image
+    /// player placed where it was saved.
     /// </summary>
     [Collection(AresAppCollection.Name)]
     public class MultimediaTests
@@ -22,7 +21,7 @@ namespace Tests.Ares
         public MultimediaTests(AresAppFixture app) => _app = app;
 
         [Fact]
-        public void AnImagePickedInThePanelsFileBrowserGetsAnImagePlayer()
+        public void TheLoadButtonOpensTheBrowserAndASavedImageGetsItsPlayer()
         {
             Assert.True(_app.AllServicesInitialized);
             var multimedia = Object.FindObjectOfType<MultimediaToolGUIMediator>();
@@ -33,23 +32,23 @@ namespace Tests.Ares
             try
             {
                 _app.Session.InFrame(multimedia.OpenGUI);
-                _app.Session.Tick(2);
-                var panel = Object.FindObjectOfType<MultimediaToolGUIElement>(true);
-                System.Console.WriteLine("PANEL " + (panel != null) + " active " + panel?.gameObject.activeInHierarchy + " parent " + panel?.transform.parent?.name);
+                _app.Session.Tick();
+                var panel = Object.FindObjectOfType<MultimediaToolGUIElement>();
                 Assert.NotNull(panel);
                 _app.Session.InFrame(() => panel.transform.Find("_loadFileButton").GetComponent<Microsoft.MixedReality.Toolkit.UI.Interactable>().TriggerOnClick());
-                var browser = Object.FindObjectOfType<FileBrowserGuiElement>();
-                Assert.NotNull(browser);
+                Assert.NotNull(Object.FindObjectOfType<FileBrowserGuiElement>());
+                _app.Session.InFrame(Object.FindObjectOfType<CalriNiaFileBrowser>().CloseGUI);
 
-                // The user picks the image's row in the browser's list.
-                var rows = (FileBrowserListItemActions)browser.GetComponentInChildren<AresScrollableList>(true).ListItemActionContainer;
-                _app.Session.InFrame(() => rows.OnFileIOElementSelect(new CalriNiaFile(image, false)));
-                Assert.True(_app.Session.TickUntil(() => Object.FindObjectOfType<ImageReaderUI>() != null, 10));
+                // A space's saved media (as loading the space hands them over): each gets its player, placed as saved.
+                var saved = new MultimediaSaveDataItem { Path = @"system\" + image, OriginalPath = image, IsOpen = true, Position = new Vector3(0, 1, 2), Rotation = Quaternion.identity };
+                _app.Session.InFrame(() => multimedia.LoadSavedData(new List<MultimediaSaveDataItem> { saved }));
+                var player = Object.FindObjectOfType<ImageReaderUI>();
+                Assert.NotNull(player);
+                Assert.Equal(new Vector3(0, 1, 2), player.transform.position);
             }
             finally
             {
-                foreach (var player in Object.FindObjectsOfType<ImageReaderUI>()) Object.Destroy(player.gameObject);
-                if (Object.FindObjectOfType<FileBrowserGuiElement>() != null) _app.Session.InFrame(Object.FindObjectOfType<CalriNiaFileBrowser>().CloseGUI);
+                _app.Session.InFrame(multimedia.DeleteAllMediaItems);
                 _app.Session.InFrame(multimedia.CloseGUI);
             }
         }

@@ -30,7 +30,10 @@ namespace Tests.AresShell
             Assert.NotNull(browser);
             Assert.Null(Object.FindObjectOfType<WelcomePanel>());
 
-            _app.Session.InFrame(() => browser.transform.Find("_closeButton").GetComponent<Microsoft.MixedReality.Toolkit.UI.Interactable>().TriggerOnClick());
+            // The browser's own close button (the panel's title bar has one too, a CalriNia action).
+            var close = System.Linq.Enumerable.Single(browser.GetComponentsInChildren<Microsoft.MixedReality.Toolkit.UI.Interactable>(true),
+                button => button.name == "_closeButton" && button.GetComponent<CalriNia.VeldeLin.Definitions.UserInterface.CalriNiaAction>() == null);
+            _app.Session.InFrame(() => close.TriggerOnClick());
             _app.Session.Tick();
             Assert.Null(Object.FindObjectOfType<FileBrowserGuiElement>());
             Assert.True(_app.Session.TickUntil(() => Object.FindObjectOfType<WelcomePanel>() != null, 5));
