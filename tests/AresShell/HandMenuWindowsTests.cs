@@ -13,8 +13,9 @@ namespace Tests.AresShell
     /// <summary>
     /// The hand menu's meeting and quick-tools entries: each opens its window (the session window on its local-session tab, the
     /// hand-menu settings) attached to the menu anchor as the hand menu's detachable menu; the next entry takes its place.
+    /// The local-session tab starts the LAN search (the app's multi-user mode becomes local), so this runs in an app of its own.
     /// </summary>
-    [Collection(AresAppCollection.Name)]
+    [Collection(SessionWindowCollection.Name)]
     public class HandMenuWindowsTests
     {
         private readonly AresAppFixture _app;
@@ -58,5 +59,11 @@ namespace Tests.AresShell
                 handMenu.CloseGUI();
             }
         }
+    }
+
+    [CollectionDefinition(Name, DisableParallelization = true)]
+    public class SessionWindowCollection : ICollectionFixture<AresAppFixture>
+    {
+        public const string Name = "ARES app (session window)";
     }
 }

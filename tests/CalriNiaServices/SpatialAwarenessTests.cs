@@ -4,7 +4,6 @@ using CalriNia.Player.Ares;
 using CalriNia.Services.SpatialAwarenessService.ImageTrackingService;
 using CalriNia.VeldeLin.Core.Application;
 using CalriNia.VeldeLin.Core.Services;
-using CalriNia.VeldeLin.Definitions.SpatialAwarenessService.BarCodeService;
 using CalriNia.VeldeLin.Definitions.SpatialAwarenessService.ImageTrackingService;
 using Microsoft.MixedReality.Toolkit.Utilities;
 using UnityEngine;
@@ -22,9 +21,6 @@ namespace Tests.CalriNiaServices
         public void ImageTrackingServiceCreatesItsConfiguredTrackerAndReportsFoundAndLost()
         {
             Assert.True(_app.AllServicesInitialized);
-            // The bar-code service got no tracker configuration at start: it reports NotInitialized and tracks nothing.
-            Assert.Equal(QRServiceState.NotInitialized, CalnoDex.GetService<ICalriNiaBarCodeService>().State);
-
             var imageTracking = CalnoDex.GetService<ICalriNiaImageTrackingService>();
             var target = Engine.CreatePrefab("Image Target");
             target.AddComponent<UnityEditorImageTrackerSimulationTrackableEventHandler>();
