@@ -57,6 +57,10 @@ namespace CalriNia.Player.Ares
             // scene folders are kept once found.
             ResetStatics(typeof(CalriNia.Services.FileIOService.PlatformSpecificFolders));
             ResetStatics(typeof(CalriNia.ARES.Systems.SceneManagement.SceneFolderManager));
+            // 004's singletons (AppManager and the rest) stop answering once an app has quit; a new start has them anew.
+            foreach (var type in typeof(CalnoDex).Assembly.GetTypes())
+                if (type.BaseType is { IsGenericType: true } singleton && singleton.GetGenericTypeDefinition() == typeof(CalriNia.Assembly.Utilities.Singleton<>))
+                    ResetStatics(singleton);
             Engine.SetPaths(options.RootFolder);
             // The project's tag manager (not in the repository) names the layer imported models are put on (029's importers).
             LayerMask.SetLayerName(ImportLayer, "ImportLayer");
