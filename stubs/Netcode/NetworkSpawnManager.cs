@@ -100,9 +100,9 @@ namespace Unity.Netcode
                 Object.Destroy(networkObject.gameObject);
         }
 
+        // As Netcode does: OnNetworkDespawn runs while the object still counts as spawned; it is marked despawned after.
         private void DespawnInternal(NetworkObject networkObject)
         {
-            networkObject.IsSpawned = false;
             SpawnedObjects.Remove(networkObject.NetworkObjectId);
             SpawnedObjectsList.Remove(networkObject);
             foreach (var client in m_NetworkManager.ConnectedClients.Values)
@@ -121,6 +121,7 @@ namespace Unity.Netcode
                     Debug.LogException(e);
                 }
             }
+            networkObject.IsSpawned = false;
         }
 
         /// <summary>A spawned object was destroyed without being despawned first.</summary>

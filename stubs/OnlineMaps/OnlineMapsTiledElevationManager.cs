@@ -1,4 +1,4 @@
-// Stand-in for Infinity Code Online Maps' OnlineMapsTiledElevationManager<T> (map plug-in, in the project's form with cancellable tiles): elevation held in tiles that a subclass downloads; heights are read from the loaded tiles.
+// Stand-in for Infinity Code Online Maps' OnlineMapsTiledElevationManager<T> (map plug-in, in the project's form with cancellable tiles): elevation held in tiles that a subclass downloads, asked for as the view or a height read needs them; heights are read from the loaded tiles.
 using System;
 using System.Collections.Generic;
 using System.Threading;
@@ -41,9 +41,29 @@ public abstract class OnlineMapsTiledElevationManager<T> : OnlineMapsElevationMa
     {
         var z = TileZoom(GetComponent<OnlineMaps>());
         OnlineMapsUtils.LatLongToPixel(lng, lat, z, out var px, out var py);
-        var key = ((int)(px / OnlineMapsUtils.tileSize), (int)(py / OnlineMapsUtils.tileSize), z);
+        return RequestTile(((int)(px / OnlineMapsUtils.tileSize), (int)(py / OnlineMapsUtils.tileSize), z));
+    }
+
+    /// <summary>Requests the elevation tiles that cover the map's view while its zoom is in range, as the map does for its imagery tiles.</summary>
+    protected virtual void LateUpdate()
+    {
+        var map = GetComponent<OnlineMaps>();
+        if (map == null || !zoomRange.InRange(map.zoom)) return;
+        var z = TileZoom(map);
+        map.GetCorners(out var west, out var north, out var east, out var south);
+        OnlineMapsUtils.LatLongToPixel(west, north, z, out var left, out var top);
+        OnlineMapsUtils.LatLongToPixel(east, south, z, out var right, out var bottom);
+        var last = (1 << z) - 1;
+        int Index(double pixel) => Math.Clamp((int)Math.Floor(pixel / OnlineMapsUtils.tileSize), 0, last);
+        for (var x = Index(left); x <= Index(right); x++)
+        for (var y = Index(top); y <= Index(bottom); y++)
+            RequestTile((x, y, z));
+    }
+
+    private Tile RequestTile((int, int, int) key)
+    {
         if (_tiles.TryGetValue(key, out var tile)) return tile;
-        tile = new Tile { x = key.Item1, y = key.Item2, zoom = z, width = tileWidth, height = tileHeight };
+        tile = new Tile { x = key.Item1, y = key.Item2, zoom = key.Item3, width = tileWidth, height = tileHeight };
         _tiles[key] = tile;
         if (_cache.TryGetValue(CacheKey(tile), out var cached)) SetElevationData(tile, cached);
         else StartDownloadElevationTile(tile);

@@ -145,16 +145,29 @@ namespace Tests.AbsorberStart
         /// app's scene, so that no other program on this machine answers in its place), and the launcher's channel to it.</summary>
         AbsorberSession StartWithLauncherServer(out Channel channel)
         {
+            var port = FreeLauncherPort();
+            WriteSettings(isHost: true);
+            var session = global::Absorber.Player.AbsorberStart.Start(new AbsorberStartOptions { RootFolder = _root });
+            channel = new Channel("127.0.0.1", port, ChannelCredentials.Insecure);
+            return session;
+        }
+
+        /// <summary>A free loopback port, given to AbsorberMain's launcher server (its dispatcher) as the scene loads.</summary>
+        static int FreeLauncherPort()
+        {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             var port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
-            WriteSettings(isHost: true);
-            var session = global::Absorber.Player.AbsorberStart.Start(new AbsorberStartOptions { RootFolder = _root });
-            var dispatcher = UnityEngine.Object.FindFirstObjectByType<AbsServerMessageDispatcher>();
-            typeof(AbsServerMessageDispatcher).GetField("port", BindingFlags.Instance | BindingFlags.NonPublic)!.SetValue(dispatcher, port);
-            channel = new Channel("127.0.0.1", port, ChannelCredentials.Insecure);
-            return session;
+            void OnLoaded(UnityEngine.SceneManagement.Scene scene, UnityEngine.SceneManagement.LoadSceneMode mode)
+            {
+                var dispatcher = UnityEngine.Object.FindFirstObjectByType<AbsServerMessageDispatcher>();
+                if (dispatcher == null) return;
+                UnityEngine.SceneManagement.SceneManager.sceneLoaded -= OnLoaded;
+                typeof(AbsServerMessageDispatcher).GetField("port", BindingFlags.Instance | BindingFlags.NonPublic)!.SetValue(dispatcher, port);
+            }
+            UnityEngine.SceneManagement.SceneManager.sceneLoaded += OnLoaded;
+            return port;
         }
 
         [Fact]

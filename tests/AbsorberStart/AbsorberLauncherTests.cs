@@ -28,12 +28,12 @@ namespace Tests.AbsorberStart
                 var opened = Next();
                 Assert.Equal(Result.Ok, opened.Result.Result);
                 Assert.Null(opened.Data);
-                // The app's messenger answers a new stream with the room as it is: the host is its one user. (Its later
-                // updates do not come: the messenger's update loop starts when the start scene's network objects spawn
-                // and stops at once on AbsorberMain's save manager, which is not there yet.)
+                // The app's messenger answers a new stream with the room as it is: the host is its one user. Its update loop
+                // then sends the room again whenever it changes (its active time counts, so every few seconds).
                 var room = Next().Data;
                 Assert.Equal(session.SettingsManager.RoomName, room.RoomName);
                 Assert.Equal(1u, room.ConnectedUsers);
+                Assert.Equal(room.RoomName, Next().Data.RoomName);
 
                 // Closed by the launcher, the stream ends.
                 var close = client.CloseRoomStatusStreamAsync(new RoomStatusStreamRequest { LauncherGuid = new LauncherId { Guid = "launcher-1" } }, options);

@@ -26,13 +26,9 @@ namespace Tests.AbsorberStart
         AbsorberSession StartHostWithMap()
         {
             WriteSettings(isHost: true);
-            var session = global::Absorber.Player.AbsorberStart.Start(new AbsorberStartOptions { RootFolder = _root });
             // The launcher server on a free port: the scene's 9890 may be in use by another program on this machine.
-            var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-            probe.Start();
-            SetInspector(UnityEngine.Object.FindFirstObjectByType<_Absorber.Infrastructure.Managers.Network.AbsServerMessageDispatcher>(), "port",
-                ((System.Net.IPEndPoint)probe.LocalEndpoint).Port);
-            probe.Stop();
+            FreeLauncherPort();
+            var session = global::Absorber.Player.AbsorberStart.Start(new AbsorberStartOptions { RootFolder = _root });
             Assert.True(session.RunUntil(() => SceneTransitionManager.Instance.IsSceneReady() && ActiveMap.IsValidAndLoaded), "the map did not load");
             return session;
         }

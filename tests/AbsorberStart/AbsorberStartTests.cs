@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using _Absorber.App.Map.OnlineMaps;
 using _Absorber.Core.Managers.Absorber;
@@ -40,10 +41,21 @@ namespace Tests.AbsorberStart
             typeof(_Absorber.Infrastructure.Services.Provider.ServicesLoader).GetField("_loadedServices", BindingFlags.NonPublic | BindingFlags.Static)!.SetValue(null, false);
             // Nor may it see the services an earlier start registered (layers of other servers under the same names).
             ((System.Collections.IDictionary)typeof(_Absorber.Infrastructure.Services.Provider.ServiceLocator).GetField("Services", BindingFlags.NonPublic | BindingFlags.Static)!.GetValue(null)!).Clear();
+            Application.logMessageReceivedThreaded += OnLog;
         }
+
+        /// <summary>What the app logs during the test (from any thread), with the stack traces.</summary>
+        readonly System.Collections.Concurrent.ConcurrentQueue<(string Text, LogType Type)> _log = new();
+
+        void OnLog(string message, string stackTrace, LogType type) => _log.Enqueue((message + "\n" + stackTrace, type));
+
+        /// <summary>The errors and exceptions logged so far.</summary>
+        System.Collections.Generic.List<string> Faults() =>
+            _log.Where(e => e.Type is LogType.Error or LogType.Exception).Select(e => e.Text).ToList();
 
         public void Dispose()
         {
+            Application.logMessageReceivedThreaded -= OnLog;
             if (!Engine.QuitRequested) Application.Quit();
             Engine.Reset();
             // The content catalog a start loaded stays loaded for the process (a player starts once); later tests in this

@@ -278,7 +278,8 @@ namespace UnityEngine
             s_QuitFinished = true;
             Lifecycle.BroadcastToAll("OnApplicationQuit", null);
             Application.RaiseQuitting();
-            // As when Unity's player shuts down: every object in every scene is disabled and destroyed.
+            // As when Unity's player shuts down: every object in every scene is disabled, then destroyed.
+            Lifecycle.DisableAll();
             foreach (var root in SceneManager.AllRootObjects().ToArray())
                 if (!root.m_Destroyed) Object.DestroyImmediate(root);
             foreach (var o in Object.LiveObjects().OfType<ScriptableObject>().ToArray())

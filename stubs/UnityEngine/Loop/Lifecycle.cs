@@ -134,6 +134,13 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>Disables every live behaviour (OnDisable), as a player that shuts down does before it destroys any.</summary>
+        internal static void DisableAll()
+        {
+            foreach (var mb in Behaviours())
+                if (!mb.m_Destroyed) DeactivateBehaviour(mb, true);
+        }
+
         static void DeactivateBehaviour(MonoBehaviour mb, bool stopCoroutines)
         {
             if (mb.m_OnEnableCalled)

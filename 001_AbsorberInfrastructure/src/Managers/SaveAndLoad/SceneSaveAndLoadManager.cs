@@ -281,11 +281,11 @@ public partial class SceneSaveAndLoadManager : AbsorberNetworkSingleton<SceneSav
     }
 
     /// <summary>
-    /// Checks to see if an auto save file exists
+    /// Checks to see if an auto save file exists that can be loaded (none while save/load is disabled)
     /// </summary>
     /// <returns> If auto save file exist</returns>
     public bool HasAutoSave() {
-        return File.Exists(AutoSaveLocation);
+        return !_ioDisabled && File.Exists(AutoSaveLocation);
     }
 
     /// <summary>
