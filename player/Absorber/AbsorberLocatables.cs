@@ -1,6 +1,7 @@
 using _Absorber.Core.Events.Absorber;
 using _Absorber.Infrastructure.AbsorberApp.Model;
 using _Absorber.Infrastructure.InputManager.Handlers;
+using _Absorber.Infrastructure.Managers.Device;
 using _Absorber.Infrastructure.Managers.MapLocatables;
 using _Absorber.Infrastructure.Managers.MapLocatables.Factory.Abstract;
 using _Absorber.Infrastructure.Managers.MapLocatables.Locatable;
@@ -16,7 +17,7 @@ namespace Absorber.Player
 {
     /// <summary>
     /// The map locatables' part of the app (its prefabs are not in the repo): AbsorberMain's factory, registry and
-    /// positioning service with the factory's network bridge, the marker skeleton prefab a blueprint builds on, and the
+    /// positioning service with the factory's network bridge and the device manager, the marker skeleton prefab a blueprint builds on, and the
     /// model skeleton resource the model pool hands out.
     /// </summary>
     public static class AbsorberLocatables
@@ -26,14 +27,17 @@ namespace Absorber.Player
             AbsorberScenes.SceneObject("MapLocatableFactoryNetworkBridge", typeof(NetworkObject), typeof(MapLocatableFactoryNetworkBridge));
             // The session's locatable groups (the group blueprint's asset is not in the repo: no group is made here).
             AbsorberScenes.SceneObject("LocatableGroupingManager", typeof(NetworkObject), typeof(LocatableGroupingManager));
-            AbsorberScenes.SceneObject("MapLocatables", typeof(MapLocatableFactory), typeof(MapLocatableManager), typeof(LocationMapService));
+            AbsorberScenes.SceneObject("MapLocatables", typeof(MapLocatableFactory), typeof(MapLocatableManager), typeof(LocationMapService), typeof(DeviceManager));
         }
 
         /// <summary>A local (not networked) locatable: the authority target the positioning service moves, the chaser
         /// that follows it with the render container, and the locatable's event and pointer handlers.</summary>
-        public static GameObject CreateMarkerSkeleton()
+        public static GameObject CreateMarkerSkeleton() => CreateSkeleton<UniversalMapLocatable>("MarkerSkeleton");
+
+        /// <summary>A locatable's skeleton prefab with the locatable of type T.</summary>
+        internal static GameObject CreateSkeleton<T>(string name) where T : UniversalMapLocatable
         {
-            var root = Engine.CreatePrefab("MarkerSkeleton");
+            var root = Engine.CreatePrefab(name);
             var events = root.AddComponent<AbsorberEventHandler>();
             var target = AbsorberScenes.Child(root, "ChaserTarget");
             var chaser = AbsorberScenes.Child(root, "ChaserContainer");
@@ -47,7 +51,7 @@ namespace Absorber.Player
             var render = AbsorberScenes.Child(chaser, "RenderContainer");
             render.AddComponent<RenderLayerElement>();
 
-            var locatable = root.AddComponent<UniversalMapLocatable>();
+            var locatable = root.AddComponent<T>();
             var pointer = root.AddComponent<MapLocatablePointerHandler>();
             AbsorberScenes.Set(pointer, "owner", locatable);
             AbsorberScenes.Set(locatable, "uiContainer", AbsorberScenes.Child(chaser, "UIContainer"));

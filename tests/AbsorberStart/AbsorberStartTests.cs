@@ -41,6 +41,9 @@ namespace Tests.AbsorberStart
             typeof(_Absorber.Infrastructure.Services.Provider.ServicesLoader).GetField("_loadedServices", BindingFlags.NonPublic | BindingFlags.Static)!.SetValue(null, false);
             // Nor may it see the services an earlier start registered (layers of other servers under the same names).
             ((System.Collections.IDictionary)typeof(_Absorber.Infrastructure.Services.Provider.ServiceLocator).GetField("Services", BindingFlags.NonPublic | BindingFlags.Static)!.GetValue(null)!).Clear();
+            // Nor the message ids a device's data is keyed by, which each start's BeforeSceneLoad reflection adds again.
+            ((System.Collections.IList)typeof(_Absorber.Infrastructure.Managers.MapLocatables.Devices.Unity.UnityDeviceData)
+                .GetField("MessageIdList", BindingFlags.NonPublic | BindingFlags.Static)!.GetValue(null)!).Clear();
             Application.logMessageReceivedThreaded += OnLog;
         }
 

@@ -1,0 +1,102 @@
+using System;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using _Absorber.Infrastructure.Managers.Device;
+using _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.Abstract;
+using _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.BatteryStatus;
+using _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.ForceIdentifier;
+using _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.HomePin;
+using _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.Position;
+using _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.SidcMessage;
+using _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.Weapon;
+using _Absorber.Infrastructure.Managers.MapLocatables.Locatable;
+using _Absorber.Core.Network.MapLocatable;
+using _Absorber.Infrastructure.Managers.MapLocatables.Devices.Universal;
+using _Absorber.Infrastructure.Managers.MapLocatables.Service;
+using _Absorber.OsProto;
+using Absorber.Player;
+using Absorber.Protocol;
+using Google.Protobuf;
+using Unity.Netcode;
+using Xunit;
+
+namespace Tests.AbsorberStart
+{
+    /// <summary>001's device telemetry in the host as `player absorber` starts it: a device that reports itself over OsProto
+    /// UDP becomes a networked device on the map with its networked state.</summary>
+    public partial class AbsorberStartTests
+    {
+        /// <summary>A host whose telemetry port (12345 in the defaults) is a free one, and that port.</summary>
+        AbsorberSession StartHostWithTelemetry(out int port)
+        {
+            using var probe = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
+            port = ((IPEndPoint)probe.Client.LocalEndPoint!).Port;
+            probe.Close();
+            WriteSettings(isHost: true, telemetryPort: port);
+            return global::Absorber.Player.AbsorberStart.Start(new AbsorberStartOptions { RootFolder = _root });
+        }
+
+        /// <summary>A drone (collector 3, sensor 12) sends its messages to the host's telemetry port.</summary>
+        static void Send(UdpClient drone, int port, params IMessage[] messages)
+        {
+            foreach (var message in messages)
+            {
+                var frame = OsprotoProtocol.Build(new OsprotoPacket(3, 12, 1, OsProtoMessageParser.GetMessageId(message), message.ToByteArray()));
+                drone.Send(frame, frame.Length, new IPEndPoint(IPAddress.Loopback, port));
+            }
+        }
+
+        [Fact]
+        public void ADeviceReportingOverUdpAppearsOnTheMapWithItsNetworkedState()
+        {
+            var session = StartHostWithTelemetry(out var port);
+            using var drone = new UdpClient(AddressFamily.InterNetwork);
+            var position = new Position { Latitude = 32.05, Longitude = 34.85, Altitude = 120f };
+            IMessage[] state =
+            {
+                new Rotation { Qw = 1f, Qz = 0.1f }, new BatteryStatus { RemainingPercentage = 80f, Voltage = 15.2f },
+                new CameraInformation { CameraModel = "EO", HorizontalFov = 60 }, new EntityDamageState { DamageState = EntityDamageState.Types.DamagedType.SlightDamage },
+                new EntityForceIdentifier { ForceIdentifier = EntityForceIdentifier.Types.ForceType.Friendly },
+                new SymbolIdentificationCode { SetA = 10031000, SetB = 1101000000 }, new MotorsRpm { Channel1 = 5000f },
+                new SafetyStatus { Armed = true }, new SensorState { State = State.Active, Mode = "Auto" }, new WeaponFired { RateOfFire = 3 },
+                new VideoStreamInformation { StreamId = 1, Uri = "rtsp://127.0.0.1:8554/drone" }, new HomePosition { Latitude = 32.0, Longitude = 34.8 },
+                new Notification { Severity = Severity.Warning, Description = "low battery" }
+            };
+
+            // The drone identifies itself and reports its position, then the rest of its state, until the host shows it all.
+            UniversalDevice Device() => DeviceManager.Instance?.GetDeviceById("3:12") as UniversalDevice;
+            DeviceMessageReceiver[] Receivers() => Device()?.MessageHandlerContainer?.GetComponentsInChildren<DeviceMessageReceiver>() ?? [];
+            // The position, force, symbol code, home and weapon shots are handled on the server only (as locatable
+            // position, properties, home pin and animation); the rest is each receiver's shared value.
+            static bool Shared(DeviceMessageReceiver receiver) => receiver is not (DevicePositionMessageReceiver or ForceIdentifierMessageReceiver
+                or SidcMessageReceiver or WeaponFiredMessageReceiver or DeviceHomePositionMessageReceiver);
+            static bool HasData(DeviceMessageReceiver receiver)
+            {
+                var data = receiver.GetType().GetProperty("CurrentData")!.GetValue(receiver);
+                return !Equals(data, Activator.CreateInstance(data!.GetType()));
+            }
+            Assert.True(session.RunUntil(() =>
+            {
+                Send(drone, port, new Identification { SensorType = SensorType.Quadrotor, Model = "X8", Name = "Drone 1" }, position);
+                Send(drone, port, state);
+                return Receivers().Length == 14 && Receivers().Where(Shared).All(HasData) && Device().DeviceData.CurrentMessageDictionary.Count == 15;
+            }), "the device's state did not arrive: " + string.Join(",", Receivers().Where(r => !HasData(r)).Select(r => r.GetType().Name)));
+
+            var device = Device();
+            Assert.Equal("Drone 1", device.DeviceName);
+            Assert.True(device.GetComponent<NetworkObject>().IsSpawned);
+            Assert.Equal(80f, device.MessageHandlerContainer.GetComponentInChildren<DeviceBatteryStatusMessageReceiver>().CurrentData.remainingPercentage);
+            LocationMapService.Instance.GetMapCoords(device, out var lat, out var lon, out _, out _);
+            Assert.Equal(position.Latitude, lat, 6);
+            Assert.Equal(position.Longitude, lon, 6);
+            Assert.True(device.LocatableProperties.TryGetValueOfProperty(out MapLocatableIdentificationProperty code));
+            Assert.Equal(10031000u, code.IdentificationCode!.Value.SetA);
+            var home = device.MessageHandlerContainer.GetComponentInChildren<DeviceHomePositionMessageReceiver>().HomePin;
+            Assert.True(home.GetComponent<NetworkObject>().IsSpawned);
+            LocationMapService.Instance.GetMapCoords(home.GetComponent<UniversalMapLocatable>(), out lat, out _, out _, out _);
+            Assert.Equal(32.0, lat, 6);
+            Assert.Equal(0, session.Quit());
+        }
+    }
+}
