@@ -162,16 +162,16 @@ namespace Tests.Absorber
             mapObject.SetActive(false);
             var map = mapObject.AddComponent<OnlineMaps>();
             map.zoom = 13;
+            map.SetPosition(lon, lat);
             mapObject.AddComponent<FileServerTiledElevationManager>();
             mapObject.SetActive(true);
             Engine.Tick(0.02f);
 
-            // The first read starts the download and knows no height yet.
-            Assert.Equal(0f, OnlineMapsElevationManagerBase.GetUnscaledElevation(lon, lat));
+            // The view's tiles are asked for as the map shows it; the height is known once the tile is in.
             RunFrames(() => OnlineMapsElevationManagerBase.GetUnscaledElevation(lon, lat) != 0f);
 
             Assert.Equal(1234f, OnlineMapsElevationManagerBase.GetUnscaledElevation(lon, lat));
-            Assert.Equal(new[] { $"/BaseMap/ElevationTiles/10/{tile.X}/{tile.Y}.bin" }, factory.Requested.Distinct());
+            Assert.Contains($"/BaseMap/ElevationTiles/10/{tile.X}/{tile.Y}.bin", factory.Requested);
             }
             finally
             {
