@@ -23,7 +23,12 @@ using _Absorber.Infrastructure.Managers.MapLocatables.Factory.Blueprint;
 using _Absorber.Infrastructure.Managers.MapLocatables.Locatable;
 using _Absorber.Infrastructure.Managers.Network.MapLocatable;
 using _Absorber.Infrastructure.Managers.Network.Utility;
+using _Absorber.MRTK2App.Drones;
+using _Absorber.MRTK2App.Utility.AbstractionLinks;
 using Absorber.Protocol;
+using Microsoft.MixedReality.Toolkit.UI;
+using Microsoft.MixedReality.Toolkit.Utilities;
+using TMPro;
 using Unity.Netcode;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
@@ -33,7 +38,8 @@ namespace Absorber.Player
     /// <summary>
     /// Device telemetry's part of the app (its prefabs and assets are not in the repo): AbsorberMain's position sync of the
     /// networked locatables, and the "DeviceSensorIdPrefabData" resource whose one device blueprint builds every device the
-    /// telemetry identifies: a networked skeleton (a UniversalDevice with its network bridge, position sync and ownership)
+    /// telemetry identifies: a networked skeleton (a UniversalDevice with its network bridge, position sync and ownership, and
+    /// the drone's command menu)
     /// and one telemetry prefab holding a receiver for each networked state (with the home pin's blueprint). The device manager sits on the locatables'
     /// factory object (AbsorberLocatables).
     /// </summary>
@@ -47,7 +53,9 @@ namespace Absorber.Player
 
         public static void Register()
         {
-            var blueprint = Blueprint<DeviceFactoryBlueprint>("Device", DeviceBlueprint, CreateNetworkedSkeleton<UniversalDevice>("DeviceSkeleton"));
+            var skeleton = CreateNetworkedSkeleton<UniversalDevice>("DeviceSkeleton");
+            AddCommandMenu(skeleton.transform.Find("ChaserContainer/UIContainer").gameObject);
+            var blueprint = Blueprint<DeviceFactoryBlueprint>("Device", DeviceBlueprint, skeleton);
             blueprint.messageHandlerPrefabs.Add(CreateTelemetryPrefab());
 
             var devices = ScriptableObject.CreateInstance<DeviceDataModel>();
@@ -86,6 +94,20 @@ namespace Absorber.Player
             AbsorberScenes.Set(bridge, "owner", root.GetComponent<T>());
             AbsorberScenes.Set(bridge, "mapSync", sync);
             return root;
+        }
+
+        /// <summary>The drone's command menu in the device's UI (015's hold, RTL, land and take-off buttons, each confirmed in
+        /// a popup before the command goes out to the drone).</summary>
+        static void AddCommandMenu(GameObject ui)
+        {
+            var button = Engine.CreatePrefab("GenericButton");
+            var link = button.AddComponent<MrtkCheckboxButtonLink>();
+            AbsorberScenes.Set(link, "button", button.AddComponent<PressableButton>());
+            AbsorberScenes.Set(link, "interactable", button.AddComponent<Interactable>());
+            AbsorberScenes.Set(link, "buttonText", button.AddComponent<TextMeshPro>());
+            var menu = AbsorberScenes.Child(ui, "DroneOptions");
+            menu.AddComponent<GridObjectCollection>();
+            AbsorberScenes.Set(menu.AddComponent<DroneOptionsMenu>(), "_genericButtonPrefab", button);
         }
 
         /// <summary>The device's networked state: one network object with a receiver per telemetry message (each adds its

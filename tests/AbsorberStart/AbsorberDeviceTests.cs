@@ -16,6 +16,7 @@ using _Absorber.Infrastructure.Managers.MapLocatables.Devices.Universal;
 using _Absorber.Infrastructure.Managers.MapLocatables.Service;
 using _Absorber.OsProto;
 using Absorber.Player;
+using _Absorber.MRTK2App.Utility.AbstractionLinks;
 using Absorber.Protocol;
 using Google.Protobuf;
 using Unity.Netcode;
@@ -98,5 +99,35 @@ namespace Tests.AbsorberStart
             Assert.Equal(32.0, lat, 6);
             Assert.Equal(0, session.Quit());
         }
+
+        [Fact]
+        public void TheDronesTakeOffButtonConfirmedInItsPopupSendsTheCommandToTheDroneOverGrpcWeb()
+        {
+            // The drone's command endpoint: port 81 of the address its telemetry comes from (the app's fixed drone port).
+            using var commands = new GrpcWebPeer(81, new GenericResponse { Result = Result.Ack, Description = "taking off" });
+            var session = StartHostWithTelemetry(out var port);
+            using var drone = new UdpClient(AddressFamily.InterNetwork);
+            UniversalDevice Device() => DeviceManager.Instance?.GetDeviceById("3:12") as UniversalDevice;
+            Assert.True(session.RunUntil(() =>
+            {
+                Send(drone, port, new Identification { SensorType = SensorType.Quadrotor, Name = "Drone 1" }, new Position { Latitude = 32.05, Longitude = 34.85 });
+                return Device() is { IsFullyBuilt: true };
+            }), "the drone did not appear");
+
+            // The user presses Takeoff on the drone's menu and Yes in the question that opens.
+            Device().GetComponentsInChildren<MrtkCheckboxButtonLink>().Single(b => b.Text == "Takeoff").TriggerClick();
+            Assert.True(session.RunUntil(() => OkButton() != null), "no confirmation opened");
+            OkButton().TriggerClick();
+
+            Assert.True(session.RunUntil(() => !commands.Calls.IsEmpty), "the drone got no command");
+            Assert.True(commands.Calls.TryDequeue(out var call));
+            Assert.Equal("/osproto.common.DroneService/Takeoff", call.Path);
+            Assert.Equal(10f, TakeoffRequest.Parser.ParseFrom(call.Request).RelativeAltitude, 3);
+            Assert.Equal(0, session.Quit());
+        }
+
+        /// <summary>The ok button of the XR question the app shows.</summary>
+        static MrtkCheckboxButtonLink OkButton() => UnityEngine.GameObject.Find("PopupArea")?.GetComponentsInChildren<MrtkCheckboxButtonLink>()
+            .FirstOrDefault(b => b.name == "okButton" && b.gameObject.activeInHierarchy);
     }
 }

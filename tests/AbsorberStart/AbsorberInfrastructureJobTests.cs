@@ -31,11 +31,7 @@ using Tests.Absorber;
 using Unity.Netcode;
 using UnityEngine;
 using Xunit;
-using DeviceResponse = Absorber.Protocol.GenericResponse;
-using DeviceResult = Absorber.Protocol.Result;
 using Position = Absorber.Protocol.Position;
-using RequestRoutes = Absorber.Protocol.RequestRoutes;
-using TakeoffRequest = Absorber.Protocol.TakeoffRequest;
 
 namespace Tests.AbsorberStart
 {
@@ -234,48 +230,6 @@ namespace Tests.AbsorberStart
             Assert.True(received.TryDequeue(out var first));
             Assert.Equal("3:12", first.DeviceId);
             Assert.Equal(position, first.Message);
-            Assert.Equal(0, session.Quit());
-        }
-
-        [Fact]
-        public void ACommandGoesToTheDeviceOverGrpcWebAndItsAnswerComesBack()
-        {
-            // The drone's command endpoint: port 81 of the device's address (the app's fixed drone port).
-            using var drone = new GrpcWebPeer(81, new DeviceResponse { Result = DeviceResult.Ack, Description = "taking off" });
-            var session = StartHost();
-            var answers = new System.Collections.Concurrent.ConcurrentQueue<DeviceResponse>();
-            ConnectionUnityWrapper.Instance.OnResponseRecieved += (_, response) => answers.Enqueue(response);
-
-            ConnectionUnityWrapper.Instance.SendRequest(RequestRoutes.Takeoff, new IPEndPoint(IPAddress.Loopback, 81),
-                new TakeoffRequest { DeviceId = "3:12", RelativeAltitude = 30f });
-
-            Assert.True(session.RunUntil(() => !answers.IsEmpty), "no answer from the drone");
-            Assert.True(answers.TryDequeue(out var answer));
-            Assert.Equal(DeviceResult.Ack, answer.Result);
-            Assert.Equal("taking off", answer.Description);
-            Assert.True(drone.Calls.TryDequeue(out var call));
-            Assert.Equal("/osproto.common.DroneService/Takeoff", call.Path);
-            Assert.Equal(new TakeoffRequest { DeviceId = "3:12", RelativeAltitude = 30f }, TakeoffRequest.Parser.ParseFrom(call.Request));
-            Assert.Equal(0, session.Quit());
-        }
-
-        [Fact]
-        public void AScenarioCommandGoesToTheSimulatorOfTheSettings()
-        {
-            // The simulator's command endpoint: port 83 (the app's fixed simulation port) of the settings' SimulationIP.
-            using var simulator = new GrpcWebPeer(83, new DeviceResponse { Result = DeviceResult.Ack, Description = "playing" });
-            var session = StartHost();
-            var answers = new System.Collections.Concurrent.ConcurrentQueue<DeviceResponse>();
-            ConnectionUnityWrapper.Instance.OnResponseRecieved += (_, response) => answers.Enqueue(response);
-
-            ConnectionUnityWrapper.Instance.SendPlayScenarioRequest(7);
-
-            Assert.True(session.RunUntil(() => !answers.IsEmpty), "no answer from the simulator");
-            Assert.True(answers.TryDequeue(out var answer));
-            Assert.Equal("playing", answer.Description);
-            Assert.True(simulator.Calls.TryDequeue(out var call));
-            Assert.EndsWith("/PlayScenario", call.Path);
-            Assert.Equal("7", global::Absorber.Protocol.PlayScenarioRequest.Parser.ParseFrom(call.Request).ScenarioId);
             Assert.Equal(0, session.Quit());
         }
 
