@@ -47,6 +47,7 @@ namespace Absorber.Player
             AbsorberScenes.Register(session);
             AbsorberContent.Register();
             AbsorberFeatures.Register();
+            AbsorberMapillary.Register();
             AbsorberDevices.Register();
             Engine.Boot(new[] { typeof(AbsorberBootstrapper).Assembly }, AbsorberScenes.StartSceneName);
             return session;

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using _Absorber.Infrastructure.Maps.GeoJson.DynamicFeatures;
+using _Absorber.Infrastructure.Maps.GeoJson.Impl;
 using _Absorber.Infrastructure.Network.FeatureCollections;
 using Absorber.Player;
 using Newtonsoft.Json.Linq;
@@ -62,6 +63,7 @@ namespace Tests.AbsorberStart
             using var servicesFile = new LoopbackFileServer(new Dictionary<string, byte[]> { ["/Services.json"] = Utf8(services.ToString()) });
             WriteSettings(isHost: true, servicesFile.BaseUrl + "/Services.json", geoServerPath: geoServer.BaseUrl);
             var session = global::Absorber.Player.AbsorberStart.Start(new AbsorberStartOptions { RootFolder = _root });
+            FreshFeatureVisualPools();
 
             // The feature window of the map's view is asked for the OSM places (the settings' GeoServerPath with the
             // layer's path), and each place becomes a label visual.
@@ -74,30 +76,76 @@ namespace Tests.AbsorberStart
         }
 
         [Fact]
-        public void TheMapillaryOverlayOfflineAsksTheFileServerForTheVectorTilesOfTheView()
+        public void ZoomedInByTheUiClientTheMapillaryOverlayParsesTheFileServersVectorTilesIntoStreetImages()
         {
-            using var files = new LoopbackFileServer(new Dictionary<string, byte[]>());
+            // The file server (offline: the settings' online check never passes) holds every level-14 Mapillary tile: a grid
+            // of street images across the tile.
             var services = new JArray(new JObject
             {
-                ["Type"] = "OverlayLayer", ["ServiceName"] = "Street images", ["Provider"] = "Mapillary",
-                ["UriTemplate"] = files.BaseUrl + "/online/", ["ApiKey"] = "key"
+                ["Type"] = "OverlayLayer", ["ServiceName"] = "Street images", ["Provider"] = "Mapillary", ["UriTemplate"] = "http://127.0.0.1:1/online/", ["ApiKey"] = "key"
             });
-            using var servicesFile = new LoopbackFileServer(new Dictionary<string, byte[]> { ["/Services.json"] = Utf8(services.ToString()) });
-            WriteSettings(isHost: true, servicesFile.BaseUrl + "/Services.json", fileServerPath: files.BaseUrl);
-            var session = global::Absorber.Player.AbsorberStart.Start(new AbsorberStartOptions { RootFolder = _root });
-            Assert.True(session.RunUntil(() => _Absorber.Infrastructure.Maps.ActiveMap.ActiveMap.IsValidAndLoaded), "the map did not load");
+            using var files = new LoopbackFileServer(path => path switch
+            {
+                "/Services.json" => Utf8(services.ToString()),
+                "/catalog_absorber.json" => Utf8("{}"),
+                _ when path.StartsWith("/Mapillary/14/") => MapillaryTile(path),
+                _ => null
+            });
+            var session = StartUiSoloHost(files, fileServerPath: files.BaseUrl);
+            FreshFeatureVisualPools();
+            Assert.True(session.RunUntil(() => _Absorber.Infrastructure.Maps.ActiveMap.ActiveMap.IsValidAndLoaded
+                && _Absorber.Core.Services.Camera.CamHeightData.Instance.IsSetup), "the map did not load");
 
-            // Street images start at zoom 14; zoomed in to 15, the app (offline: the settings' online check never passed)
-            // asks the file server for the Mapillary tiles the view covers, at the tile cache's root level 14, never the
-            // online address.
-            var centre = _Absorber.Infrastructure.Maps.ActiveMap.ActiveMap.Current.GetMapCenterLatLong();
-            _Absorber.Infrastructure.Maps.ActiveMap.ActiveMap.NetworkRPC.UpdateMapLocationSmooth_ServerRPC(centre.Latitude, centre.Longitude, 15, cancelTrack: false);
-            var tile = new Microsoft.Geospatial.TilePosition(new Microsoft.Geospatial.TileLevelOfDetail(14),
-                new Microsoft.Geospatial.LatLon(centre.Latitude, centre.Longitude));
-            Assert.True(session.RunUntil(() => files.Requested.Contains($"/Mapillary/14/{tile.X}/{tile.Y}.pbf")),
-                "the centre's tile was not asked for: " + string.Join(",", files.Requested.Distinct()));
-            Assert.DoesNotContain(files.Requested, p => p.StartsWith("/online/"));
+            // The pointer over the middle of the view, the mouse wheel turned until the map shows level 18 (tiles are asked for
+            // from level 14 on, their image points shown from the tile cache's leaf level 18).
+            var mouse = UnityEngine.InputSystem.InputSystem.AddDevice<UnityEngine.InputSystem.Mouse>();
+            UnityEngine.InputSystem.LowLevel.InputState.Change(mouse.position, new Vector2(Screen.width / 2f, Screen.height / 2f));
+            var zoom = ((_Absorber.Infrastructure.InputManager.InputMapping)typeof(_Absorber.Infrastructure.InputManager.ActionMaps.ActionMapContainer)
+                .GetField("_controller", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)!
+                .GetValue(_Absorber.Infrastructure.InputManager.ActionMaps.ActionMapContainer.Instance)).asset.FindActionMap("WorldMap").FindAction("Zoom");
+            var map = _Absorber.Infrastructure.Maps.ActiveMap.ActiveMap.Current;
+            zoom.Trigger(UnityEngine.InputSystem.InputActionPhase.Started, 1f);
+            Assert.True(session.RunUntil(() =>
+            {
+                zoom.Trigger(UnityEngine.InputSystem.InputActionPhase.Performed, 5f);
+                return map.GetZoomLevel() >= 18;
+            }), "the map was not zoomed in: " + map.GetZoomLevel());
+
+            // The view's tiles come from the file server (the online address is never asked) at the tile cache's root level 14,
+            // and their image points are drawn.
+            static IEnumerable<MapillaryImagePointVisualizer> Images() => Object.FindObjectsByType<MapillaryImagePointVisualizer>(FindObjectsSortMode.None)
+                .Where(v => v.FeatureObject != null);
+            Assert.True(session.RunUntil(() => Images().Any()), "no street image was drawn: " + string.Join(",", files.Requested.Distinct()));
+            Assert.StartsWith("MapillaryImageID:", Images().First().name);
+            UnityEngine.InputSystem.InputSystem.RemoveDevice(mouse);
             Assert.Equal(0, session.Quit());
+        }
+
+        /// <summary>A Mapbox vector tile (/Mapillary/z/x/y.pbf) whose "image" layer holds 16 x 16 street images across the tile.</summary>
+        static byte[] MapillaryTile(string path)
+        {
+            var parts = path.TrimEnd(".pbf".ToCharArray()).Split('/');
+            var tile = new NetTopologySuite.IO.VectorTiles.Tiles.Tile(int.Parse(parts[3]), int.Parse(parts[4]), int.Parse(parts[2]));
+            var layer = new NetTopologySuite.IO.VectorTiles.Layer { Name = "image" };
+            for (var i = 0; i < 16; i++)
+            for (var j = 0; j < 16; j++)
+                layer.Features.Add(new NetTopologySuite.Features.Feature(
+                    new NetTopologySuite.Geometries.Point(tile.Left + (i + 0.5) * (tile.Right - tile.Left) / 16, tile.Bottom + (j + 0.5) * (tile.Top - tile.Bottom) / 16),
+                    new NetTopologySuite.Features.AttributesTable { { "id", 4711L + i * 16 + j }, { "compass_angle", 90.0 }, { "is_pano", false } }));
+            var vectorTile = new NetTopologySuite.IO.VectorTiles.VectorTile { TileId = tile.Id };
+            vectorTile.Layers.Add(layer);
+            using var bytes = new System.IO.MemoryStream();
+            NetTopologySuite.IO.VectorTiles.Mapbox.MapboxTileWriter.Write(vectorTile, bytes);
+            return bytes.ToArray();
+        }
+
+        /// <summary>A player makes the pools of its feature visuals once; those of a start earlier in this process hold that
+        /// start's (destroyed) visuals, so they are made again from this start's visuals.</summary>
+        static void FreshFeatureVisualPools()
+        {
+            var pools = (System.Lazy<_Absorber.Infrastructure.Maps.GeoJson.Manager.FeatureVisualizationPools>)typeof(_Absorber.Infrastructure.Maps.GeoJson.Manager.FeatureVisualizationFactory)
+                .GetField("LazyPools", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)!.GetValue(null)!;
+            if (pools.IsValueCreated) typeof(_Absorber.Infrastructure.Maps.GeoJson.Manager.FeatureVisualizationPools).GetConstructor(System.Type.EmptyTypes)!.Invoke(pools.Value, null);
         }
 
         static List<string> Names() => Object.FindObjectsByType<_Absorber.Infrastructure.Maps.GeoJson.DynamicFeatures.Visualizers.PointVisualizerStrategy>(FindObjectsSortMode.None)

@@ -43,9 +43,9 @@ namespace Tests.AbsorberStart
     /// <summary>001's session jobs (connection approval, client mode, toolbox content, map layers) in the app as `player absorber` starts it.</summary>
     public partial class AbsorberStartTests
     {
-        AbsorberSession StartWith(LoopbackFileServer files, bool isHost, bool dedicatedServer = false)
+        AbsorberSession StartWith(LoopbackFileServer files, bool isHost, bool dedicatedServer = false, string fileServerPath = "http://127.0.0.1:6062")
         {
-            WriteSettings(isHost, files.BaseUrl + "/Services.json", catalogUrl: files.BaseUrl + "/Catalog");
+            WriteSettings(isHost, files.BaseUrl + "/Services.json", catalogUrl: files.BaseUrl + "/Catalog", fileServerPath: fileServerPath);
             var session = global::Absorber.Player.AbsorberStart.Start(new AbsorberStartOptions { RootFolder = _root, DedicatedServer = dedicatedServer });
             // The app takes its catalog address once per process (a player starts once); this process started others.
             ContentManager.LoadContentUri();
@@ -65,9 +65,9 @@ namespace Tests.AbsorberStart
 
         /// <summary>`-AppMode UIClient,UIServer` on the app's command line: the solo host listens on loopback:25565; the UI
         /// client waits for the map, the catalog and the services, then stops XR input and loads the desktop UI's scene.</summary>
-        AbsorberSession StartUiSoloHost(LoopbackFileServer files)
+        AbsorberSession StartUiSoloHost(LoopbackFileServer files, string fileServerPath = "http://127.0.0.1:6062")
         {
-            var session = StartWith(files, isHost: false);
+            var session = StartWith(files, isHost: false, fileServerPath: fileServerPath);
             session.SettingsManager.ApplicationMode = ApplicationMode.UIClient | ApplicationMode.UIServer;
             Assert.True(session.RunUntil(UiSceneLoaded), "the UI client scene did not load");
             return session;
