@@ -126,6 +126,19 @@ namespace Tests.AbsorberStart
             Assert.Equal(0, session.Quit());
         }
 
+        [Fact]
+        public void TheHostsSystemMessageRelaySendsTheSimulatorOfTheSettingsItsHeartbeat()
+        {
+            // The simulator's command endpoint: port 83 (the app's fixed simulation port) of the settings' SimulationIP.
+            using var simulator = new GrpcWebPeer(83, new GenericResponse { Result = Result.Ack });
+            var session = StartHost();
+
+            // Once the session is up, the server asks the simulator every second whether it is alive.
+            Assert.True(session.RunUntil(() => simulator.Calls.Count >= 2), "the simulator got no heartbeat");
+            Assert.All(simulator.Calls, call => Assert.Equal("/osproto.common.SimulationService/IsAlive", call.Path));
+            Assert.Equal(0, session.Quit());
+        }
+
         /// <summary>The ok button of the XR question the app shows.</summary>
         static MrtkCheckboxButtonLink OkButton() => UnityEngine.GameObject.Find("PopupArea")?.GetComponentsInChildren<MrtkCheckboxButtonLink>()
             .FirstOrDefault(b => b.name == "okButton" && b.gameObject.activeInHierarchy);
