@@ -13,8 +13,8 @@ namespace Absorber.Player
     /// <summary>
     /// AbsorberMain's 3D tilesets and active vector layers (their prefabs are not in the repo): the tileset pin manager with
     /// its pin and layer prefabs (a networked tileset pin each), the tilesets' shared state, the loader that registers the
-    /// tilesets of the model-layer services, and the active vector layers' shared features with the visualizer that builds a
-    /// locatable per feature from its template blueprint.
+    /// tilesets of the model-layer services, and the active vector layers' manager and shared state, with their shared
+    /// features and the visualizer that builds a locatable per feature from its template blueprint.
     /// </summary>
     public static class AbsorberTilesets
     {
@@ -30,6 +30,9 @@ namespace Absorber.Player
             AbsorberScenes.SceneObject("TilesetNetworkManager", typeof(NetworkObject), typeof(TilesetNetworkManager));
             AbsorberScenes.SceneObject("TilesetServiceLoader", typeof(TilesetServiceLoader));
 
+            // The active vector layers of the services (switched on from the layer menus) with their shared state.
+            AbsorberScenes.SceneObject("ActiveVectorLayerState", typeof(NetworkObject), typeof(ActiveVectorLayerServiceNetworkManager));
+            AbsorberScenes.SceneObject("ActiveVectorLayerManager", typeof(ActiveVectorLayerManager));
             var activeVectors = new GameObject("ActiveVectorLayers");
             activeVectors.SetActive(false);
             activeVectors.AddComponent<NetworkObject>();
