@@ -53,15 +53,11 @@ namespace Tests.AbsorberStart
             var json = JObject.Parse(File.ReadAllText(file));
             settings?.Invoke(json);
             File.WriteAllText(file, json.ToString());
+            launcherPort = FreeLauncherPort();
             var session = global::Absorber.Player.AbsorberStart.Start(new AbsorberStartOptions { RootFolder = _root });
             session.SettingsManager.ApplicationMode = ApplicationMode.DeveloperMode;
             // The app takes its catalog address once per process (a player starts once); this process started others.
             if (files != null) ContentManager.LoadContentUri();
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            launcherPort = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            SetInspector(UnityEngine.Object.FindFirstObjectByType<AbsServerMessageDispatcher>(), "port", launcherPort);
             return session;
         }
 
