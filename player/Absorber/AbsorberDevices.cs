@@ -64,9 +64,9 @@ namespace Absorber.Player
             Resources.Register(devices.name, devices);
         }
 
-        /// <summary>A locatable's blueprint placed where its telemetry says, with the toolbox marker's visual standing in for
+        /// <summary>A locatable's blueprint placed where its data (telemetry, a live feed) says, with the toolbox marker's visual standing in for
         /// its model's art.</summary>
-        static T Blueprint<T>(string name, Guid address, GameObject skeleton) where T : MapLocatableFactoryBlueprint
+        internal static T Blueprint<T>(string name, Guid address, GameObject skeleton) where T : MapLocatableFactoryBlueprint
         {
             var blueprint = ScriptableObject.CreateInstance<T>();
             blueprint.name = name;

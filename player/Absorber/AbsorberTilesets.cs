@@ -1,5 +1,4 @@
-using _Absorber.Core.Utility.Enum.Location;
-using _Absorber.Core.Utility.Enum.PositionStrategy;
+using System;
 using _Absorber.Infrastructure.Managers.Map;
 using _Absorber.Infrastructure.Managers.MapLocatables.Factory.Abstract;
 using _Absorber.Infrastructure.Managers.Network.Maps.Layers;
@@ -51,15 +50,7 @@ namespace Absorber.Player
         }
 
         /// <summary>What an active feature's blueprint is cloned from: a local locatable placed where the feature is.</summary>
-        static MapLocatableFactoryBlueprint TemplateBlueprint()
-        {
-            var blueprint = ScriptableObject.CreateInstance<MapLocatableFactoryBlueprint>();
-            blueprint.name = "ActiveFeature";
-            blueprint.skeletonPrefab = AbsorberLocatables.CreateMarkerSkeleton();
-            blueprint.components = new();
-            blueprint.positionsStrategy = PositioningStrategies.Static;
-            blueprint.defaultLocationAuthority = LocationAuthority.Self;
-            return blueprint;
-        }
+        static MapLocatableFactoryBlueprint TemplateBlueprint() => AbsorberDevices.Blueprint<MapLocatableFactoryBlueprint>("ActiveFeature",
+            new Guid("3f8b1d26-94c7-4a5e-b0d2-6e1c7a9f4b35"), AbsorberLocatables.CreateMarkerSkeleton());
     }
 }

@@ -11,7 +11,7 @@ using UnityEngine;
 namespace Absorber.Player
 {
     /// <summary>
-    /// AbsorberMain's XR layers menu (006, 015): the imagery and elevation layers of the served services as a content list
+    /// AbsorberMain's XR layers menu (006, 015): the imagery, elevation and active vector layers of the served services as a content list
     /// (a populator showing six entries at a time, with the MRTK scroller's up and down buttons and scroll bar); each entry
     /// is a checkbox button that switches its layer for the session.
     /// </summary>
@@ -34,7 +34,7 @@ namespace Absorber.Player
             AbsorberScenes.Set(populator, "container", grid.transform);
             AbsorberScenes.Set(populator, "_scroller", scroller);
             foreach (var layers in new _Absorber.App.Components.UI.Menu.Layers.Abstract.LayerMenuBase[]
-                         { menu.AddComponent<TextureLayerMenu>(), menu.AddComponent<ElevationLayerMenu>() })
+                         { menu.AddComponent<TextureLayerMenu>(), menu.AddComponent<ElevationLayerMenu>(), menu.AddComponent<ActiveVectorLayerMenu>() })
             {
                 AbsorberScenes.Set(layers, "activeApplicationMode", ApplicationMode.XRClient);
                 AbsorberScenes.Set(layers, "groupButtonPrefab", AbsorberXrButtons.Ref<IGenericButton>(group));

@@ -2,11 +2,12 @@ using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using Tests.Absorber;
+using UnityEngine;
 using Xunit;
 
 namespace Tests.AbsorberStart
 {
-    /// <summary>001's 3D tilesets in the host as `player absorber` starts it.</summary>
+    /// <summary>001's 3D tilesets and active vector layers in the host as `player absorber` starts it.</summary>
     public partial class AbsorberStartTests
     {
         [Fact]
@@ -24,6 +25,51 @@ namespace Tests.AbsorberStart
             // Once the services are in, the tileset loader reads the layer's manifest and asks for each tileset it lists.
             Assert.True(session.RunUntil(() => tiles.Requested.Contains("/tiles/city/tileset.json")), "asked for: " + string.Join(",", tiles.Requested));
             Assert.Contains("/tiles/Manifest", tiles.Requested);
+            Assert.Equal(0, session.Quit());
+        }
+
+        [Fact]
+        public void AnActiveVectorLayerSwitchedOnInTheXrLayersMenuShowsItsLiveFeaturesAsLocatables()
+        {
+            // The layer's live feed: one unit at the map's default place.
+            var place = _Absorber.Infrastructure.Maps.ActiveMap.ActiveMap.DefaultSpawnLocation;
+            var feed = new JObject
+            {
+                ["features"] = new JArray(new JObject
+                {
+                    ["type"] = "feature", ["properties"] = new JObject { ["id"] = "uav-1", ["name"] = "Scout", ["desc"] = "", ["sidc"] = "10031000001211000000" },
+                    ["geometry"] = new JObject { ["type"] = "point", ["coordinates"] = new JArray(place.Longitude, place.Latitude) }
+                })
+            };
+            LoopbackFileServer files = null;
+            files = new LoopbackFileServer(path => path switch
+            {
+                "/Services.json" => Utf8(new JArray(new JObject
+                {
+                    ["Type"] = "ActiveVectorLayer", ["ServiceName"] = "Live units", ["UriTemplate"] = files!.BaseUrl + "/units.json", ["RefreshDelay"] = 1
+                }).ToString()),
+                "/units.json" => Utf8(feed.ToString()),
+                _ => null
+            });
+            using var server = files;
+            var session = StartXrWithMap(files: files);
+
+            // The layers menu's active vector group opens onto the layer, whose checkbox switches it on for the session.
+            var grid = OpenFromHandMenu(session, "Layers", "LayersMenu").transform.Find("Grid");
+            GameObject Entry(string name) => Enumerable.Range(0, grid.childCount).Select(i => grid.GetChild(i).gameObject).FirstOrDefault(e => e.name == name);
+            Assert.True(session.RunUntil(() => Entry("Active Vector Layer") is { activeSelf: true }), "the group was not listed");
+            XrHand.Press(grid.gameObject, "Active Vector Layer");
+            Assert.True(session.RunUntil(() => Entry("Live units") is { activeSelf: true }), "the layer was not listed");
+            Entry("Live units").GetComponent<_Absorber.MRTK2App.Utility.AbstractionLinks.MrtkCheckboxButtonLink>().TriggerClick();
+
+            // The server polls the feed and shares its features; each becomes a locatable at its place.
+            static _Absorber.Infrastructure.Managers.MapLocatables.Locatable.UniversalMapLocatable Scout() =>
+                Object.FindObjectsByType<_Absorber.Infrastructure.Managers.MapLocatables.Locatable.UniversalMapLocatable>(FindObjectsSortMode.None).FirstOrDefault(l => l.name == "Scout");
+            Assert.True(session.RunUntil(() => Scout() != null), "the feature was not shown: " + string.Join(",", files.Requested));
+            Assert.Contains("/units.json", files.Requested);
+            _Absorber.Infrastructure.Managers.MapLocatables.Service.LocationMapService.Instance.GetMapCoords(Scout(), out var lat, out var lon, out _, out _);
+            Assert.Equal(place.Latitude, lat, 5);
+            Assert.Equal(place.Longitude, lon, 5);
             Assert.Equal(0, session.Quit());
         }
     }

@@ -96,18 +96,18 @@ namespace Tests.AbsorberStart
             var menu = OpenFromHandMenu(session, "Layers", "LayersMenu");
             var grid = menu.transform.Find("Grid");
             GameObject Entry(string name) => Enumerable.Range(0, grid.childCount).Select(i => grid.GetChild(i).gameObject).Single(e => e.name == name);
-            // Each group also lists its "None" layer (no imagery, no elevation).
-            Assert.True(session.RunUntil(() => grid.childCount == 2 + 2 + names.Length), "the layers were not listed");
+            // Each group also lists its "None" layer (no imagery, no elevation); the active vector group has no layer here.
+            Assert.True(session.RunUntil(() => grid.childCount == 3 + 2 + names.Length), "the layers were not listed");
             bool Shown(string name) => Entry(name).activeSelf;
             Assert.True(session.RunUntil(() => Shown("Elevation") && Shown("Texture") && !Shown("Roads")), "the groups were not shown");
 
-            // The imagery group opens onto its layers, sorted by name, under the elevation group: six entries fit the menu.
+            // The imagery group opens onto its layers, sorted by name, under the other groups: six entries fit the menu.
             XrHand.Press(grid.gameObject, "Texture");
-            Assert.True(session.RunUntil(() => new[] { "Elevation", "Texture", "Borders", "Buildings", "Rivers" }.All(Shown) && !Shown("Roads")),
+            Assert.True(session.RunUntil(() => new[] { "Active Vector Layer", "Elevation", "Texture", "Borders", "Buildings" }.All(Shown) && !Shown("Rivers")),
                 "the window was not filled");
             var down = menu.transform.Find("Down").GetComponent<Interactable>();
             Assert.True(down.IsEnabled);
-            for (var step = 0; step < 3; step++) down.TriggerOnClick();
+            for (var step = 0; step < 4; step++) down.TriggerOnClick();
             Assert.True(session.RunUntil(() => !Shown("Elevation") && !Shown("Borders") && new[] { "Buildings", "Roads", "Satellite", "Terrain" }.All(Shown)),
                 "the list did not scroll");
             Assert.False(down.IsEnabled);

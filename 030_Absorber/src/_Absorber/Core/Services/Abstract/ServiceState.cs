@@ -8,11 +8,12 @@ namespace _Absorber.Core.Services.Abstract
         Idle,
         Initialized,
         Ready,
-        // One state under the names its readers use: a service that reports Ready is the running, active one.
+        // One state under the names its readers use: a service that reports Ready is the running, active one (an active
+        // vector layer's service is marked Enabled once its requester is made).
         Running = Ready,
         ServiceIsRunning = Ready,
         Active = Ready,
-        Enabled,
+        Enabled = Ready,
         Stopped,
         Offline,
         Unavailable,
