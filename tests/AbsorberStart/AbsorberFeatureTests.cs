@@ -15,7 +15,7 @@ namespace Tests.AbsorberStart
     public partial class AbsorberStartTests
     {
         [Fact]
-        public void AUrlVectorLayerOfTheServicesBecomesASharedFeatureCollectionWhosePointsAreDrawn()
+        public void AUrlVectorLayerOfTheServicesPressedInTheXrPlacemarksMenuBecomesASharedFeatureCollectionWhosePointsAreDrawn()
         {
             var geoJson = new JObject
             {
@@ -30,14 +30,17 @@ namespace Tests.AbsorberStart
                 ["UriTemplate"] = files.BaseUrl + "/points.geojson"
             });
             using var servicesFile = new LoopbackFileServer(new Dictionary<string, byte[]> { ["/Services.json"] = Utf8(services.ToString()) });
-            var session = StartHost(servicesFile.BaseUrl + "/Services.json");
+            var session = StartXrWithMap(files: servicesFile);
 
-            // The server makes the layer a shared collection of its own; switched on (as the layer menus do), it downloads
-            // the layer, sends it to the clients in chunks, and the host's client draws one pooled visual per feature.
+            // The server makes the layer a shared collection of its own, which the placemarks menu lists; pressed there, it
+            // downloads the layer, sends it to the clients in chunks, and the host's client draws one pooled visual per feature.
             var features = DynamicFeatureObjectManager.Instance;
             NetworkFeatureCollection Layer() => features.AllFeatureCollections.FirstOrDefault(c => c.LayerName == "Loopback points");
             Assert.True(session.RunUntil(() => Layer() != null), "the layer got no collection");
-            Layer().DownloadFeatures();
+            var grid = OpenFromHandMenu(session, "Placemarks", "PlacemarksMenu").transform.Find("Grid");
+            var entry = Layer().LayerId.ToString();
+            Assert.True(session.RunUntil(() => grid.Find(entry) is { gameObject.activeSelf: true }), "the layer was not listed");
+            XrHand.Press(grid.gameObject, entry);
             Assert.True(session.RunUntil(() => Layer() is { IsInitialized: true } layer && layer.FeatureCollection.Count == 2),
                 "the layer's features did not arrive: " + string.Join(",", files.Requested) + " "
                 + string.Join(",", features.AllFeatureCollections.Select(c => c.LayerName + ":" + c.FeatureCollection.Count)));
