@@ -57,6 +57,10 @@ namespace CalriNia.Player.Ares
             // scene folders are kept once found.
             ResetStatics(typeof(CalriNia.Services.FileIOService.PlatformSpecificFolders));
             ResetStatics(typeof(CalriNia.ARES.Systems.SceneManagement.SceneFolderManager));
+            // 004's singletons (AppManager and the rest) stop answering once an app has quit; a new start has them anew.
+            foreach (var type in typeof(CalnoDex).Assembly.GetTypes())
+                if (type.BaseType is { IsGenericType: true } singleton && singleton.GetGenericTypeDefinition() == typeof(CalriNia.Assembly.Utilities.Singleton<>))
+                    ResetStatics(singleton);
             Engine.SetPaths(options.RootFolder);
             // The project's tag manager (not in the repository) names the layer imported models are put on (029's importers).
             LayerMask.SetLayerName(ImportLayer, "ImportLayer");
@@ -138,6 +142,7 @@ namespace CalriNia.Player.Ares
             // MixedRealityToolkit with the profile CalnoDex's application configuration assigns.
             var mrtkProfile = ScriptableObject.CreateInstance<MixedRealityToolkitConfigurationProfile>();
             mrtkProfile.name = "ARES MRTK Configuration";
+            SceneUnderstandingProfile.Configure(mrtkProfile);
             var mrtkObject = new GameObject("MixedRealityToolkit");
             mrtkObject.SetActive(false);
             mrtkObject.AddComponent<MixedRealityToolkit>();
@@ -169,14 +174,21 @@ namespace CalriNia.Player.Ares
             sceneContext.Installers = installers;
             ConfigurePrefabs(installers, options);
             AssemblyExtensionPrefab.Build(installers);
+            BarCodeTrackers.ArSession(installers);
             IsarOverlayScene.Build(installers);
             SceneTools.BuildForInstallers(options, contextObject, sceneComponent);
+            SessionWindowScene.Build(sceneComponent);
+            HandMenuSettingsScene.Build(sceneComponent);
             HierarchyScene.Build(sceneComponent);
             LocalizationScene.Build();
+            FlexiblePartsResources.Register();
             NetworkIdentities.Build(sceneComponent, sceneObjects);
             GuiScene.Build(System.Linq.Enumerable.SelectMany(sceneObjects, o => o.GetComponentsInChildren<Component>(true)));
             ImportProgressScene.Build(sceneComponent);
             SceneViewScene.Build(sceneComponent);
+            FileBrowserScene.Build(sceneComponent);
+            SpaceManagerScene.Build(sceneComponent);
+            MultimediaScene.Build(sceneComponent);
             ObjectInteractionWindow.Build(sceneComponent);
             TrackingScene.Build(sceneComponent);
             Debug.Log("ARES: the scene installers install the scene: " + string.Join(", ", installerTypes));
