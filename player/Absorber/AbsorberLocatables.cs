@@ -1,6 +1,7 @@
 using _Absorber.Core.Events.Absorber;
 using _Absorber.Infrastructure.AbsorberApp.Model;
 using _Absorber.Infrastructure.InputManager.Handlers;
+using _Absorber.Infrastructure.Managers.Device;
 using _Absorber.Infrastructure.Managers.MapLocatables;
 using _Absorber.Infrastructure.Managers.MapLocatables.Factory.Abstract;
 using _Absorber.Infrastructure.Managers.MapLocatables.Locatable;
@@ -16,7 +17,7 @@ namespace Absorber.Player
 {
     /// <summary>
     /// The map locatables' part of the app (its prefabs are not in the repo): AbsorberMain's factory, registry and
-    /// positioning service with the factory's network bridge, the marker skeleton prefab a blueprint builds on, and the
+    /// positioning service with the factory's network bridge and the device manager, the marker skeleton prefab a blueprint builds on, and the
     /// model skeleton resource the model pool hands out.
     /// </summary>
     public static class AbsorberLocatables
@@ -26,7 +27,7 @@ namespace Absorber.Player
             AbsorberScenes.SceneObject("MapLocatableFactoryNetworkBridge", typeof(NetworkObject), typeof(MapLocatableFactoryNetworkBridge));
             // The session's locatable groups (their blueprint is set with the desktop UI's parts, AbsorberUIClientMain).
             AbsorberScenes.SceneObject("LocatableGroupingManager", typeof(NetworkObject), typeof(LocatableGroupingManager));
-            AbsorberScenes.SceneObject("MapLocatables", typeof(MapLocatableFactory), typeof(MapLocatableManager), typeof(LocationMapService));
+            AbsorberScenes.SceneObject("MapLocatables", typeof(MapLocatableFactory), typeof(MapLocatableManager), typeof(LocationMapService), typeof(DeviceManager));
         }
 
         /// <summary>A local (not networked) locatable: the authority target the positioning service moves, the chaser

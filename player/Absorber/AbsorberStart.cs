@@ -48,6 +48,8 @@ namespace Absorber.Player
             AbsorberContent.Register();
             AbsorberXr.Register();
             AbsorberFeatures.Register();
+            AbsorberMapillary.Register();
+            AbsorberDevices.Register();
             Engine.Boot(new[] { typeof(AbsorberBootstrapper).Assembly }, AbsorberScenes.StartSceneName);
             return session;
         }
