@@ -55,23 +55,12 @@ namespace Absorber.Player
         /// <summary>The locatable group's blueprint (LocatableGroupingManager's).</summary>
         internal static MapLocatableFactoryBlueprint Group => Networked[GroupBlueprint];
 
-        /// <summary>A blueprint in its plainest form: the marker's model, placed where it is put.</summary>
-        static MapLocatableFactoryBlueprint Blueprint(string name, Guid address)
+        /// <summary>A blueprint of the content, found by its address.</summary>
+        static void Add(MapLocatableFactoryBlueprint blueprint)
         {
-            var blueprint = ScriptableObject.CreateInstance<MapLocatableFactoryBlueprint>();
-            blueprint.name = name;
-            AbsorberScenes.Set(blueprint, "_blueprintAddress", address);
-            AbsorberScenes.Set(blueprint, "blueprintEnglishName", name);
-            blueprint.components = new();
-            var model = ScriptableObject.CreateInstance<AbsorberModelDataSO>();
-            AbsorberScenes.Set(model, "visualReference", new AssetReference(MarkerVisual.ToString("N")));
-            AbsorberScenes.Set(model, "Size", Vector3.one);
-            blueprint.SetModelData(model);
-            blueprint.positionsStrategy = PositioningStrategies.Static;
-            blueprint.defaultLocationAuthority = LocationAuthority.Self;
-            Addressables.RegisterAsset($"Markers/{name}Blueprint", blueprint, address.ToString("N"), "Blueprint");
-            Addressables.AddToBundle(ToolboxBundle, $"Markers/{name}Blueprint");
-            return Networked[address] = blueprint;
+            Addressables.RegisterAsset($"Markers/{blueprint.name}Blueprint", blueprint, blueprint.BlueprintAddress.ToString("N"), "Blueprint");
+            Addressables.AddToBundle(ToolboxBundle, $"Markers/{blueprint.name}Blueprint");
+            Networked[blueprint.BlueprintAddress] = blueprint;
         }
 
         public static void Register()
@@ -122,8 +111,8 @@ namespace Absorber.Player
             Addressables.RegisterAsset("Markers/MarkerVisual", visual, MarkerVisual.ToString("N"));
             foreach (var address in new[] { "Markers/Group", "Markers/Marker", "Markers/MarkerBlueprint", "Markers/MarkerVisual" })
                 Addressables.AddToBundle(ToolboxBundle, address);
-            AbsorberNetworkedLocatables.SetUpCamera(Blueprint("Camera", CameraBlueprint));
-            AbsorberNetworkedLocatables.SetUpGroup(Blueprint("Group", GroupBlueprint));
+            Add(AbsorberNetworkedLocatables.CameraMarker(CameraBlueprint));
+            Add(AbsorberNetworkedLocatables.LocatableGroup(GroupBlueprint));
             AbsorberAvatar.Register();
         }
     }

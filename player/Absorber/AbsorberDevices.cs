@@ -84,7 +84,7 @@ namespace Absorber.Player
         }
 
         /// <summary>A networked locatable's skeleton: the locatable of type T with its network bridge, position sync and ownership.</summary>
-        static GameObject CreateNetworkedSkeleton<T>(string name) where T : UniversalMapLocatable
+        internal static GameObject CreateNetworkedSkeleton<T>(string name) where T : UniversalMapLocatable
         {
             var root = AbsorberLocatables.CreateSkeleton<T>(name);
             root.AddComponent<NetworkObject>();
@@ -93,6 +93,7 @@ namespace Absorber.Player
             var bridge = root.AddComponent<UniversalNetworkedMapLocatableBridge>();
             AbsorberScenes.Set(bridge, "owner", root.GetComponent<T>());
             AbsorberScenes.Set(bridge, "mapSync", sync);
+            AbsorberScenes.Set(root.GetComponent<T>(), "networkBridge", bridge);
             return root;
         }
 

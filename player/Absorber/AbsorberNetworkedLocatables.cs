@@ -3,12 +3,10 @@ using _Absorber.AppUI.ContextOption;
 using _Absorber.Infrastructure.Devices.Gimbal;
 using _Absorber.Infrastructure.Managers.MapLocatables.Factory.Abstract;
 using _Absorber.Infrastructure.Managers.MapLocatables.Locatable;
-using _Absorber.Infrastructure.Managers.Network.MapLocatable;
 using _Absorber.Infrastructure.Managers.Network.Render;
-using _Absorber.Infrastructure.Managers.Network.Utility;
 using _Absorber.Infrastructure.MapLocatables.Grouping;
 using _Absorber.Infrastructure.MapLocatables.LocatableCamera;
-using Unity.Netcode;
+using System;
 using UnityEngine;
 
 namespace Absorber.Player
@@ -16,28 +14,15 @@ namespace Absorber.Player
     /// <summary>
     /// The networked locatables the desktop UI creates (their prefabs are not in the repo): the camera marker, whose
     /// blueprint carries the field-of-view camera component with its frustum visualizer prefab, and the locatable group the
-    /// grouping manager builds; each on a networked skeleton (network bridge, position sync, ownership).
+    /// grouping manager builds; each on a networked skeleton (AbsorberDevices').
     /// </summary>
     public static class AbsorberNetworkedLocatables
     {
-        /// <summary>A networked locatable's skeleton: the locatable of type T with its network bridge, position sync and ownership.</summary>
-        static GameObject CreateNetworkedSkeleton<T>(string name) where T : UniversalMapLocatable
-        {
-            var root = AbsorberLocatables.CreateSkeleton<T>(name);
-            root.AddComponent<NetworkObject>();
-            root.AddComponent<NetworkObjectOwnershipManager>();
-            var sync = root.AddComponent<LocationMapServiceSync>();
-            var bridge = root.AddComponent<UniversalNetworkedMapLocatableBridge>();
-            AbsorberScenes.Set(bridge, "owner", root.GetComponent<T>());
-            AbsorberScenes.Set(bridge, "mapSync", sync);
-            AbsorberScenes.Set(root.GetComponent<T>(), "networkBridge", bridge);
-            return root;
-        }
-
         /// <summary>The camera marker: edited in the camera menu, grouped with other selected locatables.</summary>
-        public static void SetUpCamera(MapLocatableFactoryBlueprint blueprint)
+        public static MapLocatableFactoryBlueprint CameraMarker(Guid address)
         {
-            blueprint.skeletonPrefab = CreateNetworkedSkeleton<UniversalMapLocatable>("CameraSkeleton");
+            var blueprint = AbsorberDevices.Blueprint<MapLocatableFactoryBlueprint>("Camera", address,
+                AbsorberDevices.CreateNetworkedSkeleton<UniversalMapLocatable>("CameraSkeleton"));
             var visualizer = Engine.CreatePrefab("CameraVisualizer");
             var container = AbsorberScenes.Child(visualizer, "CameraContainer");
             var camera = visualizer.AddComponent<LocatableCameraVisualizer>();
@@ -50,18 +35,20 @@ namespace Absorber.Player
             blueprint.components.Add(component);
             AbsorberScenes.Set(blueprint, "_mapLocatableContextOptions", AbsorberContent.Options(new EditMapLocatableContextOption(),
                 new GroupMapLocatablesContextOption(), new DeleteMapLocatableContextOption()));
+            return blueprint;
         }
 
         /// <summary>The locatable group: its grouping bridge keeps the members; edited in the group menu, ungrouped or deleted.</summary>
-        public static void SetUpGroup(MapLocatableFactoryBlueprint blueprint)
+        public static MapLocatableFactoryBlueprint LocatableGroup(Guid address)
         {
-            var skeleton = CreateNetworkedSkeleton<LocatableGrouping>("GroupSkeleton");
+            var skeleton = AbsorberDevices.CreateNetworkedSkeleton<LocatableGrouping>("GroupSkeleton");
             var bridge = skeleton.AddComponent<LocatableGroupingNetworkBridge>();
             AbsorberScenes.Set(bridge, "owner", skeleton.GetComponent<LocatableGrouping>());
             AbsorberScenes.Set(skeleton.GetComponent<LocatableGrouping>(), "groupingBridge", bridge);
-            blueprint.skeletonPrefab = skeleton;
+            var blueprint = AbsorberDevices.Blueprint<MapLocatableFactoryBlueprint>("Group", address, skeleton);
             AbsorberScenes.Set(blueprint, "_mapLocatableContextOptions", AbsorberContent.Options(new EditMapLocatableContextOption(),
                 new DegroupGroupingContextOption(), new DestroyGroupingContextOption()));
+            return blueprint;
         }
     }
 }

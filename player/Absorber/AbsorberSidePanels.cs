@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using _Absorber.App.Utility;
 using _Absorber.AppUI.ContextOption;
 using _Absorber.AppUI.Controllers.TreeLayerBindings;
 using _Absorber.AppUI.UIBuilder;
@@ -14,7 +15,8 @@ namespace Absorber.Player
     /// <summary>
     /// The side bar's panels of UIClientScene (018's builder assets): the layers and the places panels, split one above
     /// the other, each with the tree (a UXML asset holding the TreeView) its tree controller fills; and the default context
-    /// options asset of Resources that the favourite rows take their menu from (go to, edit, delete).
+    /// options asset of Resources that the favourite rows (go to, edit, delete) and the tileset rows (go to, adjust, show,
+    /// hide, name, date) take their menus from.
     /// </summary>
     public static class AbsorberSidePanels
     {
@@ -24,7 +26,10 @@ namespace Absorber.Player
             AbsorberScenes.Set(options, "_contextGroups", new Dictionary<DefaultContextOptionType, _Absorber.Infrastructure.UI.ContextMenu.ContextOptionGroup>
             {
                 [DefaultContextOptionType.FavoritePlace] = AbsorberContent.Options(new NavigateToFavoriteContextOption(),
-                    new EditFavoriteContextOption(), new DeleteFavoriteContextOption())
+                    new EditFavoriteContextOption(), new DeleteFavoriteContextOption()),
+                [DefaultContextOptionType.Tileset_Packet] = AbsorberContent.Options(new NavigateToTilesetContextOption(),
+                    new AdjustTilesetContextOption(), new EnableTilesetContextOption(), new DisableTilesetContextOption(),
+                    new SeeTilesetNameContextOption(), new SeeTilesetDateContextOption())
             });
             Resources.Register(nameof(DefaultContextOptions), options);
             return AbsorberUIClientScene.Builder<SidebarSplitContentUIBuilder>("SidePanels", null,

@@ -9,7 +9,7 @@ namespace Absorber.Player
     /// <summary>
     /// AbsorberMain's network objects that the desktop UI's jobs rest on: the tracked-object manager every "go to" and map
     /// move asks to drop its follow target (with its track indicator prefab, whose child follows the surface), and the
-    /// session's shared favourite places; the networked locatables' position sync and the grouping manager's group blueprint.
+    /// session's shared favourite places; the grouping manager's group blueprint.
     /// </summary>
     public static class AbsorberUIClientMain
     {
@@ -23,8 +23,7 @@ namespace Absorber.Player
             AbsorberScenes.Set(tracked.AddComponent<TrackedObjectNetworkManager>(), "_trackIndicator", indicator);
             tracked.SetActive(true);
             AbsorberScenes.SceneObject("FavoritePlacesManager", typeof(NetworkObject), typeof(FavoritePlacesManager));
-            // The networked locatables' position sync, and the group blueprint the grouping manager builds groups on.
-            AbsorberScenes.SceneObject("LocationMapServiceSyncManager", typeof(NetworkObject), typeof(LocationMapServiceSyncManager));
+            // The group blueprint the grouping manager builds groups on.
             AbsorberScenes.Set(Object.FindObjectOfType<LocatableGroupingManager>(), "groupBlueprint", AbsorberContent.Group);
         }
     }

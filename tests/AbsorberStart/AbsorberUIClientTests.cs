@@ -21,6 +21,9 @@ using _Absorber.Infrastructure.Maps.Extensions;
 using _Absorber.Settings.Raw;
 using Absorber.Player;
 using Dissonance;
+using _Absorber.Infrastructure.Managers.Map;
+using _Absorber.Infrastructure.Managers.Network.Maps;
+using _Absorber.Infrastructure.Maps.MapSDK;
 using _Absorber.Infrastructure.InputManager;
 using _Absorber.Infrastructure.MapLocatables.Grouping;
 using _Absorber.App.Components.Absorber.Model.Components.FieldOfView;
@@ -556,6 +559,77 @@ namespace Tests.AbsorberStart
             Submit(menu.Footer.OkButton);
             Assert.True(session.RunUntil(() => camera.LocatableProperties.TryGetValueOfProperty(out MapLocatableVideoStreamProperty video)
                 && video.CameraSettings?.Heading == released, 5), "the heading was not kept");
+            Assert.Equal(0, session.Quit());
+        }
+
+        /// <summary>A mouse click on a UI element with the button (0 left, 1 right) and click count.</summary>
+        static void MouseClick(VisualElement element, int button, int clicks = 1)
+        {
+            foreach (var pointer in new EventBase[] { PointerDownEvent.GetPooled(), PointerUpEvent.GetPooled() })
+            {
+                ((IPointerEvent)pointer).GetType().GetProperty("button")!.SetValue(pointer, button);
+                pointer.GetType().GetProperty("clickCount")!.SetValue(pointer, clicks);
+                pointer.target = element;
+                element.SendEvent(pointer);
+                pointer.Dispose();
+            }
+        }
+
+        [Fact]
+        public void ATilesetOfTheServicesIsMovedLiveFromItsRowsAdjustMenuAndCancellingAfterConfirmationPutsItBack()
+        {
+            // A model layer whose manifest lists one tileset, a region just north of the map's default place.
+            var place = ActiveMap.DefaultSpawnLocation;
+            static double Rad(double degrees) => degrees * Math.PI / 180;
+            var region = new Newtonsoft.Json.Linq.JArray(Rad(place.Longitude - 0.005), Rad(place.Latitude + 0.01), Rad(place.Longitude + 0.005), Rad(place.Latitude + 0.02), 0, 40);
+            LoopbackFileServer files = null;
+            files = new LoopbackFileServer(path => path switch
+            {
+                "/Services.json" => Utf8(new Newtonsoft.Json.Linq.JArray(new Newtonsoft.Json.Linq.JObject
+                {
+                    ["Type"] = "ModelLayer", ["ServiceName"] = "City models", ["Provider"] = "Manifest", ["UriTemplate"] = files!.BaseUrl + "/tiles"
+                }).ToString()),
+                "/catalog_absorber.json" => Utf8("{}"),
+                "/tiles/Manifest" => Utf8("[{\"json_path\":\"/port/tileset.json\",\"tileset_name\":\"Haifa port\"}]"),
+                "/tiles/port/tileset.json" => Utf8(new Newtonsoft.Json.Linq.JObject
+                {
+                    ["asset"] = new Newtonsoft.Json.Linq.JObject { ["version"] = "1.0" },
+                    ["root"] = new Newtonsoft.Json.Linq.JObject { ["boundingVolume"] = new Newtonsoft.Json.Linq.JObject { ["region"] = region } }
+                }.ToString()),
+                _ => null
+            });
+            using var server = files;
+            var (session, root) = StartUiOnTheMap(files);
+
+            // The layers panel lists the tileset (a pin row after the visuals' map pins), hidden at first: a double click on its
+            // row takes the map there, its checkbox shows it.
+            var tree = root.Q("Layers");
+            System.Collections.Generic.List<CheckBoxIconListViewElement> PinRows() => tree.Query<CheckBoxIconListViewElement>().ToList()
+                .Where(r => r.Q(className: Sprite_Assets.AssetsPin.Class) != null).ToList();
+            CheckBoxIconListViewElement Row() => PinRows().Last();
+            Assert.True(session.RunUntil(() => { tree.Q<TreeView>().ExpandAll(); return PinRows().Count == 2; }, 10), "the tileset was not listed");
+            MouseClick(Row(), 0, 2);
+            Row().value = true;
+            NetworkedTilesetPin pin = null;
+            Assert.True(session.RunUntil(() => TilesetNetworkManager.Instance.TryGetNetworkTilesetBehaviourByName("Haifa port", out pin)
+                && TilesetNetworkManager.Instance.VisibleTileNames.Any(t => t.isVisible == TilesetPinManager.TileLoadStatus.Shown), 10), "the tileset was not shown");
+
+            // Its row's menu: "adjust" opens the adjustment menu, where East 2 moves the tileset along its model axes as it is typed.
+            MouseClick(Row(), 1);
+            Assert.True(session.RunUntil(() => root.Q<ContextMenu>() != null, 5), "no context menu opened");
+            Click(root.Q<ContextMenu>().Query<ContextMenuItem>().ToList()[1]);
+            Assert.True(session.RunUntil(() => root.Q<TilesetAdjustmentMenuElement>() != null, 5), "the adjustment menu did not open");
+            var menu = root.Q<TilesetAdjustmentMenuElement>();
+            Assert.Equal("Haifa port", menu.Header.Label.text);
+            menu.LocationAdjustmentElement.value = new Vector3(2, 0, 0);
+            Assert.True(session.RunUntil(() => pin.PinMetadata.translationOffset == new Vector3(0, 0, 2), 5), "the tileset did not move");
+
+            // Cancelling a changed tileset asks first; the offset stays until the user agrees.
+            Submit(menu.Footer.CancelButton);
+            Assert.True(session.RunUntil(() => root.Q<MessagePopupElement>() != null, 5), "no confirmation");
+            Assert.Equal(new Vector3(0, 0, 2), pin.PinMetadata.translationOffset);
+            Submit(root.Q<MessagePopupElement>().Footer.OkButton);
+            Assert.True(session.RunUntil(() => pin.PinMetadata.translationOffset == Vector3.zero && menu.panel == null, 5), "the tileset stayed moved");
             Assert.Equal(0, session.Quit());
         }
     }

@@ -264,10 +264,10 @@ namespace _Absorber.Infrastructure.Managers.Map
 
             var oldDataIndex = VisibleTileNames.IndexOf(netcodeData);
             // Only tiles already in the synced window are updated. Status changes for tiles
-            // outside it are dropped.
+            // outside it are dropped. The entries equal by name, so the new status is forced in.
             if (oldDataIndex >= 0)
             {
-                VisibleTileNames.Set(oldDataIndex, netcodeData);
+                VisibleTileNames.Set(oldDataIndex, netcodeData, true);
             }
         }
 
