@@ -18,6 +18,7 @@ using CalriNia.VeldeLin.Core.Services;
 using CalriNia.VeldeLin.Definitions.UserManagementService;
 using CalriNia.VeldeLin.Definitions.ObjectInteractionService.ManipulationService;
 using CalriNia.VeldeLin.Definitions.ApplicationSettingsProvider;
+using CalriNia.VeldeLin.Definitions.HierarchyService;
 using Microsoft.MixedReality.Toolkit;
 using Microsoft.MixedReality.Toolkit.Utilities;
 using UnityEngine;
@@ -126,17 +127,25 @@ namespace CalriNia.Player.Ares
             var hierarchy = Service<CalriNiaHierarchyServiceConfiguration>(typeof(CalriNiaHierarchyService), "Hierarchy Service", 11, "_hierarchyServiceImplementation");
             var treeProfile = ScriptableObject.CreateInstance<HierarchyTreeProfile>();
             treeProfile.name = "DefaultHierarchyTreeProfile";
-            treeProfile.Properties = new[]
+            // Every element property the app reads from the tree's elements.
+            treeProfile.Properties = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(new[]
             {
-                new SystemType(typeof(CalriNia.VeldeLin.Definitions.HierarchyService.ElementSelectedProperty)),
-                new SystemType(typeof(CalriNia.VeldeLin.Definitions.HierarchyService.ElementPreviewSelectedProperty)),
-            };
+                typeof(ElementSelectedProperty), typeof(ElementPreviewSelectedProperty), typeof(AncestorSelectedProperty),
+                typeof(AncestorPreviewSelectedProperty), typeof(ElementActiveProperty), typeof(AncestorActiveProperty),
+                typeof(ElementAToBModeProperty), typeof(ElementFlexibleProperty), typeof(ElementLockProperty), typeof(ElementMeshCollisionProperty),
+                typeof(ElementPinProperty), typeof(ElementTrackingProperty), typeof(ElementXRayProperty),
+                typeof(CalriNia.ARES.Systems.SceneManagement.ElementChangedProperty), typeof(CalriNia.ARES.Systems.SceneManagement.ElementIsDirtyProperty),
+                typeof(CalriNia.ARES.Systems.ObjectInteraction.Explosion.ElementExplosionInfoProperty),
+                typeof(CalriNia.ARES.Systems.ObjectInteraction.Manipulation.ElementMeshRenderersProperty),
+                typeof(CalriNia.ARES.Systems.ObjectInteraction.Visualization.ShaderProperty),
+            }, type => new SystemType(type)));
             hierarchy.DefaultHierarchyTreeProfile = treeProfile;
             SerializedData.Set(c, "_hierarchyServiceConfiguration", hierarchy);
             SerializedData.Set(c, "_enableHierarchyService", options.EnableOptionalServices);
 
             var selection = Service<CalriNiaSelectionServiceConfiguration>(typeof(CalriNiaSelectionService), "Selection Service", 12, "_selectionServiceImplementation");
-            SerializedData.Set(selection, "_rayCast", new SystemType(typeof(CalriNia.VeldeLin.Definitions.Raycast.UnityRaycast)));
+            // ARES selects on the dynamic raycast system's meshes (the selection panel looks for their SRCMesh components).
+            SerializedData.Set(selection, "_rayCast", new SystemType(ScriptType("CalriNia.ARES.Runtime.RaycastSystem.Scripts.DRCSRaycast")));
             var pointTool = ScriptableObject.CreateInstance<CalriNia.ARES.Systems.ObjectInteraction.Selection.LocalizedSelectionToolConfiguration>();
             pointTool.name = "Point and Commit Selection";
             pointTool.ToolType = new SystemType(ScriptType("CalriNia.ARES.Systems.ObjectInteraction.Selection.PointNCommitSelection"));
@@ -348,12 +357,12 @@ namespace CalriNia.Player.Ares
             return configuration;
         }
 
-        /// <summary>The AppWorld prefab: the world root with the named child roots the app world service looks up.</summary>
+        /// <summary>The AppWorld prefab: the world root with the multimedia root the app world service looks up (the space prefab holds
+        /// the others, see SpaceScene).</summary>
         static AppWorld AppWorldPrefab()
         {
             var root = Engine.CreatePrefab(AppWorld.APP_WORLD_ID);
-            foreach (var child in new[] { "Space Objects", "Measurements", "Annotations", "Hand Captures", "Multimedia" })
-                new GameObject(child).transform.SetParent(root.transform, false);
+            new GameObject("Multimedia").transform.SetParent(root.transform, false);
             var world = root.AddComponent<AppWorld>();
             var indicator = Engine.CreatePrefab("Pulsing Indicator");
             indicator.AddComponent<CalriNia.ARES.Systems.AppWorldManager.AppWorldIndicator>();

@@ -60,6 +60,8 @@ namespace CalriNia.Player.Ares
             Engine.SetPaths(options.RootFolder);
             // The project's tag manager (not in the repository) names the layer imported models are put on (029's importers).
             LayerMask.SetLayerName(ImportLayer, "ImportLayer");
+            // 028's dynamic raycast system reads its tags from this resource, one a line: the one tag of meshes that name none.
+            Resources.Register("DRCSTagsTXT", new TextAsset("default"));
             // The app's known folders (024) and user data sit under the Windows user profile (%userprofile%); the player gives
             // the process one under its root folder.
             var userProfile = System.IO.Path.Combine(System.IO.Path.GetFullPath(options.RootFolder), "UserProfile");
@@ -170,6 +172,7 @@ namespace CalriNia.Player.Ares
             ConfigurePrefabs(installers, options);
             AssemblyExtensionPrefab.Build(installers);
             IsarOverlayScene.Build(installers);
+            SpaceScene.Build(installers);
             SceneTools.BuildForInstallers(options, contextObject, sceneComponent);
             HierarchyScene.Build(sceneComponent);
             LocalizationScene.Build();

@@ -48,12 +48,15 @@ namespace CalriNia.Player.Ares
 
         /// <summary>Scene objects that neither an installer field names nor anything injects, but that finish services' start-up:
         /// the bar-code tracker configuration (QRCodeReaderHandler), the multi-user service's device, user and world
-        /// (MultiUserInitializationMediator) and the general import service's completion (CADFileImporter).</summary>
+        /// (MultiUserInitializationMediator), the general import service's completion (CADFileImporter) and the hierarchy trees
+        /// (HierarchyTreeSupervisor).</summary>
         public static readonly Type[] SceneObjects =
         {
             typeof(CalriNia.ARES.Systems.SpatialAwareness.QRCodeReading.QRCodeReaderHandler),
             typeof(CalriNia.ARES.Systems.MultiUser.Initialization.MultiUserInitializationMediator),
             typeof(CalriNia.ARES.Systems.Import.CADImport.CADFileImporter),
+            // The hierarchy trees of the space and of the imported models (the import cube waits for them).
+            typeof(CalriNia.ARES.Systems.Hierarchy.HierarchyTreeSupervisor),
         };
 
         /// <summary>Plain scene objects (no mediators) that the mediators' inspectors name and use at start-up.</summary>
