@@ -53,9 +53,10 @@ namespace Tests.CalriNiaImport
                 importService.ImporterNotFound -= onNotFound;
             }
 
-            // ".gltf" has an importer, but no settings were handed over for it: the import fails before an importer starts.
+            // ".glb" has an importer, but no settings were handed over for it (the app hands them over for the extensions it
+            // imports): the import fails before an importer starts.
             var first = importService.RegisterNextImportId();
-            Assert.False(importService.TryImport(WriteFile("part.gltf", new byte[] { 1 }), out var withoutSettings));
+            Assert.False(importService.TryImport(WriteFile("part.glb", new byte[] { 1 }), out var withoutSettings));
             Assert.Equal(first + 1, withoutSettings.ImportId);
             Assert.Equal(CustomImportState.Failed, withoutSettings.State);
             Assert.Equal(ErrorCode.SettingsNotFound, Assert.IsType<ImportException>(Assert.Single(withoutSettings.Exceptions.InnerExceptions)).ErrorCode);
