@@ -112,9 +112,21 @@ namespace CalriNia.Player.Ares
                     if (fieldType.IsArray) field.SetValue(target, Array.CreateInstance(fieldType.GetElementType(), 0));
                     else if (fieldType.IsGenericType && fieldType.GetGenericTypeDefinition() == typeof(List<>)) field.SetValue(target, Activator.CreateInstance(fieldType));
                     else if (typeof(ScriptableObject).IsAssignableFrom(fieldType) && !fieldType.IsAbstract && !fieldType.ContainsGenericParameters)
-                        field.SetValue(target, Named(ScriptableObject.CreateInstance(fieldType), field.Name));
+                    {
+                        var asset = Named(ScriptableObject.CreateInstance(fieldType), field.Name);
+                        // The asset's own values (its empty lists, its prefabs).
+                        if (depth < PrefabDepth) Fill(asset, null, depth + 1);
+                        field.SetValue(target, asset);
+                    }
                     else if (fieldType == typeof(GameObject))
                         field.SetValue(target, prefab == null ? Engine.CreatePrefab(field.Name) : Child(prefab, field.Name));
+                    else if (typeof(TMPro.TMP_Text).IsAssignableFrom(fieldType) && depth < PrefabDepth)
+                    {
+                        // The art's texts: UI texts with their localized-string component.
+                        var text = Component(fieldType.IsAbstract ? typeof(TMPro.TextMeshProUGUI) : fieldType, prefab, field.Name, depth);
+                        text.gameObject.AddComponent<UnityEngine.Localization.Components.LocalizeStringEvent>();
+                        field.SetValue(target, text);
+                    }
                     else if (typeof(Component).IsAssignableFrom(fieldType) && depth < PrefabDepth && !fieldType.IsAbstract && !fieldType.ContainsGenericParameters
                              && !typeof(BaseCalnoDexMediator).IsAssignableFrom(fieldType))
                         field.SetValue(target, Component(fieldType, prefab, field.Name, depth));
@@ -140,6 +152,9 @@ namespace CalriNia.Player.Ares
             }
             var child = Child(prefab, name);
             component = child.AddComponent(type);
+            // The art's buttons are an MRTK interactable with the app's action on one object.
+            if (type == typeof(Microsoft.MixedReality.Toolkit.UI.Interactable)) child.AddComponent<CalriNia.VeldeLin.Definitions.UserInterface.CalriNiaAction>();
+            if (type == typeof(CalriNia.VeldeLin.Definitions.UserInterface.CalriNiaAction)) child.AddComponent<Microsoft.MixedReality.Toolkit.UI.Interactable>();
             Fill(component, prefab, depth + 1);
             return component;
         }

@@ -31,7 +31,7 @@ namespace CalriNia.Player.Ares
             (MainMenuItemId.MeetingsMenu, typeof(SessionWindowHandler)), (MainMenuItemId.HierarchyMenu, typeof(SpaceManagerMediator)),
             (MainMenuItemId.OptionsMenu, typeof(SettingsManager)), (MainMenuItemId.HandMenu, typeof(HandMenuSettingsGUIMediator)),
             (MainMenuItemId.LicenseMenu, typeof(LicenseMenuManager)), (MainMenuItemId.UserMenu, typeof(UserManagementGUIMediator)),
-            (MainMenuItemId.AboutMenu, typeof(AboutMenuManager)),
+            (MainMenuItemId.AboutMenu, typeof(AboutMenuManager)), (MainMenuItemId.RendererMenu, typeof(CalriNia.ARES.Systems.ObjectInteraction.ObjectInteractionMediator)),
         };
 
         /// <param name="sceneComponent">The scene's object of a type (the one already in the scene, else made once).</param>

@@ -12,7 +12,7 @@ namespace CalriNia.Player.Ares
 {
     /// <summary>
     /// The loading cube of CAD imports (035 CADImportProgressHandler's GUI profile) as its art holds it: a localized caption for
-    /// each creation state the cube shows, the tool bar's buttons, its toggles' caption and buttons, the cube's body (a sub-cube with its
+    /// each creation state the cube shows, the tool bar toggles' caption and buttons, the cube's body (a sub-cube with its
     /// renderer) and the localized-string component on the loader's texts (the toggles read it).
     /// </summary>
     public static class ImportProgressScene
@@ -44,9 +44,6 @@ namespace CalriNia.Player.Ares
                     SerializedData.Set(toggle, field, child.AddComponent(type));
                 }
             }
-            // The tool bar's buttons (confirm, delete, preview, flips) are MRTK interactables.
-            foreach (var button in profile.Loader.GetComponentsInChildren<CalriNia.VeldeLin.Definitions.UserInterface.CalriNiaAction>(true))
-                if (button.GetComponent<Interactable>() == null) button.gameObject.AddComponent<Interactable>();
             // The cube's body: a sub-cube that grows with the progress, whose renderer the handler measures to fit the model into it.
             var cube = profile.Loader.GetComponentInChildren<LoadingCube>(true);
             var subCube = SceneTools.Child("SubCube", cube.Scaler.gameObject).AddComponent<LoadingSubCube>();

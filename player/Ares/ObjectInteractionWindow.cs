@@ -10,7 +10,8 @@ namespace CalriNia.Player.Ares
 {
     /// <summary>
     /// The object-interaction window's tabs as its inspector holds them: the selection and manipulation panels, which the window
-    /// hands the scene's undo/redo mediator (their selection and manipulation steps are logged through it).
+    /// hands the scene's undo/redo mediator (their selection and manipulation steps are logged through it), with their header tabs;
+    /// the selection panel's art as the window shows it.
     /// </summary>
     public static class ObjectInteractionWindow
     {
@@ -22,9 +23,21 @@ namespace CalriNia.Player.Ares
                 var tab = new ObjectInteractionPanelModeContainer();
                 SerializedData.Set(tab, "_mode", mode);
                 SerializedData.Set(tab, "_panelMediator", sceneComponent(panel));
+                SerializedData.Set(tab, "_headerTabContent", new CalriNia.ARES.GlobalGUI.HeaderTabs.HeaderTabContent());
                 tabs.Add(tab);
             }
-            SerializedData.Set(sceneComponent(typeof(ObjectInteractionMediator)), "_panelContainers", tabs);
+            var mediator = sceneComponent(typeof(ObjectInteractionMediator));
+            SerializedData.Set(mediator, "_panelContainers", tabs);
+            // The window the hand menu's interaction button opens: a detachable window (the hand menu tracks it as such) holding the panel.
+            var window = Engine.CreatePrefab("ObjectInteractionWindow");
+            SceneTools.DetachableWindow(window);
+            var windowPanel = window.AddComponent<ObjectInteractionPanel>();
+            GuiScene.Fill(windowPanel, window, 1);
+            SerializedData.Set(GuiScene.Profile<ObjectInteractionGUIProfile>(mediator), "_ObjectInteractionPanelPrefab", windowPanel);
+            // The selection panel's suggestion threshold toggle shows plain percentages (the panel hands it texts).
+            var selectionPanel = GuiScene.Profile<SelectionGUIProfile>(sceneComponent(typeof(SelectionPanelMediator))).SelectionPanelPrefab;
+            SerializedData.Set(System.Linq.Enumerable.Single(selectionPanel.GetComponentsInChildren<CalriNia.ARES.GlobalGUI.Toggles.CircularToggle>(true),
+                toggle => toggle.name == "_suggestionThresholdToggle"), "_localize", false);
         }
     }
 }

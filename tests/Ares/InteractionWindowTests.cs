@@ -1,0 +1,90 @@
+using System.Linq;
+using CalriNia.ARES.Systems.HandMenu;
+using CalriNia.ARES.Systems.ObjectInteraction;
+using CalriNia.VeldeLin.Core.Application;
+using CalriNia.VeldeLin.Core.Services;
+using Microsoft.MixedReality.Toolkit.Utilities;
+using Tests.AresShell;
+using Tests.CalriNiaServices;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.Ares
+{
+    /// <summary>
+    /// The object-interaction window, opened by the hand menu's interaction button, on the imported model: its select-all,
+    /// deselect, invert, undo and redo buttons.
+    /// </summary>
+    [Collection(AresAppCollection.Name)]
+    public class InteractionWindowTests
+    {
+        private readonly AresAppFixture _app;
+        public InteractionWindowTests(AresAppFixture app) => _app = app;
+
+        private string[] Selected() =>
+            CalnoDex.GetService<ICalriNiaSelectionService>().CurrentlySelectedHierarchyElements.Select(e => e.ModelName).OrderBy(n => n).ToArray();
+
+        /// <summary>Opens the window from the hand menu, runs the user's clicks on it and closes it again.</summary>
+        private void WithWindow(System.Action<GameObject> clicks)
+        {
+            Assert.True(_app.AllServicesInitialized);
+            var model = ImportedModel.Pump(_app);
+            var handMenu = _app.Session.Container.Resolve<HandMenubarMediator>();
+            handMenu.SetCurrentHandedness(Handedness.Right);
+            handMenu.OpenGUI();
+            GameObject bar = handMenu.HandMenubarController.GetMenuObject();
+            try
+            {
+                _app.Session.Click(bar.Button("menubarToggleAction"));
+                bar.GetComponent<HandMenubarGUIElement>().OpenMenubarAnimationCompleted();
+                _app.Session.Click(bar.Button("interactionMenuAction_RightHand"));
+                var window = Object.FindObjectOfType<ObjectInteractionPanel>();
+                Assert.NotNull(window);
+                clicks(window.gameObject);
+            }
+            finally
+            {
+                _app.Session.InFrame(() => _app.Session.SceneComponent<ObjectInteractionMediator>().CloseGUI());
+                _app.Session.InFrame(() => _app.Session.SceneComponent<CalriNia.ARES.Systems.ObjectInteraction.Selection.SelectionPanelMediator>().DeselectAll());
+                handMenu.CloseGUI();
+            }
+        }
+
+        [Fact]
+        public void SelectAllSelectsTheModelAndDeselectClearsIt()
+        {
+            WithWindow(window =>
+            {
+                _app.Session.Click(window.Button("_selectAllButton"));
+                Assert.Equal(new[] { ImportedModel.Pump(_app).LocalModelData.Roots[0].name }, Selected());
+                _app.Session.Click(window.Button("_resetSelectionButton"));
+                Assert.Empty(Selected());
+            });
+        }
+
+        [Fact]
+        public void InvertSelectsThePartsNotSelected()
+        {
+            WithWindow(window =>
+            {
+                _app.Session.Click(window.Button("_resetSelectionButton"));
+                _app.Session.Click(window.Button("_invertSelectionButton"));
+                Assert.Equal(new[] { "Cover", "Housing" }, Selected());
+            });
+        }
+
+        [Fact]
+        public void UndoAndRedoTakeASelectionBackAndAgain()
+        {
+            WithWindow(window =>
+            {
+                _app.Session.Click(window.Button("_resetSelectionButton"));
+                _app.Session.Click(window.Button("_invertSelectionButton"));
+                _app.Session.Click(window.Button("UndoButton"));
+                Assert.True(_app.Session.TickUntil(() => Selected().Length == 0, 5));
+                _app.Session.Click(window.Button("RedoButton"));
+                Assert.True(_app.Session.TickUntil(() => Selected().Length == 2, 5), string.Join(",", Selected()));
+            });
+        }
+    }
+}
