@@ -64,12 +64,13 @@ namespace Tests.Ares
             return model;
         }
 
-        /// <summary>The model file: two boxes (8 corners, 12 triangles each, one shared mesh) under a root node.</summary>
+        /// <summary>The model file: two boxes (8 corners, 12 triangles each, counter-clockwise seen from outside, one shared mesh) under a
+        /// root node.</summary>
         static string Gltf()
         {
             var positions = new float[] { -0.5f, -0.5f, -0.5f, 0.5f, -0.5f, -0.5f, 0.5f, 0.5f, -0.5f, -0.5f, 0.5f, -0.5f,
                                           -0.5f, -0.5f, 0.5f, 0.5f, -0.5f, 0.5f, 0.5f, 0.5f, 0.5f, -0.5f, 0.5f, 0.5f };
-            var indices = new ushort[] { 0, 2, 1, 0, 3, 2, 4, 5, 6, 4, 6, 7, 0, 1, 5, 0, 5, 4, 3, 7, 6, 3, 6, 2, 0, 4, 7, 0, 7, 3, 1, 2, 6, 1, 6, 5 };
+            var indices = new ushort[] { 0, 1, 2, 0, 2, 3, 4, 6, 5, 4, 7, 6, 0, 5, 1, 0, 4, 5, 3, 6, 7, 3, 2, 6, 0, 7, 4, 0, 3, 7, 1, 6, 2, 1, 5, 6 };
             var bytes = new byte[96 + 72];
             Buffer.BlockCopy(positions, 0, bytes, 0, 96);
             Buffer.BlockCopy(indices, 0, bytes, 96, 72);

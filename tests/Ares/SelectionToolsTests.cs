@@ -15,9 +15,10 @@ using Xunit;
 namespace Tests.Ares
 {
     /// <summary>
-    /// ARES's selection tools (box, sphere, cyclops, point-and-commit) as the selection panel uses them: the selection service
-    /// hands out a tool for a tool configuration, the tool queries the service's ray cast provider with the widget's pose or
-    /// the pointer's ray, and the service applies the hit parts to the hierarchy selection in the chosen mode.
+    /// ARES's selection tools (box, sphere, cyclops, point-and-commit) as the selection panel uses them, on the imported model: the
+    /// selection service hands out a tool for a tool configuration, the tool queries the service's ray cast provider (the
+    /// dynamic raycast system, on the parts the app prepared when the model came in) with the widget's pose or the pointer's
+    /// ray, and the service applies the hit parts to the hierarchy selection in the chosen mode.
     /// </summary>
     [Collection(AresAppCollection.Name)]
     public class SelectionToolsTests
@@ -25,44 +26,31 @@ namespace Tests.Ares
         private readonly AresAppFixture _app;
         public SelectionToolsTests(AresAppFixture app) => _app = app;
 
-        private static Transform Part(Transform parent, string name, Vector3 position)
-        {
-            var part = GameObject.CreatePrimitive(PrimitiveType.Cube);
-            part.name = name;
-            Object.Destroy(part.GetComponent<Collider>());
-            part.transform.SetParent(parent, false);
-            part.transform.localPosition = position;
-            return part.transform;
-        }
-
         [Fact]
         public void BoxSphereCyclopsAndPointToolsSelectThePartsTheirWidgetOrRayReaches()
         {
             Assert.True(_app.AllServicesInitialized);
             var selection = CalnoDex.GetService<ICalriNiaSelectionService>();
-            var hierarchy = CalnoDex.GetService<IHierarchyService>();
-            var rack = new GameObject("Rack").transform;
-            Transform left = Part(rack, "Left", new Vector3(-2, 0, 5));
-            Transform right = Part(rack, "Right", new Vector3(2, 0, 5));
-            Transform back = Part(rack, "Back", new Vector3(2, 0, 20));
+            var model = ImportedModel.Pump(_app);
+            Vector3 housing = model.Part("Housing").ModelNode.GetComponent<Renderer>().bounds.center;
+            Bounds coverBounds = model.Part("Cover").ModelNode.GetComponent<Renderer>().bounds;
+            Vector3 cover = coverBounds.center;
+            // The parts lie along one axis of the space (rounded: the dynamic raycast system misses with a ray whose direction is
+            // off an axis by float noise).
+            var offset = cover - housing;
+            var across = new Vector3(Mathf.Round(offset.x), Mathf.Round(offset.y), Mathf.Round(offset.z)).normalized;
+            // Widgets a little larger than a part reach its faces (the queries test the parts' triangles).
+            var partSize = coverBounds.size * 1.2f;
             try
             {
-                var build = hierarchy.CreateTreeFromTransform(rack, false).AsTask();
-                HierarchyTree Tree() => build.IsCompleted ? hierarchy.AllModelTrees.FirstOrDefault(t => t.GetHierarchyNode(rack) != null) : null;
-                Assert.True(_app.Session.TickUntil(() => Tree() != null, 10));
-                // As the selection panel mediator does with a tree that is ready: it is handed to the selection service, whose
-                // ray cast provider prepares the colliders of its parts.
-                selection.OnHierarchyTreeAdded(Tree().Roots, Tree());
-                Assert.True(_app.Session.TickUntil(() => back.GetComponent<MeshCollider>() != null, 10));
-
-                string[] Select<TTool>(Vector3 position, Vector3 scale, Ray ray)
+                string[] Select<TTool>(Vector3 position, Quaternion rotation, Vector3 scale, Ray ray)
                 {
                     var tool = ScriptableObject.CreateInstance<BaseSelectionToolConfiguration>();
                     tool.ToolType = new SystemType(typeof(TTool));
                     tool.AvailableInstances = -1;
                     int id = selection.GetSelectionTool(new GetSelectionToolArgs(tool, null));
                     Assert.NotEqual(-1, id);
-                    var args = new SelectionEventArgs(null, position, Quaternion.identity, scale, ray, position, Vector3.zero, 0);
+                    var args = new SelectionEventArgs(null, position, rotation, scale, ray, position, Vector3.zero, 0);
                     var mode = new SelectionArgs(new ReplaceSelectionMode(), false, ScriptableObject.CreateInstance<SelectionSmartSuggestionThresholdOption>(), false);
                     selection.ApplySelection(id, mode, args, true);
                     selection.CancelSelection(id);
@@ -70,21 +58,20 @@ namespace Tests.Ares
                 }
 
                 var noRay = new Ray(Vector3.zero, Vector3.up);
-                Assert.Equal(new[] { "Left" }, Select<BoxSelection>(new Vector3(-2, 0, 5), Vector3.one, noRay));
+                Assert.Equal(new[] { "Cover" }, Select<BoxSelection>(cover, Quaternion.identity, partSize, noRay));
                 // A box that reaches both parts replaces the selection with both.
-                Assert.Equal(new[] { "Left", "Right" }, Select<BoxSelection>(new Vector3(0, 0, 5), new Vector3(5, -1, 1), noRay));
-                Assert.Equal(new[] { "Right" }, Select<SphereSelection>(new Vector3(2, 0, 4), Vector3.one, noRay));
-                // The cyclops box reaches 50 m deep along the view: the part behind is caught as well.
-                Assert.Equal(new[] { "Back", "Right" }, Select<CyclopsSelection>(new Vector3(2, 0, 0), new Vector3(0.5f, 0.5f, 0.01f), noRay));
+                Assert.Equal(new[] { "Cover", "Housing" }, Select<BoxSelection>((cover + housing) / 2, Quaternion.identity, Vector3.Max(cover - housing, housing - cover) + partSize, noRay));
+                Assert.Equal(new[] { "Housing" }, Select<SphereSelection>(housing, Quaternion.identity, partSize, noRay));
+                // The cyclops box reaches 50 m deep along its view: looking across the housing, the cover behind it is caught as well.
+                Assert.Equal(new[] { "Cover", "Housing" }, Select<CyclopsSelection>(housing - across * 2, Quaternion.LookRotation(across), partSize * 0.5f, noRay));
                 // Point and commit takes the first part along the ray only.
-                Assert.Equal(new[] { "Right" }, Select<PointNCommitSelection>(Vector3.zero, Vector3.one, new Ray(new Vector3(2, 0, 0), Vector3.forward)));
+                Assert.Equal(new[] { "Housing" }, Select<PointNCommitSelection>(Vector3.zero, Quaternion.identity, Vector3.one, new Ray(housing - across * 3, across)));
                 // A widget that reaches nothing clears the selection.
-                Assert.Empty(Select<SphereSelection>(new Vector3(0, 9, 5), Vector3.one, noRay));
+                Assert.Empty(Select<SphereSelection>(housing + Vector3.up * 9, Quaternion.identity, partSize, noRay));
             }
             finally
             {
                 selection.SetDeselectAll(selection.CurrentlySelectedHierarchyElements.ToHashSet(), false, false, null, false);
-                Object.Destroy(rack.gameObject);
                 _app.Session.Tick(1);
             }
         }

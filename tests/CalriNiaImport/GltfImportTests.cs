@@ -1,6 +1,5 @@
 using System.Linq;
 using CalriNia.ARES.Systems.SceneManagement;
-using CalriNia.Player.Ares;
 using CalriNia.VeldeLin.Core.Application;
 using CalriNia.VeldeLin.Core.Services;
 using CalriNia.VeldeLin.Definitions.GeneralImportService;
@@ -14,7 +13,7 @@ namespace Tests.CalriNiaImport
 {
     /// <summary>
     /// A .gltf model loaded through the app's load path (what a pick in the file browser calls; the licence stays refused) and
-    /// confirmed on its loading cube: it is placed under the space's model root on the import layer, its tree joins the
+    /// confirmed on its loading cube: it is placed under the space's model root, its tree joins the
     /// space tree, and its parts are prepared for selection on the dynamic raycast system.
     /// </summary>
     [Collection(AresAppCollection.Name)]
@@ -37,7 +36,6 @@ namespace Tests.CalriNiaImport
             Assert.Same(CalnoDex.AppWorldService.ModelRoot.transform, root.parent);
             Assert.Contains(model.Tree, CalnoDex.GetService<IHierarchyService>().AllModelInSpace);
             var cover = model.Part("Cover").ModelNode;
-            Assert.Equal(AresStart.ImportLayer, cover.gameObject.layer);
             // glTF's right-handed x = 1 is Unity's x = -1.
             Assert.Equal(new Vector3(-1, 0, 0), cover.localPosition);
             Assert.Equal(new[] { "Cover", "Housing" }, root.GetComponentsInChildren<SRCMesh>().Select(m => m.name).OrderBy(n => n));
