@@ -13,8 +13,9 @@ using Xunit;
 namespace Tests.Ares
 {
     /// <summary>
-    /// A drag under ARES's stepwise constraint: the move and rotate tools hand the constraint the offset from where the drag
-    /// started on every update, and the part stands at the step nearest to that offset, however many updates the drag had.
+    /// A drag of the imported model's part under ARES's stepwise constraint: the move and rotate tools hand the constraint the
+    /// offset from where the drag started on every update, and the part stands at the step nearest to that offset, however many
+    /// updates the drag had.
     /// </summary>
     [Collection(AresAppCollection.Name)]
     public class StepwiseDragTests
@@ -23,12 +24,42 @@ namespace Tests.Ares
         public StepwiseDragTests(AresAppFixture app) => _app = app;
 
         [Fact]
+        public void AFreeDragMovesTheWholeModelByTheDragsOffset()
+        {
+            Assert.True(_app.AllServicesInitialized);
+            var service = CalnoDex.GetService<ICalriNiaManipulationService>();
+            var config = (CalriNiaManipulationServiceConfiguration)((CalriNiaObjectInteractionServiceConfiguration)_app.Session.Configuration.ObjectInteractionServiceConfiguration).ManipulationServiceConfiguration;
+            var root = ImportedModel.Pump(_app).LocalModelData.Roots[0];
+            var cover = ImportedModel.Pump(_app).Part("Cover").ModelNode;
+            var start = (root.position, cover.position);
+            var args = new ManipulationArgs(null, new List<ManipulationObjectInformation> { new ManipulationObjectInformation(root, root) },
+                MultipleObjectBehaviorType.Simultaneous, ReferenceSpace.Global, BoundsType.Dynamic, ReferencePosition.Center,
+                config.AvailableToolConfigurations.Single(t => t.name == "MoveTool"), LockAxes.None,
+                config.AvailableConstraintConfigurations.Single(c => c.name == "FreeConstraint"), null, TapToPlaceRotation.GravityAligned);
+            try
+            {
+                Assert.True(service.StartManipulation(out int id, args, new ManipulationEventArgs(), this));
+                service.UpdateManipulation(id, new ManipulationEventArgs { Position = new Vector3(0.3f, 0, 0.2f) });
+                service.EndManipulation(id);
+                Assert.True(Vector3.Distance(start.Item1 + new Vector3(0.3f, 0, 0.2f), root.position) < 1e-4f, root.position.ToString());
+                // The parts go with the model.
+                Assert.True(Vector3.Distance(start.Item2 + new Vector3(0.3f, 0, 0.2f), cover.position) < 1e-4f, cover.position.ToString());
+            }
+            finally
+            {
+                root.position = start.Item1;
+            }
+        }
+
+        [Fact]
         public void EveryUpdateOfADragSnapsTheOffsetFromItsStartNotTheSumOfTheUpdates()
         {
             Assert.True(_app.AllServicesInitialized);
             var service = CalnoDex.GetService<ICalriNiaManipulationService>();
             var config = (CalriNiaManipulationServiceConfiguration)((CalriNiaObjectInteractionServiceConfiguration)_app.Session.Configuration.ObjectInteractionServiceConfiguration).ManipulationServiceConfiguration;
-            var lever = new GameObject("Lever").transform;
+            // The imported model's cover, dragged as its bounding box drags it (its pose is put back afterwards).
+            var lever = ImportedModel.Pump(_app).Part("Cover").ModelNode;
+            var pose = (lever.position, lever.rotation);
             int Start(string tool)
             {
                 var objects = new List<ManipulationObjectInformation> { new ManipulationObjectInformation(lever, lever) };
@@ -45,19 +76,19 @@ namespace Tests.Ares
                 foreach (float x in new[] { 0.2f, 0.4f, 0.6f })
                     service.UpdateManipulation(move, new ManipulationEventArgs { Position = new Vector3(x, 0, 0) });
                 // 0.6 m from the start: the nearest 0.5 m step.
-                Assert.Equal(0.5f, lever.position.x, 4);
+                Assert.Equal(pose.position.x + 0.5f, lever.position.x, 4);
                 service.EndManipulation(move);
 
                 int rotate = Start("RotateTool");
                 foreach (float angle in new[] { 10f, 20f })
                     service.UpdateManipulation(rotate, new ManipulationEventArgs { Rotation = Quaternion.Euler(0, angle, 0) });
                 // 20° from the start: the nearest 15° step.
-                Assert.Equal(15f, lever.rotation.eulerAngles.y, 2);
+                Assert.True(Quaternion.Angle(Quaternion.Euler(0, 15, 0) * pose.rotation, lever.rotation) < 0.1f, lever.rotation.eulerAngles.ToString());
                 service.EndManipulation(rotate);
             }
             finally
             {
-                Object.Destroy(lever.gameObject);
+                lever.SetPositionAndRotation(pose.position, pose.rotation);
             }
         }
     }
