@@ -10,8 +10,8 @@ using Xunit;
 namespace Tests.Ares
 {
     /// <summary>
-    /// Measurements in the running app: the measurement manager makes a measurement's object from its GUI profile's option for
-    /// the mode, under the app world's measurement root, numbered by mode, with its label showing the measured length in the
+    /// A measurement on the imported model in the running app: the measurement manager makes the measurement object from its GUI profile's option for
+    /// the mode, under the space's measurement root, numbered by mode, with its label showing the length between the parts in the
     /// app's unit system.
     /// </summary>
     [Collection(AresAppCollection.Name)]
@@ -25,14 +25,20 @@ namespace Tests.Ares
         {
             Assert.True(_app.Session.MediatorsInitialized);
             var manager = _app.Session.SceneComponent<MeasurementManager>();
-            var distance = new DistanceMeasurement { StartPoint = Vector3.zero, EndPoint = new Vector3(0.3f, 0.4f, 0f), IsInteractable = true };
+            // From the imported model's housing to its cover (their centres stand 2 m apart).
+            var model = Tests.Ares.ImportedModel.Pump(_app);
+            var distance = new DistanceMeasurement
+            {
+                StartPoint = model.Part("Housing").ModelNode.GetComponent<Renderer>().bounds.center,
+                EndPoint = model.Part("Cover").ModelNode.GetComponent<Renderer>().bounds.center, IsInteractable = true,
+            };
 
             manager.AddMeasurement(distance);
 
             var created = Assert.IsType<DistanceMeasurementObject>(manager.Measurements.MeasurementObjects.Last());
             Assert.Same(CalnoDex.AppWorldService.MeasurementRoot.transform, created.transform.parent);
             Assert.StartsWith(distance.Name + " ", created.name);
-            Assert.Equal(0.5f.ToUnitString("##0.##", manager.GetCurrentUnitsSystem()), created.GetComponentInChildren<TextMeshPro>(true).text);
+            Assert.Equal(2f.ToUnitString("##0.##", manager.GetCurrentUnitsSystem()), created.GetComponentInChildren<TextMeshPro>(true).text);
         }
     }
 }
