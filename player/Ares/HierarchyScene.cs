@@ -10,7 +10,7 @@ namespace CalriNia.Player.Ares
 {
     /// <summary>
     /// How the scene shows and shares the hierarchy elements' properties: 035 ObjectVisualizer's visualization profile (the
-    /// standard mode with its shaders and comparison materials; no property-specific modes) and the properties
+    /// standard mode with its shaders and comparison materials, the cross sections' clipping; no property-specific modes) and the properties
     /// HierarchySynchronizationMediator shares with the session's peers (selection).
     /// </summary>
     public static class HierarchyScene
@@ -31,6 +31,10 @@ namespace CalriNia.Player.Ares
             var profile = ScriptableObject.CreateInstance<VisualizationProfile>();
             profile.name = "Visualization Profile";
             SerializedData.Set(profile, "_standardMode", standardMode);
+            // The cross sections' clipping, in every mode.
+            var crossSection = new NoModeSpecificVisualizerSetupContainer();
+            SerializedData.Set(crossSection, "_visualizerType", new SystemType(typeof(CrossSectionSpecificVisualizer)));
+            profile.NoModeSpecificVisualizer.Add(crossSection);
             SerializedData.Set(sceneComponent(typeof(ObjectVisualizer)), "_visualizationProfile", profile);
 
             var synchronized = ScriptableObject.CreateInstance<HierarchyTreeProfile>();

@@ -56,8 +56,8 @@ namespace GLTFast
                 {
                     go.AddComponent<MeshFilter>().sharedMesh = mesh;
                     var renderer = go.AddComponent<MeshRenderer>();
-                    var material = gltf.MaterialGenerator?.GetDefaultMaterial();
-                    if (material != null) renderer.sharedMaterial = material;
+                    // Without a generator of its own the import uses glTFast's built-in one (its default PBR material).
+                    renderer.sharedMaterial = gltf.MaterialGenerator?.GetDefaultMaterial() ?? new Material(Shader.Find("glTF/PbrMetallicRoughness"));
                 }
                 else
                 {

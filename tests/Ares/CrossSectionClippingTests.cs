@@ -9,9 +9,9 @@ using Xunit;
 namespace Tests.Ares
 {
     /// <summary>
-    /// Cross-section clipping as the object visualizer applies it: the visualization profile names the cross-section
-    /// visualizer, and a widget's state (type, side, world pose and scale) becomes clipping properties on every material the
-    /// visualizer holds.
+    /// Cross-section clipping on the imported model as the scene's object visualizer applies it when a widget moves: the scene's
+    /// visualization profile names the cross-section visualizer, and a widget's state (type, side, world pose and scale)
+    /// becomes clipping properties on the materials the visualizer gave the model's parts.
     /// </summary>
     [Collection(AresAppCollection.Name)]
     public class CrossSectionClippingTests
@@ -20,31 +20,13 @@ namespace Tests.Ares
         public CrossSectionClippingTests(AresAppFixture app) => _app = app;
 
         [Fact]
-        public void BoxAndPlaneWidgetsSetClippingSwitchSideSizeAndTransformOnTheMaterials()
+        public void BoxAndPlaneWidgetsSetClippingSwitchSideSizeAndTransformOnTheModelsMaterials()
         {
             Assert.True(_app.AllServicesInitialized);
-            var standardMode = new BaseVisualizationMode();
-            SerializedData.Set(standardMode, "_mode", new SystemType(typeof(StandardVisualizationMode)));
-            SerializedData.Set(standardMode, "_profile", ScriptableObject.CreateInstance<VisualizationModeProfile>());
-            var crossSection = new NoModeSpecificVisualizerSetupContainer();
-            SerializedData.Set(crossSection, "_visualizerType", new SystemType(typeof(CrossSectionSpecificVisualizer)));
-            var profile = ScriptableObject.CreateInstance<VisualizationProfile>();
-            SerializedData.Set(profile, "_standardMode", standardMode);
-            profile.NoModeSpecificVisualizer.Add(crossSection);
-
-            var visualizerObject = new GameObject("ObjectVisualizer");
-            visualizerObject.SetActive(false);
-            var visualizer = visualizerObject.AddComponent<ObjectVisualizer>();
-            SerializedData.Set(visualizer, "_visualizationProfile", profile);
+            var visualizer = _app.Session.SceneComponent<ObjectVisualizer>();
+            var modelMaterial = ImportedModel.Pump(_app).Part("Cover").ModelNode.GetComponent<Renderer>().sharedMaterial;
             try
             {
-                visualizerObject.SetActive(true);
-                Assert.True(_app.Session.TickUntil(() => visualizer.IsInitialized, 10));
-
-                var rootMaterial = new Material(Shader.Find("Standard"));
-                var modelMaterial = new Material(rootMaterial);
-                visualizer.RegisterMaterialInstance(rootMaterial, modelMaterial);
-
                 visualizer.SetValueToNoModeSpecificVisualizer(new CrossSectionVisualizeSetupContainer(
                     CrossSectionType.Box, ClippingSide.Outside, new Vector3(1, 2, 3), Quaternion.Euler(0, 90, 0), new Vector3(2, 4, 6)));
                 Assert.Equal(1f, modelMaterial.GetFloat("_CLIPPING_BOX"));
@@ -69,8 +51,8 @@ namespace Tests.Ares
             }
             finally
             {
-                Object.Destroy(visualizerObject);
-                _app.Session.Tick(1);
+                visualizer.SetValueToNoModeSpecificVisualizer(new CrossSectionVisualizeSetupContainer(
+                    CrossSectionType.Plane, ClippingSide.Outside, Vector3.zero, Quaternion.identity, Vector3.one, false));
             }
         }
     }
