@@ -10,9 +10,9 @@ using Xunit;
 namespace Tests.Ares
 {
     /// <summary>
-    /// A measurement on the imported model in the running app: the measurement manager makes the measurement object from its GUI profile's option for
-    /// the mode, under the space's measurement root, numbered by mode, with its label showing the length between the parts in the
-    /// app's unit system.
+    /// A measurement on the imported model in the running app: the measurement manager makes the measurement object from its GUI
+    /// profile's option for the mode, under the space's measurement root, numbered by mode, with its label showing the length
+    /// between the parts in the app's unit system.
     /// </summary>
     [Collection(AresAppCollection.Name)]
     public class MeasurementObjectTests
