@@ -45,8 +45,11 @@ namespace Tests.Ares
             finally
             {
                 _app.Session.InFrame(() => _app.Session.SceneComponent<ObjectInteractionMediator>().CloseGUI());
-                _app.Session.InFrame(() => _app.Session.SceneComponent<CalriNia.ARES.Systems.ObjectInteraction.Selection.SelectionPanelMediator>().DeselectAll());
                 handMenu.CloseGUI();
+                // The app's history is shared by its tests: the clicks' selections are taken back.
+                var history = CalnoDex.GetService<ICalriNiaUserActionsHistoryService>();
+                while (history.CanUndo) _app.Session.InFrame(history.Undo);
+                _app.Session.Tick(2);
             }
         }
 

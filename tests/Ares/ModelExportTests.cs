@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using CalriNia.ARES.Systems.Notifications;
 using CalriNia.ARES.Systems.SceneManagement;
 using CalriNia.VeldeLin.Core.Application;
@@ -33,15 +34,16 @@ namespace Tests.Ares
             notifications.NotificationRequested += onShown;
             try
             {
+                string Shown(string name) => shown.OfType<UnityEngine.Object>().Select(n => n.name).FirstOrDefault(n => n == name);
                 _app.Session.InFrame(() => panel.NotifyUserToExportScene(null));
-                Assert.True(_app.Session.TickUntil(() => shown.Count > 0, 5));
-                var formats = Assert.IsAssignableFrom<BaseARESNotificationContainer>(Assert.Single(shown));
-                shown.Clear();
+                Assert.True(_app.Session.TickUntil(() => Shown("_exportExtensionConfirmationNotificationContainer") != null, 5));
+                var formats = shown.OfType<BaseARESNotificationContainer>().First(n => n.name == "_exportExtensionConfirmationNotificationContainer");
                 // Its buttons: JT, STEP, STL, FBX and cancel.
                 _app.Session.InFrame(formats.ButtonContainer[2].NotificationCallbackAction);
-                Assert.True(_app.Session.TickUntil(() => shown.Count > 0, 20));
+                Assert.True(_app.Session.TickUntil(() => Shown("_exportSuccesfulConfirmationNotificationContainer") != null
+                                                         || Shown("_exportFailedConfirmationNotificationContainer") != null, 20));
                 Assert.Equal(".stl", panel.ExportExtension);
-                Assert.Equal("_exportSuccesfulConfirmationNotificationContainer", Assert.IsAssignableFrom<UnityEngine.Object>(Assert.Single(shown)).name);
+                Assert.Null(Shown("_exportFailedConfirmationNotificationContainer"));
                 Assert.Empty(System.IO.Directory.GetFiles(_app.Root, "*.stl", System.IO.SearchOption.AllDirectories));
             }
             finally

@@ -66,6 +66,8 @@ namespace Tests.Ares
                 Object.Destroy(cover.GetComponent<BoundingBoxControl>());
                 cover.SetPositionAndRotation(pose.position, pose.rotation);
                 _app.Session.Tick(1);
+                // The app's model is shared by its tests: it is as unchanged as before.
+                _app.Session.Container.Resolve<CalriNia.ARES.Systems.SceneManagement.SceneChangedObjectManager>().Reset();
             }
         }
     }

@@ -47,7 +47,9 @@ namespace Tests.Ares
             }
             finally
             {
-                root.position = start.Item1;
+                // The app's model is shared by its tests: its manipulation is taken back as the panel's reset does.
+                service.ResetAllManipulations(out _, out _);
+                _app.Session.Container.Resolve<CalriNia.ARES.Systems.SceneManagement.SceneChangedObjectManager>().Reset();
             }
         }
 
@@ -57,7 +59,7 @@ namespace Tests.Ares
             Assert.True(_app.AllServicesInitialized);
             var service = CalnoDex.GetService<ICalriNiaManipulationService>();
             var config = (CalriNiaManipulationServiceConfiguration)((CalriNiaObjectInteractionServiceConfiguration)_app.Session.Configuration.ObjectInteractionServiceConfiguration).ManipulationServiceConfiguration;
-            // The imported model's cover, dragged as its bounding box drags it (its pose is put back afterwards).
+            // The imported model's cover, dragged as its bounding box drags it.
             var lever = ImportedModel.Pump(_app).Part("Cover").ModelNode;
             var pose = (lever.position, lever.rotation);
             int Start(string tool)
@@ -88,7 +90,8 @@ namespace Tests.Ares
             }
             finally
             {
-                lever.SetPositionAndRotation(pose.position, pose.rotation);
+                service.ResetAllManipulations(out _, out _);
+                _app.Session.Container.Resolve<CalriNia.ARES.Systems.SceneManagement.SceneChangedObjectManager>().Reset();
             }
         }
     }
