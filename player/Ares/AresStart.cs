@@ -181,6 +181,7 @@ namespace CalriNia.Player.Ares
             ImportProgressScene.Build(sceneComponent);
             SceneViewScene.Build(sceneComponent);
             ObjectInteractionWindow.Build(sceneComponent);
+            AnnotationScene.Build(sceneComponent);
             TrackingScene.Build(sceneComponent);
             Debug.Log("ARES: the scene installers install the scene: " + string.Join(", ", installerTypes));
             session.SceneContext = sceneContext;
