@@ -154,8 +154,7 @@ namespace CalriNia.Player.Ares
             if (prefab.GetComponent(type) is Component window) return window;
             var child = Child(prefab, name);
             component = child.AddComponent(type);
-            // The art's buttons are an MRTK interactable with the app's action on one object.
-            if (type == typeof(Microsoft.MixedReality.Toolkit.UI.Interactable)) child.AddComponent<CalriNia.VeldeLin.Definitions.UserInterface.CalriNiaAction>();
+            // The art's app actions are clicked through an MRTK interactable on their object.
             if (type == typeof(CalriNia.VeldeLin.Definitions.UserInterface.CalriNiaAction)) child.AddComponent<Microsoft.MixedReality.Toolkit.UI.Interactable>();
             Fill(component, prefab, depth + 1);
             return component;
