@@ -41,26 +41,25 @@ namespace Absorber.Player
         public static readonly Guid CameraBlueprint = new("6a1f3c8e-4b2d-4e7a-9c05-d8e2f1a3b7c4");
         public static readonly Guid GroupBlueprint = new("c3e8a1d4-7f26-4b90-8a5e-2d4c6b8f0e17");
 
-        /// <summary>The networked blueprints the desktop UI builds (the camera marker, the locatable group), by address.</summary>
-        static readonly System.Collections.Generic.Dictionary<Guid, MapLocatableFactoryBlueprint> Networked = new();
+        static MapLocatableFactoryBlueprint _camera, _group;
 
         /// <summary>The map menu's "create camera" with the camera marker's blueprint.</summary>
         internal static CreateCameraContextOption CameraOption()
         {
             var option = new CreateCameraContextOption();
-            AbsorberScenes.Set(option, "cameraBlueprint", Networked[CameraBlueprint]);
+            AbsorberScenes.Set(option, "cameraBlueprint", _camera);
             return option;
         }
 
         /// <summary>The locatable group's blueprint (LocatableGroupingManager's).</summary>
-        internal static MapLocatableFactoryBlueprint Group => Networked[GroupBlueprint];
+        internal static MapLocatableFactoryBlueprint Group => _group;
 
         /// <summary>A blueprint of the content, found by its address.</summary>
-        static void Add(MapLocatableFactoryBlueprint blueprint)
+        static MapLocatableFactoryBlueprint Add(MapLocatableFactoryBlueprint blueprint)
         {
             Addressables.RegisterAsset($"Markers/{blueprint.name}Blueprint", blueprint, blueprint.BlueprintAddress.ToString("N"), "Blueprint");
             Addressables.AddToBundle(ToolboxBundle, $"Markers/{blueprint.name}Blueprint");
-            Networked[blueprint.BlueprintAddress] = blueprint;
+            return blueprint;
         }
 
         public static void Register()
@@ -111,8 +110,8 @@ namespace Absorber.Player
             Addressables.RegisterAsset("Markers/MarkerVisual", visual, MarkerVisual.ToString("N"));
             foreach (var address in new[] { "Markers/Group", "Markers/Marker", "Markers/MarkerBlueprint", "Markers/MarkerVisual" })
                 Addressables.AddToBundle(ToolboxBundle, address);
-            Add(AbsorberNetworkedLocatables.CameraMarker(CameraBlueprint));
-            Add(AbsorberNetworkedLocatables.LocatableGroup(GroupBlueprint));
+            _camera = Add(AbsorberNetworkedLocatables.CameraMarker(CameraBlueprint));
+            _group = Add(AbsorberNetworkedLocatables.LocatableGroup(GroupBlueprint));
             AbsorberAvatar.Register();
         }
     }

@@ -1,7 +1,6 @@
 using _Absorber.AppUI.Components.Composite.MainView.Infobar.Controllers;
 using _Absorber.AppUI.Components.Feedbacks.Label.Coordinates;
 using _Absorber.AppUI.Components.Feedbacks.Label.Viewport;
-using Ulink.Runtime;
 using UnityEngine.UIElements;
 
 namespace Absorber.Player
@@ -14,14 +13,9 @@ namespace Absorber.Player
     {
         public static VisualElement Build()
         {
-            var bar = new VisualElement { name = "Infobar" };
-            new InfobarController().Initialize(bar);
-            var coordinates = new CoordinatesFeedback();
-            new InfobarCoordinateController().Initialize(coordinates);
-            var viewport = new ViewportFeedback();
-            new InfobarViewportController().Initialize(viewport);
-            bar.Add(coordinates);
-            bar.Add(viewport);
+            var bar = AbsorberUIClientScene.Linked(new VisualElement { name = "Infobar" }, new InfobarController());
+            bar.Add(AbsorberUIClientScene.Linked(new CoordinatesFeedback(), new InfobarCoordinateController()));
+            bar.Add(AbsorberUIClientScene.Linked(new ViewportFeedback(), new InfobarViewportController()));
             return bar;
         }
     }

@@ -5,7 +5,6 @@ using _Absorber.AppUI.Components.Composite.MainView.MapView.Controllers;
 using _Absorber.AppUI.Components.Field.CompositeFields.AdjustmentScroller;
 using _Absorber.AppUI.Controllers.Topbar;
 using _Absorber.Core.Utility.MathUtils;
-using Ulink.Runtime;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.UIElements;
@@ -26,26 +25,20 @@ namespace Absorber.Player
         public static VisualElement Build()
         {
             if (Mouse.current == null) InputSystem.AddDevice<Mouse>("Mouse");
-            var view = Element(new VisualElement { name = "MapView" }, new MapViewController());
+            var view = AbsorberUIClientScene.Linked(new VisualElement { name = "MapView" }, new MapViewController());
             view.style.position = Position.Absolute;
-            var texture = Element(new VisualElement { name = "MapTexture", dataSource = RaycastData }, new MapViewTextureController());
+            var texture = AbsorberUIClientScene.Linked(new VisualElement { name = "MapTexture", dataSource = RaycastData }, new MapViewTextureController());
             foreach (var element in new[] { view, texture })
             {
                 element.style.width = Screen.width;
                 element.style.height = Screen.height;
             }
             view.Add(texture);
-            view.Add(Element(new AdjustmentScroller { name = "MapZoom" }, new MapViewZoomController()));
-            view.Add(Element(new FollowingUserOverlayElement(), new MapViewFollowController()));
-            view.Add(Element(new IconButton { name = "MapSettings" }, new MapSettingsController()));
-            view.Add(Element(new CompassElement(), new CompassElementController()));
+            view.Add(AbsorberUIClientScene.Linked(new AdjustmentScroller { name = "MapZoom" }, new MapViewZoomController()));
+            view.Add(AbsorberUIClientScene.Linked(new FollowingUserOverlayElement(), new MapViewFollowController()));
+            view.Add(AbsorberUIClientScene.Linked(new IconButton { name = "MapSettings" }, new MapSettingsController()));
+            view.Add(AbsorberUIClientScene.Linked(new CompassElement(), new CompassElementController()));
             return view;
-        }
-
-        static VisualElement Element(VisualElement element, IUlinkController controller)
-        {
-            controller.Initialize(element);
-            return element;
         }
     }
 }

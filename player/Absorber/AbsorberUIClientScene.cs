@@ -84,10 +84,10 @@ namespace Absorber.Player
             main.Insert(0, AbsorberMapView.Build());
             main.Insert(1, AbsorberInfobar.Build());
             var topbar = main.Q("Topbar");
-            topbar.Add(Button("Recording", new RecordingController()));
-            topbar.Add(Button("Rss", new RssController()));
-            topbar.Add(Button("Simulation", new SimulationController()));
-            topbar.Add(Button("Online", new InternetIndicatorController(), new VisualElement()));
+            topbar.Add(Linked(new IconButton { name = "Recording" }, new RecordingController()));
+            topbar.Add(Linked(new IconButton { name = "Rss" }, new RssController()));
+            topbar.Add(Linked(new IconButton { name = "Simulation" }, new SimulationController()));
+            topbar.Add(Linked(new VisualElement { name = "Online" }, new InternetIndicatorController()));
             document.rootVisualElement.Add(main);
             // The document joins its panel as it wakes with the scene, after the scene objects made before it.
             ui.SetActive(true);
@@ -106,11 +106,9 @@ namespace Absorber.Player
             AbsorberMapInput.Populate();
         }
 
-        /// <summary>A top-bar element of the UXML with its controller (an icon button unless another element is given).</summary>
-        static VisualElement Button(string name, IUlinkController controller, VisualElement element = null)
+        /// <summary>An element of the UXML with the controller it names.</summary>
+        internal static T Linked<T>(T element, IUlinkController controller) where T : VisualElement
         {
-            element ??= new IconButton();
-            element.name = name;
             controller.Initialize(element);
             return element;
         }
