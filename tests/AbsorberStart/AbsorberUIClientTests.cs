@@ -249,15 +249,12 @@ namespace Tests.AbsorberStart
             Assert.Equal(0, session.Quit());
         }
 
-        /// <summary>A press of the pointer on an element (down, then up on it).</summary>
-        static void Press(VisualElement element)
+        /// <summary>A mouse click on a UI element: the pointer pressed and released on it with the button (0 left, 1 right), as
+        /// many times as the click count says.</summary>
+        static void Press(VisualElement element, int button = 0, int clicks = 1)
         {
-            foreach (var pointer in new EventBase[] { PointerDownEvent.GetPooled(), PointerUpEvent.GetPooled() })
-            {
-                pointer.target = element;
-                element.SendEvent(pointer);
-                pointer.Dispose();
-            }
+            using (var down = PointerDownEvent.GetPooled()) { down.button = button; down.clickCount = clicks; down.target = element; element.SendEvent(down); }
+            using (var up = PointerUpEvent.GetPooled()) { up.button = button; up.clickCount = clicks; up.target = element; element.SendEvent(up); }
         }
 
         [Fact]
@@ -562,19 +559,6 @@ namespace Tests.AbsorberStart
             Assert.Equal(0, session.Quit());
         }
 
-        /// <summary>A mouse click on a UI element with the button (0 left, 1 right) and click count.</summary>
-        static void MouseClick(VisualElement element, int button, int clicks = 1)
-        {
-            foreach (var pointer in new EventBase[] { PointerDownEvent.GetPooled(), PointerUpEvent.GetPooled() })
-            {
-                ((IPointerEvent)pointer).GetType().GetProperty("button")!.SetValue(pointer, button);
-                pointer.GetType().GetProperty("clickCount")!.SetValue(pointer, clicks);
-                pointer.target = element;
-                element.SendEvent(pointer);
-                pointer.Dispose();
-            }
-        }
-
         [Fact]
         public void ATilesetOfTheServicesIsMovedLiveFromItsRowsAdjustMenuAndCancellingAfterConfirmationPutsItBack()
         {
@@ -608,14 +592,14 @@ namespace Tests.AbsorberStart
                 .Where(r => r.Q(className: Sprite_Assets.AssetsPin.Class) != null).ToList();
             CheckBoxIconListViewElement Row() => PinRows().Last();
             Assert.True(session.RunUntil(() => { tree.Q<TreeView>().ExpandAll(); return PinRows().Count == 2; }, 10), "the tileset was not listed");
-            MouseClick(Row(), 0, 2);
+            Press(Row(), 0, 2);
             Row().value = true;
             NetworkedTilesetPin pin = null;
             Assert.True(session.RunUntil(() => TilesetNetworkManager.Instance.TryGetNetworkTilesetBehaviourByName("Haifa port", out pin)
                 && TilesetNetworkManager.Instance.VisibleTileNames.Any(t => t.isVisible == TilesetPinManager.TileLoadStatus.Shown), 10), "the tileset was not shown");
 
             // Its row's menu: "adjust" opens the adjustment menu, where East 2 moves the tileset along its model axes as it is typed.
-            MouseClick(Row(), 1);
+            Press(Row(), 1);
             Assert.True(session.RunUntil(() => root.Q<ContextMenu>() != null, 5), "no context menu opened");
             Click(root.Q<ContextMenu>().Query<ContextMenuItem>().ToList()[1]);
             Assert.True(session.RunUntil(() => root.Q<TilesetAdjustmentMenuElement>() != null, 5), "the adjustment menu did not open");
