@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using _Absorber.App.Components.UI.Menu.Layers;
 using _Absorber.Core.Maps.Features.Network;
 using _Absorber.Core.Network;
 using _Absorber.Core.ObjectPool.BasicComponents;
@@ -23,7 +24,7 @@ namespace Absorber.Player
     /// through the session's network object pool), the feature object manager that draws them, and the edit-visuals
     /// resource whose node prefabs mark a feature's vertices while it is created or edited; the static features (the
     /// overlay layers' requests, such as the OSM labels, drawn with the visuals of the "FeatureVisualizationMapper" resource
-    /// and the styles of "OsmCssSelector").
+    /// and the styles of "OsmCssSelector"). A point's visual opens the feature's menu on a right click.
     /// </summary>
     public static class AbsorberFeatures
     {
@@ -104,6 +105,11 @@ namespace Absorber.Player
             AbsorberScenes.Set(point, "nameLabel", name.AddComponent<TextMeshPro>());
             AbsorberScenes.Set(point, "backplateRenderer", AbsorberScenes.Child(scale, "Backplate").AddComponent<MeshRenderer>());
             AbsorberScenes.Set(point, "pinRenderer", AbsorberScenes.Child(root, "Pin").AddComponent<MeshRenderer>());
+            // A right click on the point opens the feature's menu: edit, delete, go to.
+            var pointer = root.AddComponent<DynamicFeaturePointerHandler>();
+            AbsorberScenes.Set(pointer, "visualizationStrategy", point);
+            AbsorberScenes.Set(pointer, "contextOptions", AbsorberContent.Options(new EditFeatureContextOption(),
+                new DeleteFeatureContextOption(), new NavigateToFeatureContextOption()));
             return root;
         }
     }

@@ -2,6 +2,8 @@ using System.Linq;
 using System.Reflection;
 using _Absorber.AppUI.Builder.Elements.CompoundComponents;
 using _Absorber.AppUI.Builder.Elements.Geojson;
+using _Absorber.AppUI.Components.Popup.Context;
+using _Absorber.Infrastructure.Maps.GeoJson.DynamicFeatures.Visualizers;
 using _Absorber.Core.Maps.Features.Network;
 using _Absorber.Core.Services.Camera;
 using _Absorber.Infrastructure.InputManager;
@@ -9,14 +11,16 @@ using _Absorber.Infrastructure.InputManager.ActionMaps;
 using _Absorber.Infrastructure.Maps.ActiveMap;
 using _Absorber.Infrastructure.Network.FeatureCollections;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.InputSystem;
 using UnityEngine.InputSystem.LowLevel;
 using UnityEngine.UIElements;
 using Xunit;
+using ContextMenu = _Absorber.AppUI.Components.Popup.Context.ContextMenu;
 
 namespace Tests.AbsorberStart
 {
-    /// <summary>GeoJSON creation in the UI client of a solo session: 018's creation buttons and GeojsonMenuBuilder over
+    /// <summary>GeoJSON creation and editing in the UI client of a solo session: 018's creation buttons and GeojsonMenuBuilder over
     /// 001's networked feature collections.</summary>
     public partial class AbsorberStartTests
     {
@@ -29,7 +33,7 @@ namespace Tests.AbsorberStart
         }
 
         [Fact]
-        public void ThePointButtonPlacesAPointWhereThePointerHitsTheMapAndCreateAddsItToTheSharedLayer()
+        public void ThePointButtonPlacesAPointWhereThePointerHitsTheMapAndItsMenuEditsItInTheSharedLayer()
         {
             using var files = ContentFiles();
             var session = StartUiSoloHost(files);
@@ -59,6 +63,20 @@ namespace Tests.AbsorberStart
             Assert.Equal(hit.Latitude, point.Geometry.Positions[0].Latitude, 6);
             Assert.Equal(hit.Longitude, point.Geometry.Positions[0].Longitude, 6);
             Assert.Null(menu.panel);
+
+            // A right click on the point's visual (the object the event system's raycast finds there) opens the feature's
+            // menu, whose first option opens the point's editor; the name typed there reaches the shared feature.
+            var visual = Object.FindObjectsByType<PointVisualizerStrategy>(FindObjectsSortMode.None).Single(v => v.DynamicFeature?.Id == point.Id);
+            ExecuteEvents.Execute(visual.gameObject, new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Right },
+                ExecuteEvents.pointerClickHandler);
+            Assert.True(session.RunUntil(() => root.Q<ContextMenu>() != null, 5), "no context menu opened");
+            Click(root.Q<ContextMenu>().Query<ContextMenuItem>().First());
+            Assert.True(session.RunUntil(() => root.Q<PointCreationMenuElement>() != null, 5), "the editor did not open");
+            var editor = root.Q<PointCreationMenuElement>();
+            editor.LayerName.value = "Gate";
+            Submit(editor.Footer.OkButton);
+            Assert.Equal("Gate", layer.FeatureCollection.Single().Properties.NameProperty.Name.ToString());
+            Assert.Null(editor.panel);
             InputSystem.RemoveDevice(mouse);
             Assert.Equal(0, session.Quit());
         }

@@ -40,7 +40,6 @@ namespace Doozy.Runtime.Signals
             CameraPosition,
             CloseContextMenu,
             DynamicLayer_OpenFeature,
-            FeatureDetails,
             GameUIToggleDeviceControlPanel,
             MapZoom,
             MuteMicrophone,

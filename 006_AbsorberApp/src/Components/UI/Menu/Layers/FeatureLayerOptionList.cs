@@ -352,8 +352,8 @@ namespace _Absorber.App.Components.UI.Menu.Layers
         protected override void ActivateOptionInternal(bool state)
         {
             // The collection and feature are handed over by signal to whatever is listening for
-            // the feature details stream.
-            Signal.Send(StreamId.DataStream.FeatureDetails, (TargetCollection, TargetFeature));
+            // the open-feature stream.
+            Signal.Send(StreamId.DataStream.DynamicLayer_OpenFeature, (TargetCollection, TargetFeature));
         }
     }
 
