@@ -12,6 +12,7 @@ using _Absorber.App.Components.Logger.MavUGUI;
 using _Absorber.Core.HttpClient;
 using _Absorber.Core.Managers.HttpClient;
 using _Absorber.Infrastructure.Maps.OnlineMaps;
+using _Absorber.Infrastructure.Maps.Region.Feature.Impl;
 using _Absorber.Settings.Raw;
 using Cysharp.Threading.Tasks;
 using Microsoft.Geospatial;
@@ -172,6 +173,38 @@ namespace Tests.Absorber
 
             Assert.Equal(1234f, OnlineMapsElevationManagerBase.GetUnscaledElevation(lon, lat));
             Assert.Contains($"/BaseMap/ElevationTiles/10/{tile.X}/{tile.Y}.bin", factory.Requested);
+            }
+            finally
+            {
+                DataPath.FileServerPath = fileServerPath;
+            }
+        }
+
+        /// <summary>
+        /// 001's region loader: a GeoJSON file in the file server folder's Regions becomes a triangulated area whose
+        /// random points lie inside. Nothing in the app loads a region file at run time (the region mapper asset's regions
+        /// are set in the editor), so this is a rules test of the loader alone.
+        /// </summary>
+        [Fact]
+        public void ARegionFileBecomesATriangulatedAreaWhoseRandomPointsLieInside()
+        {
+            Directory.CreateDirectory(Path.Combine(Root, "Regions"));
+            File.WriteAllText(Path.Combine(Root, "Regions", "square.json"), "{\"type\":\"FeatureCollection\",\"features\":[{\"type\":\"Feature\"," +
+                "\"properties\":{},\"geometry\":{\"type\":\"Polygon\",\"coordinates\":[[[34.0,32.0],[34.1,32.0],[34.1,32.1],[34.0,32.1],[34.0,32.0]]]}}]}");
+            var fileServerPath = DataPath.FileServerPath;
+            DataPath.FileServerPath = Root;
+            try
+            {
+                var region = Await(MapRegion.LoadFromFile("square.json").AsUniTask());
+                Assert.Contains(region.featurePoints, p => p.Latitude == 32.1 && p.Longitude == 34.1);
+                Assert.Equal(0.01, region.polygonArea.PolygonArea(), 6);
+                for (var i = 0; i < 50; i++)
+                {
+                    var point = region.polygonArea.GetRandomLocation();
+                    Assert.InRange(point.Latitude, 32.0, 32.1);
+                    Assert.InRange(point.Longitude, 34.0, 34.1);
+                }
+                Assert.Null(Await(MapRegion.LoadFromFile("missing.json").AsUniTask()));
             }
             finally
             {

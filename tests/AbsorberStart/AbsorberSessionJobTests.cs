@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using _Absorber.Infrastructure.Maps.Region.Feature.Impl;
 using Cysharp.Threading.Tasks;
 using System.Collections.Generic;
 using System.Linq;
@@ -250,41 +249,6 @@ namespace Tests.AbsorberStart
             move.Trigger(InputActionPhase.Performed, Vector2.up);
             double Moved() { ActiveMap.Current.GetPosition(out var lonNow, out var latNow); return Math.Abs(lonNow - lon) + Math.Abs(latNow - lat); }
             Assert.True(session.RunUntil(() => Moved() > 1e-3), "the map did not move");
-            Assert.Equal(0, session.Quit());
-        }
-
-        [Fact]
-        public void ARegionFileOfTheFileServerBecomesATriangulatedAreaWhoseRandomPointsLieInside()
-        {
-            // The file server's folder (the settings' FileServerPath) holds Regions/square.json: a 0.1 degree square.
-            var folder = Directory.CreateDirectory(Path.Combine(_root, "FileServer", "Regions")).Parent!.FullName;
-            File.WriteAllText(Path.Combine(folder, "Regions", "square.json"), new JObject
-            {
-                ["type"] = "FeatureCollection",
-                ["features"] = new JArray(new JObject
-                {
-                    ["type"] = "Feature", ["properties"] = new JObject(),
-                    ["geometry"] = new JObject
-                    {
-                        ["type"] = "Polygon",
-                        ["coordinates"] = JArray.Parse("[[[34.0,32.0],[34.1,32.0],[34.1,32.1],[34.0,32.1],[34.0,32.0]]]")
-                    }
-                })
-            }.ToString());
-            WriteSettings(isHost: true, fileServerPath: folder);
-            var session = global::Absorber.Player.AbsorberStart.Start(new AbsorberStartOptions { RootFolder = _root });
-            Engine.Tick();
-
-            var region = Await(session, MapRegion.LoadFromFile("square.json").AsUniTask());
-            Assert.Contains(region.featurePoints, p => p.Latitude == 32.1 && p.Longitude == 34.1);
-            Assert.Equal(0.01, region.polygonArea.PolygonArea(), 6);
-            for (var i = 0; i < 50; i++)
-            {
-                var point = region.polygonArea.GetRandomLocation();
-                Assert.InRange(point.Latitude, 32.0, 32.1);
-                Assert.InRange(point.Longitude, 34.0, 34.1);
-            }
-            Assert.Null(Await(session, MapRegion.LoadFromFile("missing.json").AsUniTask()));
             Assert.Equal(0, session.Quit());
         }
     }
