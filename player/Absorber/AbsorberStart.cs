@@ -48,6 +48,7 @@ namespace Absorber.Player
             AbsorberContent.Register();
             AbsorberFeatures.Register();
             Engine.Boot(new[] { typeof(AbsorberBootstrapper).Assembly }, AbsorberScenes.StartSceneName);
+            session.ConnectionApproval.Password = session.Bootstrapper.debugPassword = options.Password;
             return session;
         }
     }

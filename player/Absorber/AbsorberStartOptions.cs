@@ -16,8 +16,12 @@ namespace Absorber.Player
         /// dedicated server whatever the settings say.</summary>
         public bool DedicatedServer;
 
+        /// <summary>The scene's session password (inspector values): the one the host's connection approval asks for and the
+        /// one the bootstrapper sends with its connection request.</summary>
+        public string Password = "";
+
         /// <summary>Reads the player's own options (the app's arguments stay in the command line for the app to read):
-        /// --root DIR, --dedicated-server.</summary>
+        /// --root DIR, --dedicated-server, --password PW.</summary>
         public static AbsorberStartOptions FromArgs(string[] args)
         {
             var options = new AbsorberStartOptions();
@@ -30,6 +34,9 @@ namespace Absorber.Player
                         break;
                     case "--dedicated-server":
                         options.DedicatedServer = true;
+                        break;
+                    case "--password" when i + 1 < args.Length:
+                        options.Password = args[++i];
                         break;
                 }
             }

@@ -1,7 +1,9 @@
 // Stand-in for Unity.Netcode.CustomMessagingManager (Netcode for GameObjects): named and unnamed messages between the
-// peers of this process; a message for the local server or a local client reaches the local handlers on the next frame.
+// peers: a message for this peer (the server on a server, client 0 on a host) reaches the local handlers on the next frame,
+// one for another peer goes over the transport (the server to its clients, a client to the server).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Unity.Collections;
 
 namespace Unity.Netcode
@@ -56,11 +58,26 @@ namespace Unity.Netcode
         }
 
         public void SendNamedMessage(string messageName, ulong clientId, FastBufferWriter messageStream, NetworkDelivery networkDelivery = NetworkDelivery.ReliableSequenced) =>
-            Deliver(clientId, messageStream, reader =>
-            {
-                if (m_NamedHandlers.TryGetValue(messageName, out var handler))
-                    handler(SenderId, reader);
-            });
+            Deliver(clientId, messageStream, reader => InvokeNamedMessage(messageName, SenderId, reader), messageName);
+
+        private void InvokeNamedMessage(string messageName, ulong senderId, FastBufferReader reader)
+        {
+            if (m_NamedHandlers.TryGetValue(messageName, out var handler))
+                handler(senderId, reader);
+        }
+
+        /// <summary>A named ([name][payload]) or unnamed ([payload]) message a peer sent.</summary>
+        internal void Receive(bool named, ulong senderId, FastBufferReader reader)
+        {
+            var name = string.Empty;
+            if (named)
+                reader.ReadValueSafe(out name);
+            using var payload = new FastBufferReader(reader.ReadBlob(), Allocator.Temp);
+            if (named)
+                InvokeNamedMessage(name, senderId, payload);
+            else
+                InvokeUnnamedMessage(senderId, payload);
+        }
 
         public void SendNamedMessage(string messageName, IReadOnlyList<ulong> clientIds, FastBufferWriter messageStream, NetworkDelivery networkDelivery = NetworkDelivery.ReliableSequenced)
         {
@@ -83,20 +100,32 @@ namespace Unity.Netcode
                 throw new InvalidOperationException("Clients cannot send messages to all clients; only the server can.");
         }
 
-        /// <summary>Copies the message now and hands it to the local receiver on the next frame, if the target is in this process.</summary>
-        private void Deliver(ulong clientId, FastBufferWriter messageBuffer, Action<FastBufferReader> receive)
+        /// <summary>
+        /// Copies the message now: a message for this peer reaches its handlers on the next frame; one for a remote peer (a
+        /// client of this server, or the server of this client) is sent to it, with the name of a named message.
+        /// </summary>
+        private void Deliver(ulong clientId, FastBufferWriter messageBuffer, Action<FastBufferReader> receive, string messageName = null)
         {
             if (!m_NetworkManager.IsListening)
                 throw new NotListeningException("The NetworkManager is not listening; start a server, host or client first.");
-            var toLocalServer = clientId == NetworkManager.ServerClientId && m_NetworkManager.IsServer;
-            var toLocalClient = m_NetworkManager.IsServer && m_NetworkManager.ConnectedClients.ContainsKey(clientId);
-            if (!toLocalServer && !toLocalClient)
-                return;
             var bytes = messageBuffer.ToArray();
-            m_NetworkManager.Enqueue(() =>
+            if (clientId == NetworkManager.ServerClientId && m_NetworkManager.IsServer)
             {
-                using var reader = new FastBufferReader(bytes, Allocator.Temp);
-                receive(reader);
+                m_NetworkManager.Enqueue(() =>
+                {
+                    using var reader = new FastBufferReader(bytes, Allocator.Temp);
+                    receive(reader);
+                });
+                return;
+            }
+            var remote = m_NetworkManager.IsServer ? m_NetworkManager.Observers.Contains(clientId) : clientId == NetworkManager.ServerClientId;
+            if (!remote)
+                return;
+            m_NetworkManager.Send(clientId, messageName != null ? NetworkManager.MessageType.NamedMessage : NetworkManager.MessageType.UnnamedMessage, w =>
+            {
+                if (messageName != null)
+                    w.WriteValueSafe(messageName);
+                w.WriteBlob(bytes);
             });
         }
     }

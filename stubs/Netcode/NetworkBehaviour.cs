@@ -1,5 +1,6 @@
 // Stand-in for Unity.Netcode.NetworkBehaviour (Netcode for GameObjects): a MonoBehaviour with network spawn/ownership callbacks
-// and NetworkVariables; its RPC methods run at once when called (local delivery in one process).
+// and NetworkVariables; its RPC methods call __sendRpc first (the build's rewrite, stubs/Netcode/CodeGen), which sends them
+// to the peers they target.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -132,6 +133,11 @@ namespace Unity.Netcode
                 }
             }
         }
+
+        /// <summary>The prologue the build writes into each RPC method: true when the body is not to run here now.</summary>
+        protected bool __sendRpc(string rpcName, object[] args) => NetworkManager.InterceptRpc(this, rpcName, args);
+
+        internal List<NetworkVariableBase> Variables => NetworkVariableFields;
 
         protected virtual void __initializeRpcs()
         {

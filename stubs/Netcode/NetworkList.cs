@@ -1,4 +1,5 @@
-// Stand-in for Unity.Netcode.NetworkList<T> (Netcode for GameObjects): a list that raises OnListChanged for each change.
+// Stand-in for Unity.Netcode.NetworkList<T> (Netcode for GameObjects): a list that raises OnListChanged for each change; its
+// changes since the last send are its delta, which a receiving peer replays (raising the same events there).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -12,6 +13,7 @@ namespace Unity.Netcode
         public event OnListChangedDelegate OnListChanged;
 
         private readonly List<T> m_List = new List<T>();
+        private readonly List<NetworkListEvent<T>> m_DirtyEvents = new List<NetworkListEvent<T>>();
 
         public NetworkList()
         {
@@ -95,12 +97,24 @@ namespace Unity.Netcode
 
         public int IndexOf(T item) => m_List.IndexOf(item);
 
-        public void SetDirty() => SetDirty(true);
+        /// <summary>The list was changed in place: the whole list goes out as its delta.</summary>
+        public void SetDirty()
+        {
+            m_DirtyEvents.Add(new NetworkListEvent<T> { Type = NetworkListEvent<T>.EventType.Full });
+            SetDirty(true);
+        }
 
         private void Raise(NetworkListEvent<T> listEvent)
         {
+            m_DirtyEvents.Add(listEvent);
             SetDirty(true);
             OnListChanged?.Invoke(listEvent);
+        }
+
+        public override void ResetDirty()
+        {
+            m_DirtyEvents.Clear();
+            base.ResetDirty();
         }
 
         public IEnumerator<T> GetEnumerator() => m_List.GetEnumerator();
@@ -118,7 +132,26 @@ namespace Unity.Netcode
             }
         }
 
-        public override void WriteDelta(FastBufferWriter writer) => WriteField(writer);
+        /// <summary>int count of changes, then each: type, index, value (Full: the whole list).</summary>
+        public override void WriteDelta(FastBufferWriter writer)
+        {
+            var changes = m_DirtyEvents.Exists(e => e.Type == NetworkListEvent<T>.EventType.Full)
+                ? new List<NetworkListEvent<T>> { new NetworkListEvent<T> { Type = NetworkListEvent<T>.EventType.Full } }
+                : m_DirtyEvents;
+            writer.WriteRaw(changes.Count);
+            foreach (var change in changes)
+            {
+                writer.WriteRaw(change.Type);
+                writer.WriteRaw(change.Index);
+                if (change.Type == NetworkListEvent<T>.EventType.Full)
+                {
+                    WriteField(writer);
+                    continue;
+                }
+                var value = change.Value;
+                NetworkVariableSerialization<T>.Write(writer, ref value);
+            }
+        }
 
         public override void ReadField(FastBufferReader reader)
         {
@@ -132,10 +165,43 @@ namespace Unity.Netcode
             }
         }
 
+        /// <summary>Replays the sender's changes; the server keeps them as its own changes, to pass on to its other clients.</summary>
         public override void ReadDelta(FastBufferReader reader, bool keepDirtyDelta)
         {
-            ReadField(reader);
-            Raise(new NetworkListEvent<T> { Type = NetworkListEvent<T>.EventType.Full });
+            var count = reader.ReadRaw<int>();
+            for (var i = 0; i < count; i++)
+            {
+                var change = new NetworkListEvent<T> { Type = reader.ReadRaw<NetworkListEvent<T>.EventType>(), Index = reader.ReadRaw<int>() };
+                if (change.Type == NetworkListEvent<T>.EventType.Full)
+                    ReadField(reader);
+                else
+                    NetworkVariableSerialization<T>.Read(reader, ref change.Value);
+                switch (change.Type)
+                {
+                    case NetworkListEvent<T>.EventType.Add:
+                        m_List.Add(change.Value);
+                        break;
+                    case NetworkListEvent<T>.EventType.Insert:
+                        m_List.Insert(change.Index, change.Value);
+                        break;
+                    case NetworkListEvent<T>.EventType.Remove:
+                    case NetworkListEvent<T>.EventType.RemoveAt:
+                        m_List.RemoveAt(change.Index);
+                        break;
+                    case NetworkListEvent<T>.EventType.Value:
+                        change.PreviousValue = m_List[change.Index];
+                        m_List[change.Index] = change.Value;
+                        break;
+                    case NetworkListEvent<T>.EventType.Clear:
+                        m_List.Clear();
+                        break;
+                }
+                if (keepDirtyDelta)
+                    m_DirtyEvents.Add(change);
+                OnListChanged?.Invoke(change);
+            }
+            if (keepDirtyDelta && count > 0)
+                SetDirty(true);
         }
 
         public override void Dispose()

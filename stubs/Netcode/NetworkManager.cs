@@ -1,6 +1,7 @@
-// Stand-in for Unity.Netcode.NetworkManager (Netcode for GameObjects): runs a session inside this one process.
-// A host is server and client at once (client id 0); a server has no local client; a client finds no server
-// in this process, so its connection attempt fails and is reported as a disconnect of the local client.
+// Stand-in for Unity.Netcode.NetworkManager (Netcode for GameObjects): runs a session. A host is server and client at once
+// (client id 0); a server has no local client; clients in other processes join over the NetworkTransport (connection
+// request with the approval callback, synchronization of scenes and spawned objects, then messages both ways:
+// NetworkManager.Messaging.cs). Without a transport, or with no remote client, everything stays in this process.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -127,6 +128,7 @@ namespace Unity.Netcode
             DisconnectReason = string.Empty;
             m_ConnectedClients.Clear();
             m_Pending.Clear();
+            ResetMessaging();
             CustomMessagingManager = new CustomMessagingManager(this);
             SceneManager = new NetworkSceneManager(this);
             SpawnManager = new NetworkSpawnManager(this);
@@ -203,8 +205,9 @@ namespace Unity.Netcode
         }
 
         /// <summary>
-        /// Starts a client. No server runs in this process, so on the next frame the connection
-        /// attempt fails: the local client is reported disconnected and the client shuts down.
+        /// Starts a client: the transport connects to the server and the client asks to join with NetworkConfig.ConnectionData.
+        /// Once approved it takes the server's scenes and spawned objects and counts as connected; a refusal, a server that
+        /// cannot be reached or one that goes away is reported as a disconnect of the local client, which then shuts down.
         /// </summary>
         public bool StartClient()
         {
@@ -220,18 +223,24 @@ namespace Unity.Netcode
             IsListening = true;
             LocalClientId = ServerClientId;
             OnClientStarted?.Invoke();
-            m_Pending.Enqueue(() =>
+            if (NetworkConfig.NetworkTransport == null)
+                m_Pending.Enqueue(() => OnLocalClientDisconnected());
+            return true;
+        }
+
+        /// <summary>The connection to the server is gone (or never came up): reported as the local client's disconnect.</summary>
+        private void OnLocalClientDisconnected()
+        {
+            if (!IsClient || IsServer)
+                return;
+            if (!m_ConnectedToServer && string.IsNullOrEmpty(DisconnectReason))
             {
-                if (!IsClient || IsServer)
-                    return;
                 var address = NetworkConfig.NetworkTransport is Transports.UTP.UnityTransport utp ? utp.ConnectionData.ServerEndPoint : "the server";
                 DisconnectReason = $"Failed to connect to {address}: no server is reachable.";
-                NetworkConfig.NetworkTransport?.RaiseTransportEvent(NetworkEvent.Disconnect, ServerClientId, default, Time.realtimeSinceStartup);
-                OnClientDisconnectCallback?.Invoke(LocalClientId);
-                OnConnectionEvent?.Invoke(this, new ConnectionEventData { EventType = ConnectionEvent.ClientDisconnected, ClientId = LocalClientId });
-                ShutdownInternal();
-            });
-            return true;
+            }
+            OnClientDisconnectCallback?.Invoke(LocalClientId);
+            OnConnectionEvent?.Invoke(this, new ConnectionEventData { EventType = ConnectionEvent.ClientDisconnected, ClientId = LocalClientId });
+            ShutdownInternal();
         }
 
         private bool CanStart()
@@ -261,11 +270,20 @@ namespace Unity.Netcode
             var wasHost = IsHost;
             try
             {
-                OnPreShutdown?.Invoke();
+                try
+                {
+                    OnPreShutdown?.Invoke();
+                }
+                catch (Exception e)
+                {
+                    // A failing pre-shutdown handler is reported; the session still shuts down (and the transport closes).
+                    Debug.LogException(e);
+                }
                 SpawnManager?.DespawnAll();
                 NetworkConfig.NetworkTransport?.Shutdown();
                 m_ConnectedClients.Clear();
                 m_Pending.Clear();
+                ResetMessaging();
                 m_PendingHostApproval = null;
                 IsServer = false;
                 IsClient = false;
@@ -291,11 +309,26 @@ namespace Unity.Netcode
                 throw new NotServerException("Only server can disconnect remote clients. Please use `Shutdown()` instead.");
             if (clientId == ServerClientId)
                 throw new NotServerException("Cannot disconnect the host client itself. Please use `Shutdown()` instead.");
+            if (!m_ConnectedClients.ContainsKey(clientId))
+                return;
+            SendDisconnectReason(clientId, reason);
+            NetworkConfig.NetworkTransport?.DisconnectRemoteClient(clientId);
+            OnRemoteClientDisconnected(clientId);
+        }
+
+        /// <summary>A remote client left or was disconnected: its objects go, and the server and the other clients hear of it.</summary>
+        private void OnRemoteClientDisconnected(ulong clientId)
+        {
+            m_Observers.Remove(clientId);
+            m_PendingApprovals.RemoveAll(p => p.clientId == clientId);
             if (!m_ConnectedClients.Remove(clientId))
                 return;
+            SceneManager.OnClientLeft(clientId);
             SpawnManager.DespawnOwnedBy(clientId);
             OnClientDisconnectCallback?.Invoke(clientId);
             OnConnectionEvent?.Invoke(this, new ConnectionEventData { EventType = ConnectionEvent.ClientDisconnected, ClientId = clientId });
+            foreach (var observer in m_Observers)
+                Send(observer, MessageType.PeerDisconnected, w => w.WriteRaw(clientId));
         }
 
         internal void Enqueue(Action action) => m_Pending.Enqueue(action);
@@ -304,8 +337,12 @@ namespace Unity.Netcode
         {
             if (!IsListening)
                 return;
+            PollTransport();
+            if (!IsListening)
+                return;
             if (m_PendingHostApproval != null && !m_PendingHostApproval.Pending)
                 FinishHostApproval(m_PendingHostApproval);
+            FinishPendingApprovals();
             var count = m_Pending.Count;
             for (var i = 0; i < count && m_Pending.Count > 0; i++)
             {
@@ -322,8 +359,15 @@ namespace Unity.Netcode
             if (NetworkTickSystem != null)
             {
                 var now = Time.unscaledTimeAsDouble - m_StartTime;
-                NetworkTickSystem.UpdateTick(now, now);
+                NetworkTickSystem.UpdateTick(now, now + m_ServerTimeOffset);
             }
+        }
+
+        /// <summary>What changed this frame goes out at its end: dirty network variables, and the server's time now and then.</summary>
+        private void LateUpdate()
+        {
+            if (IsListening)
+                SendDirtyVariables();
         }
     }
 }

@@ -8,7 +8,7 @@ namespace Unity.Netcode
 {
     [AddComponentMenu("Netcode/Network Object", -99)]
     [DisallowMultipleComponent]
-    public sealed class NetworkObject : MonoBehaviour
+    public sealed class NetworkObject : MonoBehaviour, ISerializationCallbackReceiver
     {
         public delegate bool VisibilityDelegate(ulong clientId);
 
@@ -41,14 +41,53 @@ namespace Unity.Netcode
             get
             {
                 if (GlobalObjectIdHash == 0)
-                {
-                    var hash = 2166136261u;
-                    foreach (var c in gameObject.name)
-                        hash = (hash ^ c) * 16777619u;
-                    GlobalObjectIdHash = hash;
-                }
+                    GlobalObjectIdHash = Hash(gameObject.name);
                 return GlobalObjectIdHash;
             }
+        }
+
+        /// <summary>
+        /// What names an in-scene placed object on every peer (Unity bakes it into the scene): a hash of its scene's name and its
+        /// path there (each step the object's name and its place among same-named siblings), taken when first asked.
+        /// </summary>
+        internal uint SceneObjectHash
+        {
+            get
+            {
+                if (m_SceneObjectHash != 0)
+                    return m_SceneObjectHash;
+                var path = "";
+                for (var t = transform; t != null; t = t.parent)
+                {
+                    var siblings = t.parent != null
+                        ? Enumerable.Range(0, t.parent.childCount).Select(t.parent.GetChild)
+                        : gameObject.scene.GetRootGameObjects().Select(g => g.transform);
+                    var index = siblings.TakeWhile(s => s != t).Count(s => s.name == t.name);
+                    path = $"/{t.name}#{index}{path}";
+                }
+                return m_SceneObjectHash = Hash(gameObject.scene.name + path);
+            }
+        }
+
+        private uint m_SceneObjectHash;
+
+        private static uint Hash(string text)
+        {
+            var hash = 2166136261u;
+            foreach (var c in text)
+                hash = (hash ^ c) * 16777619u;
+            return hash;
+        }
+
+        /// <summary>Unity gives a prefab its hash when the prefab is saved: here before it is first copied, so its instances carry it.</summary>
+        void ISerializationCallbackReceiver.OnBeforeSerialize()
+        {
+            if (gameObject.IsPrefabAsset)
+                _ = PrefabIdHash;
+        }
+
+        void ISerializationCallbackReceiver.OnAfterDeserialize()
+        {
         }
 
         public NetworkManager NetworkManager => m_NetworkManager != null ? m_NetworkManager : NetworkManager.Singleton;
@@ -163,6 +202,7 @@ namespace Unity.Netcode
             transform.SetParent(parent.transform, worldPositionStays);
             foreach (var behaviour in ChildNetworkBehaviours)
                 behaviour.OnNetworkObjectParentChanged(parent);
+            NetworkManager.SpawnManager.SendParent(this);
             return true;
         }
 
@@ -173,6 +213,7 @@ namespace Unity.Netcode
             transform.SetParent(null, worldPositionStays);
             foreach (var behaviour in ChildNetworkBehaviours)
                 behaviour.OnNetworkObjectParentChanged(null);
+            NetworkManager.SpawnManager.SendParent(this);
             return true;
         }
 

@@ -1,4 +1,5 @@
-// Stand-in for Unity.Netcode.NetworkTransport (Netcode for GameObjects): base of transports; here nothing goes on the wire.
+// Stand-in for Unity.Netcode.NetworkTransport (Netcode for GameObjects): base of transports, which carry the NetworkManager's
+// messages to the peers and hand it their events (connect, data, disconnect).
 using System;
 using UnityEngine;
 
@@ -17,8 +18,14 @@ namespace Unity.Netcode
         protected void InvokeOnTransportEvent(NetworkEvent eventType, ulong clientId, ArraySegment<byte> payload, float receiveTime) =>
             OnTransportEvent?.Invoke(eventType, clientId, payload, receiveTime);
 
-        internal void RaiseTransportEvent(NetworkEvent eventType, ulong clientId, ArraySegment<byte> payload, float receiveTime) =>
-            InvokeOnTransportEvent(eventType, clientId, payload, receiveTime);
+        public abstract void Send(ulong clientId, ArraySegment<byte> payload, NetworkDelivery networkDelivery);
+
+        /// <summary>The next event that came in (Nothing when none); raises OnTransportEvent for it.</summary>
+        public abstract NetworkEvent PollEvent(out ulong clientId, out ArraySegment<byte> payload, out float receiveTime);
+
+        public abstract void DisconnectRemoteClient(ulong clientId);
+
+        public abstract void DisconnectLocalClient();
 
         public abstract bool StartClient();
 

@@ -60,12 +60,20 @@ namespace Unity.Netcode
 
         public override void WriteField(FastBufferWriter writer) => NetworkVariableSerialization<T>.Write(writer, ref m_InternalValue);
 
-        public override void ReadField(FastBufferReader reader) => NetworkVariableSerialization<T>.Read(reader, ref m_InternalValue);
+        public override void ReadField(FastBufferReader reader)
+        {
+            NetworkVariableSerialization<T>.Read(reader, ref m_InternalValue);
+            NetworkVariableSerialization<T>.Duplicate(m_InternalValue, ref m_PreviousValue);
+        }
 
+        /// <summary>The value a peer sent (read into a new value, so the change callback gets the old one as it was).</summary>
         public override void ReadDelta(FastBufferReader reader, bool keepDirtyDelta)
         {
             var previous = m_InternalValue;
-            NetworkVariableSerialization<T>.Read(reader, ref m_InternalValue);
+            var value = default(T);
+            NetworkVariableSerialization<T>.Read(reader, ref value);
+            m_InternalValue = value;
+            NetworkVariableSerialization<T>.Duplicate(m_InternalValue, ref m_PreviousValue);
             if (keepDirtyDelta)
                 SetDirty(true);
             OnValueChanged?.Invoke(previous, m_InternalValue);

@@ -1,5 +1,5 @@
-// Stand-in for Unity.Netcode.NetworkVariableBase (Netcode for GameObjects): a value synchronized with its NetworkBehaviour;
-// in one process there is nothing to send, so it keeps the value, the dirty flag and the permissions.
+// Stand-in for Unity.Netcode.NetworkVariableBase (Netcode for GameObjects): a value synchronized with its NetworkBehaviour:
+// it keeps the value, the permissions and the dirty flag that makes the NetworkManager send its delta at the end of the frame.
 using System;
 
 namespace Unity.Netcode
@@ -73,7 +73,7 @@ namespace Unity.Netcode
             }
         }
 
-        private protected void CheckWrite()
+        protected void CheckWrite()
         {
             if (!CanWrite)
                 throw new InvalidOperationException(

@@ -1,4 +1,4 @@
-// Stand-in for Unity.Netcode.SendTo (Netcode for GameObjects): default targets of an [Rpc]; in one process every target is the local peer.
+// Stand-in for Unity.Netcode.SendTo (Netcode for GameObjects): default targets of an [Rpc].
 namespace Unity.Netcode
 {
     public enum SendTo

@@ -4,11 +4,11 @@ using System.Collections.Generic;
 namespace Unity.Netcode
 {
     /// <summary>
-    /// Networked list of keyed entries whose changes are sent in batches: entries keep their
-    /// insertion order and are reached by key or by position. Every change is reported through
-    /// OnListChanged.
+    /// Networked list of keyed entries whose changes are sent in batches (all changes since the last
+    /// send together): entries keep their insertion order and are reached by key or by position.
+    /// Every change is reported through OnListChanged, here and on the peers that read it.
     /// </summary>
-    public class NetworkBatchedList<TKey, TValue> : IDisposable
+    public class NetworkBatchedList<TKey, TValue> : NetworkVariableBase
     {
         public delegate void OnListChangedDelegate(NetworkDictionaryEvent<TKey, TValue> changeEvent);
 
@@ -16,16 +16,13 @@ namespace Unity.Netcode
 
         private readonly List<TKey> _keys = new();
         private readonly List<TValue> _values = new();
-
-        public NetworkVariableReadPermission ReadPerm { get; }
-        public NetworkVariableWritePermission WritePerm { get; }
+        private readonly List<NetworkDictionaryEvent<TKey, TValue>> _changes = new();
 
         public NetworkBatchedList(IEnumerable<KeyValuePair<TKey, TValue>> values = null,
             NetworkVariableReadPermission readPerm = NetworkVariableReadPermission.Everyone,
             NetworkVariableWritePermission writePerm = NetworkVariableWritePermission.Server)
+            : base(readPerm, writePerm)
         {
-            ReadPerm = readPerm;
-            WritePerm = writePerm;
             if (values == null)
                 return;
             foreach (var pair in values)
@@ -88,6 +85,7 @@ namespace Unity.Netcode
         /// </summary>
         public void Add(TKey key, TValue value)
         {
+            CheckWrite();
             int index = IndexOf(key);
             if (index >= 0)
             {
@@ -102,6 +100,7 @@ namespace Unity.Netcode
 
         public bool Remove(TKey key)
         {
+            CheckWrite();
             int index = IndexOf(key);
             if (index < 0)
                 return false;
@@ -115,6 +114,7 @@ namespace Unity.Netcode
 
         public void Clear()
         {
+            CheckWrite();
             if (_keys.Count == 0)
                 return;
             _keys.Clear();
@@ -122,15 +122,18 @@ namespace Unity.Netcode
             Raise(NetworkDictionaryEvent<TKey, TValue>.EventType.Clear, default, default, default);
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
             _keys.Clear();
             _values.Clear();
+            _changes.Clear();
             OnListChanged = null;
+            base.Dispose();
         }
 
         private void SetAt(int index, TValue value)
         {
+            CheckWrite();
             var previous = _values[index];
             if (EqualityComparer<TValue>.Default.Equals(previous, value))
                 return;
@@ -140,13 +143,113 @@ namespace Unity.Netcode
 
         private void Raise(NetworkDictionaryEvent<TKey, TValue>.EventType type, TKey key, TValue value, TValue previous)
         {
-            OnListChanged?.Invoke(new NetworkDictionaryEvent<TKey, TValue>
+            var change = new NetworkDictionaryEvent<TKey, TValue>
             {
                 Type = type,
                 Key = key,
                 Value = value,
                 PreviousValue = previous
-            });
+            };
+            _changes.Add(change);
+            SetDirty(true);
+            OnListChanged?.Invoke(change);
+        }
+
+        public override void ResetDirty()
+        {
+            _changes.Clear();
+            base.ResetDirty();
+        }
+
+        /// <summary>
+        /// Entry count, then each key and value in order.
+        /// </summary>
+        public override void WriteField(FastBufferWriter writer)
+        {
+            writer.WriteValueSafe(_keys.Count);
+            for (int i = 0; i < _keys.Count; i++)
+            {
+                var key = _keys[i];
+                var value = _values[i];
+                NetworkVariableSerialization<TKey>.Write(writer, ref key);
+                NetworkVariableSerialization<TValue>.Write(writer, ref value);
+            }
+        }
+
+        public override void ReadField(FastBufferReader reader)
+        {
+            _keys.Clear();
+            _values.Clear();
+            reader.ReadValueSafe(out int count);
+            for (int i = 0; i < count; i++)
+            {
+                TKey key = default;
+                TValue value = default;
+                NetworkVariableSerialization<TKey>.Read(reader, ref key);
+                NetworkVariableSerialization<TValue>.Read(reader, ref value);
+                _keys.Add(key);
+                _values.Add(value);
+            }
+        }
+
+        /// <summary>
+        /// The batch of changes since the last send: count, then each change's type, key and value.
+        /// </summary>
+        public override void WriteDelta(FastBufferWriter writer)
+        {
+            writer.WriteValueSafe(_changes.Count);
+            foreach (var change in _changes)
+            {
+                var key = change.Key;
+                var value = change.Value;
+                writer.WriteValueSafe((byte)change.Type);
+                NetworkVariableSerialization<TKey>.Write(writer, ref key);
+                NetworkVariableSerialization<TValue>.Write(writer, ref value);
+            }
+        }
+
+        /// <summary>
+        /// Replays a peer's batch with its events; the server keeps it to pass on to its other clients.
+        /// </summary>
+        public override void ReadDelta(FastBufferReader reader, bool keepDirtyDelta)
+        {
+            reader.ReadValueSafe(out int count);
+            for (int i = 0; i < count; i++)
+            {
+                reader.ReadValueSafe(out byte type);
+                TKey key = default;
+                TValue value = default;
+                NetworkVariableSerialization<TKey>.Read(reader, ref key);
+                NetworkVariableSerialization<TValue>.Read(reader, ref value);
+                var change = new NetworkDictionaryEvent<TKey, TValue> { Type = (NetworkDictionaryEvent<TKey, TValue>.EventType)type, Key = key, Value = value };
+                int index = IndexOf(key);
+                switch (change.Type)
+                {
+                    case NetworkDictionaryEvent<TKey, TValue>.EventType.Add when index < 0:
+                        _keys.Add(key);
+                        _values.Add(value);
+                        break;
+                    case NetworkDictionaryEvent<TKey, TValue>.EventType.Add or NetworkDictionaryEvent<TKey, TValue>.EventType.Value when index >= 0:
+                        change.PreviousValue = _values[index];
+                        _values[index] = value;
+                        break;
+                    case NetworkDictionaryEvent<TKey, TValue>.EventType.Remove when index >= 0:
+                        change.PreviousValue = _values[index];
+                        _keys.RemoveAt(index);
+                        _values.RemoveAt(index);
+                        break;
+                    case NetworkDictionaryEvent<TKey, TValue>.EventType.Clear:
+                        _keys.Clear();
+                        _values.Clear();
+                        break;
+                }
+                if (keepDirtyDelta)
+                {
+                    _changes.Add(change);
+                    SetDirty(true);
+                }
+                OnListChanged?.Invoke(change);
+            }
         }
     }
 }

@@ -5,25 +5,23 @@ namespace Unity.Netcode
 {
     /// <summary>
     /// Networked key/value map: the writer adds, replaces and removes entries, and every change is
-    /// reported through OnDictionaryChanged. Owners release it with Dispose when they despawn.
+    /// reported through OnDictionaryChanged, here and on the peers that read it (its changes since the
+    /// last send are its delta). Owners release it with Dispose when they despawn.
     /// </summary>
-    public class NetworkDictionary<TKey, TValue> : IDisposable
+    public class NetworkDictionary<TKey, TValue> : NetworkVariableBase
     {
         public delegate void OnDictionaryChangedDelegate(NetworkDictionaryEvent<TKey, TValue> changeEvent);
 
         public event OnDictionaryChangedDelegate OnDictionaryChanged;
 
         private readonly Dictionary<TKey, TValue> _entries = new();
-
-        public NetworkVariableReadPermission ReadPerm { get; }
-        public NetworkVariableWritePermission WritePerm { get; }
+        private readonly List<NetworkDictionaryEvent<TKey, TValue>> _changes = new();
 
         public NetworkDictionary(IEnumerable<KeyValuePair<TKey, TValue>> values = null,
             NetworkVariableReadPermission readPerm = NetworkVariableReadPermission.Everyone,
             NetworkVariableWritePermission writePerm = NetworkVariableWritePermission.Server)
+            : base(readPerm, writePerm)
         {
-            ReadPerm = readPerm;
-            WritePerm = writePerm;
             if (values == null)
                 return;
             foreach (var pair in values)
@@ -49,6 +47,7 @@ namespace Unity.Netcode
             get => _entries[key];
             set
             {
+                CheckWrite();
                 if (_entries.TryGetValue(key, out var previous))
                 {
                     if (EqualityComparer<TValue>.Default.Equals(previous, value))
@@ -68,12 +67,14 @@ namespace Unity.Netcode
         /// </summary>
         public void Add(TKey key, TValue value)
         {
+            CheckWrite();
             _entries.Add(key, value);
             Raise(NetworkDictionaryEvent<TKey, TValue>.EventType.Add, key, value, default);
         }
 
         public bool Remove(TKey key)
         {
+            CheckWrite();
             if (!_entries.Remove(key, out var previous))
                 return false;
             Raise(NetworkDictionaryEvent<TKey, TValue>.EventType.Remove, key, previous, previous);
@@ -82,6 +83,7 @@ namespace Unity.Netcode
 
         public void Clear()
         {
+            CheckWrite();
             if (_entries.Count == 0)
                 return;
             _entries.Clear();
@@ -92,21 +94,115 @@ namespace Unity.Netcode
 
         public bool TryGetValue(TKey key, out TValue value) => _entries.TryGetValue(key, out value);
 
-        public void Dispose()
+        public override void Dispose()
         {
             _entries.Clear();
+            _changes.Clear();
             OnDictionaryChanged = null;
+            base.Dispose();
         }
 
         private void Raise(NetworkDictionaryEvent<TKey, TValue>.EventType type, TKey key, TValue value, TValue previous)
         {
-            OnDictionaryChanged?.Invoke(new NetworkDictionaryEvent<TKey, TValue>
+            var change = new NetworkDictionaryEvent<TKey, TValue>
             {
                 Type = type,
                 Key = key,
                 Value = value,
                 PreviousValue = previous
-            });
+            };
+            _changes.Add(change);
+            SetDirty(true);
+            OnDictionaryChanged?.Invoke(change);
+        }
+
+        public override void ResetDirty()
+        {
+            _changes.Clear();
+            base.ResetDirty();
+        }
+
+        /// <summary>
+        /// Entry count, then each key and value.
+        /// </summary>
+        public override void WriteField(FastBufferWriter writer)
+        {
+            writer.WriteValueSafe(_entries.Count);
+            foreach (var pair in _entries)
+            {
+                var key = pair.Key;
+                var value = pair.Value;
+                NetworkVariableSerialization<TKey>.Write(writer, ref key);
+                NetworkVariableSerialization<TValue>.Write(writer, ref value);
+            }
+        }
+
+        public override void ReadField(FastBufferReader reader)
+        {
+            _entries.Clear();
+            reader.ReadValueSafe(out int count);
+            for (var i = 0; i < count; i++)
+            {
+                TKey key = default;
+                TValue value = default;
+                NetworkVariableSerialization<TKey>.Read(reader, ref key);
+                NetworkVariableSerialization<TValue>.Read(reader, ref value);
+                _entries[key] = value;
+            }
+        }
+
+        /// <summary>
+        /// The changes since the last send: count, then each change's type, key and value.
+        /// </summary>
+        public override void WriteDelta(FastBufferWriter writer)
+        {
+            writer.WriteValueSafe(_changes.Count);
+            foreach (var change in _changes)
+            {
+                var key = change.Key;
+                var value = change.Value;
+                writer.WriteValueSafe((byte)change.Type);
+                NetworkVariableSerialization<TKey>.Write(writer, ref key);
+                NetworkVariableSerialization<TValue>.Write(writer, ref value);
+            }
+        }
+
+        /// <summary>
+        /// Replays a peer's changes with their events; the server keeps them to pass on to its other clients.
+        /// </summary>
+        public override void ReadDelta(FastBufferReader reader, bool keepDirtyDelta)
+        {
+            reader.ReadValueSafe(out int count);
+            for (var i = 0; i < count; i++)
+            {
+                reader.ReadValueSafe(out byte type);
+                TKey key = default;
+                TValue value = default;
+                NetworkVariableSerialization<TKey>.Read(reader, ref key);
+                NetworkVariableSerialization<TValue>.Read(reader, ref value);
+                var change = new NetworkDictionaryEvent<TKey, TValue> { Type = (NetworkDictionaryEvent<TKey, TValue>.EventType)type, Key = key, Value = value };
+                switch (change.Type)
+                {
+                    case NetworkDictionaryEvent<TKey, TValue>.EventType.Add:
+                    case NetworkDictionaryEvent<TKey, TValue>.EventType.Value:
+                        _entries.TryGetValue(key, out change.PreviousValue);
+                        _entries[key] = value;
+                        break;
+                    case NetworkDictionaryEvent<TKey, TValue>.EventType.Remove:
+                        change.PreviousValue = value;
+                        _entries.Remove(key);
+                        break;
+                    case NetworkDictionaryEvent<TKey, TValue>.EventType.Clear:
+                        _entries.Clear();
+                        break;
+                }
+                if (keepDirtyDelta)
+                {
+                    _changes.Add(change);
+                    SetDirty(true);
+                }
+                OnDictionaryChanged?.Invoke(change);
+            }
         }
     }
 }
