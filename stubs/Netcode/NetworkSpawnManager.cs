@@ -115,7 +115,7 @@ namespace Unity.Netcode
 
         internal void Despawn(NetworkObject networkObject, bool destroy)
         {
-            if (!networkObject.IsSpawned)
+            if (!networkObject.IsSpawned || !SpawnedObjectsList.Contains(networkObject))
                 return;
             if (m_NetworkManager.IsServer)
                 m_NetworkManager.SendToObservers(NetworkManager.MessageType.Despawn, w =>
@@ -128,11 +128,12 @@ namespace Unity.Netcode
                 Object.Destroy(networkObject.gameObject);
         }
 
+        // As Netcode does: OnNetworkDespawn runs while the object still counts as spawned; it is marked despawned after.
         private void DespawnInternal(NetworkObject networkObject)
         {
-            networkObject.IsSpawned = false;
             SpawnedObjects.Remove(networkObject.NetworkObjectId);
-            SpawnedObjectsList.Remove(networkObject);
+            if (!SpawnedObjectsList.Remove(networkObject))
+                return;
             foreach (var client in m_NetworkManager.ConnectedClients.Values)
                 if (client.PlayerObject == networkObject)
                     client.PlayerObject = null;
@@ -149,6 +150,7 @@ namespace Unity.Netcode
                     Debug.LogException(e);
                 }
             }
+            networkObject.IsSpawned = false;
         }
 
         /// <summary>A spawned object was destroyed without being despawned first (the server's clients lose it too).</summary>

@@ -56,7 +56,7 @@ namespace Tests.AbsorberStart
         /// with the player's host flag).</summary>
         void WriteSettings(bool isHost, string servicesUrl = "http://127.0.0.1:6062/Services.json", int telemetryPort = 12345,
             string catalogUrl = "http://127.0.0.1:6062/Catalog", string fileServerPath = "http://127.0.0.1:6062",
-            string geoServerPath = "http://127.0.0.1:8080", int serverPort = 7777)
+            string geoServerPath = "http://127.0.0.1:8080", int serverPort = 7777, string root = null, string minLogLevel = "Information")
         {
             var settings = new JObject
             {
@@ -75,9 +75,10 @@ namespace Tests.AbsorberStart
                     ["ServicesUrl"] = servicesUrl
                 },
                 ["HideDebugGUI"] = true,
-                ["Language"] = "english"
+                ["Language"] = "english",
+                ["minLogLevel"] = minLogLevel
             };
-            var persistent = Path.Combine(_root, "Persistent");
+            var persistent = Path.Combine(root ?? _root, "Persistent");
             Directory.CreateDirectory(persistent);
             File.WriteAllText(Path.Combine(persistent, "ApplicationSettings.json"), settings.ToString());
         }

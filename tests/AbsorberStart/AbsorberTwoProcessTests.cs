@@ -45,10 +45,123 @@ namespace Tests.AbsorberStart
             Assert.True(session.RunUntil(() => session.NetworkManager.LocalClient?.PlayerObject != null), "no player object");
             Assert.Equal(AbsorberNetworkManager.ConnectionType.Client, AbsorberNetworkSingleton<AbsorberNetworkManager>.Instance.ConnectionStatus);
             Assert.True(host.WaitFor("Client 2 connected"), host.Output);
-            System.Console.WriteLine(string.Join("\n", NetworkManager.Singleton.SpawnManager.SpawnedObjects.Values.Select(o => $"{o.NetworkObjectId} {o.name} owner {o.OwnerClientId} scene {o.gameObject.scene.name}")));
-            session.RunUntil(() => false, 5);
-            System.Console.WriteLine(string.Join("\n", NetworkManager.Singleton.SpawnManager.SpawnedObjects.Values.Select(o => $"{o.NetworkObjectId} {o.name} owner {o.OwnerClientId} scene {o.gameObject.scene.name}")));
-            System.Console.WriteLine(host.Output);
+            Assert.Equal(0, session.Quit());
+        }
+    }
+}
+namespace Tests.AbsorberStart
+{
+    using System;
+    using System.Reflection;
+    using _Absorber.AppUI.Builder.Elements.CompoundComponents;
+    using _Absorber.AppUI.Builder.Elements.Geojson;
+    using _Absorber.Core.Config;
+    using _Absorber.Core.Maps.Features.Network;
+    using _Absorber.Core.Services.Camera;
+    using _Absorber.Infrastructure.InputManager;
+    using _Absorber.Infrastructure.InputManager.ActionMaps;
+    using _Absorber.Infrastructure.Managers.Addressable;
+    using _Absorber.Infrastructure.Maps.ActiveMap;
+    using _Absorber.Infrastructure.Network.FeatureCollections;
+    using Grpc.Core;
+    using Launcher.Protocol;
+    using UnityEngine.InputSystem;
+    using UnityEngine.InputSystem.LowLevel;
+    using UnityEngine.UIElements;
+
+    public partial class AbsorberStartTests
+    {
+        [Fact]
+        public void TheHostSeesAClientLeaveAndAHostThatQuitsStopsItsClientWithTheClientStoppedCode()
+        {
+            // The host's settings log at debug level, where its connection watcher reports clients.
+            var port = PlayerProcess.FreePort();
+            WriteSettings(isHost: true, serverPort: port, root: _root + "-host", minLogLevel: "Debug");
+            using var host = new PlayerProcess(_root + "-host");
+            Assert.True(host.WaitFor("Launching in Host Mode"), host.Output);
+
+            // A client of its own process joins and leaves (Ctrl+C): the host's connection watcher sees it go.
+            WriteSettings(isHost: false, serverPort: port, root: _root + "-client");
+            using (var client = new PlayerProcess(_root + "-client"))
+            {
+                Assert.True(host.WaitFor("[ConnectionWatcher] Connected to server with id 1"), host.Output);
+                client.Interrupt();
+                Assert.Equal(0, client.ExitCode());
+            }
+            Assert.True(host.WaitFor("[ConnectionWatcher] Local Client disconnected from server"), host.Output);
+            Assert.Contains("Client 1 disconnected!", host.Output);
+
+            // This process's client joins; the host quits (Ctrl+C), and the client quits with the code the app names.
+            WriteSettings(isHost: false, serverPort: port);
+            var session = global::Absorber.Player.AbsorberStart.Start(new AbsorberStartOptions { RootFolder = _root });
+            Assert.True(session.RunUntil(() => session.NetworkManager.IsConnectedClient), "the client did not join");
+            host.Interrupt();
+            Assert.True(session.RunUntil(() => Engine.QuitRequested), "the client did not stop");
+            Assert.Equal((int)ExitCodes.CLIENT_STOPPED, Engine.ExitCode);
+            Assert.Equal(0, host.ExitCode());
+        }
+
+        [Fact]
+        public void TheUiClientsMapMoveAndPointRunOnTheHostOfAnotherProcessAndComeBack()
+        {
+            using var files = ContentFiles();
+            using var host = StartHostProcess(out var port, "-Services", files.BaseUrl + "/Services.json", "-CatalogUrl", files.BaseUrl + "/Catalog");
+            // The launcher's channel to the host's gRPC server (the scene's port 9890).
+            var launcher = new Channel("127.0.0.1", 9890, ChannelCredentials.Insecure);
+            WriteSettings(false, files.BaseUrl + "/Services.json", catalogUrl: files.BaseUrl + "/Catalog", serverPort: port);
+            var session = global::Absorber.Player.AbsorberStart.Start(new AbsorberStartOptions { RootFolder = _root });
+            ContentManager.LoadContentUri();
+            session.SettingsManager.ApplicationMode = ApplicationMode.UIClient;
+            Assert.True(session.RunUntil(UiSceneLoaded), "the UI client scene did not load");
+            Assert.True(session.RunUntil(() => ActiveMap.IsValidAndLoaded && CamHeightData.Instance.IsSetup
+                && NetworkFeatureCollectionManager.Instance?.GetDefaultCollection() != null), "the map or the default layer did not come up");
+
+            // The host's map centre, as the launcher reads it.
+            var room = new UnityRoomService.UnityRoomServiceClient(launcher);
+            AbsLocation HostCentre()
+            {
+                var call = room.GetTableStatusAsync(new GenericRequest(), new CallOptions(deadline: DateTime.UtcNow.AddSeconds(20)).WithWaitForReady());
+                Assert.True(session.RunUntil(() => call.ResponseAsync.IsCompleted), "no answer from the host");
+                return call.ResponseAsync.Result.Data.TableCenter;
+            }
+            var before = HostCentre();
+
+            // "Up" pressed: the client asks the host for the map (a server RPC), the host hands it over (the client is its
+            // owner), and the client pans it; the host's map follows.
+            var input = ((InputMapping)typeof(ActionMapContainer).GetField("_controller", BindingFlags.Instance | BindingFlags.NonPublic)!
+                .GetValue(ActionMapContainer.Instance)).asset;
+            var move = input.FindActionMap("WorldMap").FindAction("Move");
+            move.Trigger(InputActionPhase.Started, Vector2.up);
+            Assert.True(session.RunUntil(() => ActiveMap.NetworkOwnershipManager.OwnerClientId == session.NetworkManager.LocalClientId),
+                "the host did not hand the map over");
+            move.Trigger(InputActionPhase.Performed, Vector2.up);
+            var centre = ActiveMap.Current.GetMapCenterLatLong();
+            Assert.True(session.RunUntil(() =>
+            {
+                centre = ActiveMap.Current.GetMapCenterLatLong();
+                return Math.Abs(centre.Latitude - before.LatitudeInDegrees) + Math.Abs(centre.Longitude - before.LongitudeInDegrees) > 1e-3;
+            }), "the map did not move");
+            AbsLocation hostCentre = null;
+            Assert.True(session.RunUntil(() =>
+            {
+                hostCentre = HostCentre();
+                centre = ActiveMap.Current.GetMapCenterLatLong();
+                return Math.Abs(hostCentre.LatitudeInDegrees - centre.Latitude) < 1e-6 && Math.Abs(hostCentre.LongitudeInDegrees - centre.Longitude) < 1e-6;
+            }), $"the host's map did not follow: {hostCentre} {centre.Latitude} {centre.Longitude}");
+
+            // A point placed in the UI: created on the host, it comes back in the shared layer.
+            var layer = NetworkFeatureCollectionManager.Instance.GetDefaultCollection();
+            var root = UnityEngine.Object.FindObjectsOfType<UIDocument>().Select(d => d.rootVisualElement).First(r => r.Q<GeojsonCreationButtonsElement>() != null);
+            var mouse = InputSystem.AddDevice<Mouse>();
+            InputState.Change(mouse.position, new Vector2(Screen.width / 2f, Screen.height / 2f));
+            Submit(root.Q<GeojsonCreationButtonsElement>().CreatePoint);
+            Assert.True(session.RunUntil(() => root.Q<PointCreationMenuElement>() != null, 5), "the point menu did not open");
+            input.FindActionMap("Locatables").FindAction("PointerClick").Trigger(InputActionPhase.Performed);
+            Submit(root.Q<PointCreationMenuElement>().Footer.OkButton);
+            Assert.True(session.RunUntil(() => layer.FeatureCollection.Count == 1), "the point did not come back from the host");
+            Assert.Equal(DynamicFeatureGeometryType.Point, layer.FeatureCollection.Single().Geometry.GeometryType);
+            InputSystem.RemoveDevice(mouse);
+            launcher.ShutdownAsync().Wait();
             Assert.Equal(0, session.Quit());
         }
     }

@@ -62,6 +62,9 @@ namespace Tests.AbsorberStart
             return _process.ExitCode;
         }
 
+        /// <summary>Ctrl+C: the player quits the app as its own code would.</summary>
+        public void Interrupt() => Process.Start("kill", $"-INT {_process.Id}")!.WaitForExit();
+
         public void Kill()
         {
             if (!_process.HasExited) _process.Kill(true);
