@@ -166,3 +166,56 @@ namespace Tests.AbsorberStart
         }
     }
 }
+namespace Tests.AbsorberStart
+{
+    using System;
+    using System.Collections.Generic;
+    using _Absorber.Infrastructure.Maps.ActiveMap;
+    using _Absorber.Infrastructure.Maps.GeoJson.DynamicFeatures;
+    using _Absorber.Infrastructure.Network.FeatureCollections;
+    using Grpc.Core;
+    using Launcher.Protocol;
+    using Newtonsoft.Json.Linq;
+    using Tests.Absorber;
+
+    public partial class AbsorberStartTests
+    {
+        [Fact]
+        public void AClientOfAnotherProcessGetsTheHostsMapAndFeatureCollections()
+        {
+            var geoJson = new JObject { ["type"] = "FeatureCollection", ["features"] = new JArray(Point("Alpha", 8.5, 47.4), Point("Bravo", 8.6, 47.5)) };
+            using var files = new LoopbackFileServer(new Dictionary<string, byte[]> { ["/points.geojson"] = Utf8(geoJson.ToString()) });
+            var services = new JArray(new JObject
+            {
+                ["Type"] = "ExternalVectorLayer", ["ServiceName"] = "Loopback points", ["Provider"] = "Url", ["UriTemplate"] = files.BaseUrl + "/points.geojson"
+            });
+            using var servicesFile = new LoopbackFileServer(new Dictionary<string, byte[]> { ["/Services.json"] = Utf8(services.ToString()) });
+            using var host = StartHostProcess(out var port, "-Services", servicesFile.BaseUrl + "/Services.json");
+            WriteSettings(isHost: false, serverPort: port);
+            var session = global::Absorber.Player.AbsorberStart.Start(new AbsorberStartOptions { RootFolder = _root });
+
+            // The host's map, where the host has it (its centre as the launcher reads it from the host).
+            Assert.True(session.RunUntil(() => ActiveMap.IsValidAndLoaded), "the client got no map");
+            var launcher = new Channel("127.0.0.1", 9890, ChannelCredentials.Insecure);
+            var call = new UnityRoomService.UnityRoomServiceClient(launcher).GetTableStatusAsync(new GenericRequest(),
+                new CallOptions(deadline: DateTime.UtcNow.AddSeconds(20)).WithWaitForReady());
+            Assert.True(session.RunUntil(() => call.ResponseAsync.IsCompleted), "no answer from the host");
+            var centre = ActiveMap.Current.GetMapCenterLatLong();
+            Assert.Equal(call.ResponseAsync.Result.Data.TableCenter.LatitudeInDegrees, centre.Latitude, 6);
+            Assert.Equal(call.ResponseAsync.Result.Data.TableCenter.LongitudeInDegrees, centre.Longitude, 6);
+            launcher.ShutdownAsync().Wait();
+
+            // The host's feature collections with their flags (the manager's shared dictionaries); the served layer's
+            // features, once it is switched on, come from the host in chunks.
+            NetworkFeatureCollection Layer() => DynamicFeatureObjectManager.Instance.AllFeatureCollections.FirstOrDefault(c => c.LayerName == "Loopback points");
+            Assert.True(session.RunUntil(() => Layer() != null && NetworkFeatureCollectionManager.Instance.IsNetworkFeatureCollectionDynamic(Layer().LayerId)),
+                "the host's layer did not come: " + string.Join(",", DynamicFeatureObjectManager.Instance.AllFeatureCollections.Select(c => c.LayerName)));
+            Assert.True(NetworkFeatureCollectionManager.Instance.IsNetworkFeatureCollectionReadOnly(Layer().LayerId));
+            Assert.NotNull(NetworkFeatureCollectionManager.Instance.GetDefaultCollection());
+            Layer().DownloadFeatures();
+            Assert.True(session.RunUntil(() => Layer() is { IsInitialized: true } layer && layer.FeatureCollection.Count == 2), "the layer's features did not come");
+            Assert.Contains("/points.geojson", files.Requested);
+            Assert.Equal(0, session.Quit());
+        }
+    }
+}
