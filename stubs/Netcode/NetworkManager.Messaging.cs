@@ -278,6 +278,8 @@ namespace Unity.Netcode
             m_ConnectedClients[clientId] = new NetworkClient { ClientId = clientId, NetworkManager = this, IsConnected = true, IsApproved = true };
             if (response.CreatePlayerObject)
                 SpawnManager.SpawnPlayerObject(clientId, response.PlayerPrefabHash, response.Position, response.Rotation);
+            // What changed before is sent to the others now: the newcomer's synchronize holds it already.
+            SpawnManager.SendDirtyVariables();
             var peers = m_ConnectedClients.Keys.Where(id => id != clientId).ToList();
             Send(clientId, MessageType.ConnectionApproved, w =>
             {
@@ -293,6 +295,7 @@ namespace Unity.Netcode
                 SpawnManager.WriteSynchronize(w, clientId);
             });
             m_Observers.Add(clientId);
+            SceneManager.OnClientJoined(clientId);
         }
 
         /// <summary>The client has the server's scenes and objects: now it counts as connected, here and for the other clients.</summary>

@@ -267,6 +267,17 @@ namespace Unity.Netcode
             TryFinish(progress);
         }
 
+        /// <summary>A client that joins while a load is under way (its scene not in the synchronize) follows that load too.</summary>
+        internal void OnClientJoined(ulong clientId)
+        {
+            var progress = m_Event;
+            if (progress == null || progress.Type != SceneEventType.Load || progress.LocalDone || progress.Clients.Contains(clientId))
+                return;
+            progress.Clients.Add(clientId);
+            progress.Pending.Add(clientId);
+            SendEvent(clientId, SceneEventType.Load, progress.SceneName, progress.Mode);
+        }
+
         /// <summary>A client that leaves is no longer waited for.</summary>
         internal void OnClientLeft(ulong clientId)
         {

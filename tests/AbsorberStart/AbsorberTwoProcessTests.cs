@@ -15,12 +15,17 @@ namespace Tests.AbsorberStart
     /// other as a process of its own, each in its own folder, on a free port given to both as the app's server port.</summary>
     public partial class AbsorberStartTests
     {
-        /// <summary>A host of its own process on a free port, with the scene's password; its output says when it listens.</summary>
+        /// <summary>A host of its own process on a free port (with the app's arguments given); its output says when its session is
+        /// up (it has joined its alignment space, after AbsorberMain has loaded), so a client that joins finds it ready.</summary>
         PlayerProcess StartHostProcess(out int port, params string[] args)
         {
             port = PlayerProcess.FreePort();
-            var host = new PlayerProcess(_root + "-host", new[] { "-AppMode", "DeveloperMode", "-ServerPort", port.ToString() }.Concat(args).ToArray());
-            Assert.True(host.WaitFor("Launching in Host Mode"), "the host did not start:\n" + host.Output);
+            return HostReady(new PlayerProcess(_root + "-host", new[] { "-AppMode", "DeveloperMode", "-ServerPort", port.ToString() }.Concat(args).ToArray()));
+        }
+
+        static PlayerProcess HostReady(PlayerProcess host)
+        {
+            Assert.True(host.WaitFor("User joined AlignmentSpace"), "the host did not start:\n" + host.Output);
             return host;
         }
 
@@ -77,8 +82,7 @@ namespace Tests.AbsorberStart
             // The host's settings log at debug level, where its connection watcher reports clients.
             var port = PlayerProcess.FreePort();
             WriteSettings(isHost: true, serverPort: port, root: _root + "-host", minLogLevel: "Debug");
-            using var host = new PlayerProcess(_root + "-host");
-            Assert.True(host.WaitFor("Launching in Host Mode"), host.Output);
+            using var host = HostReady(new PlayerProcess(_root + "-host"));
 
             // A client of its own process joins and leaves (Ctrl+C): the host's connection watcher sees it go.
             WriteSettings(isHost: false, serverPort: port, root: _root + "-client");
@@ -125,6 +129,9 @@ namespace Tests.AbsorberStart
                 return call.ResponseAsync.Result.Data.TableCenter;
             }
             var before = HostCentre();
+            // The host gives the client its role once it has joined.
+            Assert.True(session.RunUntil(() => AbsorberNetworkManager.Instance.Privileges.TryGetPrivileges(session.NetworkManager.LocalClientId, out _)),
+                "the client got no role");
 
             // "Up" pressed: the client asks the host for the map (a server RPC), the host hands it over (the client is its
             // owner), and the client pans it; the host's map follows.
