@@ -1,4 +1,4 @@
-// Stand-in for Unity.Netcode.ClientRpcAttribute (Netcode for GameObjects): marks a server-to-clients RPC; the call runs the method locally.
+// Stand-in for Unity.Netcode.ClientRpcAttribute (Netcode for GameObjects): marks a server-to-clients RPC: the server's call runs on the clients it names (all by default).
 using System;
 
 namespace Unity.Netcode

@@ -85,7 +85,18 @@ namespace Unity.Netcode
             }
             if (!here)
                 return true;
-            // The body runs here at once; a client's own call is run through the method so its params name it as sender.
+            // A deferred local call runs in the next frame; else the body runs here at once (a client's own call through the
+            // method, so that its params name it as sender).
+            if (rpc.DeferLocal(args))
+            {
+                var deferred = rpc.WithSender(args, local);
+                m_Pending.Enqueue(() =>
+                {
+                    if (behaviour != null && behaviour.IsSpawned)
+                        Invoke(behaviour, rpc, deferred);
+                });
+                return true;
+            }
             if (local == ServerClientId || !rpc.TakesSender)
                 return false;
             Invoke(behaviour, rpc, rpc.WithSender(args, local));
@@ -256,6 +267,14 @@ namespace Unity.Netcode
 
         /// <summary>Whether the method has params that say who sent it.</summary>
         internal bool TakesSender => m_Types.Any(t => t == typeof(RpcParams) || t == typeof(ServerRpcParams));
+
+        /// <summary>Whether a call that runs on this peer waits for the next frame: the params' LocalDeferMode, else the attribute's DeferLocal.</summary>
+        internal bool DeferLocal(object[] args)
+        {
+            var index = Array.IndexOf(m_Types, typeof(RpcParams));
+            var mode = index >= 0 ? ((RpcParams)args[index]).Send.LocalDeferMode : LocalDeferMode.Default;
+            return mode == LocalDeferMode.Default ? m_Attribute.DeferLocal : mode == LocalDeferMode.Defer;
+        }
 
         internal BaseRpcTarget Target(object[] args)
         {

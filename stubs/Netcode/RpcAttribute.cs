@@ -1,4 +1,4 @@
-// Stand-in for Unity.Netcode.RpcAttribute (Netcode for GameObjects): marks an RPC; without the IL post-processor a call runs the method at once, as local delivery would.
+// Stand-in for Unity.Netcode.RpcAttribute (Netcode for GameObjects): marks an RPC (the build's rewrite, stubs/Netcode/CodeGen, sends its calls to the peers it targets).
 using System;
 
 namespace Unity.Netcode

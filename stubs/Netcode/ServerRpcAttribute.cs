@@ -1,4 +1,4 @@
-// Stand-in for Unity.Netcode.ServerRpcAttribute (Netcode for GameObjects): marks a client-to-server RPC; the call runs the method locally.
+// Stand-in for Unity.Netcode.ServerRpcAttribute (Netcode for GameObjects): marks a client-to-server RPC: a client's call runs on the server.
 using System;
 
 namespace Unity.Netcode

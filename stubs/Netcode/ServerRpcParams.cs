@@ -1,4 +1,4 @@
-// Stand-in for Unity.Netcode.ServerRpcParams (Netcode for GameObjects): parameters of a ServerRpc; a local call comes from the local client (id 0 on a host).
+// Stand-in for Unity.Netcode.ServerRpcParams (Netcode for GameObjects): parameters of a ServerRpc; the receiving server fills in the sender.
 namespace Unity.Netcode
 {
     public struct ServerRpcParams
