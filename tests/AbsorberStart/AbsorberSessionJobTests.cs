@@ -159,9 +159,10 @@ namespace Tests.AbsorberStart
             Assert.Equal(321f, Height());
             Assert.Contains("/heights.bin", files.Requested);
 
-            // Switched off, the shared layer state follows and the map is flat again.
+            // Switched off, the shared layer state follows (the host's own request runs in the next frame: DeferLocal) and the
+            // map is flat again.
             layers.ToggleService("Loopback heights", false, false);
-            Assert.Contains(("Loopback heights", false), layers.GetLayers());
+            Assert.True(session.RunUntil(() => layers.GetLayers().Contains(("Loopback heights", false))), "the layer stayed on");
             Assert.True(session.RunUntil(() => Height() == 0f), "the heights stayed");
             Assert.Equal(0, session.Quit());
         }
