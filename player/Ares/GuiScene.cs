@@ -112,9 +112,21 @@ namespace CalriNia.Player.Ares
                     if (fieldType.IsArray) field.SetValue(target, Array.CreateInstance(fieldType.GetElementType(), 0));
                     else if (fieldType.IsGenericType && fieldType.GetGenericTypeDefinition() == typeof(List<>)) field.SetValue(target, Activator.CreateInstance(fieldType));
                     else if (typeof(ScriptableObject).IsAssignableFrom(fieldType) && !fieldType.IsAbstract && !fieldType.ContainsGenericParameters)
-                        field.SetValue(target, Named(ScriptableObject.CreateInstance(fieldType), field.Name));
+                    {
+                        var asset = Named(ScriptableObject.CreateInstance(fieldType), field.Name);
+                        // The asset's own values (its empty lists, its prefabs).
+                        if (depth < PrefabDepth) Fill(asset, null, depth + 1);
+                        field.SetValue(target, asset);
+                    }
                     else if (fieldType == typeof(GameObject))
                         field.SetValue(target, prefab == null ? Engine.CreatePrefab(field.Name) : Child(prefab, field.Name));
+                    else if (typeof(TMPro.TMP_Text).IsAssignableFrom(fieldType) && depth < PrefabDepth)
+                    {
+                        // The art's texts: UI texts with their localized-string component.
+                        var text = Component(fieldType.IsAbstract ? typeof(TMPro.TextMeshProUGUI) : fieldType, prefab, field.Name, depth);
+                        text.gameObject.AddComponent<UnityEngine.Localization.Components.LocalizeStringEvent>();
+                        field.SetValue(target, text);
+                    }
                     else if (typeof(Component).IsAssignableFrom(fieldType) && depth < PrefabDepth && !fieldType.IsAbstract && !fieldType.ContainsGenericParameters
                              && !typeof(BaseCalnoDexMediator).IsAssignableFrom(fieldType))
                         field.SetValue(target, Component(fieldType, prefab, field.Name, depth));
@@ -124,7 +136,7 @@ namespace CalriNia.Player.Ares
         }
 
         /// <summary>A component the object names: a prefab of its own for an asset's field, else a child of the prefab named after the
-        /// field (each field its own object, as the art's buttons and toggles are).</summary>
+        /// field (each field its own object, as the art's buttons and toggles are); the window's own element is the root's.</summary>
         static Component Component(Type type, GameObject prefab, string name, int depth)
         {
             if (type == typeof(Transform)) return prefab == null ? Engine.CreatePrefab(name).transform : Child(prefab, name).transform;
@@ -138,8 +150,12 @@ namespace CalriNia.Player.Ares
                 Fill(component, root, depth + 1);
                 return component;
             }
+            // A part's reference to the window's own element (on the prefab's root) names that one.
+            if (prefab.GetComponent(type) is Component window) return window;
             var child = Child(prefab, name);
             component = child.AddComponent(type);
+            // The art's app actions are clicked through an MRTK interactable on their object.
+            if (type == typeof(CalriNia.VeldeLin.Definitions.UserInterface.CalriNiaAction)) child.AddComponent<Microsoft.MixedReality.Toolkit.UI.Interactable>();
             Fill(component, prefab, depth + 1);
             return component;
         }
