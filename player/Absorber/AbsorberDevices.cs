@@ -22,6 +22,7 @@ using _Absorber.Infrastructure.Managers.MapLocatables.Factory.Abstract;
 using _Absorber.Infrastructure.Managers.MapLocatables.Factory.Blueprint;
 using _Absorber.Infrastructure.Managers.MapLocatables.Locatable;
 using _Absorber.Infrastructure.Managers.Network.MapLocatable;
+using _Absorber.Infrastructure.Managers.Network.MapLocatable.Properties;
 using _Absorber.Infrastructure.Managers.Network.Utility;
 using _Absorber.MRTK2App.Drones;
 using _Absorber.MRTK2App.Utility.AbstractionLinks;
@@ -80,10 +81,12 @@ namespace Absorber.Player
             blueprint.SetModelData(model);
             blueprint.positionsStrategy = PositioningStrategies.Static;
             blueprint.defaultLocationAuthority = LocationAuthority.Self;
+            // A client builds the host's locatable from the blueprint its id names (BlueprintsProvider, by address).
+            Addressables.RegisterAsset("Devices/" + name, blueprint, address.ToString("N"), "Blueprint");
             return blueprint;
         }
 
-        /// <summary>A networked locatable's skeleton: the locatable of type T with its network bridge, position sync and ownership.</summary>
+        /// <summary>A networked locatable's skeleton: the locatable of type T with its network bridge, position sync, ownership and properties.</summary>
         static GameObject CreateNetworkedSkeleton<T>(string name) where T : UniversalMapLocatable
         {
             var root = AbsorberLocatables.CreateSkeleton<T>(name);
@@ -93,6 +96,8 @@ namespace Absorber.Player
             var bridge = root.AddComponent<UniversalNetworkedMapLocatableBridge>();
             AbsorberScenes.Set(bridge, "owner", root.GetComponent<T>());
             AbsorberScenes.Set(bridge, "mapSync", sync);
+            // The locatable's properties, which a client waits for before it builds the locatable.
+            root.AddComponent<MapLocatablePropertiesNetworkBridge>();
             return root;
         }
 

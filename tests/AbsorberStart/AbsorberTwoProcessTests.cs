@@ -1,13 +1,43 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using _Absorber.AppUI.Builder.Elements.CompoundComponents;
+using _Absorber.AppUI.Builder.Elements.Geojson;
+using _Absorber.Core.Config;
+using _Absorber.Core.Maps.Features.Network;
 using _Absorber.Core.Network;
+using _Absorber.Core.Services.Camera;
+using _Absorber.Infrastructure.InputManager;
+using _Absorber.Infrastructure.InputManager.ActionMaps;
 using _Absorber.Infrastructure.Managers.Absorber;
+using _Absorber.Infrastructure.Managers.Addressable;
+using _Absorber.Infrastructure.Managers.MapLocatables.Devices.Universal;
+using _Absorber.Infrastructure.Managers.MapLocatables.Service;
 using _Absorber.Infrastructure.Managers.Network;
+using _Absorber.Infrastructure.Managers.Network.Render;
+using _Absorber.Infrastructure.Maps.ActiveMap;
+using _Absorber.Infrastructure.Maps.GeoJson.DynamicFeatures;
+using _Absorber.Infrastructure.Network.FeatureCollections;
+using _Absorber.OsProto;
 using _Absorber.Settings.Templates;
 using Absorber.Player;
+using Absorber.Protocol;
+using Google.Protobuf;
+using Grpc.Core;
+using Launcher.Protocol;
+using Newtonsoft.Json.Linq;
+using Tests.Absorber;
 using Unity.Netcode;
 using UnityEngine;
+using UnityEngine.InputSystem;
+using UnityEngine.InputSystem.LowLevel;
+using UnityEngine.UIElements;
 using Xunit;
+using Position = Absorber.Protocol.Position;
 
 namespace Tests.AbsorberStart
 {
@@ -52,30 +82,7 @@ namespace Tests.AbsorberStart
             Assert.True(host.WaitFor("Client 2 connected"), host.Output);
             Assert.Equal(0, session.Quit());
         }
-    }
-}
-namespace Tests.AbsorberStart
-{
-    using System;
-    using System.Reflection;
-    using _Absorber.AppUI.Builder.Elements.CompoundComponents;
-    using _Absorber.AppUI.Builder.Elements.Geojson;
-    using _Absorber.Core.Config;
-    using _Absorber.Core.Maps.Features.Network;
-    using _Absorber.Core.Services.Camera;
-    using _Absorber.Infrastructure.InputManager;
-    using _Absorber.Infrastructure.InputManager.ActionMaps;
-    using _Absorber.Infrastructure.Managers.Addressable;
-    using _Absorber.Infrastructure.Maps.ActiveMap;
-    using _Absorber.Infrastructure.Network.FeatureCollections;
-    using Grpc.Core;
-    using Launcher.Protocol;
-    using UnityEngine.InputSystem;
-    using UnityEngine.InputSystem.LowLevel;
-    using UnityEngine.UIElements;
 
-    public partial class AbsorberStartTests
-    {
         [Fact]
         public void TheHostSeesAClientLeaveAndAHostThatQuitsStopsItsClientWithTheClientStoppedCode()
         {
@@ -171,24 +178,9 @@ namespace Tests.AbsorberStart
             launcher.ShutdownAsync().Wait();
             Assert.Equal(0, session.Quit());
         }
-    }
-}
-namespace Tests.AbsorberStart
-{
-    using System;
-    using System.Collections.Generic;
-    using _Absorber.Infrastructure.Maps.ActiveMap;
-    using _Absorber.Infrastructure.Maps.GeoJson.DynamicFeatures;
-    using _Absorber.Infrastructure.Network.FeatureCollections;
-    using Grpc.Core;
-    using Launcher.Protocol;
-    using Newtonsoft.Json.Linq;
-    using Tests.Absorber;
 
-    public partial class AbsorberStartTests
-    {
         [Fact]
-        public void AClientOfAnotherProcessGetsTheHostsMapAndFeatureCollections()
+        public void AClientOfAnotherProcessGetsTheHostsMapDevicesAndFeatureCollections()
         {
             var geoJson = new JObject { ["type"] = "FeatureCollection", ["features"] = new JArray(Point("Alpha", 8.5, 47.4), Point("Bravo", 8.6, 47.5)) };
             using var files = new LoopbackFileServer(new Dictionary<string, byte[]> { ["/points.geojson"] = Utf8(geoJson.ToString()) });
@@ -197,8 +189,18 @@ namespace Tests.AbsorberStart
                 ["Type"] = "ExternalVectorLayer", ["ServiceName"] = "Loopback points", ["Provider"] = "Url", ["UriTemplate"] = files.BaseUrl + "/points.geojson"
             });
             using var servicesFile = new LoopbackFileServer(new Dictionary<string, byte[]> { ["/Services.json"] = Utf8(services.ToString()) });
-            using var host = StartHostProcess(out var port, "-Services", servicesFile.BaseUrl + "/Services.json");
-            WriteSettings(isHost: false, serverPort: port);
+
+            // The host (whose log tells when it builds a device) has a drone's device before the client joins; the drone keeps
+            // reporting its position.
+            var telemetry = FreeUdpPort();
+            var port = PlayerProcess.FreePort();
+            WriteSettings(isHost: true, servicesFile.BaseUrl + "/Services.json", telemetry, serverPort: port, root: _root + "-host", minLogLevel: "Trace");
+            using var host = HostReady(new PlayerProcess(_root + "-host"));
+            using var drone = new UdpClient(AddressFamily.InterNetwork);
+            using var flying = new System.Threading.Timer(_ => Telemetry(drone, telemetry, 3, 12,
+                new Identification { SensorType = SensorType.Quadrotor, Name = "Drone 1" }, new Position { Latitude = 32.05, Longitude = 34.85, Altitude = 120f }), null, 0, 50);
+            Assert.True(host.WaitFor("for device: 3:12"), "the host built no device");
+            WriteSettings(isHost: false, servicesFile.BaseUrl + "/Services.json", FreeUdpPort(), serverPort: port);
             var session = global::Absorber.Player.AbsorberStart.Start(new AbsorberStartOptions { RootFolder = _root });
 
             // The host's map, where the host has it (its centre as the launcher reads it from the host).
@@ -212,16 +214,93 @@ namespace Tests.AbsorberStart
             Assert.Equal(call.ResponseAsync.Result.Data.TableCenter.LongitudeInDegrees, centre.Longitude, 6);
             launcher.ShutdownAsync().Wait();
 
-            // The host's feature collections with their flags (the manager's shared dictionaries); the served layer's
-            // features, once it is switched on, come from the host in chunks.
+            // The host's device, built here where the host has it.
+            Assert.True(session.RunUntil(() => Device("3:12") is { } device && Math.Abs(Where(device).lat - 32.05) < 1e-6), "the host's device did not come");
+            Assert.Equal(34.85, Where(Device("3:12")).lon, 6);
+
+            // The host's feature collections with their flags (the manager's shared dictionaries); pressed in this client's
+            // placemarks menu, the served layer's features come from the host in chunks.
             NetworkFeatureCollection Layer() => DynamicFeatureObjectManager.Instance.AllFeatureCollections.FirstOrDefault(c => c.LayerName == "Loopback points");
             Assert.True(session.RunUntil(() => Layer() != null && NetworkFeatureCollectionManager.Instance.IsNetworkFeatureCollectionDynamic(Layer().LayerId)),
-                "the host's layer did not come: " + string.Join(",", DynamicFeatureObjectManager.Instance.AllFeatureCollections.Select(c => c.LayerName)));
+                "the host's layer did not come");
             Assert.True(NetworkFeatureCollectionManager.Instance.IsNetworkFeatureCollectionReadOnly(Layer().LayerId));
             Assert.NotNull(NetworkFeatureCollectionManager.Instance.GetDefaultCollection());
-            Layer().DownloadFeatures();
+            var grid = OpenFromHandMenu(session, "Placemarks", "PlacemarksMenu").transform.Find("Grid");
+            var entry = Layer().LayerId.ToString();
+            Assert.True(session.RunUntil(() => grid.Find(entry) is { gameObject.activeSelf: true }), "the layer was not listed");
+            XrHand.Press(grid.gameObject, entry);
             Assert.True(session.RunUntil(() => Layer() is { IsInitialized: true } layer && layer.FeatureCollection.Count == 2), "the layer's features did not come");
             Assert.Contains("/points.geojson", files.Requested);
+            Assert.Equal(0, session.Quit());
+        }
+
+        static int FreeUdpPort()
+        {
+            using var probe = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
+            return ((IPEndPoint)probe.Client.LocalEndPoint!).Port;
+        }
+
+        /// <summary>The device of this id (collector:sensor) as this peer built it.</summary>
+        static UniversalDevice Device(string id) => UnityEngine.Object.FindObjectsByType<UniversalDevice>(FindObjectsSortMode.None)
+            .FirstOrDefault(d => d.DeviceData != null && d.DeviceId == id);
+
+        static (double lat, double lon) Where(UniversalDevice device)
+        {
+            LocationMapService.Instance.GetMapCoords(device, out var lat, out var lon, out _, out _);
+            return (lat, lon);
+        }
+
+        /// <summary>A drone (collector, sensor) sends its OsProto messages to the host's telemetry port.</summary>
+        static void Telemetry(UdpClient drone, int port, byte collector, ushort sensor, params IMessage[] messages)
+        {
+            foreach (var message in messages)
+            {
+                var frame = OsprotoProtocol.Build(new OsprotoPacket(collector, sensor, 1, OsProtoMessageParser.GetMessageId(message), message.ToByteArray()));
+                drone.Send(frame, frame.Length, new IPEndPoint(IPAddress.Loopback, port));
+            }
+        }
+
+        [Fact]
+        public void WhatTheHostDoesWithItsDevicesShowsOnTheClientOfAnotherProcess()
+        {
+            // The host's telemetry port (the settings' listen port) is a free one; the client joins it.
+            var telemetry = FreeUdpPort();
+            var port = PlayerProcess.FreePort();
+            WriteSettings(isHost: true, serverPort: port, telemetryPort: telemetry, root: _root + "-host");
+            using var host = HostReady(new PlayerProcess(_root + "-host"));
+            WriteSettings(isHost: false, serverPort: port, telemetryPort: FreeUdpPort());
+            var session = global::Absorber.Player.AbsorberStart.Start(new AbsorberStartOptions { RootFolder = _root });
+            Assert.True(session.RunUntil(() => session.NetworkManager.IsConnectedClient), "the client did not join");
+            using var drone = new UdpClient(AddressFamily.InterNetwork);
+
+            // A drone reports itself: the host builds its device, and the client gets it where the host has it.
+            Assert.True(session.RunUntil(() =>
+            {
+                Telemetry(drone, telemetry, 3, 12, new Identification { SensorType = SensorType.Quadrotor, Name = "Drone 1" },
+                    new Position { Latitude = 32.05, Longitude = 34.85, Altitude = 120f });
+                return Device("3:12") is { } device && Math.Abs(Where(device).lat - 32.05) < 1e-6;
+            }), "the host's device did not come");
+            Assert.Equal(34.85, Where(Device("3:12")).lon, 6);
+
+            // The drone flies on: the host moves its device, and the client's follows.
+            Assert.True(session.RunUntil(() =>
+            {
+                Telemetry(drone, telemetry, 3, 12, new Position { Latitude = 32.06, Longitude = 34.87, Altitude = 120f });
+                return Math.Abs(Where(Device("3:12")).lat - 32.06) < 1e-6;
+            }), "the client's device did not move");
+            Assert.Equal(34.87, Where(Device("3:12")).lon, 6);
+
+            // The client switches the asset layers off (as its layers menu does); when a new drone reports itself, the host
+            // switches them back on for its device, and the client's layers follow.
+            var layers = RenderLayerManager.Instance;
+            layers.SetAssetsLayer(false);
+            Assert.True(session.RunUntil(() => !layers.GetLayerStatus("device")), "the layers were not switched off");
+            Assert.True(session.RunUntil(() =>
+            {
+                Telemetry(drone, telemetry, 4, 20, new Identification { SensorType = SensorType.Quadrotor, Name = "Drone 2" },
+                    new Position { Latitude = 32.1, Longitude = 34.9, Altitude = 80f });
+                return Device("4:20") != null && layers.GetLayerStatus("device") && layers.GetLayerStatus("maplocatable");
+            }), "the host did not switch the layers on");
             Assert.Equal(0, session.Quit());
         }
     }
