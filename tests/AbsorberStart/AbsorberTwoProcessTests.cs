@@ -112,13 +112,10 @@ namespace Tests.AbsorberStart
             Assert.Equal(0, host.ExitCode());
         }
 
-        [Fact]
-        public void TheUiClientsMapMoveAndPointRunOnTheHostOfAnotherProcessAndComeBack()
+        /// <summary>`-AppMode UIClient` joining the host on the port, with the content files' services and catalog; once it has the
+        /// map, the default layer, and its role from the host.</summary>
+        AbsorberSession StartUiClient(LoopbackFileServer files, int port)
         {
-            using var files = ContentFiles();
-            using var host = StartHostProcess(out var port, "-Services", files.BaseUrl + "/Services.json", "-CatalogUrl", files.BaseUrl + "/Catalog");
-            // The launcher's channel to the host's gRPC server (the scene's port 9890).
-            var launcher = new Channel("127.0.0.1", 9890, ChannelCredentials.Insecure);
             WriteSettings(false, files.BaseUrl + "/Services.json", catalogUrl: files.BaseUrl + "/Catalog", serverPort: port);
             var session = global::Absorber.Player.AbsorberStart.Start(new AbsorberStartOptions { RootFolder = _root });
             ContentManager.LoadContentUri();
@@ -126,6 +123,19 @@ namespace Tests.AbsorberStart
             Assert.True(session.RunUntil(UiSceneLoaded), "the UI client scene did not load");
             Assert.True(session.RunUntil(() => ActiveMap.IsValidAndLoaded && CamHeightData.Instance.IsSetup
                 && NetworkFeatureCollectionManager.Instance?.GetDefaultCollection() != null), "the map or the default layer did not come up");
+            Assert.True(session.RunUntil(() => AbsorberNetworkManager.Instance.Privileges.TryGetPrivileges(session.NetworkManager.LocalClientId, out _)),
+                "the client got no role");
+            return session;
+        }
+
+        [Fact]
+        public void TheUiClientsMapMoveAndPointRunOnTheHostOfAnotherProcessAndComeBack()
+        {
+            using var files = ContentFiles();
+            using var host = StartHostProcess(out var port, "-Services", files.BaseUrl + "/Services.json", "-CatalogUrl", files.BaseUrl + "/Catalog");
+            // The launcher's channel to the host's gRPC server (the scene's port 9890).
+            var launcher = new Channel("127.0.0.1", 9890, ChannelCredentials.Insecure);
+            var session = StartUiClient(files, port);
 
             // The host's map centre, as the launcher reads it.
             var room = new UnityRoomService.UnityRoomServiceClient(launcher);
@@ -136,9 +146,6 @@ namespace Tests.AbsorberStart
                 return call.ResponseAsync.Result.Data.TableCenter;
             }
             var before = HostCentre();
-            // The host gives the client its role once it has joined.
-            Assert.True(session.RunUntil(() => AbsorberNetworkManager.Instance.Privileges.TryGetPrivileges(session.NetworkManager.LocalClientId, out _)),
-                "the client got no role");
 
             // "Up" pressed: the client asks the host for the map (a server RPC), the host hands it over (the client is its
             // owner), and the client pans it; the host's map follows.
