@@ -22,7 +22,7 @@ namespace Unity.Netcode
 
         public NetworkTime ServerTime { get; internal set; }
 
-        /// <summary>Moves both clocks to the given time (one process: local and server time agree) and fires Tick for each tick passed.</summary>
+        /// <summary>Moves the clocks to the given local and server times (a client's server time is its own plus the server's offset) and fires Tick for each tick passed.</summary>
         public void UpdateTick(double localTimeSec, double serverTimeSec)
         {
             var previousTick = LocalTime.Tick;

@@ -1,5 +1,6 @@
-// Stand-in for Unity.Netcode.Components.NetworkTransform (Netcode for GameObjects): synchronizes a transform; in one process
-// every peer sees the same Transform, so SetState simply applies the state (when this peer has authority).
+// Stand-in for Unity.Netcode.Components.NetworkTransform (Netcode for GameObjects): the transform's synchronization settings
+// and SetState/Teleport, which move the transform on the peer that has authority; the state is not sent to the other
+// processes (no object of the player's scenes carries a NetworkTransform).
 using UnityEngine;
 
 namespace Unity.Netcode.Components
