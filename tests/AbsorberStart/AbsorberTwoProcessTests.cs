@@ -7,6 +7,7 @@ using System.Net.Sockets;
 using System.Reflection;
 using _Absorber.AppUI.Builder.Elements.CompoundComponents;
 using _Absorber.AppUI.Builder.Elements.Geojson;
+using _Absorber.AppUI.Components.Field.CompositeFields.AdjustmentScroller;
 using _Absorber.Core.Config;
 using _Absorber.Core.Maps.Features.Network;
 using _Absorber.Core.Network;
@@ -308,6 +309,29 @@ namespace Tests.AbsorberStart
                     new Position { Latitude = 32.1, Longitude = 34.9, Altitude = 80f });
                 return Device("4:20") != null && layers.GetLayerStatus("device") && layers.GetLayerStatus("maplocatable");
             }), "the host did not switch the layers on");
+            Assert.Equal(0, session.Quit());
+        }
+
+        [Fact]
+        public void TheUiClientHoldsTheMapForItsZoomAndGivesItBackToTheHostAfterTheTimeOut()
+        {
+            using var files = ContentFiles();
+            using var host = StartHostProcess(out var port, "-Services", files.BaseUrl + "/Services.json", "-CatalogUrl", files.BaseUrl + "/Catalog");
+            var session = StartUiClient(files, port);
+            var ownership = ActiveMap.NetworkOwnershipManager;
+            var zoom = UnityEngine.Object.FindObjectsOfType<UIDocument>().Select(d => d.rootVisualElement.Q<AdjustmentScroller>("MapZoom")).First(z => z != null);
+            Assert.True(session.RunUntil(() => zoom.slider.enabledInHierarchy && zoom.highValue != 0), "the zoom slider was not bound");
+
+            // The user drags the map view's zoom slider a level out: the client asks the host for the map, zooms it while it holds it, and
+            // gives it back a second after the last move.
+            var level = ActiveMap.Current.GetZoomLevel();
+            var moved = Time.unscaledTimeAsDouble;
+            zoom.slider.value -= 100;
+            Assert.True(session.RunUntil(() => ownership.OwnerClientId == session.NetworkManager.LocalClientId), "the host did not hand the map over");
+            Assert.Equal(level - 1, ActiveMap.Current.GetZoomLevel(), 3);
+            Assert.True(session.RunUntil(() => ownership.OwnerClientId == NetworkManager.ServerClientId), "the map was not given back");
+            Assert.True(Time.unscaledTimeAsDouble - moved >= 1, "the map was given back before the time-out");
+            Assert.Equal(level - 1, ActiveMap.Current.GetZoomLevel(), 3);
             Assert.Equal(0, session.Quit());
         }
     }
