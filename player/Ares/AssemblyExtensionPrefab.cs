@@ -54,6 +54,11 @@ namespace CalriNia.Player.Ares
                 extension.AssemblyHandMenuViewModel = ScriptableObject.CreateInstance<AssemblyHandMenuViewModel>();
                 extension.TimeMarkerViewModel = ScriptableObject.CreateInstance<AssemblyTimeMarkerSubPanelViewModel>();
                 extension.AssemblyExtensionPanelGuiMediator = Child("AssemblyExtensionPanel", prefab).AddComponent<AssemblyExtensionPanelGuiMediator>();
+                GuiScene.Build(new Component[] { extension.AssemblyExtensionPanelGuiMediator });
+                // The menu's header tab art: the collider fitter that the tab switches on and off as it is enabled.
+                foreach (var tab in GuiScene.Profile<AssemblyMenuGuiProfile>(extension.AssemblyExtensionPanelGuiMediator).AssemblyMenuGuiPanel
+                             .GetComponentsInChildren<CalriNia.ARES.Systems.Hierarchy.CanvasHeaderTab>(true))
+                    tab.gameObject.AddComponent<Microsoft.MixedReality.Toolkit.UX.RectTransformColliderFitter>();
                 context.Installers = new MonoInstaller[] { binding, extension };
             }
         }
