@@ -358,7 +358,8 @@ namespace CalriNia.Services.FileIOService
         {
             ICalriNiaDirectoryContent theContent = GetDirectoryContent();
 
-            String targetPath = CalriNiaFileIOUtilities.NormalizePath(fileName);
+            // A file's display name is compared in the display form.
+            String targetPath = CalriNiaFileIOUtilities.NormalizePath(fileName, true);
 
             // Returns null when no visible file has that name.
             return theContent.Files.FirstOrDefault(file => file.DisplayName == targetPath);

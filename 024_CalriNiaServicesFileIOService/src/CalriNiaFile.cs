@@ -41,7 +41,8 @@ namespace CalriNia.Services.FileIOService
             {
                 if (_displayName == null)
                 {
-                    _displayName = Path.GetFileName(FullDisplayPath);
+                    // Display paths are separated by '\' on every platform.
+                    _displayName = Path.GetFileName(FullDisplayPath?.Replace('\\', Path.DirectorySeparatorChar));
                 }
                 return _displayName;
             }

@@ -79,18 +79,19 @@ namespace CalriNia.Services.FileIOService
 
 			if (displayPath.StartsWith("system\\"))
 			{
-				return CalriNiaFileIOUtilities.NormalizePath(displayPath.ReplaceStart("system\\", ""), isDisplayPath: true);
+				return CalriNiaFileIOUtilities.NormalizePath(displayPath.ReplaceStart("system\\", ""), isDisplayPath: CalriNiaFileIOUtilities.IsWindowsFileSystem);
 			}
 
             var knownFolders = _knownFolders.Keys.ToArray();
 			foreach (var key in knownFolders)
 			{
 				// The final "root\" entry maps to itself, so an unmatched "root\" path comes back
-				// unchanged, not null.
+				// unchanged on Windows, not null (elsewhere it is no system path: null).
 				string replaced = displayPath.ReplaceStart(key, _knownFolders[key]);
 				if (replaced != null)
 				{
-					return CalriNiaFileIOUtilities.NormalizePath(replaced, isDisplayPath: true);
+					// Windows' system paths have the display form; elsewhere the mapped path is normalised as a system path.
+					return CalriNiaFileIOUtilities.NormalizePath(replaced, isDisplayPath: CalriNiaFileIOUtilities.IsWindowsFileSystem);
 				}
 			}
 

@@ -29,8 +29,7 @@ namespace CalriNia.Player.Ares
         public static int Run(string[] args)
         {
             var options = new AresStartOptions();
-            // A player runs in its own folder: relative paths the app writes (024 maps known folders to Windows-style paths,
-            // which are relative names here) land under the root folder.
+            // A player runs in its own folder: relative paths the app writes land under the root folder.
             System.IO.Directory.CreateDirectory(options.RootFolder);
             Environment.CurrentDirectory = options.RootFolder;
             var session = Start(options);
@@ -169,6 +168,7 @@ namespace CalriNia.Player.Ares
             sceneContext.Installers = installers;
             ConfigurePrefabs(installers, options);
             AssemblyExtensionPrefab.Build(installers);
+            SpacePrefab.Build(installers);
             // The general import service's completion (see ImportServiceHandOver for why it is not left to 035's CADFileImporter).
             mediators.AddComponent<ImportServiceHandOver>();
             SceneTools.BuildForInstallers(options, contextObject, sceneComponent);

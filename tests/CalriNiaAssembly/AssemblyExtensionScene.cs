@@ -77,15 +77,9 @@ namespace Tests.CalriNiaAssembly
             return hud.ToastMessageWorldspace;
         }
 
-        /// <summary>The assembly sequence folders (XML trainings, CSV part lists) as the app reads and writes them. On Windows
-        /// "...\Assembly Sequences\" + "XML\" and Path.Combine("...\Assembly Sequences\", "XML"), which the folder set-up uses,
-        /// name one folder; here 024's Windows-style paths are plain relative names, so the folder the app reads is made as such.</summary>
-        public static string SequenceFolder(AssemblyFileIOUtilities.SequenceFileExtension extension)
-        {
-            var path = AssemblyFileIOUtilities.GetSequenceDirectoryPath(extension).FullSystemPath;
-            System.IO.Directory.CreateDirectory(path);
-            return path;
-        }
+        /// <summary>The assembly sequence folder (XML trainings, CSV part lists) as the app reads and writes it.</summary>
+        public static string SequenceFolder(AssemblyFileIOUtilities.SequenceFileExtension extension) =>
+            AssemblyFileIOUtilities.GetSequenceDirectoryPath(extension).FullSystemPath;
 
         /// <summary>A binding of the Assembly Extension prefab's own container (its GameObjectContext, which AssemblyExtensionInstaller fills).</summary>
         public static T Resolve<T>() =>
@@ -97,7 +91,6 @@ namespace Tests.CalriNiaAssembly
         {
             System.Threading.SynchronizationContext.SetSynchronizationContext(Engine.MainThreadContext);
             SceneHudToast();
-            SequenceFolder(AssemblyFileIOUtilities.SequenceFileExtension.XML);
             var handler = UnityEngine.Object.FindObjectOfType<CADImportProgressHandler>(true);
             var file = new CalriNiaFile(@"root\persistentpath\" + model.name + ".manifest");
             var args = new FileImportEventArgs(++s_importId, "UnityAssetBundle", file, null, new HashSet<GameObject> { model });
@@ -139,7 +132,6 @@ namespace Tests.CalriNiaAssembly
             var model = AssemblyModel(assembly + " [v2024.0.0.0]");
             foreach (var part in parts) VirtualPart(model, part);
             var data = CompleteImport(app, model);
-            SequenceFolder(AssemblyFileIOUtilities.SequenceFileExtension.CSV);
             SwitchMode(app, AppMode.Admin);
             foreach (var part in touchOrder)
             {

@@ -26,7 +26,7 @@ namespace Tests.CalriNiaAssembly
             var csvFolder = AssemblyExtensionScene.SequenceFolder(AssemblyFileIOUtilities.SequenceFileExtension.CSV);
             AssemblyExtensionScene.AuthorTraining(_app, "AssemblySequence_Gear", "Shaft", "Housing", "Lid");
 
-            // Named after the imported file (024 gives its name in lower case here).
+            // Named after the imported file.
             var csv = Assert.Single(Directory.GetFiles(csvFolder, "*.csv"), f => f.Contains("assemblysequence_gear", System.StringComparison.OrdinalIgnoreCase));
             var lines = File.ReadAllLines(csv);
             Assert.StartsWith("Assembly Sequence exported:;", lines[0]);

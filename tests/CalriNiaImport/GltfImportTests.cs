@@ -70,9 +70,8 @@ namespace Tests.CalriNiaImport
                 Assert.Equal(CustomImportState.FinishedSuccess, args.State);
 
                 root = Assert.Single(args.RootGameObjects);
-                // Named after the file's system path without extension; 024's Windows-style system paths keep their folders
-                // in the name here, as '\' separates no folders on this system.
-                Assert.EndsWith("pump-plate", root.name);
+                // Named after the file without extension.
+                Assert.Equal("pump-plate", root.name);
                 Assert.Same(CalnoDex.AppWorldService.ModelRoot.transform, root.transform.parent);
                 var plate = Assert.Single(root.GetComponentsInChildren<MeshFilter>());
                 Assert.Equal("Plate", plate.name);

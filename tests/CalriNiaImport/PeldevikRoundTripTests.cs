@@ -54,8 +54,7 @@ namespace Tests.CalriNiaImport
             part.AddComponent<MeshFilter>().sharedMesh = mesh;
             part.AddComponent<MeshRenderer>().sharedMaterials = new[] { painted, plain };
 
-            // Export, zipped at level 9, into a folder that exists (024 maps display paths to Windows-style system paths, which
-            // are names relative to the player's folder here and have no parent it can climb to).
+            // Export, zipped at level 9, into a folder that exists.
             var target = new CalriNiaDirectory(@"root\persistentpath\peldevik-export");
             System.IO.Directory.CreateDirectory(target.FullSystemPath);
             var exporter = new PeldevikExporter();

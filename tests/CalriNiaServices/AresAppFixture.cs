@@ -36,7 +36,7 @@ namespace Tests.CalriNiaServices
         public AresAppFixture()
         {
             Root = Path.Combine(Path.GetTempPath(), "ares-tests-" + Guid.NewGuid().ToString("N").Substring(0, 8));
-            // As a player runs in its own folder: 024 maps known folders to Windows-style paths, which are relative names here.
+            // As a player runs in its own folder.
             Directory.CreateDirectory(Root);
             _previousDirectory = Environment.CurrentDirectory;
             Environment.CurrentDirectory = Root;

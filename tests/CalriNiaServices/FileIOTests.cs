@@ -22,14 +22,13 @@ namespace Tests.CalriNiaServices
             return task.GetAwaiter().GetResult();
         }
 
-        // 024 keeps paths in the Windows form it was written for (back-slashes, lower case); off Windows such a path is one
-        // relative name (the player runs in its root folder), names are taken in lower case, and a system path does not map back.
+        // 024 maps its display paths (back-slashes) to this platform's system paths and back.
         [Fact]
         public void KnownFoldersMapToTheUserProfileAndTheirFilesAreWrittenReadRefusedAndDeleted()
         {
             Assert.True(_app.AllServicesInitialized);
             var documents = new CalriNiaDirectory(CalriNiaFileIOUtilities.GetDefaultPath(DefaultPath.Documents));
-            Assert.EndsWith(@"\userprofile\documents\", documents.FullSystemPath);
+            Assert.Equal(Path.Combine(Environment.GetEnvironmentVariable("USERPROFILE"), "documents") + "/", documents.FullSystemPath);
             Directory.CreateDirectory(documents.FullSystemPath); // the user's Documents folder, as the OS has it
             Assert.True(Run(documents.ExistsAsync(invokeInMainThread: false)));
             // The virtual known-folders directory lists the known folders that exist.

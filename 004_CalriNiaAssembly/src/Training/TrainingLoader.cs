@@ -51,10 +51,9 @@ namespace CalriNia.Assembly.Training
             {
                 var correctFileName = file.Name.ToLowerInvariant();
 
-                // Contains checks against the lowercased file name, so a name with uppercase
-                // letters only matches through the comparison without extensions. An empty name
-                // matches the first file.
-                if (correctFileName.Contains(name) || Path.GetFileNameWithoutExtension(correctFileName) == Path.GetFileNameWithoutExtension(name).ToLowerInvariant())
+                // Both names are compared in lower case (024 gives them so on Windows; elsewhere
+                // file names keep their case). An empty name matches the first file.
+                if (correctFileName.Contains(name.ToLowerInvariant()) || Path.GetFileNameWithoutExtension(correctFileName) == Path.GetFileNameWithoutExtension(name).ToLowerInvariant())
                 {
                     var result = file;
                     // Loads into the cached instance itself. A file that fails to load is still

@@ -199,7 +199,7 @@ namespace CalriNia.VeldeLin.Utilities.FileIOUtils
 		/// </summary>
 		/// <param name="path">The input path.</param>
 		/// <param name="isDisplayPath">If true the path will be displayed to the user.</param>
-		/// <returns>Lowercase path using backslash separators</returns>
+		/// <returns>Path using backslash separators, lowercase on Windows (a system path off Windows: this platform's form)</returns>
 		public static string NormalizePath(string path, bool isDisplayPath = false)
 		{
 			// Null or empty input returns null rather than throwing.
@@ -218,7 +218,7 @@ namespace CalriNia.VeldeLin.Utilities.FileIOUtils
 				{
 					// Uri needs an absolute path; relative or malformed input throws and ends in a
 					// null result.
-					path = Path.GetFullPath(new Uri(path).LocalPath);
+					path = Path.GetFullPath(new Uri(IsWindowsFileSystem ? path : path.Replace('\\', '/')).LocalPath);
 				}
 				catch (Exception e)
 				{
@@ -234,15 +234,27 @@ namespace CalriNia.VeldeLin.Utilities.FileIOUtils
 					// Invalid path detected
 					return null;
 				}
+
+				// Off Windows a system path stays in this platform's form: '/' separators and its case.
+				if (!IsWindowsFileSystem)
+				{
+					return path;
+				}
 			}
 
 			// Display paths skip the resolution above and are only reformatted.
 			path = path.Replace("/", @"\");
 
-			// The filesystem may be case-sensitive, meaning /a/file.txt can be different from /A/FILE.txt.
-			// In order to make things consistent, we should do lowercase.
-			return path.ToLowerInvariant();
+			// Windows' file system ignores case, so paths are lowercased there to compare alike. A case-sensitive file system
+			// (/a/file.txt is not /A/FILE.txt) keeps the case, so a display path maps back to the same file.
+			return IsWindowsFileSystem ? path.ToLowerInvariant() : path;
 		}
+
+		/// <summary>
+		/// Windows' paths: '\' separators, case ignored. Elsewhere ('/', case-sensitive) display paths keep their case and
+		/// system paths their platform form.
+		/// </summary>
+		public static bool IsWindowsFileSystem => Path.DirectorySeparatorChar == '\\';
 
 		/// <summary>
 		/// Checks if a given path is part of a demo folder
