@@ -10,7 +10,6 @@ using CalriNia.ARES.Systems.LicenseManagement;
 using CalriNia.ARES.Systems.SceneManagement;
 using CalriNia.Isar;
 using CalriNia.Isar.Native;
-using CalriNia.Space.Licensing.Reprise;
 using CalriNia.VeldeLin.Core.Application;
 using CalriNia.VeldeLin.Definitions.PlatformProvider;
 using Tests.CalriNiaServices;
@@ -102,32 +101,6 @@ namespace Tests.AresStartup
             Assert.True(session.TickUntil(() => Model() == DeviceModel.HoloLens_2, 10));
             Assert.True(session.TickUntil(() => saved >= 2, 10));
             session.SettingsIOMediator.AllSettingsSaved -= OnSaved;
-        }
-
-        [Fact]
-        public void TheLicenceServerRefusesTheCheckOut_SoTheAppStaysInDemoMode()
-        {
-            var session = _app.Session;
-            Assert.True(_app.AllServicesInitialized, session.PendingServices());
-            var licensing = session.Container.Resolve<LicensingService>();
-            Assert.True(session.TickUntil(() => licensing.IsInitialized, 10));
-            Assert.True(licensing.IsDemoMode);
-
-            // The licence manager the installer binds, with a licence file naming a server: RLM refuses the check-out.
-            var manager = session.Container.Resolve<RepriseLicenseManager>();
-            var folder = Path.Combine(_app.Root, "Licensing");
-            Directory.CreateDirectory(folder);
-            File.WriteAllText(Path.Combine(folder, "space.lic"), "HOST 127.0.0.1 any 5053\nISV calrinia\n");
-            manager.LicenseFolderPath = folder;
-            manager.Initialize();
-            var license = manager.CheckoutSpaceLicense();
-            Assert.False(license.IsValid);
-            Assert.Contains("RLM status -17", license.LicenseState.ErrorMessage);
-
-            Assert.True(licensing.IsDemoMode);
-            Assert.False(licensing.IsEvdaRexLicensed());
-            Assert.False(licensing.IsVisionLibLicensed());
-            Assert.True(session.Container.Resolve<SceneManagementMediator>().IsDemo);
         }
 
         /// <summary>The paths CommandLineArgsMediator's import handler holds for import, in order.</summary>

@@ -294,9 +294,9 @@ namespace CalriNia.ARES.Systems.LicenseManagement
 
         private void CreateLicensingFolder()
         {
-            // The licence folder is the parent of the licensing folder's display path. It is
+            // The licence folder is the parent of the licensing folder's path (its trailing separator dropped). It is
             // handed to the licence manager, and HasLicenseFile reads the manager's path.
-            string path = SceneFolderManager.CapitalizeFolderName(Path.GetDirectoryName(SceneFolderManager.LicensingFolder.FullDisplayPath));
+            string path = SceneFolderManager.CapitalizeFolderName(Path.GetDirectoryName(SceneFolderManager.LicensingFolderPath));
 
             _licenseManager.LicenseFolderPath = path;
             Debug.Log($"[RLM Licensing] Local Licensing Folder: {path}");

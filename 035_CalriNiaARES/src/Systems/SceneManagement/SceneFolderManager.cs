@@ -52,7 +52,10 @@ namespace CalriNia.ARES.Systems.SceneManagement
 
         public const string LICENSING_FOLDER_NAME = @"Licensing";
         public const string LICENSING_FILE_NAME = @"LicenseServer.lic";
-        public static string LicensingFolderPath => LicensingFolder.FullDisplayPath;
+        /// <summary>
+        /// The licensing folder's display path holds the folder's system path ('\\'-separated), here in this platform's form.
+        /// </summary>
+        public static string LicensingFolderPath => LicensingFolder.FullDisplayPath.Replace('\\', Path.DirectorySeparatorChar);
 
         private static CalriNiaDirectory _licensingFolder;
 
