@@ -27,7 +27,7 @@ namespace CalriNia.Player.Ares
                 if (installer is SelectionInstaller) installer.enabled = false;
                 if (!(installer is SceneMonoInstaller scene) || scene._assemblyManagerPrefab == null) continue;
                 var prefab = scene._assemblyManagerPrefab.gameObject;
-                prefab.AddComponent<AssemblyImporter>();
+                AssemblyImporterPrefabs.Build(prefab.AddComponent<AssemblyImporter>());
                 var appManager = prefab.AddComponent<AppManager>();
                 var controllerPanel = Engine.CreatePrefab("ControllerPanel");
                 // The panel's collider (its width) and a first child holding the warning text.

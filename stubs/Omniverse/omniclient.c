@@ -1,7 +1,8 @@
 /* Stand-in for NVIDIA Omniverse's native client library omniclient (the functions 022's P/Invoke binding calls):
  * no Nucleus server; omniverse://host/path URLs are served from a local folder: the path under the folder named
  * by the environment variable OMNICLIENT_STANDIN_ROOT (unset: the path itself, from the file system's root).
- * Plain paths and file: URLs are local files. Every request completes at once: its callback runs before the call returns. */
+ * Plain paths and file: URLs are local files. Every request completes at once: its callback runs before the call returns;
+ * connecting to a server succeeds. */
 #define _GNU_SOURCE
 #include <dirent.h>
 #include <errno.h>
@@ -77,16 +78,38 @@ uint8_t omniClientInitialize(uint64_t version) { (void)version; return 1; }
 void omniClientShutdown(void) { }
 const char *omniClientGetVersionString(void) { return "omniclient stand-in (local folder)"; }
 void omniClientSetProductInfo(const char *name, const char *version, const char *extra) { (void)name; (void)version; (void)extra; }
-uint32_t omniClientRegisterConnectionStatusCallback(void *userData, void *callback) { (void)userData; (void)callback; return nextCallbackHandle++; }
+/* Connecting to a server (Reconnect) reaches the local folder at once: each registered connection-status callback hears
+ * Connecting, then Connected, for the URL. */
+enum { StatusConnecting = 0, StatusConnected = 1 };
+typedef void (*ConnectionStatusCallback)(void *userData, const char *url, int status);
+static struct { uint32_t handle; void *userData; ConnectionStatusCallback callback; } statusCallbacks[16];
+
+uint32_t omniClientRegisterConnectionStatusCallback(void *userData, void *callback) {
+    for (int i = 0; i < 16; i++)
+        if (statusCallbacks[i].callback == NULL) {
+            statusCallbacks[i].handle = nextCallbackHandle;
+            statusCallbacks[i].userData = userData;
+            statusCallbacks[i].callback = (ConnectionStatusCallback)callback;
+            break;
+        }
+    return nextCallbackHandle++;
+}
 uint32_t omniClientRegisterFileStatusCallback(void *userData, void *callback) { (void)userData; (void)callback; return nextCallbackHandle++; }
 uint32_t omniClientRegisterAuthCallback(void *userData, void *callback) { (void)userData; (void)callback; return nextCallbackHandle++; }
 void omniClientSetAuthenticationMessageBoxCallback(void *userData, void *callback) { (void)userData; (void)callback; }
-void omniClientUnregisterCallback(uint32_t handle) { (void)handle; }
+void omniClientUnregisterCallback(uint32_t handle) {
+    for (int i = 0; i < 16; i++)
+        if (statusCallbacks[i].handle == handle) statusCallbacks[i].callback = NULL;
+}
 void omniClientStop(uint64_t requestId) { (void)requestId; }
 void omniClientWait(uint64_t requestId) { (void)requestId; }
 uint8_t omniClientWaitFor(uint64_t requestId, uint64_t milliseconds) { (void)requestId; (void)milliseconds; return 1; }
 void omniClientSignOut(const char *url) { (void)url; }
-void omniClientReconnect(const char *url) { (void)url; }
+void omniClientReconnect(const char *url) {
+    for (int status = StatusConnecting; status <= StatusConnected; status++)
+        for (int i = 0; i < 16; i++)
+            if (statusCallbacks[i].callback != NULL) statusCallbacks[i].callback(statusCallbacks[i].userData, url, status);
+}
 
 uint64_t omniClientList(const char *url, void *userData, ListCallback callback) {
     char path[PATH_MAX];

@@ -47,6 +47,22 @@ namespace Tests.CalriNiaAssembly
             return part;
         }
 
+        /// <summary>A grabbable part that snaps onto its target (RigidPart, its counterpart the target of the same name), each a
+        /// 10 cm cube with its mesh and material, the part with the mesh collider a hand grabs it by.</summary>
+        public static RigidPart RigidPart(GameObject model, string name, Vector3 position, Vector3 targetPosition)
+        {
+            var target = MeshObject(name, model);
+            target.transform.localPosition = targetPosition;
+            Identified(target.AddComponent<RigidCounterPart>());
+            var partObject = MeshObject(name, model);
+            partObject.transform.localPosition = position;
+            partObject.AddComponent<MeshCollider>();
+            partObject.AddComponent<CustomGrabber>();
+            var part = Identified(partObject.AddComponent<RigidPart>());
+            typeof(Attachable).GetField("<OriginalInstance>k__BackingField", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(part, target);
+            return part;
+        }
+
         /// <summary>The unique id the bundle's serialized data gives the part, read back as the engine loads it.</summary>
         static T Identified<T>(T part) where T : IdentifiableBehaviour
         {
@@ -55,11 +71,13 @@ namespace Tests.CalriNiaAssembly
             return part;
         }
 
+        static readonly Mesh Cube = new Mesh { vertices = new[] { new Vector3(-0.05f, -0.05f, -0.05f), new Vector3(0.05f, 0.05f, 0.05f), new Vector3(0.05f, -0.05f, 0.05f) }, triangles = new[] { 0, 1, 2 } };
+
         static GameObject MeshObject(string name, GameObject parent)
         {
             var go = new GameObject(name);
             go.transform.SetParent(parent.transform, false);
-            go.AddComponent<MeshFilter>().sharedMesh = new Mesh();
+            go.AddComponent<MeshFilter>().sharedMesh = Cube;
             go.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
             return go;
         }

@@ -212,6 +212,7 @@ namespace UnityEngine
                     try
                     {
                         Lifecycle.CallAll("FixedUpdate");
+                        TriggerContacts.Step();
                         CoroutineRunner.ResumeKind(CoroutineRunner.WaitKind.FixedUpdate);
                     }
                     finally { Time.s_InFixedTimeStep = false; }

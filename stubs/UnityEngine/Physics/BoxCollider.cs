@@ -3,8 +3,13 @@ namespace UnityEngine
 {
     public class BoxCollider : Collider
     {
-        public Vector3 center { get; set; } = Vector3.zero;
-        public Vector3 size { get; set; } = Vector3.one;
+        Vector3? m_Center, m_Size;
+
+        // Unity fits a box collider added beside a mesh to that mesh's bounds.
+        public Vector3 center { get => m_Center ?? MeshBounds.center; set => m_Center = value; }
+        public Vector3 size { get => m_Size ?? MeshBounds.size; set => m_Size = value; }
+
+        Bounds MeshBounds => GetComponent<MeshFilter>()?.sharedMesh is Mesh mesh ? mesh.bounds : new Bounds(Vector3.zero, Vector3.one);
 
         internal override Bounds LocalBounds => new Bounds(center, size);
     }
