@@ -31,7 +31,7 @@ namespace CalriNia.Player.Ares
             var background = Child("Background", toolTip).AddComponent<MeshRenderer>();
             background.sharedMaterial = new Material(Shader.Find("Standard"));
             toolTip.AddComponent<ToolTipBackgroundMesh>().BackgroundRenderer = background;
-            GuiScene.Fill(toolTip.AddComponent<ToolTipHandler>(), toolTip, 1);
+            toolTip.AddComponent<ToolTipHandler>();
             SerializedData.Set(importer, "_toolTipPrefab", toolTip);
 
             var tableLock = Engine.CreatePrefab("TablePinButton");

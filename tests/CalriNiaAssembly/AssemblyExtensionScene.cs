@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Reflection;
 using CalriNia.ARES.Systems.Import.CADImport.Progress;
 using CalriNia.Assembly.Attachments;
+using CalriNia.Assembly.Attachments.Screws;
+using CalriNia.Assembly.Tools.ScrewDriver;
 using CalriNia.Assembly.Core;
 using CalriNia.Assembly.Core.Definitions;
 using CalriNia.Assembly.InputFeatures;
@@ -61,6 +63,44 @@ namespace Tests.CalriNiaAssembly
             var part = Identified(partObject.AddComponent<RigidPart>());
             typeof(Attachable).GetField("<OriginalInstance>k__BackingField", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(part, target);
             return part;
+        }
+
+        /// <summary>A screw box with a screw of the group, whose hole (its counterpart) is at the position; and a screw driver whose
+        /// tip (a trigger box on a kinematic body, 20 cm in front of its grip) takes up screws and drives them.</summary>
+        public static (Screw screw, ScrewDriver driver) ScrewSet(GameObject model, string group, Vector3 boxPosition, Vector3 holePosition, Vector3 driverPosition)
+        {
+            var hole = MeshObject("Screw_" + group, model);
+            hole.transform.localPosition = holePosition;
+            hole.AddComponent<BoxCollider>();
+            Identified(hole.AddComponent<ScrewCounterPart>()).GroupID = group;
+            var box = MeshObject("ScrewBox_" + group, model);
+            box.transform.localPosition = boxPosition;
+            var screwObject = MeshObject("Screw_" + group, box);
+            screwObject.AddComponent<MeshCollider>();
+            screwObject.AddComponent<CustomGrabber>();
+            var screw = Identified(screwObject.AddComponent<Screw>());
+            screw.GroupID = group;
+            typeof(Attachable).GetField("<OriginalInstance>k__BackingField", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(screw, hole);
+            // The box (which gives its screws their box as it is enabled) with its list of screws.
+            var screwBox = Identified(box.AddComponent<ScrewBox>());
+            typeof(ScrewBox).GetField("_screws", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(screwBox, new List<Screw> { screw });
+
+            var driverObject = MeshObject("ScrewDriver", model);
+            driverObject.transform.localPosition = driverPosition;
+            driverObject.AddComponent<MeshCollider>();
+            driverObject.AddComponent<CustomGrabber>();
+            var tip = new GameObject("Tip");
+            tip.transform.SetParent(driverObject.transform, false);
+            tip.transform.localPosition = new Vector3(0, 0, 0.2f);
+            var tipCollider = new GameObject("TipCollider");
+            tipCollider.transform.SetParent(tip.transform, false);
+            tipCollider.AddComponent<BoxCollider>().isTrigger = true;
+            tipCollider.GetComponent<BoxCollider>().size = Vector3.one * 0.02f;
+            tipCollider.AddComponent<Rigidbody>().isKinematic = true;
+            tipCollider.AddComponent<ScrewDriverTipCollider>();
+            var driver = driverObject.AddComponent<ScrewDriver>();
+            typeof(CalriNia.Assembly.Tools.ToolBase).GetField("_customGrabber", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(driver, driverObject.GetComponent<CustomGrabber>());
+            return (screw, driver);
         }
 
         /// <summary>The unique id the bundle's serialized data gives the part, read back as the engine loads it.</summary>

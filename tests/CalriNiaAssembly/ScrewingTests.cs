@@ -1,0 +1,57 @@
+using System.IO;
+using CalriNia.Assembly.Core;
+using CalriNia.Assembly.Core.Definitions;
+using CalriNia.Assembly.Scripts.DataBinding.MVVM;
+using CalriNia.Assembly.Utilities;
+using Microsoft.MixedReality.Toolkit.Utilities;
+using Tests.CalriNiaServices;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.CalriNiaAssembly
+{
+    /// <summary>
+    /// Screwing in a training: the gearbox assembly's training file (test input) makes its screw the first part; a hand takes
+    /// up the screw driver, touches the boxed screw with the driver's tip (it takes the screw up) and holds the tip on the screw's
+    /// hole until it has turned the screw in (trigger contacts of the tip): the screw is attached.
+    /// </summary>
+    [Collection(AresAppCollection.Name)]
+    public class ScrewingTests
+    {
+        private readonly AresAppFixture _app;
+        public ScrewingTests(AresAppFixture app) => _app = app;
+
+        [Fact]
+        public void ScrewTakenUpByTheDriverAndHeldOnItsHole_IsScrewedInTraining()
+        {
+            Assert.True(_app.AllServicesInitialized, _app.Session.PendingServices());
+            var model = AssemblyExtensionScene.AssemblyModel("AssemblySequence_Gearbox [v2024.0.0.0]");
+            var (screw, driver) = AssemblyExtensionScene.ScrewSet(model, "M4", new Vector3(0.5f, 0, 0), new Vector3(0, 0.3f, 0), new Vector3(-0.5f, 0, 0));
+            File.Copy(Path.Combine(System.AppContext.BaseDirectory, "CalriNiaAssembly", "Data", "AssemblySequence_Gearbox.xml"), Path.Combine(
+                AssemblyExtensionScene.SequenceFolder(AssemblyFileIOUtilities.SequenceFileExtension.XML), model.name + ".manifest_Training.xml"), true);
+            var data = AssemblyExtensionScene.CompleteImport(_app, model);
+            AssemblyExtensionScene.SwitchMode(_app, AppMode.Training);
+            Assert.True(_app.Session.TickUntil(() => data.ActiveTraining != null && AppManager.CurrentAppMode == AppMode.Training, 5));
+            AssemblyExtensionScene.Resolve<WorkInstructionsPanelViewModel>().StartOrRestartTrainingCommand.Execute();
+            Assert.True(_app.Session.TickUntil(() => AssemblyExtensionScene.Resolve<WorkInstructionsModel>().IsTrainingStarted, 5));
+
+            var hand = new SimulatedHand(Handedness.Right);
+            hand.Show(driver.transform.position);
+            _app.Session.Tick(3);
+            hand.Pinch();
+            Assert.True(_app.Session.TickUntil(() => driver.GetComponent<CalriNia.Assembly.InputFeatures.CustomGrabber>().IsBeingGrabbed, 5));
+            var takenUp = false;
+            driver.OnScrewAttached += () => takenUp = true;
+            var tipOffset = driver.transform.Find("Tip").position - driver.transform.position;
+            hand.MoveTo(screw.transform.position - tipOffset);
+            Assert.True(_app.Session.TickUntil(() => takenUp, 5));
+            var hole = screw.OriginalInstance.transform;
+            hand.MoveTo(hole.position - tipOffset);
+            Assert.True(_app.Session.TickUntil(() => screw.IsAttached, 10));
+            hand.Open();
+            _app.Session.Tick(5);
+            hand.Hide();
+            Assert.True(data.AttachmentManager.AreAllAttachablesAttached);
+        }
+    }
+}
