@@ -1,5 +1,8 @@
 using System;
+using System.Linq;
 using CalriNia.Assembly.Attachments;
+using CalriNia.Assembly.Core;
+using CalriNia.Assembly.InputFeatures;
 using CalriNia.Assembly.ModularSystem.StepVariants;
 using CalriNia.Assembly.ToolTips;
 using CalriNia.Assembly.Utilities;
@@ -25,14 +28,7 @@ namespace CalriNia.Player.Ares
             collider.AddComponent<AttachableCollider>();
             SerializedData.Set(importer, "_colliderPrefab", collider);
 
-            var toolTip = Engine.CreatePrefab("ToolTip");
-            toolTip.AddComponent<ToolTip>();
-            toolTip.AddComponent<ToolTipConnector>();
-            var background = Child("Background", toolTip).AddComponent<MeshRenderer>();
-            background.sharedMaterial = new Material(Shader.Find("Standard"));
-            toolTip.AddComponent<ToolTipBackgroundMesh>().BackgroundRenderer = background;
-            toolTip.AddComponent<ToolTipHandler>();
-            SerializedData.Set(importer, "_toolTipPrefab", toolTip);
+            SerializedData.Set(importer, "_toolTipPrefab", ToolTip(Engine.CreatePrefab("ToolTip")).gameObject);
 
             var tableLock = Engine.CreatePrefab("TablePinButton");
             tableLock.AddComponent<Interactable>();
@@ -53,7 +49,23 @@ namespace CalriNia.Player.Ares
             var step = prefab.AddComponent(stepType);
             SerializedData.Set(step, "_isInTrainingMode", true);
             GuiScene.Fill(step, prefab, 1);
+            // The part a step belongs to, with its grabber, and the step's tooltip are handed over as the step is made: the prefab
+            // holds none of them.
+            foreach (var handedOver in prefab.GetComponentsInChildren<Component>(true)
+                         .Where(c => c.gameObject != prefab && (c is IdentifiableBehaviour || c is ToolTipHandler || c is CustomGrabber)).ToList())
+                if (handedOver != null) UnityEngine.Object.DestroyImmediate(handedOver.gameObject);
             return prefab;
+        }
+
+        /// <summary>A tooltip: the MRTK tooltip with its connector and background, and 004's handler.</summary>
+        static ToolTipHandler ToolTip(GameObject toolTip)
+        {
+            toolTip.AddComponent<ToolTip>();
+            toolTip.AddComponent<ToolTipConnector>();
+            var background = Child("Background", toolTip).AddComponent<MeshRenderer>();
+            background.sharedMaterial = new Material(Shader.Find("Standard"));
+            toolTip.AddComponent<ToolTipBackgroundMesh>().BackgroundRenderer = background;
+            return toolTip.AddComponent<ToolTipHandler>();
         }
 
         static GameObject Child(string name, GameObject parent)

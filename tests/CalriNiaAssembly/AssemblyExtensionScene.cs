@@ -103,10 +103,21 @@ namespace Tests.CalriNiaAssembly
             return (screw, driver);
         }
 
-        /// <summary>The unique id the bundle's serialized data gives the part, read back as the engine loads it.</summary>
-        static T Identified<T>(T part) where T : IdentifiableBehaviour
+        /// <summary>A kinematic part (a lid) with two states: where it is (closed) and moved by the offset (open).</summary>
+        public static KinematicObject KinematicPart(GameObject model, string name, Guid id, Vector3 openOffset)
         {
-            typeof(IdentifiableBehaviour).GetField("_serializedGuid", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(part, Guid.NewGuid().ToByteArray());
+            var part = MeshObject(name, model);
+            var kinematic = part.AddComponent<KinematicObject>();
+            part.transform.localPosition += openOffset;
+            kinematic.SavePose();
+            part.transform.localPosition -= openOffset;
+            return Identified(kinematic, id);
+        }
+
+        /// <summary>The unique id the bundle's serialized data gives the part, read back as the engine loads it.</summary>
+        static T Identified<T>(T part, Guid? id = null) where T : IdentifiableBehaviour
+        {
+            typeof(IdentifiableBehaviour).GetField("_serializedGuid", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(part, (id ?? Guid.NewGuid()).ToByteArray());
             part.OnAfterDeserialize();
             return part;
         }

@@ -26,6 +26,7 @@ namespace Tests.CalriNiaAssembly
         {
             Assert.True(_app.AllServicesInitialized, _app.Session.PendingServices());
             var model = AssemblyExtensionScene.AssemblyModel("AssemblySequence_Gearbox [v2024.0.0.0]");
+            model.transform.position = new Vector3(0, 0, -2f); // apart from the other tests' assemblies
             var (screw, driver) = AssemblyExtensionScene.ScrewSet(model, "M4", new Vector3(0.5f, 0, 0), new Vector3(0, 0.3f, 0), new Vector3(-0.5f, 0, 0));
             File.Copy(Path.Combine(System.AppContext.BaseDirectory, "CalriNiaAssembly", "Data", "AssemblySequence_Gearbox.xml"), Path.Combine(
                 AssemblyExtensionScene.SequenceFolder(AssemblyFileIOUtilities.SequenceFileExtension.XML), model.name + ".manifest_Training.xml"), true);

@@ -46,6 +46,15 @@ namespace Tests.CalriNiaAssembly
             CoreServices.InputSystem.RaiseSourceDetected(InputSource, this);
         }
 
+        /// <summary>The finger touches the object (the input system's focus is on it, as the hand's near pointer finds it).</summary>
+        public void Touch(GameObject target)
+        {
+            ((FocusProvider)CoreServices.InputSystem.FocusProvider).SetFocus(InputSource.Pointers[0], target);
+            CoreServices.InputSystem.RaiseOnTouchStarted(InputSource, this, ControllerHandedness, target.transform.position);
+            CoreServices.InputSystem.RaiseOnTouchCompleted(InputSource, this, ControllerHandedness, target.transform.position);
+            ((FocusProvider)CoreServices.InputSystem.FocusProvider).SetFocus(InputSource.Pointers[0], null);
+        }
+
         public void Hide() => CoreServices.InputSystem.RaiseSourceLost(InputSource, this);
 
         /// <summary>Index and thumb tips meet at the hand's point.</summary>

@@ -1,9 +1,11 @@
+using System;
 using System.IO;
-using CalriNia.Assembly.Attachments;
 using CalriNia.Assembly.Core;
 using CalriNia.Assembly.Core.Definitions;
+using CalriNia.Assembly.ModularSystem.StepVariants;
 using CalriNia.Assembly.Scripts.DataBinding.MVVM;
 using CalriNia.Assembly.Utilities;
+using Microsoft.MixedReality.Toolkit.UI;
 using Microsoft.MixedReality.Toolkit.Utilities;
 using Tests.CalriNiaServices;
 using UnityEngine;
@@ -12,29 +14,32 @@ using Xunit;
 namespace Tests.CalriNiaAssembly
 {
     /// <summary>
-    /// Snapping in a training: the pump assembly's training file (test input) gives its order; a hand pinches the part, carries
-    /// it onto its target, where the part's markers touch the target's (trigger contacts), and lets go: the part is attached.
+    /// A training of the pump as its training file (test input) gives it: the lid, a kinematic part, starts open; the bracket
+    /// is the first part: a hand pinches it, carries it onto its target, where the part's markers touch the target's (trigger
+    /// contacts), and lets go: it snaps; then its snap spot appears and a touch on its button confirms it, ending the training.
     /// </summary>
     [Collection(AresAppCollection.Name)]
-    public class SnappingTests
+    public class PumpTrainingTests
     {
         private readonly AresAppFixture _app;
-        public SnappingTests(AresAppFixture app) => _app = app;
+        public PumpTrainingTests(AresAppFixture app) => _app = app;
 
         [Fact]
-        public void PartCarriedOntoItsTarget_SnapsInTraining()
+        public void TrainingFile_OpensTheLid_TheBracketSnapsOntoItsTarget_AndItsSnapSpotIsConfirmed()
         {
             Assert.True(_app.AllServicesInitialized, _app.Session.PendingServices());
             var model = AssemblyExtensionScene.AssemblyModel("AssemblySequence_Pump [v2024.0.0.0]");
+            model.transform.position = new Vector3(0, 0, 2f); // apart from the other tests' assemblies
             var bracket = AssemblyExtensionScene.RigidPart(model, "Bracket", new Vector3(0.5f, 0, 0), Vector3.zero);
-            var target = bracket.OriginalInstance.transform;
-            File.Copy(Path.Combine(System.AppContext.BaseDirectory, "CalriNiaAssembly", "Data", "AssemblySequence_Pump.xml"), Path.Combine(
+            var lid = AssemblyExtensionScene.KinematicPart(model, "Lid", Guid.Parse("5c0e4b8a-7f2d-4d7e-9a51-2b6f0c1d3e47"), new Vector3(0, 0.3f, 0));
+            File.Copy(Path.Combine(AppContext.BaseDirectory, "CalriNiaAssembly", "Data", "AssemblySequence_Pump.xml"), Path.Combine(
                 AssemblyExtensionScene.SequenceFolder(AssemblyFileIOUtilities.SequenceFileExtension.XML), model.name + ".manifest_Training.xml"), true);
             var data = AssemblyExtensionScene.CompleteImport(_app, model);
             AssemblyExtensionScene.SwitchMode(_app, AppMode.Training);
             Assert.True(_app.Session.TickUntil(() => data.ActiveTraining != null && AppManager.CurrentAppMode == AppMode.Training, 5));
             AssemblyExtensionScene.Resolve<WorkInstructionsPanelViewModel>().StartOrRestartTrainingCommand.Execute();
             Assert.True(_app.Session.TickUntil(() => AssemblyExtensionScene.Resolve<WorkInstructionsModel>().IsTrainingStarted, 5));
+            Assert.True(_app.Session.TickUntil(() => lid.transform.localPosition == new Vector3(0, 0.3f, 0), 5));
             Assert.True(bracket.IsNextInOrder);
 
             var hand = new SimulatedHand(Handedness.Right);
@@ -42,12 +47,18 @@ namespace Tests.CalriNiaAssembly
             _app.Session.Tick(3);
             hand.Pinch();
             Assert.True(_app.Session.TickUntil(() => bracket.IsGrabbed, 5));
-            hand.MoveTo(target.position);
+            hand.MoveTo(bracket.OriginalInstance.transform.position);
             Assert.True(_app.Session.TickUntil(() => bracket.IsAttached, 5));
             hand.Open();
             _app.Session.Tick(5);
+            Assert.True(data.AttachmentManager.HasRemainingStepsOrAttachables);
+
+            SnapSpot spot = null;
+            Assert.True(_app.Session.TickUntil(() => (spot = UnityEngine.Object.FindObjectOfType<SnapSpot>()) != null && spot.IsInitialized, 5));
+            hand.Touch(spot.GetComponentInChildren<PressableButtonHoloLens2>().gameObject);
+            Assert.True(_app.Session.TickUntil(() => spot.IsConfirmed, 5));
             hand.Hide();
-            Assert.True(data.AttachmentManager.AreAllAttachablesAttached);
+            Assert.True(_app.Session.TickUntil(() => !data.AttachmentManager.HasRemainingStepsOrAttachables, 5));
         }
     }
 }
