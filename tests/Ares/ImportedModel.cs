@@ -33,11 +33,13 @@ namespace Tests.Ares
         public static HierarchyTreeElement Part(this SceneFileInfo model, string name) => model.Tree.GetHierarchyNodeByName(name);
 
         /// <summary>Writes the model file under the app's persistent folder and loads it; returns the confirmed model's scene file.</summary>
-        public static SceneFileInfo Import(AresAppFixture app, string name)
+        /// <param name="gltf">The model file's content (else the pump's).</param>
+        /// <param name="confirmed">Called as the import completes (its ImportCompleted), after the app's own listeners.</param>
+        public static SceneFileInfo Import(AresAppFixture app, string name, string gltf = null, Action<CADImportProgressContainer> confirmed = null)
         {
             var session = app.Session;
             var file = new CalriNiaFile($@"root\persistentpath\{name}.gltf");
-            File.WriteAllText(file.FullSystemPath, Gltf(), new UTF8Encoding(false));
+            File.WriteAllText(file.FullSystemPath, gltf ?? Gltf(), new UTF8Encoding(false));
             var progress = session.SceneComponent<CADImportProgressHandler>();
             var mediator = session.SceneComponent<SceneManagementMediator>();
             int before = progress.Loaders.Count;
@@ -49,7 +51,12 @@ namespace Tests.Ares
                 throw new TimeoutException($"the loading cube of {name} did not finish");
             int id = progress.Loaders.Single(l => l.Value == loader).Key;
             CADImportProgressContainer completed = null;
-            EventHandler<CADImportProgressContainer> onCompleted = (_, container) => { if (container.Arguments.ImportId == id) completed = container; };
+            EventHandler<CADImportProgressContainer> onCompleted = (_, container) =>
+            {
+                if (container.Arguments.ImportId != id) return;
+                completed = container;
+                confirmed?.Invoke(container);
+            };
             progress.ImportCompleted += onCompleted;
             try
             {

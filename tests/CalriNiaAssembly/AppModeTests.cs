@@ -25,7 +25,7 @@ namespace Tests.CalriNiaAssembly
             AppManager.AppModeSwitched += onSwitched;
             try
             {
-                var data = AssemblyExtensionScene.CompleteImport(_app, AssemblyExtensionScene.AssemblyModel("AssemblySequence_Valve [v2024.0.0.0]", "Bracket", "Cover"));
+                var data = AssemblyExtensionScene.Import(_app, "AssemblySequence_Valve [v2024.0.0.0]", "Bracket", "Cover");
                 Assert.NotNull(data);
                 AssemblyExtensionScene.SwitchMode(_app, AppMode.Admin);
                 Assert.Equal(AppMode.Admin, AppManager.CurrentAppMode);

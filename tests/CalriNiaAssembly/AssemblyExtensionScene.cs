@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using CalriNia.ARES.Systems.Import.CADImport.Progress;
 using CalriNia.Assembly.Attachments;
@@ -18,33 +19,85 @@ using UnityEngine;
 namespace Tests.CalriNiaAssembly
 {
     /// <summary>
-    /// The ARES app's Assembly Extension (the prefab 035 SceneMonoInstaller instantiates) given an imported assembly model: a
-    /// root with an AssemblyRoot, its version tag in the name and attachable parts, as an assembly asset bundle holds it (the
-    /// engine stand-in reads no bundle). The model reaches 004's AssemblyImporter as the scene's CADImportProgressHandler hands
-    /// over a finished import (its ImportCompleted), which the handler raises once its loader GUI has finished.
+    /// The ARES app's Assembly Extension (the prefab 035 SceneMonoInstaller instantiates) given an assembly imported as a user
+    /// imports a model: a glTF file of its parts (ImportedModel: loaded through the app's load path, confirmed on its loading
+    /// cube). An assembly asset bundle holds the Assembly Extension's components on its nodes, which a glTF file cannot, and the
+    /// engine stand-in reads no bundle: as the import completes, the tests put those components on the imported nodes (the root's
+    /// AssemblyRoot, the parts' by the builders below) before 004's AssemblyImporter takes the model in its next frame.
     /// </summary>
     internal static class AssemblyExtensionScene
     {
-        static int s_importId = 9000;
+        /// <summary>The imported nodes the builders have given their components.</summary>
+        static readonly HashSet<Transform> s_built = new HashSet<Transform>();
 
-        public static GameObject AssemblyModel(string name, params string[] parts)
+        /// <summary>Imports the assembly (its name with its version tag) of the nodes ("a/b": b a child of a; each a 10 cm cube),
+        /// builds the bundle's components on them (bundle, on the imported root) and runs frames until AppManager has made it the
+        /// current assembly.</summary>
+        public static AssemblyImportData Import(AresAppFixture app, string name, string[] nodes, Action<GameObject> bundle)
         {
-            var root = new GameObject(name);
-            // The bundle's serialized AssemblyRoot holds its QR pose handler, without a saved transformation pose.
-            var assemblyRoot = root.AddComponent<AssemblyRoot>();
-            typeof(AssemblyRoot).GetField("<TransformationPoseHandler>k__BackingField", BindingFlags.Instance | BindingFlags.NonPublic)
-                .SetValue(assemblyRoot, new QrTransformationPoseHandler(root.transform, default));
-            foreach (var part in parts) new GameObject(part).AddComponent<Attachable>().transform.SetParent(root.transform, false);
-            return root;
+            System.Threading.SynchronizationContext.SetSynchronizationContext(Engine.MainThreadContext);
+            SceneHudToast();
+            // AppManager makes the new assembly the current one and starts a mode (the default for the first, else the one before).
+            var modeSet = false;
+            EventHandler<AppMode> onSwitched = (_, mode) => modeSet |= mode >= 0;
+            AppManager.AppModeSwitched += onSwitched;
+            try
+            {
+                var model = Tests.Ares.ImportedModel.Import(app, name, Gltf(nodes), completed =>
+                {
+                    var root = completed.Roots[^1].gameObject;
+                    // The bundle's nodes on their own layer (the app's import layer is the app's while it imports them).
+                    foreach (var node in root.GetComponentsInChildren<Transform>(true)) node.gameObject.layer = 0;
+                    // The bundle's serialized AssemblyRoot holds its QR pose handler, without a saved transformation pose.
+                    var assemblyRoot = root.AddComponent<AssemblyRoot>();
+                    typeof(AssemblyRoot).GetField("<TransformationPoseHandler>k__BackingField", BindingFlags.Instance | BindingFlags.NonPublic)
+                        .SetValue(assemblyRoot, new QrTransformationPoseHandler(root.transform, default));
+                    s_built.Clear();
+                    bundle(root);
+                });
+                int importId = model.LocalModelData.ImportID;
+                app.Session.TickUntil(() => AppManager.CurrentAssemblyData?.ImportId == importId && modeSet, 10);
+                app.Session.Tick(5);
+            }
+            finally
+            {
+                AppManager.AppModeSwitched -= onSwitched;
+            }
+            return AppManager.CurrentAssemblyData;
+        }
+
+        /// <summary>An assembly of plain attachable parts.</summary>
+        public static AssemblyImportData Import(AresAppFixture app, string name, params string[] parts) =>
+            Import(app, name, parts, root => { foreach (var part in parts) Node(part, root).AddComponent<Attachable>(); });
+
+        /// <summary>The glTF file of the nodes, each with one 10 cm cube mesh.</summary>
+        static string Gltf(string[] nodes)
+        {
+            float h = 0.05f;
+            var positions = new[] { -h, -h, -h, h, -h, -h, h, h, -h, -h, h, -h, -h, -h, h, h, -h, h, h, h, h, -h, h, h };
+            var indices = new ushort[] { 0, 1, 2, 0, 2, 3, 4, 6, 5, 4, 7, 6, 0, 5, 1, 0, 4, 5, 3, 6, 7, 3, 2, 6, 0, 7, 4, 0, 3, 7, 1, 6, 2, 1, 5, 6 };
+            var bytes = new byte[96 + 72];
+            Buffer.BlockCopy(positions, 0, bytes, 0, 96);
+            Buffer.BlockCopy(indices, 0, bytes, 96, 72);
+            string Children(string parent) => string.Join(", ", Enumerable.Range(0, nodes.Length)
+                .Where(i => nodes[i].Contains('/') ? nodes[i][..nodes[i].LastIndexOf('/')] == parent : parent == null));
+            var nodesJson = nodes.Select(n => $@"{{ ""name"": ""{n[(n.LastIndexOf('/') + 1)..]}"", ""mesh"": 0, ""children"": [ {Children(n)} ] }}");
+            return $@"{{ ""asset"": {{ ""version"": ""2.0"" }}, ""scene"": 0, ""scenes"": [ {{ ""nodes"": [ {Children(null)} ] }} ],
+  ""nodes"": [ {string.Join(", ", nodesJson)} ],
+  ""meshes"": [ {{ ""primitives"": [ {{ ""attributes"": {{ ""POSITION"": 0 }}, ""indices"": 1 }} ] }} ],
+  ""buffers"": [ {{ ""byteLength"": 168, ""uri"": ""data:application/octet-stream;base64,{Convert.ToBase64String(bytes)}"" }} ],
+  ""bufferViews"": [ {{ ""buffer"": 0, ""byteOffset"": 0, ""byteLength"": 96 }}, {{ ""buffer"": 0, ""byteOffset"": 96, ""byteLength"": 72 }} ],
+  ""accessors"": [ {{ ""bufferView"": 0, ""componentType"": 5126, ""count"": 8, ""type"": ""VEC3"", ""min"": [ -{h}, -{h}, -{h} ], ""max"": [ {h}, {h}, {h} ] }},
+                   {{ ""bufferView"": 1, ""componentType"": 5123, ""count"": 36, ""type"": ""SCALAR"" }} ] }}";
         }
 
         /// <summary>A part attached by touch (VirtualAttachable), made from its target in the model (the counterpart, its original
         /// instance), each with its mesh and material.</summary>
         public static VirtualAttachable VirtualPart(GameObject model, string name)
         {
-            var target = MeshObject(name + "_Target", model);
+            var target = Node(name + "_Target", model);
             Identified(target.AddComponent<VirtualAttachableCounterPart>());
-            var part = Identified(MeshObject(name, model).AddComponent<VirtualAttachable>());
+            var part = Identified(Node(name, model).AddComponent<VirtualAttachable>());
             typeof(Attachable).GetField("<OriginalInstance>k__BackingField", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(part, target);
             return part;
         }
@@ -53,10 +106,10 @@ namespace Tests.CalriNiaAssembly
         /// 10 cm cube with its mesh and material, the part with the mesh collider a hand grabs it by.</summary>
         public static RigidPart RigidPart(GameObject model, string name, Vector3 position, Vector3 targetPosition)
         {
-            var target = MeshObject(name, model);
+            var target = Node(name, model);
             target.transform.localPosition = targetPosition;
             Identified(target.AddComponent<RigidCounterPart>());
-            var partObject = MeshObject(name, model);
+            var partObject = Node(name, model);
             partObject.transform.localPosition = position;
             partObject.AddComponent<MeshCollider>();
             partObject.AddComponent<CustomGrabber>();
@@ -69,13 +122,13 @@ namespace Tests.CalriNiaAssembly
         /// tip (a trigger box on a kinematic body, 20 cm in front of its grip) takes up screws and drives them.</summary>
         public static (Screw screw, ScrewDriver driver) ScrewSet(GameObject model, string group, Vector3 boxPosition, Vector3 holePosition, Vector3 driverPosition)
         {
-            var hole = MeshObject("Screw_" + group, model);
+            var hole = Node("Screw_" + group, model);
             hole.transform.localPosition = holePosition;
             hole.AddComponent<BoxCollider>();
             Identified(hole.AddComponent<ScrewCounterPart>()).GroupID = group;
-            var box = MeshObject("ScrewBox_" + group, model);
+            var box = Node("ScrewBox_" + group, model);
             box.transform.localPosition = boxPosition;
-            var screwObject = MeshObject("Screw_" + group, box);
+            var screwObject = Node("Screw_" + group, box);
             screwObject.AddComponent<MeshCollider>();
             screwObject.AddComponent<CustomGrabber>();
             var screw = Identified(screwObject.AddComponent<Screw>());
@@ -85,7 +138,7 @@ namespace Tests.CalriNiaAssembly
             var screwBox = Identified(box.AddComponent<ScrewBox>());
             typeof(ScrewBox).GetField("_screws", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(screwBox, new List<Screw> { screw });
 
-            var driverObject = MeshObject("ScrewDriver", model);
+            var driverObject = Node("ScrewDriver", model);
             driverObject.transform.localPosition = driverPosition;
             driverObject.AddComponent<MeshCollider>();
             driverObject.AddComponent<CustomGrabber>();
@@ -106,7 +159,7 @@ namespace Tests.CalriNiaAssembly
         /// <summary>A kinematic part (a lid) with two states: where it is (closed) and moved by the offset (open).</summary>
         public static KinematicObject KinematicPart(GameObject model, string name, Guid id, Vector3 openOffset)
         {
-            var part = MeshObject(name, model);
+            var part = Node(name, model);
             var kinematic = part.AddComponent<KinematicObject>();
             part.transform.localPosition += openOffset;
             kinematic.SavePose();
@@ -122,15 +175,12 @@ namespace Tests.CalriNiaAssembly
             return part;
         }
 
-        static readonly Mesh Cube = new Mesh { vertices = new[] { new Vector3(-0.05f, -0.05f, -0.05f), new Vector3(0.05f, 0.05f, 0.05f), new Vector3(0.05f, -0.05f, 0.05f) }, triangles = new[] { 0, 1, 2 } };
-
-        static GameObject MeshObject(string name, GameObject parent)
+        /// <summary>The next imported node of that name under the parent that no builder has taken yet, with the bundle's material.</summary>
+        static GameObject Node(string name, GameObject parent)
         {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent.transform, false);
-            go.AddComponent<MeshFilter>().sharedMesh = Cube;
-            go.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
-            return go;
+            var node = parent.GetComponentsInChildren<Transform>(true).First(t => t.name == name && t != parent.transform && s_built.Add(t));
+            node.GetComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
+            return node.gameObject;
         }
 
         /// <summary>The ARES scene's HUD (035 HudNotification with its toast), which AppManager's toasts are shown on.</summary>
@@ -154,41 +204,6 @@ namespace Tests.CalriNiaAssembly
         public static T Resolve<T>() =>
             UnityEngine.Object.FindObjectOfType<AppManager>().GetComponent<Zenject.GameObjectContext>().Container.Resolve<T>();
 
-        /// <summary>Hands the model to the scene's import progress handler's listeners as a finished import and runs frames until
-        /// AppManager has made it the current assembly.</summary>
-        public static AssemblyImportData CompleteImport(AresAppFixture app, GameObject model)
-        {
-            System.Threading.SynchronizationContext.SetSynchronizationContext(Engine.MainThreadContext);
-            SceneHudToast();
-            var handler = UnityEngine.Object.FindObjectOfType<CADImportProgressHandler>(true);
-            var file = new CalriNiaFile(@"root\persistentpath\" + model.name + ".manifest");
-            var args = new FileImportEventArgs(++s_importId, "UnityAssetBundle", file, null, new HashSet<GameObject> { model });
-            var container = new CADImportProgressContainer(args) { Roots = new List<Transform> { model.transform } };
-            var completed = (EventHandler<CADImportProgressContainer>)typeof(CADImportProgressHandler)
-                .GetField(nameof(CADImportProgressHandler.ImportCompleted), BindingFlags.Instance | BindingFlags.NonPublic).GetValue(handler);
-            // Each listener on its own: 035's scene importer, which needs the hierarchy tree the import service builds for a
-            // real import, fails on this hand-over (logged) and does not keep the others from it.
-            // AppManager makes the new assembly the current one and starts a mode (the default for the first, else the one before).
-            var modeSet = false;
-            EventHandler<AppMode> onSwitched = (_, mode) => modeSet |= mode >= 0;
-            AppManager.AppModeSwitched += onSwitched;
-            try
-            {
-                foreach (EventHandler<CADImportProgressContainer> listener in completed.GetInvocationList())
-                {
-                    try { listener(handler, container); }
-                    catch (Exception e) { Debug.LogException(e); }
-                }
-                app.Session.TickUntil(() => AppManager.CurrentAssemblyData?.ImportId == args.ImportId && modeSet, 10);
-                app.Session.Tick(5);
-            }
-            finally
-            {
-                AppManager.AppModeSwitched -= onSwitched;
-            }
-            return AppManager.CurrentAssemblyData;
-        }
-
         /// <summary>Authors a training as an admin does: imports an assembly of virtual parts, switches to Admin, touches the parts
         /// in the given order (a touch attaches one) and exports the sequence from the hand menu (AppManager.Export), which writes
         /// the training XML and the CSV part list.</summary>
@@ -198,13 +213,13 @@ namespace Tests.CalriNiaAssembly
         /// <param name="parts">The assembly's parts, of which the admin touches those in touchOrder.</param>
         public static AssemblyImportData AuthorTraining(AresAppFixture app, string assembly, string[] parts, string[] touchOrder)
         {
-            var model = AssemblyModel(assembly + " [v2024.0.0.0]");
-            foreach (var part in parts) VirtualPart(model, part);
-            var data = CompleteImport(app, model);
+            var attachables = new Dictionary<string, VirtualAttachable>();
+            var data = Import(app, assembly + " [v2024.0.0.0]", parts.SelectMany(part => new[] { part + "_Target", part }).ToArray(),
+                root => { foreach (var part in parts) attachables[part] = VirtualPart(root, part); });
             SwitchMode(app, AppMode.Admin);
             foreach (var part in touchOrder)
             {
-                model.transform.Find(part).GetComponent<CustomGrabber>().TryingToManipulateStarted.Invoke(null);
+                attachables[part].GetComponent<CustomGrabber>().TryingToManipulateStarted.Invoke(null);
                 app.Session.Tick(2);
             }
             app.Session.TickUntil(() => data.AttachmentManager.Unattached.Count == parts.Length - touchOrder.Length, 5);

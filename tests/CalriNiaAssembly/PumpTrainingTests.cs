@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using CalriNia.Assembly.Attachments;
 using CalriNia.Assembly.Core;
 using CalriNia.Assembly.Core.Definitions;
 using CalriNia.Assembly.ModularSystem.StepVariants;
@@ -28,13 +29,17 @@ namespace Tests.CalriNiaAssembly
         public void TrainingFile_OpensTheLid_TheBracketSnapsOntoItsTarget_AndItsSnapSpotIsConfirmed()
         {
             Assert.True(_app.AllServicesInitialized, _app.Session.PendingServices());
-            var model = AssemblyExtensionScene.AssemblyModel("AssemblySequence_Pump [v2024.0.0.0]");
-            model.transform.position = new Vector3(0, 0, 2f); // apart from the other tests' assemblies
-            var bracket = AssemblyExtensionScene.RigidPart(model, "Bracket", new Vector3(0.5f, 0, 0), Vector3.zero);
-            var lid = AssemblyExtensionScene.KinematicPart(model, "Lid", Guid.Parse("5c0e4b8a-7f2d-4d7e-9a51-2b6f0c1d3e47"), new Vector3(0, 0.3f, 0));
+            const string name = "AssemblySequence_Pump [v2024.0.0.0]";
             File.Copy(Path.Combine(AppContext.BaseDirectory, "CalriNiaAssembly", "Data", "AssemblySequence_Pump.xml"), Path.Combine(
-                AssemblyExtensionScene.SequenceFolder(AssemblyFileIOUtilities.SequenceFileExtension.XML), model.name + ".manifest_Training.xml"), true);
-            var data = AssemblyExtensionScene.CompleteImport(_app, model);
+                AssemblyExtensionScene.SequenceFolder(AssemblyFileIOUtilities.SequenceFileExtension.XML), name + ".gltf_Training.xml"), true);
+            RigidPart bracket = null;
+            KinematicObject lid = null;
+            var data = AssemblyExtensionScene.Import(_app, name, new[] { "Bracket", "Bracket", "Lid" }, model =>
+            {
+                model.transform.position = new Vector3(0, 0, 2); // apart from the other tests' assemblies
+                bracket = AssemblyExtensionScene.RigidPart(model, "Bracket", new Vector3(0.5f, 0, 0), Vector3.zero);
+                lid = AssemblyExtensionScene.KinematicPart(model, "Lid", Guid.Parse("5c0e4b8a-7f2d-4d7e-9a51-2b6f0c1d3e47"), new Vector3(0, 0.3f, 0));
+            });
             AssemblyExtensionScene.SwitchMode(_app, AppMode.Training);
             Assert.True(_app.Session.TickUntil(() => data.ActiveTraining != null && AppManager.CurrentAppMode == AppMode.Training, 5));
             AssemblyExtensionScene.Resolve<WorkInstructionsPanelViewModel>().StartOrRestartTrainingCommand.Execute();

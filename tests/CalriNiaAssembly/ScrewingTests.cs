@@ -1,7 +1,9 @@
 using System.IO;
+using CalriNia.Assembly.Attachments.Screws;
 using CalriNia.Assembly.Core;
 using CalriNia.Assembly.Core.Definitions;
 using CalriNia.Assembly.Scripts.DataBinding.MVVM;
+using CalriNia.Assembly.Tools.ScrewDriver;
 using CalriNia.Assembly.Utilities;
 using Microsoft.MixedReality.Toolkit.Utilities;
 using Tests.CalriNiaServices;
@@ -25,12 +27,16 @@ namespace Tests.CalriNiaAssembly
         public void ScrewTakenUpByTheDriverAndHeldOnItsHole_IsScrewedInTraining()
         {
             Assert.True(_app.AllServicesInitialized, _app.Session.PendingServices());
-            var model = AssemblyExtensionScene.AssemblyModel("AssemblySequence_Gearbox [v2024.0.0.0]");
-            model.transform.position = new Vector3(0, 0, -2f); // apart from the other tests' assemblies
-            var (screw, driver) = AssemblyExtensionScene.ScrewSet(model, "M4", new Vector3(0.5f, 0, 0), new Vector3(0, 0.3f, 0), new Vector3(-0.5f, 0, 0));
+            const string name = "AssemblySequence_Gearbox [v2024.0.0.0]";
             File.Copy(Path.Combine(System.AppContext.BaseDirectory, "CalriNiaAssembly", "Data", "AssemblySequence_Gearbox.xml"), Path.Combine(
-                AssemblyExtensionScene.SequenceFolder(AssemblyFileIOUtilities.SequenceFileExtension.XML), model.name + ".manifest_Training.xml"), true);
-            var data = AssemblyExtensionScene.CompleteImport(_app, model);
+                AssemblyExtensionScene.SequenceFolder(AssemblyFileIOUtilities.SequenceFileExtension.XML), name + ".gltf_Training.xml"), true);
+            Screw screw = null;
+            ScrewDriver driver = null;
+            var data = AssemblyExtensionScene.Import(_app, name, new[] { "Screw_M4", "ScrewBox_M4", "ScrewBox_M4/Screw_M4", "ScrewDriver" }, model =>
+            {
+                model.transform.position = new Vector3(0, 0, -2); // apart from the other tests' assemblies
+                (screw, driver) = AssemblyExtensionScene.ScrewSet(model, "M4", new Vector3(0.5f, 0, 0), new Vector3(0, 0.3f, 0), new Vector3(-0.5f, 0, 0));
+            });
             AssemblyExtensionScene.SwitchMode(_app, AppMode.Training);
             Assert.True(_app.Session.TickUntil(() => data.ActiveTraining != null && AppManager.CurrentAppMode == AppMode.Training, 5));
             AssemblyExtensionScene.Resolve<WorkInstructionsPanelViewModel>().StartOrRestartTrainingCommand.Execute();
