@@ -9,9 +9,9 @@ using Xunit;
 namespace Tests.Ares
 {
     /// <summary>
-    /// A space saved as the save button does once the licence allows it (the scene mediator's save; demo mode refuses it
-    /// before): the space's folder is made under "Saved Spaces" with its .hls file, which the load path reads back into a new
-    /// space with the roots where they were saved.
+    /// A space with an imported model saved as the save button does once the licence allows it (the scene mediator's save; demo
+    /// mode refuses it before): the space's folder is made under "Saved Spaces" with its .hls file and the model kept as a
+    /// .peldevik file named after it; the load path reads the space back into a new space with the roots where they were saved.
     /// </summary>
     [Collection(AresAppCollection.Name)]
     public class SpaceSaveTests
@@ -25,11 +25,23 @@ namespace Tests.Ares
             Assert.True(_app.AllServicesInitialized);
             var scene = Object.FindObjectOfType<SceneManagementMediator>();
             Assert.True(_app.Session.TickUntil(() => scene.SceneStartDirectory != null, 10));
+            ImportedModel.Pump(_app);
             scene.UpdateSpaceName("Hall");
             scene.ActiveSpace.SpaceToolsRoot.localPosition = new Vector3(0, 0.5f, 2);
-            var hls = Path.Combine(scene.SceneStartDirectory.FullSystemPath, "Hall", "Hall.hls");
-            scene.SaveSceneAsync("Hall");
-            Assert.True(_app.Session.TickUntil(() => File.Exists(hls), 20));
+            var folder = Path.Combine(scene.SceneStartDirectory.FullSystemPath, "Hall");
+            var hls = Path.Combine(folder, "Hall.hls");
+            // Models kept as .peldevik files (the import setting), each named after its model's file.
+            var settings = CalriNia.VeldeLin.Core.Application.CalnoDex.ApplicationSettingsProvider;
+            Assert.True(settings.TrySetValueToSettings("Import", "HLCADExport", true, true));
+            try
+            {
+                scene.SaveSceneAsync("Hall");
+                Assert.True(_app.Session.TickUntil(() => File.Exists(hls) && Directory.GetFiles(folder, "pump.peldevik", SearchOption.AllDirectories).Length > 0, 20));
+            }
+            finally
+            {
+                settings.TrySetValueToSettings("Import", "HLCADExport", false, true);
+            }
 
             var saved = scene.ActiveSpace;
             scene.UpdateSpaceName("Workshop");

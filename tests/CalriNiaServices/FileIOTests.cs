@@ -31,6 +31,10 @@ namespace Tests.CalriNiaServices
             Assert.Equal(Path.Combine(Environment.GetEnvironmentVariable("USERPROFILE"), "documents") + "/", documents.FullSystemPath);
             Directory.CreateDirectory(documents.FullSystemPath); // the user's Documents folder, as the OS has it
             Assert.True(Run(documents.ExistsAsync(invokeInMainThread: false)));
+            // A file given by its system path (as the command line names it) keeps it, and its display path maps back to it.
+            var launched = new CalriNiaFile(Path.Combine(_app.Root, AresAppFixture.LauncherFiles[0]), false);
+            Assert.Equal((Path.Combine(_app.Root, "pump.obj"), "pump.obj"), (launched.FullSystemPath, launched.FileName));
+            Assert.Equal(launched.FullSystemPath, new CalriNiaFile(launched.FullDisplayPath).FullSystemPath);
             // The virtual known-folders directory lists the known folders that exist.
             var known = Run(((CalriNiaDirectory)CalriNiaDirectory.KNOWNFOLDERS).GetDirectoryContentAsync(invokeInMainThread: false));
             Assert.Contains(documents, known.Directories);
