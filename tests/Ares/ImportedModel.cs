@@ -26,7 +26,8 @@ namespace Tests.Ares
         /// <summary>The "pump" model the app's tests share (imported on first use).</summary>
         public static SceneFileInfo Pump(AresAppFixture app)
         {
-            if (!Shared.TryGetValue(app, out var pump) || pump.Tree == null) Shared[app] = pump = Import(app, "pump");
+            // A space loaded since then (a test's) has replaced the space's models: the pump is imported again.
+            if (!Shared.TryGetValue(app, out var pump) || pump.Tree == null || pump.LocalModelData.Roots[0] == null) Shared[app] = pump = Import(app, "pump");
             return pump;
         }
 
