@@ -30,9 +30,9 @@ namespace Tests.AresShell
             Assert.NotNull(browser);
             Assert.Null(Object.FindObjectOfType<WelcomePanel>());
 
-            // The browser's own close button (the panel's title bar has one too, a CalriNia action).
-            var close = System.Linq.Enumerable.Single(browser.GetComponentsInChildren<Microsoft.MixedReality.Toolkit.UI.Interactable>(true),
-                button => button.name == "_closeButton" && button.GetComponent<CalriNia.VeldeLin.Definitions.UserInterface.CalriNiaAction>() == null);
+            // The browser's own close button (the panel's title bar has one too): the one the browser element names.
+            var close = (Microsoft.MixedReality.Toolkit.UI.Interactable)typeof(FileBrowserGuiElement)
+                .GetField("_closeButton", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(browser);
             _app.Session.InFrame(() => close.TriggerOnClick());
             _app.Session.Tick();
             Assert.Null(Object.FindObjectOfType<FileBrowserGuiElement>());
