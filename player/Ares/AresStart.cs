@@ -192,6 +192,7 @@ namespace CalriNia.Player.Ares
             SpaceManagerScene.Build(sceneComponent);
             MultimediaScene.Build(sceneComponent);
             ObjectInteractionWindow.Build(sceneComponent);
+            AnnotationScene.Build(sceneComponent);
             TrackingScene.Build(sceneComponent);
             Debug.Log("ARES: the scene installers install the scene: " + string.Join(", ", installerTypes));
             session.SceneContext = sceneContext;
