@@ -48,11 +48,8 @@ namespace CalriNia.Player.Ares
             foreach (var format in ImportFormats)
                 foreach (var key in new[] { "Scale", "UpVector", "ImportUnit" })
                     items.Add((format + key, SettingsValueTypes.Enumeration, 0));
-            // Whether a saved space keeps its models as .peldevik files (035 SceneExporter).
-            items.Add(("HLCADExport", SettingsValueTypes.Bool, false));
             var category = SettingsCategory("Import", item =>
             {
-                if (item.SettingValueTypes != SettingsValueTypes.Enumeration) return;
                 var choices = item.Key.EndsWith("Scale") ? Scales : item.Key.EndsWith("UpVector") ? UpVectors : Units;
                 var entries = new List<CalriNia.ARES.GlobalGUI.DropDowns.DropDownItemContainer>();
                 foreach (var choice in choices)
