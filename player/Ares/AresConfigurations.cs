@@ -283,6 +283,7 @@ namespace CalriNia.Player.Ares
                 var c = ScriptableObject.CreateInstance<CalriNia.ARES.Systems.ObjectInteraction.Manipulation.LocalizedManipulationConstraintConfiguration>();
                 c.name = constraint;
                 c.Type = new SystemType(ScriptType("CalriNia.ARES.Systems.ObjectInteraction.Manipulation." + constraint));
+                SerializedData.Set(c, "LocalizedString", ManipulationString(constraint));
                 constraints.Add(c);
             }
             SerializedData.Set(m, "_availableConstraintConfigurations", constraints);
@@ -290,7 +291,7 @@ namespace CalriNia.Player.Ares
             SerializedData.Set(m, "_availableReferenceSpaces", Localized<ReferenceSpaceOption, ReferenceSpace>(ReferenceSpace.Global, ReferenceSpace.Local));
             SerializedData.Set(m, "_availableBoundsTypes", Localized<BoundsTypeOption, BoundsType>(BoundsType.Dynamic));
             SerializedData.Set(m, "_availableReferencePositions", Localized<ReferencePositionOption, ReferencePosition>(ReferencePosition.Center, ReferencePosition.Pivot));
-            SerializedData.Set(m, "_availableLockAxes", Localized<LockAxesOption, LockAxes>(LockAxes.LockX, LockAxes.LockY, LockAxes.LockZ));
+            SerializedData.Set(m, "_availableLockAxes", Localized<LockAxesOption, LockAxes>(LockAxes.LockX, LockAxes.LockY, LockAxes.LockZ, LockAxes.All));
             SerializedData.Set(m, "_availableSnappingModes", Localized<SnappingModeOption, SnappingMode>(SnappingMode.Object));
             SerializedData.Set(m, "_availableSnappingReferences", Localized<SnappingReferenceOption, SnappingReference>(SnappingReference.Vertex));
             SerializedData.Set(m, "_availableMoveSteps", Options<StepwiseMoveOption, float>(0.01f, 0.1f));
@@ -321,10 +322,17 @@ namespace CalriNia.Player.Ares
             return options;
         }
 
-        /// <summary>The options as ARES's own assets, whose localized subclass 035's GUI configurations cast them to.</summary>
-        static List<T> Localized<T, TValue>(params TValue[] values) where T : CalriNia.VeldeLin.Definitions.UserInterface.BaseToggleOption<TValue> =>
-            Options<T, TValue>(ScriptType("CalriNia.ARES.Systems.ObjectInteraction.Manipulation.Localized" + typeof(T).Name
+        /// <summary>The options as ARES's own assets, whose localized subclass 035's GUI configurations cast them to, each naming its
+        /// entry of the manipulation strings.</summary>
+        static List<T> Localized<T, TValue>(params TValue[] values) where T : CalriNia.VeldeLin.Definitions.UserInterface.BaseToggleOption<TValue>
+        {
+            var options = Options<T, TValue>(ScriptType("CalriNia.ARES.Systems.ObjectInteraction.Manipulation.Localized" + typeof(T).Name
                 .Replace("MultipleObjectBehavior", "MultipleObjectsBehavior")), values);
+            foreach (var option in options) SerializedData.Set(option, "LocalizedString", ManipulationString(option.name));
+            return options;
+        }
+
+        static UnityEngine.Localization.LocalizedString ManipulationString(string entry) => new UnityEngine.Localization.LocalizedString("Manipulation", entry);
 
         static UserAccountPropertyTypeContainer Property(Type interfaceType, Type implementation) => new UserAccountPropertyTypeContainer
         {

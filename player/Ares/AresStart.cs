@@ -193,6 +193,7 @@ namespace CalriNia.Player.Ares
             SpaceManagerScene.Build(sceneComponent);
             MultimediaScene.Build(sceneComponent);
             ObjectInteractionWindow.Build(sceneComponent);
+            ManipulationPanelScene.Build(sceneComponent);
             AnnotationScene.Build(sceneComponent);
             TrackingScene.Build(sceneComponent);
             Debug.Log("ARES: the scene installers install the scene: " + string.Join(", ", installerTypes));
@@ -201,6 +202,7 @@ namespace CalriNia.Player.Ares
             // The CalnoDex prefab: the same configuration for every platform container and for both ISAR containers.
             var configuration = AresConfigurations.Build(options);
             session.Configuration = configuration;
+            InteractionWindowTabs.Build(sceneComponent, configuration);
             var container = new ApplicationConfigurationContainer();
             SerializedData.Set(container, "_name", "ARES");
             SerializedData.Set(container, "_supportedPlatform", new GUIPlatformParameters());

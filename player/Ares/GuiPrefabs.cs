@@ -54,6 +54,16 @@ namespace CalriNia.Player.Ares
                 if (action.GetComponent<Interactable>() == null) action.gameObject.AddComponent<Interactable>();
         }
 
+        /// <summary>Fills the prefab down to its leaves and gives each of its drop-downs its list of choices (a row each).</summary>
+        public static void DropDowns(GameObject prefab)
+        {
+            FillAll(prefab);
+            foreach (var dropDown in prefab.GetComponentsInChildren<CalriNia.ARES.GlobalGUI.DropDowns.CanvasRegularDropDown>(true))
+                SceneTools.Child("List", dropDown.gameObject).AddComponent<CalriNia.ARES.GlobalGUI.DropDowns.UpdateDropDownList>();
+            FillAll(prefab);
+            ListRows(prefab, typeof(CalriNia.ARES.GlobalGUI.ScrollableLists.ScrollableList), typeof(CalriNia.ARES.GlobalGUI.DropDowns.CanvasDropdownListItem));
+        }
+
         /// <summary>Gives the prefab's scrollable lists of the list class their row prefab (a blank one of the row class).</summary>
         public static void ListRows(GameObject prefab, Type list, Type row)
         {

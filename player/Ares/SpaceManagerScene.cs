@@ -28,14 +28,9 @@ namespace CalriNia.Player.Ares
             var properties = SceneTools.Child("PropertyPanel", window);
             properties.AddComponent<DetachablePanel>();
             SerializedData.Set(element, "_propertyPanel", properties.AddComponent<PropertyPanelGuiElement>());
-            GuiPrefabs.FillAll(window);
-            // Each drop-down's list of choices.
-            foreach (var dropDown in window.GetComponentsInChildren<CalriNia.ARES.GlobalGUI.DropDowns.CanvasRegularDropDown>(true))
-                SceneTools.Child("List", dropDown.gameObject).AddComponent<CalriNia.ARES.GlobalGUI.DropDowns.UpdateDropDownList>();
-            GuiPrefabs.FillAll(window);
-            // The rows: a hierarchy element per row of the tree list, an entry per row of a drop-down.
+            // Each drop-down's list of choices; a hierarchy element per row of the tree list.
+            GuiPrefabs.DropDowns(window);
             GuiPrefabs.ListRows(window, typeof(CalriNia.ARES.GlobalGUI.ScrollableLists.AresScrollableList), typeof(ElementObjectBehaviour));
-            GuiPrefabs.ListRows(window, typeof(CalriNia.ARES.GlobalGUI.ScrollableLists.ScrollableList), typeof(CanvasDropdownListItem));
             // A tab per model in the space (its button and label, the collider fitted to it while it is enabled).
             profile.TabGameObject = GuiPrefabs.Prefab("HierarchyTab", typeof(CanvasHeaderTab));
             foreach (var tab in new[] { profile.TabGameObject, window })

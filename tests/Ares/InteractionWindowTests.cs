@@ -13,7 +13,7 @@ namespace Tests.Ares
 {
     /// <summary>
     /// The object-interaction window, opened by the hand menu's interaction button, on the imported model: its select-all,
-    /// deselect, invert, undo and redo buttons.
+    /// deselect, invert, undo and redo buttons, and its manipulation tabs' panel.
     /// </summary>
     [Collection(AresAppCollection.Name)]
     public class InteractionWindowTests
@@ -88,6 +88,38 @@ namespace Tests.Ares
                 _app.Session.Click(window.Button("RedoButton"));
                 Assert.True(_app.Session.TickUntil(() => Selected().Length == 2, 5), string.Join(",", Selected()));
             });
+        }
+    
+        [Fact]
+        public void TheMoveTabsPlusButtonMovesTheSelectedModelByTheFixedStepAlongItsAxis()
+        {
+            var root = ImportedModel.Pump(_app).LocalModelData.Roots[0];
+            var start = root.position;
+            try
+            {
+                WithWindow(window =>
+                {
+                    _app.Session.Click(window.Button("_selectAllButton"));
+                    // The manipulation header's first tab: the move tool, whose panel opens in the window.
+                    var moveTab = window.GetComponentsInChildren<CalriNia.ARES.GlobalGUI.HeaderTabs.FlatHeader>(true)
+                        .Single(h => h.name == "_manipulationFlatHeader").Tabs[0].Tab.gameObject.Button("Button");
+                    _app.Session.Click(moveTab);
+                    var panel = window.GetComponentInChildren<CalriNia.ARES.Systems.ObjectInteraction.Manipulation.ManipulationPanel>();
+                    Assert.NotNull(panel);
+                    _app.Session.Click(panel.gameObject.Button("_movePlusButton"));
+                    // The first fixed step (1 cm) along the first axis (x).
+                    Assert.True(Vector3.Distance(start + new Vector3(0.01f, 0, 0), root.position) < 1e-5f, root.position.ToString());
+                    // The tab pressed again leaves the tool.
+                    _app.Session.Click(moveTab);
+                    Assert.Null(window.GetComponentInChildren<CalriNia.ARES.Systems.ObjectInteraction.Manipulation.ManipulationPanel>());
+                });
+            }
+            finally
+            {
+                // The app's model is shared by its tests: its manipulation is taken back as the panel's reset does.
+                CalnoDex.GetService<ICalriNiaManipulationService>().ResetAllManipulations(out _, out _);
+                _app.Session.Container.Resolve<CalriNia.ARES.Systems.SceneManagement.SceneChangedObjectManager>().Reset();
+            }
         }
     }
 }

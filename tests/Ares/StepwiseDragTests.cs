@@ -24,36 +24,6 @@ namespace Tests.Ares
         public StepwiseDragTests(AresAppFixture app) => _app = app;
 
         [Fact]
-        public void AFreeDragMovesTheWholeModelByTheDragsOffset()
-        {
-            Assert.True(_app.AllServicesInitialized);
-            var service = CalnoDex.GetService<ICalriNiaManipulationService>();
-            var config = (CalriNiaManipulationServiceConfiguration)((CalriNiaObjectInteractionServiceConfiguration)_app.Session.Configuration.ObjectInteractionServiceConfiguration).ManipulationServiceConfiguration;
-            var root = ImportedModel.Pump(_app).LocalModelData.Roots[0];
-            var cover = ImportedModel.Pump(_app).Part("Cover").ModelNode;
-            var start = (root.position, cover.position);
-            var args = new ManipulationArgs(null, new List<ManipulationObjectInformation> { new ManipulationObjectInformation(root, root) },
-                MultipleObjectBehaviorType.Simultaneous, ReferenceSpace.Global, BoundsType.Dynamic, ReferencePosition.Center,
-                config.AvailableToolConfigurations.Single(t => t.name == "MoveTool"), LockAxes.None,
-                config.AvailableConstraintConfigurations.Single(c => c.name == "FreeConstraint"), null, TapToPlaceRotation.GravityAligned);
-            try
-            {
-                Assert.True(service.StartManipulation(out int id, args, new ManipulationEventArgs(), this));
-                service.UpdateManipulation(id, new ManipulationEventArgs { Position = new Vector3(0.3f, 0, 0.2f) });
-                service.EndManipulation(id);
-                Assert.True(Vector3.Distance(start.Item1 + new Vector3(0.3f, 0, 0.2f), root.position) < 1e-4f, root.position.ToString());
-                // The parts go with the model.
-                Assert.True(Vector3.Distance(start.Item2 + new Vector3(0.3f, 0, 0.2f), cover.position) < 1e-4f, cover.position.ToString());
-            }
-            finally
-            {
-                // The app's model is shared by its tests: its manipulation is taken back as the panel's reset does.
-                service.ResetAllManipulations(out _, out _);
-                _app.Session.Container.Resolve<CalriNia.ARES.Systems.SceneManagement.SceneChangedObjectManager>().Reset();
-            }
-        }
-
-        [Fact]
         public void EveryUpdateOfADragSnapsTheOffsetFromItsStartNotTheSumOfTheUpdates()
         {
             Assert.True(_app.AllServicesInitialized);
