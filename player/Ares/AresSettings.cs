@@ -17,7 +17,8 @@ namespace CalriNia.Player.Ares
             SettingsCategory("MultiUser",
                 ("ConnectionPort", SettingsValueTypes.Int, 18235), ("BroadcastPort", SettingsValueTypes.Int, 18250), ("MaxPortMultiInstances", SettingsValueTypes.Int, 18240),
                 ("MinSharingPort", SettingsValueTypes.Int, 20000), ("MaxSharingPort", SettingsValueTypes.Int, 20050), ("SpectatorPort", SettingsValueTypes.Int, 10090),
-                ("AutoShareFiles", SettingsValueTypes.Bool, false), ("AutoGetSharedFiles", SettingsValueTypes.Bool, false)),
+                ("AutoShareFiles", SettingsValueTypes.Bool, false), ("AutoGetSharedFiles", SettingsValueTypes.Bool, false),
+                ("AutoAcceptConnectionRequests", SettingsValueTypes.Bool, false)),
             // The streamed head-set the Isar preparation loads (EditorSettings) and saves (General); the language index (General).
             SettingsCategory("EditorSettings", ("StreamSignalingSetting", SettingsValueTypes.String, "HoloLens 2")),
             SettingsCategory("General", ("StreamSignalingSetting", SettingsValueTypes.String, "HoloLens 2"), ("Language", SettingsValueTypes.Int, 0),

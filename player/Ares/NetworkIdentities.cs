@@ -16,6 +16,7 @@ namespace CalriNia.Player.Ares
         {
             typeof(CalriNia.ARES.Systems.ObjectInteraction.Selection.SelectionPanelMediator),
             typeof(CalriNia.ARES.Systems.ObjectInteraction.Manipulation.ManipulationPanelMediator),
+            typeof(CalriNia.ARES.Systems.UserActionsHistory.UndoRedoMediator),
         };
 
         public static void Build(Func<Type, Component> sceneComponent, IEnumerable<GameObject> sceneObjects)

@@ -24,14 +24,9 @@ namespace CalriNia.Player.Ares
             var window = prefab.AddComponent<SessionWindowPanel>();
             GuiScene.Fill(window, prefab, 1);
             // The header's tab prefab: its button, label and highlight.
-            var tabPrefab = Engine.CreatePrefab("SessionHeaderTab");
-            var headerTab = tabPrefab.AddComponent<HeaderTab>();
-            SceneTools.Button("Button", tabPrefab);
-            SerializedData.Set(headerTab, "_label", SettingsWindowScene.Label("Label", tabPrefab));
-            headerTab.HighlightedBackground = SceneTools.Child("Highlight", tabPrefab);
             var header = prefab.GetComponentInChildren<FlatHeader>(true);
             header.HeaderProfile = ScriptableObject.CreateInstance<ARESHeaderProfile>();
-            header.HeaderProfile.HeaderTabPrefab = tabPrefab;
+            header.HeaderProfile.HeaderTabPrefab = InteractionWindowTabs.TabPrefab("SessionHeaderTab");
             container.PassParametersToParentClassContainer();
             SerializedData.Set(container.GUIProfile, "_GUIPrefab", window);
             var handler = sceneComponent(typeof(SessionWindowHandler));
@@ -52,6 +47,19 @@ namespace CalriNia.Player.Ares
                 var panelPrefab = Engine.CreatePrefab(element.Name);
                 var panelElement = panelPrefab.AddComponent(element);
                 GuiScene.Fill(panelElement, panelPrefab, 1);
+                if (panelElement is SessionUserPanel)
+                {
+                    // The users tab's auto-accept toggle and the local session's address drop-down, each in its container (the
+                    // drop-down listens to the hand controllers' input: the panel is injected when instantiated).
+                    SceneTools.Button("Toggle", (GameObject)SerializedData.Get(panelElement, "_autoAcceptJoinRequestToggleContainer"));
+                    SceneTools.Child("DropDown", (GameObject)SerializedData.Get(panelElement, "_ipDropDownContainer")).AddComponent<CalriNia.ARES.GlobalGUI.DropDowns.CanvasRegularDropDown>();
+                    GuiPrefabs.DropDowns(panelPrefab);
+                    panelPrefab.AddComponent<Zenject.ZenAutoInjecter>();
+                    // The host's and the client's header rows: their leave, mute and unmute buttons in containers of their own.
+                    foreach (var userRow in panelPrefab.GetComponentsInChildren<UserListHeaderGUIElement>(true))
+                        foreach (var buttonContainer in new[] { "_leaveSession", "_muteUser", "_unmuteUser" })
+                            SceneTools.Button("Button", (GameObject)SerializedData.Get(userRow, buttonContainer));
+                }
                 GuiPrefabs.Interactables(panelPrefab);
                 // The sessions found (or the session's users), a row each.
                 if (row != null) GuiPrefabs.ListRows(panelPrefab, typeof(CalriNia.ARES.GlobalGUI.ScrollableLists.AresScrollableList), row);
