@@ -172,6 +172,7 @@ namespace CalriNia.Player.Ares
             ContentScene.Build(sceneComponent);
             var installerTypes = SceneInstallers.Available();
             session.SceneComponents[typeof(SettingsIOMediator)] = session.SettingsIOMediator;
+            ToolsWindowScene.Place(sceneComponent);
             var installers = SceneInstallers.Build(installerTypes, contextObject, sceneObjects, session.SceneComponents);
             sceneContext.Installers = installers;
             ConfigurePrefabs(installers, options);
@@ -194,6 +195,7 @@ namespace CalriNia.Player.Ares
             MultimediaScene.Build(sceneComponent);
             ObjectInteractionWindow.Build(sceneComponent);
             ManipulationPanelScene.Build(sceneComponent);
+            ToolsWindowScene.Build(sceneComponent);
             AnnotationScene.Build(sceneComponent);
             TrackingScene.Build(sceneComponent);
             Debug.Log("ARES: the scene installers install the scene: " + string.Join(", ", installerTypes));

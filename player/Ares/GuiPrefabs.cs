@@ -31,7 +31,7 @@ namespace CalriNia.Player.Ares
                     if (filled.Add(component))
                     {
                         Texts(component);
-                        GuiScene.Fill(component, prefab, 1);
+                        GuiScene.Fill(component, GuiScene.PartsHolder(component, prefab), 1);
                         more = true;
                     }
             }
@@ -54,14 +54,46 @@ namespace CalriNia.Player.Ares
                 if (action.GetComponent<Interactable>() == null) action.gameObject.AddComponent<Interactable>();
         }
 
-        /// <summary>Fills the prefab down to its leaves and gives each of its drop-downs its list of choices (a row each).</summary>
+        /// <summary>Fills the prefab down to its leaves; each of its drop-downs holds its parts (title button, header, indicator) and its
+        /// list of choices (hidden while closed, room for five rows, a row each).</summary>
         public static void DropDowns(GameObject prefab)
         {
             FillAll(prefab);
             foreach (var dropDown in prefab.GetComponentsInChildren<CalriNia.ARES.GlobalGUI.DropDowns.CanvasRegularDropDown>(true))
-                SceneTools.Child("List", dropDown.gameObject).AddComponent<CalriNia.ARES.GlobalGUI.DropDowns.UpdateDropDownList>();
+            {
+                var list = (GameObject)SerializedData.Get(dropDown, "_itemList");
+                if (dropDown.GetComponent<CalriNia.ARES.GlobalGUI.DropDowns.UpdateDropDownList>() != null) continue;
+                list.SetActive(false);
+                var scrollable = list.AddComponent<CalriNia.ARES.GlobalGUI.ScrollableLists.ScrollableList>();
+                // The list's updater stays awake on the drop-down (it hands the list its rows' selection action).
+                dropDown.gameObject.AddComponent<CalriNia.ARES.GlobalGUI.DropDowns.UpdateDropDownList>().ScrollableList = scrollable;
+                var content = SceneTools.Child("Content", list).AddComponent<RectTransform>();
+                content.sizeDelta = new Vector2(100, 50);
+                SerializedData.Set(scrollable, "_contentField", content);
+                SerializedData.Set(scrollable, "_contentList", content);
+            }
             FillAll(prefab);
             ListRows(prefab, typeof(CalriNia.ARES.GlobalGUI.ScrollableLists.ScrollableList), typeof(CalriNia.ARES.GlobalGUI.DropDowns.CanvasDropdownListItem));
+        }
+
+        /// <summary>A data-bound panel's part for a view model: a data context linked to the view model the scripts register under its
+        /// class name, holding a button per command (its interactable runs the command while the command can run).</summary>
+        public static GameObject CommandButtons(GameObject panel, Type viewModel, params string[] commands)
+        {
+            var holder = SceneTools.Child(viewModel.Name, panel);
+            holder.AddComponent<Peppermint.DataBinding.DataContext>();
+            holder.AddComponent<Peppermint.DataBinding.DataContextRegister>().sourceName = viewModel.Name;
+            foreach (var command in commands)
+            {
+                var button = SceneTools.Child(command, holder);
+                button.AddComponent<Interactable>();
+                button.AddComponent<PressableButton>();
+                var path = new BindingPath();
+                SerializedData.Set(path, "ViewModel", new Microsoft.MixedReality.Toolkit.Utilities.SystemType(viewModel));
+                SerializedData.Set(path, "Path", command);
+                SerializedData.Set(button.AddComponent<CalriNia.ARES.Runtime.GlobalGUI.DataBinding.Binders.PressableButtonBinder>(), "BindingPath", path);
+            }
+            return holder;
         }
 
         /// <summary>Gives the prefab's scrollable lists of the list class their row prefab (a blank one of the row class).</summary>

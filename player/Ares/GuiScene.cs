@@ -156,9 +156,14 @@ namespace CalriNia.Player.Ares
             component = child.AddComponent(type);
             // The art's app actions are clicked through an MRTK interactable on their object.
             if (type == typeof(CalriNia.VeldeLin.Definitions.UserInterface.CalriNiaAction)) child.AddComponent<Microsoft.MixedReality.Toolkit.UI.Interactable>();
-            Fill(component, prefab, depth + 1);
+            Fill(component, PartsHolder(component, prefab), depth + 1);
             return component;
         }
+
+        /// <summary>Where a component's parts go: a drop-down holds its own (title button, header, list), other parts stand on the
+        /// prefab.</summary>
+        internal static GameObject PartsHolder(Component component, GameObject prefab) =>
+            component is CalriNia.ARES.GlobalGUI.DropDowns.CanvasRegularDropDown ? component.gameObject : prefab;
 
         static GameObject Child(GameObject parent, string name)
         {

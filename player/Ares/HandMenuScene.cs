@@ -32,6 +32,7 @@ namespace CalriNia.Player.Ares
             (MainMenuItemId.OptionsMenu, typeof(SettingsManager)), (MainMenuItemId.HandMenu, typeof(HandMenuSettingsGUIMediator)),
             (MainMenuItemId.LicenseMenu, typeof(LicenseMenuManager)), (MainMenuItemId.UserMenu, typeof(UserManagementGUIMediator)),
             (MainMenuItemId.AboutMenu, typeof(AboutMenuManager)), (MainMenuItemId.RendererMenu, typeof(CalriNia.ARES.Systems.ObjectInteraction.ObjectInteractionMediator)),
+            (MainMenuItemId.Tools, typeof(CalriNia.ARES.Systems.ContentCreation.ContentCreationPanelWindowHandler)),
         };
 
         /// <param name="sceneComponent">The scene's object of a type (the one already in the scene, else made once).</param>

@@ -160,8 +160,8 @@ namespace CalriNia.Services.HierarchyService
         }
 
         /// <summary>
-        /// An explicit type wins; SpaceModel trees get CadObject; other non-space trees keep the
-        /// current value; in the space tree a parentless node is SpaceRoot.
+        /// An explicit type wins; SpaceModel trees (imported models) get Model, the type their readers (stack, compare, hierarchy
+        /// delete) check; other non-space trees keep the current value; in the space tree a parentless node is SpaceRoot.
         /// </summary>
         private void SetElementType(HierarchyTreeElementType elementType)
         {
@@ -173,7 +173,7 @@ namespace CalriNia.Services.HierarchyService
 
             if (HierarchyTree.HierarchyTreeType == HierarchyTreeType.SpaceModel)
             {
-                HierarchyTreeElementType = HierarchyTreeElementType.CadObject;
+                HierarchyTreeElementType = HierarchyTreeElementType.Model;
                 return;
             }
 

@@ -1,0 +1,109 @@
+using System.Collections.Generic;
+using CalriNia.ARES.GlobalGUI.DropDowns;
+using CalriNia.ARES.GlobalGUI.MultiPanelWindow;
+using CalriNia.ARES.Systems.ContentCreation;
+using CalriNia.ARES.Systems.HandMenu;
+using CalriNia.VeldeLin.Utilities.Enums;
+using Microsoft.MixedReality.Toolkit;
+using Microsoft.MixedReality.Toolkit.Input;
+using Microsoft.MixedReality.Toolkit.Utilities;
+using Microsoft.MixedReality.Toolkit.XRSDK.Input;
+using Tests.AresShell;
+using Tests.CalriNiaServices;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.Ares
+{
+    /// <summary>What the user's hands do in the tests: the palm-up hand menu's entries, the tools window's tabs, drop-down choices.</summary>
+    public static class HandMenuBar
+    {
+        /// <summary>Opens the right hand's menu bar and presses the entry's button; returns the bar.</summary>
+        public static GameObject Press(AresAppFixture app, string entry)
+        {
+            var handMenu = app.Session.Container.Resolve<HandMenubarMediator>();
+            Assert.True(app.Session.TickUntil(() => handMenu.IsInitialized));
+            handMenu.SetCurrentHandedness(Handedness.Right);
+            handMenu.OpenGUI();
+            GameObject bar = handMenu.HandMenubarController.GetMenuObject();
+            app.Session.Click(bar.Button("menubarToggleAction"));
+            bar.GetComponent<HandMenubarGUIElement>().OpenMenubarAnimationCompleted();
+            app.Session.Click(bar.Button(entry));
+            return bar;
+        }
+
+        /// <summary>Opens the tools window from the hand menu and presses the tool's tab in its header; returns the window.</summary>
+        public static ContentCreationPanelWindowGUIElement OpenTool(AresAppFixture app, ContentCreationMode tool)
+        {
+            Press(app, "toolsMenuAction_RightHand");
+            var window = Object.FindObjectOfType<ContentCreationPanelWindowGUIElement>();
+            var header = (CalriNia.ARES.GlobalGUI.HeaderTabs.FlatHeader)typeof(MultiPanelWindowGUIElement<ContentCreationMode>)
+                .GetField("_flatHeader", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(window);
+            app.Session.Click(header.Tabs[(int)tool].Tab.gameObject.Button("Button"));
+            return window;
+        }
+
+        /// <summary>Closes the tools window and the hand menu.</summary>
+        public static void CloseTools(AresAppFixture app)
+        {
+            app.Session.InFrame(app.Session.SceneComponent<ContentCreationPanelWindowHandler>().CloseGUI);
+            app.Session.Container.Resolve<HandMenubarMediator>().CloseGUI();
+        }
+
+        /// <summary>Opens the drop-down's list and presses the row showing the text.</summary>
+        public static void Choose(AresAppFixture app, CanvasRegularDropDown dropDown, string text)
+        {
+            app.Session.Click(dropDown.gameObject.Button("_titleButtonAction"));
+            app.Session.Tick(2);
+            foreach (var row in dropDown.GetComponentsInChildren<CanvasDropdownListItem>())
+                if (row.GetComponentInChildren<TMPro.TMP_Text>(true).text == text)
+                {
+                    app.Session.Click(row.gameObject.Button("_buttonAction"));
+                    return;
+                }
+            Assert.Fail("no drop-down row " + text);
+        }
+    }
+
+    /// <summary>The user's right hand as the device reports it: tracked, its index tip at a point, an air tap (MRTK's select action).</summary>
+    public sealed class RightHand : System.IDisposable
+    {
+        private readonly AresAppFixture _app;
+        private readonly IMixedRealityInputSource _source;
+        private readonly GenericXRSDKController _controller;
+        private readonly LinePointer _pointer;
+        private float _lastTap = -1;
+
+        public RightHand(AresAppFixture app)
+        {
+            _app = app;
+            _pointer = new GameObject("ShellHandRayPointer").AddComponent<LinePointer>();
+            _source = CoreServices.InputSystem.RequestNewGenericInputSource("Right Hand", new IMixedRealityPointer[] { _pointer }, InputSourceType.Hand);
+            _controller = new GenericXRSDKController(TrackingState.Tracked, Handedness.Right, _source);
+            _pointer.Controller = _controller;
+            CoreServices.InputSystem.RaiseSourceDetected(_source, _controller);
+        }
+
+        /// <summary>Moves the index tip there and runs frames until what follows it (the content cursor) has arrived.</summary>
+        public void PointAt(Vector3 position, System.Func<bool> arrived)
+        {
+            CoreServices.InputSystem.RaiseHandJointsUpdated(_source, Handedness.Right,
+                new Dictionary<TrackedHandJoint, MixedRealityPose> { [TrackedHandJoint.IndexTip] = new MixedRealityPose(position, Quaternion.identity) });
+            Assert.True(_app.Session.TickUntil(arrived, 5));
+        }
+
+        /// <summary>An air tap (the app takes one tap a tenth of a second).</summary>
+        public void Tap()
+        {
+            _app.Session.TickUntil(() => Time.time - _lastTap > 0.15f, 2);
+            _app.Session.InFrame(() => CoreServices.InputSystem.RaiseOnInputUp(_source, Handedness.Right, new MixedRealityInputAction(1, "Select", AxisType.Digital)));
+            _lastTap = Time.time;
+        }
+
+        public void Dispose()
+        {
+            CoreServices.InputSystem.RaiseSourceLost(_source, _controller);
+            Object.Destroy(_pointer.gameObject);
+        }
+    }
+}
