@@ -160,10 +160,10 @@ namespace CalriNia.Player.Ares
             return component;
         }
 
-        /// <summary>Where a component's parts go: a drop-down holds its own (title button, header, list), other parts stand on the
-        /// prefab.</summary>
+        /// <summary>Where a component's parts go: a drop-down and a slider hold their own (title button, header, list; pinch slider,
+        /// tick marks), other parts stand on the prefab.</summary>
         internal static GameObject PartsHolder(Component component, GameObject prefab) =>
-            component is CalriNia.ARES.GlobalGUI.DropDowns.CanvasRegularDropDown ? component.gameObject : prefab;
+            component is CalriNia.ARES.GlobalGUI.DropDowns.CanvasRegularDropDown || component is CalriNia.ARES.GlobalGUI.Slider.CalriNiaSlider ? component.gameObject : prefab;
 
         static GameObject Child(GameObject parent, string name)
         {

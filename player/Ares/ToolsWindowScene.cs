@@ -69,6 +69,7 @@ namespace CalriNia.Player.Ares
                     }
             MeasurementPanelScene.Build(sceneComponent);
             AnnotationPanelScene.Build(sceneComponent);
+            ExplosionPanelScene.Build(sceneComponent);
         }
     }
 }

@@ -1,0 +1,61 @@
+using CalriNia.ARES.Systems.ObjectInteraction;
+using CalriNia.ARES.Systems.ObjectInteraction.Explosion;
+using CalriNia.VeldeLin.Core.Application;
+using CalriNia.VeldeLin.Core.Services;
+using CalriNia.VeldeLin.Utilities.Enums;
+using Microsoft.MixedReality.Toolkit.UI;
+using Tests.AresShell;
+using Tests.CalriNiaServices;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.Ares
+{
+    /// <summary>
+    /// The exploded view of the imported model from the tools window's explosion tab: with the model selected (the interaction
+    /// window's select-all), dragging the factor slider to its end moves each part away from the model's centre to twice its
+    /// distance (the first size step), and the panel's reset puts them back.
+    /// </summary>
+    [Collection(AresAppCollection.Name)]
+    public class ExplodedViewTests
+    {
+        private readonly AresAppFixture _app;
+        public ExplodedViewTests(AresAppFixture app) => _app = app;
+
+        [Fact]
+        public void TheFactorSliderMovesThePartsApartAndResetBringsThemBack()
+        {
+            Assert.True(_app.AllServicesInitialized);
+            var model = ImportedModel.Pump(_app);
+            var (housing, cover) = (model.Part("Housing").ModelNode, model.Part("Cover").ModelNode);
+            var (housingAt, coverAt) = (housing.position, cover.position);
+            var centre = (housingAt + coverAt) / 2;
+            var hand = new RightHand(_app);
+            try
+            {
+                HandMenuBar.Press(_app, "interactionMenuAction_RightHand");
+                _app.Session.Click(Object.FindObjectOfType<ObjectInteractionPanel>().gameObject.Button("_selectAllButton"));
+                HandMenuBar.OpenTool(_app, ContentCreationMode.Explosion);
+                var panel = Object.FindObjectOfType<ExplosionGUIPanel>();
+                var slider = panel.transform.Find("_factorSlider_attached").GetComponentInChildren<PinchSlider>();
+                hand.Drag(slider.gameObject, slider.SliderTrackDirection);
+                Assert.Equal(1f, slider.SliderValue);
+                Assert.True(Vector3.Distance(centre + 2 * (coverAt - centre), cover.position) < 1e-4f, cover.position.ToString());
+                Assert.True(Vector3.Distance(centre + 2 * (housingAt - centre), housing.position) < 1e-4f, housing.position.ToString());
+
+                _app.Session.Click(panel.gameObject.Button("_resetButton"));
+                Assert.True(Vector3.Distance(coverAt, cover.position) < 1e-4f, cover.position.ToString());
+                Assert.Equal(0f, slider.SliderValue);
+            }
+            finally
+            {
+                hand.Dispose();
+                HandMenuBar.CloseTools(_app);
+                // The app's model is shared by its tests: the selection and the explosion steps are taken back.
+                var history = CalnoDex.GetService<ICalriNiaUserActionsHistoryService>();
+                while (history.CanUndo) _app.Session.InFrame(history.Undo);
+                _app.Session.Tick(2);
+            }
+        }
+    }
+}
