@@ -44,6 +44,7 @@ namespace CalriNia.Player.Ares
                 tabs.Add(tab);
             }
             SerializedData.Set(sceneComponent(typeof(ContentCreationPanelWindowHandler)), "_panelContainers", tabs);
+            CrossSectionScene.Place(sceneComponent);
         }
 
         /// <summary>The window prefab and the tools' panels, once the scene's GUI mediators have their GUI containers.</summary>
@@ -70,6 +71,7 @@ namespace CalriNia.Player.Ares
             MeasurementPanelScene.Build(sceneComponent);
             AnnotationPanelScene.Build(sceneComponent);
             ExplosionPanelScene.Build(sceneComponent);
+            CrossSectionScene.Build(sceneComponent);
         }
     }
 }
