@@ -72,6 +72,7 @@ namespace CalriNia.Player.Ares
             AnnotationPanelScene.Build(sceneComponent);
             ExplosionPanelScene.Build(sceneComponent);
             CrossSectionScene.Build(sceneComponent);
+            StackingPanelScene.Build();
         }
     }
 }

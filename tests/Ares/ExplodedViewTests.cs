@@ -29,6 +29,7 @@ namespace Tests.Ares
             var model = ImportedModel.Pump(_app);
             var (housing, cover) = (model.Part("Housing").ModelNode, model.Part("Cover").ModelNode);
             var (housingAt, coverAt) = (housing.position, cover.position);
+            var (housingLocal, coverLocal) = (housing.localPosition, cover.localPosition);
             var centre = (housingAt + coverAt) / 2;
             var hand = new RightHand(_app);
             try
@@ -54,6 +55,9 @@ namespace Tests.Ares
                 // The app's model is shared by its tests: the selection and the explosion steps are taken back.
                 var history = CalnoDex.GetService<ICalriNiaUserActionsHistoryService>();
                 while (history.CanUndo) _app.Session.InFrame(history.Undo);
+                // The parts stand where they were imported (the explosion's arithmetic leaves float noise).
+                (housing.localPosition, cover.localPosition) = (housingLocal, coverLocal);
+                _app.Session.Container.Resolve<CalriNia.ARES.Systems.SceneManagement.SceneChangedObjectManager>().Reset();
                 _app.Session.Tick(2);
             }
         }

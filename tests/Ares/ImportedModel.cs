@@ -38,19 +38,38 @@ namespace Tests.Ares
         /// <param name="confirmed">Called as the import completes (its ImportCompleted), after the app's own listeners.</param>
         public static SceneFileInfo Import(AresAppFixture app, string name, string gltf = null, Action<CADImportProgressContainer> confirmed = null)
         {
-            var session = app.Session;
+            var (loader, id) = Load(app, name, gltf);
+            return Confirm(app, loader, id, confirmed);
+        }
+
+        /// <summary>Writes the model file and loads it (see the file's overload).</summary>
+        public static (ARESObjectLoader loader, int id) Load(AresAppFixture app, string name, string gltf = null)
+        {
             var file = new CalriNiaFile($@"root\persistentpath\{name}.gltf");
             File.WriteAllText(file.FullSystemPath, gltf ?? Gltf(), new UTF8Encoding(false));
+            return Load(app, file);
+        }
+
+        /// <summary>Loads the file; returns its loading cube once the cube shows its tool bar (the model imported, its tree built and
+        /// prepared for selection, not yet confirmed), with the import's id.</summary>
+        public static (ARESObjectLoader loader, int id) Load(AresAppFixture app, CalriNiaFile file)
+        {
+            var session = app.Session;
             var progress = session.SceneComponent<CADImportProgressHandler>();
-            var mediator = session.SceneComponent<SceneManagementMediator>();
             int before = progress.Loaders.Count;
-            session.InFrame(() => mediator.LoadLocalModelAsync(new ModelImportArgs(file)));
-            // The loading cube shows its tool bar once the model is imported, its tree built and prepared for selection.
+            session.InFrame(() => session.SceneComponent<SceneManagementMediator>().LoadLocalModelAsync(new ModelImportArgs(file)));
             ARESObjectLoader loader = null;
             if (!session.TickUntil(() => (loader = progress.Loaders.Values.LastOrDefault()) != null && progress.Loaders.Count > before
                                          && loader.GetComponentInChildren<LoadingCubeToolBar>(true).gameObject.activeInHierarchy, 20))
-                throw new TimeoutException($"the loading cube of {name} did not finish");
-            int id = progress.Loaders.Single(l => l.Value == loader).Key;
+                throw new TimeoutException($"the loading cube of {file.FileName} did not finish");
+            return (loader, progress.Loaders.Single(l => l.Value == loader).Key);
+        }
+
+        /// <summary>Confirms the import on its cube's tool bar; returns the confirmed model's scene file.</summary>
+        public static SceneFileInfo Confirm(AresAppFixture app, ARESObjectLoader loader, int id, Action<CADImportProgressContainer> confirmed = null)
+        {
+            var session = app.Session;
+            var progress = session.SceneComponent<CADImportProgressHandler>();
             CADImportProgressContainer completed = null;
             EventHandler<CADImportProgressContainer> onCompleted = (_, container) =>
             {
@@ -62,13 +81,13 @@ namespace Tests.Ares
             try
             {
                 session.Click(loader.gameObject.Button("_confirmImport"));
-                if (!session.TickUntil(() => completed != null, 20)) throw new TimeoutException($"{name} was not confirmed");
+                if (!session.TickUntil(() => completed != null, 20)) throw new TimeoutException($"import {id} was not confirmed");
             }
             finally
             {
                 progress.ImportCompleted -= onCompleted;
             }
-            mediator.SceneObjectRegistry.TryGetLocalModelByImportId(id, out var model);
+            session.SceneComponent<SceneManagementMediator>().SceneObjectRegistry.TryGetLocalModelByImportId(id, out var model);
             return model;
         }
 

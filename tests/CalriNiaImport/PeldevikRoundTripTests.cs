@@ -7,6 +7,7 @@ using CalriNia.VeldeLin.Core.Application;
 using CalriNia.VeldeLin.Core.Services;
 using CalriNia.VeldeLin.Definitions.GeneralImportService;
 using CalriNia.VeldeLin.Definitions.SceneManagement;
+using Tests.AresShell;
 using Tests.CalriNiaServices;
 using UnityEngine;
 using UnityEngine.Rendering;
@@ -15,9 +16,9 @@ using Xunit;
 namespace Tests.CalriNiaImport
 {
     /// <summary>
-    /// A scene object tree exported to a zipped .peldevik file (as 035's PeldevikConverter starts the exporter) and imported
-    /// back through the general import service comes back with the same hierarchy, transforms, meshes, sub-meshes,
-    /// materials and PNG texture.
+    /// A scene object tree exported to a zipped .peldevik file (as 035's PeldevikConverter starts the exporter) and loaded back
+    /// through the app's load path (confirmed on its loading cube) comes back into the space with the same hierarchy, transforms,
+    /// meshes, sub-meshes, materials and PNG texture.
     /// </summary>
     [Collection(AresAppCollection.Name)]
     public class PeldevikRoundTripTests
@@ -68,24 +69,14 @@ namespace Tests.CalriNiaImport
             Assert.Null(exportFailed);
             Assert.NotNull(exported.ResultFile);
 
-            // Import through the general import service, with the default settings CADFileImporter hands over.
-            var importService = CalnoDex.GetService<ICalriNiaGeneralImportService>();
-            importService.SetSettings(".peldevik", new CADImportSettings(Quaternion.identity, Vector2.one, true, Vector3.one));
-            FileImportEventArgs completed = null, failed = null;
-            EventHandler<FileImportEventArgs> onCompleted = (_, a) => completed = a;
-            EventHandler<FileImportEventArgs> onFailed = (_, a) => failed = a;
-            importService.ImportCompletedSuccessfully += onCompleted;
-            importService.ImportFailed += onFailed;
+            // Loaded as a user loads a file (the app's load path, what a pick in the file browser calls) and confirmed on its cube.
+            var (loader, id) = Tests.Ares.ImportedModel.Load(_app, new CalriNiaFile(@"root\persistentpath\peldevik-export\assembly.peldevik"));
+            var model = Tests.Ares.ImportedModel.Confirm(_app, loader, id);
             try
             {
-                // The exported file as the file browser names it.
-                Assert.True(importService.TryImport(new CalriNiaFile(@"root\persistentpath\peldevik-export\assembly.peldevik"), out var importArgs));
-                Assert.True(_app.Session.TickUntil(() => completed == importArgs || failed == importArgs, 20));
-                Assert.Null(failed?.Exceptions);
-                Assert.Equal(CustomImportState.FinishedSuccess, importArgs.State);
-
-                var importedRoot = Assert.Single(importArgs.RootGameObjects);
+                var importedRoot = Assert.Single(model.LocalModelData.Roots).gameObject;
                 Assert.Equal("Assembly", importedRoot.name);
+                Assert.NotNull(model.Tree.GetHierarchyNodeByName("Bracket"));
                 var importedPart = Assert.Single(importedRoot.GetComponentsInChildren<MeshFilter>()).gameObject;
                 Assert.Equal("Bracket", importedPart.name);
                 Assert.Same(importedRoot.transform, importedPart.transform.parent);
@@ -100,8 +91,9 @@ namespace Tests.CalriNiaImport
                 Assert.Equal(new[] { 0, 1, 2, 0, 2, 3 }, importedMesh.GetTriangles(0));
                 Assert.Equal(new[] { 0, 4, 1 }, importedMesh.GetTriangles(1));
 
+                // The space's visualizer gives the part its base-mode copies of the materials.
                 var materials = importedPart.GetComponent<MeshRenderer>().sharedMaterials;
-                Assert.Equal(new[] { "Painted", "Plain" }, materials.Select(m => m.name));
+                Assert.Equal(new[] { "Painted_BaseMode", "Plain_BaseMode" }, materials.Select(m => m.name));
                 Assert.Equal(painted.color, materials[0].color);
                 Assert.Equal(Color.gray, materials[1].color);
                 var importedTexture = Assert.IsType<Texture2D>(materials[0].mainTexture);
@@ -110,12 +102,10 @@ namespace Tests.CalriNiaImport
             }
             finally
             {
-                importService.ImportCompletedSuccessfully -= onCompleted;
-                importService.ImportFailed -= onFailed;
-                // The app's model root is shared by the tests of this app: the imported model and the source tree go.
-                foreach (var imported in completed?.RootGameObjects ?? new System.Collections.Generic.List<GameObject>()) UnityEngine.Object.Destroy(imported);
+                // The app's space is shared by the tests of this app: the loaded model and the source tree go.
+                _app.Session.InFrame(() => _app.Session.SceneComponent<CalriNia.ARES.Systems.SceneManagement.SceneViewManager>().DeleteModel(model));
                 UnityEngine.Object.Destroy(root);
-                _app.Session.Tick();
+                _app.Session.TickUntil(() => model.LocalModelData.Roots[0] == null, 10);
             }
         }
     }

@@ -1,0 +1,25 @@
+using CalriNia.ARES.Systems.ObjectInteraction.StackTool;
+using UnityEngine;
+
+namespace CalriNia.Player.Ares
+{
+    /// <summary>
+    /// The stacking panel (the tools window's stack tab, made by the scene's factory) as its art holds it: its buttons bound to the
+    /// stack tool's view models (reset; alignment; the inside and outside stacking modes; picking the base and the stacked model).
+    /// </summary>
+    public static class StackingPanelScene
+    {
+        static readonly string[] StackModes = { "StackModeCenter", "StackModeXUp", "StackModeXDown", "StackModeYUp", "StackModeYDown", "StackModeZUp", "StackModeZDown" };
+
+        public static void Build()
+        {
+            var panel = ((SceneMonoInstaller)Object.FindObjectOfType(typeof(SceneMonoInstaller), true)).StackingPanelPrefab.gameObject;
+            GuiPrefabs.CommandButtons(panel, typeof(StackingPanelViewModel), "ResetUiCommand", "ResetStackingCommand");
+            GuiPrefabs.CommandButtons(panel, typeof(AlignmentViewModel), "AlignVerticalCenterCommand", "AlignVerticalUpCommand", "AlignVerticalDownCommand",
+                "AlignHorizontalCenterCommand", "AlignHorizontalLeftCommand", "AlignHorizontalRightCommand");
+            GuiPrefabs.CommandButtons(panel, typeof(InsideStackingModeViewModel), StackModes);
+            GuiPrefabs.CommandButtons(panel, typeof(OutsideStackingModeViewModel), StackModes);
+            GuiPrefabs.CommandButtons(panel, typeof(StackingSelectionViewModel), "SelectBaseObjectCommand", "SelectStackedObjectCommand", "StackSelectionCommand");
+        }
+    }
+}
