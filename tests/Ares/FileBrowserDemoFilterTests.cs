@@ -1,30 +1,61 @@
+using System.Collections.Generic;
 using System.IO;
-using System.Threading.Tasks;
+using System.Linq;
+using CalriNia.ARES.GlobalGUI.ScrollableLists;
 using CalriNia.ARES.Systems.FileBrowser;
+using CalriNia.ARES.Systems.Import.CADImport.Progress;
+using CalriNia.ARES.Systems.WelcomePanel;
+using CalriNia.Services.FileIOService;
+using CalriNia.VeldeLin.Core.Application;
+using CalriNia.VeldeLin.Core.Services;
+using CalriNia.VeldeLin.Definitions.NotificationService;
+using Tests.AresShell;
+using Tests.CalriNiaServices;
+using UnityEngine;
 using Xunit;
 
 namespace Tests.Ares
 {
     /// <summary>
-    /// In demo mode (no space licence) the file browser opens only the demo files it knows by their MD5 digest; any other
-    /// file is refused.
+    /// In demo mode (the licence is refused) the file browser opened from the welcome panel's "import model" opens only the demo
+    /// files it knows by their MD5 digest: a picked file of the user's (the list row's selection) gets the demo-mode notice and
+    /// is not imported.
     /// </summary>
+    [Collection(AresAppCollection.Name)]
     public class FileBrowserDemoFilterTests
     {
+        private readonly AresAppFixture _app;
+        public FileBrowserDemoFilterTests(AresAppFixture app) => _app = app;
+
         [Fact]
-        public async Task DemoModeRefusesAFileThatIsNotOneOfTheDemoFiles()
+        public void InDemoModeAPickedFileThatIsNotADemoFileIsRefused()
         {
-            string path = Path.Combine(Path.GetTempPath(), "ares-demo-" + Path.GetRandomFileName() + ".step");
-            await File.WriteAllTextAsync(path, "ISO-10303-21; HEADER; ENDSEC; DATA; ENDSEC; END-ISO-10303-21;");
+            Assert.True(_app.AllServicesInitialized);
+            var file = new CalriNiaFile(@"root\persistentpath\bracket.step");
+            File.WriteAllText(file.FullSystemPath, "ISO-10303-21; HEADER; ENDSEC; DATA; ENDSEC; END-ISO-10303-21;");
+            var welcome = _app.Session.Container.Resolve<WelcomePanelMediator>();
+            Assert.True(_app.Session.WaitUntilInitialized(welcome));
+            var loaders = _app.Session.SceneComponent<CADImportProgressHandler>().Loaders.Count;
+            var notifications = CalnoDex.GetService<ICalriNiaNotificationService>();
+            var shown = new List<ICalriNiaNotificationContainer>();
+            System.Action<ICalriNiaNotificationContainer> onShown = shown.Add;
+            notifications.NotificationRequested += onShown;
             try
             {
-                string digest = await DemoAllowedFilesFilter.ComputeMD5HashAsync(path);
-                Assert.Matches("^[0-9a-f]{32}$", digest);
-                Assert.False(await new DemoAllowedFilesFilter().CheckIfAllowedAsync(path));
+                _app.Session.InFrame(() => Object.FindObjectOfType<SceneMonoInstaller>().WelcomePanelViewModel.ImportModelCommand.Execute());
+                var browser = Object.FindObjectOfType<FileBrowserGuiElement>();
+                var list = (AresScrollableList)typeof(FileBrowserGuiElement).GetField("_fileScrollableList", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(browser);
+                _app.Session.InFrame(() => ((FileBrowserListItemActions)list.ListItemActionContainer).OnFileIOElementSelect(file));
+                Assert.True(_app.Session.TickUntil(() => shown.OfType<Object>().Any(n => n.name == "DemoModeAcknowledgementNotificationContainer"), 5));
+                Assert.NotNull(Object.FindObjectOfType<FileBrowserGuiElement>());
+                Assert.Equal(loaders, _app.Session.SceneComponent<CADImportProgressHandler>().Loaders.Count);
             }
             finally
             {
-                File.Delete(path);
+                notifications.NotificationRequested -= onShown;
+                _app.Session.InFrame(Object.FindObjectOfType<CalriNiaFileBrowser>().CloseGUI);
+                if (Object.FindObjectOfType<WelcomePanel>() != null) _app.Session.InFrame(welcome.CloseWelcomePanel);
+                File.Delete(file.FullSystemPath);
             }
         }
     }
