@@ -36,6 +36,7 @@ namespace Tests.Ares
             var welcome = _app.Session.Container.Resolve<WelcomePanelMediator>();
             Assert.True(_app.Session.WaitUntilInitialized(welcome));
             var loaders = _app.Session.SceneComponent<CADImportProgressHandler>().Loaders.Count;
+            bool welcomeWasOpen = Object.FindObjectOfType<WelcomePanel>() != null;
             var notifications = CalnoDex.GetService<ICalriNiaNotificationService>();
             var shown = new List<ICalriNiaNotificationContainer>();
             System.Action<ICalriNiaNotificationContainer> onShown = shown.Add;
@@ -53,8 +54,12 @@ namespace Tests.Ares
             finally
             {
                 notifications.NotificationRequested -= onShown;
-                _app.Session.InFrame(Object.FindObjectOfType<CalriNiaFileBrowser>().CloseGUI);
-                if (Object.FindObjectOfType<WelcomePanel>() != null) _app.Session.InFrame(welcome.CloseWelcomePanel);
+                // The browser's close button (which brings the welcome panel back); the app is left as it was found.
+                var close = (Microsoft.MixedReality.Toolkit.UI.Interactable)typeof(FileBrowserGuiElement)
+                    .GetField("_closeButton", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Object.FindObjectOfType<FileBrowserGuiElement>());
+                _app.Session.InFrame(() => close.TriggerOnClick());
+                _app.Session.Tick();
+                if (!welcomeWasOpen && Object.FindObjectOfType<WelcomePanel>() != null) _app.Session.InFrame(welcome.CloseWelcomePanel);
                 File.Delete(file.FullSystemPath);
             }
         }
