@@ -171,6 +171,7 @@ namespace CalriNia.Player.Ares
             ContentScene.Build(sceneComponent);
             var installerTypes = SceneInstallers.Available();
             session.SceneComponents[typeof(SettingsIOMediator)] = session.SettingsIOMediator;
+            ToolsWindowScene.Place(sceneComponent);
             var installers = SceneInstallers.Build(installerTypes, contextObject, sceneObjects, session.SceneComponents);
             sceneContext.Installers = installers;
             ConfigurePrefabs(installers, options);
@@ -192,6 +193,8 @@ namespace CalriNia.Player.Ares
             SpaceManagerScene.Build(sceneComponent);
             MultimediaScene.Build(sceneComponent);
             ObjectInteractionWindow.Build(sceneComponent);
+            ManipulationPanelScene.Build(sceneComponent);
+            ToolsWindowScene.Build(sceneComponent);
             AnnotationScene.Build(sceneComponent);
             TrackingScene.Build(sceneComponent);
             Debug.Log("ARES: the scene installers install the scene: " + string.Join(", ", installerTypes));
@@ -200,6 +203,7 @@ namespace CalriNia.Player.Ares
             // The CalnoDex prefab: the same configuration for every platform container and for both ISAR containers.
             var configuration = AresConfigurations.Build(options);
             session.Configuration = configuration;
+            InteractionWindowTabs.Build(sceneComponent, configuration);
             var container = new ApplicationConfigurationContainer();
             SerializedData.Set(container, "_name", "ARES");
             SerializedData.Set(container, "_supportedPlatform", new GUIPlatformParameters());
