@@ -7,14 +7,19 @@ namespace CalriNia.Player.Ares
 {
     /// <summary>
     /// The file browser window as its art holds it: the browser base of CalriNiaFileBrowser's GUI profile is a detachable panel
-    /// with the browser element (its path header, file list, bookmarks, buttons and toggles blank; the icon material) and the path header with its part and separator prefabs.
+    /// with the browser element (its path header, bookmarks, buttons and toggles blank; the file list's row; the icon material) and the path header with its part and separator prefabs.
     /// </summary>
     public static class FileBrowserScene
     {
         public static void Build(Func<Type, Component> sceneComponent)
         {
             var profile = GuiScene.Profile<FileBrowserGUIProfile>(sceneComponent(typeof(CalriNiaFileBrowser)));
-            profile.BrowserBase = GuiPrefabs.Prefab("FileBrowser", typeof(DetachablePanel), typeof(FileBrowserGuiElement));
+            // Instantiated outside the container: the auto-injecter injects its bookmarks from the scene's.
+            profile.BrowserBase = GuiPrefabs.Prefab("FileBrowser", typeof(Zenject.ZenAutoInjecter), typeof(DetachablePanel), typeof(FileBrowserGuiElement));
+            // The file list's row: an entry's name, extension, size, date, icon, its button and check box.
+            var fileList = (Component)typeof(FileBrowserGuiElement).GetField("_fileScrollableList", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .GetValue(profile.BrowserBase.GetComponent<FileBrowserGuiElement>());
+            GuiPrefabs.ListRows(fileList.gameObject, fileList.GetType(), typeof(FileBrowserListItem));
             // The files' icons: the material each category's icon is drawn with (the icons themselves are blank).
             SerializedData.Set(profile.BrowserBase.GetComponent<FileBrowserGuiElement>(), "_baseIconMaterial",
                 new Material(Shader.Find("Universal Render Pipeline/Unlit")) { name = "FileIcon" });

@@ -54,7 +54,8 @@ namespace CalriNia.Player.Ares
                 if (action.GetComponent<Interactable>() == null) action.gameObject.AddComponent<Interactable>();
         }
 
-        /// <summary>Gives the prefab's scrollable lists of the list class their row prefab (a blank one of the row class).</summary>
+        /// <summary>Gives the prefab's scrollable lists of the list class their row prefab (a blank one of the row class) and lays
+        /// their rows' field into the content list.</summary>
         public static void ListRows(GameObject prefab, Type list, Type row)
         {
             foreach (var scrollableList in prefab.GetComponentsInChildren(list, true))
@@ -63,6 +64,13 @@ namespace CalriNia.Player.Ares
                 var rowPrefab = Prefab(row.Name, typeof(RectTransform), row);
                 rowPrefab.GetComponent<RectTransform>().sizeDelta = new Vector2(100, 10);
                 SerializedData.Set(scrollableList, "_listItemPrefab", rowPrefab.GetComponent(row));
+                // The rows' field fills the content list (the list's rectangle, less its padding, holds as many rows as fit).
+                if (scrollableList is CalriNia.ARES.GlobalGUI.ScrollableLists.AresScrollableList { ContentField: var field } aresList)
+                {
+                    field.SetParent(aresList.ContentList, false);
+                    field.anchorMin = Vector2.zero;
+                    field.anchorMax = Vector2.one;
+                }
             }
         }
     }

@@ -7,8 +7,9 @@ using Xunit;
 namespace Tests.AresShell
 {
     /// <summary>
-    /// The file browser: the welcome panel's "import model" closes the panel and opens the browser window where the panel was;
-    /// its close button closes it.
+    /// The file browser: the welcome panel's "import model" closes the panel and opens the browser window where the panel was,
+    /// listing the demo folder's files (demo mode: the licence is refused); a picked file that is none of the demo files is
+    /// refused with the demo-mode notice; its close button closes it.
     /// </summary>
     [Collection(AresAppCollection.Name)]
     public class FileBrowserWindowTests
@@ -17,27 +18,47 @@ namespace Tests.AresShell
         public FileBrowserWindowTests(AresAppFixture app) => _app = app;
 
         [Fact]
-        public void ImportModelOpensTheBrowserAndItsCloseButtonClosesIt()
+        public void ImportModelOpensTheBrowserListingTheDemoFolder()
         {
             Assert.True(_app.AllServicesInitialized);
             var welcome = _app.Session.Container.Resolve<WelcomePanelMediator>();
             Assert.True(_app.Session.WaitUntilInitialized(welcome));
             var viewModel = Object.FindObjectOfType<SceneMonoInstaller>().WelcomePanelViewModel;
+            string file = System.IO.Path.Combine(Application.streamingAssetsPath, "valve.gltf");
+            System.IO.File.WriteAllText(file, "{}");
+            var notices = new System.Collections.Generic.List<CalriNia.VeldeLin.Definitions.NotificationService.ICalriNiaNotificationContainer>();
+            CalriNia.VeldeLin.Core.Application.CalnoDex.NotificationService.NotificationRequested += notices.Add;
+            try
+            {
+                _app.Session.InFrame(() => viewModel.ImportModelCommand.Execute());
+                _app.Session.Tick();
+                var browser = Object.FindObjectOfType<FileBrowserGuiElement>();
+                Assert.NotNull(browser);
+                Assert.Null(Object.FindObjectOfType<WelcomePanel>());
 
-            _app.Session.InFrame(() => viewModel.ImportModelCommand.Execute());
-            _app.Session.Tick();
-            var browser = Object.FindObjectOfType<FileBrowserGuiElement>();
-            Assert.NotNull(browser);
-            Assert.Null(Object.FindObjectOfType<WelcomePanel>());
+                FileBrowserListItem row = null;
+                Assert.True(_app.Session.TickUntil(() => (row = System.Linq.Enumerable.FirstOrDefault(browser.GetComponentsInChildren<FileBrowserListItem>(),
+                    r => (r.Value as FileBrowserListItemContainer)?.FileIOElement.FullSystemPath == file)) != null, 5));
+                _app.Session.Click(row.gameObject.Button("_selectButton"));
+                Assert.True(_app.Session.TickUntil(() => notices.Count > 0, 5));
+                Assert.Same(typeof(CalriNiaFileBrowser).GetField("DemoModeAcknowledgementNotificationContainer", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                    .GetValue(Object.FindObjectOfType<CalriNiaFileBrowser>()), notices[0]);
+                Assert.Same(browser, Object.FindObjectOfType<FileBrowserGuiElement>());
 
-            // The browser's own close button (the panel's title bar has one too): the one the browser element names.
-            var close = (Microsoft.MixedReality.Toolkit.UI.Interactable)typeof(FileBrowserGuiElement)
-                .GetField("_closeButton", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(browser);
-            _app.Session.InFrame(() => close.TriggerOnClick());
-            _app.Session.Tick();
-            Assert.Null(Object.FindObjectOfType<FileBrowserGuiElement>());
-            _app.Session.Tick();
-            if (Object.FindObjectOfType<WelcomePanel>() != null) _app.Session.InFrame(welcome.CloseWelcomePanel);
+                // The browser's own close button (the panel's title bar has one too): the one the browser element names.
+                var close = (Microsoft.MixedReality.Toolkit.UI.Interactable)typeof(FileBrowserGuiElement)
+                    .GetField("_closeButton", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(browser);
+                _app.Session.InFrame(() => close.TriggerOnClick());
+                _app.Session.Tick();
+                Assert.Null(Object.FindObjectOfType<FileBrowserGuiElement>());
+                _app.Session.Tick();
+                if (Object.FindObjectOfType<WelcomePanel>() != null) _app.Session.InFrame(welcome.CloseWelcomePanel);
+            }
+            finally
+            {
+                CalriNia.VeldeLin.Core.Application.CalnoDex.NotificationService.NotificationRequested -= notices.Add;
+                System.IO.File.Delete(file);
+            }
         }
     }
 }
