@@ -12,7 +12,7 @@ namespace Tests.Ares
 {
     /// <summary>
     /// The multimedia panel: its "load file" button opens the file browser for media files; a space's saved image gets an image
-    /// player placed where it was saved.
+    /// player placed where it was saved, showing the image.
     /// </summary>
     [Collection(AresAppCollection.Name)]
     public class MultimediaTests
@@ -39,12 +39,14 @@ namespace Tests.Ares
                 Assert.NotNull(Object.FindObjectOfType<FileBrowserGuiElement>());
                 _app.Session.InFrame(Object.FindObjectOfType<CalriNiaFileBrowser>().CloseGUI);
 
-                // A space's saved media (as loading the space hands them over): each gets its player, placed as saved.
-                var saved = new MultimediaSaveDataItem { Path = @"system\" + image, OriginalPath = image, IsOpen = true, Position = new Vector3(0, 1, 2), Rotation = Quaternion.identity };
+                // A space's saved media (as loading the space hands them over; saved with the file's system path): each gets its
+                // player, placed as saved, showing the file's image.
+                var saved = new MultimediaSaveDataItem { Path = image, OriginalPath = image, IsOpen = true, Position = new Vector3(0, 1, 2), Rotation = Quaternion.identity };
                 _app.Session.InFrame(() => multimedia.LoadSavedData(new List<MultimediaSaveDataItem> { saved }));
                 var player = Object.FindObjectOfType<ImageReaderUI>();
                 Assert.NotNull(player);
                 Assert.Equal(new Vector3(0, 1, 2), player.transform.position);
+                Assert.Equal(1, player.GetComponentInChildren<UnityEngine.UI.RawImage>(true).texture?.width);
             }
             finally
             {

@@ -408,7 +408,7 @@ private void FileBrowser_FilePicked(ICalriNiaFile obj)
             {
                 var itemData = new MultimediaItemData()
                 {
-                    CurrentCalriNiaFile = new CalriNiaFile(mediaFile.Path),
+                    CurrentCalriNiaFile = new CalriNiaFile(mediaFile.Path, isDisplayPath: false),
                     OriginalUrl = mediaFile.OriginalPath,
                     SpawnPosition = mediaFile.Position,
                     SpawnRotation = mediaFile.Rotation
