@@ -5,6 +5,7 @@ using CalriNia.Assembly.HandMenu;
 using CalriNia.Assembly.Recording.Screenshot;
 using CalriNia.Assembly.Scripts.DataBinding.MVVM;
 using CalriNia.Assembly.Utilities;
+using CalriNia.ARES.Runtime.GlobalGUI.DataBinding.Binders;
 using UnityEngine;
 using Zenject;
 
@@ -14,7 +15,8 @@ namespace CalriNia.Player.Ares
     /// 004's Assembly Extension prefab, which 035 SceneMonoInstaller instantiates for its AssemblyExtensionZenjectBindingTarget
     /// field (FromComponentInNewPrefab, NonLazy): on its root the binding target, AppManager with its AssemblyImporter and a
     /// GameObjectContext whose installers are the target's Zenject binding and AssemblyExtensionInstaller (with the view-model
-    /// assets and the assembly menu's mediator); as children the step spawner and the screenshot recorder the installer finds.
+    /// assets and the assembly menu's mediator); as children the step spawner and the screenshot recorder the installer finds, and
+    /// the assembly hand menu (the hand-menu view model's view).
     /// </summary>
     public static class AssemblyExtensionPrefab
     {
@@ -52,6 +54,8 @@ namespace CalriNia.Player.Ares
                 extension.WorkInstructionsModel = ScriptableObject.CreateInstance<WorkInstructionsModel>();
                 extension.WorkInstructionsPanelViewModel = ScriptableObject.CreateInstance<WorkInstructionsPanelViewModel>();
                 extension.AssemblyHandMenuViewModel = ScriptableObject.CreateInstance<AssemblyHandMenuViewModel>();
+                extension.AssemblyHandMenuViewModel.name = nameof(AssemblyHandMenuViewModel);
+                AssemblyHandMenu(prefab, extension.AssemblyHandMenuViewModel);
                 extension.TimeMarkerViewModel = ScriptableObject.CreateInstance<AssemblyTimeMarkerSubPanelViewModel>();
                 extension.AssemblyExtensionPanelGuiMediator = Child("AssemblyExtensionPanel", prefab).AddComponent<AssemblyExtensionPanelGuiMediator>();
                 GuiScene.Build(new Component[] { extension.AssemblyExtensionPanelGuiMediator });
@@ -61,6 +65,30 @@ namespace CalriNia.Player.Ares
                     tab.gameObject.AddComponent<Microsoft.MixedReality.Toolkit.UX.RectTransformColliderFitter>();
                 context.Installers = new MonoInstaller[] { binding, extension };
             }
+        }
+
+        /// <summary>The assembly hand menu beside the palm-up bar, the hand-menu view model's view: its button, shown while the
+        /// view model shows the menu (the bar open, an assembly imported), runs the command that opens the assembly menu.</summary>
+        static void AssemblyHandMenu(GameObject prefab, AssemblyHandMenuViewModel viewModel)
+        {
+            var menu = Child("AssemblyHandMenu", prefab);
+            menu.AddComponent<Peppermint.DataBinding.DataContext>();
+            menu.AddComponent<CalriNia.ARES.Runtime.GlobalGUI.DataBinding.SerializedDataContextRegister>().ViewModel = viewModel;
+            var button = Child("OpenAssemblyMenu", menu);
+            button.AddComponent<Microsoft.MixedReality.Toolkit.UI.Interactable>();
+            button.AddComponent<Microsoft.MixedReality.Toolkit.UI.PressableButton>();
+            SerializedData.Set(button.AddComponent<PressableButtonBinder>(), "BindingPath", BindingPath(nameof(viewModel.OpenAssemblyMenuCommand)));
+            var visibility = menu.AddComponent<BoolElementActivator>();
+            SerializedData.Set(visibility, "_bindingPath", BindingPath(nameof(viewModel.IsHandMenuVisible)));
+            SerializedData.Set(visibility, "_targetObjects", new List<GameObject> { button });
+        }
+
+        /// <summary>A binder's path: the property of the hand-menu view model.</summary>
+        static BindingPath BindingPath(string property)
+        {
+            var path = new BindingPath();
+            SerializedData.Set(path, "ViewModel", new Microsoft.MixedReality.Toolkit.Utilities.SystemType(typeof(AssemblyHandMenuViewModel)));
+            return SerializedData.Set(path, "Path", property);
         }
 
         static GameObject Child(string name, GameObject parent)

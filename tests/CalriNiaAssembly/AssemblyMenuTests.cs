@@ -1,5 +1,9 @@
 using CalriNia.Assembly.GUI;
+using CalriNia.ARES.Runtime.GlobalGUI.DataBinding.Binders;
 using CalriNia.ARES.Systems.HandMenu;
+using CalriNia.ARES.Systems.SceneManagement;
+using CalriNia.VeldeLin.Core.GUI;
+using Microsoft.MixedReality.Toolkit.Utilities;
 using Tests.AresShell;
 using Tests.CalriNiaServices;
 using UnityEngine;
@@ -7,8 +11,9 @@ using Xunit;
 
 namespace Tests.CalriNiaAssembly
 {
-    /// <summary>The assembly hand menu's button opens the Assembly Extension's menu (its panel with the training-mode tabs) through
-    /// the hand menu's routing.</summary>
+    /// <summary>With an assembly imported, opening the palm-up hand menu shows the assembly hand menu; its button opens the
+    /// Assembly Extension's menu (its panel with the training-mode tabs) through the hand menu's routing, attached to the hand
+    /// menu.</summary>
     [Collection(AresAppCollection.Name)]
     public class AssemblyMenuTests
     {
@@ -20,24 +25,26 @@ namespace Tests.CalriNiaAssembly
         {
             Assert.True(_app.AllServicesInitialized);
             var handMenu = _app.Session.Container.Resolve<HandMenubarMediator>();
-            var assemblyHandMenu = Object.FindObjectOfType<AssemblyExtensionInstaller>().AssemblyHandMenuViewModel;
-            Assert.True(_app.Session.TickUntil(() => handMenu.IsInitialized && assemblyHandMenu.OpenAssemblyMenuCommand != null, 10));
-            var exceptions = new System.Collections.Generic.List<string>();
-            Application.LogCallback onLog = (message, _, type) => { if (type == LogType.Exception) exceptions.Add(message); };
-            Application.logMessageReceived += onLog;
+            Assert.True(_app.Session.TickUntil(() => handMenu.IsInitialized, 10));
+            Assert.NotNull(AssemblyExtensionScene.Import(_app, "AssemblySequence_Bracket [v2024.0.0.0]", "Bracket"));
+            var button = System.Linq.Enumerable.Single(Object.FindObjectsOfType<PressableButtonBinder>(true), b => b.name == "OpenAssemblyMenu").gameObject;
+            Assert.False(button.activeInHierarchy);
+            handMenu.SetCurrentHandedness(Handedness.Right);
+            _app.Session.InFrame(handMenu.OpenGUI);
             try
             {
-                _app.Session.InFrame(() => assemblyHandMenu.OpenAssemblyMenuCommand.Execute());
-                Application.logMessageReceived -= onLog;
-                Assert.Empty(exceptions);
+                Assert.True(_app.Session.TickUntil(() => button.activeInHierarchy, 5));
+                _app.Session.Click(button.transform);
                 var panel = Object.FindObjectOfType<AssemblyMenuGuiPanel>();
                 Assert.NotNull(panel);
                 Assert.True(AssemblyExtensionScene.Resolve<AssemblyExtensionPanelGuiMediator>().IsGuiMediatorActive);
+                Assert.Equal(MainMenuItemId.AssemblyExtension, handMenu.AllMenus[panel.DetachableMenu]);
+                Assert.True(panel.DetachableMenu.IsAttached);
             }
             finally
             {
-                Application.logMessageReceived -= onLog;
                 _app.Session.InFrame(AssemblyExtensionScene.Resolve<AssemblyExtensionPanelGuiMediator>().CloseGUI);
+                _app.Session.InFrame(handMenu.CloseGUI);
             }
         }
     }
