@@ -51,6 +51,7 @@ namespace Absorber.Player
             AbsorberMapillary.Register();
             AbsorberDevices.Register();
             Engine.Boot(new[] { typeof(AbsorberBootstrapper).Assembly }, AbsorberScenes.StartSceneName);
+            session.ConnectionApproval.Password = session.Bootstrapper.debugPassword = options.Password;
             return session;
         }
     }
