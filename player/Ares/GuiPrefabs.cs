@@ -96,7 +96,8 @@ namespace CalriNia.Player.Ares
             return holder;
         }
 
-        /// <summary>Gives the prefab's scrollable lists of the list class their row prefab (a blank one of the row class).</summary>
+        /// <summary>Gives the prefab's scrollable lists of the list class their row prefab (a blank one of the row class) and lays
+        /// their rows' field into the content list.</summary>
         public static void ListRows(GameObject prefab, Type list, Type row)
         {
             foreach (var scrollableList in prefab.GetComponentsInChildren(list, true))
@@ -105,6 +106,13 @@ namespace CalriNia.Player.Ares
                 var rowPrefab = Prefab(row.Name, typeof(RectTransform), row);
                 rowPrefab.GetComponent<RectTransform>().sizeDelta = new Vector2(100, 10);
                 SerializedData.Set(scrollableList, "_listItemPrefab", rowPrefab.GetComponent(row));
+                // The rows' field fills the content list (the list's rectangle, less its padding, holds as many rows as fit).
+                if (scrollableList is CalriNia.ARES.GlobalGUI.ScrollableLists.AresScrollableList { ContentField: var field } aresList)
+                {
+                    field.SetParent(aresList.ContentList, false);
+                    field.anchorMin = Vector2.zero;
+                    field.anchorMax = Vector2.one;
+                }
             }
         }
     }
