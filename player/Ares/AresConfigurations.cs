@@ -264,7 +264,7 @@ namespace CalriNia.Player.Ares
             return category;
         }
 
-        /// <summary>The manipulation service's assets: ARES's move, rotate and scale tools, its free and stepwise constraints and every option list
+        /// <summary>The manipulation service's assets: ARES's move, rotate and scale tools (with their widgets), its free and stepwise constraints and every option list
         /// (the service's sanity check wants one active entry in each).</summary>
         static void ManipulationOptions(CalriNiaManipulationServiceConfiguration m)
         {
@@ -274,6 +274,7 @@ namespace CalriNia.Player.Ares
                 var t = ScriptableObject.CreateInstance<CalriNia.ARES.Systems.ObjectInteraction.Manipulation.LocalizedManipulationToolConfiguration>();
                 t.name = tool;
                 t.ToolType = new SystemType(ScriptType("CalriNia.ARES.Systems.ObjectInteraction.Manipulation." + tool));
+                t.WidgetPrefab = ManipulationWidgets.Widget(tool);
                 tools.Add(t);
             }
             SerializedData.Set(m, "_availableToolConfigurations", tools);

@@ -1,12 +1,14 @@
 using System;
+using CalriNia.ARES.GlobalGUI.Toggles;
 using CalriNia.ARES.Systems.ObjectInteraction.Manipulation;
 using UnityEngine;
+using UnityEngine.Events;
 
 namespace CalriNia.Player.Ares
 {
     /// <summary>
     /// The manipulation panel (the interaction window's manipulation tab) as its art holds it: its toggles, axis buttons and step
-    /// drop-downs (the move steps' in a row per unit system) filled down to their leaves (the step toggles unlocalized, the bounding-box toggle an app action), injected from the scene when the controller instantiates it (the drop-downs listen
+    /// drop-downs (the move steps' in a row per unit system) filled down to their leaves (the step toggles unlocalized, the bounding-box toggle an app action, the choice toggles' step buttons), injected from the scene when the controller instantiates it (the drop-downs listen
     /// to the hand controllers' input).
     /// </summary>
     public static class ManipulationPanelScene
@@ -24,6 +26,18 @@ namespace CalriNia.Player.Ares
             // The step toggles show plain numbers (the panel hands them texts).
             foreach (var toggle in new[] { "_moveStepToggle", "_rotationStepToggle", "_scaleStepToggle" })
                 SerializedData.Set(SerializedData.Get(SerializedData.Get(panel, toggle), "_circularToggle"), "_localize", false);
+            // Each choice toggle holds its circular toggle, whose step buttons call its steps (the art's persistent calls).
+            foreach (var labeled in panel.GetComponentsInChildren<LabeledCircularToggle>(true))
+            {
+                var toggle = (CircularToggle)SerializedData.Get(labeled, "_circularToggle");
+                toggle.transform.SetParent(labeled.transform, false);
+                foreach (var (button, step) in new[] { ("_previousButton", (UnityAction)toggle.PreviousButtonClicked), ("_nextButton", toggle.NextButtonClicked) })
+                {
+                    var interactable = (Microsoft.MixedReality.Toolkit.UI.Interactable)SerializedData.Get(toggle, button);
+                    interactable.transform.SetParent(toggle.transform, false);
+                    UnityEditor.Events.UnityEventTools.AddVoidPersistentListener(interactable.OnClick, step);
+                }
+            }
         }
     }
 }

@@ -100,15 +100,18 @@ namespace Tests.Ares
             _lastTap = Time.time;
         }
 
-        /// <summary>Pinches the target with the hand's ray, drags it by the offset and lets go.</summary>
-        public void Drag(GameObject target, Vector3 offset)
+        /// <summary>Pinches the target with the hand's ray, drags it by the offsets (a frame each) and lets go.</summary>
+        public void Drag(GameObject target, params Vector3[] offsets)
         {
             var input = CoreServices.InputSystem;
             var select = new MixedRealityInputAction(1, "Select", AxisType.Digital);
             ((PointerResult)_pointer.Result).CurrentPointerTarget = target;
             _app.Session.InFrame(() => input.RaisePointerDown(_pointer, select, Handedness.Right, _source));
-            _pointer.transform.position += offset;
-            _app.Session.InFrame(() => input.RaisePointerDragged(_pointer, select, Handedness.Right, _source));
+            foreach (var offset in offsets)
+            {
+                _pointer.transform.position += offset;
+                _app.Session.InFrame(() => input.RaisePointerDragged(_pointer, select, Handedness.Right, _source));
+            }
             _app.Session.InFrame(() => input.RaisePointerUp(_pointer, select, Handedness.Right, _source));
             ((PointerResult)_pointer.Result).CurrentPointerTarget = null;
         }

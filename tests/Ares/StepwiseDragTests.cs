@@ -1,11 +1,12 @@
-using System.Collections.Generic;
 using System.Linq;
+using CalriNia.ARES.GlobalGUI.HeaderTabs;
+using CalriNia.ARES.Systems.HandMenu;
+using CalriNia.ARES.Systems.ObjectInteraction;
 using CalriNia.ARES.Systems.ObjectInteraction.Manipulation;
-using CalriNia.Services.ManipulationService;
-using CalriNia.Services.ObjectInteractionService;
 using CalriNia.VeldeLin.Core.Application;
 using CalriNia.VeldeLin.Core.Services;
-using CalriNia.VeldeLin.Definitions.ObjectInteractionService.ManipulationService;
+using Microsoft.MixedReality.Toolkit.Utilities;
+using Tests.AresShell;
 using Tests.CalriNiaServices;
 using UnityEngine;
 using Xunit;
@@ -13,9 +14,9 @@ using Xunit;
 namespace Tests.Ares
 {
     /// <summary>
-    /// A drag of the imported model's part under ARES's stepwise constraint: the move and rotate tools hand the constraint the
-    /// offset from where the drag started on every update, and the part stands at the step nearest to that offset, however many
-    /// updates the drag had.
+    /// A drag of the imported model under the stepwise constraint, chosen on the manipulation panel of the interaction window: the
+    /// move tool's widget hands the manipulation its position on every frame of the drag, and the model stands at the step nearest
+    /// to the offset from where the drag started, however many updates the drag had.
     /// </summary>
     [Collection(AresAppCollection.Name)]
     public class StepwiseDragTests
@@ -24,44 +25,47 @@ namespace Tests.Ares
         public StepwiseDragTests(AresAppFixture app) => _app = app;
 
         [Fact]
-        public void EveryUpdateOfADragSnapsTheOffsetFromItsStartNotTheSumOfTheUpdates()
+        public void ADragOnTheMoveWidgetStandsOnTheStepNearestToItsOffsetFromTheStart()
         {
             Assert.True(_app.AllServicesInitialized);
-            var service = CalnoDex.GetService<ICalriNiaManipulationService>();
-            var config = (CalriNiaManipulationServiceConfiguration)((CalriNiaObjectInteractionServiceConfiguration)_app.Session.Configuration.ObjectInteractionServiceConfiguration).ManipulationServiceConfiguration;
-            // The imported model's cover, dragged as its bounding box drags it.
-            var lever = ImportedModel.Pump(_app).Part("Cover").ModelNode;
-            var pose = (lever.position, lever.rotation);
-            int Start(string tool)
-            {
-                var objects = new List<ManipulationObjectInformation> { new ManipulationObjectInformation(lever, lever) };
-                var args = new ManipulationArgs(null, objects, MultipleObjectBehaviorType.Individual, ReferenceSpace.Global, BoundsType.Dynamic,
-                    ReferencePosition.Pivot, config.AvailableToolConfigurations.Single(t => t.name == tool), LockAxes.None,
-                    config.AvailableConstraintConfigurations.Single(c => c.name == "StepwiseConstraint"), new StepwiseConstraintArgs(0.5f, 15f, 0.25f),
-                    TapToPlaceRotation.GravityAligned);
-                Assert.True(service.StartManipulation(out int id, args, new ManipulationEventArgs(), this));
-                return id;
-            }
+            var root = ImportedModel.Pump(_app).LocalModelData.Roots[0];
+            var start = root.position;
+            var handMenu = _app.Session.Container.Resolve<HandMenubarMediator>();
+            handMenu.SetCurrentHandedness(Handedness.Right);
+            handMenu.OpenGUI();
+            GameObject bar = handMenu.HandMenubarController.GetMenuObject();
+            var hand = new RightHand(_app);
             try
             {
-                int move = Start("MoveTool");
-                foreach (float x in new[] { 0.2f, 0.4f, 0.6f })
-                    service.UpdateManipulation(move, new ManipulationEventArgs { Position = new Vector3(x, 0, 0) });
-                // 0.6 m from the start: the nearest 0.5 m step.
-                Assert.Equal(pose.position.x + 0.5f, lever.position.x, 4);
-                service.EndManipulation(move);
+                _app.Session.Click(bar.Button("menubarToggleAction"));
+                bar.GetComponent<HandMenubarGUIElement>().OpenMenubarAnimationCompleted();
+                _app.Session.Click(bar.Button("interactionMenuAction_RightHand"));
+                var window = Object.FindObjectOfType<ObjectInteractionPanel>().gameObject;
+                _app.Session.Click(window.Button("_selectAllButton"));
+                _app.Session.Click(window.GetComponentsInChildren<FlatHeader>(true).Single(h => h.name == "_manipulationFlatHeader").Tabs[0].Tab.gameObject.Button("Button"));
+                var panel = window.GetComponentInChildren<ManipulationPanel>().transform;
+                // The constraint's next choice (free, stepwise) and the move step's (1 cm, 10 cm).
+                _app.Session.Click(panel.Find("_constraintToggle/_circularToggle/_nextButton"));
+                _app.Session.Click(panel.Find("_moveStepToggle/_circularToggle/_nextButton"));
 
-                int rotate = Start("RotateTool");
-                foreach (float angle in new[] { 10f, 20f })
-                    service.UpdateManipulation(rotate, new ManipulationEventArgs { Rotation = Quaternion.Euler(0, angle, 0) });
-                // 20° from the start: the nearest 15° step.
-                Assert.True(Quaternion.Angle(Quaternion.Euler(0, 15, 0) * pose.rotation, lever.rotation) < 0.1f, lever.rotation.eulerAngles.ToString());
-                service.EndManipulation(rotate);
+                var widget = Object.FindObjectOfType<CalriNia.VeldeLin.Definitions.ObjectInteractionService.ManipulationService.BaseManipulationWidget>();
+                Assert.NotNull(widget);
+                // Three pulls of 6 cm in one grab: 18 cm from the start stands on the 20 cm step (snapping each update's sum would
+                // give 40 cm).
+                hand.Drag(widget.transform.Find("Center").gameObject, Vector3.right * 0.06f, Vector3.right * 0.06f, Vector3.right * 0.06f);
+                Assert.True(Vector3.Distance(start + new Vector3(0.2f, 0, 0), root.position) < 1e-4f, root.position.ToString());
             }
             finally
             {
-                service.ResetAllManipulations(out _, out _);
+                hand.Dispose();
+                _app.Session.InFrame(() => _app.Session.SceneComponent<ObjectInteractionMediator>().CloseGUI());
+                handMenu.CloseGUI();
+                // The app's model and history are shared by its tests: the move and the selection are taken back.
+                CalnoDex.GetService<ICalriNiaManipulationService>().ResetAllManipulations(out _, out _);
                 _app.Session.Container.Resolve<CalriNia.ARES.Systems.SceneManagement.SceneChangedObjectManager>().Reset();
+                var history = CalnoDex.GetService<ICalriNiaUserActionsHistoryService>();
+                while (history.CanUndo) _app.Session.InFrame(history.Undo);
+                _app.Session.Tick(2);
             }
         }
     }

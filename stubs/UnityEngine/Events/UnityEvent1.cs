@@ -1,4 +1,5 @@
-// Stand-in for Unity's UnityEngine.Events.UnityEvent<T0> (core module): listeners added at run time, called in order by Invoke.
+// Stand-in for Unity's UnityEngine.Events.UnityEvent<T0> (core module): persistent calls (methods without an argument), then the
+// listeners added at run time, called in order by Invoke.
 using System;
 
 namespace UnityEngine.Events
@@ -14,6 +15,7 @@ namespace UnityEngine.Events
 
         public void Invoke(T0 arg0)
         {
+            InvokePersistentCalls();
             foreach (var d in Snapshot())
             {
                 ((UnityAction<T0>)d)(arg0);

@@ -17,8 +17,8 @@ namespace CalriNia.VeldeLin.Definitions.ObjectInteractionService.ManipulationSer
         /// Objects rotate and scale around their individual origin.
         /// </summary>
         Individual,
-        PivotCenter,
-        IndividualCenter,
+        PivotCenter = Simultaneous,
+        IndividualCenter = Individual,
         Collective,
     }
 }
