@@ -146,10 +146,18 @@ namespace CalriNia.Player.Ares
             var selection = Service<CalriNiaSelectionServiceConfiguration>(typeof(CalriNiaSelectionService), "Selection Service", 12, "_selectionServiceImplementation");
             // ARES selects on the dynamic raycast system's meshes (the selection panel looks for their SRCMesh components).
             SerializedData.Set(selection, "_rayCast", new SystemType(ScriptType("CalriNia.ARES.Runtime.RaycastSystem.Scripts.DRCSRaycast")));
-            var pointTool = ScriptableObject.CreateInstance<CalriNia.ARES.Systems.ObjectInteraction.Selection.LocalizedSelectionToolConfiguration>();
-            pointTool.name = "Point and Commit Selection";
-            pointTool.ToolType = new SystemType(ScriptType("CalriNia.ARES.Systems.ObjectInteraction.Selection.PointNCommitSelection"));
-            SerializedData.Set(selection, "_availableToolConfigurations", new List<CalriNia.VeldeLin.Definitions.ObjectInteractionService.SelectionService.BaseSelectionToolConfiguration> { pointTool });
+            // Its tools (point and commit first, the panel's default), each with its widget.
+            var selectionTools = new List<CalriNia.VeldeLin.Definitions.ObjectInteractionService.SelectionService.BaseSelectionToolConfiguration>();
+            foreach (var tool in new[] { "PointNCommitSelection", "BoxSelection", "SphereSelection", "CyclopsSelection" })
+            {
+                var t = ScriptableObject.CreateInstance<CalriNia.ARES.Systems.ObjectInteraction.Selection.LocalizedSelectionToolConfiguration>();
+                t.name = tool;
+                t.ToolType = new SystemType(ScriptType("CalriNia.ARES.Systems.ObjectInteraction.Selection." + tool));
+                t.WidgetPrefab = SelectionWidgets.Controller(tool);
+                t.LocalizedString = new UnityEngine.Localization.LocalizedString("Selection", tool);
+                selectionTools.Add(t);
+            }
+            SerializedData.Set(selection, "_availableToolConfigurations", selectionTools);
             var modes = new List<CalriNia.VeldeLin.Definitions.ObjectInteractionService.SelectionService.BaseSelectionModeOption>();
             foreach (var mode in new[] { typeof(ReplaceSelectionMode), typeof(AddSelectionMode), typeof(RemoveSelectionMode), typeof(IntersectSelectionMode) })
             {

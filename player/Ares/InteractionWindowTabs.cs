@@ -8,7 +8,7 @@ namespace CalriNia.Player.Ares
 {
     /// <summary>
     /// The object-interaction window's manipulation header as its art holds it: a tab per manipulation tool of the manipulation
-    /// service's configuration (move, rotate, scale, in its order), each tab with its button, label and highlight.
+    /// service's configuration (move, rotate, scale, in its order), and a selection tab per selection mode, each tab with its button, label and highlight.
     /// </summary>
     public static class InteractionWindowTabs
     {
@@ -18,6 +18,9 @@ namespace CalriNia.Player.Ares
             var manipulation = (CalriNia.Services.ManipulationService.CalriNiaManipulationServiceConfiguration)((CalriNia.Services.ObjectInteractionService.CalriNiaObjectInteractionServiceConfiguration)
                 configuration.ObjectInteractionServiceConfiguration).ManipulationServiceConfiguration;
             Tabs((FlatHeader)SerializedData.Get(window, "_manipulationFlatHeader"), manipulation.AvailableToolConfigurations.Count);
+            // The selection header: a tab per selection mode of the selection service's configuration.
+            Tabs((FlatHeader)SerializedData.Get(window, "_flatHeader"), ((CalriNia.Services.SelectionService.CalriNiaSelectionServiceConfiguration)((CalriNia.Services.ObjectInteractionService.CalriNiaObjectInteractionServiceConfiguration)
+                configuration.ObjectInteractionServiceConfiguration).SelectionServiceConfiguration).AvailableSelectionModes.Count);
         }
 
         /// <summary>Gives the header a profile with the number of tabs and the tab prefab.</summary>

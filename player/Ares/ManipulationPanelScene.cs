@@ -31,12 +31,18 @@ namespace CalriNia.Player.Ares
             {
                 var toggle = (CircularToggle)SerializedData.Get(labeled, "_circularToggle");
                 toggle.transform.SetParent(labeled.transform, false);
-                foreach (var (button, step) in new[] { ("_previousButton", (UnityAction)toggle.PreviousButtonClicked), ("_nextButton", toggle.NextButtonClicked) })
-                {
-                    var interactable = (Microsoft.MixedReality.Toolkit.UI.Interactable)SerializedData.Get(toggle, button);
-                    interactable.transform.SetParent(toggle.transform, false);
-                    UnityEditor.Events.UnityEventTools.AddVoidPersistentListener(interactable.OnClick, step);
-                }
+                StepButtons(toggle);
+            }
+        }
+
+        /// <summary>A circular toggle's previous and next buttons, under the toggle, calling its steps.</summary>
+        internal static void StepButtons(CircularToggle toggle)
+        {
+            foreach (var (button, step) in new[] { ("_previousButton", (UnityAction)toggle.PreviousButtonClicked), ("_nextButton", toggle.NextButtonClicked) })
+            {
+                var interactable = (Microsoft.MixedReality.Toolkit.UI.Interactable)SerializedData.Get(toggle, button);
+                interactable.transform.SetParent(toggle.transform, false);
+                UnityEditor.Events.UnityEventTools.AddVoidPersistentListener(interactable.OnClick, step);
             }
         }
     }

@@ -11,7 +11,7 @@ namespace CalriNia.Player.Ares
     /// <summary>
     /// The object-interaction window's tabs as its inspector holds them: the selection and manipulation panels, which the window
     /// hands the scene's undo/redo mediator (their selection and manipulation steps are logged through it), with their header tabs;
-    /// the selection panel's toggles as its art holds them.
+    /// the selection panel's toggles (their step buttons) as its art holds them.
     /// </summary>
     public static class ObjectInteractionWindow
     {
@@ -38,6 +38,8 @@ namespace CalriNia.Player.Ares
             var selectionPanel = GuiScene.Profile<SelectionGUIProfile>(sceneComponent(typeof(SelectionPanelMediator))).SelectionPanelPrefab;
             SerializedData.Set(System.Linq.Enumerable.Single(selectionPanel.GetComponentsInChildren<CalriNia.ARES.GlobalGUI.Toggles.CircularToggle>(true),
                 toggle => toggle.name == "_suggestionThresholdToggle"), "_localize", false);
+            // Its circular toggles (tool, suggestion threshold) step with their buttons.
+            foreach (var toggle in selectionPanel.GetComponentsInChildren<CalriNia.ARES.GlobalGUI.Toggles.CircularToggle>(true)) ManipulationPanelScene.StepButtons(toggle);
             // Its selection-and-manipulation toggle carries the app's action beside its interactable.
             selectionPanel.transform.Find("_selectionManipulationToggle").gameObject.AddComponent<CalriNia.VeldeLin.Definitions.UserInterface.CalriNiaAction>();
         }

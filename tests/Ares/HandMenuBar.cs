@@ -116,6 +116,13 @@ namespace Tests.Ares
             ((PointerResult)_pointer.Result).CurrentPointerTarget = null;
         }
 
+        /// <summary>Aims the hand's ray from the point along the direction and air taps on what it points at (a pointer click).</summary>
+        public void Click(Vector3 from, Vector3 direction)
+        {
+            _pointer.transform.SetPositionAndRotation(from, Quaternion.LookRotation(direction));
+            _app.Session.InFrame(() => CoreServices.InputSystem.RaisePointerClicked(_pointer, new MixedRealityInputAction(1, "Select", AxisType.Digital), 1, Handedness.Right, _source));
+        }
+
         public void Dispose()
         {
             CoreServices.InputSystem.RaiseSourceLost(_source, _controller);

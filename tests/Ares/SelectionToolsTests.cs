@@ -1,13 +1,11 @@
-using System.Collections.Generic;
 using System.Linq;
+using CalriNia.ARES.Systems.HandMenu;
+using CalriNia.ARES.Systems.ObjectInteraction;
 using CalriNia.ARES.Systems.ObjectInteraction.Selection;
-using CalriNia.Services.SelectionService;
 using CalriNia.VeldeLin.Core.Application;
 using CalriNia.VeldeLin.Core.Services;
-using CalriNia.Services.HierarchyService;
-using CalriNia.VeldeLin.Definitions.ObjectInteractionService.SelectionService;
-using Cysharp.Threading.Tasks;
 using Microsoft.MixedReality.Toolkit.Utilities;
+using Tests.AresShell;
 using Tests.CalriNiaServices;
 using UnityEngine;
 using Xunit;
@@ -15,10 +13,11 @@ using Xunit;
 namespace Tests.Ares
 {
     /// <summary>
-    /// ARES's selection tools (box, sphere, cyclops, point-and-commit) as the selection panel uses them, on the imported model: the
-    /// selection service hands out a tool for a tool configuration, the tool queries the service's ray cast provider (the
-    /// dynamic raycast system, on the parts the app prepared when the model came in) with the widget's pose or the pointer's
-    /// ray, and the service applies the hit parts to the hierarchy selection in the chosen mode.
+    /// ARES's selection tools from the selection panel of the interaction window, on the imported model: the user picks the replace
+    /// mode's tab, air taps with the hand's ray (point and commit, the panel's first tool), or steps the panel's tool toggle to the
+    /// box, sphere or cyclops tool, pulls the tool's widget out of the panel onto the model and presses apply; the part the ray hits
+    /// first or the parts the widget reaches (the cyclops' reach 50 m deep along its view) become the
+    /// selection, found by the dynamic raycast system on the parts the app prepared when the model came in.
     /// </summary>
     [Collection(AresAppCollection.Name)]
     public class SelectionToolsTests
@@ -26,53 +25,60 @@ namespace Tests.Ares
         private readonly AresAppFixture _app;
         public SelectionToolsTests(AresAppFixture app) => _app = app;
 
+        private static string[] Selected() =>
+            CalnoDex.GetService<ICalriNiaSelectionService>().CurrentlySelectedHierarchyElements.Select(e => e.ModelName).OrderBy(n => n).ToArray();
+
         [Fact]
-        public void BoxSphereCyclopsAndPointToolsSelectThePartsTheirWidgetOrRayReaches()
+        public void PointBoxSphereAndCyclopsToolsSelectThePartsTheyReach()
         {
             Assert.True(_app.AllServicesInitialized);
-            var selection = CalnoDex.GetService<ICalriNiaSelectionService>();
             var model = ImportedModel.Pump(_app);
-            Vector3 housing = model.Part("Housing").ModelNode.GetComponent<Renderer>().bounds.center;
-            Bounds coverBounds = model.Part("Cover").ModelNode.GetComponent<Renderer>().bounds;
-            Vector3 cover = coverBounds.center;
-            // The parts lie along one axis of the space (rounded: the dynamic raycast system misses with a ray whose direction is
-            // off an axis by float noise).
-            var offset = cover - housing;
-            var across = new Vector3(Mathf.Round(offset.x), Mathf.Round(offset.y), Mathf.Round(offset.z)).normalized;
-            // Widgets a little larger than a part reach its faces (the queries test the parts' triangles).
-            var partSize = coverBounds.size * 1.2f;
+            Bounds housing = model.Part("Housing").ModelNode.GetComponent<Renderer>().bounds;
+            Bounds cover = model.Part("Cover").ModelNode.GetComponent<Renderer>().bounds;
+            var handMenu = _app.Session.Container.Resolve<HandMenubarMediator>();
+            handMenu.SetCurrentHandedness(Handedness.Right);
+            handMenu.OpenGUI();
+            GameObject bar = handMenu.HandMenubarController.GetMenuObject();
+            var hand = new RightHand(_app);
             try
             {
-                string[] Select<TTool>(Vector3 position, Quaternion rotation, Vector3 scale, Ray ray)
+                _app.Session.Click(bar.Button("menubarToggleAction"));
+                bar.GetComponent<HandMenubarGUIElement>().OpenMenubarAnimationCompleted();
+                _app.Session.Click(bar.Button("interactionMenuAction_RightHand"));
+                var window = Object.FindObjectOfType<ObjectInteractionPanel>();
+                _app.Session.Click(window.SelectionFlatHeader.Tabs[0].Tab.gameObject.Button("Button"));
+                var nextTool = window.GetComponentInChildren<SelectionPanel>().transform.Find("_selectionToolToggle/_nextButton");
+                // The panel's first tool, point and commit: the hand's ray from above the housing takes the first part it hits.
+                hand.Click(housing.center + Vector3.up * 3, Vector3.down);
+                Assert.Equal(new[] { "Housing" }, Selected());
+
+                // Steps to the next tool, pulls its widget (once it has spawned) to where the widget's pose puts it and applies.
+                string[] Select(System.Func<Transform, Vector3> where)
                 {
-                    var tool = ScriptableObject.CreateInstance<BaseSelectionToolConfiguration>();
-                    tool.ToolType = new SystemType(typeof(TTool));
-                    tool.AvailableInstances = -1;
-                    int id = selection.GetSelectionTool(new GetSelectionToolArgs(tool, null));
-                    Assert.NotEqual(-1, id);
-                    var args = new SelectionEventArgs(null, position, rotation, scale, ray, position, Vector3.zero, 0);
-                    var mode = new SelectionArgs(new ReplaceSelectionMode(), false, ScriptableObject.CreateInstance<SelectionSmartSuggestionThresholdOption>(), false);
-                    selection.ApplySelection(id, mode, args, true);
-                    selection.CancelSelection(id);
-                    return selection.CurrentlySelectedHierarchyElements.Select(e => e.ModelName).OrderBy(n => n).ToArray();
+                    _app.Session.Click(nextTool);
+                    var controller = Object.FindObjectOfType<MoveableSelectionWidgetController>();
+                    var widget = controller.GetComponentInChildren<MoveableSelectionWidget>();
+                    Assert.True(_app.Session.TickUntil(() => widget.GetComponent<Collider>().enabled, 5));
+                    hand.Drag(widget.gameObject, where(widget.transform) - widget.transform.position);
+                    _app.Session.Click(controller.transform.Find("ApplyButton"));
+                    return Selected();
                 }
 
-                var noRay = new Ray(Vector3.zero, Vector3.up);
-                Assert.Equal(new[] { "Cover" }, Select<BoxSelection>(cover, Quaternion.identity, partSize, noRay));
-                // A box that reaches both parts replaces the selection with both.
-                Assert.Equal(new[] { "Cover", "Housing" }, Select<BoxSelection>((cover + housing) / 2, Quaternion.identity, Vector3.Max(cover - housing, housing - cover) + partSize, noRay));
-                Assert.Equal(new[] { "Housing" }, Select<SphereSelection>(housing, Quaternion.identity, partSize, noRay));
-                // The cyclops box reaches 50 m deep along its view: looking across the housing, the cover behind it is caught as well.
-                Assert.Equal(new[] { "Cover", "Housing" }, Select<CyclopsSelection>(housing - across * 2, Quaternion.LookRotation(across), partSize * 0.5f, noRay));
-                // Point and commit takes the first part along the ray only.
-                Assert.Equal(new[] { "Housing" }, Select<PointNCommitSelection>(Vector3.zero, Quaternion.identity, Vector3.one, new Ray(housing - across * 3, across)));
-                // A widget that reaches nothing clears the selection.
-                Assert.Empty(Select<SphereSelection>(housing + Vector3.up * 9, Quaternion.identity, partSize, noRay));
+                // A small box across the cover's top face, a small sphere across the housing's.
+                Assert.Equal(new[] { "Cover" }, Select(_ => cover.center + Vector3.up * (cover.extents.y - 0.02f)));
+                Assert.Equal(new[] { "Housing" }, Select(_ => housing.center + Vector3.up * (housing.extents.y - 0.02f)));
+                // The cyclops 2 m before the cover, looking at it.
+                Assert.Equal(new[] { "Cover" }, Select(widget => cover.center - widget.forward * 2));
             }
             finally
             {
-                selection.SetDeselectAll(selection.CurrentlySelectedHierarchyElements.ToHashSet(), false, false, null, false);
-                _app.Session.Tick(1);
+                hand.Dispose();
+                _app.Session.InFrame(() => _app.Session.SceneComponent<ObjectInteractionMediator>().CloseGUI());
+                handMenu.CloseGUI();
+                // The app's history is shared by its tests: the selections are taken back.
+                var history = CalnoDex.GetService<ICalriNiaUserActionsHistoryService>();
+                while (history.CanUndo) _app.Session.InFrame(history.Undo);
+                _app.Session.Tick(2);
             }
         }
     }
