@@ -31,8 +31,21 @@ namespace CalriNia.Player.Ares
             // Each drop-down's list of choices; a hierarchy element per row of the tree list.
             GuiPrefabs.DropDowns(window);
             GuiPrefabs.ListRows(window, typeof(CalriNia.ARES.GlobalGUI.ScrollableLists.AresScrollableList), typeof(ElementObjectBehaviour));
-            // A tab per model in the space (its button and label, the collider fitted to it while it is enabled).
-            profile.TabGameObject = GuiPrefabs.Prefab("HierarchyTab", typeof(CanvasHeaderTab));
+            // A row (injected from the scene when the list instantiates it): its tree part (the element's values, the row's scaler), its
+            // file part, and its button that toggles the element's selection.
+            var list = window.GetComponentInChildren<CalriNia.ARES.GlobalGUI.ScrollableLists.AresScrollableList>(true);
+            var row = ((Component)SerializedData.Get(list, "_listItemPrefab")).gameObject;
+            row.AddComponent<ZenAutoInjecter>();
+            row.AddComponent<ElementObjectScaler>();
+            SceneTools.Child("Values", row).AddComponent<ElementObjectValueBehaviour>();
+            SceneTools.Child("FileMenu", row).AddComponent<FileMenuListItem>();
+            GuiPrefabs.FillAll(row);
+            UnityEditor.Events.UnityEventTools.AddVoidPersistentListener(SceneTools.Child("SelectButton", row).AddComponent<Microsoft.MixedReality.Toolkit.UI.Interactable>().OnClick,
+                row.GetComponent<ElementObjectBehaviour>().ToggleSelection);
+            // A tab per model in the space (its button, label and highlight, the collider fitted to it while it is enabled).
+            profile.TabGameObject = GuiPrefabs.Prefab("HierarchyTab", typeof(CanvasHeaderTab), typeof(CalriNia.ARES.GlobalGUI.HeaderTabs.HeaderTab));
+            profile.TabGameObject.GetComponent<CalriNia.ARES.GlobalGUI.HeaderTabs.HeaderTab>().HighlightedBackground.AddComponent<UnityEngine.UI.Image>();
+            SceneTools.Child("Label", profile.TabGameObject).AddComponent<TMPro.TextMeshProUGUI>();
             foreach (var tab in new[] { profile.TabGameObject, window })
                 foreach (var header in tab.GetComponentsInChildren<CanvasHeaderTab>(true))
                     header.gameObject.AddComponent<Microsoft.MixedReality.Toolkit.UX.RectTransformColliderFitter>();

@@ -5,7 +5,8 @@ namespace CalriNia.Player.Ares
 {
     /// <summary>
     /// The stacking panel (the tools window's stack tab, made by the scene's factory) as its art holds it: its buttons bound to the
-    /// stack tool's view models (reset; alignment; the inside and outside stacking modes; picking the base and the stacked model).
+    /// stack tool's view models (reset; alignment; the inside and outside stacking modes; picking the base and the stacked model, the
+    /// pick buttons' labels handed to the selection view model).
     /// </summary>
     public static class StackingPanelScene
     {
@@ -19,7 +20,14 @@ namespace CalriNia.Player.Ares
                 "AlignHorizontalCenterCommand", "AlignHorizontalLeftCommand", "AlignHorizontalRightCommand");
             GuiPrefabs.CommandButtons(panel, typeof(InsideStackingModeViewModel), StackModes);
             GuiPrefabs.CommandButtons(panel, typeof(OutsideStackingModeViewModel), StackModes);
-            GuiPrefabs.CommandButtons(panel, typeof(StackingSelectionViewModel), "SelectBaseObjectCommand", "SelectStackedObjectCommand", "StackSelectionCommand");
+            var selection = GuiPrefabs.CommandButtons(panel, typeof(StackingSelectionViewModel), "SelectBaseObjectCommand", "SelectStackedObjectCommand", "StackSelectionCommand");
+            // The pick buttons' labels, handed to the selection view model.
+            foreach (var (button, label) in new[] { ("SelectBaseObjectCommand", "BaseObjectButtonNameTxt"), ("SelectStackedObjectCommand", "StackedObjectButtonNameTxt") })
+            {
+                var binder = selection.transform.Find(button).gameObject.AddComponent<PartToSourceBinder>();
+                binder.Path = label;
+                binder.Part = binder.gameObject.AddComponent<UnityEngine.Localization.Components.LocalizeStringEvent>();
+            }
         }
     }
 }

@@ -1,5 +1,11 @@
+using System.Linq;
+using CalriNia.ARES.Systems.Hierarchy;
 using CalriNia.ARES.Systems.ObjectInteraction.StackTool;
 using CalriNia.ARES.Systems.Tools.BoundingBoxWidget;
+using CalriNia.Services.HierarchyService;
+using CalriNia.VeldeLin.Utilities.Enums;
+using Microsoft.MixedReality.Toolkit.UI;
+using Tests.AresShell;
 using Tests.CalriNiaServices;
 using UnityEngine;
 using Xunit;
@@ -7,9 +13,10 @@ using Xunit;
 namespace Tests.Ares
 {
     /// <summary>
-    /// The scene's stack tool (as SceneMonoInstaller binds it with the scene's stack-tool mediator) on the imported model: the
-    /// cover, picked as the stacked element, goes outside on top of the housing (the sum of both half-heights above its centre,
-    /// turned to its yaw), inside to its centre, and back to the centre on reset.
+    /// The stack tool, opened from the tools window's stack tab, on the imported model: the panel's pick buttons take the housing as
+    /// the base and the cover as the stacked model from the hierarchy window's rows; its outside-up mode puts the cover on top of the
+    /// housing (the sum of both half-heights above its centre, turned to its yaw), its inside centre mode into the housing's centre,
+    /// and its reset puts the cover back where it stood.
     /// </summary>
     [Collection(AresAppCollection.Name)]
     public class StackToolTests
@@ -18,50 +25,49 @@ namespace Tests.Ares
         public StackToolTests(AresAppFixture app) => _app = app;
 
         [Fact]
-        public void OutsideUpStacksTheCoverOnTopOfTheHousingAndInsideAndResetCentreIt()
+        public void PickedFromTheHierarchyTheCoverStacksOnTopOfTheHousingInsideItAndBack()
         {
             Assert.True(_app.AllServicesInitialized);
             var model = ImportedModel.Pump(_app);
             var housing = model.Part("Housing").ModelNode;
             var cover = model.Part("Cover").ModelNode;
             var pose = (cover.position, cover.rotation);
-            var mediator = _app.Session.SceneComponent<StackToolMediator>();
-            var tool = _app.Session.Container.Resolve<StackingTool>();
-            var selection = _app.Session.Container.Resolve<StackingSelectionViewModel>();
+            Vector3 centre = housing.GetComponent<Renderer>().bounds.center;
+            GameObject panel = null;
+            void Press(string viewModel, string command) =>
+                _app.Session.Click(panel.transform.Find(viewModel).GetComponentsInChildren<Interactable>().Single(b => b.name == command));
+            // The hierarchy window's row of the part: its button selects it.
+            void Pick(string part) =>
+                _app.Session.Click(Object.FindObjectOfType<SpaceManagerGuiElement>().GetComponentsInChildren<ElementObjectBehaviour>()
+                    .Single(row => (row.Value as HierarchyTreeElement)?.ModelName == part).transform.Find("SelectButton"));
             try
             {
-                Assert.Same(tool, mediator.StackingTool);
-                tool.InitializeUi();
-                // As the selection view model gives each picked model its bounding box.
-                BoundingBoxControl Box(StackingElement element, Transform picked)
-                {
-                    var box = selection.AddBoundingBox(element, picked);
-                    box.Initialize(mediator.BoxConfiguration);
-                    return element.BoundingBox = box;
-                }
-                Box(tool.BaseElement, housing);
-                Box(tool.StackedElement, cover);
-                Vector3 centre = housing.GetComponent<Renderer>().bounds.center;
+                var tools = HandMenuBar.OpenTool(_app, ContentCreationMode.StackObjects);
+                panel = Object.FindObjectOfType<StackingPanel>().gameObject;
+                // The tools window, detached from the hand menu, stays open beside the hierarchy window.
+                _app.Session.Click(tools.gameObject.Button("Detach"));
+                HandMenuBar.Press(_app, "hierarchyMenuAction_RightHand");
+                Press(nameof(StackingSelectionViewModel), "SelectBaseObjectCommand");
+                Pick("Housing");
+                Press(nameof(StackingSelectionViewModel), "SelectStackedObjectCommand");
+                Pick("Cover");
 
-                tool.UpdateStackingMode(new OutsideStackingModeYup());
-                tool.NewObjectSelected();
+                Press(nameof(OutsideStackingModeViewModel), "StackModeYUp");
                 // Both boxes are 1 m high: the cover's centre stands 1 m above the housing's.
                 Assert.True(Vector3.Distance(centre + Vector3.up, cover.position) < 1e-3f, cover.position.ToString());
                 Assert.Equal(housing.rotation.eulerAngles.y, cover.rotation.eulerAngles.y, 2);
 
-                tool.UpdateStackingMode(new InsideStackingModeCenter());
-                tool.ApplyStackingMode();
+                Press(nameof(InsideStackingModeViewModel), "StackModeCenter");
                 Assert.True(Vector3.Distance(centre, cover.position) < 1e-3f, cover.position.ToString());
 
-                tool.UpdateStackingMode(new OutsideStackingModeYup());
-                tool.ApplyStackingMode();
-                tool.DataModel.StackMode.Reset();
-                tool.ApplyStackingMode();
-                Assert.True(Vector3.Distance(centre, cover.position) < 1e-3f, cover.position.ToString());
+                Press(nameof(StackingPanelViewModel), "ResetStackingCommand");
+                Assert.True(Vector3.Distance(pose.position, cover.position) < 1e-3f, cover.position.ToString());
             }
             finally
             {
-                tool.BaseElement.BoundingBox = tool.StackedElement.BoundingBox = null;
+                if (panel != null) Press(nameof(StackingPanelViewModel), "ResetUiCommand");
+                HandMenuBar.CloseTools(_app);
+                _app.Session.InFrame(_app.Session.SceneComponent<SpaceManagerMediator>().CloseGUI);
                 Object.Destroy(housing.GetComponent<BoundingBoxControl>());
                 Object.Destroy(cover.GetComponent<BoundingBoxControl>());
                 cover.SetPositionAndRotation(pose.position, pose.rotation);

@@ -8,5 +8,8 @@ namespace UnityEditor.Events
     {
         public static void AddStringPersistentListener(UnityEventBase unityEvent, UnityAction<string> call, string argument)
             => unityEvent.AddPersistentCall(call.Target as UnityEngine.Object, call.Method.Name, argument);
+
+        public static void AddVoidPersistentListener(UnityEventBase unityEvent, UnityAction call)
+            => unityEvent.AddPersistentCall(call.Target as UnityEngine.Object, call.Method.Name, null);
     }
 }

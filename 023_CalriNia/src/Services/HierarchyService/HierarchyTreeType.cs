@@ -6,12 +6,13 @@ namespace CalriNia.Services.HierarchyService
     public enum HierarchyTreeType
     {
         Space,
-        SpaceRoot,
-        SpaceTree,
         SpaceModel,
-        MainModel,
         RemoteEntity,
         Explosion,
-        CalriNiaSpace
+        CalriNiaSpace,
+        // The space's tree as 035 reads it (the hierarchy window's space tab, the lock manager).
+        SpaceRoot = CalriNiaSpace,
+        SpaceTree = CalriNiaSpace,
+        MainModel = CalriNiaSpace,
     }
 }
