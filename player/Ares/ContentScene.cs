@@ -24,7 +24,10 @@ namespace CalriNia.Player.Ares
             foreach (var name in new[] { "1", "2", "3", "Custom" })
                 materials.Add(new Material(Shader.Find(name == "Custom" ? "Skybox/Panoramic" : "Skybox/6 Sided")) { name = "Skybox " + name });
             SerializedData.Set(skybox, "_skyboxMaterials", materials.ToArray());
-            var ground = (SkyboxGround)sceneComponent(typeof(SkyboxGround));
+            // The floor is hidden in the scene: the skybox mediator shows it under an OpenXR device's surrounding, once the settings are read.
+            var groundObject = SceneTools.Child("SkyboxGround", skybox.gameObject);
+            groundObject.SetActive(false);
+            var ground = groundObject.AddComponent<SkyboxGround>();
             ground.gameObject.AddComponent<MeshFilter>();
             ground.gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Shader Graphs/SkyboxGround")) { name = "SkyboxGround" };
             // The VR settings' floor colour row (setting SkyboxGroundUiSelectedColor is an index into it).
