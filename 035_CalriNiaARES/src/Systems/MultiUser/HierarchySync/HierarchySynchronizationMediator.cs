@@ -113,7 +113,7 @@ namespace CalriNia.ARES.Systems.MultiUser.HierarchySync
             _synchronizedPropertyTypes = GetSynchronizedPropertyTypes();
 
             _hierarchyService.Register(HierarchyStatus.Created, HierarchyService_TransformTreeCreated);
-            _hierarchyService.Register(HierarchyStatus.Destroyed, HierarchyService_TransformTreeDestroyed);
+            _hierarchyService.Register(HierarchyStatus.BeforeDestroy, HierarchyService_TransformTreeDestroyed);
 
             _multiUserService.HierarchyPropertyStatesRequested += HierarchySync_PropertyStatesRequested;
             _multiUserService.ReceivedHierarchyPropertyChanges += HierarchySync_ReceivedPropertyChanges;
