@@ -27,10 +27,24 @@ namespace CalriNia.Player.Ares
             // The property panel beside the list: a detachable panel of its own.
             var properties = SceneTools.Child("PropertyPanel", window);
             properties.AddComponent<DetachablePanel>();
-            SerializedData.Set(element, "_propertyPanel", properties.AddComponent<PropertyPanelGuiElement>());
+            var propertyPanel = properties.AddComponent<PropertyPanelGuiElement>();
+            SerializedData.Set(element, "_propertyPanel", propertyPanel);
+            // Its visualization panel (x-ray, outline colour palette) belongs to that property panel.
+            var visualization = SceneTools.Child("VisualizationPanel", properties).AddComponent<VisualizationPanel>();
+            SerializedData.Set(visualization, "_propertyPanel", propertyPanel);
+            SerializedData.Set(propertyPanel, "_visualizationPanel", visualization);
             // Each drop-down's list of choices; a hierarchy element per row of the tree list.
             GuiPrefabs.DropDowns(window);
             GuiPrefabs.ListRows(window, typeof(CalriNia.ARES.GlobalGUI.ScrollableLists.AresScrollableList), typeof(ElementObjectBehaviour));
+            // A row's scaler, its values and its file menu (shown on a model's row).
+            foreach (var list in window.GetComponentsInChildren<CalriNia.ARES.GlobalGUI.ScrollableLists.AresScrollableList>(true))
+            {
+                var row = list.ListItemPrefab.gameObject;
+                row.AddComponent<ElementObjectScaler>();
+                SceneTools.Child("Values", row).AddComponent<ElementObjectValueBehaviour>();
+                SceneTools.Child("FileMenu", row).AddComponent<FileMenuListItem>();
+                GuiPrefabs.FillAll(row);
+            }
             // A tab per model in the space (its button and label, the collider fitted to it while it is enabled).
             profile.TabGameObject = GuiPrefabs.Prefab("HierarchyTab", typeof(CanvasHeaderTab));
             foreach (var tab in new[] { profile.TabGameObject, window })
