@@ -74,6 +74,7 @@ namespace CalriNia.Player.Ares
             CrossSectionScene.Build(sceneComponent);
             StackingPanelScene.Build();
             HandCapturePanelScene.Build(sceneComponent);
+            CollisionPanelScene.Build(sceneComponent);
         }
     }
 }

@@ -1,0 +1,26 @@
+using System;
+using CalriNia.ARES.Systems.CollisionTools;
+using Microsoft.MixedReality.Toolkit.UI;
+using UnityEngine;
+
+namespace CalriNia.Player.Ares
+{
+    /// <summary>
+    /// The hand collision panel (the tools window's collision tab) as its art holds it: its outline, outline-plus and intersection
+    /// buttons are toggles whose toggle receiver tells the panel when they are switched on and off.
+    /// </summary>
+    public static class CollisionPanelScene
+    {
+        public static void Build(Func<Type, Component> sceneComponent)
+        {
+            var panel = GuiScene.Profile<CollisionToolsPanelGUIProfile>(sceneComponent(typeof(HandCollisionPanelGUIMediator))).GUIPrefab;
+            foreach (var field in new[] { "_handOutlineToggle", "_handOutlinePlusToggle", "_handIntersectionToggle" })
+            {
+                var toggle = (Interactable)SerializedData.Get(panel, field);
+                toggle.NumOfDimensions = 2;
+                toggle.InteractableEvents.Add(new InteractableEvent
+                    { Name = "OnToggle", ClassName = nameof(InteractableOnToggleReceiver), AssemblyQualifiedName = typeof(InteractableOnToggleReceiver).AssemblyQualifiedName });
+            }
+        }
+    }
+}
