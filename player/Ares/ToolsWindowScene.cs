@@ -75,6 +75,7 @@ namespace CalriNia.Player.Ares
             StackingPanelScene.Build();
             HandCapturePanelScene.Build(sceneComponent);
             CollisionPanelScene.Build(sceneComponent);
+            ObjectAnimationPanelScene.Build(sceneComponent);
         }
     }
 }
