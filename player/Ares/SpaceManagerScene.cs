@@ -27,7 +27,12 @@ namespace CalriNia.Player.Ares
             // The property panel beside the list: a detachable panel of its own.
             var properties = SceneTools.Child("PropertyPanel", window);
             properties.AddComponent<DetachablePanel>();
-            SerializedData.Set(element, "_propertyPanel", properties.AddComponent<PropertyPanelGuiElement>());
+            var propertyPanel = properties.AddComponent<PropertyPanelGuiElement>();
+            SerializedData.Set(element, "_propertyPanel", propertyPanel);
+            // Its visualization panel (x-ray, outline colour palette) belongs to that property panel.
+            var visualization = SceneTools.Child("VisualizationPanel", properties).AddComponent<VisualizationPanel>();
+            SerializedData.Set(visualization, "_propertyPanel", propertyPanel);
+            SerializedData.Set(propertyPanel, "_visualizationPanel", visualization);
             // Each drop-down's list of choices; a hierarchy element per row of the tree list.
             GuiPrefabs.DropDowns(window);
             GuiPrefabs.ListRows(window, typeof(CalriNia.ARES.GlobalGUI.ScrollableLists.AresScrollableList), typeof(ElementObjectBehaviour));
