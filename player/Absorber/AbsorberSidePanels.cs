@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using _Absorber.App.Components.UI.Menu.Layers;
 using _Absorber.App.Utility;
 using _Absorber.AppUI.ContextOption;
 using _Absorber.AppUI.Controllers.TreeLayerBindings;
@@ -15,8 +16,8 @@ namespace Absorber.Player
     /// <summary>
     /// The side bar's panels of UIClientScene (018's builder assets): the layers and the places panels, split one above
     /// the other, each with the tree (a UXML asset holding the TreeView) its tree controller fills; and the default context
-    /// options asset of Resources that the favourite rows (go to, edit, delete) and the tileset rows (go to, adjust, show,
-    /// hide, name, date) take their menus from.
+    /// options asset of Resources that the favourite rows (go to, edit, delete), the tileset rows (go to, adjust, show,
+    /// hide, name, date) and the GeoJSON layer rows (a layer's folder and its features' pins) take their menus from.
     /// </summary>
     public static class AbsorberSidePanels
     {
@@ -29,7 +30,12 @@ namespace Absorber.Player
                     new EditFavoriteContextOption(), new DeleteFavoriteContextOption()),
                 [DefaultContextOptionType.Tileset_Packet] = AbsorberContent.Options(new NavigateToTilesetContextOption(),
                     new AdjustTilesetContextOption(), new EnableTilesetContextOption(), new DisableTilesetContextOption(),
-                    new SeeTilesetNameContextOption(), new SeeTilesetDateContextOption())
+                    new SeeTilesetNameContextOption(), new SeeTilesetDateContextOption()),
+                [DefaultContextOptionType.LayerFolder] = AbsorberContent.Options(new NavigateToFeatureLayerContextOption(),
+                    new FeatureLayerDownloadContextOption(), new SetAllVisibleFeatureLayerContextOption(), new SetAllHiddenFeatureLayerContextOption(),
+                    new RenameLayerContextOption(), new SaveLayerContextOption(), new ClearLayerContextOption(), new DeleteLayerContextOption()),
+                [DefaultContextOptionType.LayerPin] = AbsorberContent.Options(new EditFeatureContextOption(),
+                    new NavigateToFeatureContextOption(), new DeleteFeatureContextOption())
             });
             Resources.Register(nameof(DefaultContextOptions), options);
             return AbsorberUIClientScene.Builder<SidebarSplitContentUIBuilder>("SidePanels", null,

@@ -2,6 +2,8 @@ using System.Linq;
 using System.Reflection;
 using _Absorber.AppUI.Builder.Elements.CompoundComponents;
 using _Absorber.AppUI.Builder.Elements.Geojson;
+using _Absorber.AppUI.Builder.Elements.Lists;
+using _Absorber.AppUI.Builder.Elements.Popup;
 using _Absorber.AppUI.Components.Popup.Context;
 using _Absorber.Infrastructure.Maps.GeoJson.DynamicFeatures.Visualizers;
 using _Absorber.Core.Maps.Features.Network;
@@ -33,7 +35,7 @@ namespace Tests.AbsorberStart
         }
 
         [Fact]
-        public void ThePointButtonPlacesAPointWhereThePointerHitsTheMapAndItsMenuEditsItInTheSharedLayer()
+        public void ThePointButtonPlacesAPointWhereThePointerHitsTheMapItsMenuEditsItInTheSharedLayerAndItsPlacesRowsMenuDeletesIt()
         {
             using var files = ContentFiles();
             var session = StartUiSoloHost(files);
@@ -77,6 +79,18 @@ namespace Tests.AbsorberStart
             Submit(editor.Footer.OkButton);
             Assert.Equal("Gate", layer.FeatureCollection.Single().Properties.NameProperty.Name.ToString());
             Assert.Null(editor.panel);
+
+            // The point's row in the places panel: a right click opens the feature's menu, whose delete, confirmed, removes it.
+            var tree = root.Q("Places");
+            CheckBoxIconListViewElement Row() => tree.Query<CheckBoxIconListViewElement>().ToList()
+                .FirstOrDefault(r => r.Q(className: Sprite_GeoJSON.GeojsonPoint.Class) != null);
+            Assert.True(session.RunUntil(() => { tree.Q<TreeView>().ExpandAll(); return Row() != null; }, 10), "the point has no row");
+            Press(Row(), 1);
+            Assert.True(session.RunUntil(() => root.Q<ContextMenu>() != null, 5), "no context menu opened");
+            Click(root.Q<ContextMenu>().Query<ContextMenuItem>().ToList()[2]);
+            Assert.True(session.RunUntil(() => root.Q<MessagePopupElement>() != null, 5), "no confirmation");
+            Submit(root.Q<MessagePopupElement>().Footer.OkButton);
+            Assert.True(session.RunUntil(() => layer.FeatureCollection.Count == 0, 5), "the point stayed");
             InputSystem.RemoveDevice(mouse);
             Assert.Equal(0, session.Quit());
         }
