@@ -4,7 +4,6 @@ using _Absorber.Core.Maps.Features.Network;
 using _Absorber.Core.Network;
 using _Absorber.Core.ObjectPool.BasicComponents;
 using _Absorber.Core.Utility.Audio;
-using _Absorber.Infrastructure.Managers.Network.Render;
 using _Absorber.Infrastructure.Maps.GeoJson.Abstract;
 using _Absorber.Infrastructure.Maps.GeoJson.DynamicFeatures;
 using _Absorber.Infrastructure.Maps.GeoJson.DynamicFeatures.Visualizers;
@@ -15,7 +14,6 @@ using _Absorber.Infrastructure.Network.FeatureCollections;
 using TMPro;
 using Unity.Netcode;
 using UnityEngine;
-using UnityEngine.Events;
 
 namespace Absorber.Player
 {
@@ -84,7 +82,7 @@ namespace Absorber.Player
             var killable = root.AddComponent<KillableComponentController>();
             var label = root.AddComponent<PointFeatureObjectVisualizer>();
             AbsorberScenes.Set(label, "killableController", killable);
-            AbsorberScenes.Set(label, "renderLayer", root.AddComponent<RenderLayerElement>());
+            AbsorberScenes.Set(label, "renderLayer", AbsorberScenes.RenderLayer(root));
             AbsorberScenes.Set(label, "nameLabel", AbsorberScenes.Child(root, "TextLabel").AddComponent<TextMeshPro>());
             AbsorberScenes.Set(label, "backplateRenderer", AbsorberScenes.Child(root, "Backplate").AddComponent<MeshRenderer>());
             return label;
@@ -95,9 +93,7 @@ namespace Absorber.Player
         {
             var root = Engine.CreatePrefab("PointFeature");
             var point = root.AddComponent<PointVisualizerStrategy>();
-            var render = root.AddComponent<RenderLayerElement>();
-            render.RenderStateChangeEvent = new UnityEvent<bool>(); // what Unity's serializer gives the public event
-            AbsorberScenes.Set(point, "renderElement", render);
+            AbsorberScenes.Set(point, "renderElement", AbsorberScenes.RenderLayer(root));
             var scale = AbsorberScenes.Child(root, "Scale");
             AbsorberScenes.Set(point, "scaleContainer", scale);
             var name = AbsorberScenes.Child(scale, "Name");

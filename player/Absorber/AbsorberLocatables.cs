@@ -7,7 +7,6 @@ using _Absorber.Infrastructure.Managers.MapLocatables.Factory.Abstract;
 using _Absorber.Infrastructure.Managers.MapLocatables.Locatable;
 using _Absorber.Infrastructure.Managers.MapLocatables.Match;
 using _Absorber.Infrastructure.Managers.MapLocatables.Service;
-using _Absorber.Infrastructure.Managers.Network.Render;
 using _Absorber.Infrastructure.Maps.Utility;
 using Unity.Netcode;
 using _Absorber.Infrastructure.MapLocatables.Grouping;
@@ -49,7 +48,7 @@ namespace Absorber.Player
             controller.worldDamp = chaser.AddComponent<MapLocatableSmoothDampen>();
             controller.worldDamp.moveTarget = target.transform;
             var render = AbsorberScenes.Child(chaser, "RenderContainer");
-            render.AddComponent<RenderLayerElement>();
+            AbsorberScenes.RenderLayer(render);
 
             var locatable = root.AddComponent<T>();
             var pointer = root.AddComponent<MapLocatablePointerHandler>();

@@ -1,5 +1,4 @@
 using _Absorber.Core.ObjectPool.BasicComponents;
-using _Absorber.Infrastructure.Managers.Network.Render;
 using _Absorber.Infrastructure.Maps.GeoJson.Impl;
 using _Absorber.Infrastructure.Maps.GeoJson.Manager;
 using UnityEngine;
@@ -17,7 +16,7 @@ namespace Absorber.Player
             var root = Engine.CreatePrefab("MapillaryImageVisual");
             var image = root.AddComponent<MapillaryImagePointVisualizer>();
             AbsorberScenes.Set(image, "killableController", root.AddComponent<KillableComponentController>());
-            AbsorberScenes.Set(image, "renderLayer", root.AddComponent<RenderLayerElement>());
+            AbsorberScenes.Set(image, "renderLayer", AbsorberScenes.RenderLayer(root));
             var forward = AbsorberScenes.Child(root, "Forward");
             AbsorberScenes.Set(image, "forwardVisual", forward.transform);
             AbsorberScenes.Set(image, "imageMesh", AbsorberScenes.Child(forward, "Image"));

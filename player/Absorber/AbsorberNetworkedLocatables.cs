@@ -3,7 +3,6 @@ using _Absorber.AppUI.ContextOption;
 using _Absorber.Infrastructure.Devices.Gimbal;
 using _Absorber.Infrastructure.Managers.MapLocatables.Factory.Abstract;
 using _Absorber.Infrastructure.Managers.MapLocatables.Locatable;
-using _Absorber.Infrastructure.Managers.Network.Render;
 using _Absorber.Infrastructure.MapLocatables.Grouping;
 using _Absorber.Infrastructure.MapLocatables.LocatableCamera;
 using System;
@@ -29,7 +28,7 @@ namespace Absorber.Player
             AbsorberScenes.Set(camera, "referenceCamera", AbsorberScenes.Child(container, "ReferenceCamera").AddComponent<Camera>());
             AbsorberScenes.Set(camera, "cameraContainer", container.transform);
             AbsorberScenes.Set(camera, "fovDataProvider", visualizer.AddComponent<FoVCamDataProvider>());
-            AbsorberScenes.Set(camera, "renderLayerElement", visualizer.AddComponent<RenderLayerElement>());
+            AbsorberScenes.Set(camera, "renderLayerElement", AbsorberScenes.RenderLayer(visualizer));
             var component = ScriptableObject.CreateInstance<FieldOfViewCameraComponent>();
             AbsorberScenes.Set(component, "cameraPrefab", camera);
             blueprint.components.Add(component);
