@@ -6,7 +6,6 @@ using _Absorber.Core.ObjectPool.BasicComponents;
 using _Absorber.Core.Services.NatoSymbology;
 using _Absorber.Infrastructure.Managers.MapLocatables.Factory.Components;
 using _Absorber.Infrastructure.Managers.MapLocatables.Match;
-using _Absorber.Infrastructure.Managers.Network.Render;
 using TMPro;
 using UnityEngine;
 using static _Absorber.App.MapLocatables.Tooltip.NatoTooltipSymbologyLookup;
@@ -67,10 +66,14 @@ namespace Absorber.Player
             AbsorberScenes.Set(tooltip, "nameLabel", AbsorberScenes.Child(go, "Name").AddComponent<TextMeshPro>());
             AbsorberScenes.Set(tooltip, "unitLabel", AbsorberScenes.Child(go, "UnitNumber").AddComponent<TextMeshPro>());
             AbsorberScenes.Set(tooltip, "matchPosition", go.AddComponent<MatchPosition>());
-            AbsorberScenes.Set(tooltip, "pointToPoint", go.AddComponent<PointToPointLineRender>());
+            // The connector line from the unit up to the tooltip (its mesh blank art).
+            var line = go.AddComponent<PointToPointLineRender>();
+            AbsorberScenes.Set(line, "point2", go.transform);
+            AbsorberScenes.Set(line, "meshContainer", AbsorberScenes.Child(go, "Line"));
+            AbsorberScenes.Set(tooltip, "pointToPoint", line);
             go.AddComponent<KillableComponentController>();
             // The tooltip follows its unit's render layer (the inspector's event is empty).
-            go.AddComponent<RenderLayerElement>().RenderStateChangeEvent = new UnityEngine.Events.UnityEvent<bool>();
+            AbsorberScenes.RenderLayer(go);
             // What the user grabs to move the unit by its tooltip.
             var bounds = AbsorberScenes.Child(go, "Bounds");
             bounds.AddComponent<BoxCollider>();

@@ -6,6 +6,7 @@ using _Absorber.App.Components.UI.Menu;
 using _Absorber.App.Map.OnlineMaps.Utility;
 using _Absorber.MRTK2App.Utility.AbstractionLinks;
 using RenderHeads.Media.AVProVideo;
+using _Absorber.App.Components.Render;
 using _Absorber.App.MapLocatables.Tooltip;
 using _Absorber.Core.Network;
 using _Absorber.Core.Network.MapLocatable;
@@ -80,6 +81,9 @@ namespace Tests.AbsorberStart
             Assert.Equal("Infantry", tooltip.TooltipLabel);
             Assert.Equal("Frame Reality Hostile LandUnit", tooltip.transform.Find("Frame").GetComponent<SpriteRenderer>().sprite.name);
             Assert.Equal("Icon LandUnit 12-11-0", tooltip.transform.Find("Icon").GetComponent<SpriteRenderer>().sprite.name);
+            // The tooltip follows its unit, its connector line drawn from the unit's chaser.
+            Assert.True(session.RunUntil(() => tooltip.GetComponent<PointToPointLineRender>().Point1 == unit.ChaserContainer.transform
+                && tooltip.GetComponent<MatchPosition>().enabled, 5), "the tooltip does not follow its unit");
             Assert.Contains("AboveGroundGrabBehavior", Behaviours(unit));
             Assert.True(unit.TryGetMapLocatableComponent(out GrabToMoveComponent.GrabToMoveBehavior grab));
             int moved = 0, refused = 0;

@@ -226,7 +226,7 @@ namespace _Absorber.App.MapLocatables.Tooltip
                 matchPosition.SetTarget(matchTransform, new Vector3(0f, scalingFactorY, 0f));
                 anchorPoint = _ownerLocatable.RenderContainer.transform;
                 chaserContainerRef = _ownerLocatable.ChaserContainer.transform;
-                _ownerLocatable.RegisterMapLocatableComponent(this);
+                _ownerLocatable.RegisterMapLocatableComponent(this, true);
             } else
             {
                 matchPosition.SetTarget(_owner.OwnerObject.transform, new Vector3(0f, scalingFactorY, 0f));
