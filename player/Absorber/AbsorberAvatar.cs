@@ -29,7 +29,12 @@ namespace Absorber.Player
                 var hand = AbsorberScenes.Child(player, side + "Hand").AddComponent<AbsorberAvatarRiggedHand>();
                 AbsorberScenes.Set(hand, "handType", side);
                 foreach (var joint in new[] { "wrist", "palm", "thumbRoot", "indexRoot", "middleRoot", "ringRoot", "pinkyRoot" })
-                    AbsorberScenes.Set(hand, joint, AbsorberScenes.Child(hand.gameObject, joint).transform);
+                {
+                    var bone = AbsorberScenes.Child(hand.gameObject, joint);
+                    AbsorberScenes.Set(hand, joint, bone.transform);
+                    // A finger is a chain of three joints, its intermediate and distal ones each the first child of the last.
+                    if (joint.EndsWith("Root")) AbsorberScenes.Child(AbsorberScenes.Child(bone, "Intermediate"), "Distal");
+                }
                 AbsorberScenes.Set(hand, "handRenderer", hand.gameObject.AddComponent<MeshRenderer>());
                 AbsorberScenes.Set(avatar, side == IAbsorberAvatarHand.HandType.Left ? "avatarLeftHand" : "avatarRightHand", hand);
             }
