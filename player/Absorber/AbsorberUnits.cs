@@ -6,6 +6,7 @@ using _Absorber.Core.Utility.Enum.PositionStrategy;
 using _Absorber.Infrastructure.AbsorberApp;
 using _Absorber.Infrastructure.Devices.Gimbal;
 using _Absorber.Infrastructure.Managers.MapLocatables.Factory.Abstract;
+using _Absorber.Infrastructure.Managers.MapLocatables.Locatable;
 using _Absorber.MRTK2App.Interactables.Utility;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
@@ -38,6 +39,8 @@ namespace Absorber.Player
             var infantry = Blueprint("Infantry", InfantryBlueprint, PositioningStrategies.Static, Component<GroundedLocatableComponent>(),
                 Component<GrabToMoveComponent>(), Component<AboveGroundGrabConstraint>(), altitudeLine, tooltip, AbsorberAssetMenu.CreateComponent());
             infantry.canBeManipulated = true;
+            // A shared unit: its asset menu tracks it by its network object.
+            infantry.skeletonPrefab = AbsorberDevices.CreateNetworkedSkeleton<UniversalMapLocatable>("UnitSkeleton");
             infantry.symbolIdentificationCode = InfantryCode;
 
             var fieldOfView = Engine.CreatePrefab("FieldOfView");

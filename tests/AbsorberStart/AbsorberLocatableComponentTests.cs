@@ -153,7 +153,7 @@ namespace Tests.AbsorberStart
         }
 
         [Fact]
-        public void HeldInTheHandTheInfantryOpensItsAssetMenuWhosePovWindowPlaysTheUnitsVideoStream()
+        public void HeldInTheHandTheInfantryOpensItsAssetMenuWhosePovWindowPlaysTheUnitsVideoStreamAndWhoseDeleteRemovesIt()
         {
             using var files = ContentFiles();
             var session = StartXrWithMap(files: files);
@@ -180,6 +180,10 @@ namespace Tests.AbsorberStart
             Assert.True(session.RunUntil(() => opened.Contains(uri)), "the stream was not opened");
             Assert.True(menu.VideoWindow.transform.Find("WindowHolder").gameObject.activeSelf);
             Assert.True(menu.VideoWindow.GetComponentInChildren<MrtkCheckboxButtonLink>().IsToggled);
+
+            // Its Delete button removes the unit.
+            menu.GetComponentsInChildren<MrtkCheckboxButtonLink>().Single(b => b.name == "Button: Delete").TriggerClick();
+            Assert.True(session.RunUntil(() => unit == null), "the unit stayed");
             Assert.Equal(0, session.Quit());
         }
     }
