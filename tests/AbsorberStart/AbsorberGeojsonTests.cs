@@ -35,7 +35,7 @@ namespace Tests.AbsorberStart
         }
 
         [Fact]
-        public void ThePointButtonPlacesAPointWhereThePointerHitsTheMapItsMenuEditsItInTheSharedLayerAndItsPlacesRowsMenuDeletesIt()
+        public void ThePointButtonPlacesAPointWhereThePointerHitsTheMapItsMenuEditsItInTheSharedLayerAndThePlacesRowsMenusHideAndDeleteIt()
         {
             using var files = ContentFiles();
             var session = StartUiSoloHost(files);
@@ -80,11 +80,18 @@ namespace Tests.AbsorberStart
             Assert.Equal("Gate", layer.FeatureCollection.Single().Properties.NameProperty.Name.ToString());
             Assert.Null(editor.panel);
 
-            // The point's row in the places panel: a right click opens the feature's menu, whose delete, confirmed, removes it.
+            // The places panel lists the layer and the point under it; a right click on a row opens its menu.
             var tree = root.Q("Places");
             CheckBoxIconListViewElement Row() => tree.Query<CheckBoxIconListViewElement>().ToList()
                 .FirstOrDefault(r => r.Q(className: Sprite_GeoJSON.GeojsonPoint.Class) != null);
             Assert.True(session.RunUntil(() => { tree.Q<TreeView>().ExpandAll(); return Row() != null; }, 10), "the point has no row");
+            // The layer's menu hides all its features.
+            Press(tree.Query<CheckBoxIconListViewElement>().ToList().Single(r => r.Q(className: Sprite_Folders.FoldersFolder.Class) != null), 1);
+            Assert.True(session.RunUntil(() => root.Q<ContextMenu>() != null, 5), "no layer menu opened");
+            Click(root.Q<ContextMenu>().Query<ContextMenuItem>().ToList()[2]);
+            Assert.True(session.RunUntil(() => layer.IsFullyHidden, 5), "the layer's features stayed shown");
+            Assert.True(session.RunUntil(() => root.Q<ContextMenu>() == null, 5), "the layer's menu stayed");
+            // The point's menu deletes it once confirmed.
             Press(Row(), 1);
             Assert.True(session.RunUntil(() => root.Q<ContextMenu>() != null, 5), "no context menu opened");
             Click(root.Q<ContextMenu>().Query<ContextMenuItem>().ToList()[2]);
