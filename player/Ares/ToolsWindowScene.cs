@@ -73,6 +73,9 @@ namespace CalriNia.Player.Ares
             ExplosionPanelScene.Build(sceneComponent);
             CrossSectionScene.Build(sceneComponent);
             StackingPanelScene.Build();
+            HandCapturePanelScene.Build(sceneComponent);
+            CollisionPanelScene.Build(sceneComponent);
+            ObjectAnimationPanelScene.Build(sceneComponent);
         }
     }
 }

@@ -2,6 +2,8 @@ using System.Linq;
 using System.Reflection;
 using _Absorber.AppUI.Builder.Elements.CompoundComponents;
 using _Absorber.AppUI.Builder.Elements.Geojson;
+using _Absorber.AppUI.Builder.Elements.Lists;
+using _Absorber.AppUI.Builder.Elements.Popup;
 using _Absorber.AppUI.Components.Popup.Context;
 using _Absorber.Infrastructure.Maps.GeoJson.DynamicFeatures.Visualizers;
 using _Absorber.Core.Maps.Features.Network;
@@ -33,7 +35,7 @@ namespace Tests.AbsorberStart
         }
 
         [Fact]
-        public void ThePointButtonPlacesAPointWhereThePointerHitsTheMapAndItsMenuEditsItInTheSharedLayer()
+        public void ThePointButtonPlacesAPointWhereThePointerHitsTheMapItsMenuEditsItInTheSharedLayerAndThePlacesRowsMenusHideAndDeleteIt()
         {
             using var files = ContentFiles();
             var session = StartUiSoloHost(files);
@@ -77,6 +79,25 @@ namespace Tests.AbsorberStart
             Submit(editor.Footer.OkButton);
             Assert.Equal("Gate", layer.FeatureCollection.Single().Properties.NameProperty.Name.ToString());
             Assert.Null(editor.panel);
+
+            // The places panel lists the layer and the point under it; a right click on a row opens its menu.
+            var tree = root.Q("Places");
+            CheckBoxIconListViewElement Row() => tree.Query<CheckBoxIconListViewElement>().ToList()
+                .FirstOrDefault(r => r.Q(className: Sprite_GeoJSON.GeojsonPoint.Class) != null);
+            Assert.True(session.RunUntil(() => { tree.Q<TreeView>().ExpandAll(); return Row() != null; }, 10), "the point has no row");
+            // The layer's menu hides all its features.
+            Press(tree.Query<CheckBoxIconListViewElement>().ToList().Single(r => r.Q(className: Sprite_Folders.FoldersFolder.Class) != null), 1);
+            Assert.True(session.RunUntil(() => root.Q<ContextMenu>() != null, 5), "no layer menu opened");
+            Click(root.Q<ContextMenu>().Query<ContextMenuItem>().ToList()[2]);
+            Assert.True(session.RunUntil(() => layer.IsFullyHidden, 5), "the layer's features stayed shown");
+            Assert.True(session.RunUntil(() => root.Q<ContextMenu>() == null, 5), "the layer's menu stayed");
+            // The point's menu deletes it once confirmed.
+            Press(Row(), 1);
+            Assert.True(session.RunUntil(() => root.Q<ContextMenu>() != null, 5), "no context menu opened");
+            Click(root.Q<ContextMenu>().Query<ContextMenuItem>().ToList()[2]);
+            Assert.True(session.RunUntil(() => root.Q<MessagePopupElement>() != null, 5), "no confirmation");
+            Submit(root.Q<MessagePopupElement>().Footer.OkButton);
+            Assert.True(session.RunUntil(() => layer.FeatureCollection.Count == 0, 5), "the point stayed");
             InputSystem.RemoveDevice(mouse);
             Assert.Equal(0, session.Quit());
         }
