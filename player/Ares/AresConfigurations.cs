@@ -146,10 +146,18 @@ namespace CalriNia.Player.Ares
             var selection = Service<CalriNiaSelectionServiceConfiguration>(typeof(CalriNiaSelectionService), "Selection Service", 12, "_selectionServiceImplementation");
             // ARES selects on the dynamic raycast system's meshes (the selection panel looks for their SRCMesh components).
             SerializedData.Set(selection, "_rayCast", new SystemType(ScriptType("CalriNia.ARES.Runtime.RaycastSystem.Scripts.DRCSRaycast")));
-            var pointTool = ScriptableObject.CreateInstance<CalriNia.ARES.Systems.ObjectInteraction.Selection.LocalizedSelectionToolConfiguration>();
-            pointTool.name = "Point and Commit Selection";
-            pointTool.ToolType = new SystemType(ScriptType("CalriNia.ARES.Systems.ObjectInteraction.Selection.PointNCommitSelection"));
-            SerializedData.Set(selection, "_availableToolConfigurations", new List<CalriNia.VeldeLin.Definitions.ObjectInteractionService.SelectionService.BaseSelectionToolConfiguration> { pointTool });
+            // Its tools (point and commit first, the panel's default), each with its widget.
+            var selectionTools = new List<CalriNia.VeldeLin.Definitions.ObjectInteractionService.SelectionService.BaseSelectionToolConfiguration>();
+            foreach (var tool in new[] { "PointNCommitSelection", "BoxSelection", "SphereSelection", "CyclopsSelection" })
+            {
+                var t = ScriptableObject.CreateInstance<CalriNia.ARES.Systems.ObjectInteraction.Selection.LocalizedSelectionToolConfiguration>();
+                t.name = tool;
+                t.ToolType = new SystemType(ScriptType("CalriNia.ARES.Systems.ObjectInteraction.Selection." + tool));
+                t.WidgetPrefab = SelectionWidgets.Controller(tool);
+                t.LocalizedString = new UnityEngine.Localization.LocalizedString("Selection", tool);
+                selectionTools.Add(t);
+            }
+            SerializedData.Set(selection, "_availableToolConfigurations", selectionTools);
             var modes = new List<CalriNia.VeldeLin.Definitions.ObjectInteractionService.SelectionService.BaseSelectionModeOption>();
             foreach (var mode in new[] { typeof(ReplaceSelectionMode), typeof(AddSelectionMode), typeof(RemoveSelectionMode), typeof(IntersectSelectionMode) })
             {
@@ -264,7 +272,7 @@ namespace CalriNia.Player.Ares
             return category;
         }
 
-        /// <summary>The manipulation service's assets: ARES's move, rotate and scale tools, its free and stepwise constraints and every option list
+        /// <summary>The manipulation service's assets: ARES's move, rotate and scale tools (with their widgets), its free and stepwise constraints and every option list
         /// (the service's sanity check wants one active entry in each).</summary>
         static void ManipulationOptions(CalriNiaManipulationServiceConfiguration m)
         {
@@ -274,6 +282,7 @@ namespace CalriNia.Player.Ares
                 var t = ScriptableObject.CreateInstance<CalriNia.ARES.Systems.ObjectInteraction.Manipulation.LocalizedManipulationToolConfiguration>();
                 t.name = tool;
                 t.ToolType = new SystemType(ScriptType("CalriNia.ARES.Systems.ObjectInteraction.Manipulation." + tool));
+                t.WidgetPrefab = ManipulationWidgets.Widget(tool);
                 tools.Add(t);
             }
             SerializedData.Set(m, "_availableToolConfigurations", tools);

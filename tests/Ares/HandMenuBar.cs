@@ -100,17 +100,27 @@ namespace Tests.Ares
             _lastTap = Time.time;
         }
 
-        /// <summary>Pinches the target with the hand's ray, drags it by the offset and lets go.</summary>
-        public void Drag(GameObject target, Vector3 offset)
+        /// <summary>Pinches the target with the hand's ray, drags it by the offsets (a frame each) and lets go.</summary>
+        public void Drag(GameObject target, params Vector3[] offsets)
         {
             var input = CoreServices.InputSystem;
             var select = new MixedRealityInputAction(1, "Select", AxisType.Digital);
             ((PointerResult)_pointer.Result).CurrentPointerTarget = target;
             _app.Session.InFrame(() => input.RaisePointerDown(_pointer, select, Handedness.Right, _source));
-            _pointer.transform.position += offset;
-            _app.Session.InFrame(() => input.RaisePointerDragged(_pointer, select, Handedness.Right, _source));
+            foreach (var offset in offsets)
+            {
+                _pointer.transform.position += offset;
+                _app.Session.InFrame(() => input.RaisePointerDragged(_pointer, select, Handedness.Right, _source));
+            }
             _app.Session.InFrame(() => input.RaisePointerUp(_pointer, select, Handedness.Right, _source));
             ((PointerResult)_pointer.Result).CurrentPointerTarget = null;
+        }
+
+        /// <summary>Aims the hand's ray from the point along the direction and air taps on what it points at (a pointer click).</summary>
+        public void Click(Vector3 from, Vector3 direction)
+        {
+            _pointer.transform.SetPositionAndRotation(from, Quaternion.LookRotation(direction));
+            _app.Session.InFrame(() => CoreServices.InputSystem.RaisePointerClicked(_pointer, new MixedRealityInputAction(1, "Select", AxisType.Digital), 1, Handedness.Right, _source));
         }
 
         public void Dispose()
