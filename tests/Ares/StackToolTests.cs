@@ -16,7 +16,8 @@ namespace Tests.Ares
     /// The stack tool, opened from the tools window's stack tab, on the imported model: the panel's pick buttons take the housing as
     /// the base and the cover as the stacked model from the hierarchy window's rows; its outside-up mode puts the cover on top of the
     /// housing (the sum of both half-heights above its centre, turned to its yaw), its inside centre mode into the housing's centre,
-    /// and its reset puts the cover back where it stood.
+    /// and its reset puts the cover back where it stood; with the pick way stepped to point and commit, the hand's ray and air tap
+    /// after a pick button take the parts instead.
     /// </summary>
     [Collection(AresAppCollection.Name)]
     public class StackToolTests
@@ -25,7 +26,7 @@ namespace Tests.Ares
         public StackToolTests(AresAppFixture app) => _app = app;
 
         [Fact]
-        public void PickedFromTheHierarchyTheCoverStacksOnTopOfTheHousingInsideItAndBack()
+        public void PickedFromTheHierarchyOrByTheHandsRayTheCoverStacksOnTopOfTheHousingInsideItAndBack()
         {
             Assert.True(_app.AllServicesInitialized);
             var model = ImportedModel.Pump(_app);
@@ -34,6 +35,7 @@ namespace Tests.Ares
             var pose = (cover.position, cover.rotation);
             Vector3 centre = housing.GetComponent<Renderer>().bounds.center;
             GameObject panel = null;
+            var hand = new RightHand(_app);
             void Press(string viewModel, string command) =>
                 _app.Session.Click(panel.transform.Find(viewModel).GetComponentsInChildren<Interactable>().Single(b => b.name == command));
             // The hierarchy window's row of the part: its button selects it.
@@ -62,9 +64,24 @@ namespace Tests.Ares
 
                 Press(nameof(StackingPanelViewModel), "ResetStackingCommand");
                 Assert.True(Vector3.Distance(pose.position, cover.position) < 1e-3f, cover.position.ToString());
+
+                // The pick way stepped to point and commit: after a pick button, the hand's ray and air tap take the part it hits.
+                Press(nameof(StackingPanelViewModel), "ResetUiCommand");
+                _app.Session.Click(panel.transform.Find(nameof(StackingSelectionViewModel) + "/StackSelectionCommand/_nextButton"));
+                // The pointer's selection tool lives in the interaction window's selection panel: the user opens it beside.
+                HandMenuBar.Press(_app, "interactionMenuAction_RightHand");
+                Press(nameof(StackingSelectionViewModel), "SelectBaseObjectCommand");
+                hand.Click(centre + Vector3.up * 3, Vector3.down);
+                Press(nameof(StackingSelectionViewModel), "SelectStackedObjectCommand");
+                // The cover stands below the housing: the ray comes from its side.
+                hand.Click(cover.GetComponent<Renderer>().bounds.center + Vector3.right * 3, Vector3.left);
+                Press(nameof(OutsideStackingModeViewModel), "StackModeYUp");
+                Assert.True(Vector3.Distance(centre + Vector3.up, cover.position) < 1e-3f, cover.position.ToString());
             }
             finally
             {
+                hand.Dispose();
+                _app.Session.InFrame(() => _app.Session.SceneComponent<CalriNia.ARES.Systems.ObjectInteraction.ObjectInteractionMediator>().CloseGUI());
                 if (panel != null) Press(nameof(StackingPanelViewModel), "ResetUiCommand");
                 HandMenuBar.CloseTools(_app);
                 _app.Session.InFrame(_app.Session.SceneComponent<SpaceManagerMediator>().CloseGUI);

@@ -14,14 +14,16 @@ namespace CalriNia.VeldeLin.Definitions.ObjectInteractionService.SelectionServic
         Invert,
         Unknown,
         Smart,
-        Wide,
-        PointAndCommit,
-        SelectPointAndCommit,
-        HierachyTreeSelectionPointAndCommit,
         CompareTool,
         Range,
         Object,
         NoSelection = None,
         Root = RootReplace,
+        // The stack and compare tools' point-and-commit picks: a pick button's air tap replaces the selection with the one part
+        // their mediators take (Single); the tool's panel opening and a pick's end set no selection.
+        Wide = Replace,
+        HierachyTreeSelectionPointAndCommit = Replace,
+        SelectPointAndCommit = None,
+        PointAndCommit = None,
     }
 }
