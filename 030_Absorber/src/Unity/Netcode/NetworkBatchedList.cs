@@ -168,12 +168,7 @@ namespace Unity.Netcode
         {
             writer.WriteValueSafe(_keys.Count);
             for (int i = 0; i < _keys.Count; i++)
-            {
-                var key = _keys[i];
-                var value = _values[i];
-                NetworkVariableSerialization<TKey>.Write(writer, ref key);
-                NetworkVariableSerialization<TValue>.Write(writer, ref value);
-            }
+                NetworkDictionaryEvent<TKey, TValue>.WriteEntry(writer, _keys[i], _values[i]);
         }
 
         public override void ReadField(FastBufferReader reader)
@@ -183,10 +178,7 @@ namespace Unity.Netcode
             reader.ReadValueSafe(out int count);
             for (int i = 0; i < count; i++)
             {
-                TKey key = default;
-                TValue value = default;
-                NetworkVariableSerialization<TKey>.Read(reader, ref key);
-                NetworkVariableSerialization<TValue>.Read(reader, ref value);
+                NetworkDictionaryEvent<TKey, TValue>.ReadEntry(reader, out var key, out var value);
                 _keys.Add(key);
                 _values.Add(value);
             }
@@ -195,18 +187,7 @@ namespace Unity.Netcode
         /// <summary>
         /// The batch of changes since the last send: count, then each change's type, key and value.
         /// </summary>
-        public override void WriteDelta(FastBufferWriter writer)
-        {
-            writer.WriteValueSafe(_changes.Count);
-            foreach (var change in _changes)
-            {
-                var key = change.Key;
-                var value = change.Value;
-                writer.WriteValueSafe((byte)change.Type);
-                NetworkVariableSerialization<TKey>.Write(writer, ref key);
-                NetworkVariableSerialization<TValue>.Write(writer, ref value);
-            }
-        }
+        public override void WriteDelta(FastBufferWriter writer) => NetworkDictionaryEvent<TKey, TValue>.WriteChanges(writer, _changes);
 
         /// <summary>
         /// Replays a peer's batch with its events; the server keeps it to pass on to its other clients.
@@ -216,12 +197,8 @@ namespace Unity.Netcode
             reader.ReadValueSafe(out int count);
             for (int i = 0; i < count; i++)
             {
-                reader.ReadValueSafe(out byte type);
-                TKey key = default;
-                TValue value = default;
-                NetworkVariableSerialization<TKey>.Read(reader, ref key);
-                NetworkVariableSerialization<TValue>.Read(reader, ref value);
-                var change = new NetworkDictionaryEvent<TKey, TValue> { Type = (NetworkDictionaryEvent<TKey, TValue>.EventType)type, Key = key, Value = value };
+                var change = NetworkDictionaryEvent<TKey, TValue>.ReadChange(reader);
+                var (key, value) = (change.Key, change.Value);
                 int index = IndexOf(key);
                 switch (change.Type)
                 {

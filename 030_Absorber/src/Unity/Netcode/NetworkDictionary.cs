@@ -129,12 +129,7 @@ namespace Unity.Netcode
         {
             writer.WriteValueSafe(_entries.Count);
             foreach (var pair in _entries)
-            {
-                var key = pair.Key;
-                var value = pair.Value;
-                NetworkVariableSerialization<TKey>.Write(writer, ref key);
-                NetworkVariableSerialization<TValue>.Write(writer, ref value);
-            }
+                NetworkDictionaryEvent<TKey, TValue>.WriteEntry(writer, pair.Key, pair.Value);
         }
 
         public override void ReadField(FastBufferReader reader)
@@ -143,10 +138,7 @@ namespace Unity.Netcode
             reader.ReadValueSafe(out int count);
             for (var i = 0; i < count; i++)
             {
-                TKey key = default;
-                TValue value = default;
-                NetworkVariableSerialization<TKey>.Read(reader, ref key);
-                NetworkVariableSerialization<TValue>.Read(reader, ref value);
+                NetworkDictionaryEvent<TKey, TValue>.ReadEntry(reader, out var key, out var value);
                 _entries[key] = value;
             }
         }
@@ -154,18 +146,7 @@ namespace Unity.Netcode
         /// <summary>
         /// The changes since the last send: count, then each change's type, key and value.
         /// </summary>
-        public override void WriteDelta(FastBufferWriter writer)
-        {
-            writer.WriteValueSafe(_changes.Count);
-            foreach (var change in _changes)
-            {
-                var key = change.Key;
-                var value = change.Value;
-                writer.WriteValueSafe((byte)change.Type);
-                NetworkVariableSerialization<TKey>.Write(writer, ref key);
-                NetworkVariableSerialization<TValue>.Write(writer, ref value);
-            }
-        }
+        public override void WriteDelta(FastBufferWriter writer) => NetworkDictionaryEvent<TKey, TValue>.WriteChanges(writer, _changes);
 
         /// <summary>
         /// Replays a peer's changes with their events; the server keeps them to pass on to its other clients.
@@ -175,12 +156,8 @@ namespace Unity.Netcode
             reader.ReadValueSafe(out int count);
             for (var i = 0; i < count; i++)
             {
-                reader.ReadValueSafe(out byte type);
-                TKey key = default;
-                TValue value = default;
-                NetworkVariableSerialization<TKey>.Read(reader, ref key);
-                NetworkVariableSerialization<TValue>.Read(reader, ref value);
-                var change = new NetworkDictionaryEvent<TKey, TValue> { Type = (NetworkDictionaryEvent<TKey, TValue>.EventType)type, Key = key, Value = value };
+                var change = NetworkDictionaryEvent<TKey, TValue>.ReadChange(reader);
+                var (key, value) = (change.Key, change.Value);
                 switch (change.Type)
                 {
                     case NetworkDictionaryEvent<TKey, TValue>.EventType.Add:
