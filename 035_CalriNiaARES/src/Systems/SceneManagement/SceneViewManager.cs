@@ -1389,7 +1389,7 @@ namespace CalriNia.ARES.Systems.SceneManagement
                 if (copyResult.IsOk())
                 {
                     DestroyImmediate(tempLoadingCube);
-                    return new CalriNiaFile(localPath);
+                    return new CalriNiaFile(localPath, false);
                 }
                 DestroyImmediate(tempLoadingCube);
                 Debug.LogError($"Download failed with error {copyResult}");
