@@ -7,6 +7,7 @@ using CalriNia.ARES.Systems.Import.CADImport.Progress;
 using CalriNia.ARES.Systems.SceneManagement;
 using CalriNia.Services.FileIOService;
 using CalriNia.Services.HierarchyService;
+using CalriNia.VeldeLin.Definitions.FileIOService;
 using CalriNia.VeldeLin.Definitions.UserInterface;
 using Tests.AresShell;
 using Tests.CalriNiaServices;
@@ -50,14 +51,14 @@ namespace Tests.Ares
             return Load(app, file);
         }
 
-        /// <summary>Loads the file; returns its loading cube once the cube shows its tool bar (the model imported, its tree built and
-        /// prepared for selection, not yet confirmed), with the import's id.</summary>
-        public static (ARESObjectLoader loader, int id) Load(AresAppFixture app, CalriNiaFile file)
+        /// <summary>Loads the file (or runs the user's pick that loads it); returns its loading cube once the cube shows its tool bar (the
+        /// model imported, its tree built and prepared for selection, not yet confirmed), with the import's id.</summary>
+        public static (ARESObjectLoader loader, int id) Load(AresAppFixture app, ICalriNiaFile file, Action pick = null)
         {
             var session = app.Session;
             var progress = session.SceneComponent<CADImportProgressHandler>();
             int before = progress.Loaders.Count;
-            session.InFrame(() => session.SceneComponent<SceneManagementMediator>().LoadLocalModelAsync(new ModelImportArgs(file)));
+            session.InFrame(pick ?? (() => session.SceneComponent<SceneManagementMediator>().LoadLocalModelAsync(new ModelImportArgs(file))));
             ARESObjectLoader loader = null;
             if (!session.TickUntil(() => (loader = progress.Loaders.Values.LastOrDefault()) != null && progress.Loaders.Count > before
                                          && loader.GetComponentInChildren<LoadingCubeToolBar>(true).gameObject.activeInHierarchy, 20))
@@ -93,7 +94,7 @@ namespace Tests.Ares
 
         /// <summary>The model file: two boxes (8 corners, 12 triangles each, counter-clockwise seen from outside, one shared mesh) under a
         /// root node.</summary>
-        static string Gltf()
+        internal static string Gltf()
         {
             var positions = new float[] { -0.5f, -0.5f, -0.5f, 0.5f, -0.5f, -0.5f, 0.5f, 0.5f, -0.5f, -0.5f, 0.5f, -0.5f,
                                           -0.5f, -0.5f, 0.5f, 0.5f, -0.5f, 0.5f, 0.5f, 0.5f, 0.5f, -0.5f, 0.5f, 0.5f };

@@ -1,23 +1,27 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using CalriNia.Ares.Pro.Omniverse;
 using CalriNia.ARES.Systems.FileBrowser;
-using CalriNia.Omniverse;
+using CalriNia.ARES.Systems.Hierarchy;
+using CalriNia.ARES.Systems.SceneManagement;
+using CalriNia.Player.Ares;
 using CalriNia.Services.FileIOService;
 using CalriNia.VeldeLin.Definitions.FileIOService;
+using Tests.Ares;
 using Tests.CalriNiaServices;
 using Xunit;
 
 namespace Tests.AresShell
 {
     /// <summary>
-    /// Browsing an Omniverse server from the file browser window: its Omniverse toggle (offered once licensed: the test begins
-    /// behind the gate) asks for a login; logged in to the server (the omniclient stand-in, serving this machine's folders), the
-    /// window shows the server's root, whose folders a pick opens down to a folder of models; the local-drive toggle leaves it. The login's credentials are not kept off
-    /// Windows (the credential store needs DPAPI).
+    /// Browsing an Omniverse server from the file browser window that the hierarchy window's "load object" opens: its Omniverse
+    /// toggle (offered once licensed: the test begins behind the gate) shows the login form; the server, e-mail and password entered
+    /// and the login pressed, the form shows its in-progress text and, logged in to the server (the omniclient stand-in, serving this
+    /// machine's folders), the window shows the server's root, whose folders a pick opens down to a folder of models; a model picked
+    /// there is downloaded and appears in the space; the local-drive toggle leaves the server. The login's credentials are not kept
+    /// off Windows (the credential store needs DPAPI).
     /// </summary>
     [Collection(AresAppCollection.Name)]
     public class OmniverseBrowsingTests
@@ -32,47 +36,66 @@ namespace Tests.AresShell
         }
 
         [Fact]
-        public void LoggedInFromTheBrowsersOmniverseToggle_TheBrowserShowsTheServersFolders()
+        public void LoggedInThroughTheBrowsersOmniverseForm_TheBrowserShowsTheServersFoldersAndAPickedModelAppearsInTheSpace()
         {
             Assert.True(_app.AllServicesInitialized);
             var folder = Path.Combine(_app.Root, "Omniverse");
             Directory.CreateDirectory(Path.Combine(folder, "Textures"));
-            File.WriteAllBytes(Path.Combine(folder, "Gearbox.usd"), new byte[42]);
+            File.WriteAllText(Path.Combine(folder, "Valve.gltf"), ImportedModel.Gltf());
             var browser = UnityEngine.Object.FindObjectOfType<CalriNiaFileBrowser>(true);
-            ICalriNiaDirectory shown = null;
-            _app.Session.InFrame(() => browser.OpenGUI(new BrowserControlSettings
+            ICalriNiaDirectory Shown() => (ICalriNiaDirectory)SerializedData.Get(browser, "_currentDirectory");
+            SceneFileInfo model = null;
+            try
             {
-                StartDirectory = CalriNiaDirectory.ROOT, Filters = new List<ICalriNiaDirectoryContentFilter>(),
-                DirectoryChanged = directory => shown = directory, FilePicked = _ => { },
-            }));
-            // Licensed, the window offers its Omniverse toggle and lets the user switch folders (demo mode disables both).
-            browser.GUIElementGUIController.SetOmniverseToggleEnabled(true);
-            browser.DisableSwitchDirectories = false;
-            _app.Session.Click(browser.FileBrowserGuiElement.gameObject.Button("_omniverseToggle"));
-            // The login panel's login: the server, the user's name and password.
-            const string server = "omniverse://localhost";
-            var connector = _app.Session.Container.Resolve<OmniverseConnector>();
-            connector.ServerUrl = server;
-            connector.Client.Credentials = new Credentials { UserName = "ada", Password = "secret" };
-            connector.Client.SignOut(server);
-            connector.Client.Reconnect(server);
-            Assert.True(_app.Session.TickUntil(() => shown is OmniDirectory, 5));
+                HandMenuBar.Press(_app, "hierarchyMenuAction_RightHand");
+                _app.Session.Click(UnityEngine.Object.FindObjectOfType<SpaceManagerGuiElement>().gameObject.Button("_loadObjectButton"));
+                Assert.True(_app.Session.TickUntil(() => UnityEngine.Object.FindObjectOfType<FileBrowserGuiElement>() != null, 5));
+                // Licensed, the window offers its Omniverse toggle and lets the user switch folders (demo mode disables both).
+                browser.GUIElementGUIController.SetOmniverseToggleEnabled(true);
+                browser.DisableSwitchDirectories = false;
+                _app.Session.Click(browser.FileBrowserGuiElement.gameObject.Button("_omniverseToggle"));
+                var form = browser.FileBrowserGuiElement.OmniverseLoginPanel;
+                Assert.True(form.activeInHierarchy);
+                UnityEngine.GameObject Part(string name) => form.transform.Find(name).gameObject;
+                const string server = "omniverse://localhost";
+                Part("_serverUrlInputField").GetComponent<TMPro.TMP_InputField>().text = server;
+                Part("_emailInputField").GetComponent<TMPro.TMP_InputField>().text = "ada";
+                Part("_passwordInputField").GetComponent<TMPro.TMP_InputField>().text = "secret";
+                _app.Session.Click(form.transform.Find("LoginButton"));
+                Assert.True(Part("_loggingInProgressText").activeSelf);
+                Assert.True(_app.Session.TickUntil(() => Shown() is OmniDirectory, 5));
+                Assert.False(form.activeSelf);
 
-            foreach (var name in folder.Split('/', StringSplitOptions.RemoveEmptyEntries))
-            {
-                // A folder row's pick, as the window's list hands it to the browser.
-                var next = Run(shown.GetDirectoryContentAsync()).Directories.Single(d => d.DisplayName == name);
-                _app.Session.InFrame(() => ((FileBrowserGUIActions)browser.SetGuiActions()).PickDirectory(next));
+                foreach (var name in folder.Split('/', StringSplitOptions.RemoveEmptyEntries))
+                {
+                    // A folder row's pick, as the window's list hands it to the browser.
+                    var next = Run(Shown().GetDirectoryContentAsync()).Directories.Single(d => d.DisplayName == name);
+                    _app.Session.InFrame(() => ((FileBrowserGUIActions)browser.SetGuiActions()).PickDirectory(next));
+                }
+                var models = Run(Shown().GetDirectoryContentAsync());
+                Assert.Equal(new[] { "Textures" }, models.Directories.Select(d => d.DisplayName));
+                var file = Assert.Single(models.Files);
+                Assert.Equal((server + folder + "/Valve.gltf", "Valve.gltf"), (file.FullSystemPath, file.FileName));
+                Assert.Empty(Run(_app.Session.Container.Resolve<OmniverseConnector>().GetAllSavedUsersPerServerAsync()));
+
+                // The model row's pick, as the browser hands it on once licensed (demo mode refuses files off its allow-list): the
+                // model is downloaded and imported into the space.
+                var picked = (Action<ICalriNiaFile>)typeof(CalriNiaFileBrowser).GetField("FilePicked", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(browser);
+                var (loader, id) = ImportedModel.Load(_app, file, () => picked(file));
+                model = ImportedModel.Confirm(_app, loader, id);
+                Assert.NotNull(model.Part("Housing"));
+
+                _app.Session.Click(browser.FileBrowserGuiElement.gameObject.Button("_localDriveToggle"));
+                Assert.IsNotType<OmniDirectory>(Shown());
             }
-            var models = Run(shown.GetDirectoryContentAsync());
-            Assert.Equal(new[] { "Textures" }, models.Directories.Select(d => d.DisplayName));
-            var model = Assert.Single(models.Files);
-            Assert.Equal((server + folder + "/Gearbox.usd", "Gearbox.usd"), (model.FullSystemPath, model.FileName));
-            Assert.Empty(Run(connector.GetAllSavedUsersPerServerAsync()));
-
-            _app.Session.Click(browser.FileBrowserGuiElement.gameObject.Button("_localDriveToggle"));
-            Assert.IsNotType<OmniDirectory>(shown);
-            _app.Session.InFrame(browser.CloseGUI);
+            finally
+            {
+                if (model != null) _app.Session.InFrame(() => _app.Session.SceneComponent<SceneViewManager>().DeleteModel(model));
+                _app.Session.TickUntil(() => model?.LocalModelData.Roots[0] == null, 10);
+                _app.Session.InFrame(browser.CloseGUI);
+                _app.Session.InFrame(_app.Session.SceneComponent<SpaceManagerMediator>().CloseGUI);
+                _app.Session.Container.Resolve<CalriNia.ARES.Systems.HandMenu.HandMenubarMediator>().CloseGUI();
+            }
         }
     }
 }
