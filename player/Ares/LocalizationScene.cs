@@ -6,7 +6,7 @@ namespace CalriNia.Player.Ares
     /// <summary>The project's localization settings: the locales the app offers (its language setting is an index into them).</summary>
     public static class LocalizationScene
     {
-        static readonly string[] Codes = { "en", "de" };
+        internal static readonly string[] Codes = { "en", "de" };
 
         public static void Build()
         {

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using CalriNia.ARES.Systems.IsarIntegration;
 using CalriNia.ARES.Systems.Localization;
 using CalriNia.Player.Ares;
 using CalriNia.VeldeLin.Core.Application;
@@ -10,8 +11,8 @@ using Xunit;
 namespace Tests.AresShell
 {
     /// <summary>
-    /// The chosen language outlives a restart: picked (as the streaming overlay's language buttons pick it), it is saved as the
-    /// user's General settings, and the app started again in the same folder selects it.
+    /// The chosen language outlives a restart: picked in the streaming overlay's language drop-down (a choice per locale), it is
+    /// saved as the user's General settings, and the app started again in the same folder selects it.
     /// </summary>
     [Collection(Name)]
     public class LanguageRestartTests
@@ -30,7 +31,13 @@ namespace Tests.AresShell
                 Assert.True(first.WaitUntilInitialized(localization));
                 bool saved = false;
                 first.SettingsIOMediator.SettingsCategorySavedForUserType += (container, type) => saved |= type == SettingsSavedFileType.User && container.Category == "General";
-                first.InFrame(() => localization.SetLanguage(1, true));
+                var overlay = UnityEngine.Object.FindObjectOfType<IsarOverlayWindowHandler>();
+                Assert.True(first.TickUntil(() => overlay.GUIElementGUIController?.IsarOverlayWindow != null, 10));
+                var languages = (TMPro.TMP_Dropdown)typeof(IsarOverlayWindow).GetField("_languageDropDown", System.Reflection.BindingFlags.Instance
+                    | System.Reflection.BindingFlags.NonPublic).GetValue(overlay.IsarOverlayWindow);
+                Assert.Equal(LocalizationSettings.AvailableLocales.Locales.Count, languages.options.Count);
+                first.InFrame(() => languages.value = 1);
+                Assert.Same(LocalizationSettings.AvailableLocales.Locales[1], LocalizationSettings.SelectedLocale);
                 Assert.True(first.TickUntil(() => saved, 10));
                 Stop(first);
 
