@@ -48,6 +48,7 @@ namespace CalriNia.Services.ApplicationSettingsProvider
                     case SettingsValueTypes.Float:
                         valueElement = new XAttribute("Value", (float)setting.Value.Value);
                         break;
+                    case SettingsValueTypes.Enumeration:
                     case SettingsValueTypes.Int:
                         valueElement = new XAttribute("Value", (int)setting.Value.Value);
                         break;
@@ -169,6 +170,7 @@ namespace CalriNia.Services.ApplicationSettingsProvider
                         container.TrySetSettingsValue(settingKey, radioListBoolValue);
                         break;
 
+                    case SettingsValueTypes.Enumeration:
                     case SettingsValueTypes.Int:
                         int intValue = int.Parse(value.Value, CultureInfo.InvariantCulture);
                         container.TrySetSettingsValue(settingKey, intValue);

@@ -19,18 +19,26 @@ namespace CalriNia.Player.Ares
                 ("MinSharingPort", SettingsValueTypes.Int, 20000), ("MaxSharingPort", SettingsValueTypes.Int, 20050), ("SpectatorPort", SettingsValueTypes.Int, 10090),
                 ("AutoShareFiles", SettingsValueTypes.Bool, false), ("AutoGetSharedFiles", SettingsValueTypes.Bool, false),
                 ("AutoAcceptConnectionRequests", SettingsValueTypes.Bool, false)),
-            // The streamed head-set the Isar preparation loads (EditorSettings) and saves (General); the language index (General).
+            // The streamed head-set the Isar preparation loads (EditorSettings) and saves (General); the language (General: a choice
+            // of the app's locales, by index).
             SettingsCategory("EditorSettings", ("StreamSignalingSetting", SettingsValueTypes.String, "HoloLens 2")),
-            SettingsCategory("General", ("StreamSignalingSetting", SettingsValueTypes.String, "HoloLens 2"), ("Language", SettingsValueTypes.Int, 0),
+            SettingsCategory("General", item => { if (item.Key == "Language") item.EnumValue = Choices(LocalizationScene.Codes); },
+                ("StreamSignalingSetting", SettingsValueTypes.String, "HoloLens 2"), ("Language", SettingsValueTypes.Enumeration, 0),
                 ("ShowMainMenu", SettingsValueTypes.Bool, true), ("ShowHandMesh", SettingsValueTypes.Bool, true)),
             SettingsCategory("SceneManagement", ("UnitsSystem", SettingsValueTypes.Int, 0)), SettingsCategory("AugmentedReality", ("FokusPlaneToggle", SettingsValueTypes.Bool, false)),
             SettingsCategory("MxInk", ("MxInkControllerId", SettingsValueTypes.Int, 0)), SettingsCategory("Other", ("AudioStreaming", SettingsValueTypes.Bool, false)), ImportCategory(),
             // The app world's indicator: an AppWorldVisibility (0 hidden).
             SettingsCategory("AppLifecycle", ("ShowAppWorldObjectAdvanced", SettingsValueTypes.Int, 0)),
-            SettingsCategory("VirtualReality",
+            // Last, the VR page (its own prefab; it keeps its values in the keys before it, and none of its own).
+            SettingsCategory("VirtualReality", item =>
+                {
+                    if (item.SettingValueTypes != SettingsValueTypes.ToolCustomization_Button) return;
+                    item.CustomPrefab = VrSettingsScene.Prefab();
+                    SerializedData.Set(item, "_includedInSaveFile", false);
+                },
                 ("Surrounding", SettingsValueTypes.Int, 0), ("Teleport", SettingsValueTypes.Bool, true), ("FlyNavigation", SettingsValueTypes.Bool, false),
                 ("LockYAxis", SettingsValueTypes.Bool, true), ("FlyMode", SettingsValueTypes.Int, 0), ("SkyboxGroundUiSelectedColor", SettingsValueTypes.Int, 0),
-                ("SkyboxGroundHeight", SettingsValueTypes.Float, 0f)),
+                ("SkyboxGroundHeight", SettingsValueTypes.Float, 0f), ("VrCustomSettings", SettingsValueTypes.ToolCustomization_Button, "")),
             SettingsCategory("ToolCustomization", ("ViewDistanceMode", SettingsValueTypes.Bool, false)),
             SettingsCategory("HandAttachment", ("HandCaptureUiSelectedColor", SettingsValueTypes.Int, 0), ("HandAnimationUiSelectedColor", SettingsValueTypes.Int, 0)),
             // 035's hand capture keeps its animation colours (JSON) in this category.
@@ -49,15 +57,18 @@ namespace CalriNia.Player.Ares
             foreach (var format in ImportFormats)
                 foreach (var key in new[] { "Scale", "UpVector", "ImportUnit" })
                     items.Add((format + key, SettingsValueTypes.Enumeration, 0));
-            var category = SettingsCategory("Import", item =>
-            {
-                var choices = item.Key.EndsWith("Scale") ? Scales : item.Key.EndsWith("UpVector") ? UpVectors : Units;
-                var entries = new List<CalriNia.ARES.GlobalGUI.DropDowns.DropDownItemContainer>();
-                foreach (var choice in choices)
-                    entries.Add(new CalriNia.ARES.GlobalGUI.DropDowns.DropDownItemContainer { Text = choice, UseLocaID = false, UseIcon = false });
-                item.EnumValue = new CalriNia.ARES.GlobalGUI.DropDowns.DropDownEnum(entries);
-            }, items.ToArray());
+            var category = SettingsCategory("Import",
+                item => item.EnumValue = Choices(item.Key.EndsWith("Scale") ? Scales : item.Key.EndsWith("UpVector") ? UpVectors : Units), items.ToArray());
             return category;
+        }
+
+        /// <summary>A drop-down's choices: a plain text each.</summary>
+        static CalriNia.ARES.GlobalGUI.DropDowns.DropDownEnum Choices(string[] choices)
+        {
+            var entries = new List<CalriNia.ARES.GlobalGUI.DropDowns.DropDownItemContainer>();
+            foreach (var choice in choices)
+                entries.Add(new CalriNia.ARES.GlobalGUI.DropDowns.DropDownItemContainer { Text = choice, UseLocaID = false, UseIcon = false });
+            return new CalriNia.ARES.GlobalGUI.DropDowns.DropDownEnum(entries);
         }
 
         /// <summary>The hand-menu settings' categories: the tool modes each hand-menu row offers (one selected each).</summary>

@@ -16,6 +16,9 @@ namespace CalriNia.Player.Ares
     /// </summary>
     public static class ContentScene
     {
+        /// <summary>The floor's colour palette (the VR settings page's colour buttons offer the same).</summary>
+        internal static readonly Color[] FloorColors = { new Color(0.3f, 0.3f, 0.3f), new Color(0.1f, 0.2f, 0.5f), new Color(0.2f, 0.45f, 0.2f) };
+
         /// <param name="sceneComponent">The scene's object holding a component of the type (made once).</param>
         public static void Build(Func<Type, Component> sceneComponent)
         {
@@ -34,7 +37,7 @@ namespace CalriNia.Player.Ares
             var colorRow = new GameObject("FloorColorSelector");
             colorRow.transform.SetParent(ground.transform, false);
             var floorColors = colorRow.AddComponent<FloorColorSelectorHandler>();
-            SerializedData.Set(floorColors, "_colors", new List<Color> { new Color(0.3f, 0.3f, 0.3f), new Color(0.1f, 0.2f, 0.5f), new Color(0.2f, 0.45f, 0.2f) });
+            SerializedData.Set(floorColors, "_colors", new List<Color>(FloorColors));
             SerializedData.Set(ground, "_colorSelectorHandler", floorColors);
             SerializedData.Set(skybox, "_skyboxGround", ground);
 

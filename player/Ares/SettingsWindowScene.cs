@@ -14,7 +14,7 @@ namespace CalriNia.Player.Ares
     /// <summary>
     /// The application settings window as the scene holds it: SettingsManager's GUI container with its profile (the detachable
     /// window with the category tabs' header, the content area and the save and reset buttons; a tab, a content page, a row,
-    /// a row label and the value widgets of bool and int settings) and the notification assets of its questions (reset,
+    /// a row label and the value widgets of bool, int and enumeration settings) and the notification assets of its questions (reset,
     /// unsaved changes on close, no user settings found).
     /// </summary>
     public static class SettingsWindowScene
@@ -59,7 +59,9 @@ namespace CalriNia.Player.Ares
             profile.SettingItemContainer = Row("SettingItem");
             profile.SettingItemContainerForToolCustomization = Row("SettingItemToolCustomization");
             profile.SettingsLabelPrefab = label;
-            SerializedData.Set(profile, "_settingValueGUITypes", new List<SettingsValueGUIType> { BoolWidget(), IntWidget() });
+            // A custom item (a page of its own, e.g. the VR one) has its own prefab: its type's entry is a blank widget.
+            SerializedData.Set(profile, "_settingValueGUITypes", new List<SettingsValueGUIType>
+                { BoolWidget(), IntWidget(), EnumWidget(), Engine.CreatePrefab("SettingsCustom").AddComponent<SettingsCustomGUIType>() });
 
             var container = new SettingMenuGUIContainer { GUIDeviceParameters = new CalriNia.VeldeLin.Utilities.PlatformUtils.GUIPlatformParameters() };
             SerializedData.Set(container, "_GUIController", new SystemType(typeof(ARESSettingsGUIController)));
@@ -90,6 +92,18 @@ namespace CalriNia.Player.Ares
             var intWidget = widget.AddComponent<SettingsIntGUIType>();
             intWidget.InputReceiver = input;
             return intWidget;
+        }
+
+        /// <summary>An enumeration setting's widget: a drop-down of its choices (the language's also switches the app's language: the
+        /// widget is injected when the window instantiates it).</summary>
+        static SettingsValueGUIType EnumWidget()
+        {
+            var widget = Engine.CreatePrefab("SettingsEnum");
+            var enumWidget = widget.AddComponent<SettingsEnumGUIType>();
+            enumWidget.RegularDropdown = SceneTools.Child("DropDown", widget).AddComponent<CalriNia.ARES.GlobalGUI.DropDowns.CanvasRegularDropDown>();
+            GuiPrefabs.DropDowns(widget);
+            widget.AddComponent<Zenject.ZenAutoInjecter>();
+            return enumWidget;
         }
 
         /// <summary>A row of the content page: label and value side by side.</summary>

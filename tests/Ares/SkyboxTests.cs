@@ -16,7 +16,7 @@ namespace Tests.Ares
     public class SkyboxTests
     {
         /// <summary>The user images' folder (Calrinia Space's Skybox folder, which the skybox loader makes).</summary>
-        static string SkyboxFolder => System.IO.Path.Combine(
+        internal static string SkyboxFolder => System.IO.Path.Combine(
             new CalriNia.Services.FileIOService.CalriNiaDirectory(@"root\knownfolders\3d objects\Calrinia Space\").FullSystemPath, "Skybox");
 
         private readonly AresAppFixture _app;

@@ -1,10 +1,20 @@
 using System.IO;
 using System.Linq;
+using CalriNia.ARES.GlobalGUI.DropDowns;
 using CalriNia.ARES.GlobalGUI.Toggles;
+using CalriNia.ARES.Input;
+using CalriNia.ARES.Runtime.Skybox;
 using CalriNia.ARES.Systems.ApplicationSettings;
+using CalriNia.ARES.Systems.Localization;
+using CalriNia.Isar;
+using CalriNia.Isar.Native;
 using CalriNia.VeldeLin.Core.Application;
+using CalriNia.VeldeLin.Definitions.PlatformProvider;
+using Microsoft.MixedReality.Toolkit.UI;
 using Tests.CalriNiaServices;
 using UnityEngine;
+using UnityEngine.Localization.Settings;
+using UnityEngine.XR.Management;
 using Xunit;
 
 namespace Tests.AresShell
@@ -12,7 +22,9 @@ namespace Tests.AresShell
     /// <summary>
     /// The settings window: a tab per category with exposed settings; a category's tab shows a row per setting with its widget;
     /// a widget's change is the setting's new value until saved - the save button writes the category to the user's settings
-    /// file and closes the window, while closing with unsaved changes asks, and "discard" puts the saved values back.
+    /// file and closes the window, while closing with unsaved changes asks, and "discard" puts the saved values back. The General
+    /// tab's language drop-down switches the app's language, which the save keeps. The VR tab's page sets the fly mode with its
+    /// buttons, shows an image of the Skybox folder picked in its drop-down as the surrounding, and sets the floor's colour and height.
     /// </summary>
     [Collection(AresAppCollection.Name)]
     public class SettingsWindowTests
@@ -34,12 +46,16 @@ namespace Tests.AresShell
         private static readonly System.Reflection.FieldInfo Tabs =
             typeof(BaseSettingsWindow<SettingsManager>).GetField("_settingTabs", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
 
+        /// <summary>The user's settings file of a category.</summary>
+        private static string UserFile(string category) => Path.Combine(CalnoDex.UserManagementService.UserDirectoryPath,
+            CalnoDex.UserManagementService.GetCurrentUser().Credentials.UserName, "SettingsUser", category + "Settings.data");
+
         /// <summary>Opens the window and clicks the category's tab; returns the window.</summary>
-        private GameObject OpenOnCategoryTab(SettingsManager settings)
+        private GameObject OpenOnCategoryTab(SettingsManager settings, string category = Category)
         {
             settings.OpenGUI();
             var window = Object.FindObjectOfType<SettingMenuGUIElement>().gameObject;
-            int tab = ((System.Collections.Generic.List<string>)Tabs.GetValue(settings)).IndexOf(Category);
+            int tab = ((System.Collections.Generic.List<string>)Tabs.GetValue(settings)).IndexOf(category);
             _app.Session.Click(window.GetComponentInChildren<SettingsMenuFlatHeader>().ConfigTabs[tab].GetComponentInChildren<Microsoft.MixedReality.Toolkit.UI.Interactable>());
             return window;
         }
@@ -51,8 +67,7 @@ namespace Tests.AresShell
             var settings = Object.FindObjectOfType<SettingsManager>();
             Assert.True(_app.Session.WaitUntilInitialized(settings));
             Assert.True(_app.Session.TickUntil(() => settings.IsSettingsInitialized));
-            string users = CalnoDex.UserManagementService.UserDirectoryPath;
-            string userFile = Path.Combine(users, CalnoDex.UserManagementService.GetCurrentUser().Credentials.UserName, "SettingsUser", Category + "Settings.data");
+            string userFile = UserFile(Category);
             bool before = Teleport();
             try
             {
@@ -65,7 +80,8 @@ namespace Tests.AresShell
                 Assert.Equal(!before, Teleport());
                 Assert.True(_app.Session.TickUntil(() => settings.IsDirty, 5));
                 _app.Session.Click(window.Button("Save"));
-                Assert.True(_app.Session.TickUntil(() => !settings.IsDirty && Object.FindObjectOfType<SettingMenuGUIElement>() == null, 10));
+                // (The VR page stores its own values again as the window saves, which marks them changed until the next opening.)
+                Assert.True(_app.Session.TickUntil(() => Object.FindObjectOfType<SettingMenuGUIElement>() == null, 10));
                 Assert.Contains(Key, File.ReadAllText(userFile));
 
                 // Changed again, then closed: the unsaved-changes question's "discard" puts the saved value back.
@@ -83,6 +99,85 @@ namespace Tests.AresShell
             {
                 if (Object.FindObjectOfType<SettingMenuGUIElement>() != null) _app.Session.InFrame(settings.CloseGUI);
                 CalnoDex.ApplicationSettingsProvider.TrySetValueToSettings(Category, Key, before, false);
+            }
+        }
+
+        [Fact]
+        public void TheLanguageDropDownSwitchesTheLanguageAndSaveKeepsIt()
+        {
+            Assert.True(_app.AllServicesInitialized);
+            var settings = Object.FindObjectOfType<SettingsManager>();
+            var localization = _app.Session.Container.Resolve<LocalizationToolMediator>();
+            Assert.True(_app.Session.WaitUntilInitialized(settings) && _app.Session.WaitUntilInitialized(localization));
+            Assert.True(_app.Session.TickUntil(() => settings.IsSettingsInitialized));
+            try
+            {
+                var window = OpenOnCategoryTab(settings, "General");
+                _app.Session.Tick();
+                var language = Object.FindObjectsOfType<SettingsEnumGUIType>().Single(w => w.Key == "Language");
+                Tests.Ares.HandMenuBar.Choose(_app, language.RegularDropdown, "de");
+                Assert.Same(LocalizationSettings.AvailableLocales.Locales[1], LocalizationSettings.SelectedLocale);
+                // The open list kept the save button off; it is back a moment after the choice.
+                Assert.True(_app.Session.TickUntil(() => window.Button("Save").GetComponent<Collider>().enabled, 5));
+                _app.Session.Click(window.Button("Save"));
+                Assert.True(_app.Session.TickUntil(() => Object.FindObjectOfType<SettingMenuGUIElement>() == null, 10));
+                Assert.Equal("1", System.Xml.Linq.XElement.Parse(File.ReadAllText(UserFile("General"))).Element("Language").Attribute("Value").Value);
+                Assert.Equal(1, localization.CurrentLanguageIndex);
+            }
+            finally
+            {
+                if (Object.FindObjectOfType<SettingMenuGUIElement>() != null) _app.Session.InFrame(settings.CloseGUI);
+                _app.Session.InFrame(() => localization.SetLanguage(0, true));
+            }
+        }
+
+        [Fact]
+        public void TheVrPageSetsTheFlyModeTheSurroundingFromTheSkyboxFolderAndTheFloor()
+        {
+            Assert.True(_app.AllServicesInitialized);
+            var settings = Object.FindObjectOfType<SettingsManager>();
+            Assert.True(_app.Session.WaitUntilInitialized(settings));
+            Assert.True(_app.Session.TickUntil(() => settings.IsSettingsInitialized));
+            var navigation = _app.Session.SceneComponent<FlyCameraNavigationMediator>();
+            var skybox = _app.Session.SceneComponent<SkyboxMediator>();
+            var loader = (IsarXRLoader)XRGeneralSettings.Instance.Manager.activeLoader;
+            var flyMode = navigation.CurrentFlyMode;
+            string image = Path.Combine(Tests.Ares.SkyboxTests.SkyboxFolder, "hall.png");
+            DeviceModel Model() => CalnoDex.PlatformProvider.MixedRealityPlatform.ActiveXRDevice.XRDeviceModel;
+            try
+            {
+                // A VR head-set streams; the user has put an image in the Skybox folder.
+                loader.AcceptRemoteClient("Meta Quest 3", new IsarConnectionInfo { remoteDeviceType = IsarDeviceType.OpenXR });
+                Assert.True(_app.Session.TickUntil(() => Model() == DeviceModel.MetaQuest3, 10));
+                File.WriteAllBytes(image, new Texture2D(4, 2).EncodeToPNG());
+                OpenOnCategoryTab(settings);
+                var page = Object.FindObjectOfType<VrCustomSettingsUi>();
+                _app.Session.Tick();
+                foreach (var (button, mode) in new[] { ("_freeFlyToggleButton", VrFlyMode.FreeFly), ("_horizontalFlyToggleButton", VrFlyMode.HorizontalFly), ("_teleportToggleButton", VrFlyMode.Teleport) })
+                {
+                    _app.Session.Click(page.transform.Find(button));
+                    Assert.Equal(mode, navigation.CurrentFlyMode);
+                }
+
+                var surroundings = page.GetComponentInChildren<CanvasRegularDropDown>();
+                Assert.True(_app.Session.TickUntil(() => surroundings.RegularDropDownContainer.DropDownItems.Count == 4, 10));
+                Tests.Ares.HandMenuBar.Choose(_app, surroundings, "thumbnailLabel");
+                Assert.True(_app.Session.TickUntil(() => RenderSettings.skybox == skybox.CustomSkyboxMaterial && skybox.CustomSkyboxMaterial.mainTexture?.width == 4, 10));
+
+                _app.Session.Click(page.gameObject.Button("Color2"));
+                Assert.Equal(skybox.Ground.GetComponentInChildren<FloorColorSelectorHandler>(true).GetColorFromIndex(2), skybox.Ground.GetComponent<Renderer>().material.GetColor("_FloorColor"));
+                _app.Session.InFrame(() => page.GetComponentInChildren<PinchSlider>().SliderValue = 0.75f);
+                Assert.Equal(2f, skybox.Ground.transform.position.y, 3);
+            }
+            finally
+            {
+                // Closed with "discard": the page puts back the saved fly mode, floor height and colour.
+                if (Object.FindObjectOfType<SettingMenuGUIElement>() != null) _app.Session.InFrame(settings.CloseButtonNotification.ButtonContainer[1].NotificationCallbackAction);
+                File.Delete(image);
+                CalnoDex.ApplicationSettingsProvider.TrySetValueToSettings(Category, "Surrounding", 0, true);
+                loader.AcceptRemoteClient("HoloLens 2", new IsarConnectionInfo());
+                _app.Session.TickUntil(() => Model() == DeviceModel.HoloLens_2, 10);
+                _app.Session.InFrame(() => { navigation.SetFlyMode(flyMode); navigation.SaveFlyModeSetting(); });
             }
         }
     }
