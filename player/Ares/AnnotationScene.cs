@@ -1,25 +1,46 @@
 using System;
+using System.IO;
 using CalriNia.ARES.Systems.ObjectInteraction.Annotation;
+using Microsoft.MixedReality.Toolkit.UI.BoundsControl;
+using Shapes;
 using UnityEngine;
 
 namespace CalriNia.Player.Ares
 {
     /// <summary>
-    /// The annotation mediator's objects container as its asset holds it: besides the drawing prefabs (which name their types),
-    /// the notation prefabs its fields name only by their base class: the text box (its input field a UI rect, a mesh on its size
-    /// dummy) and the stamp.
+    /// The annotation mediator's objects container as its asset holds it: the drawing prefabs' shapes on their draw objects (a
+    /// polyline for free draw, line and arrow, the arrow's head, a disc, a rectangle, the free 3D draw's pipe), the notation
+    /// prefabs its fields name only by their base class: the text box (its input field a UI rect, a mesh on its size dummy) and the
+    /// stamp (its picture's mesh and material); each with the bounds control and the draw object's visual shown while it is selected.
+    /// The app's own stamps ship with the player (Ares/Data/StreamingAssets/Annotations).
     /// </summary>
     public static class AnnotationScene
     {
         public static void Build(Func<Type, Component> sceneComponent)
         {
             var objects = ((AnnotationMediator)sceneComponent(typeof(AnnotationMediator))).AnnotationObjectsContainer;
+            Selectable(objects.FreeDraw2DObject).AddComponent<Polyline>();
+            Selectable(objects.LineDrawObject).AddComponent<Polyline>();
+            Selectable(objects.ArrowDrawObject).AddComponent<Polyline>();
+            ((GameObject)SerializedData.Get(objects.ArrowDrawObject, "_arrowObject")).AddComponent<MeshRenderer>().sharedMaterial = Material();
+            Selectable(objects.CircleDrawObject).AddComponent<Disc>();
+            Selectable(objects.SquareDrawObject).AddComponent<Rectangle>();
+            Selectable(objects.FreeDraw3DObject).AddComponent<PipeGenerator>().pipeMaterial = Material();
             var textbar = Prefab<TextbarNotationObject>("Textbar Notation Object");
             // The text box's input field is a UI rect, and the dummy object that stands for its size has a mesh.
             textbar.transform.Find("_inputField").gameObject.AddComponent<RectTransform>();
             textbar.transform.Find("_dummyRendererObject").gameObject.AddComponent<MeshFilter>().sharedMesh = new Mesh();
+            Selectable(textbar);
             objects.TextbarNotationObject = textbar;
-            objects.ConfirmNotationObject = Prefab<StampsNotationObject>("Stamps Notation Object");
+            var stamp = Prefab<StampsNotationObject>("Stamps Notation Object");
+            var picture = Selectable(stamp);
+            picture.AddComponent<MeshFilter>().sharedMesh = new Mesh();
+            picture.AddComponent<MeshRenderer>().sharedMaterial = Material();
+            objects.ConfirmNotationObject = stamp;
+            // The app's own stamps, which the build ships in its StreamingAssets.
+            var stamps = Directory.CreateDirectory(Path.Combine(Application.streamingAssetsPath, "Annotations")).FullName;
+            foreach (var file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Ares", "Data", "StreamingAssets", "Annotations")))
+                File.Copy(file, Path.Combine(stamps, Path.GetFileName(file)), true);
         }
 
         static T Prefab<T>(string name) where T : Component
@@ -29,5 +50,17 @@ namespace CalriNia.Player.Ares
             GuiScene.Fill(notation, prefab, 1);
             return notation;
         }
+
+        /// <summary>What a selected annotation shows: the prefab's bounds control and its draw object's visual (a blank child); returns
+        /// the draw object.</summary>
+        static GameObject Selectable(BaseDrawObject prefab)
+        {
+            prefab.gameObject.AddComponent<BoundsControl>();
+            var drawObject = (GameObject)SerializedData.Get(prefab, "_drawObject");
+            new GameObject("Visual").transform.SetParent(drawObject.transform, false);
+            return drawObject;
+        }
+
+        static Material Material() => new Material(Shader.Find("Universal Render Pipeline/Unlit")) { name = "Annotation" };
     }
 }

@@ -140,6 +140,8 @@ namespace CalriNia.Player.Ares
                 typeof(CalriNia.ARES.Systems.ObjectInteraction.Visualization.ShaderProperty),
             }, type => new SystemType(type)));
             hierarchy.DefaultHierarchyTreeProfile = treeProfile;
+            // The tools (measurements, annotations, hand captures) enter the space tree with the same element properties.
+            SerializedData.Set(hierarchy, "_toolsHierarchyProfile", treeProfile);
             SerializedData.Set(c, "_hierarchyServiceConfiguration", hierarchy);
             SerializedData.Set(c, "_enableHierarchyService", options.EnableOptionalServices);
 

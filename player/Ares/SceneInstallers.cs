@@ -106,8 +106,10 @@ namespace CalriNia.Player.Ares
             }
             // Unity sets no order among a scene's objects; the player wakes those without a GUI first, so that the mediators the
             // player cannot give their GUI art (GUI containers and prefabs) come last in CalnoDex's callback queues, which stop at the
-            // first callback that throws.
-            var ordered = System.Linq.Enumerable.ToList(System.Linq.Enumerable.OrderBy(sceneObjects, HasGui));
+            // first callback that throws. The selection panel's mediator wakes with the first, as in the app's scene: it follows the
+            // selection of the trees that become ready after it starts, and the space's tree (which holds the annotations) is one.
+            var ordered = System.Linq.Enumerable.ToList(System.Linq.Enumerable.OrderBy(sceneObjects,
+                o => HasGui(o) && !o.GetComponent<CalriNia.ARES.Systems.ObjectInteraction.Selection.SelectionPanelMediator>()));
             sceneObjects.Clear();
             sceneObjects.AddRange(ordered);
             // (A scene being loaded wakes its objects in hierarchy order.)

@@ -15,7 +15,6 @@ namespace CalriNia.Services.HierarchyService
         SpaceFile,
         SpaceMergeSubRoot,
         Model,
-        ModelObject,
         Fragment,
         CadObject,
         Armature,
@@ -26,6 +25,8 @@ namespace CalriNia.Services.HierarchyService
         Merged,
         AnnotationRoot,
         Annotation,
+        // The annotation manager re-fits the manipulated annotations it finds under this name (they enter the tree as Annotation).
+        ModelObject = Annotation,
         PolylineAnnotation,
         SphereRegionAnnotation,
         StickyNote,

@@ -202,7 +202,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Annotation
 
             // Directory listing runs off the main thread.
             await UniTask.SwitchToTaskPool();
-            var streamingAssetDir = new CalriNiaDirectory(streamingAssetAnnotationPath);
+            var streamingAssetDir = new CalriNiaDirectory(streamingAssetAnnotationPath, false);
             var streamingAssetContent = await streamingAssetDir.GetDirectoryContentAsync();
             List<string> streamingAssetfiles = new List<string>();
             foreach (var streamingAssetFile in streamingAssetContent.Files)
@@ -210,7 +210,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Annotation
                 streamingAssetfiles.Add(streamingAssetFile.FullSystemPath);
             }
 
-            var object3dAnnotationDir = new CalriNiaDirectory(object3dAnnotationPath);
+            var object3dAnnotationDir = new CalriNiaDirectory(object3dAnnotationPath, false);
             var object3dAnnotationContent = await object3dAnnotationDir.GetDirectoryContentAsync();
             List<string> object3dFiles = new List<string>();
 
