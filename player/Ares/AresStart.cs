@@ -61,6 +61,14 @@ namespace CalriNia.Player.Ares
                 if (type.BaseType is { IsGenericType: true } singleton && singleton.GetGenericTypeDefinition() == typeof(CalriNia.Assembly.Utilities.Singleton<>))
                     ResetStatics(singleton);
             Engine.SetPaths(options.RootFolder);
+            // The StreamingAssets the player ships (004's report logo) join the app's own (its demo folder).
+            var shipped = System.IO.Path.Combine(AppContext.BaseDirectory, "Ares", "Data", "StreamingAssets");
+            foreach (var file in System.IO.Directory.GetFiles(shipped, "*", System.IO.SearchOption.AllDirectories))
+            {
+                var target = System.IO.Path.Combine(Application.streamingAssetsPath, System.IO.Path.GetRelativePath(shipped, file));
+                System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(target));
+                System.IO.File.Copy(file, target, true);
+            }
             // The project's tag manager (not in the repository) names the layer imported models are put on (029's importers).
             LayerMask.SetLayerName(ImportLayer, "ImportLayer");
             // 028's dynamic raycast system reads its tags from this resource, one a line: the one tag of meshes that name none.

@@ -18,8 +18,8 @@ namespace CalriNia.Player.Ares
     /// The ARES scene's objects that no installer field names, with the inspector values their scene file would hold: the
     /// application menu's log-saving button (PlayerLogSaverMediator, bound for injection as the scene's Zenject binding does) and
     /// link opener (URLOpener), the view-distance mediator with its clipping-sphere prefab, the keyboard mediator with the virtual
-    /// keyboard prefab, the user account panel and the undo/redo front (UndoRedoMediator); with the 035 installers also the about
-    /// window and the inspector values of installer-named objects that the tools use (the URP assets of
+    /// keyboard prefab, the user account panel, the undo/redo front (UndoRedoMediator) and the HUD with its toast; with the 035
+    /// installers also the about window and the inspector values of installer-named objects that the tools use (the URP assets of
     /// RenderPipelineRuntimeController, the version check's URL). They start inactive and wake with the scene, after the
     /// SceneContext has injected them.
     /// </summary>
@@ -104,6 +104,13 @@ namespace CalriNia.Player.Ares
 
             // The undo/redo front of the user actions history.
             Child("UndoRedoMediator", tools).AddComponent<UndoRedoMediator>();
+
+            // The HUD (035 HudNotification): its text and the world-space toast the app's toasts show on (hidden until one shows).
+            var hud = Child("HudNotification", tools).AddComponent<HudNotification>();
+            SerializedData.Set(hud, "_hudText", Child("HudText", hud.gameObject).AddComponent<TextMeshPro>());
+            hud.ToastMessageWorldspace = Child("Toast", hud.gameObject).AddComponent<ToastMessageWorldspace>();
+            SerializedData.Set(hud.ToastMessageWorldspace, "_messageText", Child("Message", hud.ToastMessageWorldspace.gameObject).AddComponent<TextMeshPro>());
+            hud.ToastMessageWorldspace.gameObject.SetActive(false);
         }
 
         /// <summary>Registers the tools as the scene's objects of their types, which the installers' inspector fields name too

@@ -36,7 +36,6 @@ namespace Tests.CalriNiaAssembly
         public static AssemblyImportData Import(AresAppFixture app, string name, string[] nodes, Action<GameObject> bundle)
         {
             System.Threading.SynchronizationContext.SetSynchronizationContext(Engine.MainThreadContext);
-            SceneHudToast();
             // AppManager makes the new assembly the current one and starts a mode (the default for the first, else the one before).
             var modeSet = false;
             EventHandler<AppMode> onSwitched = (_, mode) => modeSet |= mode >= 0;
@@ -184,17 +183,7 @@ namespace Tests.CalriNiaAssembly
         }
 
         /// <summary>The ARES scene's HUD (035 HudNotification with its toast), which AppManager's toasts are shown on.</summary>
-        public static ToastMessageWorldspace SceneHudToast()
-        {
-            var hud = UnityEngine.Object.FindObjectOfType<HudNotification>();
-            if (hud == null)
-            {
-                hud = new GameObject("HudNotification").AddComponent<HudNotification>();
-                hud.ToastMessageWorldspace = new GameObject("Toast").AddComponent<ToastMessageWorldspace>();
-                hud.ToastMessageWorldspace.transform.SetParent(hud.transform, false);
-            }
-            return hud.ToastMessageWorldspace;
-        }
+        public static ToastMessageWorldspace SceneHudToast() => UnityEngine.Object.FindObjectOfType<HudNotification>().ToastMessageWorldspace;
 
         /// <summary>The assembly sequence folder (XML trainings, CSV part lists) as the app reads and writes it.</summary>
         public static string SequenceFolder(AssemblyFileIOUtilities.SequenceFileExtension extension) =>

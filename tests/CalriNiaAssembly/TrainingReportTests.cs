@@ -4,7 +4,6 @@ using CalriNia.Assembly.Reporting;
 using PdfSharp.Fonts;
 using PdfSharp.Pdf.IO;
 using Tests.CalriNiaServices;
-using UnityEngine;
 using Xunit;
 
 namespace Tests.CalriNiaAssembly
@@ -18,16 +17,9 @@ namespace Tests.CalriNiaAssembly
     [Collection(AresAppCollection.Name)]
     public class TrainingReportTests
     {
-        /// <summary>What the report needs beside the code: PDFsharp's fail-safe font resolver (PDFsharp finds no platform fonts off
-        /// Windows; the player sets it) and the header logo the writer reads from StreamingAssets (the asset is not in the
-        /// repository: a 1x1 PNG).</summary>
-        internal static void ReportAssets()
-        {
-            GlobalFontSettings.FontResolver ??= new PdfSharp.Snippets.Font.FailsafeFontResolver();
-            var logo = Path.Combine(Application.streamingAssetsPath, "Assembly", "Calrinia_Space_Logo_Color.png");
-            Directory.CreateDirectory(Path.GetDirectoryName(logo));
-            File.WriteAllBytes(logo, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAIAAACQd1PeAAAADElEQVR4nGP4z8AAAAMBAQDJ/pLvAAAAAElFTkSuQmCC"));
-        }
+        /// <summary>What the report needs beside the code and the header logo the player ships in StreamingAssets: PDFsharp's fail-safe
+        /// font resolver (PDFsharp finds no platform fonts off Windows; the player sets it).</summary>
+        internal static void ReportAssets() => GlobalFontSettings.FontResolver ??= new PdfSharp.Snippets.Font.FailsafeFontResolver();
 
         [Fact]
         public void Report_ForACompletedTraining_IsAPdfWithOnePageOfWorkTimes()
