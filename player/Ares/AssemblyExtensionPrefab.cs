@@ -15,8 +15,9 @@ namespace CalriNia.Player.Ares
     /// 004's Assembly Extension prefab, which 035 SceneMonoInstaller instantiates for its AssemblyExtensionZenjectBindingTarget
     /// field (FromComponentInNewPrefab, NonLazy): on its root the binding target, AppManager with its AssemblyImporter and a
     /// GameObjectContext whose installers are the target's Zenject binding and AssemblyExtensionInstaller (with the view-model
-    /// assets and the assembly menu's mediator); as children the step spawner and the screenshot recorder the installer finds, and
-    /// the assembly hand menu (the hand-menu view model's view).
+    /// assets and the assembly menu's mediator, whose menu <see cref="AssemblyMenuScene"/> fills); as children the step spawner (with
+    /// the Admin step prefabs of <see cref="AssemblyStepPrefabs"/>) and the screenshot recorder the installer finds, and the assembly
+    /// hand menu (the hand-menu view model's view).
     /// </summary>
     public static class AssemblyExtensionPrefab
     {
@@ -43,7 +44,7 @@ namespace CalriNia.Player.Ares
                              "_setupIncompleteVirtualAttachablesNotification", "_difficultySwitchResetNotification" })
                     SerializedData.Set(appManager, field, ScriptableObject.CreateInstance<CalriNia.ARES.Systems.Notifications.ARESAcknowledgementNotificationContainer>());
 
-                Child("ModularSystemStepSpawner", prefab).AddComponent<ModularSystemStepSpawner>();
+                AssemblyStepPrefabs.Build(Child("ModularSystemStepSpawner", prefab).AddComponent<ModularSystemStepSpawner>());
                 Child("ScreenshotRecorder", prefab).AddComponent<ScreenshotRecorder>();
 
                 // The prefab's GameObjectContext: the ZenjectBinding of the target first, then the extension's installer.
@@ -53,6 +54,10 @@ namespace CalriNia.Player.Ares
                 var extension = Child("AssemblyExtensionInstaller", prefab).AddComponent<AssemblyExtensionInstaller>();
                 extension.WorkInstructionsModel = ScriptableObject.CreateInstance<WorkInstructionsModel>();
                 extension.WorkInstructionsPanelViewModel = ScriptableObject.CreateInstance<WorkInstructionsPanelViewModel>();
+                extension.WorkInstructionsPanelViewModel.name = nameof(WorkInstructionsPanelViewModel);
+                // The question a switch between Admin and Training asks while Admin work is unsaved (go ahead, stay).
+                SerializedData.Set(extension.WorkInstructionsPanelViewModel, "_switchAppModeNotification",
+                    SceneTools.Notification<CalriNia.ARES.Systems.Notifications.ARESConfirmationNotificationContainer>(2));
                 extension.AssemblyHandMenuViewModel = ScriptableObject.CreateInstance<AssemblyHandMenuViewModel>();
                 extension.AssemblyHandMenuViewModel.name = nameof(AssemblyHandMenuViewModel);
                 AssemblyHandMenu(prefab, extension.AssemblyHandMenuViewModel);
@@ -60,9 +65,10 @@ namespace CalriNia.Player.Ares
                 extension.AssemblyExtensionPanelGuiMediator = Child("AssemblyExtensionPanel", prefab).AddComponent<AssemblyExtensionPanelGuiMediator>();
                 GuiScene.Build(new Component[] { extension.AssemblyExtensionPanelGuiMediator });
                 // The menu's header tab art: the collider fitter that the tab switches on and off as it is enabled.
-                foreach (var tab in GuiScene.Profile<AssemblyMenuGuiProfile>(extension.AssemblyExtensionPanelGuiMediator).AssemblyMenuGuiPanel
-                             .GetComponentsInChildren<CalriNia.ARES.Systems.Hierarchy.CanvasHeaderTab>(true))
+                var menu = GuiScene.Profile<AssemblyMenuGuiProfile>(extension.AssemblyExtensionPanelGuiMediator).AssemblyMenuGuiPanel;
+                foreach (var tab in menu.GetComponentsInChildren<CalriNia.ARES.Systems.Hierarchy.CanvasHeaderTab>(true))
                     tab.gameObject.AddComponent<Microsoft.MixedReality.Toolkit.UX.RectTransformColliderFitter>();
+                AssemblyMenuScene.Build(menu, extension.WorkInstructionsPanelViewModel);
                 context.Installers = new MonoInstaller[] { binding, extension };
             }
         }

@@ -1,0 +1,92 @@
+using System.Collections.Generic;
+using System.Linq;
+using CalriNia.ARES.GlobalGUI.Toggles;
+using CalriNia.ARES.Runtime.GlobalGUI.DataBinding;
+using CalriNia.ARES.Runtime.GlobalGUI.DataBinding.Binders;
+using CalriNia.ARES.Systems.Hierarchy;
+using CalriNia.Assembly.GUI;
+using CalriNia.Assembly.Scripts.DataBinding.MVVM;
+using Microsoft.MixedReality.Toolkit.UI;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.Localization;
+
+namespace CalriNia.Player.Ares
+{
+    /// <summary>
+    /// The assembly menu (004's AssemblyMenuGuiPanel prefab) as its art holds it, bound to the work-instructions panel's view model:
+    /// the mode tabs (Admin, time markers, Training: the order of the view model's tab converter), the Admin controls (a step of each
+    /// kind, save, reset) shown in Admin, the Training controls (start or restart, next, previous step, the difficulty toggle) shown in
+    /// Training, the option toggles and the active training's name.
+    /// </summary>
+    public static class AssemblyMenuScene
+    {
+        static readonly string[] AdminCommands =
+        {
+            "AddSnappingActivityCommand", "AddVisualCheckActivityCommand", "AddScanningActivityCommand", "AddWipingActivityCommand",
+            "AddMediaActivityCommand", "AddKinematicActivityCommand", "SaveWorkInstructionsCommand", "ResetWorkInstructionsCommand",
+        };
+
+        public static void Build(AssemblyMenuGuiPanel panel, WorkInstructionsPanelViewModel viewModel)
+        {
+            var menu = panel.gameObject;
+            menu.AddComponent<Peppermint.DataBinding.DataContext>();
+            menu.AddComponent<SerializedDataContextRegister>().ViewModel = viewModel;
+            // The tabs: the tab prefab (label, icon, a toggle whose toggle receiver tells the handler), a tab per mode bound to its flag.
+            var tabs = (TabHeaderHandler)SerializedData.Get(panel, "_trainingModeTabHandler");
+            var tab = Engine.CreatePrefab("AssemblyModeTab").AddComponent<CanvasHeaderTab>();
+            tab.gameObject.AddComponent<Microsoft.MixedReality.Toolkit.UX.RectTransformColliderFitter>();
+            SerializedData.Set(tab, "_label", SceneTools.Child("Label", tab.gameObject));
+            SerializedData.Set(tab, "_icon", SceneTools.Child("Icon", tab.gameObject).AddComponent<UnityEngine.UI.Image>());
+            SerializedData.Set(tab, "_calriNiaAction", SceneTools.Button("Toggle", tab.gameObject));
+            Toggle(tab.CalriNiaAction.InteractableComponent).InteractableEvents.Add(new InteractableEvent
+                { Name = "OnToggle", ClassName = nameof(InteractableOnToggleReceiver), AssemblyQualifiedName = typeof(InteractableOnToggleReceiver).AssemblyQualifiedName });
+            SerializedData.Set(tabs, "_tabObject", tab);
+            SerializedData.Set(tabs, "_tabDataContainers", new[] { "IsAdminModeUiActive", "IsTimeMarkerUiActive", "IsTrainingModeUiActive" }
+                .Select(mode => new TabDataContainer { IsBindable = true, BindingPath = Path(mode), LocalizedString = new LocalizedString() }).ToList());
+
+            var admin = GuiPrefabs.CommandButtons(menu, typeof(WorkInstructionsPanelViewModel), AdminCommands);
+            admin.name = "Admin";
+            var training = GuiPrefabs.CommandButtons(menu, typeof(WorkInstructionsPanelViewModel), "StartOrRestartTrainingCommand", "NextStepCommand", "PreviousStepCommand");
+            training.name = "Training";
+            foreach (var (mode, controls) in new[] { ("IsAdminModeUiActive", admin), ("IsTrainingModeUiActive", training) })
+            {
+                var shown = menu.AddComponent<BoolElementActivator>();
+                SerializedData.Set(shown, "_bindingPath", Path(mode));
+                SerializedData.Set(shown, "_targetObjects", new List<GameObject> { controls });
+            }
+            // The difficulty: a circular toggle (easy, medium, hard) bound to the difficulty command, its step buttons calling its steps.
+            var difficulty = SceneTools.Child("SetDifficultyCommand", training);
+            var circular = difficulty.AddComponent<ARESCircularToggle>();
+            SerializedData.Set(circular, "_toggleDataList", Enumerable.Range(0, 3).Select(i => new ToggleBinderData { UniqueID = i, LocalIds = new LocalizedString() }).ToList());
+            SerializedData.Set(circular, "_toggleText", difficulty.AddComponent<UnityEngine.Localization.Components.LocalizeStringEvent>());
+            SerializedData.Set(difficulty.AddComponent<CircularToggleBinder>(), "BindingPath", Path("SetDifficultyCommand"));
+            foreach (var (button, step) in new[] { ("_previousButton", (UnityAction)circular.PreviousButtonClicked), ("_nextButton", circular.NextButtonClicked) })
+                UnityEditor.Events.UnityEventTools.AddVoidPersistentListener(SceneTools.Child(button, difficulty).AddComponent<Interactable>().OnClick, step);
+
+            foreach (var option in new[] { "IsPreciseAttachmentEnabled", "IsLockAttachedPartsEnabled", "IsShowOrderEnabled", "AreAutomaticScreenshotsEnabled" })
+            {
+                var toggle = SceneTools.Child(option, menu);
+                Toggle(toggle.AddComponent<Interactable>());
+                toggle.AddComponent<AresToggleBinder>().BindingPath = Path(option);
+            }
+            var name = SceneTools.Child("ActiveTrainingName", menu);
+            name.AddComponent<TMPro.TextMeshProUGUI>();
+            SerializedData.Set(name.AddComponent<TextMeshProBinder>(), "_bindingPath", Path("ActiveTrainingName"));
+        }
+
+        static Interactable Toggle(Interactable interactable)
+        {
+            interactable.NumOfDimensions = 2;
+            return interactable;
+        }
+
+        /// <summary>A binder's path: the property of the work-instructions panel's view model.</summary>
+        static BindingPath Path(string property)
+        {
+            var path = new BindingPath();
+            SerializedData.Set(path, "ViewModel", new Microsoft.MixedReality.Toolkit.Utilities.SystemType(typeof(WorkInstructionsPanelViewModel)));
+            return SerializedData.Set(path, "Path", property);
+        }
+    }
+}
