@@ -8,13 +8,17 @@ using CalriNia.Assembly.Attachments.Screws;
 using CalriNia.Assembly.Tools.ScrewDriver;
 using CalriNia.Assembly.Core;
 using CalriNia.Assembly.Core.Definitions;
+using CalriNia.Assembly.GUI;
+using CalriNia.ARES.Runtime.GlobalGUI.DataBinding.Binders;
 using CalriNia.Assembly.InputFeatures;
 using CalriNia.Assembly.Scripts.DataBinding.MVVM;
 using CalriNia.Assembly.Utilities;
 using CalriNia.Services.FileIOService;
 using CalriNia.VeldeLin.Definitions.GeneralImportService;
+using Tests.AresShell;
 using Tests.CalriNiaServices;
 using UnityEngine;
+using Xunit;
 
 namespace Tests.CalriNiaAssembly
 {
@@ -155,6 +159,23 @@ namespace Tests.CalriNiaAssembly
             return (screw, driver);
         }
 
+        /// <summary>The hand (shown, open) takes up the screw driver, touches the boxed screw with the driver's tip (it takes the screw
+        /// up) and holds the tip on the screw's hole until the driver has turned the screw in (trigger contacts of the tip).</summary>
+        public static void ScrewIn(AresAppFixture app, SimulatedHand hand, Screw screw, ScrewDriver driver)
+        {
+            hand.MoveTo(driver.transform.position);
+            app.Session.Tick(3);
+            hand.Pinch();
+            Assert.True(app.Session.TickUntil(() => driver.GetComponent<CustomGrabber>().IsBeingGrabbed, 5));
+            var takenUp = false;
+            driver.OnScrewAttached += () => takenUp = true;
+            var tipOffset = driver.transform.Find("Tip").position - driver.transform.position;
+            hand.MoveTo(screw.transform.position - tipOffset);
+            Assert.True(app.Session.TickUntil(() => takenUp, 5));
+            hand.MoveTo(screw.OriginalInstance.transform.position - tipOffset);
+            Assert.True(app.Session.TickUntil(() => screw.IsAttached, 10));
+        }
+
         /// <summary>A kinematic part (a lid) with two states: where it is (closed) and moved by the offset (open).</summary>
         public static KinematicObject KinematicPart(GameObject model, string name, Guid id, Vector3 openOffset)
         {
@@ -225,6 +246,46 @@ namespace Tests.CalriNiaAssembly
             Resolve<WorkInstructionsPanelViewModel>().IsTimeMarkerUiActive = true;
             app.Session.TickUntil(() => markers.ValidTimeMarkerTargets.Count > 0, 5);
             return markers;
+        }
+
+        /// <summary>Opens the assembly menu as a user does (the palm-up hand menu's assembly button); returns its panel.</summary>
+        public static AssemblyMenuGuiPanel OpenMenu(AresAppFixture app)
+        {
+            var handMenu = app.Session.Container.Resolve<CalriNia.ARES.Systems.HandMenu.HandMenubarMediator>();
+            Assert.True(app.Session.TickUntil(() => handMenu.IsInitialized, 10));
+            var button = UnityEngine.Object.FindObjectsOfType<PressableButtonBinder>(true).Single(b => b.name == "OpenAssemblyMenu").gameObject;
+            handMenu.SetCurrentHandedness(Microsoft.MixedReality.Toolkit.Utilities.Handedness.Right);
+            app.Session.InFrame(handMenu.OpenGUI);
+            Assert.True(app.Session.TickUntil(() => button.activeInHierarchy, 5));
+            app.Session.Click(button.transform);
+            app.Session.Tick(2);
+            return UnityEngine.Object.FindObjectOfType<AssemblyMenuGuiPanel>();
+        }
+
+        /// <summary>Closes the assembly menu and the hand menu.</summary>
+        public static void CloseMenu(AresAppFixture app)
+        {
+            app.Session.InFrame(Resolve<AssemblyExtensionPanelGuiMediator>().CloseGUI);
+            app.Session.InFrame(app.Session.Container.Resolve<CalriNia.ARES.Systems.HandMenu.HandMenubarMediator>().CloseGUI);
+        }
+
+        /// <summary>Presses the menu's mode tab (0 Admin, 1 time markers, 2 Training).</summary>
+        public static void Tab(AresAppFixture app, AssemblyMenuGuiPanel menu, int index)
+        {
+            var tabs = (Transform)typeof(CalriNia.ARES.Systems.Hierarchy.TabHeaderHandler).GetField("_tabSpawnTransform", BindingFlags.Instance | BindingFlags.NonPublic)
+                .GetValue(menu.GetComponentInChildren<CalriNia.ARES.Systems.Hierarchy.TabHeaderHandler>(true));
+            app.Session.Click(tabs.GetChild(index).GetComponent<CalriNia.ARES.Systems.Hierarchy.CanvasHeaderTab>().CalriNiaAction);
+            app.Session.Tick(3);
+        }
+
+        /// <summary>Presses the menu's button of the view model's command (shown in the current mode) once it is enabled.</summary>
+        public static void Press(AresAppFixture app, AssemblyMenuGuiPanel menu, string command)
+        {
+            var button = menu.GetComponentsInChildren<PressableButtonBinder>().Single(b => b.name == command);
+            // The binder enables its button while its command can run (from the frame after it was shown).
+            Assert.True(app.Session.TickUntil(() => button.GetComponent<Microsoft.MixedReality.Toolkit.UI.Interactable>().IsEnabled, 5), command);
+            app.Session.Click(button);
+            app.Session.Tick(2);
         }
 
         /// <summary>Switches the app mode as the work-instructions panel's mode toggles do (its view model).</summary>

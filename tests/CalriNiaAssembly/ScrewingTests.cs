@@ -44,17 +44,7 @@ namespace Tests.CalriNiaAssembly
 
             var hand = new SimulatedHand(Handedness.Right);
             hand.Show(driver.transform.position);
-            _app.Session.Tick(3);
-            hand.Pinch();
-            Assert.True(_app.Session.TickUntil(() => driver.GetComponent<CalriNia.Assembly.InputFeatures.CustomGrabber>().IsBeingGrabbed, 5));
-            var takenUp = false;
-            driver.OnScrewAttached += () => takenUp = true;
-            var tipOffset = driver.transform.Find("Tip").position - driver.transform.position;
-            hand.MoveTo(screw.transform.position - tipOffset);
-            Assert.True(_app.Session.TickUntil(() => takenUp, 5));
-            var hole = screw.OriginalInstance.transform;
-            hand.MoveTo(hole.position - tipOffset);
-            Assert.True(_app.Session.TickUntil(() => screw.IsAttached, 10));
+            AssemblyExtensionScene.ScrewIn(_app, hand, screw, driver);
             hand.Open();
             _app.Session.Tick(5);
             hand.Hide();
