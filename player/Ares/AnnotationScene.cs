@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using CalriNia.ARES.Systems.ObjectInteraction.Annotation;
 using Microsoft.MixedReality.Toolkit.UI.BoundsControl;
 using Shapes;
@@ -12,7 +11,7 @@ namespace CalriNia.Player.Ares
     /// polyline for free draw, line and arrow, the arrow's head, a disc, a rectangle, the free 3D draw's pipe), the notation
     /// prefabs its fields name only by their base class: the text box (its input field a UI rect, a mesh on its size dummy) and the
     /// stamp (its picture's mesh and material); each with the bounds control and the draw object's visual shown while it is selected.
-    /// The app's own stamps ship with the player (Ares/Data/StreamingAssets/Annotations).
+    /// The app's own stamps ship with the player (Ares/Data/StreamingAssets/Annotations, copied at start).
     /// </summary>
     public static class AnnotationScene
     {
@@ -37,10 +36,6 @@ namespace CalriNia.Player.Ares
             picture.AddComponent<MeshFilter>().sharedMesh = new Mesh();
             picture.AddComponent<MeshRenderer>().sharedMaterial = Material();
             objects.ConfirmNotationObject = stamp;
-            // The app's own stamps, which the build ships in its StreamingAssets.
-            var stamps = Directory.CreateDirectory(Path.Combine(Application.streamingAssetsPath, "Annotations")).FullName;
-            foreach (var file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Ares", "Data", "StreamingAssets", "Annotations")))
-                File.Copy(file, Path.Combine(stamps, Path.GetFileName(file)), true);
         }
 
         static T Prefab<T>(string name) where T : Component
