@@ -30,6 +30,7 @@ namespace Absorber.Player
         public static AbsorberSession Start(AbsorberStartOptions options)
         {
             Engine.Reset();
+            Engine.Headless = !options.Windowed;
             Directory.CreateDirectory(options.RootFolder);
             Engine.SetPaths(options.RootFolder);
             // StreamingAssets ship with the player (the EGM96 geoid grid GeoidHeights loads at start).

@@ -20,8 +20,12 @@ namespace Absorber.Player
         /// one the bootstrapper sends with its connection request.</summary>
         public string Password = "";
 
+        /// <summary>Plays a windowed player with a graphics device (not batch mode): what needs one runs, such as 015's
+        /// Holographic Remoting to the headset, though nothing is drawn.</summary>
+        public bool Windowed;
+
         /// <summary>Reads the player's own options (the app's arguments stay in the command line for the app to read):
-        /// --root DIR, --dedicated-server, --password PW.</summary>
+        /// --root DIR, --dedicated-server, --password PW, --windowed.</summary>
         public static AbsorberStartOptions FromArgs(string[] args)
         {
             var options = new AbsorberStartOptions();
@@ -37,6 +41,9 @@ namespace Absorber.Player
                         break;
                     case "--password" when i + 1 < args.Length:
                         options.Password = args[++i];
+                        break;
+                    case "--windowed":
+                        options.Windowed = true;
                         break;
                 }
             }
