@@ -41,11 +41,13 @@ namespace Tests.AbsorberStart
     public partial class AbsorberStartTests
     {
         /// <summary>`player absorber -AppMode DeveloperMode` (this test process's arguments are not the app's), with the
-        /// settings the test changes; its launcher server listens on a free loopback port (the scene's 9890 may be taken).</summary>
-        AbsorberSession StartXr(Action<JObject> settings = null, LoopbackFileServer files = null) => StartXr(out _, settings, files);
+        /// settings the test changes and the player's own options; its launcher server listens on a free loopback port (the scene's
+        /// 9890 may be taken).</summary>
+        AbsorberSession StartXr(Action<JObject> settings = null, LoopbackFileServer files = null, params string[] options) =>
+            StartXr(out _, settings, files, options);
 
         /// <summary>The same, with the services and the content catalog of the file server when one is given.</summary>
-        AbsorberSession StartXr(out int launcherPort, Action<JObject> settings = null, LoopbackFileServer files = null)
+        AbsorberSession StartXr(out int launcherPort, Action<JObject> settings = null, LoopbackFileServer files = null, params string[] options)
         {
             if (files != null) WriteSettings(isHost: false, files.BaseUrl + "/Services.json", catalogUrl: files.BaseUrl + "/Catalog");
             else WriteSettings(isHost: false);
@@ -54,7 +56,7 @@ namespace Tests.AbsorberStart
             settings?.Invoke(json);
             File.WriteAllText(file, json.ToString());
             launcherPort = FreeLauncherPort();
-            var session = global::Absorber.Player.AbsorberStart.Start(new AbsorberStartOptions { RootFolder = _root });
+            var session = global::Absorber.Player.AbsorberStart.Start(AbsorberStartOptions.FromArgs(new[] { "absorber", "--root", _root }.Concat(options).ToArray()));
             session.SettingsManager.ApplicationMode = ApplicationMode.DeveloperMode;
             // The app takes its catalog address once per process (a player starts once); this process started others.
             if (files != null) ContentManager.LoadContentUri();
@@ -171,8 +173,7 @@ namespace Tests.AbsorberStart
                 s["PlayerSettings"]!["HololensIpAddress"] = "127.0.0.1";
                 s["PlayerSettings"]!["HololensBitRate"] = 12000;
                 s["PlayerSettings"]!["HololensVideoCodec"] = "H264";
-            });
-            Engine.Headless = false;
+            }, options: "--windowed");
             // One attempt, given two seconds (the scene's inspector values allow more).
             var panel = UnityEngine.Object.FindFirstObjectByType<HolographicRemoteConnect>();
             SetInspector(panel, "MaxRetryAttempts", 0);
