@@ -104,6 +104,8 @@ namespace Tests.AbsorberStart
             Assert.True(session.RunUntil(() => UnityEngine.Object.FindFirstObjectByType<BatteryStatusWarningController>() != null), "the session did not start");
             var started = Time.time;
             var channel = new Channel("127.0.0.1", port, ChannelCredentials.Insecure);
+            var faults = new List<Exception>();
+            Cysharp.Threading.Tasks.UniTaskScheduler.UnobservedTaskException += faults.Add;
             try
             {
                 var options = new CallOptions(deadline: DateTime.UtcNow.AddSeconds(60)).WithWaitForReady();
@@ -134,6 +136,8 @@ namespace Tests.AbsorberStart
                 Advance(7f);
                 // Within a few real seconds: far less than the 30 s a wall-clock wait would take.
                 Assert.True(session.RunUntil(() => area.GetComponentsInChildren<MessagePopupMRTKHandler>().Length == 1, 3), "no battery warning");
+                // It stays open for good: its timer takes the forever duration without an exception.
+                Assert.Empty(faults);
                 var push = NextPush();
                 Assert.Equal("Headset Battery Low", push.Text);
                 Assert.Equal(NotificationType.Warning, push.NotificationLevel);
@@ -144,6 +148,7 @@ namespace Tests.AbsorberStart
             }
             finally
             {
+                Cysharp.Threading.Tasks.UniTaskScheduler.UnobservedTaskException -= faults.Add;
                 channel.ShutdownAsync().Wait();
             }
         }

@@ -7,6 +7,8 @@ namespace _Absorber.Core.Popup {
         private const float ShortDuration   = 1f;
         private const float RegularDuration = 3f;
         private const float LongDuration    = 5f;
+        // Forever: about 32 years, longer than any session, yet finite for the timers that take it (TimeSpan, milliseconds as long).
+        private const float ForeverDuration = 1_000_000_000f;
 
         public static void Show(this IPopupData data) {
             // Doozy signals are sent on the main thread, so these helpers may be called from any
@@ -30,7 +32,7 @@ namespace _Absorber.Core.Popup {
                 PopupDuration.Short   => ShortDuration,
                 PopupDuration.Regular => RegularDuration,
                 PopupDuration.Long    => LongDuration,
-                PopupDuration.Forever => float.PositiveInfinity,
+                PopupDuration.Forever => ForeverDuration,
                 _                     => RegularDuration
             };
         }
