@@ -23,7 +23,6 @@ namespace _Absorber.Core.Utility.Enum.Location
         Location,
         Transform,
         Manipulator,
-        UserDefined,
         ForceFollow,
         Surface,
         PlayerSurface,
@@ -31,6 +30,8 @@ namespace _Absorber.Core.Utility.Enum.Location
         GroundTerrain,
         SERVER_AND_CLIENT_ONLY,
         CLIENT_ONLY,
-        AUTHORITY_CAN_WRITE
+        AUTHORITY_CAN_WRITE,
+        // A grab's hand as the target: the locatable follows it (GrabToMoveComponent).
+        UserDefined = Target
     }
 }
