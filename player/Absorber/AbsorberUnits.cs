@@ -1,5 +1,7 @@
 using System;
 using _Absorber.App.Components.Absorber.Model.Components;
+using _Absorber.App.Network.Components;
+using _Absorber.Core.Config;
 using _Absorber.Core.Services.NatoSymbology;
 using _Absorber.Core.Utility.Enum.Location;
 using _Absorber.Core.Utility.Enum.PositionStrategy;
@@ -16,7 +18,7 @@ namespace Absorber.Player
     /// <summary>
     /// Unit blueprints of the app's content (in the toolbox bundle, addressed by their GUIDs; their assets are not in the
     /// repo), each listing 006's locatable components as its asset would: an infantry unit (grounded, grabbed to move
-    /// but not below ground, with its altitude line, NATO tooltip and asset menu), an observer (hidden below zoom 12, with its field of
+    /// by whichever peer takes it but not below ground, with its altitude line, NATO tooltip and asset menu), an observer (hidden below zoom 12, with its field of
     /// view) and a beacon placed by map pins.
     /// </summary>
     public static class AbsorberUnits
@@ -37,7 +39,7 @@ namespace Absorber.Player
             AbsorberScenes.Set(tooltip, "_tooltipFactory", AbsorberNatoTooltips.CreateFactory(InfantryCode));
             AbsorberScenes.Set(tooltip, "_objectManipulatorInjection", new ObjectManipulatorComponent());
             var infantry = Blueprint("Infantry", InfantryBlueprint, PositioningStrategies.Static, Component<GroundedLocatableComponent>(),
-                Component<GrabToMoveComponent>(), Component<AboveGroundGrabConstraint>(), altitudeLine, tooltip, AbsorberAssetMenu.CreateComponent());
+                Component<GrabToMoveComponent>(), Component<NetworkedGrabToMoveComponent>(), Component<AboveGroundGrabConstraint>(), altitudeLine, tooltip, AbsorberAssetMenu.CreateComponent());
             infantry.canBeManipulated = true;
             // A shared unit: its asset menu tracks it by its network object.
             infantry.skeletonPrefab = AbsorberDevices.CreateNetworkedSkeleton<UniversalMapLocatable>("UnitSkeleton");
@@ -64,6 +66,8 @@ namespace Absorber.Player
             blueprint.skeletonPrefab = AbsorberLocatables.CreateMarkerSkeleton();
             blueprint.positionsStrategy = strategy;
             blueprint.defaultLocationAuthority = LocationAuthority.Self;
+            // A toolbox item (saved with the scene, removed by "delete all").
+            blueprint.metadata["tag"] = AbsConstants.ToolboxTag;
             blueprint.components = new(components);
             var model = ScriptableObject.CreateInstance<AbsorberModelDataSO>();
             AbsorberScenes.Set(model, "visualReference", new AssetReference(AbsorberContent.MarkerVisual.ToString("N")));

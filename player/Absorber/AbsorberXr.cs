@@ -36,6 +36,7 @@ namespace Absorber.Player
             AbsorberZed.AddToMain();
             AbsorberHandMenu.AddToMain(AbsorberXrSettingsMenu.AddToMain(),
                 ("Layers", AbsorberXrLayersMenu.AddToMain()),
+                ("Toolbox", AbsorberXrToolbox.AddToMain()),
                 ("Placemarks", AbsorberXrPlacemarksMenu.AddToMain()),
                 ("Saves", AbsorberXrSaveMenu.AddToMain()),
                 ("Simulation", AbsorberXrSimulation.AddToMain()));

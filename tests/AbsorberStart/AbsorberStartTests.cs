@@ -44,6 +44,10 @@ namespace Tests.AbsorberStart
             // Nor the message ids a device's data is keyed by, which each start's BeforeSceneLoad reflection adds again.
             ((System.Collections.IList)typeof(_Absorber.Infrastructure.Managers.MapLocatables.Devices.Unity.UnityDeviceData)
                 .GetField("MessageIdList", BindingFlags.NonPublic | BindingFlags.Static)!.GetValue(null)!).Clear();
+            // Nor the toolbox entries an earlier start loaded (its content, destroyed with its engine).
+            ((System.Collections.IDictionary)typeof(_Absorber.Infrastructure.AbsorberApp.ToolBox.ToolBoxProvider.ToolBoxEntryProvider)
+                .GetField("ActiveEntries", BindingFlags.NonPublic | BindingFlags.Static)!.GetValue(null)!).Clear();
+            _Absorber.Infrastructure.AbsorberApp.ToolBox.ToolBoxProvider.ToolBoxEntryProvider.BlueprintToolboxMap.Clear();
             Application.logMessageReceivedThreaded += OnLog;
         }
 

@@ -17,7 +17,14 @@ using _Absorber.Infrastructure.InputManager.ActionMaps;
 using _Absorber.Infrastructure.Managers.Absorber;
 using _Absorber.Infrastructure.Managers.Addressable;
 using _Absorber.Infrastructure.Managers.MapLocatables.Devices.Universal;
+using _Absorber.Infrastructure.Managers.MapLocatables;
+using _Absorber.Infrastructure.Managers.MapLocatables.Locatable;
 using _Absorber.Infrastructure.Managers.MapLocatables.Service;
+using _Absorber.Infrastructure.Managers.Scenes;
+using _Absorber.App.Interactable.Network;
+using Microsoft.MixedReality.Toolkit.Input;
+using Microsoft.MixedReality.Toolkit.UI;
+using _Absorber.App.Components.UI.Menu.Toolbox;
 using _Absorber.Infrastructure.Managers.Network;
 using _Absorber.Infrastructure.Managers.Network.Render;
 using _Absorber.Infrastructure.Maps.ActiveMap;
@@ -333,6 +340,56 @@ namespace Tests.AbsorberStart
             Assert.True(Time.unscaledTimeAsDouble - moved >= 1, "the map was given back before the time-out");
             Assert.Equal(level - 1, ActiveMap.Current.GetZoomLevel(), 3);
             Assert.Equal(0, session.Quit());
+        }
+
+        [Fact]
+        public void TheUnlicensedToolboxOffersNoEntryAndAUnitCarriedByHandStaysWhereItIsLetGoOnTheClientAndOnTheHostOfAnotherProcess()
+        {
+            using var files = ContentFiles();
+            using var host = StartHostProcess(out var port, "-Services", files.BaseUrl + "/Services.json", "-CatalogUrl", files.BaseUrl + "/Catalog");
+            WriteSettings(false, files.BaseUrl + "/Services.json", catalogUrl: files.BaseUrl + "/Catalog", serverPort: port);
+            FreeLauncherPort();
+            var session = global::Absorber.Player.AbsorberStart.Start(new AbsorberStartOptions { RootFolder = _root });
+            ContentManager.LoadContentUri();
+            Assert.True(session.RunUntil(() => SceneTransitionManager.Instance.IsSceneReady() && ActiveMap.IsValidAndLoaded && CamHeightData.Instance.IsSetup),
+                "the client got no map");
+            var positions = LocationMapService.Instance;
+            var map = ActiveMap.Current.transform;
+            Vector3 OverTheMap(float x, float z) => map.TransformPoint(new Vector3(x, 0.05f, z));
+            // Where the unit is on the map, seen from above.
+            bool At(UniversalMapLocatable unit, Vector3 point) => Vector3.ProjectOnPlane(positions.MapToWorldPosition(unit.MapCoords) - point, map.up).magnitude < 0.005f;
+
+            // The toolbox opens from the hand menu, but the unlicensed app grants no module flag: the content's entry (the marker's,
+            // which needs the Bronze key) is refused, and its group goes.
+            var toolbox = OpenFromHandMenu(session, "Toolbox", "ToolboxMenu").GetComponent<ToolboxMenu>();
+            var loading = typeof(ToolboxMenuBase).GetField("IsLoadingBlueprints", BindingFlags.NonPublic | BindingFlags.Instance)!;
+            Assert.True(session.RunUntil(() => !(bool)loading.GetValue(toolbox)!), "the toolbox did not load its entries");
+            Assert.Empty(toolbox.GetComponentsInChildren<GrabAndClone>(true));
+            // The infantry, built by the host as a drop from the toolbox asks it.
+            var unit = PlaceUnit(session, AbsorberUnits.InfantryBlueprint, "Infantry 1");
+            var hand = new GameObject("Hand").AddComponent<SpherePointer>();
+
+            // Grabbed and carried, its map location follows the hand; let go, it stays.
+            var manipulator = unit.RenderContainer.GetComponent<ObjectManipulator>();
+            hand.transform.position = unit.RenderContainer.transform.position;
+            manipulator.OnPointerDown(Grab(hand));
+            var carried = OverTheMap(-0.4f, -0.3f);
+            hand.transform.position = carried;
+            manipulator.OnPointerDragged(Grab(hand));
+            Assert.True(session.RunUntil(() => At(unit, carried)), "the unit did not follow the hand");
+            manipulator.OnPointerUp(Grab(hand));
+            session.RunUntil(() => false, 1);
+            Assert.True(At(unit, carried), "the unit did not stay where it was let go");
+            var (lat, lon) = (unit.MapCoords.Latitude, unit.MapCoords.Longitude);
+
+            // The host has it there too: its autosave on quit holds the unit at that place.
+            host.Interrupt();
+            Assert.Equal(0, host.ExitCode());
+            var saved = JObject.Parse(File.ReadAllText(Path.Combine(_root + "-host", "Persistent", "_autosave.absv")));
+            var location = Assert.Single(saved["mapLocatables"]!)["locatableInfo"]!;
+            Assert.Equal(lat, (double)location["Latitude"]!, 6);
+            Assert.Equal(lon, (double)location["Longitude"]!, 6);
+            session.Quit();
         }
     }
 }
