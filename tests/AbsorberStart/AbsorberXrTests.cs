@@ -41,11 +41,13 @@ namespace Tests.AbsorberStart
     public partial class AbsorberStartTests
     {
         /// <summary>`player absorber -AppMode DeveloperMode` (this test process's arguments are not the app's), with the
-        /// settings the test changes; its launcher server listens on a free loopback port (the scene's 9890 may be taken).</summary>
-        AbsorberSession StartXr(Action<JObject> settings = null, LoopbackFileServer files = null) => StartXr(out _, settings, files);
+        /// settings the test changes and the player's own options; its launcher server listens on a free loopback port (the scene's
+        /// 9890 may be taken).</summary>
+        AbsorberSession StartXr(Action<JObject> settings = null, LoopbackFileServer files = null, params string[] options) =>
+            StartXr(out _, settings, files, options);
 
         /// <summary>The same, with the services and the content catalog of the file server when one is given.</summary>
-        AbsorberSession StartXr(out int launcherPort, Action<JObject> settings = null, LoopbackFileServer files = null)
+        AbsorberSession StartXr(out int launcherPort, Action<JObject> settings = null, LoopbackFileServer files = null, params string[] options)
         {
             if (files != null) WriteSettings(isHost: false, files.BaseUrl + "/Services.json", catalogUrl: files.BaseUrl + "/Catalog");
             else WriteSettings(isHost: false);
@@ -54,7 +56,7 @@ namespace Tests.AbsorberStart
             settings?.Invoke(json);
             File.WriteAllText(file, json.ToString());
             launcherPort = FreeLauncherPort();
-            var session = global::Absorber.Player.AbsorberStart.Start(new AbsorberStartOptions { RootFolder = _root });
+            var session = global::Absorber.Player.AbsorberStart.Start(AbsorberStartOptions.FromArgs(new[] { "absorber", "--root", _root }.Concat(options).ToArray()));
             session.SettingsManager.ApplicationMode = ApplicationMode.DeveloperMode;
             // The app takes its catalog address once per process (a player starts once); this process started others.
             if (files != null) ContentManager.LoadContentUri();
@@ -102,6 +104,8 @@ namespace Tests.AbsorberStart
             Assert.True(session.RunUntil(() => UnityEngine.Object.FindFirstObjectByType<BatteryStatusWarningController>() != null), "the session did not start");
             var started = Time.time;
             var channel = new Channel("127.0.0.1", port, ChannelCredentials.Insecure);
+            var faults = new List<Exception>();
+            Cysharp.Threading.Tasks.UniTaskScheduler.UnobservedTaskException += faults.Add;
             try
             {
                 var options = new CallOptions(deadline: DateTime.UtcNow.AddSeconds(60)).WithWaitForReady();
@@ -132,6 +136,8 @@ namespace Tests.AbsorberStart
                 Advance(7f);
                 // Within a few real seconds: far less than the 30 s a wall-clock wait would take.
                 Assert.True(session.RunUntil(() => area.GetComponentsInChildren<MessagePopupMRTKHandler>().Length == 1, 3), "no battery warning");
+                // It stays open for good: its timer takes the forever duration without an exception.
+                Assert.Empty(faults);
                 var push = NextPush();
                 Assert.Equal("Headset Battery Low", push.Text);
                 Assert.Equal(NotificationType.Warning, push.NotificationLevel);
@@ -142,6 +148,7 @@ namespace Tests.AbsorberStart
             }
             finally
             {
+                Cysharp.Threading.Tasks.UniTaskScheduler.UnobservedTaskException -= faults.Add;
                 channel.ShutdownAsync().Wait();
             }
         }
@@ -171,8 +178,7 @@ namespace Tests.AbsorberStart
                 s["PlayerSettings"]!["HololensIpAddress"] = "127.0.0.1";
                 s["PlayerSettings"]!["HololensBitRate"] = 12000;
                 s["PlayerSettings"]!["HololensVideoCodec"] = "H264";
-            });
-            Engine.Headless = false;
+            }, options: "--windowed");
             // One attempt, given two seconds (the scene's inspector values allow more).
             var panel = UnityEngine.Object.FindFirstObjectByType<HolographicRemoteConnect>();
             SetInspector(panel, "MaxRetryAttempts", 0);
