@@ -90,12 +90,7 @@ namespace CalriNia.Player.Ares
         }
 
         /// <summary>A binder's path: the property of the hand-menu view model.</summary>
-        static BindingPath BindingPath(string property)
-        {
-            var path = new BindingPath();
-            SerializedData.Set(path, "ViewModel", new Microsoft.MixedReality.Toolkit.Utilities.SystemType(typeof(AssemblyHandMenuViewModel)));
-            return SerializedData.Set(path, "Path", property);
-        }
+        static BindingPath BindingPath(string property) => GuiPrefabs.Path(typeof(AssemblyHandMenuViewModel), property);
 
         static GameObject Child(string name, GameObject parent)
         {

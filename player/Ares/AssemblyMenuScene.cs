@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using CalriNia.ARES.GlobalGUI.Toggles;
 using CalriNia.ARES.Runtime.GlobalGUI.DataBinding;
 using CalriNia.ARES.Runtime.GlobalGUI.DataBinding.Binders;
 using CalriNia.ARES.Systems.Hierarchy;
@@ -8,7 +7,6 @@ using CalriNia.Assembly.GUI;
 using CalriNia.Assembly.Scripts.DataBinding.MVVM;
 using Microsoft.MixedReality.Toolkit.UI;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.Localization;
 
 namespace CalriNia.Player.Ares
@@ -56,13 +54,7 @@ namespace CalriNia.Player.Ares
                 SerializedData.Set(shown, "_targetObjects", new List<GameObject> { controls });
             }
             // The difficulty: a circular toggle (easy, medium, hard) bound to the difficulty command, its step buttons calling its steps.
-            var difficulty = SceneTools.Child("SetDifficultyCommand", training);
-            var circular = difficulty.AddComponent<ARESCircularToggle>();
-            SerializedData.Set(circular, "_toggleDataList", Enumerable.Range(0, 3).Select(i => new ToggleBinderData { UniqueID = i, LocalIds = new LocalizedString() }).ToList());
-            SerializedData.Set(circular, "_toggleText", difficulty.AddComponent<UnityEngine.Localization.Components.LocalizeStringEvent>());
-            SerializedData.Set(difficulty.AddComponent<CircularToggleBinder>(), "BindingPath", Path("SetDifficultyCommand"));
-            foreach (var (button, step) in new[] { ("_previousButton", (UnityAction)circular.PreviousButtonClicked), ("_nextButton", circular.NextButtonClicked) })
-                UnityEditor.Events.UnityEventTools.AddVoidPersistentListener(SceneTools.Child(button, difficulty).AddComponent<Interactable>().OnClick, step);
+            GuiPrefabs.CircularToggle(training, typeof(WorkInstructionsPanelViewModel), "SetDifficultyCommand", 0, 1, 2);
 
             foreach (var option in new[] { "IsPreciseAttachmentEnabled", "IsLockAttachedPartsEnabled", "IsShowOrderEnabled", "AreAutomaticScreenshotsEnabled" })
             {
@@ -82,11 +74,6 @@ namespace CalriNia.Player.Ares
         }
 
         /// <summary>A binder's path: the property of the work-instructions panel's view model.</summary>
-        static BindingPath Path(string property)
-        {
-            var path = new BindingPath();
-            SerializedData.Set(path, "ViewModel", new Microsoft.MixedReality.Toolkit.Utilities.SystemType(typeof(WorkInstructionsPanelViewModel)));
-            return SerializedData.Set(path, "Path", property);
-        }
+        static BindingPath Path(string property) => GuiPrefabs.Path(typeof(WorkInstructionsPanelViewModel), property);
     }
 }

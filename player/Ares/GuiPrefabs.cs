@@ -88,12 +88,31 @@ namespace CalriNia.Player.Ares
                 var button = SceneTools.Child(command, holder);
                 button.AddComponent<Interactable>();
                 button.AddComponent<PressableButton>();
-                var path = new BindingPath();
-                SerializedData.Set(path, "ViewModel", new Microsoft.MixedReality.Toolkit.Utilities.SystemType(viewModel));
-                SerializedData.Set(path, "Path", command);
-                SerializedData.Set(button.AddComponent<CalriNia.ARES.Runtime.GlobalGUI.DataBinding.Binders.PressableButtonBinder>(), "BindingPath", path);
+                SerializedData.Set(button.AddComponent<CalriNia.ARES.Runtime.GlobalGUI.DataBinding.Binders.PressableButtonBinder>(), "BindingPath", Path(viewModel, command));
             }
             return holder;
+        }
+
+        /// <summary>A binder's path: the property of the view model.</summary>
+        public static BindingPath Path(Type viewModel, string property)
+        {
+            var path = new BindingPath();
+            SerializedData.Set(path, "ViewModel", new Microsoft.MixedReality.Toolkit.Utilities.SystemType(viewModel));
+            return SerializedData.Set(path, "Path", property);
+        }
+
+        /// <summary>A circular toggle under the panel, named and bound to the view model's index command, with a choice per id and its
+        /// step buttons calling its steps (the art's persistent calls).</summary>
+        public static void CircularToggle(GameObject panel, Type viewModel, string command, params int[] ids)
+        {
+            var choice = SceneTools.Child(command, panel);
+            var toggle = choice.AddComponent<CalriNia.ARES.GlobalGUI.Toggles.ARESCircularToggle>();
+            SerializedData.Set(toggle, "_toggleDataList", System.Linq.Enumerable.ToList(System.Linq.Enumerable.Select(ids, id =>
+                new CalriNia.ARES.GlobalGUI.Toggles.ToggleBinderData { UniqueID = id, LocalIds = new UnityEngine.Localization.LocalizedString() })));
+            SerializedData.Set(toggle, "_toggleText", choice.AddComponent<UnityEngine.Localization.Components.LocalizeStringEvent>());
+            SerializedData.Set(choice.AddComponent<CalriNia.ARES.Runtime.GlobalGUI.DataBinding.Binders.CircularToggleBinder>(), "BindingPath", Path(viewModel, command));
+            foreach (var (button, step) in new[] { ("_previousButton", (UnityEngine.Events.UnityAction)toggle.PreviousButtonClicked), ("_nextButton", toggle.NextButtonClicked) })
+                UnityEditor.Events.UnityEventTools.AddVoidPersistentListener(SceneTools.Child(button, choice).AddComponent<Interactable>().OnClick, step);
         }
 
         /// <summary>Gives the prefab's scrollable lists of the list class their row prefab (a blank one of the row class) and lays

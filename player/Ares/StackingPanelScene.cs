@@ -1,11 +1,6 @@
-using System.Collections.Generic;
-using CalriNia.ARES.GlobalGUI.Toggles;
 using CalriNia.ARES.Runtime.GlobalGUI.DataBinding.Binders;
 using CalriNia.ARES.Systems.ObjectInteraction.StackTool;
-using Microsoft.MixedReality.Toolkit.UI;
 using UnityEngine;
-using UnityEngine.Events;
-using UnityEngine.Localization;
 
 namespace CalriNia.Player.Ares
 {
@@ -36,18 +31,8 @@ namespace CalriNia.Player.Ares
             }
             // The pick way (the hierarchy's rows, point and commit): a circular toggle bound to the selection command's index, its
             // step buttons calling its steps.
-            var choice = SceneTools.Child("StackSelectionCommand", selection);
-            var toggle = choice.AddComponent<ARESCircularToggle>();
-            SerializedData.Set(toggle, "_toggleDataList", new List<ToggleBinderData> {
-                new ToggleBinderData { UniqueID = (int)StackSelectionType.Hierarchy, LocalIds = new LocalizedString() },
-                new ToggleBinderData { UniqueID = (int)StackSelectionType.PointAndCommit, LocalIds = new LocalizedString() } });
-            SerializedData.Set(toggle, "_toggleText", choice.AddComponent<UnityEngine.Localization.Components.LocalizeStringEvent>());
-            var path = new BindingPath();
-            SerializedData.Set(path, "ViewModel", new Microsoft.MixedReality.Toolkit.Utilities.SystemType(typeof(StackingSelectionViewModel)));
-            SerializedData.Set(path, "Path", "StackSelectionCommand");
-            SerializedData.Set(choice.AddComponent<CircularToggleBinder>(), "BindingPath", path);
-            foreach (var (button, step) in new[] { ("_previousButton", (UnityAction)toggle.PreviousButtonClicked), ("_nextButton", toggle.NextButtonClicked) })
-                UnityEditor.Events.UnityEventTools.AddVoidPersistentListener(SceneTools.Child(button, choice).AddComponent<Interactable>().OnClick, step);
+            GuiPrefabs.CircularToggle(selection, typeof(StackingSelectionViewModel), "StackSelectionCommand",
+                (int)StackSelectionType.Hierarchy, (int)StackSelectionType.PointAndCommit);
         }
     }
 }
