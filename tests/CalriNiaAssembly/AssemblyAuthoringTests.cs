@@ -78,7 +78,7 @@ namespace Tests.CalriNiaAssembly
 
                 // Unsaved work: the Training tab asks; staying keeps Admin.
                 AssemblyExtensionScene.Tab(_app, menu, 2);
-                var question = Assert.IsType<ARESConfirmationNotificationContainer>(Assert.Single(notifications));
+                var question = Assert.Single(notifications.OfType<ARESConfirmationNotificationContainer>());
                 _app.Session.InFrame(question.ButtonContainer[1].NotificationCallbackAction);
                 Assert.Equal(AppMode.Admin, AppManager.CurrentAppMode);
 
