@@ -15,7 +15,9 @@ namespace CalriNia.Services.HierarchyService
         SpaceFile,
         SpaceMergeSubRoot,
         Model,
-        Fragment,
+        // The hierarchy window's rows offer a model's root its delete, realign and share buttons under this name (imported models'
+        // elements are Model).
+        Fragment = Model,
         CadObject,
         Armature,
         PrimitiveObject,
