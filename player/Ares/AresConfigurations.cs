@@ -102,12 +102,12 @@ namespace CalriNia.Player.Ares
 
             var barCode = Service<CalriNiaBarCodeServiceConfiguration>(typeof(CalriNiaBarCodeService), "Bar Code Service", 5, "_barCodeServiceImplementation");
             var imageTracking = Service<CalriNiaImageTrackingServiceConfiguration>(typeof(CalriNiaImageTrackingService), "Image Tracking Service", 5, "_imageTrackingServiceImplementation");
-            // 035's QRCodeReaderHandler hands the bar-code service the tracker configured for the device (no image tracker
-            // configuration assets: ImageTrackingHandler finds none and the service reports NotInitialized).
+            // 035's QRCodeReaderHandler hands the bar-code service the tracker configured for the device, its ImageTrackingHandler
+            // the image tracking service.
             SerializedData.Set(barCode, "_barCodeTrackerConfigurationContainers", BarCodeTrackers.Containers(typeof(CalriNia.ARES.Systems.SpatialAwareness.QRCodeReading.MixedRealityQRTracker)));
             SerializedData.Set(barCode, "_ISARBarCodeTrackerConfigurationContainers", BarCodeTrackers.Containers(typeof(ISARQRCodeTracker)));
-            SerializedData.Set(imageTracking, "_imageTrackerConfigurationContainers", new List<CalriNia.Services.SpatialAwarenessService.ImageTrackingService.ImageTrackerConfigurationContainer>());
-            SerializedData.Set(imageTracking, "_ISARImageTrackerConfigurationContainers", new List<CalriNia.Services.SpatialAwarenessService.ImageTrackingService.ImageTrackerConfigurationContainer>());
+            SerializedData.Set(imageTracking, "_imageTrackerConfigurationContainers", ImageTrackers.Containers(typeof(CalriNia.ARES.Systems.SpatialAwareness.QRCodeReading.MixedRealityImageTracker)));
+            SerializedData.Set(imageTracking, "_ISARImageTrackerConfigurationContainers", ImageTrackers.Containers(typeof(ISARImageTracker)));
             var spatial = Service<CalriNiaSpatialAwarenessServiceConfiguration>(typeof(CalriNiaSpatialAwarenessService), "Spatial Awareness Service", 5, "_spatialAwarenessServiceImplementation");
             SerializedData.Set(spatial, "_enableBarCodeService", true);
             SerializedData.Set(spatial, "_barCodeServiceConfiguration", barCode);

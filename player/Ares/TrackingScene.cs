@@ -11,15 +11,17 @@ namespace CalriNia.Player.Ares
     /// <summary>
     /// The marker tracking's scan feedback: the image tracking's and the QR code reader's GUI profiles name the tracking progress
     /// visualizer prefab placed on a found marker (035 TrackingProgressVisualizer with its collider, the scanning animator and
-    /// clip - 2.8 s, played in the visualizer's 1.4 s - and its sound; no art); VisionLib's local storage folder (its licence file
-    /// and auto-init folder) is the persistent data folder, and the model tracking's default settings hold one profile (the
-    /// parameters' defaults), the current one.
+    /// clip - 2.8 s, played in the visualizer's 1.4 s - and its sound; no art), the image tracking's also the reticule shown
+    /// while it scans; VisionLib's local storage folder (its licence file and auto-init folder) is the persistent data folder,
+    /// and the model tracking's default settings hold one profile (the parameters' defaults), the current one.
     /// </summary>
     public static class TrackingScene
     {
         public static void Build(Func<Type, Component> sceneComponent)
         {
-            GuiScene.Profile<ImageTrackingGUIProfile>(sceneComponent(typeof(ImageTrackingHandler))).TrackingProgressVisualizer = ProgressVisualizer();
+            var imageTracking = GuiScene.Profile<ImageTrackingGUIProfile>(sceneComponent(typeof(ImageTrackingHandler)));
+            imageTracking.TrackingProgressVisualizer = ProgressVisualizer();
+            imageTracking.ImageTrackingGUIRetucule = Reticule();
             GuiScene.Profile<QRCodeReaderGUIProfile>(sceneComponent(typeof(QRCodeReaderHandler))).TrackingProgressVisualizer = ProgressVisualizer();
             var localStorage = new VisionLibPathCalriNiaPathBundleDefinition { VisionLibDirectory = VisionLibDirectoryType.LOCAL_STORAGE_DIR };
             localStorage.TargetPath.DefaultStorageLocation = CalriNia.VeldeLin.Definitions.FileIOService.DefaultPath.PersistentData;
@@ -30,6 +32,14 @@ namespace CalriNia.Player.Ares
             SerializedData.Set(profile, "_basicParameters", ScriptableObject.CreateInstance<TrackingParameters>());
             ((List<TrackingProfile>)SerializedData.Get(defaults, "_trackingProfiles")).Add(profile);
             defaults.CurrentProfileKey = "Default";
+        }
+
+        /// <summary>The scan's reticule: 035's ImageTrackingGUIReticule with its prompt text; a double tap cancels the scan.</summary>
+        static GameObject Reticule()
+        {
+            var prefab = GuiPrefabs.Prefab("ImageTrackingGUIReticule", typeof(ImageTrackingGUIReticule));
+            prefab.GetComponent<ImageTrackingGUIReticule>().NumberOfTaps = 2;
+            return prefab;
         }
 
         static GameObject ProgressVisualizer()

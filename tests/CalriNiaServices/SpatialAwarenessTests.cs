@@ -56,6 +56,10 @@ namespace Tests.CalriNiaServices
             {
                 imageTracking.ReferenceFound -= Found;
                 imageTracking.ReferenceLost -= Lost;
+                // The app's own tracker again, the one the scene's image tracking handler configured.
+                imageTracking.Initialize((IImageTrackerConfiguration)typeof(ImageTrackingHandler)
+                    .GetField("_imageTrackerConfiguration", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                    .GetValue(_app.Session.SceneComponent<ImageTrackingHandler>()));
             }
         }
     }
