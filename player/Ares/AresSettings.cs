@@ -29,10 +29,11 @@ namespace CalriNia.Player.Ares
             SettingsCategory("MxInk", ("MxInkControllerId", SettingsValueTypes.Int, 0)), SettingsCategory("Other", ("AudioStreaming", SettingsValueTypes.Bool, false)), ImportCategory(),
             // The app world's indicator: an AppWorldVisibility (0 hidden).
             SettingsCategory("AppLifecycle", ("ShowAppWorldObjectAdvanced", SettingsValueTypes.Int, 0)),
-            // Last, the VR page (its own prefab; it keeps its values in the keys before it, and none of its own).
+            // Last, the VR page (its own prefab; it keeps its values in the keys before it, which are not rows of their own, and
+            // none of its own).
             SettingsCategory("VirtualReality", item =>
                 {
-                    if (item.SettingValueTypes != SettingsValueTypes.ToolCustomization_Button) return;
+                    if (item.SettingValueTypes != SettingsValueTypes.ToolCustomization_Button) { SerializedData.Set(item, "_exposed", false); return; }
                     item.CustomPrefab = VrSettingsScene.Prefab();
                     SerializedData.Set(item, "_includedInSaveFile", false);
                 },
@@ -41,8 +42,8 @@ namespace CalriNia.Player.Ares
                 ("SkyboxGroundHeight", SettingsValueTypes.Float, 0f), ("VrCustomSettings", SettingsValueTypes.ToolCustomization_Button, "")),
             SettingsCategory("ToolCustomization", ("ViewDistanceMode", SettingsValueTypes.Bool, false)),
             SettingsCategory("HandAttachment", ("HandCaptureUiSelectedColor", SettingsValueTypes.Int, 0), ("HandAnimationUiSelectedColor", SettingsValueTypes.Int, 0)),
-            // 035's hand capture keeps its animation colours (JSON) in this category.
-            SettingsCategory("MY_SETTINGS", ("HandAnimationColors", SettingsValueTypes.String, "")),
+            // 035's hand capture keeps its animation colours (JSON) in this category (not shown in the window).
+            SettingsCategory("MY_SETTINGS", item => SerializedData.Set(item, "_exposed", false), ("HandAnimationColors", SettingsValueTypes.String, "")),
         };
 
         /// <summary>The formats of the import settings (035 CADImportProgressHandler's key prefixes) and their choices.</summary>

@@ -14,7 +14,7 @@ namespace CalriNia.Player.Ares
     /// <summary>
     /// The application settings window as the scene holds it: SettingsManager's GUI container with its profile (the detachable
     /// window with the category tabs' header, the content area and the save and reset buttons; a tab, a content page, a row,
-    /// a row label and the value widgets of bool, int and enumeration settings) and the notification assets of its questions (reset,
+    /// a row label and the value widgets of bool, int, string and enumeration settings) and the notification assets of its questions (reset,
     /// unsaved changes on close, no user settings found).
     /// </summary>
     public static class SettingsWindowScene
@@ -61,7 +61,7 @@ namespace CalriNia.Player.Ares
             profile.SettingsLabelPrefab = label;
             // A custom item (a page of its own, e.g. the VR one) has its own prefab: its type's entry is a blank widget.
             SerializedData.Set(profile, "_settingValueGUITypes", new List<SettingsValueGUIType>
-                { BoolWidget(), IntWidget(), EnumWidget(), Engine.CreatePrefab("SettingsCustom").AddComponent<SettingsCustomGUIType>() });
+                { BoolWidget(), IntWidget(), StringWidget(), EnumWidget(), Engine.CreatePrefab("SettingsCustom").AddComponent<SettingsCustomGUIType>() });
 
             var container = new SettingMenuGUIContainer { GUIDeviceParameters = new CalriNia.VeldeLin.Utilities.PlatformUtils.GUIPlatformParameters() };
             SerializedData.Set(container, "_GUIController", new SystemType(typeof(ARESSettingsGUIController)));
@@ -92,6 +92,16 @@ namespace CalriNia.Player.Ares
             var intWidget = widget.AddComponent<SettingsIntGUIType>();
             intWidget.InputReceiver = input;
             return intWidget;
+        }
+
+        /// <summary>A string setting's widget: a text input field, and the text shown in its place while the setting is not
+        /// editable (each under a parent of its own, which the widget shows or hides).</summary>
+        static SettingsValueGUIType StringWidget()
+        {
+            var widget = Engine.CreatePrefab("SettingsString");
+            SceneTools.Child("Input", SceneTools.Child("InputArea", widget)).AddComponent<TMP_InputField>();
+            SceneTools.Child("Text", SceneTools.Child("TextArea", widget)).AddComponent<TextMeshProUGUI>();
+            return widget.AddComponent<SettingsStringGUIType>();
         }
 
         /// <summary>An enumeration setting's widget: a drop-down of its choices (the language's also switches the app's language: the

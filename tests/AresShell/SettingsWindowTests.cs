@@ -23,20 +23,26 @@ namespace Tests.AresShell
     /// The settings window: a tab per category with exposed settings; a category's tab shows a row per setting with its widget;
     /// a widget's change is the setting's new value until saved - the save button writes the category to the user's settings
     /// file and closes the window, while closing with unsaved changes asks, and "discard" puts the saved values back. The General
-    /// tab's language drop-down switches the app's language, which the save keeps. The VR tab's page sets the fly mode with its
-    /// buttons, shows an image of the Skybox folder picked in its drop-down as the surrounding, and sets the floor's colour and height.
+    /// tab's language drop-down switches the app's language, which the save keeps; its reset shows the defaults. The VR tab's page
+    /// sets the fly mode with its buttons, shows an image of the Skybox folder picked in its drop-down as the surrounding, and sets
+    /// the floor's colour and height; its reset puts back its own defaults.
     /// </summary>
     [Collection(AresAppCollection.Name)]
-    public class SettingsWindowTests
+    public class SettingsWindowTests : System.IDisposable
     {
         private readonly AresAppFixture _app;
-        public SettingsWindowTests(AresAppFixture app) => _app = app;
+        /// <summary>The exceptions the app logs during the test.</summary>
+        private readonly System.Collections.Concurrent.ConcurrentQueue<string> _thrown = new System.Collections.Concurrent.ConcurrentQueue<string>();
+        public SettingsWindowTests(AresAppFixture app) { _app = app; Application.logMessageReceivedThreaded += OnLog; }
+        public void Dispose() => Application.logMessageReceivedThreaded -= OnLog;
+        private void OnLog(string condition, string stackTrace, LogType type) { if (type == LogType.Exception) _thrown.Enqueue(condition); }
 
-        // A category of the app's settings with a bool (its last two tabs are the AR and VR ones, offered by device type).
-        private const string Category = "VirtualReality";
-        private const string Key = "Teleport";
+        // A category of the app's settings with a bool.
+        private const string Category = "MultiUser";
+        private const string Key = "AutoShareFiles";
+        private const string Vr = "VirtualReality";
 
-        private static bool Teleport()
+        private static bool Setting()
         {
             Assert.True(CalnoDex.ApplicationSettingsProvider.TryGetValueFromSettings(Category, Key, out bool value));
             return value;
@@ -54,6 +60,12 @@ namespace Tests.AresShell
         private GameObject OpenOnCategoryTab(SettingsManager settings, string category = Category)
         {
             settings.OpenGUI();
+            return ClickTab(settings, category);
+        }
+
+        /// <summary>Clicks the open window's tab of the category; returns the window.</summary>
+        private GameObject ClickTab(SettingsManager settings, string category)
+        {
             var window = Object.FindObjectOfType<SettingMenuGUIElement>().gameObject;
             int tab = ((System.Collections.Generic.List<string>)Tabs.GetValue(settings)).IndexOf(category);
             _app.Session.Click(window.GetComponentInChildren<SettingsMenuFlatHeader>().ConfigTabs[tab].GetComponentInChildren<Microsoft.MixedReality.Toolkit.UI.Interactable>());
@@ -68,16 +80,16 @@ namespace Tests.AresShell
             Assert.True(_app.Session.WaitUntilInitialized(settings));
             Assert.True(_app.Session.TickUntil(() => settings.IsSettingsInitialized));
             string userFile = UserFile(Category);
-            bool before = Teleport();
+            bool before = Setting();
             try
             {
                 var window = OpenOnCategoryTab(settings);
                 var row = Object.FindObjectsOfType<SettingsBoolGUIType>().Single(w => w.Key == Key);
                 Assert.Equal(before, (bool)row.Value);
-                Assert.Equal("Surrounding", Object.FindObjectsOfType<SettingsIntGUIType>().First().Key);
+                Assert.Equal("ConnectionPort", Object.FindObjectsOfType<SettingsIntGUIType>().First().Key);
 
                 row.GetComponentInChildren<CheckmarkToggle>().Toggle();
-                Assert.Equal(!before, Teleport());
+                Assert.Equal(!before, Setting());
                 Assert.True(_app.Session.TickUntil(() => settings.IsDirty, 5));
                 _app.Session.Click(window.Button("Save"));
                 // (The VR page stores its own values again as the window saves, which marks them changed until the next opening.)
@@ -87,18 +99,62 @@ namespace Tests.AresShell
                 // Changed again, then closed: the unsaved-changes question's "discard" puts the saved value back.
                 window = OpenOnCategoryTab(settings);
                 Object.FindObjectsOfType<SettingsBoolGUIType>().Single(w => w.Key == Key).GetComponentInChildren<CheckmarkToggle>().Toggle();
-                Assert.Equal(before, Teleport());
+                Assert.Equal(before, Setting());
                 Assert.True(_app.Session.TickUntil(() => settings.IsDirty, 5));
                 _app.Session.Click(window.Button("Close"));
                 Assert.NotNull(Object.FindObjectOfType<SettingMenuGUIElement>());
                 // The question's second button: discard the changes.
                 _app.Session.InFrame(settings.CloseButtonNotification.ButtonContainer[1].NotificationCallbackAction);
-                Assert.True(_app.Session.TickUntil(() => Teleport() == !before && Object.FindObjectOfType<SettingMenuGUIElement>() == null, 10));
+                Assert.True(_app.Session.TickUntil(() => Setting() == !before && Object.FindObjectOfType<SettingMenuGUIElement>() == null, 10));
             }
             finally
             {
                 if (Object.FindObjectOfType<SettingMenuGUIElement>() != null) _app.Session.InFrame(settings.CloseGUI);
                 CalnoDex.ApplicationSettingsProvider.TrySetValueToSettings(Category, Key, before, false);
+            }
+        }
+
+        [Fact]
+        public void EveryRowHoldsItsWidgetAndResetOnTheGeneralTabShowsTheDefaults()
+        {
+            Assert.True(_app.AllServicesInitialized);
+            var settings = Object.FindObjectOfType<SettingsManager>();
+            Assert.True(_app.Session.WaitUntilInitialized(settings));
+            Assert.True(_app.Session.TickUntil(() => settings.IsSettingsInitialized));
+            try
+            {
+                // Each tab's rows: a label with its setting's widget, or the VR tab's page. (The last two tabs, by position the AR
+                // and VR ones, are offered by the streamed device's type: by none in this scene.)
+                settings.OpenGUI();
+                var tabs = (System.Collections.Generic.List<string>)Tabs.GetValue(settings);
+                var header = Object.FindObjectOfType<SettingMenuGUIElement>().GetComponentInChildren<SettingsMenuFlatHeader>();
+                foreach (var category in tabs.Where(c => header.ConfigTabs[tabs.IndexOf(c)].GetComponentInChildren<Interactable>().IsEnabled))
+                {
+                    var window = ClickTab(settings, category);
+                    _app.Session.Tick();
+                    var page = window.GetComponent<SettingMenuGUIElement>().SettingsItemsParent.Find(category);
+                    Assert.All(page.GetComponentsInChildren<SettingsUiRect>(true), row => Assert.True(
+                        row.GetComponentInChildren<SettingsValueGUIType>(true) != null || row.GetComponentInChildren<VrCustomSettingsUi>(true) != null, category + ": " + row.name));
+                }
+
+                // ShowMainMenu unticked, then reset: the setting and its row are back to the default.
+                var general = ClickTab(settings, "General");
+                var row = Object.FindObjectsOfType<SettingsBoolGUIType>().Single(w => w.Key == "ShowMainMenu");
+                bool Ticked() => row.transform.Find("Toggle/Checkmark").gameObject.activeSelf;
+                row.GetComponentInChildren<CheckmarkToggle>().Toggle();
+                Assert.False(Ticked());
+                _app.Session.Click(general.Button("Reset"));
+                // The question's first button: reset.
+                _app.Session.InFrame(settings.ResetButtonNotification.ButtonContainer[0].NotificationCallbackAction);
+                Assert.True(_app.Session.TickUntil(Ticked, 10));
+                Assert.True(CalnoDex.ApplicationSettingsProvider.TryGetValueFromSettings("General", "ShowMainMenu", out bool shown) && shown);
+                Assert.Equal("HoloLens 2", Object.FindObjectsOfType<SettingsStringGUIType>().Single(w => w.Key == "StreamSignalingSetting").GetComponentInChildren<TMPro.TMP_InputField>().text);
+                _app.Session.Tick();
+                Assert.Empty(_thrown);
+            }
+            finally
+            {
+                if (Object.FindObjectOfType<SettingMenuGUIElement>() != null) _app.Session.InFrame(settings.CloseGUI);
             }
         }
 
@@ -150,7 +206,7 @@ namespace Tests.AresShell
                 loader.AcceptRemoteClient("Meta Quest 3", new IsarConnectionInfo { remoteDeviceType = IsarDeviceType.OpenXR });
                 Assert.True(_app.Session.TickUntil(() => Model() == DeviceModel.MetaQuest3, 10));
                 File.WriteAllBytes(image, new Texture2D(4, 2).EncodeToPNG());
-                OpenOnCategoryTab(settings);
+                var window = OpenOnCategoryTab(settings, Vr);
                 var page = Object.FindObjectOfType<VrCustomSettingsUi>();
                 _app.Session.Tick();
                 foreach (var (button, mode) in new[] { ("_freeFlyToggleButton", VrFlyMode.FreeFly), ("_horizontalFlyToggleButton", VrFlyMode.HorizontalFly), ("_teleportToggleButton", VrFlyMode.Teleport) })
@@ -168,13 +224,25 @@ namespace Tests.AresShell
                 Assert.Equal(skybox.Ground.GetComponentInChildren<FloorColorSelectorHandler>(true).GetColorFromIndex(2), skybox.Ground.GetComponent<Renderer>().material.GetColor("_FloorColor"));
                 _app.Session.InFrame(() => page.GetComponentInChildren<PinchSlider>().SliderValue = 0.75f);
                 Assert.Equal(2f, skybox.Ground.transform.position.y, 3);
+
+                // Reset: the page puts back its defaults - teleport, the first surrounding, the default floor.
+                _app.Session.Click(page.transform.Find("_freeFlyToggleButton"));
+                _app.Session.Click(window.Button("Reset"));
+                _app.Session.InFrame(settings.ResetButtonNotification.ButtonContainer[0].NotificationCallbackAction);
+                Assert.Equal(VrFlyMode.Teleport, navigation.CurrentFlyMode);
+                Assert.Equal("Skybox 1", RenderSettings.skybox.name);
+                Assert.Equal(0f, skybox.Ground.transform.position.y, 3);
+                Assert.Equal(skybox.Ground.GetComponentInChildren<FloorColorSelectorHandler>(true).GetColorFromIndex(1), skybox.Ground.GetComponent<Renderer>().material.GetColor("_FloorColor"));
+                // The settings' own reset finishes in the background, and the window then refreshes its page.
+                _app.Session.TickUntil(() => false, 1);
+                Assert.Empty(_thrown);
             }
             finally
             {
                 // Closed with "discard": the page puts back the saved fly mode, floor height and colour.
                 if (Object.FindObjectOfType<SettingMenuGUIElement>() != null) _app.Session.InFrame(settings.CloseButtonNotification.ButtonContainer[1].NotificationCallbackAction);
                 File.Delete(image);
-                CalnoDex.ApplicationSettingsProvider.TrySetValueToSettings(Category, "Surrounding", 0, true);
+                CalnoDex.ApplicationSettingsProvider.TrySetValueToSettings(Vr, "Surrounding", 0, true);
                 loader.AcceptRemoteClient("HoloLens 2", new IsarConnectionInfo());
                 _app.Session.TickUntil(() => Model() == DeviceModel.HoloLens_2, 10);
                 _app.Session.InFrame(() => { navigation.SetFlyMode(flyMode); navigation.SaveFlyModeSetting(); });
