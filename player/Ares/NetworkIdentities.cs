@@ -11,12 +11,24 @@ namespace CalriNia.Player.Ares
     /// </summary>
     public static class NetworkIdentities
     {
-        /// <summary>Scene objects that look their identity up on their own object (without a RequireComponent of it).</summary>
+        /// <summary>Scene objects that look their identity up on their own object or whose component calls its peers' by it
+        /// (MultiUserService.RemoteMethod(this, ...)), without a RequireComponent of it.</summary>
         static readonly Type[] Carriers =
         {
             typeof(CalriNia.ARES.Systems.ObjectInteraction.Selection.SelectionPanelMediator),
             typeof(CalriNia.ARES.Systems.ObjectInteraction.Manipulation.ManipulationPanelMediator),
             typeof(CalriNia.ARES.Systems.UserActionsHistory.UndoRedoMediator),
+            typeof(CalriNia.ARES.Systems.ObjectInteraction.Annotation.AnnotationSynchronisationMediator),
+            typeof(CalriNia.ARES.Systems.ContentCreation.Measurement.MeasurementSynchronisationMediator),
+            typeof(CalriNia.ARES.Systems.Tools.HandCapture.HandCaptureSynchronisationMediator),
+            typeof(CalriNia.ARES.Systems.MultiUser.HierarchySync.HierarchySynchronizationMediator),
+            typeof(CalriNia.ARES.Systems.ObjectInteraction.CompareTool.ComparingToolSynchronisation),
+            typeof(CalriNia.ARES.Systems.ObjectInteraction.StackTool.StackToolSynchronisation),
+            typeof(CalriNia.ARES.Systems.Hierarchy.DropToFloorSynchronisation),
+            typeof(CalriNia.ARES.Systems.ObjectInteraction.Explosion.ExplosionDisassemblyMediator),
+            typeof(CalriNia.ARES.Systems.HandToolVisualizer.MeshCollisionVisualMediator),
+            typeof(CalriNia.ARES.Systems.AppWorldManager.RealignmentMediator),
+            typeof(CalriNia.ARES.Systems.Hierarchy.SpaceManagerMediator),
         };
 
         public static void Build(Func<Type, Component> sceneComponent, IEnumerable<GameObject> sceneObjects)

@@ -139,7 +139,7 @@ namespace CalriNia.ARES.Systems.ContentCreation.Measurement
             var distanceMeasurementObject = ((DistanceMeasurementObject)_currentMeasurementObject);
             _measurementObjects.Add(distanceMeasurementObject);
             
-            _manager.OnMeasurementUpdated(distanceMeasurement, distanceMeasurementObject.name);
+            _manager.OnMeasurementUpdated(distanceMeasurement, distanceMeasurementObject.name, UpdateMode.Add);
             ResetCurrentMeasurement();
         }
 
@@ -211,7 +211,7 @@ namespace CalriNia.ARES.Systems.ContentCreation.Measurement
             _measurementObjects.Add(angleMeasurementObject);
 
             _manager.OnMeasurementUpdated(
-                currentMeasurement, angleMeasurementObject.name);
+                currentMeasurement, angleMeasurementObject.name, UpdateMode.Add);
 
             ResetCurrentMeasurement();
         }

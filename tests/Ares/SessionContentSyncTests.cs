@@ -1,0 +1,277 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Loader;
+using CalriNia.ARES.Systems.ContentCreation.Measurement;
+using CalriNia.ARES.Systems.MultiUser.SessionHandler;
+using CalriNia.ARES.Systems.ObjectInteraction.Annotation;
+using CalriNia.Services.MultiUser;
+using CalriNia.VeldeLin.Core.Application;
+using CalriNia.VeldeLin.Core.Services;
+using CalriNia.VeldeLin.Utilities.Enums;
+using Cysharp.Threading.Tasks;
+using Tests.AresShell;
+using Tests.CalriNiaServices;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Tests.Ares
+{
+    /// <summary>
+    /// What the host of a local session draws and measures reaches the guest: the host (this app) draws an annotation, hosts a session
+    /// from the session window's local tab, and a second ARES app joins it by the host's address (as its QR code gives it); the guest
+    /// asks the host's annotation mediator for what it has, and the annotation drawn next and a measurement follow as the host makes them.
+    /// The synchronised mediators find each other by the network identities the scene gives their objects (the same on every peer).
+    /// </summary>
+    [Collection(SessionWindowCollection.Name)]
+    public class SessionContentSyncTests
+    {
+        private readonly AresAppFixture _app;
+        public SessionContentSyncTests(AresAppFixture app) => _app = app;
+
+        [Fact]
+        public void AnnotationsDrawnBeforeAndAfterTheGuestJoinedAndAMeasurementReachTheGuest()
+        {
+            Assert.True(_app.AllServicesInitialized);
+            var model = ImportedModel.Pump(_app);
+            var multiUser = (MultiUserService)CalnoDex.GetService<ICalriNiaMultiUserService>();
+            var annotations = _app.Session.Container.Resolve<AnnotationManager>();
+            var measurements = _app.Session.SceneComponent<MeasurementManager>();
+            var errors = new List<string>();
+            Application.LogCallback log = (text, _, type) => { if (type == LogType.Error || type == LogType.Exception) lock (errors) errors.Add(text); };
+            Action<SessionJoinRequest> accept = request => request.Accept().Forget();
+            Application.logMessageReceived += log;
+            SecondAresApp guest = null;
+            var hand = new RightHand(_app);
+            try
+            {
+                Draw(hand, annotations, new Vector3(0, 1, 1), new Vector3(0.1f, 1.1f, 1));
+
+                HandMenuBar.Press(_app, "meetingMenuAction_RightHand");
+                var local = Object.FindObjectOfType<SessionWindowPanel>().Body.GetComponentInChildren<LocalSessionPanel>();
+                _app.Session.Click(local.gameObject.Button("_createSessionAction"));
+                Assert.True(_app.Session.TickUntil(() => multiUser.Role == MultiUserRole.Host, 10));
+                multiUser.ReceivedJoinSessionRequest += accept;
+
+                guest = new SecondAresApp(_app.VersionServer.Url);
+                Assert.True(guest.Started);
+                var sessionWindow = guest.Find("CalriNia.ARES.Systems.MultiUser.SessionHandler.SessionWindowHandler");
+                var guestService = SecondAresApp.Get(sessionWindow, "MultiUserService");
+                guest.InFrame(() => SecondAresApp.Call(guestService, "ChangeMode", guest.EnumValue("CalriNia.Services.MultiUser.MultiUserMode", "Local")));
+                // Two apps on one machine: the guest's own connection port is not the host's.
+                SecondAresApp.Call(guestService, "UpdateConnectionPort", FreePort());
+                guest.InFrame(() =>
+                {
+                    SecondAresApp.Call(sessionWindow, "AddIpAddress", guest.New("CalriNia.Services.MultiUser.SerializedIpAddress", "127.0.0.1", multiUser.LocalServerPort));
+                    SecondAresApp.Call(sessionWindow, "ConnectWithPendingIpAddresses");
+                });
+                var guestAnnotations = guest.Resolve("CalriNia.ARES.Systems.ObjectInteraction.Annotation.AnnotationManager");
+                var guestMeasurements = guest.Find("CalriNia.ARES.Systems.ContentCreation.Measurement.MeasurementManager");
+                IEnumerable<string> Ids(object manager) =>
+                    ((System.Collections.IEnumerable)SecondAresApp.Get(manager, "AllAnnotationObjects")).Cast<object>().Select(a => (string)SecondAresApp.Get(a, "Id")).OrderBy(id => id);
+                Assert.True(Pump(guest, () => Ids(guestAnnotations).SequenceEqual(Ids(annotations))), "the annotation drawn before the guest joined");
+
+                Draw(hand, annotations, new Vector3(0.2f, 1, 1), new Vector3(0.3f, 1.1f, 1));
+                Assert.Equal(2, annotations.AllAnnotationObjects.Count);
+                Assert.True(Pump(guest, () => Ids(guestAnnotations).SequenceEqual(Ids(annotations))), "the annotation drawn after the guest joined");
+
+                HandMenuBar.OpenTool(_app, ContentCreationMode.Measurement);
+                HandMenuBar.Choose(_app, Object.FindObjectOfType<MeasurementPanelGUIElement>().HandTypeDropdown, "Right");
+                foreach (var part in new[] { "Housing", "Cover" })
+                {
+                    var at = model.Part(part).ModelNode.GetComponent<Renderer>().bounds.center;
+                    hand.PointAt(at, () => Vector3.Distance(measurements.CursorObject.transform.position, at + new Vector3(0, 0, 0.15f)) < 1e-3f);
+                    hand.Tap();
+                }
+                var measured = Assert.Single(measurements.Measurements.MeasurementObjects).Measurement;
+                HandMenuBar.CloseTools(_app);
+                System.Collections.IList Received() => (System.Collections.IList)SecondAresApp.Get(guestMeasurements, "Measurements")?.GetType()
+                    .GetProperty("MeasurementObjects").GetValue(SecondAresApp.Get(guestMeasurements, "Measurements"));
+                Assert.True(Pump(guest, () => Received()?.Count == 1), "the measurement");
+                var received = SecondAresApp.Get(Received()[0], "Measurement");
+                Assert.Equal(measured.Id, (Guid)SecondAresApp.Get(received, "Id"));
+                Assert.Equal(measured.Length, (float)SecondAresApp.Get(received, "Length"), 4);
+
+                lock (errors) Assert.DoesNotContain(errors, e => e.Contains("is not registered"));
+                Assert.DoesNotContain("is not registered", guest.Log);
+            }
+            finally
+            {
+                hand.Dispose();
+                multiUser.ReceivedJoinSessionRequest -= accept;
+                guest?.Dispose();
+                Application.logMessageReceived -= log;
+                // The host closes the session from the session window's users tab.
+                if (multiUser.IsInSession)
+                {
+                    HandMenuBar.Press(_app, "meetingMenuAction_RightHand");
+                    var users = Object.FindObjectOfType<SessionWindowPanel>().Body.GetComponentInChildren<SessionUserPanel>().gameObject;
+                    _app.Session.Click(users.Button("_closeSessionButton"));
+                    _app.Session.Click(users.Button("_confirmCloseSessionButton"));
+                    Assert.True(_app.Session.TickUntil(() => multiUser.Role == MultiUserRole.NotInSession, 10));
+                }
+                _app.Session.Container.Resolve<CalriNia.ARES.Systems.HandMenu.HandMenubarMediator>().CloseGUI();
+                _app.Session.InFrame(() => annotations.RemoveAllAnnotationsAsync());
+                var removal = measurements.RemoveAllMeasurementsAsync().AsTask();
+                _app.Session.TickUntil(() => removal.IsCompleted, 5);
+            }
+        }
+
+        /// <summary>Draws a line on the tools window's annotation tab: its mode, then an air tap at each end.</summary>
+        private void Draw(RightHand hand, AnnotationManager manager, Vector3 from, Vector3 to)
+        {
+            HandMenuBar.OpenTool(_app, ContentCreationMode.Annotation);
+            var panel = Object.FindObjectOfType<AnnotationPanel>();
+            HandMenuBar.Choose(_app, panel.HandTypeDropdown, "Right");
+            _app.Session.Click(panel.transform.Find("AnnotationViewModel/LineDrawMode"));
+            foreach (var point in new[] { from, to })
+            {
+                hand.PointAt(point, () => Vector3.Distance(manager.CursorTransform.position, point + new Vector3(0, 0, 0.15f)) < 1e-3f);
+                hand.Tap();
+            }
+            HandMenuBar.CloseTools(_app);
+        }
+
+        /// <summary>Runs both apps' frames until the condition holds.</summary>
+        private bool Pump(SecondAresApp guest, Func<bool> condition) => _app.Session.TickUntil(() =>
+        {
+            guest.Tick();
+            return condition();
+        }, 15);
+
+        private static int FreePort()
+        {
+            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+    }
+
+    /// <summary>A second ARES app in this process (another user's): the player's start and the app's scripts loaded anew in an
+    /// AssemblyLoadContext of their own, so it has its own engine, CalnoDex and scene (those are one per loaded assembly). The test's
+    /// thread drives its frames between the first app's; each app works under its own main-thread context.</summary>
+    public sealed class SecondAresApp : IDisposable
+    {
+        private sealed class Context : AssemblyLoadContext
+        {
+            public Context() : base("second ARES app") { }
+
+            protected override Assembly Load(AssemblyName name)
+            {
+                // The test run's own assemblies stay shared; the app's (scripts, stand-ins, player, libraries) are loaded again.
+                var path = Path.Combine(AppContext.BaseDirectory, name.Name + ".dll");
+                if (name.Name.StartsWith("xunit") || name.Name.StartsWith("Microsoft.TestPlatform") || name.Name.StartsWith("Microsoft.VisualStudio")
+                    || name.Name == "Tests" || !File.Exists(path)) return null;
+                return LoadFromAssemblyPath(path);
+            }
+        }
+
+        private readonly Context _context = new Context();
+        private readonly Type _engine;
+        private readonly Type _object;
+        private readonly Assembly _scripts;
+        public object Session { get; }
+        public string Root { get; }
+        public bool Started { get; }
+
+        public SecondAresApp(string versionUrl)
+        {
+            Root = Path.Combine(Path.GetTempPath(), "ares-guest-" + Guid.NewGuid().ToString("N").Substring(0, 8));
+            Directory.CreateDirectory(Root);
+            var player = _context.LoadFromAssemblyName(new AssemblyName("player"));
+            var stubs = _context.LoadFromAssemblyName(new AssemblyName("Stubs"));
+            _engine = stubs.GetType("UnityEngine.Engine", true);
+            _object = stubs.GetType("UnityEngine.Object", true);
+            _scripts = _context.LoadFromAssemblyName(new AssemblyName("Assembly-CSharp"));
+            var options = Activator.CreateInstance(player.GetType("CalriNia.Player.Ares.AresStartOptions", true));
+            // Its own folder, no launcher of its own (the first app's runs), the first app's version server.
+            foreach (var (field, value) in new (string, object)[] { ("RootFolder", Root), ("Launcher", false), ("VersionUrl", versionUrl) })
+                options.GetType().GetField(field).SetValue(options, value);
+            // The start gives the process the app's user profile (the known folders, read once per app): the first app keeps its own.
+            var profile = Environment.GetEnvironmentVariable("USERPROFILE");
+            try
+            {
+                Session = player.GetType("CalriNia.Player.Ares.AresStart", true).GetMethod("Start").Invoke(null, new object[] { options });
+                Started = (bool)Call(Session, "WaitForAllServicesInitialized", 60.0);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("USERPROFILE", profile);
+                Environment.SetEnvironmentVariable("userprofile", profile);
+                Back();
+            }
+        }
+
+        /// <summary>One frame of this app; the thread is then the first app's main thread again.</summary>
+        public void Tick()
+        {
+            _engine.GetMethod("Tick", Type.EmptyTypes).Invoke(null, null);
+            Back();
+        }
+
+        private static void Back() => UnityEngine.Engine.EnsureMainThread();
+
+        /// <summary>Runs an action of this app's user inside its next frame, as input reaches the app.</summary>
+        public void InFrame(Action action)
+        {
+            var context = (System.Threading.SynchronizationContext)_engine.GetProperty("MainThreadContext").GetValue(null);
+            context.Post(_ => action(), null);
+            Tick();
+        }
+
+        private Type ScriptType(string name) => _scripts.GetType(name, true);
+
+        /// <summary>The scene's component of the type (by its full name in this app's scripts).</summary>
+        public object Find(string type) =>
+            _object.GetMethod("FindObjectOfType", new[] { typeof(Type), typeof(bool) }).Invoke(null, new object[] { ScriptType(type), true });
+
+        /// <summary>What the scene's container gives for the type.</summary>
+        public object Resolve(string type) => Call(Get(Session, "Container"), "Resolve", ScriptType(type));
+
+        /// <summary>A member (field or property) of one of this app's objects.</summary>
+        public static object Get(object target, string member)
+        {
+            var type = target.GetType();
+            const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public;
+            return type.GetProperty(member, flags) is PropertyInfo property ? property.GetValue(target) : type.GetField(member, flags).GetValue(target);
+        }
+
+        /// <summary>Calls a public method of one of this app's objects.</summary>
+        public static object Call(object target, string method, params object[] args) =>
+            target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public, args.Select(a => a.GetType()).ToArray()).Invoke(target, args);
+
+        public object EnumValue(string type, string value) => System.Enum.Parse(ScriptType(type), value);
+
+        public object New(string type, params object[] args) => Activator.CreateInstance(ScriptType(type), args);
+
+        /// <summary>The app's player log so far.</summary>
+        public string Log
+        {
+            get
+            {
+                using var reader = new StreamReader(new FileStream(Path.Combine(Root, "Persistent", "Player.log"), FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete));
+                return reader.ReadToEnd();
+            }
+        }
+
+        public void Dispose()
+        {
+            try
+            {
+                Call(Session, "Quit", 0);
+                _engine.GetMethod("Reset").Invoke(null, null);
+                _engine.GetMethod("ReleaseMainThread").Invoke(null, null);
+            }
+            finally
+            {
+                Back();
+                try { Directory.Delete(Root, true); } catch (IOException) { } catch (UnauthorizedAccessException) { }
+            }
+        }
+    }
+}
