@@ -203,6 +203,7 @@ namespace CalriNia.Player.Ares
             ObjectInteractionWindow.Build(sceneComponent);
             ManipulationPanelScene.Build(sceneComponent);
             ToolsWindowScene.Build(sceneComponent);
+            RiggedHandsProfile.Build(mrtkProfile, sceneComponent);
             AnnotationScene.Build(sceneComponent);
             TrackingScene.Build(sceneComponent);
             Debug.Log("ARES: the scene installers install the scene: " + string.Join(", ", installerTypes));

@@ -1,4 +1,5 @@
-// Stand-in for MRTK2's Microsoft.MixedReality.Toolkit.Input.BaseController: a controller with handedness, input source and tracking state.
+// Stand-in for MRTK2's Microsoft.MixedReality.Toolkit.Input.BaseController: a controller with handedness, input source and tracking state; a hand's
+// visualizer is the profile's hand visualizer of its side.
 using Microsoft.MixedReality.Toolkit.Utilities;
 using UnityEngine;
 
@@ -38,5 +39,15 @@ namespace Microsoft.MixedReality.Toolkit.Input
         public Vector3 Velocity { get; protected set; }
 
         public virtual bool IsInPointingPose => true;
+
+        /// <summary>Instantiates the profile's global hand visualizer of the controller's side, whose visualizer component is this
+        /// controller's visualizer.</summary>
+        internal void RenderHandModel(MixedRealityControllerVisualizationProfile profile)
+        {
+            var prefab = ControllerHandedness == Handedness.Left ? profile?.GlobalLeftHandVisualizer : profile?.GlobalRightHandVisualizer;
+            if (prefab == null) return;
+            Visualizer = Object.Instantiate(prefab).GetComponent<IMixedRealityControllerVisualizer>();
+            if (Visualizer != null) Visualizer.Controller = this;
+        }
     }
 }

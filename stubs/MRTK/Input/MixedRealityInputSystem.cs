@@ -1,5 +1,6 @@
 // Stand-in for MRTK2's Microsoft.MixedReality.Toolkit.Input.MixedRealityInputSystem: registers handlers and sources and dispatches the input events
-// the host or a test raises (global handlers, then the modal handler, then the focused object, then the fallback). Reads no device.
+// the host or a test raises (global handlers, then the modal handler, then the focused object, then the fallback); a detected hand gets its model.
+// Reads no device.
 using System;
 using System.Collections.Generic;
 using Microsoft.MixedReality.Toolkit.Utilities;
@@ -239,6 +240,12 @@ namespace Microsoft.MixedReality.Toolkit.Input
                 DetectedControllers.Add(controller);
             }
 
+            // A detected hand gets its model (the hand visualizer), which goes when the hand is lost.
+            if (controller is BaseController hand && hand.Visualizer == null && source?.SourceType == InputSourceType.Hand)
+            {
+                hand.RenderHandModel(InputSystemProfile?.ControllerVisualizationProfile);
+            }
+
             if (source?.Pointers != null)
             {
                 foreach (IMixedRealityPointer pointer in source.Pointers)
@@ -263,6 +270,11 @@ namespace Microsoft.MixedReality.Toolkit.Input
             var data = new SourceStateEventData(EventSystem.current);
             data.Initialize(source, controller);
             HandleEvent<IMixedRealitySourceStateHandler>(data, (h, e) => h.OnSourceLost((SourceStateEventData)e));
+
+            if (source?.SourceType == InputSourceType.Hand && controller?.Visualizer?.GameObjectProxy != null)
+            {
+                UnityEngine.Object.Destroy(controller.Visualizer.GameObjectProxy);
+            }
 
             if (source?.Pointers != null)
             {

@@ -12,6 +12,9 @@ namespace Microsoft.MixedReality.Toolkit.Input
         [SerializeField]
         private MixedRealityGesturesProfile gesturesProfile;
 
+        [SerializeField]
+        private MixedRealityControllerVisualizationProfile controllerVisualizationProfile;
+
         public MixedRealityHandTrackingProfile HandTrackingProfile
         {
             get => handTrackingProfile;
@@ -22,6 +25,12 @@ namespace Microsoft.MixedReality.Toolkit.Input
         {
             get => gesturesProfile;
             internal set => gesturesProfile = value;
+        }
+
+        public MixedRealityControllerVisualizationProfile ControllerVisualizationProfile
+        {
+            get => controllerVisualizationProfile;
+            internal set => controllerVisualizationProfile = value;
         }
     }
 }

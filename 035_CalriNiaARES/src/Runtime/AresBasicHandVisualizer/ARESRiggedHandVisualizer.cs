@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using CalriNia.VeldeLin.Definitions.Transforms;
+using Microsoft.MixedReality.Toolkit;
 using Microsoft.MixedReality.Toolkit.Input;
 using Microsoft.MixedReality.Toolkit.Utilities;
 using UnityEngine;
@@ -11,9 +12,10 @@ namespace CalriNia.ARES.Runtime.AresBasicHandVisualizer
     /// Visualizer of a rigged hand that keeps the latest joint poses of its hand. Each entry of
     /// JointsTransformInfos is indexed by TrackedHandJoint and holds the joint's world position
     /// and rotation; a joint that was never tracked stays at zero position and identity
-    /// rotation. IsCollided records whether the hand currently touches a model.
+    /// rotation. IsCollided records whether the hand currently touches a model. It is the visualizer of its hand's controller (the
+    /// object of the hand visualizer prefab the MRTK profile names) and hears the hand joints while it is enabled.
     /// </summary>
-    public class ARESRiggedHandVisualizer : MonoBehaviour, IMixedRealityHandJointHandler
+    public class ARESRiggedHandVisualizer : MonoBehaviour, IMixedRealityHandJointHandler, IMixedRealityControllerVisualizer
     {
         [SerializeField]
         [Tooltip("Hand whose joints this visualizer follows. None follows any hand.")]
@@ -31,6 +33,20 @@ namespace CalriNia.ARES.Runtime.AresBasicHandVisualizer
         public TransformInfo[] JointsTransformInfos => _jointsTransformInfos;
 
         public bool IsCollided { get; set; }
+
+        public GameObject GameObjectProxy => gameObject;
+
+        public IMixedRealityController Controller { get; set; }
+
+        private void OnEnable()
+        {
+            CoreServices.InputSystem?.RegisterHandler<IMixedRealityHandJointHandler>(this);
+        }
+
+        private void OnDisable()
+        {
+            CoreServices.InputSystem?.UnregisterHandler<IMixedRealityHandJointHandler>(this);
+        }
 
         public void OnHandJointsUpdated(InputEventData<IDictionary<TrackedHandJoint, MixedRealityPose>> eventData)
         {
