@@ -195,6 +195,18 @@ namespace CalriNia.Player.Ares
             // General import (029): the facade with the CAD import service as its one custom import service.
             var cadImport = (BaseCalriNiaCustomImportServiceConfiguration)Service(ScriptType("CalriNia.Services.CADImportService.CalriNiaCADImportServiceConfiguration"),
                 ScriptType("CalriNia.Services.CADImportService.CalriNiaCadImportService"), "CAD Import Service", 14, null);
+            // Its post-import procedures (035), in the order they run: the wait for the models' metadata, then the set-up of their animations.
+            foreach (var (configurationType, procedure) in new[]
+            {
+                (typeof(CalriNia.ARES.Systems.Import.CADImport.CalriNiaMetadataPostImportProcedureConfiguration), typeof(CalriNia.ARES.Systems.Import.CADImport.CalriNiaMetadataPostImportProcedure)),
+                (typeof(CalriNia.ARES.Systems.Import.CADImport.CalriNiaAnimationPostImportProcedureConfiguration), typeof(CalriNia.ARES.Systems.Import.CADImport.CalriNiaAnimationSetupPostImportProcedure)),
+            })
+            {
+                var postImport = (CalriNia.VeldeLin.Definitions.GeneralImportService.CalriNiaPostImportProcedureConfiguration)ScriptableObject.CreateInstance(configurationType);
+                postImport.name = configurationType.Name;
+                SerializedData.Set(postImport, "_postImportProcedure", new SystemType(procedure));
+                cadImport.PostProcedureConfigurations.Add(postImport);
+            }
             var import = Service(ScriptType("CalriNia.Services.GeneralImportService.CalriNiaGeneralImportServiceConfiguration"),
                 ScriptType("CalriNia.Services.GeneralImportService.CalriNiaGeneralImportService"), "General Import Service", 14, "_generalImportServiceImplementation");
             SerializedData.Set(import, "_customImportServiceConfigurations", new List<BaseCalriNiaCustomImportServiceConfiguration> { cadImport });

@@ -1,4 +1,5 @@
-// Stand-in for glTFast's GLTFast.GameObjectInstantiator (glTF import library): creates a GameObject per glTF node with its transform and mesh under a parent.
+// Stand-in for glTFast's GLTFast.GameObjectInstantiator (glTF import library): creates a GameObject per glTF node with its transform and mesh under a parent,
+// and a legacy Animation with the file's clips on that parent.
 using System.Collections.Generic;
 using GLTFast.Logging;
 using Newtonsoft.Json.Linq;
@@ -36,6 +37,12 @@ namespace GLTFast
                     if (!children.Contains(i)) roots.Add(i);
             }
             foreach (var index in roots) CreateNode(gltf, nodes, (int)index, _parent);
+
+            var clips = gltf.GetAnimationClips();
+            if (clips.Length == 0) return;
+            var animation = _parent.gameObject.AddComponent<Animation>();
+            foreach (var clip in clips) animation.AddClip(clip, clip.name);
+            animation.clip = clips[0];
         }
 
         private void CreateNode(GltfImport gltf, JArray nodes, int index, Transform parent)

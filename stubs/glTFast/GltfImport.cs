@@ -1,7 +1,9 @@
-// Stand-in for glTFast's GLTFast.GltfImport (glTF import library): loads a .gltf or .glb file (JSON, embedded or side-by-side buffers) and builds its meshes; materials, textures and animations are not imported.
+// Stand-in for glTFast's GLTFast.GltfImport (glTF import library): loads a .gltf or .glb file (JSON, embedded or side-by-side buffers) and builds its meshes
+// and its animations (legacy clips of the nodes' translation, rotation and scale); materials and textures are not imported.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -19,6 +21,15 @@ namespace GLTFast
         private readonly ICodeLogger _logger;
         private readonly List<byte[]> _buffers = new List<byte[]>();
         private readonly Dictionary<int, Mesh> _meshes = new Dictionary<int, Mesh>();
+        private AnimationClip[] _animationClips = Array.Empty<AnimationClip>();
+
+        /// <summary>A channel's target property: the Transform's curves it drives, with the sign each component takes (X is mirrored).</summary>
+        private static readonly Dictionary<string, (string Property, float[] Signs)> ChannelTargets = new Dictionary<string, (string, float[])>
+        {
+            ["translation"] = ("localPosition", new[] { -1f, 1f, 1f }),
+            ["rotation"] = ("localRotation", new[] { 1f, -1f, -1f, 1f }),
+            ["scale"] = ("localScale", new[] { 1f, 1f, 1f }),
+        };
 
         public GltfImport(IDownloadProvider downloadProvider = null, object deferAgent = null, IMaterialGenerator materialGenerator = null, ICodeLogger logger = null)
         {
@@ -91,6 +102,7 @@ namespace GLTFast
                 else if (uri.StartsWith("data:", StringComparison.Ordinal)) _buffers.Add(Convert.FromBase64String(uri.Substring(uri.IndexOf(',') + 1)));
                 else _buffers.Add(File.ReadAllBytes(Path.Combine(directory, Uri.UnescapeDataString(uri))));
             }
+            _animationClips = ReadAnimations();
         }
 
         public Task<bool> InstantiateMainSceneAsync(IInstantiator instantiator, CancellationToken cancellationToken = default)
@@ -101,8 +113,57 @@ namespace GLTFast
             return Task.FromResult(true);
         }
 
-        /// <summary>Animations are not imported by the stand-in.</summary>
-        public AnimationClip[] GetAnimationClips() => Array.Empty<AnimationClip>();
+        /// <summary>The file's animations in its order: a legacy clip each, with its channels' curves on the paths of their nodes below
+        /// the root the scene is instantiated under.</summary>
+        public AnimationClip[] GetAnimationClips() => _animationClips;
+
+        private AnimationClip[] ReadAnimations()
+        {
+            var animations = Root["animations"] as JArray ?? new JArray();
+            var clips = new AnimationClip[animations.Count];
+            for (var a = 0; a < clips.Length; a++)
+            {
+                var clip = clips[a] = new AnimationClip { name = (string)animations[a]["name"] ?? $"Animation-{a}", legacy = true };
+                foreach (var channel in animations[a]["channels"] as JArray ?? new JArray())
+                {
+                    var target = channel["target"];
+                    if (target?["node"] == null || !ChannelTargets.TryGetValue((string)target["path"] ?? "", out var property)) continue;
+                    var sampler = animations[a]["samplers"][(int)channel["sampler"]];
+                    var times = ReadFloats((int)sampler["input"], 1);
+                    var components = property.Signs.Length;
+                    var values = ReadFloats((int)sampler["output"], components);
+                    var interpolation = (string)sampler["interpolation"] ?? "LINEAR";
+                    for (var c = 0; c < components; c++)
+                    {
+                        float Value(int element) => property.Signs[c] * values[element * components + c];
+                        var keys = new Keyframe[times.Length];
+                        for (var k = 0; k < keys.Length; k++)
+                            // A cubic spline's output holds in-tangent, value and out-tangent per key.
+                            keys[k] = interpolation == "CUBICSPLINE" ? new Keyframe(times[k], Value(3 * k + 1), Value(3 * k), Value(3 * k + 2))
+                                : new Keyframe(times[k], Value(k), interpolation == "STEP" ? float.PositiveInfinity : 0f, interpolation == "STEP" ? float.PositiveInfinity : 0f);
+                        if (interpolation == "LINEAR")
+                            for (var k = 0; k + 1 < keys.Length; k++)
+                            {
+                                var slope = (keys[k + 1].value - keys[k].value) / (keys[k + 1].time - keys[k].time);
+                                keys[k].outTangent = slope;
+                                keys[k + 1].inTangent = slope;
+                            }
+                        clip.SetCurve(NodePath((int)target["node"]), typeof(Transform), property.Property + "." + "xyzw"[c], new AnimationCurve(keys));
+                    }
+                }
+            }
+            return clips;
+        }
+
+        /// <summary>The node's path of names from its scene's root node.</summary>
+        private string NodePath(int index)
+        {
+            var nodes = (JArray)Root["nodes"];
+            var name = (string)nodes[index]["name"] ?? $"Node-{index}";
+            for (var parent = 0; parent < nodes.Count; parent++)
+                if ((nodes[parent]["children"] as JArray)?.Any(child => (int)child == index) == true) return NodePath(parent) + "/" + name;
+            return name;
+        }
 
         internal Mesh GetMesh(int index)
         {

@@ -1,4 +1,5 @@
-// Stand-in for Unity's UnityEngine.Animation (legacy animation module): clips by name and which one is playing; time advances with the frame loop, nothing is sampled.
+// Stand-in for Unity's UnityEngine.Animation (legacy animation module): clips by name and which one is playing; the playing state's time
+// advances with the frame loop, nothing is sampled.
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -18,7 +19,7 @@ namespace UnityEngine
 
         public bool isPlaying => m_States.Any(s => s.enabled && IsRunning(s));
 
-        static bool IsRunning(AnimationState s) => s.wrapMode == WrapMode.Loop || s.wrapMode == WrapMode.PingPong || s.wrapMode == WrapMode.ClampForever || s.StartedAt + s.length / System.Math.Max(0.0001f, s.speed) > Time.time;
+        static bool IsRunning(AnimationState s) => s.wrapMode == WrapMode.Loop || s.wrapMode == WrapMode.PingPong || s.wrapMode == WrapMode.ClampForever || s.time < s.length;
 
         public AnimationState this[string name] => m_States.FirstOrDefault(s => s.name == name);
 
@@ -56,7 +57,6 @@ namespace UnityEngine
             foreach (var o in m_States) o.enabled = false;
             s.enabled = true;
             s.time = 0f;
-            s.StartedAt = Time.time;
             if (s.wrapMode == WrapMode.Default) s.wrapMode = wrapMode;
             return true;
         }
@@ -79,8 +79,8 @@ namespace UnityEngine
 
         public void Stop() { foreach (var s in m_States) s.enabled = false; }
         public void Stop(string name) { var s = this[name]; if (s != null) s.enabled = false; }
-        public void Rewind() { foreach (var s in m_States) { s.time = 0; s.StartedAt = Time.time; } }
-        public void Rewind(string name) { var s = this[name]; if (s != null) { s.time = 0; s.StartedAt = Time.time; } }
+        public void Rewind() { foreach (var s in m_States) s.time = 0; }
+        public void Rewind(string name) { var s = this[name]; if (s != null) s.time = 0; }
         public void Sample() { }
         public bool IsPlaying(string name) { var s = this[name]; return s != null && s.enabled && IsRunning(s); }
         public void SyncLayer(int layer) { }
