@@ -1,20 +1,31 @@
+using System;
+using System.Linq;
 using CalriNia.ARES.GlobalGUI.DropDowns;
+using CalriNia.ARES.Runtime.Systems.ObjectAnimation;
 using CalriNia.ARES.Systems.HandToolVisualizer;
+using CalriNia.ARES.Systems.SceneManagement;
 using CalriNia.ARES.Systems.Tools.HandCapture;
+using CalriNia.ARES.Systems.Tools.ObjectAnimation;
+using CalriNia.Services.HierarchyService;
+using CalriNia.VeldeLin.Core.Application;
+using CalriNia.VeldeLin.Core.Services;
 using CalriNia.VeldeLin.Utilities.Enums;
 using Microsoft.MixedReality.Toolkit.UI;
 using Microsoft.MixedReality.Toolkit.Utilities;
+using Newtonsoft.Json.Linq;
 using Tests.AresShell;
 using Tests.CalriNiaServices;
 using UnityEngine;
 using Xunit;
+using Object = UnityEngine.Object;
 
 namespace Tests.Ares
 {
     /// <summary>
-    /// The tools window's hand tools, each opened from its tab: the hand capture panel takes the hand chosen in its drop-down,
-    /// the collision panel's outline toggle switches the hands' collision visual on and off, and the object animation panel,
-    /// with no animated object in the space, shows its empty state.
+    /// The tools window's hand tools, each opened from its tab: the hand capture panel captures the tracked hand's rigged model (the
+    /// MRTK profile's hand visualizer) into the space when its drop-down names that hand, the collision panel's outline
+    /// toggle switches the hands' collision visual on and off, and the object animation panel shows its empty state with no animated
+    /// object in the space and plays an imported model's animations.
     /// </summary>
     [Collection(AresAppCollection.Name)]
     public class HandToolPanelsTests
@@ -22,23 +33,84 @@ namespace Tests.Ares
         private readonly AresAppFixture _app;
         public HandToolPanelsTests(AresAppFixture app) => _app = app;
 
-        [Fact]
-        public void TheHandCapturePanelTakesTheChosenHand()
+        /// <summary>Runs the user's steps; a second of frames after them, the log holds no exception from them.</summary>
+        private void WithoutExceptions(Action steps)
         {
-            Assert.True(_app.AllServicesInitialized);
+            var exceptions = new System.Collections.Concurrent.ConcurrentQueue<string>();
+            void OnLog(string condition, string stackTrace, LogType type)
+            {
+                if (type == LogType.Exception) exceptions.Enqueue(condition + "\n" + stackTrace);
+            }
+            Application.logMessageReceivedThreaded += OnLog;
             try
             {
-                HandMenuBar.OpenTool(_app, ContentCreationMode.HandCapture);
-                var panel = Object.FindObjectOfType<HandCapturePanelGUIElement>();
-                HandMenuBar.Choose(_app, (CanvasRegularDropDown)typeof(HandCapturePanelGUIElement).GetField("_selectHandDropDown",
-                    System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(panel), "Left hand");
-                Assert.Equal(Handedness.Left, typeof(HandCapturePanelGUIMediator).GetField("_selectedHandedness",
-                    System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(_app.Session.SceneComponent<HandCapturePanelGUIMediator>()));
+                steps();
+                _app.Session.TickUntil(() => false, 1);
             }
             finally
             {
-                HandMenuBar.CloseTools(_app);
+                Application.logMessageReceivedThreaded -= OnLog;
             }
+            Assert.Empty(exceptions);
+        }
+
+        private static T Field<T>(object owner, string name) =>
+            (T)owner.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(owner);
+
+        [Fact]
+        public void TheCaptureButtonSnapshotsTheTrackedHandIntoTheSpaceUpToFiveAndNotTheUntrackedOne()
+        {
+            Assert.True(_app.AllServicesInitialized);
+            var mediator = _app.Session.SceneComponent<HandCapturePanelGUIMediator>();
+            var toast = Object.FindObjectOfType<HudNotification>().ToastMessageWorldspace;
+            var hand = new RightHand(_app);
+            try
+            {
+                WithoutExceptions(() =>
+                {
+                    // The tracked hand's model joins the hand capture as it starts.
+                    Assert.True(_app.Session.TickUntil(() => mediator.ActiveRiggedHandObjects.Count > 0, 2));
+                    var rigged = Assert.Single(mediator.ActiveRiggedHandObjects);
+                    Assert.Equal(Handedness.Right, rigged.GetHandedness);
+                    HandMenuBar.OpenTool(_app, ContentCreationMode.HandCapture);
+                    var panel = Object.FindObjectOfType<HandCapturePanelGUIElement>();
+                    var hands = Field<CanvasRegularDropDown>(panel, "_selectHandDropDown");
+                    var capture = Field<Interactable>(panel, "_handCaptureButton");
+                    void Capture()
+                    {
+                        _app.Session.Click(capture);
+                        // The count-down (3 s), in frames of a quarter of a second.
+                        for (var t = 0f; t < 3.5f; t += 0.25f) Engine.Tick(0.25f);
+                    }
+
+                    HandMenuBar.Choose(_app, hands, "Left hand");
+                    Capture();
+                    Assert.Equal("The chosen hand is not tracked", toast.CurrentMessage);
+                    Assert.Empty(mediator.HandSnapshotList);
+
+                    HandMenuBar.Choose(_app, hands, "Right hand");
+                    for (var i = 0; i < 5; i++) Capture();
+                    Assert.Equal(new[] { "Right 1", "Right 2", "Right 3", "Right 4", "Right 5" }, mediator.HandSnapshotList.Select(s => s.name));
+                    var tree = CalnoDex.GetService<IHierarchyService>().SpaceRootTree;
+                    // Each under the space's hand captures, in the space's tree (the hierarchy window's list).
+                    Assert.All(mediator.HandSnapshotList, s =>
+                    {
+                        Assert.Same(CalnoDex.AppWorldService.HandCaptureRoot.transform, s.transform.parent);
+                        Assert.Equal(HierarchyTreeElementType.HandSnapshot, tree.GetHierarchyNode(s.transform)?.HierarchyTreeElementType);
+                    });
+
+                    Capture();
+                    Assert.Equal("Only 5 hand captures are allowed", toast.CurrentMessage);
+                    Assert.Equal(5, mediator.HandSnapshotList.Count);
+                });
+            }
+            finally
+            {
+                hand.Dispose();
+                HandMenuBar.CloseTools(_app);
+                _app.Session.InFrame(() => mediator.RemoveAllHandSnapshots());
+            }
+            Assert.Empty(mediator.ActiveRiggedHandObjects);
         }
 
         [Fact]
@@ -78,6 +150,68 @@ namespace Tests.Ares
             {
                 HandMenuBar.CloseTools(_app);
             }
+        }
+
+        [Fact]
+        public void AnImportedModelsTwoAnimationsAreListedAndPlayedFromTheObjectAnimationPanel()
+        {
+            Assert.True(_app.AllServicesInitialized);
+            var model = ImportedModel.Import(_app, "animated", AnimatedGltf());
+            try
+            {
+                WithoutExceptions(() =>
+                {
+                    HandMenuBar.OpenTool(_app, ContentCreationMode.ObjectAnimation);
+                    var panel = Object.FindObjectOfType<ObjectAnimationPanel>();
+                    Assert.False(panel.transform.Find("NoAnimationsOverlay").gameObject.activeSelf);
+                    var objects = panel.GetComponentInChildren<CanvasRegularDropDown>(true);
+                    Assert.Equal("animated", Assert.Single(objects.RegularDropDownContainer.DropDownItems).Text);
+                    AnimationListItemDataContainer[] Rows() => panel.GetComponentsInChildren<AnimationListItem>().Select(row => row.AnimationListItemDataContainer).ToArray();
+                    Assert.Equal(new[] { ("Open", 2f), ("Close", 2f) }, Rows().Select(row => (row.AnimationClip.name, row.AnimationClip.length)));
+
+                    var behaviour = _app.Session.Container.Resolve<ObjectAnimationsManager>().CurrentlyFocusedAnimationBehaviour;
+                    var animation = behaviour.GetComponent<Animation>();
+                    Assert.Same(model.LocalModelData.Roots[0].gameObject, behaviour.gameObject);
+                    _app.Session.Click(panel.transform.Find("PlayButton"));
+                    _app.Session.TickUntil(() => false, 0.5);
+                    Assert.True(animation.IsPlaying("Open"));
+                    Assert.InRange(behaviour.currentNormalizedClipTimeNormalized, 0.1f, 0.9f);
+
+                    _app.Session.Click(panel.transform.Find("PlayNextClipButton"));
+                    _app.Session.Tick(2);
+                    Assert.True(animation.IsPlaying("Close"));
+                    Assert.Equal(new[] { false, true }, Rows().Select(row => row.IsHighlighted));
+
+                    _app.Session.Click(panel.transform.Find("StopButton"));
+                    _app.Session.Tick(2);
+                    Assert.False(animation.isPlaying);
+                    Assert.Equal(0f, behaviour.currentNormalizedClipTimeNormalized);
+                });
+            }
+            finally
+            {
+                HandMenuBar.CloseTools(_app);
+                _app.Session.InFrame(() => _app.Session.SceneComponent<SceneViewManager>().DeleteModel(model));
+            }
+        }
+
+        /// <summary>The pump of the tests with two animations of its cover, of 2 s each: "Open" lifts it by a metre, "Close" lowers it.</summary>
+        private static string AnimatedGltf()
+        {
+            var gltf = JObject.Parse(ImportedModel.Gltf());
+            var data = new float[] { 0, 2, 1, 0, 0, 1, 1, 0, 1, 1, 0, 1, 0, 0 };
+            var bytes = new byte[data.Length * 4];
+            Buffer.BlockCopy(data, 0, bytes, 0, bytes.Length);
+            ((JArray)gltf["buffers"]).Add(new JObject { ["byteLength"] = bytes.Length, ["uri"] = "data:application/octet-stream;base64," + Convert.ToBase64String(bytes) });
+            foreach (var (offset, length) in new[] { (0, 8), (8, 24), (32, 24) })
+                ((JArray)gltf["bufferViews"]).Add(new JObject { ["buffer"] = 1, ["byteOffset"] = offset, ["byteLength"] = length });
+            ((JArray)gltf["accessors"]).Add(JObject.Parse(@"{ ""bufferView"": 2, ""componentType"": 5126, ""count"": 2, ""type"": ""SCALAR"", ""min"": [ 0 ], ""max"": [ 2 ] }"));
+            ((JArray)gltf["accessors"]).Add(JObject.Parse(@"{ ""bufferView"": 3, ""componentType"": 5126, ""count"": 2, ""type"": ""VEC3"" }"));
+            ((JArray)gltf["accessors"]).Add(JObject.Parse(@"{ ""bufferView"": 4, ""componentType"": 5126, ""count"": 2, ""type"": ""VEC3"" }"));
+            gltf["animations"] = JArray.Parse(@"[
+  { ""name"": ""Open"", ""channels"": [ { ""sampler"": 0, ""target"": { ""node"": 2, ""path"": ""translation"" } } ], ""samplers"": [ { ""input"": 2, ""output"": 3 } ] },
+  { ""name"": ""Close"", ""channels"": [ { ""sampler"": 0, ""target"": { ""node"": 2, ""path"": ""translation"" } } ], ""samplers"": [ { ""input"": 2, ""output"": 4 } ] } ]");
+            return gltf.ToString();
         }
     }
 }
