@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using CalriNia.ARES.GlobalGUI.DropDowns;
 using CalriNia.ARES.Systems.Tools.HandCapture;
+using Microsoft.MixedReality.Toolkit.UI;
+using UnityEditor.Events;
 using UnityEngine;
 using UnityEngine.Localization;
 using UnityEngine.Localization.Components;
@@ -14,7 +16,8 @@ namespace CalriNia.Player.Ares
     /// The hand capture panel (the tools window's hand capture tab) as its art holds it: the count-down drop-down's times and the
     /// hand drop-down's sides, each entry naming its key of the hand capture string table (the panel reads the chosen side from
     /// the key), with that table in every locale. Its mediator's inspector: the toasts' strings of that table, the capture sound and
-    /// the snapshot prefab (a blank mesh with its renderer, material, collider and hidden selection visual).
+    /// the snapshot prefab (a blank mesh with its renderer, material, collider and hidden selection visual; injected; its manipulator's hover
+    /// shows its hover UI with the delete button).
     /// </summary>
     public static class HandCapturePanelScene
     {
@@ -62,6 +65,19 @@ namespace CalriNia.Player.Ares
             SerializedData.Set(handSnapshot, "_collider", snapshotCollider);
             SerializedData.Set(handSnapshot, "_handMaterial", new Material(Shader.Find("Standard")));
             SerializedData.Set(handSnapshot, "_selectedObject", SceneTools.Child("Selected", snapshot));
+            snapshot.AddComponent<Zenject.ZenAutoInjecter>();
+            // Its hover UI under it: the delete button and lock toggle on the UI parent, shown while the manipulator hovers the snapshot.
+            var ui = SceneTools.Child("HandSnapshotUi", snapshot).AddComponent<HandSnapshotUi>();
+            var uiParent = SceneTools.Child("UiParent", ui.gameObject);
+            SerializedData.Set(ui, "_uiParentObject", uiParent.transform);
+            SerializedData.Set(ui, "_deleteButton", SceneTools.Child("DeleteButton", uiParent).AddComponent<Interactable>());
+            var lockToggle = SceneTools.Child("LockButton", uiParent);
+            lockToggle.AddComponent<Interactable>();
+            SerializedData.Set(ui, "_lockUIToggleButton", lockToggle.AddComponent<UtilityBox.MixedReality.ToggleButton>());
+            SerializedData.Set(ui, "_handSnapshot", handSnapshot);
+            var manipulator = snapshot.AddComponent<ObjectManipulator>();
+            UnityEventTools.AddPersistentListener(manipulator.OnHoverEntered, ui.ObjectManipulator_HoverEntered);
+            UnityEventTools.AddPersistentListener(manipulator.OnHoverExited, ui.ObjectManipulator_HoverExited);
             SerializedData.Set(mediator, "_handSnapshotPrefab", handSnapshot);
             foreach (var locale in LocalizationSettings.AvailableLocales.Locales)
             {

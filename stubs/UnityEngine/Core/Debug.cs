@@ -32,6 +32,9 @@ namespace UnityEngine
         public static void LogErrorFormat(string format, params object[] args) => s_Logger.LogFormat(LogType.Error, format, args);
         public static void LogErrorFormat(Object context, string format, params object[] args) => s_Logger.LogFormat(LogType.Error, context, format, args);
 
+        // The engine's internal error log naming a script's file and line (scripts reach it by reflection).
+        internal static void LogPlayerBuildError(string message, string file, int line, int column) => s_Logger.Log(LogType.Error, message);
+
         public static void LogException(Exception exception) => s_Logger.LogException(exception, null);
         public static void LogException(Exception exception, Object context) => s_Logger.LogException(exception, context);
 

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Events.UnityEvent<T0> (core module): persistent calls (methods without an argument), then the
+// Stand-in for Unity's UnityEngine.Events.UnityEvent<T0> (core module): persistent calls (methods without an argument or taking the event's), then the
 // listeners added at run time, called in order by Invoke.
 using System;
 
@@ -15,7 +15,7 @@ namespace UnityEngine.Events
 
         public void Invoke(T0 arg0)
         {
-            InvokePersistentCalls();
+            InvokePersistentCalls(new[] { typeof(T0) }, new object[] { arg0 });
             foreach (var d in Snapshot())
             {
                 ((UnityAction<T0>)d)(arg0);

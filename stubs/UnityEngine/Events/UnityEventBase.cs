@@ -1,5 +1,6 @@
 // Stand-in for Unity's UnityEngine.Events.UnityEventBase (core module): the listener list of a UnityEvent: runtime listeners, and the
-// persistent calls a scene or prefab holds (a method of an object, optionally with a string argument), which Instantiate copies.
+// persistent calls a scene or prefab holds (a method of an object, with no argument, a string argument or the event's own arguments),
+// which Instantiate copies.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -19,20 +20,22 @@ namespace UnityEngine.Events
             [SerializeField] public Object m_Target;
             [SerializeField] public string m_MethodName;
             [SerializeField] public string m_StringArgument;
+            [SerializeField] public PersistentListenerMode m_Mode;
         }
 
-        internal void AddPersistentCall(Object target, string methodName, string stringArgument)
-            => m_PersistentCalls.Add(new PersistentCall { m_Target = target, m_MethodName = methodName, m_StringArgument = stringArgument });
+        internal void AddPersistentCall(Object target, string methodName, string stringArgument, PersistentListenerMode mode = PersistentListenerMode.Void)
+            => m_PersistentCalls.Add(new PersistentCall { m_Target = target, m_MethodName = methodName, m_StringArgument = stringArgument, m_Mode = mode });
 
-        /// <summary>Calls the persistent calls (Unity calls them before the runtime listeners).</summary>
-        protected void InvokePersistentCalls()
+        /// <summary>Calls the persistent calls (Unity calls them before the runtime listeners); an event-defined call gets the event's arguments.</summary>
+        protected void InvokePersistentCalls(Type[] eventTypes = null, object[] eventArguments = null)
         {
             foreach (var call in m_PersistentCalls.ToArray())
             {
                 if (call.m_Target == null) continue;
                 var withArgument = call.m_StringArgument != null;
-                var method = GetValidMethodInfo(call.m_Target, call.m_MethodName, withArgument ? new[] { typeof(string) } : Type.EmptyTypes);
-                method?.Invoke(call.m_Target, withArgument ? new object[] { call.m_StringArgument } : null);
+                var eventDefined = call.m_Mode == PersistentListenerMode.EventDefined;
+                var method = GetValidMethodInfo(call.m_Target, call.m_MethodName, eventDefined ? eventTypes ?? Type.EmptyTypes : withArgument ? new[] { typeof(string) } : Type.EmptyTypes);
+                method?.Invoke(call.m_Target, eventDefined ? eventArguments : withArgument ? new object[] { call.m_StringArgument } : null);
             }
         }
 

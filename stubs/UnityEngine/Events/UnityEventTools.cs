@@ -11,5 +11,8 @@ namespace UnityEditor.Events
 
         public static void AddVoidPersistentListener(UnityEventBase unityEvent, UnityAction call)
             => unityEvent.AddPersistentCall(call.Target as UnityEngine.Object, call.Method.Name, null);
+
+        public static void AddPersistentListener<T0>(UnityEvent<T0> unityEvent, UnityAction<T0> call)
+            => unityEvent.AddPersistentCall(call.Target as UnityEngine.Object, call.Method.Name, null, PersistentListenerMode.EventDefined);
     }
 }

@@ -408,7 +408,9 @@ namespace CalriNia.ARES.Systems.Tools.HandCapture
 
         public HandSnapshot CreateHandFromPrefab()
         {
-            return Instantiate(_handSnapshotPrefab.gameObject).GetComponent<HandSnapshot>();
+            HandSnapshot handSnapshot = Instantiate(_handSnapshotPrefab.gameObject).GetComponent<HandSnapshot>();
+            handSnapshot.GetComponentInChildren<HandSnapshotUi>().Initialize();
+            return handSnapshot;
         }
 
         private void CreateHandSnapshotFromTrackedHands(RiggedHandObject capturedHand)
