@@ -116,6 +116,10 @@ namespace Tests.Ares
             ((PointerResult)_pointer.Result).CurrentPointerTarget = null;
         }
 
+        /// <summary>Aims the hand's ray at the object (the input system's focus moves onto it: it is hovered).</summary>
+        public void Hover(GameObject target) =>
+            _app.Session.InFrame(() => ((FocusProvider)CoreServices.InputSystem.FocusProvider).SetFocus(_pointer, target));
+
         /// <summary>Aims the hand's ray from the point along the direction and air taps on what it points at (a pointer click).</summary>
         public void Click(Vector3 from, Vector3 direction)
         {

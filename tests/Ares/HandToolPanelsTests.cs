@@ -23,7 +23,7 @@ namespace Tests.Ares
 {
     /// <summary>
     /// The tools window's hand tools, each opened from its tab: the hand capture panel captures the tracked hand's rigged model (the
-    /// MRTK profile's hand visualizer) into the space when its drop-down names that hand, the collision panel's outline
+    /// MRTK profile's hand visualizer) into the space when its drop-down names that hand (a snapshot's hover UI deletes it), the collision panel's outline
     /// toggle switches the hands' collision visual on and off, and the object animation panel shows its empty state with no animated
     /// object in the space and plays an imported model's animations.
     /// </summary>
@@ -58,7 +58,7 @@ namespace Tests.Ares
             (T)owner.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(owner);
 
         [Fact]
-        public void TheCaptureButtonSnapshotsTheTrackedHandIntoTheSpaceUpToFiveAndNotTheUntrackedOne()
+        public void TheCaptureButtonSnapshotsTheTrackedHandIntoTheSpaceUpToFiveAndNotTheUntrackedOneAndASnapshotsHoverUiDeletesIt()
         {
             Assert.True(_app.AllServicesInitialized);
             var mediator = _app.Session.SceneComponent<HandCapturePanelGUIMediator>();
@@ -102,6 +102,14 @@ namespace Tests.Ares
                     Capture();
                     Assert.Equal("Only 5 hand captures are allowed", toast.CurrentMessage);
                     Assert.Equal(5, mediator.HandSnapshotList.Count);
+
+                    // Hovered, a snapshot shows its delete button; pressed, the snapshot is gone.
+                    var deleted = mediator.HandSnapshotList[0].transform;
+                    hand.Hover(deleted.gameObject);
+                    _app.Session.Click(Field<Interactable>(deleted.GetComponentInChildren<HandSnapshotUi>(), "_deleteButton"));
+                    Assert.Equal(new[] { "Right 2", "Right 3", "Right 4", "Right 5" }, mediator.HandSnapshotList.Select(s => s.name));
+                    Assert.Null(CalnoDex.AppWorldService.HandCaptureRoot.transform.Find("Right 1"));
+                    Assert.Null(tree.GetHierarchyNode(deleted));
                 });
             }
             finally
