@@ -73,6 +73,10 @@ namespace CalriNia.Player.Ares
             SerializedData.Set(ui, "_deleteButton", SceneTools.Child("DeleteButton", uiParent).AddComponent<Interactable>());
             var lockToggle = SceneTools.Child("LockButton", uiParent);
             lockToggle.AddComponent<Interactable>();
+            // A HoloLens 2 button: the toggle swaps the material of its icon (blank art).
+            var iconText = SceneTools.Child("IconAndText", lockToggle);
+            SceneTools.Child("ButtonIcon", SceneTools.Child("OffsetAnchor", iconText)).AddComponent<MeshRenderer>();
+            SerializedData.Set(lockToggle.AddComponent<PressableButtonHoloLens2>(), "movingButtonIconText", iconText.transform);
             SerializedData.Set(ui, "_lockUIToggleButton", lockToggle.AddComponent<UtilityBox.MixedReality.ToggleButton>());
             SerializedData.Set(ui, "_handSnapshot", handSnapshot);
             var manipulator = snapshot.AddComponent<ObjectManipulator>();
