@@ -71,6 +71,11 @@ namespace CalriNia.Player.Ares
             }
             // The project's tag manager (not in the repository) names the layer imported models are put on (029's importers).
             LayerMask.SetLayerName(ImportLayer, "ImportLayer");
+            // So are the layers 035 looks up by name: the flexible parts' generation and target layers (FlexiblePartsLayerProvider), the
+            // hidden pointers' (ContentCreatorInputManager), the GUI panels' (CanvasRegularDropDown) and the live-stream camera's (from
+            // layer 10 on: 9 is the Absorber player's, which may run in the same process).
+            string[] layers = { "FlexiblePartsGenerationLayer", "FlexiblePartsLayer", "NotVisible", "UiPanel", "XrLiveStreamCamera" };
+            for (int i = 0; i < layers.Length; i++) LayerMask.SetLayerName(ImportLayer + 2 + i, layers[i]);
             // 028's dynamic raycast system reads its tags from this resource, one a line: the one tag of meshes that name none.
             Resources.Register("DRCSTagsTXT", new TextAsset("default"));
             // The app's known folders (024) and user data sit under the Windows user profile (%userprofile%); the player gives

@@ -7,6 +7,9 @@ using CalriNia.VeldeLin.Core.Application;
 using CalriNia.VeldeLin.Core.Services;
 using Tests.AresShell;
 using CalriNia.VeldeLin.Definitions.HierarchyService;
+using CalriNia.VeldeLin.Definitions.NotificationService;
+using CalriNia.ARES.Systems.Notifications;
+using CalriNia.ARES.Systems.SceneManagement;
 using Cysharp.Threading.Tasks;
 using Tests.CalriNiaServices;
 using UnityEngine;
@@ -16,7 +19,8 @@ namespace Tests.Ares
 {
     /// <summary>
     /// Flexible parts: generating one for a model's element spawns the wire from the "WirePrefab" resource, named after the
-    /// element, and reports the generation as in progress for that element before it reports the outcome.
+    /// element, and reports the generation as in progress for that element before it reports the outcome; for an imported cable
+    /// the wire is built along it, and the part's reset takes it away.
     /// </summary>
     [Collection(AresAppCollection.Name)]
     public class FlexiblePartsTests
@@ -53,6 +57,93 @@ namespace Tests.Ares
                 manager.TargetObject = null;
                 Object.Destroy(cable);
             }
+        }
+
+        /// <summary>
+        /// A cable imported as a model (an octagonal rod 5 cm across and 1 m long), its part targeted as the hierarchy window's property
+        /// panel targets it: generating makes it flexible (a wire mesh along the rod on the "Flexible: Rod" object); its reset,
+        /// confirmed, takes the wire away again.
+        /// </summary>
+        [Fact]
+        public void AnImportedRodGeneratesAWireAlongItAndItsResetTakesTheWireAway()
+        {
+            Assert.True(_app.AllServicesInitialized);
+            var manager = _app.Session.Container.Resolve<FlexiblePartsManager>();
+            var model = ImportedModel.Import(_app, "rod", RodGltf());
+            var rod = model.Part("Rod");
+            var states = new List<(FlexiblePartGenerationState state, bool? success, GameObject wire)>();
+            void OnState(FlexiblePartGenerationState state, bool? success, HierarchyTreeElement target, GameObject wire) => states.Add((state, success, wire));
+            var errors = new System.Collections.Concurrent.ConcurrentQueue<string>();
+            void OnLog(string condition, string stackTrace, LogType type) { if (type is LogType.Error or LogType.Exception) errors.Enqueue(condition); }
+            manager.GenerationStateUpdated += OnState;
+            Application.logMessageReceivedThreaded += OnLog;
+            var notifications = CalnoDex.GetService<ICalriNiaNotificationService>();
+            var shown = new List<ICalriNiaNotificationContainer>();
+            System.Action<ICalriNiaNotificationContainer> onShown = shown.Add;
+            notifications.NotificationRequested += onShown;
+            try
+            {
+                manager.TargetObject = rod;
+                _app.Session.InFrame(manager.GenerateAsync);
+                Assert.True(_app.Session.TickUntil(() => states.Count >= 2, 60));
+                _app.Session.Tick(30);
+                var (state, success, wire) = states[^1];
+                Assert.Equal((FlexiblePartGenerationState.Generated, true), (state, success));
+                Assert.Equal("Flexible: Rod", wire.name);
+                Assert.Equal("FlexiblePartsLayer", LayerMask.LayerToName(wire.layer));
+                // The wire's mesh runs along the rod (its 1 m, 5 cm across) where the rod stands.
+                var rodBounds = rod.ModelNode.GetComponent<MeshRenderer>().bounds;
+                var mesh = wire.GetComponent<SkinnedMeshRenderer>().sharedMesh;
+                var wireBounds = GeometryUtility.CalculateBounds(mesh.vertices, wire.transform.localToWorldMatrix);
+                Assert.True(Vector3.Distance(rodBounds.center, wireBounds.center) < 0.02f, $"rod {rodBounds}, wire {wireBounds}");
+                Assert.True(Vector3.Distance(rodBounds.size, wireBounds.size) < 0.05f, $"rod {rodBounds}, wire {wireBounds}");
+
+                _app.Session.InFrame(manager.Reset);
+                Assert.True(_app.Session.TickUntil(() => shown.OfType<ARESConfirmationNotificationContainer>().Any(), 5), string.Join(",", shown));
+                var question = shown.OfType<ARESConfirmationNotificationContainer>().Single();
+                _app.Session.InFrame(question.ButtonContainer[0].NotificationCallbackAction);
+                _app.Session.Tick(5);
+                Assert.True(wire == null);
+                Assert.Equal((FlexiblePartGenerationState.NotGenerated, true), (states[^1].state, states[^1].success));
+                Assert.True(manager.CanGenerateFlexiblePart());
+                Assert.Empty(errors);
+            }
+            finally
+            {
+                notifications.NotificationRequested -= onShown;
+                Application.logMessageReceivedThreaded -= OnLog;
+                manager.GenerationStateUpdated -= OnState;
+                manager.TargetObject = null;
+                _app.Session.InFrame(() => _app.Session.SceneComponent<SceneViewManager>().DeleteModel(model));
+                _app.Session.TickUntil(() => model.LocalModelData.Roots[0] == null, 10);
+            }
+        }
+
+        /// <summary>The glTF file of a rod along y: an octagonal prism (corners 2.5 cm from its axis, 1 m long) with its end caps, the
+        /// ends' centres its first and last vertex.</summary>
+        static string RodGltf()
+        {
+            var positions = new List<float> { 0, -0.5f, 0 };
+            foreach (var y in new[] { -0.5f, 0.5f })
+                for (int k = 0; k < 8; k++) positions.AddRange(new[] { 0.025f * Mathf.Cos(k * Mathf.PI / 4), y, 0.025f * Mathf.Sin(k * Mathf.PI / 4) });
+            positions.AddRange(new[] { 0f, 0.5f, 0f });
+            var indices = new List<ushort>();
+            for (int k = 0; k < 8; k++)
+            {
+                ushort a = (ushort)(1 + k), b = (ushort)(1 + (k + 1) % 8), c = (ushort)(a + 8), d = (ushort)(b + 8);
+                indices.AddRange(new ushort[] { a, c, b, b, c, d, 0, a, b, 17, d, c });
+            }
+            var bytes = new byte[positions.Count * 4 + indices.Count * 2];
+            System.Buffer.BlockCopy(positions.ToArray(), 0, bytes, 0, positions.Count * 4);
+            System.Buffer.BlockCopy(indices.ToArray(), 0, bytes, positions.Count * 4, indices.Count * 2);
+            return @"{ ""asset"": { ""version"": ""2.0"" }, ""scene"": 0, ""scenes"": [ { ""nodes"": [ 0 ] } ],
+  ""nodes"": [ { ""name"": ""Cable"", ""children"": [ 1 ] }, { ""name"": ""Rod"", ""mesh"": 0 } ],
+  ""meshes"": [ { ""primitives"": [ { ""attributes"": { ""POSITION"": 0 }, ""indices"": 1 } ] } ],
+  ""buffers"": [ { ""byteLength"": " + bytes.Length + @", ""uri"": ""data:application/octet-stream;base64," + System.Convert.ToBase64String(bytes) + @""" } ],
+  ""bufferViews"": [ { ""buffer"": 0, ""byteOffset"": 0, ""byteLength"": " + positions.Count * 4 + @" },
+                     { ""buffer"": 0, ""byteOffset"": " + positions.Count * 4 + @", ""byteLength"": " + indices.Count * 2 + @" } ],
+  ""accessors"": [ { ""bufferView"": 0, ""componentType"": 5126, ""count"": 18, ""type"": ""VEC3"", ""min"": [ -0.025, -0.5, -0.025 ], ""max"": [ 0.025, 0.5, 0.025 ] },
+                   { ""bufferView"": 1, ""componentType"": 5123, ""count"": " + indices.Count + @", ""type"": ""SCALAR"" } ] }";
         }
     }
 }
