@@ -68,7 +68,7 @@ namespace CalriNia.Player.Ares
 
             var settings = Service<CalnoDexSettingsProviderConfiguration>(typeof(CalnoDexSettingsProvider), "Application Settings Provider", 1, "_applicationSettingsProviderImplementation");
             var categories = AresSettings.Categories();
-            categories.AddRange(options.SettingsCategories);
+            categories.InsertRange(categories.Count - 2, options.SettingsCategories); // before the AR and VR tabs, which come last
             SerializedData.Set(settings, "_settingsContainerConfiguration", MasterContainer("MasterContainer", categories));
             var handMenuCategories = AresSettings.HandMenuCategories();
             handMenuCategories.AddRange(options.HandMenuSettingsCategories);

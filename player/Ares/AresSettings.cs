@@ -11,7 +11,7 @@ namespace CalriNia.Player.Ares
     /// </summary>
     public static class AresSettings
     {
-        /// <summary>The application settings' categories (the player's test categories are added after these).</summary>
+        /// <summary>The application settings' categories (the player's test categories are added before the last two).</summary>
         public static List<BaseCategorySettingsContainerConfiguration> Categories() => new List<BaseCategorySettingsContainerConfiguration>
         {
             SettingsCategory("MultiUser",
@@ -25,12 +25,16 @@ namespace CalriNia.Player.Ares
             SettingsCategory("General", item => { if (item.Key == "Language") item.EnumValue = Choices(LocalizationScene.Codes); },
                 ("StreamSignalingSetting", SettingsValueTypes.String, "HoloLens 2"), ("Language", SettingsValueTypes.Enumeration, 0),
                 ("ShowMainMenu", SettingsValueTypes.Bool, true), ("ShowHandMesh", SettingsValueTypes.Bool, true)),
-            SettingsCategory("SceneManagement", ("UnitsSystem", SettingsValueTypes.Int, 0)), SettingsCategory("AugmentedReality", ("FokusPlaneToggle", SettingsValueTypes.Bool, false)),
+            SettingsCategory("SceneManagement", ("UnitsSystem", SettingsValueTypes.Int, 0)),
             SettingsCategory("MxInk", ("MxInkControllerId", SettingsValueTypes.Int, 0)), SettingsCategory("Other", ("AudioStreaming", SettingsValueTypes.Bool, false)), ImportCategory(),
             // The app world's indicator: an AppWorldVisibility (0 hidden).
             SettingsCategory("AppLifecycle", ("ShowAppWorldObjectAdvanced", SettingsValueTypes.Int, 0)),
-            // Last, the VR page (its own prefab; it keeps its values in the keys before it, which are not rows of their own, and
-            // none of its own).
+            SettingsCategory("HandAttachment", ("HandCaptureUiSelectedColor", SettingsValueTypes.Int, 0), ("HandAnimationUiSelectedColor", SettingsValueTypes.Int, 0)),
+            // 035's hand capture keeps its animation colours (JSON) in this category (not shown in the window).
+            SettingsCategory("MY_SETTINGS", item => SerializedData.Set(item, "_exposed", false), ("HandAnimationColors", SettingsValueTypes.String, "")),
+            // Last, the AR and VR tabs (035's settings window offers its last two tabs by the streamed device's type); the VR page
+            // is its own prefab (it keeps its values in the keys before it, which are not rows of their own, and none of its own).
+            SettingsCategory("AugmentedReality", ("FokusPlaneToggle", SettingsValueTypes.Bool, false)),
             SettingsCategory("VirtualReality", item =>
                 {
                     if (item.SettingValueTypes != SettingsValueTypes.ToolCustomization_Button) { SerializedData.Set(item, "_exposed", false); return; }
@@ -40,10 +44,6 @@ namespace CalriNia.Player.Ares
                 ("Surrounding", SettingsValueTypes.Int, 0), ("Teleport", SettingsValueTypes.Bool, true), ("FlyNavigation", SettingsValueTypes.Bool, false),
                 ("LockYAxis", SettingsValueTypes.Bool, true), ("FlyMode", SettingsValueTypes.Int, 0), ("SkyboxGroundUiSelectedColor", SettingsValueTypes.Int, 0),
                 ("SkyboxGroundHeight", SettingsValueTypes.Float, 0f), ("VrCustomSettings", SettingsValueTypes.ToolCustomization_Button, "")),
-            SettingsCategory("ToolCustomization", ("ViewDistanceMode", SettingsValueTypes.Bool, false)),
-            SettingsCategory("HandAttachment", ("HandCaptureUiSelectedColor", SettingsValueTypes.Int, 0), ("HandAnimationUiSelectedColor", SettingsValueTypes.Int, 0)),
-            // 035's hand capture keeps its animation colours (JSON) in this category (not shown in the window).
-            SettingsCategory("MY_SETTINGS", item => SerializedData.Set(item, "_exposed", false), ("HandAnimationColors", SettingsValueTypes.String, "")),
         };
 
         /// <summary>The formats of the import settings (035 CADImportProgressHandler's key prefixes) and their choices.</summary>
@@ -72,14 +72,23 @@ namespace CalriNia.Player.Ares
             return new CalriNia.ARES.GlobalGUI.DropDowns.DropDownEnum(entries);
         }
 
-        /// <summary>The hand-menu settings' categories: the tool modes each hand-menu row offers (one selected each).</summary>
+        /// <summary>The tools of the quick-access menu's rows (035 QuickAccessMenuMediator's lists: a mode's index is its stored value).</summary>
+        static readonly string[] GeneralModes = { "Off", "RealignSpaceManually", "LoadSpace", "Undo", "LoadObject", "RealignSpaceByQR" },
+            ManipulationModes = { "Off", "Move", "Rotate", "Scale", "Grab", "BoundingBox", "TapToPlace" },
+            SelectionModes = { "Off", "SelectRoot", "Add", "Remove", "Replace", "Invert", "Intersect", "DeselectAll", "SelectAll" };
+
+        /// <summary>The hand-menu settings' categories: the quick-access tools (the window's tool-mode rows, in the order its
+        /// mediator counts them: general, manipulation, selection; a choice of the row's tools per slot) and the hand-menu values.</summary>
         public static List<BaseCategorySettingsContainerConfiguration> HandMenuCategories() => new List<BaseCategorySettingsContainerConfiguration>
         {
-            // The window shows the tool-mode rows; the other values are kept for the licence window and the start-up panels.
-            SettingsCategory("HandMenu", item => SerializedData.Set(item, "_exposed", item.Key.EndsWith("Mode")),
-                ("SelectionMode", SettingsValueTypes.MultiEnumeration, new MultiEnum(new List<int> { 0 })),
-                ("ManipulationMode", SettingsValueTypes.MultiEnumeration, new MultiEnum(new List<int> { 0 })),
+            SettingsCategory("ToolCustomization",
+                item => { if (item.SettingValueTypes == SettingsValueTypes.MultiEnumeration) item.MultiEnumValue = new List<CalriNia.ARES.GlobalGUI.DropDowns.DropDownEnum> { Slot(item.Key), Slot(item.Key), Slot(item.Key) }; },
+                ("ViewDistanceMode", SettingsValueTypes.Bool, false),
                 ("GeneralMode", SettingsValueTypes.MultiEnumeration, new MultiEnum(new List<int> { 0 })),
+                ("ManipulationMode", SettingsValueTypes.MultiEnumeration, new MultiEnum(new List<int> { 0 })),
+                ("SelectionMode", SettingsValueTypes.MultiEnumeration, new MultiEnum(new List<int> { 0 }))),
+            // Kept for the licence window and the start-up panels (not shown in the window).
+            SettingsCategory("HandMenu", item => SerializedData.Set(item, "_exposed", false),
                 // The licence's roaming flag and server name (the settings provider keeps them in this category).
                 ("IsRoamingAllowed", SettingsValueTypes.Bool, false), ("LicensingServerName", SettingsValueTypes.String, ""),
                 // The start-up panels: the welcome panel and the new-version notice are shown until the user turns them off; the
@@ -87,5 +96,9 @@ namespace CalriNia.Player.Ares
                 ("ShowWelcomePanel", SettingsValueTypes.Bool, true), ("ShowVersionChecker", SettingsValueTypes.Bool, true),
                 ("LastAvailableVersionId", SettingsValueTypes.String, "")),
         };
+
+        /// <summary>A tool-mode slot's choices: the tools of the row.</summary>
+        static CalriNia.ARES.GlobalGUI.DropDowns.DropDownEnum Slot(string key) =>
+            Choices(key == "GeneralMode" ? GeneralModes : key == "ManipulationMode" ? ManipulationModes : SelectionModes);
     }
 }

@@ -13,7 +13,7 @@ namespace CalriNia.Player.Ares
     /// The hand-menu settings window (the hand menu's quick-tools entry) as the scene holds it, laid out as the application
     /// settings window (<see cref="SettingsWindowScene"/>): HandMenuSettingsGUIMediator's GUI container with the detachable
     /// window (the hand menu's flat header, content area, save and reset buttons), its tab, page, row and label prefabs and the
-    /// bool and tool-mode widgets, and the notification assets of its questions.
+    /// bool and tool-mode widgets (the quick-access tools' drop-downs), and the notification assets of its questions.
     /// </summary>
     public static class HandMenuSettingsScene
     {
@@ -64,7 +64,20 @@ namespace CalriNia.Player.Ares
             settings.EmptyHandAttachmentModeNotification = SceneTools.Notification<ARESAcknowledgementNotificationContainer>(1);
         }
 
-        /// <summary>A tool-mode row's widget (multi-enum): its drop-downs are art, none here.</summary>
-        static SettingsValueGUIType ModesWidget() => Engine.CreatePrefab("SettingsMultiEnum").AddComponent<SettingsMultiEnumGUIType>();
+        /// <summary>A tool-mode row's widget (multi-enum): a drop-down of the row's tools per slot, three slots (the menu's buttons in
+        /// their order; injected when the window instantiates it, as its drop-downs are).</summary>
+        static SettingsValueGUIType ModesWidget()
+        {
+            var widget = Engine.CreatePrefab("SettingsMultiEnum");
+            var modes = widget.AddComponent<SettingsMultiEnumGUIType>();
+            for (int slot = 0; slot < 3; slot++)
+                modes.RegularDropdowns.Add(SceneTools.Child("DropDown" + slot, widget).AddComponent<CalriNia.ARES.GlobalGUI.DropDowns.CanvasRegularDropDown>());
+            GuiPrefabs.DropDowns(widget);
+            // Each list has room for all of a row's tools (nine at most).
+            foreach (var list in widget.GetComponentsInChildren<CalriNia.ARES.GlobalGUI.ScrollableLists.ScrollableList>(true))
+                ((RectTransform)SerializedData.Get(list, "_contentField")).sizeDelta = new Vector2(100, 90);
+            widget.AddComponent<Zenject.ZenAutoInjecter>();
+            return modes;
+        }
     }
 }

@@ -2,6 +2,9 @@ using System;
 using System.Collections.Generic;
 using CalriNia.ARES.Systems.ApplicationSettings;
 using CalriNia.ARES.Systems.Notifications;
+using CalriNia.Isar.Native;
+using CalriNia.VeldeLin.Definitions.PlatformProvider;
+using CalriNia.VeldeLin.Definitions.UserInterface;
 using Microsoft.MixedReality.Toolkit.UI;
 using Microsoft.MixedReality.Toolkit.Utilities;
 using TMPro;
@@ -31,9 +34,10 @@ namespace CalriNia.Player.Ares
             var header = Rect("Header", window);
             var flatHeader = header.gameObject.AddComponent<SettingsMenuFlatHeader>();
             flatHeader.Content = Rect("Tabs", header.gameObject);
-            // The stream types the VR and AR tabs are offered for (serialized lists, empty in this scene).
-            foreach (var types in new[] { "_vrSupportedTypes", "_arSupportedTypes" })
-                SerializedData.Set(flatHeader, types, new List<CalriNia.VeldeLin.Definitions.UserInterface.StreamType>());
+            // The stream types the VR and AR tabs (the last two) are offered for: the head-sets the player sets up
+            // (AresStartOptions.HeadsetSetups), a Meta Quest 3 streaming as an OpenXR device and a HoloLens 2.
+            SerializedData.Set(flatHeader, "_vrSupportedTypes", new List<StreamType> { new StreamType { StreamExtendedReality = IsarDeviceType.OpenXR, SupportedDeviceModel = DeviceModel.MetaQuest3 } });
+            SerializedData.Set(flatHeader, "_arSupportedTypes", new List<StreamType> { new StreamType { StreamExtendedReality = IsarDeviceType.HoloLens2, SupportedDeviceModel = DeviceModel.HoloLens_2 } });
             element.SettingsHeaderParent = header;
             element.SettingsItemsParent = Rect("Items", window);
             element.Blocker = Rect("Blocker", window);

@@ -1,6 +1,10 @@
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Linq;
+using CalriNia.ARES.GlobalGUI.DropDowns;
+using CalriNia.ARES.Systems.ApplicationSettings;
 using CalriNia.ARES.Systems.AppWorldManager;
+using CalriNia.ARES.Systems.HandMenuSettings;
 using CalriNia.ARES.Systems.Hierarchy;
 using CalriNia.ARES.Systems.Notifications;
 using CalriNia.ARES.Systems.ObjectInteraction;
@@ -10,6 +14,7 @@ using CalriNia.Isar;
 using CalriNia.Isar.ARFoundation;
 using CalriNia.Isar.ARSubsystems;
 using CalriNia.Isar.Native;
+using CalriNia.Services.ApplicationSettingsProvider;
 using CalriNia.Services.HierarchyService;
 using CalriNia.VeldeLin.Core.Application;
 using CalriNia.VeldeLin.Core.Services;
@@ -26,8 +31,9 @@ namespace Tests.AresShell
     /// <summary>
     /// The quick-access hand menu, opened as a raised palm opens it: the menu its controller instantiates is injected (it asks
     /// its mediator whether view distance is on as it starts) and, started, hides its view-distance row off a HoloLens 2. Its
-    /// toggles show the interaction mode; its realign-by-QR entry scans the QR code a streamed HoloLens 2 reports, and the app
-    /// world stands on the code, upright, once the question is answered; the hierarchy window's realign button puts a model on one.
+    /// rows show the tools the user picks in the hand menu's quick-tools settings, its toggles the interaction mode; its
+    /// realign-by-QR entry scans the QR code a streamed HoloLens 2 reports, and the app world stands on the code, upright, once
+    /// the question is answered; the hierarchy window's realign button puts a model on one.
     /// </summary>
     [Collection(AresAppCollection.Name)]
     public class QuickAccessTests
@@ -80,12 +86,26 @@ namespace Tests.AresShell
             CalnoDex.NotificationService.NotificationRequested += onShown;
             try
             {
-                // A HoloLens 2 streams; the user is in the add selection mode and raises the palm: 0.1 s later the toggles show it.
+                // A HoloLens 2 streams; in the hand menu's quick-tools settings the user picks the menu's tools (the QR realignment,
+                // the add and replace selection modes) and saves.
                 loader.AcceptRemoteClient("HoloLens 2", new IsarConnectionInfo { remoteDeviceType = IsarDeviceType.HoloLens2 });
                 Assert.True(_app.Session.TickUntil(() => CalnoDex.AppWorldService.CurrentDeviceType == IsarDeviceType.HoloLens2, 10));
+                HandMenuBar.Press(_app, "quickToolsHandMenuAction_RightHand");
+                var tools = Object.FindObjectOfType<HandMenuSettingsGUIElement>().gameObject;
+                CanvasRegularDropDown Slot(string row, int slot) => Object.FindObjectsOfType<SettingsMultiEnumGUIType>().Single(w => w.Key == row).RegularDropdowns[slot];
+                HandMenuBar.Choose(_app, Slot("GeneralMode", 0), "RealignSpaceByQR");
+                HandMenuBar.Choose(_app, Slot("SelectionMode", 0), "Add");
+                HandMenuBar.Choose(_app, Slot("SelectionMode", 1), "Replace");
+                _app.Session.Click(tools.Button("Save"));
+                Assert.True(_app.Session.TickUntil(() => Object.FindObjectOfType<HandMenuSettingsGUIElement>() == null, 10));
+                _app.Session.Container.Resolve<CalriNia.ARES.Systems.HandMenu.HandMenubarMediator>().CloseGUI();
+
+                // The user is in the add selection mode and raises the palm: the menu shows the tools picked, and 0.1 s later the
+                // toggles show the mode.
                 _app.Session.InFrame(() => modes.ChangeToSelectionMode(SelectionModes.Add));
                 _app.Session.InFrame(quickAccess.OpenGUI);
                 var menu = Object.FindObjectOfType<QuickAccessMenu>().gameObject;
+                Assert.True(new[] { "realignSpaceByQRButton", "addButton", "replaceButton" }.All(b => menu.Button(b).gameObject.activeSelf));
                 float opened = Time.time;
                 Assert.True(_app.Session.TickUntil(() => Time.time > opened + 0.2f, 5));
                 bool On(string button) => menu.Button(button).transform.Find("StateOn").gameObject.activeSelf;
@@ -126,6 +146,8 @@ namespace Tests.AresShell
             {
                 Application.logMessageReceivedThreaded -= OnLog;
                 CalnoDex.NotificationService.NotificationRequested -= onShown;
+                foreach (var row in new[] { "GeneralMode", "SelectionMode" })
+                    CalnoDex.ApplicationSettingsProvider.TrySetValueToSettings("ToolCustomization", row, new MultiEnum(new List<int> { 0 }), false);
                 _app.Session.InFrame(quickAccess.CloseGUI);
                 _app.Session.Container.Resolve<CalriNia.ARES.Systems.HandMenu.HandMenubarMediator>().CloseGUI();
                 if (modes.SelectionModel.SelectionModeTabIndex == SelectionModes.Add) _app.Session.InFrame(() => modes.ChangeToSelectionMode(SelectionModes.Add));

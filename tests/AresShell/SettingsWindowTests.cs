@@ -20,7 +20,8 @@ using Xunit;
 namespace Tests.AresShell
 {
     /// <summary>
-    /// The settings window: a tab per category with exposed settings; a category's tab shows a row per setting with its widget;
+    /// The settings window: a tab per category with exposed settings (the last two, AR and VR, offered by the streamed device's
+    /// type); a category's tab shows a row per setting with its widget;
     /// a widget's change is the setting's new value until saved - the save button writes the category to the user's settings
     /// file and closes the window, while closing with unsaved changes asks, and "discard" puts the saved values back. The General
     /// tab's language drop-down switches the app's language, which the save keeps; its reset shows the defaults. The VR tab's page
@@ -121,20 +122,24 @@ namespace Tests.AresShell
             var settings = Object.FindObjectOfType<SettingsManager>();
             Assert.True(_app.Session.WaitUntilInitialized(settings));
             Assert.True(_app.Session.TickUntil(() => settings.IsSettingsInitialized));
+            var loader = (IsarXRLoader)XRGeneralSettings.Instance.Manager.activeLoader;
             try
             {
-                // Each tab's rows: a label with its setting's widget, or the VR tab's page. (The last two tabs, by position the AR
-                // and VR ones, are offered by the streamed device's type: by none in this scene.)
+                // A HoloLens 2 streams: every tab can be clicked but the VR one (the last two, AR and VR, are offered by the streamed
+                // device's type). Each tab's rows: a label with its setting's widget.
+                loader.AcceptRemoteClient("HoloLens 2", new IsarConnectionInfo { remoteDeviceType = IsarDeviceType.HoloLens2 });
+                Assert.True(_app.Session.TickUntil(() => CalnoDex.PlatformProvider.MixedRealityPlatform.RemoteDeviceType == IsarDeviceType.HoloLens2, 10));
                 settings.OpenGUI();
                 var tabs = (System.Collections.Generic.List<string>)Tabs.GetValue(settings);
                 var header = Object.FindObjectOfType<SettingMenuGUIElement>().GetComponentInChildren<SettingsMenuFlatHeader>();
-                foreach (var category in tabs.Where(c => header.ConfigTabs[tabs.IndexOf(c)].GetComponentInChildren<Interactable>().IsEnabled))
+                var enabled = tabs.Where(c => header.ConfigTabs[tabs.IndexOf(c)].GetComponentInChildren<Interactable>().IsEnabled).ToList();
+                Assert.Equal(tabs.Where(c => c != Vr), enabled);
+                foreach (var category in enabled)
                 {
                     var window = ClickTab(settings, category);
                     _app.Session.Tick();
                     var page = window.GetComponent<SettingMenuGUIElement>().SettingsItemsParent.Find(category);
-                    Assert.All(page.GetComponentsInChildren<SettingsUiRect>(true), row => Assert.True(
-                        row.GetComponentInChildren<SettingsValueGUIType>(true) != null || row.GetComponentInChildren<VrCustomSettingsUi>(true) != null, category + ": " + row.name));
+                    Assert.All(page.GetComponentsInChildren<SettingsUiRect>(true), row => Assert.True(row.GetComponentInChildren<SettingsValueGUIType>(true) != null, category + ": " + row.name));
                 }
 
                 // ShowMainMenu unticked, then reset: the setting and its row are back to the default.
@@ -155,6 +160,8 @@ namespace Tests.AresShell
             finally
             {
                 if (Object.FindObjectOfType<SettingMenuGUIElement>() != null) _app.Session.InFrame(settings.CloseGUI);
+                loader.AcceptRemoteClient("HoloLens 2", new IsarConnectionInfo());
+                _app.Session.TickUntil(() => CalnoDex.PlatformProvider.MixedRealityPlatform.RemoteDeviceType == IsarDeviceType.None, 10);
             }
         }
 
@@ -209,6 +216,8 @@ namespace Tests.AresShell
                 var window = OpenOnCategoryTab(settings, Vr);
                 var page = Object.FindObjectOfType<VrCustomSettingsUi>();
                 _app.Session.Tick();
+                // (The tab, offered for the VR head-set, holds the page alone.)
+                Assert.Same(page.GetComponentInParent<SettingsUiRect>(), Assert.Single(window.GetComponent<SettingMenuGUIElement>().SettingsItemsParent.Find(Vr).GetComponentsInChildren<SettingsUiRect>(true)));
                 foreach (var (button, mode) in new[] { ("_freeFlyToggleButton", VrFlyMode.FreeFly), ("_horizontalFlyToggleButton", VrFlyMode.HorizontalFly), ("_teleportToggleButton", VrFlyMode.Teleport) })
                 {
                     _app.Session.Click(page.transform.Find(button));

@@ -99,7 +99,7 @@ namespace CalriNia.ARES.Systems.HandMenuSettings
         public ARESAcknowledgementNotificationContainer EmptyHandAttachmentModeNotification;
 
         /// <summary>
-        /// These keys must match the setting names in the HandMenuSettings category.
+        /// These keys must match the setting names in the ToolCustomization category (the hands': HandAttachment).
         /// </summary>
         private const string MODE_SELECTION = "SelectionMode";
         private const string MODE_MANIPULATION = "ManipulationMode";
@@ -139,7 +139,7 @@ namespace CalriNia.ARES.Systems.HandMenuSettings
         private void SaveSelectionAndManipulationValues()
         {
             // The three mode settings must be MultiEnum, otherwise the casts throw.
-            IParsedSettingsContainer cachedSettings = SettingsProvider.GetParsedSettingsContainer(SettingsCategory.HandMenuSettings.ToString());
+            IParsedSettingsContainer cachedSettings = SettingsProvider.GetParsedSettingsContainer(SettingsCategory.ToolCustomization.ToString());
                         
             // cast setting to MultiEnum
             var selectionSetting = (MultiEnum)cachedSettings.Settings[MODE_SELECTION];
