@@ -55,10 +55,12 @@ namespace UnityEngine
 
         // ---- candidate colliders ----
 
-        static IEnumerable<Collider> Candidates(int layerMask, QueryTriggerInteraction qti)
+        static IEnumerable<Collider> Candidates(int layerMask, QueryTriggerInteraction qti) => Candidates(Object.LiveObjects(), layerMask, qti);
+
+        static IEnumerable<Collider> Candidates(IEnumerable<Object> objects, int layerMask, QueryTriggerInteraction qti)
         {
             bool hitTriggers = qti == QueryTriggerInteraction.Collide || (qti == QueryTriggerInteraction.UseGlobal && queriesHitTriggers);
-            foreach (var o in Object.LiveObjects())
+            foreach (var o in objects)
             {
                 if (!(o is Collider c) || !c.Active) continue;
                 if (((1 << c.gameObject.layer) & layerMask) == 0) continue;
@@ -68,10 +70,14 @@ namespace UnityEngine
         }
 
         static List<RaycastHit> AllHits(Ray ray, float maxDistance, int layerMask, QueryTriggerInteraction qti)
+            => AllHits(Object.LiveObjects(), ray, maxDistance, layerMask, qti);
+
+        /// <summary>The ray's hits among the given objects' colliders (a batch of queries looks at one snapshot of the scene's).</summary>
+        internal static List<RaycastHit> AllHits(IEnumerable<Object> objects, Ray ray, float maxDistance, int layerMask, QueryTriggerInteraction qti)
         {
             var hits = new List<RaycastHit>();
             if (ray.direction.sqrMagnitude < 1e-12f) return hits;
-            foreach (var c in Candidates(layerMask, qti))
+            foreach (var c in Candidates(objects, layerMask, qti))
                 if (c.IntersectRay(ray, maxDistance, out var h)) hits.Add(h);
             hits.Sort((a, b) => a.distance.CompareTo(b.distance));
             return hits;

@@ -1,5 +1,6 @@
 // Stand-in for Unity's UnityEngine.RaycastCommand (physics module): batched raycasts; ScheduleBatch runs them inline against the scene's colliders and returns a completed handle.
 using System;
+using System.Linq;
 using Unity.Collections;
 using Unity.Jobs;
 
@@ -39,12 +40,14 @@ namespace UnityEngine
         {
             dependsOn.Complete();
             maxHits = Math.Max(1, maxHits);
+            // The batch runs against the colliders the scene holds when it is scheduled.
+            var colliders = Object.LiveObjects().OfType<Collider>().ToArray();
             for (int i = 0; i < commands.Length; i++)
             {
                 var c = commands[i];
                 var q = c.queryParameters;
                 var hits = c.direction.sqrMagnitude > 0
-                    ? Physics.RaycastAll(new Ray(c.from, c.direction), c.distance, q.layerMask, q.hitTriggers)
+                    ? Physics.AllHits(colliders, new Ray(c.from, c.direction), c.distance, q.layerMask, q.hitTriggers).ToArray()
                     : Array.Empty<RaycastHit>();
                 int n = q.hitMultipleFaces ? maxHits : Math.Min(maxHits, hits.Length);
                 for (int k = 0; k < maxHits; k++)
