@@ -32,14 +32,7 @@ namespace CalriNia.Player.Ares
             menu.AddComponent<SerializedDataContextRegister>().ViewModel = viewModel;
             // The tabs: the tab prefab (label, icon, a toggle whose toggle receiver tells the handler), a tab per mode bound to its flag.
             var tabs = (TabHeaderHandler)SerializedData.Get(panel, "_trainingModeTabHandler");
-            var tab = Engine.CreatePrefab("AssemblyModeTab").AddComponent<CanvasHeaderTab>();
-            tab.gameObject.AddComponent<Microsoft.MixedReality.Toolkit.UX.RectTransformColliderFitter>();
-            SerializedData.Set(tab, "_label", SceneTools.Child("Label", tab.gameObject));
-            SerializedData.Set(tab, "_icon", SceneTools.Child("Icon", tab.gameObject).AddComponent<UnityEngine.UI.Image>());
-            SerializedData.Set(tab, "_calriNiaAction", SceneTools.Button("Toggle", tab.gameObject));
-            Toggle(tab.CalriNiaAction.InteractableComponent).InteractableEvents.Add(new InteractableEvent
-                { Name = "OnToggle", ClassName = nameof(InteractableOnToggleReceiver), AssemblyQualifiedName = typeof(InteractableOnToggleReceiver).AssemblyQualifiedName });
-            SerializedData.Set(tabs, "_tabObject", tab);
+            SerializedData.Set(tabs, "_tabObject", GuiPrefabs.HeaderTab("AssemblyModeTab"));
             SerializedData.Set(tabs, "_tabDataContainers", new[] { "IsAdminModeUiActive", "IsTimeMarkerUiActive", "IsTrainingModeUiActive" }
                 .Select(mode => new TabDataContainer { IsBindable = true, BindingPath = Path(mode), LocalizedString = new LocalizedString() }).ToList());
 

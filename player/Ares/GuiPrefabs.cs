@@ -93,6 +93,27 @@ namespace CalriNia.Player.Ares
             return holder;
         }
 
+        /// <summary>A header tab's prefab (a tab handler's tab): its label, its icon and a toggle whose toggle receiver tells the handler, the
+        /// collider fitted to it while it is enabled.</summary>
+        public static CalriNia.ARES.Systems.Hierarchy.CanvasHeaderTab HeaderTab(string name)
+        {
+            var tab = Engine.CreatePrefab(name).AddComponent<CalriNia.ARES.Systems.Hierarchy.CanvasHeaderTab>();
+            tab.gameObject.AddComponent<Microsoft.MixedReality.Toolkit.UX.RectTransformColliderFitter>();
+            SerializedData.Set(tab, "_label", SceneTools.Child("Label", tab.gameObject));
+            SerializedData.Set(tab, "_icon", SceneTools.Child("Icon", tab.gameObject).AddComponent<UnityEngine.UI.Image>());
+            SerializedData.Set(tab, "_calriNiaAction", SceneTools.Button("Toggle", tab.gameObject));
+            Toggle(tab.CalriNiaAction.InteractableComponent);
+            return tab;
+        }
+
+        /// <summary>Makes the button a toggle (two dimensions) whose toggle receiver tells its listeners when it is switched on and off.</summary>
+        public static void Toggle(Interactable toggle)
+        {
+            toggle.NumOfDimensions = 2;
+            toggle.InteractableEvents.Add(new InteractableEvent
+                { Name = "OnToggle", ClassName = nameof(InteractableOnToggleReceiver), AssemblyQualifiedName = typeof(InteractableOnToggleReceiver).AssemblyQualifiedName });
+        }
+
         /// <summary>A binder's path: the property of the view model.</summary>
         public static BindingPath Path(Type viewModel, string property)
         {

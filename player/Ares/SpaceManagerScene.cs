@@ -1,8 +1,17 @@
 using System;
 using System.Collections.Generic;
 using CalriNia.ARES.GlobalGUI.DropDowns;
+using CalriNia.ARES.Runtime.GlobalGUI.DataBinding;
+using CalriNia.ARES.Runtime.Systems.ElasticParts.Scripts.UI;
+using CalriNia.ARES.Runtime.Systems.FlexibleParts.Scripts;
+using CalriNia.ARES.Runtime.Systems.FlexibleParts.Scripts.UI;
 using CalriNia.ARES.Systems.Hierarchy;
+using CalriNia.Services.HierarchyService;
+using CalriNia.VeldeLin.Definitions.HierarchyService;
+using CalriNia.VeldeLin.Definitions.UserInterface;
+using UnityEditor.Events;
 using UnityEngine;
+using UnityEngine.Events;
 using Zenject;
 
 namespace CalriNia.Player.Ares
@@ -10,7 +19,8 @@ namespace CalriNia.Player.Ares
     /// <summary>
     /// The hierarchy window (the hand menu's hierarchy entry) as its art holds it: SpaceManagerMediator's GUI profile names a
     /// window that is a detachable menu first (the hand menu takes the window's first GUI element) with the space manager element
-    /// beside it (its lists, panels, buttons and tab browsing blank), injected from the scene when the controller instantiates it.
+    /// beside it (its lists, panels, buttons and tab browsing blank), injected from the scene when the controller instantiates it;
+    /// its property panel holds its tab header and the flexible-parts panel, bound to the scene's flexible-parts view model.
     /// </summary>
     public static class SpaceManagerScene
     {
@@ -33,6 +43,32 @@ namespace CalriNia.Player.Ares
             var visualization = SceneTools.Child("VisualizationPanel", properties).AddComponent<VisualizationPanel>();
             SerializedData.Set(visualization, "_propertyPanel", propertyPanel);
             SerializedData.Set(propertyPanel, "_visualizationPanel", visualization);
+            // Its content, shown while it is open: the tab header (a tab per property: x-ray, flexible parts, model tracking, mesh
+            // collision) and the flexible-parts panel (generate, reset, thickness, smoothness, status panels) that its tab shows; the
+            // panel hears the generation's state and target from the scene's flexible-parts view model (a bound method call).
+            var content = SceneTools.Child("BasePanel", properties);
+            SerializedData.Set(propertyPanel, "_basePanelGui", content);
+            var tabs = SceneTools.Child("Tabs", content);
+            var tabHandler = tabs.AddComponent<TabHeaderHandler>();
+            SerializedData.Set(propertyPanel, "_tabHeaderHandler", tabHandler);
+            SerializedData.Set(tabHandler, "_tabObject", GuiPrefabs.HeaderTab("PropertyTab"));
+            SerializedData.Set(tabHandler, "_tabSpawnTransform", tabs.AddComponent<RectTransform>());
+            var flexible = SceneTools.Child("FlexiblePartsPanel", content);
+            flexible.SetActive(false);
+            var flexiblePanel = flexible.AddComponent<FlexiblePartsGuiPanel>();
+            SerializedData.Set(propertyPanel, "_flexiblePartsPanel", flexiblePanel);
+            flexible.AddComponent<Peppermint.DataBinding.DataContext>();
+            flexible.AddComponent<SerializedDataContextRegister>().ViewModel =
+                ((SceneMonoInstaller)UnityEngine.Object.FindObjectOfType(typeof(SceneMonoInstaller), true)).FlexiblePartsViewModel;
+            var state = flexible.AddComponent<FlexibleGenerationStateAndTarget_MethodInvocation_Binder>();
+            SerializedData.Set(state, "BindingPath", GuiPrefabs.Path(typeof(FlexiblePartsViewModel), nameof(FlexiblePartsViewModel.FlexiblePartGenerationStateAndTarget)));
+            state.targetMethods = new UnityEvent<(FlexiblePartGenerationState, HierarchyTreeElement)>();
+            UnityEventTools.AddPersistentListener(state.targetMethods, flexiblePanel.UpdateGui);
+            GuiPrefabs.FillAll(flexible);
+            var flexibleTab = new TabDataContainer { TabSelected = new UnityEvent(), TabDeselected = new UnityEvent() };
+            UnityEventTools.AddBoolPersistentListener(flexibleTab.TabSelected, flexible.SetActive, true);
+            UnityEventTools.AddBoolPersistentListener(flexibleTab.TabDeselected, flexible.SetActive, false);
+            SerializedData.Set(tabHandler, "_tabDataContainers", new List<TabDataContainer> { new TabDataContainer(), flexibleTab, new TabDataContainer(), new TabDataContainer() });
             // Each drop-down's list of choices; a hierarchy element per row of the tree list.
             GuiPrefabs.DropDowns(window);
             GuiPrefabs.ListRows(window, typeof(CalriNia.ARES.GlobalGUI.ScrollableLists.AresScrollableList), typeof(ElementObjectBehaviour));
@@ -57,6 +93,9 @@ namespace CalriNia.Player.Ares
             foreach (var browse in new[] { "BrowseButtonPrevious", "BrowseButtonNext" })
                 SceneTools.Button("Button", (GameObject)typeof(SpaceManagerGuiElement).GetField(browse).GetValue(element));
             GuiPrefabs.Interactables(window);
+            // The property panel's toggle opens and closes it; its flexible toggle shows whether the element is flexible.
+            GuiPrefabs.Toggle(((CalriNiaAction)SerializedData.Get(element, "_propertyPanelToggle")).InteractableComponent);
+            ((CalriNiaAction)SerializedData.Get(propertyPanel, "_flexibleToggleButton")).InteractableComponent.NumOfDimensions = 2;
             profile.SpaceManagerPrefab = element;
         }
 

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using CalriNia.ARES.Runtime.Systems.ElasticParts.Scripts.Core;
+using CalriNia.ARES.Runtime.Systems.ElasticParts.Scripts.UI;
 using CalriNia.ARES.Runtime.Systems.FlexibleParts.Scripts;
 using CalriNia.Services.HierarchyService;
 using CalriNia.VeldeLin.Core.Application;
@@ -8,6 +9,7 @@ using CalriNia.VeldeLin.Core.Services;
 using Tests.AresShell;
 using CalriNia.VeldeLin.Definitions.HierarchyService;
 using CalriNia.VeldeLin.Definitions.NotificationService;
+using CalriNia.ARES.Systems.Hierarchy;
 using CalriNia.ARES.Systems.Notifications;
 using CalriNia.ARES.Systems.SceneManagement;
 using Cysharp.Threading.Tasks;
@@ -60,12 +62,12 @@ namespace Tests.Ares
         }
 
         /// <summary>
-        /// A cable imported as a model (an octagonal rod 5 cm across and 1 m long), its part targeted as the hierarchy window's property
-        /// panel targets it: generating makes it flexible (a wire mesh along the rod on the "Flexible: Rod" object); its reset,
-        /// confirmed, takes the wire away again.
+        /// A cable imported as a model (an octagonal rod 5 cm across and 1 m long): in the hierarchy window the user opens the property
+        /// panel, picks the rod's row and the panel's flexible-parts tab and presses generate: the rod becomes flexible (a wire mesh along
+        /// it on the "Flexible: Rod" object, the panel's flexible toggle on, its reset offered); its reset, confirmed, takes the wire away.
         /// </summary>
         [Fact]
-        public void AnImportedRodGeneratesAWireAlongItAndItsResetTakesTheWireAway()
+        public void AnImportedRodGeneratesAWireAlongItFromThePropertyPanelAndItsResetTakesTheWireAway()
         {
             Assert.True(_app.AllServicesInitialized);
             var manager = _app.Session.Container.Resolve<FlexiblePartsManager>();
@@ -81,10 +83,19 @@ namespace Tests.Ares
             var shown = new List<ICalriNiaNotificationContainer>();
             System.Action<ICalriNiaNotificationContainer> onShown = shown.Add;
             notifications.NotificationRequested += onShown;
+            HandMenuBar.Press(_app, "hierarchyMenuAction_RightHand");
+            var window = Object.FindObjectOfType<SpaceManagerGuiElement>().gameObject;
+            Transform row = null;
             try
             {
-                manager.TargetObject = rod;
-                _app.Session.InFrame(manager.GenerateAsync);
+                // The window's property panel (hidden at its start), the rod's row, the panel's flexible-parts tab, its generate button.
+                _app.Session.Tick();
+                _app.Session.Click(window.Button("_propertyPanelToggle"));
+                row = window.GetComponentsInChildren<ElementObjectBehaviour>().Single(r => r.Value == rod).transform.Find("SelectButton");
+                _app.Session.Click(row);
+                _app.Session.Click(window.GetComponentInChildren<TabHeaderHandler>().GetComponentsInChildren<CanvasHeaderTab>()[1].CalriNiaAction);
+                var panel = window.GetComponentInChildren<FlexiblePartsGuiPanel>().gameObject;
+                _app.Session.Click(panel.Button("_generateButtonAction"));
                 Assert.True(_app.Session.TickUntil(() => states.Count >= 2, 60));
                 _app.Session.Tick(30);
                 var (state, success, wire) = states[^1];
@@ -97,19 +108,25 @@ namespace Tests.Ares
                 var wireBounds = GeometryUtility.CalculateBounds(mesh.vertices, wire.transform.localToWorldMatrix);
                 Assert.True(Vector3.Distance(rodBounds.center, wireBounds.center) < 0.02f, $"rod {rodBounds}, wire {wireBounds}");
                 Assert.True(Vector3.Distance(rodBounds.size, wireBounds.size) < 0.05f, $"rod {rodBounds}, wire {wireBounds}");
+                Assert.True(window.Button("_flexibleToggleButton").InteractableComponent.IsToggled);
+                Assert.False(panel.Button("_generateButtonAction").IsEnable);
 
-                _app.Session.InFrame(manager.Reset);
+                _app.Session.Click(panel.Button("_resetButtonAction"));
                 Assert.True(_app.Session.TickUntil(() => shown.OfType<ARESConfirmationNotificationContainer>().Any(), 5), string.Join(",", shown));
                 var question = shown.OfType<ARESConfirmationNotificationContainer>().Single();
                 _app.Session.InFrame(question.ButtonContainer[0].NotificationCallbackAction);
                 _app.Session.Tick(5);
                 Assert.True(wire == null);
                 Assert.Equal((FlexiblePartGenerationState.NotGenerated, true), (states[^1].state, states[^1].success));
-                Assert.True(manager.CanGenerateFlexiblePart());
+                Assert.True(panel.Button("_generateButtonAction").IsEnable);
+                Assert.False(window.Button("_flexibleToggleButton").InteractableComponent.IsToggled);
                 Assert.Empty(errors);
             }
             finally
             {
+                if (row != null) _app.Session.Click(row);
+                _app.Session.Click(window.Button("Close"));
+                _app.Session.Container.Resolve<CalriNia.ARES.Systems.HandMenu.HandMenubarMediator>().CloseGUI();
                 notifications.NotificationRequested -= onShown;
                 Application.logMessageReceivedThreaded -= OnLog;
                 manager.GenerationStateUpdated -= OnState;

@@ -1,5 +1,5 @@
 // Stand-in for Unity's UnityEngine.Events.UnityEventBase (core module): the listener list of a UnityEvent: runtime listeners, and the
-// persistent calls a scene or prefab holds (a method of an object, with no argument, a string argument or the event's own arguments),
+// persistent calls a scene or prefab holds (a method of an object, with no argument, a string or bool argument or the event's own arguments),
 // which Instantiate copies.
 using System;
 using System.Collections.Generic;
@@ -21,10 +21,11 @@ namespace UnityEngine.Events
             [SerializeField] public string m_MethodName;
             [SerializeField] public string m_StringArgument;
             [SerializeField] public PersistentListenerMode m_Mode;
+            [SerializeField] public bool m_BoolArgument;
         }
 
-        internal void AddPersistentCall(Object target, string methodName, string stringArgument, PersistentListenerMode mode = PersistentListenerMode.Void)
-            => m_PersistentCalls.Add(new PersistentCall { m_Target = target, m_MethodName = methodName, m_StringArgument = stringArgument, m_Mode = mode });
+        internal void AddPersistentCall(Object target, string methodName, string stringArgument, PersistentListenerMode mode = PersistentListenerMode.Void, bool boolArgument = false)
+            => m_PersistentCalls.Add(new PersistentCall { m_Target = target, m_MethodName = methodName, m_StringArgument = stringArgument, m_Mode = mode, m_BoolArgument = boolArgument });
 
         /// <summary>Calls the persistent calls (Unity calls them before the runtime listeners); an event-defined call gets the event's arguments.</summary>
         protected void InvokePersistentCalls(Type[] eventTypes = null, object[] eventArguments = null)
@@ -34,8 +35,10 @@ namespace UnityEngine.Events
                 if (call.m_Target == null) continue;
                 var withArgument = call.m_StringArgument != null;
                 var eventDefined = call.m_Mode == PersistentListenerMode.EventDefined;
-                var method = GetValidMethodInfo(call.m_Target, call.m_MethodName, eventDefined ? eventTypes ?? Type.EmptyTypes : withArgument ? new[] { typeof(string) } : Type.EmptyTypes);
-                method?.Invoke(call.m_Target, eventDefined ? eventArguments : withArgument ? new object[] { call.m_StringArgument } : null);
+                var withBool = call.m_Mode == PersistentListenerMode.Bool;
+                var method = GetValidMethodInfo(call.m_Target, call.m_MethodName, eventDefined ? eventTypes ?? Type.EmptyTypes
+                    : withBool ? new[] { typeof(bool) } : withArgument ? new[] { typeof(string) } : Type.EmptyTypes);
+                method?.Invoke(call.m_Target, eventDefined ? eventArguments : withBool ? new object[] { call.m_BoolArgument } : withArgument ? new object[] { call.m_StringArgument } : null);
             }
         }
 

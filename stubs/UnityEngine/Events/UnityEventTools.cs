@@ -9,6 +9,9 @@ namespace UnityEditor.Events
         public static void AddStringPersistentListener(UnityEventBase unityEvent, UnityAction<string> call, string argument)
             => unityEvent.AddPersistentCall(call.Target as UnityEngine.Object, call.Method.Name, argument);
 
+        public static void AddBoolPersistentListener(UnityEventBase unityEvent, UnityAction<bool> call, bool argument)
+            => unityEvent.AddPersistentCall(call.Target as UnityEngine.Object, call.Method.Name, null, PersistentListenerMode.Bool, argument);
+
         public static void AddVoidPersistentListener(UnityEventBase unityEvent, UnityAction call)
             => unityEvent.AddPersistentCall(call.Target as UnityEngine.Object, call.Method.Name, null);
 

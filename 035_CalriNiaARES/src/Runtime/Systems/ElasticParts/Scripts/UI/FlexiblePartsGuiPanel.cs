@@ -112,6 +112,7 @@ namespace CalriNia.ARES.Runtime.Systems.ElasticParts.Scripts.UI
             switch (flexibility)
             {
                 // Controls are enabled and reset is disabled; Generated below is the reverse.
+                case FlexiblePartGenerationState.NotGenerated:
                 case FlexiblePartGenerationState.NotApplicable:
                     SetFlexibleStateUIEnabled(false);
                     break;
@@ -126,11 +127,12 @@ namespace CalriNia.ARES.Runtime.Systems.ElasticParts.Scripts.UI
                     break;
 
                 case FlexiblePartGenerationState.NonUniformScale:
+                case FlexiblePartGenerationState.ResetInProgress:
                     SetUIEnabled(false);
                     break;
 
-                // Only this state and UnsupportedCAD show a warning panel. NonUniformScale
-                // disables the controls without showing one.
+                // Only this state and UnsupportedCAD show a warning panel. NonUniformScale and a
+                // reset awaiting its confirmation disable the controls without showing one.
                 case FlexiblePartGenerationState.UnsupportedModel:
                     SetUIEnabled(false);
                     ShowNotApplicableWarningPanel();
