@@ -29,6 +29,8 @@ namespace CalriNia.Player.Ares
             typeof(CalriNia.ARES.Systems.HandToolVisualizer.MeshCollisionVisualMediator),
             typeof(CalriNia.ARES.Systems.AppWorldManager.RealignmentMediator),
             typeof(CalriNia.ARES.Systems.Hierarchy.SpaceManagerMediator),
+            typeof(CalriNia.ARES.Systems.Metadata.Multiuser.MetadataSynchronisationManager),
+            typeof(CalriNia.ARES.Systems.AppWorldManager.RealignmentSynchronisationMediator),
         };
 
         public static void Build(Func<Type, Component> sceneComponent, IEnumerable<GameObject> sceneObjects)

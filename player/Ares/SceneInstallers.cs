@@ -49,7 +49,7 @@ namespace CalriNia.Player.Ares
         /// <summary>Scene objects that neither an installer field names nor anything injects, but that finish services' start-up:
         /// the bar-code tracker configuration (QRCodeReaderHandler), the multi-user service's device, user and world
         /// (MultiUserInitializationMediator), the general import service's completion (CADFileImporter) and the hierarchy trees
-        /// (HierarchyTreeSupervisor).</summary>
+        /// (HierarchyTreeSupervisor); and the session's synchronisation of the shared models' metadata and of the app world's height.</summary>
         public static readonly Type[] SceneObjects =
         {
             typeof(CalriNia.ARES.Systems.SpatialAwareness.QRCodeReading.QRCodeReaderHandler),
@@ -57,6 +57,8 @@ namespace CalriNia.Player.Ares
             typeof(CalriNia.ARES.Systems.Import.CADImport.CADFileImporter),
             // The hierarchy trees of the space and of the imported models (the import cube waits for them).
             typeof(CalriNia.ARES.Systems.Hierarchy.HierarchyTreeSupervisor),
+            typeof(CalriNia.ARES.Systems.Metadata.Multiuser.MetadataSynchronisationManager),
+            typeof(CalriNia.ARES.Systems.AppWorldManager.RealignmentSynchronisationMediator),
         };
 
         /// <summary>Plain scene objects (no mediators) that the mediators' inspectors name and use at start-up.</summary>

@@ -4,9 +4,16 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.Loader;
+using System.Text;
+using CalriNia.ARES.GlobalGUI.HeaderTabs;
 using CalriNia.ARES.Systems.ContentCreation.Measurement;
+using CalriNia.ARES.Systems.Hierarchy;
 using CalriNia.ARES.Systems.MultiUser.SessionHandler;
+using CalriNia.ARES.Systems.ObjectInteraction;
 using CalriNia.ARES.Systems.ObjectInteraction.Annotation;
+using CalriNia.ARES.Systems.ObjectInteraction.Manipulation;
+using CalriNia.Services.FileIOService;
+using CalriNia.Services.HierarchyService;
 using CalriNia.Services.MultiUser;
 using CalriNia.VeldeLin.Core.Application;
 using CalriNia.VeldeLin.Core.Services;
@@ -21,10 +28,12 @@ using Object = UnityEngine.Object;
 namespace Tests.Ares
 {
     /// <summary>
-    /// What the host of a local session draws and measures reaches the guest: the host (this app) draws an annotation, hosts a session
-    /// from the session window's local tab, and a second ARES app joins it by the host's address (as its QR code gives it); the guest
-    /// asks the host's annotation mediator for what it has, and the annotation drawn next and a measurement follow as the host makes them.
-    /// The synchronised mediators find each other by the network identities the scene gives their objects (the same on every peer).
+    /// What the host of a local session draws, measures and shares reaches the guest: the host (this app) with two models loaded draws an
+    /// annotation, hosts a session from the session window's local tab, and a second ARES app joins it by the host's address (as its QR
+    /// code gives it); the guest asks the host's annotation mediator for what it has, and the annotation drawn next and a measurement
+    /// follow as the host makes them. The host shares a model from its hierarchy window's row, the guest receives it, and the host's move
+    /// of it moves the guest's copy. The synchronised mediators find each other by the network identities the scene gives their objects
+    /// (the same on every peer); a model's elements have the ids its sharing gives them. Neither peer logs an error.
     /// </summary>
     [Collection(SessionWindowCollection.Name)]
     public class SessionContentSyncTests
@@ -33,15 +42,21 @@ namespace Tests.Ares
         public SessionContentSyncTests(AresAppFixture app) => _app = app;
 
         [Fact]
-        public void AnnotationsDrawnBeforeAndAfterTheGuestJoinedAndAMeasurementReachTheGuest()
+        public void AnnotationsDrawnBeforeAndAfterTheGuestJoinedAMeasurementAndASharedModelsMoveReachTheGuest()
         {
             Assert.True(_app.AllServicesInitialized);
             var model = ImportedModel.Pump(_app);
+            // The model the host shares lies in its demo folder: in demo mode (the licence is refused) a guest receives demo files only.
+            var file = new CalriNiaFile(@"root\streamingassets\sharedpump.gltf");
+            File.WriteAllText(file.FullSystemPath, ImportedModel.Gltf(), new UTF8Encoding(false));
+            var (loader, id) = ImportedModel.Load(_app, file);
+            var shared = ImportedModel.Confirm(_app, loader, id);
+            var sharedRoot = shared.LocalModelData.Roots[0];
             var multiUser = (MultiUserService)CalnoDex.GetService<ICalriNiaMultiUserService>();
             var annotations = _app.Session.Container.Resolve<AnnotationManager>();
             var measurements = _app.Session.SceneComponent<MeasurementManager>();
             var errors = new List<string>();
-            Application.LogCallback log = (text, _, type) => { if (type == LogType.Error || type == LogType.Exception) lock (errors) errors.Add(text); };
+            Application.LogCallback log = (text, _, type) => { if ((type == LogType.Error || type == LogType.Exception) && !Abandoned(text)) lock (errors) errors.Add(text); };
             Action<SessionJoinRequest> accept = request => request.Accept().Forget();
             Application.logMessageReceived += log;
             SecondAresApp guest = null;
@@ -63,6 +78,7 @@ namespace Tests.Ares
                 guest.InFrame(() => SecondAresApp.Call(guestService, "ChangeMode", guest.EnumValue("CalriNia.Services.MultiUser.MultiUserMode", "Local")));
                 // Two apps on one machine: the guest's own connection port is not the host's.
                 SecondAresApp.Call(guestService, "UpdateConnectionPort", FreePort());
+                int joined = guest.Log.Length;
                 guest.InFrame(() =>
                 {
                     SecondAresApp.Call(sessionWindow, "AddIpAddress", guest.New("CalriNia.Services.MultiUser.SerializedIpAddress", "127.0.0.1", multiUser.LocalServerPort));
@@ -95,8 +111,39 @@ namespace Tests.Ares
                 Assert.Equal(measured.Id, (Guid)SecondAresApp.Get(received, "Id"));
                 Assert.Equal(measured.Length, (float)SecondAresApp.Get(received, "Length"), 4);
 
-                lock (errors) Assert.DoesNotContain(errors, e => e.Contains("is not registered"));
-                Assert.DoesNotContain("is not registered", guest.Log);
+                // The host shares the model from its row in the hierarchy window; the guest receives it (its row's receive button).
+                HandMenuBar.Press(_app, "hierarchyMenuAction_RightHand");
+                var window = Object.FindObjectOfType<SpaceManagerGuiElement>().gameObject;
+                ElementObjectBehaviour Row() => window.GetComponentsInChildren<ElementObjectBehaviour>().Single(r => (r.Value as HierarchyTreeElement)?.ModelNode == sharedRoot);
+                _app.Session.Click(Row().ShareObjectAction);
+                var guestScene = guest.Find("CalriNia.ARES.Systems.SceneManagement.SceneManagementMediator");
+                object remote = null;
+                Assert.True(Pump(guest, () => (remote = ((System.Collections.IEnumerable)SecondAresApp.Call(guestScene, "GetRemoteSceneFiles")).Cast<object>().FirstOrDefault()) != null), "the shared model's entry");
+                guest.InFrame(() => SecondAresApp.Call(guest.Find("CalriNia.ARES.Systems.SceneManagement.SceneViewManager"), "Gui_FileReceived", remote));
+                Vector3? Copy()
+                {
+                    var roots = (bool)SecondAresApp.Get(remote, "HasLocalData") ? (System.Collections.IList)SecondAresApp.Get(SecondAresApp.Get(remote, "LocalModelData"), "Roots") : null;
+                    var at = roots?.Count > 0 && roots[0] != null ? SecondAresApp.Get(roots[0], "position") : null;
+                    return at == null ? null : new Vector3((float)SecondAresApp.Get(at, "x"), (float)SecondAresApp.Get(at, "y"), (float)SecondAresApp.Get(at, "z"));
+                }
+                Assert.True(Pump(guest, () => Copy() is Vector3 copy && Vector3.Distance(copy, sharedRoot.position) < 1e-4f), "the shared model where the host has it");
+
+                // The host selects it (its row's button) and moves it a step in the interaction window; the guest's copy follows.
+                _app.Session.Click(Row().transform.Find("SelectButton"));
+                _app.Session.Click(window.Button("Close"));
+                _app.Session.Container.Resolve<CalriNia.ARES.Systems.HandMenu.HandMenubarMediator>().CloseGUI();
+                HandMenuBar.Press(_app, "interactionMenuAction_RightHand");
+                var interaction = Object.FindObjectOfType<ObjectInteractionPanel>().gameObject;
+                var moveTab = interaction.GetComponentsInChildren<FlatHeader>(true).Single(h => h.name == "_manipulationFlatHeader").Tabs[0].Tab.gameObject.Button("Button");
+                _app.Session.Click(moveTab);
+                var moved = sharedRoot.position + new Vector3(0.01f, 0, 0);
+                _app.Session.Click(interaction.GetComponentInChildren<ManipulationPanel>().gameObject.Button("_movePlusButton"));
+                _app.Session.Click(moveTab);
+                Assert.True(Vector3.Distance(moved, sharedRoot.position) < 1e-5f, sharedRoot.position.ToString());
+                Assert.True(Pump(guest, () => Vector3.Distance(Copy().Value, moved) < 1e-4f), "the host's move: " + Copy());
+
+                lock (errors) Assert.Empty(errors);
+                Assert.Empty(guest.Log.Substring(joined).Split('\n').Where(line => (line.StartsWith("[Error]") || line.StartsWith("[Exception]")) && !Abandoned(line)));
             }
             finally
             {
@@ -114,6 +161,11 @@ namespace Tests.Ares
                     Assert.True(_app.Session.TickUntil(() => multiUser.Role == MultiUserRole.NotInSession, 10));
                 }
                 _app.Session.Container.Resolve<CalriNia.ARES.Systems.HandMenu.HandMenubarMediator>().CloseGUI();
+                CalnoDex.GetService<ICalriNiaManipulationService>().ResetAllManipulations(out _, out _);
+                _app.Session.Container.Resolve<CalriNia.ARES.Systems.SceneManagement.SceneChangedObjectManager>().Reset();
+                _app.Session.InFrame(() => _app.Session.SceneComponent<CalriNia.ARES.Systems.SceneManagement.SceneViewManager>().DeleteModel(shared));
+                _app.Session.TickUntil(() => shared.LocalModelData.Roots[0] == null, 10);
+                File.Delete(file.FullSystemPath);
                 _app.Session.InFrame(() => annotations.RemoveAllAnnotationsAsync());
                 var removal = measurements.RemoveAllMeasurementsAsync().AsTask();
                 _app.Session.TickUntil(() => removal.IsCompleted, 5);
@@ -134,6 +186,10 @@ namespace Tests.Ares
             }
             HandMenuBar.CloseTools(_app);
         }
+
+        /// <summary>The player's report of a task that failed unobserved: .NET raises it for the process when the task is collected, so
+        /// both apps here report it, whichever app's task it was (a socket receive the session search leaves as it closes, say).</summary>
+        private static bool Abandoned(string log) => log.Contains("ARES: a background task failed: ");
 
         /// <summary>Runs both apps' frames until the condition holds.</summary>
         private bool Pump(SecondAresApp guest, Func<bool> condition) => _app.Session.TickUntil(() =>

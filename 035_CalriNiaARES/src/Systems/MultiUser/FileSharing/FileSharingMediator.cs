@@ -130,7 +130,7 @@ namespace CalriNia.ARES.Systems.MultiUser.FileSharing
             var hash = Crc32.GetAsHash(sceneFileInfo.LocalModelData.ImportArgs.File.FullDisplayPath);
             var subDirectoryFullPath = Path.Combine(_convertedToSendDirectoryPath, hash);
             Directory.CreateDirectory(subDirectoryFullPath);
-            var exportDirectory = new CalriNiaDirectory(subDirectoryFullPath);
+            var exportDirectory = new CalriNiaDirectory(subDirectoryFullPath, false);
             var exportMapping = new ExportMapping()
             {
                 SceneFile = sceneFileInfo,
@@ -687,7 +687,7 @@ namespace CalriNia.ARES.Systems.MultiUser.FileSharing
                 Directory.CreateDirectory(_convertedToSendDirectoryPath);
                 // A new directory object replaces the old one on each call, but the cloud handler
                 // keeps the one it received when it was created.
-                _receivedFilesDirectory = new CalriNiaDirectory(_receivedFilesDirectoryPath);
+                _receivedFilesDirectory = new CalriNiaDirectory(_receivedFilesDirectoryPath, false);
             });
         }
         

@@ -182,8 +182,10 @@ namespace CalriNia.ARES.Systems.MultiUser.HierarchySync
 
             _spaceRootTreeIds = ids.ToList();
             // Uses the same filter as MultiUserService_SessionCreated. The host reserved its IDs
-            // for exactly that selection, so the two filters must stay identical.
+            // for exactly that selection, so the two filters must stay identical. An imported
+            // model's elements get theirs when the model is shared, on every peer alike.
             var roots = _hierarchyService.SpaceRootTree.HierarchyNodes.Where(i =>
+                    i.HierarchyTreeElementType != HierarchyTreeElementType.Model &&
                     i.HierarchyTreeElementType != HierarchyTreeElementType.Annotation &&
                     i.HierarchyTreeElementType != HierarchyTreeElementType.PolylineAnnotation &&
                     i.HierarchyTreeElementType != HierarchyTreeElementType.SphereRegionAnnotation &&
@@ -199,6 +201,7 @@ namespace CalriNia.ARES.Systems.MultiUser.HierarchySync
         private void MultiUserService_SessionCreated(SessionInfo obj)
         {
             var roots = _hierarchyService.SpaceRootTree.HierarchyNodes.Where(i =>
+                    i.HierarchyTreeElementType != HierarchyTreeElementType.Model &&
                     i.HierarchyTreeElementType != HierarchyTreeElementType.Annotation &&
                     i.HierarchyTreeElementType != HierarchyTreeElementType.PolylineAnnotation &&
                     i.HierarchyTreeElementType != HierarchyTreeElementType.SphereRegionAnnotation &&
