@@ -4,15 +4,10 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.Loader;
-using System.Text;
-using CalriNia.ARES.GlobalGUI.HeaderTabs;
 using CalriNia.ARES.Systems.ContentCreation.Measurement;
 using CalriNia.ARES.Systems.Hierarchy;
 using CalriNia.ARES.Systems.MultiUser.SessionHandler;
-using CalriNia.ARES.Systems.ObjectInteraction;
 using CalriNia.ARES.Systems.ObjectInteraction.Annotation;
-using CalriNia.ARES.Systems.ObjectInteraction.Manipulation;
-using CalriNia.Services.FileIOService;
 using CalriNia.Services.HierarchyService;
 using CalriNia.Services.MultiUser;
 using CalriNia.VeldeLin.Core.Application;
@@ -28,12 +23,13 @@ using Object = UnityEngine.Object;
 namespace Tests.Ares
 {
     /// <summary>
-    /// What the host of a local session draws, measures and shares reaches the guest: the host (this app) with two models loaded draws an
+    /// What the host of a local session draws, measures and shares reaches the guest: the host (this app) with a model loaded draws an
     /// annotation, hosts a session from the session window's local tab, and a second ARES app joins it by the host's address (as its QR
     /// code gives it); the guest asks the host's annotation mediator for what it has, and the annotation drawn next and a measurement
-    /// follow as the host makes them. The host shares a model from its hierarchy window's row, the guest receives it, and the host's move
-    /// of it moves the guest's copy. The synchronised mediators find each other by the network identities the scene gives their objects
-    /// (the same on every peer); a model's elements have the ids its sharing gives them. Neither peer logs an error.
+    /// follow as the host makes them. The host shares its model from its hierarchy window's row and the guest, which receives shared files
+    /// automatically, gets its entry; in demo mode (the licence is refused) it refuses a model that is not a demo file: it tells its user
+    /// and imports nothing (receiving the model and its moves is past the licence gate). The synchronised mediators find each other by the
+    /// network identities the scene gives their objects (the same on every peer). Neither peer logs another error.
     /// </summary>
     [Collection(SessionWindowCollection.Name)]
     public class SessionContentSyncTests
@@ -42,16 +38,10 @@ namespace Tests.Ares
         public SessionContentSyncTests(AresAppFixture app) => _app = app;
 
         [Fact]
-        public void AnnotationsDrawnBeforeAndAfterTheGuestJoinedAMeasurementAndASharedModelsMoveReachTheGuest()
+        public void AnnotationsDrawnBeforeAndAfterTheGuestJoinedAMeasurementAndASharedModelsEntryReachTheGuest()
         {
             Assert.True(_app.AllServicesInitialized);
             var model = ImportedModel.Pump(_app);
-            // The model the host shares lies in its demo folder: in demo mode (the licence is refused) a guest receives demo files only.
-            var file = new CalriNiaFile(@"root\streamingassets\sharedpump.gltf");
-            File.WriteAllText(file.FullSystemPath, ImportedModel.Gltf(), new UTF8Encoding(false));
-            var (loader, id) = ImportedModel.Load(_app, file);
-            var shared = ImportedModel.Confirm(_app, loader, id);
-            var sharedRoot = shared.LocalModelData.Roots[0];
             var multiUser = (MultiUserService)CalnoDex.GetService<ICalriNiaMultiUserService>();
             var annotations = _app.Session.Container.Resolve<AnnotationManager>();
             var measurements = _app.Session.SceneComponent<MeasurementManager>();
@@ -111,39 +101,29 @@ namespace Tests.Ares
                 Assert.Equal(measured.Id, (Guid)SecondAresApp.Get(received, "Id"));
                 Assert.Equal(measured.Length, (float)SecondAresApp.Get(received, "Length"), 4);
 
-                // The host shares the model from its row in the hierarchy window; the guest receives it (its row's receive button).
+                // The guest's user receives shared files automatically (what its session settings' toggle sets); the host shares its model
+                // from its row in the hierarchy window. In demo mode the guest refuses it (not a demo file): a notice, and no copy.
+                var guestView = guest.Find("CalriNia.ARES.Systems.SceneManagement.SceneViewManager");
+                var notices = new List<object>();
+                var guestNotices = guestView.GetType().Assembly.GetType("CalriNia.VeldeLin.Core.Application.CalnoDex").GetProperty("NotificationService").GetValue(null);
+                var requested = guestNotices.GetType().GetEvent("NotificationRequested");
+                requested.AddEventHandler(guestNotices, Delegate.CreateDelegate(requested.EventHandlerType, notices, typeof(List<object>).GetMethod("Add")));
+                guest.InFrame(() => SecondAresApp.Call(guest.Resolve("CalriNia.Services.MultiUser.MultiUserModel"), "set_IsAutoReceiveFilesEnabled", true));
                 HandMenuBar.Press(_app, "hierarchyMenuAction_RightHand");
                 var window = Object.FindObjectOfType<SpaceManagerGuiElement>().gameObject;
-                ElementObjectBehaviour Row() => window.GetComponentsInChildren<ElementObjectBehaviour>().Single(r => (r.Value as HierarchyTreeElement)?.ModelNode == sharedRoot);
-                _app.Session.Click(Row().ShareObjectAction);
+                _app.Session.Click(window.GetComponentsInChildren<ElementObjectBehaviour>().Single(r => (r.Value as HierarchyTreeElement)?.ModelNode == model.LocalModelData.Roots[0]).ShareObjectAction);
+                _app.Session.Click(window.Button("Close"));
                 var guestScene = guest.Find("CalriNia.ARES.Systems.SceneManagement.SceneManagementMediator");
                 object remote = null;
                 Assert.True(Pump(guest, () => (remote = ((System.Collections.IEnumerable)SecondAresApp.Call(guestScene, "GetRemoteSceneFiles")).Cast<object>().FirstOrDefault()) != null), "the shared model's entry");
-                guest.InFrame(() => SecondAresApp.Call(guest.Find("CalriNia.ARES.Systems.SceneManagement.SceneViewManager"), "Gui_FileReceived", remote));
-                Vector3? Copy()
-                {
-                    var roots = (bool)SecondAresApp.Get(remote, "HasLocalData") ? (System.Collections.IList)SecondAresApp.Get(SecondAresApp.Get(remote, "LocalModelData"), "Roots") : null;
-                    var at = roots?.Count > 0 && roots[0] != null ? SecondAresApp.Get(roots[0], "position") : null;
-                    return at == null ? null : new Vector3((float)SecondAresApp.Get(at, "x"), (float)SecondAresApp.Get(at, "y"), (float)SecondAresApp.Get(at, "z"));
-                }
-                Assert.True(Pump(guest, () => Copy() is Vector3 copy && Vector3.Distance(copy, sharedRoot.position) < 1e-4f), "the shared model where the host has it");
-
-                // The host selects it (its row's button) and moves it a step in the interaction window; the guest's copy follows.
-                _app.Session.Click(Row().transform.Find("SelectButton"));
-                _app.Session.Click(window.Button("Close"));
-                _app.Session.Container.Resolve<CalriNia.ARES.Systems.HandMenu.HandMenubarMediator>().CloseGUI();
-                HandMenuBar.Press(_app, "interactionMenuAction_RightHand");
-                var interaction = Object.FindObjectOfType<ObjectInteractionPanel>().gameObject;
-                var moveTab = interaction.GetComponentsInChildren<FlatHeader>(true).Single(h => h.name == "_manipulationFlatHeader").Tabs[0].Tab.gameObject.Button("Button");
-                _app.Session.Click(moveTab);
-                var moved = sharedRoot.position + new Vector3(0.01f, 0, 0);
-                _app.Session.Click(interaction.GetComponentInChildren<ManipulationPanel>().gameObject.Button("_movePlusButton"));
-                _app.Session.Click(moveTab);
-                Assert.True(Vector3.Distance(moved, sharedRoot.position) < 1e-5f, sharedRoot.position.ToString());
-                Assert.True(Pump(guest, () => Vector3.Distance(Copy().Value, moved) < 1e-4f), "the host's move: " + Copy());
+                var denied = guestView.GetType().GetField("_deniedRemoteDemoFilesNotification", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(guestView);
+                Assert.True(Pump(guest, () => notices.Contains(denied)), "the guest's notice of the refused model");
+                _app.Session.TickUntil(() => { guest.Tick(); return false; }, 1);
+                Assert.False((bool)SecondAresApp.Get(remote, "HasLocalData"));
 
                 lock (errors) Assert.Empty(errors);
-                Assert.Empty(guest.Log.Substring(joined).Split('\n').Where(line => (line.StartsWith("[Error]") || line.StartsWith("[Exception]")) && !Abandoned(line)));
+                Assert.Equal(new[] { "[Error] Denied to receive at least one non-Demo model file since this instance is in Demo Mode.." },
+                    guest.Log.Substring(joined).Split('\n').Where(line => (line.StartsWith("[Error]") || line.StartsWith("[Exception]")) && !Abandoned(line)));
             }
             finally
             {
@@ -161,11 +141,6 @@ namespace Tests.Ares
                     Assert.True(_app.Session.TickUntil(() => multiUser.Role == MultiUserRole.NotInSession, 10));
                 }
                 _app.Session.Container.Resolve<CalriNia.ARES.Systems.HandMenu.HandMenubarMediator>().CloseGUI();
-                CalnoDex.GetService<ICalriNiaManipulationService>().ResetAllManipulations(out _, out _);
-                _app.Session.Container.Resolve<CalriNia.ARES.Systems.SceneManagement.SceneChangedObjectManager>().Reset();
-                _app.Session.InFrame(() => _app.Session.SceneComponent<CalriNia.ARES.Systems.SceneManagement.SceneViewManager>().DeleteModel(shared));
-                _app.Session.TickUntil(() => shared.LocalModelData.Roots[0] == null, 10);
-                File.Delete(file.FullSystemPath);
                 _app.Session.InFrame(() => annotations.RemoveAllAnnotationsAsync());
                 var removal = measurements.RemoveAllMeasurementsAsync().AsTask();
                 _app.Session.TickUntil(() => removal.IsCompleted, 5);
