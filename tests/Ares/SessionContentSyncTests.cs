@@ -5,8 +5,10 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.Loader;
 using CalriNia.ARES.Systems.ContentCreation.Measurement;
+using CalriNia.ARES.Systems.Hierarchy;
 using CalriNia.ARES.Systems.MultiUser.SessionHandler;
 using CalriNia.ARES.Systems.ObjectInteraction.Annotation;
+using CalriNia.Services.HierarchyService;
 using CalriNia.Services.MultiUser;
 using CalriNia.VeldeLin.Core.Application;
 using CalriNia.VeldeLin.Core.Services;
@@ -21,10 +23,13 @@ using Object = UnityEngine.Object;
 namespace Tests.Ares
 {
     /// <summary>
-    /// What the host of a local session draws and measures reaches the guest: the host (this app) draws an annotation, hosts a session
-    /// from the session window's local tab, and a second ARES app joins it by the host's address (as its QR code gives it); the guest
-    /// asks the host's annotation mediator for what it has, and the annotation drawn next and a measurement follow as the host makes them.
-    /// The synchronised mediators find each other by the network identities the scene gives their objects (the same on every peer).
+    /// What the host of a local session draws, measures and shares reaches the guest: the host (this app) with a model loaded draws an
+    /// annotation, hosts a session from the session window's local tab, and a second ARES app joins it by the host's address (as its QR
+    /// code gives it); the guest asks the host's annotation mediator for what it has, and the annotation drawn next and a measurement
+    /// follow as the host makes them. The host shares its model from its hierarchy window's row and the guest, which receives shared files
+    /// automatically, gets its entry; in demo mode (the licence is refused) it refuses a model that is not a demo file: it tells its user
+    /// and imports nothing (receiving the model and its moves is past the licence gate). The synchronised mediators find each other by the
+    /// network identities the scene gives their objects (the same on every peer). Neither peer logs another error.
     /// </summary>
     [Collection(SessionWindowCollection.Name)]
     public class SessionContentSyncTests
@@ -33,7 +38,7 @@ namespace Tests.Ares
         public SessionContentSyncTests(AresAppFixture app) => _app = app;
 
         [Fact]
-        public void AnnotationsDrawnBeforeAndAfterTheGuestJoinedAndAMeasurementReachTheGuest()
+        public void AnnotationsDrawnBeforeAndAfterTheGuestJoinedAMeasurementAndASharedModelsEntryReachTheGuest()
         {
             Assert.True(_app.AllServicesInitialized);
             var model = ImportedModel.Pump(_app);
@@ -41,7 +46,7 @@ namespace Tests.Ares
             var annotations = _app.Session.Container.Resolve<AnnotationManager>();
             var measurements = _app.Session.SceneComponent<MeasurementManager>();
             var errors = new List<string>();
-            Application.LogCallback log = (text, _, type) => { if (type == LogType.Error || type == LogType.Exception) lock (errors) errors.Add(text); };
+            Application.LogCallback log = (text, _, type) => { if ((type == LogType.Error || type == LogType.Exception) && !Abandoned(text)) lock (errors) errors.Add(text); };
             Action<SessionJoinRequest> accept = request => request.Accept().Forget();
             Application.logMessageReceived += log;
             SecondAresApp guest = null;
@@ -63,6 +68,7 @@ namespace Tests.Ares
                 guest.InFrame(() => SecondAresApp.Call(guestService, "ChangeMode", guest.EnumValue("CalriNia.Services.MultiUser.MultiUserMode", "Local")));
                 // Two apps on one machine: the guest's own connection port is not the host's.
                 SecondAresApp.Call(guestService, "UpdateConnectionPort", FreePort());
+                int joined = guest.Log.Length;
                 guest.InFrame(() =>
                 {
                     SecondAresApp.Call(sessionWindow, "AddIpAddress", guest.New("CalriNia.Services.MultiUser.SerializedIpAddress", "127.0.0.1", multiUser.LocalServerPort));
@@ -95,8 +101,29 @@ namespace Tests.Ares
                 Assert.Equal(measured.Id, (Guid)SecondAresApp.Get(received, "Id"));
                 Assert.Equal(measured.Length, (float)SecondAresApp.Get(received, "Length"), 4);
 
-                lock (errors) Assert.DoesNotContain(errors, e => e.Contains("is not registered"));
-                Assert.DoesNotContain("is not registered", guest.Log);
+                // The guest's user receives shared files automatically (what its session settings' toggle sets); the host shares its model
+                // from its row in the hierarchy window. In demo mode the guest refuses it (not a demo file): a notice, and no copy.
+                var guestView = guest.Find("CalriNia.ARES.Systems.SceneManagement.SceneViewManager");
+                var notices = new List<object>();
+                var guestNotices = guestView.GetType().Assembly.GetType("CalriNia.VeldeLin.Core.Application.CalnoDex").GetProperty("NotificationService").GetValue(null);
+                var requested = guestNotices.GetType().GetEvent("NotificationRequested");
+                requested.AddEventHandler(guestNotices, Delegate.CreateDelegate(requested.EventHandlerType, notices, typeof(List<object>).GetMethod("Add")));
+                guest.InFrame(() => SecondAresApp.Call(guest.Resolve("CalriNia.Services.MultiUser.MultiUserModel"), "set_IsAutoReceiveFilesEnabled", true));
+                HandMenuBar.Press(_app, "hierarchyMenuAction_RightHand");
+                var window = Object.FindObjectOfType<SpaceManagerGuiElement>().gameObject;
+                _app.Session.Click(window.GetComponentsInChildren<ElementObjectBehaviour>().Single(r => (r.Value as HierarchyTreeElement)?.ModelNode == model.LocalModelData.Roots[0]).ShareObjectAction);
+                _app.Session.Click(window.Button("Close"));
+                var guestScene = guest.Find("CalriNia.ARES.Systems.SceneManagement.SceneManagementMediator");
+                object remote = null;
+                Assert.True(Pump(guest, () => (remote = ((System.Collections.IEnumerable)SecondAresApp.Call(guestScene, "GetRemoteSceneFiles")).Cast<object>().FirstOrDefault()) != null), "the shared model's entry");
+                var denied = guestView.GetType().GetField("_deniedRemoteDemoFilesNotification", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(guestView);
+                Assert.True(Pump(guest, () => notices.Contains(denied)), "the guest's notice of the refused model");
+                _app.Session.TickUntil(() => { guest.Tick(); return false; }, 1);
+                Assert.False((bool)SecondAresApp.Get(remote, "HasLocalData"));
+
+                lock (errors) Assert.Empty(errors);
+                Assert.Equal(new[] { "[Error] Denied to receive at least one non-Demo model file since this instance is in Demo Mode.." },
+                    guest.Log.Substring(joined).Split('\n').Where(line => (line.StartsWith("[Error]") || line.StartsWith("[Exception]")) && !Abandoned(line)));
             }
             finally
             {
@@ -134,6 +161,10 @@ namespace Tests.Ares
             }
             HandMenuBar.CloseTools(_app);
         }
+
+        /// <summary>The player's report of a task that failed unobserved: .NET raises it for the process when the task is collected, so
+        /// both apps here report it, whichever app's task it was (a socket receive the session search leaves as it closes, say).</summary>
+        private static bool Abandoned(string log) => log.Contains("ARES: a background task failed: ");
 
         /// <summary>Runs both apps' frames until the condition holds.</summary>
         private bool Pump(SecondAresApp guest, Func<bool> condition) => _app.Session.TickUntil(() =>
