@@ -91,6 +91,9 @@ namespace Tests.Ares
                 // The window's property panel (hidden at its start), the rod's row, the panel's flexible-parts tab, its generate button.
                 _app.Session.Tick();
                 _app.Session.Click(window.Button("_propertyPanelToggle"));
+                // The rod's rows stand at the list's end (below the models loaded before, e.g. the tests' pump): the user scrolls there.
+                var list = window.GetComponentInChildren<CalriNia.ARES.GlobalGUI.ScrollableLists.AresScrollableList>();
+                _app.Session.InFrame(() => list.ScrollVerticalValueAbsolute(list.LastScrollId));
                 row = window.GetComponentsInChildren<ElementObjectBehaviour>().Single(r => r.Value == rod).transform.Find("SelectButton");
                 _app.Session.Click(row);
                 _app.Session.Click(window.GetComponentInChildren<TabHeaderHandler>().GetComponentsInChildren<CanvasHeaderTab>()[1].CalriNiaAction);
