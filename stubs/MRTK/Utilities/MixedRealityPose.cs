@@ -51,7 +51,8 @@ namespace Microsoft.MixedReality.Toolkit.Utilities
 
         public static bool operator !=(MixedRealityPose left, MixedRealityPose right) => !left.Equals(right);
 
-        public bool Equals(MixedRealityPose other) => Position == other.Position && Rotation == other.Rotation;
+        // Rotations compare exactly: the engine's == calls two zero quaternions unequal, and callers test `pose != default` for no pose.
+        public bool Equals(MixedRealityPose other) => Position == other.Position && Rotation.Equals(other.Rotation);
 
         public override bool Equals(object obj) => obj is MixedRealityPose other && Equals(other);
 
