@@ -108,6 +108,12 @@ namespace CalriNia.Services.ApplicationSettingsProvider
         private string _userDirectoryPath;
         private string _defaultDirectoryPath;
         private string CustomSubPath;
+
+        /// <summary>
+        /// The last save or reset asked for; the next one starts when it is done, so a reset reads the
+        /// default files only after the saves asked before it (e.g. the VR page's) have written them.
+        /// </summary>
+        private Task _fileOperation = Task.CompletedTask;
         
         /// <summary>
         /// The selected settings provider instantiated from the curren application profile.
@@ -257,7 +263,7 @@ namespace CalriNia.Services.ApplicationSettingsProvider
         /// </summary>
         public void SaveSettings(ICategorySettingsContainer container, SettingsSavedFileType type)
         {
-            Task.Run(async () => { await SaveSettingsAsync(container, type); });
+            _fileOperation = _fileOperation.ContinueWith(_ => SaveSettingsAsync(container, type), TaskScheduler.Default).Unwrap();
         }
 
         /// <summary>
@@ -265,7 +271,7 @@ namespace CalriNia.Services.ApplicationSettingsProvider
         /// </summary>
         public void ResetAllSettings(string guiMediator)
         {
-            Task.Run(async () => { await ResetAllSettingsAsync(guiMediator); });
+            _fileOperation = _fileOperation.ContinueWith(_ => ResetAllSettingsAsync(guiMediator), TaskScheduler.Default).Unwrap();
         }
 
         /// <summary>

@@ -302,11 +302,13 @@ namespace CalriNia.ARES.Systems.ApplicationSettings
 
         private void ResetAllSettings()
         {
+            // The listeners go first: what they store (the VR page its surrounding) is saved
+            // before the reset reads the default files, as the saver runs the two in turn.
+            SettingGuiReset?.Invoke();
             // Subscribed before the reset call in case the saver raises AllSettingsReset during
             // it; the handler removes itself after refreshing.
             _settingsSaver.AllSettingsReset += UpdateCurrentContainerPage;
             _settingsSaver.ResetAllSettings(_currentMenu.ToString());
-            SettingGuiReset?.Invoke();
         }
 
         private void UpdateCurrentContainerPage()
