@@ -66,8 +66,12 @@ namespace Tests.Ares
                 var sessionWindow = guest.Find("CalriNia.ARES.Systems.MultiUser.SessionHandler.SessionWindowHandler");
                 var guestService = SecondAresApp.Get(sessionWindow, "MultiUserService");
                 guest.InFrame(() => SecondAresApp.Call(guestService, "ChangeMode", guest.EnumValue("CalriNia.Services.MultiUser.MultiUserMode", "Local")));
-                // Two apps on one machine: the guest's own connection port is not the host's.
-                SecondAresApp.Call(guestService, "UpdateConnectionPort", FreePort());
+                // Two apps on one machine: the guest's user gives it a connection port of its own in its multi-user settings (the service
+                // takes the port from them whenever they are applied).
+                var guestSettings = SecondAresApp.Get(guestService, "SettingsProvider");
+                guest.InFrame(() => guestSettings.GetType().GetMethod("TrySetValueToSettings").MakeGenericMethod(typeof(int))
+                    .Invoke(guestSettings, new object[] { "MultiUser", "ConnectionPort", FreePort(), true }));
+                guest.Tick();
                 int joined = guest.Log.Length;
                 guest.InFrame(() =>
                 {
