@@ -70,6 +70,8 @@ namespace Tests.Ares
                 _app.Session.Click(users.Button("_closeSessionButton"));
                 _app.Session.Click(users.Button("_confirmCloseSessionButton"));
                 Assert.True(_app.Session.TickUntil(() => multiUser.Role == MultiUserRole.NotInSession, 10));
+                // The close restarts the local mode; the next session is only created once it has started again.
+                Assert.True(_app.Session.TickUntil(() => multiUser.ConnectionState == ConnectionState.LocalSearchingRooms && !multiUser.IsReInitializing, 10));
                 handMenu.CloseGUI();
                 CalnoDex.GetService<ICalriNiaManipulationService>().ResetAllManipulations(out _, out _);
                 _app.Session.Container.Resolve<CalriNia.ARES.Systems.SceneManagement.SceneChangedObjectManager>().Reset();
