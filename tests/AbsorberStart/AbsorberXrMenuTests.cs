@@ -138,12 +138,16 @@ namespace Tests.AbsorberStart
             Assert.Null(VirtualKeyboard.Instance.ActiveKeyboard);
             Assert.False(keyboard.gameObject.activeSelf);
 
+            var hosting = Time.time;
             XrHand.Press(lobby.gameObject, "Host");
             Assert.True(session.RunUntil(() => NetworkManager.Singleton.IsHost), "the lobby did not host");
             Assert.Equal(("127.0.0.2", (ushort)7777), (session.Transport.ConnectionData.Address, session.Transport.ConnectionData.Port));
             Assert.Equal("127.0.0.2", session.Transport.ConnectionData.ServerListenAddress);
             // The session's scene loads and the lobby steps aside.
             Assert.True(session.RunUntil(() => MainSceneLoaded() && !lobby.gameObject.activeSelf), "the lobby stayed");
+            // Five seconds of frames after the press, the lobby stops networking unless a session runs: the host's goes on.
+            Assert.True(session.RunUntil(() => Time.time > hosting + 5.5f, 15));
+            Assert.True(NetworkManager.Singleton.IsHost);
             Assert.Equal(0, session.Quit());
         }
 
