@@ -76,8 +76,6 @@ namespace Tests.Ares
             Assert.Equal(new[] { "Line Draw 1", "Line Draw 2", "Free Draw 1", "Free Draw 3D 1", "Arrow Draw 1", "Circle Draw 1", "Square Draw 1" },
                 manager.AllAnnotationObjects.Select(a => a.name));
             AnnotationListItem[] Rows() => panel.GetComponentsInChildren<AnnotationListItem>();
-            // An annotation is listed as it starts; its row comes when the tap that ends it is taken.
-            Assert.True(_app.Session.TickUntil(() => Rows().Length == 7, 5));
             Assert.Equal(manager.AllAnnotationObjects, Rows().Select(row => row.Value));
             Assert.All(manager.AllAnnotationObjects, a => Assert.Equal(HierarchyTreeElementType.Annotation, SpaceTree.GetHierarchyNode(a.transform)?.HierarchyTreeElementType));
 

@@ -72,7 +72,7 @@ namespace Tests.Ares
         private readonly IMixedRealityInputSource _source;
         private readonly GenericXRSDKController _controller;
         private readonly LinePointer _pointer;
-        private float _lastTap = -1;
+        private float _lastTap;
 
         public RightHand(AresAppFixture app)
         {
@@ -82,6 +82,8 @@ namespace Tests.Ares
             _controller = new GenericXRSDKController(TrackingState.Tracked, Handedness.Right, _source);
             _pointer.Controller = _controller;
             CoreServices.InputSystem.RaiseSourceDetected(_source, _controller);
+            // The app counts taps of every hand: an earlier hand's last tap may have been taken just now.
+            _lastTap = Time.time;
         }
 
         /// <summary>Moves the index tip there and runs frames until what follows it (the content cursor) has arrived.</summary>
