@@ -3,6 +3,8 @@ using CalriNia.ARES.GlobalGUI.DropDowns;
 using CalriNia.ARES.GlobalGUI.MultiPanelWindow;
 using CalriNia.ARES.Systems.ContentCreation;
 using CalriNia.ARES.Systems.HandMenu;
+using CalriNia.ARES.Systems.MultiUser.SessionHandler;
+using CalriNia.Services.MultiUser;
 using CalriNia.VeldeLin.Utilities.Enums;
 using Microsoft.MixedReality.Toolkit;
 using Microsoft.MixedReality.Toolkit.Input;
@@ -41,6 +43,17 @@ namespace Tests.Ares
                 .GetField("_flatHeader", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(window);
             app.Session.Click(header.Tabs[(int)tool].Tab.gameObject.Button("Button"));
             return window;
+        }
+
+        /// <summary>The host closes the session from the open session window's users tab; returns once the app's local mode has started again
+        /// (the close restarts it, and a session created before it has would be stopped by it).</summary>
+        public static void CloseSession(AresAppFixture app, MultiUserService multiUser)
+        {
+            var users = Object.FindObjectOfType<SessionWindowPanel>().Body.GetComponentInChildren<SessionUserPanel>().gameObject;
+            app.Session.Click(users.Button("_closeSessionButton"));
+            app.Session.Click(users.Button("_confirmCloseSessionButton"));
+            Assert.True(app.Session.TickUntil(() => multiUser.Role == MultiUserRole.NotInSession, 10));
+            Assert.True(app.Session.TickUntil(() => multiUser.ConnectionState == ConnectionState.LocalSearchingRooms && !multiUser.IsReInitializing, 10));
         }
 
         /// <summary>Closes the tools window and the hand menu.</summary>

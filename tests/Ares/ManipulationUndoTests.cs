@@ -66,12 +66,7 @@ namespace Tests.Ares
             {
                 // The app leaves the session as the host closes it from the session window's users tab.
                 _app.Session.Click(bar.Button("meetingMenuAction_RightHand"));
-                var users = Object.FindObjectOfType<SessionWindowPanel>().Body.GetComponentInChildren<SessionUserPanel>().gameObject;
-                _app.Session.Click(users.Button("_closeSessionButton"));
-                _app.Session.Click(users.Button("_confirmCloseSessionButton"));
-                Assert.True(_app.Session.TickUntil(() => multiUser.Role == MultiUserRole.NotInSession, 10));
-                // The close restarts the local mode; the next session is only created once it has started again.
-                Assert.True(_app.Session.TickUntil(() => multiUser.ConnectionState == ConnectionState.LocalSearchingRooms && !multiUser.IsReInitializing, 10));
+                HandMenuBar.CloseSession(_app, multiUser);
                 handMenu.CloseGUI();
                 CalnoDex.GetService<ICalriNiaManipulationService>().ResetAllManipulations(out _, out _);
                 _app.Session.Container.Resolve<CalriNia.ARES.Systems.SceneManagement.SceneChangedObjectManager>().Reset();

@@ -139,12 +139,7 @@ namespace Tests.Ares
                 if (multiUser.IsInSession)
                 {
                     HandMenuBar.Press(_app, "meetingMenuAction_RightHand");
-                    var users = Object.FindObjectOfType<SessionWindowPanel>().Body.GetComponentInChildren<SessionUserPanel>().gameObject;
-                    _app.Session.Click(users.Button("_closeSessionButton"));
-                    _app.Session.Click(users.Button("_confirmCloseSessionButton"));
-                    Assert.True(_app.Session.TickUntil(() => multiUser.Role == MultiUserRole.NotInSession, 10));
-                    // The close restarts the local mode; the next session is only created once it has started again.
-                    Assert.True(_app.Session.TickUntil(() => multiUser.ConnectionState == ConnectionState.LocalSearchingRooms && !multiUser.IsReInitializing, 10));
+                    HandMenuBar.CloseSession(_app, multiUser);
                 }
                 _app.Session.Container.Resolve<CalriNia.ARES.Systems.HandMenu.HandMenubarMediator>().CloseGUI();
                 _app.Session.InFrame(() => annotations.RemoveAllAnnotationsAsync());
