@@ -63,7 +63,12 @@ namespace Tests.CalriNiaAssembly
                 {
                     int before = added.Count;
                     AssemblyExtensionScene.Press(_app, menu, command);
-                    if (command == "AddKinematicActivityCommand") lid.GetComponent<CustomGrabber>().TryingToManipulateStarted.Invoke(null);
+                    if (command == "AddKinematicActivityCommand")
+                    {
+                        // The user grabs the lid once the new step, listed on its part, asks for it: a grab before that is not the step's.
+                        Assert.True(_app.Session.TickUntil(() => UnityEngine.Object.FindObjectsOfType<KinematicInteraction>().Any(step => step.SubIndex != null), 5));
+                        lid.GetComponent<CustomGrabber>().TryingToManipulateStarted.Invoke(null);
+                    }
                     Assert.True(_app.Session.TickUntil(() => added.Count > before, 5), command);
                 }
                 Assert.Equal(new[] { typeof(SnapSpot), typeof(VisualCheck), typeof(ScanSpot), typeof(WipeArea), typeof(KinematicInteraction) }, added.Select(step => step.GetType()));
