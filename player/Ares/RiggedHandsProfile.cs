@@ -14,8 +14,8 @@ namespace CalriNia.Player.Ares
     /// <summary>
     /// The tracked hands' models as the ARES MRTK profile gives them: its input system's controller visualization names a hand
     /// visualizer prefab per side, 035's rigged hand (RiggedHandObject with the ARESRiggedHandVisualizer that follows the hand's joints,
-    /// its outline and its skinned hand mesh, a blank mesh), injected from the scene as it is instantiated; and the hand collision
-    /// visuals' default hand material.
+    /// its outline, its skinned hand mesh, a blank mesh, and the MeshCollisionVisual that shows the collision tab's hand mode on them),
+    /// injected from the scene as it is instantiated; and the hand collision visuals' default and contact hand materials (blank).
     /// </summary>
     public static class RiggedHandsProfile
     {
@@ -30,6 +30,7 @@ namespace CalriNia.Player.Ares
             SerializedData.Set(input, "controllerVisualizationProfile", visualization);
             SerializedData.Set(mrtkProfile, "inputSystemProfile", input);
             SerializedData.Set(sceneComponent(typeof(MeshCollisionVisualMediator)), "_defaultMaterialReference", new Material(Shader.Find("Standard")));
+            SerializedData.Set(sceneComponent(typeof(MeshCollisionVisualMediator)), "_contactMaterialReference", new Material(Shader.Find("Standard")));
         }
 
         static GameObject RiggedHand(Handedness side)
@@ -45,6 +46,7 @@ namespace CalriNia.Player.Ares
             SerializedData.Set(rigged, "_skinnedMeshRenderer", mesh);
             SerializedData.Set(rigged, "_aresRiggedHandVisualizer", visualizer);
             SerializedData.Set(rigged, "_outlineComponent", hand.AddComponent<Outlinable>());
+            hand.AddComponent<MeshCollisionVisual>();
             return hand;
         }
     }

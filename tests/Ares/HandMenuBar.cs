@@ -100,10 +100,10 @@ namespace Tests.Ares
         }
 
         /// <summary>Moves the index tip there and runs frames until what follows it (the content cursor) has arrived.</summary>
-        public void PointAt(Vector3 position, System.Func<bool> arrived)
+        public void PointAt(Vector3 position, System.Func<bool> arrived, Quaternion? rotation = null)
         {
             CoreServices.InputSystem.RaiseHandJointsUpdated(_source, Handedness.Right,
-                new Dictionary<TrackedHandJoint, MixedRealityPose> { [TrackedHandJoint.IndexTip] = new MixedRealityPose(position, Quaternion.identity) });
+                new Dictionary<TrackedHandJoint, MixedRealityPose> { [TrackedHandJoint.IndexTip] = new MixedRealityPose(position, rotation ?? Quaternion.identity) });
             Assert.True(_app.Session.TickUntil(arrived, 5));
         }
 

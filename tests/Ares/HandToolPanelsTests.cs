@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using CalriNia.ARES.GlobalGUI.DropDowns;
 using CalriNia.ARES.Runtime.Systems.ObjectAnimation;
+using CalriNia.ARES.Systems.CollisionTools;
 using CalriNia.ARES.Systems.HandToolVisualizer;
 using CalriNia.ARES.Systems.SceneManagement;
 using CalriNia.ARES.Systems.Tools.HandCapture;
@@ -9,6 +10,7 @@ using CalriNia.ARES.Systems.Tools.ObjectAnimation;
 using CalriNia.Services.HierarchyService;
 using CalriNia.VeldeLin.Core.Application;
 using CalriNia.VeldeLin.Core.Services;
+using CalriNia.VeldeLin.Definitions.UserInterface;
 using CalriNia.VeldeLin.Utilities.Enums;
 using Microsoft.MixedReality.Toolkit.UI;
 using Microsoft.MixedReality.Toolkit.Utilities;
@@ -24,8 +26,9 @@ namespace Tests.Ares
     /// <summary>
     /// The tools window's hand tools, each opened from its tab: the hand capture panel captures the tracked hand's rigged model (the
     /// MRTK profile's hand visualizer) into the space when its drop-down names that hand (a snapshot's hover UI deletes it), the collision panel's outline
-    /// toggle switches the hands' collision visual on and off, and the object animation panel shows its empty state with no animated
-    /// object in the space and plays an imported model's animations.
+    /// toggle switches the tracked hand's outline on and off and its hand rejection, on for the chosen hand, finds that hand touching an
+    /// imported model's face, and the object animation panel shows its empty state with no animated object in the space and plays an
+    /// imported model's animations.
     /// </summary>
     [Collection(AresAppCollection.Name)]
     public class HandToolPanelsTests
@@ -122,21 +125,81 @@ namespace Tests.Ares
         }
 
         [Fact]
-        public void TheCollisionPanelsOutlineToggleSwitchesTheHandsOutline()
+        public void TheCollisionPanelsOutlineToggleSwitchesTheTrackedHandsOutline()
         {
             Assert.True(_app.AllServicesInitialized);
             var collision = _app.Session.Container.Resolve<MeshCollisionVisualMediator>();
+            var hands = _app.Session.SceneComponent<HandCapturePanelGUIMediator>();
+            var hand = new RightHand(_app);
             try
             {
-                HandMenuBar.OpenTool(_app, ContentCreationMode.Collision);
-                var toggle = Object.FindObjectOfType<HandCollisionPanelGUIElement>().transform.Find("_handOutlineToggle").GetComponent<Interactable>();
-                _app.Session.Click(toggle);
-                Assert.Equal(CollisionVisualType.Outline, collision.CurrentHandCollisionVisualType);
-                _app.Session.Click(toggle);
-                Assert.Equal(CollisionVisualType.Standard, collision.CurrentHandCollisionVisualType);
+                WithoutExceptions(() =>
+                {
+                    Assert.True(_app.Session.TickUntil(() => hands.ActiveRiggedHandObjects.Count > 0, 2));
+                    var rigged = Assert.Single(hands.ActiveRiggedHandObjects);
+                    Assert.False(rigged.OutlineComponent.enabled);
+                    HandMenuBar.OpenTool(_app, ContentCreationMode.Collision);
+                    var toggle = Object.FindObjectOfType<HandCollisionPanelGUIElement>().transform.Find("_handOutlineToggle").GetComponent<Interactable>();
+                    _app.Session.Click(toggle);
+                    Assert.Equal(CollisionVisualType.Outline, collision.CurrentHandCollisionVisualType);
+                    // The outline: its back only, red.
+                    Assert.True(rigged.OutlineComponent.enabled);
+                    Assert.Equal((false, true, Color.red), (rigged.OutlineComponent.FrontParameters.Enabled, rigged.OutlineComponent.BackParameters.Enabled, rigged.OutlineComponent.BackParameters.Color));
+                    _app.Session.Click(toggle);
+                    Assert.Equal(CollisionVisualType.Standard, collision.CurrentHandCollisionVisualType);
+                    Assert.False(rigged.OutlineComponent.enabled);
+                    Assert.Same(collision.DefaultMaterial, rigged.SkinnedMeshRenderer.sharedMaterial);
+                });
             }
             finally
             {
+                hand.Dispose();
+                HandMenuBar.CloseTools(_app);
+            }
+        }
+
+        [Fact]
+        public void TheCollisionPanelsHandRejectionDetectsTheChosenHandTouchingAnImportedModel()
+        {
+            Assert.True(_app.AllServicesInitialized);
+            var rejection = _app.Session.Container.Resolve<HandRejectionMediator>();
+            var collision = _app.Session.Container.Resolve<MeshCollisionVisualMediator>();
+            var hands = _app.Session.SceneComponent<HandCapturePanelGUIMediator>();
+            Bounds cover = ImportedModel.Pump(_app).Part("Cover").ModelNode.GetComponent<Renderer>().bounds;
+            var hand = new RightHand(_app);
+            try
+            {
+                WithoutExceptions(() =>
+                {
+                    Assert.True(_app.Session.TickUntil(() => hands.ActiveRiggedHandObjects.Count > 0, 2));
+                    var rigged = Assert.Single(hands.ActiveRiggedHandObjects);
+                    HandMenuBar.OpenTool(_app, ContentCreationMode.Collision);
+                    var panel = Object.FindObjectOfType<HandCollisionPanelGUIElement>();
+                    _app.Session.Click(Field<CalriNiaAction>(panel, "_handRejectionToggle"));
+                    Assert.True(rejection.IsEnable);
+                    _app.Session.Click(Field<CalriNiaAction>(panel, "_handRejectionLeftHandButton"));
+                    Assert.Equal((Handedness.Left, CollisionVisualType.HandRejection_LeftHand), (rejection.CurrentHandedness, collision.CurrentHandCollisionVisualType));
+                    _app.Session.Click(Field<CalriNiaAction>(panel, "_handRejectionRightHandButton"));
+                    Assert.Equal(Handedness.Right, rejection.CurrentHandedness);
+                    Assert.True(Field<GameObject>(panel, "_handRejectionRightHandSelected").activeSelf);
+
+                    // The index tip, turned as a tracked joint is (one at identity counts as untracked), 2 cm above the cover's top face, on it, then 30 cm above it.
+                    var top = cover.center + new Vector3(0, cover.extents.y, 0);
+                    var visualizer = rigged.AresRiggedHandVisualizer;
+                    var turned = Quaternion.Euler(0, 30, 0);
+                    hand.PointAt(top + new Vector3(0, 0.02f, 0), () => true, turned);
+                    Assert.False(_app.Session.TickUntil(() => visualizer.IsCollided, 0.5));
+                    hand.PointAt(top, () => visualizer.IsCollided, turned);
+                    Assert.True(rigged.OutlineComponent.enabled);
+                    Assert.Equal(Color.cyan, rigged.OutlineComponent.FrontParameters.Color);
+                    hand.PointAt(top + new Vector3(0, 0.3f, 0), () => !visualizer.IsCollided, turned);
+                    Assert.False(rigged.OutlineComponent.enabled);
+                });
+            }
+            finally
+            {
+                hand.Dispose();
+                _app.Session.InFrame(() => collision.SetCollisionVisual(CollisionVisualType.Standard, true));
                 HandMenuBar.CloseTools(_app);
             }
         }
