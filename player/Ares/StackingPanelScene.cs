@@ -21,7 +21,14 @@ namespace CalriNia.Player.Ares
                 "AlignHorizontalCenterCommand", "AlignHorizontalLeftCommand", "AlignHorizontalRightCommand");
             GuiPrefabs.CommandButtons(panel, typeof(InsideStackingModeViewModel), StackModes);
             GuiPrefabs.CommandButtons(panel, typeof(OutsideStackingModeViewModel), StackModes);
-            var selection = GuiPrefabs.CommandButtons(panel, typeof(StackingSelectionViewModel), "SelectBaseObjectCommand", "SelectStackedObjectCommand");
+            PickButtons(panel, typeof(StackingSelectionViewModel), (int)StackSelectionType.Hierarchy, (int)StackSelectionType.PointAndCommit);
+        }
+
+        /// <summary>A tool's pick part (the stack and the compare tool's selection view models): the buttons picking the base and the
+        /// stacked model, their labels handed to the view model, and the pick way's toggle.</summary>
+        public static GameObject PickButtons(GameObject panel, System.Type viewModel, params int[] pickWays)
+        {
+            var selection = GuiPrefabs.CommandButtons(panel, viewModel, "SelectBaseObjectCommand", "SelectStackedObjectCommand");
             // The pick buttons' labels, handed to the selection view model.
             foreach (var (button, label) in new[] { ("SelectBaseObjectCommand", "BaseObjectButtonNameTxt"), ("SelectStackedObjectCommand", "StackedObjectButtonNameTxt") })
             {
@@ -31,8 +38,8 @@ namespace CalriNia.Player.Ares
             }
             // The pick way (the hierarchy's rows, point and commit): a circular toggle bound to the selection command's index, its
             // step buttons calling its steps.
-            GuiPrefabs.CircularToggle(selection, typeof(StackingSelectionViewModel), "StackSelectionCommand",
-                (int)StackSelectionType.Hierarchy, (int)StackSelectionType.PointAndCommit);
+            GuiPrefabs.CircularToggle(selection, viewModel, "StackSelectionCommand", pickWays);
+            return selection;
         }
     }
 }

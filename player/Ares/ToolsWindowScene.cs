@@ -73,6 +73,7 @@ namespace CalriNia.Player.Ares
             ExplosionPanelScene.Build(sceneComponent);
             CrossSectionScene.Build(sceneComponent);
             StackingPanelScene.Build();
+            CompareToolScene.Build();
             HandCapturePanelScene.Build(sceneComponent);
             CollisionPanelScene.Build(sceneComponent);
             ObjectAnimationPanelScene.Build(sceneComponent);

@@ -1,5 +1,5 @@
 // Stand-in for MRTK2's Microsoft.MixedReality.Toolkit.UI.BoundsControl.BoundsControl: a box with handles around a target; keeps the
-// target, its bounds collider, the configuration and the active state. No handles are drawn.
+// target, its bounds collider (fitted to the target's renderers), the configuration and the active state. No handles are drawn.
 using Microsoft.MixedReality.Toolkit.UI.BoundsControlTypes;
 using UnityEngine;
 using UnityEngine.Events;
@@ -71,6 +71,7 @@ namespace Microsoft.MixedReality.Toolkit.UI.BoundsControl
                     if (targetBounds == null)
                     {
                         targetBounds = target.AddComponent<BoxCollider>();
+                        FitToRenderers(target.transform, targetBounds);
                     }
                 }
 
@@ -141,6 +142,19 @@ namespace Microsoft.MixedReality.Toolkit.UI.BoundsControl
         {
             targetBounds = null;
             _ = TargetBounds;
+        }
+
+        /// <summary>Fits the added box to the target's rendered bounds (its own and its children's renderers, in the target's space); with
+        /// no renderer the box keeps its default.</summary>
+        static void FitToRenderers(Transform target, BoxCollider box)
+        {
+            var renderers = target.GetComponentsInChildren<Renderer>();
+            if (renderers.Length == 0) return;
+            var bounds = Collider.TransformBounds(target.worldToLocalMatrix * renderers[0].localToWorldMatrix, renderers[0].localBounds);
+            foreach (var renderer in renderers)
+                bounds.Encapsulate(Collider.TransformBounds(target.worldToLocalMatrix * renderer.localToWorldMatrix, renderer.localBounds));
+            box.center = bounds.center;
+            box.size = bounds.size;
         }
 
         protected virtual void Start()
