@@ -59,6 +59,8 @@ namespace CalriNia.Player.Ares
             typeof(CalriNia.ARES.Systems.Hierarchy.HierarchyTreeSupervisor),
             typeof(CalriNia.ARES.Systems.Metadata.Multiuser.MetadataSynchronisationManager),
             typeof(CalriNia.ARES.Systems.AppWorldManager.RealignmentSynchronisationMediator),
+            // The measurement panel's delete button (its MeasurementDeleted event) deletes the measurement through it.
+            typeof(CalriNia.ARES.Systems.ContentCreation.ContentCreatorManager),
         };
 
         /// <summary>Plain scene objects (no mediators) that the mediators' inspectors name and use at start-up.</summary>

@@ -34,25 +34,7 @@ namespace Tests.Ares
         public HandToolPanelsTests(AresAppFixture app) => _app = app;
 
         /// <summary>Runs the user's steps; a second of frames after them, the log holds no exception from them.</summary>
-        private void WithoutExceptions(Action steps)
-        {
-            var exceptions = new System.Collections.Concurrent.ConcurrentQueue<string>();
-            void OnLog(string condition, string stackTrace, LogType type)
-            {
-                if (type == LogType.Exception) exceptions.Enqueue(condition + "\n" + stackTrace);
-            }
-            Application.logMessageReceivedThreaded += OnLog;
-            try
-            {
-                steps();
-                _app.Session.TickUntil(() => false, 1);
-            }
-            finally
-            {
-                Application.logMessageReceivedThreaded -= OnLog;
-            }
-            Assert.Empty(exceptions);
-        }
+        private void WithoutExceptions(Action steps) => _app.Session.WithoutExceptions(steps);
 
         private static T Field<T>(object owner, string name) =>
             (T)owner.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(owner);

@@ -1,8 +1,10 @@
 using System.Linq;
 using CalriNia.ARES.Systems.ContentCreation.Measurement;
 using CalriNia.VeldeLin.Core.Application;
+using CalriNia.VeldeLin.Core.Services;
 using CalriNia.VeldeLin.Utilities.Enums;
 using CalriNia.VeldeLin.Utilities.FloatUtilities;
+using Tests.AresShell;
 using Tests.CalriNiaServices;
 using TMPro;
 using UnityEngine;
@@ -13,7 +15,7 @@ namespace Tests.Ares
     /// <summary>
     /// A measurement on the imported model from the tools window's measurement tab: the user picks the measuring hand in the panel,
     /// and two air taps with the cursor in front of the index tip at the housing and at the cover make a distance under the space's
-    /// measurement root, numbered by mode, labelled with its length in the app's unit system.
+    /// measurement root, numbered by mode, labelled with its length in the app's unit system; its row's delete button deletes it.
     /// </summary>
     [Collection(AresAppCollection.Name)]
     public class MeasurementTests
@@ -22,7 +24,7 @@ namespace Tests.Ares
         public MeasurementTests(AresAppFixture app) => _app = app;
 
         [Fact]
-        public void TwoTapsAtThePartsMakeADistanceLabelledWithItsLength()
+        public void TwoTapsAtThePartsMakeADistanceLabelledWithItsLengthAndItsRowsDeleteButtonDeletesIt()
         {
             Assert.True(_app.AllServicesInitialized);
             var model = ImportedModel.Pump(_app);
@@ -32,18 +34,35 @@ namespace Tests.Ares
             try
             {
                 HandMenuBar.Choose(_app, Object.FindObjectOfType<MeasurementPanelGUIElement>().HandTypeDropdown, "Right");
-                foreach (var part in new[] { "Housing", "Cover" })
+                foreach (var part in new[] { "Housing", "Cover", "Cover", "Housing" })
                 {
                     var at = model.Part(part).ModelNode.GetComponent<Renderer>().bounds.center;
                     hand.PointAt(at, () => Vector3.Distance(manager.CursorObject.transform.position, at + new Vector3(0, 0, 0.15f)) < 1e-3f);
                     hand.Tap();
                 }
 
-                var created = Assert.IsType<DistanceMeasurementObject>(Assert.Single(manager.Measurements.MeasurementObjects));
+                Assert.Equal(2, manager.Measurements.MeasurementObjects.Count);
+                var created = Assert.IsType<DistanceMeasurementObject>(manager.Measurements.MeasurementObjects[0]);
+                var kept = manager.Measurements.MeasurementObjects[1];
                 Assert.Same(CalnoDex.AppWorldService.MeasurementRoot.transform, created.transform.parent);
                 Assert.StartsWith(created.Measurement.Name + " 1", created.name);
                 // Their centres stand 2 m apart.
                 Assert.Equal(2f.ToUnitString("##0.##", manager.GetCurrentUnitsSystem()), created.GetComponentInChildren<TextMeshPro>(true).text);
+
+                // The first's row's delete button takes it from the space, the panel's list and the space's tree; the second stays.
+                var tree = CalnoDex.GetService<IHierarchyService>().SpaceRootTree;
+                var deleted = created.transform;
+                Assert.NotNull(tree.GetHierarchyNode(deleted));
+                var measurement = created.Measurement;
+                MeasurementListItem Row(DistanceMeasurement shown) =>
+                    Object.FindObjectsOfType<MeasurementListItem>().SingleOrDefault(row => row.Value == shown && !row.IsDestroyed);
+                _app.Session.WithoutExceptions(() => _app.Session.Click(Row(measurement).gameObject.Button("_onMeasurementDeleted")));
+                Assert.Same(kept, Assert.Single(manager.Measurements.MeasurementObjects));
+                Assert.True(deleted == null);
+                Assert.Null(tree.GetHierarchyNode(deleted));
+                Assert.Null(Row(measurement));
+                Assert.NotNull(Row(kept.Measurement));
+                Assert.NotNull(tree.GetHierarchyNode(kept.transform));
             }
             finally
             {

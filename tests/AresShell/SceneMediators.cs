@@ -25,6 +25,27 @@ namespace Tests.AresShell
         public static void Click(this AresSession session, UnityEngine.Component button) =>
             session.InFrame(() => button.GetComponent<Microsoft.MixedReality.Toolkit.UI.Interactable>().TriggerOnClick());
 
+        /// <summary>Runs the user's steps; a second of frames after them, the log holds no exception from them.</summary>
+        public static void WithoutExceptions(this AresSession session, System.Action steps)
+        {
+            var exceptions = new System.Collections.Concurrent.ConcurrentQueue<string>();
+            void OnLog(string condition, string stackTrace, UnityEngine.LogType type)
+            {
+                if (type == UnityEngine.LogType.Exception) exceptions.Enqueue(condition + "\n" + stackTrace);
+            }
+            UnityEngine.Application.logMessageReceivedThreaded += OnLog;
+            try
+            {
+                steps();
+                session.TickUntil(() => false, 1);
+            }
+            finally
+            {
+                UnityEngine.Application.logMessageReceivedThreaded -= OnLog;
+            }
+            Xunit.Assert.Empty(exceptions);
+        }
+
         /// <summary>Runs a user's action (a click, an answer) inside the next frame, as input reaches the app.</summary>
         public static void InFrame(this AresSession session, System.Action action)
         {
