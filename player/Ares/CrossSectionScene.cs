@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using CalriNia.ARES.GlobalGUI.DropDowns;
 using CalriNia.ARES.Systems.ObjectInteraction.CrossSection;
 using CalriNia.Services.MultiUser;
@@ -10,7 +11,8 @@ namespace CalriNia.Player.Ares
 {
     /// <summary>
     /// Cross sections (the tools window's visualization tab) as the scene and the art hold them: the widget mediator's network
-    /// container per widget (plane, two boxes, two spheres, each with its persistent network identity); its widget menu with a spawn
+    /// container per widget (plane, two boxes, two spheres, each with its persistent network identity) and its toasts' strings (the
+    /// key is the text, as the clipping sides' strings); its widget menu with a spawn
     /// point per widget group and a grabbable widget prefab per group (an object manipulator with its constraints, a collider, its
     /// texts and its own delete, clip and lock buttons); the panel's alignment drop-downs (their choices), spawn anchor and a
     /// clipping-side button per group.
@@ -24,7 +26,7 @@ namespace CalriNia.Player.Ares
             (CrossSectionGroupType.SphereGroup, new[] { CrossSectionType.Sphere, CrossSectionType.Sphere2 }),
         };
 
-        /// <summary>The network containers, before the scene's network identities are numbered.</summary>
+        /// <summary>The network containers, before the scene's network identities are numbered, and the toasts' strings.</summary>
         public static void Place(Func<Type, Component> sceneComponent)
         {
             var mediator = sceneComponent(typeof(CrossSectionWidgetMediator));
@@ -40,6 +42,12 @@ namespace CalriNia.Player.Ares
                 containers.Add(container);
             }
             SerializedData.Set(mediator, "_widgetToolNetworkContainers", containers);
+            foreach (var (field, text) in new[] { ("_importModelToAlignStrEvent", "Import a model to align the box to it"), ("_cannotAlignLockedWidgetStrEvent", "A locked widget cannot be aligned") })
+            {
+                var toast = SceneTools.Child(field, mediator.gameObject).AddComponent<UnityEngine.Localization.Components.LocalizeStringEvent>();
+                toast.StringReference = new UnityEngine.Localization.LocalizedString("CrossSection", text);
+                SerializedData.Set(mediator, field, toast);
+            }
         }
 
         /// <summary>The widget menu and the panel, once the mediators have their GUI containers.</summary>
@@ -61,7 +69,8 @@ namespace CalriNia.Player.Ares
             foreach (var (dropDown, choices) in new[] { ("_boxCrossSectionDropDown", typeof(BoxAlingmentType)), ("_planeCrossSectionDropDown", typeof(PlaneAlingmentType)) })
             {
                 var items = new List<DropDownItemContainer>();
-                foreach (var choice in Enum.GetNames(choices)) items.Add(new DropDownItemContainer { Text = choice, UseLocaID = false, UseIcon = false });
+                // A row per value (the panel takes the row's position for the value): an alias (BoxAlingmentType's Global) has no row.
+                foreach (var choice in Enum.GetValues(choices).Cast<Enum>().Distinct()) items.Add(new DropDownItemContainer { Text = choice.ToString(), UseLocaID = false, UseIcon = false });
                 ((CanvasRegularDropDown)SerializedData.Get(panel, dropDown)).RegularDropDownContainer.DropDownItems = items;
             }
             var clippingButtons = new List<Interactable>();

@@ -1,4 +1,8 @@
+using System.Linq;
+using System.Reflection;
+using CalriNia.ARES.GlobalGUI.DropDowns;
 using CalriNia.ARES.Systems.ObjectInteraction.CrossSection;
+using CalriNia.ARES.Systems.SceneManagement;
 using CalriNia.VeldeLin.Core.Application;
 using CalriNia.VeldeLin.Core.Services;
 using CalriNia.VeldeLin.Utilities.Enums;
@@ -12,7 +16,8 @@ namespace Tests.Ares
     /// <summary>
     /// A cross section of the imported model from the tools window's visualization tab: the user pulls the plane widget out of the
     /// panel's widget menu onto the cover, and the plane (facing up through the widget) clips the model's materials; the widget's
-    /// delete button takes the clipping away.
+    /// delete button takes the clipping away. A box widget aligned to the model in the panel's drop-down turns with the model; with
+    /// no model in the space, the toast asks the user to import one.
     /// </summary>
     [Collection(AresAppCollection.Name)]
     public class CrossSectionWidgetTests
@@ -49,6 +54,56 @@ namespace Tests.Ares
                 hand.Dispose();
                 HandMenuBar.CloseTools(_app);
                 // The widget's steps (a deleted widget's are skipped) leave the app's shared history.
+                var history = CalnoDex.GetService<ICalriNiaUserActionsHistoryService>();
+                while (history.CanUndo) _app.Session.InFrame(history.Undo);
+            }
+        }
+
+        [Fact]
+        public void ABoxWidgetAlignedToTheModelTurnsWithItAndWithNoModelTheUserIsAskedToImportOne()
+        {
+            Assert.True(_app.AllServicesInitialized);
+            var pump = ImportedModel.Pump(_app);
+            var space = _app.Session.SceneComponent<SceneManagementMediator>().SceneObjectRegistry.ActiveSpace;
+            var mediator = _app.Session.SceneComponent<CrossSectionWidgetMediator>();
+            var hand = new RightHand(_app);
+            CrossSectionWidget box = null;
+            try
+            {
+                _app.Session.WithoutExceptions(() =>
+                {
+                    var window = HandMenuBar.OpenTool(_app, ContentCreationMode.Visualization);
+                    box = window.GetComponentsInChildren<CrossSectionWidget>().Single(widget => widget.WidgetType == CrossSectionType.Box);
+                    hand.Drag(box.gameObject, pump.Part("Cover").ModelNode.GetComponent<Renderer>().bounds.center - box.transform.position);
+                    Assert.True(box.IsActive);
+                    var alignment = (CanvasRegularDropDown)typeof(CrossSectionPanelGUIElement).GetField("_boxCrossSectionDropDown", BindingFlags.Instance | BindingFlags.NonPublic)
+                        .GetValue(Object.FindObjectOfType<CrossSectionPanelGUIElement>());
+                    Assert.Equal(new[] { "FreeMode", "AlignToWorldspace", "AlignToModel" }, alignment.RegularDropDownContainer.DropDownItems.Select(row => row.Text));
+                    HandMenuBar.Choose(_app, alignment, "AlignToModel");
+                    Assert.Equal(BoxAlingmentType.AlignToModel, mediator.BoxWidgetGroupAlignmentType);
+                    var model = space.Models[0].transform;
+                    _app.Session.InFrame(() => model.rotation = Quaternion.Euler(0, 30, 0) * model.rotation);
+                    _app.Session.Tick();
+                    Assert.True(Quaternion.Angle(model.rotation, box.transform.rotation) < 0.01f);
+
+                    // With no model in the space, aligning the box to the model asks the user to import one.
+                    HandMenuBar.Choose(_app, alignment, "FreeMode");
+                    foreach (var aresModel in space.Models.ToList())
+                    {
+                        _app.Session.InFrame(() => _app.Session.SceneComponent<SceneViewManager>().DeleteModel(aresModel.ModelFile));
+                        Assert.True(_app.Session.TickUntil(() => !space.Models.Contains(aresModel), 10));
+                    }
+                    HandMenuBar.Choose(_app, alignment, "AlignToModel");
+                    Assert.Equal("Import a model to align the box to it", Object.FindObjectOfType<HudNotification>().ToastMessageWorldspace.CurrentMessage);
+                });
+            }
+            finally
+            {
+                hand.Dispose();
+                _app.Session.InFrame(() => mediator.UpdateBoxWidgetGroupAlignment(BoxAlingmentType.FreeMode));
+                if (box != null && box.IsActive)
+                    _app.Session.InFrame(() => ((CrossSectionWidgetUi)typeof(CrossSectionWidget).GetField("_crossSectionWidgetUi", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(box))._deleteButton.TriggerOnClick());
+                HandMenuBar.CloseTools(_app);
                 var history = CalnoDex.GetService<ICalriNiaUserActionsHistoryService>();
                 while (history.CanUndo) _app.Session.InFrame(history.Undo);
             }
