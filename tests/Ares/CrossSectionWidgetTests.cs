@@ -94,7 +94,9 @@ namespace Tests.Ares
                         Assert.True(_app.Session.TickUntil(() => !space.Models.Contains(aresModel), 10));
                     }
                     HandMenuBar.Choose(_app, alignment, "AlignToModel");
-                    Assert.Equal("Import a model to align the box to it", Object.FindObjectOfType<HudNotification>().ToastMessageWorldspace.CurrentMessage);
+                    // The box shows it as it next follows its alignment.
+                    var toast = Object.FindObjectOfType<HudNotification>().ToastMessageWorldspace;
+                    Assert.True(_app.Session.TickUntil(() => toast.CurrentMessage == "Import a model to align the box to it", 2), toast.CurrentMessage);
                 });
             }
             finally
