@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using CalriNia.Services.ApplicationSettingsProvider;
 using CalriNia.VeldeLin.Definitions.ApplicationSettingsProvider;
+using CalriNia.VeldeLin.Utilities.TypeUtils;
 using static CalriNia.Player.Ares.AresConfigurations;
 
 namespace CalriNia.Player.Ares
@@ -49,15 +50,19 @@ namespace CalriNia.Player.Ares
         /// <summary>The formats of the import settings (035 CADImportProgressHandler's key prefixes) and their choices.</summary>
         static readonly string[] ImportFormats =
             { "HLCAD", "GLTF", "JT", "OBJ", "FBX", "CATIAV5", "INVENTOR", "PRT", "SOLIDEDGE", "SOLIDWORKS", "STEP", "STL", "USD", "AssetBundle", "Default" };
-        static readonly string[] Scales = { "1", "0.1", "0.01", "0.001" }, UpVectors = { "Y", "Z" }, Units = { "mm", "cm", "m", "in", "ft" };
+        /// <remarks>035 casts a chosen index straight to its enum (CADFileImporter's ScaleType, UpVector, ImportUnit): the choices
+        /// are the enums' values in their order.</remarks>
+        static readonly string[] Scales = { "1000:1", "100:1", "10:1", "1:1", "1:10", "1:100", "1:1000" }, UpVectors = { "X", "Y", "Z", "-X", "-Y", "-Z" },
+            Units = { "mm", "cm", "dm", "m", "in", "ft" };
 
-        /// <summary>The import settings: per format the scale, up vector and unit choices (drop-downs; the first chosen).</summary>
+        /// <summary>The import settings: per format the scale, up vector and unit choices (drop-downs), chosen as 035 names its defaults
+        /// (GetSettingsByPrefix: 1:1 scale, Y up) and in metres (no importer converts units: a model's unit is the engine's metre).</summary>
         static BaseCategorySettingsContainerConfiguration ImportCategory()
         {
             var items = new List<(string, SettingsValueTypes, object)>();
             foreach (var format in ImportFormats)
                 foreach (var key in new[] { "Scale", "UpVector", "ImportUnit" })
-                    items.Add((format + key, SettingsValueTypes.Enumeration, 0));
+                    items.Add((format + key, SettingsValueTypes.Enumeration, key == "UpVector" ? (int)UpVector.Y : key == "Scale" ? System.Array.IndexOf(Scales, "1:1") : (int)ImportUnit.Meter));
             var category = SettingsCategory("Import",
                 item => item.EnumValue = Choices(item.Key.EndsWith("Scale") ? Scales : item.Key.EndsWith("UpVector") ? UpVectors : Units), items.ToArray());
             return category;

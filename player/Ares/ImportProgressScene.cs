@@ -12,7 +12,7 @@ namespace CalriNia.Player.Ares
 {
     /// <summary>
     /// The loading cube of CAD imports (035 CADImportProgressHandler's GUI profile) as its art holds it: a localized caption for
-    /// each creation state the cube shows, the tool bar toggles' caption and buttons, the cube's body (a sub-cube with its
+    /// each creation state the cube shows, the tool bar toggles' caption and step buttons, the cube's body (a sub-cube with its
     /// renderer) and the localized-string component on the loader's texts (the toggles read it).
     /// </summary>
     public static class ImportProgressScene
@@ -43,6 +43,9 @@ namespace CalriNia.Player.Ares
                     child.transform.SetParent(toggle.transform, false);
                     SerializedData.Set(toggle, field, child.AddComponent(type));
                 }
+                // The step buttons call the toggle's steps (the art's persistent calls).
+                UnityEditor.Events.UnityEventTools.AddVoidPersistentListener(toggle.transform.Find("previousButton").GetComponent<Interactable>().OnClick, toggle.PreviousButtonClicked);
+                UnityEditor.Events.UnityEventTools.AddVoidPersistentListener(toggle.transform.Find("nextButton").GetComponent<Interactable>().OnClick, toggle.NextButtonClicked);
             }
             // The cube's body: a sub-cube that grows with the progress, whose renderer the handler measures to fit the model into it.
             var cube = profile.Loader.GetComponentInChildren<LoadingCube>(true);

@@ -49,7 +49,8 @@ namespace Tests.Ares
                 _app.Session.Click(window.SelectionFlatHeader.Tabs[0].Tab.gameObject.Button("Button"));
                 var nextTool = window.GetComponentInChildren<SelectionPanel>().transform.Find("_selectionToolToggle/_nextButton");
                 // The panel's first tool, point and commit: the hand's ray from above the housing takes the first part it hits.
-                hand.Click(housing.center + Vector3.up * 3, Vector3.down);
+                // The ray aims beside the top's centre (a ray along the edge two triangles share hits neither).
+                hand.Click(housing.center + new Vector3(0.1f, 3, 0.1f), Vector3.down);
                 Assert.Equal(new[] { "Housing" }, Selected());
 
                 // Steps to the next tool, pulls its widget (once it has spawned) to where the widget's pose puts it and applies.
