@@ -372,15 +372,30 @@ namespace CalriNia.Player.Ares
             return master;
         }
 
-        /// <summary>The global input handlers: a prefab with 003's global pointer handler, for every platform.</summary>
+        /// <summary>The global input handlers: a prefab with 003's global pointer handler, and the palm-up rig (a constraint per hand), for
+        /// every platform.</summary>
         static CalriNiaInputHandlerConfiguration GlobalPointerHandlers()
         {
             var prefab = Engine.CreatePrefab("Global Pointer Input Handler");
             prefab.AddComponent<CalriNiaGlobalPointerInputHandler>();
             var configuration = new CalriNiaInputHandlerConfiguration();
             SerializedData.Set(configuration, "_targetPlatforms", new CalriNia.VeldeLin.Utilities.PlatformUtils.GUIPlatformParameters());
-            SerializedData.Set(configuration, "_inputHandlers", new List<GameObject> { prefab });
+            SerializedData.Set(configuration, "_inputHandlers", new List<GameObject> { prefab, PalmUpConstraint(Handedness.Left), PalmUpConstraint(Handedness.Right) });
             return configuration;
+        }
+
+        /// <summary>A hand's palm-up constraint (003), which 035's quick-access and hand menu mediators take from the input handlers: its
+        /// solver handler tracks the hand's palm, and its activate and deactivate events raise its palm detected and lost events.</summary>
+        static GameObject PalmUpConstraint(Handedness hand)
+        {
+            var prefab = Engine.CreatePrefab(hand + " Hand Constraint Palm Up");
+            var handler = prefab.AddComponent<Microsoft.MixedReality.Toolkit.Utilities.Solvers.SolverHandler>();
+            SerializedData.Set(handler, "trackedTargetType", TrackedObjectType.HandJoint);
+            SerializedData.Set(handler, "trackedHandedness", hand);
+            var palmUp = prefab.AddComponent<CalriNiaHandConstraintPalmUp>();
+            UnityEditor.Events.UnityEventTools.AddVoidPersistentListener(palmUp.OnHandActivate, palmUp.RaiseHandPalmDetectedEvent);
+            UnityEditor.Events.UnityEventTools.AddVoidPersistentListener(palmUp.OnHandDeactivate, palmUp.RaiseHandPalmLostEvent);
+            return prefab;
         }
 
         /// <summary>The fallback input handler: a prefab with ARES's fallback pointer handler (035), which takes modal priority while pressed.</summary>

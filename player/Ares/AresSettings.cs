@@ -29,7 +29,9 @@ namespace CalriNia.Player.Ares
             SettingsCategory("MxInk", ("MxInkControllerId", SettingsValueTypes.Int, 0)), SettingsCategory("Other", ("AudioStreaming", SettingsValueTypes.Bool, false)), ImportCategory(),
             // The app world's indicator: an AppWorldVisibility (0 hidden).
             SettingsCategory("AppLifecycle", ("ShowAppWorldObjectAdvanced", SettingsValueTypes.Int, 0)),
-            SettingsCategory("HandAttachment", ("HandCaptureUiSelectedColor", SettingsValueTypes.Int, 0), ("HandAnimationUiSelectedColor", SettingsValueTypes.Int, 0)),
+            SettingsCategory("HandAttachment", ("HandCaptureUiSelectedColor", SettingsValueTypes.Int, 0), ("HandAnimationUiSelectedColor", SettingsValueTypes.Int, 0),
+                // The hands whose raised palm shows the quick access menu's panel (035 QuickAccessMenuMediator; both: any hand).
+                ("LeftHand", SettingsValueTypes.Bool, true), ("RightHand", SettingsValueTypes.Bool, true)),
             // 035's hand capture keeps its animation colours (JSON) in this category (not shown in the window).
             SettingsCategory("MY_SETTINGS", item => SerializedData.Set(item, "_exposed", false), ("HandAnimationColors", SettingsValueTypes.String, "")),
             // Last, the AR and VR tabs (035's settings window offers its last two tabs by the streamed device's type); the VR page

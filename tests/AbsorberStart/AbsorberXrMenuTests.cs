@@ -40,10 +40,11 @@ namespace Tests.AbsorberStart
             return opened;
         }
 
-        /// <summary>The user holds the advance gesture: the settings menu shows while it is held.</summary>
+        /// <summary>The user holds the advance gesture: the settings menu shows while it is held (on the raised palm the hand menu's
+        /// palm-up constraint holds only while the palm faces the camera).</summary>
         static GameObject OpenSettings(AbsorberSession session)
         {
-            XrHand.Raise(0f).AdvanceGesture();
+            XrHand.Raise(70f).AdvanceGesture();
             Assert.True(session.RunUntil(() => GameObject.Find("SettingsMenu") != null), "the settings did not show");
             return GameObject.Find("SettingsMenu");
         }

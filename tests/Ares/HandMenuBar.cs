@@ -27,7 +27,12 @@ namespace Tests.Ares
             Assert.True(app.Session.TickUntil(() => handMenu.IsInitialized));
             handMenu.SetCurrentHandedness(Handedness.Right);
             handMenu.OpenGUI();
-            GameObject bar = handMenu.HandMenubarController.GetMenuObject();
+            return PressOnBar(app, handMenu.HandMenubarController.GetMenuObject(), entry);
+        }
+
+        /// <summary>Opens the shown menu bar's buttons and presses the entry's button; returns the bar.</summary>
+        public static GameObject PressOnBar(AresAppFixture app, GameObject bar, string entry)
+        {
             app.Session.Click(bar.Button("menubarToggleAction"));
             bar.GetComponent<HandMenubarGUIElement>().OpenMenubarAnimationCompleted();
             app.Session.Click(bar.Button(entry));
@@ -105,6 +110,18 @@ namespace Tests.Ares
             CoreServices.InputSystem.RaiseHandJointsUpdated(_source, Handedness.Right,
                 new Dictionary<TrackedHandJoint, MixedRealityPose> { [TrackedHandJoint.IndexTip] = new MixedRealityPose(position, Quaternion.identity) });
             Assert.True(_app.Session.TickUntil(arrived, 5));
+        }
+
+        /// <summary>Turns the palm, below and ahead of the head, to the head or away from it (the palm joint's forward runs along the
+        /// fingers, its up out of the back of the hand).</summary>
+        public void TurnPalm(bool toTheHead)
+        {
+            var head = Camera.main.transform;
+            CoreServices.InputSystem.RaiseHandJointsUpdated(_source, Handedness.Right, new Dictionary<TrackedHandJoint, MixedRealityPose>
+            {
+                [TrackedHandJoint.Palm] = new MixedRealityPose(head.position + head.forward * 0.4f - head.up * 0.2f,
+                    Quaternion.LookRotation(head.up, toTheHead ? head.forward : -head.forward))
+            });
         }
 
         /// <summary>An air tap (the app takes one tap a tenth of a second).</summary>

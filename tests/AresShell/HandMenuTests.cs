@@ -1,8 +1,15 @@
+using System.Linq;
+using CalriNia.ARES.GlobalGUI.Toggles;
 using CalriNia.ARES.Systems.AboutMenu;
+using CalriNia.ARES.Systems.ApplicationSettings;
 using CalriNia.ARES.Systems.HandMenu;
+using CalriNia.ARES.Systems.Hierarchy;
+using CalriNia.ARES.Systems.QuickAccess;
 using CalriNia.ARES.Systems.SceneManagement;
+using CalriNia.VeldeLin.Core.Application;
 using CalriNia.VeldeLin.Core.GUI;
 using Microsoft.MixedReality.Toolkit.Utilities;
+using Tests.Ares;
 using Tests.CalriNiaServices;
 using UnityEngine;
 using Xunit;
@@ -12,7 +19,8 @@ namespace Tests.AresShell
     /// <summary>
     /// The palm-up hand menu: its bar's about button opens the about window through the hand menu's routing, attached to the
     /// menu anchor; detached with its own button, the menu is tracked as detached and the about button attaches it again;
-    /// closed with its close button, it leaves the hand menu's bookkeeping.
+    /// closed with its close button, it leaves the hand menu's bookkeeping. A raised right palm opens the quick access menu and
+    /// the bar beside it, as the settings' hands allow.
     /// </summary>
     [Collection(AresAppCollection.Name)]
     public class HandMenuTests
@@ -66,6 +74,74 @@ namespace Tests.AresShell
             {
                 if (Object.FindObjectOfType<AboutWindow>() != null) _app.Session.InFrame(Object.FindObjectOfType<AboutMenuManager>().CloseGUI);
                 handMenu.CloseGUI();
+            }
+        }
+
+        [Fact]
+        public void ARaisedRightPalmOpensTheQuickAccessMenuAndTheBarAndTurnedAwayOrLostClosesThem()
+        {
+            Assert.True(_app.AllServicesInitialized);
+            var quickAccess = Object.FindObjectOfType<QuickAccessMenuMediator>();
+            var handMenu = _app.Session.Container.Resolve<HandMenubarMediator>();
+            var settings = Object.FindObjectOfType<SettingsManager>();
+            Assert.True(_app.Session.WaitUntilInitialized(quickAccess));
+            Assert.True(_app.Session.TickUntil(() => handMenu.IsInitialized && settings.IsSettingsInitialized));
+            bool Open() => quickAccess.QuickAccessMenuObject != null && handMenu.IsGuiMediatorActive;
+            bool Closed() => quickAccess.QuickAccessMenuObject == null && !handMenu.IsGuiMediatorActive;
+            var exceptions = new System.Collections.Concurrent.ConcurrentQueue<string>();
+            void OnLog(string condition, string stackTrace, LogType type)
+            {
+                if (type == LogType.Exception) exceptions.Enqueue(condition + "\n" + stackTrace);
+            }
+            Application.logMessageReceivedThreaded += OnLog;
+            var hand = new RightHand(_app);
+            try
+            {
+                // A palm facing away opens nothing; turned to the head, it opens the quick access menu with its panel and the bar on
+                // the right hand, whose hierarchy button opens the hierarchy window.
+                hand.TurnPalm(false);
+                _app.Session.TickUntil(() => false, 1);
+                Assert.True(Closed());
+                hand.TurnPalm(true);
+                Assert.True(_app.Session.TickUntil(Open, 5));
+                Assert.True(quickAccess.QuickAccessMenuObject.QuickAccessBasePanel.activeSelf);
+                GameObject bar = handMenu.HandMenubarController.GetMenuObject();
+                Assert.True(bar.transform.Find("rightHandPanel").gameObject.activeSelf);
+                HandMenuBar.PressOnBar(_app, bar, "hierarchyMenuAction_RightHand");
+                var hierarchy = Object.FindObjectOfType<SpaceManagerGuiElement>();
+                Assert.NotNull(hierarchy);
+                _app.Session.Click(hierarchy.gameObject.Button("Close"));
+
+                // The palm turned away closes both; raised again, the hand lost closes them too.
+                hand.TurnPalm(false);
+                Assert.True(_app.Session.TickUntil(Closed, 5));
+                hand.TurnPalm(true);
+                Assert.True(_app.Session.TickUntil(Open, 5));
+                hand.Dispose();
+                hand = null;
+                Assert.True(_app.Session.TickUntil(Closed, 5));
+
+                // Only the left hand chosen in the settings window: the right palm opens the bar, but not the quick access panel.
+                settings.OpenGUI();
+                var window = SettingsWindowTests.ClickTab(_app, settings, "HandAttachment");
+                Object.FindObjectsOfType<SettingsBoolGUIType>().Single(w => w.Key == "RightHand").GetComponentInChildren<CheckmarkToggle>().Toggle();
+                _app.Session.Click(window.Button("Save"));
+                Assert.True(_app.Session.TickUntil(() => Object.FindObjectOfType<SettingMenuGUIElement>() == null, 10));
+                hand = new RightHand(_app);
+                hand.TurnPalm(true);
+                Assert.True(_app.Session.TickUntil(Open, 5));
+                Assert.False(quickAccess.QuickAccessMenuObject.QuickAccessBasePanel.activeSelf);
+                hand.TurnPalm(false);
+                Assert.True(_app.Session.TickUntil(Closed, 5));
+                _app.Session.TickUntil(() => false, 1);
+                Assert.Empty(exceptions);
+            }
+            finally
+            {
+                Application.logMessageReceivedThreaded -= OnLog;
+                hand?.Dispose();
+                if (Object.FindObjectOfType<SettingMenuGUIElement>() != null) _app.Session.InFrame(settings.CloseGUI);
+                CalnoDex.ApplicationSettingsProvider.TrySetValueToSettings("HandAttachment", "RightHand", true, false);
             }
         }
     }

@@ -61,15 +61,15 @@ namespace Tests.AresShell
         private GameObject OpenOnCategoryTab(SettingsManager settings, string category = Category)
         {
             settings.OpenGUI();
-            return ClickTab(settings, category);
+            return ClickTab(_app, settings, category);
         }
 
         /// <summary>Clicks the open window's tab of the category; returns the window.</summary>
-        private GameObject ClickTab(SettingsManager settings, string category)
+        internal static GameObject ClickTab(AresAppFixture app, SettingsManager settings, string category)
         {
             var window = Object.FindObjectOfType<SettingMenuGUIElement>().gameObject;
             int tab = ((System.Collections.Generic.List<string>)Tabs.GetValue(settings)).IndexOf(category);
-            _app.Session.Click(window.GetComponentInChildren<SettingsMenuFlatHeader>().ConfigTabs[tab].GetComponentInChildren<Microsoft.MixedReality.Toolkit.UI.Interactable>());
+            app.Session.Click(window.GetComponentInChildren<SettingsMenuFlatHeader>().ConfigTabs[tab].GetComponentInChildren<Microsoft.MixedReality.Toolkit.UI.Interactable>());
             return window;
         }
 
@@ -136,14 +136,14 @@ namespace Tests.AresShell
                 Assert.Equal(tabs.Where(c => c != Vr), enabled);
                 foreach (var category in enabled)
                 {
-                    var window = ClickTab(settings, category);
+                    var window = ClickTab(_app, settings, category);
                     _app.Session.Tick();
                     var page = window.GetComponent<SettingMenuGUIElement>().SettingsItemsParent.Find(category);
                     Assert.All(page.GetComponentsInChildren<SettingsUiRect>(true), row => Assert.True(row.GetComponentInChildren<SettingsValueGUIType>(true) != null, category + ": " + row.name));
                 }
 
                 // ShowMainMenu unticked, then reset: the setting and its row are back to the default.
-                var general = ClickTab(settings, "General");
+                var general = ClickTab(_app, settings, "General");
                 var row = Object.FindObjectsOfType<SettingsBoolGUIType>().Single(w => w.Key == "ShowMainMenu");
                 bool Ticked() => row.transform.Find("Toggle/Checkmark").gameObject.activeSelf;
                 row.GetComponentInChildren<CheckmarkToggle>().Toggle();

@@ -99,7 +99,7 @@ namespace Tests.CalriNiaServices
             {
                 input.RaiseSourceDetected(hand, controller);
                 input.RaiseHandJointsUpdated(hand, Handedness.Left, new Dictionary<TrackedHandJoint, MixedRealityPose>
-                    { [TrackedHandJoint.Palm] = new MixedRealityPose(new Vector3(0, 1, 0.3f), Quaternion.identity) });
+                    { [TrackedHandJoint.Palm] = new MixedRealityPose(new Vector3(0, 1, 0.3f), Quaternion.LookRotation(Vector3.up, Camera.main.transform.forward)) }); // turned to the camera
                 _app.Session.Tick(2);
                 Assert.Equal(new[] { "detected Left" }, events);
                 input.RaiseSourceLost(hand, controller);

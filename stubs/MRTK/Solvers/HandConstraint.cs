@@ -1,5 +1,6 @@
 // Stand-in for MRTK2's Microsoft.MixedReality.Toolkit.Utilities.Solvers.HandConstraint: keeps the object beside a tracked hand and
 // raises events when a hand becomes or stops being the tracked one.
+using Microsoft.MixedReality.Toolkit.Input;
 using UnityEngine;
 using UnityEngine.Events;
 
@@ -56,8 +57,19 @@ namespace Microsoft.MixedReality.Toolkit.Utilities.Solvers
 
         public override void SolverUpdate()
         {
+            // The active hand is let go before the handler looks for a hand again: the deactivate listeners ask the handler which
+            // hand it was, and a lost hand is no longer the handler's.
+            if (lastHandedness != Handedness.None &&
+                !(CoreServices.GetInputSystemDataProvider<IMixedRealityHandJointService>()?.IsHandTracked(lastHandedness) == true && IsValidHand(lastHandedness)))
+            {
+                onHandDeactivate?.Invoke();
+                onLastHandLost?.Invoke();
+                lastHandedness = Handedness.None;
+            }
+
             SolverHandler?.RefreshTrackedObject();
             Handedness current = SolverHandler != null ? SolverHandler.CurrentTrackedHandedness : Handedness.None;
+            if (current != Handedness.None && !IsValidHand(current)) current = Handedness.None;
             if (current != lastHandedness)
             {
                 if (lastHandedness != Handedness.None)
@@ -82,5 +94,8 @@ namespace Microsoft.MixedReality.Toolkit.Utilities.Solvers
                 GoalRotation = target.rotation;
             }
         }
+
+        /// <summary>Whether the tracked hand may hold the object (any tracked hand here).</summary>
+        protected virtual bool IsValidHand(Handedness hand) => true;
     }
 }
