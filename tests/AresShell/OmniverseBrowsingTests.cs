@@ -50,6 +50,10 @@ namespace Tests.AresShell
                 HandMenuBar.Press(_app, "hierarchyMenuAction_RightHand");
                 _app.Session.Click(UnityEngine.Object.FindObjectOfType<SpaceManagerGuiElement>().gameObject.Button("_loadObjectButton"));
                 Assert.True(_app.Session.TickUntil(() => UnityEngine.Object.FindObjectOfType<FileBrowserGuiElement>() != null, 5));
+                // The lists the window is filling (each folder shown is listed over frames; one still filling when the window closes
+                // throws on the closed window in a later test).
+                int filling = 0;
+                browser.FileBrowserGuiElement.OneFileLoadedAndReady += (done, _) => filling += done ? -1 : 1;
                 // Licensed, the window offers its Omniverse toggle and lets the user switch folders (demo mode disables both).
                 browser.GUIElementGUIController.SetOmniverseToggleEnabled(true);
                 browser.DisableSwitchDirectories = false;
@@ -87,6 +91,7 @@ namespace Tests.AresShell
 
                 _app.Session.Click(browser.FileBrowserGuiElement.gameObject.Button("_localDriveToggle"));
                 Assert.IsNotType<OmniDirectory>(Shown());
+                Assert.True(_app.Session.TickUntil(() => filling <= 0, 10));
             }
             finally
             {

@@ -81,6 +81,7 @@ namespace Tests.AresShell
                 if (type == LogType.Exception) exceptions.Enqueue(message + "\n" + stackTrace);
             }
             bool asked = false;
+            RightHand hand = null;
             System.Action<CalriNia.VeldeLin.Definitions.NotificationService.ICalriNiaNotificationContainer> onShown = shown => asked |= shown == question;
             Application.logMessageReceivedThreaded += OnLog;
             CalnoDex.NotificationService.NotificationRequested += onShown;
@@ -103,7 +104,9 @@ namespace Tests.AresShell
                 // The user is in the add selection mode and raises the palm: the menu shows the tools picked, and 0.1 s later the
                 // toggles show the mode.
                 _app.Session.InFrame(() => modes.ChangeToSelectionMode(SelectionModes.Add));
-                _app.Session.InFrame(quickAccess.OpenGUI);
+                hand = new RightHand(_app);
+                hand.TurnPalm(true);
+                Assert.True(_app.Session.TickUntil(() => quickAccess.QuickAccessMenuObject != null, 5));
                 var menu = Object.FindObjectOfType<QuickAccessMenu>().gameObject;
                 Assert.True(new[] { "realignSpaceByQRButton", "addButton", "replaceButton" }.All(b => menu.Button(b).gameObject.activeSelf));
                 float opened = Time.time;
@@ -116,7 +119,7 @@ namespace Tests.AresShell
                 // the scan's animation ends, and the question's "move the world" puts the app world on it, upright.
                 var entry = menu.Button("realignSpaceByQRButton").GetComponent<Microsoft.MixedReality.Toolkit.UI.Interactable>();
                 Assert.True(entry.IsEnabled);
-                _app.Session.InFrame(() => entry.TriggerOnClick(true)); // on the panel a palm shows (the player's rig raises none)
+                _app.Session.Click(entry);
                 Assert.NotNull(Object.FindObjectOfType<ImageTrackingGUIReticule>());
                 var head = Camera.main.transform;
                 var marker = new Pose(head.position + head.forward * 0.6f, Quaternion.Euler(30f, 60f, 0f));
@@ -127,8 +130,10 @@ namespace Tests.AresShell
                 Assert.Equal(60f, world.eulerAngles.y, 1);
                 Assert.True(Vector3.Angle(Vector3.up, world.up) < 0.01f);
 
-                // Back on the app's own device, the hierarchy window's realign button on the model's row: the model stands on the
-                // next code scanned.
+                // The palm turned away; back on the app's own device, the hierarchy window's realign button on the model's row: the
+                // model stands on the next code scanned.
+                hand.TurnPalm(false);
+                Assert.True(_app.Session.TickUntil(() => quickAccess.QuickAccessMenuObject == null, 5));
                 loader.AcceptRemoteClient("HoloLens 2", new IsarConnectionInfo());
                 Assert.True(_app.Session.TickUntil(() => CalnoDex.AppWorldService.CurrentDeviceType == IsarDeviceType.None, 10));
                 HandMenuBar.Press(_app, "hierarchyMenuAction_RightHand");
@@ -146,6 +151,7 @@ namespace Tests.AresShell
             {
                 Application.logMessageReceivedThreaded -= OnLog;
                 CalnoDex.NotificationService.NotificationRequested -= onShown;
+                hand?.Dispose();
                 foreach (var row in new[] { "GeneralMode", "SelectionMode" })
                     CalnoDex.ApplicationSettingsProvider.TrySetValueToSettings("ToolCustomization", row, new MultiEnum(new List<int> { 0 }), false);
                 _app.Session.InFrame(quickAccess.CloseGUI);
