@@ -15,12 +15,7 @@ namespace CalriNia.Player.Ares
         {
             var panel = GuiScene.Profile<CollisionToolsPanelGUIProfile>(sceneComponent(typeof(HandCollisionPanelGUIMediator))).GUIPrefab;
             foreach (var field in new[] { "_handOutlineToggle", "_handOutlinePlusToggle", "_handIntersectionToggle", "_handRejectionToggle" })
-            {
-                var toggle = ((Component)SerializedData.Get(panel, field)).GetComponent<Interactable>();
-                toggle.NumOfDimensions = 2;
-                toggle.InteractableEvents.Add(new InteractableEvent
-                    { Name = "OnToggle", ClassName = nameof(InteractableOnToggleReceiver), AssemblyQualifiedName = typeof(InteractableOnToggleReceiver).AssemblyQualifiedName });
-            }
+                GuiPrefabs.Toggle(((Component)SerializedData.Get(panel, field)).GetComponent<Interactable>());
         }
     }
 }

@@ -1,4 +1,3 @@
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using CalriNia.ARES.Systems.Hierarchy;
@@ -41,10 +40,7 @@ namespace Tests.Ares
             var tool = _app.Session.Container.Resolve<ComparingTool>();
             var shown = new List<string>();
             System.Action<ICalriNiaNotificationContainer> onShown = container => shown.Add(((ScriptableObject)container).name);
-            var exceptions = new ConcurrentQueue<string>();
-            void OnLog(string condition, string stackTrace, LogType type) { if (type == LogType.Exception) exceptions.Enqueue(condition + "\n" + stackTrace); }
             CalnoDex.GetService<ICalriNiaNotificationService>().NotificationRequested += onShown;
-            Application.logMessageReceivedThreaded += OnLog;
             GameObject panel = null;
             Component Control(string viewModel, string name) => panel.transform.Find(viewModel + "/" + name);
             void Press(string viewModel, string command) => _app.Session.Click(Control(viewModel, command));
@@ -55,63 +51,64 @@ namespace Tests.Ares
                     .Single(row => row.Value == valve).transform.Find("SelectButton"));
             try
             {
-                var tools = HandMenuBar.OpenTool(_app, ContentCreationMode.ComparingObjects);
-                panel = Object.FindObjectOfType<ComparingPanel>().gameObject;
-                _app.Session.Click(tools.gameObject.Button("Detach"));
-                HandMenuBar.Press(_app, "hierarchyMenuAction_RightHand");
-                // The valves' rows stand at the list's end (below the models loaded before): the user scrolls there.
-                var list = Object.FindObjectOfType<SpaceManagerGuiElement>().GetComponentInChildren<CalriNia.ARES.GlobalGUI.ScrollableLists.AresScrollableList>();
-                _app.Session.InFrame(() => list.ScrollVerticalValueAbsolute(list.LastScrollId));
-                Press(nameof(ComparingSelectionViewModel), "SelectBaseObjectCommand");
-                Pick(valveA);
-                Assert.Equal("ValveA", Name("BaseObjectNameTxt"));
-                Press(nameof(ComparingSelectionViewModel), "SelectStackedObjectCommand");
-                Pick(valveA);
-                Assert.True(_app.Session.TickUntil(() => shown.Contains("_selectedSameObjectTwiceWarning"), 2));
-                Assert.Null(tool.StackedElement.Model);
-                Assert.Equal("", Name("StackedObjectNameTxt"));
-                Press(nameof(ComparingSelectionViewModel), "SelectStackedObjectCommand");
-                Pick(valveB);
-                Assert.Equal("ValveB", Name("StackedObjectNameTxt"));
-                _app.Session.TickUntil(() => false, 1);
-                Assert.DoesNotContain("_modelsDifferentPositionWarning", shown);
+                _app.Session.WithoutExceptions(() =>
+                {
+                    var tools = HandMenuBar.OpenTool(_app, ContentCreationMode.ComparingObjects);
+                    panel = Object.FindObjectOfType<ComparingPanel>().gameObject;
+                    _app.Session.Click(tools.gameObject.Button("Detach"));
+                    HandMenuBar.Press(_app, "hierarchyMenuAction_RightHand");
+                    // The valves' rows stand at the list's end (below the models loaded before): the user scrolls there.
+                    var list = Object.FindObjectOfType<SpaceManagerGuiElement>().GetComponentInChildren<CalriNia.ARES.GlobalGUI.ScrollableLists.AresScrollableList>();
+                    _app.Session.InFrame(() => list.ScrollVerticalValueAbsolute(list.LastScrollId));
+                    Press(nameof(ComparingSelectionViewModel), "SelectBaseObjectCommand");
+                    Pick(valveA);
+                    Assert.Equal("ValveA", Name("BaseObjectNameTxt"));
+                    Press(nameof(ComparingSelectionViewModel), "SelectStackedObjectCommand");
+                    Pick(valveA);
+                    Assert.True(_app.Session.TickUntil(() => shown.Contains("_selectedSameObjectTwiceWarning"), 2));
+                    Assert.Null(tool.StackedElement.Model);
+                    Assert.Equal("", Name("StackedObjectNameTxt"));
+                    Press(nameof(ComparingSelectionViewModel), "SelectStackedObjectCommand");
+                    Pick(valveB);
+                    Assert.Equal("ValveB", Name("StackedObjectNameTxt"));
+                    _app.Session.TickUntil(() => false, 1);
+                    Assert.DoesNotContain("_modelsDifferentPositionWarning", shown);
 
-                // The box: on A's centre, the larger valve's size on each axis; its planes clip A and B across the user's x axis (the
-                // valve's axis closest to it).
-                var camera = Camera.main.transform;
-                var box = tool.ComparingBoundBox;
-                var (basePlane, comparandPlane) = (box.BaseClippingPlane, box.ComparandClippingPlane);
-                Assert.True(Vector3.Distance(body.bounds.center, box.transform.position) < 1e-3f, box.transform.position.ToString());
-                Assert.True(Vector3.Distance(new Vector3(2, 3, 1), box.transform.lossyScale) < 1e-3f, box.transform.lossyScale.ToString());
-                Assert.Equal(new[] { body }, basePlane.GetRenderersCopy());
-                Assert.Equal(new[] { stem }, comparandPlane.GetRenderersCopy());
-                Assert.True(basePlane.IsKeywordOn && comparandPlane.IsKeywordOn);
-                Assert.Equal(1, Mathf.Abs(Vector3.Dot(basePlane.transform.up, camera.right)), 3);
-                Assert.Equal(-1, Vector3.Dot(basePlane.transform.up, comparandPlane.transform.up), 3);
+                    // The box: on A's centre, the larger valve's size on each axis; its planes clip A and B across the user's x axis (the
+                    // valve's axis closest to it).
+                    var camera = Camera.main.transform;
+                    var box = tool.ComparingBoundBox;
+                    var (basePlane, comparandPlane) = (box.BaseClippingPlane, box.ComparandClippingPlane);
+                    Assert.True(Vector3.Distance(body.bounds.center, box.transform.position) < 1e-3f, box.transform.position.ToString());
+                    Assert.True(Vector3.Distance(new Vector3(2, 3, 1), box.transform.lossyScale) < 1e-3f, box.transform.lossyScale.ToString());
+                    Assert.Equal(new[] { body }, basePlane.GetRenderersCopy());
+                    Assert.Equal(new[] { stem }, comparandPlane.GetRenderersCopy());
+                    Assert.True(basePlane.IsKeywordOn && comparandPlane.IsKeywordOn);
+                    Assert.Equal(1, Mathf.Abs(Vector3.Dot(basePlane.transform.up, camera.right)), 3);
+                    Assert.Equal(-1, Vector3.Dot(basePlane.transform.up, comparandPlane.transform.up), 3);
 
-                Press(nameof(ComparingViewModel), "YAxisCommand");
-                Assert.Equal(CompareAxis.YAxis, tool.DataModel.Axis);
-                Assert.Equal(1, Mathf.Abs(Vector3.Dot(basePlane.transform.up, camera.up)), 3);
+                    Press(nameof(ComparingViewModel), "YAxisCommand");
+                    Assert.Equal(CompareAxis.YAxis, tool.DataModel.Axis);
+                    Assert.Equal(1, Mathf.Abs(Vector3.Dot(basePlane.transform.up, camera.up)), 3);
 
-                // A-to-B marks A and B and hides the box: its planes clip no more.
-                Press(nameof(ComparingViewModel), "EnableAtoBMode");
-                _app.Session.Tick(2);
-                Assert.True(valveA.GetProperty<ElementAToBModeProperty>() is { Value: true, IsElementAMode: true });
-                Assert.True(valveB.GetProperty<ElementAToBModeProperty>() is { Value: true, IsElementAMode: false });
-                Assert.False(basePlane.IsKeywordOn || comparandPlane.IsKeywordOn);
+                    // A-to-B marks A and B and hides the box: its planes clip no more.
+                    Press(nameof(ComparingViewModel), "EnableAtoBMode");
+                    _app.Session.Tick(2);
+                    Assert.True(valveA.GetProperty<ElementAToBModeProperty>() is { Value: true, IsElementAMode: true });
+                    Assert.True(valveB.GetProperty<ElementAToBModeProperty>() is { Value: true, IsElementAMode: false });
+                    Assert.False(basePlane.IsKeywordOn || comparandPlane.IsKeywordOn);
 
-                Press(nameof(ComparingViewModel), "ResetOptionsCommand");
-                _app.Session.TickUntil(() => false, 1);
-                Assert.True(box == null);
-                Assert.Null(tool.BaseElement.Model);
-                Assert.Equal("", Name("BaseObjectNameTxt"));
-                Assert.False(valveA.GetProperty<ElementAToBModeProperty>().Value || valveB.GetProperty<ElementAToBModeProperty>().Value);
-                Assert.Empty(exceptions);
+                    Press(nameof(ComparingViewModel), "ResetOptionsCommand");
+                    _app.Session.TickUntil(() => false, 1);
+                    Assert.True(box == null);
+                    Assert.Null(tool.BaseElement.Model);
+                    Assert.Equal("", Name("BaseObjectNameTxt"));
+                    Assert.False(valveA.GetProperty<ElementAToBModeProperty>().Value || valveB.GetProperty<ElementAToBModeProperty>().Value);
+                });
             }
             finally
             {
                 CalnoDex.GetService<ICalriNiaNotificationService>().NotificationRequested -= onShown;
-                Application.logMessageReceivedThreaded -= OnLog;
                 if (panel != null) Press(nameof(ComparingViewModel), "ResetOptionsCommand");
                 HandMenuBar.CloseTools(_app);
                 _app.Session.InFrame(_app.Session.SceneComponent<SpaceManagerMediator>().CloseGUI);

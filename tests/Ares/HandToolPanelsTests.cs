@@ -36,9 +36,6 @@ namespace Tests.Ares
         private readonly AresAppFixture _app;
         public HandToolPanelsTests(AresAppFixture app) => _app = app;
 
-        /// <summary>Runs the user's steps; a second of frames after them, the log holds no exception from them.</summary>
-        private void WithoutExceptions(Action steps) => _app.Session.WithoutExceptions(steps);
-
         private static T Field<T>(object owner, string name) =>
             (T)owner.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(owner);
 
@@ -51,7 +48,7 @@ namespace Tests.Ares
             var hand = new RightHand(_app);
             try
             {
-                WithoutExceptions(() =>
+                _app.Session.WithoutExceptions(() =>
                 {
                     // The tracked hand's model joins the hand capture as it starts.
                     Assert.True(_app.Session.TickUntil(() => mediator.ActiveRiggedHandObjects.Count > 0, 2));
@@ -115,7 +112,7 @@ namespace Tests.Ares
             var hand = new RightHand(_app);
             try
             {
-                WithoutExceptions(() =>
+                _app.Session.WithoutExceptions(() =>
                 {
                     Assert.True(_app.Session.TickUntil(() => hands.ActiveRiggedHandObjects.Count > 0, 2));
                     var rigged = Assert.Single(hands.ActiveRiggedHandObjects);
@@ -151,7 +148,7 @@ namespace Tests.Ares
             var hand = new RightHand(_app);
             try
             {
-                WithoutExceptions(() =>
+                _app.Session.WithoutExceptions(() =>
                 {
                     Assert.True(_app.Session.TickUntil(() => hands.ActiveRiggedHandObjects.Count > 0, 2));
                     var rigged = Assert.Single(hands.ActiveRiggedHandObjects);
@@ -212,7 +209,7 @@ namespace Tests.Ares
             var model = ImportedModel.Import(_app, "animated", AnimatedGltf());
             try
             {
-                WithoutExceptions(() =>
+                _app.Session.WithoutExceptions(() =>
                 {
                     HandMenuBar.OpenTool(_app, ContentCreationMode.ObjectAnimation);
                     var panel = Object.FindObjectOfType<ObjectAnimationPanel>();

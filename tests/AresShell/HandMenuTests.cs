@@ -88,57 +88,52 @@ namespace Tests.AresShell
             Assert.True(_app.Session.TickUntil(() => handMenu.IsInitialized && settings.IsSettingsInitialized));
             bool Open() => quickAccess.QuickAccessMenuObject != null && handMenu.IsGuiMediatorActive;
             bool Closed() => quickAccess.QuickAccessMenuObject == null && !handMenu.IsGuiMediatorActive;
-            var exceptions = new System.Collections.Concurrent.ConcurrentQueue<string>();
-            void OnLog(string condition, string stackTrace, LogType type)
-            {
-                if (type == LogType.Exception) exceptions.Enqueue(condition + "\n" + stackTrace);
-            }
-            Application.logMessageReceivedThreaded += OnLog;
-            var hand = new RightHand(_app);
+            RightHand hand = null;
             try
             {
-                // A palm facing away opens nothing; turned to the head, it opens the quick access menu with its panel and the bar on
-                // the right hand, whose hierarchy button opens the hierarchy window.
-                hand.TurnPalm(false);
-                _app.Session.TickUntil(() => false, 1);
-                Assert.True(Closed());
-                hand.TurnPalm(true);
-                Assert.True(_app.Session.TickUntil(Open, 5));
-                Assert.True(quickAccess.QuickAccessMenuObject.QuickAccessBasePanel.activeSelf);
-                GameObject bar = handMenu.HandMenubarController.GetMenuObject();
-                Assert.True(bar.transform.Find("rightHandPanel").gameObject.activeSelf);
-                HandMenuBar.PressOnBar(_app, bar, "hierarchyMenuAction_RightHand");
-                var hierarchy = Object.FindObjectOfType<SpaceManagerGuiElement>();
-                Assert.NotNull(hierarchy);
-                _app.Session.Click(hierarchy.gameObject.Button("Close"));
+                _app.Session.WithoutExceptions(() =>
+                {
+                    hand = new RightHand(_app);
+                    // A palm facing away opens nothing; turned to the head, it opens the quick access menu with its panel and the bar on
+                    // the right hand, whose hierarchy button opens the hierarchy window.
+                    hand.TurnPalm(false);
+                    _app.Session.TickUntil(() => false, 1);
+                    Assert.True(Closed());
+                    hand.TurnPalm(true);
+                    Assert.True(_app.Session.TickUntil(Open, 5));
+                    Assert.True(quickAccess.QuickAccessMenuObject.QuickAccessBasePanel.activeSelf);
+                    GameObject bar = handMenu.HandMenubarController.GetMenuObject();
+                    Assert.True(bar.transform.Find("rightHandPanel").gameObject.activeSelf);
+                    HandMenuBar.PressOnBar(_app, bar, "hierarchyMenuAction_RightHand");
+                    var hierarchy = Object.FindObjectOfType<SpaceManagerGuiElement>();
+                    Assert.NotNull(hierarchy);
+                    _app.Session.Click(hierarchy.gameObject.Button("Close"));
 
-                // The palm turned away closes both; raised again, the hand lost closes them too.
-                hand.TurnPalm(false);
-                Assert.True(_app.Session.TickUntil(Closed, 5));
-                hand.TurnPalm(true);
-                Assert.True(_app.Session.TickUntil(Open, 5));
-                hand.Dispose();
-                hand = null;
-                Assert.True(_app.Session.TickUntil(Closed, 5));
+                    // The palm turned away closes both; raised again, the hand lost closes them too.
+                    hand.TurnPalm(false);
+                    Assert.True(_app.Session.TickUntil(Closed, 5));
+                    hand.TurnPalm(true);
+                    Assert.True(_app.Session.TickUntil(Open, 5));
+                    hand.Dispose();
+                    hand = null;
+                    Assert.True(_app.Session.TickUntil(Closed, 5));
 
-                // Only the left hand chosen in the settings window: the right palm opens the bar, but not the quick access panel.
-                settings.OpenGUI();
-                var window = SettingsWindowTests.ClickTab(_app, settings, "HandAttachment");
-                Object.FindObjectsOfType<SettingsBoolGUIType>().Single(w => w.Key == "RightHand").GetComponentInChildren<CheckmarkToggle>().Toggle();
-                _app.Session.Click(window.Button("Save"));
-                Assert.True(_app.Session.TickUntil(() => Object.FindObjectOfType<SettingMenuGUIElement>() == null, 10));
-                hand = new RightHand(_app);
-                hand.TurnPalm(true);
-                Assert.True(_app.Session.TickUntil(Open, 5));
-                Assert.False(quickAccess.QuickAccessMenuObject.QuickAccessBasePanel.activeSelf);
-                hand.TurnPalm(false);
-                Assert.True(_app.Session.TickUntil(Closed, 5));
-                _app.Session.TickUntil(() => false, 1);
-                Assert.Empty(exceptions);
+                    // Only the left hand chosen in the settings window: the right palm opens the bar, but not the quick access panel.
+                    settings.OpenGUI();
+                    var window = SettingsWindowTests.ClickTab(_app, settings, "HandAttachment");
+                    Object.FindObjectsOfType<SettingsBoolGUIType>().Single(w => w.Key == "RightHand").GetComponentInChildren<CheckmarkToggle>().Toggle();
+                    _app.Session.Click(window.Button("Save"));
+                    Assert.True(_app.Session.TickUntil(() => Object.FindObjectOfType<SettingMenuGUIElement>() == null, 10));
+                    hand = new RightHand(_app);
+                    hand.TurnPalm(true);
+                    Assert.True(_app.Session.TickUntil(Open, 5));
+                    Assert.False(quickAccess.QuickAccessMenuObject.QuickAccessBasePanel.activeSelf);
+                    hand.TurnPalm(false);
+                    Assert.True(_app.Session.TickUntil(Closed, 5));
+                });
             }
             finally
             {
-                Application.logMessageReceivedThreaded -= OnLog;
                 hand?.Dispose();
                 if (Object.FindObjectOfType<SettingMenuGUIElement>() != null) _app.Session.InFrame(settings.CloseGUI);
                 CalnoDex.ApplicationSettingsProvider.TrySetValueToSettings("HandAttachment", "RightHand", true, false);
