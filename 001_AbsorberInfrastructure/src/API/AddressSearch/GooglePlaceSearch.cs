@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -41,13 +42,13 @@ namespace _Absorber.Infrastructure.API.AddressSearch
                 
                 var addressReturn = new List<AbsorberMapExtensions.LocationWithNameAndZoom>();
                 // Hebrew input asks for Hebrew results, and any other input asks for US English.
-                var lang = ContainsHebrew(partialAddress) ? "he" : "en-US";
+                var lang = ContainsHebrew(partialAddress ?? "") ? "he" : "en-US";
                 // With no registered definition the key is empty, and the request is still sent.
                 var apiKey = ServiceLocator.GetByType<PlacesSearchDefinition>()?.FirstOrDefault()?.Definition.ApiKey ?? "";
                 var url =
                     $"https://maps.googleapis.com/maps/api/place/textsearch/json?query=" +
                     $"{Uri.EscapeDataString(partialAddress ?? "")}" +
-                    $"{(useLocation ? $"&location={(float)location.Latitude}%2C{(float)location.Longitude}" : "")}" +
+                    $"{(useLocation ? $"&location={((float)location.Latitude).ToString(CultureInfo.InvariantCulture)}%2C{((float)location.Longitude).ToString(CultureInfo.InvariantCulture)}" : "")}" +
                     $"&radius=10000" +
                     $"&language={lang}" +
                     $"&key={apiKey}";
