@@ -17,7 +17,7 @@ namespace _Absorber.Infrastructure.AbsorberApp.Previews
         private static Camera _camObj;
         private readonly GameObject _previewTarget;
        
-        private Vector3 _modelPosition = Vector3.one  * OrthographicForwardOffset;
+        private Vector3 _modelPosition = Vector3.forward  * OrthographicForwardOffset;
         private Quaternion _modelRotation = Quaternion.identity;
         private Vector3 _modelScale = Vector3.one;
         
