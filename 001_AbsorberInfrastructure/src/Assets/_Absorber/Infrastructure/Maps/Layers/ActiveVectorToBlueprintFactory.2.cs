@@ -50,6 +50,7 @@ namespace Assets._Absorber.Infrastructure.Maps.Layers
             // made.
             if (_blueprintPool.TryGet(feature.Id.IntegerValue, out var blueprint) && blueprint != null)
             {
+                ConfigureBlueprint(blueprint, feature);
                 return blueprint;
             }
 
