@@ -151,7 +151,8 @@ namespace _Absorber.Infrastructure.Devices.Gimbal
 
             // If OnEnable returned early, the working texture may never have been created.
             if (_workingTexture == null) return;
-            Destroy(_workingTexture);
+            if (Application.isPlaying) Destroy(_workingTexture);
+            else DestroyImmediate(_workingTexture);
         }
 
         public void Update()
