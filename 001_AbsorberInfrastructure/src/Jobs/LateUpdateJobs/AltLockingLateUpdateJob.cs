@@ -212,7 +212,7 @@ namespace _Absorber.Infrastructure.Jobs.LateUpdateJobs
             // A location change on a locked element reports an unlock on the next dispatch.
             if (nativeData.AltLocked)
             {
-                nativeData.LockUpdatedFrame = true;
+                nativeData.PendingUnlock = true;
             }
 
             nativeData.AltLocked = false;
@@ -235,6 +235,7 @@ namespace _Absorber.Infrastructure.Jobs.LateUpdateJobs
             public int FramesToLock;
             public bool AltLocked;
             public bool LockUpdatedFrame;
+            public bool PendingUnlock;
             public LatLonAlt EstimatedLockedLocation;
             public LatLonAlt LocatablePosition;
             public Matrix4x4 BackingTransformMat;
@@ -263,8 +264,10 @@ namespace _Absorber.Infrastructure.Jobs.LateUpdateJobs
             public void Execute(int index, TransformAccess visualsTransform)
             {
                 var data = JobData[index];
-                // Cleared every frame, so the flag marks only a transition made in this run.
-                data.LockUpdatedFrame = false;
+                // Reset every frame to any unlock raised by UpdateJobData, so the flag marks only
+                // transitions since the last run.
+                data.LockUpdatedFrame = data.PendingUnlock;
+                data.PendingUnlock = false;
 
                 if (!data.AltLocked && data.FramesToLock < FramesToLockAlt)
                 {
