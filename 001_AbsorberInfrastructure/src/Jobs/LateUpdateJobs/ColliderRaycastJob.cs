@@ -151,8 +151,13 @@ namespace _Absorber.Infrastructure.Jobs.LateUpdateJobs
             {
                 if (!IsValid[index]) return;
                 var hit = RaycastHits[index];
-                // A valid ray that hits nothing yields a zero point, and the target is moved
-                // there.
+                // A valid ray that hits nothing yields a zero point; it is marked invalid, so the
+                // target keeps its position.
+                if (hit.colliderInstanceID == 0)
+                {
+                    IsValid[index] = false;
+                    return;
+                }
                 Locations[index] = hit.point;
             }
         }
