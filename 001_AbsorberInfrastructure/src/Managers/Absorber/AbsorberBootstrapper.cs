@@ -228,6 +228,12 @@ namespace _Absorber.Infrastructure.Managers.Absorber
         
         private void SetTransportLayer()
         {
+            // Without settings, the transport keeps the address it already has.
+            if (ApplicationSettingsManager.Instance.Settings == null)
+            {
+                return;
+            }
+
             SetupTransportLayerInternal(
                 ApplicationSettingsManager.Instance.Settings.ServerSettings.ServerIP,
                 ApplicationSettingsManager.Instance.Settings.ServerSettings.ServerPort
@@ -264,7 +270,7 @@ namespace _Absorber.Infrastructure.Managers.Absorber
             MultiplayerRoleFlags activeRole = MultiplayerRolesManager.ActiveMultiplayerRoleMask;
             // Hosts if settings say so, if the play-mode role is ClientAndServer, or in
             // DeveloperMode. Otherwise it joins as a client.
-            if (ApplicationSettingsManager.Instance.Settings.PlayerSettings.IsHost || 
+            if (ApplicationSettingsManager.Instance.Settings?.PlayerSettings.IsHost == true || 
                 activeRole == MultiplayerRoleFlags.ClientAndServer ||
                 ApplicationSettingsManager.Instance.ApplicationMode.HasFlag(ApplicationMode.DeveloperMode))
             {
@@ -332,7 +338,7 @@ namespace _Absorber.Infrastructure.Managers.Absorber
         private static void OnTransportFailure()
         {
             // If we are showing UI, transport losing connection at start of game is expected
-            if (Application.isEditor || !ApplicationSettingsManager.Instance.Settings.HideDebugGUI)
+            if (Application.isEditor || !(ApplicationSettingsManager.Instance.Settings?.HideDebugGUI ?? true))
             {
                 return;
             }
@@ -351,7 +357,7 @@ namespace _Absorber.Infrastructure.Managers.Absorber
                 Logger.ZLogInformation($"Client disconnected from server: {reason}");
             
             // If we are showing UI, server shutting down on client is expected.
-            if (Application.isEditor || !ApplicationSettingsManager.Instance.Settings.HideDebugGUI)
+            if (Application.isEditor || !(ApplicationSettingsManager.Instance.Settings?.HideDebugGUI ?? true))
             {
                 return;
             }
