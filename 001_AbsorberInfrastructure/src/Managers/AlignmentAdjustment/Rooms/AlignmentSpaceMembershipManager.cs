@@ -50,6 +50,10 @@ namespace _Absorber.Infrastructure.Managers.AlignmentAdjustment.Rooms
 
             _originDictionary.OnDictionaryChanged += OnOriginDictionaryChanged;
             AlignmentAdjustmentManager.Instance.OnAlignmentSpaceDataUpdated += OnAlignmentSpaceDataUpdated;
+            if (IsServer)
+            {
+                NetworkManager.OnClientDisconnectCallback += OnClientDisconnected;
+            }
             OnAlignmentSpaceDataUpdated();
         }
 
@@ -59,6 +63,18 @@ namespace _Absorber.Infrastructure.Managers.AlignmentAdjustment.Rooms
 
             _originDictionary.OnDictionaryChanged -= OnOriginDictionaryChanged;
             AlignmentAdjustmentManager.Instance.OnAlignmentSpaceDataUpdated -= OnAlignmentSpaceDataUpdated;
+            if (NetworkManager != null)
+            {
+                NetworkManager.OnClientDisconnectCallback -= OnClientDisconnected;
+            }
+        }
+
+        private void OnClientDisconnected(ulong clientId)
+        {
+            if (_originDictionary.ContainsKey(clientId))
+            {
+                _originDictionary.Remove(clientId);
+            }
         }
 
         public override void OnDestroy()
