@@ -48,8 +48,10 @@ namespace _Absorber.Infrastructure.Managers.Connection.AbsServer.ServiceImpl {
 
         public void SendMessage(MessageNotificationResponse message) {
             // Puts the message into the Inbox for each of the launchers, which are subscribed to messages
-            foreach (var handler in _messageHandlers.Values) {
-                handler.EnqueueMessage(message);
+            lock (_messageHandlers) {
+                foreach (var handler in _messageHandlers.Values) {
+                    handler.EnqueueMessage(message);
+                }
             }
         }
 
@@ -70,10 +72,10 @@ namespace _Absorber.Infrastructure.Managers.Connection.AbsServer.ServiceImpl {
 
                 // This Creates and associates a sequential queue on this server for messages sent to this launcher
                 var handler = new AbsRespStreamContainer<MessageNotificationResponse>(responseStream,
-                    () => { _messageHandlers.Remove(launcherGuid); });
+                    () => { lock (_messageHandlers) { _messageHandlers.Remove(launcherGuid); } });
                 // Add throws if this launcher id already has a handler, so a second Subscribe from
                 // the same launcher ends in the catch below and its stream gets only the greeting.
-                _messageHandlers.Add(launcherGuid, handler);
+                lock (_messageHandlers) { _messageHandlers.Add(launcherGuid, handler); }
                 // Keeps the gRPC call open for as long as the queue is processed; once this task
                 // completes, the server stream ends for the client.
                 await handler.ProcessQueue();
@@ -85,14 +87,16 @@ namespace _Absorber.Infrastructure.Managers.Connection.AbsServer.ServiceImpl {
 
         public override Task<GenericResponse> Unsubscribe(MessageSubscriptionRequest request,
             ServerCallContext context) {
-            if (_messageHandlers.TryGetValue(request.LauncherGuid, out var handler)) {
-                // Disposed before removal; the handler's own removal callback may also remove the
-                // same key, and a second Remove on a missing key just returns false.
-                handler.Dispose();
-                _messageHandlers.Remove(request.LauncherGuid);
-                return Task.FromResult(new GenericResponse() {
-                    Result = Result.Ok
-                });
+            lock (_messageHandlers) {
+                if (_messageHandlers.TryGetValue(request.LauncherGuid, out var handler)) {
+                    // Disposed before removal; the handler's own removal callback may also remove the
+                    // same key, and a second Remove on a missing key just returns false.
+                    handler.Dispose();
+                    _messageHandlers.Remove(request.LauncherGuid);
+                    return Task.FromResult(new GenericResponse() {
+                        Result = Result.Ok
+                    });
+                }
             }
 
             // An unknown or already removed launcher gets an error result rather than an
