@@ -91,7 +91,15 @@ namespace _Absorber.Infrastructure.Managers.Connection.ServerConnection
                 {
                     if (_requestQueue.TryTake(out var request, Timeout.Infinite, tokenSource.Token))
                     {
-                        SendRequestAsync(request, tokenSource.Token);
+                        SendRequestAsync(request, tokenSource.Token).ContinueWith(t =>
+                        {
+                            Logger.ZLogError($"{t.Exception}");
+                            responceCallback(new IServerConnection.AbsorberResponce
+                            {
+                                message = new GenericResponse { Description = t.Exception?.GetBaseException().Message ?? "Cancelled", Result = global::Absorber.Protocol.Result.Nack },
+                                metadata = request.metadata
+                            });
+                        }, TaskContinuationOptions.NotOnRanToCompletion);
                     }
                 }
                 catch (OperationCanceledException)
