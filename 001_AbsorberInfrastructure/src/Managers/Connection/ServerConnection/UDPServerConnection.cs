@@ -88,15 +88,15 @@ namespace _Absorber.Infrastructure.Managers.Connection.ServerConnection
 
         protected override Task MessageInWork()
         {
-            // StartNew with an async lambda returns a Task<Task>; the outer task finishes at the
-            // first await, not when the receive loop ends.
-            return Task.Factory.StartNew(async () =>
+            // Task.Run unwraps the async lambda, so the returned task finishes when the receive
+            // loop ends.
+            return Task.Run(async () =>
             {
                 bool firstMessage = true;
                 using (UdpClient client = new UdpClient(_msgInEndpoint))
                 {
-                    // Any exception ends the loop for good; a socket error is logged and no
-                    // further packets are received until this work is started again.
+                    // A socket error ends the loop for good; it is logged and no further packets
+                    // are received until this work is started again.
                     while (!_clientCancelled && !tokenSource.Token.IsCancellationRequested)
                     {
                         try
@@ -150,7 +150,7 @@ namespace _Absorber.Infrastructure.Managers.Connection.ServerConnection
                                 await UniTask.SwitchToMainThread();
                                 Logger.ZLogError($"{e}");
                             });
-                            return;
+                            continue;
                         }
                     }
                 }
@@ -229,9 +229,9 @@ namespace _Absorber.Infrastructure.Managers.Connection.ServerConnection
             {
                 try
                 {
-                    // deviceId has the form "collector:sensor", which never parses as a ushort, so
-                    // sensorId falls back to 0 unless a caller supplies a bare number.
-                    ushort.TryParse(msg.deviceId, out var sensorId);
+                    // deviceId has the form "collector:sensor"; the part after the colon is parsed,
+                    // and a bare number is parsed whole.
+                    ushort.TryParse(msg.deviceId?.Substring(msg.deviceId.IndexOf(':') + 1), out var sensorId);
                     byte[] built = OsprotoProtocol.Build(new OsprotoPacket(msg.collectorId, sensorId, _counter++, (MessageId)msg.metadata["topic"], msg.serializedMessage));
                     // Requires the message to carry "topic" and "endpoint" metadata; a missing key
                     // throws and is only logged below.
