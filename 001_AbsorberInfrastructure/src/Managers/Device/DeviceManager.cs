@@ -346,6 +346,8 @@ namespace _Absorber.Infrastructure.Managers.Device
                 _idToIdMessageMap.Remove(deviceId);
             }
 
+            _devicesAwaitingBuild.Remove(deviceId);
+
             if (device == null || data == null)
             {
                 return false;
