@@ -290,6 +290,7 @@ namespace _Absorber.Infrastructure.Managers.Map
             // the same name replaces the earlier one.
             _tilesetPinLookup.Value[tilesetName] =
                 new NetworkBehaviourReference(behaviour);
+            _tilesetPinLookup.CheckDirtyState();
 
             pin.PinMetadataUpdated += () => OnPinMetadataUpdated(pin);
         }
