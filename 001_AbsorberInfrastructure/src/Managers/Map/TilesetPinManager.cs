@@ -124,7 +124,10 @@ namespace _Absorber.Infrastructure.Managers.Map
         {
             // if trying to hide a tileset currently loading, despawn it
             if(GetTileStatus(data) == TileLoadStatus.InProgress)
+            {
                 DespawnTileset(data);
+                _currentlyLoadingTilesets.Remove(data);
+            }
             
             _hiddenTiles.Add(data);
             // Loaded pins are only made invisible, not despawned, so showing them again needs no
@@ -390,8 +393,10 @@ namespace _Absorber.Infrastructure.Managers.Map
             // the pin says its metadata has loaded.
             _currentlyLoadingTilesets.Add(pin.PinMetadata, pin);
             onTileLoadStatusChange?.Invoke(pin.PinMetadata, TileLoadStatus.InProgress);
-            // If cancelled, the entry stays in the loading set and no Shown status is raised.
-            await UniTask.WaitUntil(() => pin.IsMetadataLoaded, PlayerLoopTiming.Update, token);
+            // If cancelled, the entry stays in the loading set and no Shown status is raised. A pin
+            // hidden while loading is despawned and its entry removed, which also ends the wait.
+            await UniTask.WaitUntil(() => !_currentlyLoadingTilesets.ContainsValue(pin) || pin.IsMetadataLoaded, PlayerLoopTiming.Update, token);
+            if (!_currentlyLoadingTilesets.ContainsValue(pin)) return;
             _currentlyLoadingTilesets.Remove(pin.PinMetadata);
             onTileLoadStatusChange?.Invoke(pin.PinMetadata, TileLoadStatus.Shown);
         }
@@ -400,7 +405,13 @@ namespace _Absorber.Infrastructure.Managers.Map
         {
             // The indicator turns off only after every tracked load finishes. Clearing the list
             // afterwards lets the next spawn count as the first again.
-            await UniTask.WhenAll(_awaitLoadTasks);
+            int awaited = 0;
+            while (awaited < _awaitLoadTasks.Count)
+            {
+                var batch = _awaitLoadTasks.Skip(awaited).ToArray();
+                awaited = _awaitLoadTasks.Count;
+                await UniTask.WhenAll(batch);
+            }
             _awaitLoadTasks.Clear();
             AbsorberNetworkSingleton<AbsorberUINetworkEventRPC>.Instance.ToggleEvent(EventUIType.ModelTilesetLoading, false);
         }
