@@ -76,10 +76,18 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Devices.DataModels
                 Addressables.LoadAssetsAsync<AddressableDeviceDataModelDefaults>("DeviceDefaults",
                     RegisterDefaultsObject);
 
-            // Each handle bumps the counter only when it completes. If one times out, the counter
-            // never reaches two, and the model stays not ready and stuck in init.
-            AwaitHandleLoaded(handle1).Timeout(TimeoutTimeSpan).Forget();
-            AwaitHandleLoaded(handle2).Timeout(TimeoutTimeSpan).Forget();
+            // Each handle bumps the counter only when it completes. If one times out or fails, the
+            // model stays not ready and a later InitDataModel call may try again.
+            try
+            {
+                await UniTask.WhenAll(AwaitHandleLoaded(handle1).Timeout(TimeoutTimeSpan),
+                    AwaitHandleLoaded(handle2).Timeout(TimeoutTimeSpan));
+            }
+            catch (Exception e)
+            {
+                Logger.ZLogError($"Failed to load {nameof(AddressableDeviceDataModel)}: {e.Message}");
+                _isInInit = false;
+            }
         }
 
         private async UniTask AwaitHandleLoaded(AsyncOperationHandle op)
