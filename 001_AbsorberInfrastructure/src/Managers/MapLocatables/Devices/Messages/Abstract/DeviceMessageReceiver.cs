@@ -75,13 +75,15 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.Abstr
             SetOwnerChanged(0);
             // Clients retry after scene synchronisation, since the owner's NetworkObject may not
             // resolve at spawn time.
+            NetworkManager.Singleton.SceneManager.OnSynchronizeComplete -= SetOwnerChanged;
             NetworkManager.Singleton.SceneManager.OnSynchronizeComplete += SetOwnerChanged;
         }
 
         private void SetOwnerChanged(ulong clientId)
         {
-            // Each call adds another subscription, so repeated synchronisation events attach the
-            // handler again.
+            // Any earlier subscription is removed first, so repeated synchronisation events attach
+            // the handler only once.
+            _ownerObject.OnValueChanged -= OnOwnerChange;
             _ownerObject.OnValueChanged += OnOwnerChange;
             if(!_ownerObject.Value.TryGet(out var ownerNetworkObject)) { return; }
             OnOwnerChange(_ownerObject.Value, _ownerObject.Value);
@@ -119,7 +121,7 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.Abstr
             
             // Defers setup until the owner finishes building, or runs it at once if the owner
             // already has.
-            if (!Owner.IsFullyBuilt) { Owner.OnFullyBuilt += OnFullyBuilt; }
+            if (!Owner.IsFullyBuilt) { Owner.OnFullyBuilt -= OnFullyBuilt; Owner.OnFullyBuilt += OnFullyBuilt; }
             else { OnFullyBuilt(); }
         }
     }
