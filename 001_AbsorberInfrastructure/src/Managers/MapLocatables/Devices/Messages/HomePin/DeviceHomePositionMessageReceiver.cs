@@ -54,12 +54,13 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.HomeP
             
             // The destroyed pin is cleared from the map before the reference and altitude are
             // reset to default.
-            if (_homePin != null && _homePin.gameObject != null)
+            if (IsServer && _homePin != null && _homePin.gameObject != null)
             {
                 MapLocatableManager.Instance.DestroyMapLocatable(_homePin);
             }
             
             _homePin = null;
+            if (!IsServer) return;
             _homePinRef.Value = default;
             _homePinAlt.Value = default;
         }
