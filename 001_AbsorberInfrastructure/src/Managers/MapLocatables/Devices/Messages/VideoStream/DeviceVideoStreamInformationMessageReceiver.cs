@@ -69,8 +69,11 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.Video
 
             // Resets synced values on despawn so a reused instance does not start with the
             // previous device's stream or override.
-            _videoObjectReference.Value = new NetworkObjectReference();
-            _overrideData.Value = new NetworkVideoStreamInformation();
+            if (IsServer)
+            {
+                _videoObjectReference.Value = new NetworkObjectReference();
+                _overrideData.Value = new NetworkVideoStreamInformation();
+            }
 
             _errorState = false;
         }
