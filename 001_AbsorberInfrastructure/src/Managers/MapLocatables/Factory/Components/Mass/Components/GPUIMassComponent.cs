@@ -334,6 +334,8 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Factory.Components.Mas
             // reallocated.
             handle.Complete();
 
+            GetSliceIndexes(this, ref _startIndex, ref _endIndex);
+
             // Only this slice's range is uploaded to the GPU buffer.
             GPUInstancerAPI.UpdateVisibilityBufferWithNativeArray(manager, MapKey.prefabPrototype, worldMat[MapKey], _startIndex,
                 _startIndex, _cachedItemFactor);
@@ -429,6 +431,7 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Factory.Components.Mas
         {
             lock (_lock)
             {
+                CompleteSliceJobs(caller);
                 int newIndices = newSize - worldMat[caller.MapKey].Length;
 
                 Matrix4x4[] managedWorld = worldMat[caller.MapKey].ToArray();
@@ -455,6 +458,7 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Factory.Components.Mas
         {
             lock (_lock)
             {
+                CompleteSliceJobs(caller);
                 int indicesToRemove = endIndex - startIndex;
                 int oldLenght = worldMat[caller.MapKey].Length;
                 int newLength = worldMat[caller.MapKey].Length - indicesToRemove;
@@ -486,6 +490,15 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Factory.Components.Mas
                 worldMat[caller.MapKey].CopyFrom(newWorldMatrix4X4s.ToArray());
                 localMat[caller.MapKey].CopyFrom(newLocalMatrix4X4S.ToArray());
             }
+        }
+
+        /// <summary>
+        /// Completes the transform jobs of every component sharing the caller's prefab buffers.
+        /// </summary>
+        private static void CompleteSliceJobs(GPUIMassComponent caller)
+        {
+            if (!_sliceSizes.TryGetValue(caller.MapKey, out List<GPUISlice> slices)) return;
+            foreach (GPUISlice slice in slices) slice.component.handle.Complete();
         }
 
         /// <summary>
