@@ -57,10 +57,9 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Factory.Components {
                 // between objects are possible.
                 var guidId = Guid.NewGuid().ToString().Substring(0, 5);
                 CreateObject(mapLocatable, guidId);
-                mapLocatable.EventHandler.SubscribeToEvent(EventType.CreateEnd,
-                    _ => {
-                        DestroySimulationObject(guidId);
-                    });
+                mapLocatable.OnKill += _ => {
+                    DestroySimulationObject(guidId);
+                };
                 mapLocatable.OnKill += CleanupLocatable;
                 // The lookups are filled only once the locatable is fully built, so moves that
                 // arrive earlier find no entry.
