@@ -116,12 +116,12 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Match
         }
 
         /// <summary>
-        /// Re-registers with the updated data; it does not check _isRegistered, so calling a setter
-        /// while disabled registers the component anyway.
+        /// Re-registers with the updated data; while disabled nothing is registered, and OnEnable
+        /// registers with the current values.
         /// </summary>
         void UpdateRegistry()
         {
-            if (target == null)
+            if (target == null || !isActiveAndEnabled)
                 return;
 
             _mover = matchLogic == MatchLogic.TransformToTarget ? target : transform;
@@ -136,6 +136,7 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Match
                 UpdateJobScheduler.Register<EarlyMatchPositionJob, MatchPositionJobElement>(this, _jobData);
             else
                 UpdateJobScheduler.Register<MatchPositionJob, MatchPositionJobElement>(this, _jobData);
+            _isRegistered = true;
         }
 
     }
