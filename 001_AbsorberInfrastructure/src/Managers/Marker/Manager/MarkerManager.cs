@@ -219,7 +219,7 @@ namespace _Absorber.Infrastructure.Managers.Marker.Manager
         {
             foreach (var marker in MarkersInScene.Values)
                 if (marker)
-                    Destroy(marker);
+                    Destroy(marker.gameObject);
             MarkersInScene.Clear();
         }
     }
