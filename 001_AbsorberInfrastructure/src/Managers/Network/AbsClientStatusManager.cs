@@ -117,6 +117,10 @@ namespace _Absorber.Infrastructure.Managers.Network
         {
             var data = CurrentStatus;
             _isRecording = state;
+            var platform = data.Platform;
+            platform.IsRecording = state;
+            data.Platform = platform;
+            _platform.IsRecording = state;
             CurrentStatus = data;
         }
 
@@ -141,7 +145,7 @@ namespace _Absorber.Infrastructure.Managers.Network
             {
                 if (metadata.Data is bool b)
                 {
-                    isMuted = b;
+                    isMuted = !b;
                 }
             }
 
@@ -237,7 +241,7 @@ namespace _Absorber.Infrastructure.Managers.Network
             {
                 if (metadata.Data is bool b)
                 {
-                    isMuted = b;
+                    isMuted = !b;
                 }
             }
 
