@@ -173,6 +173,7 @@ namespace _Absorber.Infrastructure.Managers.Network
                     current = roomStatus;
 
                     var resp = BuildRoomStatusResponse();
+                    _roomStreams.RemoveAll(x => x.IsCancelled);
                     _roomStreams.ForEach(x => { x.EnqueueMessage(resp); });
                 }
 
