@@ -285,9 +285,9 @@ namespace _Absorber.Infrastructure.Managers.Network {
         }
 
         void OnDisconnect(ulong client) {
-            if (IsServer && client != NetworkManager.ServerClientId){ return; }
             Logger.Debug(this, $"Resetting ownership of {client} as they have disconnected");
             OwnershipStateSingleton.Instance.RemoveAllOwnership(client);
+            if (IsServer && client != NetworkManager.ServerClientId){ return; }
 
             Logger.Debug(this, "Performing cleanup on disconnect");
             SceneNetworkExtensions.DisconnectCleanup();
