@@ -123,6 +123,7 @@ namespace _Absorber.Infrastructure.Managers.Network.MapLocatable
         return;
       }
 
+      DetachKillHandler();
       _activeFollowTarget.Value = owner;
       _trackObjectCancellationSource?.Cancel();
       _trackObjectCancellationSource?.Dispose();
@@ -263,7 +264,17 @@ namespace _Absorber.Infrastructure.Managers.Network.MapLocatable
       _trackObjectCancellationSource?.Dispose();
       _trackObjectCancellationSource = null;
 
+      DetachKillHandler();
       _activeFollowTarget.Value = default;
+    }
+
+    private void DetachKillHandler()
+    {
+      if (_activeFollowTarget.Value.TryGet(out NetworkObject prevObj)
+          && prevObj.TryGetComponent(out UniversalMapLocatable prevLocatable))
+      {
+        prevLocatable.OnKill -= LocatableOnOnKill;
+      }
     }
   }
 }
