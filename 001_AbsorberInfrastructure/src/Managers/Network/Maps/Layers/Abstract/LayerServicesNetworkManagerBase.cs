@@ -195,10 +195,12 @@ namespace _Absorber.Infrastructure.Managers.Network.Maps.Layers.Abstract
             // This search works because equality compares Name only, so a probe with just the name
             // finds the stored entry. An unknown name gives -1 and is ignored.
             var result = _layerData.IndexOf(new TStruct { Name = layerData.Name });
-            if (result >= 0)
+            if (result < 0)
             {
-                _layerData.Set(result, layerData, true);
+                return;
             }
+
+            _layerData.Set(result, layerData, true);
 
             if (ServiceIsUnique == false)
             {
