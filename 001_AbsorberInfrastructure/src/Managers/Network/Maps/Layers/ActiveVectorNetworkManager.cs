@@ -118,8 +118,8 @@ namespace _Absorber.Infrastructure.Managers.Network.Maps.Layers
             if (!IsServer) return;
             
             _featureLocations.Clear();
-            // Each requester database is disposed and dropped, and RegisterLayer must be called
-            // again after a respawn.
+            // Each requester database is disposed and dropped; the requesters stay registered and
+            // get new databases when the next spawn restarts their loops.
             foreach (var value in _serverFeatureDatabases.Values) value.Dispose();
             _serverFeatureDatabases.Clear();
         }
@@ -133,7 +133,7 @@ namespace _Absorber.Infrastructure.Managers.Network.Maps.Layers
         /// <param name="requester">The <see cref="IActiveLayerRequester"/> to register.</param>
         public void RegisterLayer(IActiveLayerRequester requester)
         {
-            if (!IsServer) return;
+            if (!IsServer || _requestersServerOnly.Contains(requester)) return;
             _requestersServerOnly.Add(requester);
             _serverFeatureDatabases[requester] = new RequesterFeatureDatabase(requester,_featureData,_featureLocations);
             // Before spawn, the loop is started by OnNetworkSpawn for every registered requester
@@ -178,7 +178,11 @@ namespace _Absorber.Infrastructure.Managers.Network.Maps.Layers
         private void RequesterUpdateLoopEntry()
         {
             foreach (var requester in _requestersServerOnly)
+            {
+                if (!_serverFeatureDatabases.ContainsKey(requester))
+                    _serverFeatureDatabases[requester] = new RequesterFeatureDatabase(requester,_featureData,_featureLocations);
                 RequesterUpdateLoop(requester, despawnCancellationToken).Forget();
+            }
         }
         
 
