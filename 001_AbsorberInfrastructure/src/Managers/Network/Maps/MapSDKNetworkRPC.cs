@@ -336,6 +336,9 @@ namespace _Absorber.Infrastructure.Managers.Network.Maps
             _ownershipTokenSource = null;
             
             _map.CancelMapStateSmooth();
+
+            if (_mapOwnership.HasServerSuperOwnership)
+                _mapOwnership.ReturnOwnership(this);
         }
         
         private static Lazy<ILogger> _loggerLazy = new(() => ZLog.GetLogger<MapSDKNetworkRPC>());
