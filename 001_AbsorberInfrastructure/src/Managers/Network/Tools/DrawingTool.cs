@@ -58,6 +58,7 @@ namespace _Absorber.Infrastructure.Managers.Network.Tools
         }
 
         NetworkList<NetworkDrawingContainer> clientDrawingList;
+        private ulong? _forwardedSenderId;
         protected DrawnObject _currentDrawnObject = null;
 
         protected virtual void Awake()
@@ -112,7 +113,15 @@ namespace _Absorber.Infrastructure.Managers.Network.Tools
             // at its bare lat/long.
             Location mapCenter = MonoBehaviourSingleton<LocationMapService>.Instance.GetSurfaceLocationAtLocation(center);
 
-            GenerateDrawing_ServerRpc(drawingColor, size, mapCenter.ToNetworkLocation(), param);
+            _forwardedSenderId = param.Receive.SenderClientId;
+            try
+            {
+                GenerateDrawing_ServerRpc(drawingColor, size, mapCenter.ToNetworkLocation(), param);
+            }
+            finally
+            {
+                _forwardedSenderId = null;
+            }
         }
 
         /// <summary>
@@ -143,7 +152,8 @@ namespace _Absorber.Infrastructure.Managers.Network.Tools
 
             drawnObject.SetOwner(locatable);
 
-            ulong id = param.Receive.SenderClientId;
+            ulong id = _forwardedSenderId ?? param.Receive.SenderClientId;
+            NetworkObjectReference drawingReference = no;
 
             // Each call adds another entry for the sender; nothing here removes an earlier entry
             // first.
@@ -156,16 +166,20 @@ namespace _Absorber.Infrastructure.Managers.Network.Tools
             drawnObject.NetworkColor.Value = drawingColor;
             drawnObject.PointSize.Value = size;
 
-            // When the locatable is killed, the captured sender id removes its entry.
-            locatable.OnKill += _ => { DespawnDrawing(id); };
+            // When the locatable is killed, the captured sender id and drawing remove its entry.
+            locatable.OnKill += _ => { DespawnDrawing(id, drawingReference); };
         }
 
-        void DespawnDrawing(ulong ownerId)
+        void DespawnDrawing(ulong ownerId, NetworkObjectReference drawingReference)
         {
-            clientDrawingList.Remove(new NetworkDrawingContainer
+            for (int i = 0; i < clientDrawingList.Count; i++)
             {
-                clientId = ownerId
-            });
+                if (clientDrawingList[i].clientId == ownerId && clientDrawingList[i].networkObject.Equals(drawingReference))
+                {
+                    clientDrawingList.RemoveAt(i);
+                    return;
+                }
+            }
         }
 
         public virtual void UpdateColour(Color colour)
