@@ -26,9 +26,14 @@ namespace _Absorber.Infrastructure.Managers.SaveAndLoad {
     }
 
     [Serializable]
-    internal record struct ServiceSaveState : INetworkSerializeByMemcpy {
+    internal record struct ServiceSaveState : INetworkSerializable {
         public string activeTextureService;
         public string activeElevationService;
+
+        public void NetworkSerialize<T>(BufferSerializer<T> serializer) where T : IReaderWriter {
+            serializer.SerializeValue(ref activeTextureService);
+            serializer.SerializeValue(ref activeElevationService);
+        }
 
         /// <summary>
         /// Lets callers write var (texture, elevation) = state, with texture first.
