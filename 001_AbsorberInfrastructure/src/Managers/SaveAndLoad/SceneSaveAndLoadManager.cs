@@ -250,9 +250,10 @@ public partial class SceneSaveAndLoadManager : AbsorberNetworkSingleton<SceneSav
         }
 
         _saveResult = new UniTaskCompletionSource<SceneSaveResult>();
+        var saveResult = _saveResult;
         _rpcReplySource = CancellationTokenSource.CreateLinkedTokenSource(despawnCancellationToken);
         _rpcReplySource.Token.Register(() => {
-            _saveResult?.TrySetCanceled();
+            saveResult.TrySetCanceled();
         });
         _rpcReplySource.CancelAfter(_saveTimeout);
         SaveSceneState_ServerRPC(saveName);
@@ -313,8 +314,9 @@ public partial class SceneSaveAndLoadManager : AbsorberNetworkSingleton<SceneSav
         _saveResult = new UniTaskCompletionSource<SceneSaveResult>();
         _rpcReplySource = CancellationTokenSource.CreateLinkedTokenSource(despawnCancellationToken);
         var cancelToken = _rpcReplySource.Token;
+        var loadResult = _saveResult;
         cancelToken.Register(() => {
-            _saveResult?.TrySetCanceled();
+            loadResult.TrySetCanceled();
         });
         _rpcReplySource.CancelAfter(_loadTimeout);
         LoadSceneState_ServerRPC(saveName, isAutoSave);
@@ -949,6 +951,10 @@ public partial class SceneSaveAndLoadManager : AbsorberNetworkSingleton<SceneSav
     /// </summary>
     /// <param name="token">Cancellation token</param>
     private async UniTask AutoSaveSceneStateAsync(CancellationToken token) {
+        if (_isLoading.Value) {
+            return;
+        }
+
         // Attempt to generate save state for crucial components
         if (!TryGetSaveState(out var fullSaveState)) {
             Logger.Error(this, "Failed to get save state for autosave");
@@ -994,6 +1000,7 @@ public partial class SceneSaveAndLoadManager : AbsorberNetworkSingleton<SceneSav
     /// <param name="isShuttingDown">Whether application is shutting down</param>
     /// <returns> If scene state could be generated </returns>
     private bool TryGetSaveState([NotNullWhen(true)] out FullSaveState? save, bool isShuttingDown = false) {
+        var wasLoading = _isLoading.Value;
         try {
             if (!isShuttingDown) {
                 _isLoading.Value = true;
@@ -1074,7 +1081,7 @@ public partial class SceneSaveAndLoadManager : AbsorberNetworkSingleton<SceneSav
         } catch (Exception e) {
             Logger.Error(this, $"Failed to create save: {e}");
         } finally {
-            _isLoading.Value = false;
+            _isLoading.Value = wasLoading;
         }
 
         save = null;
