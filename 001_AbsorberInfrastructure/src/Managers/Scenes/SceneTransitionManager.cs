@@ -144,8 +144,9 @@ namespace _Absorber.Infrastructure.Managers.Scenes
             if (_initLoc != null)
                 ActiveMap.Current.SetPosition(_initLoc.Longitude, _initLoc.Latitude);
             //Call Session Component Inits befor loading our content data, this ensures everything gets the callback at close to the same time
-            foreach (ISessionComponent i in FindObjectsOfType<MonoBehaviour>().OfType<ISessionComponent>())
-                i.Init();
+            if (AbsorberNetworkSingleton<AbsorberNetworkManager>.Instance.ConnectionStatus == AbsorberNetworkManager.ConnectionType.Host)
+                foreach (ISessionComponent i in FindObjectsOfType<MonoBehaviour>().OfType<ISessionComponent>())
+                    i.Init();
 
             //After finishing up, load the content data
             ContentManager.InitializeAsync(destroyCancellationToken).Forget();
