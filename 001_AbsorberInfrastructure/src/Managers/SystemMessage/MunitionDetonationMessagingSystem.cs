@@ -76,11 +76,23 @@ namespace _Absorber.Infrastructure.Managers.SystemMessage
             messagePayload.ReadValueSafe(out ForceNetworkSerializeByMemcpy<FixedString64Bytes> receivedMessageMunitionName);
             messagePayload.ReadValueSafe(out ForceNetworkSerializeByMemcpy<NetworkLocation> receivedMessageLocation);
 
-            // A dedicated server only logs the message; a host also acts as a client and so shows
+            // A dedicated server logs the message; a host also acts as a client and so shows
             // the effect.
             if (IsServer && !IsHost)
             {
                 Logger.Trace(this, $"Server received GUID ({receivedMessageMunitionName.Value}) from client ({senderId})");
+            }
+
+            // The server relays a client's detonation to everyone.
+            if (IsServer && senderId != NetworkManager.ServerClientId)
+            {
+                SendMessage(receivedMessageMunitionName.Value, receivedMessageLocation.Value);
+
+                // A host shows the effect when its own copy of the relayed message arrives.
+                if (IsHost)
+                {
+                    return;
+                }
             }
 
             // Headless instances skip spawning the visual effect.
