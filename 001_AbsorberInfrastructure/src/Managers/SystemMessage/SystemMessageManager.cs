@@ -215,7 +215,7 @@ namespace _Absorber.Infrastructure.Managers.SystemMessage
             // read, and it is true only when the timeout finished first.
             var (_, delayResult, _) = await UniTask.WhenAny(delay, callbackReceived);
 
-            AbsorberNetworkSingleton<AbsorberUINetworkEventRPC>.Instance.ToggleEvent(EventUIType.CommsFailureHudText, !delayResult);
+            AbsorberNetworkSingleton<AbsorberUINetworkEventRPC>.Instance.ToggleEvent(EventUIType.CommsFailureHudText, delayResult);
             _awaitingResponse = false;
         }
 
