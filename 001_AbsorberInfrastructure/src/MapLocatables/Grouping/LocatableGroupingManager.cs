@@ -217,6 +217,7 @@ namespace _Absorber.Infrastructure.MapLocatables.Grouping
             }
 
             _activeBridgesServerOnly.Add(grouping.GroupingBridge);
+            grouping.OnKill += CleanOnKill;
 
 
             if (token.IsCancellationRequested) return;
