@@ -117,7 +117,7 @@ namespace _Absorber.Infrastructure.MapLocatables.LocatableCamera
                 {
                     VideoStreamUri = property.VideoUrl ?? "",
                     HorizontalResolution = 800,
-                    VerticalResolution = 800 * settings.AspectRatio,
+                    VerticalResolution = 800 / settings.AspectRatio,
                 };
                 _owner.UpdateMapLocatableCachedValue(streamInfo);
             }
