@@ -54,13 +54,14 @@ namespace _Absorber.Infrastructure.Maps.ActiveMap
         public static bool IsMapStatic => IsValidAndLoaded && !_hasMapMovedRecently;
         public static bool IsPointerHovering { get; private set; }
         /// <summary>
-        /// Current is dereferenced before the null guard in TryAssignComponent runs, so reading
-        /// this with no active map throws instead of logging.
+        /// Current is only dereferenced when set, so reading this with no active map logs an
+        /// error in TryAssignComponent and returns null.
         /// </summary>
-        public static MapSDKNetworkRPC? NetworkRPC => TryAssignComponent(_networkRPC, Current!.transform.parent);
+        public static MapSDKNetworkRPC? NetworkRPC =>
+            TryAssignComponent(_networkRPC, Current != null ? Current.transform.parent : null!);
 
         public static NetworkObjectOwnershipManager? NetworkOwnershipManager =>
-            TryAssignComponent(_ownershipManager, Current!.transform.parent);
+            TryAssignComponent(_ownershipManager, Current != null ? Current.transform.parent : null!);
 
         /// <summary>
         /// The cached renderer is looked up on Current itself, so it resolves to the map's own
