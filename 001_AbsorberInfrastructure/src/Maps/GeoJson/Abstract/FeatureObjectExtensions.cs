@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using _Absorber.Infrastructure.Maps.GeoJson.Impl;
 using _Absorber.Infrastructure.Maps.GeoJson.Manager;
 using _Absorber.Core.Maps.GeoJson.Core;
@@ -85,7 +86,7 @@ namespace _Absorber.Infrastructure.Maps.GeoJson.Abstract {
       // A fill with no parsable fill-opacity gets a separate opacity of 0, while the colour itself
       // may still carry alpha.
       var fillOpacity = 0f;
-      if (propertyDict.TryGetValue<string>("fill-opacity", out var localFillOpacity) && float.TryParse(localFillOpacity, out var intFillOpacity)) {
+      if (propertyDict.TryGetValue<string>("fill-opacity", out var localFillOpacity) && float.TryParse(localFillOpacity, NumberStyles.Float, CultureInfo.InvariantCulture, out var intFillOpacity)) {
         fillOpacity = intFillOpacity;
       }
       return new FeatureVisualizerFillProperty(fill, fillOpacity);
@@ -94,7 +95,7 @@ namespace _Absorber.Infrastructure.Maps.GeoJson.Abstract {
     private static FeatureVisualizerStrokeProperty BuildStrokeProperty(IAttributesTable propertyDict) {
       var strokeColor = GetColorFromProperties(propertyDict, "stroke", "stroke-opacity");
       var strokeOpacity = 0.75f; // default stroke opacity
-      if (propertyDict.TryGetValue<string>("stroke-opacity", out var localStrokeOpacity) && float.TryParse(localStrokeOpacity, out var intStrokeOpacity)) {
+      if (propertyDict.TryGetValue<string>("stroke-opacity", out var localStrokeOpacity) && float.TryParse(localStrokeOpacity, NumberStyles.Float, CultureInfo.InvariantCulture, out var intStrokeOpacity)) {
         strokeOpacity = intStrokeOpacity;
       }
 
@@ -113,21 +114,22 @@ namespace _Absorber.Infrastructure.Maps.GeoJson.Abstract {
     private static Color GetColorFromProperties(this IAttributesTable obj, string colorKey, string opacityKey) {
       Color color = new Color(0, 0, 0, 0);
       if (obj.TryGetValue<string>(colorKey, out var lineColor)) {
-        // A hex or named colour is only used when an opacity key is also present; float.Parse here
-        // throws on a non-numeric opacity.
-        if (ColorUtility.TryParseHtmlString(lineColor, out var parsedColor) && obj.TryGetValue<string>(opacityKey, out var localFillOpacity)) {
+        // A hex or named colour keeps its own alpha unless a numeric opacity value overrides it.
+        if (ColorUtility.TryParseHtmlString(lineColor, out var parsedColor)) {
           color = parsedColor;
-          color.a = float.Parse(localFillOpacity);
+          if (obj.TryGetValue<string>(opacityKey, out var localFillOpacity) && float.TryParse(localFillOpacity, NumberStyles.Float, CultureInfo.InvariantCulture, out var parsedOpacity)) {
+            color.a = parsedOpacity;
+          }
         }else if (ColorRegex.IsMatch(lineColor)) {
           var match = ColorRegex.Match(lineColor);
-          var red = float.Parse(match.Groups[1].Value) / 255f;
-          var green = float.Parse(match.Groups[2].Value) / 255f;
-          var blue = float.Parse(match.Groups[3].Value) / 255f;
-          var alpha = float.Parse(match.Groups[4].Value);
+          var red = float.Parse(match.Groups[1].Value, CultureInfo.InvariantCulture) / 255f;
+          var green = float.Parse(match.Groups[2].Value, CultureInfo.InvariantCulture) / 255f;
+          var blue = float.Parse(match.Groups[3].Value, CultureInfo.InvariantCulture) / 255f;
+          var alpha = float.Parse(match.Groups[4].Value, CultureInfo.InvariantCulture);
 
           color = new Color(red, green, blue, alpha); // RGBA color
 
-          if (obj.TryGetValue<string>(opacityKey, out var localOpacity) && float.TryParse(localOpacity, out var opacity)) {
+          if (obj.TryGetValue<string>(opacityKey, out var localOpacity) && float.TryParse(localOpacity, NumberStyles.Float, CultureInfo.InvariantCulture, out var opacity)) {
             color.a = opacity;
           }
         }
