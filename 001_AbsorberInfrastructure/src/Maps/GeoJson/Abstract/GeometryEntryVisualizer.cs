@@ -122,11 +122,11 @@ namespace _Absorber.Infrastructure.Maps.GeoJson.Abstract
 
             _trueLocation = location;
             // Must come before the transform move so subclasses see the new VisualLocation. The
-            // transform itself follows the true location, not the visual one.
+            // transform itself follows the visual location.
             RecalculateSurfaceElevation();
 
             // force update transform
-            transform.position = LocationMapService.Instance.MapToWorldPosition(_trueLocation.ToLocation());
+            transform.position = LocationMapService.Instance.MapToWorldPosition(_visualLocation.ToLocation());
 
             if (announceUpdate)
             {
