@@ -53,9 +53,10 @@ namespace _Absorber.Infrastructure.Maps.GeoJson.Abstract
 
         public void OnAltitudeLocked(NetworkLocation lockedLocation)
         {
-            _isLocked = true;
+            _isLocked = false;
             // Announces the update, so listeners learn the ground altitude that the lock found.
             UpdateLocation(lockedLocation, true);
+            _isLocked = true;
         }
 
         public void OnAltitudeUnlocked()
