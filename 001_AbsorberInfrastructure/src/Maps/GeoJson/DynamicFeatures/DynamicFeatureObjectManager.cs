@@ -227,7 +227,14 @@ namespace _Absorber.Infrastructure.Maps.GeoJson.DynamicFeatures
                 return;
 
             if (!features.TryGetValue(feature, out var visual))
+            {
+                if (_featuresToOwners.TryGetValue(feature, out var featureOwner) && featureOwner == owner)
+                {
+                    OnFeatureRemoved?.Invoke(owner, feature);
+                    _featuresToOwners.Remove(feature);
+                }
                 return;
+            }
 
             OnFeatureRemoved?.Invoke(owner, feature);
             _factory.ReturnVisualizer(visual);
