@@ -81,19 +81,18 @@ namespace _Absorber.Infrastructure.Maps.GeoJson.Impl
         }
 
         /// <summary>
-        /// Calculates the average vertex length of the LineRenderer.
+        /// Calculates the total length of the LineRenderer.
         /// </summary>
         private static float CalculateTotalLength(Vector3[] points)
         {
-            // This adds up each point's distance from the local origin, not the length of each
-            // segment, and then divides by the number of points. Two points at (3,4,0) and (0,0,0)
-            // give (5+0)/2 = 2.5.
+            // This adds up the length of each segment between consecutive points. Two points at
+            // (3,4,0) and (0,0,0) give 5.
             float totalLength = 0f;
-            for (int i = 0; i < points.Length; i++)
+            for (int i = 1; i < points.Length; i++)
             {
-                totalLength += points[i].magnitude;
+                totalLength += Vector3.Distance(points[i - 1], points[i]);
             }
-            return totalLength / points.Length;
+            return totalLength;
         }
     }
 }
