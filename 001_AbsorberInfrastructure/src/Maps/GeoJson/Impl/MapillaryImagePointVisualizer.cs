@@ -85,11 +85,12 @@ namespace _Absorber.Infrastructure.Maps.GeoJson.Impl
                 return null;
             }
 
-            Texture2D result = await _requester.DownloadImage().AttachExternalCancellation(_cts.Token);
+            CancellationTokenSource cts = _cts;
+            (bool canceled, Texture2D result) = await _requester.DownloadImage().AttachExternalCancellation(cts.Token).SuppressCancellationThrow();
 
             // The check runs again after the await, because KillVisualization may have run while
             // the download was pending.
-            return _cts.IsCancellationRequested ? null : result;
+            return canceled || cts.IsCancellationRequested ? null : result;
         }
 
         public async UniTask<MapillaryImageRequester.ResponseSchema> GetResponseSchema()
