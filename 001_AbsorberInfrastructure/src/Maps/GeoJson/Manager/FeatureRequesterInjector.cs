@@ -112,6 +112,7 @@ namespace _Absorber.Infrastructure.Maps.GeoJson.Manager
                                 {
                                     taskToken.CancellationTokenSource.Cancel();
                                 }
+                                taskToken.CancellationTokenSource.Dispose();
                             }
                         }
 
