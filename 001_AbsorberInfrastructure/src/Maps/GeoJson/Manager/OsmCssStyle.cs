@@ -53,8 +53,8 @@ namespace _Absorber.Infrastructure.Maps.GeoJson.Manager
         public float Scale => scale;
 
         /// <summary>
-        /// The returned properties take a zero-valued fill style and fixed 1 and 0 arguments rather
-        /// than this asset's colour and fill fields; only scale varies per feature.
+        /// The returned properties take this asset's fill style and fixed 1 and 0 arguments rather
+        /// than this asset's colour fields; only scale varies per feature.
         /// </summary>
         public FeatureObjectExtensions.FeatureVisualizerProperties GetProperties(string name, string nameEn, IAttributesTable properties)
         {
@@ -67,7 +67,7 @@ namespace _Absorber.Infrastructure.Maps.GeoJson.Manager
             }
             return new FeatureObjectExtensions.FeatureVisualizerProperties(
                 properties,
-                default(FeatureObjectExtensions.FillStyle),
+                fillStyle,
                 nScale,
                 1,
                 0);
