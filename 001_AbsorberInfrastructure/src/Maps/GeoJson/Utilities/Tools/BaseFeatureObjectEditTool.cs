@@ -23,8 +23,8 @@ namespace _Absorber.Infrastructure.Maps.GeoJson.Utilities.Tools
         }
 
         /// <summary>
-        /// Set only when a Ring is loaded and never cleared here. After that, edits keep the first
-        /// and last positions equal so the ring stays closed.
+        /// Set when a Ring is loaded and cleared when a Point or Line is loaded. While set, edits
+        /// keep the first and last positions equal so the ring stays closed.
         /// </summary>
         private bool _ringMode;
 
@@ -110,9 +110,11 @@ namespace _Absorber.Infrastructure.Maps.GeoJson.Utilities.Tools
             switch (feature.Geometry.GeometryType)
             {
                 case DynamicFeatureGeometryType.Point:
+                    _ringMode = false;
                     break;
 
                 case DynamicFeatureGeometryType.Line:
+                    _ringMode = false;
                     break;
 
                 case DynamicFeatureGeometryType.Polygon:
@@ -132,7 +134,13 @@ namespace _Absorber.Infrastructure.Maps.GeoJson.Utilities.Tools
             IEnumerable<NetworkLocation> pointLocations,
             DynamicFeatureGeometryType geometryType)
         {
-            var properties = GetFeatureProperties(FeatureDefaultName);
+            var properties = GetFeatureProperties(geometryType switch
+            {
+                DynamicFeatureGeometryType.Point => DefaultPointFeatureName,
+                DynamicFeatureGeometryType.Line => DefaultLineFeatureName,
+                DynamicFeatureGeometryType.Polygon => DefaultPolygonFeatureName,
+                _ => FeatureDefaultName
+            });
             var geometry = new DynamicFeatureGeometry(pointLocations, geometryType);
 
             var feature = new DynamicFeature(new NativeFeature(properties, geometry));
