@@ -539,8 +539,8 @@ namespace _Absorber.Infrastructure.Maps.GeoJson.Utilities.Tools
             }
                     
             BuildGeometryVisualizer();
-            // Moves the selection to the vertex before the deleted one. For index 0 this becomes
-            // -1, which fails the check below, so nothing is selected and no sound plays.
+            // Moves the selection to the vertex before the deleted one. For index 0 the setter
+            // clamps the -1 to 0, so the new first vertex is selected.
             _editTool.CurrentIndex -= 1;
 
             if (_pointVisuals.Count > _editTool.CurrentIndex)
