@@ -266,7 +266,7 @@ namespace _Absorber.Infrastructure.Maps.MapSDK
         /// <param name="screenSpaceMult"></param>
         public void MoveTileset(Vector3 localPositionDelta, Vector3? localRotationDelta = null, Vector3? localScale = null, float? screenSpaceMult = null)
         {
-            Vector3 targetScale = localScale ?? Vector3.one;
+            Vector3 targetScale = localScale ?? PinMetadata.ModelScale;
             Vector3 targetRotation = localRotationDelta ?? PinMetadata.rotationOffsetEuler;
             float targetScreenSpaceMult = screenSpaceMult ?? PinMetadata.ssMult;
 
