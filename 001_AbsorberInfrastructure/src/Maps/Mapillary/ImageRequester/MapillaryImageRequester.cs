@@ -97,9 +97,19 @@ namespace _Absorber.Infrastructure.Maps.Mapillary.ImageRequester
                 return null;
             }
 
-            var request = UnityWebRequestTexture.GetTexture(url, true);
+            using var request = UnityWebRequestTexture.GetTexture(url, true);
             // The same token covers the metadata and image requests, so Dispose cancels both.
-            var (cancelled, webRequest) = await request.SendWebRequest().WithCancellation(_cts.Token).SuppressCancellationThrow();
+            bool cancelled;
+            UnityWebRequest webRequest;
+            try
+            {
+                (cancelled, webRequest) = await request.SendWebRequest().WithCancellation(_cts.Token).SuppressCancellationThrow();
+            }
+            catch (UnityWebRequestException)
+            {
+                Logger.ZLogWarning($"Encountered error downloading from {url}: {request.result} {request.responseCode}");
+                return null;
+            }
             if (cancelled)
             {
                 // Destroyed by Unity
@@ -142,8 +152,18 @@ namespace _Absorber.Infrastructure.Maps.Mapillary.ImageRequester
             
             // The query string holds the access token, so it is removed before the URL is logged.
             var safeUrl = TargetUrl.Split('?')[0];
-            var getResponse = UnityWebRequest.Get(TargetUrl);
-            var (cancelled, webRequest) = await getResponse.SendWebRequest().WithCancellation(_cts.Token).SuppressCancellationThrow();
+            using var getResponse = UnityWebRequest.Get(TargetUrl);
+            bool cancelled;
+            UnityWebRequest webRequest;
+            try
+            {
+                (cancelled, webRequest) = await getResponse.SendWebRequest().WithCancellation(_cts.Token).SuppressCancellationThrow();
+            }
+            catch (UnityWebRequestException)
+            {
+                Logger.ZLogWarning($"Encountered error downloading from {safeUrl}: {getResponse.result} {getResponse.responseCode}");
+                return null;
+            }
             if (cancelled)
             {
                 // Destroyed by Unity
