@@ -198,7 +198,7 @@ namespace _Absorber.Infrastructure.Maps.Mapillary.PbfLoader
             try
             {
                 // Download
-                var request = UnityWebRequest.Get(url);
+                using var request = UnityWebRequest.Get(url);
                 request.SetRequestHeader("User-Agent", "runscope/0.1");
                 // On cancellation or a failed request the tile is not cached, so it stays missing
                 // and is requested again later.
