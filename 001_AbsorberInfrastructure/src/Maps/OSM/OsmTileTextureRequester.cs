@@ -97,8 +97,8 @@ namespace _Absorber.Infrastructure.Maps.OSM
             builder.Append(string.Format("&width={0}&height={1}", settings.Resolution, settings.Resolution));
             // With WMS 1.1.1 the bbox order is minX,minY,maxX,maxY, which is longitude before
             // latitude for geographic systems.
-            builder.Append(string.Format("&bbox={0},{1}", boundingBox.BottomLeft.LongitudeInDegrees, boundingBox.BottomLeft.LatitudeInDegrees));
-            builder.Append(string.Format(",{0},{1}", boundingBox.TopRight.LongitudeInDegrees, boundingBox.TopRight.LatitudeInDegrees));
+            builder.Append(string.Format(System.Globalization.CultureInfo.InvariantCulture, "&bbox={0},{1}", boundingBox.BottomLeft.LongitudeInDegrees, boundingBox.BottomLeft.LatitudeInDegrees));
+            builder.Append(string.Format(System.Globalization.CultureInfo.InvariantCulture, ",{0},{1}", boundingBox.TopRight.LongitudeInDegrees, boundingBox.TopRight.LatitudeInDegrees));
             builder.Append("&format=image/png");
             return builder.ToString();
         }
