@@ -98,6 +98,7 @@ namespace _Absorber.Infrastructure.Maps.OnlineMaps
                 // Failure warnings are rate-limited: after one is logged, further failures return
                 // silently until ResetLogCooldown clears the flag 5 seconds later.
                 if (_usedLogMessage) {
+                    DestroySources(southTexture, northTexture);
                     return null;
                 }
                 // Logging happens on the main thread, because the awaits above may resume
@@ -107,6 +108,7 @@ namespace _Absorber.Infrastructure.Maps.OnlineMaps
                                    $"IsTimeout: {isTimeout}, IsNorthNull {northTexture == null}, IsSouthNull {southTexture == null}, IsCancelled {token.IsCancellationRequested}");
                 _usedLogMessage = true;
                 ResetLogCooldown().Forget();
+                DestroySources(southTexture, northTexture);
                 return null;
             }
 
@@ -119,6 +121,12 @@ namespace _Absorber.Infrastructure.Maps.OnlineMaps
             Object.DestroyImmediate(southTexture);
             Object.DestroyImmediate(northTexture);
             return result;
+        }
+
+        private static void DestroySources(Texture2D southTexture, Texture2D northTexture)
+        {
+            if (southTexture != null) Object.DestroyImmediate(southTexture);
+            if (northTexture != null) Object.DestroyImmediate(northTexture);
         }
 
         private static UniTask<Texture2D> ExtractTexture(double northLat, double southLat, short zoom,
