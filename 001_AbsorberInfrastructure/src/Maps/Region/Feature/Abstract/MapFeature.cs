@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Threading;
 using _Absorber.Core.Maps.Absorber;
@@ -379,9 +380,12 @@ namespace _Absorber.Infrastructure.Maps.Region.Feature.Abstract
                 ColorUtility.TryParseHtmlString(rCol, out col) &&
                 feature.featureProperties.TryGetValue(opacityKey, out string strOpacity))
             {
-                // Opacity is only read when a valid color is present. float.Parse uses the current
-                // culture and throws on text it can't read.
-                col.a = float.Parse(strOpacity);
+                // Opacity is only read when a valid color is present. It is read with the invariant
+                // culture, and text that can't be read leaves the color's own alpha.
+                if (float.TryParse(strOpacity, NumberStyles.Float, CultureInfo.InvariantCulture, out var opacity))
+                {
+                    col.a = opacity;
+                }
             }
 
             if (col == new Color(0, 0, 0, 0))
