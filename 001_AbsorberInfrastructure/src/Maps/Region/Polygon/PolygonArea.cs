@@ -79,6 +79,7 @@ namespace _Absorber.Infrastructure.Maps.Region.Polygon
 
             // This runs after the averaging because OrderByDistance empties the points list as it
             // builds the new one.
+            points = new List<Location>(points);
             points = OrderByDistance();
         }
 
@@ -86,8 +87,8 @@ namespace _Absorber.Infrastructure.Maps.Region.Polygon
         {
             // For each edge from points[i] to points[i+1], this takes the cross product of the
             // edge with the vector to the location. The closing edge from the last point back to
-            // the first is not included.
-            var signs = points.Skip(1).Select((p, i) => 
+            // the first is included.
+            var signs = points.Skip(1).Concat(points.Take(1)).Select((p, i) => 
                 ((location.Longitude - points[i].Longitude) * (p.Latitude - points[i].Latitude)) - (location.Latitude - points[i].Latitude) * (p.Longitude - points[i].Longitude)).ToList();
 
             // A zero cross product means the location lies on the line through an edge, and that
@@ -156,8 +157,8 @@ namespace _Absorber.Infrastructure.Maps.Region.Polygon
                 orderedList.Add(loc);
                 return orderedList;
             }
-            // An empty input returns null rather than an empty list.
-            return null;
+            // An empty input returns an empty list.
+            return orderedList;
         }
 
         /// <summary>
