@@ -24,10 +24,10 @@ namespace _Absorber.Infrastructure.Maps.Region.Polygon
         /// <param name="newLocations">new points data</param>
         public void OverwriteSavedLocations(List<Location> newLocations)
         {
-            // This clears before copying. If newLocations is this same list, clearing it first
-            // loses every point.
+            // This copies before clearing, so passing this same list back keeps every point.
+            var copy = new List<Location>(newLocations);
             locations.Clear();
-            locations.AddRange(newLocations);
+            locations.AddRange(copy);
         }
 
         /// <summary>
