@@ -144,7 +144,7 @@ namespace _Absorber.Infrastructure.Maps.Region.Polygon
                 
                 // A sample that falls in the half of the parallelogram beyond the p2 to p3 edge is
                 // redrawn by recursion. On average this takes two draws.
-                if (IsInside(resultLocation, p2.location, p3.location))
+                if (IsInside(resultLocation, p2.location, p3.location) != IsInside(p1.location, p2.location, p3.location))
                 {
                     return GetRandomPoint();
                 }
@@ -167,26 +167,20 @@ namespace _Absorber.Infrastructure.Maps.Region.Polygon
             }
 
             /// <summary>
-            /// The point is inside when the three sub-triangle areas add up exactly to the whole
-            /// area. Exact floating-point equality can reject points that lie inside.
+            /// The point is inside when it does not lie on opposite sides of any two edges, so
+            /// points on an edge count as inside.
             /// </summary>
             public bool IsInside(Location point)
             {
-                /* Calculate area of triangle ABC */
-                double A = this.Area();
- 
-                /* Calculate area of triangle PBC */  
-                double A1 = TriangulatedPolygon.Triangle.Area (point, p2.location, p3.location);
- 
-                /* Calculate area of triangle PAC */  
-                double A2 = TriangulatedPolygon.Triangle.Area (p1.location, point, p3.location);
- 
-                /* Calculate area of triangle PAB */   
-                double A3 = TriangulatedPolygon.Triangle.Area (p1.location, p2.location, point);
- 
-                /* Check if sum of A1, A2 and A3 is same as A */
+                /* Check which side of each edge the point lies on */
+                double d1 = (p1.location.Latitude - point.Latitude) * (p2.location.Longitude - point.Longitude) -
+                            (p1.location.Longitude - point.Longitude) * (p2.location.Latitude - point.Latitude);
+                double d2 = (p2.location.Latitude - point.Latitude) * (p3.location.Longitude - point.Longitude) -
+                            (p2.location.Longitude - point.Longitude) * (p3.location.Latitude - point.Latitude);
+                double d3 = (p3.location.Latitude - point.Latitude) * (p1.location.Longitude - point.Longitude) -
+                            (p3.location.Longitude - point.Longitude) * (p1.location.Latitude - point.Latitude);
 
-                return A == A1 + A2 + A3;
+                return !((d1 < 0 || d2 < 0 || d3 < 0) && (d1 > 0 || d2 > 0 || d3 > 0));
             }
         }
 
