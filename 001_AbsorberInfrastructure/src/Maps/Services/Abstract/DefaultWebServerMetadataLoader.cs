@@ -303,6 +303,7 @@ namespace _Absorber.Infrastructure.Maps.Services.Abstract
                 }
 
                 var taskList = new List<UniTask>();
+                var yieldGate = new SemaphoreSlim(1, 1);
 
                 int downloadCount = 0;
                 int cacheCount = 0;
@@ -326,7 +327,7 @@ namespace _Absorber.Infrastructure.Maps.Services.Abstract
                             cacheCount++;
 
                          
-                            await writer.YieldAsync(networkedData);
+                            await YieldSerialized(writer, yieldGate, networkedData);
                             continue;
                         }
                         catch
@@ -337,14 +338,14 @@ namespace _Absorber.Infrastructure.Maps.Services.Abstract
                                 // If the cached item cannot be turned into networked data, the
                                 // tileset is downloaded again. The fresh result then overwrites
                                 // the cache through AddMetaDataToDataStore.
-                                var continuation = GetDataFromUrl(path.ToString(), tilesetName, timeoutSec, token).ContinueWith(result =>
+                                var continuation = GetDataFromUrl(path.ToString(), tilesetName, timeoutSec, token).ContinueWith(async result =>
                                 {
                                     if (result.success)
                                     {
                                         // Downloaded entries are written from the continuation, so
                                         // they arrive in completion order, not listing order.
                                         // Failed downloads yield nothing.
-                                        writer.YieldAsync(result.metaData);
+                                        await YieldSerialized(writer, yieldGate, result.metaData);
                                         downloadCount++;
                                         //Save the downloaded data to the data store
                                         AddMetaDataToDataStore(dataStoreService, result.metaData).Forget();
@@ -367,11 +368,11 @@ namespace _Absorber.Infrastructure.Maps.Services.Abstract
                     
                     // Uncached tilesets, or those with no data store, are fetched concurrently.
                     // Each one is tracked in taskList.
-                    var tuple = GetDataFromUrl(path.ToString(), tilesetName, timeoutSec, token).ContinueWith(result =>
+                    var tuple = GetDataFromUrl(path.ToString(), tilesetName, timeoutSec, token).ContinueWith(async result =>
                     {
                         if (result.success)
                         {
-                            writer.YieldAsync(result.metaData);
+                            await YieldSerialized(writer, yieldGate, result.metaData);
                             downloadCount++;
                             //Save the downloaded data to the data store
                             AddMetaDataToDataStore(dataStoreService, result.metaData).Forget();
@@ -393,6 +394,22 @@ namespace _Absorber.Infrastructure.Maps.Services.Abstract
                 // thread.
                 await UniTask.SwitchToThreadPool();
             });
+        }
+
+        /// <summary>
+        /// The writer takes one pending yield at a time, so concurrent downloads queue here.
+        /// </summary>
+        private static async UniTask YieldSerialized(IAsyncWriter<NetworkedTilesetData?> writer, SemaphoreSlim gate, NetworkedTilesetData? item)
+        {
+            await gate.WaitAsync();
+            try
+            {
+                await writer.YieldAsync(item);
+            }
+            finally
+            {
+                gate.Release();
+            }
         }
 
         /// <summary>
