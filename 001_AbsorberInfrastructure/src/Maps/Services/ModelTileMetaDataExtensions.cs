@@ -50,7 +50,7 @@ namespace _Absorber.Infrastructure.Maps.Services
             
             Logger.ZLogTrace($"Serialize called on TilesetData {data}");
 
-            using Unity.Netcode.FastBufferWriter writer = new(DefaultBufferSize, Unity.Collections.Allocator.Temp);
+            using Unity.Netcode.FastBufferWriter writer = new(DefaultBufferSize, Unity.Collections.Allocator.Temp, int.MaxValue);
             writer.WriteNetworkSerializable(ref data);
             byte[] serializedData = writer.ToArray();
 
