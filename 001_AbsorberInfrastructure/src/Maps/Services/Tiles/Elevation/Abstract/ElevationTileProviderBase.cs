@@ -139,6 +139,8 @@ namespace _Absorber.Infrastructure.Maps.Services.Tiles.Elevation.Abstract
                         return null;
                         
                     UnityEngine.Texture2D texture = DownloadHandlerTexture.GetContent(rawData);
+                    try
+                    {
                     using (var request2Elevation = new RgbToElevationRequest(texture))
                     {
                         var elevationData = await request2Elevation.RunShader(RequestType, token);
@@ -158,6 +160,12 @@ namespace _Absorber.Infrastructure.Maps.Services.Tiles.Elevation.Abstract
                             });
 
                         }
+                    }
+                    }
+                    catch
+                    {
+                        Object.Destroy(texture);
+                        throw;
                     }
                 }
             }
