@@ -18,7 +18,7 @@ namespace _Absorber.Infrastructure.Maps.Services.Tiles.Elevation.Providers
     /// </summary>
     public class EmptyTerrainElevationTileProvider : ElevationTileProviderBase
     {
-        private static readonly short[] DefaultValues;
+        private static readonly short[] DefaultValues = new short[4 * 4];
 
         public EmptyTerrainElevationTileProvider(ElevationLayerDefinition definition) : base(definition)
         {
