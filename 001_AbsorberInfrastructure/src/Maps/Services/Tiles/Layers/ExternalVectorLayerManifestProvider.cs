@@ -79,10 +79,10 @@ namespace _Absorber.Infrastructure.Maps.Services.Tiles.Layers
                 Logger.ZLogError(
                     $"Could not parse {definition.ServiceName}'s Uri, {formatter.FormatExample()}, into a valid uri string!!");
                 StateChanged?.Invoke(ServiceState.InternalError);
-                // Leaves both endpoints assigned, since readonly fields can only be set in the
-                // constructor.
-                _manifestEndpoint = new Uri("");
-                _baseEndpoint = new Uri("");
+                // Leaves both endpoints null, so a later load logs the failure and gives an empty
+                // list.
+                _manifestEndpoint = null;
+                _baseEndpoint = null;
                 return;
             }
 
@@ -140,7 +140,15 @@ namespace _Absorber.Infrastructure.Maps.Services.Tiles.Layers
 
             // The manifest must be a top-level JSON array of entries; fields not mapped in
             // ManifestEntry are ignored.
-            var entries = JsonConvert.DeserializeObject<ManifestEntry[]>(manifestResult);
+            ManifestEntry[] entries;
+            try
+            {
+                entries = JsonConvert.DeserializeObject<ManifestEntry[]>(manifestResult);
+            }
+            catch (JsonException)
+            {
+                entries = null;
+            }
 
             if (entries == null)
             {
