@@ -60,7 +60,7 @@ namespace _Absorber.Infrastructure.Maps.Services.Tiles.Layers
                 Logger.ZLogError(
                     $"Could not parse {definition.ServiceName}'s Uri, {formatter.FormatExample()}, into a valid uri string!!");
                 StateChanged?.Invoke(ServiceState.InternalError);
-                _baseEndpoint = new Uri("");
+                _baseEndpoint = new Uri("", UriKind.Relative);
             }
             
             // Always true, so every request this provider builds is made as a dynamic one.
@@ -69,6 +69,9 @@ namespace _Absorber.Infrastructure.Maps.Services.Tiles.Layers
 
         public UniTask<List<IExternalVectorLayerProvider.NamedFeatureCollection>> LoadFeatureCollections(CancellationToken token)
         {
+            // An address that did not parse gives an empty list instead of a download.
+            if (!_baseEndpoint.IsAbsoluteUri)
+                return UniTask.FromResult(new List<IExternalVectorLayerProvider.NamedFeatureCollection>());
             var namedCollection =
                 new IExternalVectorLayerProvider.NamedFeatureCollection(_definition.ServiceName, BuildPromise(token));
             // Nothing is awaited; the list holds one entry whose promise carries the pending
