@@ -14,7 +14,7 @@ namespace _Absorber.Infrastructure.Maps.Services.Tiles.Layers
     {
         private const string FeatureNameKey = "typeNames";
         private const string BoundBoxKey = "bbox";
-        private const string GetFeaturesFormat = "&servicve=wfs&version=2.0.0&request=GetFeature&outputFormat=application/json{&typeNames}{&bbox}";
+        private const string GetFeaturesFormat = "&service=wfs&version=2.0.0&request=GetFeature&outputFormat=application/json{&typeNames}{&bbox}";
         private readonly float _boundsSizeExpansion;
         private readonly object _secondLock = new object();
         /// <summary>
