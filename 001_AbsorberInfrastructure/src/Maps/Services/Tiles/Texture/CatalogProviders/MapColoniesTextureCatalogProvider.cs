@@ -128,15 +128,22 @@ namespace _Absorber.Infrastructure.Maps.Services.Tiles.Texture.CatalogProviders
             var definitions = new HashSet<TextureLayerDefinition>();
             foreach (var task in completedTasks)
             {
-                // Responses are not checked for success status, so an error body will fail to
-                // parse as XML and throw.
-                if (task == null)
+                // Responses with an error status or a body that is not XML are skipped.
+                if (task == null || !task.IsSuccessStatusCode)
                 {
                     continue;
                 }
                 
                 var capabilityXml = new XmlDocument { XmlResolver = null };
-                capabilityXml.Load(await task.Content.ReadAsStreamAsync());
+                try
+                {
+                    capabilityXml.Load(await task.Content.ReadAsStreamAsync());
+                }
+                catch (XmlException)
+                {
+                    Logger.ZLogWarning($"Failed to parse capabilities xml for service {_definition.ServiceName}");
+                    continue;
+                }
                 var layers = GetTextureLayersFromXml(capabilityXml, _tokenKeyFormat, _definition);
                 definitions.UnionWith(layers);
             }
