@@ -39,6 +39,7 @@ namespace _Absorber.Infrastructure.Maps.Utility
         public bool disableWhenOutOfMap = true;
         [SerializeField] private bool useEventHandler = true;
         private bool _isRegistered;
+        private CancellationTokenSource _enableCts;
 
         private void Awake()
         {
@@ -62,7 +63,8 @@ namespace _Absorber.Infrastructure.Maps.Utility
 
         private void OnEnable()
         {
-            InitChecker(destroyCancellationToken).Forget();
+            _enableCts = CancellationTokenSource.CreateLinkedTokenSource(destroyCancellationToken);
+            InitChecker(_enableCts.Token).Forget();
         }
         
         private async UniTaskVoid InitChecker(CancellationToken token)
@@ -117,6 +119,9 @@ namespace _Absorber.Infrastructure.Maps.Utility
 
         private void OnDisable()
         {
+            _enableCts?.Cancel();
+            _enableCts?.Dispose();
+            _enableCts = null;
             ResetChecker();
         }
         
