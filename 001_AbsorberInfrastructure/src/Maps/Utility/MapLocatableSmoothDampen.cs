@@ -93,7 +93,7 @@ namespace _Absorber.Infrastructure.Maps.Utility
             _jobData = new SmoothDampenJobElement
             {
                 mover = transform,
-                setter = moveTarget,
+                setter = moveTarget == null ? transform : moveTarget,
                 offset = chaseOffset,
             };
             
