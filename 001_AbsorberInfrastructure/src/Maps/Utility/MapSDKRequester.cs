@@ -1,3 +1,4 @@
+using System.Globalization;
 using Microsoft.Geospatial;
 
 namespace _Absorber.Infrastructure.Maps.Utility
@@ -23,8 +24,8 @@ namespace _Absorber.Infrastructure.Maps.Utility
             GeoBoundingBox tileBoundaries = TileOperations.CalculateGeoBoundingBox(tileId);
             // A WMS 1.1.1 bbox in EPSG:4326 is minLon,minLat,maxLon,maxLat; %2C is an encoded
             // comma.
-            string coordinates = tileBoundaries.BottomLeft.LongitudeInDegrees + "%2C" + tileBoundaries.BottomLeft.LatitudeInDegrees + "%2C"
-                                 + tileBoundaries.TopRight.LongitudeInDegrees + "%2C" + tileBoundaries.TopRight.LatitudeInDegrees;
+            string coordinates = tileBoundaries.BottomLeft.LongitudeInDegrees.ToString(CultureInfo.InvariantCulture) + "%2C" + tileBoundaries.BottomLeft.LatitudeInDegrees.ToString(CultureInfo.InvariantCulture) + "%2C"
+                                 + tileBoundaries.TopRight.LongitudeInDegrees.ToString(CultureInfo.InvariantCulture) + "%2C" + tileBoundaries.TopRight.LatitudeInDegrees.ToString(CultureInfo.InvariantCulture);
 
             // Width and height both use textureSize, so the image is always square.
             string uri = "http://" + serverAddress + ":" + port + "/geoserver/oversight/wms?request=" + type + "&service=WMS&version=1.1.1&layers=oversight%3A" + layerName + 
@@ -64,8 +65,8 @@ namespace _Absorber.Infrastructure.Maps.Utility
             LatLon paddedCornerStart = TileOperations.CalculateLatLongAtPixel(tileId, -1, -1, tileResolution, tileResolution);
             LatLon paddedCornerEnd = TileOperations.CalculateLatLongAtPixel(tileId, tileResolution, tileResolution, tileResolution, tileResolution);
             var paddedBoundaries = new GeoBoundingBox(paddedCornerStart, paddedCornerEnd);
-            string lowerCorner = paddedBoundaries.BottomLeft.LongitudeInDegrees + " " + paddedBoundaries.BottomLeft.LatitudeInDegrees;
-            string upperCorner = paddedBoundaries.TopRight.LongitudeInDegrees + " " + paddedBoundaries.TopRight.LatitudeInDegrees;
+            string lowerCorner = paddedBoundaries.BottomLeft.LongitudeInDegrees.ToString(CultureInfo.InvariantCulture) + " " + paddedBoundaries.BottomLeft.LatitudeInDegrees.ToString(CultureInfo.InvariantCulture);
+            string upperCorner = paddedBoundaries.TopRight.LongitudeInDegrees.ToString(CultureInfo.InvariantCulture) + " " + paddedBoundaries.TopRight.LatitudeInDegrees.ToString(CultureInfo.InvariantCulture);
 
             // The envelope is given in EPSG:4326 and the coverage is requested back as an
             // EPSG:3857 GeoTIFF. The grid high is tileResolution + 2, for example 258 when
