@@ -109,7 +109,7 @@ namespace _Absorber.Infrastructure.Maps.Utility
             _jobData = new InBoundsCheckJobElement
             {
                 backing = meshParent.transform,
-                isInMapBounds = IsOutsideMap,
+                isInMapBounds = !IsOutsideMap,
             };
             JobScheduler.UpdateJobScheduler.Register<InBoundsCheckJob, InBoundsCheckJobElement>(this, _jobData);
             // Tracked so ResetChecker withdraws only what was registered. A disable before the

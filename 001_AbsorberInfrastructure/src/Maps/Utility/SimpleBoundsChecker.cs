@@ -70,13 +70,13 @@ namespace _Absorber.Infrastructure.Maps.Utility
         {
             if (_isRegistered) return;
 
-            // The owner starts hidden, so IsOutsideMap is true when it is copied into the job
+            // The owner starts hidden, so IsOutsideMap is true when its inverse is copied into the job
             // element below.
             SetOwnerVisibility(false);
             var newInbounds = new InBoundsCheckJobElement
             {
                 backing = transform,
-                isInMapBounds = IsOutsideMap
+                isInMapBounds = !IsOutsideMap
             };
 
             JobIt.Runtime.Impl.JobScheduler.UpdateJobScheduler.Register<InBoundsCheckJob, InBoundsCheckJobElement>(this, newInbounds);
