@@ -23,10 +23,19 @@ namespace _Absorber.Infrastructure.Maps.Utility
 
         private void Awake()
         {
-            // Both subscriptions are made in Awake and never removed, so both sources must exist
+            // Both subscriptions are made in Awake and removed in OnDestroy, so both sources must exist
             // by then.
             AbsorberNetworkSingleton<RenderLayerManager>.Instance.LayerChanged += OnLayerUpdated;
             tileset.Value.PinMetadataUpdated += OnMetadataUpdated;
+        }
+
+        private void OnDestroy()
+        {
+            // The manager may already be destroyed during teardown.
+            var layerManager = AbsorberNetworkSingleton<RenderLayerManager>.Instance;
+            if (layerManager != null)
+                layerManager.LayerChanged -= OnLayerUpdated;
+            tileset.Value.PinMetadataUpdated -= OnMetadataUpdated;
         }
 
         private void OnMetadataUpdated()

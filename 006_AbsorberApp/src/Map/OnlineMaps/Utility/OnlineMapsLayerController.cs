@@ -54,6 +54,14 @@ namespace _Absorber.App.Map.OnlineMaps.Utility
             map.customTrafficProviderURL = geoServerUrl.AbsoluteUri;
         }
 
+        private void OnDestroy()
+        {
+            // The manager may already be destroyed during teardown.
+            var layerManager = AbsorberNetworkSingleton<RenderLayerManager>.Instance;
+            if (layerManager != null)
+                layerManager.LayerChanged -= OnRenderLayerToggle;
+        }
+
         #region EVENTS
 
         private void OnRenderLayerToggle((string layerName, bool state) tuple)
