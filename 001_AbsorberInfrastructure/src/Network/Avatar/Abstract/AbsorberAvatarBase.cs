@@ -88,6 +88,15 @@ namespace _Absorber.Infrastructure.Network.Avatar.Abstract
             OwnershipStateSingleton.Instance.OnOwnershipUpdated += OnOwnershipUpdated;
         }
 
+        public override void OnDestroy()
+        {
+            avatarContentLoader.Loaded -= OnAvatarLoaded;
+            if (OwnershipStateSingleton.Instance != null)
+                OwnershipStateSingleton.Instance.OnOwnershipUpdated -= OnOwnershipUpdated;
+
+            base.OnDestroy();
+        }
+
         public override void OnNetworkSpawn()
         {
             base.OnNetworkSpawn();
@@ -103,10 +112,15 @@ namespace _Absorber.Infrastructure.Network.Avatar.Abstract
         {
             if(mode.HasFlag(ApplicationMode.Client) && IsOwner)
             {
+                _pointerToggleSignal.DataReceived -= OnPointerToggle;
+                _cameraPositionSignal.DataReceived -= OnCameraMovement;
                 _pointerToggleSignal.DataReceived += OnPointerToggle;
                 _cameraPositionSignal.DataReceived += OnCameraMovement;
             }
             
+            _avatarToggleSignal.DataReceived -= OnAvatarVisibleReceived;
+            _pointerActive.OnValueChanged -= StartPointerFollow;
+            _avatarActive.OnValueChanged -= SetAvatarRenderState;
             _avatarToggleSignal.DataReceived += OnAvatarVisibleReceived;
             _pointerActive.OnValueChanged += StartPointerFollow;
             _avatarActive.OnValueChanged += SetAvatarRenderState;
@@ -130,6 +144,8 @@ namespace _Absorber.Infrastructure.Network.Avatar.Abstract
             if(mode.HasFlag(ApplicationMode.Client) && IsOwner)
             {
                 _pointerToggleSignal.DataReceived -= OnPointerToggle;
+                _cameraPositionSignal.DataReceived -= OnCameraMovement;
+                _pointerPositionSignal.DataReceived -= OnPointerPosition;
             }
             _avatarToggleSignal.DataReceived -= OnAvatarVisibleReceived;
             _pointerActive.OnValueChanged -= StartPointerFollow;
@@ -246,11 +262,13 @@ namespace _Absorber.Infrastructure.Network.Avatar.Abstract
                 AlignmentSpaceMembershipManager.Instance.onMembershipUpdatedEvent.RemoveListener(OnAlignmentSpaceUpdated);
             }
 
-            // If no avatar ever loaded, this returns before the client-mode handler is removed and
-            // before DeregisterPointerListener runs.
-            if (_avatarVisuals == null) return;
-            _avatarVisuals.IkActive = false;
-            _avatarVisuals.gameObject.SetActive(false);
+            // If no avatar ever loaded, the visuals are skipped, but the client-mode handler is
+            // still removed and DeregisterPointerListener still runs.
+            if (_avatarVisuals != null)
+            {
+                _avatarVisuals.IkActive = false;
+                _avatarVisuals.gameObject.SetActive(false);
+            }
             
             ClientModeStateManager.Instance.ClientModeChanged -= RegisterPointerListener;
             DeregisterPointerListener(ClientModeStateManager.Instance.CurrentApplication);
@@ -385,9 +403,9 @@ namespace _Absorber.Infrastructure.Network.Avatar.Abstract
             _avatarVisuals.LeftHandActive = avatarLeftHand.CurrentRenderState;
             // A new listener is added on every load and is never removed, so older lambdas keep
             // writing to whichever visuals are current.
-            avatarLeftHand.onRenderStateChange.AddListener(b => _avatarVisuals.LeftHandActive = b);
+            avatarLeftHand.onRenderStateChange.AddListener(b => { if (_avatarVisuals != null) _avatarVisuals.LeftHandActive = b; });
             _avatarVisuals.RightHandActive = avatarRightHand.CurrentRenderState;
-            avatarRightHand.onRenderStateChange.AddListener(b => _avatarVisuals.RightHandActive = b);
+            avatarRightHand.onRenderStateChange.AddListener(b => { if (_avatarVisuals != null) _avatarVisuals.RightHandActive = b; });
 
             if (IsOwner)
             {
