@@ -66,9 +66,9 @@ namespace _Absorber.Infrastructure.Network.Avatar.Abstract
         public override void OnNetworkSpawn()
         {
             base.OnNetworkSpawn();
-            // Hidden again on spawn because the synced value starts false and non-owners only
-            // react to later changes.
-            handRenderer.enabled = false;
+            // The owner starts hidden again on spawn; non-owners apply the already synced value
+            // here because they only react to later changes.
+            handRenderer.enabled = !IsOwner && RenderState.Value;
             RenderState.OnValueChanged += OnValueChanged;
             InitHand().Forget();
         }
