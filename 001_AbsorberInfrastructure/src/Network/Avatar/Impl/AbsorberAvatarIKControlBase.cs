@@ -475,10 +475,9 @@ namespace _Absorber.Infrastructure.Network.Avatar.Impl
 
                 // Starts from the current power so a reversed fade continues where it was. For
                 // example, fading out from 0.3 starts at t = 0.7 and runs over the remaining 0.3
-                // of the time; with the 0.5 default, t should then equal 0.35 s. The code uses the
-                // power difference directly as seconds, so the value is only correct when the
-                // change time is 1.
-                float t = Mathf.Abs(start - IkPower);
+                // of the time; with the 0.5 default, t then equals 0.35 s. The power difference
+                // is scaled by the change time to give seconds.
+                float t = Mathf.Abs(start - IkPower) * _stateChangeTime;
                 while (t <= _stateChangeTime && !token.IsCancellationRequested)
                 {
                     float lerped = Mathf.Lerp(start, end, t / _stateChangeTime);
