@@ -313,10 +313,17 @@ namespace _Absorber.Infrastructure.Network.Components
 			// The step finishes only when the new URL is set, the move is done and the image is no
 			// longer downloading a texture. The cancellation is suppressed so ownership below is
 			// always handed back, even when the step is cancelled.
-			await UniTask
-				.WhenAll(imageTask, downloadWhenNotBusy, moveTask)
-				.AttachExternalCancellation(token)
-				.SuppressCancellationThrow();
+			try
+			{
+				await UniTask
+					.WhenAll(imageTask, downloadWhenNotBusy, moveTask)
+					.AttachExternalCancellation(token)
+					.SuppressCancellationThrow();
+			}
+			catch (Exception e)
+			{
+				Logger.Error(this, $"{this.GetMethodName()} failed: {e}");
+			}
 			
 			ActiveMap.NetworkOwnershipManager.ReturnOwnership(this);
 			// On cancellation the marker stays where it was, and the next step or playback then
@@ -428,13 +435,12 @@ namespace _Absorber.Infrastructure.Network.Components
 		[Rpc(SendTo.Server, RequireOwnership = false, DeferLocal = true)]
 		private void StopSequencePlayingServerRpc()
 		{
-			// Skips Cancel when the source is already cancelled. Clearing busy here lets new
-			// commands through at once, while the cancelled play task still runs its own busy
-			// reset and position update as it unwinds.
+			// Skips Cancel when the source is already cancelled. Busy is left set here; the
+			// running step or the cancelled play task clears it and updates the position as it
+			// finishes.
 			if (!_sequencePlayingSource.IsCancellationRequested)
 				_sequencePlayingSource.Cancel();
 
-			_isBusy.Value = false;
 			UpdateSequencePosition();
 		}
 
