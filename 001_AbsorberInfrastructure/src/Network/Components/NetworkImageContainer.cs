@@ -103,9 +103,12 @@ namespace _Absorber.Infrastructure.Network.Components
             base.OnNetworkDespawn();
             
             // Reset state for pooling/clean up
-            _targetUrl.Value = "";
-            _metadataText.Value = "";
-            _useAltitudeLine.Value = false;
+            if (IsServer)
+            {
+                _targetUrl.Value = "";
+                _metadataText.Value = "";
+                _useAltitudeLine.Value = false;
+            }
             
             ResetTexture();
         }

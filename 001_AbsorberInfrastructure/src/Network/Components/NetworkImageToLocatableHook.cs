@@ -128,9 +128,12 @@ namespace _Absorber.Infrastructure.Network.Components
 
             // Synced values are reset so a pooled instance starts from a blank state on its next
             // spawn.
-            _ownerRef.Value = default;
-            _showLogo.Value = false;
-            _imageAzimuth.Value = 0f;
+            if (IsServer)
+            {
+                _ownerRef.Value = default;
+                _showLogo.Value = false;
+                _imageAzimuth.Value = 0f;
+            }
 
             if (_owner != null)
             {
