@@ -245,6 +245,8 @@ namespace _Absorber.Infrastructure.Network.FeatureCollections
             }
             else
             {
+                _layerLookup.Remove(netId);
+                _layerFlags.Remove(netId);
                 layer.NetworkObject.Despawn();
             }
 
