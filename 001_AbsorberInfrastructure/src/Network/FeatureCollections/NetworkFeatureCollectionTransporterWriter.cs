@@ -59,7 +59,7 @@ namespace _Absorber.Infrastructure.Network.FeatureCollections
             // If we are uploading something, cancel it.
             _uploadSource.Cancel();
             _uploadSource = CancellationTokenSource.CreateLinkedTokenSource(token);
-            return await ClientUploadPipeline(features, layerName, token);
+            return await ClientUploadPipeline(features, layerName, _uploadSource.Token);
         }
 
         private async Cysharp.Threading.Tasks.UniTask<UploadStatusCode> ClientUploadPipeline(
@@ -120,7 +120,7 @@ namespace _Absorber.Infrastructure.Network.FeatureCollections
                     blockByteSize = 0;
                     blockList.Clear();
                     UpdateProgress();
-                    await Cysharp.Threading.Tasks.UniTask.NextFrame(token);
+                    if (await Cysharp.Threading.Tasks.UniTask.NextFrame(token).SuppressCancellationThrow()) return;
                 }
 
                 blockByteSize += featureSize;
@@ -136,7 +136,7 @@ namespace _Absorber.Infrastructure.Network.FeatureCollections
         {
             if (_manager == null || blockSize == 0) return;
 
-            using var writer = new FastBufferWriter(HeaderSize + blockSize, Allocator.Temp);
+            using var writer = new FastBufferWriter(HeaderSize + sizeof(int) + blockSize, Allocator.Temp);
             writer.WriteValueSafe(MessageHash);
             writer.WriteValueSafe(NetworkFeatureCollectionTransporterReader.TransportOperation.SendFeatures);
             writer.WriteValueSafe(featuresToSend.Count);
