@@ -421,6 +421,7 @@ namespace _Absorber.Infrastructure.Network
 
             // The build is asynchronous; the result arrives through OnMapLocatableBuilt, which
             // OnRelease waits on.
+            _locatableBuiltSource = null;
             AbsorberNetworkSingleton<MapLocatableFactoryNetworkBridge>.Instance.BuildLocatable(
                 markerBlueprint, 
                 0, 
