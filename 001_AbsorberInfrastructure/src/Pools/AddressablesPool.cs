@@ -82,6 +82,7 @@ namespace _Absorber.Infrastructure.Pools
             
             var obj = _pool.GetByType();
             LoadContent(obj.gameObject);
+            InitializeKillableComponents(obj);
 
             // Subscribes once per owner, so the handler runs only once however many objects the
             // owner takes.
@@ -100,6 +101,13 @@ namespace _Absorber.Infrastructure.Pools
         {
             // Detaches the object first, so it does not stay under a parent that may be destroyed.
             obj.transform.parent = null;
+            if (obj.TryGetComponent(out T tracked))
+            {
+                foreach (var set in _killableToComponentLookup.Values)
+                {
+                    set.Remove(tracked);
+                }
+            }
             _pool.Release(obj);
             // Killable children are torn down after the object returns to the pool.
             obj.GetComponentsInChildren<IKillableComponent>().ForEach(killable =>

@@ -47,6 +47,8 @@ namespace _Absorber.Core.ObjectPool
             // Detached before pooling so a released object is not destroyed or moved along with
             // its former parent.
             obj.transform.parent = null;
+            foreach (var set in _killableToComponentLookup.Values)
+                set.Remove(obj);
             base.Release(obj);
 
             // KillableDestroy runs after the base release, so components tear down while already
