@@ -31,6 +31,8 @@ namespace _Absorber.Infrastructure.RssFeed
 
         private readonly FeedState _state;
 
+        private static readonly HttpClient SharedClient = new HttpClient();
+
         // 이벤트
         public event Action<RssData> ReceivedData;
         public event Action FailedRequest;
@@ -75,7 +77,7 @@ namespace _Absorber.Infrastructure.RssFeed
             timeoutCts.CancelAfter(_requestTimeout);
 
             HttpResponseMessage response;
-            var client = new HttpClient();
+            var client = SharedClient;
             try
             {
                 response = await client.SendAsync(
@@ -214,7 +216,7 @@ namespace _Absorber.Infrastructure.RssFeed
                 {
                     return new RssItem
                     (
-                        Guid     : (node["guid"]     )?.InnerText.Trim() ?? System.Guid.NewGuid().ToString(),
+                        Guid     : (node["guid"]     )?.InnerText.Trim(),
                         Link     : (node["link"]     )?.InnerText.Trim(),
                         Title    : (node["title"]    )?.InnerText.Trim() ?? "Title",
                         PubDate  : (node["pubDate"]  )?.InnerText.Trim() ?? DateTime.Now.ToString("HH:mm:ss"),
