@@ -60,16 +60,18 @@ namespace _Absorber.Infrastructure.UI.ContextMenu
                 }
             }
 
+            var allOptions = new System.Collections.Generic.List<IContextMenuOption>(_options);
             if (additionalOptions != null)
             {
                 foreach (var option in additionalOptions)
                 {
                     if (option is IContextMenuOption<T> tOption)
                         tOption.SetContext(context);
+                    allOptions.Add(option);
                 }
             }
 
-            _currentOptionsPopup = new ContextOptionPopup(_options);
+            _currentOptionsPopup = new ContextOptionPopup(allOptions);
             _currentOptionsPopup.Show();
         }
 
