@@ -422,7 +422,7 @@ namespace _Absorber.Infrastructure.Viewer.InputTypes
             float tilt = (rotation.eulerAngles.x + 360) % 360;
             if (tilt > _settings.minimalAngle && tilt < _settings.maximalAngle && direction.y > 0)
             {
-                Vector3 mirroredPosition = shellCenter - _target.forward * (forwardDir - shellCenter).magnitude;
+                Vector3 mirroredPosition = shellCenter - _target.forward * (_target.position - shellCenter).magnitude;
                 _target.SetPositionAndRotation(mirroredPosition, rotation);
             }
 
