@@ -21,6 +21,7 @@ namespace _Absorber.Infrastructure.Visual.Abstractions
             if (ignorePooling)
                 return;
             OnButtonClick = null;
+            OnRightClick = null;
             IsToggled = false;
             Enable();
             // A single space is set instead of an empty string.
