@@ -26,8 +26,8 @@ namespace _Absorber.Infrastructure.Visual
         }
 
         /// <summary>
-        /// Only the copies in the dictionary are destroyed. Any instance created by
-        /// SetMaterialTexture through .material is not covered here.
+        /// Only the copies in the dictionary are destroyed. SetMaterialTexture writes to the
+        /// current copy, so it creates no extra instance.
         /// </summary>
         private void OnDestroy()
         {
@@ -42,7 +42,7 @@ namespace _Absorber.Infrastructure.Visual
 
         public void SetMaterialTexture(Texture texture)
         {
-            targetRenderer.material.mainTexture = texture;
+            targetRenderer.sharedMaterial.mainTexture = texture;
         }
 
         public void SetMaterial(Material material)
@@ -68,7 +68,7 @@ namespace _Absorber.Infrastructure.Visual
             // never edited.
             targetRenderer.material = _materialDict[_currentMaterial];
             if (lastMainText != null)
-                targetRenderer.material.mainTexture = lastMainText;
+                targetRenderer.sharedMaterial.mainTexture = lastMainText;
         }
     }
 }
