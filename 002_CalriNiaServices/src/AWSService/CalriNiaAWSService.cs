@@ -148,8 +148,8 @@ namespace CalriNia.Services.AWSService
             if (cloudFile.PreSignedUrl() == null)
             {
                 // Without a pre-signed URL, the object is fetched by key, and the key used is
-                // DisplayName.
-                return await DownloadS3ObjectAsync(cloudFile.DisplayName, _cloudTaskIdCounter++, cloudFile);
+                // FullSystemPath, the same key that uploads write.
+                return await DownloadS3ObjectAsync(cloudFile.FullSystemPath, _cloudTaskIdCounter++, cloudFile);
             }
 
             // The pre-signed URL path uses plain HttpClient and needs no AWS credentials.
@@ -262,7 +262,22 @@ namespace CalriNia.Services.AWSService
         public override async Task<bool> DeleteCloudDirectory(ICalriNiaCloudDirectory cloudDirectory)
         {
             var taskId = _cloudTaskIdCounter++;
-            return await DeleteS3ObjectAsync(cloudDirectory.FullSystemPath, taskId);
+            var prefix = cloudDirectory.FileName;
+            if (!prefix.EndsWith(AWS_PATH_SEPARATOR, StringComparison.InvariantCulture))
+            {
+                prefix += AWS_PATH_SEPARATOR;
+            }
+
+            // The folder marker and every object under it share this prefix, the directory's
+            // FileName as CreateS3Directory and the uploads into it use it.
+            var objects = await GetS3BucketContentObjects();
+            var success = true;
+            foreach (var s3Object in objects.Where(s3 => s3.Key.StartsWith(prefix, StringComparison.Ordinal)))
+            {
+                success &= await DeleteS3ObjectAsync(s3Object.Key, taskId);
+            }
+
+            return success;
         }
 
         /// <inheritdoc />
@@ -275,9 +290,8 @@ namespace CalriNia.Services.AWSService
 
             var objects = await GetS3BucketContentObjects();
 
-            // This is a substring match on keys, so a key such as "x/a/b.txt" also counts as
-            // existing for "a/b". Only the keys from one list response are checked.
-            return objects.Any(s3 => s3.Key.Contains(cloudFile.FullDisplayPath));
+            // The key must match exactly the key that uploads write.
+            return objects.Any(s3 => s3.Key == cloudFile.FullSystemPath);
         }
 
         /// <inheritdoc />
@@ -509,9 +523,22 @@ namespace CalriNia.Services.AWSService
             Debug.Log("Requesting: " + itemName);
 
             var objectRequest = new GetObjectRequest {BucketName = _multiUserBucketName, Key = itemName};
+            InvokeDownloadStartedEvent(this, new DownloadStartedEventArgs(taskId));
             using (var client = GetAWSClient())
             {
-                using (var response = await client.GetObjectAsync(objectRequest))
+                GetObjectResponse getObjectResponse;
+                try
+                {
+                    getObjectResponse = await client.GetObjectAsync(objectRequest);
+                }
+                catch (Exception exception)
+                {
+                    Debug.LogError(exception);
+                    InvokeDownloadFailedEvent(this, new DownloadFailedEventArgs(taskId, exception));
+                    return null;
+                }
+
+                using (var response = getObjectResponse)
                 {
                     if (response.HttpStatusCode == System.Net.HttpStatusCode.OK)
                     {
@@ -691,18 +718,29 @@ namespace CalriNia.Services.AWSService
             Debug.LogWarning("Create List S3 Object request");
 
             var request = new ListObjectsV2Request {BucketName = _multiUserBucketName};
+            var objects = new List<S3Object>();
 
             using (var client = GetAWSClient())
             {
-                var response = await client.ListObjectsV2Async(request);
+                ListObjectsV2Response response;
+                do
+                {
+                    response = await client.ListObjectsV2Async(request);
 
-                Debug.LogWarning("List S3 Objects response:" + response.HttpStatusCode);
+                    Debug.LogWarning("List S3 Objects response:" + response.HttpStatusCode);
 
-                // Any status other than 200 yields an empty list, which callers treat as "nothing
-                // exists".
-                return (int) response.HttpStatusCode == 200
-                           ? response.S3Objects
-                           : new List<S3Object>();
+                    // Any status other than 200 yields an empty list, which callers treat as "nothing
+                    // exists".
+                    if ((int) response.HttpStatusCode != 200)
+                    {
+                        return new List<S3Object>();
+                    }
+
+                    objects.AddRange(response.S3Objects ?? new List<S3Object>());
+                    request.ContinuationToken = response.NextContinuationToken;
+                } while (response.IsTruncated == true);
+
+                return objects;
             }
         }
 
