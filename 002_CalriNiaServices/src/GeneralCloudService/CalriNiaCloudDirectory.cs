@@ -403,6 +403,6 @@ namespace CalriNia.Services.GeneralCloudService
         }
 
         /// <inheritdoc cref="ICalriNiaCloudDirectory.ExistsAsync(Action{ICalriNiaDirectory, bool, FileIOAsyncParameters}, FileIOAsyncParameters, bool)"/>
-        public bool Exists() { return this.ExistsAsync(null, null, true).Result; }
+        public bool Exists() { return Task.Run(() => this.ExistsAsync(null, null, true)).Result; }
     }
 }
