@@ -286,7 +286,6 @@ namespace CalriNia.Services.GeneralCloudService
                 // Throws, and is reported as a failed registration, when no public constructor
                 // accepts args.
                 serviceInstance = (ICalriNiaCustomCloudService)Activator.CreateInstance(concreteType, args);
-                _servicesToInitialize.Add(serviceInstance);
             }
             catch (Exception e)
             {
@@ -305,7 +304,13 @@ namespace CalriNia.Services.GeneralCloudService
 
             // Only the first interface returned becomes the dictionary key. TryGetSubService must
             // therefore be called with that interface, not with the concrete type.
-            return RegisterServiceInternal(implementedInterfaces[0], serviceInstance);
+            if (!RegisterServiceInternal(implementedInterfaces[0], serviceInstance))
+            {
+                return false;
+            }
+
+            _servicesToInitialize.Add(serviceInstance);
+            return true;
         }
 
         /// <summary>
