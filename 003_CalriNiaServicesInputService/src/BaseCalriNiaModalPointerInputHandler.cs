@@ -31,9 +31,6 @@ namespace CalriNia.Services.InputService {
 
         #region IMixedRealityPointerHandler Implementation
         public override void OnPointerDown(MixedRealityPointerEventData eventData) {
-            // Pops on every press, including ignored ones and presses while a source is already
-            // held. Only an accepted first press pushes again.
-            WithdrawModalInputPriority();
             // Set before the checks below, so even an ignored press lets a later up pass the first
             // guard in OnPointerUp.
             _isPointerDown = true;
@@ -41,6 +38,10 @@ namespace CalriNia.Services.InputService {
             if (_currentSourceIDAssigned) {
                 return;
             }
+
+            // Pops on every press while no source is held, including ignored ones. Only an
+            // accepted first press pushes again.
+            WithdrawModalInputPriority();
 
             if(IgnoreCallback(eventData)) {
                 return;
@@ -52,23 +53,23 @@ namespace CalriNia.Services.InputService {
             _currentSourceIDAssigned = true;
 
             if (GetRay(eventData.Pointer, out Ray ray)) {
-                // Passes _currentPointerPosition, last set by a drag, rather than this pointer's
-                // position. Before any drag it is Vector3.zero.
-                InvokePointerDownEvent(new InteractionPointerEventArgs(ray, _currentPointerPosition, Vector3.zero, eventData.SourceId));
+                // Passes this pointer's position at the press.
+                InvokePointerDownEvent(new InteractionPointerEventArgs(ray, eventData.Pointer.Position, Vector3.zero, eventData.SourceId));
             }
         }
 
         public override void OnPointerDragged(MixedRealityPointerEventData eventData) {
-            // The delta is measured from the last drag of any source. From (0,0,0) to (0.1,0,0),
+            // The delta is measured from the last drag of the tracked source. From (0,0,0) to (0.1,0,0),
             // the delta is (0.1,0,0).
             Vector3 delta = eventData.Pointer.Position - _currentPointerPosition;
 
-            // Updated before the source filter, so drags from untracked sources also move the
-            // reference point.
-            _currentPointerPosition = eventData.Pointer.Position;
             if(_currentSourceID != eventData.SourceId) {
                 return;
             }
+
+            // Updated after the source filter, so drags from untracked sources do not move the
+            // reference point.
+            _currentPointerPosition = eventData.Pointer.Position;
 
             if (IgnoreCallback(eventData)) {
                 return;
@@ -84,10 +85,10 @@ namespace CalriNia.Services.InputService {
                 return;
             }
 
-            _isPointerDown = false;
             if (_currentSourceID != eventData.SourceId) {
                 return;
             }
+            _isPointerDown = false;
 
             if (IgnoreCallback(eventData)) {
                 return;

@@ -52,15 +52,15 @@ namespace CalriNia.Services.InputService {
         }
 
         public virtual void OnPointerUp(MixedRealityPointerEventData eventData) {
-            // One flag covers all sources: any up clears it, even from a source that is not
-            // tracked. Only the tracked source's up releases tracking and raises the event.
+            // One flag covers all sources: only the tracked source's up clears it, releases
+            // tracking and raises the event.
             if (!_isPointerDown) {
                 return;
             }
-            _isPointerDown = false;
             if (_currentSourceID != eventData.SourceId) {
                 return;
             }
+            _isPointerDown = false;
 
             _currentSourceIDAssigned = false;
             InvokePointerUpEvent(new PointerEventArgs(eventData.SourceId));
