@@ -34,7 +34,7 @@ namespace CalriNia.Assembly.Attachments
 
         public virtual Attachable CurrentCounterpart => IsOccupied ? OriginalClonedPart : null;
 
-        public virtual bool IsOccupied => OriginalClonedPart.IsAttached;
+        public virtual bool IsOccupied => OriginalClonedPart != null && OriginalClonedPart.IsAttached;
 
         public bool IsPreAssembled { get; protected set; }
 
