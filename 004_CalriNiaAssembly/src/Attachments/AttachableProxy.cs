@@ -73,7 +73,7 @@ namespace CalriNia.Assembly.Attachments
             // Climbs while the transforms are Attachables without an AssemblyRoot. It stops at the
             // first AssemblyRoot or at the first non-Attachable, whichever comes first. The proxy
             // becomes a sibling within that hierarchy rather than a child of the part it follows.
-            while (!parentTransform.TryGetComponent(out AssemblyRoot _))
+            while (parentTransform != null && !parentTransform.TryGetComponent(out AssemblyRoot _))
             {
                 if (!parentTransform.TryGetComponent(out Attachable _))
                     break;
@@ -150,7 +150,6 @@ namespace CalriNia.Assembly.Attachments
         {
             if (gameObject.activeInHierarchy && _isBeingDestroyed == false)
             {
-                _isBeingDestroyed = true;
                 Dispose();
             }
         }
@@ -161,6 +160,7 @@ namespace CalriNia.Assembly.Attachments
         {
             if (_isBeingDestroyed)
                 return;
+            _isBeingDestroyed = true;
 
             _parentConstraint.constraintActive = false;
 
