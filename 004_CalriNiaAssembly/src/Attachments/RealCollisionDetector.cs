@@ -21,7 +21,7 @@ namespace CalriNia.Assembly.Attachments
             cornerObject1.transform.localPosition = bounds.min;
             GameObject cornerObject2 = UnityEngine.Object.Instantiate(prefabCollider, transformOfParent);
             cornerObject2.transform.localScale *= 0.1f;
-            cornerObject2.transform.localPosition = bounds.center + (Vector3.up * (bounds.min.y * 0.5f));
+            cornerObject2.transform.localPosition = bounds.center + (Vector3.up * ((bounds.min.y - bounds.center.y) * 0.5f));
             GameObject cornerObject3 = UnityEngine.Object.Instantiate(prefabCollider, transformOfParent);
             cornerObject3.transform.localScale *= 0.1f;
             cornerObject3.transform.localPosition = bounds.max;
