@@ -155,7 +155,7 @@ public  class Screw : Attachable
    {
       // Status changes are applied one at a time. A new change waits for the running update, so
       // PreviousScrewStatus is the last status that was applied.
-      if (IsUpdatingStatus)
+      while (IsUpdatingStatus)
       {
          Debug.LogWarning($"Still processing previous Status: {PreviousScrewStatus}", this.gameObject);
          await _statusUpdateTask;
