@@ -911,7 +911,7 @@ namespace CalriNia.Assembly.Core
 			if (_currentAppMode == appMode && appMode != AppMode.Uninitialized)
 			{
 				// Check if active assembly has training file. Enter free hand mode if not.
-				if(!TrainingLoader.HasTrainingFile(CurrentAssemblyData.FileName))
+				if(appMode != AppMode.FreeHand && !TrainingLoader.HasTrainingFile(CurrentAssemblyData.FileName))
 					SetAppMode(AppMode.FreeHand);
 				else
 					Debug.LogWarning($"Trying to switch to <b>'{appMode}'</b> while the AppMode is already active!");
