@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using CalriNia.Assembly.Core.Definitions;
 using CalriNia.Assembly.Core.Definitions.Compatibility;
 using CalriNia.Assembly.InputFeatures;
@@ -52,6 +53,12 @@ namespace CalriNia.Assembly.Core
         public bool HasKinematicObjects => AssemblyConfigInfo != null && AssemblyConfigInfo.KinematicObjects.Count > 0;
 
         public WorkTimeSystem WorkTimeSystem;
+
+        /// <summary>
+        /// The manipulators that were on when the assembly was set inactive; only these are turned
+        /// on again when it becomes active.
+        /// </summary>
+        private readonly HashSet<ObjectManipulator> _manipulatorsDisabledWhileInactive = new HashSet<ObjectManipulator>();
 
         [UsedImplicitly]
         public bool IsImported()
@@ -128,7 +135,14 @@ namespace CalriNia.Assembly.Core
 
             foreach (var objectManipulator in objectManipulators)
             {
-                objectManipulator.enabled = false;
+                // Activation turns on only what deactivation turned off; any other manipulator,
+                // such as a locked storage container's, is turned off.
+                if (!newState && objectManipulator.enabled)
+                {
+                    _manipulatorsDisabledWhileInactive.Add(objectManipulator);
+                }
+
+                objectManipulator.enabled = newState && _manipulatorsDisabledWhileInactive.Remove(objectManipulator);
             }
 
             IsActive = newState;
