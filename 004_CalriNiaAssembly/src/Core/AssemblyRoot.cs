@@ -96,7 +96,7 @@ namespace CalriNia.Assembly.Core
         var layerId = keyValuePair.Value;
         var targetGameObject = keyValuePair.Key;
 
-        if (targetGameObject.layer == layerId)
+        if (targetGameObject == null || targetGameObject.layer == layerId)
           continue;
 
 
