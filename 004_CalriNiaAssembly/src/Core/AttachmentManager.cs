@@ -947,7 +947,7 @@ namespace CalriNia.Assembly.Core
                 // The next part is offered only once the current part has no unconfirmed steps, so
                 // the steps of the current part come before the next part. The second operand is
                 // evaluated only when the current part has remaining steps and therefore exists.
-                NextCorrectAttachable!.SetIsNextInOrder(!CurrentHasRemainingSteps || !CurrentAttachable!.HasSteps);
+                NextCorrectAttachable?.SetIsNextInOrder(!CurrentHasRemainingSteps || !CurrentAttachable!.HasSteps);
                 if (!CurrentHasRemainingSteps)
                 {
                     OnAttachableUpdated(this, this);
