@@ -93,10 +93,12 @@ namespace Tests.CalriNiaAssembly
                 Assert.False(CompatibilityManager.CheckAssetBundleCompatibility(roots[^1], out _, out var result));
                 Assert.Equal(CompatibilityResult.Undetermined, result);
 
-                // No tag: the version read is "UNDETECTABLE", which the check parses as a Version; the parse throws, so
-                // AssemblyImporter's set-up of such an assembly stops there (logged) and no assembly is built.
+                // No tag: the version read is "UNDETECTABLE", which parses as no Version; the check refuses it as of unknown
+                // version, so AssemblyImporter's set-up of such an assembly stops there and no assembly is built.
                 roots.Add(ImportedAssembly("AssemblySequence_Pump"));
-                Assert.Throws<ArgumentException>(() => CompatibilityManager.CheckAssetBundleCompatibility(roots[^1], out _, out _));
+                Assert.False(CompatibilityManager.CheckAssetBundleCompatibility(roots[^1], out var version, out result));
+                Assert.Null(version);
+                Assert.Equal(CompatibilityResult.UnknownVersion, result);
             });
             _app.Session.Tick();
         }

@@ -118,7 +118,8 @@ namespace CalriNia.Assembly.Core
 			else
 			{
 				// all missing and all versions mismatch Handling
-				version = new Version(GetVersionNumberFromString(goParent.name, CompatibleAssetType.AssetBundle, out compatibilityResult));
+				string detectedVersionNumber = GetVersionNumberFromString(goParent.name, CompatibleAssetType.AssetBundle, out compatibilityResult);
+				version = Version.TryParse(detectedVersionNumber, out Version parsedVersion) ? parsedVersion : null;
 				// A mismatched AssetBundle still loads, with a warning.
 				return compatibilityResult == CompatibilityResult.Compatible ||
 				       compatibilityResult == CompatibilityResult.VersionMismatch;
