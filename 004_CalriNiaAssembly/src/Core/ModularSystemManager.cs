@@ -78,7 +78,7 @@ namespace CalriNia.Assembly.Core
         public Quaternion RootObjectRotation => _assemblyConfigInfo.RootObject.rotation;
         public bool IsInitialized { get; private set; }
         public bool IsTrainingMode { get; private set; }
-        public bool IsResetting =>   _resetTask is { Status: TaskStatus.Running };
+        public bool IsResetting =>   _resetTask is { IsCompleted: false };
 
         private CancellationTokenSource _cancellationTokenSource = new();
 
@@ -113,12 +113,14 @@ namespace CalriNia.Assembly.Core
 
         public async void AddNewStepAsync(Step newStep, bool isAdminMode = true)
         {
-            // This waits without a timeout until an attachable is current. The step is always
-            // added to that attachable, not to its own ManagingAttachable.
+            // This waits without a timeout until an attachable is current. The step is added to
+            // its own ManagingAttachable when it has one, otherwise to the current attachable.
             await UniTask.WaitUntil(() => _attachmentManager.CurrentAttachable != null);
-            Attachable managingAttachable = _attachmentManager.CurrentAttachable;
+            Attachable managingAttachable = newStep.ManagingAttachable != null
+                                                ? newStep.ManagingAttachable
+                                                : _attachmentManager.CurrentAttachable;
             
-            var stepContainer = _attachmentManager.CurrentAttachable.InternalStepContainer;
+            var stepContainer = managingAttachable.InternalStepContainer;
             if (isAdminMode)
             {
                 // equivalent to hiding steps from older instructions.
