@@ -964,7 +964,7 @@ namespace CalriNia.Assembly.Core
             // In Easy mode the expected part shows its correct index in its tool tip. Screws are
             // excluded by the type check.
             if (IsInTrainingMode && NextCorrectAttachable != null &&
-                Difficulty == TrainingDifficulty.Easy && !NextCorrectAttachable!.GetType().IsAssignableFrom(typeof(Screw))
+                Difficulty == TrainingDifficulty.Easy && !typeof(Screw).IsAssignableFrom(NextCorrectAttachable!.GetType())
                 && NextCorrectAttachable!.ToolTipHandler != null)
             {
                 NextCorrectAttachable!.ToolTipHandler!.SetToolTip(_showOrderVisibility ?? false, NextCorrectAttachable!.CorrectIndex);

@@ -150,7 +150,7 @@ namespace CalriNia.Assembly.Core
     {
       // For a screw, the tooltip targets its OriginalScrew and is stored on that screw, not on the
       // passed attachable.
-      if (attachable.GetType().IsAssignableFrom(typeof(Screw)))
+      if (typeof(Screw).IsAssignableFrom(attachable.GetType()))
       {
         var screwCounterPart = ((Screw)attachable).OriginalScrew;
         screwCounterPart.ToolTipHandler = CreateToolTip(screwCounterPart.gameObject, screwCounterPart.Index, forceActive);
@@ -169,6 +169,7 @@ namespace CalriNia.Assembly.Core
         toolTipHandler.gameObject.SetActive(true);
 
       ToolTipHandlers.Add(toolTipHandler);
+      toolTipHandler.IsManaged = true;
 
       return toolTipHandler;
     }
