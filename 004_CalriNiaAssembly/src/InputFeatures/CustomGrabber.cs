@@ -424,7 +424,7 @@ namespace CalriNia.Assembly.InputFeatures
             
             // Colours are saved only when the first hand grabs, so a second hand does not save the
             // highlight as the original.
-            if (visualHighlightDuringGrab && HandsPressedArray.Count == 1)
+            if (visualHighlightDuringGrab && _meshRenderer != null && HandsPressedArray.Count == 1)
                 BackupColors();
 
             // This must be set before the hand registers, because Update reads it to route the
@@ -538,7 +538,7 @@ namespace CalriNia.Assembly.InputFeatures
         {
             HandsPressedArray.Remove(hand);
 
-            if (visualHighlightDuringGrab && HandsPressedArray.Count == 0)
+            if (visualHighlightDuringGrab && _meshRenderer != null && HandsPressedArray.Count == 0)
                 ResetColors();
             
             if (_areBothHandsGrabbing)
@@ -690,7 +690,8 @@ namespace CalriNia.Assembly.InputFeatures
             _canBeDetected = newState;
             
             if(IsGrabbing)
-                UnregisterGrabbables();
+                foreach (var grabber in new List<CustomGrabber>(ManipulatedGrabbables))
+                    grabber.ForceEndManipulation(Handedness);
         }
 
         /// <summary>
