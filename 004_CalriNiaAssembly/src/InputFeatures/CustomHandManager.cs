@@ -125,7 +125,7 @@ namespace CalriNia.Assembly.InputFeatures
                 foreach (var pointer in registeredInputSource.Pointers)
                 {
                     var hand = pointer.Controller as IMixedRealityHand;
-                    switch (hand.ControllerHandedness)
+                    switch (hand?.ControllerHandedness)
                     {
                         case Handedness.Left:
                             _leftHand.MrtkHand = hand;
