@@ -221,7 +221,7 @@ namespace CalriNia.Assembly.Media
                     return;
                 }
                 
-                if(sentItem.Type == MultimediaItemData.MediaType.Video && !_isTrainingMode)
+                if(sentItem.Type == MultimediaItemData.MediaType.Video && _isTrainingMode)
                     return;
 
                 sentItem.CurrentMediaPlayer.SetActive(true);
