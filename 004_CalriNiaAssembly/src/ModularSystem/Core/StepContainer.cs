@@ -80,12 +80,13 @@ namespace CalriNia.Assembly.ModularSystem.Core
 
             Index = referencedAttachable.Index;
             var stepCount = steps.Count;
-            CurrentStepIndex = stepCount - 1;
 
             for (int i = 0; i < stepCount; i++)
             {
                 AddStep(steps[i]);
             }
+
+            CurrentStepIndex = stepCount - 1;
 
             RefreshSubIndexes();
             _hasSteps = true;
@@ -207,6 +208,9 @@ namespace CalriNia.Assembly.ModularSystem.Core
         /// </summary>
         private async void Screw_Detached(object sender, Attachable attachable)
         {
+            UnsubscribeFromEvents();
+            AttachmentManager.ToolTipUpdateRequested -= HandleToolTipState;
+
             if (!IsInitialized)
             {
                 return;
