@@ -128,7 +128,8 @@ namespace CalriNia.Assembly.ModularSystem.StepVariants
                 if (!HasValidMediaPath)
                 {
                     // Just notify the User that the specified Media could not be found
-                    Debug.LogError($"The specified File \"{Path.GetFileName(MediaInfoData.MultimediaData.MediaPath)}\" does not exist in \"{new FileInfo(MediaInfoData.MultimediaData.MediaPath).Directory?.FullName}\"! Deleting this Step now..", gameObject);
+                    var missingMediaPath = MediaInfoData.MultimediaData?.MediaPath;
+                    Debug.LogError($"The specified File \"{Path.GetFileName(missingMediaPath)}\" does not exist in \"{(string.IsNullOrEmpty(missingMediaPath) ? string.Empty : new FileInfo(missingMediaPath).Directory?.FullName)}\"! Deleting this Step now..", gameObject);
                     Data.GameObjectReference = null;
                     IsInitialized = true;
                     
