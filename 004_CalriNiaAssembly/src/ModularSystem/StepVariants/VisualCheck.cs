@@ -184,6 +184,11 @@ namespace CalriNia.Assembly.ModularSystem.StepVariants
             CorrectIndex = data.CorrectIndex;
             GameObjectReference = data.GameObjectReference;
             PoseData = data.PoseData;
+            if (data is VisualCheckData visualCheckData)
+            {
+                TextToBeShown = visualCheckData.TextToBeShown;
+                MessageTypeToDisplay = visualCheckData.MessageTypeToDisplay;
+            }
         }
     }
 }
