@@ -68,6 +68,11 @@ namespace CalriNia.Assembly.ModularSystem.StepVariants
 
         private void OnBeingUndone(object sender, Step e)
         {
+            if (_swipeCounter == 1)
+            {
+                _swipeCounter = 0;
+                FlipDirection();
+            }
             ResetState();
         }
 
@@ -88,6 +93,7 @@ namespace CalriNia.Assembly.ModularSystem.StepVariants
                 // The index follows the current order, so boxes get new indices after _touchBoxes
                 // is reversed.
                 box.Init(i, HandJoints);
+                box.TouchStarted -= TouchBox_TouchStarted;
                 box.TouchStarted += TouchBox_TouchStarted;
                 box.gameObject.SetActive(false);
             }
