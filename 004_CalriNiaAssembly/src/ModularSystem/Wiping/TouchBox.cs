@@ -190,6 +190,7 @@ namespace CalriNia.Assembly.ModularSystem.Wiping
         /// </summary>
         private void ShowVisualBox()
         {
+            if (_tween != null && _tween.IsActive()) _tween.Kill();
             _tween = _visualBoxRenderer.material.DOColor(_baseColor.SetAlpha(_defaultAlpha), _fadeInProperties.Duration)
                                                 .SetEase(_fadeInProperties.Ease).OnComplete(() => { IsVisualized = true; });
         }
@@ -236,7 +237,7 @@ namespace CalriNia.Assembly.ModularSystem.Wiping
             if (_tween != null && DOTween.IsTweening(_tween))
             {
                 Debug.LogWarning("Deleting running Tween..", gameObject);
-                DOTween.Kill(_tween.id);
+                _tween.Kill();
             }
             IsVisualized = false;
         }
