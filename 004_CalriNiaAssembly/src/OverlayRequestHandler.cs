@@ -43,5 +43,10 @@ namespace CalriNia.Assembly
             // Passes the button's current toggle state as the requested overlay state.
             Singleton<AppManager>.Instance.ApplyOverlaySetting(_interactable.IsToggled);
         }
+
+        private void OnDestroy()
+        {
+            AppManager.OverlaySettingUpdated -= AppManager_OverlaySettingUpdated;
+        }
     }
 }
