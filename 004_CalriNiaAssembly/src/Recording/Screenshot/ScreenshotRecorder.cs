@@ -172,8 +172,8 @@ namespace CalriNia.Assembly.Recording.Screenshot
                 if (ImageFormat == Format.PPM)
                 {
                     // Binary PPM header: width, height, max value 255. For 1920×1080 it is
-                    // "P6\n1920 1080\n255\n", followed by 1920*1080*3 = 6,220,800 RGB24 bytes. RAW
-                    // writes the same bytes with no header.
+                    // "P6\n1920 1080\n255\n", followed by 1920*1080*3 = 6,220,800 RGB24 bytes, top row
+                    // first. RAW writes the texture bytes in their stored row order with no header.
                     string headerStr = string.Format("P6\n{0} {1}\n255\n", _rect.width, _rect.height);
                     fileHeader = Encoding.ASCII.GetBytes(headerStr);
                 }
@@ -184,6 +184,7 @@ namespace CalriNia.Assembly.Recording.Screenshot
                 {
                     Format.JPG => _screenShot.EncodeToJPG(),
                     Format.PNG => _screenShot.EncodeToPNG(),
+                    Format.PPM => FlipRows(_screenShot.GetRawTextureData(), _screenShot.width, _screenShot.height),
                     _ => _screenShot.GetRawTextureData()
                 };
 
@@ -230,5 +231,16 @@ namespace CalriNia.Assembly.Recording.Screenshot
         }
 
         private Camera _mainCam;
+
+        private static byte[] FlipRows(byte[] data, int width, int height)
+        {
+            int stride = width * 3;
+            byte[] flipped = new byte[data.Length];
+            for (int y = 0; y < height; y++)
+            {
+                Buffer.BlockCopy(data, y * stride, flipped, (height - 1 - y) * stride, stride);
+            }
+            return flipped;
+        }
     }
 }
