@@ -47,8 +47,8 @@ namespace CalriNia.Assembly.Recording.Utilities
                 Directory.CreateDirectory(saveDirectory);
             }
 
-            // Specify the search pattern to count files that start with the current day and end with .jpg or .png
-            string searchPattern = $"{now:yyyy_MM_dd}*.{screenshotFormat.ToString().ToLower()}";
+            // Specify the search pattern to count files in the directory that end with .jpg or .png
+            string searchPattern = $"*.{screenshotFormat.ToString().ToLower()}";
 
             // Count the number of files that match the search pattern in the specified directory
             _screenshotCounter = Directory.GetFiles(saveDirectory, searchPattern, SearchOption.TopDirectoryOnly).Length;
