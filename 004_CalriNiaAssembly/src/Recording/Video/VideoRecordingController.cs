@@ -185,8 +185,8 @@ namespace CalriNia.Assembly.Recording.Video
                     // its wait.
                     if (CaptureStatus == VideoCaptureCtrlBase.StatusType.Finish)
                     {
-                        StopCoroutine(_uiUpdaterRoutine);
                         _uiUpdaterRoutine = null;
+                        yield break;
                     }
                 }
 
@@ -251,7 +251,8 @@ namespace CalriNia.Assembly.Recording.Video
             // CaptureStatus.
             if (IsCheckingForUpdates)
             {
-                StopCoroutine(_uiUpdaterRoutine);
+                if (RockVR.Common.Singleton<VideoCaptureCtrlBase>.instance != null)
+                    RockVR.Common.Singleton<VideoCaptureCtrlBase>.instance.StopCoroutine(_uiUpdaterRoutine);
                 _uiUpdaterRoutine = null;
             }
 
@@ -433,7 +434,8 @@ namespace CalriNia.Assembly.Recording.Video
         {
             if (IsCheckingForUpdates)
             {
-                StopCoroutine(_uiUpdaterRoutine);
+                if (RockVR.Common.Singleton<VideoCaptureCtrlBase>.instance != null)
+                    RockVR.Common.Singleton<VideoCaptureCtrlBase>.instance.StopCoroutine(_uiUpdaterRoutine);
                 _uiUpdaterRoutine = null;
             }
 
