@@ -102,6 +102,12 @@ namespace CalriNia.Assembly.Reporting.PdfUtils
             {
                 var lineWidth = 1 * _unitsInCm;
                 int numLinesAvailable = (int)(availableSpace / lineWidth);
+                if (numLinesAvailable <= 0)
+                {
+                    SetupNewPageAndGfx();
+                    DrawTableWithPageBreak(initialPosX, 0, width, height, xbrush, contents);
+                    return;
+                }
                 var firstPageTable = contents.GetRange(0, numLinesAvailable);
                 DrawTable(initialPosX, initialPosY, width, numLinesAvailable, xbrush, firstPageTable);
 
