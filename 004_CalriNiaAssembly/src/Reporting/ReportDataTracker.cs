@@ -197,7 +197,7 @@ namespace CalriNia.Assembly.Reporting
                 return;
             }
             
-            _reportData.AddDevice(newDevice.ToString());
+            _reportData.AddDevice(device.ToString());
         }
 
         private static ReportWorkTimeEntry[] ConvertWorkTimes(WorkTime[] workTimes)
