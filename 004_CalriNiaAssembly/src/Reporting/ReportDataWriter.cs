@@ -57,9 +57,9 @@ namespace CalriNia.Assembly.Reporting
             positionYCm += 0.25;
             pdfWrapper.AddTextLeft($"Immersive Mode: {reportData.ImmersiveMode}", new Point(0, positionYCm++), 12);
             
-            // Aggregate without a seed throws on an empty Devices list. Two entries A and B are
-            // joined as "A B".
-            var devicesText = reportData.Devices.Aggregate((device1, device2) => device1 + " " + device2);
+            // No recorded devices (a null or empty list) give an empty string. Two entries A and B
+            // are joined as "A B".
+            var devicesText = string.Join(" ", reportData.Devices ?? Array.Empty<string>());
             pdfWrapper.AddTextLeft($"Devices: {devicesText}", new Point(0, positionYCm++), 12);
             positionYCm += 0.25;
 
