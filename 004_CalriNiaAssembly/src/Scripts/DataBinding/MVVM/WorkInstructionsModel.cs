@@ -168,7 +168,7 @@ namespace CalriNia.Assembly.Scripts.DataBinding.MVVM
             // changes.
             HasImportedAssemblies = _assemblyImporter.HasImportedAssemblies;
             CurrentAssemblyImportData = AppManager.CurrentAssemblyData;
-            RegisterEvents(_assemblyImporter, CurrentModularSystemManager);
+            RegisterEvents(_assemblyImporter, null);
         }
 
         /// <summary>
@@ -256,8 +256,8 @@ namespace CalriNia.Assembly.Scripts.DataBinding.MVVM
 
         private void AppManager_CurrentAssemblySwitched(AppManager.AssemblyImportArgs assemblyImportArgs)
         {
-            UpdateActiveTraining(assemblyImportArgs);
             CurrentAssemblyImportData = assemblyImportArgs.AssemblyImportData;
+            UpdateActiveTraining(assemblyImportArgs);
         }
 
         private void CurrentAssembly_ActiveTrainingChanged(TrainingFile obj) => UpdateActiveTraining();
