@@ -522,8 +522,11 @@ namespace CalriNia.Assembly.Scripts.DataBinding.MVVM
                 () => { _appManager.Export(); },
                 () =>
                 {
-                    return HasImportedAssemblies &&
-                        IsAdminModeDirty(_workInstructionsModel.CurrentAssemblyImportData);
+                    if (!HasImportedAssemblies) { return false; }
+                    AssemblyImportData currAssemblyData = _workInstructionsModel.CurrentAssemblyImportData;
+                    return currAssemblyData?.AttachmentManager != null &&
+                        currAssemblyData.ModularSystemManager != null &&
+                        IsAdminModeDirty(currAssemblyData);
                 }
             );
         }
