@@ -143,7 +143,8 @@ namespace CalriNia.Assembly.Storage
         {
             // The parent is restored before the pose is applied.
             transform.SetParent(_originalParent);
-            transform.SetPositionAndRotation(_originalPose.Position, _originalPose.Rotation);
+            transform.localPosition = _originalPose.Position;
+            transform.localRotation = _originalPose.Rotation;
         }
     }
 }
