@@ -120,11 +120,13 @@ namespace CalriNia.Assembly.TimeMarkers
         {
             if (targetMarker == null) return;
 
-            // Removing a marker that isn't tracked does nothing, but Max below throws if no
-            // entries remain.
+            // Removing a marker that isn't tracked does nothing. With no entries left, the clock
+            // resets.
             _trackedMarkers.Remove(targetMarker);
             Debug.Log($"[TIME-MARKER-TRACKER] Stopped tracking {targetMarker.Description}");
-            var mostRecentMarkerTime = _trackedMarkers.Values.Max(marker => marker.StartTime);
+            var mostRecentMarkerTime = _trackedMarkers.Count == 0
+                ? default
+                : _trackedMarkers.Values.Max(marker => marker.StartTime);
             // Rewinds the clock to the latest remaining marker, so the next marker's work time
             // counts from there.
             _currentStartTime = mostRecentMarkerTime;
@@ -175,7 +177,11 @@ namespace CalriNia.Assembly.TimeMarkers
 
         private void AttachmentManager_AnyPartAttached(AttachmentManager sender, Attachable attachable)
         {
-            TryTrackStep(attachable);
+            // Attaching only tracks while tracking is running, matching detach.
+            if (_isTrackingStarted)
+            {
+                TryTrackStep(attachable);
+            }
         }
 
         private void AssemblyImportData_ActiveTrainingChanged(TrainingFile trainingFile)
