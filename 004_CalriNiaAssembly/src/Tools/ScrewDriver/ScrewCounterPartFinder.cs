@@ -20,6 +20,7 @@ namespace CalriNia.Assembly.Tools.ScrewDriver
 
         private LineDrawer _lineDrawer;
         private bool _isLooking;
+        private int _lookId;
 
         internal void Init()
         {
@@ -29,6 +30,7 @@ namespace CalriNia.Assembly.Tools.ScrewDriver
         internal void StartLooking(Screw screw, float radius, Color? color = null)
         {
             _lineDrawer.InitLines(1, color);
+            _lookId++;
             _screw = screw;
             _radius = radius;
             _isLooking = true;
@@ -43,7 +45,13 @@ namespace CalriNia.Assembly.Tools.ScrewDriver
         internal async void StopLookingAsync()
         {
             // Defers the stop until after the current call has returned.
+            int lookId = _lookId;
             await Task.Yield();
+
+            if (lookId != _lookId)
+            {
+                return;
+            }
 
             _isLooking = false;
 
