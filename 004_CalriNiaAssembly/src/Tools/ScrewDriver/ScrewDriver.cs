@@ -204,7 +204,7 @@ namespace CalriNia.Assembly.Tools.ScrewDriver
 
             // The loop ends when the screw leaves Screwing (cancel or exit) or when the time has
             // passed.
-            while (_attachedScrew.ScrewStatus == ScrewStatus.Screwing)
+            while (IsScrewAttached && _attachedScrew.ScrewStatus == ScrewStatus.Screwing)
             {
                 if (_doRotateOnDrilling)
                 {
@@ -319,6 +319,12 @@ namespace CalriNia.Assembly.Tools.ScrewDriver
 
         void ScrewDriverTipCollider_OnScrewExited(Screw removedScrew)
         {
+            // A screw that was ignored while another one is attached does not detach anything.
+            if (IsScrewAttached && removedScrew != _attachedScrew)
+            {
+                return;
+            }
+
             Transform tipColliderTransform = ScrewDriverTipCollider.transform;
             tipColliderTransform.localScale = _defaultTipColliderScale;
             // With the default NaN offset the collider goes back to the local origin. An offset is
@@ -326,7 +332,7 @@ namespace CalriNia.Assembly.Tools.ScrewDriver
             tipColliderTransform.localPosition = !float.IsNaN(_defaultTipOffset) && _defaultTipOffset.FuzzyEqualsZero(float.Epsilon) ? tipColliderTransform.localPosition.SetZ(_defaultTipOffset) : Vector3.zero;
 
             //Let the local screw go out of Use
-            if (_attachedScrew.ScrewStatus != ScrewStatus.Screwed)
+            if (removedScrew.ScrewStatus != ScrewStatus.Screwed)
             {//Still in screwing status. Just let go without screwing.
                 removedScrew.SetStatusAsync(removedScrew.IsGrabbed ? ScrewStatus.GrabbedWithHand : ScrewStatus.Idle);
             }
