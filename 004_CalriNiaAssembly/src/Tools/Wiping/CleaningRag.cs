@@ -9,7 +9,7 @@ using UnityEngine;
 namespace CalriNia.Assembly.Tools.Wiping
 {
     /// <summary>
-    /// Awake also runs in the editor, so the height offset is applied there too.
+    /// Awake also runs in the editor, but the height offset is applied only in play mode.
     /// </summary>
     [ExecuteInEditMode]
     [RequireComponent(typeof(Cloth))]
@@ -51,7 +51,10 @@ namespace CalriNia.Assembly.Tools.Wiping
 
             // The offset is applied before base.Awake, so the stored original pose includes it and
             // Reset returns the rag to the raised position.
-            transform.position += Vector3.up * HeightOffset;
+            if (Application.isPlaying)
+            {
+                transform.position += Vector3.up * HeightOffset;
+            }
 
             base.Awake();
         }
