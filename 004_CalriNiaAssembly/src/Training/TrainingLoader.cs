@@ -47,7 +47,9 @@ namespace CalriNia.Assembly.Training
 
         public TrainingFile GetCorrectTrainingFile(string name)
         {
-            foreach (var file in _trainingContainers)
+            // The assembly's own files (saved as "<name>_<date>.xml", or named "<name>.xml") come
+            // first, so a newer file of another assembly whose name contains this one is not taken.
+            foreach (var file in _trainingContainers.OrderByDescending(f => f.Name.ToLowerInvariant().StartsWith(name.ToLowerInvariant() + "_") || Path.GetFileNameWithoutExtension(f.Name.ToLowerInvariant()) == Path.GetFileNameWithoutExtension(name).ToLowerInvariant()))
             {
                 var correctFileName = file.Name.ToLowerInvariant();
 
