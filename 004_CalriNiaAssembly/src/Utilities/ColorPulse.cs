@@ -29,9 +29,9 @@ namespace CalriNia.Assembly.Utilities
 
         private void Awake()
         {
-            // If no renderer is on this object, this call sets _meshRenderer to null. Initialize
+            // If none is assigned and none is on this object, _meshRenderer stays null. Initialize
             // must then supply one.
-            if (TryGetComponent(out _meshRenderer))
+            if (_meshRenderer != null || TryGetComponent(out _meshRenderer))
             {
                 BackupInitialColors();
             }
@@ -130,8 +130,11 @@ namespace CalriNia.Assembly.Utilities
 
         private void ResetPulseAnimation()
         {
-            if (IsPulsating)
-                _tween?.Kill();
+            _tween?.Kill();
+            _tween = null;
+
+            if (!isActiveAndEnabled)
+                return;
 
             _tween = PulseAnimation();
         }
