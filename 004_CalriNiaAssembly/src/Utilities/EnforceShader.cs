@@ -113,6 +113,8 @@ namespace CalriNia.Assembly.Utilities
         [UsedImplicitly]
         private void GetAndStoreCurrentShaders(bool includeInactive)
         {
+            if (_rendererPerShader == null) { _rendererPerShader = new Dictionary<string, List<Renderer>>(); }
+
             if (!_includeChildren)
             {
                 if (gameObject.TryGetComponent(out Renderer renderer))
@@ -161,7 +163,7 @@ namespace CalriNia.Assembly.Utilities
         internal bool AreShadersApplied()
         {
             // An empty dictionary counts as not applied, so the preview handler tries again.
-            if (!_rendererPerShader.Any()) { return false; }
+            if (_rendererPerShader == null || !_rendererPerShader.Any()) { return false; }
             foreach ((string shaderName, List<Renderer> connectedRenderers) in _rendererPerShader)
             {
                 var shader = Shader.Find(shaderName);
