@@ -113,7 +113,7 @@ namespace CalriNia.Assembly.Utilities
         /// written as is.
         /// </summary>
         private static void SetupMaterialWithRenderingMode(Material material, RenderingMode mode,
-            CustomRenderingMode customMode = CustomRenderingMode.Opaque, int renderQueueOverride = 0)
+            CustomRenderingMode customMode = CustomRenderingMode.Opaque, int renderQueueOverride = -1)
         {
             // Custom keeps the material's own blend op, depth test, depth offset, color mask,
             // blend factors and depth write. Only the tag, keywords and queue are changed.
