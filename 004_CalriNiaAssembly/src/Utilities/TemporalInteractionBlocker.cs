@@ -16,6 +16,8 @@ namespace CalriNia.Assembly.Utilities
         static float DisableDuration = 0.25f;
 
         private Interactable _interactable;
+        private int _blockCount;
+        private bool _restoreState;
 
         private void Awake()
         {
@@ -31,11 +33,13 @@ namespace CalriNia.Assembly.Utilities
 
             // The state is read after the delay, so if a handler disabled the button it stays
             // disabled afterwards.
-            bool targetState = _interactable.IsEnabled;
+            if (_blockCount++ == 0)
+                _restoreState = _interactable.IsEnabled;
             _interactable.IsEnabled = false;
 
             await Task.Delay((int)(DisableDuration * 1000));
-            _interactable.IsEnabled = targetState;
+            if (--_blockCount == 0)
+                _interactable.IsEnabled = _restoreState;
         }
     }
 }
