@@ -153,6 +153,10 @@ namespace _Absorber.App.Components.Absorber.Model.Alignment
 
         public void Dispose() {
             OnDisable();
+            _init = false;
+            _owner.OnKill -= MapLocatableOnOnKill;
+            _owner.EventHandler.UnsubscribeToEvent(EventType.OnOutsideMap, OnOutsideMap);
+            _owner.EventHandler.UnsubscribeToEvent(EventType.OnInsideMap, OnInsideMap);
         }
     }
 }
