@@ -49,6 +49,7 @@ namespace _Absorber.App.Components.Absorber.Model.Components.FieldOfView
         private UniversalMapLocatable _mapLocatable;
         private MatchPosition _matchPosition;
         private MatchRotation _matchRotation;
+        private UniversalMapLocatable _pendingOwner;
 
         /// <summary>
         /// Only UniversalMapLocatable is accepted; any other locatable is logged and ignored, so
@@ -243,18 +244,31 @@ namespace _Absorber.App.Components.Absorber.Model.Components.FieldOfView
                 MapLocatableOnOnFullyBuilt();
             }
             else {
-                // This lambda is never removed; it only runs once the owner is built.
-                obj.OnFullyBuilt += () =>
-                {
-                    Init(obj);
-                    MapLocatableOnOnFullyBuilt();
-                };
+                // Removed when it runs or when this container despawns; it only runs once the owner is built.
+                _pendingOwner = obj;
+                obj.OnFullyBuilt += PendingOwnerOnFullyBuilt;
             }
+        }
+
+        private void PendingOwnerOnFullyBuilt() {
+            var owner = _pendingOwner;
+            if (owner == null) {
+                return;
+            }
+            owner.OnFullyBuilt -= PendingOwnerOnFullyBuilt;
+            _pendingOwner = null;
+            Init(owner);
+            MapLocatableOnOnFullyBuilt();
         }
 
         public override void OnNetworkDespawn()
         {
             base.OnNetworkDespawn();
+
+            if (_pendingOwner != null) {
+                _pendingOwner.OnFullyBuilt -= PendingOwnerOnFullyBuilt;
+                _pendingOwner = null;
+            }
 
             // Withdraws any InheritTransform job registered under this owner so the scheduler no
             // longer holds a reference to a despawned object.
