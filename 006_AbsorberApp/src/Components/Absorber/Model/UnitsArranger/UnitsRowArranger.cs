@@ -104,11 +104,11 @@ namespace _Absorber.App.Components.Absorber.Model.UnitsArranger
             
             for(int i = 1; i <= amount; i++)
             {
-                var position = mapLocatable.transform.position;
+                var position = mapLocatable.RenderContainer.transform.InverseTransformPoint(mapLocatable.transform.position);
                 // Clones are spaced one collider width apart. Example: width 2 with a negative
                 // offset puts clones at x - 2, x - 4 and so on. Y keeps the original's height, and
                 // the surface follow job adjusts it afterwards.
-                position.x = mapLocatable.transform.localPosition.x + (offset * i);
+                position.x += offset * i;
                 position.z = 0;
                 
                 var wrapper = new GameObject(mapLocatable.name + $" {i}");
