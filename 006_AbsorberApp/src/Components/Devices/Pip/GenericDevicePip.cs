@@ -190,6 +190,11 @@ namespace _Absorber.App.Components.Devices.Pip
             {
                 r.enabled = active;
             }
+
+            foreach (GameObject go in disableOnPip)
+            {
+                go.SetActive(active);
+            }
         }
 
         public void OnPipFocus()
