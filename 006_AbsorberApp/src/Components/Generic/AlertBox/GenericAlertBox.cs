@@ -57,8 +57,9 @@ namespace _Absorber.App.Components.Generic.AlertBox
             text.text = newText;
             onConfirmClick = confirmAction;
             onCancelClick = cancelAction;
-            // dataBlock and _myIcon must be non-null here; this overload does not re-enable an
+            // dataBlock and _myIcon must be non-null here; this overload re-enables an
             // icon hidden by the other overload.
+            _myIcon.gameObject.SetActive(true);
             _myIcon.MainIcon = dataBlock.StatusImages;
             _myIcon.MainIconColor = dataBlock.StatusColor;
             
