@@ -7,11 +7,13 @@ using EventType = _Absorber.Core.Events.EventType;
 namespace _Absorber.App.Components.Render
 {
     /// <summary>
-    /// Swaps child renderers to a copy of the pip material when tracking is lost.
+    /// Swaps child renderers to a copy of the pip material when tracking is lost, and back to
+    /// their own materials when it is regained.
     /// </summary>
     public class RendererController : MonoBehaviour
     {
         private List<Renderer> _renderers = new();
+        private readonly Dictionary<Renderer, Material[]> _originalMaterials = new();
 
         [SerializeField] private Material _pipMaterialBase;
         private Material _pipMat;
@@ -43,10 +45,14 @@ namespace _Absorber.App.Components.Render
         {
             foreach (Renderer renderer in _renderers)
             {
-                for (int index = 0; index < renderer.materials.Length; index++)
+                Material[] materials = renderer.materials;
+                // The first swap keeps the renderer's own materials so tracking gain can put them back.
+                _originalMaterials.TryAdd(renderer, (Material[])materials.Clone());
+                for (int index = 0; index < materials.Length; index++)
                 {
-                    renderer.materials[index] = _pipMat;
+                    materials[index] = _pipMat;
                 }
+                renderer.materials = materials;
             }
         }
 
@@ -54,6 +60,8 @@ namespace _Absorber.App.Components.Render
         {
             foreach (Renderer renderer in _renderers)
             {
+                if (_originalMaterials.Remove(renderer, out Material[] materials))
+                    renderer.materials = materials;
             }
         }
     }
