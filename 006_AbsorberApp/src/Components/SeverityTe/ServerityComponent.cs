@@ -94,9 +94,10 @@ namespace _Absorber.App.Components.SeverityTe
         private void OnDisable()
         {
             _isBlinking = false;
-            // After disabling, the cancelled source is kept, so SetAura with a critical state does
-            // not blink again until a non-critical call replaces the source.
+            // After disabling, the cancelled source is replaced, so SetAura with a critical state
+            // can blink again once the object is re-enabled.
             cts.Cancel();
+            cts = new CancellationTokenSource();
         }
         
         public override void SetAura(Material color, bool isCrit, bool isNotified)
@@ -129,7 +130,10 @@ namespace _Absorber.App.Components.SeverityTe
         private void SetAuraCritical(bool isNotified)
         {
             SetOutlineEnabled(isNotified);
-            Blink(cts.Token).Forget();
+            if (!_isBlinking)
+            {
+                Blink(cts.Token).Forget();
+            }
         }
 
         private async UniTaskVoid Blink(CancellationToken token)
