@@ -79,6 +79,12 @@ namespace _Absorber.App.Components.UI.Menu.Layers.Abstract
 
         private void OnServiceStateChanged(ServiceDefinition definition, ServiceState state)
         {
+            // A destroyed menu drops its subscription instead of touching its UI objects.
+            if (this == null)
+            {
+                ServiceLocator.GetByName<TDefinition>(definition.ServiceName).StateChanged -= OnServiceStateChanged;
+                return;
+            }
             // _parentGroupItem is dereferenced without a null check, so this assumes Start has
             // already run.
             if (!_parentGroupItem.ChildItems.TryGetValue(definition.ServiceName, out var item))
