@@ -153,9 +153,14 @@ namespace _Absorber.App.Components.UI.Menu.MapLocatable
             _locatableToNameLookup[locatable.InstanceGuid] = guid;
             _locatableToInstanceLookup[locatable.InstanceGuid] = locatable;
 
-            // The result of TryAddToGroup is not checked, so value is used straight after as if
-            // the add always succeeded.
-            contentPopulator.Value.TryAddToGroup(groupId, standardButtonData, out var value);
+            // If TryAddToGroup rejects the item, the table entries are undone so MaintainEntries
+            // retries it on a later tick.
+            if (!contentPopulator.Value.TryAddToGroup(groupId, standardButtonData, out var value) || value == null)
+            {
+                _locatableToNameLookup.Remove(locatable.InstanceGuid);
+                _locatableToInstanceLookup.Remove(locatable.InstanceGuid);
+                return;
+            }
             _locatableToContent[locatable.InstanceGuid] = value;
 
             // The lambda captures this locatable, so its right-click menu always opens for the
