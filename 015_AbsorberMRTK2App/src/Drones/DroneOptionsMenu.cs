@@ -38,6 +38,7 @@ namespace _Absorber.MRTK2App.Drones
         private readonly Dictionary<string, IGenericButton> _buttonDictionary = new();
         
         private UnityDevice _owner;
+        private AbsorberEventHandler _eventHandler;
         private DeviceSensorStateMessageReceiver _receiver;
         /// <summary>
         /// Take-off target is the current altitude plus 10, e.g. 52 becomes 62, in the units of
@@ -112,7 +113,8 @@ namespace _Absorber.MRTK2App.Drones
             // re-orient
             GetComponent<GridObjectCollection>().UpdateCollection();
 
-            GetComponentInParent<AbsorberEventHandler>()
+            _eventHandler = GetComponentInParent<AbsorberEventHandler>();
+            _eventHandler
                 .SubscribeToEvent(_Absorber.Core.Events.EventType.SensorStateChange, OnSensorStateChange);
 
             // The sensor receiver is only looked up once the device is fully built, so buttons
@@ -122,7 +124,7 @@ namespace _Absorber.MRTK2App.Drones
 
         private void OnDestroy()
         {
-            GetComponentInParent<AbsorberEventHandler>()?
+            _eventHandler?
                 .UnsubscribeToEvent(_Absorber.Core.Events.EventType.SensorStateChange, OnSensorStateChange);
         }
 

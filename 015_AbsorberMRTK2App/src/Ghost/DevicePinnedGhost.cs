@@ -64,6 +64,7 @@ namespace _Absorber.MRTK2App.Ghost
         private DeviceLinkVisualController _connectionLine;
         private UnityAction<AbsorberEventData> _onPipActivate;
         private UnityAction<AbsorberEventData> _onPipDeactivate;
+        private AbsorberEventHandler _eventHandler;
 
         private Vector3 _lastValidLocation = Vector3.negativeInfinity;
 
@@ -154,8 +155,9 @@ namespace _Absorber.MRTK2App.Ghost
                 PositioningStrategies.LAT_LONG_ALTITUDE);
             _onPipActivate = a => { this.gameObject.SetActive(false); };
             _onPipDeactivate = a => { this.gameObject.SetActive(true); };
-            GetComponentInParent<AbsorberEventHandler>().SubscribeToEvent(EventType.OPTICAL_PIP_ACTIVATE, _onPipActivate);
-            GetComponentInParent<AbsorberEventHandler>().SubscribeToEvent(EventType.OPTICAL_PIP_DEACTIVATE, _onPipDeactivate);
+            _eventHandler = GetComponentInParent<AbsorberEventHandler>();
+            _eventHandler.SubscribeToEvent(EventType.OPTICAL_PIP_ACTIVATE, _onPipActivate);
+            _eventHandler.SubscribeToEvent(EventType.OPTICAL_PIP_DEACTIVATE, _onPipDeactivate);
 
             // A ghost location saved in the device data means a move was already pending, so the
             // ghost is shown again there and the approach fade resumes.
@@ -187,10 +189,10 @@ namespace _Absorber.MRTK2App.Ghost
             }
             LocationMapService.Instance.UnregisterLocatable(this);
             if (_onPipActivate != null)
-                GetComponentInParent<AbsorberEventHandler>()?.UnsubscribeToEvent(EventType.OPTICAL_PIP_ACTIVATE,
+                _eventHandler?.UnsubscribeToEvent(EventType.OPTICAL_PIP_ACTIVATE,
                     _onPipActivate);
             if (_onPipDeactivate != null)
-                GetComponentInParent<AbsorberEventHandler>()?.UnsubscribeToEvent(EventType.OPTICAL_PIP_DEACTIVATE,
+                _eventHandler?.UnsubscribeToEvent(EventType.OPTICAL_PIP_DEACTIVATE,
                     _onPipDeactivate);
         }
 

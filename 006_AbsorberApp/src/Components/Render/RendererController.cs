@@ -17,20 +17,23 @@ namespace _Absorber.App.Components.Render
 
         [SerializeField] private Material _pipMaterialBase;
         private Material _pipMat;
+        private AbsorberEventHandler _eventHandler;
 
         void Awake()
         {
             // A copy, so changes to it do not touch the shared base material asset.
             _pipMat = new Material(_pipMaterialBase);
-            this.GetComponentInParent<AbsorberEventHandler>().SubscribeToEvent(EventType.TrackedObjectLost, OnPipEnabled);
-            this.GetComponentInParent<AbsorberEventHandler>().SubscribeToEvent(EventType.TrackedObjectGain, OnPipDisabled);
+            _eventHandler = this.GetComponentInParent<AbsorberEventHandler>();
+            _eventHandler.SubscribeToEvent(EventType.TrackedObjectLost, OnPipEnabled);
+            _eventHandler.SubscribeToEvent(EventType.TrackedObjectGain, OnPipDisabled);
         }
 
         private void OnDestroy()
         {
-            // The handler can already be gone during teardown, hence the null-conditional calls.
-            this.GetComponentInParent<AbsorberEventHandler>()?.UnsubscribeToEvent(EventType.TrackedObjectLost, OnPipEnabled);
-            this.GetComponentInParent<AbsorberEventHandler>()?.UnsubscribeToEvent(EventType.TrackedObjectGain, OnPipDisabled);
+            // Uses the handler subscribed to in Awake, even if this object is inactive or was
+            // reparented since.
+            _eventHandler?.UnsubscribeToEvent(EventType.TrackedObjectLost, OnPipEnabled);
+            _eventHandler?.UnsubscribeToEvent(EventType.TrackedObjectGain, OnPipDisabled);
         }
 
         // Start is called before the first frame update

@@ -16,6 +16,7 @@ namespace _Absorber.App.Components.Utility
         [SerializeField] private RenderLayerElement renderElement;
         [SerializeField] private EventType startRenderEvent = EventType.SendStartRender;
         [SerializeField] private EventType stopRenderEvent;
+        private AbsorberEventHandler _eventHandler;
         private void Start()
         {
             if (renderTarget == null)
@@ -30,17 +31,19 @@ namespace _Absorber.App.Components.Utility
 
             // With no event handler among the parents nothing subscribes and the target never
             // changes.
-            GetComponentInParent<AbsorberEventHandler>()
+            _eventHandler = GetComponentInParent<AbsorberEventHandler>();
+            _eventHandler
                 ?.SubscribeToEvent(startRenderEvent, SetRenderStart);
-            GetComponentInParent<AbsorberEventHandler>()
+            _eventHandler
                 ?.SubscribeToEvent(stopRenderEvent, SetRenderStop);
         }
 
         private void OnDestroy()
         {
-            GetComponentInParent<AbsorberEventHandler>()
+            // Uses the handler subscribed to in Start, even if the target hid this object since.
+            _eventHandler
                 ?.UnsubscribeToEvent(startRenderEvent, SetRenderStart);
-            GetComponentInParent<AbsorberEventHandler>()
+            _eventHandler
                 ?.UnsubscribeToEvent(stopRenderEvent, SetRenderStop);
         }
 

@@ -27,6 +27,7 @@ namespace _Absorber.App.Components.UI.Menu
         private   UnityDevice                          _owner;
         private   UnityAction<AbsorberEventData>       _onPipIn;
         private   UnityAction<AbsorberEventData>       _onPipOut;
+        private   AbsorberEventHandler                 _eventHandler;
 
         public override void HoverEnded(AbsorberEventData eventData)
         {
@@ -60,22 +61,25 @@ namespace _Absorber.App.Components.UI.Menu
             _onPipIn       = a => SetSolvers(PipTransform);
             _onPipOut      = a => SetSolvers(RenderTransform);
 
-            // Both look up the nearest handler in the parents; it must already exist in Start.
-            GetComponentInParent<AbsorberEventHandler>()
+            // Looks up the nearest handler in the parents; it must already exist in Start.
+            _eventHandler = GetComponentInParent<AbsorberEventHandler>();
+            _eventHandler
                .SubscribeToEvent(EventType.PipIn, _onPipIn);
 
-            GetComponentInParent<AbsorberEventHandler>()
+            _eventHandler
                .SubscribeToEvent(EventType.PipOut, _onPipOut);
         }
 
         private void OnDestroy()
         {
-           // Finds the handler again, so reparenting between Start and destroy would unsubscribe
-           // from a different handler.
-           GetComponentInParent<AbsorberEventHandler>()
+           // Uses the handler subscribed to in Start, even if the menu was reparented since.
+           if (_eventHandler == null)
+               return;
+
+           _eventHandler
                .UnsubscribeToEvent(EventType.PipIn, _onPipIn);
 
-            GetComponentInParent<AbsorberEventHandler>()
+            _eventHandler
                .UnsubscribeToEvent(EventType.PipOut, _onPipOut);
         }
 
