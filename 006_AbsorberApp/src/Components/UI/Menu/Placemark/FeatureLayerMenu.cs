@@ -265,7 +265,10 @@ namespace _Absorber.App.Components.UI.Menu.Placemark
             // Indexing replaces an earlier group with the same LayerId instead of throwing.
             _collectionToContentLookup[collection.LayerId] = group;
             
-            CreateFeatureEntries(collection, group, collection.FeatureCollection);
+            if (!AbsorberNetworkSingleton<NetworkFeatureCollectionManager>.Instance.IsNetworkFeatureCollectionDynamic(collection.LayerId))
+            {
+                CreateFeatureEntries(collection, group, collection.FeatureCollection);
+            }
         }
         
         private void CreateFeatureEntries(NetworkFeatureCollection collection, ContentItem parent, IList<DynamicFeature> features)
@@ -395,7 +398,7 @@ namespace _Absorber.App.Components.UI.Menu.Placemark
         
         private void OnCollectionAdded(NetworkFeatureCollection collection)
         {
-            // Each added collection also builds its feature items through CreateCollectionEntry
+            // Each added non-dynamic collection also builds its feature items through CreateCollectionEntry
             // before the list is refreshed.
             CreateCollectionEntry(collection);
 
