@@ -122,10 +122,9 @@ namespace _Absorber.App.Components.UI.Menu.Populator
             else
                 group.Hide();
 
-            // Hides the group and shifts every later node's index right after Show or Hide was
-            // applied, so the group ends up collapsed whatever shown was; IsToggled below still
-            // reflects shown.
-            ChangeGroupState(group, false);
+            // Applies shown again and shifts every later node's index by the group's resulting
+            // size; IsToggled below matches shown.
+            ChangeGroupState(group, shown);
             group.ItemBehavior.IsToggled = shown;
 
             return group;
