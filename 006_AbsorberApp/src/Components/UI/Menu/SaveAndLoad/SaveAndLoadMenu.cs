@@ -202,7 +202,8 @@ namespace _Absorber.App.Components.UI.Menu.SaveAndLoad
             var fileName = saveName.text;
 
             // Check if save name already exists
-            if (_currentFiles.Contains(fileName))
+            if (_currentFiles.Contains(fileName) ||
+                _currentFiles.Any(f => Path.GetFileNameWithoutExtension(f) == fileName))
             {
                 // An existing name asks for confirmation; the save only runs from the OK action.
                 new MessagePopup()
