@@ -86,8 +86,7 @@ namespace _Absorber.App.Components.UI.Menu.Settings_Menu
             headerBar.OnManipulationStarted.AddListener(OnHeaderHeld);
             headerBar.OnManipulationEnded.AddListener(OnHeaderReleased);
 
-            pinButton.ButtonPressed.AddListener(OnPinned);
-            pinButton.ButtonPressed.AddListener(Unpinned);
+            pinButton.ButtonPressed.AddListener(OnPinButtonPressed);
 
             ToggleButton.IsToggled = false;
         }
@@ -98,8 +97,13 @@ namespace _Absorber.App.Components.UI.Menu.Settings_Menu
             headerBar.OnManipulationStarted.RemoveListener(OnHeaderHeld);
             headerBar.OnManipulationEnded.RemoveListener(OnHeaderReleased);
 
-            pinButton.ButtonPressed.RemoveListener(OnPinned);
-            pinButton.ButtonPressed.RemoveListener(Unpinned);
+            pinButton.ButtonPressed.RemoveListener(OnPinButtonPressed);
+        }
+
+        private void OnPinButtonPressed()
+        {
+            if (IsPinned) OnPinned();
+            else Unpinned();
         }
 
         private void Unpinned()
