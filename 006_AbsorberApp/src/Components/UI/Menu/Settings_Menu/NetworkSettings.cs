@@ -38,8 +38,8 @@ namespace _Absorber.App.Components.UI.Menu.Settings_Menu
             _ipAdress.text = RootSettings?.ServerSettings.ServerIP ?? "";
             _localPort.text = RootSettings?.ServerSettings.IMessageListenPort.ToString() ?? "";
             _remotePort.text = RootSettings?.ServerSettings.IMessageRequestPort.ToString() ?? "";
-            // This line has no null check, unlike the lines above.
-            _playerName.text = RootSettings.PlayerSettings.PlayerName;
+            // A null settings object leaves the player name empty as well.
+            _playerName.text = RootSettings?.PlayerSettings.PlayerName ?? "";
         }
 
         void SaveSettings()
