@@ -41,9 +41,9 @@ namespace _Absorber.App.Components.UI.Menu.Telemetry
         
         public void OnEndManipulation()
         {
-            // Starts a new delayed hide; earlier delayed hides still run, so the menu may hide
-            // sooner than hideDelay after the last one.
-            HideMenu(destroyCancellationToken).Forget();
+            // Starts the same delayed hide as a hover end; it replaces a pending one, and a later
+            // show cancels it.
+            HoverEnded();
         }
     }
 }

@@ -12,6 +12,7 @@ namespace _Absorber.App.Components.UI.Menu.Telemetry
         /// </summary>
         [SerializeField] protected float hideDelay = 3f;
         protected Coroutine activeHover;
+        private CancellationTokenSource hideCts;
         private void Start()
         {
             // Hides elements at start regardless of their state in the scene.
@@ -24,7 +25,15 @@ namespace _Absorber.App.Components.UI.Menu.Telemetry
         {
             if(activeHover != null)
                 StopCoroutine(activeHover);
+            CancelPendingHide();
             SetMenuState(true);
+        }
+
+        private void CancelPendingHide()
+        {
+            hideCts?.Cancel();
+            hideCts?.Dispose();
+            hideCts = null;
         }
 
         public virtual void HoverStart()
@@ -34,12 +43,14 @@ namespace _Absorber.App.Components.UI.Menu.Telemetry
 
         public virtual void HoverEnded()
         {
-            HideMenu(destroyCancellationToken).Forget();
+            CancelPendingHide();
+            hideCts = CancellationTokenSource.CreateLinkedTokenSource(destroyCancellationToken);
+            HideMenu(hideCts.Token).Forget();
         }
 
         /// <summary>
-        /// Each call runs its own delay; ShowMenu does not cancel pending hides, so a show within
-        /// hideDelay of a hover end is still hidden.
+        /// Each call runs its own delay; ShowMenu or a later hover end cancels the pending hide,
+        /// so a show within hideDelay of a hover end stays visible.
         /// </summary>
         protected async UniTaskVoid HideMenu(CancellationToken cancelToken)
         {
