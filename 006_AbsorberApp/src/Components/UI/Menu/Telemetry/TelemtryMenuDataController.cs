@@ -348,8 +348,11 @@ namespace _Absorber.App.Components.UI.Menu.Telemetry
             // The attach point is picked from the positions computed on the previous frame.
             // RefreshLocalContent then recomputes the positions from localContentSize and picks
             // again.
-            localAttachPoint = ToolTipUtility.FindClosestAttachPointToAnchor(anchor.transform,
-                contentParent.transform, localAttachPointPositions, PivotType);
+            if (localAttachPointPositions != null)
+            {
+                localAttachPoint = ToolTipUtility.FindClosestAttachPointToAnchor(anchor.transform,
+                    contentParent.transform, localAttachPointPositions, PivotType);
+            }
             RefreshLocalContent();
         }
 
@@ -421,8 +424,8 @@ namespace _Absorber.App.Components.UI.Menu.Telemetry
         public void SetEstimatorStatus(global::Absorber.Protocol.Notification notification)
         {
             // Notifications less severe than the current level are ignored, so a warning cannot
-            // override an error until LastMessageTimer resets the icon. _currentSeverity itself is
-            // not lowered here.
+            // override an error until LastMessageTimer resets the level and the icon.
+            // _currentSeverity itself is not lowered here.
             if (notification.Severity.ToDeviceSeverity() < _currentSeverity)
             {
                 return;
@@ -488,6 +491,7 @@ namespace _Absorber.App.Components.UI.Menu.Telemetry
         private async UniTaskVoid LastMessageTimer(CancellationToken cancelToken)
         {
             await UniTask.Delay(TimeSpan.FromSeconds(_delayToDefault), cancellationToken: cancelToken);
+            _currentSeverity = DeviceSeverity.Information;
             SetEstimatorStatusImage("valid");
         }
 
@@ -543,8 +547,8 @@ namespace _Absorber.App.Components.UI.Menu.Telemetry
             {
                 // Maps a 0–100 percentage onto the configured "connection" image list. With 4
                 // images and 60, ceil(4 * 60 / 100) - 1 = ceil(2.4) - 1 = 2. 100 gives 3, the last
-                // image, and 1 gives 0. A value of exactly 0 gives -1.
-                textIndex = (Mathf.CeilToInt(MyDeviceInfoSettings.GetAttributeStatusModel("connection").StatusImages.Count * float.Parse(connectionStatus) / 100f) - 1).ToString();
+                // image, and 1 gives 0. A value of exactly 0 also gives 0.
+                textIndex = Mathf.Max(0, Mathf.CeilToInt(MyDeviceInfoSettings.GetAttributeStatusModel("connection").StatusImages.Count * float.Parse(connectionStatus) / 100f) - 1).ToString();
             }
 
             SetConnectionStatusImageAndText(textIndex, connectionStatus);
