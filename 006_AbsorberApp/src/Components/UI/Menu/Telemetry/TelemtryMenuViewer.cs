@@ -7,6 +7,7 @@ using _Absorber.Infrastructure.Managers.MapLocatables.Devices.Unity;
 using _Absorber.Infrastructure.Managers.MapLocatables.Locatable;
 using _Absorber.Infrastructure.Managers.MapLocatables.Request;
 using _Absorber.Infrastructure.Utility;
+using System.Collections.Generic;
 using Cysharp.Threading.Tasks;
 using Microsoft.MixedReality.Toolkit.UI;
 using Microsoft.MixedReality.Toolkit.Utilities.Solvers;
@@ -29,6 +30,7 @@ namespace _Absorber.App.Components.UI.Menu.Telemetry
 
         private UnityDevice _owner;
         [SerializeField] private ProgressIndicatorLoadingBar loadingBar;
+        private readonly List<System.Action> _valueChangedUnbinders = new List<System.Action>();
 
         private void Awake()
         {
@@ -88,27 +90,24 @@ namespace _Absorber.App.Components.UI.Menu.Telemetry
 
                 item.MainLabelText = iwrittableData.Print();
 
-                // The lambda captures this item so later receiver updates rewrite its label; it is
-                // added on every OnEnable and never removed in OnDisable.
-                gameObjectReciver.OnValueChanged += () =>
+                // The handler captures this item so later receiver updates rewrite its label; it is
+                // added on every OnEnable and removed in OnDisable.
+                void OnReceiverValueChanged()
                 {
                     var iwrittableData = gameObjectReciver as IBindableData;
                     item.MainLabelText = iwrittableData.Print();
-                };
+                }
+
+                gameObjectReciver.OnValueChanged += OnReceiverValueChanged;
+                _valueChangedUnbinders.Add(() => gameObjectReciver.OnValueChanged -= OnReceiverValueChanged);
             }
         }
 
 
         private async void OnDisable()
         {
-            try
-            {
-                // Errors from closing the bar are swallowed so the unsubscribes below still run.
-                await loadingBar?.CloseAsync();
-            }
-            catch
-            {
-            }
+            foreach (var unbind in _valueChangedUnbinders) unbind();
+            _valueChangedUnbinders.Clear();
 
             TimeoutDurationChanged -= TelemtryMenuViewer_WhileMenuDisplayed;
             OnDisplayMenu -= TelemtryMenuViewer_OnDisplayMenu;
@@ -116,6 +115,15 @@ namespace _Absorber.App.Components.UI.Menu.Telemetry
 
             _owner.EventHandler.UnsubscribeToEvent(EventType.UI_FreezeLens, UpdatePipLocation);
             _owner.EventHandler.UnsubscribeToEvent(EventType.UI_UnFreezeLens, UpdateRenderlocation);
+
+            try
+            {
+                // Errors from closing the bar are swallowed.
+                await loadingBar?.CloseAsync();
+            }
+            catch
+            {
+            }
         }
 
         /// <summary>
