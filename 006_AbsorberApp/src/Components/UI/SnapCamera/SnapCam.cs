@@ -100,12 +100,14 @@ namespace _Absorber.App.Components.UI.SnapCamera
             var rt       = _snapCam.targetTexture;
             // A new render texture is created for every snapshot, at resWidth by resHeight with a
             // 24-bit depth buffer.
-            _snapCam.targetTexture = new RenderTexture(resWidth, resHeight, 24);
+            var snapRt = new RenderTexture(resWidth, resHeight, 24);
+            _snapCam.targetTexture = snapRt;
 
             var screenShot = new Texture2D(resWidth, resHeight, TextureFormat.RGB24, false);
 
             _snapCam.Render();
             // ReadPixels reads from the active render texture, so it must be set before reading.
+            var prevActive = RenderTexture.active;
             RenderTexture.active = _snapCam.targetTexture;
             screenShot
                .ReadPixels(new Rect(0, 0, resWidth, resHeight), 0, 0);
@@ -118,6 +120,10 @@ namespace _Absorber.App.Components.UI.SnapCamera
                                bytes
                               );
             _snapCam.targetTexture = rt;
+            RenderTexture.active = prevActive;
+            snapRt.Release();
+            Destroy(snapRt);
+            Destroy(screenShot);
         }
     }
 }
