@@ -29,6 +29,36 @@ namespace Tests.AbsorberStart
         }
 
         [Fact]
+        public void AWebServerModelLayerRegistersEveryTilesetItsDirectoryListingNames()
+        {
+            // The server's directory listing names three tilesets, each a region, whose downloads end at about the same time.
+            var names = new[] { "north", "south", "west" };
+            var files = new Dictionary<string, byte[]>
+            {
+                ["/tiles/"] = Utf8("<table>" + string.Concat(names.Select(n =>
+                    $"<tr><td class=\"perms\">(drwxr-xr-x)</td><td class=\"display-name\"><a href=\"{n}/\">{n}/</a></td></tr>")) + "</table>")
+            };
+            foreach (var name in names)
+                files[$"/tiles/{name}/tileset.json"] = Utf8(new JObject
+                {
+                    ["root"] = new JObject { ["boundingVolume"] = new JObject { ["region"] = new JArray(0.6, 0.55, 0.601, 0.551, 0, 40) } }
+                }.ToString());
+            using var tiles = new LoopbackFileServer(files);
+            var services = new JArray(new JObject
+            {
+                ["Type"] = "ModelLayer", ["ServiceName"] = "Loopback folders", ["Provider"] = "WebServer", ["UriTemplate"] = tiles.BaseUrl + "/tiles/"
+            });
+            using var servicesFile = new LoopbackFileServer(new Dictionary<string, byte[]> { ["/Services.json"] = Utf8(services.ToString()) });
+            var session = StartHost(servicesFile.BaseUrl + "/Services.json");
+
+            // Each tileset the listing names is registered with the pin manager, none lost to another arriving at once.
+            static string[] Registered() => _Absorber.Infrastructure.Managers.Map.TilesetPinManager.Instance.GetTilesetData().Select(t => t.tilesetName).OrderBy(n => n).ToArray();
+            Assert.True(session.RunUntil(() => Registered().Length == names.Length), "registered: " + string.Join(",", Registered()));
+            Assert.Equal(names.OrderBy(n => n), Registered());
+            Assert.Equal(0, session.Quit());
+        }
+
+        [Fact]
         public void AnActiveVectorLayerSwitchedOnInTheXrLayersMenuShowsItsLiveFeaturesAsLocatables()
         {
             // The layer's live feed: one unit at the map's default place.
