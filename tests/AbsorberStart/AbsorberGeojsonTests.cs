@@ -98,6 +98,9 @@ namespace Tests.AbsorberStart
             Assert.True(session.RunUntil(() => root.Q<MessagePopupElement>() != null, 5), "no confirmation");
             Submit(root.Q<MessagePopupElement>().Footer.OkButton);
             Assert.True(session.RunUntil(() => layer.FeatureCollection.Count == 0, 5), "the point stayed");
+            // Though hidden when deleted, the point no longer names its layer as owner.
+            Assert.False(_Absorber.Infrastructure.Maps.GeoJson.DynamicFeatures.DynamicFeatureObjectManager.Instance
+                .TryGetNetworkFeatureCollectionFromFeature(point, out _), "the deleted point kept its layer");
             InputSystem.RemoveDevice(mouse);
             Assert.Equal(0, session.Quit());
         }
