@@ -217,19 +217,19 @@ namespace Tests.AbsorberStart
         static string Item(string title, string link, string date) =>
             $"<item><title>{title}</title><link>{link}</link><guid>{link}</guid><pubDate>{date}</pubDate></item>";
 
-        [Fact]
-        public void ANewItemOfAServedRssFeedBecomesANotificationOnce()
+        /// <summary>
+        /// Serves one RSS feed service whose channel holds channel(n) at the n-th request, starts the XR client and
+        /// runs check with the notifications opened and the requests served.
+        /// </summary>
+        void WithFeed(Func<int, string> channel, Action<AbsorberSession, List<IPopupData>, Func<int>> check)
         {
-            // The first item read only marks where the feed stands; the one after it is news.
             LoopbackFileServer server = null;
             var feedRequests = 0;
             server = new LoopbackFileServer(path => path switch
             {
                 "/Services.json" => Utf8("[{\"$type\":\"_Absorber.Core.Services.Definition.RssFeedDefinition, Assembly-CSharp\"," +
                                          $"\"ServiceName\":\"Base news\",\"Url\":\"{server.BaseUrl}/feed.xml\",\"IntervalMilliseconds\":1}}]"),
-                "/feed.xml" => Utf8("<rss><channel><language>he</language>" +
-                                    (Interlocked.Increment(ref feedRequests) > 1 ? Item("Gate closed", "http://127.0.0.1/2", "Mon, 14 Dec 2026 10:05:00 GMT") : "") +
-                                    Item("Drill at noon", "http://127.0.0.1/1", "Mon, 14 Dec 2026 10:00:00 GMT") + "</channel></rss>"),
+                "/feed.xml" => Utf8($"<rss><channel>{channel(Interlocked.Increment(ref feedRequests))}</channel></rss>"),
                 _ => null
             });
             using var _ = server;
@@ -238,18 +238,43 @@ namespace Tests.AbsorberStart
             var session = StartXrWithMap(files: server);
             try
             {
-                Assert.True(session.RunUntil(() => opened.OfType<NotificationPopup>().Any()), "no notification");
-                Assert.True(Volatile.Read(ref feedRequests) >= 2);
-                // A long notification.
-                Assert.Equal(5f, Assert.Single(opened.OfType<NotificationPopup>()).Duration);
-                Assert.True(session.RunUntil(() => Volatile.Read(ref feedRequests) >= 4));
-                Assert.Single(opened.OfType<NotificationPopup>());
+                check(session, opened, () => Volatile.Read(ref feedRequests));
                 Assert.Equal(0, session.Quit());
             }
             finally
             {
                 ServiceLocator.GetByType<RssFeedDefinition>().OfType<RssFeedService>().ToList().ForEach(feed => feed.StopRequests());
             }
+        }
+
+        [Fact]
+        public void ANewItemOfAServedRssFeedBecomesANotificationOnce()
+        {
+            // The first item read only marks where the feed stands; the one after it is news.
+            WithFeed(request => "<language>he</language>" +
+                                (request > 1 ? Item("Gate closed", "http://127.0.0.1/2", "Mon, 14 Dec 2026 10:05:00 GMT") : "") +
+                                Item("Drill at noon", "http://127.0.0.1/1", "Mon, 14 Dec 2026 10:00:00 GMT"),
+                (session, opened, feedRequests) =>
+                {
+                    Assert.True(session.RunUntil(() => opened.OfType<NotificationPopup>().Any()), "no notification");
+                    Assert.True(feedRequests() >= 2);
+                    // A long notification.
+                    Assert.Equal(5f, Assert.Single(opened.OfType<NotificationPopup>()).Duration);
+                    Assert.True(session.RunUntil(() => feedRequests() >= 4));
+                    Assert.Single(opened.OfType<NotificationPopup>());
+                });
+        }
+
+        [Fact]
+        public void AnUnchangedFeedWhoseItemHasNoGuidOrDateIsNoNews()
+        {
+            // Without a guid the item is known by its link, so reading it again is no news.
+            WithFeed(_ => "<item><title>Drill at noon</title><link>http://127.0.0.1/1</link></item>",
+                (session, opened, feedRequests) =>
+                {
+                    Assert.True(session.RunUntil(() => feedRequests() >= 3));
+                    Assert.Empty(opened.OfType<NotificationPopup>());
+                });
         }
 
         [Fact]
