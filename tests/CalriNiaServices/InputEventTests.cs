@@ -75,6 +75,43 @@ namespace Tests.CalriNiaServices
         }
 
         [Fact]
+        public void AHandPressingAndReleasingWhileTheOtherHoldsLeavesTheHandlersFreeForTheNextPress()
+        {
+            Assert.True(_app.AllServicesInitialized);
+            var provider = CalnoDex.GetService<ICalriNiaInputHandlerProvider>();
+            var global = provider.GetInputHandlers<ICalriNiaGlobalPointerInputHandler>()[0];
+            var fallback = (ICalriNiaPointerInputHandler)Assert.Single(provider.GetInputHandlers<ICalriNiaInputActionHandler>());
+            var seen = new List<string>();
+            global.OnPointerDownEvent += (_, e) => seen.Add("global down");
+            fallback.OnPointerDownEvent += (_, e) => seen.Add("fallback down");
+
+            var input = CoreServices.InputSystem;
+            var right = input.RequestNewGenericInputSource("Right Hand", null, InputSourceType.Hand);
+            var left = input.RequestNewGenericInputSource("Left Hand", null, InputSourceType.Hand);
+            var rightPointer = new GameObject("ShellHandRayPointer").AddComponent<LinePointer>();
+            rightPointer.Controller = new GenericXRSDKController(TrackingState.Tracked, Handedness.Right, right);
+            var leftPointer = new GameObject("ShellHandRayPointer").AddComponent<LinePointer>();
+            leftPointer.Controller = new GenericXRSDKController(TrackingState.Tracked, Handedness.Left, left);
+            var select = new MixedRealityInputAction(1, "Select");
+            try
+            {
+                // The right hand holds; the left presses and lets go; then the right lets go and presses again.
+                input.RaisePointerDown(rightPointer, select, Handedness.Right, right);
+                input.RaisePointerDown(leftPointer, select, Handedness.Left, left);
+                input.RaisePointerUp(leftPointer, select, Handedness.Left, left);
+                input.RaisePointerUp(rightPointer, select, Handedness.Right, right);
+                input.RaisePointerDown(rightPointer, select, Handedness.Right, right);
+                input.RaisePointerUp(rightPointer, select, Handedness.Right, right);
+                Assert.Equal(new[] { "global down", "fallback down", "global down", "fallback down" }, seen);
+            }
+            finally
+            {
+                Object.Destroy(rightPointer.gameObject);
+                Object.Destroy(leftPointer.gameObject);
+            }
+        }
+
+        [Fact]
         public void PalmUpConstraintReportsTheHandWhosePalmIsDetectedAndLost()
         {
             Assert.True(_app.AllServicesInitialized);
