@@ -76,6 +76,12 @@ namespace Tests.CalriNiaServices
 
                 Assert.True(Run(cloud.DeleteFileAsync(file)));
                 Assert.Empty(s3.Objects);
+
+                // A folder with a file in it: deleting the folder deletes what it holds.
+                Assert.NotNull(Run(cloud.CreateBinaryFileAsync("Reports/report.txt", content, root, null)));
+                var reports = Run(cloud.CreateDirectoryAsync(root, "Reports", null));
+                Assert.True(Run(cloud.DeleteDirectoryAsync(reports)));
+                Assert.Empty(s3.Objects);
             }
             finally
             {
