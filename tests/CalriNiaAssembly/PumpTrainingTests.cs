@@ -65,5 +65,27 @@ namespace Tests.CalriNiaAssembly
             hand.Hide();
             Assert.True(_app.Session.TickUntil(() => !data.AttachmentManager.HasRemainingStepsOrAttachables, 5));
         }
+
+        /// <summary>Beside the tap's training lies a newer one of the water tap, whose name holds the tap's: Training mode loads
+        /// the tap's own.</summary>
+        [Fact]
+        public void TrainingMode_LoadsTheAssemblysOwnTrainingFile_NotANewerOneOfAnotherWhoseNameHoldsItsName()
+        {
+            Assert.True(_app.AllServicesInitialized, _app.Session.PendingServices());
+            const string name = "Tap [v2024.0.0.0]";
+            var folder = AssemblyExtensionScene.SequenceFolder(AssemblyFileIOUtilities.SequenceFileExtension.XML);
+            string own = Path.Combine(folder, name + ".gltf_Training.xml"), other = Path.Combine(folder, "Water" + name + ".gltf_Training.xml");
+            File.Copy(Path.Combine(AppContext.BaseDirectory, "CalriNiaAssembly", "Data", "AssemblySequence_Pump.xml"), own, true);
+            File.Copy(Path.Combine(AppContext.BaseDirectory, "CalriNiaAssembly", "Data", "AssemblySequence_Gearbox.xml"), other, true);
+            File.SetLastWriteTime(other, File.GetLastWriteTime(own).AddMinutes(1));
+            var data = AssemblyExtensionScene.Import(_app, name, new[] { "Bracket", "Bracket" }, model =>
+            {
+                model.transform.position = new Vector3(-2, 0, 0); // apart from the other tests' assemblies
+                AssemblyExtensionScene.RigidPart(model, "Bracket", new Vector3(0.5f, 0, 0), Vector3.zero);
+            });
+            AssemblyExtensionScene.SwitchMode(_app, AppMode.Training);
+            Assert.True(_app.Session.TickUntil(() => data.ActiveTraining != null && AppManager.CurrentAppMode == AppMode.Training, 5));
+            Assert.Equal("AssemblySequence_Pump.xml", data.ActiveTraining.Name); // the name the file holds
+        }
     }
 }
