@@ -1,6 +1,8 @@
 using System.Linq;
 using CalriNia.Assembly.Attachments;
 using CalriNia.Assembly.Core;
+using CalriNia.Assembly.InputFeatures;
+using Tests.AresShell;
 using Tests.CalriNiaServices;
 using Xunit;
 
@@ -35,6 +37,26 @@ namespace Tests.CalriNiaAssembly
             _app.Session.Tick(3);
             var saved = Assert.Single(data.ActiveTraining.TimeMarkerData);
             Assert.Equal((((Attachable)crank.TimeMarkableStep).UniqueID.ToString(), 2), (saved.AttachableId, saved.CombinedIndex));
+        }
+
+        /// <summary>Before any training the admin takes a tracked part off and puts it on again, twice (a touch each).</summary>
+        [Fact]
+        public void TrackedPart_TakenOffAndPutOnTwiceBeforeATraining_IsAttachedWithoutException()
+        {
+            Assert.True(_app.AllServicesInitialized, _app.Session.PendingServices());
+            AssemblyExtensionScene.AuthorTraining(_app, "AssemblySequence_Latch", "Frame", "Door", "Pin");
+            var pin = AssemblyExtensionScene.OpenTimeMarkers(_app).ValidTimeMarkerTargets[2];
+            pin.IsTracked = true;
+            var part = (Attachable)pin.TimeMarkableStep;
+            _app.Session.WithoutExceptions(() =>
+            {
+                for (int touch = 0; touch < 4; touch++)
+                {
+                    part.GetComponent<CustomGrabber>().TryingToManipulateStarted.Invoke(null);
+                    _app.Session.Tick(2);
+                }
+            });
+            Assert.True(part.IsAttached);
         }
     }
 }
