@@ -249,5 +249,29 @@ namespace Tests.AbsorberStart
             Assert.Empty(Directory.EnumerateFiles(DataPath.CachedDataPath, "Briefing*", SearchOption.AllDirectories));
             Assert.Equal(0, session.Quit());
         }
+
+        [Fact]
+        public void ASaveNamedLikeOneThatAppearedWhileTheMenuWasOpenIsOnlyOverwrittenAfterTheUserConfirms()
+        {
+            // The server looks every minute for saves put into the saves folder it found at start.
+            Directory.CreateDirectory(Path.Combine(_root, "Persistent", "Saves"));
+            using var files = ContentFiles();
+            var session = StartXrWithMap(files: files);
+            var menu = OpenFromHandMenu(session, "Saves", "SaveAndLoadMenu");
+            Engine.Tick();
+            File.WriteAllText(Path.Combine(DataPath.CachedDataPath, "Saves", "Briefing.absv"), "");
+            Advance(61);
+            Assert.Equal(1, menu.transform.Find("Files").childCount);
+
+            XrHand.Press(menu, "Add");
+            var form = menu.transform.Find("NewSave").gameObject;
+            Assert.True(session.RunUntil(() => form.activeSelf), "the new-save form did not show");
+            var name = form.GetComponentInChildren<VirtualInputField>();
+            XrHand.Press(Type(name, "briefing").gameObject, "Key Escape");
+            XrHand.Press(form, "Save");
+            Assert.True(session.RunUntil(() => OkButton() != null), "no overwrite question opened");
+            Assert.Equal("Briefing", name.text);
+            Assert.Equal(0, session.Quit());
+        }
     }
 }
