@@ -212,6 +212,8 @@ namespace Tests.AbsorberStart
             Assert.True(session.RunUntil(() => Directory.GetFiles(DataPath.CachedDataPath, "Snapshot_*.png").Length == 1), "no snapshot");
             var png = File.ReadAllBytes(Directory.GetFiles(DataPath.CachedDataPath, "Snapshot_*.png").Single());
             Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, png.Take(4).ToArray());
+            // Its render target is let go: the one active before the capture is active again.
+            Assert.Null(RenderTexture.active);
 
             // A picked condition is raised as the weather: 25 degrees Celsius and the condition group's id.
             var weather = new List<WeatherData>();
