@@ -101,6 +101,22 @@ namespace Tests.AbsorberStart
         }
 
         [Fact]
+        public void ADroneRemovedBeforeItsFirstPositionIsNotBuiltByThatPosition()
+        {
+            var session = StartHostWithTelemetry(out var port);
+            using var drone = new UdpClient(AddressFamily.InterNetwork);
+            Assert.True(session.RunUntil(() => DeviceManager.Instance?.DeviceDataModel?.IsReady == true && DeviceManager.Instance.IsSceneLoaded),
+                "the device manager did not get ready");
+
+            // The drone identifies itself and is removed before it reports where it is; its late position builds nothing.
+            Send(drone, port, new Identification { SensorType = SensorType.Quadrotor, Name = "Drone 1" }, new RemoveEntity());
+            session.RunUntil(() => false, 1);
+            Send(drone, port, new Position { Latitude = 32.05, Longitude = 34.85 });
+            Assert.False(session.RunUntil(() => DeviceManager.Instance.GetDeviceById("3:12") != null, 3), "the removed drone was built");
+            Assert.Equal(0, session.Quit());
+        }
+
+        [Fact]
         public void TheDronesTakeOffButtonConfirmedInItsPopupSendsTheCommandToTheDroneOverGrpcWeb()
         {
             // The drone's command endpoint: port 81 of the address its telemetry comes from (the app's fixed drone port).
