@@ -12,6 +12,7 @@ using _Absorber.Core.Config;
 using _Absorber.Core.Maps.Features.Network;
 using _Absorber.Core.Network;
 using _Absorber.Core.Services.Camera;
+using _Absorber.Infrastructure.Managers.AlignmentAdjustment.Rooms;
 using _Absorber.Infrastructure.InputManager;
 using _Absorber.Infrastructure.InputManager.ActionMaps;
 using _Absorber.Infrastructure.Managers.Absorber;
@@ -118,6 +119,28 @@ namespace Tests.AbsorberStart
             Assert.True(session.RunUntil(() => Engine.QuitRequested), "the client did not stop");
             Assert.Equal((int)ExitCodes.CLIENT_STOPPED, Engine.ExitCode);
             Assert.Equal(0, host.ExitCode());
+        }
+
+        [Fact]
+        public void AClientThatLeavesTheHostIsNoLongerInItsAlignmentSpace()
+        {
+            var port = PlayerProcess.FreePort();
+            WriteSettings(isHost: true, serverPort: port);
+            var session = global::Absorber.Player.AbsorberStart.Start(new AbsorberStartOptions { RootFolder = _root });
+            Assert.True(session.RunUntil(() => AlignmentSpaceMembershipManager.Instance?.GetClientAlignmentSpace() > 0), "the host joined no room");
+            var membership = AlignmentSpaceMembershipManager.Instance;
+            var room = membership.GetClientAlignmentSpace();
+
+            // A client of its own process on this machine joins the host's room, then leaves (Ctrl+C).
+            WriteSettings(isHost: false, serverPort: port, root: _root + "-client");
+            using (var client = new PlayerProcess(_root + "-client"))
+            {
+                Assert.True(session.RunUntil(() => membership.GetClientsInAlignmentSpace(room).Count() == 2), "the client did not join the room");
+                client.Interrupt();
+                Assert.Equal(0, client.ExitCode());
+            }
+            Assert.True(session.RunUntil(() => membership.GetClientsInAlignmentSpace(room).Count() == 1, 10), "the client that left is still in the room");
+            Assert.Equal(0, session.Quit());
         }
 
         /// <summary>`-AppMode UIClient` joining the host on the port, with the content files' services and catalog; once it has the
