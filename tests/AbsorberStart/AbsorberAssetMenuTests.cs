@@ -42,6 +42,12 @@ namespace Tests.AbsorberStart
             tree.ExpandAll();
             var entry = Enumerable.Range(0, tree.GetTreeCount()).First(i => tree.GetItemDataForIndex<AssetTreeViewItem>(i).toolboxItem != null);
             tree.SetSelection(entry);
+            // Its preview: the entry's model is drawn straight ahead of the orthographic preview camera, inside its view.
+            Transform PreviewModel() => Object.FindObjectsOfType<LODGroup>(true).FirstOrDefault(m => m.gameObject.hideFlags == HideFlags.DontSave)?.transform;
+            Assert.True(session.RunUntil(() => PreviewModel() != null && !PreviewModel().gameObject.activeSelf, 5), "no preview was drawn");
+            var previewCamera = Object.FindObjectsOfType<Camera>(true).Single(c => c.name == "Preview Camera").transform;
+            Assert.True(Vector3.Distance(new Vector3(0f, 0f, 50f), PreviewModel().position - previewCamera.position) < 0.01f,
+                $"the preview model is at {PreviewModel().position - previewCamera.position} from the preview camera");
             menu.NameField.value = "Observation post";
 
             Submit(menu.Footer.OkButton);
