@@ -191,6 +191,11 @@ namespace Tests.AbsorberStart
             Assert.All(map.tileManager.tiles, tile => Assert.Equal(Color.red, tile.texture.GetPixel(1, 1)));
             Assert.All(map.tileManager.tiles, tile => Assert.Equal(map.zoom, tile.zoom));
             Assert.Contains("/tile.png", files.Requested);
+
+            // A layer name the services lack (as a save made with other services holds) leaves the layer on.
+            _Absorber.Infrastructure.Managers.Network.Maps.Layers.TextureServicesNetworkManager.Instance.ToggleService("Other imagery", true, false);
+            session.RunUntil(() => false, 0.5);
+            Assert.Contains(("Loopback imagery", true), layers.GetLayers());
             Assert.Equal(0, session.Quit());
         }
 
