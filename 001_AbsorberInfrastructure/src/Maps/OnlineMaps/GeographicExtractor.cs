@@ -118,8 +118,7 @@ namespace _Absorber.Infrastructure.Maps.OnlineMaps
                                           zoom, northTilePosition.Y, southTexture, northTexture);
             // The source textures are destroyed only after extraction has finished reading them.
             var result = await extractTextureTask;
-            Object.DestroyImmediate(southTexture);
-            Object.DestroyImmediate(northTexture);
+            DestroySources(southTexture, northTexture);
             return result;
         }
 

@@ -28,8 +28,10 @@ namespace _Absorber.Infrastructure.Maps.GeoJson.Utilities.Tools
         /// </summary>
         private bool _ringMode;
 
-        public string FeatureDefaultName =>
-            CurrentFeature?.Geometry.GeometryType switch
+        public string FeatureDefaultName => DefaultFeatureName(CurrentFeature?.Geometry.GeometryType);
+
+        private static string DefaultFeatureName(DynamicFeatureGeometryType? geometryType) =>
+            geometryType switch
             {
                 DynamicFeatureGeometryType.Point => DefaultPointFeatureName,
                 DynamicFeatureGeometryType.Line => DefaultLineFeatureName,
@@ -134,13 +136,7 @@ namespace _Absorber.Infrastructure.Maps.GeoJson.Utilities.Tools
             IEnumerable<NetworkLocation> pointLocations,
             DynamicFeatureGeometryType geometryType)
         {
-            var properties = GetFeatureProperties(geometryType switch
-            {
-                DynamicFeatureGeometryType.Point => DefaultPointFeatureName,
-                DynamicFeatureGeometryType.Line => DefaultLineFeatureName,
-                DynamicFeatureGeometryType.Polygon => DefaultPolygonFeatureName,
-                _ => FeatureDefaultName
-            });
+            var properties = GetFeatureProperties(DefaultFeatureName(geometryType));
             var geometry = new DynamicFeatureGeometry(pointLocations, geometryType);
 
             var feature = new DynamicFeature(new NativeFeature(properties, geometry));
