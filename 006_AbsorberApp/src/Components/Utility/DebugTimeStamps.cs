@@ -86,8 +86,7 @@ namespace _Absorber.App.Components.Utility
 
         public void Log(LogType logType, object message, Object context)
         {
-            // Throws if context is null, because its name is read.
-            WriteToFile(logType + message?.ToString() + context.name);
+            WriteToFile(logType + message?.ToString() + (context != null ? context.name : null));
             _unityLogger.Log(logType, message, context);
         }
 
@@ -100,7 +99,7 @@ namespace _Absorber.App.Components.Utility
         public void Log(LogType logType, string tag, object message, Object context)
         {
             // This overload leaves the log type out of the file text, unlike the others.
-            WriteToFile(tag + message?.ToString() + context.name);
+            WriteToFile(tag + message?.ToString() + (context != null ? context.name : null));
             _unityLogger.Log(logType, tag, message, context);
         }
 
@@ -118,7 +117,7 @@ namespace _Absorber.App.Components.Utility
 
         public void Log(string tag, object message, Object context)
         {
-            WriteToFile(tag + message?.ToString() + context.name);
+            WriteToFile(tag + message?.ToString() + (context != null ? context.name : null));
             _unityLogger.Log(tag, message, context);
         }
 
@@ -130,7 +129,7 @@ namespace _Absorber.App.Components.Utility
 
         public void LogError(string tag, object message, Object context)
         {
-            WriteToFile(tag + message?.ToString() + context.name);
+            WriteToFile(tag + message?.ToString() + (context != null ? context.name : null));
             _unityLogger.LogError(tag, message, context);
         }
 
@@ -144,7 +143,7 @@ namespace _Absorber.App.Components.Utility
 
         public void LogException(Exception exception, Object context)
         {
-            WriteToFile(exception.Message + context.name);
+            WriteToFile(exception.Message + (context != null ? context.name : null));
             _unityLogger.LogException(exception, context);
         }
 
@@ -164,7 +163,7 @@ namespace _Absorber.App.Components.Utility
 
         public void LogWarning(string tag, object message, Object context)
         {
-            WriteToFile(tag + message?.ToString() + context.name);
+            WriteToFile(tag + message?.ToString() + (context != null ? context.name : null));
             _unityLogger.LogWarning(tag, message, context);
         }
 
