@@ -20,7 +20,7 @@ namespace _Absorber.App.Components.Virtual.Keyboard
                 return '\0';
             }
 
-            text += ch;
+            text = text.Insert(pos, ch.ToString());
             pos++;
             return ch;
         }
