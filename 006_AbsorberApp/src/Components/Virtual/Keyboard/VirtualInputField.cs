@@ -28,6 +28,8 @@ namespace _Absorber.App.Components.Virtual.Keyboard
 
         public KeyboardLayouts layout;
 
+        private bool _holdsGlobalLock;
+
         #endregion
 
         #region Lifecycle
@@ -47,8 +49,9 @@ namespace _Absorber.App.Components.Virtual.Keyboard
         {
             base.OnSelect(eventData);
             // Global input actions are locked while the field has focus, so typing does not
-            // trigger other bindings. OnDeselect releases the lock.
+            // trigger other bindings. OnDeselect or OnDisable releases the lock.
             ActionMapContainer.Instance.SetGlobalLockState(true);
+            _holdsGlobalLock = true;
 
             //show keyboard
             if (!_openKeyboardEvent || !interactable)
@@ -61,6 +64,7 @@ namespace _Absorber.App.Components.Virtual.Keyboard
         {
             base.OnDeselect(eventData);
             ActionMapContainer.Instance.SetGlobalLockState(false);
+            _holdsGlobalLock = false;
         }
 
         public void Submit()
@@ -119,6 +123,12 @@ namespace _Absorber.App.Components.Virtual.Keyboard
         {
             base.OnDisable();
             CloseKeyboard();
+
+            if (_holdsGlobalLock)
+            {
+                _holdsGlobalLock = false;
+                ActionMapContainer.Instance.SetGlobalLockState(false);
+            }
         }
 
         #endregion
