@@ -248,7 +248,7 @@ namespace _Absorber.App.Components.Virtual.Keyboard
 
             // A field with a dedicated keyboard forces the numpad layout, and any other visible
             // keyboard is dropped first.
-            if (_activeInputField != null && _activeInputField.HasDedicatedKeyboard)
+            if (inputField != null && inputField.HasDedicatedKeyboard)
             {
                 if (ActiveKeyboard != null && ActiveKeyboard.KeyboardLayout != KeyboardLayouts.Keyboard_Numpad)
                 {
