@@ -20,6 +20,7 @@ namespace _Absorber.App.Devices.DeviceLink
         /// </summary>
         protected override Vector3 GetPointInternal(float normalizedLength)
         {
+            if (WorldLength <= 0f) { return _points[0]; }
             float fPercentage = Vector3.Distance(_points[0], _points[1]) / WorldLength;
             float remainingPercentage = 1 - fPercentage;
 
