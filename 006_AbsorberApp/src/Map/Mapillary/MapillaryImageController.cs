@@ -28,6 +28,8 @@ namespace _Absorber.App.Map.Mapillary
 
         private Material _materialInstance;
 
+        private int _useVersion;
+
         public Texture2D DownloadedTexture => _downloadTexture;
 
         #endregion
@@ -50,10 +52,12 @@ namespace _Absorber.App.Map.Mapillary
         void IKillableComponent.KillableDestroy()
         {
             target = null;
+            _useVersion++;
 
             // Resets the mesh for reuse from the pool; the texture is destroyed so the next use
             // downloads again.
             if (_downloadTexture != null) Destroy(_downloadTexture);
+            _downloadTexture = null;
 
             photoMesh.transform.localScale = Vector3.one;
             photoMesh.transform.localRotation = Quaternion.identity;
@@ -71,7 +75,13 @@ namespace _Absorber.App.Map.Mapillary
             // The texture is downloaded once and then reused on later shows.
             if (_downloadTexture == null)
             {
+                var version = _useVersion;
                 var tex2D = await target.GetImageAtPoint();
+                if (version != _useVersion)
+                {
+                    if (tex2D != null) Destroy(tex2D);
+                    return;
+                }
                 _downloadTexture = tex2D;
             }
 
