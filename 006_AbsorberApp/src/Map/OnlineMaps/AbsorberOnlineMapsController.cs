@@ -432,7 +432,7 @@ namespace _Absorber.App.Map.OnlineMaps
             // stuck animation still ends.
             _animationCts?.Cancel();
             _animationCts?.Dispose();
-            _animationCts = CancellationTokenSource.CreateLinkedTokenSource(destroyCancellationToken);
+            _animationCts = CancellationTokenSource.CreateLinkedTokenSource(destroyCancellationToken, token);
             _animationCts.CancelAfter(SmoothMoveTimeoutMs);
 
             _animationCts.Token.Register(()=>IsMapAnimating = false);
