@@ -141,6 +141,8 @@ namespace _Absorber.App.Map.Utility
             // Copy needs matching size and format, so the target is created with the same
             // dimensions as the descriptor.
             Graphics.CopyTexture(renderTexture, texture2D);
+            targetCam.targetTexture = null;
+            RenderTexture.ReleaseTemporary(renderTexture);
             _previousImage = texture2D;
 
             panoContainer.gameObject.SetActive(false);
