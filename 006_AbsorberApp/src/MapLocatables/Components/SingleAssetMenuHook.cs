@@ -107,16 +107,15 @@ namespace _Absorber.App.MapLocatables.Components
                 // it is nulled just below.
                 AbsorberNetworkSingleton<MapLocatableValuesNetworkManager>.Instance.ClearSelectedLocatable(_owner);
             }
+            // Must run before _owner is nulled, so the bar and menu are deregistered from the owner
+            // as well as released to their pools.
+            HideMenu();
             _owner = null;
             _inactive = true;
             
             if(_currentMenuState != null)
                 _currentMenuState.OnValueChanged -= ChangeMenuState;
             _currentMenuState = null;
-            
-            // Must run after _owner is nulled, so the bar and menu are released to their pools but
-            // not deregistered from the owner.
-            HideMenu();
         }
 
         #region Event Handling
@@ -129,7 +128,7 @@ namespace _Absorber.App.MapLocatables.Components
             _owner.EventHandler.SubscribeToEvent(Core.Events.EventType.GrabEnd, HoverEnd);
             _owner.EventHandler.SubscribeToEvent(Core.Events.EventType.TouchExit, HoverEnd);
             _owner.EventHandler.SubscribeToEvent(Core.Events.EventType.Touch, HoverStart);
-            // UIClosed and UIVisible are subscribed here but not removed in UnregisterEvent.
+            // UIClosed and UIVisible are removed in UnregisterEvent along with the others.
             _owner.EventHandler.SubscribeToEvent(Core.Events.EventType.UIClosed, SetMenusInactive);
             _owner.EventHandler.SubscribeToEvent(Core.Events.EventType.UIVisible, SetMenusActive);
             _owner.OnKill += OwnerOnOnKill;
@@ -144,6 +143,8 @@ namespace _Absorber.App.MapLocatables.Components
             _owner.EventHandler.UnsubscribeToEvent(Core.Events.EventType.GrabEnd, HoverEnd);
             _owner.EventHandler.UnsubscribeToEvent(Core.Events.EventType.TouchExit, HoverEnd);
             _owner.EventHandler.UnsubscribeToEvent(Core.Events.EventType.Touch, HoverStart);
+            _owner.EventHandler.UnsubscribeToEvent(Core.Events.EventType.UIClosed, SetMenusInactive);
+            _owner.EventHandler.UnsubscribeToEvent(Core.Events.EventType.UIVisible, SetMenusActive);
             _owner.OnKill -= OwnerOnOnKill;
         }
 
@@ -273,8 +274,8 @@ namespace _Absorber.App.MapLocatables.Components
                 if(matchPos)
                     matchPos.enabled = false;
 
-                // The bar is released before it is deregistered; _owner may already be null during
-                // teardown, in which case only the release happens.
+                // The bar is released before it is deregistered; without an owner only the release
+                // happens.
                 _hoverPool.Release(barParented);
                 
                 if(_owner)
