@@ -37,12 +37,19 @@ namespace _Absorber.App.Markers.LocationMarker
             {
                 return new NetworkLocationMaker
                 {
-                    name = name,
-                    text = text,
+                    name = ToFixed32(name),
+                    text = ToFixed32(text),
                     location = location,
-                    layerName = layer,
+                    layerName = ToFixed32(layer),
                     owner = owner,
                 };
+            }
+
+            private static FixedString32Bytes ToFixed32(string value)
+            {
+                FixedString32Bytes result = new FixedString32Bytes();
+                result.CopyFromTruncated(value ?? "");
+                return result;
             }
         }
 
