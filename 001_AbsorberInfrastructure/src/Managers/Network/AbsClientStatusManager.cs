@@ -185,7 +185,7 @@ namespace _Absorber.Infrastructure.Managers.Network
             {
                 Platform = _platform,
                 UserId = ApplicationSettingsManager.Instance.UserId,
-                UserName = ApplicationSettingsManager.Instance.Settings.PlayerSettings.PlayerName,
+                UserName = PlayerUserName(),
                 IsMuted = isMuted,
                 IsAdmin = isAdmin,
                 Color = GetColorById(lid),
@@ -203,6 +203,16 @@ namespace _Absorber.Infrastructure.Managers.Network
                 // Wait before sending the next update
                 await UniTask.Delay(1000, cancellationToken: token);
             }
+        }
+
+        /// <summary>
+        /// The settings' player name, cut to the 32-byte fixed string rather than failing the status.
+        /// </summary>
+        private static FixedString32Bytes PlayerUserName()
+        {
+            var userName = new FixedString32Bytes();
+            userName.CopyFromTruncated(ApplicationSettingsManager.Instance.Settings.PlayerSettings.PlayerName);
+            return userName;
         }
 
         private void DeregisterClient(ulong clientId)
@@ -257,7 +267,7 @@ namespace _Absorber.Infrastructure.Managers.Network
             {
                 Platform = CurrentStatus.Platform,
                 UserId = ApplicationSettingsManager.Instance.UserId,
-                UserName = ApplicationSettingsManager.Instance.Settings.PlayerSettings.PlayerName,
+                UserName = PlayerUserName(),
                 IsMuted = isMuted,
                 Role = currentRole,
                 Color = GetColorById(lid),

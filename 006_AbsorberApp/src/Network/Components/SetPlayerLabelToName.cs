@@ -33,8 +33,10 @@ namespace _Absorber.App.Network.Components
                 
                 // The owner sets its label directly, because its own write does not need the
                 // change event to update it.
-                textMesh.text = playerNameFromSettings;
-                playerName.Value = playerNameFromSettings;
+                var fixedName = new FixedString32Bytes();
+                fixedName.CopyFromTruncated(playerNameFromSettings);
+                textMesh.text = fixedName.ToString();
+                playerName.Value = fixedName;
                 MonoBehaviourSingleton<AbsorberUIEventHandler>.Instance.SubscribeToEvent(EventUIType.PlayerNameChange,
                     UpdateName);
             }
@@ -63,7 +65,11 @@ namespace _Absorber.App.Network.Components
         {
             // Only the owner may write the variable, so calls on other clients do nothing.
             if (IsOwner)
-                playerName.Value = value;
+            {
+                var fixedName = new FixedString32Bytes();
+                fixedName.CopyFromTruncated(value);
+                playerName.Value = fixedName;
+            }
         }
 
         private void OnValueChanged(FixedString32Bytes o, FixedString32Bytes n)
