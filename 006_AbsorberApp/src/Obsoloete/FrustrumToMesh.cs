@@ -82,7 +82,7 @@ namespace _Absorber.App.Obsoloete
             Vector3 camPos = targetCam.transform.position;
             for (int i = 0; i < 4; i++)
             {
-                Vector3 v = targetCam.transform.TransformVector(farCorners[i]) - camPos;
+                Vector3 v = targetCam.transform.TransformVector(farCorners[i]);
                 v.Normalize();
                 Gizmos.color = Color.red;
                 Gizmos.DrawRay(camPos, v);
