@@ -54,7 +54,7 @@ namespace _Absorber.App.Tools.Basic
         public void StartEditMode()
         {
             // Clients check the synced value, but two clients may both send the RPC before it
-            // updates.
+            // updates, so the server logic checks it again.
             if (_isEditting.Value) return;
             if (IsServer)
             {
@@ -74,6 +74,7 @@ namespace _Absorber.App.Tools.Basic
 
         private void StartEditMode_ServerLogic()
         {
+            if (_isEditting.Value) return;
             _isEditting.Value = true;
 
             // Lines of more than 25 points are simplified before handles are made, so the number
