@@ -64,13 +64,13 @@ namespace _Absorber.App.Tools.Basic
         {
             foreach (var point in _linePoints)
             {
-                Destroy(point);
+                Destroy(point.gameObject);
             }
             _linePoints.Clear();
 
             foreach (var midPoint in _lineMidpoints)
             {
-                Destroy(midPoint);
+                Destroy(midPoint.gameObject);
             }
             _lineMidpoints.Clear();
         }
@@ -93,7 +93,10 @@ namespace _Absorber.App.Tools.Basic
         {
             var point = _linePoints[index];
             _linePoints.RemoveAt(index);
-            Destroy(point);
+            Destroy(point.gameObject);
+
+            // The only point of a line has no midpoint to drop.
+            if (_lineMidpoints.Count == 0) return;
 
             // Removing the first point drops the midpoint that follows it; any other point drops
             // the midpoint before it, which keeps the count at one fewer than the points.
@@ -101,13 +104,13 @@ namespace _Absorber.App.Tools.Basic
             {
                 var midPoint = _lineMidpoints[index];
                 _lineMidpoints.RemoveAt(index);
-                Destroy(midPoint);
+                Destroy(midPoint.gameObject);
             }
             else
             {
                 var midPoint = _lineMidpoints[index - 1];
                 _lineMidpoints.RemoveAt(index - 1);
-                Destroy(midPoint);
+                Destroy(midPoint.gameObject);
             }
 
             // Re-centres the midpoints around the point that has taken the removed point's index.
