@@ -193,6 +193,11 @@ namespace _Absorber.App.Tools.Basic
                 return;
             }
 
+            if (_collider.sharedMesh != null)
+            {
+                Destroy(_collider.sharedMesh);
+            }
+
             Mesh colMesh = new Mesh();
             _paintLine.BakeMesh(colMesh);
             _collider.sharedMesh = colMesh;
