@@ -504,7 +504,10 @@ namespace _Absorber.App.Tools
 
             if (_target2.Value.TryGet(out var target2))
             {
-                _mapLocatables[1].RenderModel.transform.LookAt(_mapLocatables[0].RenderModel.transform);
+                var firstModel = _mapLocatables[0].RenderModel;
+                _mapLocatables[1].RenderModel.transform.LookAt(firstModel != null
+                    ? firstModel.transform
+                    : _mapLocatables[0].RenderContainer.transform);
             }
 
             // Don't animate anything unless all of the locatables are spawned
