@@ -93,6 +93,7 @@ namespace _Absorber.App.Utility
             if (!clipData.HasValue || clipData.Value.clip == null)
             {
                 Logger.Warning(this, "Invalid clip in AnimationRandomizer!");
+                await DelayBeforeAnimation(0, token);
                 return;
             }
             _currentClip = clipData.Value.clip;
