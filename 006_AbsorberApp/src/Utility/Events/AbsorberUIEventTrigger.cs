@@ -108,9 +108,9 @@ namespace _Absorber.App.Utility.Events
             }
             
             
-            // Unlike the other methods, there is no null or spawn check on the network instance
-            // here.
-            if (AbsorberUINetworkEventRPC.Instance.IsEventTypeInList(eventType))
+            // As in the other methods, the network path is used only when the network instance
+            // exists and is spawned.
+            if ((AbsorberUINetworkEventRPC.Instance?.IsSpawned ?? false) && AbsorberUINetworkEventRPC.Instance.IsEventTypeInList(eventType))
             {
                 AbsorberUINetworkEventRPC.Instance.ToggleEvent(eventType, false);
                 AbsorberUINetworkEventRPC.Instance.SendOutNetworkedEvent(eventType, false);
