@@ -72,18 +72,18 @@ namespace _Absorber.App.Utility{
         }
 
         /// <summary>
-        /// Returns the mean distance of the points from the origin. (0,0,0) and (4,3,0) give 2.5.
-        /// An empty array would divide by zero, which Update prevents.
+        /// Returns the total length of the line along its points. (0,0,0) and (4,3,0) give 5.
+        /// An empty array gives 0.
         /// </summary>
         private static float CalculateTotalLength(Vector3[] points)
         {
             float totalLength = 0f;
-            for (int i = 0; i < points.Length; i++)
+            for (int i = 1; i < points.Length; i++)
             {
-               totalLength += points[i].magnitude;
+               totalLength += Vector3.Distance(points[i - 1], points[i]);
             }
 
-            return totalLength / points.Length;
+            return totalLength;
         }
     }
 }
