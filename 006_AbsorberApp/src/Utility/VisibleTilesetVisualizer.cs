@@ -101,11 +101,14 @@ namespace _Absorber.App.Utility
                 // Registered before the build completes so status updates that arrive later find
                 // the pin.
                 _pinLookup[forecastName] = locatable;
+                locatable.GetOrCreateMapLocatableCachedValue<TilesetNetworkManager.NetcodeTileStatus>().LastKnownValue =
+                    data;
                 // The first colour and name are applied only once the locatable is fully built,
-                // using the status captured when the pin was requested.
+                // using the latest status cached on the pin.
                 locatable.OnFullyBuilt += () =>
                 {
-                    OnTilesetStatusUpdated(data);
+                    OnTilesetStatusUpdated(locatable
+                        .GetOrCreateMapLocatableCachedValue<TilesetNetworkManager.NetcodeTileStatus>().LastKnownValue);
                 };
             }
             finally
