@@ -29,10 +29,6 @@ namespace CalriNia.Services.MetadataProviderService
         [UsedImplicitly]
         public CalriniaMetadataProviderService() { }
 
-        /// <summary>
-        /// UpdateConfig reads members of metadataProfile before its null check, so this path needs
-        /// a non-null profile.
-        /// </summary>
         public CalriniaMetadataProviderService(CalriNiaMetadataProviderServiceConfiguration metadataProfile, Type appServiceInterfaceType) : base(metadataProfile, appServiceInterfaceType)
         {
             UpdateConfig(metadataProfile);
@@ -55,18 +51,19 @@ namespace CalriNia.Services.MetadataProviderService
 
         private void UpdateConfig(CalriNiaMetadataProviderServiceConfiguration metadataProfile)
         {
+            if (metadataProfile == null)
+            {
+                return;
+            }
             // Rebuilds the service configuration so its implementation type comes from the
             // profile's MetadataServiceImplementation.
             var configuration = new VeldeLinServiceConfiguration(metadataProfile.MetadataServiceImplementation, metadataProfile.AppServiceConfiguration.AppServiceName, metadataProfile.AppServiceConfiguration.InitializationPriority, metadataProfile, metadataProfile.StartMainThreadDispatcherDuringInitialization, metadataProfile.StopMainThreadDispatcherAfterInitialization, false);
             metadataProfile.AppServiceConfiguration = configuration;
             ServiceConfiguration = configuration;
             _metadataServiceConfig = metadataProfile;
-            if (_metadataServiceConfig != null)
-            {
-                IsListeningForMetadata = _metadataServiceConfig.IsListeningForMetadataEnabled;
-                // Keeps IsListeningForMetadata in step with later changes to the configuration.
-                _metadataServiceConfig.MetadataEnabledStateChanged += CalriNiaMetadataProviderServiceConfiguration_MetadataEnabledStateChanged;
-            }
+            IsListeningForMetadata = _metadataServiceConfig.IsListeningForMetadataEnabled;
+            // Keeps IsListeningForMetadata in step with later changes to the configuration.
+            _metadataServiceConfig.MetadataEnabledStateChanged += CalriNiaMetadataProviderServiceConfiguration_MetadataEnabledStateChanged;
         }
 
         public override void InitializeSelf()
@@ -136,7 +133,8 @@ namespace CalriNia.Services.MetadataProviderService
             var evdarexModel = evdarexImportInfo.EvdarexModel;
             var modelName = evdarexModel.Name().ToString();
             var rootObject = evdarexImportInfo.RootObject;
-            // Set once parsing produces a result, empty or not; the hierarchy handler waits on it.
+            // Set once the parsing attempt ends, with a result, an empty one or an error; the
+            // hierarchy handler waits on it.
             bool isParsingAttemptDone = false;
             
             var metadata = new Metadata()
@@ -213,6 +211,7 @@ namespace CalriNia.Services.MetadataProviderService
                 // cannot be changed while it is being enumerated, so the loop walks this copy
                 // instead.
                 var metadataInformation = new Dictionary<Guid, MetadataProperties>(metadata.MetadataInformation);
+                metadata.MetadataInformation.Clear();
                 RemapEvdarexGuids(metadataInformation, uuidToGameObjectLookup, leafToIdentifierLookup, ref metadata, allLeaves);
                 _hierarchyService.Unregister(HierarchyStatus.Ready, HierarchyService_HierarchyAvailable);
                 OnMetadataImportStateChanged(metadata, MetadataImportState.Ready);
@@ -245,7 +244,10 @@ namespace CalriNia.Services.MetadataProviderService
                         OnMetadataImportStateChanged(metadata, MetadataImportState.Failed);
                         Debug.LogError($"[{nameof(CalriniaMetadataProviderService)}] There was an issue in the Metadata Parsing of \"{modelName}\", as there are multiple Scene Graph Elements referencing the same GameObject which is not supported..");
                     }
-                    OnMetadataImportStateChanged(metadata, MetadataImportState.Parsed);
+                    if (metadata.ImportState != MetadataImportState.Failed)
+                    {
+                        OnMetadataImportStateChanged(metadata, MetadataImportState.Parsed);
+                    }
                     isParsingAttemptDone = true;
                 }
                 else
@@ -261,6 +263,7 @@ namespace CalriNia.Services.MetadataProviderService
             {
                 OnMetadataImportStateChanged(metadata, MetadataImportState.Failed);
                 Debug.LogError($"[{nameof(CalriniaMetadataProviderService)}] There was an error while processing the Metadata of \"{modelName}\":\n{exception}");
+                isParsingAttemptDone = true;
             }
             stopWatch.Stop();
         }
