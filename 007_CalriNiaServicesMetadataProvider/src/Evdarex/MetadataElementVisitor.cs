@@ -75,7 +75,7 @@ namespace CalriNia.Services.MetadataProviderService.Evdarex
             Dictionary<string, MetadataValue> extractedProperties = propertyVisitor.Properties;
                 
             _currentUuid = sceneGraphElement.Uuid();
-            _currentElementName = sceneGraphElement.Name().ToString();
+            _currentElementName = $"{sceneGraphElement.Name()}";
 
             if (_currentUuid == default || _currentUuid == Guid.Empty)
             {
@@ -189,7 +189,7 @@ namespace CalriNia.Services.MetadataProviderService.Evdarex
             
             if(string.IsNullOrEmpty(name))
             {
-                name = $"{instance.Reference().Name()}";
+                name = $"{instance.Reference()?.Name()}";
             }
             
             if(string.IsNullOrEmpty(name))
