@@ -181,8 +181,8 @@ namespace Plugins.UnityClientPlugins.AVProVideo
                 _streamRenderCanvas.localScale = new Vector3(size * _aspectRatio, size, 1);
             }
 
-            // The reopen below runs only when the URI is unchanged.
-            if (!onlySizeChanged)
+            // The reopen below runs only when the URI has changed.
+            if (onlySizeChanged)
             {
                 return;
             }
