@@ -254,8 +254,11 @@ namespace Plugins.UnityClientPlugins.AVProVideo
                 case MediaPlayerEvent.EventType.Error:
                     Debug.LogError($"VideoStream Error detected! ErrorCode: {code}");
                     
-                    // The stream is closed on error; IsPlaying stays unchanged.
+                    // The stream is closed on error and reported as StopStream reports it, so
+                    // PlayStream reopens it.
                     player.CloseMedia();
+                    IsPlaying = false;
+                    OnStreamStateChange?.Invoke(IVideoStreamPlayer.StreamStates.Paused);
                     break;
                 case MediaPlayerEvent.EventType.Unstalled:
                     MuteAfterDelay(player.AudioMuted, destroyCancellationToken).Forget();

@@ -210,6 +210,10 @@ namespace Plugins.UnityClientPlugins.AVProVideo.Extensions
                 case MediaPlayerEvent.EventType.Error:
                     Debug.LogError($"VideoStream Error detected! ErrorCode: {code}");
                     player.CloseMedia();
+                    // Closed as StopStream closes it, and reported the same way, so PlayStream
+                    // reopens it.
+                    IsPlaying = false;
+                    OnStreamStateChange?.Invoke(IVideoStreamPlayer.StreamStates.Paused);
                     break;
                 case MediaPlayerEvent.EventType.Unstalled:
                     MuteAfterDelay(player.AudioMuted, destroyCancellationToken).Forget();
