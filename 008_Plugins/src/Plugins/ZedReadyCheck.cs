@@ -155,6 +155,8 @@ namespace Plugins
         {
             await UniTask.Yield(PlayerLoopTiming.LastPostLateUpdate);
             errorObject.SetActive(false);
+            if (isReady)
+                return;
             foreach (var item in alignmentComponents)
             {
                 item.SetActive(false);
