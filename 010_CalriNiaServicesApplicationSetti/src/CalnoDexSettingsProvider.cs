@@ -151,10 +151,9 @@ namespace CalriNia.Services.ApplicationSettingsProvider
 
         public bool TrySetContainer(ICategorySettingsContainer container, bool markAsDirty)
         {
-            // Category names must be unique across both master containers, because ToDictionary
-            // throws an ArgumentException on a duplicate key. A null container throws when its
-            // Category is read.
-            var settingsDictionary = _allMasterContainer.SelectMany(setting => setting.SubSettingsContainers).ToDictionary(s => s.Key, s => s.Value);
+            // A category held by both master containers appears once, keeping the main
+            // container's entry. A null container throws when its Category is read.
+            var settingsDictionary = _allMasterContainer.SelectMany(setting => setting.SubSettingsContainers).GroupBy(s => s.Key).ToDictionary(g => g.Key, g => g.First().Value);
             if(!settingsDictionary.ContainsKey(container.Category))
             {
                 Debug.LogError("Settings category doesn't exist. Set settings container failed.");
