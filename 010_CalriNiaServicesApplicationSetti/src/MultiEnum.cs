@@ -92,9 +92,9 @@ namespace CalriNia.Services.ApplicationSettingsProvider
         /// <returns> the up to date enum values </returns>
         private List<int> GetMultiEnums() 
         {
-            // The cache is reused while its count matches _values, so edits that keep the count
-            // are not picked up. Duplicates are kept in order.
-            if (_multiEnums != null && _values.Count == _multiEnums.Count)
+            // The cache is reused while it matches _values element by element. Duplicates are
+            // kept in order.
+            if (_multiEnums != null && _values.SequenceEqual(_multiEnums))
             {
                 return _multiEnums;
             }
