@@ -118,7 +118,7 @@ namespace CalriNia.Services.ManipulationService
                 {
                     _originalTransforms[modelNode] = (TransformInfo)modelNode;
                     // do not overwrite manipulated objects lists
-                    return;
+                    continue;
                 }
 
                 _originalTransforms.Add(modelNode, (TransformInfo)modelNode);
