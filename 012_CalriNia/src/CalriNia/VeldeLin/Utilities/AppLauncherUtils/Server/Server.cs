@@ -399,10 +399,11 @@ namespace CalriNia.VeldeLin.Utilities.AppLauncherUtils.Server
         {
             try {
                 Process process = Process.GetProcessById(processId);
-                // Waits until the process's message loop is idle before it takes the foreground.
+                // Waits, at most for the connection timeout, for the process's message loop to be
+                // idle before it takes the foreground.
                 // Any failure, such as the process having exited or having no message loop, is
                 // caught and only logged.
-                process.WaitForInputIdle();
+                process.WaitForInputIdle(_DEFAULT_CONNECTION_TIMEOUT_MS);
                 SetForegroundWindow(process.MainWindowHandle);
             }
             catch (Exception) {
