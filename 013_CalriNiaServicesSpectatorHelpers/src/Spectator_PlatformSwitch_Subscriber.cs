@@ -32,6 +32,12 @@ namespace CalriNia.Services.SpectatorHelpers
             _xrLoaderSwitchEvents.XrLoaderSwitchingStarted += OnSwitchStarted;
         }
 
+        private void OnDestroy()
+        {
+            _xrLoaderSwitchEvents.XrLoaderSwitchingFinished -= OnSwitchFinished;
+            _xrLoaderSwitchEvents.XrLoaderSwitchingStarted -= OnSwitchStarted;
+        }
+
         private void OnSwitchStarted()
         {
             // The server is reset when the switch starts and restarted only once it has finished,
