@@ -199,12 +199,12 @@ namespace _Absorber.MRTK2App.Ghost
         public void LateUpdate()
         {
             if (!ghostLocationTransform) return;
-            if (ActiveMap.IsInvalid || !ActiveMap.Current.IsInBounds(ghostLocationTransform?.position ?? Vector3.zero))
+            if (ActiveMap.IsInvalid || ActiveMap.Current.IsInBounds(ghostLocationTransform?.position ?? Vector3.zero))
                 return;
 
             if (_activeRoutine == null) return;
 
-            // The ghost is hidden whenever it lies inside the active map bounds while a fade
+            // The ghost is hidden whenever it lies outside the active map bounds while a fade
             // routine is running.
             _sharedMat.SetFloat(Alpha, 0f);
             ghostRenderer.SetActive(false);
