@@ -92,7 +92,10 @@ namespace _Absorber.MRTK2App.Interactables.Simulation
             if (playPauseButton != null && playPauseButton is { } playPause)
             {
                 playPause?.Value.Enable();
-                ToggleButtons(AbsorberNetworkSingleton<SimulationNetworkManager>.Instance.IsPlaying);
+                if (AbsorberNetworkSingleton<SimulationNetworkManager>.Instance != null)
+                {
+                    ToggleButtons(AbsorberNetworkSingleton<SimulationNetworkManager>.Instance.IsPlaying);
+                }
             }
 
             if (playButton != null && playButton is { } play)
@@ -291,6 +294,7 @@ namespace _Absorber.MRTK2App.Interactables.Simulation
             // IsPlaying is network state, so it is read only once the manager exists and is
             // spawned; until then the buttons stay in the state Awake left them.
             await UniTask.WaitUntil(() => AbsorberNetworkSingleton<SimulationNetworkManager>.Instance != null && AbsorberNetworkSingleton<SimulationNetworkManager>.Instance.IsSpawned);
+            if (this == null) return;
             
             if (playPauseButton != null)
             {
@@ -306,6 +310,14 @@ namespace _Absorber.MRTK2App.Interactables.Simulation
             // Subscribed only after spawn, so later play-mode changes from the network keep the
             // buttons in sync.
             AbsorberNetworkSingleton<SimulationNetworkManager>.Instance.PlayModeChanged += OnPlayModeChanged;
+        }
+
+        private void OnDestroy()
+        {
+            if (AbsorberNetworkSingleton<SimulationNetworkManager>.Instance != null)
+            {
+                AbsorberNetworkSingleton<SimulationNetworkManager>.Instance.PlayModeChanged -= OnPlayModeChanged;
+            }
         }
 
         /// <summary>
