@@ -145,10 +145,10 @@ namespace _Absorber.MRTK2App.Interactables.Utility
             // KeyNotFoundException.
             var pos = _menuPositions[menuObject];
 
-            // Authored positions are for the left hand; the right hand gets the negated offset.
+            // Authored positions are for the left hand; the right hand gets the offset mirrored on X.
             menuObject.localPosition = isLeftHand
                 ? pos
-                : -pos;
+                : new Vector3(-pos.x, pos.y, pos.z);
         }
             
         private void CheckAdvanceMenuState()
