@@ -75,9 +75,9 @@ namespace _Absorber.MRTK2App.Interactables.Utility
 
         private void OnResponse(NetworkObjectOwnershipManager.OwnershipEventType e)
         {
-            // HasFlag passes only if the event carries every bit in resetFlags, not any one of
-            // them, so with several flags set a single event type does not match.
-            if (e.HasFlag(resetFlags) && manipulator != null)
+            // Matches when the event carries any one of the bits in resetFlags, so a single
+            // event type is enough to end the manipulation.
+            if ((resetFlags & e) != 0 && manipulator != null)
             {
                 ReleaseManip(destroyCancellationToken).Forget();
             }
