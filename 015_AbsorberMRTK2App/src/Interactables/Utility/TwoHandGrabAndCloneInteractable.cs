@@ -118,6 +118,8 @@ namespace _Absorber.MRTK2App.Interactables.Utility {
             }
 
             _tooltipInst = Instantiate(_tooltipPrefab, _cloneInst.transform);
+            GameObject cloneInst = _cloneInst;
+            GameObject tooltipInst = _tooltipInst;
             Transform owner = _owner.RenderContainer.transform;
             _cloneInst.transform.SetPositionAndRotation(owner.position, owner.rotation);
             _cloneInst.transform.localScale = owner.localScale;
@@ -160,7 +162,7 @@ namespace _Absorber.MRTK2App.Interactables.Utility {
             // The release spot is read as soon as the grab ends, before waiting for the network
             // build, so the copy lands where the hand let go.
             NetworkLocation pos = LocationMapService.Instance.WorldToMapLocation(
-                _cloneInst.transform.position);
+                cloneInst.transform.position);
             // The copy must both be reported as built and have its reference stored before the
             // lookup below is read; cancelling the token here ends the method, which skips the
             // removals and Destroy calls after it.
@@ -171,13 +173,13 @@ namespace _Absorber.MRTK2App.Interactables.Utility {
                 // SpawnClone returns false when the release spot is outside the camera box or the
                 // wait is cancelled; the requested networked copy is then destroyed so it is not
                 // left behind.
-                if (!await SpawnClone(locatable, _cloneInst, pos, token)) CleanClone(locatable);
+                if (!await SpawnClone(locatable, cloneInst, pos, token)) CleanClone(locatable);
             }
 
             _callbackDict.Remove(guid);
             _locatableLookup.Remove(guid);
-            Destroy(_cloneInst);
-            Destroy(_tooltipInst);
+            Destroy(cloneInst);
+            Destroy(tooltipInst);
         }
 
         private async UniTask<bool> SpawnClone(
@@ -196,12 +198,11 @@ namespace _Absorber.MRTK2App.Interactables.Utility {
                                          .Token;
             // The linked token also fires if the copy is despawned, so the steps below never act
             // on a despawned object.
-            await UniTask.WaitUntil(() => mapLocatable.IsFullyBuilt, cancellationToken: locToken);
-            if (locToken.IsCancellationRequested) return false;
+            if (await UniTask.WaitUntil(() => mapLocatable.IsFullyBuilt, cancellationToken: locToken)
+                    .SuppressCancellationThrow()) return false;
             locatable.GetComponent<NetworkObjectOwnershipManager>()
                      .ReturnOwnership(this);
-            await UniTask.NextFrame(locToken);
-            if (locToken.IsCancellationRequested) return false;
+            if (await UniTask.NextFrame(locToken).SuppressCancellationThrow()) return false;
             Transform mapTransform = ActiveMap.Current.transform;
             // Only the yaw of the clone relative to the map's forward is kept and sent as a
             // rotation about the up axis.
