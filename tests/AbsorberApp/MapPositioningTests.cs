@@ -35,9 +35,11 @@ namespace Tests.AbsorberApp
                 scene.Frames(1);
                 Assert.Equal(-0.08f, orbital.FixedVerticalPosition, 4);
 
+                // Past the band the offset goes on from the band edge's -0.1, lowered by a
+                // further 0.0075 at 0.1 above the centre, so the map does not pop up at the edge.
                 head.transform.position = new Vector3(0f, 1.7f, 0f);
                 scene.Frames(1);
-                Assert.Equal(-0.0075f, orbital.FixedVerticalPosition, 4);
+                Assert.Equal(-0.1075f, orbital.FixedVerticalPosition, 4);
 
                 scene.Frames(75);
                 Assert.Equal(-0.05f, orbital.FixedVerticalPosition, 4);

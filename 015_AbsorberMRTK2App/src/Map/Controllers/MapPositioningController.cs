@@ -60,13 +60,13 @@ namespace _Absorber.MRTK2App.Map.Controllers
 
 			if (headSet.transform.position.y > deadZoneCenter + deadZoneBound || headSet.transform.position.y < deadZoneCenter - deadZoneBound)
 			{
-				// Outside the band the offset is minus (distance squared minus band squared),
-				// clamped to maxVertOffset..0. Example: 0.1 above center gives -(0.01 - 0.0025) =
-				// -0.0075.
+				// Outside the band the offset is the band-edge offset plus minus (distance squared
+				// minus band squared), the latter clamped to maxVertOffset..0. Example: 0.1 above
+				// center adds -(0.01 - 0.0025) = -0.0075 to the edge offset.
 				float posInversePitch = Mathf.Pow(headSet.transform.position.y - deadZoneCenter, 2) - deadZoneBound * deadZoneBound;
 				posInversePitch *= -1;
 				posInversePitch = Mathf.Clamp(posInversePitch, maxVertOffset, 0);
-				orbital.FixedVerticalPosition = posInversePitch;
+				orbital.FixedVerticalPosition = maxVertOffset - Mathf.Clamp(headSet.transform.position.y - deadZoneCenter, -deadZoneBound, deadZoneBound) + posInversePitch;
 			}
 			else
 			{
