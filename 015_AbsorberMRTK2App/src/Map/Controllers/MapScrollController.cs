@@ -118,6 +118,9 @@ namespace _Absorber.MRTK2App.Map.Controllers
                 chaser.OnEnterEvent.RemoveAllListeners();
                 chaser.OnExitEvent.RemoveAllListeners();
             }
+
+            _rightHandSolverDictionary.Clear();
+            _leftHandSolverDictionary.Clear();
         }
 
         private void Update()
