@@ -21,13 +21,13 @@ namespace _Absorber.MRTK2App.MenuPriority
 
         private const float PriorityLayerStepZ = 0.25f;
         /// <summary>
-        /// Never assigned here, so it stays 0 and the modulo in UpdateAfterAdding would divide by
-        /// zero once a second menu is stacked.
+        /// Set from _order in Awake; used as the divisor of the modulo in UpdateAfterAdding.
         /// </summary>
         private int _orderLength;
 
         private void Awake()
         {
+            _orderLength = _order.Length;
         }
 
         private void OnDestroy()
