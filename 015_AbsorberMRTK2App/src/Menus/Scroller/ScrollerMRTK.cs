@@ -175,8 +175,8 @@ namespace _Absorber.MRTK2App.Menus.Scroller
 
     private void StartButtonHold(Interactable button)
     {
-      // The previous source is replaced without being cancelled, so only a touch end or the button
-      // going inactive stops an earlier loop.
+      // Any earlier loop is cancelled and its source released before a new source replaces it.
+      StopButtonHold();
       _continuousButtonPressSource = new CancellationTokenSource();
 
       HoldButton(button, _continuousButtonPressSource.Token).Forget();
@@ -185,6 +185,8 @@ namespace _Absorber.MRTK2App.Menus.Scroller
     private void StopButtonHold()
     {
       _continuousButtonPressSource?.Cancel();
+      _continuousButtonPressSource?.Dispose();
+      _continuousButtonPressSource = null;
     }
 
     private async UniTaskVoid HoldButton(Interactable button, CancellationToken token)
