@@ -142,9 +142,10 @@ namespace _Absorber.MRTK2App.RemoteConnection
             else
             {
                 DetectAppRemotingStateChange().Forget();
-                // The first attempt uses the destroy token, not _timeoutSource, so only a later
-                // disconnect puts the chain under _timeoutSource.
-                var token = this.destroyCancellationToken;
+                // The first attempt runs under _timeoutSource, linked to the destroy token, so a
+                // later disconnect cancels it before starting a new chain.
+                _timeoutSource = CancellationTokenSource.CreateLinkedTokenSource(this.destroyCancellationToken);
+                var token = _timeoutSource.Token;
                 AttemptRemoteConnection(token).Forget();
             }
         }
@@ -218,12 +219,12 @@ namespace _Absorber.MRTK2App.RemoteConnection
                 return;
             }
 
-            // Increment Connection attempts. 
-            _currentConnectionAttempts += 1;
-            
             // One second pause before each attempt keeps retries from firing back to back.
             await UniTask.Delay(1000, cancellationToken: token);
             if (token.IsCancellationRequested) return;
+
+            // Increment Connection attempts. 
+            _currentConnectionAttempts += 1;
                 
             AppRemoting.StartConnectingToPlayer(remotingConfiguration);
             RemotingConnectionTimeout(token).Forget();
