@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using Microsoft.MixedReality.Toolkit.UI;
 using Sirenix.OdinInspector;
 using UnityEngine;
@@ -87,6 +88,9 @@ namespace _Absorber.MRTK2App.Utility
         private async void StopLoadingAsync()
         {
             if (progressIndicator != null)
+            {
+                while (this != null && progressIndicator.State == ProgressIndicatorState.Opening)
+                    await Task.Yield();
                 if (progressIndicator.State == ProgressIndicatorState.Open)
                 {
                     // The state is reset only after the close animation completes.
@@ -95,6 +99,7 @@ namespace _Absorber.MRTK2App.Utility
                     currentStep = 0;
                     progressIndicator.Message = string.Empty;
                 }
+            }
         }
     }
 }
