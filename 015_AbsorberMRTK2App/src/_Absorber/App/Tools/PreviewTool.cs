@@ -82,6 +82,7 @@ namespace _Absorber.App.Tools
                 .FirstOrDefault() as IMixedRealityHand;
             if (handController != null) {
                 _possibleHands.Add(handController.ControllerHandedness);
+                _usedHand = handController.ControllerHandedness;
             }
 
             ResetPrevewLoc();
