@@ -18,7 +18,7 @@ namespace _Absorber.AppUI.Builder.Elements.PopupMenus
     /// affiliation is shown, with OK and Cancel from the base class.
     /// </summary>
     [UxmlElement]
-    public class GroupEditMenuElement: GenericOkCancelPopupMenu<GenericHeader>
+    public partial class GroupEditMenuElement: GenericOkCancelPopupMenu<GenericHeader>
     {
         public readonly LocalizedTextField NameField;
         public readonly MediumTextField DescriptionField;

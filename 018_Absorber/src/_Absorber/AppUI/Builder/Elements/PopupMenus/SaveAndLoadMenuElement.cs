@@ -14,7 +14,7 @@ namespace _Absorber.AppUI.Builder.Elements.PopupMenus
     /// </summary>
     [UxmlElement]
     [UsedImplicitly]
-    public class SaveAndLoadMenuElement : GenericPopupMenu<GenericHeader, DynamicButtonsFooter>
+    public partial class SaveAndLoadMenuElement : GenericPopupMenu<GenericHeader, DynamicButtonsFooter>
     {
         public readonly LocalizedDropdownField MissionsDropdown;
         public readonly LocalizedInfoField LastEditDateField;

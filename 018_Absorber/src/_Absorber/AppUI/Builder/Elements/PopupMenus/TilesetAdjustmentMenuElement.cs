@@ -23,7 +23,7 @@ namespace _Absorber.AppUI.Builder.Elements.PopupMenus
     /// Popup for moving, rotating, scaling a 3D tileset and setting its quality.
     /// </summary>
     [UxmlElement, AbsLog]
-    public class TilesetAdjustmentMenuElement : GenericPopupMenu<GenericHeader, OkCancelButtonGroupElement>
+    public partial class TilesetAdjustmentMenuElement : GenericPopupMenu<GenericHeader, OkCancelButtonGroupElement>
     {
         private static ILogger Logger => _loggerLazy.Value;
 

@@ -20,7 +20,7 @@ namespace _Absorber.AppUI.Builder.Elements.PopupMenus
     /// toggle in the footer.
     /// </summary>
     [UxmlElement, AbsLog, UsedImplicitly]
-    public class VideoWindowMenuElement : GenericPopupMenu<GenericHeader, VideoPlayerFooterElement>, IDisposable
+    public partial class VideoWindowMenuElement : GenericPopupMenu<GenericHeader, VideoPlayerFooterElement>, IDisposable
     {
         private static ILogger Logger => _loggerLazy.Value;
 

@@ -9,7 +9,7 @@ namespace _Absorber.AppUI.Components.Feedbacks.Label
     /// attribute.
     /// </summary>
     [UxmlElement]
-    public class StyledLabel : LocalizedLabel
+    public partial class StyledLabel : LocalizedLabel
     {
         private StyleEntry _labelType;
         

@@ -14,7 +14,7 @@ namespace _Absorber.AppUI.Components.Field.CompositeFields.AdjustmentScroller
     /// </summary>
     [UxmlElement]
     [UlinkController]
-    public class AdjustmentScroller : Scroller
+    public partial class AdjustmentScroller : Scroller
     {
         // Runtime
         private IUlinkController _controller;
