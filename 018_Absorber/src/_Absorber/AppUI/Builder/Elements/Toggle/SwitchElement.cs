@@ -99,6 +99,9 @@ namespace _Absorber.AppUI.Builder.Elements.Toggle
             // Left means off and right means on; a click only moves the indicator here.
             leftMenuOptionButton.clicked += () => SetStateInternal(false);
             rightMenuOptionButton.clicked += () => SetStateInternal(true);
+            // A click on the option already chosen stays here, so only the other option changes the state.
+            leftMenuOptionButton.RegisterCallback<ClickEvent>(evt => { if (!IsOn) evt.StopPropagation(); });
+            rightMenuOptionButton.RegisterCallback<ClickEvent>(evt => { if (IsOn) evt.StopPropagation(); });
 
             // Places the indicator for the starting state with no click needed.
             SetIndicator(IsOn);
