@@ -102,7 +102,7 @@ namespace _Absorber.AppUI.Builder.Elements.Visual
             /// <summary>
             /// These zone letters are accepted in both upper and lower case.
             /// </summary>
-            const string UpsZoneChars = "aAbByYzZNn";
+            const string UpsZoneChars = "aAbByYzZNnPpQqRrSsTtUuVvWwXx";
             const string SouthHemisphereZone = "CcDdEeFfGgHhJjKkLlMm";
             const string CombinedZone = LatLonChars + UpsZoneChars + SouthHemisphereZone;
 
