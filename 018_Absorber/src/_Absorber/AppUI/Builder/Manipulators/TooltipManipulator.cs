@@ -85,8 +85,8 @@ namespace _Absorber.AppUI.Builder.Manipulators
 
         private void OnPointerEnter(PointerEnterEvent evt)
         {
-            // The shared tooltip is created lazily on first hover and added to the root of the
-            // hovered target's panel, so it stays attached to that first panel.
+            // The shared tooltip is created lazily on first hover and moved to the root of the
+            // hovered target's panel whenever it is not already attached there.
             if (_tooltip == null)
             {
                 _tooltip = new LocalizedTooltipElement()
@@ -97,6 +97,10 @@ namespace _Absorber.AppUI.Builder.Manipulators
                         : LanguageDirection.RTL
                 }.AbsolutePosition();
                 _tooltip.usageHints = UsageHints.DynamicTransform;
+            }
+
+            if (_tooltip.panel != _target.panel)
+            {
                 _target.panel.visualTree.Add(_tooltip);
             }
 
