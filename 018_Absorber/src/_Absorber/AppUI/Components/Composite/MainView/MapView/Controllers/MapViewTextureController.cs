@@ -148,6 +148,9 @@ namespace _Absorber.AppUI.Components.Composite.MainView.MapView.Controllers
                 _raycastData.TargetTexture = null;
             }
 
+            if (_defaultTexture != null && MainCamera != null && MainCamera.targetTexture == _defaultTexture)
+                MainCamera.targetTexture = null;
+
             // Release frees the GPU copy only; the RenderTexture object itself is not destroyed
             // here.
             _defaultTexture?.Release();
