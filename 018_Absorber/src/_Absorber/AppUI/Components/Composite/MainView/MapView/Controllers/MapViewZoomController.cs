@@ -29,6 +29,7 @@ namespace _Absorber.AppUI.Components.Composite.MainView.MapView.Controllers
         private readonly SignalProcessor<DataStream, float> _mapZoomData = new(DataStream.MapZoom);
         private CancellationTokenSource _ownershipSource;
         private CancellationTokenSource _timeoutSource;
+        private CancellationTokenSource _bindSource;
         /// <summary>
         /// True when this client already owns the map object or may request it.
         /// </summary>
@@ -50,6 +51,7 @@ namespace _Absorber.AppUI.Components.Composite.MainView.MapView.Controllers
 
         public void Unbind()
         {
+            _bindSource?.Cancel();
             if (_scroller == null)
                 return;
             
@@ -70,7 +72,11 @@ namespace _Absorber.AppUI.Components.Composite.MainView.MapView.Controllers
             
             // Waits until a map is loaded and valid; Bind returns right away and the rest of setup
             // runs later.
-            await UniTask.WaitUntil(() => ActiveMap.IsValidAndLoaded);
+            var bindSource = new CancellationTokenSource();
+            _bindSource?.Cancel();
+            _bindSource = bindSource;
+            if (await UniTask.WaitUntil(() => ActiveMap.IsValidAndLoaded, cancellationToken: bindSource.Token).SuppressCancellationThrow())
+                return;
             
             _ownershipManager = ActiveMap.NetworkOwnershipManager;
             _ownershipManager.OwnershipChanged += OnOwnershipChanged;
