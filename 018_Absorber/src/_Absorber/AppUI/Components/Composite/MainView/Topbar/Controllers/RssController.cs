@@ -178,6 +178,7 @@ namespace _Absorber.AppUI.Components.Composite.MainView.Topbar.Controllers
                 return;
 
             await ServicesLoader.AwaitServicesLoaded(cancel);
+            _rssServices.Clear();
             foreach (var service in ServiceLocator.GetByType<RssFeedDefinition>(null))
                 if (service is RssFeedService feed)
                     _rssServices.Add(feed);
