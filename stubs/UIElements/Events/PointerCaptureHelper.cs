@@ -14,14 +14,17 @@ namespace UnityEngine.UIElements
 
         public static void CapturePointer(this IEventHandler handler, int pointerId)
         {
-            if (handler != null)
-                s_Captures[pointerId] = handler;
+            if (handler == null)
+                return;
+            if (s_Captures.TryGetValue(pointerId, out IEventHandler old) && !ReferenceEquals(old, handler))
+                Lose(pointerId);
+            s_Captures[pointerId] = handler;
         }
 
         public static void ReleasePointer(this IEventHandler handler, int pointerId)
         {
             if (HasPointerCapture(handler, pointerId))
-                s_Captures.Remove(pointerId);
+                Lose(pointerId);
         }
 
         public static IEventHandler GetCapturingElement(this IPanel panel, int pointerId)
@@ -39,12 +42,21 @@ namespace UnityEngine.UIElements
                     held.Add(kv.Key);
             }
             foreach (int id in held)
-                s_Captures.Remove(id);
+                Lose(id);
         }
 
         public static void ReleasePointer(this IPanel panel, int pointerId)
         {
+            Lose(pointerId);
+        }
+
+        /// <summary>The element that held the pointer is told that it lost it.</summary>
+        private static void Lose(int pointerId)
+        {
+            if (!s_Captures.TryGetValue(pointerId, out IEventHandler old))
+                return;
             s_Captures.Remove(pointerId);
+            old.SendEvent(new PointerCaptureOutEvent { pointerId = pointerId });
         }
     }
 }

@@ -22,6 +22,7 @@ namespace _Absorber.AppUI.Components.Button.Manipulators
         protected override void RegisterCallbacksOnTarget()
         {
             RegisterCallbacksOnHitbox(Hitbox);
+            Hitbox.RegisterCallback<PointerCaptureOutEvent>(OnPointerCaptureOut);
         }
 
         protected abstract void RegisterCallbacksOnHitbox(VisualElement hitbox);
@@ -30,6 +31,7 @@ namespace _Absorber.AppUI.Components.Button.Manipulators
         protected override void UnregisterCallbacksFromTarget()
         {
             UnregisterCallbacksFromHitbox(Hitbox);
+            Hitbox.UnregisterCallback<PointerCaptureOutEvent>(OnPointerCaptureOut);
             // Ending any interaction on removal releases pointer capture, so the element does not
             // keep the pointer after the manipulator is gone.
             TerminateInteraction();
@@ -85,6 +87,16 @@ namespace _Absorber.AppUI.Components.Button.Manipulators
 
             TerminateInteraction();
             return true;
+        }
+
+        /// <summary>
+        /// A hitbox that loses the pointer mid-interaction ends the interaction, so a later press
+        /// can start a new one.
+        /// </summary>
+        private void OnPointerCaptureOut(PointerCaptureOutEvent eventData)
+        {
+            if (_isActiveInteraction && _pointerId == eventData.pointerId)
+                TerminateInteraction();
         }
 
         /// <summary>

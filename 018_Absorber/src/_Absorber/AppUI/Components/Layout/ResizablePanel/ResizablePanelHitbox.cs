@@ -84,6 +84,7 @@ public class ResizablePanelHitbox : VisualElement, IDisposable
 		RegisterCallback<PointerDownEvent>(OnPointerDown);
 		RegisterCallback<PointerMoveEvent>(OnPointerMove);
 		RegisterCallback<PointerUpEvent>(OnPointerUp);
+		RegisterCallback<PointerCaptureOutEvent>(OnPointerCaptureOut);
 	}
 
 	public void UnbindEvents()
@@ -91,6 +92,7 @@ public class ResizablePanelHitbox : VisualElement, IDisposable
 		UnregisterCallback<PointerDownEvent>(OnPointerDown);
 		UnregisterCallback<PointerMoveEvent>(OnPointerMove);
 		UnregisterCallback<PointerUpEvent>(OnPointerUp);
+		UnregisterCallback<PointerCaptureOutEvent>(OnPointerCaptureOut);
 	}
 
 	#endregion
@@ -133,8 +135,8 @@ public class ResizablePanelHitbox : VisualElement, IDisposable
 		// width of 800, a start x of 700 and a pointer at 900, the delta is 100, not 200.
 		var panelNormalizedPosition = new Vector2
 		                              (
-		                               Math.Min(panelHitboxRect.width, Math.Max(0f, e.position.x)),
-		                               Math.Min(panelHitboxRect.height, Math.Max(0f, e.position.y))
+		                               Math.Min(panelHitboxRect.xMax, Math.Max(panelHitboxRect.xMin, e.position.x)),
+		                               Math.Min(panelHitboxRect.yMax, Math.Max(panelHitboxRect.yMin, e.position.y))
 		                              )
 		                            - _pointerStartPosition;
 
@@ -191,6 +193,16 @@ public class ResizablePanelHitbox : VisualElement, IDisposable
 		this.ReleasePointer(_activePointerId);
 
 		e.StopPropagation();
+	}
+
+	private void OnPointerCaptureOut(PointerCaptureOutEvent e)
+	{
+		if (!_isActiveDrag || _activePointerId != e.pointerId)
+			return;
+
+		_resizePanel.EndResize();
+
+		_isActiveDrag = false;
 	}
 
 	#endregion
