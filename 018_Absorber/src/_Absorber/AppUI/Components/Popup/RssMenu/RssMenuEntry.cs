@@ -42,7 +42,7 @@ namespace _Absorber.AppUI.Components.Popup.RssMenu
 
                 // The toggle only shows on when the feed is both available and enabled, so an
                 // enabled but unavailable feed reads as off.
-                _enableFeedToggle.value = value is { IsAvailable: true, IsEnabled: true };
+                _enableFeedToggle.SetValueWithoutNotify(value is { IsAvailable: true, IsEnabled: true });
                 // An unavailable feed cannot be toggled, which keeps users from enabling a feed
                 // that cannot be reached.
                 _enableFeedToggle.SetEnabled(_entryData.IsAvailable);
