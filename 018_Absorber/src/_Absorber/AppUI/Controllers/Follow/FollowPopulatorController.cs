@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using _Absorber.App.Follow;
 using _Absorber.Core.Singleton;
 using _Absorber.Core.User;
@@ -41,6 +42,7 @@ namespace _Absorber.AppUI.Controllers.Follow
         );
         
         private VisualElement _root;
+        private CancellationTokenSource _bindCts;
         private static Lazy<ILogger> _loggerLazy = new Lazy<ILogger>(() => ZLog.GetLogger<FollowPopulatorController>());
 
         public bool RuntimeOnly => false;
@@ -54,11 +56,17 @@ namespace _Absorber.AppUI.Controllers.Follow
 
         public void Bind()
         {
+            _bindCts?.Cancel();
+            _bindCts?.Dispose();
+            _bindCts = new CancellationTokenSource();
             InitializeAsync().Forget();
         }
         
         public void Unbind()
         {
+            _bindCts?.Cancel();
+            _bindCts?.Dispose();
+            _bindCts = null;
             // Null Check For Quit While Bound
             if (!ActiveMap.IsInvalid)
             {
@@ -98,9 +106,15 @@ namespace _Absorber.AppUI.Controllers.Follow
         {
             // Subscriptions and population wait until the follow manager exists and has
             // initialized, so nothing is registered before then.
-            await UniTask.WaitUntil(() =>
+            var token = _bindCts.Token;
+            var isCanceled = await UniTask.WaitUntil(() =>
                 MonoBehaviourSingleton<UserFollowManager>.Instance != null &&
-                MonoBehaviourSingleton<UserFollowManager>.Instance.IsInitialized);
+                MonoBehaviourSingleton<UserFollowManager>.Instance.IsInitialized,
+                cancellationToken: token).SuppressCancellationThrow();
+            if (isCanceled || token.IsCancellationRequested)
+            {
+                return;
+            }
 
             ActiveMap.EventReceiver.PointerClickEvent += MapClicked;
             UserFollowManager.Instance.ViewChanged += OnViewChanged;
