@@ -106,6 +106,7 @@ namespace _Absorber.AppUI.Controllers.Popup.MenuPopup
             _menu.Footer.CancelButton.clicked -= CancelEditAction;
             _menu.Footer.OkButton.clicked -= FinalizeEditAction;
             _menu.CameraSettingsComposite.OnSettingsToggleUpdated -= _menu.CameraSettingsComposite.SetVisible;
+            _menu.CameraSettingsComposite.OnValueChanged -= EditUpdatedAction;
             _menu.CoordinateField.UnregisterValueChangedCallback(OnLocationChanged);
 
             // Clearing the events drops every outside subscriber, so a rebound controller starts
