@@ -125,9 +125,13 @@ namespace _Absorber.AppUI.Controllers.Popup
             element.userData = controller;
 
             // Duration is in seconds and the scheduler takes milliseconds, e.g. 5 becomes 5000.
-            // This path closes the element without removing its dictionary entry.
+            // This path removes the dictionary entry only while it still holds this element.
             if (data.Duration.HasValue)
-                _root.schedule.Execute(() => ClosePopup(element)).ExecuteLater(((long)data.Duration.Value) * 1_000);
+                _root.schedule.Execute(() =>
+                {
+                    if (_activePopups.TryGetValue(data, out var current) && current == element)
+                        RemovePopup(data);
+                }).ExecuteLater(((long)data.Duration.Value) * 1_000);
         }
 
         /// <summary>
