@@ -61,7 +61,7 @@ namespace _Absorber.AppUI.Controllers.TreeLayerBindings.AssetsBindings
 
 
 			// Without a built manager the layer keeps only its header and never subscribes, so
-			// Dispose checks the same flag before unsubscribing.
+			// Dispose unsubscribes only from a manager taken here.
 			if (!MonoBehaviourSingleton<MapLocatableManager>.IsBuilt) return;
 			_manager = MapLocatableManager.Instance;
 
@@ -157,7 +157,7 @@ namespace _Absorber.AppUI.Controllers.TreeLayerBindings.AssetsBindings
 
 			_backingList.Clear();
 
-			if (!MonoBehaviourSingleton<MapLocatableManager>.IsBuilt) return;
+			if (!MonoBehaviourSingleton<MapLocatableManager>.IsBuilt || _manager == null) return;
 
 			_manager.MapLocatableAddedEvent -= OnLocatableAdded;
 			_manager.MapLocatableRemovedEvent -= OnLocatableRemoved;

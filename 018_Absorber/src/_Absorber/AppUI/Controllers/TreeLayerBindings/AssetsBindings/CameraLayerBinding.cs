@@ -60,8 +60,8 @@ namespace _Absorber.AppUI.Controllers.TreeLayerBindings.AssetsBindings
 			Visuals.MainContent.Delete.AddClass(Sprite_Actions_Context.Actions_contextDelete);
 
 
-			// Without a built manager the layer stays empty and unsubscribed; Dispose relies on
-			// the same flag.
+			// Without a built manager the layer stays empty and unsubscribed; Dispose unsubscribes
+			// only from a manager taken here.
 			if (!MonoBehaviourSingleton<MapLocatableManager>.IsBuilt) return;
 			_manager = MapLocatableManager.Instance;
 
@@ -138,8 +138,6 @@ namespace _Absorber.AppUI.Controllers.TreeLayerBindings.AssetsBindings
 
 		private void OnLocatableRemoved(UniversalMapLocatable locatable)
 		{
-			if (!locatable.baseBlueprint.IsNetworkedBlueprint) return;
-
 			if (_backingList.Remove(locatable, out var binding)) RemoveChild(binding);
 		}
 
@@ -156,7 +154,7 @@ namespace _Absorber.AppUI.Controllers.TreeLayerBindings.AssetsBindings
 
 			_backingList.Clear();
 
-			if (!MonoBehaviourSingleton<MapLocatableManager>.IsBuilt) return;
+			if (!MonoBehaviourSingleton<MapLocatableManager>.IsBuilt || _manager == null) return;
 
 			_manager.MapLocatableAddedEvent -= OnLocatableAdded;
 			_manager.MapLocatableRemovedEvent -= OnLocatableRemoved;
