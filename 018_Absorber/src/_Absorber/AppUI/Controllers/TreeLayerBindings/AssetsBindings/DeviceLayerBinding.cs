@@ -66,7 +66,7 @@ namespace _Absorber.AppUI.Controllers.TreeLayerBindings.AssetsBindings
 
 
 		/// <summary>
-		/// The flag check also stops a null _manager from being dereferenced when initialization
+		/// The null check stops a null _manager from being dereferenced when initialization
 		/// returned early.
 		/// </summary>
 		public override void Dispose()
@@ -77,7 +77,7 @@ namespace _Absorber.AppUI.Controllers.TreeLayerBindings.AssetsBindings
 
 			_backingList.Clear();
 
-			if (!MonoBehaviourSingleton<DeviceManager>.IsBuilt) return;
+			if (_manager == null) return;
 
 			_manager.OnDeviceAdded -= OnDeviceAdded;
 			_manager.OnDeviceRemoved -= OnDeviceRemoved;
