@@ -73,9 +73,9 @@ namespace _Absorber.AppUI.Controllers.TreeLayerBindings.TilesetBindings
             
             _backingList.Clear();
 
-            // If the singleton never initialized, _manager stays null. The unsubscribe relies on
-            // IsBuilt being false in that case.
-            if (AbsorberNetworkSingleton<TilesetNetworkManager>.IsBuilt)
+            // If the singleton never initialized, _manager stays null. The unsubscribe is skipped
+            // in that case.
+            if (_manager != null && AbsorberNetworkSingleton<TilesetNetworkManager>.IsBuilt)
             {
                 _manager.VisibleTileNames.OnListChanged -= OnTilesetListUpdated;
             }
