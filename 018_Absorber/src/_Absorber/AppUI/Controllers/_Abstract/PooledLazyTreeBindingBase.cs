@@ -80,8 +80,8 @@ namespace _Absorber.AppUI.Controllers._Abstract
             // element belongs to only one parent.
             if (_currentBinding != null && _currentBinding.Target != target)
             {
-                Unbind(_currentBinding.ActiveVisual);
-                _currentBinding.Dispose();
+                Unbind(_currentBinding.Target);
+                _currentBinding?.Dispose();
             }
 
             _currentBinding = new BindingInstance<TElement>(target, Visuals);
@@ -95,10 +95,6 @@ namespace _Absorber.AppUI.Controllers._Abstract
 
         public sealed override void Unbind(VisualElement target)
         {
-            // The controller is unbound even when target is not the current cell, unlike the base
-            // Unbind below.
-            _activeController?.Unbind();
-
             if (_currentBinding == null)
                 return;
 
@@ -109,6 +105,8 @@ namespace _Absorber.AppUI.Controllers._Abstract
                 return;
             }
             
+            // The controller is unbound only for the cell that currently holds the row.
+            _activeController?.Unbind();
             Unbind();
 
             _currentBinding.Dispose();
@@ -154,6 +152,7 @@ namespace _Absorber.AppUI.Controllers._Abstract
             _activeController = null;
             _currentBinding = null;
             _visualHandle = null;
+            _activeVisual = null;
         }
         
         #region Callbacks
