@@ -57,7 +57,7 @@ namespace _Absorber.AppUI.Controllers._Abstract
             // The element leaves its old cell before it is added to the new one.
             if (_currentBinding != null && _currentBinding.Target != target)
             {
-                Unbind(_currentBinding.ActiveVisual);
+                Unbind();
                 _currentBinding.Dispose();
             }
 
