@@ -328,6 +328,7 @@ namespace _Absorber.AppUI.Map
             // pending returns are cancelled, so they are scheduled again by the next input.
             ActiveMap.Current.CancelMapStateSmooth();
             _ownershipSource.Cancel();
+            _ownershipSource = CancellationTokenSource.CreateLinkedTokenSource(_ownershipManager.GetCancellationTokenOnDespawn());
         }
 
 
