@@ -374,11 +374,12 @@ namespace _Absorber.AppUI.UIBuilder.Popups
         
         private async UniTask UpdateLocationAsync(CancellationToken token)
         {
-            // Runs only while an existing asset is being edited; a new asset has no target, so the
-            // loop exits on its first check and the typed location stays as set. Each frame the
-            // menu location is overwritten with the asset's live map coordinates, so edits follow
-            // the asset if it moves.
-            while (!token.IsCancellationRequested && _menuController != null && _targetLocatable != null)
+            // Runs only while an existing networked asset is being edited; a new or unnetworked
+            // asset is not followed, so the loop exits on its first check and the typed location
+            // stays as set. Each frame the menu location is overwritten with the asset's live map
+            // coordinates, so edits follow the asset if it moves.
+            while (!token.IsCancellationRequested && _menuController != null && _targetLocatable != null
+                   && _targetLocatable.HasNetworkBridge)
             {
                 _menuController.Location = _targetLocatable.MapCoords;
                 await UniTask.NextFrame(token);
