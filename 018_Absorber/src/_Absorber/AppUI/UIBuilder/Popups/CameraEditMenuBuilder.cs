@@ -65,10 +65,11 @@ namespace _Absorber.AppUI.UIBuilder.Popups
 
         private void OnCreateCamera((UniversalMapLocatable, bool) data)
         {
-            // This flag decides whether cancelling destroys the camera. It is cleared on finalize
-            // or revert.
-            _isCreating = true;
+            // This flag decides whether cancelling destroys the camera. It is set only when this
+            // request opened the menu, and it is cleared on finalize or revert.
+            var wasOpen = _isMenuOpen;
             OnEditCamera(data.Item1);
+            if (!wasOpen && _isMenuOpen) _isCreating = true;
         }
 
         private void OnEditCamera(UniversalMapLocatable locatable)
@@ -79,7 +80,7 @@ namespace _Absorber.AppUI.UIBuilder.Popups
                 return;
            
             // Only one popup at a time. A request that arrives while the menu is open is dropped,
-            // including its creation flag, which OnCreateCamera has already set.
+            // including its creation flag.
             if (_isMenuOpen)
                 return;
             
@@ -95,9 +96,9 @@ namespace _Absorber.AppUI.UIBuilder.Popups
 
         private void OpenCameraEditMenu(NetworkLocation? location, MapLocatableSaveState? valuesToLoad = null)
         {
-            // Without a location nothing opens, but _isMenuOpen has already been set by the
-            // caller.
-            if (location == null) return;
+            // Without a location nothing opens, and the _isMenuOpen flag set by the caller is
+            // cleared again.
+            if (location == null) { _isMenuOpen = false; return; }
             
             // Create menu visuals and controller
             _menuVisuals = new CameraEditMenuElement();
