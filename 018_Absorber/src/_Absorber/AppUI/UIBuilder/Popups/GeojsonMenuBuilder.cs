@@ -280,9 +280,9 @@ namespace _Absorber.AppUI.UIBuilder.Popups
                             {
                                 continue;
                             }
-                            // Two collections with the same LayerName make Add throw, because
+                            // Two collections with the same LayerName share one entry, because
                             // layers are keyed by name here.
-                            _collectionIdDict.Add(collection.LayerName, collection.LayerId);    
+                            _collectionIdDict[collection.LayerName] = collection.LayerId;    
                         }
                     }
                     else
@@ -291,7 +291,7 @@ namespace _Absorber.AppUI.UIBuilder.Popups
                         {
                             continue;
                         }
-                        _collectionIdDict.Add(collection.LayerName, collection.LayerId);    
+                        _collectionIdDict[collection.LayerName] = collection.LayerId;    
                     }
                 }
             }
