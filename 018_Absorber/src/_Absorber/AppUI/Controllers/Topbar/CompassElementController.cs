@@ -17,7 +17,7 @@ namespace _Absorber.AppUI.Controllers.Topbar
 	/// </summary>
 	public class CompassElementController : IUlinkController
 	{
-		private readonly CancellationTokenSource _cts = new();
+		private CancellationTokenSource _cts = new();
 
 		private CompassElement _compass;
 		private Camera _camera;
@@ -48,12 +48,12 @@ namespace _Absorber.AppUI.Controllers.Topbar
 		}
 
 		/// <summary>
-		/// The token source is cancelled and never recreated, so a second Bind ends the loop at
-		/// once.
+		/// The token source is cancelled and recreated, so a second Bind starts the loop again.
 		/// </summary>
 		public void Unbind()
 		{
 			_cts.Cancel();
+			_cts = new CancellationTokenSource();
 
 			_compass.clickable.clicked -= OnCompassClicked;
 		}

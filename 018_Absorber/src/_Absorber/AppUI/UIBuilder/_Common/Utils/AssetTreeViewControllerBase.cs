@@ -81,7 +81,7 @@ namespace _Absorber.AppUI.UIBuilder._Common.Utils
         #region Fields
 
         protected TreeView View;
-        private readonly CancellationTokenSource _cts = new CancellationTokenSource();
+        private CancellationTokenSource _cts = new CancellationTokenSource();
 
         #endregion
         
@@ -102,9 +102,10 @@ namespace _Absorber.AppUI.UIBuilder._Common.Utils
 
         public virtual void Unbind()
         {
-            // Cancels any load still running; the token source is never recreated, so binding
-            // again after Unbind cancels the new load at once.
+            // Cancels any load still running; a fresh token source is created so binding again
+            // after Unbind starts a new load.
             _cts.Cancel();
+            _cts = new CancellationTokenSource();
             
             IsLoaded = false;
             View.makeItem = null;
