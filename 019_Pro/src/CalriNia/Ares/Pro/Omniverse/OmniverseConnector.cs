@@ -59,6 +59,11 @@ namespace CalriNia.Ares.Pro.Omniverse
         /// </summary>
         public async Task SaveCredentialsAsync(string serverUrl, string userName, string password)
         {
+            if (_firstLoadTask?.IsCompleted == false)
+            {
+                await _firstLoadTask;
+            }
+
             await _savedCredentials.AddCredentialAsync(serverUrl: serverUrl, userName: userName, password: password);
             _savedCredentials.LastUsedServerUrl = serverUrl;
             await WriteCredentialsToDiskAsync();
@@ -66,6 +71,11 @@ namespace CalriNia.Ares.Pro.Omniverse
 
         public async Task<string> RetrievePasswordAsync(string serverUrl, string userName)
         {
+            if (_firstLoadTask?.IsCompleted == false)
+            {
+                await _firstLoadTask;
+            }
+
             return await _savedCredentials.RetrievePasswordAsync(serverUrl: serverUrl, userName: userName);
         }
 
@@ -75,6 +85,11 @@ namespace CalriNia.Ares.Pro.Omniverse
         /// </summary>
         public async Task DeleteCredentialsAsync(string serverUrl, string userName)
         {
+            if (_firstLoadTask?.IsCompleted == false)
+            {
+                await _firstLoadTask;
+            }
+
             await _savedCredentials.DeleteCredentialAsync(serverUrl: serverUrl, userName: userName);
         }
 
