@@ -652,7 +652,7 @@ namespace Calrinia.Stream.Runtime.MRTK.SceneUnderstanding
             }
 
             // Plane objects get a renderer and box collider; the collider is 1 cm thick in local y
-            // with x and z taken from the plane extents.
+            // with x and z twice the plane's half-size extents.
             if (RequestPlaneData)
             {
                 foreach (SpatialAwarenessSceneObject.QuadData quadData in sceneObject.Quads)
@@ -711,7 +711,7 @@ namespace Calrinia.Stream.Runtime.MRTK.SceneUnderstanding
             renderer.sharedMaterial = DefaultMaterial;
 
             BoxCollider collider = quadObject.AddComponent<BoxCollider>();
-            collider.size = new Vector3(quadData.Extents.x, .01f, quadData.Extents.y);
+            collider.size = new Vector3(quadData.Extents.x * 2f, .01f, quadData.Extents.y * 2f);
         }
 
         /// <summary>
@@ -1095,6 +1095,7 @@ namespace Calrinia.Stream.Runtime.MRTK.SceneUnderstanding
         {
             if (!IsRunning)
             {
+                _outstandingMeshObject = null;
                 return;
             }
 
