@@ -106,7 +106,7 @@ namespace CalriNia.Omniverse
                 tcs = (TaskCompletionSource<StatResult>)gch.Target;
                 // The entry is copied into a managed ListEntry while the native pointer is valid
                 // during the call.
-                tcs.SetResult(new StatResult { Result = (Result)result, Entry = new ListEntry(*entry) });
+                tcs.SetResult(new StatResult { Result = (Result)result, Entry = entry != null ? new ListEntry(*entry) : default });
             }
             catch (Exception ex)
             {
