@@ -432,11 +432,15 @@ namespace CalriNia.Omniverse
                 // Clearing the log callback stops native code from calling into _logCallback after
                 // this object is gone.
                 ClientSetLogCallback(IntPtr.Zero);
-                // The three registered callbacks are removed before the handles they were given
-                // are freed below.
+                // The three registered callbacks are removed, and the message-box callback is
+                // cleared, before the handles they were given are freed below.
                 ClientUnregisterCallback(_connectionStatusCbHandle);
                 ClientUnregisterCallback(_authCbHandle);
                 ClientUnregisterCallback(_fileStatusCbHandle);
+                unsafe
+                {
+                    ClientSetAuthenticationMessageBoxCallback(null, IntPtr.Zero);
+                }
                 // Each handle is freed exactly once, guarded by disposedValue. A second Free on a
                 // GCHandle throws.
                 _thisHandle.Free();
