@@ -43,11 +43,11 @@ namespace Peppermint.DataBinding
 
         private void OnDestroy()
         {
-            // Removes only the data context. The source added in Awake stays registered under the
-            // asset's name.
+            // Removes the data context and the source added in Awake.
             if (RegisterSourceToBindableManager == true)
             {
                 BindingManager.Instance.RemoveDataContext(dataContext);
+                BindingManager.Instance.RemoveSource(SerializedBindableScriptableObject);
             }
         }
 

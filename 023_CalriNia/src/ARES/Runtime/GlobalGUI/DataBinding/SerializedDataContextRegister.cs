@@ -47,6 +47,7 @@ namespace CalriNia.ARES.Runtime.GlobalGUI.DataBinding
             if (RegisterSourceToBindingManager)
             {
                 Peppermint.DataBinding.BindingManager.Instance.RemoveDataContext(_dataContext);
+                Peppermint.DataBinding.BindingManager.Instance.RemoveSource(ViewModel);
             }
         }
     }
