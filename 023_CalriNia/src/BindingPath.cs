@@ -91,7 +91,7 @@ public class BindingPath
     /// </summary>
     private IEnumerable GetPathCandidates()
     {
-        if (ViewModel.Type == null)
+        if (ViewModel == null || ViewModel.Type == null)
         {
             return null;
         }
@@ -149,7 +149,7 @@ public class BindingPath
     /// </summary>
     private void GetStringOfSelectedType()
     {
-        if (ViewModel.Type == null)
+        if (ViewModel == null || ViewModel.Type == null)
         {
             return;
         }
@@ -176,7 +176,7 @@ public class BindingPath
 
     private bool IsBindingModelSelected()
     {
-        if (ViewModel.Type != null)
+        if (ViewModel != null && ViewModel.Type != null)
         {
             return true;
         }
