@@ -33,7 +33,7 @@ namespace CalriNia.Services.HierarchyService
         /// <summary>
         ///     Internal accessor for hierarchy profile properties
         /// </summary>
-        private Type[] _profileProperties => _treeProfile.PropertyTypes;
+        private Type[] _profileProperties => _treeProfile?.PropertyTypes;
 
         /// <summary>
         ///     Internal managed hierarchy tree
