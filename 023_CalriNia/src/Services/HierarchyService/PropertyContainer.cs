@@ -31,14 +31,16 @@ namespace CalriNia.Services.HierarchyService
                 return;
             }
 
-            // The keys are copied first so the dictionary is not being enumerated while listener
-            // callbacks run.
-            var keys = _stackedPropertyChanges.Keys.ToList();
+            // The pending changes are moved out first so the dictionary is not being enumerated
+            // while listener callbacks run. Changes queued during the flush wait for the next one.
+            var pending = new Dictionary<Type, List<PropertyEventArgs>>(_stackedPropertyChanges);
+            _stackedPropertyChanges.Clear();
+            var keys = pending.Keys.ToList();
 
             for (var index = 0; index < keys.Count; index++)
             {
                 var key = keys[index];
-                if (!_stackedPropertyChanges.TryGetValue(key, out var result) || result.Count == 0)
+                if (!pending.TryGetValue(key, out var result) || result.Count == 0)
                 {
                     continue;
                 }
@@ -60,7 +62,6 @@ namespace CalriNia.Services.HierarchyService
                 }
             }
 
-            _stackedPropertyChanges.Clear();
         }
 
         private void Invoke(object sender, Type type, List<PropertyEventArgs> result)
