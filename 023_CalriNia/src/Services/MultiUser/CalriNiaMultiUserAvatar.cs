@@ -189,8 +189,8 @@ namespace CalriNia.Services.MultiUser
                 return;
             }
 
-            // The previous device and body instances are destroyed before any replacement, so a
-            // model with no match leaves neither.
+            // The previous device, body and additional instances are destroyed before any
+            // replacement, so a model with no match leaves none of them.
             if (_currentDeviceAvatar)
             {
                 Destroy(_currentDeviceAvatar);
@@ -198,6 +198,10 @@ namespace CalriNia.Services.MultiUser
             if (_currentBodyAvatar)
             {
                 Destroy(_currentBodyAvatar);
+            }
+            if (_currentAdditionalObject)
+            {
+                Destroy(_currentAdditionalObject);
             }
 
             // A custom overwrite replaces every lookup. It is parented to the avatar root, not to
