@@ -232,7 +232,7 @@ namespace CalriNia.Services.MultiUser
                 CommandIndex = Convert.ToInt32(command),
                 CommandArgs = syncControllerUpdate,
                 ReceiverIds = allOtherClientsExceptSenderIds,
-                EqualityKey = _ownConnectionId
+                EqualityKey = (syncControllerUpdate.UserConnectionID, syncControllerUpdate.ControllerID).GetHashCode()
             };
             outCommand.Send();
         }
