@@ -18,7 +18,7 @@ namespace CalriNia.Services.MultiUser.FileSharing
 		#region SharedContentArgs
 		public override byte[] ToBytes(BinarySerializationProvider serializationProvider)
 		{
-			return serializationProvider.ToBytes(ReceiverPort);
+			return serializationProvider.ToBytes((ushort)ReceiverPort);
 		}
 
 		public override void FromBytes(BinarySerializationProvider serializationProvider, ref ArraySegment<byte> bytes)
