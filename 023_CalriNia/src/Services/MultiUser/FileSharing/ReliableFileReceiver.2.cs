@@ -127,18 +127,21 @@ namespace CalriNia.Services.MultiUser.FileSharing
 		private async void Accepted(IAsyncResult ar)
 		{
 			var listener = (TcpListener)ar.AsyncState;
-			Socket accept = listener.EndAcceptSocket(ar);
-			NetworkStream stream = new NetworkStream(accept);
+			NetworkStream stream = null;
 			try
 			{
+				Socket accept = listener.EndAcceptSocket(ar);
+				stream = new NetworkStream(accept);
 				//Receive information about request
 				var idBytes = await ReadInt(stream);
 				uint receivedId = SerializationProvider.ReadUInt(ref idBytes);
 				bool wrongId = receivedId != RequestId;
 				if(wrongId)
 				{
-					string wrongIdLog = Name + ": Wrong request ID. But continuing...";
+					string wrongIdLog = Name + ": Wrong request ID.";
 					DebugLog(wrongIdLog);
+					OnFailed(new FailedArgs(this, wrongIdLog));
+					SetHandle();
 					return;
 				}
                 
@@ -149,6 +152,11 @@ namespace CalriNia.Services.MultiUser.FileSharing
 				DebugLog(fileReceivedLog);
 				OnContentProgress(TRANSFER_FINISHED);
 				OnContentReceived(file.Array);
+				SetHandle();
+			}
+			catch(Exception e)
+			{
+				OnFailed(new FailedArgs(this, e));
 				SetHandle();
 			}
 			finally
