@@ -83,6 +83,7 @@ namespace CalriNia.Services.MultiUser.FileSharing
 			catch(Exception)
 			{
 				RemoveClient();
+				throw;
 			}
 		}
 
