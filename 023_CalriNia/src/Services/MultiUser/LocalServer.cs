@@ -45,7 +45,15 @@ namespace CalriNia.Services.MultiUser
 
             _userRegistry.Clear();
             CreateLocalChannels();
+            if (_isShutDown)
+            {
+                return;
+            }
             StartListeningForIncomingClientRequests();
+            if (_isShutDown)
+            {
+                return;
+            }
             _networkConnectionRegistry.SetAsHost();
 
             // Create session id and name
