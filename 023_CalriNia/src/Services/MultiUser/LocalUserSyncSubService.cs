@@ -146,7 +146,10 @@ namespace CalriNia.Services.MultiUser
         public virtual void ChangeDisplayName(string newName)
         {
             int userId = Service.LocalConnectionId;
-            _userRegistry.TryGetUser(userId, out var localUser);
+            if (!_userRegistry.TryGetUser(userId, out var localUser))
+            {
+                return;
+            }
             localUser.DisplayName = newName;
             
             if (!Service.IsInSession)
