@@ -11,8 +11,8 @@ namespace CalriNia.Services.MultiUser
 
     /// <summary>
     /// Owns the listeners, clients and worker threads of a session so Reset can tear them down
-    /// together. Threads are stopped first. Listeners and clients are closed only after every
-    /// registered runnable has reported Stopped, or at once when no threads are registered.
+    /// together. Reset closes listeners and clients at once, since a thread blocked on them ends only
+    /// when they close, and again once every registered runnable has reported Stopped.
     /// </summary>
     public class ManagedNetworkingResources
     {
@@ -132,13 +132,6 @@ namespace CalriNia.Services.MultiUser
                 if (_pendingThreadsToStop.Contains(runnable)) continue;
                 _pendingThreadsToStop.Add(runnable);
                 runnable.Stopped += ManagedRunnable_Stopped;
-            }
-
-            // With nothing to wait for, no Stopped callback will arrive, so listeners and clients
-            // are reset right away.
-            if (_pendingThreadsToStop.Count == 0)
-            {
-                ResetAllListeners();
             }
         }
 
