@@ -190,6 +190,7 @@ namespace CalriNia.Services.MultiUser.Modules
 
         public void AddPersistentConnection(NetworkConnection networkConnection)
         {
+            lock (_idToConnection)
             lock (_persistentConnections)
             {
                 if (_persistentConnections.Contains(networkConnection))
@@ -200,9 +201,18 @@ namespace CalriNia.Services.MultiUser.Modules
                 }
 
                 _idToConnection[networkConnection.ConnectionId] = networkConnection;
-                _tcpClientToConnection[networkConnection.TcpClient] = networkConnection;
-                _persistentConnectionTcpClients.Add(networkConnection.TcpClient);
-                _persistentConnectionIpAddresses.Add(networkConnection.RemoteEndPoint.Address);
+                lock (_tcpClientToConnection)
+                {
+                    _tcpClientToConnection[networkConnection.TcpClient] = networkConnection;
+                }
+                lock (_persistentConnectionTcpClients)
+                {
+                    _persistentConnectionTcpClients.Add(networkConnection.TcpClient);
+                }
+                lock (_persistentConnectionIpAddresses)
+                {
+                    _persistentConnectionIpAddresses.Add(networkConnection.RemoteEndPoint.Address);
+                }
                 _persistentConnections.Add(networkConnection);
                 _lastConnectionId++;
             }
