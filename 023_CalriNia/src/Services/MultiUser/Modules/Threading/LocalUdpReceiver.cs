@@ -162,10 +162,16 @@ namespace CalriNia.Services.MultiUser.Modules.Threading
                 }
 
                 var receivedCommandBytes = new ArraySegment<byte>(bytes);
-                ParseReceivedCommand(receivedCommandBytes);
-                // The receive is re-armed only after parsing, so datagrams are handled strictly
-                // one after another.
-                StartListening();
+                try
+                {
+                    ParseReceivedCommand(receivedCommandBytes);
+                }
+                finally
+                {
+                    // The receive is re-armed only after parsing, so datagrams are handled strictly
+                    // one after another, and also when parsing throws.
+                    StartListening();
+                }
             }
             catch (Exception e)
             {
