@@ -253,7 +253,7 @@ namespace CalriNia.Services.MultiUser.Modules.Threading
             if (isDisposing)
             {
                 // Only call stop when thread actually started running to avoid null references
-                if (IsRunning || !IsExited)
+                if (IsRunning || (ThreadManager != null && !IsExited))
                 {
                     Stop();
                 }
