@@ -61,7 +61,7 @@ namespace CalriNia.Services.MultiUser
         {
             lock (_lock)
             {
-                return new ReadOnlyDictionary<uint, NetworkObject>(_idToNetObject);
+                return new ReadOnlyDictionary<uint, NetworkObject>(new Dictionary<uint, NetworkObject>(_idToNetObject));
             }
         }
 
@@ -84,6 +84,7 @@ namespace CalriNia.Services.MultiUser
         /// <returns></returns>
         public uint GetNewNetworkReference(GameObject gameObject)
         {
+            NetworkObject newObj;
             lock (_lock)
             {
                 if (_gameObjectToNetObject.TryGetValue(gameObject, out var refObj))
@@ -98,14 +99,16 @@ namespace CalriNia.Services.MultiUser
                 
                 Debug.Log(reservedIds != null);
                 var id = GetFreeId(reservedIds);
-                var newObj = new NetworkObject
+                newObj = new NetworkObject
                 {
                     Id = id,
                     GameObject = gameObject
                 };
-                AddMapping(newObj);
-                return id;
+                _gameObjectToNetObject[gameObject] = newObj;
+                _idToNetObject[id] = newObj;
             }
+            _transformSync.AddObject(newObj);
+            return newObj.Id;
         }
 
         /// <summary>
@@ -116,6 +119,7 @@ namespace CalriNia.Services.MultiUser
         public void RegisterNewNetworkReference(GameObject inputGameObject, uint networkId)
         {
             var inputName = inputGameObject.name;
+            NetworkObject newObj;
             lock (_lock)
             {
                 if (_gameObjectToNetObject.ContainsKey(inputGameObject))
@@ -141,14 +145,13 @@ namespace CalriNia.Services.MultiUser
                     return;
                 }
                 
-                var newObj = new NetworkObject()
+                newObj = new NetworkObject()
                 {
                     Id = networkId,
                     GameObject = inputGameObject
                 };
-                AddMapping(newObj);
             }
-            
+            AddMapping(newObj);
         }
 
         private void AddMapping(NetworkObject netObject)
@@ -229,9 +232,10 @@ namespace CalriNia.Services.MultiUser
 
         public void RemoveGameObject(GameObject gameObject)
         {
+            NetworkObject netObj;
             lock (_lock)
             {
-                if (!_gameObjectToNetObject.TryGetValue(gameObject, out var netObj))
+                if (!_gameObjectToNetObject.TryGetValue(gameObject, out netObj))
                 {
                     var objectName = gameObject.name;
                     var md = "Object \"" + objectName + "\" is not registered, can not remove it!";
@@ -248,8 +252,8 @@ namespace CalriNia.Services.MultiUser
                     return;
                 }
                 
-                UnAssign(netObj);
             }
+            UnAssign(netObj);
         }
 
         /// <summary>
@@ -258,20 +262,18 @@ namespace CalriNia.Services.MultiUser
         /// <param name="ids"></param>
         public void RemoveFromRegistry(uint[] ids)
         {
-            lock (_lock)
+            foreach (var id in ids)
             {
-                foreach (var id in ids)
-                {
-                    RemoveFromRegistry(id);
-                }
+                RemoveFromRegistry(id);
             }
         }
 
         private void RemoveFromRegistry(uint id)
         {
+            NetworkObject netObj;
             lock (_lock)
             {
-                if (!_idToNetObject.TryGetValue(id, out var netObj))
+                if (!_idToNetObject.TryGetValue(id, out netObj))
                 {
                     foreach (var obj in _gameObjectToNetObject.Values.ToList())
                     {
@@ -290,8 +292,8 @@ namespace CalriNia.Services.MultiUser
                     return;
                 }
                 
-                UnAssign(netObj);
             }
+            UnAssign(netObj);
         }
 
         private void UnAssign(NetworkObject netObj)
