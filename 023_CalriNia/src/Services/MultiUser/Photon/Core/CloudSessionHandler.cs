@@ -314,6 +314,7 @@ namespace CalriNia.Services.MultiUser.Photon.Core
                 return;
             }
             _isJoining = false;
+            PhotonNetwork.LeaveLobby();
             OnJoinSessionFailed(SessionJoinResponseType.InvalidRequest);
         }
 
