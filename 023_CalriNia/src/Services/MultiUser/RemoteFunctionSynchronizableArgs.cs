@@ -32,7 +32,7 @@ namespace CalriNia.Services.MultiUser
             var networkIDBytes = serializationProvider.ToBytes(NetworkID);
             var componentTypeBytes = serializationProvider.ToBytes(ComponentTypeName);
             var methodNameBytes = serializationProvider.ToBytes(MethodNameName);
-            var argsBytes = _args.ToBytes(serializationProvider);
+            var argsBytes = _args != null ? _args.ToBytes(serializationProvider) : DataBytes();
 
             var buffer = new ByteBuffer(networkIDBytes, componentTypeBytes, methodNameBytes, argsBytes);
 
@@ -48,6 +48,14 @@ namespace CalriNia.Services.MultiUser
             MethodNameName = serializationProvider.ReadString(ref bytes);
 
             Data = bytes;
+        }
+
+        private byte[] DataBytes()
+        {
+            var result = new byte[Data.Count];
+            if (Data.Array != null)
+                Array.Copy(Data.Array, Data.Offset, result, 0, Data.Count);
+            return result;
         }
     }
 }
