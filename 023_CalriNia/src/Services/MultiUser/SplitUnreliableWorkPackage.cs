@@ -113,8 +113,7 @@ namespace CalriNia.Services.MultiUser
         /// <summary>
         /// Reads the length prefix from the shared command Bytes, then shifts past the message so
         /// the next call starts at the following prefix. A length of zero or less ends the loop. A
-        /// length that runs past the underlying array makes the segment constructor throw, which is
-        /// caught and also ends the loop.
+        /// length that runs past the remaining bytes also ends the loop.
         /// </summary>
         private bool TryGetNextMessage(out ArraySegment<byte> command)
         {
@@ -132,7 +131,7 @@ namespace CalriNia.Services.MultiUser
             {
                 int getLength = _serializationProvider.ReadInt(ref _command.Bytes);
 
-                if (getLength <= 0)
+                if (getLength <= 0 || getLength > _bytes.Count)
                 {
                     return false;
                 }
