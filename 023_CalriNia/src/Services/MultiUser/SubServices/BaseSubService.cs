@@ -148,7 +148,8 @@ namespace CalriNia.Services.MultiUser.SubServices
 
             Stop();
 
-            OnStopped();
+            if (IsRunning || IsStarted)
+                OnStopped();
         }
 
         protected virtual void Start()
