@@ -24,6 +24,8 @@ namespace CalriNia.Services.MultiUser.SubServices.SessionHandler
 
         private bool _isPortAutoIncremented => (_connectionPortResetData != null);
 
+        private int _autoIncrementedPort;
+
         private readonly MultiUserService _service;
 
         protected ICalnoDexSettingsProvider SettingsProvider => _service.SettingsProvider;
@@ -56,6 +58,7 @@ namespace CalriNia.Services.MultiUser.SubServices.SessionHandler
             _service.DebugLog(logMessage);
 
             _service.UpdateConnectionPort(port);
+            _autoIncrementedPort = port;
 
             // Persisted after the in-memory update, so a failed settings write still leaves the
             // new port in use for this run.
@@ -77,13 +80,16 @@ namespace CalriNia.Services.MultiUser.SubServices.SessionHandler
                 ExcludedPorts = excludedPorts,
             };
 
-            // OriginalValue is the port in use at Reset. Any Reset, including the one in the
-            // constructor, marks the port as auto-incremented.
+            // OriginalValue is the port in use at Reset, unless that port was set by the last
+            // auto-increment, which keeps the earlier OriginalValue. Any Reset, including the one in
+            // the constructor, marks the port as auto-incremented.
             _connectionPortResetData = new SettingsResetData(SettingsProvider)
             {
                 SettingsCategory = "MultiUser",
                 SettingsField = "ConnectionPort",
-                OriginalValue = minPort,
+                OriginalValue = _connectionPortResetData != null && minPort == _autoIncrementedPort
+                    ? _connectionPortResetData.OriginalValue
+                    : minPort,
             };
         }
 
