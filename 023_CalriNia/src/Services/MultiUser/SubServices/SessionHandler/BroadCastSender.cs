@@ -99,6 +99,7 @@ namespace CalriNia.Services.MultiUser.SubServices.SessionHandler
 
         private void CreateBroadCastMessages()
         {
+            _broadCastMessages.Clear();
             foreach (var udpClient in _ipExplorer.BroadcastSenders)
             {
                 var broadCastInfo = CreateBroadCastMessage(udpClient);
@@ -154,11 +155,17 @@ namespace CalriNia.Services.MultiUser.SubServices.SessionHandler
         {
             if (_isSending) { return; }
             _isSending = true;
-            foreach (var broadCast in _broadCastMessages)
+            try
             {
-                broadCast.Sender.Send(broadCast.Bytes, broadCast.Length, _broadCastEndPoint);
+                foreach (var broadCast in _broadCastMessages)
+                {
+                    broadCast.Sender.Send(broadCast.Bytes, broadCast.Length, _broadCastEndPoint);
+                }
             }
-            _isSending = false;
+            finally
+            {
+                _isSending = false;
+            }
             OnBroadCastSent();
         }
         #endregion
