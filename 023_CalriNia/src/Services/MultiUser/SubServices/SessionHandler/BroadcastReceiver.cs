@@ -139,9 +139,10 @@ namespace CalriNia.Services.MultiUser.SubServices.SessionHandler
             {
                 Service.DebugLogWarning($"{Name}: Udp client disposed. We do not receive broadcast messages !");
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                Service.DebugLogWarning($"{Name}: Exception. We do not receive broadcast messages !");
+                Service.DebugLogWarning($"{Name}: Exception while receiving broadcast message. {ex}");
+                StartListening();
             }
         }
 
