@@ -78,7 +78,14 @@ namespace CalriNia.Services.MultiUser.SubServices.SessionHandler
 
         private void HandleNewConnection(TcpClient newTcpClient)
         {
-            AddKeepAlive(newTcpClient);
+            try
+            {
+                AddKeepAlive(newTcpClient);
+            }
+            catch (Exception ex)
+            {
+                DebugLog($"Could not set keep-alive on accepted client. {ex.Message}");
+            }
 
             var connectionRequestReceiver = new ConnectionRequestReceiver(_service, _localServer) { TcpClient = newTcpClient };
             _receivers.Add(connectionRequestReceiver);
