@@ -700,10 +700,9 @@ namespace CalriNia.Services.MultiUser
             {
                 // Only the newest target per id is kept. ProcessReceivedSmoothTransformUpdates
                 // interpolates toward it each frame.
-                _lastReceivedSmoothTransforms[synchronizableTransform.NetworkId] = synchronizableTransform;
-
-                // A streaming update alone is enough to mark the object as moved by another user.
-                if (!_movedByOthers.Contains(synchronizableTransform.NetworkId)) _movedByOthers.Add(synchronizableTransform.NetworkId);
+                // Streaming updates are taken only for objects marked by a start or state message.
+                if (_movedByOthers.Contains(synchronizableTransform.NetworkId))
+                    _lastReceivedSmoothTransforms[synchronizableTransform.NetworkId] = synchronizableTransform;
             }
 
             if (Service.ConnectionState == ConnectionState.ConnectedAsHost)
