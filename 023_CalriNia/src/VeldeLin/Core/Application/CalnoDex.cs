@@ -571,17 +571,21 @@ namespace CalriNia.VeldeLin.Core.Application
             // This loop spins on the calling thread until the task ends, so Awake returns only
             // after registration; the work queued by the task runs afterwards in the pump
             // coroutine.
-            while (!initTask.IsCompleted)
+            while (!initTask.IsCompleted || initTask.IsCanceled || initTask.IsFaulted)
             {
                 if (initTask.IsCanceled || initTask.IsFaulted)
                 {
                     Debug.LogError($"{nameof(CalnoDex)} initialization failed.");
+                    if (initTask.Exception != null)
+                    {
+                        Debug.LogException(initTask.Exception);
+                    }
                     return;
                 }
             }
 
-            // Started whatever the task outcome; the coroutine only acts once IsInitialized
-            // becomes true.
+            // Started once the task has run to completion; the coroutine only acts once
+            // IsInitialized becomes true.
             StartCoroutine(WaitForInitializationFinishedCoroutine(beginInitTime));
         }
 
@@ -1956,6 +1960,10 @@ namespace CalriNia.VeldeLin.Core.Application
 
             ClearMandatoryServiceCache();
 
+            // invoke calbacks on all services that the application has quitted 
+            
+            OnApplicationQuitAllServices();
+
             if (_instance == this)
             {
                 _instance = null;
@@ -1967,9 +1975,6 @@ namespace CalriNia.VeldeLin.Core.Application
             // Makes an Awake during shutdown return early in AwakeCalnoDex.
             IsDestroying = true;
 
-            // invoke calbacks on all services that the application has quitted 
-            
-            OnApplicationQuitAllServices();
             FPSTimer.StopTimer();
         }
 
