@@ -105,8 +105,7 @@ namespace CalriNia.VeldeLin.Core.Services
             bool startMainThreadDispatcherDuringInitialization,
             bool stopMainThreadDispatcherAfterInitialization, bool writeDebugOutput = false)
         {
-            // Every field is assigned here because a struct constructor must set all fields. The
-            // readonly type and profile fields can be set nowhere else.
+            // Every field is assigned here because a struct constructor must set all fields.
             _appServiceImplementationType = appServiceImplementationType;
             _appServiceName = appServiceName;
             // Unsigned, so a priority can never be negative. Zero is the smallest value it can
@@ -172,7 +171,7 @@ namespace CalriNia.VeldeLin.Core.Services
         /// </summary>
         [Implements(typeof(IVeldeLinService), TypeGrouping.ByNamespaceFlat)]
         [SerializeField]
-        private readonly SystemType _appServiceImplementationType;
+        private SystemType _appServiceImplementationType;
        
         /// <summary>
         /// The name to use when referring to the target <see cref="BaseVeldeLinService"/>
@@ -190,7 +189,7 @@ namespace CalriNia.VeldeLin.Core.Services
         /// of this target <see cref="BaseVeldeLinService"/>.
         /// </summary>
         [SerializeField]
-        private readonly ScriptableObject _configurationProfile;
+        private ScriptableObject _configurationProfile;
         
         /// <summary>
         /// Should the Main thread dispatcher be enabled during the target <see cref="BaseVeldeLinService"/> initialization?
