@@ -108,8 +108,9 @@ namespace CalriNia.VeldeLin.Core.Services
             {
 	            Debug.LogException(e);
 	            RaiseInitializationFailed();
+	            return;
             }
-	        // Runs whether or not Initialize threw.
+	        // Runs only when Initialize did not throw.
 	        RaiseSelfInitializationSuccessful();
         }
 
