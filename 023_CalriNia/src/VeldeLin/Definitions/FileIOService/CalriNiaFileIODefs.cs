@@ -207,9 +207,12 @@ namespace CalriNia.VeldeLin.Definitions.FileIOService
     /// path and thus follows a fixed usage.</returns>
     public virtual string GetParentPath()
     {
-      // CustomSubPath is ignored here, so the result is always the default storage root. With
-      // CustomSubPath "A/B", the parent is the root, not the lowercased ".../a".
-      return CalriNiaFileIOUtilities.CombinePaths(DefaultStorageLocation, "","").ToLowerInvariant();
+      // The last segment of CustomSubPath is dropped. With CustomSubPath "A/B", the parent is the
+      // lowercased ".../a"; with a single segment it is the default storage root.
+      string subPath = (CustomSubPath ?? "").TrimEnd('/', '\\');
+      int lastSeparator = subPath.LastIndexOfAny(new[] { '/', '\\' });
+      string parentSubPath = lastSeparator > 0 ? subPath.Substring(0, lastSeparator) : "";
+      return CalriNiaFileIOUtilities.CombinePaths(DefaultStorageLocation, parentSubPath,"").ToLowerInvariant();
     }
   }
 
