@@ -40,6 +40,10 @@ namespace CalriNia.VeldeLin.Definitions.GeneralImportService
         /// Tracks import procedure index mapping, per FileImportEventArgs.
         /// </summary>
         private readonly Dictionary<FileImportEventArgs, int> _importProcedureIndexMap = new Dictionary<FileImportEventArgs, int>();
+        /// <summary>
+        /// Number of running executions per shared procedure instance.
+        /// </summary>
+        private readonly Dictionary<ICalriNiaPostImportProcedure, int> _procedureActiveCount = new Dictionary<ICalriNiaPostImportProcedure, int>();
 
         protected BaseCalriNiaCustomImportService(ICalriNiaGeneralImportService hostingService, BaseCalriNiaCustomImportServiceConfiguration configuration, System.Type appServiceInterfaceType) : base(configuration, appServiceInterfaceType)
         {
@@ -177,8 +181,8 @@ namespace CalriNia.VeldeLin.Definitions.GeneralImportService
             if (_procedures.Count == 0)
             {
                 CalnoDex.DebugLog("No Import Procedures to execute.", this);
-                // Only this path sets FinishedSuccess. When the last procedure completes, the
-                // success event is raised without changing the state.
+                // This path and the completion of the last procedure both set FinishedSuccess
+                // before the success event is raised.
                 args.SetState(CustomImportState.FinishedSuccess);
                 OnImportCompletedSuccessfully?.Invoke(this, args);
                 return;
@@ -197,6 +201,7 @@ namespace CalriNia.VeldeLin.Definitions.GeneralImportService
                     CalnoDex.DebugLog($"Procedures total: {_procedures.Count}", this);
                 }
                 
+                args.SetState(CustomImportState.FinishedSuccess);
                 OnImportCompletedSuccessfully?.Invoke(this, args);
                 return;
             }
@@ -233,6 +238,12 @@ namespace CalriNia.VeldeLin.Definitions.GeneralImportService
 
         private void RegisterPostProcedureEvents(ICalriNiaPostImportProcedure procedure)
         {
+            _procedureActiveCount.TryGetValue(procedure, out int count);
+            _procedureActiveCount[procedure] = count + 1;
+            if (count > 0)
+            {
+                return;
+            }
             procedure.PostImportProcedureCompleted += PostImportProcedure_ImportCompleted;
             procedure.PostImportProcedureFailed += PostImportProcedure_ImportFailed;
             procedure.PostImportProcedureCanceled += PostImportProcedure_ImportCanceled;
@@ -244,6 +255,13 @@ namespace CalriNia.VeldeLin.Definitions.GeneralImportService
         /// </summary>
         private void UnregisterCallbacksFromProcedure(ICalriNiaPostImportProcedure procedure)
         {
+            _procedureActiveCount.TryGetValue(procedure, out int count);
+            if (count > 1)
+            {
+                _procedureActiveCount[procedure] = count - 1;
+                return;
+            }
+            _procedureActiveCount.Remove(procedure);
             procedure.PostImportProcedureCompleted -= PostImportProcedure_ImportCompleted;
             procedure.PostImportProcedureFailed -= PostImportProcedure_ImportFailed;
             procedure.PostImportProcedureCanceled -= PostImportProcedure_ImportCanceled;
