@@ -139,6 +139,11 @@ namespace CalriNia.VeldeLin.Definitions.HierarchyService
 			{
 				AllAncestorPreviewUnSelectedElements.Remove(Reference);
 			}
+			ElementPreviewSelectedProperty parentPreviewSelectedProperty = Reference.ParentHierarchyTreeNode?.GetProperty<ElementPreviewSelectedProperty>();
+			if (parentPreviewSelectedProperty != null)
+			{
+				parentPreviewSelectedProperty.OnPropertyChanged -= OnElementSelectedChanged;
+			}
 			Reference = null;
 		}
 
