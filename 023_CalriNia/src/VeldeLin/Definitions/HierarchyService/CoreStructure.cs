@@ -477,7 +477,7 @@ namespace CalriNia.VeldeLin.Definitions.HierarchyService
 
         public bool HasDefaultValue
         {
-            get;
+            get => _value == DefaultValue;
         }
 
         /// <summary>
@@ -519,7 +519,7 @@ namespace CalriNia.VeldeLin.Definitions.HierarchyService
         {
             // Reads the first four bytes; an array shorter than four throws ArgumentException.
             int value = BitConverter.ToInt32(data, 0);
-            Value = (FlexiblePartGenerationState)value;
+            SetValue((FlexiblePartGenerationState)value, calledFromService);
         }
 
         /// <summary>
