@@ -65,6 +65,7 @@ namespace CalriNia.VeldeLin.Definitions.HierarchyService
 			{
 				AllSelectedElements.Remove(Reference);
 			}
+			AllDeselectedElements.Remove(Reference);
 			Reference = null;
 		}
 
