@@ -37,10 +37,9 @@ namespace CalriNia.VeldeLin.Definitions.MRTK.BoundingBox
 
             if (_useLocalSpaceForConstraint)
             {
-                // This is the inverse of the rotation since start, measured in the object's start
-                // frame. Its Euler angles are negated to recover the applied angles.
-                Quaternion diff = Quaternion.Inverse(pose.Rotation) * worldPoseOnManipulationStart.Rotation;
-                euler = -diff.eulerAngles;
+                // The rotation applied since start, measured in the object's start frame.
+                Quaternion diff = Quaternion.Inverse(worldPoseOnManipulationStart.Rotation) * pose.Rotation;
+                euler = diff.eulerAngles;
             }
             else
             {
