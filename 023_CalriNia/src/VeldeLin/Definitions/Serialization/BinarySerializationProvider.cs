@@ -1380,7 +1380,7 @@ namespace CalriNia.VeldeLin.Definitions.Serialization
             int length = input.Count;
             ByteBuffer buffer;
 
-            Type enumUnderlyingType = Enum.GetUnderlyingType(input.GetType());
+            Type enumUnderlyingType = length > 0 ? Enum.GetUnderlyingType(input.First().GetType()) : TYPEOF_INT;
             if (enumUnderlyingType == TYPEOF_BYTE)
             {
                 buffer = new ByteBuffer(SIZEOF_INT + length);
@@ -3504,6 +3504,39 @@ namespace CalriNia.VeldeLin.Definitions.Serialization
                     case Matrix4x4[] d:
                         result[1] = ToBytes(d);
                         break;
+                    case TimeSpan d:
+                        result[1] = ToBytes(d);
+                        break;
+                    case TimeSpan[] d:
+                        result[1] = ToBytes(d);
+                        break;
+                    case Type[] d:
+                        result[1] = ToBytes(d);
+                        break;
+                    case Color d:
+                        result[1] = ToBytes(d);
+                        break;
+                    case Color[] d:
+                        result[1] = ToBytes(d);
+                        break;
+                    case Pose d:
+                        result[1] = ToBytes(d);
+                        break;
+                    case Pose[] d:
+                        result[1] = ToBytes(d);
+                        break;
+                    case Plane d:
+                        result[1] = ToBytes(d);
+                        break;
+                    case Plane[] d:
+                        result[1] = ToBytes(d);
+                        break;
+                    case Resolution d:
+                        result[1] = ToBytes(d);
+                        break;
+                    case Resolution[] d:
+                        result[1] = ToBytes(d);
+                        break;
                     default:
                         throw new ArgumentException($"The type {parameter.GetType()} is not supported for synchronization!");
                 }
@@ -3677,6 +3710,39 @@ namespace CalriNia.VeldeLin.Definitions.Serialization
 
                 case SynchronizableTypes.Matrix4x4Array:
                     return ReadMatrix4x4Array(ref bytes);
+
+                case SynchronizableTypes.TimeSpan:
+                    return ReadTimeSpan(ref bytes);
+
+                case SynchronizableTypes.TimeSpanArray:
+                    return ReadTimeSpanArray(ref bytes);
+
+                case SynchronizableTypes.TypeArray:
+                    return ReadTypeArray(ref bytes);
+
+                case SynchronizableTypes.Color:
+                    return ReadColor(ref bytes);
+
+                case SynchronizableTypes.ColorArray:
+                    return ReadColorArray(ref bytes);
+
+                case SynchronizableTypes.Pose:
+                    return ReadPose(ref bytes);
+
+                case SynchronizableTypes.PoseArray:
+                    return ReadPoseArray(ref bytes);
+
+                case SynchronizableTypes.Plane:
+                    return ReadPlane(ref bytes);
+
+                case SynchronizableTypes.PlaneArray:
+                    return ReadPlaneArray(ref bytes);
+
+                case SynchronizableTypes.Resolution:
+                    return ReadResolution(ref bytes);
+
+                case SynchronizableTypes.ResolutionArray:
+                    return ReadResolutionArray(ref bytes);
 
                 case SynchronizableTypes.ENUM:
                     return ReadEnumDynamic(ref bytes);
