@@ -266,7 +266,7 @@ namespace CalriNia.VeldeLin.Definitions.UserInterface
         public void SetEnable(bool isEnabled)
         {
             // The check uses the requested value before the device check is applied.
-            if (isEnabled == IsEnable) return;
+            if (InteractableComponent != null && isEnabled == IsEnable) return;
             
             // Uses the enabler cached in Awake. Unlike SetEnabledState, this also switches the
             // BoxCollider.
