@@ -34,6 +34,12 @@ namespace CalriNia.VeldeLin.Definitions.UserInterface
             EventTrigger(deviceModel);
         }
 
+        private void OnDisable()
+        {
+            if (_platformProvider == null) return;
+            _platformProvider.XrPlatformChanged -= PlatformProvider_XrPlatformChanged;
+        }
+
         private void OnDestroy()
         {
             // Init never ran, so there is no subscription to remove.
