@@ -26,6 +26,7 @@ namespace CalriNia.VeldeLin.Utilities.CoroutineUtils
 		private static int _skippedFrames;
 		private static bool _isElapsed;
 		private static int _lastFrameCount;
+		private static volatile int _currentFrameCount;
 		private static int _nextTargetFps;
 
 		public static void StartTimer(int targetFPS)
@@ -83,7 +84,7 @@ namespace CalriNia.VeldeLin.Utilities.CoroutineUtils
 
 		private static void OnTargetFPSDeterminationElapsed(object sender, ElapsedEventArgs args)
 		{
-			var currentFrameCount = Time.frameCount;
+			var currentFrameCount = _currentFrameCount;
 			var frameDifference = (currentFrameCount - _lastFrameCount) / _intervalForCalculationInSeconds;
 
 			// Example: 180 frames in 3 s is 60 fps. Times 0.333 gives 19.98, which is clamped to
@@ -100,6 +101,8 @@ namespace CalriNia.VeldeLin.Utilities.CoroutineUtils
 		{
 			try
 			{
+				_currentFrameCount = Time.frameCount;
+
 				// Consumes the flag, so there is at most one true per timer tick.
 				if (_isElapsed)
 				{
