@@ -22,7 +22,7 @@ namespace CalriNia.VeldeLin.Utilities.FileIOUtils
 
 		/// <summary>
 		/// Display-path roots. They end with a backslash because CombinePaths appends directly to
-		/// them and IsEssentialDirectory compares them as exact strings.
+		/// them and IsEssentialDirectory compares them as whole strings.
 		/// </summary>
 		public const string STREAMINGASSETS = "root\\streamingassets\\";
 		public const string APPLICATIONDATA = "root\\applicationdatapath\\";
@@ -145,8 +145,8 @@ namespace CalriNia.VeldeLin.Utilities.FileIOUtils
 
 		public static bool IsEssentialDirectory(ICalriNiaDirectory directory)
 		{
-			// Exact, case-sensitive match against the constants, so the trailing backslash and
-			// letter case must be identical.
+			// Exact match against the constants, so the trailing backslash must be identical;
+			// letter case is ignored for the mixed-case constants.
 			string directoryPath = directory.FullDisplayPath;
 
 			switch (directoryPath)
@@ -156,10 +156,10 @@ namespace CalriNia.VeldeLin.Utilities.FileIOUtils
 				case DOCUMENTS:
 				case OBJECTS3D:
 				case PICTURES:
-				case MUSIC:
-				case VIDEOS:
+				case var _ when string.Equals(directoryPath, MUSIC, StringComparison.OrdinalIgnoreCase):
+				case var _ when string.Equals(directoryPath, VIDEOS, StringComparison.OrdinalIgnoreCase):
 				case PERSISTENTDATA:
-				case CALRINIA_SPACE_FOLDER_PATH:
+				case var _ when string.Equals(directoryPath, CALRINIA_SPACE_FOLDER_PATH, StringComparison.OrdinalIgnoreCase):
 				case ROOT:
 				case KNOWNFOLDERS:
 					return true;
