@@ -128,12 +128,20 @@ namespace CalriNia.VeldeLin.Utilities.TypeUtils
 
         public IEnumerator<T> GetEnumerator()
         {
-            return _hashSet.GetEnumerator();
+            _lock.EnterReadLock();
+            try
+            {
+                return new List<T>(_hashSet).GetEnumerator();
+            }
+            finally
+            {
+                _lock.ExitReadLock();
+            }
         }
 
         IEnumerator IEnumerable.GetEnumerator()
         {
-            return _hashSet.GetEnumerator();
+            return GetEnumerator();
         }
 
         ~ConcurrentHashSet()
