@@ -194,6 +194,10 @@ namespace CalriNia.Services.FileIOService
                 folderName = STREAMINGASSETS.FullDisplayPath.TrimStart(ROOT.FullDisplayPath);
                 folderName = folderName.TrimEnd("\\");
             }
+            else if (FullSystemPath == null)
+            {
+                return null;
+            }
             else if (FullSystemPath.Length == 3 && FullSystemPath.EndsWith(@":\"))
             { 
                 folderName = FullSystemPath.TrimEnd("\\");
@@ -362,7 +366,7 @@ namespace CalriNia.Services.FileIOService
             String targetPath = CalriNiaFileIOUtilities.NormalizePath(fileName, true);
 
             // Returns null when no visible file has that name.
-            return theContent.Files.FirstOrDefault(file => file.DisplayName == targetPath);
+            return theContent?.Files.FirstOrDefault(file => file.DisplayName == targetPath);
         }
 
         /// <summary>
@@ -574,9 +578,9 @@ namespace CalriNia.Services.FileIOService
                     targetDirectory = new CalriNiaDirectory(targetPath);
                 }
 
-                // The success callback receives this directory, not the retrieved one. It also
+                // The success callback receives the retrieved directory. It also
                 // runs when no listed child matched.
-                Action onDirectoryRetrievalSucceededAction = () => onDirectoryRetrievalSucceeded?.Invoke(this, parameters);
+                Action onDirectoryRetrievalSucceededAction = () => onDirectoryRetrievalSucceeded?.Invoke(targetDirectory, parameters);
 
                 HandleActionInvoke(onDirectoryRetrievalSucceededAction, invokeInMainThread);
                 return targetDirectory;

@@ -155,9 +155,8 @@ namespace CalriNia.Services.GeneralCloudService
             {
                 if (dir.DisplayName.EndsWith(directoryName))
                 {
-                    // The success callback receives this parent directory, not the match; callers
-                    // get the match from the return value.
-                    HandleActionInvoke(() => onDirectoryRetrievalSucceeded?.Invoke(this, parameters), invokeInMainThread);
+                    // The success callback receives the match, as the return value does.
+                    HandleActionInvoke(() => onDirectoryRetrievalSucceeded?.Invoke(dir, parameters), invokeInMainThread);
                     return dir;
                 }
             }
