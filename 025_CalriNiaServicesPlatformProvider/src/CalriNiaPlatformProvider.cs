@@ -52,9 +52,9 @@ namespace CalriNia.Services.PlatformProvider
             bool success = false;
             try
             {
-                // On an exception the local SystemInfo values are loaded instead, and false is
-                // returned.
-                DeterminePlatformInformation(setup);
+                // The work runs after a yield, so an exception in it does not reach the catch
+                // below; Forget reports it to the UniTask scheduler.
+                DeterminePlatformInformation(setup).Forget();
                 success = true;
             }
             catch (Exception e)
@@ -127,7 +127,11 @@ namespace CalriNia.Services.PlatformProvider
 
         private CalriNia.VeldeLin.Definitions.PlatformProvider.DeviceModel GetDeviceModel()
         {
-            CalriNia.VeldeLin.Definitions.PlatformProvider.DeviceModel xrDeviceModel = GetStandaloneDeviceModel();
+            RuntimePlatform platform = Application.platform;
+            CalriNia.VeldeLin.Definitions.PlatformProvider.DeviceModel xrDeviceModel =
+                platform == RuntimePlatform.Android ? GetAndroidDeviceModel()
+                : (platform == RuntimePlatform.WSAPlayerX86 || platform == RuntimePlatform.WSAPlayerX64 || platform == RuntimePlatform.WSAPlayerARM) ? GetUWPDeviceModel()
+                : GetStandaloneDeviceModel();
 
             // Unknown is only logged, not thrown. The caller still receives it.
             if (xrDeviceModel == CalriNia.VeldeLin.Definitions.PlatformProvider.DeviceModel.Unknown)
