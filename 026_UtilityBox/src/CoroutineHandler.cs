@@ -30,22 +30,27 @@ namespace UtilityBox
         }
         public void Start(IEnumerator enumerator)
         {
+            // Runs before the new wrapper exists and before the new coroutine starts, so it halts
+            // only the previous coroutine.
+            Stop();
             _enumeratorEx = new EnumeratorEx(enumerator);
             // Only the handlers on OnFinished at this moment are attached to the run, so subscribe
             // before calling Start.
             _enumeratorEx.OnFinished += OnFinished;
-            // Runs after the new wrapper exists but before the new coroutine starts, so it halts
-            // only the previous coroutine.
-            Stop();
             _coroutine = _behaviour.StartCoroutine(_enumeratorEx);
         }
         public void Stop()
         {
-            // Does nothing if nothing was started or the behaviour is gone. IsRunning is cleared
-            // only when the wrapped enumerator ends, so it stays true after Stop.
+            // Does nothing if nothing was started. A run that has not ended yet is halted,
+            // IsRunning is cleared and OnFinished is raised.
             if (_behaviour != null && _coroutine != null)
             {
                 _behaviour.StopCoroutine(_coroutine);
+            }
+            if (_enumeratorEx != null && _enumeratorEx.IsRunning)
+            {
+                _enumeratorEx = null;
+                if (OnFinished != null) OnFinished();
             }
         }
         public void SetPause(bool enable)
