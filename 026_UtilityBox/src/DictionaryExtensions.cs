@@ -231,7 +231,7 @@ namespace UtilityBox
             {
                 TVal value = dict[keyVar];
                 
-                if(value.Equals(valueVar))
+                if(EqualityComparer<TVal>.Default.Equals(value, valueVar))
                     return keyVar;
             }
             
