@@ -19,9 +19,9 @@ namespace UtilityBox
             Stream fileStream = null;
             try
             {
-                // With the default OpenOrCreate an existing file is not cut short, so writing
-                // fewer characters than it holds leaves its old tail after the new text.
-                fileStream = File.Open(filePath, fileMode);
+                // The default OpenOrCreate is opened as Create, so an existing file is cut short
+                // and no old tail remains after the new text.
+                fileStream = File.Open(filePath, fileMode == FileMode.OpenOrCreate ? FileMode.Create : fileMode);
             }
             catch (Exception exception)
             {
@@ -316,7 +316,8 @@ namespace UtilityBox
 
         public static bool RenameFile(string filePath, string newFileName, bool debugLog = false)
         {
-            return RenameFile(GetFileInfo(filePath, debugLog), newFileName, debugLog);
+            FileInfo fileInfo = GetFileInfo(filePath, debugLog);
+            return fileInfo != null && RenameFile(fileInfo, newFileName, debugLog);
         }
 
         public static bool RenameFile(FileInfo fileInfo, string newFileName, bool debugLog = false)
