@@ -241,9 +241,10 @@
 
               if (recurviseSearch)
               {
-                  // This result already holds source itself and leaves out inactive descendants.
+                  // Source itself is filtered out of this result, which also leaves out inactive descendants.
                   IEnumerable<GameObject> allChildren = source.transform.GetComponentsInChildren<Transform>()
-                      .ToGameObjects();
+                      .ToGameObjects()
+                      .Where(child => child != source);
                   childrenList.AddRange(allChildren);
               }
               else

@@ -127,8 +127,8 @@
           #endregion
 
           /// <summary>
-          /// Returns null when obj has no children. With includeSubChildren, obj itself is already
-          /// in the list.
+          /// Returns null when obj has no children. obj itself is in the list only with
+          /// includeRootObject.
           /// </summary>
           public static List<GameObject> GetChildren(this GameObject obj, bool includeSubChildren = true,
               bool includeRootObject = false)
