@@ -31,6 +31,13 @@ namespace UtilityBox
                 LocalizationSettings.StringDatabase.GetTableEntry(localizedString.TableReference,
                     localizedString.TableEntryReference);
             
+            if (dbResult.Entry == null)
+            {
+                return dbResult.Table != null
+                    ? dbResult.Table.SharedData.GetEntryFromReference(localizedString.TableEntryReference)?.Key
+                    : default;
+            }
+
             //the localized entry key
             return dbResult.Entry.SharedEntry.Key;
         }
