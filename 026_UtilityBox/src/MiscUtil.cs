@@ -609,7 +609,7 @@ namespace UtilityBox
                 // GetComponent(string) returns null when the component is missing, and GetType
                 // then throws. The named component must be on objectRef.
                 foundType = objectRef.GetComponent(className).GetType();
-                foundObject = objectRef;
+                foundObject = objectRef.GetComponent(className);
 
             }
 
