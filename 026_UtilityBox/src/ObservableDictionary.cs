@@ -41,7 +41,7 @@ namespace UtilityBox
             {
                 // Reads the existing entry first, so a new key throws and the indexer cannot add
                 // entries. An equal value raises no event.
-                if (!base[key].Equals(value))
+                if (!Equals(base[key], value))
                 {
                     base[key] = value;
                     if (ItemUpdated != null) ItemUpdated(key, value);
