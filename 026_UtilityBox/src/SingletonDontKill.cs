@@ -22,6 +22,10 @@ public class SingletonDontKill<T>: MonoBehaviour where T: MonoBehaviour {
     {
 
         CheckAndDestroyAnotherInstance();
+        if (instance != null && instance != this)
+        {
+            return;
+        }
         DontDestroyOnLoad(this.gameObject);
         instance = FindObjectOfType<T>();
 
