@@ -146,7 +146,7 @@ namespace UtilityBox
         /// <returns></returns>
         public static string RemoveEmojiText(string text)
         {
-            return text.Replace("/[←-⇿]|[☀-⛿]|[✀-➿]|[\u3000-〿]|[ἰ0-ὤF]|[Ὠ0-ὯF]/g", "");
+            return Regex.Replace(text, "[←-⇿]|[☀-⛿]|[✀-➿]|[\u3000-〿]|" + @"\uD83C[\uDF00-\uDFFF]|\uD83D[\uDC00-\uDE4F]|\uD83D[\uDE80-\uDEFF]", "");
         }
 
 
