@@ -294,7 +294,7 @@ namespace UtilityBox
         {
             // A recursive search includes grandchildren. SetSiblingIndex places each one within
             // its own parent. OrderBy is stable, so equal keys keep their current order.
-            var sortedTransforms= transform.GetChildren(true).OrderBy(sortFunction).ToList();
+            var sortedTransforms= (transform.GetChildren(true) ?? new List<Transform>()).OrderBy(sortFunction).ToList();
             for (int i = 0; i < sortedTransforms.Count(); ++i)
             {
                 sortedTransforms[i].SetSiblingIndex(i);
