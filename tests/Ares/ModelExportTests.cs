@@ -13,8 +13,8 @@ namespace Tests.Ares
 {
     /// <summary>
     /// Exporting the space with the imported model from the scene panel: the export asks for the format, and the chosen STL
-    /// export goes to the CAD SDK's exporter. Its licence is refused (demo mode): its writer writes no file, and the app, which
-    /// does not check the writer's result, tells the user the export succeeded.
+    /// export goes to the CAD SDK's exporter. Its licence is refused (demo mode): its writer writes no file, and the app tells
+    /// the user the export failed.
     /// </summary>
     [Collection(AresAppCollection.Name)]
     public class ModelExportTests
@@ -43,7 +43,8 @@ namespace Tests.Ares
                 Assert.True(_app.Session.TickUntil(() => Shown("_exportSuccesfulConfirmationNotificationContainer") != null
                                                          || Shown("_exportFailedConfirmationNotificationContainer") != null, 20));
                 Assert.Equal(".stl", panel.ExportExtension);
-                Assert.Null(Shown("_exportFailedConfirmationNotificationContainer"));
+                Assert.NotNull(Shown("_exportFailedConfirmationNotificationContainer"));
+                Assert.Null(Shown("_exportSuccesfulConfirmationNotificationContainer"));
                 Assert.Empty(System.IO.Directory.GetFiles(_app.Root, "*.stl", System.IO.SearchOption.AllDirectories));
             }
             finally

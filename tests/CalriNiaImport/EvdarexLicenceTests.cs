@@ -11,7 +11,7 @@ namespace Tests.CalriNiaImport
     /// <summary>
     /// FBX, OBJ and the licensed CAD formats go through EvdarexLoader, export through EvdarexExporter. Both
     /// activate the CAD SDK's licence first; the SDK's licence manager refuses every key, so an import stops
-    /// with the loader's licence error and an export writes nothing.
+    /// with the loader's licence error and an export writes nothing and fails.
     /// </summary>
     public class EvdarexLicenceTests : IDisposable
     {
@@ -61,7 +61,7 @@ namespace Tests.CalriNiaImport
             {
                 var savePath = Path.Combine(folder, "scene.step");
                 var exporter = new EvdarexExporter();
-                await exporter.ExportModelAsync(new[] { new GameObject("Part") }, "scene.step", savePath);
+                await Assert.ThrowsAsync<IOException>(() => exporter.ExportModelAsync(new[] { new GameObject("Part") }, "scene.step", savePath));
 
                 lock (_log)
                 {

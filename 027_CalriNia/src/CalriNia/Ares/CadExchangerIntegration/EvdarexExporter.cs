@@ -22,6 +22,11 @@ namespace CalriNia.Ares.CadExchangerIntegration
                 {
                     Debug.Log($"Export to {sceneFileName} is completed!");
                 }
+                else
+                {
+                    Debug.LogError($"Export to {savePath} failed");
+                    throw new IOException($"Export to {savePath} failed");
+                }
             });
         }
 
