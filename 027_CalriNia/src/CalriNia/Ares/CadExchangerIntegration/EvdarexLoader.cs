@@ -160,7 +160,16 @@ namespace CalriNia.Ares.CadExchangerIntegration
                             OnEvdarexModelImported(importInfo);
                             // Subscribers have already run. Completion waits five more Update
                             // frames.
-                            await UniTask.DelayFrame(5, PlayerLoopTiming.Update, token);
+                            try
+                            {
+                                await UniTask.DelayFrame(5, PlayerLoopTiming.Update, token);
+                            }
+                            catch (OperationCanceledException)
+                            {
+                                GameObject.Destroy(rootObject);
+                                gameObjectsCreatedTcs.TrySetCanceled();
+                                return;
+                            }
                             gameObjectsCreatedTcs.SetResult(rootObject);
                         }
                     }, objectDictionary);
