@@ -291,6 +291,7 @@ namespace DynamicRaycastJobs
                 textureCoordinates = this.textureCoordinates,
                 triangleIndex = this.triangleIndex,
                 drcTag = this.drcTag,
+                lodHit = this.lodHit,
                 hitObjectType = this.hitObjectType,
                 drcmObject = this.drcmObject
             };
@@ -309,6 +310,7 @@ namespace DynamicRaycastJobs
             _info.textureCoordinates = this.textureCoordinates;
             _info.triangleIndex = this.triangleIndex;
             _info.drcTag = this.drcTag;
+            _info.lodHit = this.lodHit;
             _info.hitObjectType = this.hitObjectType;
             _info.drcmObject = this.drcmObject;
         }
