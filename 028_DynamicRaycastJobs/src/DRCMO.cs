@@ -535,7 +535,7 @@ namespace DynamicRaycastJobs
             // or mis-sized list is replaced.
             if (tags != null && tags.Count == tris.Length / 3)
             {
-                usingTags = false;
+                usingTags = true;
                 return true;
             }
             Debug.Log("Create new tags list");
