@@ -979,9 +979,9 @@ namespace DynamicRaycastJobs
 
                     hitInfo.barycentricCoordinate = localHitInfos[lowestDist].barycentricCoordinate;
 
-                    hitInfo.textureCoordinates = ActiveMeshData.hasUVs ? ActiveMeshData.uvs[ActiveMeshData.tris[hitInfo.triangleIndex]] * hitInfo.barycentricCoordinate.x +
-                        ActiveMeshData.uvs[ActiveMeshData.tris[hitInfo.triangleIndex + 1]] * hitInfo.barycentricCoordinate.y +
-                        ActiveMeshData.uvs[ActiveMeshData.tris[hitInfo.triangleIndex + 2]] * hitInfo.barycentricCoordinate.z : Vector2.zero;
+                    hitInfo.textureCoordinates = ActiveMeshData.hasUVs ? ActiveMeshData.uvs[ActiveMeshData.tris[hitInfo.triangleIndex * 3]] * hitInfo.barycentricCoordinate.x +
+                        ActiveMeshData.uvs[ActiveMeshData.tris[hitInfo.triangleIndex * 3 + 1]] * hitInfo.barycentricCoordinate.y +
+                        ActiveMeshData.uvs[ActiveMeshData.tris[hitInfo.triangleIndex * 3 + 2]] * hitInfo.barycentricCoordinate.z : Vector2.zero;
 
                     bHit = true;
                 }
@@ -1071,6 +1071,18 @@ namespace DynamicRaycastJobs
 
                     var handle1 = job.Schedule();
                     handle1.Complete();
+
+                    // Baked vertices are moved back to the renderer frame for later queries.
+                    if (bUnityBake)
+                    {
+                        var localJob = new TransformVerticesByMatrixJob
+                        {
+                            matrix = Matrix4x4.TRS(renderComponent.transform.position, renderComponent.transform.rotation, Vector3.one).inverse,
+                            vertices = vertsTransformed
+                        };
+
+                        localJob.Schedule(vertsTransformed.Length, 64).Complete();
+                    }
 
                     //our oration is positive add gameObject to our list
                     if (result[0] == 1)
@@ -1176,6 +1188,15 @@ namespace DynamicRaycastJobs
 
                     var job1 = j.Schedule();
                     job1.Complete();
+
+                    // Vertices are moved back out of box space for later queries.
+                    var restoreJob = new TransformVerticesByMatrixJob
+                    {
+                        matrix = rot.inverse,
+                        vertices = vertsTransformed
+                    };
+
+                    restoreJob.Schedule(vertsTransformed.Length, 64).Complete();
 
                     //our oration is positive add gameObject to our list
                     if (result[0] == 1)
@@ -1469,7 +1490,7 @@ namespace DynamicRaycastJobs
             var uvs = new List<Vector2>();
 
             //get our normals from our mesh
-            var bakedNormals = (renderComponent as SkinnedMeshRenderer).sharedMesh.normals;
+            var bakedNormals = ActiveMeshData.meshI.normals;
 
             //transform our vertices
             if (bTransformOnce)
