@@ -51,16 +51,20 @@ namespace CalriNia.Peldevik
 
         public static ArraySegment<byte> Compress(ArraySegment<byte> input)
         {
-            var output = Compress(input.Array);
+            var bytes = new byte[input.Count];
+            Buffer.BlockCopy(input.Array, input.Offset, bytes, 0, input.Count);
+            var output = Compress(bytes);
 
             return new ArraySegment<byte>(output);
         }
 
         public static ArraySegment<byte> Decompress(ArraySegment<byte> input, int startOffset = 0)
         {
-            var compressedBytes = Decompress(input.Array);
+            var inputBytes = new byte[input.Count];
+            Buffer.BlockCopy(input.Array, input.Offset, inputBytes, 0, input.Count);
+            var compressedBytes = Decompress(inputBytes);
 
-            return new ArraySegment<byte>(compressedBytes, startOffset, compressedBytes.Length);
+            return new ArraySegment<byte>(compressedBytes, startOffset, compressedBytes.Length - startOffset);
         }
 
         /// <summary>
