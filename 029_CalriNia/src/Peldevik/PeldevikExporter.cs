@@ -93,6 +93,7 @@ namespace CalriNia.Peldevik
             
             yield return CreatePeldevikObject();
             ProcessingArgs.ProcessingStateInformation.SetProgress(PeldevikProcessingStep.Collect, 1f);
+            if (ProcessingArgs.CurrentState != PeldevikProcessingState.Progress) yield break;
             
             // Runs on the thread pool and is not awaited, so success and failure are reported only
             // from inside SerializeToBytesAsync.
