@@ -96,7 +96,7 @@ namespace CalriNia.Peldevik
             if (Header.CompressionInfo.Version > 0 && Header.CompressionInfo.Version <= 9)
             {
                 //Cut out remaning uncompressed part.
-                var compressedBytesOnly = serializationProvider.ReadByteArray(ref bytes, bytes.Count - bytes.Offset);
+                var compressedBytesOnly = serializationProvider.ReadByteArray(ref bytes, bytes.Count);
                 bytes = new ArraySegment<byte>(compressedBytesOnly);
 
                 //Overwrite bytes with compressed ones.
