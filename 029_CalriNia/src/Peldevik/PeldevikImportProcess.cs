@@ -194,6 +194,11 @@ namespace CalriNia.Peldevik
 
             ProcessingArgs.ProcessingStateInformation.SetProgress(PeldevikProcessingStep.Renderer, 1.0f);
 
+            if (ProcessingArgs.CurrentState != PeldevikProcessingState.Progress)
+            {
+                yield break;
+            }
+
             yield return FinishImport();
         }
 
