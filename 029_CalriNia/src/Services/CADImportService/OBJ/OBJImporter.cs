@@ -87,6 +87,7 @@ namespace CalriNia.Services.CADImportService.OBJ
             catch (Exception e)
             {
                 Debug.LogException(e);
+                _importFailedCallback?.Invoke(FileImportEventArgs);
             }
         }
 
