@@ -72,7 +72,8 @@ namespace CalriNia.Services.CADImportService.USD
 
             if (args.Scene == null)
             {
-                args.ImportFailedCallback(args.FileImportEventArgs);
+                if (getSceneTask.IsFaulted)
+                    args.ImportFailedCallback(args.FileImportEventArgs);
                 yield break;
             }
 
