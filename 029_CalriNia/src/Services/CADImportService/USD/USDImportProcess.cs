@@ -88,6 +88,7 @@ namespace CalriNia.Services.CADImportService.USD
             _importProgress = null;
             _importFailed = null;
             _isCanceled = true;
+            MaterialImporter.OnResolveTexture -= MaterialImporter_OnResolveTexture;
             if (_runningRoutine is not null)
             {
                 CalnoDex.RemoteStopCoroutine(_runningRoutine);
@@ -145,6 +146,7 @@ namespace CalriNia.Services.CADImportService.USD
             // the current flag.
             var importArgs = new InputImport.ImportArgs(_root,_importCompleted,_importProgress,_importFailed,FileImportEventArgs,IsCanceled,options);
             yield return InputImport.Import(importArgs);
+            MaterialImporter.OnResolveTexture -= MaterialImporter_OnResolveTexture;
 
             // The cache folder is removed once the import has run through.
             DeleteTexturesDirectory();
