@@ -82,7 +82,7 @@ namespace CalriNia.Services.CADImportService.UnityAssetBundle
 
 		/// <summary>
 		/// This is async void, so nothing reaches the caller. Any read or setup exception is caught
-		/// below and only logged.
+		/// below, logged and reported through the failed callback.
 		/// </summary>
 		public async void StartImport()
 		{
@@ -99,6 +99,7 @@ namespace CalriNia.Services.CADImportService.UnityAssetBundle
 			catch (Exception e)
 			{
 				Debug.LogException(e);
+				_importFailed?.Invoke(FileImportEventArgs);
 			}
 		}
 
