@@ -50,6 +50,6 @@ public class UsdAssetExtension : UsdAsset
             : Scene.InterpolationMode.None);
 
         Debug.Log("Start Build USD Scene File " + args.FileImportEventArgs.File.FullSystemPath);
-        yield return SceneImporter.BuildScene(args.Scene, args.ImportRoot.gameObject, args.ImportOptions, args.PrimMap, true);
+        yield return SceneImporter.BuildScene(scene, args.ImportRoot.gameObject, args.ImportOptions, args.PrimMap, true);
     }
 }
