@@ -141,11 +141,11 @@ namespace _Absorber.Core.Devices.Gimbal
             _shownColors.RemoveAt(index);
 
 
-            // Removing the floor camera leaves _floorRenderCam set and skips re-indexing.
-            // PruneLists on the next frame then re-evaluates the floor state.
+            // Removing the floor camera turns the floor video off. _floorRenderCam stays set, so
+            // the video comes back when the camera registers again.
             if (_floorRenderCam == depthCam)
             {
-                return;
+                UpdateFloorTexture();
             }
 
             if (_depthCameras.Count == 0)
@@ -310,9 +310,11 @@ namespace _Absorber.Core.Devices.Gimbal
             }
 
             var index = _depthCameras.IndexOf(_floorRenderCam);
-            // A floor camera no longer in the list leaves the previous shader flags untouched.
+            // A floor camera no longer in the list turns the floor video off until it registers
+            // again.
             if (index < 0)
             {
+                Shader.SetGlobalInt(UseVideoId, 0);
                 return;
             }
             Shader.SetGlobalInt(UseVideoId, 1);
