@@ -151,7 +151,7 @@ namespace _Absorber.Core.Extensions.AddressablesUtility
 
         public static async UniTask<GameObject> InstantiateAssetAsync(Guid guid, Transform parent = null)
         {
-            var handle = Addressables.InstantiateAsync(guid, parent);
+            var handle = Addressables.InstantiateAsync(guid.ToString("N"), parent);
             await handle;
 
             return handle.Status == AsyncOperationStatus.Succeeded ? handle.Result : null;
