@@ -1,5 +1,6 @@
 using _Absorber.Core.Maps.Locations;
 using System;
+using System.Globalization;
 
 namespace _Absorber.Core.Extensions.Locations
 {
@@ -37,10 +38,9 @@ namespace _Absorber.Core.Extensions.Locations
             {
                 return false;
             }
-            // double.TryParse uses the current culture, so a decimal comma in some locales changes
-            // how a part parses.
-            if (!double.TryParse(splitted[0], out var lat)
-                || !double.TryParse(splitted[1], out var lon))
+            // double.TryParse uses the invariant culture, so the decimal point is always '.'.
+            if (!double.TryParse(splitted[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var lat)
+                || !double.TryParse(splitted[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var lon))
             {
                 return false;
             }
@@ -63,7 +63,7 @@ namespace _Absorber.Core.Extensions.Locations
         {
             // Six decimals, latitude first, separated by one space, so TryParseLocation can read
             // the result back.
-            return string.Format("{0:F6} {1:F6}", location.Latitude, location.Longitude);
+            return string.Format(CultureInfo.InvariantCulture, "{0:F6} {1:F6}", location.Latitude, location.Longitude);
         }
     }
 }
