@@ -91,8 +91,10 @@ namespace _Absorber.Core.Managers.Selection
             else
             {
                 // Appending at the end leaves the current main selection unchanged; if the list
-                // was empty, the item still becomes main without firing OnMainSelectionChanged.
+                // was empty, the item becomes main and OnMainSelectionChanged reports it.
                 _currentSelection.Add(item);
+                if (_currentSelection.Count == 1)
+                    OnMainSelectionChanged?.Invoke(null, item);
             }
 
             // mark as selected
