@@ -117,8 +117,7 @@ namespace _Absorber.Core.Maps.ActiveFeatures
 
         public bool Equals(ActiveFeature other)
         {
-            // Equality uses only the property id, while the hash also covers type and all
-            // properties.
+            // Equality and the hash both use only the property id.
             return Properties.Id.Equals(other.Properties.Id);
         }
 
@@ -129,7 +128,7 @@ namespace _Absorber.Core.Maps.ActiveFeatures
 
         public override int GetHashCode()
         {
-            return System.HashCode.Combine((int)(byte)Type, Properties);
+            return Properties.Id.GetHashCode();
         }
         
         public override string ToString()
