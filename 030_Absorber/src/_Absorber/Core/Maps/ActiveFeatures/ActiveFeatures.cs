@@ -238,7 +238,7 @@ namespace _Absorber.Core.Maps.ActiveFeatures
 			var result = new ActiveFeaturePosition();
 			bool hasAlt = false;
 			// Counts open brackets so nested arrays are walked through to the outer end; numbers
-			// are taken from any level, only the first three count.
+			// are taken only until the first array closes, and only the first three count.
 			int dimensionality = 1;
 			while (dimensionality > 0)
             {
@@ -258,6 +258,7 @@ namespace _Absorber.Core.Maps.ActiveFeatures
 	            if (reader.TokenType == JsonTokenType.EndArray)
 	            {
 		            --dimensionality;
+		            pointPos = 3;
 		            // Stop on the outermost end bracket without reading past it, as a converter
 		            // must leave the reader on its last token.
 		            if (dimensionality == 0) break;
