@@ -65,11 +65,14 @@ namespace _Absorber.Core.Maps.Features.Network
             // The flag is written first so the reader knows whether the ushort follows.
             serializer.SerializeValue(ref _hasAsset);
 
-            // When there is no asset, no id bytes are sent. On read, _assetUuid then keeps
-            // whatever the receiving instance already held.
+            // When there is no asset, no id bytes are sent. On read, _assetUuid is then reset to 0.
             if(_hasAsset) 
             {
                 serializer.SerializeValue(ref _assetUuid);
+            }
+            else if (serializer.IsReader)
+            {
+                _assetUuid = default;
             }
         }
 

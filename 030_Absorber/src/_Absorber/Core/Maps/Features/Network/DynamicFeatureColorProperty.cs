@@ -318,21 +318,21 @@ namespace _Absorber.Core.Maps.Features.Network
             // The order here defines the wire format. Writer and reader must skip and read the
             // same slots in the same order, or every later colour is misaligned.
             if (_color1Used)
-            {serializer.SerializeValue(ref _color1);}
+            {serializer.SerializeValue(ref _color1);} else if (serializer.IsReader) {_color1 = default;}
 			if (_color2Used)
-            {serializer.SerializeValue(ref _color2);}
+            {serializer.SerializeValue(ref _color2);} else if (serializer.IsReader) {_color2 = default;}
 			if (_color3Used)
-            {serializer.SerializeValue(ref _color3);}
+            {serializer.SerializeValue(ref _color3);} else if (serializer.IsReader) {_color3 = default;}
 			if (_color4Used)
-            {serializer.SerializeValue(ref _color4);}
+            {serializer.SerializeValue(ref _color4);} else if (serializer.IsReader) {_color4 = default;}
 			if (_color5Used)
-            {serializer.SerializeValue(ref _color5);}
+            {serializer.SerializeValue(ref _color5);} else if (serializer.IsReader) {_color5 = default;}
 			if (_color6Used)
-            {serializer.SerializeValue(ref _color6);}
+            {serializer.SerializeValue(ref _color6);} else if (serializer.IsReader) {_color6 = default;}
 			if (_color7Used)
-            {serializer.SerializeValue(ref _color7);}
+            {serializer.SerializeValue(ref _color7);} else if (serializer.IsReader) {_color7 = default;}
 			if (_color8Used)
-            {serializer.SerializeValue(ref _color8);}}
+            {serializer.SerializeValue(ref _color8);} else if (serializer.IsReader) {_color8 = default;}}
 
         //Custom Method so the serializing class can know how many bytes this struct uses
         public readonly int SizeOf()

@@ -63,7 +63,7 @@ namespace _Absorber.Core.Maps.Features.Network
             serializer.SerializeValue(ref _hasDescription);
 
 			if (_hasDescription)
-            {serializer.SerializeValue(ref _description);}}
+            {serializer.SerializeValue(ref _description);} else if (serializer.IsReader) {_description = default;}}
 
         /// <summary>
         /// This is computed once per type, and it is the full fixed capacity, not the current text
