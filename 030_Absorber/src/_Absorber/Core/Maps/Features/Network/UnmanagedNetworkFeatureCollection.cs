@@ -49,6 +49,8 @@ namespace _Absorber.Core.Maps.Features.Network
         {
             // Copies the native bytes to a managed array before decoding, adding a second
             // allocation.
+            if (!_dataArray.IsCreated)
+                return new FeatureCollection();
             return FeatureCollectionConversions.Deserialize(_dataArray.ToArray());
         }
 
