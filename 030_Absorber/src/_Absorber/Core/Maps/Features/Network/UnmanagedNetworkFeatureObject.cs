@@ -47,10 +47,20 @@ namespace _Absorber.Core.Maps.Features.Network
 
         public void NetworkSerialize<T>(BufferSerializer<T> serializer) where T : IReaderWriter
         {
-            // Writing with no loaded data writes nothing, so a reader on the other end must expect
-            // no bytes for that case.
+            // Writing with no loaded data writes an empty collection, so the reader on the other end
+            // always finds a collection to read.
             if (serializer.IsWriter && !_collection.IsCreated)
             {
+                var empty = new UnmanagedNetworkFeatureCollection();
+                try
+                {
+                    empty.LoadCollection(new FeatureCollection());
+                    serializer.SerializeValue(ref empty);
+                }
+                finally
+                {
+                    empty.Dispose();
+                }
                 return;
             }
 
