@@ -34,12 +34,12 @@ namespace _Absorber.Core.Maps.Features.Sequence
             if(NextImageMetadata == null) return;
             PreviousImageMetadata = CurrentImageMetadata;
             CurrentImageMetadata = NextImageMetadata;
+            NextImageMetadata = default;
             CurrentSequencePosition++;
             var moveMapToImageTask = MoveMapToCurrentImage(token);
-            // NextImageMetadata still holds the new current image here, so the lookup fetches the
-            // one after it and then overwrites Next once it resolves; the map move and this
-            // prefetch run concurrently.
-            var loadImageTask = GetNextMetadataInSequence(NextImageMetadata, token)
+            // NextImageMetadata stays empty until the lookup of the image after the new current one
+            // resolves and fills it; the map move and this prefetch run concurrently.
+            var loadImageTask = GetNextMetadataInSequence(CurrentImageMetadata, token)
                 .ContinueWith(t => NextImageMetadata = t);
             
             await UniTask.WhenAll(moveMapToImageTask, loadImageTask);
@@ -54,9 +54,10 @@ namespace _Absorber.Core.Maps.Features.Sequence
             if(PreviousImageMetadata == null) return;
             NextImageMetadata = CurrentImageMetadata;
             CurrentImageMetadata = PreviousImageMetadata;
+            PreviousImageMetadata = default;
             CurrentSequencePosition--;
             var moveMapToImageTask = MoveMapToCurrentImage(token);
-            var loadImageTask = GetPreviousMetadataInSequence(PreviousImageMetadata, token)
+            var loadImageTask = GetPreviousMetadataInSequence(CurrentImageMetadata, token)
                 .ContinueWith(t => PreviousImageMetadata = t);
 
             await UniTask.WhenAll(moveMapToImageTask, loadImageTask);
