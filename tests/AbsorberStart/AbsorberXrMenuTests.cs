@@ -153,6 +153,27 @@ namespace Tests.AbsorberStart
         }
 
         [Fact]
+        public void TheMapsInputBindingsComeBackOnOnceTheLobbyTheUserTypedInHasSteppedAside()
+        {
+            var session = StartXr(s => s["HideDebugGUI"] = false);
+            for (var frame = 0; frame < 5; frame++) Engine.Tick();
+            var lobby = Object.FindFirstObjectByType<Lobby>();
+            var input = ((_Absorber.Infrastructure.InputManager.InputMapping)typeof(_Absorber.Infrastructure.InputManager.ActionMaps.ActionMapContainer)
+                .GetField("_controller", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)!
+                .GetValue(_Absorber.Infrastructure.InputManager.ActionMaps.ActionMapContainer.Instance)).asset;
+
+            // Typing in the address field holds the bindings off.
+            var keyboard = Type(lobby.GetComponentInChildren<VirtualInputField>(), "127.0.0.2");
+            Assert.False(input.FindActionMap("WorldMap").enabled);
+            XrHand.Press(keyboard.gameObject, "Key Escape");
+            XrHand.Press(lobby.gameObject, "Host");
+            Assert.True(session.RunUntil(() => MainSceneLoaded() && !lobby.gameObject.activeSelf), "the lobby stayed");
+            Assert.True(input.FindActionMap("WorldMap").enabled);
+            Assert.True(input.FindActionMap("Camera").enabled);
+            Assert.Equal(0, session.Quit());
+        }
+
+        [Fact]
         public void WithoutTheSimulationModuleTheSimulationPanelsButtonsStayDisabled()
         {
             var session = StartXrWithMap();
