@@ -278,6 +278,16 @@ namespace Tests.AbsorberStart
         }
 
         [Fact]
+        public void APlayerNameLongerThanTheStatusHoldsReachesTheHostsUserStatusCutToFit()
+        {
+            var session = StartXrWithMap(s => s["PlayerSettings"]!["PlayerName"] = "Forward Observer of North Ridge Team");
+            // The status keeps 29 bytes of the name; the heartbeat still reports the user.
+            Assert.True(session.RunUntil(() => AbsClientStatusManager.Instance.ClientsStatus.ContainsKey(0)), "the host's status was not reported");
+            Assert.Equal("Forward Observer of North Rid", AbsClientStatusManager.Instance.ClientsStatus[0].UserName.ToString());
+            Assert.Equal(0, session.Quit());
+        }
+
+        [Fact]
         public void OnItsFirstStartTheServerSeedsTheLocationMarkerCacheWithATemplateLayer()
         {
             var session = StartXrWithMap();
