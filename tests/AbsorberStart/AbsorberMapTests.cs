@@ -131,6 +131,46 @@ namespace Tests.AbsorberStart
         }
 
         [Fact]
+        public void TheFloorVideoLeavesWithItsGimbalAndComesBackWithIt()
+        {
+            var session = StartHostWithMap();
+            Engine.Headless = false;
+
+            FoVCamDataProvider Gimbal(string name)
+            {
+                var gimbal = new GameObject(name);
+                gimbal.SetActive(false);
+                gimbal.transform.SetParent(AbsorberSceneManager.Instance.DeviceContainer.transform, false);
+                var provider = gimbal.AddComponent<FoVCamDataProvider>();
+                SetInspector(provider, "depthCam", gimbal.AddComponent<Camera>());
+                SetInspector(provider, "depthCamTarget", new RenderTexture(512, 512, 24) { isPowerOfTwo = true });
+                SetInspector(provider, "depthShader", new ComputeShader());
+                gimbal.SetActive(true);
+                return provider;
+            }
+            var first = Gimbal("Gimbal 1");
+            Gimbal("Gimbal 2");
+            Assert.True(session.RunUntil(() => Shader.GetGlobalFloat("_FoVBufLen") == 2f), "the cameras were not registered");
+
+            // The first gimbal's video is drawn on the floor.
+            first.SetFloorRenderer();
+            Assert.Equal(1, Shader.GetGlobalInt("_UseVideo"));
+            Assert.Equal(0, Shader.GetGlobalInt("_VideoIndex"));
+
+            // Switched off, its video leaves the floor; the second gimbal, now first in the buffer, is not shown instead.
+            first.enabled = false;
+            Assert.True(session.RunUntil(() => Shader.GetGlobalFloat("_FoVBufLen") == 1f));
+            Assert.Equal(0, Shader.GetGlobalInt("_UseVideo"));
+
+            // Switched on again, its video is back on the floor from its new place in the buffer.
+            first.enabled = true;
+            Assert.True(session.RunUntil(() => Shader.GetGlobalFloat("_FoVBufLen") == 2f && Shader.GetGlobalInt("_UseVideo") == 1),
+                "the floor video did not come back");
+            Assert.Equal(1, Shader.GetGlobalInt("_VideoIndex"));
+            Assert.Equal(0, session.Quit());
+        }
+
+        [Fact]
         public void TheGeoidComesFromTheEgm96GridTheBuildShips()
         {
             var session = StartHostWithMap();
