@@ -79,6 +79,22 @@ namespace Tests.Absorber
         }
 
         [Fact]
+        public void AFeatureGivenAsSeveralVerticesStandsAtTheFirstWithoutAnAltitude()
+        {
+            const string json = "{\"features\":[" +
+                "{\"type\":\"feature\",\"properties\":{\"id\":\"route-1\",\"name\":\"Patrol\",\"desc\":\"\",\"sidc\":\"\"}," +
+                "\"geometry\":{\"type\":\"point\",\"coordinates\":[[35.0,31.0],[36.0,32.0]]}}]}";
+            using var stream = new MemoryStream(Encoding.UTF8.GetBytes(json));
+
+            var route = Assert.Single(Await(ActiveFeatureCollectionExtensions.FromStream(stream)).Features);
+            Assert.Equal(35.0, route.Geometry.Coordinates.Lon);
+            Assert.Equal(31.0, route.Geometry.Coordinates.Lat);
+            // The second vertex's longitude is no altitude.
+            Assert.False(route.Geometry.Coordinates.HasAlt);
+            Assert.Equal(0f, route.Geometry.Coordinates.Alt);
+        }
+
+        [Fact]
         public void MapLocatablePropertiesTravelAsMemoryPackBytes()
         {
             var sender = new MapLocatableProperties();
