@@ -57,6 +57,15 @@ namespace Tests.Utilities
         }
 
         [Fact]
+        public void AShorterTextWrittenOverAFile_LeavesNoTailOfTheOldText()
+        {
+            FileIOUtil.WriteStringFileToPersistentPath("settings.json", "{\"port\":10090,\"host\":\"127.0.0.1\"}");
+            FileIOUtil.WriteStringFileToPersistentPath("settings.json", "{\"port\":80}");
+
+            Assert.Equal("{\"port\":80}", FileIOUtil.ReadStringFileFromPersistentPath("settings.json"));
+        }
+
+        [Fact]
         public void TextureSavedAsPng_LoadsBackFromTheFile()
         {
             var texture = new Texture2D(4, 2);
