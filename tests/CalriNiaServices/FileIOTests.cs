@@ -56,5 +56,19 @@ namespace Tests.CalriNiaServices
             Assert.False(Run(documents.DeleteWithResultAsync()).Success);
             Assert.True(documents.Exists());
         }
+
+        [Fact]
+        public void TheMusicKnownFolderIsEssentialAndIsNeverDeleted()
+        {
+            Assert.True(_app.AllServicesInitialized);
+            // The display path in lower case, the form NormalizePath gives every display path on Windows.
+            var music = new CalriNiaDirectory(@"root\knownfolders\music\");
+            Directory.CreateDirectory(music.FullSystemPath); // the user's Music folder, as the OS has it
+            var track = Path.Combine(music.FullSystemPath, "track.txt");
+            File.WriteAllText(track, "song");
+
+            Assert.False(Run(music.DeleteWithResultAsync()).Success);
+            Assert.True(File.Exists(track));
+        }
     }
 }
