@@ -41,5 +41,23 @@ namespace Tests.CalriNiaFramework
             Assert.Equal((42u, new Vector3(1, 2, 3), new Vector3(2, 2, 2), 1UL), (back.NetworkId, back.LocalPosition, back.LocalScale, back.MessageIDReceive));
             Assert.Equal("after", readSync[1]);
         }
+
+        [Fact]
+        public void RemoteCallArgumentsOfTheTimeSpanColorPosePlaneResolutionAndTypeArrayKindsReadBackTheSame()
+        {
+            var provider = new BinarySerializationProvider();
+            var args = new object[]
+            {
+                TimeSpan.FromSeconds(90), new[] { TimeSpan.FromMinutes(2) }, new Color(1, 0.5f, 0.25f, 1), new[] { new Color(0, 0, 1, 0.5f) },
+                new Pose(new Vector3(1, 2, 3), Quaternion.identity), new[] { new Pose(Vector3.one, new Quaternion(0, 0.6f, 0, 0.8f)) },
+                new Plane(Vector3.up, 2), new[] { new Plane(Vector3.forward, -1) },
+                new Resolution { width = 1920, height = 1080, refreshRate = 60 }, new[] { new Resolution { width = 2048, height = 1080, refreshRate = 90 } },
+                new[] { typeof(string), typeof(Vector3) },
+            };
+
+            object[] read = provider.BytesToArgs(new ArraySegment<byte>(provider.ArgsToBytes(args)));
+
+            Assert.Equal(args, read);
+        }
     }
 }
