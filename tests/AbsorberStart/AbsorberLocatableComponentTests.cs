@@ -153,7 +153,7 @@ namespace Tests.AbsorberStart
         }
 
         [Fact]
-        public void HeldInTheHandTheInfantryOpensItsAssetMenuWhosePovWindowPlaysTheUnitsVideoStreamAndWhoseDeleteRemovesIt()
+        public void HeldInTheHandTheInfantryOpensItsAssetMenuWhosePovWindowPlaysTheUnitsVideoStreamAndFollowsItsNewAddressAndWhoseDeleteRemovesIt()
         {
             using var files = ContentFiles();
             var session = StartXrWithMap(files: files);
@@ -180,6 +180,11 @@ namespace Tests.AbsorberStart
             Assert.True(session.RunUntil(() => opened.Contains(uri)), "the stream was not opened");
             Assert.True(menu.VideoWindow.transform.Find("WindowHolder").gameObject.activeSelf);
             Assert.True(menu.VideoWindow.GetComponentInChildren<MrtkCheckboxButtonLink>().IsToggled);
+
+            // The unit's stream moves to another address: the open window opens that stream.
+            const string moved = "rtsp://127.0.0.1:8554/infantry1b";
+            unit.LocatableProperties.UpdateValueOfProperty(new MapLocatableVideoStreamProperty { VideoUrl = moved });
+            Assert.True(session.RunUntil(() => opened.Contains(moved)), "the new stream was not opened");
 
             // Its Delete button removes the unit.
             menu.GetComponentsInChildren<MrtkCheckboxButtonLink>().Single(b => b.name == "Button: Delete").TriggerClick();
