@@ -524,6 +524,35 @@ namespace Tests.AbsorberStart
         }
 
         [Fact]
+        public void ACameraCreatedWhileAnotherCamerasMenuIsOpenLeavesThatCameraInPlaceWhenItsMenuIsCancelled()
+        {
+            using var files = ContentFiles();
+            var (session, root) = StartUiOnTheMap(files);
+            var gate = CreateCamera(session, root, new Vector2(Screen.width * 0.6f, Screen.height * 0.45f), "Gate camera");
+
+            // The gate camera's editor is open when "create camera" on the map's menu builds a second camera.
+            Signal.Send(StreamId.Popup.MapLocatableEditor, gate);
+            Assert.True(session.RunUntil(() => root.Q<CameraEditMenuElement>() != null, 5), "the camera editor did not open");
+            var editor = root.Q<CameraEditMenuElement>();
+            var added = new System.Collections.Generic.List<UniversalMapLocatable>();
+            MapLocatableManager.Instance.MapLocatableAddedEvent += added.Add;
+            RightClick(new Vector2(Screen.width * 0.4f, Screen.height * 0.55f));
+            Assert.True(session.RunUntil(() => root.Q<ContextMenu>() != null, 5), "no context menu opened");
+            Click(root.Q<ContextMenu>().Query<ContextMenuItem>().ToList()[2]);
+            Assert.True(session.RunUntil(() => added.Count == 1 && added[0].IsFullyBuilt, 10), "no second camera was built");
+            session.RunUntil(() => false, 0.5);
+            Assert.Same(editor, root.Q<CameraEditMenuElement>());
+
+            // Cancelled, the editor closes and both cameras stay.
+            Submit(editor.Footer.CancelButton);
+            Assert.True(session.RunUntil(() => editor.panel == null, 5), "the camera editor stayed");
+            session.RunUntil(() => false, 0.5);
+            Assert.False(gate == null, "the gate camera was destroyed");
+            Assert.False(added[0] == null, "the second camera was destroyed");
+            Assert.Equal(0, session.Quit());
+        }
+
+        [Fact]
         public void ACamerasHeadingArrowStepsOnceThenAcceleratesWhileHeldAndTheHeadingIsKept()
         {
             using var files = ContentFiles();
