@@ -366,6 +366,29 @@ namespace Tests.AbsorberStart
         }
 
         [Fact]
+        public void TheUiClientHoldsTheMapForAMoveKeyAndGivesItBackToTheHostAfterTheTimeOut()
+        {
+            using var files = ContentFiles();
+            using var host = StartHostProcess(out var port, "-Services", files.BaseUrl + "/Services.json", "-CatalogUrl", files.BaseUrl + "/Catalog");
+            var session = StartUiClient(files, port);
+            var ownership = ActiveMap.NetworkOwnershipManager;
+            var gained = false;
+            ownership.OnOwnershipRPCResponse += type => gained |= type == _Absorber.Infrastructure.Managers.Network.Utility.NetworkObjectOwnershipManager.OwnershipEventType.Gained;
+            var input = ((InputMapping)typeof(ActionMapContainer).GetField("_controller", BindingFlags.Instance | BindingFlags.NonPublic)!
+                .GetValue(ActionMapContainer.Instance)).asset;
+            var move = input.FindActionMap("WorldMap").FindAction("Move");
+
+            // "Up" pressed: the host hands the client the map, the client pans it a step and gives it back half a second later.
+            move.Trigger(InputActionPhase.Started, Vector2.up);
+            Assert.True(session.RunUntil(() => gained && ownership.OwnerClientId == session.NetworkManager.LocalClientId), "the host did not hand the map over");
+            move.Trigger(InputActionPhase.Performed, Vector2.up);
+            var moved = Time.unscaledTimeAsDouble;
+            Assert.True(session.RunUntil(() => ownership.OwnerClientId == NetworkManager.ServerClientId), "the map was not given back");
+            Assert.True(Time.unscaledTimeAsDouble - moved >= 0.5, "the map was given back before the time-out");
+            Assert.Equal(0, session.Quit());
+        }
+
+        [Fact]
         public void TheUnlicensedToolboxOffersNoEntryAndAUnitCarriedByHandStaysWhereItIsLetGoOnTheClientAndOnTheHostOfAnotherProcess()
         {
             using var files = ContentFiles();
