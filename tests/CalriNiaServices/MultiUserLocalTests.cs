@@ -54,6 +54,29 @@ namespace Tests.CalriNiaServices
         }
 
         [Fact]
+        public void AHostWhosePortAnotherProgramHoldsForUdpReportsThatNoSessionWasCreatedAndHostsNone()
+        {
+            var host = Peer("Host");
+            // Another program on the machine holds the host's port for UDP and does not share it.
+            using var other = new System.Net.Sockets.UdpClient(new System.Net.IPEndPoint(System.Net.IPAddress.Any, host.LocalServerPort));
+            try
+            {
+                bool failed = false, created = false;
+                host.CreateSessionFailed += () => failed = true;
+                host.SessionCreated += _ => created = true;
+                host.ChangeMode(MultiUserMode.Local);
+                Assert.True(Pump(() => host.ConnectionState == ConnectionState.LocalSearchingRooms));
+                host.CreateSession();
+
+                // The failure restarts the local mode, which searches for sessions again.
+                Assert.True(Pump(() => failed && host.ConnectionState == ConnectionState.LocalSearchingRooms && !host.IsReInitializing));
+                Assert.False(created);
+                Assert.False(host.IsInSession);
+            }
+            finally { Shutdown(); }
+        }
+
+        [Fact]
         public void TheHostAcceptsTheGuestsJoinRequestOverTcpAndCallsAMethodOnTheGuestByName()
         {
             var host = Peer("Host");
