@@ -417,6 +417,28 @@ namespace Tests.AbsorberStart
         }
 
         [Fact]
+        public void TheTopBars2D3DSwitchChangesOnlyWhenTheOtherSideIsPressed()
+        {
+            using var files = ContentFiles();
+            var (session, root) = StartUiOnTheMap(files);
+            var view = root.Q("CameraOrientation").Q<SwitchElement>();
+            var sides = view.Q("container").Query<IconButton>().ToList();
+            var (flat, relief) = (sides[0], sides[1]);
+            Assert.False(view.IsOn);
+
+            // Pressing 2D while the view is 2D keeps it 2D.
+            Press(flat);
+            Assert.False(view.IsOn);
+            Press(relief);
+            Assert.True(view.IsOn);
+            Press(relief);
+            Assert.True(view.IsOn);
+            Press(flat);
+            Assert.False(view.IsOn);
+            Assert.Equal(0, session.Quit());
+        }
+
+        [Fact]
         public void TheLayersTreeRowsSwitchTheSharedRenderLayersAndFollowThem()
         {
             using var files = ContentFiles();
