@@ -73,6 +73,27 @@ namespace Tests.AbsorberStart
         }
 
         [Fact]
+        public void ATimedPopupClosesOnceWhenItsTimeIsUpAndOpensAgainWhenShownAgain()
+        {
+            using var files = ContentFiles();
+            var (session, root) = StartUiOnTheMap(files);
+
+            var timed = new MessagePopup();
+            timed.SetDuration(PopupDuration.Short);
+            for (var shown = 0; shown < 2; shown++)
+            {
+                timed.Show();
+                Assert.True(session.RunUntil(() => root.Q<MessagePopupElement>() != null, 5), "the timed popup did not open");
+                var element = root.Q<MessagePopupElement>();
+                Assert.True(session.RunUntil(() => element.parent == null, 5), "the timed popup stayed");
+            }
+            // Past both timers: nothing closes a popup that is gone already.
+            session.RunUntil(() => false, 1.5);
+            Assert.DoesNotContain(Faults(), fault => fault.Contains(nameof(PopupViewController)));
+            Assert.Equal(0, session.Quit());
+        }
+
+        [Fact]
         public void TheUiFollowsTheLocalesThemeAndDirection()
         {
             using var files = ContentFiles();
