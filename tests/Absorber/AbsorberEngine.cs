@@ -27,25 +27,31 @@ namespace Tests.Absorber
         }
 
         /// <summary>Waits for a UniTask the way the app does: the frame loop keeps running until it ends.</summary>
+        /// <remarks>A frame makes the engine's context the thread's own; the runner's is put back, so the runner's wait for work the
+        /// test posted to it after the last frame is not itself posted to a loop that no longer runs.</remarks>
         protected static T Await<T>(UniTask<T> task)
         {
+            var context = SynchronizationContext.Current;
             var awaiter = task.GetAwaiter();
             for (int i = 0; i < 1000 && !awaiter.IsCompleted; i++)
             {
                 Engine.Tick(0.01f);
                 Thread.Sleep(2);
             }
+            SynchronizationContext.SetSynchronizationContext(context);
             return awaiter.GetResult();
         }
 
         protected static void Await(UniTask task)
         {
+            var context = SynchronizationContext.Current;
             var awaiter = task.GetAwaiter();
             for (int i = 0; i < 1000 && !awaiter.IsCompleted; i++)
             {
                 Engine.Tick(0.01f);
                 Thread.Sleep(2);
             }
+            SynchronizationContext.SetSynchronizationContext(context);
             awaiter.GetResult();
         }
 
