@@ -98,28 +98,9 @@ namespace _Absorber.Infrastructure.Maps.Mapillary.ImageRequester
             }
 
             using var request = UnityWebRequestTexture.GetTexture(url, true);
-            // The same token covers the metadata and image requests, so Dispose cancels both.
-            bool cancelled;
-            UnityWebRequest webRequest;
-            try
+            var webRequest = await SendAsync(request, url);
+            if (webRequest == null)
             {
-                (cancelled, webRequest) = await request.SendWebRequest().WithCancellation(_cts.Token).SuppressCancellationThrow();
-            }
-            catch (UnityWebRequestException)
-            {
-                Logger.ZLogWarning($"Encountered error downloading from {url}: {request.result} {request.responseCode}");
-                return null;
-            }
-            if (cancelled)
-            {
-                // Destroyed by Unity
-                Logger.ZLogWarning($"Request to download {url} was destroyed by Unity!");
-                return null;
-            }
-            if (webRequest.result != UnityWebRequest.Result.Success)
-            {
-                // Error occured
-                Logger.ZLogWarning($"Encountered error downloading from {url}: {webRequest.result} {webRequest.responseCode}");
                 return null;
             }
             
@@ -153,27 +134,9 @@ namespace _Absorber.Infrastructure.Maps.Mapillary.ImageRequester
             // The query string holds the access token, so it is removed before the URL is logged.
             var safeUrl = TargetUrl.Split('?')[0];
             using var getResponse = UnityWebRequest.Get(TargetUrl);
-            bool cancelled;
-            UnityWebRequest webRequest;
-            try
+            var webRequest = await SendAsync(getResponse, safeUrl);
+            if (webRequest == null)
             {
-                (cancelled, webRequest) = await getResponse.SendWebRequest().WithCancellation(_cts.Token).SuppressCancellationThrow();
-            }
-            catch (UnityWebRequestException)
-            {
-                Logger.ZLogWarning($"Encountered error downloading from {safeUrl}: {getResponse.result} {getResponse.responseCode}");
-                return null;
-            }
-            if (cancelled)
-            {
-                // Destroyed by Unity
-                Logger.ZLogWarning($"Request to download {safeUrl} was destroyed by Unity!");
-                return null;
-            }
-            if (webRequest.result != UnityWebRequest.Result.Success)
-            {
-                // Error occured
-                Logger.ZLogWarning($"Encountered error downloading from {safeUrl}: {webRequest.result} {webRequest.responseCode}");
                 return null;
             }
 
@@ -186,6 +149,38 @@ namespace _Absorber.Infrastructure.Maps.Mapillary.ImageRequester
                 MakeRespRelative(_responseSchema);
             }
             return _responseSchema;
+        }
+
+        /// <summary>
+        /// Sends the request under the shared token, so Dispose cancels both the metadata and the
+        /// image request. Null, with a warning naming logUrl, when it fails or is cancelled.
+        /// </summary>
+        private async UniTask<UnityWebRequest> SendAsync(UnityWebRequest request, string logUrl)
+        {
+            bool cancelled;
+            UnityWebRequest webRequest;
+            try
+            {
+                (cancelled, webRequest) = await request.SendWebRequest().WithCancellation(_cts.Token).SuppressCancellationThrow();
+            }
+            catch (UnityWebRequestException)
+            {
+                Logger.ZLogWarning($"Encountered error downloading from {logUrl}: {request.result} {request.responseCode}");
+                return null;
+            }
+            if (cancelled)
+            {
+                // Destroyed by Unity
+                Logger.ZLogWarning($"Request to download {logUrl} was destroyed by Unity!");
+                return null;
+            }
+            if (webRequest.result != UnityWebRequest.Result.Success)
+            {
+                // Error occured
+                Logger.ZLogWarning($"Encountered error downloading from {logUrl}: {webRequest.result} {webRequest.responseCode}");
+                return null;
+            }
+            return webRequest;
         }
 
         public void Dispose()
