@@ -366,7 +366,7 @@ namespace _Absorber.Core.Maps.GeoJson.Core {
                 includesAlts = geometry.Coordinates.Any(x => x.GetAlt() != 0f);
             }
             var newGeometry = new DynamicFeatureGeometry(includesAlts) { GeometryType = type };
-            foreach (var coordinate in geometry.Coordinates) {
+            foreach (var coordinate in geometry is Polygon polygon ? polygon.ExteriorRing.Coordinates : geometry.Coordinates) {
                 if (coordinate != null) {
                     // Null coordinates are skipped rather than stored, so the number of positions
                     // can be lower than the source geometry's coordinate count.
