@@ -237,7 +237,7 @@ namespace _Absorber.Core.Maps.QMesh
                 _renderTexturePool = new RenderTexturePool(TextureDescriptor);
             }
 
-            // The texture is taken from the pool and not returned here.
+            // The texture is taken from the pool and returned once the dispatch is queued.
             var targetTexture = _renderTexturePool.Get();
             CreateDepthTexture(mesh, targetTexture);
             ExtractShader.SetTexture(_depthKern.Value, InputId, targetTexture);
@@ -247,6 +247,7 @@ namespace _Absorber.Core.Maps.QMesh
             ExtractShader.SetFloat(MaxHeightId, maxHeight);
             ExtractShader.SetBuffer(_depthKern.Value, ElevationsId, buffer);
             ExtractShader.Dispatch(_depthKern.Value, Resolution / 8, Resolution / 8, 1);
+            _renderTexturePool.Release(targetTexture);
         }
 
         /// <summary>
