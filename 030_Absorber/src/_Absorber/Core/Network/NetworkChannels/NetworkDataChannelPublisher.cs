@@ -288,11 +288,22 @@ namespace _Absorber.Core.Network.NetworkChannels
 		}
 
 		/// <summary>
-		/// Clears only the local list; no Clear event is sent and the handlers are not detached.
+		/// Clears the local list and detaches the handlers; no Clear event is sent.
 		/// </summary>
 		public void Dispose()
 		{
 			_backingList.Clear();
+			_activeClientChannels.Clear();
+
+			if (_manager != null)
+			{
+				if (_manager.CustomMessagingManager != null)
+				{
+					_manager.CustomMessagingManager.OnUnnamedMessage -= OnSubscriberRegistered;
+				}
+
+				_manager.OnClientDisconnectCallback -= OnClientDisconnected;
+			}
 		}
 	}
 
@@ -484,7 +495,7 @@ namespace _Absorber.Core.Network.NetworkChannels
 
 		private void OnMessageReceived(ulong clientId, FastBufferReader reader)
 		{
-			if (_manager == null)
+			if (_manager == null || clientId != NetworkManager.ServerClientId)
 			{
 				return;
 			}
@@ -531,6 +542,11 @@ namespace _Absorber.Core.Network.NetworkChannels
 		public void Dispose()
 		{
 			OnListChanged = null;
+
+			if (_manager != null && _manager.CustomMessagingManager != null)
+			{
+				_manager.CustomMessagingManager.OnUnnamedMessage -= OnMessageReceived;
+			}
 		}
 	}
 }
