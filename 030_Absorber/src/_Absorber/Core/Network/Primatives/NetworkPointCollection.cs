@@ -120,7 +120,12 @@ namespace _Absorber.Core.Network.Primatives
         }
 
         protected virtual void OnListUpdate_AddPoint(T point) => GeneratePointVisuals(point);
-        protected virtual void OnListUpdate_InsertPoint(T point, int index) => GeneratePointVisuals(point);
+        protected virtual void OnListUpdate_InsertPoint(T point, int index)
+        {
+            ClearPointVisuals();
+            foreach (var p in VisualPoints)
+                GeneratePointVisuals(p);
+        }
         
         #region Network 
         [Rpc(SendTo.Server, RequireOwnership = false, DeferLocal = true)]
