@@ -74,8 +74,10 @@ namespace _Absorber.Core.Network.Primatives
 		
         public void NetworkSerialize<T>(BufferSerializer<T> serializer) where T : IReaderWriter
         {
-            serializer.SerializeValue(ref tilesetName);
-            serializer.SerializeValue(ref tilesetUrl);
+            string name = tilesetName ?? string.Empty, url = tilesetUrl ?? string.Empty;
+            serializer.SerializeValue(ref name);
+            serializer.SerializeValue(ref url);
+            if (serializer.IsReader) { tilesetName = name; tilesetUrl = url; }
 
             serializer.SerializeValue(ref TilesetEcefX);
             serializer.SerializeValue(ref TilesetEcefY);
