@@ -100,6 +100,8 @@ namespace _Absorber.Core.Services.Camera
             // are not leaked.
             if (_isInit)
                 Dispose();
+            if (workingTex != null && workingTex != templateTexture)
+                DestroyImmediate(workingTex);
             if (templateTexture != null)
             {
                 workingTex = Instantiate(templateTexture);
@@ -160,6 +162,7 @@ namespace _Absorber.Core.Services.Camera
             
             
             IsSetup = true;
+            SupportsNormal = _request is CamHeightDataShaderRequest;
             // Kicks off the first readback immediately instead of waiting for the next late
             // update.
             PerformRequestLateUpdate(mapState);
