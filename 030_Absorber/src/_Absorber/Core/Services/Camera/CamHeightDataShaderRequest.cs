@@ -89,7 +89,7 @@ namespace _Absorber.Core.Services.Camera
             public async UniTask RequestDepthAsync<T>(NativeArray<T> buf, CancellationToken token) where T : struct
             {
                 if (!buf.IsCreated) return;
-                // isDone stays false after an error or a cancellation, so later requests are
+                // isDone stays false after a cancellation, so later requests are
                 // blocked.
                 isDone = false;
                 var req = await AsyncGPUReadback.Request(targetBuff).ToUniTask(timing: PlayerLoopTiming.EarlyUpdate, cancellationToken: token);
@@ -99,6 +99,7 @@ namespace _Absorber.Core.Services.Camera
                 if (req.hasError)
                 {
                     CamHeightDataShaderRequest.Logger.ZLogWarning($"GPU Readback request for CamHeightData had an error. Stale data will be used!");
+                    isDone = true;
                     return;
                 }
                 // The readback length must equal the array length, because CopyTo requires
