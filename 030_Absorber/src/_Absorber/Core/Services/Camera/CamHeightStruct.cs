@@ -279,10 +279,9 @@ namespace _Absorber.Core.Services.Camera
             }
 
             var marchTotal = 0;
-            // Steps are sized so the dominant XY axis advances about one texel per step; for
-            // MapSizeX 1 and Resolution 512 that is 1/512 in local units along that axis.
-            var hitAxis = math.max(math.abs(localRayDir.x), math.abs(localRayDir.y));
-            var stepSize = 1 / hitAxis / _frame.Resolution * localRayDir;
+            // Steps are sized so the ray advances about one texel per step along the axis it
+            // crosses fastest; for MapSizeX 1 and Resolution 512 that is 2/512 in local units.
+            var stepSize = math.min(2f * _frame.MapSizeX / _frame.Resolution / math.abs(localRayDir.x), 2f * _frame.MapSizeY / _frame.Resolution / math.abs(localRayDir.y)) * localRayDir;
             // The first sample is one step past the entry so a crossing exactly on the edge isn't
             // sampled.
             var point = midpoint + stepSize;
