@@ -47,7 +47,7 @@ namespace _Absorber.Core.Services.DataStore.Impl
         /// </summary>
         public static NetworkDataStoreItem GetDataStoreItem<T>(T itemToStore, string cacheKey, int bufferSize = 1024) where T : INetworkSerializable, new()
         {
-            using FastBufferWriter writer = new (bufferSize, Unity.Collections.Allocator.Persistent);
+            using FastBufferWriter writer = new (bufferSize, Unity.Collections.Allocator.Persistent, int.MaxValue);
             writer.WriteNetworkSerializable(ref itemToStore);
             byte[] data = writer.ToArray();
 
