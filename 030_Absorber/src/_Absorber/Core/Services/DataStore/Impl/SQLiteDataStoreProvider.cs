@@ -174,7 +174,7 @@ namespace _Absorber.Core.Services.DataStore.Impl
         }
 
 
-        private readonly Dictionary<Type, SQLiteAsyncConnection> _typeConnections = new Dictionary<Type, SQLiteAsyncConnection>();
+        private readonly ConcurrentDictionary<Type, SQLiteAsyncConnection> _typeConnections = new ConcurrentDictionary<Type, SQLiteAsyncConnection>();
 
         private readonly ConcurrentDictionary<Type, ReaderWriterLockSlim> _cacheLockLookup = new();
 
