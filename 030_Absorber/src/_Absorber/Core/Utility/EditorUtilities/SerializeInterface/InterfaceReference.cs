@@ -42,7 +42,7 @@ namespace _Absorber.Core.Utility.EditorUtilities.SerializeInterface
                 return obj2 is null || obj2.UnderlyingValue == null;
             }
             
-            return obj1.Equals(obj2);
+            return obj2 is not null && obj1.UnderlyingValue == obj2.UnderlyingValue;
         }
 
         public static bool operator !=(InterfaceReference<TInterface, TObject> obj1, InterfaceReference<TInterface, TObject> obj2)
