@@ -35,12 +35,12 @@ namespace _Absorber.Core.Utility.UriTemplate
             {
                 var min = boundingBox.BottomLeft;
                 var max = boundingBox.TopRight;
-                // Interpolation uses the current culture, so a comma decimal separator would
-                // change the numbers in the URL.
-                Substitutes[LKey] = $"{min.LongitudeInDegrees}";
-                Substitutes[RKey] = $"{max.LongitudeInDegrees}";
-                Substitutes[TKey] = $"{max.LatitudeInDegrees}";
-                Substitutes[BKey] = $"{min.LatitudeInDegrees}";
+                // Formatted with the invariant culture, so the decimal separator in the URL
+                // does not depend on the current culture.
+                Substitutes[LKey] = FormattableString.Invariant($"{min.LongitudeInDegrees}");
+                Substitutes[RKey] = FormattableString.Invariant($"{max.LongitudeInDegrees}");
+                Substitutes[TKey] = FormattableString.Invariant($"{max.LatitudeInDegrees}");
+                Substitutes[BKey] = FormattableString.Invariant($"{min.LatitudeInDegrees}");
 
                 return Std.UriTemplate.Expand(Template, Substitutes);
             }
