@@ -35,11 +35,11 @@ namespace _Absorber.Core.Utility.UriTemplate
             {
                 var min = boundingBox.BottomLeft;
                 var max = boundingBox.TopRight;
-                // Culture-dependent formatting; values come straight from the box corners.
-                Substitutes[LKey] = $"{min.LongitudeInDegrees}";
-                Substitutes[RKey] = $"{max.LongitudeInDegrees}";
-                Substitutes[TKey] = $"{max.LatitudeInDegrees}";
-                Substitutes[BKey] = $"{min.LatitudeInDegrees}";
+                // Culture-invariant formatting; values come straight from the box corners.
+                Substitutes[LKey] = FormattableString.Invariant($"{min.LongitudeInDegrees}");
+                Substitutes[RKey] = FormattableString.Invariant($"{max.LongitudeInDegrees}");
+                Substitutes[TKey] = FormattableString.Invariant($"{max.LatitudeInDegrees}");
+                Substitutes[BKey] = FormattableString.Invariant($"{min.LatitudeInDegrees}");
                 
                 return Std.UriTemplate.Expand(Template, Substitutes);
             }
