@@ -496,6 +496,7 @@ namespace CalriNia.Services.UserManagementService
         private async Task LoginUserAsync(UserLoginCallback callback)
         {
             bool successful = await callback(_loginCandidate);
+            await UniTask.SwitchToMainThread();
             if (successful)
                 UnityEngine.Debug.Log($"User \"{_loginCandidate.Credentials.UserName}\" has been logged in.", gameObject);
             else
