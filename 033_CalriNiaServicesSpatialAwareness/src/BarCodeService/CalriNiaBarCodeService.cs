@@ -120,6 +120,22 @@ namespace CalriNia.Services.SpatialAwarenessService.BarCodeService
             BarCodeServiceStatusEventArgs args = new BarCodeServiceStatusEventArgs(State, statusEventArgs.TrackerState);
             this.OnStateChanged?.Invoke(sender, args);
         }
+
+        /// <summary>
+        /// Forwards a found bar code from the <see cref="IBarCodeTracker"/> to the current listeners.
+        /// </summary>
+        private void ForwardCodeFound(object sender, BarCodeTrackingEventArgs args)
+        {
+            this.OnCodeFound?.Invoke(sender, args);
+        }
+
+        /// <summary>
+        /// Forwards a lost bar code from the <see cref="IBarCodeTracker"/> to the current listeners.
+        /// </summary>
+        private void ForwardCodeLost(object sender, BarCodeTrackingEventArgs args)
+        {
+            this.OnCodeLost?.Invoke(sender, args);
+        }
         #endregion
 
         #region Public Methods
@@ -137,13 +153,13 @@ namespace CalriNia.Services.SpatialAwarenessService.BarCodeService
 
             // Removing before adding keeps repeated calls from subscribing the same handlers
             // twice.
-            this._barCodeTracker.OnCodeFound -= this.OnCodeFound;
-            this._barCodeTracker.OnCodeLost -= this.OnCodeLost;
+            this._barCodeTracker.OnCodeFound -= this.ForwardCodeFound;
+            this._barCodeTracker.OnCodeLost -= this.ForwardCodeLost;
 
-            // This passes the delegate list held by OnCodeFound at this moment; handlers added to
-            // it later reach the tracker only after StartTracking runs again.
-            this._barCodeTracker.OnCodeFound += this.OnCodeFound;
-            this._barCodeTracker.OnCodeLost += this.OnCodeLost;
+            // The forwarding methods read OnCodeFound and OnCodeLost on each event, so handlers
+            // added later are reached as well.
+            this._barCodeTracker.OnCodeFound += this.ForwardCodeFound;
+            this._barCodeTracker.OnCodeLost += this.ForwardCodeLost;
 
             _barCodeTracker.StartTracking();
         }
@@ -162,8 +178,8 @@ namespace CalriNia.Services.SpatialAwarenessService.BarCodeService
 
             // Handlers are detached before the tracker stops, so nothing is forwarded from the
             // stopping tracker.
-            this._barCodeTracker.OnCodeFound -= this.OnCodeFound;
-            this._barCodeTracker.OnCodeLost -= this.OnCodeLost;
+            this._barCodeTracker.OnCodeFound -= this.ForwardCodeFound;
+            this._barCodeTracker.OnCodeLost -= this.ForwardCodeLost;
 
             _barCodeTracker.StopTracking();
         }
