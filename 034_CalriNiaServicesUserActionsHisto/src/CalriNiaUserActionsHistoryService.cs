@@ -29,7 +29,7 @@ namespace CalriNia.Services.UserActionsHistoryService {
             public bool ContainsAnySinceLast<TBookmark, TSearch>() where TBookmark : ICalriNiaUserAction where TSearch : ICalriNiaUserAction
             {
                 var lastIndex = _items.FindLastIndex(item => item is TBookmark);
-                if (lastIndex > 0)
+                if (lastIndex >= 0)
                 {
                     // The scan starts at the bookmark itself, so an entry that is both TBookmark
                     // and TSearch returns true.
