@@ -131,8 +131,8 @@ public class FocusPlaneController : BaseCalnoDexMediator
         }
         else
         {
-            // The later handler only reapplies the mode to whatever subsystem has been loaded by
-            // then.
+            // The later handler loads the display subsystem and applies the mode once settings are
+            // ready.
             _settingsProvider.SettingsReadyToUse += SettingsProvider_SettingsReadyToUse;
         }
     }
@@ -164,7 +164,7 @@ public class FocusPlaneController : BaseCalnoDexMediator
 
     private void SettingsProvider_SettingsReadyToUse()
     {
-        SetReprojectionModeBySettings();
+        LoadDisplaySubsystem();
     }
 
     private void SetReprojectionModeBySettings()
