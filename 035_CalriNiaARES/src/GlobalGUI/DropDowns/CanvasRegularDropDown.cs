@@ -300,7 +300,9 @@ namespace CalriNia.ARES.GlobalGUI.DropDowns
             }
             // This adds the event's handlers as they are at this moment. Subscribe to
             // ScrollableList_ItemInstantiated before initializing, or nothing is forwarded.
+            _listUpdater.ScrollableList.ListItemInstantiatedEvent -= ScrollableList_ItemInstantiated;
             _listUpdater.ScrollableList.ListItemInstantiatedEvent += ScrollableList_ItemInstantiated;
+            _listUpdater.UpdateIndex -= ElementSelected;
             _listUpdater.UpdateIndex += ElementSelected;
             _listUpdater.InitializeList(items);
             UpdateTitleContent(titleIndex);
@@ -359,10 +361,22 @@ namespace CalriNia.ARES.GlobalGUI.DropDowns
         private void CloseDropdown()
         {
             // A coroutine cannot start on an inactive object. When the drop-down is closed while
-            // inactive, the listed colliders stay disabled.
+            // inactive, the listed colliders are re-enabled at once.
             if (gameObject.activeInHierarchy == true)
             {
                 LoadColliderState();
+            }
+            else
+            {
+                foreach (var ignoredCollider in _ignoreCollidersDuringDropDown)
+                {
+                    if (ignoredCollider == null)
+                    {
+                        continue;
+                    }
+                    ignoredCollider.enabled = true;
+                    SetEnable(ignoredCollider, true);
+                }
             }
 
             _isOpen = false;

@@ -233,11 +233,18 @@ namespace CalriNia.ARES.GlobalGUI.DropDowns
 
         private void CloseDropdownList()
         {
-            // A coroutine cannot start on an inactive object. Closing while inactive leaves the
-            // listed colliders disabled.
+            // A coroutine cannot start on an inactive object. Closing while inactive re-enables the
+            // listed colliders at once.
             if (gameObject.activeInHierarchy == true)
             {
                 LoadColliderState();
+            }
+            else
+            {
+                foreach (var ignoredCollider in _ignoreCollidersDuringDropDown)
+                {
+                    ignoredCollider.enabled = true;
+                }
             }
 
             _isOpen = false;
