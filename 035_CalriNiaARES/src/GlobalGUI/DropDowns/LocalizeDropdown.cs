@@ -26,6 +26,11 @@ namespace CalriNia.ARES.GlobalGUI.DropDowns
             ChangedLocale(LocalizationSettings.SelectedLocale);
         }
 
+        private void OnDestroy()
+        {
+            LocalizationSettings.SelectedLocaleChanged -= ChangedLocale;
+        }
+
         private void ChangedLocale(Locale newLocale)
         {
             List<TMP_Dropdown.OptionData> listNew = new List<TMP_Dropdown.OptionData>();
