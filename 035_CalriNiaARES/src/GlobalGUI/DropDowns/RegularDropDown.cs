@@ -201,7 +201,9 @@ namespace CalriNia.ARES.GlobalGUI.DropDowns
             { 
                 _listUpdater = GetComponentInChildren<UpdateDropDownList>(true);
             }
+            _listUpdater.ScrollableList.ListItemInstantiatedEvent -= ScrollableList_ItemInstantiated;
             _listUpdater.ScrollableList.ListItemInstantiatedEvent += ScrollableList_ItemInstantiated;
+            _listUpdater.UpdateIndex -= ElementSelected;
             _listUpdater.UpdateIndex += ElementSelected;
             _listUpdater.InitializeList(items); 
             UpdateTitleContent(titleIndex);
