@@ -52,6 +52,7 @@ namespace CalriNia.ARES.GlobalGUI.HeaderTabs
             var tabContentsCount = HeaderProfile.HeaderTabs.Count;
 
             var headerTabContents = HeaderProfile.HeaderTabs;
+            CurrentCenterIndex = index;
 
             Debug.Log("Changing selected index".Colored());
             for (var headerConfigIndex = 0; headerConfigIndex < HeaderSlotCount; headerConfigIndex++)
@@ -148,16 +149,16 @@ namespace CalriNia.ARES.GlobalGUI.HeaderTabs
         private int GetTargetIndex(int tabIndex)
         {
             var tabCount = HeaderProfile.HeaderTabs.Count;
-            // Slot 0 shows the tab before the center, wrapping to the last or first tab. For
-            // example, 5 tabs with center 0 give slots 4, 0, 1.
-            var targetIndex = CurrentCenterIndex + tabIndex - 1;
+            // Slot 0 shows the tab HeaderSlotCount / 2 before the center, wrapping across the tab
+            // count. For example, 5 tabs with center 0 and 3 slots give slots 4, 0, 1.
+            var targetIndex = CurrentCenterIndex + tabIndex - (HeaderSlotCount / 2);
             if (targetIndex < 0)
             {
-                targetIndex = tabCount - 1;
+                targetIndex = targetIndex + tabCount;
             }
             else if (targetIndex >= tabCount)
             {
-                targetIndex = 0;
+                targetIndex = targetIndex - tabCount;
             }
 
             return targetIndex;
