@@ -95,7 +95,10 @@ namespace CalriNia.ARES.GlobalGUI.MultiPanelWindow
             // FindIndex gives -1 when no container holds the mode, and that value is passed on
             // unchanged. Only the circular header is selected here.
             var targetModeIndex = _containers.FindIndex(c => c.Mode.Equals(mode));
-            _circularHeader.SetTabSelected(targetModeIndex, true);
+            if (_circularHeader != null)
+            {
+                _circularHeader.SetTabSelected(targetModeIndex, true);
+            }
             OnMultiPanelWindowModeChanged(mode);
         }
 
