@@ -78,11 +78,13 @@ namespace CalriNia.ARES.GlobalGUI.MultiPanelWindow
                 out _guiActions, out ICalriNiaMultiPanelWindowGUIController<T> guiController);
             ElementController = guiController;
 
-            // If undo/redo is required but no mediator is assigned, initialization stops. The
-            // history subscription and the panel mediators are then never set up.
-            if (_supportsUndoRedo && !_undoRedoMediator)
+            // Without an undo/redo mediator, initialization stops (logged as an error only when
+            // undo/redo is required). The history subscription and the panel mediators are then
+            // never set up.
+            if (!_undoRedoMediator)
             {
-                Debug.LogError("Failed to initialize undo/redo mediator");
+                if (_supportsUndoRedo)
+                    Debug.LogError("Failed to initialize undo/redo mediator");
                 return;
             }
             _undoRedoMediator.HistoryServiceUpdateEvent += UndoRedoMediator_HistoryServiceUpdated;
