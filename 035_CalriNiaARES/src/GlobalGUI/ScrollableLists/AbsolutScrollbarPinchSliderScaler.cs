@@ -42,8 +42,8 @@ namespace CalriNia.ARES.GlobalGUI.ScrollableLists
                     newBackgroundScale = new Vector3(scale.x, WidthRatio * scale.y, Background.localScale.z);
                     newSliderScale = new Vector3(PaddingRatio * scale.x, SliderTrack.localScale.y, SliderTrack.localScale.z);
                     var positionX = PaddingRatio * (0.5f * scale.x) / Slider.transform.localScale.x;
-                    Slider.SliderStartDistance = positionX;
-                    Slider.SliderEndDistance = -positionX;
+                    Slider.SliderStartDistance = -positionX;
+                    Slider.SliderEndDistance = positionX;
                     break;
             }
 
