@@ -756,7 +756,7 @@ namespace CalriNia.ARES.GlobalGUI.ScrollableLists
                 CurrentID = targetID;
             }
 
-            CurrentID = Mathf.Clamp (CurrentID, 0, OriginalItemCount-_targetItemCount);
+            CurrentID = Mathf.Clamp (CurrentID, 0, Mathf.Max (OriginalItemCount-_targetItemCount, 0));
 
             // At the first row, the top padding of the layout group is reset to 0.
             if (CurrentID==0)

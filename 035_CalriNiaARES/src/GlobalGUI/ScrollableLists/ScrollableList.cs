@@ -743,7 +743,7 @@ namespace CalriNia.ARES.GlobalGUI.ScrollableLists
                 CurrentId = targetId;
             }
 
-            CurrentId = Mathf.Clamp(CurrentId, 0, _originalItemCount - TargetItemCount);
+            CurrentId = Mathf.Clamp(CurrentId, 0, Mathf.Max(_originalItemCount - TargetItemCount, 0));
 
             if (CurrentId == 0)
             {
