@@ -213,6 +213,12 @@ namespace CalriNia.ARES.GlobalGUI.ScrollableLists
             
             DelayedUpdate();
 
+            if (!Mathf.Approximately(HorizontalPosition, _currentHorizontalRelativePosition))
+            {
+                HorizontalPosition = _currentHorizontalRelativePosition;
+                OnHorizontalScroll();
+            }
+
             // Nothing to do when there is no absolute target, no relative scroll value and no
             // horizontal offset.
             if (!(_targetVerticalID >= 0 || !Mathf.Approximately(_targetVerticalScrollValue, 0)
@@ -817,7 +823,7 @@ namespace CalriNia.ARES.GlobalGUI.ScrollableLists
             {
                 return 0;
             }
-            if (invertedRelativePosition == _originalItemCount + 1 && addValue > 0 && offset + addValue > 0)
+            if (invertedRelativePosition == _originalItemCount - TargetItemCount + 1 && addValue > 0 && offset + addValue > 0)
             {
                 return 0;
             }
