@@ -153,11 +153,15 @@ namespace CalriNia.ARES.GlobalGUI.Slider
         [ContextMenu("UpdateSteps")]
         void UpdateSteps()
         {
-            // Removes earlier tick marks so repeated calls do not stack them. Destroy is deferred,
+            // Removes earlier tick marks so repeated calls do not stack them. In play mode Destroy is deferred,
             // so the old ticks stay until the end of the frame.
-            foreach (Transform t in _pinchSlider.TickMarks.transform)
+            for (int i = _pinchSlider.TickMarks.transform.childCount - 1; i >= 0; i--)
             {
-                Destroy(t.gameObject);
+                GameObject child = _pinchSlider.TickMarks.transform.GetChild(i).gameObject;
+                if (Application.isPlaying)
+                    Destroy(child);
+                else
+                    DestroyImmediate(child);
             }
 
             if (!UseSteps)
