@@ -290,6 +290,17 @@ namespace CalriNia.ARES.Input
             {
                 _transformChangedListener.OnChanged -= TransformChangedListener_Changed;
             }
+
+            if (_handControllerInputMediator != null)
+            {
+                _handControllerInputMediator.ControllerJoystickChanged -= VrControllerJoystickChanged;
+                _handControllerInputMediator.ControllerInputButtonDown -= HandControllerInputMediator_InputButtonDown;
+            }
+
+            if (_platformProvider != null)
+            {
+                _platformProvider.XrPlatformChanged -= PlatformProvider_XrPlatformChanged;
+            }
         }
     }
 }
