@@ -68,9 +68,6 @@ public class IsarBandwidthDropdownController : MonoBehaviour
         if (_isarPreparationMediator != null)
         {
             _currentIsarBandwidthConfig = _isarPreparationMediator.CurrentIsarBandwidthConfig;
-        }
-        else
-        {
             _isarPreparationMediator.OnIsarInitializedAndReady +=
                 IsarPreparationMediator_OnIsarInitializedAndReady;
         }
@@ -282,8 +279,9 @@ public class IsarBandwidthDropdownController : MonoBehaviour
         _nameText.text = connectionInfo.RemoteName;
         _codecText.text = connectionInfo.ConnectionInfo.codecInUse.ToString();
 
-        // Reads the mediator config, not the editor defaults; the index must be within that list.
-        var bandWidth = _currentIsarBandwidthConfig[_currentBandwidthIndex].IsarBandwidthValue.ToString();
+        // Reads the mediator config, or the editor defaults while it is null; the index must be within that list.
+        var bandWidthList = _currentIsarBandwidthConfig ?? _defaultBandWidthOptionData;
+        var bandWidth = bandWidthList[_currentBandwidthIndex].IsarBandwidthValue.ToString();
         _bandwidthText.text = bandWidth + " Kbs";
 
         // Only a value of 1 shows On; any other value shows Off.
