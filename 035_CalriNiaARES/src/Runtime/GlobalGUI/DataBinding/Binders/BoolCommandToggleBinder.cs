@@ -54,6 +54,7 @@ namespace CalriNia.ARES.Runtime.GlobalGUI.DataBinding.Binders
     private void Awake()
     {
       this.targetInteractable = this.GetComponent<Interactable>();
+      this.buttonPressable = this.GetComponent<PressableButton>();
       if ((Object) this.targetInteractable == (Object) null)
       {
         Debug.LogError((object) "Require Dropdown Component", (Object) this.gameObject);
@@ -85,7 +86,8 @@ namespace CalriNia.ARES.Runtime.GlobalGUI.DataBinding.Binders
       if (isEnabled == canExecute)
         return;
       this.targetInteractable.IsEnabled = canExecute;
-      this.buttonPressable.enabled = canExecute;
+      if ((Object) this.buttonPressable != (Object) null)
+        this.buttonPressable.enabled = canExecute;
     }
 
     private void OnDestroy()
