@@ -83,7 +83,7 @@ namespace CalriNia.ARES.Runtime.GlobalGUI.DataBinding.Binders
     /// </summary>
     private void Update()
     {
-      if (!this._binding.IsBound
+      if (this._binding == null || !this._binding.IsBound
           || this._command == null)
       {
         return;

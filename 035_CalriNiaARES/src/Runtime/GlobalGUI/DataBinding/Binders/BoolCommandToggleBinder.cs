@@ -76,7 +76,7 @@ namespace CalriNia.ARES.Runtime.GlobalGUI.DataBinding.Binders
     /// </summary>
     private void Update()
     {
-      if (!this.binding.IsBound
+      if (this.binding == null || !this.binding.IsBound
           || this._boolCommand == null)
       {
         return;

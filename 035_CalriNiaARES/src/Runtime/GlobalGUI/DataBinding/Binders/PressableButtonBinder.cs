@@ -68,7 +68,7 @@ namespace CalriNia.ARES.Runtime.GlobalGUI.DataBinding.Binders
         }
         void Update()
         {
-            if (! binding.IsBound || _command == null)
+            if (binding == null || ! binding.IsBound || _command == null)
             {
                 return;
             }
@@ -80,7 +80,10 @@ namespace CalriNia.ARES.Runtime.GlobalGUI.DataBinding.Binders
             if (_button.IsEnabled != newState)
             {
                 _button.IsEnabled = newState;
-                _buttonPressable.enabled = newState;
+                if (_buttonPressable != null)
+                {
+                    _buttonPressable.enabled = newState;
+                }
             }
         }
         void CreateBinding()
