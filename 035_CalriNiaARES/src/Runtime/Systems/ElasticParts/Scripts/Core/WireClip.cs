@@ -46,6 +46,11 @@ namespace CalriNia.ARES.Runtime.Systems.ElasticParts.Scripts.Core
         {
             // Unpins the segment so it becomes movable when the clip goes away.
             ReleasePart();
+
+            if (_wire != null)
+            {
+                _wire.Destroyed -= Wire_OnDestroyed;
+            }
         }
 
         private void RegisterEvents()
@@ -73,6 +78,7 @@ namespace CalriNia.ARES.Runtime.Systems.ElasticParts.Scripts.Core
         }
 
         private PhysicsPart _clippedPart;
+        private Wire _wire;
 
         private void AttachToPart(PhysicsPart physicPart)
         {
@@ -96,6 +102,7 @@ namespace CalriNia.ARES.Runtime.Systems.ElasticParts.Scripts.Core
                 if (parent != null && parent.TryGetComponent(out Wire wire))
                 {
                     wire.Destroyed += Wire_OnDestroyed;
+                    _wire = wire;
                 }
                 else
                 {
