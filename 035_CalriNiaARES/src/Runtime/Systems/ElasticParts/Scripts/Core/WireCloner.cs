@@ -71,7 +71,7 @@ namespace CalriNia.ARES.Runtime.Systems.ElasticParts.Scripts.Core
                     throw new ArgumentOutOfRangeException(nameof(typeOfWire), typeOfWire, null);
             }
             
-            Destroy(meshCollider);
+            if (Application.isPlaying) Destroy(meshCollider); else DestroyImmediate(meshCollider);
             targetGameObject.layer = LayerMask.NameToLayer("Default");
 
             return result;
