@@ -23,9 +23,9 @@ namespace CalriNia.ARES.Runtime.Systems.ElasticParts.Scripts.Intersections
 
             // This loop steps through Y. Both ends are inclusive, so the count can exceed size²,
             // and the NativeList grows on Add.
-            for (var z = Bounds.min.y; z <= Bounds.max.y; z += RayCastStepY)
+            for (var z = Bounds.min.y; z <= Bounds.max.y; z = RayCastStepY > 0f ? z + RayCastStepY : float.PositiveInfinity)
             {
-                for (var x = Bounds.min.x; x <= Bounds.max.x; x += RayCastStepX)
+                for (var x = Bounds.min.x; x <= Bounds.max.x; x = RayCastStepX > 0f ? x + RayCastStepX : float.PositiveInfinity)
                 {
                     var point1 = new Vector3(x, z, Bounds.min.z);
                     var point2 = new Vector3(x, z, Bounds.max.z);

@@ -23,9 +23,9 @@ namespace CalriNia.ARES.Runtime.Systems.ElasticParts.Scripts.Intersections
 
             // Both ends are inclusive, so the count can exceed size², and the NativeList grows on
             // Add.
-            for (var z = Bounds.min.z; z <= Bounds.max.z; z += RayCastStepZ)
+            for (var z = Bounds.min.z; z <= Bounds.max.z; z = RayCastStepZ > 0f ? z + RayCastStepZ : float.PositiveInfinity)
             {
-                for (var y = Bounds.min.y; y <= Bounds.max.y; y += RayCastStepY)
+                for (var y = Bounds.min.y; y <= Bounds.max.y; y = RayCastStepY > 0f ? y + RayCastStepY : float.PositiveInfinity)
                 {
                     var point1 = new Vector3(Bounds.min.x, y, z);
                     var point2 = new Vector3(Bounds.max.x, y, z);
