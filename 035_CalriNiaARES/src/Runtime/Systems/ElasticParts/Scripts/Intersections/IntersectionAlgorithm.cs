@@ -77,6 +77,7 @@ namespace CalriNia.ARES.Runtime.Systems.ElasticParts.Scripts.Intersections
             // Polls across frames instead of blocking, and the command and result arrays must stay
             // alive until then.
             await UniTask.WaitUntil(() => jobHandle.IsCompleted);
+            jobHandle.Complete();
 
             const int intialCapacity = 500;
             var backwardsRaycastCommands =
@@ -114,6 +115,7 @@ namespace CalriNia.ARES.Runtime.Systems.ElasticParts.Scripts.Intersections
                 RaycastCommand.ScheduleBatch(backwardsRaycastCommands.AsArray(), backwardsRaycastResults, 1);
 
             await UniTask.WaitUntil(() => jobHandle.IsCompleted);
+            jobHandle.Complete();
 
             // Backward results line up by index with forwardsRaycastResults because both were
             // appended together.
