@@ -45,8 +45,8 @@ namespace CalriNia.ARES.Runtime.Systems.ElasticParts.Scripts.MeshGeneration
                 var verticesStart = oldVertices.Length;
                 var verticesEnd = verticesStart + Settings.WireVerticesPerSegment;
                 // Rings are spaced one diameter apart, and count 0 is raised off the start cap's
-                // plane. For example, D = 0.2 with count 3 gives z = 0.6.
-                lastLengthOffset = Settings.Diameter * count;
+                // plane. For example, D = 0.2 with count 3 gives z = 0.8.
+                lastLengthOffset = Settings.Diameter * (count + 1);
                 if (lastLengthOffset == 0)
                 {
                     lastLengthOffset = Settings.Diameter;
