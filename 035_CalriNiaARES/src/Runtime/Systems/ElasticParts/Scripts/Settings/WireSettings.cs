@@ -58,19 +58,19 @@ namespace CalriNia.ARES.Runtime.Systems.ElasticParts.Scripts.Settings
         public float thicknessFactor = 1;
 
         [Tooltip("The full mass of wire")]
-        [SerializeReference]
+        [SerializeField]
         [Range(MIN_WIRE_MASS, MAX_WIRE_MASS)]
         internal float massOfWire = 1;
 
         [Tooltip("Resistance of movement and rotation of the wire in the air, etc.")]
         [Range(MIN_DRAG, MAX_DRAG)]
-        [SerializeReference]
+        [SerializeField]
         internal float drag = 1;
 
         [Tooltip(
             "Maximum allowable offset in wire length. Use to avoid stretching the wire and unnecessary errors in physics")]
         [Range(MIN_DISTANCE_OFFSET, MAX_DISTANCE_OFFSET)]
-        [SerializeReference]
+        [SerializeField]
         internal float maxDistanceOffset = 0.5f;
 
         [Tooltip("Changing the settings of the joysticks makes the wire more or less elastic.")]
