@@ -46,6 +46,14 @@ namespace CalriNia.ARES.Runtime.Systems
             }
         }
 
+        void OnDestroy()
+        {
+            if (_settingsService != null)
+            {
+                _settingsService.SettingsDataChanged -= SettingsService_SettingsDataChanged;
+            }
+        }
+
         private void SettingsManager_SettingsInitialized()
         {
             _keyValue = LoadBoolSetting();
