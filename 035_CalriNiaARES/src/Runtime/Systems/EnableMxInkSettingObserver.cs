@@ -73,6 +73,19 @@ namespace CalriNia.ARES.Runtime.Systems
             _settingsService.SettingsDataChanged += SettingsService_SettingsDataChanged;
         }
         
+        void OnDestroy()
+        {
+            if (_settingsManager != null)
+            {
+                _settingsManager.SettingsInitialized -= SettingsManager_SettingsInitialized;
+            }
+
+            if (_settingsService != null)
+            {
+                _settingsService.SettingsDataChanged -= SettingsService_SettingsDataChanged;
+            }
+        }
+        
         int LoadBoolSetting()
         {
             foreach (KeyValuePair<string, object> setting in _settingsService
