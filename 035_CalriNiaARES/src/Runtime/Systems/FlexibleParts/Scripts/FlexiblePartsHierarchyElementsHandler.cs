@@ -77,6 +77,11 @@ namespace CalriNia.ARES.Runtime.Systems.FlexibleParts.Scripts
         /// </summary>
         private static void HandleSuccessfulFlexiblePartGeneration(HierarchyTreeElement originalHierarchyElement, GameObject flexibleObject)
         {
+            if (originalHierarchyElement is null)
+            {
+                return; // If the original is null means the generation was done in the background
+            }
+
             // Hide the original object
             if (originalHierarchyElement.TryGetProperty<ElementActiveProperty>(out ElementActiveProperty activeProperty) && activeProperty.Value)
             {
