@@ -51,6 +51,7 @@ namespace CalriNia.ARES.Runtime.Systems.FlexibleParts.Scripts
         private Dictionary<HierarchyTreeElement, (FlexiblePartGenerationState GenerationState, GameObject WireObject)> _hierarchyElementToWireMapping = null;
         private HierarchyTreeElement _targetObject = null;
         private bool _isResetNotificationInitialized = false;
+        private HierarchyTreeElement _resetTargetObject = null;
         [SerializeField]
         private ARESConfirmationNotificationContainer _resetFlexiblePartNotification = null;
 
@@ -152,9 +153,10 @@ namespace CalriNia.ARES.Runtime.Systems.FlexibleParts.Scripts
                 return;
             }
 
+            GameObject wireObject = null;
             try
             {
-                GameObject wireObject = Instantiate(_wirePrefab);
+                wireObject = Instantiate(_wirePrefab);
                 wireObject.name = "Flexible: " + originalSelectedElement.ModelNode.name;
 
                 // This entry already holds the new wire object, so later calls that pass no object
@@ -180,7 +182,11 @@ namespace CalriNia.ARES.Runtime.Systems.FlexibleParts.Scripts
             catch (Exception e)
             {
                 Debug.LogError($"Failed to generate a flexible part: \n{e}", this);
-                UpdateState(FlexiblePartGenerationState.NotGenerated, isSuccess: false);
+                if (wireObject != null)
+                {
+                    Destroy(wireObject);
+                }
+                UpdateState(FlexiblePartGenerationState.NotGenerated, isSuccess: false, originalHierarchyElement: originalSelectedElement);
             }
         }
 
@@ -230,13 +236,14 @@ namespace CalriNia.ARES.Runtime.Systems.FlexibleParts.Scripts
         /// </summary>
         public void Reset()
         {
-            UpdateState(FlexiblePartGenerationState.ResetInProgress, originalHierarchyElement: _targetObject);
+            _resetTargetObject = _targetObject;
+            UpdateState(FlexiblePartGenerationState.ResetInProgress, originalHierarchyElement: _resetTargetObject);
 
-            // Callbacks are assigned on the first call only. They read _targetObject when a button
-            // is pressed, not when Reset was called.
+            // Callbacks are assigned on the first call only. They act on the element that was
+            // targeted when Reset was called.
             if (!_isResetNotificationInitialized)
             {
-                _resetFlexiblePartNotification.AssignCallbacksToButtons(ConfirmationNotification_OnResetConfirmed, () => UpdateState(FlexiblePartGenerationState.Generated, false, _targetObject));
+                _resetFlexiblePartNotification.AssignCallbacksToButtons(ConfirmationNotification_OnResetConfirmed, () => UpdateState(FlexiblePartGenerationState.Generated, false, _resetTargetObject));
                 _isResetNotificationInitialized = true;
             }
 
@@ -309,29 +316,29 @@ namespace CalriNia.ARES.Runtime.Systems.FlexibleParts.Scripts
         /// </summary>
         private void ConfirmationNotification_OnResetConfirmed()
         {
-            if (_targetObject is null)
+            if (_resetTargetObject is null)
             {
                 Debug.LogError("Failed to reset a flexible part: nothing is selected.", this);
-                UpdateState(FlexiblePartGenerationState.Generated, isSuccess: false, originalHierarchyElement: _targetObject);
+                UpdateState(FlexiblePartGenerationState.Generated, isSuccess: false, originalHierarchyElement: _resetTargetObject);
                 return;
             }
 
             try
             {
-                if (_hierarchyElementToWireMapping.TryGetValue(_targetObject, out (FlexiblePartGenerationState GenerationState, GameObject WireObject) generationTuple))
+                if (_hierarchyElementToWireMapping.TryGetValue(_resetTargetObject, out (FlexiblePartGenerationState GenerationState, GameObject WireObject) generationTuple))
                 {
                     var generatedObject = generationTuple.WireObject;
-                    _hierarchyElementToWireMapping.Remove(_targetObject);
+                    _hierarchyElementToWireMapping.Remove(_resetTargetObject);
                     Destroy(generatedObject.GetComponent<Wire>().WireSettings);
                     Destroy(generatedObject);
                 }
 
-                UpdateState(FlexiblePartGenerationState.NotGenerated, isSuccess: true, originalHierarchyElement: _targetObject);
+                UpdateState(FlexiblePartGenerationState.NotGenerated, isSuccess: true, originalHierarchyElement: _resetTargetObject);
             }
             catch (Exception e)
             {
                 Debug.LogError($"Failed to reset a flexible part: \n{e}", this);
-                UpdateState(FlexiblePartGenerationState.Generated, isSuccess: false, originalHierarchyElement: _targetObject);
+                UpdateState(FlexiblePartGenerationState.Generated, isSuccess: false, originalHierarchyElement: _resetTargetObject);
             }
         }
 
