@@ -54,7 +54,18 @@ namespace CalriNia.ARES.Runtime.Systems.IsarIntegration.Audio
 
             // Connection updates can arrive before _audioSource exists. The flag is stored anyway
             // and applied when the settings finish loading.
+            _isarPreparation.OnConnectionChanged -= IsarPreparation_SetConnectionStatus;
             _isarPreparation.OnConnectionChanged += IsarPreparation_SetConnectionStatus;
+        }
+
+        private void OnEnable()
+        {
+            if (_isarPreparation != null)
+            {
+                _isarPreparation.OnConnectionChanged -= IsarPreparation_SetConnectionStatus;
+                _isarPreparation.OnConnectionChanged += IsarPreparation_SetConnectionStatus;
+                IsarPreparation_SetConnectionStatus(_isarPreparation.ConnectionStatus);
+            }
         }
 
         private void IsarPreparation_OnIsarInitializedAndReady()
@@ -211,6 +222,11 @@ namespace CalriNia.ARES.Runtime.Systems.IsarIntegration.Audio
         {
             // Cleared before Dispose so the audio thread stops pushing into the disposed source.
             _clientConnect = false;
+
+            if (_settingsService != null)
+            {
+                _settingsService.SettingsDataChanged -= SettingsService_SettingsDataChanged;
+            }
 
             if (_audioSource != null)
             {
