@@ -20,8 +20,8 @@ namespace CalriNia.Player.Ares
                 ("MinSharingPort", SettingsValueTypes.Int, 20000), ("MaxSharingPort", SettingsValueTypes.Int, 20050), ("SpectatorPort", SettingsValueTypes.Int, 10090),
                 ("AutoShareFiles", SettingsValueTypes.Bool, false), ("AutoGetSharedFiles", SettingsValueTypes.Bool, false),
                 ("AutoAcceptConnectionRequests", SettingsValueTypes.Bool, false)),
-            // The streamed head-set the Isar preparation loads (EditorSettings) and saves (General); the language (General: a choice
-            // of the app's locales, by index).
+            // The streamed head-set (the Isar preparation loads and saves it in General); the language (General: a choice of the
+            // app's locales, by index).
             SettingsCategory("EditorSettings", ("StreamSignalingSetting", SettingsValueTypes.String, "HoloLens 2")),
             SettingsCategory("General", item => { if (item.Key == "Language") item.EnumValue = Choices(LocalizationScene.Codes); },
                 ("StreamSignalingSetting", SettingsValueTypes.String, "HoloLens 2"), ("Language", SettingsValueTypes.Enumeration, 0),

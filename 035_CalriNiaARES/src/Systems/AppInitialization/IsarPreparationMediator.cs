@@ -285,7 +285,7 @@ namespace CalriNia.ARES.Systems.AppInitialization
 		{
 			// First setting with the key wins; the cast throws if its value is not a string. No
 			// such setting yields the default headset.
-			var settings = _settingsService.GetParsedSettingsContainer(SettingsCategory.EditorSettings.ToString()).Settings;
+			var settings = _settingsService.GetParsedSettingsContainer(CATEGORY_NAME).Settings;
 
 			foreach (var setting in settings)
 			{
