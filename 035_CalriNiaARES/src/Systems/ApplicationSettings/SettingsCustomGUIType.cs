@@ -30,7 +30,7 @@ namespace CalriNia.ARES.Systems.ApplicationSettings
 
 			if (Action != null)
 			{
-				Action?.Invoke(Category, Key, _value, _value.GetType());
+				Action?.Invoke(Category, Key, _value, typeof(string));
 			}
 		}
 

@@ -29,7 +29,7 @@ namespace CalriNia.ARES.Systems.ApplicationSettings
 			_currentContent = value;
 			_inputField.text = _currentContent;
 			_text.text = _currentContent;
-			Action?.Invoke(Category, Key, _currentContent, _currentContent.GetType());
+			Action?.Invoke(Category, Key, _currentContent, typeof(string));
 		}
 
 		private string GetValue()
