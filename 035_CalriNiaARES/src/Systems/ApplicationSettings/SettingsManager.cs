@@ -444,7 +444,7 @@ namespace CalriNia.ARES.Systems.ApplicationSettings
                 return;
             }
 
-            for (var i = 0; i < dataList.Count; i++)
+            for (var i = 0; i < dataList.Count && i < guiItems.Length; i++)
             {
                 if (guiItems[i].Key == dataList[i].Key)
                 {
