@@ -63,9 +63,8 @@ namespace CalriNia.ARES.Systems.ApplicationSettings
 
 		private void UpdateItems()
 		{
-			// If the counts match, the rows are only refreshed. This assumes the keys are also
-			// unchanged, because a key without a row throws on lookup.
-			if (_multiToggleMap.Count == _subItems.Count)
+			// If the counts match and every key already has a row, the rows are only refreshed.
+			if (_multiToggleMap.Count == _subItems.Count && _multiToggleMap.Keys.All(_subItems.ContainsKey))
 			{
 				foreach (var key in _multiToggleMap.Keys)
 				{
@@ -74,7 +73,7 @@ namespace CalriNia.ARES.Systems.ApplicationSettings
 				return;
 			}
 
-			// Any change in key count destroys every row and rebuilds all of them in map order.
+			// Any change in the keys destroys every row and rebuilds all of them in map order.
 			var toggleList = new Queue<SettingsMultiToggleSubItem>(_subItems.Values);
 			while (toggleList.Count > 0)
 			{
