@@ -247,12 +247,14 @@ namespace CalriNia.ARES.Systems.ApplicationSettings
 			if (_currentSelectedSkyboxIndex != _initialSelectedSkyboxIndex)
 			{
 				_aresSettingSerializer.SetIntData(_vrSkyboxIndexKey, _initialSelectedSkyboxIndex);
-				_initialSelectedSkyboxIndex = _currentSelectedSkyboxIndex;
+				_currentSelectedSkyboxIndex = _initialSelectedSkyboxIndex;
+				_skyboxMediator.SetSkyboxForXrDevice();
 			}
 
 			var flyMode = _flyCameraNavigationMediator.GetFlyModeFromSavedData();
 
 			_flyCameraNavigationMediator.SetFlyMode(flyMode);
+			UpdateFlyModeUi();
 			
 			// Height and colour are re-read from the stored setting, which drops unsaved slider
 			// and colour edits.
@@ -267,6 +269,7 @@ namespace CalriNia.ARES.Systems.ApplicationSettings
 		private void SettingsManager_SaveChangedSettings()
 		{
 			_flyCameraNavigationMediator.SaveFlyModeSetting();
+			_initialSelectedSkyboxIndex = _currentSelectedSkyboxIndex;
 			SaveFloorHeightSetting();
 			_colorSelectorHandler.SaveFloorColorSetting();
 		}
