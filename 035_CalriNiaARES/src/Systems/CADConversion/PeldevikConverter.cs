@@ -138,7 +138,10 @@ namespace CalriNia.ARES.Systems.CADConversion
             // The file is already in the target directory, so there is nothing to copy.
             if (targetDirectory.FullDisplayPath == existingDirectory.FullDisplayPath)
             {
-                info.OnConversionCompleted(info.ExportMapping);
+                CalnoDex.EnqueueActionToMainThreadQueue(() =>
+                {
+                    info.OnConversionCompleted(info.ExportMapping);
+                });
                 return;
             }
 
