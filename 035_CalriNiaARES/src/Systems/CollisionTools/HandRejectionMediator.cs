@@ -61,6 +61,16 @@ namespace CalriNia.ARES.Systems.CollisionTools
         public void EnableHandRejection(bool enable)
         {
             IsEnable = enable;
+
+            if (!enable)
+            {
+                var handObject = GetHandObject();
+                if (handObject != null && handObject.AresRiggedHandVisualizer.IsCollided)
+                {
+                    SetHandOutline(false, handObject);
+                    handObject.AresRiggedHandVisualizer.IsCollided = false;
+                }
+            }
         }
 
         protected override void OnDestroy()
