@@ -153,6 +153,8 @@ namespace CalriNia.ARES.Systems.CommandLineArgumentParsing
             await UniTask.SwitchToTaskPool();
             var destFileName = "CurrentSessionInfo.txt";
             var destFilePath = Path.Combine(_3dObjectsFolder, destFileName);
+            if (string.Equals(Path.GetFullPath(sourceSessionFilePath), Path.GetFullPath(destFilePath), StringComparison.OrdinalIgnoreCase))
+                return;
             // File.Copy without overwrite throws when the target exists, so any older session file
             // is removed first.
             if (File.Exists(destFilePath))
