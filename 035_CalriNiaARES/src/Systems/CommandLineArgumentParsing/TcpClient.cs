@@ -152,6 +152,8 @@ namespace CalriNia.ARES.Systems.CommandLineArgumentParsing
                         continue;
                     }
 
+                    _connectionAttempts = 0;
+
                     using var serverStream = _tcpClient.GetStream();
 
                     this.ClientHost.SendRegistrationRequest();
