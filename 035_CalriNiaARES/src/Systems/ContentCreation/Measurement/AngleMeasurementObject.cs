@@ -228,7 +228,7 @@ namespace CalriNia.ARES.Systems.ContentCreation.Measurement
             if (!pointSolverHandler)
             {
                 pointSolverHandler = point.gameObject.AddComponent<SolverHandler>();
-                pointSolverHandler.TrackedTargetType = Microsoft.MixedReality.Toolkit.Utilities.TrackedObjectType.HandJoint;
+                pointSolverHandler.TrackedTargetType = Microsoft.MixedReality.Toolkit.Utilities.TrackedObjectType.CustomOverride;
             }
 
             if (!orbitalSolver)
