@@ -151,7 +151,10 @@ namespace CalriNia.ARES.Systems.ContentCreation.Measurement
             // The flag is stored before the loops run, and every referenced behaviour and game
             // object follows it.
             _isEnabled = value;
-            _onMeasurementDeleted.SetEnabledState(value);
+            if (_onMeasurementDeleted)
+            {
+                _onMeasurementDeleted.SetEnabledState(value);
+            }
 
             // Disable/Enable components
             foreach (var component in _enableBehavioursReferences)
