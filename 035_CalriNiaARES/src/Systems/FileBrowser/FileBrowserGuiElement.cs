@@ -47,6 +47,7 @@ namespace CalriNia.ARES.Systems.FileBrowser
 
         private ICalriNiaDirectory _currentDirectory = null;
         private int _currentContentIndex = 0;
+        private int _loadVersion = 0;
 
         private GameObject _path;
         private FileBrowserGUIActions _actionList;
@@ -177,6 +178,7 @@ namespace CalriNia.ARES.Systems.FileBrowser
             }
 
             SetPath(folder);
+            _loadVersion++;
             CurrentContent.Clear();
             var items = CurrentContent.ConvertAll<object>((i) => i);
             _fileScrollableList.UpdateListItems(items, _currentContentIndex, CurrentContent.Count);
@@ -202,6 +204,8 @@ namespace CalriNia.ARES.Systems.FileBrowser
         {
             try
             {
+                int version = ++_loadVersion;
+                CurrentContent.Clear();
                 OneFileLoadedAndReady?.Invoke(false, null);
                 _fileScrollableList.UpdateListItems(new List<object>(), 0, 0);
                 _fileLoadingAnimation.SetActive(true);
@@ -232,7 +236,7 @@ namespace CalriNia.ARES.Systems.FileBrowser
                 if (!disableSwitchDirectories && !string.Equals(folder.FullDisplayPath, "root\\"))
                 {
                     var parentFolder = folder.GetParentDirectory();
-                    await AddContainer(parentFolder, FileCategory.cad, true);
+                    await AddContainer(parentFolder, FileCategory.cad, version, true);
                 }
 
                 // Subfolders are hidden inside the streaming assets folder and whenever switching
@@ -240,14 +244,14 @@ namespace CalriNia.ARES.Systems.FileBrowser
                 if (!disableSwitchDirectories && !isStreamingAssetsFolder)
                 {
                     foreach (var directory in directoryContent.Directories)
-                        await AddContainer(directory, FileCategory.cad);
+                        await AddContainer(directory, FileCategory.cad, version);
                 }
 
-                // File metadata is read off the main thread. The list and Unity objects are
-                // touched only after switching back.
-                await UniTask.SwitchToThreadPool();
-                AddContainers(directoryContent.Files);
+                // File metadata is read on the main thread, where the list and Unity objects are
+                // touched. A load that a newer one has replaced adds no rows, but still ends.
                 await UniTask.SwitchToMainThread();
+                if (version == _loadVersion)
+                    AddContainers(directoryContent.Files);
 
                 _fileLoadingAnimation.SetActive(false);
                 var items = CurrentContent.ConvertAll<object>((i) => i);
@@ -325,7 +329,7 @@ namespace CalriNia.ARES.Systems.FileBrowser
         /// Folders keep the "folder" label, size 0 and the default date. Only CalriNiaFile entries
         /// read FileInfo.
         /// </summary>
-        private async UniTask AddContainer(ICalriNiaFileIOBase obj, FileCategory extension,
+        private async UniTask AddContainer(ICalriNiaFileIOBase obj, FileCategory extension, int version,
             bool isParentFolder = false)
         {
             var icon = _extensionMaterials[extension];
@@ -353,6 +357,8 @@ namespace CalriNia.ARES.Systems.FileBrowser
             }
 
             await UniTask.SwitchToMainThread();
+            if (version != _loadVersion)
+                return;
             var container = new FileBrowserListItemContainer
             {
                 FileIOElement = obj,
