@@ -248,7 +248,7 @@ namespace CalriNia.ARES.Systems.HandMenu
                 if (window == null) continue;
                 // Transform the window functional data to world space
                 Vector3 position = appTransform.TransformPoint(functionalDataTransform.LocalPosition);
-                Quaternion rotation = functionalDataTransform.LocalRotation * appTransform.rotation;
+                Quaternion rotation = appTransform.rotation * functionalDataTransform.LocalRotation;
                 window.Detach(position, rotation);
             }
         }
