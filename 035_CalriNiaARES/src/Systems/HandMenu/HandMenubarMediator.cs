@@ -363,16 +363,15 @@ namespace CalriNia.ARES.Systems.HandMenu
             }
             foreach (Transform currentDetachableMenuTransform in DetachableMenuTransforms)
             {
-                // The rotation delta is the difference of Euler angles. For example, a yaw from
-                // 30° to 75° gives a 45° turn. The menu's offset from the old anchor position is
-                // rotated by it and added to the new anchor position, so a menu 1 m in front of
-                // the anchor stays 1 m in front.
-                Quaternion rotation = Quaternion.Euler(
-                    _appWorldTransform.rotation.eulerAngles - _lastAppWorldRotation.eulerAngles);
+                // The rotation delta is the world-space rotation from the old to the new anchor
+                // rotation. For example, a yaw from 30° to 75° gives a 45° turn. The menu's offset
+                // from the old anchor position is rotated by it and added to the new anchor
+                // position, so a menu 1 m in front of the anchor stays 1 m in front.
+                Quaternion rotation = _appWorldTransform.rotation * Quaternion.Inverse(_lastAppWorldRotation);
 
                 Vector3 position = rotation * (currentDetachableMenuTransform.position - _lastAppWorldPosition) +
                                    _appWorldTransform.position;
-                Quaternion menuRotation = currentDetachableMenuTransform.rotation * rotation;
+                Quaternion menuRotation = rotation * currentDetachableMenuTransform.rotation;
 
                 currentDetachableMenuTransform.position = position;
                 currentDetachableMenuTransform.rotation = menuRotation;
