@@ -178,6 +178,11 @@ namespace CalriNia.ARES.Systems.HandToolVisualizer
 
         private void ActivateFill(bool activate)
         {
+            if (AdvancedOutlineComponent == null)
+            {
+                return;
+            }
+
             // Without a fill pass there is nothing to configure.
             var backPass = AdvancedOutlineComponent.BackParameters.FillPass;
 
