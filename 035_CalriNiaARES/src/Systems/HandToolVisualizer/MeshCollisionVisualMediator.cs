@@ -313,14 +313,14 @@ namespace CalriNia.ARES.Systems.HandToolVisualizer
             foreach (HierarchyTreeElement element in activatedElements)
             {
                 if(element.ModelNode == null)
-                    return;
+                    continue;
                 GameObject modelObject = element.ModelNode.gameObject;
                 AddCollisionDetectionComponents(modelObject);
             }
             foreach (HierarchyTreeElement element in desactivatedElements)
             {
                 if (element.ModelNode == null)
-                    return;
+                    continue;
                 GameObject modelObject = element.ModelNode.gameObject;
                 RemoveCollisionDetectionComponents(modelObject);
             }
