@@ -23,13 +23,13 @@ namespace CalriNia.ARES.Systems.Hierarchy
 
         public CalriNiaAction CalriNiaAction => _calriNiaAction;
 
-        void OnEnable()
+        async void OnEnable()
         {
             // A RectTransformColliderFitter must exist on this object or a child, or enabling the
             // tab throws NullReferenceException.
             var rectColliderFitter = GetComponentInChildren<Microsoft.MixedReality.Toolkit.UX.RectTransformColliderFitter>();
             rectColliderFitter.enabled = true;
-            Task.Yield();
+            await Task.Yield();
             rectColliderFitter.enabled = false;
         }
 
