@@ -362,7 +362,7 @@ namespace CalriNia.ARES.Systems.Hierarchy
             // This uses the same instance-ID match as the button state. If no local file matches,
             // null is passed on.
             var sceneFile = _sceneManagementMediator.GetLocalSceneFiles()
-                 .FirstOrDefault(i => i.LocalModelData.Roots[0].GetInstanceID() ==
+                 .FirstOrDefault(i => i.LocalModelData.Roots.FirstOrDefault()?.GetInstanceID() ==
                                       _hierarchyTreeElement.HierarchyTree.Roots[0].ModelNode.GetInstanceID());
 
             SceneViewManager.Gui_ShareFileButtonClicked(sceneFile);
@@ -371,7 +371,7 @@ namespace CalriNia.ARES.Systems.Hierarchy
         private void OnUnShareButtonClicked()
         {
             var sceneFile = _sceneManagementMediator.GetLocalSceneFiles()
-                 .FirstOrDefault(i => i.LocalModelData.Roots[0].GetInstanceID() ==
+                 .FirstOrDefault(i => i.LocalModelData.Roots.FirstOrDefault()?.GetInstanceID() ==
                                       _hierarchyTreeElement.HierarchyTree.Roots[0].ModelNode.GetInstanceID());
 
             SceneViewManager.Gui_StopSharingFileButtonClicked(sceneFile);
