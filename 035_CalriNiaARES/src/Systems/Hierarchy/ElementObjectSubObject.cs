@@ -85,6 +85,8 @@ namespace CalriNia.ARES.Systems.Hierarchy
                     currentAbsoluteX = Mathf.Abs(_rectTransform.anchoredPosition.x);
                     break;
                 case HorizontalBehaviour.MoveTransform:
+                    transform.localPosition = new Vector3(-newSize + _additionalOffset,
+                        transform.localPosition.y, transform.localPosition.z);
                     currentAbsoluteX = Mathf.Abs(transform.localPosition.x);
                     break;
                 case HorizontalBehaviour.NoneRectTransform:
