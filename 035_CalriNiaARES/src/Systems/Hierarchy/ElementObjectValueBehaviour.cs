@@ -73,14 +73,17 @@ namespace CalriNia.ARES.Systems.Hierarchy
 
                 case HierarchyTreeElementType.SpaceRoot:
                     ElementTypeIcon.sprite = ElementTypeIconContainer.SpaceRoot;
+                    ElementTypeIcon.gameObject.SetActive(true);
                     break;
 
                 case HierarchyTreeElementType.ToolsRoot:
                     ElementTypeIcon.sprite = ElementTypeIconContainer.SpaceTools;
+                    ElementTypeIcon.gameObject.SetActive(true);
                     break;
 
                 case HierarchyTreeElementType.SpaceObjectsRoot:
                     ElementTypeIcon.sprite = ElementTypeIconContainer.SpaceObjectsRoot;
+                    ElementTypeIcon.gameObject.SetActive(true);
                     break;
 
                 case HierarchyTreeElementType.SpaceMergeSubRoot:
@@ -89,14 +92,17 @@ namespace CalriNia.ARES.Systems.Hierarchy
 
                 case HierarchyTreeElementType.AnnotationRoot:
                     ElementTypeIcon.sprite = ElementTypeIconContainer.AnnotationRoot;
+                    ElementTypeIcon.gameObject.SetActive(true);
                     break;
 
                 case HierarchyTreeElementType.HandProfileCapturesRoot:
                     ElementTypeIcon.sprite = ElementTypeIconContainer.HandCaptureRoot;
+                    ElementTypeIcon.gameObject.SetActive(true);
                     break;
 
                 case HierarchyTreeElementType.MeasurementRoot:
                     ElementTypeIcon.sprite = ElementTypeIconContainer.MeasurementRoot;
+                    ElementTypeIcon.gameObject.SetActive(true);
                     break;
 
                 case HierarchyTreeElementType.MeasurementLine:
