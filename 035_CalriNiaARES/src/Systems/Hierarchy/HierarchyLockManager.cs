@@ -320,7 +320,8 @@ namespace CalriNia.ARES.Systems.Hierarchy
                 
                 foreach (HierarchyTreeElement item in elements)
                 {
-                    if (item.AllParents.Count(parent => LockTreeElements.Contains(parent)) > 0)
+                    if (item.AllParents.Count(parent => LockTreeElements.Contains(parent)) > 0
+                        || (item != element && item.GetProperty<ElementLockProperty>().Value))
                     {
                         LockTreeElements.Add(item);
                     }
