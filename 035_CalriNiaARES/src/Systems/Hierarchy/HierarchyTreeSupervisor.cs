@@ -145,19 +145,23 @@ namespace CalriNia.ARES.Systems.Hierarchy
 
             List<Transform> roots = sceneFileInfo.LocalModelData.Roots;
 
-            // Only the first element whose model node is one of the model's roots is found. One
-            // tree is deleted per call, even though an import builds a tree for each root.
-            HierarchyTreeElement element = hierarchyTreeElements.FirstOrDefault(element => CheckRoots(roots, element));
+            // Every tree that holds an element whose model node is one of the model's roots is
+            // found, since an import builds a tree for each root.
+            List<HierarchyTree> modelTrees = hierarchyTreeElements.Where(treeElement => CheckRoots(roots, treeElement))
+                .Select(treeElement => treeElement.HierarchyTree).Distinct().ToList();
 
             // A model with no tree is not treated as an error and only produces a warning.
-            if (element == null)
+            if (modelTrees.Count == 0)
             {
                 CalnoDex.DebugLogWarning(
                     sceneFileInfo.LocalModelData.ImportArgs.File.DisplayName + " does not have a hierarchy tree.", this);
                 return;
             }
 
-            _hierarchyService.DeleteTree(element.HierarchyTree);
+            foreach (HierarchyTree modelTree in modelTrees)
+            {
+                _hierarchyService.DeleteTree(modelTree);
+            }
         }
 
         /// <summary>
