@@ -474,9 +474,15 @@ namespace CalriNia.ARES.Systems.Hierarchy
             // Every root of the scene file's tree is looked up by its tree name. For example, with
             // instances [A, B], deleting A leaves [B]; deleting B afterwards removes the entry and
             // raises MetadataRemoved.
+            HashSet<string> handledMetadataNames = new();
             foreach (HierarchyTreeElement rootHierarchyTreeElement in sceneFileInfo.Tree.Roots)
             {
                 string metadataName = rootHierarchyTreeElement.HierarchyTree.Name;
+                if (!handledMetadataNames.Add(metadataName))
+                {
+                    continue;
+                }
+
                 if (!MetadataCollection.TryGetValue(metadataName, out Metadata metadata))
                 {
                     continue;
