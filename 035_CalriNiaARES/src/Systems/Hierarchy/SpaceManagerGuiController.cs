@@ -65,7 +65,8 @@ namespace CalriNia.ARES.Systems.Hierarchy
         public HierarchyFilterModeType CurrentFilterMode => _currentTreeModel.FilterMode;
 
         /// <summary>
-        /// Tab order for hiding and scrolling is taken from this map's key enumeration.
+        /// Tab order for hiding and scrolling is taken from the tabs' sibling order, not from this
+        /// map's key enumeration.
         /// </summary>
         private Dictionary<GameObject, TreeElementsModel> _tabToTreeModelMap =
             new Dictionary<GameObject, TreeElementsModel>();
@@ -100,7 +101,7 @@ namespace CalriNia.ARES.Systems.Hierarchy
             _spaceManagerGuiElement.Initialize(elementContainer, this);
 
 
-            // Instantiates a tab for every model on each call. The map is emptied only by Reset in
+            // Instantiates a tab for every model that has none yet. The map is emptied only by Reset in
             // DestroyGui.
             SpawnTab();
 
@@ -253,6 +254,8 @@ namespace CalriNia.ARES.Systems.Hierarchy
 
             foreach (var model in _treeModels)
             {
+                if (_tabToTreeModelMap.ContainsValue(model))
+                    continue;
                 var newGO = GameObject.Instantiate(g, p);
                 _tabToTreeModelMap.Add(newGO, model);
                 ConfigureTab(model, newGO);
@@ -280,6 +283,7 @@ namespace CalriNia.ARES.Systems.Hierarchy
             GameObject tabToDestroy = _tabToTreeModelMap.FirstOrDefault(i => i.Value == treeModel).Key;
             _tabToTreeModelMap.Remove(tabToDestroy);
             GameObject.Destroy(tabToDestroy);
+            InitScrollTabButtons();
 
             OnTabClicked(_currentTreeModel);
         }
@@ -415,7 +419,8 @@ namespace CalriNia.ARES.Systems.Hierarchy
 
         private void InitScrollTabButtons()
         {
-            var tabObjects = _tabToTreeModelMap.Keys.ToList();
+            var tabObjects = _tabToTreeModelMap.Keys.OrderBy(t => t.transform.GetSiblingIndex()).ToList();
+            tabObjects.ForEach(t => t.SetActive(true));
 
             // Hides all but the last five tabs and starts the window at the end, so Next is
             // hidden. With 8 tabs, indices 0 to 2 are hidden and the window is 3 to 7.
@@ -445,7 +450,7 @@ namespace CalriNia.ARES.Systems.Hierarchy
         {
             var previousButton = _spaceManagerGuiElement.BrowseButtonPrevious;
             var nextButton = _spaceManagerGuiElement.BrowseButtonNext;
-            var tabObjects = _tabToTreeModelMap.Keys.ToList();
+            var tabObjects = _tabToTreeModelMap.Keys.OrderBy(t => t.transform.GetSiblingIndex()).ToList();
 
             previousButton.SetActive(true);
             nextButton.SetActive(true);
