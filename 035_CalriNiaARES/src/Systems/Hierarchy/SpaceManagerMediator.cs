@@ -432,9 +432,9 @@ namespace CalriNia.ARES.Systems.Hierarchy
             };
             _afterRealignContainer = new UndoRedoRealignChangeContainer(changeRoot);
 
-            // Every role except Host logs the undo here; clients also log one in
+            // Every role except Client logs the undo here; clients log theirs in
             // RPC_OnRealignObjectDone from their own snapshots.
-            if (_multiUserService.Role != MultiUserRole.Host && _beforeRealignContainer != null)
+            if (_multiUserService.Role != MultiUserRole.Client && _beforeRealignContainer != null)
             {
                 var logAction = new UndoableRealignAction(_beforeRealignContainer, _afterRealignContainer,
                     HandleUndoRedoRealign, this);
