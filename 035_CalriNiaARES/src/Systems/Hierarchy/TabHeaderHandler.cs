@@ -63,6 +63,8 @@ namespace CalriNia.ARES.Systems.Hierarchy
         private int? _selectedIndex;
         private int? _lastStateIndex;
 
+        private bool _isSwitchingTab;
+
         /// <summary>
         /// False when no tabs were created.
         /// </summary>
@@ -244,6 +246,8 @@ namespace CalriNia.ARES.Systems.Hierarchy
 
         private void Gui_TabSelected(int selectedIndex)
         {
+            _isSwitchingTab = true;
+
             // A lifted comparison is false for null, so this runs only when a tab is selected.
             if (_selectedIndex >= 0)
             {
@@ -268,8 +272,10 @@ namespace CalriNia.ARES.Systems.Hierarchy
         private void SetTabSelected(int selectedIndex)
         {
             // This will deselect a selected Tab (in case one is already selected) without altering the selected states of the Toggles internally!
+            _isSwitchingTab = true;
             if (_selectedIndex != null)
                 SetIndividualTabSelected(_selectedIndex.Value, false);
+            _isSwitchingTab = false;
 
             // This will select the given tab with altering the (passed) selected states of the Toggles internally (NO recursion because of internal dictionary state checks)!
             SetIndividualTabSelected(selectedIndex, true);
@@ -298,7 +304,7 @@ namespace CalriNia.ARES.Systems.Hierarchy
                     OnTabDeselected(allTabIndexDataModelPairs);
 
                     //Prevent deselection
-                    if (_preventTabDeselection && _defaultTabIndex != -1)
+                    if (_preventTabDeselection && _defaultTabIndex != -1 && !_isSwitchingTab)
                     {
                         SetIndividualTabSelected(_defaultTabIndex, true);
                     }
@@ -309,8 +315,8 @@ namespace CalriNia.ARES.Systems.Hierarchy
 
             var toggle = toggleButton.CalriNiaAction.InteractableComponent;
 
-            if (toggle.IsToggled != isSelected)
-                toggle.IsToggled = isSelected;
+            if (toggle.IsToggled != (_selectedIndex == index))
+                toggle.IsToggled = _selectedIndex == index;
 
             #endregion
 
