@@ -53,11 +53,12 @@ namespace CalriNia.ARES.Systems.Import.CADImport {
             }
 
             // If there are no animations, or the first one has no default clip, Finished is
-            // reported here. Processing still continues with InitializeLegacyAnimations, which
+            // reported here and processing stops. Otherwise InitializeLegacyAnimations
             // reports Finished at its end.
             if (listAnimations.Count == 0 || !listAnimations[0].clip)
             {
                 ShowProgress(PostImportProgressState.Finished, 1f, args);
+                return;
             }
 
             InitializeLegacyAnimations(args, listAnimations);
