@@ -100,9 +100,10 @@ namespace CalriNia.ARES.Systems.Import.CADImport.Progress
 
         public void DestroyLoader()
         {
-            // Destroy then triggers OnDestroy, which raises the event again, so listeners receive
-            // this id twice on this path.
+            // Listeners are cleared after this call, so the OnDestroy triggered by Destroy does
+            // not raise the event again.
             OnLoaderDestroyed?.Invoke(_id);
+            OnLoaderDestroyed = null;
             Destroy(gameObject);
         }
 
