@@ -54,6 +54,7 @@ namespace CalriNia.ARES.Systems.IsarIntegration
                 options.Add(optionData);
             }
             _ipDropDown.options = options;
+            _ipDropDown.SetValueWithoutNotify(Mathf.Min(_ipDropDown.value, options.Count - 1));
             
             if (!_ipAddressIdentificationContainers.IsNullOrEmpty())
             {
