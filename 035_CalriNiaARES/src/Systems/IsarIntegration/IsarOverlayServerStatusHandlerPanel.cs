@@ -38,6 +38,8 @@ namespace CalriNia.ARES.Systems.IsarIntegration
         private string _newServerName = default;
         private ReadOnlyCollection<IPAddressIdentificationContainer> _ipAddressIdentificationContainers = default;
         private IsarOverlayServerStatusHandler _serverStatusHandler = default;
+        private string _serverClientVersionTemplate = default;
+        private string _updateTextTemplate = default;
 
         /// <summary>
         /// Also wires all UI listeners, so it must run once. The listeners are removed again in
@@ -185,14 +187,22 @@ namespace CalriNia.ARES.Systems.IsarIntegration
             if (isConnected && clientAppVersion != null)
             {
                 var serverAppVersion = Version.Parse(Application.version);
-                serverAppVersion = new Version(serverAppVersion.Major, serverAppVersion.Minor, serverAppVersion.Build, 0);
-                clientAppVersion = new Version(clientAppVersion.Major, clientAppVersion.Minor, clientAppVersion.Build, 0);
+                serverAppVersion = new Version(serverAppVersion.Major, serverAppVersion.Minor, Math.Max(0, serverAppVersion.Build), 0);
+                clientAppVersion = new Version(clientAppVersion.Major, clientAppVersion.Minor, Math.Max(0, clientAppVersion.Build), 0);
                 
                 var versionIndicator = serverAppVersion.CompareTo(clientAppVersion);
                 
                 // set the connected client version info and also the local server version info to the panel
                 // feed the data to localized content
-                _serverClientVersionText.text = string.Format(_serverClientVersionText.text, 
+                if (_serverClientVersionTemplate == null)
+                {
+                    _serverClientVersionTemplate = _serverClientVersionText.text;
+                }
+                if (_updateTextTemplate == null)
+                {
+                    _updateTextTemplate = _updateText.text;
+                }
+                _serverClientVersionText.text = string.Format(_serverClientVersionTemplate, 
                     serverAppVersion, clientAppVersion);
 
                 // A negative result means the server is older than the client, so the server needs
@@ -201,13 +211,13 @@ namespace CalriNia.ARES.Systems.IsarIntegration
                 if (versionIndicator < 0)
                 {
                     _versionInfoParent.SetActive(true);
-                    _updateText.text = string.Format(_updateText.text, Application.productName + " Server");
+                    _updateText.text = string.Format(_updateTextTemplate, Application.productName + " Server");
                     _updateText.color = Color.yellow;
                 }
                 else if (versionIndicator > 0)
                 {
                     _versionInfoParent.SetActive(true);
-                    _updateText.text = string.Format(_updateText.text, Application.productName + " Client");
+                    _updateText.text = string.Format(_updateTextTemplate, Application.productName + " Client");
                     _updateText.color = Color.red;
                 }
             }
@@ -238,6 +248,7 @@ namespace CalriNia.ARES.Systems.IsarIntegration
             }
 
             _ipDropDown.options = dropDownContent;
+            _ipDropDown.SetValueWithoutNotify(Mathf.Min(_ipDropDown.value, dropDownContent.Count - 1));
 
             if (!_ipAddressIdentificationContainers.IsNullOrEmpty())
             {
