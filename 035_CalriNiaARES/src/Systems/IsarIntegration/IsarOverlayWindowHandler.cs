@@ -124,6 +124,26 @@ namespace CalriNia.ARES.Systems.IsarIntegration
             _platformProvider.XrPlatformChanged += PlatformProvider_XrPlatformChanged;
         }
 
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+
+            if (_isarPreparation != null)
+            {
+                _isarPreparation.OnConnectionChanged -= IsarPreparationMediator_ConnectionStateChanged;
+            }
+
+            if (_platformProvider != null)
+            {
+                _platformProvider.XrPlatformChanged -= PlatformProvider_XrPlatformChanged;
+            }
+
+            if (_localizationToolMediator != null)
+            {
+                _localizationToolMediator.LocalizationInitialized -= LocalizationToolMediator_SettingsChanged;
+            }
+        }
+
         #endregion
 
         #region GUIElement IGUIHandler callbacks
