@@ -175,6 +175,7 @@ namespace CalriNia.ARES.Systems.Metadata.DataBinding
                 // Unsubscribe to the previously selected Metadata events.
                 if (_selectedMetadata != null && !string.IsNullOrEmpty(_selectedMetadata.Name))
                     _selectedMetadata.ImportStateChanged -= Metadata_ImportStateChanged;
+                _selectedMetadata = null;
 
                 // A missing or empty name is treated as no metadata at all.
                 if (!string.IsNullOrEmpty(incomingMetadata?.Name))
