@@ -226,8 +226,8 @@ namespace CalriNia.ARES.Systems.ModelTracking
             {
                 // GetRawTextureData returns a view of the texture's memory, not a copy, so the
                 // pointer is valid only while this texture lives.
-                _rawTextureData = _flippedTexture.GetRawTextureData<byte>();
-                return new IntPtr(NativeArrayUnsafeUtility.GetUnsafePtr(_rawTextureData));
+                NativeArray<byte> rawTextureView = _flippedTexture.GetRawTextureData<byte>();
+                return new IntPtr(NativeArrayUnsafeUtility.GetUnsafePtr(rawTextureView));
             }
         }
     }
