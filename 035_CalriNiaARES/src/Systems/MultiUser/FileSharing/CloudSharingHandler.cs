@@ -31,6 +31,7 @@ namespace CalriNia.ARES.Systems.MultiUser.FileSharing
         public ICalriNiaDirectory ReceivedFilesDirectory;
 
         private CloudSharingTicket _pendingTicket = null;
+        private readonly object _ticketLock = new();
 
         public  List<CloudFileInfo> SceneFileUploadLookUp = new();
         private CloudFileSharingSubService _fileSharingService => (CloudFileSharingSubService) _service.CloudSubServices.FileSharing;
@@ -83,13 +84,21 @@ namespace CalriNia.ARES.Systems.MultiUser.FileSharing
                     continue;
                 }
 
-                if (_upLoadQueue.TryDequeue(out var currentTicket))
+                CloudSharingTicket currentTicket = null;
+                lock (_ticketLock)
                 {
-                    CalnoDex.DebugLog("Starting file upload...", this);
                     // Set before awaiting so other callers see IsProcessingTicket and wait. The
                     // upload runs in the background, so this is cleared by the completion handler,
                     // not when StartFileUploadAsync returns.
-                    _pendingTicket = currentTicket;
+                    if (!IsProcessingTicket && _upLoadQueue.TryDequeue(out currentTicket))
+                    {
+                        _pendingTicket = currentTicket;
+                    }
+                }
+
+                if (currentTicket != null)
+                {
+                    CalnoDex.DebugLog("Starting file upload...", this);
                     await StartFileUploadAsync(currentTicket);
                 }
             }
