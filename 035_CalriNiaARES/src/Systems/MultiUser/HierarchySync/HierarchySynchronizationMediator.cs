@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using CalriNia.ARES.Systems.MultiUser.FileSharing;
 using CalriNia.ARES.Systems.SceneManagement;
 using CalriNia.VeldeLin.Core.Application;
@@ -456,18 +457,21 @@ namespace CalriNia.ARES.Systems.MultiUser.HierarchySync
             CalnoDex.DebugLog("Creating property change backlog...",this);
             lock (_lock)
             {
-                // Assigning replaces any entry already stored for this tree with one empty map per
-                // synchronized property type.
-                _hierarchyTreePropertyChangesBacklog[treeNetworkId] =
-                    new Dictionary<int, Dictionary<uint, byte[]>>();
-                var backlogCollection = _hierarchyTreePropertyChangesBacklog[treeNetworkId];
+                // Keeps any entry already stored for this tree and adds one empty map per
+                // synchronized property type that is still missing.
+                if (!_hierarchyTreePropertyChangesBacklog.TryGetValue(treeNetworkId, out var backlogCollection))
+                {
+                    backlogCollection = new Dictionary<int, Dictionary<uint, byte[]>>();
+                    _hierarchyTreePropertyChangesBacklog[treeNetworkId] = backlogCollection;
+                }
 
                 foreach (var propertyType in _synchronizedPropertyTypes)
                 {
                     // The index in _synchronizedPropertyTypes is the property type's identifier on
                     // the wire. Peers agree on it only if they build that array in the same order.
                     var propertyTypeIndex = Array.IndexOf(_synchronizedPropertyTypes, propertyType);
-                    backlogCollection[propertyTypeIndex] = new Dictionary<uint, byte[]>();
+                    if (!backlogCollection.ContainsKey(propertyTypeIndex))
+                        backlogCollection[propertyTypeIndex] = new Dictionary<uint, byte[]>();
                 }
             }
 
@@ -808,11 +812,15 @@ namespace CalriNia.ARES.Systems.MultiUser.HierarchySync
                 {
                     var appliedChanges = false;
 
-                    foreach (var treeNetworkId in _hierarchyTreePropertyChangesBacklog.Keys)
+                    foreach (var treeNetworkId in _hierarchyTreePropertyChangesBacklog.Keys.ToList())
                     {
                         //FPS TIMER
                         if (CoroutineUtils.FPSTimer.HasTimeForMaxFPSElapsed())
+                        {
+                            Monitor.Exit(_lock);
                             yield return null;
+                            Monitor.Enter(_lock);
+                        }
 
                         GameObject hierarchyRef;
                         HierarchyTree requestedTree;
@@ -825,14 +833,18 @@ namespace CalriNia.ARES.Systems.MultiUser.HierarchySync
                         if (!wasIdReceived || !_allCreatedHierarchyTrees.TryGetValue(hierarchyRef, out requestedTree))
                             continue;
 
-                        var treeBacklog =
-                            _hierarchyTreePropertyChangesBacklog[treeNetworkId];
+                        if (!_hierarchyTreePropertyChangesBacklog.TryGetValue(treeNetworkId, out var treeBacklog))
+                            continue;
 
-                        foreach (var propertyTypeIndex in treeBacklog.Keys)
+                        foreach (var propertyTypeIndex in treeBacklog.Keys.ToList())
                         {
                             //FPS TIMER
                             if (CoroutineUtils.FPSTimer.HasTimeForMaxFPSElapsed())
+                            {
+                                Monitor.Exit(_lock);
                                 yield return null;
+                                Monitor.Enter(_lock);
+                            }
 
                             // Entries with an index outside the synchronized types are never
                             // applied and never removed.
@@ -841,13 +853,21 @@ namespace CalriNia.ARES.Systems.MultiUser.HierarchySync
 
                             var propertyType = _synchronizedPropertyTypes[propertyTypeIndex];
 
-                            var treePropertyBacklog = treeBacklog[propertyTypeIndex];
+                            if (!treeBacklog.TryGetValue(propertyTypeIndex, out var treePropertyBacklog))
+                                continue;
 
-                            foreach (var elementNetworkId in treePropertyBacklog.Keys)
+                            foreach (var elementNetworkId in treePropertyBacklog.Keys.ToList())
                             {
                                 //FPS TIMER
                                 if (CoroutineUtils.FPSTimer.HasTimeForMaxFPSElapsed())
+                                {
+                                    Monitor.Exit(_lock);
                                     yield return null;
+                                    Monitor.Enter(_lock);
+                                }
+
+                                if (!treePropertyBacklog.TryGetValue(elementNetworkId, out var backlogValue))
+                                    continue;
 
                                 GameObject elementObject;
                                 var wasFound =
@@ -867,7 +887,7 @@ namespace CalriNia.ARES.Systems.MultiUser.HierarchySync
                                 if (!treeElement.Properties.TryGetValue(propertyType, out property))
                                     continue;
 
-                                ((ISerializableHierarchyElementProperty)property).SetValueFromBytes(_serializationProvider, treePropertyBacklog[elementNetworkId], false);
+                                ((ISerializableHierarchyElementProperty)property).SetValueFromBytes(_serializationProvider, backlogValue, false);
 
                                 if (!backlogEntriesToRemove.ContainsKey(treeNetworkId))
                                     backlogEntriesToRemove[treeNetworkId] =
@@ -899,8 +919,9 @@ namespace CalriNia.ARES.Systems.MultiUser.HierarchySync
 
                         foreach (var propertyTypeIndex in treeBacklog.Keys)
                         foreach (var elementNetworkId in treeBacklog[propertyTypeIndex])
-                            _hierarchyTreePropertyChangesBacklog[treeNetworkId][propertyTypeIndex].Remove(
-                                elementNetworkId);
+                            if (_hierarchyTreePropertyChangesBacklog.TryGetValue(treeNetworkId, out var liveTreeBacklog) &&
+                                liveTreeBacklog.TryGetValue(propertyTypeIndex, out var livePropertyBacklog))
+                                livePropertyBacklog.Remove(elementNetworkId);
                     }
 
                     backlogEntriesToRemove.Clear();
