@@ -94,7 +94,14 @@ namespace CalriNia.ARES.Systems.MultiUser.Initialization
                 // HTTP. Every callback below therefore queues its work back onto the main thread.
                 Task.Run(async () =>
                 {
-                    await RequestAwsAuthenticationData(apiKey, AwsAuthenticationRequest_DataReceivedSuccess, AwsAuthenticationRequest_DataRequestedError, AwsAuthenticationRequest_DataParsingError);
+                    try
+                    {
+                        await RequestAwsAuthenticationData(apiKey, AwsAuthenticationRequest_DataReceivedSuccess, AwsAuthenticationRequest_DataRequestedError, AwsAuthenticationRequest_DataParsingError);
+                    }
+                    catch (Exception e)
+                    {
+                        AwsAuthenticationRequest_DataRequestedError(e.Message);
+                    }
                 });
             }
         }
