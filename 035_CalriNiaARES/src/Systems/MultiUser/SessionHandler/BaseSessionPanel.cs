@@ -70,7 +70,7 @@ namespace CalriNia.ARES.Systems.MultiUser.SessionHandler
             _joinSessionAction.SetEnable(!remoteAddressTextIsEmpty);
             if (remoteAddressTextIsEmpty)
             {
-                SetInputFieldValidFeedback(true, true);
+                SetInputFieldValidFeedback(false, true);
                 return;
             }
 
