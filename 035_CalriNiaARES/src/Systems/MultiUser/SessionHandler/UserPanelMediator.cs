@@ -168,7 +168,7 @@ namespace CalriNia.ARES.Systems.MultiUser.SessionHandler
 
         private void MultiUserService_JoinRequestPending(SessionInfo sessionInfo)
         {
-            SessionPanelController.UpdatePendingRequestStarted(sessionInfo);
+            SessionPanelController?.UpdatePendingRequestStarted(sessionInfo);
         }
 
         private void MultiUserService_ReceivedUserState()
@@ -246,8 +246,8 @@ namespace CalriNia.ARES.Systems.MultiUser.SessionHandler
         private void MultiUserService_SessionJoined(SessionInfo sessionInfo)
         {
             _hasNotifiedSessionLeft = false;
-            SessionPanelController.UpdateSessionId(sessionInfo.UniqueId);
-            SessionPanelController.UpdatePendingRequestEnded();
+            SessionPanelController?.UpdateSessionId(sessionInfo.UniqueId);
+            SessionPanelController?.UpdatePendingRequestEnded();
         }
 
         /// <summary>
@@ -260,7 +260,7 @@ namespace CalriNia.ARES.Systems.MultiUser.SessionHandler
             {
                 _notificationService.CreateNotification(_sessionJoinFailedNotification);
             }
-            SessionPanelController.UpdatePendingRequestEnded();
+            SessionPanelController?.UpdatePendingRequestEnded();
             UpdateUserList();
         }
 
