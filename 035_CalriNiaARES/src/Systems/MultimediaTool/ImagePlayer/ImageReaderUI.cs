@@ -70,7 +70,10 @@ namespace CalriNia.ARES.Systems.MultimediaTool.ImagePlayer
         private async void OpenFirstTime()
         {
             await CreateImage();
-            InitUIData();
+            if (_imageTexture != null)
+            {
+                InitUIData();
+            }
         }
 
         public override void Open()
@@ -122,7 +125,7 @@ namespace CalriNia.ARES.Systems.MultimediaTool.ImagePlayer
 
             if (_imageTexture == null)
             {
-                return null;
+                return Task.CompletedTask;
             }
             // The float cast avoids integer division. For 1920x1080 it gives 1.78 instead of 1.
             _aspectRatio = _imageTexture.width / (float)_imageTexture.height;
@@ -156,11 +159,11 @@ namespace CalriNia.ARES.Systems.MultimediaTool.ImagePlayer
                     _currentResolution.x = _defaultResolution.y;
                     _currentResolution.y = _defaultResolution.x;
                     rotVec.z = -90;
-                    // At 90° and 270° the panel is scaled by 1/aspect so the turned image fits the
-                    // unturned frame. A 1920x1080 image is scaled to 0.5625, a 1080x1920 image to
-                    // 1.78.
-                    scaleVector.x = 1f / _aspectRatio;
-                    scaleVector.y = 1f / _aspectRatio;
+                    // At 90° and 270° the panel is scaled by the smaller of aspect and 1/aspect so
+                    // the turned image fits the unturned frame. A 1920x1080 image and a 1080x1920
+                    // image are both scaled to 0.5625.
+                    scaleVector.x = Mathf.Min(_aspectRatio, 1f / _aspectRatio);
+                    scaleVector.y = Mathf.Min(_aspectRatio, 1f / _aspectRatio);
                     break;
                 case ImageRotation.Rotate180:
                     _currentResolution = _defaultResolution;
@@ -172,8 +175,8 @@ namespace CalriNia.ARES.Systems.MultimediaTool.ImagePlayer
                     _currentResolution.x = _defaultResolution.y;
                     _currentResolution.y = _defaultResolution.x;
                     rotVec.z = -270;
-                    scaleVector.x = 1f / _aspectRatio;
-                    scaleVector.y = 1f / _aspectRatio;
+                    scaleVector.x = Mathf.Min(_aspectRatio, 1f / _aspectRatio);
+                    scaleVector.y = Mathf.Min(_aspectRatio, 1f / _aspectRatio);
                     break;
             }            
 
