@@ -72,11 +72,11 @@ namespace CalriNia.ARES.Systems.MultimediaTool
             MediaType typeFinall = MediaType.Video;
             // Path.GetExtension keeps the leading dot, as the list entries do. The lists are
             // checked in the order video, PDF, image.
-            if (VideoFileExtensions.Contains(Path.GetExtension(URL)))
+            if (VideoFileExtensions.Contains(Path.GetExtension(URL)?.ToLowerInvariant()))
                 return MediaType.Video;
-            if (PdfFileExtensions.Contains(Path.GetExtension(URL)))
+            if (PdfFileExtensions.Contains(Path.GetExtension(URL)?.ToLowerInvariant()))
                 return MediaType.Pdf;
-            if (ImageFileExtensions.Contains(Path.GetExtension(URL)))
+            if (ImageFileExtensions.Contains(Path.GetExtension(URL)?.ToLowerInvariant()))
                 return MediaType.Image;
             
             return typeFinall;
