@@ -419,6 +419,8 @@ private void FileBrowser_FilePicked(ICalriNiaFile obj)
                 // The saved pose comes from OnMediaUpdated, which records localPosition and
                 // localRotation.
                 _multimediaToolGUISpawner.SpawnMediaPlayer(itemData, itemData.SpawnPosition, itemData.SpawnRotation);
+                itemData.CurrentMediaPlayer.transform.localPosition = mediaFile.Position;
+                itemData.CurrentMediaPlayer.transform.localRotation = mediaFile.Rotation;
 
                 if (mediaFile.IsOpen == false)
                 {
@@ -459,9 +461,9 @@ private void FileBrowser_FilePicked(ICalriNiaFile obj)
             var copyFolderPath = await new CalriNiaDirectory(path)
                 .CreateDirectoryWithResultAsync(SKYBOX);
 
+            await UniTask.SwitchToMainThread();
             if (!copyFolderPath.Success)
             {
-                await UniTask.SwitchToMainThread();
                 Debug.LogException(copyFolderPath.ExceptionStack.FirstOrDefault());
                 // On failure no item is copied or repointed.
                 return false;
@@ -471,11 +473,11 @@ private void FileBrowser_FilePicked(ICalriNiaFile obj)
             foreach (var item in _multimediaToolItemsList)
             {
                 var newMultimediaPath = Path.Combine(folderPath, item.CurrentCalriNiaFile.FileName);
-                // An existing file with the same name is reused rather than overwritten, so two
-                // items with the same file name from different folders end up pointing at one
-                // copy.
-                if (!File.Exists(newMultimediaPath))
+                // An item already in the folder keeps its file; any other item gets a free file
+                // name, so items with the same file name each keep their own copy.
+                if (!string.Equals(Path.GetFullPath(item.URL), Path.GetFullPath(newMultimediaPath), StringComparison.OrdinalIgnoreCase))
                 {
+                    newMultimediaPath = GetFreeFilePath(folderPath, item.CurrentCalriNiaFile.FileName);
                     // The copy runs on a thread-pool thread so large files do not block the frame.
                     await Task.Run(() => { File.Copy(item.URL, newMultimediaPath); });
 
@@ -488,6 +490,18 @@ private void FileBrowser_FilePicked(ICalriNiaFile obj)
             }
 
             return true;
+        }
+
+        private static string GetFreeFilePath(string folderPath, string fileName)
+        {
+            var path = Path.Combine(folderPath, fileName);
+            var name = Path.GetFileNameWithoutExtension(fileName);
+            var extension = Path.GetExtension(fileName);
+            for (int i = 1; File.Exists(path); i++)
+            {
+                path = Path.Combine(folderPath, $"{name} ({i}){extension}");
+            }
+            return path;
         }
         #endregion
     }
