@@ -26,6 +26,8 @@ namespace CalriNia.ARES.Systems.MultimediaTool.PDFPlayer
         [SerializeField] private PDFViewer.PageFittingType _currentLayout = PDFViewer.PageFittingType.WholePage;
         private RenderSettings _settings;
         private Texture2D _pdfTexture;
+        private int _renderVersion = 0;
+        private int _pendingRenders = 0;
         private int _currentPageIndex = 0;
         private DocumentOrientation _currnetOrientation = DocumentOrientation.Portrait;
         public PDFViewer.PageFittingType PageFitting
@@ -179,11 +181,13 @@ namespace CalriNia.ARES.Systems.MultimediaTool.PDFPlayer
         private void RenderPdfFile()
         {
             var page = _pdfDocument.GetPage(_currentPageIndex);
-            if (_pdfTexture != null)
+            if (_pdfTexture != null && _pendingRenders == 0)
                 Destroy(_pdfTexture);
 
             _pdfTexture = new Texture2D((int)_defaultResolution.x, (int)_defaultResolution.y, TextureFormat.RGBA32, false);
             EnableButtonsOnLoadingPage(false);
+            _renderVersion++;
+            _pendingRenders++;
             CopyTaskAsync(page, _pdfTexture);
         }
 
@@ -193,9 +197,22 @@ namespace CalriNia.ARES.Systems.MultimediaTool.PDFPlayer
         /// </summary>
         private async Task CopyTaskAsync(PDFPage page, Texture2D pdfTexture)
         {
+            int version = _renderVersion;
             _viewerPanelObject.gameObject.SetActive(false);
 
-            await _pdfDocument.Renderer.RenderPageToExistingTextureCallAsync(page, pdfTexture);
+            try
+            {
+                await _pdfDocument.Renderer.RenderPageToExistingTextureCallAsync(page, pdfTexture);
+            }
+            finally
+            {
+                _pendingRenders--;
+            }
+            if (version != _renderVersion)
+            {
+                Destroy(pdfTexture);
+                return;
+            }
             ApplyTextureRotation();
             // The render texture is released before its size changes, because Unity does not allow
             // resizing an already created RenderTexture.
