@@ -124,6 +124,12 @@ namespace CalriNia.ARES.Systems.MultimediaTool.VidePlayer
 			{
 				// Width and height are set before Create, so the texture is allocated at the
 				// decoded video size and not at 1x1.
+				RenderTexture previousTexture = _videoPlayer.targetTexture;
+				if (previousTexture != null)
+				{
+					previousTexture.Release();
+					UnityEngine.Object.Destroy(previousTexture);
+				}
 				RenderTexture renderTexture = new RenderTexture(1, 1, 0);
 				renderTexture.Release();
 				renderTexture.width = source.texture.width;
@@ -135,8 +141,8 @@ namespace CalriNia.ARES.Systems.MultimediaTool.VidePlayer
 				_videoPlayerRawImage.rectTransform.sizeDelta = SizeToParent(_videoPlayerRawImage);
 			};
 			_videoPlayer.started += OnVideoPlayerStarted;
-			// IsLooping is read here only once, at init; later SetLoopingEnabled calls do not add
-			// or remove this handler.
+			// IsLooping is read here only once, at init; a player that loops skips the handler's
+			// pause, so looping enabled later through SetLoopingEnabled still works.
 			if (!IsLooping)
 			{
 				_videoPlayer.loopPointReached += OnVideoPlayerEnded;
@@ -217,6 +223,11 @@ namespace CalriNia.ARES.Systems.MultimediaTool.VidePlayer
 
 		public override void OnDestroy()
 		{
+			if (_videoPlayer != null && _videoPlayer.targetTexture != null)
+			{
+				_videoPlayer.targetTexture.Release();
+				UnityEngine.Object.Destroy(_videoPlayer.targetTexture);
+			}
 			if (_attacheButton != null)
 			{
 				_attacheButton.RemoveAllListeners();
@@ -233,6 +244,10 @@ namespace CalriNia.ARES.Systems.MultimediaTool.VidePlayer
 
 		private void OnVideoPlayerEnded(VideoPlayer source)
 		{
+			if (source.isLooping)
+			{
+				return;
+			}
 			_videoPlayer.Pause();
 			PlayButtonUpdateImage();
 		}
