@@ -96,7 +96,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Annotation
             {
                 var annotationObj = element.ModelNode.GetComponent<BaseDrawObject>();
                 // A circle keeps its own bounds, which are recomputed after it is manipulated.
-                if (annotationObj.CurrentAnnotationMode == AnnotationMode.CircleDraw)
+                if (annotationObj != null && annotationObj.CurrentAnnotationMode == AnnotationMode.CircleDraw)
                 {
                     ((CircleDrawObject)annotationObj).RecalculateBound();
                 }
