@@ -27,6 +27,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Annotation
         private TextbarNotationObject _textbarNotationObject;
         private bool _isManipulatingObject;
         private BaseDrawObject _currentManipulatingObject;
+        private readonly Dictionary<int, BaseDrawObject> _remoteManipulatingObjects = new();
 
         private bool _isOnConnectedDataReceived;
         private readonly List<string> _allRemoteAnnotationsId = new();
@@ -224,7 +225,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Annotation
             if (IsSameRPCSender(issuerId))
                 return;
 
-            _currentManipulatingObject = _allAnnotationObjects.FirstOrDefault(i => i.Id == id);
+            _remoteManipulatingObjects[issuerId] = _allAnnotationObjects.FirstOrDefault(i => i.Id == id);
         }
 
         private void Update()
@@ -257,6 +258,8 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Annotation
         {
             if (IsSameRPCSender(originalIssuerId))
                 return;
+            if (!_remoteManipulatingObjects.TryGetValue(originalIssuerId, out var remoteObject) || remoteObject == null)
+                return;
 
             TransformInfo transformInfo = new()
             {
@@ -265,7 +268,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Annotation
                 LocalScale = transformData[2]
             };
 
-            _annotationManager.SyncRemoteMovement(_currentManipulatingObject.Id, transformInfo);
+            _annotationManager.SyncRemoteMovement(remoteObject.Id, transformInfo);
         }
 
         public void RPC_SyncAnnotationsOnRealign()
