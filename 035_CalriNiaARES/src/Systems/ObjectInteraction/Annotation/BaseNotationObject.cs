@@ -67,7 +67,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Annotation
         private void SetDeleteButton()
         {
             _deleteButton.Enabled = true;
-            var boxColliderCenter = _drawObject.gameObject.GetComponent<BoxCollider>().center;
+            var boxColliderCenter = _drawObject.transform.TransformPoint(_drawObject.gameObject.GetComponent<BoxCollider>().center);
 
             // we also want to calculate the 'half' height of the delete button so it appears
             // flushed below/behind the text box object box collider
