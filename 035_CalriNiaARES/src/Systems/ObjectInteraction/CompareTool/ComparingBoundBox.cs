@@ -47,6 +47,7 @@ public class ComparingBoundBox : MonoBehaviour
     
     private bool _isMoving = false;
     private float _movingValue;
+    private Vector3 _lastPosition;
 
     private ComparingClippingPlane _clippingBasePlane;
     private ComparingClippingPlane _clippingStackedPlane;
@@ -141,10 +142,10 @@ public class ComparingBoundBox : MonoBehaviour
 
         // While this frame changed the position, ForcePosition ignores received values, so remote
         // updates do not override a local drag.
-        _isMoving = _baseMovement.localPosition != pos;
+        _isMoving = _baseMovement.localPosition != pos || _lastPosition != pos;
         if (_comparingToolSynchronisation != null)
         {
-            if (_baseMovement.localPosition != pos)
+            if (_isMoving)
             {
                 // The raw, unclamped axis value is sent. For a drag to 0.8, the value 0.8 is sent
                 // while the local handle is set to 0.5.
@@ -152,6 +153,7 @@ public class ComparingBoundBox : MonoBehaviour
             }
         }
         _baseMovement.localPosition = pos;
+        _lastPosition = pos;
     }
     
     /// <summary>
@@ -181,6 +183,7 @@ public class ComparingBoundBox : MonoBehaviour
             }
 
             _baseMovement.localPosition = pos;
+            _lastPosition = pos;
         }
     }
 
