@@ -26,7 +26,7 @@ public class ComparingElement
         get => _model;
         // UpdateModelAsync contains no await, so the whole update completes before the setter
         // returns.
-        set => UpdateModelAsync(value);
+        set => UpdateModelAsync(value).GetAwaiter().GetResult();
     }
 
     private ComparingTool _comparingTool;
