@@ -285,7 +285,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.CompareTool
             _comparingTool.SelectedModel = updateInfo.SelectedModel;
 
             if (_comparingTool.SelectedModel == null) { _comparingToolsMediator.DeselectAllSelections(); }
-            if (updateInfo.SelectedModel.HierarchyTreeElementType != CalriNia.Services.HierarchyService.HierarchyTreeElementType.Model)
+            if (updateInfo.SelectedModel != null && updateInfo.SelectedModel.HierarchyTreeElementType != CalriNia.Services.HierarchyService.HierarchyTreeElementType.Model)
             {
                 DisableSelection();
                 _comparingToolsMediator.NotifyModelsSelectionNotSupportedWarning();
