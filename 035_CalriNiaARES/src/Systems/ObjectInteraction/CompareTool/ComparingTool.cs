@@ -459,6 +459,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.CompareTool
 		public void AtoBPropertyChanged_MultiUser(bool isAtoBMode, bool firstTime)
 		{
 			_dataModel.IsAtoBMode = isAtoBMode;
+			ApplyAtoBMode();
 			if (_dataModel.IsBoundingBoxVisible)
 			{
 				if (!firstTime)
