@@ -80,7 +80,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.CompareTool
 		{
 			base.Initialize();
 			_selectionService = CalnoDex.GetService<ICalriNiaSelectionService>();
-			_sceneViewManager.DeletingModelStarted += SceneViewManager_ModelDeleted;
+			RegisterSelectionDelete();
 			_objectVisualizer.OnTreeOnPropertiesChanged += ObjectVisualizer_OnTreeOnPropertiesChanged;
 			ComparingTool.Init();
 			InitializeViewModels();
