@@ -159,9 +159,9 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.CompareTool
 
         private void SendStateToClients()
         {
-            if (_multiUserService.Role == MultiUserRole.Server)
+            if (_multiUserService.Role != MultiUserRole.Host)
             {
-                // Host already has the current state, no need to send it
+                // Only the host holds the authoritative state, so only the host sends it
                 return;
             }
 

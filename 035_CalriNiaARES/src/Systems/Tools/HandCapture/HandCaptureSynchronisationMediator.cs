@@ -126,7 +126,7 @@ namespace CalriNia.ARES.Systems.Tools.HandCapture
 
         private async Task RPC_RequestStateFromHost(int issuerId)
         {
-            if (_multiUserService.Role != MultiUserRole.Server) return;
+            if (_multiUserService.Role != MultiUserRole.Host) return;
 
             if (_handCapturePanelGUIMediator == null || _handCapturePanelGUIMediator.HandCaptureDataContainer == null)
             {
