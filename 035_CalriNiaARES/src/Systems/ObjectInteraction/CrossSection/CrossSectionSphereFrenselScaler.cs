@@ -37,7 +37,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.CrossSection
 
             // The scale at Start is the reference for all later growth. A zero scale here makes
             // the factor divide by zero.
-            _baseScale = transform.lossyScale;
+            _baseScale = transform.localScale;
 
             _objectManipulator.OnManipulationStarted.AddListener(ObjectManipulator_OnManipulationStarted);
             _objectManipulator.OnManipulationEnded.AddListener(ObjectManipulator_OnManipulationEnded);
@@ -50,7 +50,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.CrossSection
 
         private void ScaleFrenselPower()
         {
-            // localScale is compared with the world scale taken at Start.
+            // localScale is compared with the local scale taken at Start.
             var scaleFactor = transform.localScale.magnitude / _baseScale.magnitude;
             // The power stays at the minimum until the factor exceeds 2. For example, with a
             // minimum of 4.5, a factor of 4 gives 9. Factors above about 4.44 are clamped to 10.
