@@ -293,6 +293,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.CrossSection
             CurrentRotation = rotation;
             CurrentScale = scale;
             IsActive = active;
+            CreatorNetworkID = creatorID;
             IsNewWidget = isNewWidget;
             IsClipingChanged = isClipingChanged;
             
