@@ -85,6 +85,10 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.CrossSection
             _scaleAxisConstraint = GetComponent<MinMaxScaleConstraint>();
 
             //Add Listeners to ObjectManipulator Events
+            _objectManipulator.OnManipulationStarted.RemoveListener(ObjectManipulator_ManipulationStarted);
+            _objectManipulator.OnManipulationEnded.RemoveListener(ObjectManipulator_ManipulationEnded);
+            _objectManipulator.OnHoverEntered.RemoveListener(ObjectManipulator_HoverEntered);
+            _objectManipulator.OnHoverExited.RemoveListener(ObjectManipulator_HoverExited);
             _objectManipulator.OnManipulationStarted.AddListener(ObjectManipulator_ManipulationStarted);
             _objectManipulator.OnManipulationEnded.AddListener(ObjectManipulator_ManipulationEnded);
             _objectManipulator.OnHoverEntered.AddListener(ObjectManipulator_HoverEntered);
@@ -101,6 +105,10 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.CrossSection
             _scaleAxisConstraint = GetComponent<MinMaxScaleConstraint>();
 
             //Add Listeners to ObjectManipulator Events
+            _objectManipulator.OnManipulationStarted.RemoveListener(ObjectManipulator_ManipulationStarted);
+            _objectManipulator.OnManipulationEnded.RemoveListener(ObjectManipulator_ManipulationEnded);
+            _objectManipulator.OnHoverEntered.RemoveListener(ObjectManipulator_HoverEntered);
+            _objectManipulator.OnHoverExited.RemoveListener(ObjectManipulator_HoverExited);
             _objectManipulator.OnManipulationStarted.AddListener(ObjectManipulator_ManipulationStarted);
             _objectManipulator.OnManipulationEnded.AddListener(ObjectManipulator_ManipulationEnded);
             _objectManipulator.OnHoverEntered.AddListener(ObjectManipulator_HoverEntered);
