@@ -152,6 +152,10 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Explosion
             {
                 _currentlyExploded.Add(this);
             }
+            else if (Mathf.Approximately(Value.CurrentAppliedParamters.Factor, 0f))
+            {
+                _currentlyExploded.Remove(this);
+            }
         }
 
         public byte[] ValueToBytes(BinarySerializationProvider serializationProvider)
@@ -167,11 +171,12 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Explosion
             Value.FromBytes(serializationProvider, ref segmentToRead);
 
             UpdateExplodedState();
-            OnPropertyChanged?.Invoke(this, new PropertyEventArgs(this, false));
+            OnPropertyChanged?.Invoke(this, new PropertyEventArgs(this, calledFromService));
         }
 
         public void Destroy()
         {
+            _currentlyExploded.Remove(this);
             Reference = null;
         }
     }
