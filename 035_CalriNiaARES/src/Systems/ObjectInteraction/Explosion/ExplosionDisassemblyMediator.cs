@@ -553,6 +553,11 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Explosion
                 // We're a client, prepare the undo action on host on the first change and send it directly to it
                 this._multiUserService.RemoteMethod(this, nameof(this.RPC_PrepareUndoActionOnHost));
             }
+            else if (currentRelevantSelected.Count > 0 && _currentBeforeState == null)
+            {
+                // We're the host (or standalone), prepare the before-state ourselves on the first change
+                _currentBeforeState = GetCurrentSnapshot();
+            }
 
             // This must run before UpdateModel, which reads _currentParamters.
             assignValue();
@@ -725,7 +730,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Explosion
 
                 var pieceOffset = directionVec;
 
-                var newPosition = root.TransformPoint(explosionInformation.OriginalRootCenterInRootLocalSpace + pieceOffset + explosionInformation.OwnCenterToOwnPivotInRootLocalSpace);
+                var newPosition = root.TransformPoint(originalCenterInRootSpace + pieceOffset + explosionInformation.OwnCenterToOwnPivotInRootLocalSpace);
                 explosionInformation.ownReference.position = newPosition;
                 explosionInformation.AssociatedProperty.Value = explosionInformation;
                 explosionInformation.AssociatedProperty.UpdateExplodedState();
