@@ -69,6 +69,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Explosion {
 
         public ExplosionInformation(ElementExplosionInfoProperty associatedProperty) {
             AssociatedProperty = associatedProperty;
+            CurrentAppliedParamters.OnParamtersChanged += OnParamtersChanged;
         }
 
         /// <summary>
