@@ -359,6 +359,8 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Manipulation
                 transform.localScale = exactBounds.size;
             }
 
+            CheckBoundsMinScale();
+
             // Stored after scaling so the next call compares against the final result.
             _lastScale = transform.localScale;
             _lastPosition = origin.position;
