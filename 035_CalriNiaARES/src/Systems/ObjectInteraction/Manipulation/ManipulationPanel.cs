@@ -260,10 +260,10 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Manipulation
             _moveStepToggle.IntializeWithoutLoca(_serviceConfig.MoveStepOptions.Select(option => option.Value.ToString(DISTANCE_FORMAT)).ToList(),
                 guiActions.OnChangeMoveStep);
             
-            _rotationStepToggle.IntializeWithoutLoca(_serviceConfig.MoveStepOptions.Select(option => option.Value.ToString(DISTANCE_FORMAT)).ToList(),
+            _rotationStepToggle.IntializeWithoutLoca(_serviceConfig.RotateStepOptions.Select(option => option.Value.ToString(DISTANCE_FORMAT)).ToList(),
                 guiActions.OnChangeRotationStep);
             
-            _scaleStepToggle.IntializeWithoutLoca(_serviceConfig.MoveStepOptions.Select(option => option.Value.ToString(DISTANCE_FORMAT)).ToList(),
+            _scaleStepToggle.IntializeWithoutLoca(_serviceConfig.ScaleStepOptions.Select(option => option.Value.ToString(DISTANCE_FORMAT)).ToList(),
                 guiActions.OnChangeScaleStep);
 
             _showBoundingToggleAction = _showBoundingToggle.GetComponent<CalriNiaAction>();
