@@ -444,7 +444,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Manipulation
          // Locked objects are moved out of `ObjectsToManipulate` into `LockedObjectsToManipulate`
          // before the manipulator starts. `ReleaseLockedObjectFromLockedObjectToManipulateList`
          // moves them back.
-         for (var i = 0; i < manipulationHierarchyElements.Count; i++)
+         for (var i = manipulationHierarchyElements.Count - 1; i >= 0; i--)
          {
             var element = manipulationHierarchyElements[i];
 
@@ -1167,7 +1167,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Manipulation
             if (type != typeof(BoundingBoxTool) && type != typeof(GrabTool))
             {
                // world axis aligned not valid in multi object scene, except BoundingBoxTool or GrabTool
-               UpdateReferenceSpace((int)ReferenceSpace.Local);
+               UpdateReferenceSpace(Services.LocalizedServiceConfig.ReferenceSpaceIndices[ReferenceSpace.Local]);
             }
          }
 
