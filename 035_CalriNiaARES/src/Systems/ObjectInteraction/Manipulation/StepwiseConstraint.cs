@@ -103,7 +103,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Manipulation
         public override Vector3 ConstrainRotation(Vector3 rotation)
         {
             _actuallyRotated += rotation;
-            return RoundToNearestStep(rotation, _rotationStep);
+            return RoundToNearestStep(_actuallyRotated, _rotationStep);
         }
 
         /// <summary>
