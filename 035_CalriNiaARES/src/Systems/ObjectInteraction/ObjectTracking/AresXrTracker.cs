@@ -81,6 +81,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.ObjectTracking
             upAxis = trackingDescription.TrackingReferenceGo.transform.InverseTransformVector(Vector3.up).normalized;
             _origContentParent = trackingDescription.TrackingRootGoOrigParent.gameObject;
             var camTransform = _arCamera.transform;
+            _isInitMode = false;
             ActivateInitMode();
         }
 
@@ -161,6 +162,8 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.ObjectTracking
                 _updateIgnoreCounter--;
                 return;
             }
+
+            if (!content) { return; }
 
             simTrans.GetValid();
             // A valid result switches to tracking mode (only once) and eases the content toward
@@ -269,10 +272,15 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.ObjectTracking
             // still in flight.
             ModelTrackerCommands.InitPose initialPose = GetGlobalContentPose(content);
             var task = ModelTrackerCommands.SetGlobalObjectPoseAsync(worker, initialPose);
-            await task;
-
-            // Decrement pose counter after command was executed
-            _globalObjectPoseCounter -= 1;
+            try
+            {
+                await task;
+            }
+            finally
+            {
+                // Decrement pose counter after command was executed
+                _globalObjectPoseCounter -= 1;
+            }
         }
 
         /// <summary>
