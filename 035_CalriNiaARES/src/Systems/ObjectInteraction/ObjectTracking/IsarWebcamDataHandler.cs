@@ -76,7 +76,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.ObjectTracking
 
         public IsarClientCameraData ProcessWebcamFeed()
         {
-            if(!_isar.IsConnected) return null;
+            if(_isar == null || !_isar.IsConnected) return null;
 
             var hasNewFrame = _isar.TryAcquireLatestFrame(out var frame, out var texFormat, out long timestampNhs, out var metadata, out var width, out var height);
             if (!hasNewFrame) return null;
