@@ -71,6 +71,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.ObjectTracking
                 // sit on.
                 this.EnforceDestroy(ref trackingModel);
             }
+            TrackingModels.Clear();
         }
 
         public bool InstantiateTrackingComponents(VisionLibModelTrackingMediator trackingMediator)
