@@ -216,7 +216,10 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Selection
 
             // Detached to the scene root, so destroying the window's hierarchy does not destroy
             // the widget.
-            _currentWidgetController.transform.SetParent(null);
+            if (_currentWidgetController)
+            {
+                _currentWidgetController.transform.SetParent(null);
+            }
         }
 
         private void UpdateWidget()
