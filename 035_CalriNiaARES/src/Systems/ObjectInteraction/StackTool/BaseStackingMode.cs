@@ -67,11 +67,15 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.StackTool
         //Switches sides of the stacked box
         public void SwitchSides()
         {
-            // Asks for the inside centre mode and then the outside centre mode, in that order, on
-            // every call. The mode left in place is whatever UpdateStackingMode keeps after the
-            // second request.
-            _stackingTool.UpdateStackingMode(new InsideStackingModeCenter());
-            _stackingTool.UpdateStackingMode(new OutsideStackingModeCenter());
+            // Asks for the centre mode of the side opposite to this mode's side.
+            if (Mode >= StackingModeType.OutsideCenter)
+            {
+                _stackingTool.UpdateStackingMode(new InsideStackingModeCenter());
+            }
+            else
+            {
+                _stackingTool.UpdateStackingMode(new OutsideStackingModeCenter());
+            }
         }
 
         //Resets stacking box to default position
