@@ -118,9 +118,9 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.StackTool
         /// </summary>
         public bool Approximately(Vector3 me, Vector3 other, float percentage)
         {
-            if (Mathf.Abs(me.x - other.x) > me.x * percentage) return false;
-            if (Mathf.Abs(me.y - other.y) > me.y * percentage) return false;
-            return (Mathf.Abs(me.z - other.z) <= me.z * percentage);
+            if (Mathf.Abs(me.x - other.x) > Mathf.Abs(me.x) * percentage) return false;
+            if (Mathf.Abs(me.y - other.y) > Mathf.Abs(me.y) * percentage) return false;
+            return (Mathf.Abs(me.z - other.z) <= Mathf.Abs(me.z) * percentage);
         }
         
         private bool GetPositiveDirection()
