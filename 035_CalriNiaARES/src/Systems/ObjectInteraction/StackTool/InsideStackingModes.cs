@@ -19,11 +19,14 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.StackTool
         }
 
         /// <summary>
-        /// Left empty. The data model keeps the alignment offset and directions an earlier mode
-        /// stored, and left or right horizontal alignment still reads them.
+        /// Alignment offset and directions are cleared so nothing from a previous mode
+        /// carries into left or right horizontal alignment.
         /// </summary>
         protected override void ApplyAlignmentValues()
         {
+            DataModel.AlignmentOffset = Vector2.zero;
+            DataModel.AlignmentDirectionY = Vector3.zero;
+            DataModel.AlignmentDirectionX = Vector3.zero;
         }
     }
 
