@@ -60,6 +60,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.StackTool
 
 		private StackingElement _activeElement;
 		private bool _isSelectingObjectPressed = false;
+		private bool _isWideSelectionEnabled = false;
 
 		public ICommand SelectBaseObjectCommand
 		{
@@ -383,7 +384,8 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.StackTool
 
 		/// <summary>
 		/// Ends a pick or cancels one. It restores the button text, drops the pending flag, resets
-		/// interaction in PointAndCommit only, clears selections and refreshes the names.
+		/// interaction in PointAndCommit or after a PointAndCommit pick, clears selections and
+		/// refreshes the names.
 		/// </summary>
 		public void DisableSelection()
 		{
@@ -395,6 +397,9 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.StackTool
 
 			if (mode == StackSelectionType.PointAndCommit)			
 				_stackToolsMediator.UpdateInteractionState(SelectionModes.None);
+			else if (_isWideSelectionEnabled)
+				_stackToolsMediator.UpdateInteractionState(SelectionModes.None);
+			_isWideSelectionEnabled = false;
 			
 			_stackToolsMediator.DeselectAllSelections();
 			UpdateObjectNames();
@@ -402,6 +407,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.StackTool
 
 		private void EnableObjectSelection()
 		{
+			_isWideSelectionEnabled = _selectionModel.SelectionMode.Mode == StackSelectionType.PointAndCommit;
 			StackSelectionType mode = _selectionModel.SelectionMode.Mode;
 
 			if (mode == StackSelectionType.PointAndCommit)			
