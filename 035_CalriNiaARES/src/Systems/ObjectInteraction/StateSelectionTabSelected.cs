@@ -57,9 +57,9 @@ namespace CalriNia.ARES.Systems.ObjectInteraction
             panel.ShowSelectionToolPanel();
             panel.EnableSelectionToolToggle();
 
-            // The smart bubble-up and suggestion panels are hidden in Smart mode and shown in
+            // The smart bubble-up and suggestion panels are shown in Smart mode and hidden in
             // every other mode.
-            if (Info.SelectionModel.SelectionModeTabIndex == SelectionModes.Smart)
+            if (Info.SelectionModel.SelectionModeTabIndex != SelectionModes.Smart)
             {
                 panel.HideSmartBubbleUpPanel();
                 panel.HideSmartSuggestionPanel();
