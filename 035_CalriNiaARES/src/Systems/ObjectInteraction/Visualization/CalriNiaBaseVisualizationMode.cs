@@ -113,7 +113,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Visualization
                             if (!mat)
                             {
                                 // If link cannot be solved we have no mats and these nodes should not be in tree at all.
-                                yield break;
+                                continue;
                             }
                             // Counts one use per slot. A material in two slots of one renderer
                             // counts twice.

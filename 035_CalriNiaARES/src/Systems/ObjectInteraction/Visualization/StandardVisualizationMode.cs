@@ -472,6 +472,11 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Visualization
             for (var i = 0; i < rootMaterials.Length; i++)
             {
                 var baseMaterial = rootMaterials[i];
+                // An empty slot has no instances and keeps its material.
+                if (!baseMaterial)
+                {
+                    continue;
+                }
                 var newMaterial = (hierarchyVisualizationData.XRayColorMode == XRayColorMode.Color
                     ? _statedMaterialPerBaseMaterialForXrayColor
                     : _statedMaterialPerBaseMaterialForXrayBlackNWhite)[baseMaterial][
