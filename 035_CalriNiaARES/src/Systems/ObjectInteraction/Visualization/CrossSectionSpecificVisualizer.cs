@@ -191,7 +191,8 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Visualization
             if (checkUpdate)
             {
                 var current = _currentContainers[setupValue.Type];
-                changed = setupValue.WorldPosition != current.WorldPosition ||
+                changed = !current.IsActive ||
+                          setupValue.WorldPosition != current.WorldPosition ||
                           setupValue.WorldRotation != current.WorldRotation ||
                           setupValue.WorldScale != current.WorldScale;
             }
