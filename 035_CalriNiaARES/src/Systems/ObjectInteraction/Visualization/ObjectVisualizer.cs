@@ -338,7 +338,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Visualization
 
                 // Each instance made from this root loses its count and its mapping, then is
                 // destroyed.
-                var materialsToCheck = new Queue<Material>(RootMaterialToInstancedMaterialsMap[material]);
+                var materialsToCheck = new Queue<Material>(RootMaterialToInstancedMaterialsMap.TryGetValue(material, out HashSet<Material> instances) ? instances : Enumerable.Empty<Material>());
                 while (materialsToCheck.Count > 0)
                 {
                     var instancedMaterial = materialsToCheck.Dequeue();
