@@ -70,9 +70,9 @@ namespace CalriNia.ARES.Systems.QuickAccess
             float width = _textMeshPro.preferredWidth;
             float height = _textMeshPro.preferredHeight;
 
-            // Test if the width and Height property is greater than the maximum value, that
+            // Test if the width or Height property is greater than the maximum value, that
             // is allowed for this dialog, and output a warning to the user, if so..
-            if (width > _minMaxWidthRange.y && height > _minMaxHeightRange.y)
+            if (width > _minMaxWidthRange.y || height > _minMaxHeightRange.y)
             {
                 if (_enableVerboseLogging)
                 {
