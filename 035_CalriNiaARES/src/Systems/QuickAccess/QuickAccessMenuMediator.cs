@@ -728,9 +728,10 @@ namespace CalriNia.ARES.Systems.QuickAccess
             _userPreferenceHandedness = GetUserPreferenceHandedness(isLeftHand, isRightHand);
 
             //Check if new hand constraint has to be found, i.e. found hand does not comply with hand preference
+            DeregisterInputEvents();
+            _handConstraints.Clear();
             GetHandHandConstraint();
             RegisterInputEvents();
-            DeregisterInputEvents();
         }
 
         /// <summary>
@@ -1050,6 +1051,11 @@ namespace CalriNia.ARES.Systems.QuickAccess
             if (_platformProvider != null)
             {
                 _platformProvider.XrPlatformChanged -= PlatformProvider_XrPlatformChanged;
+            }
+
+            if (_settingsService != null)
+            {
+                _settingsService.SettingsDataChanged -= SettingsService_SettingsDataChanged;
             }
 
             if (HandControllerInputMediator != null)
