@@ -99,6 +99,10 @@ namespace CalriNia.ARES.Systems.SceneManagement
         {
             // add new model & restore serialization data
             AresModel model = this.ImportModel(progressContainer);
+            if (model == null)
+            {
+                return;
+            }
             // The model is added to the space before it is marked Completed and the registry
             // records the change.
             this.AddImportedModel(model);
@@ -121,6 +125,7 @@ namespace CalriNia.ARES.Systems.SceneManagement
             if (!SceneRegistry.GetSceneFileByLocalImportId(importID, out var modelFile))
             {
                 Debug.LogError("Couldn't find SceneFileInfo");
+                return null;
             }
 
             AresModel model = importProgressData.Roots[0].gameObject.AddComponent<AresModel>();
