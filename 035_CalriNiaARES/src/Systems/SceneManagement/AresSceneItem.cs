@@ -34,6 +34,18 @@ namespace CalriNia.ARES.Systems.SceneManagement
             return ((AresSpaceItemCollection) this.GetItemById(AresSpaceItemId.AresSpaceContainer)).SceneItems.Single();
         }
 
+        /// <summary>
+        /// Null when the scene has no space container or its collection does not hold exactly one
+        /// space.
+        /// </summary>
+        private AresSpaceItem GetSingleSpaceItem()
+        {
+            return this.TryGetItemById(AresSpaceItemId.AresSpaceContainer, out BaseSerializableItem item)
+                   && item is AresSpaceItemCollection spaces && spaces.SceneItems.Count == 1
+                ? spaces.SceneItems[0]
+                : null;
+        }
+
        
         public void UpdateSpaceName(string name)
         {
@@ -65,7 +77,7 @@ namespace CalriNia.ARES.Systems.SceneManagement
 
         public bool IsValid()
         {
-            AresSpaceItem sceneItem = this.GetSpaceItemCollection();
+            AresSpaceItem sceneItem = this.GetSingleSpaceItem();
             if (sceneItem == null || !sceneItem.IsValid())
             {
                 return false;
@@ -76,7 +88,7 @@ namespace CalriNia.ARES.Systems.SceneManagement
 
         public bool Repair()
         {
-            if (this.GetSpaceItemCollection().GetItemById(AresSpaceItemId.TransformInfo) is SpaceTransformItem item)
+            if (this.GetSingleSpaceItem()?.GetItemById(AresSpaceItemId.TransformInfo) is SpaceTransformItem item)
             {
                 item.Transform = new VeldeLin.Definitions.Transforms.TransformInfo
                 {
