@@ -66,11 +66,25 @@ namespace CalriNia.ARES.Systems.SceneManagement
         public void UpdateDisconnected()
         {
             lock (_lock) {
+                foreach (var remoteModel in _remoteModels) {
+                    _allModels.Remove(remoteModel);
+                    if (remoteModel.HasLocalData) {
+                        _modelContainerMap.Remove(remoteModel.LocalModelData);
+                        if (_allModelsByLocalImportId.TryGetValue(remoteModel.LocalModelData.ImportID, out var byImportId) &&
+                            byImportId == remoteModel) {
+                            _allModelsByLocalImportId.Remove(remoteModel.LocalModelData.ImportID);
+                        }
+                    }
+                }
+
                 _remoteModels.Clear();
                 _localConnectionIds.Clear();
                 _modelsByOwner.Clear();
                 _modelsByOwnerAndImportId.Clear();
                 _sharedContentContainerMap.Clear();
+
+                var validModels = GetNotFailedModels();
+                OnSceneFilesChanged(validModels);
             }
         }
 
@@ -158,6 +172,12 @@ namespace CalriNia.ARES.Systems.SceneManagement
 
                 if (model.HasLocalData && _modelContainerMap.ContainsKey(model.LocalModelData)) {
                     _modelContainerMap.Remove(model.LocalModelData);
+                }
+
+                if (model.HasLocalData &&
+                    _allModelsByLocalImportId.TryGetValue(model.LocalModelData.ImportID, out var registeredInfo) &&
+                    registeredInfo == model) {
+                    _allModelsByLocalImportId.Remove(model.LocalModelData.ImportID);
                 }
 
                 if (model.IsRemoteModel) {
