@@ -108,6 +108,7 @@ namespace CalriNia.ARES.Systems.SceneManagement
             {
                 await UniTask.SwitchToMainThread();
                 Debug.LogException(_rootDirectories.SceneRootResult.ExceptionStack.FirstOrDefault());
+                return _rootDirectories;
             }
 
             _rootDirectories.ReferencesResult =
