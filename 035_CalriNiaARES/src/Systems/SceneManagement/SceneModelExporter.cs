@@ -102,6 +102,7 @@ namespace CalriNia.ARES.Systems.SceneManagement
 					// still uploaded under "Site" plus the extension.
 					string fileName=sceneFileName + sceneViewManager.ExportExtension;
 					await UploadFilesToS3BucketAsync("AR3S_export", fileName, fileBuffer);
+					await UniTask.SwitchToMainThread();
 				}
 				elementController.SetExportPendingPanelActive(false);
 				_stateHandler.UpdateModelExportState(SceneSavingState.Succeeded);
@@ -110,8 +111,9 @@ namespace CalriNia.ARES.Systems.SceneManagement
 			{
 				// The pending panel is hidden on both paths. The exception is rethrown so the
 				// caller still sees the failure.
+				await UniTask.SwitchToMainThread();
 				elementController.SetExportPendingPanelActive(false);
-				_stateHandler.UpdateSceneExportState(SceneSavingState.Failed);
+				_stateHandler.UpdateModelExportState(SceneSavingState.Failed);
 				throw;
 			}
 		}
@@ -153,10 +155,6 @@ namespace CalriNia.ARES.Systems.SceneManagement
 				};
 				await transferUtilityObj.UploadAsync(uploadRequest);
 			}
-			catch (Exception)
-			{
-				
-			}
 			finally
 			{
 				menStream?.DisposeAsync();
@@ -164,9 +162,9 @@ namespace CalriNia.ARES.Systems.SceneManagement
 		}
 
 		/// <summary>
-		/// Makes a single case-insensitive pass over the listing. Each match moves the candidate to
-		/// the next suffix. With "A.ext" and then "A_1.ext" listed, the result is "A_2.ext". The
-		/// method returns on the main thread.
+		/// Checks the listing case-insensitively until the candidate is free. Each match moves the
+		/// candidate to the next suffix. With "A.ext" and "A_1.ext" listed, in either order, the result
+		/// is "A_2.ext". The method returns on the main thread.
 		/// </summary>
 		private async UniTask<string> GetIncrementedPathAsync(string sceneFileName, string sceneExportingExtension, string folderPath)
 		{
@@ -178,13 +176,10 @@ namespace CalriNia.ARES.Systems.SceneManagement
 			string defaultFileName = sceneFileName + sceneExportingExtension;
 			if(files != null)
 			{
-				foreach (string file in files)
+				while (files.Any(file => Path.GetFileName(file).Equals(defaultFileName, StringComparison.OrdinalIgnoreCase)))
 				{
-					if (Path.GetFileName(file).Equals(defaultFileName, StringComparison.OrdinalIgnoreCase))
-					{
-						count++;
-						defaultFileName = sceneFileName + "_" + count + sceneExportingExtension;
-					}
+					count++;
+					defaultFileName = sceneFileName + "_" + count + sceneExportingExtension;
 				}
 			}
 			await UniTask.SwitchToMainThread();
