@@ -330,6 +330,11 @@ namespace CalriNia.ARES.Systems.SceneManagement
                 deletionInfo.HasFoundDirectory = exists;
                 await RemoveModelAsync(deletionInfo);
             }
+            else
+            {
+                deletionInfo.HasFoundDirectory = false;
+                await RemoveModelAsync(deletionInfo);
+            }
         }
 
         /// <summary>
