@@ -111,6 +111,7 @@ namespace CalriNia.ARES.Systems.SceneManagement
             }
 
             _progress = progress;
+            SetButtons();
 
             _progressAnchor.localScale = new Vector3(_progress, 1f, 1f);
         }
