@@ -1316,7 +1316,8 @@ namespace CalriNia.ARES.Systems.SceneManagement
                 }
             }
 
-            return false;
+            _cadDirectory = parentDir;
+            return true;
         }
 
         /// <summary>
