@@ -44,6 +44,7 @@ namespace CalriNia.ARES.Systems.SpatialAwareness.ImageTracking
         private AudioSource _animationAudioSource;
 
         private bool _isFocused;
+        private Coroutine _timerCoroutine;
         private Transform _imageTarget;
         private Collider _collider;
 
@@ -125,11 +126,11 @@ namespace CalriNia.ARES.Systems.SpatialAwareness.ImageTracking
             // Gaze ray from the main camera, limited to 100 units.
             var ray = new Ray(CameraCache.Main.transform.position, CameraCache.Main.transform.forward);
 
-            if (RayCast.RayCast(ray, 100, out var rayCastHit))
+            if (RayCast.RayCast(ray, 100, out var rayCastHit) && gameObject == rayCastHit.HitObject.gameObject)
             {
                 // Starts only on the transition into focus, so a steady hit does not restart the
                 // timer each frame.
-                if (gameObject == rayCastHit.HitObject.gameObject && !_isFocused)
+                if (!_isFocused)
                 {
                     _isFocused = true;
                     StartAnimation();
@@ -145,7 +146,12 @@ namespace CalriNia.ARES.Systems.SpatialAwareness.ImageTracking
             }
             
             transform.position = _imageTarget.transform.position;
-            transform.localScale = _imageTarget.localScale;
+            transform.localScale = transform.parent != null
+                ? new Vector3(
+                    _imageTarget.lossyScale.x/transform.parent.lossyScale.x,
+                    _imageTarget.lossyScale.y/transform.parent.lossyScale.y,
+                    _imageTarget.lossyScale.z/transform.parent.lossyScale.z)
+                : _imageTarget.lossyScale;
             transform.rotation = _imageTarget.rotation;
         }
         
@@ -169,7 +175,7 @@ namespace CalriNia.ARES.Systems.SpatialAwareness.ImageTracking
                     _animationAudioSource.Play();
                 }
 
-                StartCoroutine(TimerCoroutine());
+                _timerCoroutine = StartCoroutine(TimerCoroutine());
                 ScanningStateChanged?.Invoke(true);
         }
         
@@ -177,7 +183,11 @@ namespace CalriNia.ARES.Systems.SpatialAwareness.ImageTracking
         {
             // Raised before anything else, so listeners stop sampling first.
             ScanningStateChanged?.Invoke(false);
-            StopCoroutine(TimerCoroutine());
+            if (_timerCoroutine != null)
+            {
+                StopCoroutine(_timerCoroutine);
+                _timerCoroutine = null;
+            }
             _animationInterrupted = true;
             if (_animator != null)
             {
@@ -204,6 +214,7 @@ namespace CalriNia.ARES.Systems.SpatialAwareness.ImageTracking
             {
                 _animationComplete = true;
             }
+            _timerCoroutine = null;
             // StopAnimation raises ScanningStateChanged(false) before the finish event, so
             // listeners see scanning end first.
             StopAnimation();
