@@ -112,6 +112,10 @@ namespace CalriNia.ARES.Systems.Tools.BoundingBoxWidget
                 UnityEngine.Object.Destroy(gameObject.GetComponent<ConstraintManager>());
                 if (_positionHelper != null)
                 {
+                    if (rigRoot != null)
+                    {
+                        rigRoot.SetParent(_transform);
+                    }
                     UnityEngine.Object.Destroy(_positionHelper);
                 }
                 UnityEngine.Object.Destroy(this);
@@ -338,9 +342,11 @@ namespace CalriNia.ARES.Systems.Tools.BoundingBoxWidget
 
             var helperTransform = _positionHelper.transform;
 
-            // Setting Transform.parent keeps the world pose, so the helper ends beside the model
-            // without moving.
+            // The helper is placed at the bounds centre in the model's local space, then becomes
+            // its sibling; setting Transform.parent keeps the world pose.
             helperTransform.parent = _transform;
+            helperTransform.localPosition = _boundsControl.TargetBounds.center;
+            helperTransform.rotation = _transform.rotation;
             helperTransform.parent = _currentParent;
             _transform.parent = helperTransform;
         }
