@@ -118,7 +118,8 @@ namespace CalriNia.ARES.Systems.Tools.HandCapture
 
             FileInfo[] files = await AsyncFileIOUtil.GetFilesInDirectoryAsyncTask(directory.FullSystemPath);
 
-            // There is no switch back to the main thread, so onUpdated runs off the main thread.
+            // Switch back to the main thread so onUpdated runs on the main thread.
+            await UniTask.SwitchToMainThread();
             onUpdated.Invoke(files.ToFilePaths().ToList());
         }
 
