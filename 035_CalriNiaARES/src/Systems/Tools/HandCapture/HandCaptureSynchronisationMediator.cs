@@ -250,13 +250,14 @@ namespace CalriNia.ARES.Systems.Tools.HandCapture
 
         private void BindObjectToNetworkId(Dictionary<string, uint> objectIdToNetworkIdMap)
         {
-            List<uint> networkIds = objectIdToNetworkIdMap.Values.ToList();
-
-            List<GameObject> objects =
+            List<HandSnapshot> matchedSnapshots =
                 _handCapturePanelGUIMediator.HandSnapshotList
                     .Where(i => objectIdToNetworkIdMap.Keys.Contains(i.HandId))
-                    .Select(j => j.gameObject)
                     .ToList();
+
+            List<uint> networkIds = matchedSnapshots.Select(i => objectIdToNetworkIdMap[i.HandId]).ToList();
+
+            List<GameObject> objects = matchedSnapshots.Select(j => j.gameObject).ToList();
 
             _multiUserService.RegisterNewNetworkIds(objects, networkIds);
         }
