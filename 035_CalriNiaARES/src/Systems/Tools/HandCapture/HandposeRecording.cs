@@ -412,6 +412,10 @@ namespace CalriNia.ARES.Systems.Tools.HandCapture
         {
             _deleteButton.OnClick.RemoveListener(OnHandCaptureDeleteButton);
             _playStopToggleButton.RemoveAllListeners();
+            if (_handPosePlayback != null)
+            {
+                _handPosePlayback.PlaybackStateChange -= HandPosePlayback_PlaybackStateChange;
+            }
         }
 
         private void Update()
