@@ -149,7 +149,7 @@ namespace CalriNia.ARES.Systems.Tools.ObjectAnimation
                 currentTimeNormalized = _currentAnimationState.normalizedTime;
             }
 
-            if (_isPlayerPaused)
+            if (_isPlayerPaused && _currentPlayingAnimationClip != null)
             {
                 // While paused the stored seconds are used, e.g. 1.5 s into a 6 s clip gives 0.25.
                 currentTimeNormalized = _lastPauseTime / _currentPlayingAnimationClip.length;
@@ -279,7 +279,7 @@ namespace CalriNia.ARES.Systems.Tools.ObjectAnimation
                 _currentAnimationState.normalizedTime = normalizedTime;
             }
 
-            if (_isPlayerPaused)
+            if (_isPlayerPaused && _currentPlayingAnimationClip != null)
             {
                 // Converts to seconds for the paused display and resume, e.g. 0.5 on a 4 s clip
                 // gives 2 s.
