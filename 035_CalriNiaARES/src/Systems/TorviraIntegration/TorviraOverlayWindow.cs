@@ -198,7 +198,7 @@ namespace CalriNia.ARES.Systems.TorviraIntegration
             // button.
             if (_buttons.ContainsKey(container.Type))
             {
-                Destroy(_buttons[container.Type]);
+                Destroy(_buttons[container.Type].gameObject);
                 _buttons.Remove(container.Type);
             }
 
