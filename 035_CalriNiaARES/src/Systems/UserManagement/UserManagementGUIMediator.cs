@@ -87,7 +87,7 @@ namespace CalriNia.ARES.Systems.UserManagement
             if (_userManagementService.UserAccountProperties.ContainsKey(typeof(IDisplayNameUserAccountProperty)))
             {
                 IDisplayNameUserAccountProperty displayName = _userManagementService.GetUserAccountProperty<IDisplayNameUserAccountProperty>(newUser);
-                ChangeDisplayName(displayName.Property.ToString(), false);
+                ChangeDisplayName(displayName.Property, false);
             }
             else{
                 ChangeDisplayName(newUser.Credentials.UserName, false);
@@ -121,7 +121,7 @@ namespace CalriNia.ARES.Systems.UserManagement
                 IDisplayNameUserAccountProperty displayName = _userManagementService.GetUserAccountProperty<IDisplayNameUserAccountProperty>(currentUser);
                 Debug.Log("UserAccountProperty: " + displayName.Property);
 
-                _GUIElementGUIController.SetDisplayName(displayName.Property.ToString());
+                _GUIElementGUIController.SetDisplayName(displayName.Property ?? "");
             }
         }
         
