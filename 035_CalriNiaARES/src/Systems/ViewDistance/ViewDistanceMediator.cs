@@ -61,7 +61,7 @@ namespace CalriNia.ARES.Systems.ViewDistance
                 {
                     SpawnClippingManager();
                 }
-                if (_viewDistanceClippingManager != null)
+                else if (_viewDistanceClippingManager != null)
                 {
                     // Reapplies the stored enabled state after returning to the local device.
                     _viewDistanceClippingManager.ShowClipping(_isViewDistanceEnabled);
