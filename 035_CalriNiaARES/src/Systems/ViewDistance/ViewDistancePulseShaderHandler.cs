@@ -112,7 +112,7 @@ namespace CalriNia.ARES.Systems.ViewDistance
             {
                 return;
             }
-            // Captured once per enable. Only its alpha is changed afterwards.
+            // Captured once per enable. A glow pulse replaces it with the glow colour.
             currentColor = surfaceMat.GetColor(paramName2);
 
             if (AutoStart)
@@ -158,6 +158,7 @@ namespace CalriNia.ARES.Systems.ViewDistance
 
             if (isUseParame2)
             {
+                currentColor = colorParame2;
                 surfaceMat.SetColor(paramName2,colorParame2);
             }
 
