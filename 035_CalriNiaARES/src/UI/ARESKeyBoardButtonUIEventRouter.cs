@@ -25,7 +25,7 @@ namespace CalriNia.ARES.UI
 
         public void OnTouchCompleted(HandTrackingInputEventData eventData)
         {
-            _touchUP = true;
+            _touchUP = false;
         }
 
         public void OnTouchStarted(HandTrackingInputEventData eventData)
