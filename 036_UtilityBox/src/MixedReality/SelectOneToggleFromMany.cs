@@ -34,11 +34,11 @@ namespace UtilityBox.MixedReality
         void Interactables_OnToggleButtonClick(Interactable clickedButton)
         {
             var selectButtonIndex = _interactableButtons.IndexOf(clickedButton);
-            // A click that leaves the button untoggled reports index 0.
-            selectButtonIndex = clickedButton.IsToggled == false ? 0 : selectButtonIndex;//safe-guide: if original selected toggle button is selected again, then reset back to the first button (user cannot not select the toggle button)
+            // A click that leaves the button untoggled reports the default index.
+            selectButtonIndex = clickedButton.IsToggled == false ? _defaultSelectedButtonIndex : selectButtonIndex;//safe-guide: if original selected toggle button is selected again, then reset back to the default button (user cannot not select the toggle button)
 
             SelectButton(selectButtonIndex);
-            OnToggleChangedEvent?.Invoke(clickedButton, selectButtonIndex);
+            OnToggleChangedEvent?.Invoke(_selectedButton, selectButtonIndex);
         }
 
         void SelectButton(int buttonIndex)
