@@ -88,7 +88,7 @@ namespace UtilityBox.MixedReality
 
         void SetButtonIconMaterial(bool isToggleOn)
         {
-            var targetMaterial = isToggleOn ? _toggleOffIconMaterial : _toggleOnIconMaterial;
+            var targetMaterial = isToggleOn ? _toggleOnIconMaterial : _toggleOffIconMaterial;
 
             if (_button == null)
             {
