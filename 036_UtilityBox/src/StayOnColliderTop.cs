@@ -31,9 +31,12 @@ namespace UtilityBox
             GetCollider();
             GetTargetObject();
 
-            // Places the target on the collider before the first Update. This needs both the
-            // collider and the target after the fallbacks above.
-            _targetObject.transform.position = _targetCollider.transform.position;
+            // Places the target on the collider, if there is one after the fallbacks above, before
+            // the first Update.
+            if (_targetCollider != null)
+            {
+                _targetObject.transform.position = _targetCollider.transform.position;
+            }
             GetCamera();
         }
 
@@ -78,7 +81,7 @@ namespace UtilityBox
 
         void GetTargetObject()
         {
-            if (_targetObject is null)
+            if (_targetObject == null)
             {
                 _targetObject = gameObject;
             }
