@@ -565,22 +565,21 @@ public class ModelData_Model : IDisposable {
     }
 
     private bool SwigDirectorMethodVisitEnter__SWIG_0(IntPtr theAssembly) {
-      // The cast to ModelData_SceneGraphElement makes the call go to the abstract
-      // VisitEnter(ModelData_SceneGraphElement). Without it, overload resolution would pick
-      // VisitEnter(ModelData_Assembly), and assemblies would not reach the combined handler.
-      return VisitEnter((ModelData_SceneGraphElement)((theAssembly == IntPtr.Zero) ? null : new ModelData_Assembly(theAssembly, true)));
+      // Overload resolution picks VisitEnter(ModelData_Assembly), so the subclass override of the
+      // typed method receives the assembly.
+      return VisitEnter((theAssembly == IntPtr.Zero) ? null : new ModelData_Assembly(theAssembly, true));
     }
 
     private void SwigDirectorMethodVisitLeave__SWIG_0(IntPtr theAssembly) {
-      VisitLeave((ModelData_SceneGraphElement)((theAssembly == IntPtr.Zero) ? null : new ModelData_Assembly(theAssembly, true)));
+      VisitLeave((theAssembly == IntPtr.Zero) ? null : new ModelData_Assembly(theAssembly, true));
     }
 
     private bool SwigDirectorMethodVisitEnter__SWIG_1(IntPtr theInstance) {
-      return VisitEnter((ModelData_SceneGraphElement)((theInstance == IntPtr.Zero) ? null : new ModelData_Instance(theInstance, true)));
+      return VisitEnter((theInstance == IntPtr.Zero) ? null : new ModelData_Instance(theInstance, true));
     }
 
     private void SwigDirectorMethodVisitLeave__SWIG_1(IntPtr theInstance) {
-      VisitLeave((ModelData_SceneGraphElement)((theInstance == IntPtr.Zero) ? null : new ModelData_Instance(theInstance, true)));
+      VisitLeave((theInstance == IntPtr.Zero) ? null : new ModelData_Instance(theInstance, true));
     }
 
     private bool SwigDirectorMethodVisitEnter__SWIG_2(IntPtr theElement) {
