@@ -50,6 +50,20 @@ namespace Tests.Absorber
         }
 
         [Fact]
+        public void APolygonWithAHoleIsKeptByItsOuterRingAndExportsAgain()
+        {
+            const string yard =
+                "{\"type\":\"FeatureCollection\",\"features\":[{\"type\":\"Feature\",\"properties\":{\"id\":\"9\",\"name\":\"Yard\"}," +
+                "\"geometry\":{\"type\":\"Polygon\",\"coordinates\":[[[0.0,0.0],[0.009,0.0],[0.009,0.009],[0.0,0.009],[0.0,0.0]]," +
+                "[[0.003,0.003],[0.006,0.003],[0.006,0.006],[0.003,0.003]]]}}]}";
+            var collection = NetTopologySuiteExtensions.Deserialize(yard).ToDynamicFeatureCollection();
+            Assert.Equal(5, collection.Values.Single().Geometry.Positions.Length);
+
+            var json = Await(collection.Values.ToGeoJsonString(CancellationToken.None));
+            Assert.Equal(collection.Keys, NetTopologySuiteExtensions.Deserialize(json).ToDynamicFeatureCollection().Keys);
+        }
+
+        [Fact]
         public void ActiveFeaturesAreReadFromTheLiveStream()
         {
             const string json = "{\"features\":[" +
