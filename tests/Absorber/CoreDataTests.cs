@@ -100,6 +100,23 @@ namespace Tests.Absorber
             Assert.Equal("http://127.0.0.1:8080/wcs?coverage=dem&subset=Long(10,11)&subset=Lat(50,51)&subsettingcrs=epsg:4326&SCALESIZE=i(64),j(64)",
                 wcs.Format(box));
         }
+
+        [Fact]
+        public void TileUrlTemplatesWriteTheBoxWithDecimalPointsInACommaCulture()
+        {
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                var box = new GeoBoundingBox(new LatLon(50.5, 10.25), new LatLon(51, 11));
+                Assert.Contains("&bbox=10.25,50.5,11,51&", new WmsUrlTemplateFormatter("http://127.0.0.1:8080/wms?layers=dem", 256, null).Format(box));
+                Assert.Contains("&subset=Long(10.25,11)&subset=Lat(50.5,51)&", new WcsUrlTemplateFormatter("http://127.0.0.1:8080/wcs?coverage=dem", 64).Format(box));
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+            }
+        }
             [Fact]
         public void NetcodeProfilerCountsTheBytesOfEachNamedSample()
         {
