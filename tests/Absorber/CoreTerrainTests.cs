@@ -56,6 +56,22 @@ namespace Tests.Absorber
             Assert.Null(Await(QuantizedMeshLoader.LoadMeshAsync(cut, CancellationToken.None)));
         }
 
+        // Hands out at most 4 bytes a read, as a network or decompressing stream may.
+        private sealed class TrickleStream : MemoryStream
+        {
+            public TrickleStream(byte[] data) : base(data) { }
+            public override int Read(byte[] buffer, int offset, int count) => base.Read(buffer, offset, System.Math.Min(count, 4));
+            public override int Read(System.Span<byte> buffer) => base.Read(buffer[..System.Math.Min(buffer.Length, 4)]);
+        }
+
+        [Fact]
+        public void AQuantizedMeshTileArrivingInSmallReadsLoadsWhole()
+        {
+            var mesh = Await(QuantizedMeshLoader.LoadMeshAsync(new TrickleStream(QuantizedMeshTile().ToArray()), CancellationToken.None));
+            Assert.NotNull(mesh);
+            Assert.Equal(new[] { 2, 1, 0 }, mesh.Value.GetTriangleData());
+        }
+
         private static MemoryStream Tiff16(int width, int height, bool tiled, System.Action<Tiff> write)
         {
             var stream = new MemoryStream();
