@@ -245,6 +245,34 @@ namespace Tests.Ares
             }
         }
 
+        /// <summary>
+        /// The object animation panel is open while a model with animations comes in: its object drop-down is filled again, and
+        /// picking the model there runs the choice once.
+        /// </summary>
+        [Fact]
+        public void PickingAnObjectInTheRefilledObjectDropDownRunsTheChoiceOnce()
+        {
+            Assert.True(_app.AllServicesInitialized);
+            HandMenuBar.OpenTool(_app, ContentCreationMode.ObjectAnimation);
+            var objects = Object.FindObjectOfType<ObjectAnimationPanel>().GetComponentInChildren<CanvasRegularDropDown>(true);
+            var chosen = 0;
+            void OnChosen(DropDownItemContainer item, int index) => chosen++;
+            objects.OnDropDownListItemSelected += OnChosen;
+            var model = ImportedModel.Import(_app, "animated", AnimatedGltf());
+            try
+            {
+                Assert.True(_app.Session.TickUntil(() => objects.RegularDropDownContainer.DropDownItems.Single().Text == "animated", 5));
+                HandMenuBar.Choose(_app, objects, "animated");
+                Assert.Equal(1, chosen);
+            }
+            finally
+            {
+                objects.OnDropDownListItemSelected -= OnChosen;
+                HandMenuBar.CloseTools(_app);
+                _app.Session.InFrame(() => _app.Session.SceneComponent<SceneViewManager>().DeleteModel(model));
+            }
+        }
+
         /// <summary>The pump of the tests with two animations of its cover, of 2 s each: "Open" lifts it by a metre, "Close" lowers it.</summary>
         private static string AnimatedGltf()
         {
