@@ -61,6 +61,43 @@ namespace Tests.Ares
             }
         }
 
+        /// <summary>A flat plate (a square of 1 m with no height) as the element: its generation comes to an outcome.</summary>
+        [Fact]
+        public void GeneratingForAFlatPlateComesToAnOutcome()
+        {
+            Assert.True(_app.AllServicesInitialized);
+            var manager = _app.Session.Container.Resolve<FlexiblePartsManager>();
+            var plate = new GameObject("Plate");
+            plate.AddComponent<MeshFilter>().sharedMesh = new Mesh
+            {
+                vertices = new[] { new Vector3(-0.5f, 0, -0.5f), new Vector3(0.5f, 0, -0.5f), new Vector3(0.5f, 0, 0.5f), new Vector3(-0.5f, 0, 0.5f) },
+                triangles = new[] { 0, 2, 1, 0, 3, 2 },
+            };
+            plate.AddComponent<MeshRenderer>();
+            var hierarchy = CalnoDex.GetService<IHierarchyService>();
+            var build = hierarchy.CreateTreeFromTransform(plate.transform, false).AsTask();
+            Assert.True(_app.Session.TickUntil(() => build.IsCompleted, 10));
+            var element = hierarchy.GetAllElementsFromAllTrees().First(e => e.ModelNode == plate.transform);
+
+            var states = new List<(FlexiblePartGenerationState state, GameObject wire)>();
+            void OnState(FlexiblePartGenerationState state, bool? success, HierarchyTreeElement target, GameObject wire) => states.Add((state, wire));
+            manager.GenerationStateUpdated += OnState;
+            try
+            {
+                manager.TargetObject = element;
+                _app.Session.InFrame(manager.GenerateAsync);
+                Assert.True(_app.Session.TickUntil(() => states.Count >= 2, 30));
+                Assert.NotEqual(FlexiblePartGenerationState.InProgress, states[^1].state);
+            }
+            finally
+            {
+                manager.GenerationStateUpdated -= OnState;
+                manager.TargetObject = null;
+                if (states.Count > 0 && states[^1].wire != null) Object.Destroy(states[^1].wire);
+                Object.Destroy(plate);
+            }
+        }
+
         /// <summary>
         /// A cable imported as a model (an octagonal rod 5 cm across and 1 m long): in the hierarchy window the user opens the property
         /// panel, picks the rod's row and the panel's flexible-parts tab and presses generate: the rod becomes flexible (a wire mesh along
