@@ -176,6 +176,55 @@ namespace Tests.Ares
             }
         }
 
+        /// <summary>
+        /// The rod made flexible, its reset asked for, then the cable above it selected while the question is open: confirming
+        /// resets the rod, whose wire goes and which can be generated again, not the cable.
+        /// </summary>
+        [Fact]
+        public void AResetConfirmedAfterAnotherElementIsSelectedResetsThePartItWasAskedFor()
+        {
+            Assert.True(_app.AllServicesInitialized);
+            var manager = _app.Session.Container.Resolve<FlexiblePartsManager>();
+            var model = ImportedModel.Import(_app, "rod-reset", RodGltf());
+            var (rod, cable) = (model.Part("Rod"), model.Part("Cable"));
+            var states = new List<(FlexiblePartGenerationState state, bool? success, HierarchyTreeElement target, GameObject wire)>();
+            void OnState(FlexiblePartGenerationState state, bool? success, HierarchyTreeElement target, GameObject wire) => states.Add((state, success, target, wire));
+            var shown = new List<ICalriNiaNotificationContainer>();
+            System.Action<ICalriNiaNotificationContainer> onShown = shown.Add;
+            var notifications = CalnoDex.GetService<ICalriNiaNotificationService>();
+            notifications.NotificationRequested += onShown;
+            manager.GenerationStateUpdated += OnState;
+            try
+            {
+                // (The rod's part leaves the import layer once the app has prepared the model.)
+                Assert.True(_app.Session.TickUntil(() => rod.ModelNode.gameObject.layer == LayerMask.NameToLayer("Default"), 10));
+                manager.TargetObject = rod;
+                _app.Session.InFrame(manager.GenerateAsync);
+                Assert.True(_app.Session.TickUntil(() => states.Count >= 2, 60));
+                _app.Session.Tick(30);
+                var wire = states[^1].wire;
+                Assert.Equal((FlexiblePartGenerationState.Generated, true), (states[^1].state, states[^1].success));
+
+                _app.Session.InFrame(manager.Reset);
+                Assert.True(_app.Session.TickUntil(() => shown.OfType<ARESConfirmationNotificationContainer>().Any(), 5));
+                manager.TargetObject = cable;
+                _app.Session.InFrame(shown.OfType<ARESConfirmationNotificationContainer>().Last().ButtonContainer[0].NotificationCallbackAction);
+                _app.Session.Tick(5);
+                Assert.True(wire == null);
+                Assert.Equal((FlexiblePartGenerationState.NotGenerated, true, rod), (states[^1].state, states[^1].success, states[^1].target));
+                manager.TargetObject = rod;
+                Assert.True(manager.CanGenerateFlexiblePart());
+            }
+            finally
+            {
+                notifications.NotificationRequested -= onShown;
+                manager.GenerationStateUpdated -= OnState;
+                manager.TargetObject = null;
+                _app.Session.InFrame(() => _app.Session.SceneComponent<SceneViewManager>().DeleteModel(model));
+                _app.Session.TickUntil(() => model.LocalModelData.Roots[0] == null, 10);
+            }
+        }
+
         /// <summary>The glTF file of a rod along y: an octagonal prism (corners 2.5 cm from its axis, 1 m long) with its end caps, the
         /// ends' centres its first and last vertex.</summary>
         static string RodGltf()
