@@ -60,5 +60,47 @@ namespace Tests.AresShell
                 System.IO.File.Delete(file);
             }
         }
+
+        [Fact]
+        public void AFolderPickedWhileAnotherIsStillListingShowsOnlyItsOwnRows()
+        {
+            Assert.True(_app.AllServicesInitialized);
+            var welcome = _app.Session.Container.Resolve<WelcomePanelMediator>();
+            Assert.True(_app.Session.WaitUntilInitialized(welcome));
+            var viewModel = Object.FindObjectOfType<SceneMonoInstaller>().WelcomePanelViewModel;
+            // A folder of six folders, listed over frames, and a folder of one.
+            var many = new CalriNia.Services.FileIOService.CalriNiaDirectory(@"root\persistentpath\browse-many");
+            var one = new CalriNia.Services.FileIOService.CalriNiaDirectory(@"root\persistentpath\browse-one");
+            for (int i = 0; i < 6; i++) System.IO.Directory.CreateDirectory(System.IO.Path.Combine(many.FullSystemPath, "m" + i));
+            System.IO.Directory.CreateDirectory(System.IO.Path.Combine(one.FullSystemPath, "o"));
+            _app.Session.InFrame(() => viewModel.ImportModelCommand.Execute());
+            _app.Session.Tick();
+            var browser = Object.FindObjectOfType<CalriNiaFileBrowser>();
+            try
+            {
+                var element = browser.FileBrowserGuiElement;
+                // The opening listing ends first, so each fill counted below is one the picks start.
+                var spinner = (GameObject)CalriNia.Player.Ares.SerializedData.Get(element, "_fileLoadingAnimation");
+                Assert.True(_app.Session.TickUntil(() => !spinner.activeSelf, 5));
+                int filling = 0;
+                element.OneFileLoadedAndReady += (done, _) => filling += done ? -1 : 1;
+                // Licensed, the browser lets the user switch folders (demo mode disables it).
+                browser.DisableSwitchDirectories = false;
+                var actions = (FileBrowserGUIActions)browser.SetGuiActions();
+                _app.Session.InFrame(() => actions.PickDirectory(many));
+                _app.Session.Tick();
+                _app.Session.InFrame(() => actions.PickDirectory(one));
+                Assert.True(_app.Session.TickUntil(() => filling <= 0, 10));
+                Assert.Equal(new[] { "o" }, System.Linq.Enumerable.Select(element.CurrentContent, row => row.FileIOElement.DisplayName));
+            }
+            finally
+            {
+                _app.Session.InFrame(browser.CloseGUI);
+                _app.Session.Tick();
+                if (Object.FindObjectOfType<WelcomePanel>() != null) _app.Session.InFrame(welcome.CloseWelcomePanel);
+                System.IO.Directory.Delete(many.FullSystemPath, true);
+                System.IO.Directory.Delete(one.FullSystemPath, true);
+            }
+        }
     }
 }
