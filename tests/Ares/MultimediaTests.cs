@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using CalriNia.VeldeLin.Core.Application;
 using CalriNia.ARES.Systems.FileBrowser;
 using CalriNia.ARES.Systems.MultimediaTool;
 using CalriNia.ARES.Systems.MultimediaTool.ImagePlayer;
@@ -52,6 +53,41 @@ namespace Tests.Ares
             {
                 _app.Session.InFrame(multimedia.DeleteAllMediaItems);
                 _app.Session.InFrame(multimedia.CloseGUI);
+            }
+        }
+
+        [Fact]
+        public void ASavedPortraitImageWithAnUppercaseExtensionGetsItsImagePlayerWhereSavedAndFitsWhenTurned()
+        {
+            Assert.True(_app.AllServicesInitialized);
+            var multimedia = Object.FindObjectOfType<MultimediaToolGUIMediator>();
+            Assert.True(_app.Session.WaitUntilInitialized(multimedia));
+            // A 1 x 2 pixel PNG.
+            string image = Path.Combine(_app.Root, "PORTRAIT.PNG");
+            File.WriteAllBytes(image, System.Convert.FromBase64String(
+                "iVBORw0KGgoAAAANSUhEUgAAAAEAAAACCAYAAACZgbYnAAAAEElEQVR4nGP4z8DwnwFEAAAT9gP9uKbxygAAAABJRU5ErkJggg=="));
+            var root = CalnoDex.AppWorldService.MultimediaRoot.transform;
+            var rootPosition = root.localPosition;
+            try
+            {
+                _app.Session.InFrame(multimedia.OpenGUI);
+                // The saved pose is relative to the multimedia root, which stands away from the world's origin here.
+                _app.Session.InFrame(() => root.localPosition = rootPosition + new Vector3(1, 0, 0));
+                var saved = new MultimediaSaveDataItem { Path = image, OriginalPath = image, IsOpen = true, Position = new Vector3(0, 1, 2), Rotation = Quaternion.identity };
+                _app.Session.InFrame(() => multimedia.LoadSavedData(new List<MultimediaSaveDataItem> { saved }));
+                var player = Object.FindObjectOfType<ImageReaderUI>();
+                Assert.NotNull(player);
+                Assert.Equal(new Vector3(0, 1, 2), player.transform.localPosition);
+
+                // Turned by 90 degrees, the portrait image is scaled by its aspect (1/2) to fit where it stood.
+                _app.Session.InFrame(player.OnRotate);
+                Assert.Equal(0.5f, player.transform.Find("_viewerPanelObject").localScale.x, 4);
+            }
+            finally
+            {
+                _app.Session.InFrame(multimedia.DeleteAllMediaItems);
+                _app.Session.InFrame(multimedia.CloseGUI);
+                _app.Session.InFrame(() => root.localPosition = rootPosition);
             }
         }
     }
