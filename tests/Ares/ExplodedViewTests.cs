@@ -61,5 +61,45 @@ namespace Tests.Ares
                 _app.Session.Tick(2);
             }
         }
+
+        /// <summary>Exploded towards +x only (the x drop-down's positive choice), reset, then the reset undone: each part stands where
+        /// the explosion had put it.</summary>
+        [Fact]
+        public void UndoingTheResetOfAnExplosionTowardsPlusXPutsEachPartBackWhereItWasExploded()
+        {
+            Assert.True(_app.AllServicesInitialized);
+            var model = ImportedModel.Pump(_app);
+            var (housing, cover) = (model.Part("Housing").ModelNode, model.Part("Cover").ModelNode);
+            var (housingLocal, coverLocal) = (housing.localPosition, cover.localPosition);
+            var history = CalnoDex.GetService<ICalriNiaUserActionsHistoryService>();
+            var hand = new RightHand(_app);
+            try
+            {
+                HandMenuBar.Press(_app, "interactionMenuAction_RightHand");
+                _app.Session.Click(Object.FindObjectOfType<ObjectInteractionPanel>().gameObject.Button("_selectAllButton"));
+                HandMenuBar.OpenTool(_app, ContentCreationMode.Explosion);
+                var panel = Object.FindObjectOfType<ExplosionGUIPanel>();
+                HandMenuBar.Choose(_app, panel.transform.Find("_xDirectionDropdown").GetComponent<CalriNia.ARES.GlobalGUI.DropDowns.CanvasRegularDropDown>(), "OnlyPositive");
+                var slider = panel.transform.Find("_factorSlider_attached").GetComponentInChildren<PinchSlider>();
+                hand.Drag(slider.gameObject, slider.SliderTrackDirection);
+                var (housingExploded, coverExploded) = (housing.position, cover.position);
+                // Towards +x only: the housing, left of the centre, moves right too.
+                Assert.True(housing.localPosition.x > housingLocal.x, housing.localPosition.ToString());
+
+                _app.Session.Click(panel.gameObject.Button("_resetButton"));
+                _app.Session.InFrame(history.Undo);
+                Assert.True(Vector3.Distance(housingExploded, housing.position) < 1e-4f, housing.position.ToString());
+                Assert.True(Vector3.Distance(coverExploded, cover.position) < 1e-4f, cover.position.ToString());
+            }
+            finally
+            {
+                hand.Dispose();
+                HandMenuBar.CloseTools(_app);
+                while (history.CanUndo) _app.Session.InFrame(history.Undo);
+                (housing.localPosition, cover.localPosition) = (housingLocal, coverLocal);
+                _app.Session.Container.Resolve<CalriNia.ARES.Systems.SceneManagement.SceneChangedObjectManager>().Reset();
+                _app.Session.Tick(2);
+            }
+        }
     }
 }
