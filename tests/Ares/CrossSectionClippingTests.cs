@@ -55,5 +55,31 @@ namespace Tests.Ares
                     CrossSectionType.Plane, ClippingSide.Outside, Vector3.zero, Quaternion.identity, Vector3.one, false));
             }
         }
+
+        [Fact]
+        public void ABoxSwitchedOnAgainWhereItWasSwitchedOffClipsThere()
+        {
+            Assert.True(_app.AllServicesInitialized);
+            var visualizer = _app.Session.SceneComponent<ObjectVisualizer>();
+            var modelMaterial = ImportedModel.Pump(_app).Part("Cover").ModelNode.GetComponent<Renderer>().sharedMaterial;
+            try
+            {
+                visualizer.SetValueToNoModeSpecificVisualizer(new CrossSectionVisualizeSetupContainer(
+                    CrossSectionType.Box, ClippingSide.Outside, new Vector3(1, 2, 3), Quaternion.identity, new Vector3(2, 4, 6)));
+                // Switched off at the origin, then on again there.
+                visualizer.SetValueToNoModeSpecificVisualizer(new CrossSectionVisualizeSetupContainer(
+                    CrossSectionType.Box, ClippingSide.Outside, Vector3.zero, Quaternion.identity, Vector3.one, false));
+                visualizer.SetValueToNoModeSpecificVisualizer(new CrossSectionVisualizeSetupContainer(
+                    CrossSectionType.Box, ClippingSide.Outside, Vector3.zero, Quaternion.identity, Vector3.one));
+                Assert.Equal(1f, modelMaterial.GetFloat("_CLIPPING_BOX"));
+                Assert.Equal(new Vector4(0.5f, 0.5f, 0.5f, 0), modelMaterial.GetVector("_ClipBoxSize"));
+                Assert.True(Vector3.Distance(Vector3.zero, modelMaterial.GetMatrix("_ClipBoxInverseTransform").MultiplyPoint(Vector3.zero)) < 1e-4f);
+            }
+            finally
+            {
+                visualizer.SetValueToNoModeSpecificVisualizer(new CrossSectionVisualizeSetupContainer(
+                    CrossSectionType.Box, ClippingSide.Outside, Vector3.zero, Quaternion.identity, Vector3.one, false));
+            }
+        }
     }
 }
