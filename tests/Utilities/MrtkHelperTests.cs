@@ -80,6 +80,32 @@ namespace Tests.Utilities
         }
 
         [Fact]
+        public void RadioGroup_ClickingTheSelectedToggleReportsTheDefaultToggle()
+        {
+            var group = new GameObject("Group");
+            group.SetActive(false);
+            var buttons = new Interactable[3];
+            for (var i = 0; i < buttons.Length; i++)
+            {
+                buttons[i] = new GameObject("Toggle" + i).AddComponent<Interactable>();
+                buttons[i].NumOfDimensions = 2;
+                buttons[i].transform.SetParent(group.transform, false);
+            }
+            var radio = group.AddComponent<SelectOneToggleFromMany>();
+            SetField(radio, "_interactableButtons", buttons);
+            SetField(radio, "_defaultSelectedButtonIndex", 1);
+            group.SetActive(true);
+            var changes = new List<(Interactable, int)>();
+            radio.OnToggleChangedEvent += (button, index) => changes.Add((button, index));
+            radio.Initialize(2, false);
+
+            // The selected toggle clicked again turns off: the group and the event both go back to the default toggle.
+            buttons[2].TriggerOnClick();
+            Assert.Equal(new[] { false, true, false }, System.Array.ConvertAll(buttons, b => b.IsToggled));
+            Assert.Equal(new[] { (buttons[1], 1) }, changes);
+        }
+
+        [Fact]
         public void StayOnMeshTop_SitsOnTheBoundsTopAtTheCameraSideAndFacesTheCamera()
         {
             var camera = new GameObject("Main Camera") { tag = "MainCamera" };
