@@ -380,12 +380,6 @@ namespace _Absorber.Infrastructure.Managers.Device
             }
             data.Dispose();
 
-            var val2 = _devicesAwaitingBuild.FirstOrDefault(x => x.Key == deviceId).Key;
-            if (val2 != null)
-            {
-                _devicesAwaitingBuild.Remove(val2);
-            }
-            
             var cQueue = _deviceCreationQueue.Where(x => x.Item1.deviceId != deviceId).ToList();
             if (_deviceCreationQueue.Count != cQueue.Count)
             {
