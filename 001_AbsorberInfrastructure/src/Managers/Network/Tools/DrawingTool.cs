@@ -58,7 +58,6 @@ namespace _Absorber.Infrastructure.Managers.Network.Tools
         }
 
         NetworkList<NetworkDrawingContainer> clientDrawingList;
-        private ulong? _forwardedSenderId;
         protected DrawnObject _currentDrawnObject = null;
 
         protected virtual void Awake()
@@ -113,15 +112,7 @@ namespace _Absorber.Infrastructure.Managers.Network.Tools
             // at its bare lat/long.
             Location mapCenter = MonoBehaviourSingleton<LocationMapService>.Instance.GetSurfaceLocationAtLocation(center);
 
-            _forwardedSenderId = param.Receive.SenderClientId;
-            try
-            {
-                GenerateDrawing_ServerRpc(drawingColor, size, mapCenter.ToNetworkLocation(), param);
-            }
-            finally
-            {
-                _forwardedSenderId = null;
-            }
+            GenerateDrawing(drawingColor, size, mapCenter.ToNetworkLocation(), param.Receive.SenderClientId);
         }
 
         /// <summary>
@@ -129,6 +120,11 @@ namespace _Absorber.Infrastructure.Managers.Network.Tools
         /// </summary>
         [Rpc(SendTo.Server, DeferLocal = false, RequireOwnership = false)]
         public void GenerateDrawing_ServerRpc(Color drawingColor, float size, NetworkLocation centerPoint, RpcParams param = default)
+        {
+            GenerateDrawing(drawingColor, size, centerPoint, param.Receive.SenderClientId);
+        }
+
+        private void GenerateDrawing(Color drawingColor, float size, NetworkLocation centerPoint, ulong senderId)
         {
             // The prefab is instantiated before the locatable is built, so a null locatable leaves
             // this instance unspawned in the server scene.
@@ -152,14 +148,13 @@ namespace _Absorber.Infrastructure.Managers.Network.Tools
 
             drawnObject.SetOwner(locatable);
 
-            ulong id = _forwardedSenderId ?? param.Receive.SenderClientId;
             NetworkObjectReference drawingReference = no;
 
             // Each call adds another entry for the sender; nothing here removes an earlier entry
             // first.
             clientDrawingList.Add(new NetworkDrawingContainer
             {
-                clientId = id,
+                clientId = senderId,
                 networkObject = no
             });
 
@@ -167,7 +162,7 @@ namespace _Absorber.Infrastructure.Managers.Network.Tools
             drawnObject.PointSize.Value = size;
 
             // When the locatable is killed, the captured sender id and drawing remove its entry.
-            locatable.OnKill += _ => { DespawnDrawing(id, drawingReference); };
+            locatable.OnKill += _ => { DespawnDrawing(senderId, drawingReference); };
         }
 
         void DespawnDrawing(ulong ownerId, NetworkObjectReference drawingReference)
