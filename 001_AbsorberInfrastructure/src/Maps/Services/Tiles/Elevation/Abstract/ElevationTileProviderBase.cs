@@ -146,10 +146,6 @@ namespace _Absorber.Infrastructure.Maps.Services.Tiles.Elevation.Abstract
                         var elevationData = await request2Elevation.RunShader(RequestType, token);
                         using (elevationData)
                         {
-                            // The GPU conversion has finished with the texture by now, so it is
-                            // destroyed right away to free it before returning.
-                            Object.Destroy(texture);
-                            
                             if (token.IsCancellationRequested || elevationData is null) 
                                 return null;
                             
@@ -162,10 +158,11 @@ namespace _Absorber.Infrastructure.Maps.Services.Tiles.Elevation.Abstract
                         }
                     }
                     }
-                    catch
+                    finally
                     {
+                        // The GPU conversion has finished with the texture (or failed) by now, so
+                        // it is destroyed on every path before returning.
                         Object.Destroy(texture);
-                        throw;
                     }
                 }
             }
