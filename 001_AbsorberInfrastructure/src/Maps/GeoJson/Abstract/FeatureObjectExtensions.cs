@@ -86,7 +86,7 @@ namespace _Absorber.Infrastructure.Maps.GeoJson.Abstract {
       // A fill with no parsable fill-opacity gets a separate opacity of 0, while the colour itself
       // may still carry alpha.
       var fillOpacity = 0f;
-      if (propertyDict.TryGetValue<string>("fill-opacity", out var localFillOpacity) && float.TryParse(localFillOpacity, NumberStyles.Float, CultureInfo.InvariantCulture, out var intFillOpacity)) {
+      if (propertyDict.TryGetInvariantFloat("fill-opacity", out var intFillOpacity)) {
         fillOpacity = intFillOpacity;
       }
       return new FeatureVisualizerFillProperty(fill, fillOpacity);
@@ -95,7 +95,7 @@ namespace _Absorber.Infrastructure.Maps.GeoJson.Abstract {
     private static FeatureVisualizerStrokeProperty BuildStrokeProperty(IAttributesTable propertyDict) {
       var strokeColor = GetColorFromProperties(propertyDict, "stroke", "stroke-opacity");
       var strokeOpacity = 0.75f; // default stroke opacity
-      if (propertyDict.TryGetValue<string>("stroke-opacity", out var localStrokeOpacity) && float.TryParse(localStrokeOpacity, NumberStyles.Float, CultureInfo.InvariantCulture, out var intStrokeOpacity)) {
+      if (propertyDict.TryGetInvariantFloat("stroke-opacity", out var intStrokeOpacity)) {
         strokeOpacity = intStrokeOpacity;
       }
 
@@ -117,7 +117,7 @@ namespace _Absorber.Infrastructure.Maps.GeoJson.Abstract {
         // A hex or named colour keeps its own alpha unless a numeric opacity value overrides it.
         if (ColorUtility.TryParseHtmlString(lineColor, out var parsedColor)) {
           color = parsedColor;
-          if (obj.TryGetValue<string>(opacityKey, out var localFillOpacity) && float.TryParse(localFillOpacity, NumberStyles.Float, CultureInfo.InvariantCulture, out var parsedOpacity)) {
+          if (obj.TryGetInvariantFloat(opacityKey, out var parsedOpacity)) {
             color.a = parsedOpacity;
           }
         }else if (ColorRegex.IsMatch(lineColor)) {
@@ -129,7 +129,7 @@ namespace _Absorber.Infrastructure.Maps.GeoJson.Abstract {
 
           color = new Color(red, green, blue, alpha); // RGBA color
 
-          if (obj.TryGetValue<string>(opacityKey, out var localOpacity) && float.TryParse(localOpacity, NumberStyles.Float, CultureInfo.InvariantCulture, out var opacity)) {
+          if (obj.TryGetInvariantFloat(opacityKey, out var opacity)) {
             color.a = opacity;
           }
         }
@@ -143,6 +143,15 @@ namespace _Absorber.Infrastructure.Maps.GeoJson.Abstract {
       }
 
       return color;
+    }
+
+    /// <summary>
+    /// True when the key holds a string that parses as a float in the invariant culture (so "0.5",
+    /// never "0,5"); the value is only meaningful when this returns true.
+    /// </summary>
+    private static bool TryGetInvariantFloat(this IAttributesTable obj, string key, out float value) {
+      value = 0f;
+      return obj.TryGetValue<string>(key, out var text) && float.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out value);
     }
 
     #endregion
