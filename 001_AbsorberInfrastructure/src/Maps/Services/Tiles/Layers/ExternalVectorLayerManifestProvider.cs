@@ -79,10 +79,9 @@ namespace _Absorber.Infrastructure.Maps.Services.Tiles.Layers
                 Logger.ZLogError(
                     $"Could not parse {definition.ServiceName}'s Uri, {formatter.FormatExample()}, into a valid uri string!!");
                 StateChanged?.Invoke(ServiceState.InternalError);
-                // Leaves both endpoints null, so a later load logs the failure and gives an empty
-                // list.
-                _manifestEndpoint = null;
-                _baseEndpoint = null;
+                // Both endpoints stay null (the failed TryCreate sets _baseEndpoint to null and
+                // _manifestEndpoint is not assigned), so a later load logs the failure and gives an
+                // empty list.
                 return;
             }
 
