@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.CompilerServices;
 using _Absorber.Infrastructure.Maps.Extensions;
+using _Absorber.Infrastructure.Maps.GeoJson.Impl;
 using _Absorber.Infrastructure.Maps.Region.Component;
 using JobIt.Runtime.Impl;
 using Unity.Collections;
@@ -64,26 +65,11 @@ namespace _Absorber.App.Utility{
                 _line.GetPositions(_points);
                 // Texture repeats along the line. A value of 5 with Scale 1 and width 0.5 gives 10
                 // repeats.
-                _xScale = CalculateTotalLength(_points) * Scale / _line.widthMultiplier;   
+                _xScale = LineFeatureObjectVisualizer.CalculateTotalLength(_points) * Scale / _line.widthMultiplier;   
             }
 
             _matInstance.mainTextureScale = new Vector2(_xScale, 1);
             _matInstance.mainTextureOffset = new Vector2(_offsetTimer, 1);
-        }
-
-        /// <summary>
-        /// Returns the total length of the line along its points. (0,0,0) and (4,3,0) give 5.
-        /// An empty array gives 0.
-        /// </summary>
-        private static float CalculateTotalLength(Vector3[] points)
-        {
-            float totalLength = 0f;
-            for (int i = 1; i < points.Length; i++)
-            {
-               totalLength += Vector3.Distance(points[i - 1], points[i]);
-            }
-
-            return totalLength;
         }
     }
 }

@@ -81,9 +81,10 @@ namespace _Absorber.Infrastructure.Maps.GeoJson.Impl
         }
 
         /// <summary>
-        /// Calculates the total length of the LineRenderer.
+        /// Calculates the total length of a line along its points; an empty array gives 0. Also
+        /// used by LinePulse.
         /// </summary>
-        private static float CalculateTotalLength(Vector3[] points)
+        public static float CalculateTotalLength(Vector3[] points)
         {
             // This adds up the length of each segment between consecutive points. Two points at
             // (3,4,0) and (0,0,0) give 5.
