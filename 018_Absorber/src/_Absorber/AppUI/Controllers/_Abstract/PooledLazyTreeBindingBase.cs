@@ -81,7 +81,6 @@ namespace _Absorber.AppUI.Controllers._Abstract
             if (_currentBinding != null && _currentBinding.Target != target)
             {
                 Unbind(_currentBinding.Target);
-                _currentBinding?.Dispose();
             }
 
             _currentBinding = new BindingInstance<TElement>(target, Visuals);
