@@ -151,10 +151,10 @@ namespace CalriNia.Services.ApplicationSettingsProvider
 
         public bool TrySetContainer(ICategorySettingsContainer container, bool markAsDirty)
         {
-            // A category held by both master containers appears once, keeping the main
-            // container's entry. A null container throws when its Category is read.
-            var settingsDictionary = _allMasterContainer.SelectMany(setting => setting.SubSettingsContainers).GroupBy(s => s.Key).ToDictionary(g => g.Key, g => g.First().Value);
-            if(!settingsDictionary.ContainsKey(container.Category))
+            // Only a category that a master container already holds can be set. A null container
+            // throws when its Category is read.
+            var holders = _allMasterContainer.Where(master => master.SubSettingsContainers.ContainsKey(container.Category)).ToList();
+            if(holders.Count == 0)
             {
                 Debug.LogError("Settings category doesn't exist. Set settings container failed.");
                 return false;
@@ -162,7 +162,7 @@ namespace CalriNia.Services.ApplicationSettingsProvider
 
             // Every master container that already holds the category gets the new instance, so it
             // can replace an entry in both.
-            foreach (var masterContainer in _allMasterContainer.Where(master => master.SubSettingsContainers.ContainsKey(container.Category)))
+            foreach (var masterContainer in holders)
                 masterContainer.SubSettingsContainers[container.Category] = container;
             var parsedContainer = ParseSettingsContainer(container);
             OnSettingsChanged(parsedContainer, markAsDirty);
