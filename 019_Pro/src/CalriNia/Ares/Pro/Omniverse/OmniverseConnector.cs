@@ -32,22 +32,14 @@ namespace CalriNia.Ares.Pro.Omniverse
 
         public async Task<Dictionary<string, List<string>>> GetAllSavedUsersPerServerAsync()
         {
-            // If OnEnable failed before starting the load, there is no task to wait on and the
-            // storage stays null.
-            if(_firstLoadTask?.IsCompleted == false)
-            {
-                await _firstLoadTask;
-            }
+            await AwaitFirstLoadAsync();
 
             return _savedCredentials.GetAllSavedUsersPerServer();
         }
 
         public async Task<string> GetLastUsedServerUrlAsync()
         {
-            if (_firstLoadTask?.IsCompleted == false)
-            {
-                await _firstLoadTask;
-            }
+            await AwaitFirstLoadAsync();
 
             return _savedCredentials.LastUsedServerUrl;
         }
@@ -59,10 +51,7 @@ namespace CalriNia.Ares.Pro.Omniverse
         /// </summary>
         public async Task SaveCredentialsAsync(string serverUrl, string userName, string password)
         {
-            if (_firstLoadTask?.IsCompleted == false)
-            {
-                await _firstLoadTask;
-            }
+            await AwaitFirstLoadAsync();
 
             await _savedCredentials.AddCredentialAsync(serverUrl: serverUrl, userName: userName, password: password);
             _savedCredentials.LastUsedServerUrl = serverUrl;
@@ -71,10 +60,7 @@ namespace CalriNia.Ares.Pro.Omniverse
 
         public async Task<string> RetrievePasswordAsync(string serverUrl, string userName)
         {
-            if (_firstLoadTask?.IsCompleted == false)
-            {
-                await _firstLoadTask;
-            }
+            await AwaitFirstLoadAsync();
 
             return await _savedCredentials.RetrievePasswordAsync(serverUrl: serverUrl, userName: userName);
         }
@@ -85,12 +71,20 @@ namespace CalriNia.Ares.Pro.Omniverse
         /// </summary>
         public async Task DeleteCredentialsAsync(string serverUrl, string userName)
         {
-            if (_firstLoadTask?.IsCompleted == false)
-            {
-                await _firstLoadTask;
-            }
+            await AwaitFirstLoadAsync();
 
             await _savedCredentials.DeleteCredentialAsync(serverUrl: serverUrl, userName: userName);
+        }
+
+        /// <summary>
+        /// The first load while it is still running, else a completed task: a load that has
+        /// already finished, even with a fault, is not awaited, so its exception is not rethrown.
+        /// If OnEnable failed before starting the load, there is no task to wait on and the
+        /// storage stays null.
+        /// </summary>
+        private Task AwaitFirstLoadAsync()
+        {
+            return _firstLoadTask?.IsCompleted == false ? _firstLoadTask : Task.CompletedTask;
         }
 
         private async Task WriteCredentialsToDiskAsync()
