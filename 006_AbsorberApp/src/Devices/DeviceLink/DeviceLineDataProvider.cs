@@ -20,8 +20,11 @@ namespace _Absorber.App.Devices.DeviceLink
         /// </summary>
         protected override Vector3 GetPointInternal(float normalizedLength)
         {
-            if (WorldLength <= 0f) { return _points[0]; }
-            float fPercentage = Vector3.Distance(_points[0], _points[1]) / WorldLength;
+            // Same sum as WorldLength, with the first segment's length kept for the share below.
+            float firstLength = Vector3.Distance(_points[0], _points[1]);
+            float worldLength = firstLength + Vector3.Distance(_points[1], _points[2]);
+            if (worldLength <= 0f) { return _points[0]; }
+            float fPercentage = firstLength / worldLength;
             float remainingPercentage = 1 - fPercentage;
 
             if (normalizedLength <= fPercentage)
