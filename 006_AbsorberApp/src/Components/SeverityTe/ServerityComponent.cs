@@ -93,11 +93,9 @@ namespace _Absorber.App.Components.SeverityTe
         
         private void OnDisable()
         {
-            _isBlinking = false;
             // After disabling, the cancelled source is replaced, so SetAura with a critical state
             // can blink again once the object is re-enabled.
-            cts.Cancel();
-            cts = new CancellationTokenSource();
+            StopBlinking();
         }
         
         public override void SetAura(Material color, bool isCrit, bool isNotified)
@@ -105,8 +103,9 @@ namespace _Absorber.App.Components.SeverityTe
             SetAuraColor(color);
             if (isCrit && gameObject)
             {
-                // Blinking starts only while the source is live and the object is active.
-                if (!cts.IsCancellationRequested && isActiveAndEnabled)
+                // Blinking starts only while the object is active. The source is always live
+                // here, because StopBlinking replaces it as soon as it is cancelled.
+                if (isActiveAndEnabled)
                 {
                     SetAuraCritical(isNotified);
                 }
@@ -114,12 +113,21 @@ namespace _Absorber.App.Components.SeverityTe
             else
             {
                 // A fresh source is made, so a later critical state can start a new blink loop.
-                cts.Cancel();
-                cts = new CancellationTokenSource();
-                _isBlinking = false;
+                StopBlinking();
                 
                 SetOutlineEnabled(isNotified);
             }
+        }
+
+        /// <summary>
+        /// Ends the blink loop and replaces the cancelled source with a fresh one. Nothing is
+        /// registered on the token, so the order of these steps is not observable.
+        /// </summary>
+        private void StopBlinking()
+        {
+            _isBlinking = false;
+            cts.Cancel();
+            cts = new CancellationTokenSource();
         }
 
         public override void SetAuraWidth(float width)
