@@ -108,7 +108,6 @@ namespace _Absorber.App.Components.UI.Menu.Settings_Menu
 
         private void Unpinned()
         {
-            if (IsPinned) return;
             ToggleOn?.Invoke();
         }
 
