@@ -150,17 +150,14 @@ namespace _Absorber.App.Components.UI.Menu.MapLocatable
                 return;
             }
 
-            _locatableToNameLookup[locatable.InstanceGuid] = guid;
-            _locatableToInstanceLookup[locatable.InstanceGuid] = locatable;
-
-            // If TryAddToGroup rejects the item, the table entries are undone so MaintainEntries
-            // retries it on a later tick.
+            // The tables are written only once TryAddToGroup accepts the item, so a rejected item
+            // stays absent from them and MaintainEntries retries it on a later tick.
             if (!contentPopulator.Value.TryAddToGroup(groupId, standardButtonData, out var value) || value == null)
             {
-                _locatableToNameLookup.Remove(locatable.InstanceGuid);
-                _locatableToInstanceLookup.Remove(locatable.InstanceGuid);
                 return;
             }
+            _locatableToNameLookup[locatable.InstanceGuid] = guid;
+            _locatableToInstanceLookup[locatable.InstanceGuid] = locatable;
             _locatableToContent[locatable.InstanceGuid] = value;
 
             // The lambda captures this locatable, so its right-click menu always opens for the
