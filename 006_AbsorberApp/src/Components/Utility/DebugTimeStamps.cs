@@ -86,7 +86,7 @@ namespace _Absorber.App.Components.Utility
 
         public void Log(LogType logType, object message, Object context)
         {
-            WriteToFile(logType + message?.ToString() + (context != null ? context.name : null));
+            WriteToFile(logType + message?.ToString() + ContextName(context));
             _unityLogger.Log(logType, message, context);
         }
 
@@ -99,7 +99,7 @@ namespace _Absorber.App.Components.Utility
         public void Log(LogType logType, string tag, object message, Object context)
         {
             // This overload leaves the log type out of the file text, unlike the others.
-            WriteToFile(tag + message?.ToString() + (context != null ? context.name : null));
+            WriteToFile(tag + message?.ToString() + ContextName(context));
             _unityLogger.Log(logType, tag, message, context);
         }
 
@@ -117,7 +117,7 @@ namespace _Absorber.App.Components.Utility
 
         public void Log(string tag, object message, Object context)
         {
-            WriteToFile(tag + message?.ToString() + (context != null ? context.name : null));
+            WriteToFile(tag + message?.ToString() + ContextName(context));
             _unityLogger.Log(tag, message, context);
         }
 
@@ -129,7 +129,7 @@ namespace _Absorber.App.Components.Utility
 
         public void LogError(string tag, object message, Object context)
         {
-            WriteToFile(tag + message?.ToString() + (context != null ? context.name : null));
+            WriteToFile(tag + message?.ToString() + ContextName(context));
             _unityLogger.LogError(tag, message, context);
         }
 
@@ -143,7 +143,7 @@ namespace _Absorber.App.Components.Utility
 
         public void LogException(Exception exception, Object context)
         {
-            WriteToFile(exception.Message + (context != null ? context.name : null));
+            WriteToFile(exception.Message + ContextName(context));
             _unityLogger.LogException(exception, context);
         }
 
@@ -163,8 +163,17 @@ namespace _Absorber.App.Components.Utility
 
         public void LogWarning(string tag, object message, Object context)
         {
-            WriteToFile(tag + message?.ToString() + (context != null ? context.name : null));
+            WriteToFile(tag + message?.ToString() + ContextName(context));
             _unityLogger.LogWarning(tag, message, context);
+        }
+
+        /// <summary>
+        /// The context's name for the file text, or null, which adds nothing, when the context is
+        /// null or destroyed.
+        /// </summary>
+        private static string ContextName(Object context)
+        {
+            return context != null ? context.name : null;
         }
 
         private void WriteToFile(string text)
