@@ -95,11 +95,8 @@ namespace CalriNia.Peldevik
 
             if (Header.CompressionInfo.Version > 0 && Header.CompressionInfo.Version <= 9)
             {
-                //Cut out remaning uncompressed part.
-                var compressedBytesOnly = serializationProvider.ReadByteArray(ref bytes, bytes.Count);
-                bytes = new ArraySegment<byte>(compressedBytesOnly);
-
-                //Overwrite bytes with compressed ones.
+                //The rest of the segment is the compressed part; Decompress copies it out itself.
+                //Overwrite bytes with the decompressed ones.
                 bytes = PeldevikCompressionModule.Decompress(bytes);
             }
 
