@@ -74,27 +74,23 @@ namespace _Absorber.Core.Managers.Selection
             }
 
             // Add to selection
-            if (setAsMainSelection)
+            if (_currentSelection.Count == 0)
             {
-                if (_currentSelection.Count == 0)
-                {
-                    _currentSelection.Add(item);
-                    OnMainSelectionChanged?.Invoke(null, item);
-                }
-                else
-                {
-                    ISelectable mainSelection = _currentSelection.First();
-                    _currentSelection.Insert(0, item);
-                    OnMainSelectionChanged?.Invoke(mainSelection, item);
-                }
+                // Into an empty list the item becomes main whatever setAsMainSelection says, and
+                // OnMainSelectionChanged reports it.
+                _currentSelection.Add(item);
+                OnMainSelectionChanged?.Invoke(null, item);
+            }
+            else if (setAsMainSelection)
+            {
+                ISelectable mainSelection = _currentSelection.First();
+                _currentSelection.Insert(0, item);
+                OnMainSelectionChanged?.Invoke(mainSelection, item);
             }
             else
             {
-                // Appending at the end leaves the current main selection unchanged; if the list
-                // was empty, the item becomes main and OnMainSelectionChanged reports it.
+                // Appending at the end leaves the current main selection unchanged.
                 _currentSelection.Add(item);
-                if (_currentSelection.Count == 1)
-                    OnMainSelectionChanged?.Invoke(null, item);
             }
 
             // mark as selected
