@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using CalriNia.VeldeLin.Core.Application;
 using CalriNia.VeldeLin.Core.Services;
 using CalriNia.VeldeLin.Definitions.HierarchyService;
@@ -35,12 +34,12 @@ namespace CalriNia.Services.HierarchyService
             // while listener callbacks run. Changes queued during the flush wait for the next one.
             var pending = new Dictionary<Type, List<PropertyEventArgs>>(_stackedPropertyChanges);
             _stackedPropertyChanges.Clear();
-            var keys = pending.Keys.ToList();
 
-            for (var index = 0; index < keys.Count; index++)
+            foreach (var pair in pending)
             {
-                var key = keys[index];
-                if (!pending.TryGetValue(key, out var result) || result.Count == 0)
+                var key = pair.Key;
+                var result = pair.Value;
+                if (result.Count == 0)
                 {
                     continue;
                 }
