@@ -571,17 +571,18 @@ namespace CalriNia.VeldeLin.Core.Application
             // This loop spins on the calling thread until the task ends, so Awake returns only
             // after registration; the work queued by the task runs afterwards in the pump
             // coroutine.
-            while (!initTask.IsCompleted || initTask.IsCanceled || initTask.IsFaulted)
+            while (!initTask.IsCompleted)
             {
-                if (initTask.IsCanceled || initTask.IsFaulted)
+            }
+
+            if (initTask.IsCanceled || initTask.IsFaulted)
+            {
+                Debug.LogError($"{nameof(CalnoDex)} initialization failed.");
+                if (initTask.Exception != null)
                 {
-                    Debug.LogError($"{nameof(CalnoDex)} initialization failed.");
-                    if (initTask.Exception != null)
-                    {
-                        Debug.LogException(initTask.Exception);
-                    }
-                    return;
+                    Debug.LogException(initTask.Exception);
                 }
+                return;
             }
 
             // Started once the task has run to completion; the coroutine only acts once
