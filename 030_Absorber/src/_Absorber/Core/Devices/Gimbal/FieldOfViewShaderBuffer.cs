@@ -143,19 +143,19 @@ namespace _Absorber.Core.Devices.Gimbal
 
             // Removing the floor camera turns the floor video off. _floorRenderCam stays set, so
             // the video comes back when the camera registers again.
-            if (_floorRenderCam == depthCam)
-            {
-                UpdateFloorTexture();
-            }
-
             if (_depthCameras.Count == 0)
             {
+                if (_floorRenderCam == depthCam)
+                {
+                    UpdateFloorTexture();
+                }
+
                 Shader.SetGlobalInt(HasFoVId, 0);
             }
             else
             {
                 // Removal shifts later indices down, so the video index sent to the shader must be
-                // recomputed.
+                // recomputed; this covers a removed floor camera too.
                 UpdateFloorTexture();
             }
         }
