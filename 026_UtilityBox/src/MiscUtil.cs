@@ -608,8 +608,9 @@ namespace UtilityBox
             {
                 // GetComponent(string) returns null when the component is missing, and GetType
                 // then throws. The named component must be on objectRef.
-                foundType = objectRef.GetComponent(className).GetType();
-                foundObject = objectRef.GetComponent(className);
+                var component = objectRef.GetComponent(className);
+                foundType = component.GetType();
+                foundObject = component;
 
             }
 
