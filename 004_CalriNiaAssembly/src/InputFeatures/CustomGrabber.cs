@@ -726,15 +726,6 @@ namespace CalriNia.Assembly.InputFeatures
             StartedGrabbing?.Invoke(customHand);
         }
 
-        internal void UnregisterGrabbables()
-        {
-            // This iterates a copy because UnregisterGrabbable removes items from the set.
-            var grabbables = new List<CustomGrabber>(ManipulatedGrabbables);
-            
-            foreach (var grabber in grabbables)
-                UnregisterGrabbable(grabber);
-        }
-
         internal void UnregisterGrabbable(CustomGrabber grabber)
         {
             // Grab state and the helper are cleared only while IsGrabbing. EndedGrabbing and
