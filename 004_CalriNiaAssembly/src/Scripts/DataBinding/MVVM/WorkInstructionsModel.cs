@@ -168,7 +168,7 @@ namespace CalriNia.Assembly.Scripts.DataBinding.MVVM
             // changes.
             HasImportedAssemblies = _assemblyImporter.HasImportedAssemblies;
             CurrentAssemblyImportData = AppManager.CurrentAssemblyData;
-            RegisterEvents(_assemblyImporter, null);
+            RegisterEvents(_assemblyImporter);
         }
 
         /// <summary>
@@ -193,7 +193,7 @@ namespace CalriNia.Assembly.Scripts.DataBinding.MVVM
 
         private void UpdateActiveTraining() => ActiveTrainingFile = CurrentAssemblyImportData?.ActiveTraining;
 
-        private void RegisterEvents(AssemblyImporter assemblyImporter, ModularSystemManager modularSystemManager)
+        private void RegisterEvents(AssemblyImporter assemblyImporter)
         {
             AppManager.CurrentAssemblySwitched += AppManager_CurrentAssemblySwitched;
 
@@ -205,8 +205,6 @@ namespace CalriNia.Assembly.Scripts.DataBinding.MVVM
             AttachmentManager.TrainingCompleted += AttachmentManager_TrainingCompleted;
             AttachmentManager.AnyPartAttached += AttachmentManager_AnyPartAttached;
             AttachmentManager.AnyPartDetached += AttachmentManager_AnyPartDetached;
-
-            RegisterModularStepEvents(modularSystemManager);
         }
 
         private void UnregisterEvents(AssemblyImporter assemblyImporter, ModularSystemManager modularSystemManager)
