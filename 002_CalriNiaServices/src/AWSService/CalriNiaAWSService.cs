@@ -288,7 +288,8 @@ namespace CalriNia.Services.AWSService
                 return await RemoteFileExistsAsync(cloudFile.PreSignedUrl());
             }
 
-            var objects = await GetS3BucketContentObjects();
+            // Only keys starting with the file's key are listed.
+            var objects = await GetS3BucketContentObjects(cloudFile.FullSystemPath);
 
             // The key must match exactly the key that uploads write.
             return objects.Any(s3 => s3.Key == cloudFile.FullSystemPath);
@@ -713,11 +714,14 @@ namespace CalriNia.Services.AWSService
             }
         }
 
-        private async Task<List<S3Object>> GetS3BucketContentObjects()
+        /// <summary>
+        /// Lists every object of the bucket, or with a prefix only those whose key starts with it.
+        /// </summary>
+        private async Task<List<S3Object>> GetS3BucketContentObjects(string prefix = null)
         {
             Debug.LogWarning("Create List S3 Object request");
 
-            var request = new ListObjectsV2Request {BucketName = _multiUserBucketName};
+            var request = new ListObjectsV2Request {BucketName = _multiUserBucketName, Prefix = prefix};
             var objects = new List<S3Object>();
 
             using (var client = GetAWSClient())
