@@ -49,32 +49,14 @@ namespace CalriNia.ARES.GlobalGUI.HeaderTabs
         /// </summary>
         public override void SetTabSelected(int index, bool invokeTabAction = false)
         {
-            var tabContentsCount = HeaderProfile.HeaderTabs.Count;
-
             var headerTabContents = HeaderProfile.HeaderTabs;
             CurrentCenterIndex = index;
 
             Debug.Log("Changing selected index".Colored());
             for (var headerConfigIndex = 0; headerConfigIndex < HeaderSlotCount; headerConfigIndex++)
             {
-                // Slot offsets around index wrap across the tab count. For example, 5 tabs, index
-                // 0 and 3 slots give tabs 4, 0, 1. One add or subtract covers offsets up to one
-                // full tab count.
-                var tabIndex = index - (HeaderSlotCount / 2) + headerConfigIndex;
-
-                if (tabIndex < 0)
-                {
-                    tabIndex = tabIndex + tabContentsCount;
-                }
-                else if (tabIndex >= tabContentsCount)
-                {
-                    tabIndex = tabIndex - tabContentsCount;
-                }
-
-                GetTargetIndex(headerConfigIndex);
-
                 // Configure regular slot
-                ConfigureTabAndActivateCenter(headerConfigIndex, tabIndex);
+                ConfigureTabAndActivateCenter(headerConfigIndex, GetTargetIndex(headerConfigIndex));
             }
 
             if (invokeTabAction)
