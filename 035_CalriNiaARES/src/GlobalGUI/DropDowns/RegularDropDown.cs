@@ -116,6 +116,11 @@ namespace CalriNia.ARES.GlobalGUI.DropDowns
             yield return new WaitForSeconds(0.5f);
             // Re-enables every entry, including the title button, after the delay. Entries must be
             // non-null here too.
+            EnableIgnoredColliders();
+        }
+
+        private void EnableIgnoredColliders()
+        {
             foreach (var ignoredCollider in _ignoreCollidersDuringDropDown)
             {
                 ignoredCollider.enabled = true;
@@ -243,10 +248,7 @@ namespace CalriNia.ARES.GlobalGUI.DropDowns
             }
             else
             {
-                foreach (var ignoredCollider in _ignoreCollidersDuringDropDown)
-                {
-                    ignoredCollider.enabled = true;
-                }
+                EnableIgnoredColliders();
             }
 
             _isOpen = false;
