@@ -51,6 +51,11 @@ public class IsarBandwidthDropdownController : MonoBehaviour
     private ICalriNiaPlatformProvider _platformProvider;
     private ICalnoDexSettingsProvider _settingsService;
     List<IsarBandwidthData> _currentIsarBandwidthConfig;
+
+    /// <summary>
+    /// The mediator config, or the editor defaults while it is null.
+    /// </summary>
+    private List<IsarBandwidthData> BandwidthOptions => _currentIsarBandwidthConfig ?? _defaultBandWidthOptionData;
     #endregion
     
 
@@ -70,10 +75,6 @@ public class IsarBandwidthDropdownController : MonoBehaviour
             _currentIsarBandwidthConfig = _isarPreparationMediator.CurrentIsarBandwidthConfig;
             _isarPreparationMediator.OnIsarInitializedAndReady +=
                 IsarPreparationMediator_OnIsarInitializedAndReady;
-        }
-        
-        if (_isarPreparationMediator != null)
-        {
             _isarPreparationMediator.OnConnectionChanged +=
                 IsarPreparationMediator_OnConnectionChanged;
         }
@@ -223,16 +224,8 @@ public class IsarBandwidthDropdownController : MonoBehaviour
         // Clear Options
         _dropdown.ClearOptions();
 
-        if (_currentIsarBandwidthConfig == null)
-        {
-            // Add Options from editor
-            _dropdown.AddOptions(GetOptionText(_defaultBandWidthOptionData));
-        }
-        else
-        {
-            // Add Options from isar preparation config
-            _dropdown.AddOptions(GetOptionText(_currentIsarBandwidthConfig));
-        }
+        // Add Options from isar preparation config, or from editor while that config is null
+        _dropdown.AddOptions(GetOptionText(BandwidthOptions));
         
         
     }
@@ -280,8 +273,7 @@ public class IsarBandwidthDropdownController : MonoBehaviour
         _codecText.text = connectionInfo.ConnectionInfo.codecInUse.ToString();
 
         // Reads the mediator config, or the editor defaults while it is null; the index must be within that list.
-        var bandWidthList = _currentIsarBandwidthConfig ?? _defaultBandWidthOptionData;
-        var bandWidth = bandWidthList[_currentBandwidthIndex].IsarBandwidthValue.ToString();
+        var bandWidth = BandwidthOptions[_currentBandwidthIndex].IsarBandwidthValue.ToString();
         _bandwidthText.text = bandWidth + " Kbs";
 
         // Only a value of 1 shows On; any other value shows Off.
@@ -324,9 +316,7 @@ public class IsarBandwidthDropdownController : MonoBehaviour
 
         // Uses the editor defaults when the mediator has no config. For example, index 1 picks the
         // second entry of whichever list is active.
-        long streamBitrate = _currentIsarBandwidthConfig == null ? 
-            _defaultBandWidthOptionData[_currentBandwidthIndex].IsarBandwidthValue: 
-            _currentIsarBandwidthConfig[_currentBandwidthIndex].IsarBandwidthValue;
+        long streamBitrate = BandwidthOptions[_currentBandwidthIndex].IsarBandwidthValue;
         _isarPreparationMediator.SetStreamBitrate(streamBitrate);
     }
 
