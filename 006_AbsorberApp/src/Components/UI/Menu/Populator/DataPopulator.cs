@@ -122,8 +122,11 @@ namespace _Absorber.App.Components.UI.Menu.Populator
             else
                 group.Hide();
 
-            // Applies shown again and shifts every later node's index by the group's resulting
-            // size; IsToggled below matches shown.
+            // Sets the group's index and shifts every later node's index by the group's resulting
+            // size. Its own Show or Hide changes nothing more: Show returns early because the Show
+            // above already set IsOn, so the children keep the sibling positions that Show gave
+            // them from the index the group had before this call, and Hide repeats the Hide above
+            // with the same result. IsToggled below matches shown.
             ChangeGroupState(group, shown);
             group.ItemBehavior.IsToggled = shown;
 
