@@ -25,7 +25,6 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Annotation
         [SerializeField] private HierarchySynchronizationMediator _hierarchySynchronizationMediator;
 
         private TextbarNotationObject _textbarNotationObject;
-        private bool _isManipulatingObject;
         private BaseDrawObject _currentManipulatingObject;
         private readonly Dictionary<int, BaseDrawObject> _remoteManipulatingObjects = new();
 
@@ -214,7 +213,6 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Annotation
             if(!IsCanSendRPC())
                 return;
             _currentManipulatingObject = annotationObject;
-            _isManipulatingObject = true;
             var id = annotationObject.Id;
             _multiUserService.RemoteMethod(this, nameof(AssignManipulatingObject), id,
                 _multiUserService.LocalConnectionId);
@@ -230,7 +228,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Annotation
 
         private void Update()
         {
-            if (_isManipulatingObject && _currentManipulatingObject != null)
+            if (_currentManipulatingObject != null)
             {
                 var t = _currentManipulatingObject.transform;
                 var transformData = new Vector3[3]
@@ -249,7 +247,6 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Annotation
         {
             if (!IsCanSendRPC())
                 return;
-            _isManipulatingObject = false;
             _currentManipulatingObject = null;
             _annotationManager.OnAnnotationUpdated(null, AnnotationUpdateMode.Update);
         }
