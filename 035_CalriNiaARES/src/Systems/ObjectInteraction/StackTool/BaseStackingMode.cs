@@ -111,8 +111,15 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.StackTool
             ShiftStackedBox(sentPosition);
         }
 
-        //Calls the appropriate function of its child calsses to set alignment values
-        protected virtual void ApplyAlignmentValues() { }
+        //Sets the alignment values; the centre modes use this default, the other modes override it
+        protected virtual void ApplyAlignmentValues()
+        {
+            // Clears the alignment offset and directions so nothing from a previous mode carries
+            // into left or right horizontal alignment.
+            DataModel.AlignmentOffset = Vector2.zero;
+            DataModel.AlignmentDirectionY = Vector3.zero;
+            DataModel.AlignmentDirectionX = Vector3.zero;
+        }
 
         //Shift the stacked box on both the horizontal and vertical axis
         private void ShiftStackedBox(in Vector3 sentPosition)

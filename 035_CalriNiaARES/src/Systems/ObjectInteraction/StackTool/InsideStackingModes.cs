@@ -17,17 +17,6 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.StackTool
             DataModel.Offset = 0f;
             DataModel.Direction = Vector3.zero;
         }
-
-        /// <summary>
-        /// Alignment offset and directions are cleared so nothing from a previous mode
-        /// carries into left or right horizontal alignment.
-        /// </summary>
-        protected override void ApplyAlignmentValues()
-        {
-            DataModel.AlignmentOffset = Vector2.zero;
-            DataModel.AlignmentDirectionY = Vector3.zero;
-            DataModel.AlignmentDirectionX = Vector3.zero;
-        }
     }
 
     //Stacking mode inside x down
