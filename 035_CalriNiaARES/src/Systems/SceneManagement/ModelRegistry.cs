@@ -68,13 +68,7 @@ namespace CalriNia.ARES.Systems.SceneManagement
             lock (_lock) {
                 foreach (var remoteModel in _remoteModels) {
                     _allModels.Remove(remoteModel);
-                    if (remoteModel.HasLocalData) {
-                        _modelContainerMap.Remove(remoteModel.LocalModelData);
-                        if (_allModelsByLocalImportId.TryGetValue(remoteModel.LocalModelData.ImportID, out var byImportId) &&
-                            byImportId == remoteModel) {
-                            _allModelsByLocalImportId.Remove(remoteModel.LocalModelData.ImportID);
-                        }
-                    }
+                    RemoveLocalDataEntries(remoteModel);
                 }
 
                 _remoteModels.Clear();
@@ -170,15 +164,7 @@ namespace CalriNia.ARES.Systems.SceneManagement
                     RemoveRemoteModel(model);
                 }
 
-                if (model.HasLocalData && _modelContainerMap.ContainsKey(model.LocalModelData)) {
-                    _modelContainerMap.Remove(model.LocalModelData);
-                }
-
-                if (model.HasLocalData &&
-                    _allModelsByLocalImportId.TryGetValue(model.LocalModelData.ImportID, out var registeredInfo) &&
-                    registeredInfo == model) {
-                    _allModelsByLocalImportId.Remove(model.LocalModelData.ImportID);
-                }
+                RemoveLocalDataEntries(model);
 
                 if (model.IsRemoteModel) {
                     if (_sharedContentContainerMap.ContainsKey(model.RemoteModelData)) {
@@ -194,6 +180,21 @@ namespace CalriNia.ARES.Systems.SceneManagement
 
                 var validModels = GetNotFailedModels();
                 OnSceneFilesChanged(validModels);
+            }
+        }
+
+        /// <summary>
+        /// Drops the container entry of a model with local data, and its ImportID entry while that
+        /// still points at this model (a later container with the same ImportID keeps its entry).
+        /// </summary>
+        private void RemoveLocalDataEntries(SceneFileInfo model)
+        {
+            if (model.HasLocalData) {
+                _modelContainerMap.Remove(model.LocalModelData);
+                if (_allModelsByLocalImportId.TryGetValue(model.LocalModelData.ImportID, out var registeredInfo) &&
+                    registeredInfo == model) {
+                    _allModelsByLocalImportId.Remove(model.LocalModelData.ImportID);
+                }
             }
         }
 
