@@ -148,13 +148,13 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Explosion
         public void UpdateExplodedState()
         {
             // A factor within float tolerance of zero counts as not exploded.
-            if (!Mathf.Approximately(Value.CurrentAppliedParamters.Factor, 0f) && !_currentlyExploded.Contains(this))
-            {
-                _currentlyExploded.Add(this);
-            }
-            else if (Mathf.Approximately(Value.CurrentAppliedParamters.Factor, 0f))
+            if (Mathf.Approximately(Value.CurrentAppliedParamters.Factor, 0f))
             {
                 _currentlyExploded.Remove(this);
+            }
+            else
+            {
+                _currentlyExploded.Add(this);
             }
         }
 
