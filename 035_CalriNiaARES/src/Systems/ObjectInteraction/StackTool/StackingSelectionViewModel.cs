@@ -395,9 +395,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.StackTool
 
 			StackSelectionType mode = _selectionModel.SelectionMode.Mode;
 
-			if (mode == StackSelectionType.PointAndCommit)			
-				_stackToolsMediator.UpdateInteractionState(SelectionModes.None);
-			else if (_isWideSelectionEnabled)
+			if (mode == StackSelectionType.PointAndCommit || _isWideSelectionEnabled)
 				_stackToolsMediator.UpdateInteractionState(SelectionModes.None);
 			_isWideSelectionEnabled = false;
 			
@@ -407,10 +405,10 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.StackTool
 
 		private void EnableObjectSelection()
 		{
-			_isWideSelectionEnabled = _selectionModel.SelectionMode.Mode == StackSelectionType.PointAndCommit;
 			StackSelectionType mode = _selectionModel.SelectionMode.Mode;
+			_isWideSelectionEnabled = mode == StackSelectionType.PointAndCommit;
 
-			if (mode == StackSelectionType.PointAndCommit)			
+			if (_isWideSelectionEnabled)
 				_stackToolsMediator.UpdateInteractionState(SelectionModes.Wide);			
 		}
 
