@@ -328,13 +328,13 @@ namespace CalriNia.ARES.Systems.SceneManagement
                 bool exists = await folder.ExistsAsync();
                 deletionInfo.Directory = folder;
                 deletionInfo.HasFoundDirectory = exists;
-                await RemoveModelAsync(deletionInfo);
             }
             else
             {
                 deletionInfo.HasFoundDirectory = false;
-                await RemoveModelAsync(deletionInfo);
             }
+
+            await RemoveModelAsync(deletionInfo);
         }
 
         /// <summary>
