@@ -72,11 +72,12 @@ namespace CalriNia.ARES.Systems.MultimediaTool
             MediaType typeFinall = MediaType.Video;
             // Path.GetExtension keeps the leading dot, as the list entries do. The lists are
             // checked in the order video, PDF, image.
-            if (VideoFileExtensions.Contains(Path.GetExtension(URL)?.ToLowerInvariant()))
+            string lowerExtension = Path.GetExtension(URL)?.ToLowerInvariant();
+            if (VideoFileExtensions.Contains(lowerExtension))
                 return MediaType.Video;
-            if (PdfFileExtensions.Contains(Path.GetExtension(URL)?.ToLowerInvariant()))
+            if (PdfFileExtensions.Contains(lowerExtension))
                 return MediaType.Pdf;
-            if (ImageFileExtensions.Contains(Path.GetExtension(URL)?.ToLowerInvariant()))
+            if (ImageFileExtensions.Contains(lowerExtension))
                 return MediaType.Image;
             
             return typeFinall;
