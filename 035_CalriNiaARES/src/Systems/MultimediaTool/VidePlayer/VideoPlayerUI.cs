@@ -122,14 +122,9 @@ namespace CalriNia.ARES.Systems.MultimediaTool.VidePlayer
 			_videoPlayer.url = _videoFilePath;
 			_videoPlayer.prepareCompleted += delegate(VideoPlayer source)
 			{
+				ReleaseAndDestroy(_videoPlayer.targetTexture);
 				// Width and height are set before Create, so the texture is allocated at the
 				// decoded video size and not at 1x1.
-				RenderTexture previousTexture = _videoPlayer.targetTexture;
-				if (previousTexture != null)
-				{
-					previousTexture.Release();
-					UnityEngine.Object.Destroy(previousTexture);
-				}
 				RenderTexture renderTexture = new RenderTexture(1, 1, 0);
 				renderTexture.Release();
 				renderTexture.width = source.texture.width;
@@ -221,12 +216,20 @@ namespace CalriNia.ARES.Systems.MultimediaTool.VidePlayer
 			_progressIndicator.ForceUpdate(fillAmount, isReset: false);
 		}
 
+		private static void ReleaseAndDestroy(RenderTexture texture)
+		{
+			if (texture != null)
+			{
+				texture.Release();
+				UnityEngine.Object.Destroy(texture);
+			}
+		}
+
 		public override void OnDestroy()
 		{
-			if (_videoPlayer != null && _videoPlayer.targetTexture != null)
+			if (_videoPlayer != null)
 			{
-				_videoPlayer.targetTexture.Release();
-				UnityEngine.Object.Destroy(_videoPlayer.targetTexture);
+				ReleaseAndDestroy(_videoPlayer.targetTexture);
 			}
 			if (_attacheButton != null)
 			{
