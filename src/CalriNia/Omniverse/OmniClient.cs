@@ -186,8 +186,7 @@ namespace CalriNia.Omniverse
             }
             // ConfigureAwait(false) means the result is not marshalled back to a captured context
             // such as Unity's main thread.
-            ServerInfo res = await tcs.Task.ConfigureAwait(false);
-            return res;
+            return await tcs.Task.ConfigureAwait(false);
         }
 
         /// <summary>
@@ -237,8 +236,7 @@ namespace CalriNia.Omniverse
                     registration.Dispose();
                 }, (registration, requestResult));
             }
-            Result res = await tcs.Task.ConfigureAwait(false);
-            return res;
+            return await tcs.Task.ConfigureAwait(false);
         }
 
 
@@ -273,8 +271,7 @@ namespace CalriNia.Omniverse
                     registration.Dispose();
                 }, (registration, requestResult));
             }
-            MoveResult res = await tcs.Task.ConfigureAwait(false);
-            return res;
+            return await tcs.Task.ConfigureAwait(false);
         }
 
         public async Task<ListResult> ListAsync(string url)
@@ -293,8 +290,7 @@ namespace CalriNia.Omniverse
             {
                 tcs.SetException(new Exception("ClientList returned invalid request id"));
             }
-            ListResult res = await tcs.Task.ConfigureAwait(false);
-            return res;
+            return await tcs.Task.ConfigureAwait(false);
         }
 
         public async Task<StatResult> StatAsync(string url)
@@ -313,8 +309,7 @@ namespace CalriNia.Omniverse
             {
                 tcs.SetException(new Exception("ClientStat returned invalid request id"));
             }
-            StatResult res = await tcs.Task.ConfigureAwait(false);
-            return res;
+            return await tcs.Task.ConfigureAwait(false);
         }
 
         public async Task<Result> DeleteAsync(string url)
@@ -333,8 +328,7 @@ namespace CalriNia.Omniverse
             {
                 tcs.SetException(new Exception("ClientDelete returned invalid request id"));
             }
-            Result res = await tcs.Task.ConfigureAwait(false);
-            return res;
+            return await tcs.Task.ConfigureAwait(false);
         }
 
         public async Task<Result> UndeleteAsync(string url)
@@ -353,8 +347,7 @@ namespace CalriNia.Omniverse
             {
                 tcs.SetException(new Exception("ClientDelete returned invalid request id"));
             }
-            Result res = await tcs.Task.ConfigureAwait(false);
-            return res;
+            return await tcs.Task.ConfigureAwait(false);
         }
 
 
@@ -374,8 +367,7 @@ namespace CalriNia.Omniverse
             {
                 tcs.SetException(new Exception("ClientCreateFolder returned invalid request id"));
             }
-            Result res = await tcs.Task.ConfigureAwait(false);
-            return res;
+            return await tcs.Task.ConfigureAwait(false);
         }
 
         private unsafe void StatSubscribe(string url)
