@@ -49,9 +49,7 @@ public class AbsprotoProtocol
             writer.WriteByte((byte)1);
             writer.WriteByte((byte)2);
 
-            var ret = new byte[writer.Length];
-            ret = writer.ToArray();
-            return ret;
+            return writer.ToArray();
         }
     }
 
