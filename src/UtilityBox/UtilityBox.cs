@@ -148,9 +148,7 @@ namespace UtilityBox
         
         public static string ColorToJson(Color color)
         {
-            var result = JsonUtility.ToJson(color);
-            
-            return result;
+            return JsonUtility.ToJson(color);
         }
 
         public static Color JsonToColor(string jsonColor, Color defaultColor = default)
@@ -178,16 +176,12 @@ namespace UtilityBox
         
         public static Color[] JsonToColors(string jsonColors)
         {
-            var arrayColors = JsonUtil.JsonToArray<Color>(jsonColors);
-            
-            return arrayColors;
+            return JsonUtil.JsonToArray<Color>(jsonColors);
         }
         
         public static string ColorsToJson(Color[] colors)
         {
-            var jsonColors = JsonUtil.ArrayToJson(colors);
-            
-            return jsonColors;
+            return JsonUtil.ArrayToJson(colors);
         }
     }
 
@@ -249,8 +243,7 @@ namespace UtilityBox
         public static TEnum GetRandomEnum<TEnum>() where TEnum : System.Enum
         {
             var enums = GetEnumToArray<TEnum>();
-            var enumIndex = enums.RandomItem();
-            return enumIndex;
+            return enums.RandomItem();
         }
 
         /// <summary>
