@@ -228,9 +228,9 @@ namespace UnityNetcodePerformanceTools
                 serializer.SerializeValue(ref z);
                 if (serializer.IsReader)
                 {
-                    direction.x = ((float)x / 255f - 0.5f) * 2;
-                    direction.y = ((float)y / 255f - 0.5f) * 2;
-                    direction.z = ((float)z / 255f - 0.5f) * 2;
+                    direction.x = (x / 255f - 0.5f) * 2;
+                    direction.y = (y / 255f - 0.5f) * 2;
+                    direction.z = (z / 255f - 0.5f) * 2;
                 }
             }
         }
@@ -252,9 +252,9 @@ namespace UnityNetcodePerformanceTools
                 serializer.SerializeValue(ref z);
                 if (serializer.IsReader)
                 {
-                    direction.x = ((float)x / 255f - 0.5f) * 2;
+                    direction.x = (x / 255f - 0.5f) * 2;
                     direction.y = 0;
-                    direction.z = ((float)z / 255f - 0.5f) * 2;
+                    direction.z = (z / 255f - 0.5f) * 2;
                 }
             }
         }
@@ -287,8 +287,8 @@ namespace UnityNetcodePerformanceTools
                 serializer.SerializeValue(ref y);
                 if (serializer.IsReader)
                 {
-                    direction.x = ((float)x / 255f - 0.5f) * 2;
-                    direction.y = ((float)y / 255f - 0.5f) * 2;
+                    direction.x = (x / 255f - 0.5f) * 2;
+                    direction.y = (y / 255f - 0.5f) * 2;
                 }
             }
         }
