@@ -879,7 +879,7 @@ namespace UtilityBox
         public static T RemoveLast<T>(this IList<T> sourceList, bool debugMsg = true)
         {
             // With Count 0 the clamp gives 0, and the indexer throws.
-            int lastIndex = (int)Mathf.Clamp(sourceList.Count - 1, 0, sourceList.Count - 1);
+            int lastIndex = Mathf.Clamp(sourceList.Count - 1, 0, sourceList.Count - 1);
             var item = sourceList[lastIndex];
             sourceList.RemoveAt(lastIndex);
             return item;
