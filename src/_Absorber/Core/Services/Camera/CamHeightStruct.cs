@@ -103,7 +103,7 @@ namespace _Absorber.Core.Services.Camera
             // Goes through latitude/longitude/altitude so a point placed in the earlier frame
             // keeps its geographic spot under the current map origin.
             var lla = _historicalData.TransformWorldPointToLatLonAlt(in histPos);
-            histPos.y = (float) currentMapData.TransformLatLonAltToWorldPoint(lla).y;
+            histPos.y = currentMapData.TransformLatLonAltToWorldPoint(lla).y;
             return histPos;
         }
         
