@@ -217,19 +217,19 @@ namespace CalriNia.VeldeLin.Utilities.AppLauncherUtils
 
         private static bool ContainsExitCommand(string[] args)
         {
-            bool ec = false;
-            foreach (string c in args)
+            bool hasExitCommand = false;
+            foreach (string arg in args)
             {
-                if (c.Equals(LauncherSettings.COMMAND_LINE_SHUT_DOWN_ARGUMENT,
+                if (arg.Equals(LauncherSettings.COMMAND_LINE_SHUT_DOWN_ARGUMENT,
                         System.StringComparison.OrdinalIgnoreCase))
                 {
-                    ec = true;
+                    hasExitCommand = true;
 
                     break;
                 }
             }
 
-            return ec;
+            return hasExitCommand;
         }
 
         private static void DebugPrintReceivedCommandLineArguments(string[] args)
