@@ -60,13 +60,13 @@ namespace CalriNia.VeldeLin.Utilities.AppLauncherUtils.Communication
             ChannelServices.RegisterChannel(new IpcChannel(_IPC_CLIENT_CHANNEL_NAME), false);
 
 
-            CommunicationController dummy = null;
+            CommunicationController mainLauncherController = null;
 
             try
             {
 
                 //get instance of communication controller
-                dummy = (CommunicationController)Activator.GetObject(typeof(CommunicationController), _ipcServiceUrl);
+                mainLauncherController = (CommunicationController)Activator.GetObject(typeof(CommunicationController), _ipcServiceUrl);
             }
             catch (Exception ext)
             {
@@ -74,7 +74,7 @@ namespace CalriNia.VeldeLin.Utilities.AppLauncherUtils.Communication
                 throw;
             }
 
-            dummy?.OnMessageReceived(msg);
+            mainLauncherController?.OnMessageReceived(msg);
         }
 
         private bool IsFirstInstance()
