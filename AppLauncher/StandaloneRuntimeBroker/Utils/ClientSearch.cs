@@ -22,12 +22,12 @@ namespace StandaloneRuntimeBroker.Utils
         public bool FoundClientExe(out string clientPath)
         {
             clientPath = "";
-            string somePath = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-            DebugHelper.WriteLine("Startpath for clientsearch: " + somePath);
+            string startPath = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+            DebugHelper.WriteLine("Startpath for clientsearch: " + startPath);
 
 
             //try to search one folder up trough parent folders
-            DirectoryInfo parentFolder = Directory.GetParent(somePath);
+            DirectoryInfo parentFolder = Directory.GetParent(startPath);
               
             if (FoundExeInDirectory(parentFolder.FullName, out clientPath))
             {
