@@ -126,12 +126,12 @@ namespace CalriNia.VeldeLin.Utilities.AppLauncherUtils.Server
                     continue;
                 }
 
-                TcpClient cls = _tcpListener.AcceptTcpClient();
+                TcpClient client = _tcpListener.AcceptTcpClient();
 
                 OnStatus("New client connection accepted.");
 
 
-                var newClientHandler = new CommandLineClientHandler(cls, this);
+                var newClientHandler = new CommandLineClientHandler(client, this);
 
                 newClientHandler.ReceivedClientMessage += ClientHandler_ReceivedClientMessage;
                 newClientHandler.ConnectionToServerEstablished += ClientHandler_ConnectionToServerEstablished;
