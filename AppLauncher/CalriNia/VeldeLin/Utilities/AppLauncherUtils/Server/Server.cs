@@ -114,8 +114,7 @@ namespace CalriNia.VeldeLin.Utilities.AppLauncherUtils.Server
             lock ( _lockObj ) {
                 if ( HasFocusedClient && _focusedClient.Id == disconnectedClient.Id ) {
                     // Get the last valid client if there is any.
-                    CommandLineClientHandler top = GetLastValidClientFromStack();
-                    _focusedClient = top;
+                    _focusedClient = GetLastValidClientFromStack();
                 }
             }
         }
