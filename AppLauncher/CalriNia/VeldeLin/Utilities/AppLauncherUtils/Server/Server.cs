@@ -369,13 +369,13 @@ namespace CalriNia.VeldeLin.Utilities.AppLauncherUtils.Server
         private String GetRegisteredClientsAndFocusAsString()
         {
             String retVal = "Registered clients: ";
-            var firstHuman = true;
+            var isFirstClient = true;
             foreach ( var c in _registeredClients.Values ) {
-                if ( firstHuman == false ) {
+                if ( isFirstClient == false ) {
                     retVal += ", ";
                 }
                 retVal += c.Id.ToString();
-                firstHuman = false;
+                isFirstClient = false;
             }
 
             retVal += Environment.NewLine;
