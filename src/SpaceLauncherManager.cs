@@ -31,7 +31,7 @@ public class SpaceLauncherManager : MonoBehaviour
     private void GetApplicationPath()
     {
         const string PATH = "Path";
-        bool error = false;
+        bool pathFound = false;
 
         // The 64-bit view is read even when this process is 32-bit, so the key is not looked up
         // under the redirected 32-bit branch.
@@ -48,13 +48,13 @@ public class SpaceLauncherManager : MonoBehaviour
                         _spaceExePath = calriniaPath + "Calrinia Space.exe";
                         // Set only when both key and value exist; otherwise the error object is
                         // shown and the controls are disabled.
-                        error = true;
+                        pathFound = true;
                     }
                 }
             }
         }
         
-        if (!error)
+        if (!pathFound)
         {
             _error.SetActive(true);
             _canvasGroup.interactable = false;
