@@ -1898,8 +1898,8 @@ namespace DynamicRaycastJobs
                         // maximum distance.
                         if (f < 0)
                         {
-                            float3 Baryfloat3er = new float3(0, 0, 0);
-                            Barycentric(hitInfo_v0, hitInfo_v1, hitInfo_v2, pt, out Baryfloat3er);
+                            float3 barycentric = new float3(0, 0, 0);
+                            Barycentric(hitInfo_v0, hitInfo_v1, hitInfo_v2, pt, out barycentric);
                             if (dist < tClosest)
                             {
                                 tClosest = dist;
@@ -1910,7 +1910,7 @@ namespace DynamicRaycastJobs
                                 // tris, not the triangle number: the third triangle is stored as
                                 // 6.
                                 hi.triangleIndex = j;
-                                hi.barycentricCoordinate = Baryfloat3er;
+                                hi.barycentricCoordinate = barycentric;
                             }
                         }
                     }
