@@ -35,12 +35,12 @@ namespace _Absorber.Core.Extensions.Logging
         {
             // The header is the object's ToString() text and the message comes first, while
             // TraceFunction puts the header first.
-            TranceFull(logger,o.ToString(), message);
+            TraceFull(logger,o.ToString(), message);
         }
 
         [HideInCallstack]
         [ZLoggerMessage(LogLevel.Trace, "{message}\\n{header}")]
-        static partial void TranceFull(this ILogger logger, string header,string message);
+        static partial void TraceFull(this ILogger logger, string header,string message);
         // ReSharper disable once InconsistentNaming
         [HideInCallstack]
         public static void Debug(this ILogger logger, UnityEngine.Object o, string message)
