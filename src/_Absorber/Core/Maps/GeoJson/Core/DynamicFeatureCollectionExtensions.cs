@@ -413,9 +413,7 @@ namespace _Absorber.Core.Maps.GeoJson.Core {
 
             var properties = feature.DynamicFeaturePropertiesToAttributeTable();
             properties.LoadSurfaceOffsetIntoTable(feature.Geometry);
-            var tpgFeature = new Feature(geometry, properties); 
-            
-            return tpgFeature; 
+            return new Feature(geometry, properties);
         }
 
         private static AttributesTable DynamicFeaturePropertiesToAttributeTable(this DynamicFeature feature)
