@@ -164,9 +164,7 @@ namespace _Absorber.Core.Utility.MathUtils
             var lat = Math.Atan((z + (ePrimeSquared * zo)) / p) * (180 / Math.PI);
             var lon = Math.Atan2(y, x) * (180 / Math.PI);
             
-            var output = new double3(lat, lon, au);
-            
-            return output;
+            return new double3(lat, lon, au);
         }
 
         public static LatLonAlt EcefToLatLonAlt(double X, double Y, double Z)
