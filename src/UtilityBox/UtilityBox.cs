@@ -376,9 +376,9 @@ namespace UtilityBox
             for (int i = 0; i < flagEnums.Length; i++)
             {
                 var curEnum = flagEnums[i];
-                bool b = Has(flagEnum, curEnum);
+                bool hasFlag = Has(flagEnum, curEnum);
                 // Dictionary.Add throws if the array holds the same value twice.
-                dictionary.Add(curEnum, b);
+                dictionary.Add(curEnum, hasFlag);
             }
             return dictionary;
         }
@@ -392,8 +392,8 @@ namespace UtilityBox
             for (int i = 0; i < flagEnums.Length; i++)
             {
                 var curEnum = flagEnums[i];
-                bool b = Has(flagEnum, curEnum);
-                keyValues.Add(new KeyValuePair<TEnum, bool>(curEnum, b));
+                bool hasFlag = Has(flagEnum, curEnum);
+                keyValues.Add(new KeyValuePair<TEnum, bool>(curEnum, hasFlag));
             }
             return keyValues.ToArray();
         }
