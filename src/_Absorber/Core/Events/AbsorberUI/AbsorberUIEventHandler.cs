@@ -118,9 +118,9 @@ namespace _Absorber.Core.Events.AbsorberUI
             InvokeEvent(EventUIType.QRAlignment, _eventStoredData[EventUIType.QRAlignment]);
         }
 
-        public bool TryGetMetadata(EventUIType t, out AbsorberUIEventData o)
+        public bool TryGetMetadata(EventUIType type, out AbsorberUIEventData metadata)
         {
-            return _eventStoredData.TryGetValue(t, out o);
+            return _eventStoredData.TryGetValue(type, out metadata);
         }
     }
 }
