@@ -663,7 +663,7 @@ namespace DynamicRaycastJobs
             handle.Complete();
 
             //once we got result, we transfer it to our wrapper
-            var temp = result[0] == 1 ? true : false;
+            var hit = result[0] == 1 ? true : false;
 
             if (result.IsCreated)
             {
@@ -671,7 +671,7 @@ namespace DynamicRaycastJobs
             }
 
             //return our result
-            return temp;
+            return hit;
         }
 
         /// <summary>
