@@ -90,9 +90,7 @@ namespace _Absorber.OsProto
             if (stream.Position + HEADER_LENGTH > stream.Length)
                 return null;
 
-            var b = stream.ReadByte();
-
-            if (b != OSPROTO_IDENTIFIER)
+            if (stream.ReadByte() != OSPROTO_IDENTIFIER)
             {
                 return null;
             }
