@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using CalriNia.VeldeLin.Utilities.AppLauncherUtils;
 
 namespace StandaloneRuntimeBroker.Server
 {
@@ -13,8 +14,8 @@ namespace StandaloneRuntimeBroker.Server
 
         private const int INVALID_PORT = int.MinValue;
 
-        private int _minPort = 9999;
-        private int _maxPort = 10004;
+        private int _minPort = LauncherSettings.DEFAULT_MIN_SIGNALING_PORT;
+        private int _maxPort = LauncherSettings.DEFAULT_MAX_SIGNALING_PORT;
 
         public int MinPort
         {
