@@ -484,8 +484,7 @@ namespace UtilityBox
 
         public static string CombinePath(string path1, string path2)
         {
-            string resultPath = Path.Combine(path1, path2);
-            return resultPath;
+            return Path.Combine(path1, path2);
         }
 
         public static string NameWithoutExtension(this FileInfo fileInfo)
