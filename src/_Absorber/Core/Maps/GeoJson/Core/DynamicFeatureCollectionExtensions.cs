@@ -274,8 +274,7 @@ namespace _Absorber.Core.Maps.GeoJson.Core {
             col.a = 0.75f;
             // The same colour is stored twice so that both the first and second colour slots are
             // filled, and the 0.75 alpha overrides the opaque value set by the helper.
-            var newProp = new DynamicFeatureColorProperty(new [] { col, col});
-            return newProp;
+            return new DynamicFeatureColorProperty(new [] { col, col});
         }
 
         private static Color GetRandomColor_ThreadSafe() {
