@@ -36,8 +36,7 @@ namespace _Absorber.Core.Extensions.AddressablesUtility
             var assets = await FindAllAssetsByLabel(label);
             foreach (var asset in assets)
             {
-                var newType = typeof(T);
-                if (asset.ResourceType == newType)
+                if (asset.ResourceType == typeof(T))
                 {
                     return await LoadAssetAsync<T>(asset);
                 }
@@ -98,8 +97,7 @@ namespace _Absorber.Core.Extensions.AddressablesUtility
         /// </summary>
         public static async UniTask<T> LoadAssetAsync<T>(Guid guid)
         {
-            var handle = await LoadAssetAsync<T>(guid.ToString("N"));
-            return handle;
+            return await LoadAssetAsync<T>(guid.ToString("N"));
         }
 
         public static async UniTask<T> LoadAssetAsync<T>(IResourceLocation location)
