@@ -171,15 +171,15 @@ namespace CalriNia.VeldeLin.Core.Application
                 IsarUsageType result = IsarUsageType.None;
                 try
                 {
-                    RegistryKey hkcu2 = Registry.LocalMachine.OpenSubKey(SUB_KEY_NAME);
-                    if (hkcu2 != null)
+                    RegistryKey isarKey = Registry.LocalMachine.OpenSubKey(SUB_KEY_NAME);
+                    if (isarKey != null)
                     {
                         // The value has to be stored as a string; a numeric registry value is not
                         // a string, so "as string" yields null and TryParse fails. IsDefined lets
                         // through only single defined values: "2" gives OnPremise, "4" gives
                         // Cloud, "1" gives None, and a combination such as "6" is rejected and
                         // stays None.
-                        if(Int32.TryParse(hkcu2.GetValue(VALUE_NAME) as string , out int value)
+                        if(Int32.TryParse(isarKey.GetValue(VALUE_NAME) as string , out int value)
                         && Enum.IsDefined(typeof(IsarUsageType), value))
                         {
                             result = (IsarUsageType)value;
@@ -438,10 +438,10 @@ namespace CalriNia.VeldeLin.Core.Application
                 switch (calnoDexs.Length)
                 {
                     case 0:
-                        var hlaGameObject = new GameObject(nameof(CalnoDex));
+                        var calnoDexGameObject = new GameObject(nameof(CalnoDex));
                         // AddComponent runs the new component's Awake before returning when its
                         // GameObject is active.
-                        calnoDex = hlaGameObject.AddComponent<CalnoDex>();
+                        calnoDex = calnoDexGameObject.AddComponent<CalnoDex>();
                         break;
                     case 1:
                         calnoDex = calnoDexs[0];
@@ -1882,8 +1882,8 @@ namespace CalriNia.VeldeLin.Core.Application
                     ServiceRegistryEventArgs args)
         {
             StringBuilder sb = new StringBuilder();
-            Stopwatch servusTime = new Stopwatch();
-            servusTime.Start();
+            Stopwatch totalTime = new Stopwatch();
+            totalTime.Start();
             int count = callbackRegistry.Count;
             if (callbackRegistry.ContainsKey(appServiceInterfaceType) && callbackRegistry[appServiceInterfaceType] != null)
             {
