@@ -163,10 +163,10 @@ public class BindingPath
         {
             if (type.IsEnum)
             {
-                String asd = type.ToString();
+                String typeName = type.ToString();
                 // Example: "Game.Modes.ColorMode" gives "ColorMode". A name with no dot is kept
                 // whole, because LastIndexOf returns -1.
-                string enumTypeString = asd.Substring(asd.LastIndexOf('.') + 1);
+                string enumTypeString = typeName.Substring(typeName.LastIndexOf('.') + 1);
                 EnumTypeString = enumTypeString;
                 return;
             }
