@@ -328,10 +328,10 @@ namespace CalriNia.Services.MultiUser
                 uint avatarNetworkId = user.AvatarNetworkId;
                 CalnoDex.DebugLog($"Registering network id for user {user}", this);
                 NetworkReferenceRegistry.RegisterNewNetworkReference(avatarGameObject, avatarNetworkId);
-                var nu = new User(Service, false, user.UserId, user.DisplayName, avatarNetworkId, avatar, user.DeviceModel);
+                var newUser = new User(Service, false, user.UserId, user.DisplayName, avatarNetworkId, avatar, user.DeviceModel);
                 
-                _userRegistry.AddUser(nu);
-                avatar.Initialize(nu);
+                _userRegistry.AddUser(newUser);
+                avatar.Initialize(newUser);
             }
         }
         
