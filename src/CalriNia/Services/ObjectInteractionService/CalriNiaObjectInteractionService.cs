@@ -148,11 +148,11 @@ namespace CalriNia.Services.ObjectInteractionService
 
             // The profile must be an CalriNiaObjectInteractionServiceConfiguration. Any other
             // subtype gives null here, and UpdateConfig then throws NullReferenceException.
-            CalriNiaObjectInteractionServiceConfiguration ohc = interactionServiceConfig as CalriNiaObjectInteractionServiceConfiguration;
+            CalriNiaObjectInteractionServiceConfiguration interactionConfig = interactionServiceConfig as CalriNiaObjectInteractionServiceConfiguration;
             
             // Same order as the constructor: the profile is stored before the sub-services read
             // it.
-            UpdateConfig(ohc);
+            UpdateConfig(interactionConfig);
             RegisterSubServices();
         }        
 
