@@ -173,12 +173,12 @@ namespace CalriNia.Services.ManipulationService
                 var toolAlreadyInUse = false;
                 IManipulationTool toolAlreadyInUseReference = null;
 
-                foreach (var tl in CurrentlyActiveTools.Values)
+                foreach (var activeTool in CurrentlyActiveTools.Values)
                 {
-                    if (tl.Configuration != manipulationArgs.ToolConfiguration) continue;
+                    if (activeTool.Configuration != manipulationArgs.ToolConfiguration) continue;
 
                     toolAlreadyInUse = true;
-                    toolAlreadyInUseReference = tl;
+                    toolAlreadyInUseReference = activeTool;
                     break;
                 }
 
