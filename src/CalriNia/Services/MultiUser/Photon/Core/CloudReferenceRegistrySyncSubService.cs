@@ -132,9 +132,9 @@ namespace CalriNia.Services.MultiUser.Photon.Core
                 }
 
                 // An empty or non-byte-array value leaves the current state untouched.
-                if (data is byte[] schar && schar.Length > 0)
+                if (data is byte[] serializedIds && serializedIds.Length > 0)
                 {
-                    var bytes = new System.ArraySegment<byte>(schar);
+                    var bytes = new System.ArraySegment<byte>(serializedIds);
                     var active = serializer.ReadSynchronizable<ReservedNetworkIdArgs>(ref bytes);
 
                     lock (Lock)
@@ -160,8 +160,8 @@ namespace CalriNia.Services.MultiUser.Photon.Core
                 // Only the per-user map is passed in; the loader reads both collections back from
                 // this one object.
                 var data = new ReservedNetworkIdArgs(ReservedNetworkIdentitiesByUser);
-                var schar = serializer.ToBytes(data);
-                var networkIdHashtable = new Hashtable { { Index.ToString(), schar } };
+                var serializedIds = serializer.ToBytes(data);
+                var networkIdHashtable = new Hashtable { { Index.ToString(), serializedIds } };
                 PhotonNetwork.CurrentRoom.SetCustomProperties(networkIdHashtable);
             }
         }
