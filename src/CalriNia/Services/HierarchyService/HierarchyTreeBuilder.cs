@@ -102,7 +102,7 @@ namespace CalriNia.Services.HierarchyService
         /// </summary>
         private Dictionary<Transform, Transform> AssignParents(Transform root, Transform[] transforms)
         {
-            var tmp = new Dictionary<Transform, Transform>();
+            var childToParent = new Dictionary<Transform, Transform>();
             var rootParent = root.parent;
             //Find parents of all of them
             foreach (var child in transforms)
@@ -116,10 +116,10 @@ namespace CalriNia.Services.HierarchyService
 
                 // Add can't collide here because GetComponentsInChildren returns each transform
                 // once.
-                tmp.Add(child, parent);
+                childToParent.Add(child, parent);
             }
 
-            return tmp;
+            return childToParent;
         }
 
         /// <summary>
