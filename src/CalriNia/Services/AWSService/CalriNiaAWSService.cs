@@ -547,7 +547,7 @@ namespace CalriNia.Services.AWSService
                         response.WriteObjectProgressEvent += Response_WriteObjectProgressEvent;
 
                         // Buffer data to memory (i need this to forward the byte[] data...)
-                        var tmp = new byte[response.ContentLength];
+                        var buffer = new byte[response.ContentLength];
                         var cts = new CancellationTokenSource();
 
                         // Create cloud task
@@ -557,9 +557,9 @@ namespace CalriNia.Services.AWSService
                         // ReadAsync may return fewer bytes than requested, so this loops until the
                         // buffer sized from ContentLength is full. A zero read means the stream
                         // ended early and stops the loop.
-                        while (totalRead < tmp.Length)
+                        while (totalRead < buffer.Length)
                         {
-                            var read = await response.ResponseStream.ReadAsync(tmp, totalRead, tmp.Length - totalRead, cts.Token);
+                            var read = await response.ResponseStream.ReadAsync(buffer, totalRead, buffer.Length - totalRead, cts.Token);
                             if (read == 0)
                             {
                                 break;
@@ -580,11 +580,11 @@ namespace CalriNia.Services.AWSService
                             result = await cloudFile.LocalTargetDirectory.CreateDirectoryWithResultAsync(sha);
                         }
 
-                        await result.Result.CreateBinaryFileAsync(cloudFile.DisplayName, tmp);
+                        await result.Result.CreateBinaryFileAsync(cloudFile.DisplayName, buffer);
 
                         InvokeDownloadFinishedEvent(this, new DownloadFinishedEventArgs(taskId, cloudFile));
 
-                        return tmp;
+                        return buffer;
                     }
 
                     var e = new Exception("Download Failed: " + response.HttpStatusCode);
