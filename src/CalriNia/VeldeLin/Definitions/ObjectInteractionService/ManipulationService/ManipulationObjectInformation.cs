@@ -136,18 +136,18 @@ namespace CalriNia.VeldeLin.Definitions.ObjectInteractionService.ManipulationSer
 
         private Renderer[] GetRenderers()
         {
-            Renderer[] rendererTs;
+            Renderer[] renderers;
             if (Transform.childCount == 0)
             {
                 var renderer = Transform.GetComponent<Renderer>();
-                rendererTs = renderer ? new[] { renderer } : new Renderer[] { };
+                renderers = renderer ? new[] { renderer } : new Renderer[] { };
             }
             else
             {
-                rendererTs = Transform.GetComponentsInChildren<Renderer>(true);
+                renderers = Transform.GetComponentsInChildren<Renderer>(true);
             }
 
-            return rendererTs;
+            return renderers;
         }
 
         public Bounds? Bounds()
