@@ -371,11 +371,11 @@ namespace CalriNia.Services.HierarchyService
 
         public override string ToString()
         {
-            var t = HierarchyTreeElementType.ToString();
+            var elementType = HierarchyTreeElementType.ToString();
             // Unity's bool conversion is also false for a destroyed Transform.
-            var o = ModelNode ? ModelNode.name : "";
+            var nodeName = ModelNode ? ModelNode.name : "";
 
-            return $"{t}, name:{o}, tree:{HierarchyTree}, d:{DepthInHierarchy}";
+            return $"{elementType}, name:{nodeName}, tree:{HierarchyTree}, d:{DepthInHierarchy}";
         }
     }
 
