@@ -20,16 +20,16 @@ namespace CalriNia.Services.MultiUser.Modules.Threading
                 throw new DisconnectedException(TcpClient);
             }
             
-            var s = TcpClient.Client;
-            if (s == null)
+            var socket = TcpClient.Client;
+            if (socket == null)
             {
                 throw new DisconnectedException(TcpClient);
             }
-            if (s.Poll(0, SelectMode.SelectRead))
+            if (socket.Poll(0, SelectMode.SelectRead))
             {
-                var ns = TcpClient.GetStream();
+                var stream = TcpClient.GetStream();
                 // No more data is going to come through, so we stop the connection
-                if (ns == null || !ns.DataAvailable)
+                if (stream == null || !stream.DataAvailable)
                 {
                     throw new DisconnectedException(TcpClient);
                 }
