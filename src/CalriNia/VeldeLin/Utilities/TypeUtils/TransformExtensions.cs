@@ -13,23 +13,23 @@ namespace CalriNia.VeldeLin.Utilities.TypeUtils
 		/// </summary>
 		public static void ScaleAround(this Transform transform, Vector3 pivot, Vector3 newScale)
 		{
-			Vector3 A = transform.localPosition;
+			Vector3 localPosition = transform.localPosition;
 			// The pivot is converted into the parent's space so it can be compared with
 			// localPosition.
-			Vector3 B = (transform.parent ? transform.parent.InverseTransformPoint(pivot) : pivot);
+			Vector3 localPivot = (transform.parent ? transform.parent.InverseTransformPoint(pivot) : pivot);
 
-			Vector3 C = A - B; // diff from object pivot to desired pivot/origin
+			Vector3 pivotToPosition = localPosition - localPivot; // diff from object pivot to desired pivot/origin
 
 			// Taken from x alone, so the scale is assumed uniform.
-			float RS = newScale.x / transform.localScale.x; // relative scale factor
+			float relativeScale = newScale.x / transform.localScale.x; // relative scale factor
 
 			// calc final position post-scale
-			Vector3 FP = B + C * RS;
+			Vector3 finalPosition = localPivot + pivotToPosition * relativeScale;
 			// finally, actually perform the scale/translation
 			newScale.FixNaNToZero();
 			transform.localScale = newScale;
-			FP.FixNaNToZero();
-			transform.localPosition = FP;
+			finalPosition.FixNaNToZero();
+			transform.localPosition = finalPosition;
 		}
 
 		/// <summary>
