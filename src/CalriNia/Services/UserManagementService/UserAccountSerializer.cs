@@ -29,9 +29,7 @@ namespace CalriNia.Services.UserManagementService
                 userAccountChildren.Add(prop);
             }
 
-            var x = userAccountChildren.ToArray();
-
-            XElement userAccountSerialized = new XElement("UserAccount", x);
+            XElement userAccountSerialized = new XElement("UserAccount", userAccountChildren.ToArray());
 
             var serializedUserAccountChars = userAccountSerialized.ToString();
             var serializedUserAccount = Encoding.UTF8.GetBytes(serializedUserAccountChars);
