@@ -326,8 +326,7 @@ namespace CalriNia.Services.MultiUser
             {
                 // Passing true includes inactive children, so hidden parts of the model are synced
                 // too.
-                var cTrans = root.GetComponentsInChildren<Transform>(true);
-                transforms.AddRange(cTrans);
+                transforms.AddRange(root.GetComponentsInChildren<Transform>(true));
             }
 
             SyncTransformsHard(transforms);
