@@ -297,8 +297,7 @@ namespace CalriNia.Services.ManipulationService
                 // before and after record the placement around Apply so the caller can undo or
                 // redo the reset.
                 before.Add((TransformInfo)manipulatedObject);
-                var t = _originalTransforms[manipulatedObject];
-                t.Apply();
+                _originalTransforms[manipulatedObject].Apply();
                 after.Add((TransformInfo)manipulatedObject);
                 _manipulatedObjects.Remove(manipulatedObject);
             }
