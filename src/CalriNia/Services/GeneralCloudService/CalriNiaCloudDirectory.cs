@@ -268,13 +268,11 @@ namespace CalriNia.Services.GeneralCloudService
                 HandleActionInvoke(() => onExist?.Invoke(this, false, parameters), invokeInMainThread);
             }
 
-            bool ret = false;
             var exists = await _generalCloudService.ExistsRemoteAsync(this);
-            ret = exists;
 
-            HandleActionInvoke(() => onExist?.Invoke(this, ret, parameters), invokeInMainThread);
+            HandleActionInvoke(() => onExist?.Invoke(this, exists, parameters), invokeInMainThread);
 
-            return ret;
+            return exists;
         }
 
         /// <inheritdoc/>
