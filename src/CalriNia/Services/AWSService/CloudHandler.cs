@@ -67,10 +67,10 @@ namespace CalriNia.Services.AWSService
 
                 // A missing key falls back to a JToken holding an empty string, so the field
                 // becomes empty instead of throwing. The next three lines follow the same rule.
-                this.CloudConfiguration.S3BucketPrefix = (((configJsonObject.SelectToken("S3BucketPrefix") ?? string.Empty) as JToken)).Value<string>();
-                this.CloudConfiguration.TurnUsername = (((configJsonObject.SelectToken("TurnUsername") ?? string.Empty) as JToken)).Value<string>();
-                this.CloudConfiguration.TurnCredential = (((configJsonObject.SelectToken("TurnCredential") ?? string.Empty) as JToken)).Value<string>();
-                this.CloudConfiguration.QueueOwnerAWSAccountId = (((configJsonObject.SelectToken("QueueOwnerAWSAccountId") ?? string.Empty) as JToken)).Value<string>();
+                this.CloudConfiguration.S3BucketPrefix = (configJsonObject.SelectToken("S3BucketPrefix") ?? string.Empty).Value<string>();
+                this.CloudConfiguration.TurnUsername = (configJsonObject.SelectToken("TurnUsername") ?? string.Empty).Value<string>();
+                this.CloudConfiguration.TurnCredential = (configJsonObject.SelectToken("TurnCredential") ?? string.Empty).Value<string>();
+                this.CloudConfiguration.QueueOwnerAWSAccountId = (configJsonObject.SelectToken("QueueOwnerAWSAccountId") ?? string.Empty).Value<string>();
                 
                 string awsRegion = "";
                 string instanceId = EC2InstanceMetadata.InstanceId;
