@@ -136,7 +136,7 @@ namespace CalriNia.Services.ManipulationService
         /// ReferencePosition.
         /// </summary>
         protected virtual Vector3? ManipulationOriginPosition =>
-            ReferencePosition.HasValue ? GetManipulationOriginPosition(ReferencePosition.Value, ManipulatedObjects) : (Vector3?)null;
+            ReferencePosition.HasValue ? GetManipulationOriginPosition(ReferencePosition.Value, ManipulatedObjects) : null;
         #endregion Public
 
         #region Protected
