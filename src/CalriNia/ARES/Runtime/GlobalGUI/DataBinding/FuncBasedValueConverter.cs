@@ -26,7 +26,7 @@ namespace CalriNia.ARES.Runtime.GlobalGUI.DataBinding
         public object Convert(object value, Type targetType) {
             Func<object, Type, object> convertFunc = this._convertFunc;
             if (convertFunc == null)
-                return (object) null;
+                return null;
             return convertFunc(value, targetType);
         }
 
@@ -35,7 +35,7 @@ namespace CalriNia.ARES.Runtime.GlobalGUI.DataBinding
             Func<object, Type, object> convertBackFunc = this._convertBackFunc;
             // With no back function, two-way bindings write null to the source.
             if (convertBackFunc == null)
-                return (object) null;
+                return null;
             return convertBackFunc(value, targetType);
         }
     }

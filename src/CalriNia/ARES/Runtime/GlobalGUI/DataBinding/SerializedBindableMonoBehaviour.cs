@@ -28,7 +28,7 @@ namespace CalriNia.ARES.Runtime.GlobalGUI.DataBinding
 
         protected void NotifyAllPropertiesChanged() {
             // A null property name signals that every property changed.
-            this.NotifyPropertyChanged((string) null);
+            this.NotifyPropertyChanged(null);
         }
 
         /// <summary>

@@ -31,7 +31,7 @@ namespace CalriNia.ARES.Runtime.GlobalGUI.DataBinding
             this._bindingEvent.Invoke(this, propertyName);
         }
         protected void OnNotifyAllPropertiesChanged() {
-            this.OnNotifyPropertyChanged((string) null);
+            this.OnNotifyPropertyChanged(null);
         }
 
         /// <summary>
