@@ -68,7 +68,7 @@ namespace CalriNia.Services.MultiUser.FileSharing
             var requestIdBytes = serializationProvider.ToBytes(RequestId);
             // The arguments are written last. The base FromBytes reads only the four ids, so their
             // bytes remain in the segment for an override to read.
-            var argumentsBytes = serializationProvider.ToBytes((ISynchronizable)_arguments);
+            var argumentsBytes = serializationProvider.ToBytes(_arguments);
             var byteBuffer = new ByteBuffer(ownderIdBytes, holderIdBytes, importIdBytes, requestIdBytes, argumentsBytes);
 
             return byteBuffer.Array;

@@ -42,7 +42,7 @@ namespace CalriNia.Services.MultiUser.Photon.Core
             foreach (var kvp in ReservedNetworkIdentitiesByUser)
             {
                 var userIdBytes = serializationProvider.ToBytes(kvp.Key);
-                var reservedIdsBytes = serializationProvider.ToBytes((ICollection<uint>)kvp.Value);
+                var reservedIdsBytes = serializationProvider.ToBytes(kvp.Value);
                 bytesList.Add(userIdBytes);
                 bytesList.Add(reservedIdsBytes);
             }
