@@ -75,9 +75,9 @@ namespace CalriNia.VeldeLin.Utilities.TypeUtils
 
         public static void FixNaNToZero(this Vector3 vector)
         {
-            vector.x = ((float) vector.x).FixNaNToZero();
-            vector.y = ((float) vector.y).FixNaNToZero();
-            vector.z = ((float) vector.z).FixNaNToZero();
+            vector.x = vector.x.FixNaNToZero();
+            vector.y = vector.y.FixNaNToZero();
+            vector.z = vector.z.FixNaNToZero();
         }
     #endregion
     }
