@@ -157,16 +157,16 @@ namespace CalriNia.VeldeLin.Definitions.Serialization
         private readonly Type TYPEOF_TYPE_ARRAY = typeof(Type[]);
 
         // An helper array for data transfer in byte
-        private readonly float[] _floatBufferVector2 = new float[2];
-        private readonly int[] _intBufferVector2Int = new int[2];
+        private readonly float[] _floatBufferVector2 = new float[VECTOR2_COMPONENTS];
+        private readonly int[] _intBufferVector2Int = new int[VECTOR2_COMPONENTS];
 
-        private readonly float[] _floatBufferVector3 = new float[3];
-        private readonly int[] _intBufferVector3Int = new int[3];
-        private readonly float[] _floatBufferQuaternion = new float[4];
-        private readonly float[] _floatBufferVector4 = new float[4];
+        private readonly float[] _floatBufferVector3 = new float[VECTOR3_COMPONENTS];
+        private readonly int[] _intBufferVector3Int = new int[VECTOR3_COMPONENTS];
+        private readonly float[] _floatBufferQuaternion = new float[QUATERNION_COMPONENTS];
+        private readonly float[] _floatBufferVector4 = new float[VECTOR4_COMPONENTS];
 
-        private readonly float[] _floatBufferRect = new float[4];
-        private readonly int[] _intBufferRectInt = new int[4];
+        private readonly float[] _floatBufferRect = new float[RECT_COMPONENTS];
+        private readonly int[] _intBufferRectInt = new int[RECT_COMPONENTS];
 
         private readonly float[] _floatBufferBounds = new float[6];
         private readonly int[] _intBufferBoundsInt = new int[6];
@@ -174,9 +174,9 @@ namespace CalriNia.VeldeLin.Definitions.Serialization
         private readonly float[] _floatBufferRay = new float[6];
         private readonly float[] _floatBufferRay2D = new float[4];
 
-        private readonly float[] _floatBufferMatrix4X4 = new float[16];
+        private readonly float[] _floatBufferMatrix4X4 = new float[MATRIX4_X4_COMPONENTS];
 
-        private readonly float[] _floatBufferColor = new float[4];
+        private readonly float[] _floatBufferColor = new float[COLOR_COMPONENTS];
 
         private readonly float[] _floatBufferPose = new float[28];
 
