@@ -88,11 +88,11 @@ namespace CalriNia.Services.ManipulationService
         /// </summary>
         [SerializeField]
         private List<FixedMoveOption> _availableFixedMoveStepsNonRetarded;
-        public List<FixedMoveOption> AvailableFixedMoveStepsNonRetarded => _availableFixedMoveStepsNonRetarded.Where(item => item && item.Active).ToList();
+        public List<FixedMoveOption> AvailableFixedMoveStepsMetric => _availableFixedMoveStepsNonRetarded.Where(item => item && item.Active).ToList();
 
         [SerializeField]
         private List<FixedMoveOption> _availableFixedMoveStepsImperiallyFuckedUp;
-        public List<FixedMoveOption> AvailableFixedMoveStepsImperiallyFuckedUp => _availableFixedMoveStepsImperiallyFuckedUp.Where(item => item && item.Active).ToList();
+        public List<FixedMoveOption> AvailableFixedMoveStepsImperial => _availableFixedMoveStepsImperiallyFuckedUp.Where(item => item && item.Active).ToList();
 
         [SerializeField]
         private List<FixedRotateOption> _availableFixedRotationSteps;
@@ -213,14 +213,14 @@ namespace CalriNia.Services.ManipulationService
                 }
 
                 // The log text calls this list Metric and the next one Imperial.
-                if (AvailableFixedMoveStepsNonRetarded.Count == 0)
+                if (AvailableFixedMoveStepsMetric.Count == 0)
                 {
                     Debug.LogError("No Active Metric FixedMoveSteps Profiles in configuration!", this);
 
                     return false;
                 }
 
-                if (AvailableFixedMoveStepsImperiallyFuckedUp.Count == 0)
+                if (AvailableFixedMoveStepsImperial.Count == 0)
                 {
                     Debug.LogError("No Active Imperial FixedMoveSteps Profiles in configuration!", this);
 

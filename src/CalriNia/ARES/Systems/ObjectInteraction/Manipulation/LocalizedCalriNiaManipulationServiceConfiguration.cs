@@ -120,8 +120,8 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Manipulation
             RotateStepOptions = config.AvailableRotationSteps.ToArray();
             ScaleStepOptions = config.AvailableScaleSteps.ToArray();
             LocalizedTapToPlaceRotationOptions = config.AvailableTapTopPlaceRotationOptions.Cast<LocalizedTapToPlaceRotationOption>().ToArray();
-            FixedMoveStepNonRetardedOptions = config.AvailableFixedMoveStepsNonRetarded.ToArray();
-            FixedMoveStepImperiallyFuckedUpOptions = config.AvailableFixedMoveStepsImperiallyFuckedUp.ToArray();
+            FixedMoveStepNonRetardedOptions = config.AvailableFixedMoveStepsMetric.ToArray();
+            FixedMoveStepImperiallyFuckedUpOptions = config.AvailableFixedMoveStepsImperial.ToArray();
             FixedRotateStepOptions = config.AvailableFixedRotationSteps.ToArray();
             FixedScaleStepOptions = config.AvailableFixedScaleSteps.ToArray();
             ApplyScaleOptions = config.AvailableApplyScaleOptions.ToArray();
