@@ -294,8 +294,7 @@ namespace CalriNia.Services.MultiUser.SubServices.SessionHandler
                 readBytes += stream.Read(data, readBytes, data.Length - readBytes);
             }
 
-            ArraySegment<byte> buffer = new ArraySegment<byte>(data);
-            return buffer;
+            return new ArraySegment<byte>(data);
         }
 
 
