@@ -352,8 +352,7 @@ namespace CalriNia.Services.GeneralCloudService
                 return null;
             }
 
-            var loadFileFromLocalDownloadFolder = await service.TryLoadFileFromLocalDownloadFolderAsync(cloudFile);
-            return loadFileFromLocalDownloadFolder;
+            return await service.TryLoadFileFromLocalDownloadFolderAsync(cloudFile);
         }
 
         public async Task<byte[]> DownloadFile(ICalriNiaCloudFile cloudFile)
