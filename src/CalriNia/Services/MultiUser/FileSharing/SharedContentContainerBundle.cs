@@ -28,8 +28,7 @@ namespace CalriNia.Services.MultiUser.FileSharing
         public byte[] ToBytes(BinarySerializationProvider serializationProvider)
         {
             // The cast works through array covariance and keeps each element's own serialization.
-            var sharedContentContainer = serializationProvider.ToBytes((ICollection<ISynchronizable>)SharedContentContainers);
-            return sharedContentContainer;
+            return serializationProvider.ToBytes((ICollection<ISynchronizable>)SharedContentContainers);
         }
 
         public void FromBytes(BinarySerializationProvider serializationProvider, ref ArraySegment<byte> bytes)
