@@ -78,25 +78,25 @@ namespace CalriNia.Services.MultiUser
         public byte A
         {
             get => _a;
-            set => _a = Clamp(value, 1, 254);
+            set => _a = Clamp(value, 1, IP_MAX);
         }
 
         public byte B
         {
             get => _b;
-            set => _b = Clamp(value, 0, 254);
+            set => _b = Clamp(value, IP_MIN, IP_MAX);
         }
 
         public byte C
         {
             get => _c;
-            set => _c = Clamp(value, 0, 254);
+            set => _c = Clamp(value, IP_MIN, IP_MAX);
         }
 
         public byte D
         {
             get => _d;
-            set => _d = Clamp(value, 0, 255);
+            set => _d = Clamp(value, IP_MIN, 255);
         }
 
         public int Port
