@@ -37,7 +37,7 @@ namespace Tests.CalriNiaServices
                 var cloud = CalnoDex.GetService<ICalriNiaGeneralCloudService>();
                 Assert.True(cloud.TryGetSubService<ICalriNiaAWSService>(out var aws));
                 // As the ARES cloud mediator does on start: the router's list of backends is built (despite its name, no licence check).
-                cloud.InitializeOperatingSystemAndLicense();
+                cloud.PrefilterCustomServices();
                 Assert.False(cloud.IsReadyToUse(PreferredCloudBackend.AWS)); // no access data yet
                 aws.SetAccessData("ares-bucket", "loopback-access-key", "loopback-secret-key");
                 Assert.True(cloud.IsReadyToUse(PreferredCloudBackend.AWS));

@@ -29,7 +29,7 @@ namespace CalriNia.Services.GeneralCloudService
 
         private BaseCalriNiaGeneralCloudServiceConfiguration _configuration;
         /// <summary>
-        /// Copy of the registered services taken by InitializeOperatingSystemAndLicense. It is not
+        /// Copy of the registered services taken by PrefilterCustomServices. It is not
         /// refreshed by later registrations, and it stays null until that method runs with a
         /// non-empty dictionary.
         /// </summary>
@@ -317,7 +317,7 @@ namespace CalriNia.Services.GeneralCloudService
         /// Holds all custom services in a prefiltered List
         /// to save time that is needed in the main thread.
         /// </summary>
-        public void InitializeOperatingSystemAndLicense()
+        public void PrefilterCustomServices()
         {
             // With no registered services the list stays as it was, null on first use, so all
             // routing keeps failing.
@@ -771,7 +771,7 @@ namespace CalriNia.Services.GeneralCloudService
 
         /// <summary>
         /// Lookup fails while _prefilteredServices is null, which holds until
-        /// InitializeOperatingSystemAndLicense has run with at least one registered service. Every
+        /// PrefilterCustomServices has run with at least one registered service. Every
         /// routed call before then takes its not-found path.
         /// </summary>
         private bool GetBestServiceByIdentifier(PreferredCloudBackend cloudBackend, out ICalriNiaCustomCloudService result)

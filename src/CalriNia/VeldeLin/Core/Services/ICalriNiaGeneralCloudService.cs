@@ -11,7 +11,7 @@ namespace CalriNia.VeldeLin.Core.Services
     /// </summary>
     public interface ICalriNiaGeneralCloudService : IVeldeLinService
     {
-        void InitializeOperatingSystemAndLicense();
+        void PrefilterCustomServices();
         /// <summary>
         /// Returns a registered backend by type; T must implement ICalriNiaCustomCloudService.
         /// </summary>

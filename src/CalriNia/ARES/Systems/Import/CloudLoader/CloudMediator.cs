@@ -12,7 +12,7 @@ namespace CalriNia.ARES.Systems.Import.CloudLoader
         public override void Initialize()
         {
             _generalCloudService = CalnoDex.GetService<ICalriNiaGeneralCloudService>();
-            _generalCloudService.InitializeOperatingSystemAndLicense();
+            _generalCloudService.PrefilterCustomServices();
         }
     }
 }
