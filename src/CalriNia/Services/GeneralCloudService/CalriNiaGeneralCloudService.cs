@@ -328,9 +328,9 @@ namespace CalriNia.Services.GeneralCloudService
 
             var tempList = new List<ICalriNiaCustomCloudService>();
             // Copies the dictionary values so routing never enumerates the dictionary itself.
-            foreach (ICalriNiaCustomCloudService kvPair in _customServices.Values)
+            foreach (ICalriNiaCustomCloudService customService in _customServices.Values)
             {
-                tempList.Add(kvPair);
+                tempList.Add(customService);
             }
 
             _prefilteredServices = tempList;
