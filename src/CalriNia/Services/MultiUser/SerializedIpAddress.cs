@@ -355,8 +355,7 @@ namespace CalriNia.Services.MultiUser
             int cmp = 0;
             foreach (var couple in parts)
             {
-                byte part1 = couple.ValOne;
-                cmp = part1.CompareTo(couple.ValTwo);
+                cmp = couple.ValOne.CompareTo(couple.ValTwo);
                 if (cmp != 0)
                 {
                     return cmp;
