@@ -572,12 +572,12 @@ namespace CalriNia.Services.AWSService
                         _cloudTasks.Remove(cloudTask);
 
                         // Store to local
-                        var sha = Crc32.GetAsHash(cloudFile.FullDisplayPath, "X8");
-                        var result = await cloudFile.LocalTargetDirectory.GetSubDirectoryWithResultAsync(sha);
+                        var pathCrc = Crc32.GetAsHash(cloudFile.FullDisplayPath, "X8");
+                        var result = await cloudFile.LocalTargetDirectory.GetSubDirectoryWithResultAsync(pathCrc);
 
                         if (!result.Success)
                         {
-                            result = await cloudFile.LocalTargetDirectory.CreateDirectoryWithResultAsync(sha);
+                            result = await cloudFile.LocalTargetDirectory.CreateDirectoryWithResultAsync(pathCrc);
                         }
 
                         await result.Result.CreateBinaryFileAsync(cloudFile.DisplayName, buffer);
@@ -649,12 +649,12 @@ namespace CalriNia.Services.AWSService
 
                         // This uses the same cache layout as DownloadS3ObjectAsync, so both
                         // download paths write to the same place.
-                        var sha = Crc32.GetAsHash(cloudFile.FullDisplayPath, "X8");
-                        var result = await cloudFile.LocalTargetDirectory.GetSubDirectoryWithResultAsync(sha);
+                        var pathCrc = Crc32.GetAsHash(cloudFile.FullDisplayPath, "X8");
+                        var result = await cloudFile.LocalTargetDirectory.GetSubDirectoryWithResultAsync(pathCrc);
 
                         if (!result.Success)
                         {
-                            result = await cloudFile.LocalTargetDirectory.CreateDirectoryWithResultAsync(sha);
+                            result = await cloudFile.LocalTargetDirectory.CreateDirectoryWithResultAsync(pathCrc);
                         }
 
                         await result.Result.CreateBinaryFileAsync(cloudFile.DisplayName, cloudFileBinary);
