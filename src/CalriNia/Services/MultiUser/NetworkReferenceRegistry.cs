@@ -238,8 +238,8 @@ namespace CalriNia.Services.MultiUser
                 if (!_gameObjectToNetObject.TryGetValue(gameObject, out netObj))
                 {
                     var objectName = gameObject.name;
-                    var md = "Object \"" + objectName + "\" is not registered, can not remove it!";
-                    Service.DebugLogWarning(md);
+                    var message = "Object \"" + objectName + "\" is not registered, can not remove it!";
+                    Service.DebugLogWarning(message);
 
                     foreach (var obj in _idToNetObject.Values.ToList())
                     {
