@@ -189,8 +189,8 @@ namespace CalriNia.Services.FileIOService
             }
             catch (Exception e)
             {
-                var dell = new Action(() => onOpenBinaryFailed?.Invoke(this, e, parameters));
-                HandleActionInvoke(dell, invokeInMainThread);
+                var errDel = new Action(() => onOpenBinaryFailed?.Invoke(this, e, parameters));
+                HandleActionInvoke(errDel, invokeInMainThread);
                 return null;
             }
         }
