@@ -370,8 +370,8 @@ namespace CalriNia.Services.MultiUser
             }
 
             // Empty input gives no chunks, so nothing is sent.
-            List<SynchronizableTransform[]> arrayArray = SplitArray(synchronizableAssets.ToArray(), MAX_TRANSFORM_SEND_SIZE);
-            foreach (SynchronizableTransform[] synchronizableTransforms in arrayArray)
+            List<SynchronizableTransform[]> chunks = SplitArray(synchronizableAssets.ToArray(), MAX_TRANSFORM_SEND_SIZE);
+            foreach (SynchronizableTransform[] synchronizableTransforms in chunks)
             {
                 SendSyncTransformCommand(synchronizableTransforms);
             }
