@@ -599,10 +599,9 @@ namespace CalriNia.Services.MultiUser
                 int[] targets = Service.GetAllOtherUserIds().Where(id => id != command.SenderId)
                     .ToArray(); //Send to all but origin sender
 
-                TransformSyncCommands c = TransformSyncCommands.StartedSmoothTransform;
                 ReliableOutCommand moveCommand = new ReliableOutCommand(this)
                 {
-                    CommandIndex = Convert.ToInt32(c),
+                    CommandIndex = Convert.ToInt32(TransformSyncCommands.StartedSmoothTransform),
                     CommandArgs = bundle,
                     ReceiverIds = targets,
                 };
@@ -660,10 +659,9 @@ namespace CalriNia.Services.MultiUser
                 int[] targets = Service.GetAllOtherUserIds().Where(id => id != command.SenderId)
                     .ToArray(); //Send to all but origin sender
 
-                TransformSyncCommands c = TransformSyncCommands.EndedSmoothTransform;
                 ReliableOutCommand moveCommand = new ReliableOutCommand(this)
                 {
-                    CommandIndex = Convert.ToInt32(c),
+                    CommandIndex = Convert.ToInt32(TransformSyncCommands.EndedSmoothTransform),
                     CommandArgs = bundle,
                     ReceiverIds = targets,
                 };
@@ -709,10 +707,9 @@ namespace CalriNia.Services.MultiUser
                 int[] targets = Service.GetAllOtherUserIds().Where(id => id != command.SenderId)
                     .ToArray(); //Send to all but origin sender
 
-                TransformSyncCommands c = TransformSyncCommands.SmoothTransformUpdate;
                 new BaseOutCommand(this)
                 {
-                    CommandIndex = Convert.ToInt32(c),
+                    CommandIndex = Convert.ToInt32(TransformSyncCommands.SmoothTransformUpdate),
                     CommandArgs = synchronizableTransform,
                     ReceiverIds = targets,
                     EqualityKey = synchronizableTransform.NetworkId
@@ -761,10 +758,9 @@ namespace CalriNia.Services.MultiUser
                 int[] targets = Service.GetAllOtherUserIds().Where(id => id != command.SenderId)
                     .ToArray(); //Send to all but origin sender
 
-                TransformSyncCommands c = TransformSyncCommands.SyncedTransformsHard;
                 ReliableOutCommand syncTransformsHardCommand = new ReliableOutCommand(this)
                 {
-                    CommandIndex = Convert.ToInt32(c),
+                    CommandIndex = Convert.ToInt32(TransformSyncCommands.SyncedTransformsHard),
                     CommandArgs = bundle,
                     ReceiverIds = targets,
                 };
@@ -934,12 +930,11 @@ namespace CalriNia.Services.MultiUser
                 // above, before it is serialized.
                 synchronizableTransform.Update(now);
 
-                TransformSyncCommands c = TransformSyncCommands.SmoothTransformUpdate;
                 // Streaming updates go out as BaseOutCommand keyed by NetworkId, while start, end
                 // and hard syncs use ReliableOutCommand.
                 new BaseOutCommand(this)
                 {
-                    CommandIndex = Convert.ToInt32(c),
+                    CommandIndex = Convert.ToInt32(TransformSyncCommands.SmoothTransformUpdate),
                     CommandArgs = synchronizableTransform,
                     ReceiverIds = targets,
                     EqualityKey = synchronizableTransform.NetworkId,
