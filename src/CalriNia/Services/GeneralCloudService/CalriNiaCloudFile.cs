@@ -308,10 +308,10 @@ namespace CalriNia.Services.GeneralCloudService
                 return false;
             }
 
-            var res = await _generalCloudService.ExistsRemoteAsync(this);
-            HandleActionInvoke(() => onExist?.Invoke(this, res, parameters), invokeInMainThread);
+            var exists = await _generalCloudService.ExistsRemoteAsync(this);
+            HandleActionInvoke(() => onExist?.Invoke(this, exists, parameters), invokeInMainThread);
 
-            return res;
+            return exists;
         }
 
         /// <summary>
