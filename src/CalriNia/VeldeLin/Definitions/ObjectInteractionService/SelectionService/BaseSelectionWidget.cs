@@ -50,9 +50,9 @@ namespace CalriNia.VeldeLin.Definitions.ObjectInteractionService.SelectionServic
         /// </summary>
         protected virtual bool GetSelectionEventArgs(IMixedRealityPointer pointer, out SelectionEventArgs selectionEventArgs)
         {
-            foreach (var t in InputHandlers)
+            foreach (var inputHandler in InputHandlers)
             {
-                if (t.GetInteractionPointerEventArgs(pointer, out var args))
+                if (inputHandler.GetInteractionPointerEventArgs(pointer, out var args))
                 {
                     selectionEventArgs = new SelectionEventArgs(args);
                     return true;
