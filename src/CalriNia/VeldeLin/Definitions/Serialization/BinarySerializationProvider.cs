@@ -1534,9 +1534,9 @@ namespace CalriNia.VeldeLin.Definitions.Serialization
 
             buffer.Insert(ToBytes(length));
 
-            foreach (var t in input)
+            foreach (var element in input)
             {
-                buffer.Insert(ToBytes(t));
+                buffer.Insert(ToBytes(element));
             }
 
             return buffer.Array;
