@@ -276,7 +276,7 @@ namespace CalriNia.Assembly.Utilities
                     // but not a composite member 6.
                     if ((otherValueLong & (otherValueLong - 1)) == 0 && (valueLong & otherValueLong) != 0)
                     {
-                        yield return (T)typedValue;
+                        yield return typedValue;
                     }
                 }
             }
@@ -518,7 +518,7 @@ namespace CalriNia.Assembly.Utilities
         public static T RemoveLast<T>(this System.Collections.Generic.IList<T> sourceList)
         {
             // On an empty list the index clamps to 0 and the indexer throws.
-            var indexOfLast = (int)Mathf.Clamp(sourceList.Count - 1, 0, sourceList.Count - 1);
+            var indexOfLast = Mathf.Clamp(sourceList.Count - 1, 0, sourceList.Count - 1);
             var lastElement = sourceList[indexOfLast];
             sourceList.RemoveAt(indexOfLast);
             return lastElement;
