@@ -235,9 +235,9 @@ namespace CalriNia.Assembly.Scripts.DataBinding.MVVM
         /// Throws InvalidCastException if the step's Data is not an ITimeMarkableStep. Removing an
         /// entry that is not present does nothing.
         /// </summary>
-        private void ModularStepSystem_StepUndo(object sender, Step step) => ActualStepInstallationOrder.Remove((ITimeMarkableStep)step.Data);
+        private void ModularStepSystem_StepUndo(object sender, Step step) => ActualStepInstallationOrder.Remove(step.Data);
 
-        private void ModularStepSystem_StepConfirmed(object sender, Step step) => ActualStepInstallationOrder.Add((ITimeMarkableStep)step.Data);
+        private void ModularStepSystem_StepConfirmed(object sender, Step step) => ActualStepInstallationOrder.Add(step.Data);
 
         private void AttachmentManager_AnyPartDetached(AttachmentManager arg1, Attachments.Attachable attachable) => ActualStepInstallationOrder.Remove(attachable);
         

@@ -544,7 +544,7 @@ namespace CalriNia.Assembly.Scripts.DataBinding.MVVM
         
         private void RegisterEvents()
         {
-            ((SerializedBindableScriptableObject)_workInstructionsModel).PropertyChanged += WorkInstructionsModel_PropertyChanged;
+            _workInstructionsModel.PropertyChanged += WorkInstructionsModel_PropertyChanged;
             AssemblyImporter.OnAllAssemblyFilesDeleted += AssemblyImporter_AllAssemblyFilesDeleted;
             
             AppManager.AppModeSwitched += AppManager_AppModeSwitched;
@@ -554,7 +554,7 @@ namespace CalriNia.Assembly.Scripts.DataBinding.MVVM
         
         private void UnregisterEvents()
         {
-            ((SerializedBindableScriptableObject)_workInstructionsModel).PropertyChanged -= WorkInstructionsModel_PropertyChanged;
+            _workInstructionsModel.PropertyChanged -= WorkInstructionsModel_PropertyChanged;
             AssemblyImporter.OnAllAssemblyFilesDeleted -= AssemblyImporter_AllAssemblyFilesDeleted;
             AppManager.AppModeSwitched -= AppManager_AppModeSwitched;
             AppManager.CurrentAssemblySwitched -= AppManager_CurrentAssemblySwitched;
