@@ -76,7 +76,7 @@ namespace Unity.Mathematics
         public static float2 min(float2 x, float2 y) => new float2(min(x.x, y.x), min(x.y, y.y));
         public static float2 max(float2 x, float2 y) => new float2(max(x.x, y.x), max(x.y, y.y));
         public static float2 clamp(float2 x, float2 a, float2 b) => max(a, min(b, x));
-        public static float2 saturate(float2 x) => clamp(x, new float2((float)0), new float2((float)1));
+        public static float2 saturate(float2 x) => clamp(x, new float2(0f), new float2(1f));
         public static float2 sqrt(float2 v) => new float2(sqrt(v.x), sqrt(v.y));
         public static float2 floor(float2 v) => new float2(floor(v.x), floor(v.y));
         public static float2 round(float2 v) => new float2(round(v.x), round(v.y));
@@ -108,7 +108,7 @@ namespace Unity.Mathematics
         public static float3 min(float3 x, float3 y) => new float3(min(x.x, y.x), min(x.y, y.y), min(x.z, y.z));
         public static float3 max(float3 x, float3 y) => new float3(max(x.x, y.x), max(x.y, y.y), max(x.z, y.z));
         public static float3 clamp(float3 x, float3 a, float3 b) => max(a, min(b, x));
-        public static float3 saturate(float3 x) => clamp(x, new float3((float)0), new float3((float)1));
+        public static float3 saturate(float3 x) => clamp(x, new float3(0f), new float3(1f));
         public static float3 sqrt(float3 v) => new float3(sqrt(v.x), sqrt(v.y), sqrt(v.z));
         public static float3 floor(float3 v) => new float3(floor(v.x), floor(v.y), floor(v.z));
         public static float3 round(float3 v) => new float3(round(v.x), round(v.y), round(v.z));
@@ -140,7 +140,7 @@ namespace Unity.Mathematics
         public static float4 min(float4 x, float4 y) => new float4(min(x.x, y.x), min(x.y, y.y), min(x.z, y.z), min(x.w, y.w));
         public static float4 max(float4 x, float4 y) => new float4(max(x.x, y.x), max(x.y, y.y), max(x.z, y.z), max(x.w, y.w));
         public static float4 clamp(float4 x, float4 a, float4 b) => max(a, min(b, x));
-        public static float4 saturate(float4 x) => clamp(x, new float4((float)0), new float4((float)1));
+        public static float4 saturate(float4 x) => clamp(x, new float4(0f), new float4(1f));
         public static float4 sqrt(float4 v) => new float4(sqrt(v.x), sqrt(v.y), sqrt(v.z), sqrt(v.w));
         public static float4 floor(float4 v) => new float4(floor(v.x), floor(v.y), floor(v.z), floor(v.w));
         public static float4 round(float4 v) => new float4(round(v.x), round(v.y), round(v.z), round(v.w));

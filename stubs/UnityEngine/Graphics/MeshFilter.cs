@@ -29,7 +29,7 @@ namespace UnityEngine
                 }
                 else if (!m_Owned)
                 {
-                    var copy = (Mesh)Object.Instantiate(m_Mesh);
+                    var copy = Object.Instantiate(m_Mesh);
                     copy.name = m_Mesh.name + " Instance";
                     m_Mesh = copy;
                     m_Owned = true;

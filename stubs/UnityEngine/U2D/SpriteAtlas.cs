@@ -20,7 +20,7 @@ namespace UnityEngine.U2D
         public Sprite GetSprite(string name)
         {
             var s = m_Sprites.FirstOrDefault(x => x.name == name);
-            return s == null ? null : (Sprite)Instantiate(s);
+            return s == null ? null : Instantiate(s);
         }
 
         public int GetSprites(Sprite[] sprites)
