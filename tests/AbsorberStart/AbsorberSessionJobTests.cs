@@ -185,7 +185,7 @@ namespace Tests.AbsorberStart
             var layers = MonoBehaviourSingleton<TextureServiceManager>.Instance;
             Assert.True(session.RunUntil(() => layers.IsInit), "the imagery layers were not set up");
             Assert.Contains(("Loopback imagery", true), layers.GetLayers());
-            var map = ((Component)ActiveMap.Current).GetComponentInChildren<OnlineMaps>();
+            var map = ActiveMap.Current.GetComponentInChildren<OnlineMaps>();
             Assert.True(session.RunUntil(() => map.tileManager.tiles.Any() && map.tileManager.tiles.All(t => t.status == OnlineMapsTileStatus.loaded)),
                 "the map's tiles were not loaded: " + string.Join(",", files.Requested));
             Assert.All(map.tileManager.tiles, tile => Assert.Equal(Color.red, tile.texture.GetPixel(1, 1)));
