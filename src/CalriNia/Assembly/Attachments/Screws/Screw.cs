@@ -132,7 +132,7 @@ public  class Screw : Attachable
       
       SetStatusAsync(ScrewStatus.AttachedToDrill);
    }
-   internal void OnScrewDriverBeingGrabbedEnd(CustomHand arg0)
+   internal void OnScrewDriverBeingGrabbedEnd(CustomHand hand)
    {
       SetStatusAsync(ScrewStatus.IdleOnDrill);
    }

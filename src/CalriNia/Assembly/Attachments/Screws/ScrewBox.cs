@@ -112,7 +112,7 @@ namespace CalriNia.Assembly.Attachments.Screws
         /// Yields first so the remaining-steps check reads the manager state after the code raising
         /// the event has continued.
         /// </summary>
-        private async void AttachmentManager_CurrentOrderRefreshed(object x, Attachable attachable)
+        private async void AttachmentManager_CurrentOrderRefreshed(object sender, Attachable attachable)
         {
             await Task.Yield();
             // The hint is refreshed only once the current step has no remaining steps. Otherwise

@@ -46,12 +46,12 @@ namespace CalriNia.Assembly.Tools.Scanning
             scannedSpot.Scanned();
         }
 
-        void OnGrabbingScanner(CustomHand arg0)
+        void OnGrabbingScanner(CustomHand hand)
         {
             StartScanning();
         }
 
-        void OnReleaseScanner(CustomHand arg0)
+        void OnReleaseScanner(CustomHand hand)
         {
             StopScanning();
         }

@@ -239,9 +239,9 @@ namespace CalriNia.Assembly.Scripts.DataBinding.MVVM
 
         private void ModularStepSystem_StepConfirmed(object sender, Step step) => ActualStepInstallationOrder.Add(step.Data);
 
-        private void AttachmentManager_AnyPartDetached(AttachmentManager arg1, Attachments.Attachable attachable) => ActualStepInstallationOrder.Remove(attachable);
+        private void AttachmentManager_AnyPartDetached(AttachmentManager sender, Attachments.Attachable attachable) => ActualStepInstallationOrder.Remove(attachable);
         
-        private void AttachmentManager_AnyPartAttached(AttachmentManager arg1, Attachments.Attachable attachable) => ActualStepInstallationOrder.Add(attachable);
+        private void AttachmentManager_AnyPartAttached(AttachmentManager sender, Attachments.Attachable attachable) => ActualStepInstallationOrder.Add(attachable);
 
         private void UnregisterModularStepEvents(ModularSystemManager modularSystemManager)
         {
