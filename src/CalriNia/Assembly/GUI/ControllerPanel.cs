@@ -82,13 +82,12 @@ namespace CalriNia.Assembly.GUI
 
 			_handedness = handedness;
 
-			Transform transform1;
 			// Children are collected before the pivot is created so that the pivot does not
 			// reparent itself.
-			Transform[] originalChildren = (transform1 = transform).GetTopLevelChildren();
+			Transform[] originalChildren = transform.GetTopLevelChildren();
 
 			_pivotParent = new GameObject("Pivot_Parent").transform;
-			_pivotParent.SetParent(transform1);
+			_pivotParent.SetParent(transform);
 			_pivotParent.ResetLocalTransform(true);
 
 			// Pivot is offset one width outward (+ for right, - for left), so the X scale grows
