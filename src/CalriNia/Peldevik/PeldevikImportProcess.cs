@@ -418,29 +418,29 @@ namespace CalriNia.Peldevik
 
                 var peldevikTransform = _transformIdPeldevikTransformMap[transformId];
 
-                var go = _transformIdGameObjectMap[transformId].transform;
+                var objectTransform = _transformIdGameObjectMap[transformId].transform;
 
                 // ParentId -1 marks a root. Roots go under the target scene root with the
                 // configured offset instead of the file's local values. Only roots are returned as
                 // results.
                 if (peldevikTransform.ParentId == -1)
                 {
-                    go.SetParent(_targetSceneRoot);
-                    go.localPosition = OffsetPosition;
-                    go.localRotation = OffsetRotation;
-                    go.localScale = OffsetScale;
+                    objectTransform.SetParent(_targetSceneRoot);
+                    objectTransform.localPosition = OffsetPosition;
+                    objectTransform.localRotation = OffsetRotation;
+                    objectTransform.localScale = OffsetScale;
 
-                    _results.Add(go.gameObject);
+                    _results.Add(objectTransform.gameObject);
                 }
                 else
                 {
-                    var parentGameObject = _transformIdGameObjectMap[peldevikTransform.ParentId].transform;
+                    var parentTransform = _transformIdGameObjectMap[peldevikTransform.ParentId].transform;
 
-                    go.SetParent(parentGameObject);
+                    objectTransform.SetParent(parentTransform);
                     // Non-root transforms take the file's local values relative to their parent.
-                    go.localScale = peldevikTransform.LocalScale;
-                    go.localPosition = peldevikTransform.LocalPosition;
-                    go.localRotation = peldevikTransform.LocalRotation;
+                    objectTransform.localScale = peldevikTransform.LocalScale;
+                    objectTransform.localPosition = peldevikTransform.LocalPosition;
+                    objectTransform.localRotation = peldevikTransform.LocalRotation;
 
                     if (CheckFPSElapsedAndProgress())
                     {
