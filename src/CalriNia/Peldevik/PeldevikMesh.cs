@@ -107,7 +107,7 @@ namespace CalriNia.Peldevik
             var normalBuffer = serializationProvider.ToBytes(_normals);
             var tangentBuffer = serializationProvider.ToBytes(_tangents);
             var vertexColorBuffer = serializationProvider.ToBytes(_vertexColors);
-            var uvLaoyut1Buffer = serializationProvider.ToBytes(_uvLayout1);
+            var uvLayout1Buffer = serializationProvider.ToBytes(_uvLayout1);
             var uvLayout2Buffer = serializationProvider.ToBytes(_uvLayout2);
 
 
@@ -123,7 +123,7 @@ namespace CalriNia.Peldevik
                 normalBuffer,
                 tangentBuffer,
                 vertexColorBuffer,
-                uvLaoyut1Buffer,
+                uvLayout1Buffer,
                 uvLayout2Buffer);
 
             return byteBuffer.Array;
