@@ -212,10 +212,10 @@ namespace CalriNia.Assembly.Utilities
 			// For example 5 in [0, 10] maps to 0.5 in [0, 1], and 15 maps to 1.5 because the
 			// result is not clamped. Equal input bounds divide by zero and give infinity or NaN
 			// rather than an exception.
-			var a = value - minInputRange;
-			var b = a / (maxInputRange - minInputRange);
-			var c = b * (maxOutputRange - minOutputRange);
-			var result = c + minOutputRange;
+			var offset = value - minInputRange;
+			var normalized = offset / (maxInputRange - minInputRange);
+			var scaled = normalized * (maxOutputRange - minOutputRange);
+			var result = scaled + minOutputRange;
 			return result;
 		}
 
