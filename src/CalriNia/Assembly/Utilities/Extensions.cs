@@ -215,8 +215,7 @@ namespace CalriNia.Assembly.Utilities
 			var offset = value - minInputRange;
 			var normalized = offset / (maxInputRange - minInputRange);
 			var scaled = normalized * (maxOutputRange - minOutputRange);
-			var result = scaled + minOutputRange;
-			return result;
+			return scaled + minOutputRange;
 		}
 
         /// <summary>
