@@ -240,8 +240,7 @@ namespace CalriNia.Assembly.Core
       var forwardTransform = CameraCache.Main.transform;
       // The spawn point is 0.35 units along the camera's forward. Example: camera at the origin
       // facing +Z gives (0, 0, 0.35).
-      var spawnPosition = forwardTransform.position + forwardTransform.forward * 0.35f;
-      return spawnPosition;
+      return forwardTransform.position + forwardTransform.forward * 0.35f;
     }
 
     #region OnEvent

@@ -102,8 +102,7 @@ namespace CalriNia.Assembly.TimeMarkers
             }
 
             // if in there, set to corresponding
-            var test = orderedSteps.IndexOf(step) + 1;
-            return test;
+            return orderedSteps.IndexOf(step) + 1;
         }
 
         /// <summary>

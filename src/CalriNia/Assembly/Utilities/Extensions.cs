@@ -408,8 +408,7 @@ namespace CalriNia.Assembly.Utilities
         {
             vec3.FixNaNToZero();
             // For example (1, 2, 6) gives 3.
-            float result = (vec3.x + vec3.y + vec3.z) / 3f;
-            return result;
+            return (vec3.x + vec3.y + vec3.z) / 3f;
         }
         
         /// <summary>

@@ -151,8 +151,7 @@ namespace CalriNia.Assembly.Scripts.DataBinding.MVVM
             int bindableIndex = _validTimeMarkerTargets.IndexOf(bindableStep);
 
             // the combined index is the index of the bindable step in the list of time marker targets + 1
-            int combinedIndex = bindableIndex + 1;
-            return combinedIndex;
+            return bindableIndex + 1;
         }
 
         private void Untrack(ITimeMarkableStep step)
