@@ -62,9 +62,9 @@ namespace CalriNia.Peldevik
         {
             var inputBytes = new byte[input.Count];
             Buffer.BlockCopy(input.Array, input.Offset, inputBytes, 0, input.Count);
-            var compressedBytes = Decompress(inputBytes);
+            var decompressedBytes = Decompress(inputBytes);
 
-            return new ArraySegment<byte>(compressedBytes, startOffset, compressedBytes.Length - startOffset);
+            return new ArraySegment<byte>(decompressedBytes, startOffset, decompressedBytes.Length - startOffset);
         }
 
         /// <summary>
