@@ -22,23 +22,23 @@ namespace CalriNia.Peldevik
             {
                 using (var inputStream = new MemoryStream(input))
                 {
-                    using (var s = new ZipOutputStream(outputStream))
+                    using (var zipStream = new ZipOutputStream(outputStream))
                     {
-                        s.SetLevel(compressionLevel);      //0 - store only to 9 - means best compression
+                        zipStream.SetLevel(compressionLevel);      //0 - store only to 9 - means best compression
                         var fileName = "peldevik file";
 
-                        var theEntry = new ZipEntry(fileName) 
+                        var entry = new ZipEntry(fileName) 
                         { 
                             DateTime = DateTime.Now 
                         };
 
-                        s.PutNextEntry(theEntry);
+                        zipStream.PutNextEntry(entry);
 
                         var buffer = new byte[4096];
-                        StreamUtils.Copy(inputStream, s, buffer);
-                        s.CloseEntry();
+                        StreamUtils.Copy(inputStream, zipStream, buffer);
+                        zipStream.CloseEntry();
 
-                        s.IsStreamOwner = false;
+                        zipStream.IsStreamOwner = false;
                     }
                 }
 
@@ -78,17 +78,17 @@ namespace CalriNia.Peldevik
             {
                 using (var inputStream = new MemoryStream(input))
                 {
-                    using (var s = new ZipInputStream(inputStream))
+                    using (var zipStream = new ZipInputStream(inputStream))
                     {
                         while (true)
                         {
-                            var theEntry = s.GetNextEntry();
-                            if (theEntry == null) break;
+                            var entry = zipStream.GetNextEntry();
+                            if (entry == null) break;
 
-                            var fileName = theEntry.Name;
+                            var fileName = entry.Name;
 
                             var buffer = new byte[4096];
-                            StreamUtils.Copy(s, outputStream, buffer);
+                            StreamUtils.Copy(zipStream, outputStream, buffer);
                         }
                     }
                 }
