@@ -215,13 +215,13 @@ namespace CalriNia.Services.CADImportService
                 HandleImportState(this, progress, progress.State);
             }
 
-            bool retVal;
+            bool cleared;
             // Repeats until the concurrent set reports a successful clear, so the next frame
             // starts empty.
             do
             {
-                retVal = _currentProgressesToMainThread.TryClear();
-            } while (!retVal);
+                cleared = _currentProgressesToMainThread.TryClear();
+            } while (!cleared);
         }
 
         public bool SupportsFileExtension(string extension)

@@ -88,13 +88,13 @@ namespace CalriNia.Services.CADImportService.UnityAssetBundle
 		{
 			// The file read is the path with its last extension removed. For example, "a/b.c.d"
 			// reads "a/b.c".
-			var cut = this.FileImportEventArgs.File.FullSystemPath.LastIndexOf(".");
+			var lastDotIndex = this.FileImportEventArgs.File.FullSystemPath.LastIndexOf(".");
 
 			try
 			{
 				// The read runs on a pool thread. The await resumes on Unity's main-thread
 				// context, which the AssetBundle calls need.
-				OnAssetFileOpenend(await Task.Run(() => File.ReadAllBytes(this.FileImportEventArgs.File.FullSystemPath.Substring(0, cut))));
+				OnAssetFileOpenend(await Task.Run(() => File.ReadAllBytes(this.FileImportEventArgs.File.FullSystemPath.Substring(0, lastDotIndex))));
 			}
 			catch (Exception e)
 			{
