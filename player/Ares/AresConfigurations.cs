@@ -57,14 +57,14 @@ namespace CalriNia.Player.Ares
         /// <summary>The CalnoDexConfiguration of the ARES app: the seven mandatory services and the optional services that are switched on.</summary>
         public static CalnoDexConfiguration Build(AresStartOptions options)
         {
-            var c = ScriptableObject.CreateInstance<CalnoDexConfiguration>();
-            c.name = "CalnoDexConfiguration";
-            SerializedData.Set(c, "_initializeOnAwake", true);
+            var configuration = ScriptableObject.CreateInstance<CalnoDexConfiguration>();
+            configuration.name = "CalnoDexConfiguration";
+            SerializedData.Set(configuration, "_initializeOnAwake", true);
 
             // ---- mandatory services ----
             var platform = Service(ScriptType("CalriNia.Services.PlatformProvider.CalriNiaPlatformProviderConfiguration"),
                 ScriptType("CalriNia.Services.PlatformProvider.CalriNiaPlatformProvider"), "Platform Provider", 0, "_platformProviderImplementation");
-            SerializedData.Set(c, "_platformProviderConfiguration", platform);
+            SerializedData.Set(configuration, "_platformProviderConfiguration", platform);
 
             var settings = Service<CalnoDexSettingsProviderConfiguration>(typeof(CalnoDexSettingsProvider), "Application Settings Provider", 1, "_applicationSettingsProviderImplementation");
             var categories = AresSettings.Categories();
@@ -73,7 +73,7 @@ namespace CalriNia.Player.Ares
             var handMenuCategories = AresSettings.HandMenuCategories();
             handMenuCategories.AddRange(options.HandMenuSettingsCategories);
             SerializedData.Set(settings, "_handMenuSettingsContainerConfiguration", MasterContainer("HandMenuMasterContainer", handMenuCategories));
-            SerializedData.Set(c, "_applicationSettingsProviderConfiguration", settings);
+            SerializedData.Set(configuration, "_applicationSettingsProviderConfiguration", settings);
 
             var users = Service<CalriNiaUserManagementServiceConfiguration>(typeof(CalriNiaUserManagementService), "User Management Service", 2, "_userManagementServiceImplementation");
             SerializedData.Set(users, "_userAccountType", new SystemType(typeof(CalriNiaUserAccount)));
@@ -86,11 +86,11 @@ namespace CalriNia.Player.Ares
                 Property(typeof(IAvatarReferenceUserAccountProperty), typeof(UserAvatarReference)),
                 Property(typeof(IAccountIconReferenceUserAccountProperty), typeof(UserAccountIconReference)),
             });
-            SerializedData.Set(c, "_userManagementServiceConfiguration", users);
+            SerializedData.Set(configuration, "_userManagementServiceConfiguration", users);
 
             var world = Service<VeldeLinWorldServiceConfiguration>(typeof(VeldeLinWorldService), "App World Service", 3, "_appWorldServiceImplementation");
             world.AppWorldPrefab = AppWorldPrefab();
-            SerializedData.Set(c, "_appWorldServiceConfiguration", world);
+            SerializedData.Set(configuration, "_appWorldServiceConfiguration", world);
 
             var handlers = Service<CalriNiaInputHandlerProviderConfiguration>(typeof(CalriNiaInputHandlerProvider), "Input Handler Provider", 4, "_inputHandlerProviderImplementation");
             SerializedData.Set(handlers, "_globalInputHandlers", new List<CalriNiaInputHandlerConfiguration> { GlobalPointerHandlers() });
@@ -98,7 +98,7 @@ namespace CalriNia.Player.Ares
             SerializedData.Set(handlers, "_fallbackInputHandlers", new List<CalriNiaFallbackInputHandlerConfiguration> { FallbackPointerHandler() });
             var input = Service<CalriNiaInputServiceConfiguration>(typeof(CalriNiaInputService), "Input Service", 4, "_inputServiceImplementation");
             SerializedData.Set(input, "_inputHandlerProviderConfiguration", handlers);
-            SerializedData.Set(c, "_inputServiceConfiguration", input);
+            SerializedData.Set(configuration, "_inputServiceConfiguration", input);
 
             var barCode = Service<CalriNiaBarCodeServiceConfiguration>(typeof(CalriNiaBarCodeService), "Bar Code Service", 5, "_barCodeServiceImplementation");
             var imageTracking = Service<CalriNiaImageTrackingServiceConfiguration>(typeof(CalriNiaImageTrackingService), "Image Tracking Service", 5, "_imageTrackingServiceImplementation");
@@ -113,16 +113,16 @@ namespace CalriNia.Player.Ares
             SerializedData.Set(spatial, "_barCodeServiceConfiguration", barCode);
             SerializedData.Set(spatial, "_enableImageTrackingService", true);
             SerializedData.Set(spatial, "_imageTrackingServiceConfiguration", imageTracking);
-            SerializedData.Set(c, "_spatialAwarenessServiceConfiguration", spatial);
+            SerializedData.Set(configuration, "_spatialAwarenessServiceConfiguration", spatial);
 
             var notification = Service<CalriNiaNotificationServiceConfiguation>(typeof(CalriNiaNotificationService), "Notification Service", 6, "_notificationServiceImplementation");
-            SerializedData.Set(c, "_notificationServiceConfiguration", notification);
+            SerializedData.Set(configuration, "_notificationServiceConfiguration", notification);
 
             // ---- optional services (bound by the scene's installer, enabled here) ----
             var history = Service<CalriNiaUserActionsHistoryServiceConfiguration>(typeof(CalriNiaUserActionsHistoryService), "User Actions History Service", 10, "_userActionsHistoryServiceImplementation");
             history.UndoSteps = options.UndoSteps;
-            SerializedData.Set(c, "_userActionsHistoryServiceConfiguration", history);
-            SerializedData.Set(c, "_enableUserActionsHistoryService", options.EnableOptionalServices);
+            SerializedData.Set(configuration, "_userActionsHistoryServiceConfiguration", history);
+            SerializedData.Set(configuration, "_enableUserActionsHistoryService", options.EnableOptionalServices);
 
             var hierarchy = Service<CalriNiaHierarchyServiceConfiguration>(typeof(CalriNiaHierarchyService), "Hierarchy Service", 11, "_hierarchyServiceImplementation");
             var treeProfile = ScriptableObject.CreateInstance<HierarchyTreeProfile>();
@@ -142,8 +142,8 @@ namespace CalriNia.Player.Ares
             hierarchy.DefaultHierarchyTreeProfile = treeProfile;
             // The tools (measurements, annotations, hand captures) enter the space tree with the same element properties.
             SerializedData.Set(hierarchy, "_toolsHierarchyProfile", treeProfile);
-            SerializedData.Set(c, "_hierarchyServiceConfiguration", hierarchy);
-            SerializedData.Set(c, "_enableHierarchyService", options.EnableOptionalServices);
+            SerializedData.Set(configuration, "_hierarchyServiceConfiguration", hierarchy);
+            SerializedData.Set(configuration, "_enableHierarchyService", options.EnableOptionalServices);
 
             var selection = Service<CalriNiaSelectionServiceConfiguration>(typeof(CalriNiaSelectionService), "Selection Service", 12, "_selectionServiceImplementation");
             // ARES selects on the dynamic raycast system's meshes (the selection panel looks for their SRCMesh components).
@@ -180,8 +180,8 @@ namespace CalriNia.Player.Ares
             SerializedData.Set(interaction, "_selectionServiceConfiguration", selection);
             SerializedData.Set(interaction, "_enableManipulationService", true);
             SerializedData.Set(interaction, "_manipulationServiceConfiguration", manipulation);
-            SerializedData.Set(c, "_objectInteractionServiceConfiguration", interaction);
-            SerializedData.Set(c, "_enableObjectInteractionService", options.EnableOptionalServices);
+            SerializedData.Set(configuration, "_objectInteractionServiceConfiguration", interaction);
+            SerializedData.Set(configuration, "_enableObjectInteractionService", options.EnableOptionalServices);
 
             // Cloud storage: the general cloud service routes to its custom backends; here the AWS S3 backend (its endpoint is
             // AWS's unless the process names another, e.g. AWS_ENDPOINT_URL_S3 for a loopback S3 server).
@@ -189,8 +189,8 @@ namespace CalriNia.Player.Ares
             SerializedData.Set(aws, "_rootDirectoryName", options.CloudRootDirectoryName);
             var cloud = Service<CalriNia.Services.GeneralCloudService.CalriNiaGeneralCloudServiceConfiguration>(typeof(CalriNia.Services.GeneralCloudService.CalriNiaGeneralCloudService), "General Cloud Service", 13, "_generalCloudServiceImplementation");
             SerializedData.Set(cloud, "_customCloudServiceConfigurations", new List<BaseCalriNiaCustomCloudServiceConfiguration> { aws });
-            SerializedData.Set(c, "_generalCloudServiceConfiguration", cloud);
-            SerializedData.Set(c, "_enableGeneralCloudService", options.EnableOptionalServices);
+            SerializedData.Set(configuration, "_generalCloudServiceConfiguration", cloud);
+            SerializedData.Set(configuration, "_enableGeneralCloudService", options.EnableOptionalServices);
 
             // General import (029): the facade with the CAD import service as its one custom import service.
             var cadImport = (BaseCalriNiaCustomImportServiceConfiguration)Service(ScriptType("CalriNia.Services.CADImportService.CalriNiaCADImportServiceConfiguration"),
@@ -210,14 +210,14 @@ namespace CalriNia.Player.Ares
             var import = Service(ScriptType("CalriNia.Services.GeneralImportService.CalriNiaGeneralImportServiceConfiguration"),
                 ScriptType("CalriNia.Services.GeneralImportService.CalriNiaGeneralImportService"), "General Import Service", 14, "_generalImportServiceImplementation");
             SerializedData.Set(import, "_customImportServiceConfigurations", new List<BaseCalriNiaCustomImportServiceConfiguration> { cadImport });
-            SerializedData.Set(c, "_generalImportServiceConfiguration", import);
-            SerializedData.Set(c, "_enableGeneralImportService", options.EnableOptionalServices);
+            SerializedData.Set(configuration, "_generalImportServiceConfiguration", import);
+            SerializedData.Set(configuration, "_enableGeneralImportService", options.EnableOptionalServices);
 
             // Metadata (007): the provider service the scene installer binds; the metadata manager maps imported models' metadata through it.
             var metadata = Service<CalriNia.Services.MetadataProviderService.CalriNiaMetadataProviderServiceConfiguration>(
                 typeof(CalriNia.Services.MetadataProviderService.CalriniaMetadataProviderService), "Metadata Provider Service", 15, "_metadataServiceImplementation");
-            SerializedData.Set(c, "_metadataServiceConfiguration", metadata);
-            SerializedData.Set(c, "_enableMetadataService", options.EnableOptionalServices);
+            SerializedData.Set(configuration, "_metadataServiceConfiguration", metadata);
+            SerializedData.Set(configuration, "_enableMetadataService", options.EnableOptionalServices);
 
             // Multi-user: the LAN and Photon profiles and the avatar prefab; no mode starts until the app's session panels ask for one.
             var multiUser = Service<CalriNia.Services.MultiUser.Profiles.CalriNiaMultiUserServiceConfiguration>(typeof(CalriNia.Services.MultiUser.MultiUserService), "Multi-User Service", 14, "_multiUserServiceImplementation");
@@ -234,10 +234,10 @@ namespace CalriNia.Player.Ares
             SerializedData.Set(multiUser, "multiUserLocalConfig", local);
             SerializedData.Set(multiUser, "multiUserCloudConfig", cloudProfile);
             SerializedData.Set(multiUser, "_avatarPrefab", AvatarPrefab());
-            SerializedData.Set(c, "_multiUserServiceConfiguration", multiUser);
-            SerializedData.Set(c, "_enableMultiUserService", options.EnableOptionalServices);
+            SerializedData.Set(configuration, "_multiUserServiceConfiguration", multiUser);
+            SerializedData.Set(configuration, "_enableMultiUserService", options.EnableOptionalServices);
 
-            return c;
+            return configuration;
         }
 
         /// <summary>The settings category the multi-user service reads its ports from (values as its LAN profile's defaults).</summary>
