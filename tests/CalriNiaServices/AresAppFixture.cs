@@ -71,7 +71,7 @@ namespace Tests.CalriNiaServices
 
         private static bool BrokerListening()
         {
-            try { using (new TcpClient("127.0.0.1", 17321)) return true; }
+            try { using (new TcpClient("127.0.0.1", LauncherInstall.Port)) return true; }
             catch (SocketException) { return false; }
         }
 
