@@ -147,7 +147,7 @@ namespace CalriNia.Assembly.Attachments
         #endregion
 
         #region App Events
-        private void AppManager_CurrentAssemblySwitched(AppManager.AssemblyImportArgs obj)
+        private void AppManager_CurrentAssemblySwitched(AppManager.AssemblyImportArgs assemblyImportArgs)
         {
             if (Grabber != null) Grabber.SetManipulationEnabledState(false);
         }

@@ -615,16 +615,16 @@ namespace CalriNia.Assembly.Core
                 _stepDataList.Remove(stepData);
             }
         }
-        private void RemoveStepContainer(StepContainer obj)
+        private void RemoveStepContainer(StepContainer stepContainer)
         {
             // During a reset, removals are ignored because ResetStepObjectsAsync clears the whole
             // set once its loop ends.
             if(IsResetting)
                 return;
         
-            if (_stepContainerList.Contains(obj))
+            if (_stepContainerList.Contains(stepContainer))
             {
-                _stepContainerList.Remove(obj);
+                _stepContainerList.Remove(stepContainer);
             }
         }
 

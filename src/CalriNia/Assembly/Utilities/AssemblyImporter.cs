@@ -144,13 +144,13 @@ namespace CalriNia.Assembly.Utilities
         /// hadImportedAssemblies is captured before removal, so the all-deleted event fires only if
         /// something was registered.
         /// </summary>
-        private async void SceneViewManager_OnModelDeletionStart(SceneFileInfo obj)
+        private async void SceneViewManager_OnModelDeletionStart(SceneFileInfo sceneFileInfo)
         {
             IsDeletingAFile = true;
             bool hadImportedAssemblies = HasImportedAssemblies;
             if (_importedAssemblyIDs.Count > 0)
             {
-                int deletedId = obj.LocalModelData.ImportID;
+                int deletedId = sceneFileInfo.LocalModelData.ImportID;
                 bool result = _importedAssemblyIDs.ContainsKey(deletedId);
                 _importedAssemblyIDs.TryGetValue(deletedId, out var assemblyData);
                 // Unknown IDs and uninitialized entries leave the registry untouched.

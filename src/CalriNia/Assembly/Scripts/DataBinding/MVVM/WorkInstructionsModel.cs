@@ -258,7 +258,7 @@ namespace CalriNia.Assembly.Scripts.DataBinding.MVVM
             UpdateActiveTraining(assemblyImportArgs);
         }
 
-        private void CurrentAssembly_ActiveTrainingChanged(TrainingFile obj) => UpdateActiveTraining();
+        private void CurrentAssembly_ActiveTrainingChanged(TrainingFile trainingFile) => UpdateActiveTraining();
 
         private void AttachmentManager_TrainingCompleted(object sender, AttachmentManager a) => WasTrainingCompletedTrigger = true;
 
