@@ -19,7 +19,7 @@ internal struct MftRegisterTypeInfo : IEquatable<MftRegisterTypeInfo>
     public bool Equals(MftRegisterTypeInfo other) =>
         MajorType == other.MajorType && SubType == other.SubType;
 
-    public override bool Equals(object obj) => obj is MftRegisterTypeInfo num && Equals(num);
+    public override bool Equals(object obj) => obj is MftRegisterTypeInfo other && Equals(other);
 
     public override int GetHashCode() => HashCode.Combine(MajorType, SubType);
 

@@ -14,12 +14,12 @@ namespace CalriNia.Assembly.TimeMarkers
         public int CompareTo(WorkTime other)
         {
             // Only the sign of the difference matters; equal start times compare as 0.
-            var test = (StartTime - other.StartTime).TotalMilliseconds;
-            if (test > 0)
+            var differenceMs = (StartTime - other.StartTime).TotalMilliseconds;
+            if (differenceMs > 0)
                 return 1;
-            if (test < 0)
+            if (differenceMs < 0)
                 return -1;
-            if (test == 0)
+            if (differenceMs == 0)
                 return 0;
 
             throw new ArgumentOutOfRangeException();
