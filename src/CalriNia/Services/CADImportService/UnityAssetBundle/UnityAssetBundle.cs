@@ -51,7 +51,7 @@ namespace CalriNia.Services.CADImportService.UnityAssetBundle
                 
             if (previouslyLoadedFile is not null)
             {
-                _importProcess.ReloadAssset(_dataSet[previouslyLoadedFile]);
+                _importProcess.ReloadAsset(_dataSet[previouslyLoadedFile]);
             }
             else
             {

@@ -94,7 +94,7 @@ namespace CalriNia.Services.CADImportService.UnityAssetBundle
 			{
 				// The read runs on a pool thread. The await resumes on Unity's main-thread
 				// context, which the AssetBundle calls need.
-				OnAssetFileOpenend(await Task.Run(() => File.ReadAllBytes(this.FileImportEventArgs.File.FullSystemPath.Substring(0, lastDotIndex))));
+				OnAssetFileOpened(await Task.Run(() => File.ReadAllBytes(this.FileImportEventArgs.File.FullSystemPath.Substring(0, lastDotIndex))));
 			}
 			catch (Exception e)
 			{
@@ -103,7 +103,7 @@ namespace CalriNia.Services.CADImportService.UnityAssetBundle
 			}
 		}
 
-		private void OnAssetFileOpenend(byte[] bytearray)
+		private void OnAssetFileOpened(byte[] bytearray)
 		{
 			if (_canceled)
 				return;
@@ -112,7 +112,7 @@ namespace CalriNia.Services.CADImportService.UnityAssetBundle
 			bundleOperation.completed += AssetBundleImportCompleted;
 			CalnoDex.RemoteStartCoroutine(ObserveProgressCreateRequest(bundleOperation));
 			var eventarg = new AssetBundleEventArgs(FileImportEventArgs.File, bundleOperation);
-			// Subscribers get the create request, which can later be passed to ReloadAssset.
+			// Subscribers get the create request, which can later be passed to ReloadAsset.
 			FinishedAssetBundleRequest?.Invoke(this, eventarg);
 		}
 
@@ -197,7 +197,7 @@ namespace CalriNia.Services.CADImportService.UnityAssetBundle
 		/// Loads the assets again from an already created bundle, without rereading the file. It
 		/// then takes the same completion path.
 		/// </summary>
-		public void ReloadAssset(AssetBundleCreateRequest request)
+		public void ReloadAsset(AssetBundleCreateRequest request)
 		{
 			if (_canceled)
 				return;
