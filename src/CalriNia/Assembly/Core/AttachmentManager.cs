@@ -491,14 +491,14 @@ namespace CalriNia.Assembly.Core
             // attachable further than 1.5 units from its counterpart overwrites it in list order,
             // so it ends at the last such distance: 4 then 2 leaves 2. Parts within 1.5 units
             // leave it unchanged.
-            const float alignmentTreshhold = 1.5f;
+            const float alignmentThreshold = 1.5f;
             foreach (Attachable attachable in _attachables)
             {
                 // Every attachable, including screws and virtual ones, follows difficulty changes
                 // from here on.
                 DifficultyChanged += attachable.UpdateDifficulty;
                 float distanceToTargetPose = Vector3.Distance(attachable.transform.position, attachable.OriginalCounterPart.transform.position);
-                if (distanceToTargetPose > alignmentTreshhold)
+                if (distanceToTargetPose > alignmentThreshold)
                 {
                     Attachable.AlignmentMaxDistance = distanceToTargetPose;
                 }
