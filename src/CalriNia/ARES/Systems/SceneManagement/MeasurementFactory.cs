@@ -19,7 +19,7 @@ namespace CalriNia.ARES.Systems.SceneManagement
 
             // The stored int Mode picks the subtype. A value matching none of the three cases
             // leaves the result null.
-            switch ((MeasurementMode) measurementItem.Mode)
+            switch (measurementItem.Mode)
             {
                 case MeasurementMode.Angle:
                     measurement = CreateAngleMeasurement(measurementItem);

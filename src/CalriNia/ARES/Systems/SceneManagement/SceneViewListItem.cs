@@ -166,7 +166,7 @@ namespace CalriNia.ARES.Systems.SceneManagement
             }
             else
             {
-                fileName = ((ICalriNiaFileIOBase)_value.LocalModelData.ImportArgs.File).DisplayName;
+                fileName = _value.LocalModelData.ImportArgs.File.DisplayName;
             }
 
             _fileLabel.text = fileName;

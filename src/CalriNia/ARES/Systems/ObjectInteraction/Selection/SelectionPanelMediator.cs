@@ -888,7 +888,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Selection
             // Paired with the unregister in HierarchyService_BeforeTreeDestroyed, so a destroyed
             // tree stops calling into this mediator.
             baseTreeEventArgs.HierarchyTree.RegisterProperty<ElementSelectedProperty>(this.HierarchyTree_SelectedObjectsUpdated);
-            ((IHierarchyTreeListener)this.Services.SelectionService).OnHierarchyTreeAdded(baseTreeEventArgs.Roots, baseTreeEventArgs.HierarchyTree);
+            this.Services.SelectionService.OnHierarchyTreeAdded(baseTreeEventArgs.Roots, baseTreeEventArgs.HierarchyTree);
         }
 
         private void HierarchyService_BeforeTreeDestroyed(BaseTreeEventArgs baseTreeEventArgs)
@@ -896,7 +896,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Selection
             // Runs before the tree is gone, while it can still be unregistered and handed to the
             // service.
             baseTreeEventArgs.HierarchyTree.UnregisterProperty<ElementSelectedProperty>(this.HierarchyTree_SelectedObjectsUpdated);
-            ((IHierarchyTreeListener)this.Services.SelectionService).OnBeforeHierarchyTreeRemoved(baseTreeEventArgs.HierarchyTree);
+            this.Services.SelectionService.OnBeforeHierarchyTreeRemoved(baseTreeEventArgs.HierarchyTree);
         }
 
         private bool _selectionManipulationCanTurnOnSimultaneously = true;

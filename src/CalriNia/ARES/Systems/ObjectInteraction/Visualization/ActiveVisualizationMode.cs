@@ -33,7 +33,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Visualization
                 return;
             }
 
-            ((Component)activeProperty.Reference.ModelNode).gameObject.SetActive(activeProperty.Value);
+            activeProperty.Reference.ModelNode.gameObject.SetActive(activeProperty.Value);
         }
     }
 }

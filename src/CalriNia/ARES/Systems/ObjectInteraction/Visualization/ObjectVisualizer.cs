@@ -317,7 +317,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Visualization
         /// </summary>
         private void OnBeforeTreeDestroyed(BaseTreeEventArgs args)
         {
-            var hierarchyTree = args.HierarchyTree as HierarchyTree;
+            var hierarchyTree = args.HierarchyTree;
             if (!RootMaterials.TryGetValue(hierarchyTree, out HashSet<Material> rootMaterials))
                 return;
 
@@ -374,7 +374,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Visualization
         /// </summary>
         private void OnTreeInitialized(BaseTreeEventArgs args)
         {
-            HierarchyTree hierarchyTree = args.HierarchyTree as HierarchyTree;
+            HierarchyTree hierarchyTree = args.HierarchyTree;
 
             if (args.HierarchyTree.HierarchyTreeType == HierarchyTreeType.RemoteEntity)
             {
@@ -393,7 +393,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Visualization
         /// </summary>
         private List<Transform> GetRootsAndSetRootMaterials(BaseTreeEventArgs args)
         {
-            HierarchyTree hierarchyTree = args.HierarchyTree as HierarchyTree;
+            HierarchyTree hierarchyTree = args.HierarchyTree;
 
             //retrieves the objects that should be colored
             List<Transform> roots = new List<Transform>();
