@@ -182,7 +182,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Annotation
 
             try
             {
-                var filePaths = await GetStancelFiels(annotationStreamingAssetsPath, object3dFolderPath);
+                var filePaths = await GetStencilFilesAsync(annotationStreamingAssetsPath, object3dFolderPath);
                 return await GetAnnotationTexturesFromFilePathAsync(filePaths);
             }
             catch (Exception e)
@@ -196,7 +196,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Annotation
         /// Returns the streaming-asset files first, then the user folder files. That order becomes
         /// the dropdown order.
         /// </summary>
-        private async UniTask<List<string>> GetStancelFiels(string streamingAssetAnnotationPath, string object3dAnnotationPath)
+        private async UniTask<List<string>> GetStencilFilesAsync(string streamingAssetAnnotationPath, string object3dAnnotationPath)
         {
             await UniTask.Yield();
 

@@ -132,12 +132,12 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Annotation
             set => SetProperty(ref _isLineDrawMode, value);
         }
 
-        private bool _isArrowrawMode;
+        private bool _isArrowDrawMode;
 
         public bool IsArrowDrawMode
         {
-            get => _isArrowrawMode;
-            set => SetProperty(ref _isArrowrawMode, value);
+            get => _isArrowDrawMode;
+            set => SetProperty(ref _isArrowDrawMode, value);
         }
 
         private bool _isCircleDrawMode;

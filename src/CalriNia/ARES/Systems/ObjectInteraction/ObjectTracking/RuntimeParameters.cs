@@ -19,7 +19,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.ObjectTracking
         private RuntimeParameter _laplaceThresholdParam;
         private RuntimeParameter _normalThresholdParam;
         private RuntimeParameter _lineGradientThresholdParam;
-        private RuntimeParameter _lineSearchLenthInitRelativeParam;
+        private RuntimeParameter _lineSearchLengthInitRelativeParam;
         private RuntimeParameter _lineSearchLengthTrackingRelativeParam;
         private RuntimeParameter _minInlierRatioInitParam;
         private RuntimeParameter _minInlierRatioTrackingParam;
@@ -44,7 +44,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.ObjectTracking
             _laplaceThresholdParam = FindRuntimeParameter(RuntimeParameters.LAPLACE_THRESHOLD_PARAM);
             _normalThresholdParam = FindRuntimeParameter(RuntimeParameters.NORMAL_THRESHOLD_PARAM);
             _lineGradientThresholdParam = FindRuntimeParameter(RuntimeParameters.LINE_GRADIENT_THRESHOLD_PARAM);
-            _lineSearchLenthInitRelativeParam = FindRuntimeParameter(RuntimeParameters.LINE_SEARCH_LENGTH_INIT_RELATIVE_PARAM);
+            _lineSearchLengthInitRelativeParam = FindRuntimeParameter(RuntimeParameters.LINE_SEARCH_LENGTH_INIT_RELATIVE_PARAM);
             _lineSearchLengthTrackingRelativeParam = FindRuntimeParameter(RuntimeParameters.LINE_SEARCH_LENGTH_TRACKING_RELATIVE_PARAM);
             _minInlierRatioInitParam = FindRuntimeParameter(RuntimeParameters.MIN_INLIER_RATIO_INIT_PARAM);
             _minInlierRatioTrackingParam = FindRuntimeParameter(RuntimeParameters.MIN_INLIER_RATIO_TRACKING_PARAM);
@@ -124,7 +124,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.ObjectTracking
             UpdateRuntimeParameter(_lineGradientThresholdParam, lineGradientThreshold.ToString(CultureInfo.InvariantCulture));
 
         public void ApplyLineSearchLengthInitRelativeParam(float lineSearchLengthInitRelative) =>
-            UpdateRuntimeParameter(_lineSearchLenthInitRelativeParam, lineSearchLengthInitRelative.ToString(CultureInfo.InvariantCulture));
+            UpdateRuntimeParameter(_lineSearchLengthInitRelativeParam, lineSearchLengthInitRelative.ToString(CultureInfo.InvariantCulture));
 
         public void ApplyLineSearchLengthTrackingRelativeParam(float lineSearchLengthTrackingRel) =>
             UpdateRuntimeParameter(_lineSearchLengthTrackingRelativeParam, lineSearchLengthTrackingRel.ToString(CultureInfo.InvariantCulture));
