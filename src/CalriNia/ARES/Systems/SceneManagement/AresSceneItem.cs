@@ -77,8 +77,8 @@ namespace CalriNia.ARES.Systems.SceneManagement
 
         public bool IsValid()
         {
-            AresSpaceItem sceneItem = this.GetSingleSpaceItem();
-            if (sceneItem == null || !sceneItem.IsValid())
+            AresSpaceItem spaceItem = this.GetSingleSpaceItem();
+            if (spaceItem == null || !spaceItem.IsValid())
             {
                 return false;
             }

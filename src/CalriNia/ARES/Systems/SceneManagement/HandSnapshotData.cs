@@ -18,8 +18,8 @@ namespace CalriNia.ARES.Systems.SceneManagement
             TransformNameItem name = new TransformNameItem(transform.name);
             AddItem(name);
 
-            TransformIndexItem sceneItem = new TransformIndexItem(index);
-            AddItem(sceneItem);
+            TransformIndexItem indexItem = new TransformIndexItem(index);
+            AddItem(indexItem);
 
             TransformSelectionStateItem selectionState = new TransformSelectionStateItem(isSelected);
             AddItem(selectionState);

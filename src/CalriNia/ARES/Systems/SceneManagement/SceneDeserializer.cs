@@ -278,8 +278,8 @@ namespace CalriNia.ARES.Systems.SceneManagement
                         break;
 
                     case (int) AresModelItemId.SerializationMode:
-                        var sMode = await this.DeserializeBytesToAtomicItem<ModelSerializationModeItem>(item);
-                        modelItem.AddItem(sMode);
+                        var serializationModeItem = await this.DeserializeBytesToAtomicItem<ModelSerializationModeItem>(item);
+                        modelItem.AddItem(serializationModeItem);
                         break;
 
                     case (int) AresModelItemId.Path:

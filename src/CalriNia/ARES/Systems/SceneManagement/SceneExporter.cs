@@ -435,7 +435,7 @@ namespace CalriNia.ARES.Systems.SceneManagement
                 UnityEngine.Debug.Log(e);
             }
         }
-        private void Directory_SceneElementSavingFailed(ICalriNiaDirectory arg1, Exception arg2, FileIOAsyncParameters arg3)
+        private void Directory_SceneElementSavingFailed(ICalriNiaDirectory directory, Exception exception, FileIOAsyncParameters parameters)
         {
             _stateHandler.UpdateSceneExportState(SceneSavingState.Failed);
             _stateHandler.UpdateSceneFinalizationState();

@@ -1355,8 +1355,8 @@ namespace CalriNia.ARES.Systems.SceneManagement
                     }
                 }
 
-                var controlSettings = new ModelImportArgs(selectedFile);
-                await _sceneManagementMediator.LoadLocalModelAsync(controlSettings);
+                var importArgs = new ModelImportArgs(selectedFile);
+                await _sceneManagementMediator.LoadLocalModelAsync(importArgs);
                
             }
             catch (Exception e)

@@ -65,12 +65,12 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.CrossSection
             material.SetFloat(ShaderPowerProperty, power);
         }
 
-        private void ObjectManipulator_OnManipulationEnded(ManipulationEventData arg0)
+        private void ObjectManipulator_OnManipulationEnded(ManipulationEventData eventData)
         {
             _shouldScale = false;
         }
 
-        private void ObjectManipulator_OnManipulationStarted(ManipulationEventData arg0)
+        private void ObjectManipulator_OnManipulationStarted(ManipulationEventData eventData)
         {
             _shouldScale = true;
         }

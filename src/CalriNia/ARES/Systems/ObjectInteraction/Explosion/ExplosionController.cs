@@ -37,9 +37,9 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Explosion
             // the destroyed panel.
             if (_explosionGUIPanel)
             {
-                var t = _explosionGUIPanel.gameObject;
+                var panelObject = _explosionGUIPanel.gameObject;
                 _explosionGUIPanel = null;
-                return DestroyGui(t, true);
+                return DestroyGui(panelObject, true);
             }
             return base.DestroyGui();
         }

@@ -264,7 +264,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Selection
 
                 var iCalriNiaInteractionPointerInputHandlers = _selectionPanelMediator.Services.InputHandlers;
 
-                var sf = new SelectionWidgetControllerParameters(iCalriNiaInteractionPointerInputHandlers,
+                var widgetControllerParameters = new SelectionWidgetControllerParameters(iCalriNiaInteractionPointerInputHandlers,
                                                                  _selectionPanelActions.SelectionStarted,
                                                                  _selectionPanelActions.SelectionPreviewSimpleUpdated,
                                                                  _selectionPanelActions.SimpleSelectionPreviewCleared,
@@ -279,7 +279,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Selection
                 // The widget's object is registered as GUI before its controller initializes and
                 // spawns its own widget.
                 InitializeGUI(_currentWidgetController.gameObject);
-                _currentWidgetController.Initialize(sf);
+                _currentWidgetController.Initialize(widgetControllerParameters);
             }
         }
 

@@ -135,9 +135,9 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.ObjectTracking.Settings
             settings._trackerControlSettings = UnityEngine.Object.Instantiate(TrackerControlSettings);
             
             var profiles = new List<TrackingProfile>();
-            foreach (var t in TrackingProfiles)
+            foreach (var trackingProfile in TrackingProfiles)
             {
-                var profile = t.CreateCopy<TrackingProfile>();
+                var profile = trackingProfile.CreateCopy<TrackingProfile>();
                 profiles.Add(profile);
             }
 
@@ -145,9 +145,9 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.ObjectTracking.Settings
             settings._trackingProfiles = profiles;
 
             var sensitiveProfiles = new List<TrackingSensitiveProfile>();
-            foreach (var t in TrackingSensitiveProfiles)
+            foreach (var sensitiveProfile in TrackingSensitiveProfiles)
             {
-                var profile = t.CreateCopy<TrackingSensitiveProfile>();
+                var profile = sensitiveProfile.CreateCopy<TrackingSensitiveProfile>();
                 sensitiveProfiles.Add(profile);
             }
 
