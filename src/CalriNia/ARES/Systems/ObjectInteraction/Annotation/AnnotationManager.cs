@@ -167,8 +167,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Annotation
         {
             // The dropdown index matches the texture index because the containers were built in
             // list order.
-            var selectedDropdownIndex = _notationStampsTextures[index];
-            _currentNotationTexture = selectedDropdownIndex;
+            _currentNotationTexture = _notationStampsTextures[index];
         }
 
         private async Task<List<Texture>> GetNotationStampsTexturesAsync()

@@ -127,8 +127,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Annotation
             var rotation = transform.rotation;
             // Forward is the direction from the camera to the object, applied on top of the
             // current rotation.
-            var rotation2 = Quaternion.LookRotation(-(CameraCache.Main.transform.position- transform.position));
-            rotation *= rotation2;
+            rotation *= Quaternion.LookRotation(-(CameraCache.Main.transform.position- transform.position));
             transform.rotation = rotation;
         }
     }

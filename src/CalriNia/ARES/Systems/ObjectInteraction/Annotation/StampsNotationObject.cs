@@ -74,9 +74,8 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Annotation
             var rotation = _notationObject.transform.rotation;
             // Uses the root's position but rotates only the child, so the root's orientation is
             // kept.
-            var rotation2 =
+            rotation *=
                 Quaternion.LookRotation(-(CameraCache.Main.transform.position - transform.position));
-            rotation *= rotation2;
             _notationObject.transform.rotation = rotation;
         }
 

@@ -61,9 +61,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Explosion
             Bounds generalBounds = renderers[0].bounds;
             for (int i = 1; i < renderers.Length; i++)
             {
-                var renderer = renderers[i];
-                var b = renderer.bounds;
-                generalBounds.Encapsulate(b);
+                generalBounds.Encapsulate(renderers[i].bounds);
             }
             return generalBounds;
         }

@@ -456,8 +456,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Manipulation
             var objectsToManipulate = state.ObjectsToManipulate.ToList();
             for (int i = 0; i < hierarchyElementsOfManipulatingObjects.Count; i++)
             {
-                var h = hierarchyElementsOfManipulatingObjects[i];
-                if (lockElements.Contains(h))
+                if (lockElements.Contains(hierarchyElementsOfManipulatingObjects[i]))
                 {
                     var go = objectsToManipulate.ElementAt(i);
                     state.ObjectsToManipulate.Remove(go);
@@ -512,8 +511,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Manipulation
             var objectsToManipulate = state.ObjectsToManipulate.ToList();
             for (int i = 0; i < hierarchyElementsOfManipulatingObjects.Count; i++)
             {
-                var h = hierarchyElementsOfManipulatingObjects[i];
-                if (lockElements.Contains(h))
+                if (lockElements.Contains(hierarchyElementsOfManipulatingObjects[i]))
                 {
                     var go = objectsToManipulate.ElementAt(i);
                     state.ObjectsToManipulate.Remove(go);

@@ -165,10 +165,9 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Manipulation
         {
             Debug.Log("Fixed Move");
             // For example, axis Y with step 0.1 gives (0, 0.1, 0).
-            var vector3 = AxisToVector3[ManipulationModel.FixedMoveAxis] * ManipulationModel.FixedMoveStep;
             var toMoveArgs = new ManipulationEventArgs
             {
-                Position = vector3
+                Position = AxisToVector3[ManipulationModel.FixedMoveAxis] * ManipulationModel.FixedMoveStep
             };
 
             ApplyManipulation(toMoveArgs);

@@ -293,8 +293,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Manipulation
         private Type GetSolverType(TapToPlaceSetupContainer container)
         {
             // An unset solver type falls back to the base radial view.
-            Type t = container.SolverType ?? typeof(TapToPlaceRadialView);
-            return t;
+            return container.SolverType ?? typeof(TapToPlaceRadialView);
         }
         private void RemoveSolver(TapToPlaceSetupContainer container)
         {
@@ -386,8 +385,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Manipulation
             Range = 1.5f;
             SolverType = typeof(TapToPlaceRadialView);
             MinimumRangeBeforeSurfaceMagnetism = 0.5f;
-            var ulayer = UnityEngineUtils.UnityLayer.Default;
-            SurfaceMagnetismLayerMask = ulayer.LayerMask;
+            SurfaceMagnetismLayerMask = UnityEngineUtils.UnityLayer.Default.LayerMask;
         }
 
         public bool IsNotFinger()

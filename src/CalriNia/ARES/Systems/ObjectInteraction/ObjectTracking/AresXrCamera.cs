@@ -163,9 +163,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.ObjectTracking
             var visionLibOffset = Matrix4x4.TRS(cameraOffset, Quaternion.identity, Vector3.one);
             CameraHelper.CameraToVLPose(_arCamera, visionLibOffset, out Vector4 translation,
                 out Quaternion rotation);
-            var vector3 = (Vector3) translation;
-            var extrinsicData = new ExtrinsicData(rotation, vector3);
-            return extrinsicData;
+            return new ExtrinsicData(rotation, (Vector3) translation);
         }
 
         private void AddCurrentPositionToBuffer()
