@@ -409,25 +409,25 @@ namespace CalriNia.ARES.Systems.SceneManagement
             }
             var cloudSceneFilesPath = "\"C:/Users/SyncAccount/3D Objects/Calrinia Space/Saved Spaces\"";
 
-            ProcessStartInfo cmdsi = new ProcessStartInfo("CMD.exe");
-            cmdsi.UseShellExecute = false;
-            cmdsi.RedirectStandardOutput = true;
-            cmdsi.CreateNoWindow = true;
+            ProcessStartInfo startInfo = new ProcessStartInfo("CMD.exe");
+            startInfo.UseShellExecute = false;
+            startInfo.RedirectStandardOutput = true;
+            startInfo.CreateNoWindow = true;
             // This will copy all the local (via folder mapping) scene files  to the respective s3 bucket for the registered user
             string arguments = "/C aws s3 sync " + cloudSceneFilesPath + " " + "s3://" + bucketName + "/SceneFiles/ --delete";
             UnityEngine.Debug.Log("============== Start Executing [" + arguments + "] ===============");
-            Process myProcess = new Process();
-            myProcess.StartInfo = cmdsi;
-            myProcess.StartInfo.Arguments = arguments;
+            Process syncProcess = new Process();
+            syncProcess.StartInfo = startInfo;
+            syncProcess.StartInfo.Arguments = arguments;
 
             try
             {
-                myProcess.Start();
+                syncProcess.Start();
                 // Output is read to the end before waiting for exit, so a full output pipe cannot
                 // block the child process.
-                string output = await myProcess.StandardOutput.ReadToEndAsync();
+                string output = await syncProcess.StandardOutput.ReadToEndAsync();
                 UnityEngine.Debug.Log("Result for [" + arguments + "] is : \n" + output);
-                await myProcess.WaitForExitAsync();
+                await syncProcess.WaitForExitAsync();
                 UnityEngine.Debug.Log("============== End of Execution ===============");
             }
             catch (Exception e)
