@@ -21,8 +21,8 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Manipulation
         {
             // A wrong args type logs and returns without throwing, so the constraint still exists
             // with default mode and reference.
-            var cast = args as SnappingConstraintArgs;
-            if (cast is null)
+            var snappingArgs = args as SnappingConstraintArgs;
+            if (snappingArgs is null)
             {
                 Debug.LogWarning("Wrong args type! Expected type SnappingConstraintArgs");
                 return;
@@ -30,8 +30,8 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Manipulation
 
             // Enum values are copied, so later changes to the args object do not reach this
             // constraint.
-            _snappingMode = cast.SnappingMode;
-            _snappingReference = cast.SnappingReference;
+            _snappingMode = snappingArgs.SnappingMode;
+            _snappingReference = snappingArgs.SnappingReference;
         }
 
         /// <inheritdoc cref="BaseManipulationConstraint.ConstraintArgsType"/>

@@ -21,15 +21,15 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Manipulation
         /// <inheritdoc cref="BaseManipulationConstraint(CalriNia.VeldeLin.Definitions.ObjectInteractionService.ManipulationService.ConstraintArgs)"/>
         public StepwiseConstraint(ConstraintArgs args) : base(args)
         {
-            var cast = (args as StepwiseConstraintArgs);
-            if (cast == null)
+            var stepwiseArgs = (args as StepwiseConstraintArgs);
+            if (stepwiseArgs == null)
             {
                 Debug.LogWarning("Wrong args type");
                 return;
             }
-            _moveStep = cast.MoveStep;
-            _rotationStep = cast.RotateStep;
-            _scaleStep = cast.ScaleStep;
+            _moveStep = stepwiseArgs.MoveStep;
+            _rotationStep = stepwiseArgs.RotateStep;
+            _scaleStep = stepwiseArgs.ScaleStep;
         }
 
         /// <inheritdoc cref="BaseManipulationConstraint.ConstraintArgsType"/>

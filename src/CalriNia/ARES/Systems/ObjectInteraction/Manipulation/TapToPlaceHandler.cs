@@ -90,9 +90,9 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Manipulation
 
         public void OverwriteAllReferenceDirections(TapToPlaceRotation referenceDirection)
         {
-            foreach (var ttpc in _tapToPlaceSetupContainers)
+            foreach (var setupContainer in _tapToPlaceSetupContainers)
             {
-                ttpc.ReferenceDirection = referenceDirection;
+                setupContainer.ReferenceDirection = referenceDirection;
             }
 
             // Assigning the same anchor again goes through SetAnchor, which removes and re-adds
@@ -101,9 +101,9 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Manipulation
         }
         public void OverwriteRanges(float range)
         {
-            foreach (var ttpc in _tapToPlaceSetupContainers)
+            foreach (var setupContainer in _tapToPlaceSetupContainers)
             {
-                ttpc.Range = range;
+                setupContainer.Range = range;
             }
 
             CurrentAnchor = CurrentAnchor;
