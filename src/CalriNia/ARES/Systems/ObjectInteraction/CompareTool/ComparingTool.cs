@@ -117,9 +117,9 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.CompareTool
 
 		public void SelectionModelUpdate()
 		{
-			var checker = BaseElement.Model != null && StackedElement.Model != null;
+			var hasBothModels = BaseElement.Model != null && StackedElement.Model != null;
 			_comparingViewModel.UpdateToggleButtons();		
-			if (checker)
+			if (hasBothModels)
 			{
 				// This must run before the position check, because respawning recalculates
 				// _baseModelBoxPosition and _stackedModelBoxPosition.

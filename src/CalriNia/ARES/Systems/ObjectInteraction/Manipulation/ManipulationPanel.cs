@@ -273,7 +273,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Manipulation
             // Each move-step list is formatted with its own unit system. Both dropdowns report to
             // the same OnChangeFixedMoveStep, and UpdateUnitsSystem shows only one of them at a
             // time.
-            var itemsForRetarded = _serviceConfig.FixedMoveStepsNonRetarded.Select(fixedMoveStep =>
+            var metricFixedMoveItems = _serviceConfig.FixedMoveStepsNonRetarded.Select(fixedMoveStep =>
                 new DropDownItemContainer
                 {
                     UseIcon = false,
@@ -282,7 +282,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Manipulation
                     Text = fixedMoveStep.ToUnitString(DISTANCE_FORMAT, FloatUtilities.System.Metric)
                 }).ToList();
             
-            var itemsForOhMyFuck = _serviceConfig.FixedMoveStepsImperiallyFuckedUp.Select(fixedMoveStep =>
+            var imperialFixedMoveItems = _serviceConfig.FixedMoveStepsImperiallyFuckedUp.Select(fixedMoveStep =>
                 new DropDownItemContainer
                 {
                     UseIcon = false,
@@ -297,10 +297,10 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Manipulation
             var allColliders = GetComponentsInChildren<Collider>().ToList();
             _allColliders = allColliders;
             _fixedMoveStepOptionsImperiallyFuckedUp.IgnoreCollidersDuringDropDown = allColliders;
-            _fixedMoveStepOptionsImperiallyFuckedUp.InitializeDropDownItems(itemsForOhMyFuck, _guiActions.OnChangeFixedMoveStep);
+            _fixedMoveStepOptionsImperiallyFuckedUp.InitializeDropDownItems(imperialFixedMoveItems, _guiActions.OnChangeFixedMoveStep);
             
             _fixedMoveStepOptionsNonRetarded.IgnoreCollidersDuringDropDown = allColliders;
-            _fixedMoveStepOptionsNonRetarded.InitializeDropDownItems(itemsForRetarded, _guiActions.OnChangeFixedMoveStep);
+            _fixedMoveStepOptionsNonRetarded.InitializeDropDownItems(metricFixedMoveItems, _guiActions.OnChangeFixedMoveStep);
             
             _movePlusButton.SetAction(_guiActions.OnFixedMovePlus);
             _moveMinusButton.SetAction(_guiActions.OnFixedMoveMinus);
@@ -309,7 +309,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Manipulation
 
             // N0 rounds to a whole number with group separators, so 15 shows as "15 °" and
             // fractional steps lose their decimals.
-            var itemsForMeOnTheDropDown = _serviceConfig.FixedRotationSteps.Select(step => new DropDownItemContainer
+            var fixedRotateStepItems = _serviceConfig.FixedRotationSteps.Select(step => new DropDownItemContainer
             {
                 UseIcon = false,
                 UseLocaID = false,
@@ -319,7 +319,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Manipulation
 
             _fixedRotateStepOptions.IgnoreCollidersDuringDropDown = allColliders;
             
-            _fixedRotateStepOptions.InitializeDropDownItems(itemsForMeOnTheDropDown, _guiActions.OnChangeFixedRotationStep);
+            _fixedRotateStepOptions.InitializeDropDownItems(fixedRotateStepItems, _guiActions.OnChangeFixedRotationStep);
             
             _rotatePlusButton.SetAction(_guiActions.OnFixedRotatePlus);
             _rotateMinusButton.SetAction(_guiActions.OnFixedRotateMinus);

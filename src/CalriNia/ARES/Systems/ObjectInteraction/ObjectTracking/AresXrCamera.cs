@@ -168,11 +168,11 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.ObjectTracking
 
         private void AddCurrentPositionToBuffer()
         {
-            BufferedPositionAndRotation bpr = new BufferedPositionAndRotation()
+            BufferedPositionAndRotation bufferedPose = new BufferedPositionAndRotation()
             {
                 Position = _arCamera.transform.position, Rotation = _arCamera.transform.rotation
             };
-            _ringBuffer.Add(bpr);
+            _ringBuffer.Add(bufferedPose);
         }
 
 

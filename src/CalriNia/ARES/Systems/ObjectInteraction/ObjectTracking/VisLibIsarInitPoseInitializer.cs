@@ -38,10 +38,10 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.ObjectTracking
         private void SetCustomAugmentationReference(TrackingReferenceDescription trackingDescr)
         {
             var trackingRefGo = trackingDescr.TrackingReferenceGo;
-            AresTrackingStateProvider tackingProvider = Mediator.TrackingStateProvider;
+            AresTrackingStateProvider trackingStateProvider = Mediator.TrackingStateProvider;
 
             this.TrackingCameraHelper.TrackingRefDescription = trackingDescr;
-            TrackingCameraHelper.Initialize(trackingRefGo, tackingProvider);
+            TrackingCameraHelper.Initialize(trackingRefGo, trackingStateProvider);
             SetLearningFinished(true);
         }
     }

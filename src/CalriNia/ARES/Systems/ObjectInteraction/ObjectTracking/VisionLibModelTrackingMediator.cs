@@ -304,14 +304,14 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.ObjectTracking
             var rootgoOrigParent = rootGo.transform.parent;
             trackingReferenceDescription.TrackingRootGoOrigParent = rootgoOrigParent;
 
-            var noveltyRootGoHelperParent = new GameObject("TrackingHelperParent").transform;
-            noveltyRootGoHelperParent.SetPositionAndRotation(mNode.position, mNode.rotation);
-            trackingReferenceDescription.TrackingRootGoHelperParent = noveltyRootGoHelperParent;
+            var rootGoHelperParent = new GameObject("TrackingHelperParent").transform;
+            rootGoHelperParent.SetPositionAndRotation(mNode.position, mNode.rotation);
+            trackingReferenceDescription.TrackingRootGoHelperParent = rootGoHelperParent;
             // Both SetParent calls keep world poses, so nothing moves on screen. Moving or
             // rotating the helper afterwards carries the whole hierarchy around the selected
             // node's pose.
-            noveltyRootGoHelperParent.SetParent(rootgoOrigParent, true);
-            rootGo.transform.SetParent(noveltyRootGoHelperParent, true);
+            rootGoHelperParent.SetParent(rootgoOrigParent, true);
+            rootGo.transform.SetParent(rootGoHelperParent, true);
 
             var transformInformation = new TransformInfo(mNode);
             trackingReferenceDescription.StartTransformInformation = transformInformation;

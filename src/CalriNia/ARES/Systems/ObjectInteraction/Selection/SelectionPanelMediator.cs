@@ -486,14 +486,14 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Selection
             HashSet<HierarchyTreeElement> roots = new HashSet<HierarchyTreeElement>();
 
 
-            HashSet<HierarchyTreeElement> test = this.Services.SelectionService.CurrentlySelectedHierarchyElements;
+            HashSet<HierarchyTreeElement> selectedElements = this.Services.SelectionService.CurrentlySelectedHierarchyElements;
 
-            bool calc = (bool)this._selectionGuiModel.CurrentSuggestionThreshold;
-            SelectionSmartSuggestionThresholdOption asdasd = this._selectionGuiModel.CurrentSuggestionThreshold;
+            bool smartSuggestion = (bool)this._selectionGuiModel.CurrentSuggestionThreshold;
+            SelectionSmartSuggestionThresholdOption threshold = this._selectionGuiModel.CurrentSuggestionThreshold;
 
             // Locked elements are left out of the set handed to SetDeselectAll.
             List<HierarchyTreeElement> lockTreeElement = this._spaceManagerMediator.LockElementManager.LockTreeElements;
-            foreach (HierarchyTreeElement element in test)
+            foreach (HierarchyTreeElement element in selectedElements)
             {
                 if (!lockTreeElement.Contains(element))
                 {
@@ -503,8 +503,8 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Selection
 
             this.Services.SelectionService.SetDeselectAll(
                 roots,
-                true, calc,
-                asdasd,
+                true, smartSuggestion,
+                threshold,
                 true);
 
             if (this.Services.MultiUserService.Role != MultiUserRole.Client)

@@ -528,14 +528,14 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Visualization
             VisualizationModeSetup.SetPreviewPrimitive(eventData.PreviewPrimitive);
             // This is the inverse of the widget's pose at unit scale. The widget scale is kept out
             // of the matrix and sent as its own vector.
-            var invertes = Matrix4x4.TRS(eventData.Position, eventData.Rotation, Vector3.one).inverse;
+            var inversePose = Matrix4x4.TRS(eventData.Position, eventData.Rotation, Vector3.one).inverse;
             Vector3 scale = eventData.Scale;
             // The values are set on every material the visualizer reports as used, so all of them
             // share one preview volume.
             foreach (var material in VisualizerReference.GetAllUsedMaterials())
             {
                 // The preview side passed from this call is always 1.
-                SetPreviewMaterial(material, invertes, scale, color, 1);
+                SetPreviewMaterial(material, inversePose, scale, color, 1);
             }
         }
 
