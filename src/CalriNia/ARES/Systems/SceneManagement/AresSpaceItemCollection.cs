@@ -187,9 +187,9 @@ namespace CalriNia.ARES.Systems.SceneManagement
                 return;
             }
 
-            var modelColllection = new ModelDataCollection();
-            modelColllection.AddDataItem(newModel);
-            AddItem(modelColllection);
+            var newCollection = new ModelDataCollection();
+            newCollection.AddDataItem(newModel);
+            AddItem(newCollection);
         }
 
         public void RemoveModel(Transform model)

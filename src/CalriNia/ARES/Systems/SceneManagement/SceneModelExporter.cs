@@ -136,28 +136,28 @@ namespace CalriNia.ARES.Systems.SceneManagement
 			{
 				return;
 			}
-			var menStream = new MemoryStream(data);
+			var memoryStream = new MemoryStream(data);
 			try
 			{
-				var cliente = new Amazon.S3.AmazonS3Client(Amazon.RegionEndpoint.USEast1);
+				var s3Client = new Amazon.S3.AmazonS3Client(Amazon.RegionEndpoint.USEast1);
 				var bucketName = bucketCredentials.BucketName;
 				
 
-				using var transferUtilityObj = new Amazon.S3.Transfer.TransferUtility(cliente);
+				using var transferUtility = new Amazon.S3.Transfer.TransferUtility(s3Client);
 
 				var uploadRequest = new Amazon.S3.Transfer.TransferUtilityUploadRequest
 				{
 					BucketName = bucketName,
-					InputStream = menStream,
+					InputStream = memoryStream,
 					StorageClass = Amazon.S3.S3StorageClass.Standard,
 					Key = folder+"/"+file,
 					CannedACL = Amazon.S3.S3CannedACL.Private
 				};
-				await transferUtilityObj.UploadAsync(uploadRequest);
+				await transferUtility.UploadAsync(uploadRequest);
 			}
 			finally
 			{
-				menStream?.DisposeAsync();
+				memoryStream?.DisposeAsync();
 			}
 		}
 

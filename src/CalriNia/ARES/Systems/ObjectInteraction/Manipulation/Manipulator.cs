@@ -175,12 +175,12 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Manipulation
 
         public void IncrementRotation()
         {
-            var fixedRotateSTep = ManipulationModel.FixedRotateStep;
+            var fixedRotateStep = ManipulationModel.FixedRotateStep;
             var axis = AxisToVector3[ManipulationModel.FixedRotateAxis];
 
             var rotateEventArgs = new ManipulationEventArgs
             {
-                Rotation = Quaternion.AngleAxis(fixedRotateSTep, axis)
+                Rotation = Quaternion.AngleAxis(fixedRotateStep, axis)
             };
 
             ApplyManipulation(rotateEventArgs);
