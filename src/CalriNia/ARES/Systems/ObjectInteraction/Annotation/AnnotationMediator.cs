@@ -163,9 +163,8 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Annotation
         {
             // Deactivation always re-enables far interactions for both hands, whichever hand was
             // drawing.
-            var handednessBoth = Handedness.Both;
             _contentCreatorInputManager.IsActive = false;
-            _contentCreatorInputManager.TurnOnFarInteractions(handednessBoth);
+            _contentCreatorInputManager.TurnOnFarInteractions(Handedness.Both);
 
             UnSubscribeInputActions();
         }
