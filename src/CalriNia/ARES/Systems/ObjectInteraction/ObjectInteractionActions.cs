@@ -29,7 +29,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction
         /// <summary>
         /// Raises ManipulationModeChanged with a tab index, where -1 means no manipulation tool.
         /// </summary>
-        public void OnManipulationModechanged(int newManipulationMode)
+        public void OnManipulationModeChanged(int newManipulationMode)
         {
             ManipulationModeChanged?.Invoke(newManipulationMode);
         }

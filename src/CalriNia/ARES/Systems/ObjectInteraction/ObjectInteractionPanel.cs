@@ -170,7 +170,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction
         /// </summary>
         private void OnManipulationModeButtonClicked(int newManipulationMode)
         {
-            _interactionActions.OnManipulationModechanged(newManipulationMode);
+            _interactionActions.OnManipulationModeChanged(newManipulationMode);
         }
 
         // When the selection button is pressed

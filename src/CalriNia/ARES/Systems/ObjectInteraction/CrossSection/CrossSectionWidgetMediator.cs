@@ -328,7 +328,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.CrossSection {
                 _runtimeWidgetToolNetworkContainers[container.CrossSectionType] = container;
 
                 container.ContainerChanged += WidgetContainer_ContainerUpdated;
-                container.ContainerManipulatedByOtherUser += WidgetContainer_ContainerDraggeByOtherUser;
+                container.ContainerManipulatedByOtherUser += WidgetContainer_ContainerManipulatedByOtherUser;
                 container.Initialize(_multiUserService, this);
 
                 // Containers live under the app world transform, so their local values share the
@@ -987,7 +987,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.CrossSection {
         /// <summary>
         /// Deselects widget for other user.
         /// </summary>
-        void WidgetContainer_ContainerDraggeByOtherUser(CrossSectionType type, bool draggedByOther) {
+        void WidgetContainer_ContainerManipulatedByOtherUser(CrossSectionType type, bool draggedByOther) {
             SetWidgetColliderEnabled(type, !draggedByOther);
         }
         void WidgetContainer_ContainerUpdated(CrossSectionToolNetworkContainer widgetToolNetworkContainer) {
@@ -1467,10 +1467,10 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.CrossSection {
         public void DeleteFirstWidget() {
             if (_currentDeletionActiveWidgetsOfGroup == null)
                 return;
-            CrossSectionWidget widgetTobeDeleted = GetWidgetWithIdNumber(1, _currentDeletionActiveWidgetsOfGroup);
+            CrossSectionWidget widgetToBeDeleted = GetWidgetWithIdNumber(1, _currentDeletionActiveWidgetsOfGroup);
 
-            if (widgetTobeDeleted.IsValid(true)) {
-                widgetTobeDeleted.DeleteButton(true, true);
+            if (widgetToBeDeleted.IsValid(true)) {
+                widgetToBeDeleted.DeleteButton(true, true);
             }
 
             RemoveWidgetId2InAresSpace(_currentDeletionWidgetGroup);

@@ -1191,7 +1191,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Manipulation
       }
 
 
-      private void UpdateBoundingVisual(bool isVisable)
+      private void UpdateBoundingVisual(bool isVisible)
       {
          _manipulationGuiController.SetBoundingVisual(_manipulationGuiModel);
       }
