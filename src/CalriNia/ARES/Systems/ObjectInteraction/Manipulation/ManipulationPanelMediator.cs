@@ -341,7 +341,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Manipulation
             OnChangedFixedRotateAxis = Gui_FixedRotationAxisChanged,
             OnFixedMovePlus = Gui_FixedMovePlusChanged,
             OnFixedMoveMinus = Gui_FixedMoveMinusChanged,
-            OnFixedRotatePlus = Gui_RotatePlusChanged,
+            OnFixedRotatePlus = Gui_FixedRotatePlusChanged,
             OnFixedRotateMinus = Gui_FixedRotateMinusChanged,
             OnFixedScaleUp = Gui_FixedScaleUpChanged,
             OnFixedScaleDown = Gui_FixedScaleDownChanged,
@@ -561,7 +561,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Manipulation
          _manipulator.DecrementMove();
       }
 
-      private void Gui_RotatePlusChanged()
+      private void Gui_FixedRotatePlusChanged()
       {
          _manipulator.IncrementRotation();
       }
