@@ -135,8 +135,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.ObjectTracking
         {
             // Uses the serialized normalized defaults. skew is readonly and never assigned, so it
             // is 0.
-            var intrinsicData = new Visometry.VisionLib.SDK.Core.API.Native.IntrinsicData(width, height, fx, fy, cx, cy, skew);
-            return intrinsicData;
+            return new Visometry.VisionLib.SDK.Core.API.Native.IntrinsicData(width, height, fx, fy, cx, cy, skew);
         }
         
         /// <summary>
@@ -145,7 +144,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.ObjectTracking
         /// </summary>
         private Visometry.VisionLib.SDK.Core.API.Native.IntrinsicData ToVLIntrinsic(Isar.Native.CameraIntrinsics cameraIntrinsics)
         {
-            var intrinsicData = new Visometry.VisionLib.SDK.Core.API.Native.IntrinsicData(
+            return new Visometry.VisionLib.SDK.Core.API.Native.IntrinsicData(
                 (int) cameraIntrinsics.width,
                 (int) cameraIntrinsics.height,
                 cameraIntrinsics.focalLengthX / (int) cameraIntrinsics.width,
@@ -153,7 +152,6 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.ObjectTracking
                 cameraIntrinsics.cameraModelPrincipalPointX / (int) cameraIntrinsics.width,
                 cameraIntrinsics.cameraModelPrincipalPointY / (int) cameraIntrinsics.height,
                 0);
-            return intrinsicData;
         }
 
         private ExtrinsicData GetCurrentExtrinsicData()
