@@ -302,7 +302,7 @@ namespace CalriNia.ARES.Systems.SceneManagement
         private void UpdateUsedMeshCount(FileImportEventArgs args, SceneFileInfo sceneFileInfo)
         {
             var sceneFileContainer = sceneFileInfo.LocalModelData;
-            sceneFileContainer.Roots = args.RootGameObjects.Select(arg => arg.transform).ToList();
+            sceneFileContainer.Roots = args.RootGameObjects.Select(rootGameObject => rootGameObject.transform).ToList();
 
             foreach (var root in sceneFileContainer.Roots)
             foreach (var meshFilter in root.GetComponentsInChildren<MeshFilter>(true))

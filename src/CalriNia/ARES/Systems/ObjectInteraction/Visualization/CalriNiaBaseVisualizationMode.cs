@@ -80,7 +80,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Visualization
         public virtual IEnumerator InitializeMode(BaseTreeEventArgs args)
         {
             var tree = args.HierarchyTree;
-            var modelRoots = args.Roots.Select(arg => arg.ModelNode);
+            var modelRoots = args.Roots.Select(rootElement => rootElement.ModelNode);
 
             foreach (var root in modelRoots)
             {
