@@ -117,7 +117,7 @@ namespace _Absorber.Core.Maps.MapSDK.Tiles
 
             // Both axes are stored mirrored. With resolution 4, bucket (0,0) goes into cell [3,3].
             // AverageVoxels undoes this mirroring.
-            elevations[(int)(_resolution - 1 - buckX), (int)(_resolution - 1 - buckY)].Sample(z);
+            elevations[_resolution - 1 - buckX, _resolution - 1 - buckY].Sample(z);
         }
 
         public int CountEmpty()
@@ -207,7 +207,7 @@ namespace _Absorber.Core.Maps.MapSDK.Tiles
                 {
                     // Reverses the mirroring from SampleData and flattens row-major, so index col
                     // + row*resolution holds bucket (col,row).
-                    finalElevations[col + row * _resolution] = elevations[(int)_resolution - 1 - col, (int)_resolution - 1 - row].Elevation;
+                    finalElevations[col + row * _resolution] = elevations[_resolution - 1 - col, _resolution - 1 - row].Elevation;
                 }
             }
         }
