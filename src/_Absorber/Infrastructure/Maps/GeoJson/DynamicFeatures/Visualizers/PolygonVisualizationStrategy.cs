@@ -116,7 +116,7 @@ namespace _Absorber.Infrastructure.Maps.GeoJson.DynamicFeatures.Visualizers {
         var point = Feature.Geometry.Positions[i];
         // Latitude goes first, and center is read back in the same order below.
         outerPolyBoundary.Add(new[] { point.Latitude, point.Longitude });
-        altAverage += (float)point.Altitude;
+        altAverage += point.Altitude;
       }
 
       // Altitude is a plain mean of all positions, including a repeated closing point, which is
