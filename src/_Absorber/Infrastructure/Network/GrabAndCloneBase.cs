@@ -585,7 +585,7 @@ namespace _Absorber.Infrastructure.Network
             SpoofVisualMove(sendLocation.ToLocation(), rotation);
             
             AbsorberNetworkSingleton<MapLocatableFactoryNetworkBridge>.Instance.
-                MoveGeneratedLocatable_ServerRpc((NetworkBehaviour)_currentLocatable.NetworkBridge, _defaultAuthority, sendLocation, rotation);
+                MoveGeneratedLocatable_ServerRpc(_currentLocatable.NetworkBridge, _defaultAuthority, sendLocation, rotation);
         }
         
         protected virtual void SpoofVisualMove(Location location, Quaternion rotation)
