@@ -45,13 +45,13 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Factory.Components
             // The handler subscribes on every init. Event data that is not a DamageState falls
             // back to NONE.
             device.EventHandler.SubscribeToEvent(EventType.DamageStateChange,
-                (UnityAction<AbsorberEventData>)(arg0 =>
+                arg0 =>
                 {
                     var damageState = DamageState.NoDamage;
                     if (arg0.Data is DamageState state) damageState = state;
 
                     stateHandler.UpdateDamageState(damageState);
-                }));
+                });
         }
 
         #region Nested Structs
