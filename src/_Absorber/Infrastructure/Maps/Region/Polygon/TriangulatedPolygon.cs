@@ -63,9 +63,7 @@ namespace _Absorber.Infrastructure.Maps.Region.Polygon
             /// </summary>
             public bool Equals(LocationNode other)
             {
-                var test0 = location == other.location;
-                
-                return test0;
+                return location == other.location;
             }
         }
 
