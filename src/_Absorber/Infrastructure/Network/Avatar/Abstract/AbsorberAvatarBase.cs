@@ -373,8 +373,7 @@ namespace _Absorber.Infrastructure.Network.Avatar.Abstract
 
         private void UpdateAvatarFromNet(AddressableGuid previous, AddressableGuid newGuid)
         {
-            var r = new AssetReference(newGuid.Value.Value);
-            BuildAvatar(r);
+            BuildAvatar(new AssetReference(newGuid.Value.Value));
         }
 
         private void OnAvatarLoaded(UnityEngine.ResourceManagement.AsyncOperations.AsyncOperationHandle handle)
