@@ -176,10 +176,9 @@ namespace _Absorber.Infrastructure.Managers.Network
 
             // Privilege search
             var lid = NetworkManager.LocalClientId;
-            // If no privileges are found, flag keeps its default value and is sent as the role.
-            AbsorberNetworkManager.Instance.Privileges.TryGetPrivileges(lid, out var flag);
+            // If no privileges are found, currentRole keeps its default value and is sent as the role.
+            AbsorberNetworkManager.Instance.Privileges.TryGetPrivileges(lid, out var currentRole);
             var isAdmin = AbsorberNetworkManager.Instance.Privileges.IsAdmin(lid);
-            var currentRole = flag;
 
             CurrentStatus = new NetworkedUserStatus()
             {
@@ -256,9 +255,8 @@ namespace _Absorber.Infrastructure.Managers.Network
             }
 
             var lid = NetworkManager.LocalClientId;
-            AbsorberNetworkManager.Instance.Privileges.TryGetPrivileges(lid, out var flag);
+            AbsorberNetworkManager.Instance.Privileges.TryGetPrivileges(lid, out var currentRole);
             var isAdmin = AbsorberNetworkManager.Instance.Privileges.IsAdmin(lid);
-            var currentRole = flag;
 
             // Platform is taken from CurrentStatus, not from _platform, so the IP refreshed just
             // above is only sent once _platform has been copied into CurrentStatus by
@@ -287,8 +285,8 @@ namespace _Absorber.Infrastructure.Managers.Network
 
             // Role and admin flag are recomputed on the server, overwriting whatever the client
             // sent.
-            AbsorberNetworkManager.Instance.Privileges.TryGetPrivileges(clientId, out var flag);
-            status.Role = flag;
+            AbsorberNetworkManager.Instance.Privileges.TryGetPrivileges(clientId, out var role);
+            status.Role = role;
             status.IsAdmin = AbsorberNetworkManager.Instance.Privileges.IsAdmin(clientId);
 
             if (!ClientsStatus.ContainsKey(clientId))
