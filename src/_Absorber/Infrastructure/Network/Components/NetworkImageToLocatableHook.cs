@@ -379,11 +379,11 @@ namespace _Absorber.Infrastructure.Network.Components
             AwaitFirstValidLocation(token).Forget();
         }
 
-        private void OnGrabEnd(AbsorberEventData arg0)
+        private void OnGrabEnd(AbsorberEventData eventData)
         {
             // Grab-end events that arrived over the network are skipped, so only the client where
             // the grab ended sends the server request.
-            if (arg0.IsNetworkEvent)
+            if (eventData.IsNetworkEvent)
             {
                 return;
             }

@@ -149,12 +149,12 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Devices.Utility
             return newDic;
         }
 
-        private void OnDeviceDamaged(AbsorberEventData arg0)
+        private void OnDeviceDamaged(AbsorberEventData eventData)
         {
             if (PlatformUtils.IsRunningHeadless) return;
             // Event data that is not a DamageState resets the device to state 0.
             var damageState = (DamageState)0;
-            if (arg0.Data is DamageState state)
+            if (eventData.Data is DamageState state)
             {
                 damageState = state;
             }

@@ -45,10 +45,10 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Factory.Components
             // The handler subscribes on every init. Event data that is not a DamageState falls
             // back to NONE.
             device.EventHandler.SubscribeToEvent(EventType.DamageStateChange,
-                arg0 =>
+                eventData =>
                 {
                     var damageState = DamageState.NoDamage;
-                    if (arg0.Data is DamageState state) damageState = state;
+                    if (eventData.Data is DamageState state) damageState = state;
 
                     stateHandler.UpdateDamageState(damageState);
                 });

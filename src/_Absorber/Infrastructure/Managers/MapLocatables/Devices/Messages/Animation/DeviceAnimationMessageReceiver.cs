@@ -84,7 +84,7 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.Anima
             }
         }
         
-        private void AnimationSpeedBasedOnSimulation(AbsorberUIEventData arg0)
+        private void AnimationSpeedBasedOnSimulation(AbsorberUIEventData eventData)
         {
             if(!IsFullyBuilt ||  Owner == null || !Owner.IsFullyBuilt || _animator == null)
                 return;
@@ -93,7 +93,7 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.Anima
             
             // Only a bool payload sets the speed; true plays at speed 1 and false freezes at 0,
             // and any other payload is ignored.
-            if (arg0.Data is bool isSimulated)
+            if (eventData.Data is bool isSimulated)
                 speed = isSimulated ? 1 : 0;
             else
                 return;
