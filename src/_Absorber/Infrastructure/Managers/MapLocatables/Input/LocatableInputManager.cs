@@ -455,7 +455,7 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Input
 
         #region Transform Action Callbacks
 
-        private void MoveActionInvoked(Vector2 movement, InputActionPhase arg2)
+        private void MoveActionInvoked(Vector2 movement, InputActionPhase phase)
         {
             if (_target == null)
             {
@@ -476,7 +476,7 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Input
             UpdateTargetTransform();
         }
 
-        private void ElevationActionInvoked(float movement, InputActionPhase arg2)
+        private void ElevationActionInvoked(float movement, InputActionPhase phase)
         {
             if (_target == null)
             {
@@ -495,7 +495,7 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Input
             UpdateTargetTransform();
         }
 
-        private void RotateActionInvoked(float movement, InputActionPhase arg2)
+        private void RotateActionInvoked(float movement, InputActionPhase phase)
         {
             if (_target == null)
             {
