@@ -179,8 +179,8 @@ namespace _Absorber.Infrastructure.Managers.Network {
 
         [Rpc(SendTo.Server)]
         public void RequestObjectDespawn_ServerRpc(NetworkObjectReference nw) {
-            if (nw.TryGet(out var no))
-                no.Despawn();
+            if (nw.TryGet(out var networkObject))
+                networkObject.Despawn();
         }
 
         #region User Registration
@@ -262,10 +262,10 @@ namespace _Absorber.Infrastructure.Managers.Network {
             await UniTask.WaitUntil(() => SceneState.IsSceneLoaded);
 
             if (IsServer) {
-                var po = NetworkManager.Singleton.ConnectedClients[clientId].PlayerObject;
-                await UniTask.WaitUntil(() => po.IsSpawned);
+                var playerObject = NetworkManager.Singleton.ConnectedClients[clientId].PlayerObject;
+                await UniTask.WaitUntil(() => playerObject.IsSpawned);
                 await UniTask.NextFrame();
-                if (!po.TrySetParent(MonoBehaviourSingleton<AbsorberSceneManager>.Instance.AlignmentContainer)) {
+                if (!playerObject.TrySetParent(MonoBehaviourSingleton<AbsorberSceneManager>.Instance.AlignmentContainer)) {
                     Logger.Critical(this, $"Failed to place client {clientId} in scene! They will be desynced!");
                 }
             }

@@ -324,17 +324,17 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Factory.Abstract
                     r.SetReceiverOwner(device);
                 });
                 
-                var no = newReceiver.GetComponent<NetworkObject>();
-                no.Spawn(true);
+                var networkObject = newReceiver.GetComponent<NetworkObject>();
+                networkObject.Spawn(true);
                 
                 device.MessageContainers.Add(newReceiver);
                 device.OnKill += _ =>
                 {
                     // On kill the network may already be shut down or the handler already
                     // despawned, so despawn only while it is still spawned.
-                    if (no == null || NetworkManager.Singleton == null || !no.IsSpawned) return;
+                    if (networkObject == null || NetworkManager.Singleton == null || !networkObject.IsSpawned) return;
                     
-                    no.Despawn(true);
+                    networkObject.Despawn(true);
                 };
             });
         }
