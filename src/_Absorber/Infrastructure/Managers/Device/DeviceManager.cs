@@ -353,7 +353,7 @@ namespace _Absorber.Infrastructure.Managers.Device
                 return false;
             }
 
-            var val = DeviceData.Remove(deviceId);
+            var removed = DeviceData.Remove(deviceId);
             DevicesInScene.Remove(deviceId);
             
             //If this is networked then we need to despawn it
@@ -392,7 +392,7 @@ namespace _Absorber.Infrastructure.Managers.Device
                 _devicePriorityMessageQueue = new ConcurrentQueue<(AbsorberMessage, IMessage)>(cpQueue);
             }
 
-            return val;
+            return removed;
         }
 
         public void ClearAllDevicesInScene()

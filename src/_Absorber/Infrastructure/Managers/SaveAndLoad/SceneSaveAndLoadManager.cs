@@ -815,12 +815,12 @@ public partial class SceneSaveAndLoadManager : AbsorberNetworkSingleton<SceneSav
             if (state.baseData.version < SaveVersion) {
                 Logger.Error(this, "Save version mismatch!");
                 _isLoading.Value = false;
-                var temp = new SceneSaveResult() {
+                var versionMismatch = new SceneSaveResult() {
                     success = false,
                     errorType = SceneSaveResult.ErrorType.VersionMismatch,
                     errMsg = "Save version mismatch!"
                 };
-                SetSceneSaveResult(temp, reply);
+                SetSceneSaveResult(versionMismatch, reply);
                 return;
             }
 

@@ -101,9 +101,9 @@ namespace _Absorber.Infrastructure.Maps.Extensions
             string name = string.Empty;
             foreach (IFeature feature in featureCollection)
             {
-                if (feature.Attributes.TryGetValue("name", out string temp))
+                if (feature.Attributes.TryGetValue("name", out string rawName))
                 {
-                    var unescaped = System.Text.RegularExpressions.Regex.Unescape(temp);
+                    var unescaped = System.Text.RegularExpressions.Regex.Unescape(rawName);
                     // Round-trips the unescaped name through UTF-8 bytes; lone surrogates left by
                     // Unescape come back as replacement characters.
                     name = Encoding.UTF8.GetString(Encoding.UTF8.GetBytes(unescaped));

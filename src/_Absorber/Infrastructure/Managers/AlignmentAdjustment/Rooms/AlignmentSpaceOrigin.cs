@@ -126,9 +126,9 @@ namespace _Absorber.Infrastructure.Managers.AlignmentAdjustment.Rooms
             }
 
             if (alignmentSpaceHash == 0) return;
-            var val = _originDictionary[_originDictionary.IndexOf(alignmentSpaceHash)];
-            if (Vector3.Distance(val.position, offset.position) < positionThreshold &&
-                Quaternion.Angle(val.rotation, offset.rotation) < rotAngleThreshold) return;
+            var storedOffset = _originDictionary[_originDictionary.IndexOf(alignmentSpaceHash)];
+            if (Vector3.Distance(storedOffset.position, offset.position) < positionThreshold &&
+                Quaternion.Angle(storedOffset.rotation, offset.rotation) < rotAngleThreshold) return;
 
             _originDictionary[_originDictionary.IndexOf(alignmentSpaceHash)] = offset;
             Logger.Trace(this, $"Client moved AlignmentSpace {alignmentSpaceHash} to {offset}");

@@ -61,12 +61,12 @@ namespace _Absorber.Infrastructure.Maps.Region.Feature.Impl
                         Longitude = c.X,
                     })
                     .ToList();
-                var mr = CreateInstance<MapRegion>();
-                mr.featurePoints = points;
-                mr.polygonArea = CreateInstance<TriangulatedPolygon>();
-                mr.polygonArea.LoadLocationFromList(points);
-                mr.CalculateTileId();
-                return mr;
+                var mapRegion = CreateInstance<MapRegion>();
+                mapRegion.featurePoints = points;
+                mapRegion.polygonArea = CreateInstance<TriangulatedPolygon>();
+                mapRegion.polygonArea.LoadLocationFromList(points);
+                mapRegion.CalculateTileId();
+                return mapRegion;
             }
         }
     }
