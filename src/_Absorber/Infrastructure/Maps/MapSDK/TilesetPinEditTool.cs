@@ -100,9 +100,9 @@ namespace _Absorber.Infrastructure.Maps.MapSDK
                 latLonAlt.LongitudeInDegrees);
         }
 
-        public void SetMapZoom(float f)
+        public void SetMapZoom(float zoom)
         {
-            ActiveMap.ActiveMap.Current.SetZoomLevel(f);
+            ActiveMap.ActiveMap.Current.SetZoomLevel(zoom);
         }
 
         /// <summary>
@@ -134,8 +134,8 @@ namespace _Absorber.Infrastructure.Maps.MapSDK
         /// </summary>
         public void SetData(Vector3 offset, float ssMult, Vector3? rotation = null, float? scale = null)
         {
-            float sc = scale ?? _pin?.PinMetadata.ModelScale.x ?? 1;
-            _pin?.MoveTileset(offset, rotation, new Vector3(sc, sc, sc), ssMult);
+            float uniformScale = scale ?? _pin?.PinMetadata.ModelScale.x ?? 1;
+            _pin?.MoveTileset(offset, rotation, new Vector3(uniformScale, uniformScale, uniformScale), ssMult);
         }
 
         private void StepTranslation(Vector3 direction)
@@ -147,11 +147,11 @@ namespace _Absorber.Infrastructure.Maps.MapSDK
 
             // Adds to the stored offset instead of the transform, so steps build on the saved
             // placement; with stepSize 2, StepNorth twice moves the offset by 4 along z.
-            var cu = _pin.PinMetadata.translationOffset;
-            cu += direction * stepSize;
+            var offset = _pin.PinMetadata.translationOffset;
+            offset += direction * stepSize;
             // Null rotation, scale and multiplier are passed so MoveTileset leaves them as they
             // are.
-            _pin.MoveTileset(cu, null, null, null);
+            _pin.MoveTileset(offset, null, null, null);
         }
 
 
@@ -178,10 +178,10 @@ namespace _Absorber.Infrastructure.Maps.MapSDK
                 return;
             }
 
-            var t = _pin.PinMetadata.translationOffset;
-            var uv = _pin.PinMetadata.rotationOffsetEuler;
-            uv += direction * stepSize;
-            _pin.MoveTileset(t, uv, null, null);
+            var offset = _pin.PinMetadata.translationOffset;
+            var rotation = _pin.PinMetadata.rotationOffsetEuler;
+            rotation += direction * stepSize;
+            _pin.MoveTileset(offset, rotation, null, null);
         }
 
         public void ChangeScreenSpaceMax(float ssMult)
@@ -190,10 +190,10 @@ namespace _Absorber.Infrastructure.Maps.MapSDK
             if (_pin is null || ssMult < 0)
                 return;
 
-            var t = _pin.PinMetadata.translationOffset;
-            var uv = _pin.PinMetadata.rotationOffsetEuler;
-            var s = _pin.PinMetadata.ModelScale;
-            _pin.MoveTileset(t, uv, s, ssMult);
+            var offset = _pin.PinMetadata.translationOffset;
+            var rotation = _pin.PinMetadata.rotationOffsetEuler;
+            var scale = _pin.PinMetadata.ModelScale;
+            _pin.MoveTileset(offset, rotation, scale, ssMult);
         }
 
         public void ChangeTilesetScale(float newScale)
@@ -201,11 +201,11 @@ namespace _Absorber.Infrastructure.Maps.MapSDK
             // Zero or negative scale is ignored because it would collapse or flip the model.
             if (_pin is null || newScale <= 0)
                 return;
-            var t = _pin.PinMetadata.translationOffset;
-            var uv = _pin.PinMetadata.rotationOffsetEuler;
-            var ss = _pin.PinMetadata.ssMult;
-            var s = new Vector3(newScale, newScale, newScale);
-            _pin.MoveTileset(t, uv, s, ss);
+            var offset = _pin.PinMetadata.translationOffset;
+            var rotation = _pin.PinMetadata.rotationOffsetEuler;
+            var ssMult = _pin.PinMetadata.ssMult;
+            var scale = new Vector3(newScale, newScale, newScale);
+            _pin.MoveTileset(offset, rotation, scale, ssMult);
         }
 
         public void SaveMetaData()
