@@ -30,10 +30,10 @@ namespace _Absorber.Infrastructure.Maps.Mapillary
         /// </summary>
         private static Feature ToFeatureObject(this MapillaryImage img)
         {
-            float l = (float)img.ComputedGeometry.Coordinates[0],
-                r = (float)img.ComputedGeometry.Coordinates[1];
-            Point geom = new Point(l, r); 
-            var t = new System.Collections.Generic.Dictionary<string, object>()
+            float longitude = (float)img.ComputedGeometry.Coordinates[0],
+                latitude = (float)img.ComputedGeometry.Coordinates[1];
+            Point geom = new Point(longitude, latitude); 
+            var attributeValues = new System.Collections.Generic.Dictionary<string, object>()
             {
                 {"id", img.Id}, 
             };
@@ -41,17 +41,16 @@ namespace _Absorber.Infrastructure.Maps.Mapillary
             // The type match ignores case; other types get no AbsTag attribute.
             if (img.ComputedGeometry.Type.Equals(PointGeometryKey,System.StringComparison.OrdinalIgnoreCase))
             {
-                t["AbsTag"] = MapillaryImageKey;
+                attributeValues["AbsTag"] = MapillaryImageKey;
             }
             else if (img.ComputedGeometry.Type.Equals(LineGeometryKey,System.StringComparison.OrdinalIgnoreCase))
             {
-                t["AbsTag"] = LineGeometryKey;
+                attributeValues["AbsTag"] = LineGeometryKey;
             }
             
-            var attributes = new AttributesTable(t);
+            var attributes = new AttributesTable(attributeValues);
 
-            var feat = new Feature(geom,attributes);
-            return feat;
+            return new Feature(geom,attributes);
         }
     }
 }
