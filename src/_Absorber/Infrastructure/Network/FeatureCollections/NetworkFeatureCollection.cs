@@ -381,8 +381,7 @@ namespace _Absorber.Infrastructure.Network.FeatureCollections
 
             foreach (var (_, feature) in added.Span)
             {
-                var flag = feature.Feature;
-                _publishChannel!.Add(flag);
+                _publishChannel!.Add(feature.Feature);
                 _networkFeatureVisibility[feature.Id] = DefaultFeatureVisibility;
             }
 
