@@ -207,8 +207,7 @@ namespace _Absorber.Infrastructure.Maps.Extensions
                 if (!result.IsSuccessStatusCode || token.IsCancellationRequested) { return null; }
                 string content = await result.Content.ReadAsStringAsync();
                 if (token.IsCancellationRequested) { return null; }
-                var collection = new GeoJsonReader().Read<FeatureCollection>(content);
-                return collection;
+                return new GeoJsonReader().Read<FeatureCollection>(content);
             }
             catch
             {

@@ -303,8 +303,7 @@ namespace _Absorber.Infrastructure.Services.Provider
                     // objects stay inside their parent's substring.
                     if (objectDepth != 0)
                         continue;
-                    string obj = jsonArray.Substring(startIndex, i - startIndex + 1);
-                    result.Add(obj);
+                    result.Add(jsonArray.Substring(startIndex, i - startIndex + 1));
                 }
             }
 

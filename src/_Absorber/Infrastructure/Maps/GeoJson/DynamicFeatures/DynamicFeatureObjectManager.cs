@@ -126,8 +126,7 @@ namespace _Absorber.Infrastructure.Maps.GeoJson.DynamicFeatures
 
         public DynamicFeatureVisualizer AddManualVisual(DynamicFeature feature)
         {
-            var visual = _factory.GetVisualizer(feature);
-            return visual;
+            return _factory.GetVisualizer(feature);
         }
 
         public void ReturnManualVisual(DynamicFeatureVisualizer visual)

@@ -109,8 +109,7 @@ namespace _Absorber.Infrastructure.Maps.GeoJson.Manager.Requesters
 
             // The template must end ready for a query parameter, e.g. with '?', since
             // "access_token=" is appended directly.
-            var req = _baseUrl + AccessToken + _apiKey + Limit + Fields + bbox;
-            return req;
+            return _baseUrl + AccessToken + _apiKey + Limit + Fields + bbox;
         }
 
         /// <summary>

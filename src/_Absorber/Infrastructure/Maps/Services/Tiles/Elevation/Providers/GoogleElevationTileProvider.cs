@@ -115,8 +115,7 @@ namespace _Absorber.Infrastructure.Maps.Services.Tiles.Elevation.Providers
             // With this, a cancelled request returns a default response instead of throwing, and
             // the caller's success check then returns null.
             request.SuppressCancellationThrow();
-            var response = await request;
-            return response;
+            return await request;
         }
 
         /// <summary>
