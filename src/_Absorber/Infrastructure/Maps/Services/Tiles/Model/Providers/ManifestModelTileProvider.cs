@@ -105,7 +105,7 @@ public class ManifestModelTileProvider : IModelTileProvider, _Absorber.Core.Serv
 
     public event Action<ServiceState> StateChanged;
 
-    public IUniTaskAsyncEnumerable<NetworkedTilesetData?> GetModelTileCacheAsync(CancellationToken t)
+    public IUniTaskAsyncEnumerable<NetworkedTilesetData?> GetModelTileCacheAsync(CancellationToken externalToken)
     {
         if (_dataStore == null)
             _dataStore = ServiceLocator.GetByType<DataStoreDefinition>().FirstOrDefault() as DataStoreService;
@@ -120,7 +120,7 @@ public class ManifestModelTileProvider : IModelTileProvider, _Absorber.Core.Serv
                 // The rest of the download and parsing runs off the main thread, so logging and
                 // Unity calls are marshalled back with RunOnMainThread.
                 await UniTask.SwitchToThreadPool();
-                using var source = CancellationTokenSource.CreateLinkedTokenSource(t, token);
+                using var source = CancellationTokenSource.CreateLinkedTokenSource(externalToken, token);
                 using var handler = new HttpClientHandler();
                 handler.ClientCertificateOptions = ClientCertificateOption.Manual;
                 using var client = new DnsHttpClient(handler);

@@ -57,7 +57,7 @@ namespace _Absorber.Infrastructure.Maps.Services.Tiles.Model.Providers
 
         public event Action<ServiceState> StateChanged;
 
-        public IUniTaskAsyncEnumerable<NetworkedTilesetData?> GetModelTileCacheAsync(CancellationToken t)
+        public IUniTaskAsyncEnumerable<NetworkedTilesetData?> GetModelTileCacheAsync(CancellationToken externalToken)
         {
             _dataStore ??= ServiceLocator.GetByType<DataStoreDefinition>().FirstOrDefault() as DataStoreService;
 
@@ -66,7 +66,7 @@ namespace _Absorber.Infrastructure.Maps.Services.Tiles.Model.Providers
                 if (!NetworkManager.Singleton.IsServer) return;
 
                 await UniTask.SwitchToThreadPool();
-                using var source = CancellationTokenSource.CreateLinkedTokenSource(t, token);
+                using var source = CancellationTokenSource.CreateLinkedTokenSource(externalToken, token);
                 token = source.Token;
 
                 List<(string Name, Uri Url)> records;
