@@ -270,13 +270,13 @@ namespace _Absorber.Infrastructure.Maps.Services.Abstract
                 // every request.
                 token = CancellationTokenSource.CreateLinkedTokenSource(externalToken, token).Token;
             
-                var c = new DnsHttpClient();
+                var client = new DnsHttpClient();
                 
                 var directoryHtml = "";
 
                 try
                 {
-                    directoryHtml = await c.GetAsString(tileUrl, token);
+                    directoryHtml = await client.GetAsString(tileUrl, token);
                     
                 }
                 catch
@@ -431,8 +431,8 @@ namespace _Absorber.Infrastructure.Maps.Services.Abstract
 
             try
             {
-                var c = new DnsHttpClient();
-                var metadataFile = await c.GetAsString(tilesetUrl, token);
+                var client = new DnsHttpClient();
+                var metadataFile = await client.GetAsString(tilesetUrl, token);
 
                 var schema = TilesetSchemaCompressed.FromJson(metadataFile);
                 
