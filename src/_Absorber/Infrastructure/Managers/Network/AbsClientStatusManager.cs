@@ -143,9 +143,9 @@ namespace _Absorber.Infrastructure.Managers.Network
             if (AbsorberUIEventHandler.Instance.TryGetMetadata(EventUIType.MicrophoneEnable,
                     out var metadata))
             {
-                if (metadata.Data is bool b)
+                if (metadata.Data is bool microphoneEnabled)
                 {
-                    isMuted = !b;
+                    isMuted = !microphoneEnabled;
                 }
             }
 
@@ -248,9 +248,9 @@ namespace _Absorber.Infrastructure.Managers.Network
             if (AbsorberUIEventHandler.Instance.TryGetMetadata(EventUIType.MicrophoneEnable,
                     out var metadata))
             {
-                if (metadata.Data is bool b)
+                if (metadata.Data is bool microphoneEnabled)
                 {
-                    isMuted = !b;
+                    isMuted = !microphoneEnabled;
                 }
             }
 
