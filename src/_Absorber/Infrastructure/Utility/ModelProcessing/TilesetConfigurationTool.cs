@@ -167,7 +167,7 @@ namespace _Absorber.Infrastructure.Utility.ModelProcessing
                     var tool = _currentPin.GetEditTool();
                     if (_currentPin.OwnerGameObject.transform.parent != null && tool != null)
                     {
-                        if (tool is TilesetPinEditTool t)
+                        if (tool is TilesetPinEditTool pinEditTool)
                         {
                             // Closes the zoom column and opens a new column for the edit controls.
                             GUILayout.EndVertical();
@@ -175,7 +175,7 @@ namespace _Absorber.Infrastructure.Utility.ModelProcessing
                             GUILayout.Label($"Tileset Edit Step Size: {_guiEditInput:00.00}");
                             // The step size is pushed to the edit tool on every draw, not only
                             // when the slider moves.
-                            _guiEditInput = t.StepSize = GUILayout.HorizontalSlider(_guiEditInput, 0.01f, 99);
+                            _guiEditInput = pinEditTool.StepSize = GUILayout.HorizontalSlider(_guiEditInput, 0.01f, 99);
 
                             GUILayout.BeginHorizontal();
                             if (GUILayout.Button("Set Rotation"))
@@ -188,46 +188,46 @@ namespace _Absorber.Infrastructure.Utility.ModelProcessing
                             {
                                 GUILayout.BeginHorizontal();
                                 if (GUILayout.Button("Z+ (North)"))
-                                    t.StepNorth();
+                                    pinEditTool.StepNorth();
                                 if (GUILayout.Button("Z- (South)"))
-                                    t.StepSouth();
+                                    pinEditTool.StepSouth();
                                 GUILayout.EndHorizontal();
 
                                 GUILayout.BeginHorizontal();
                                 if (GUILayout.Button("Y+ (Up)"))
-                                    t.StepUp();
+                                    pinEditTool.StepUp();
                                 if (GUILayout.Button("Y- (Down)"))
-                                    t.StepDown();
+                                    pinEditTool.StepDown();
                                 GUILayout.EndHorizontal();
 
                                 GUILayout.BeginHorizontal();
                                 if (GUILayout.Button("X+ (East)"))
-                                    t.StepEast();
+                                    pinEditTool.StepEast();
                                 if (GUILayout.Button("X- (West)"))
-                                    t.StepWest();
+                                    pinEditTool.StepWest();
                                 GUILayout.EndHorizontal();
                             }
                             else
                             {
                                 GUILayout.BeginHorizontal();
                                 if (GUILayout.Button("Roll Right"))
-                                    t.StepRollRight();
+                                    pinEditTool.StepRollRight();
                                 if (GUILayout.Button("Roll Left"))
-                                    t.StepRollLeft();
+                                    pinEditTool.StepRollLeft();
                                 GUILayout.EndHorizontal();
 
                                 GUILayout.BeginHorizontal();
                                 if (GUILayout.Button("Yaw Right"))
-                                    t.StepYawRight();
+                                    pinEditTool.StepYawRight();
                                 if (GUILayout.Button("Yaw Left"))
-                                    t.StepYawLeft();
+                                    pinEditTool.StepYawLeft();
                                 GUILayout.EndHorizontal();
 
                                 GUILayout.BeginHorizontal();
                                 if (GUILayout.Button("Pitch Up"))
-                                    t.StepPitchUp();
+                                    pinEditTool.StepPitchUp();
                                 if (GUILayout.Button("Pitch Down"))
-                                    t.StepPitchDown();
+                                    pinEditTool.StepPitchDown();
                                 GUILayout.EndHorizontal();
                             }
 
@@ -246,10 +246,10 @@ namespace _Absorber.Infrastructure.Utility.ModelProcessing
                             _guiSsMult = GUILayout.HorizontalSlider(_guiSsMult, 0, 99);
                             GUILayout.EndHorizontal();
                             if (GUILayout.Button("Update ScreenSpaceMax"))
-                                t.ChangeScreenSpaceMax(_guiSsMult);
+                                pinEditTool.ChangeScreenSpaceMax(_guiSsMult);
 
                             if (GUILayout.Button("Save Metadata"))
-                                t.SaveMetaData();
+                                pinEditTool.SaveMetaData();
                         }
                     }
                 }

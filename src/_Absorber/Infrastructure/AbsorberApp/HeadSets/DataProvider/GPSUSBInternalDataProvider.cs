@@ -76,13 +76,13 @@ namespace _Absorber.Infrastructure.AbsorberApp.HeadSets.DataProvider
                 // Packets stay queued until the scene loads, and are then all sent in one pass.
                 if (SceneState.IsSceneLoaded)
                 {
-                    while (_messageList.TryDequeue(out var m))
+                    while (_messageList.TryDequeue(out var packet))
                     {
                         // Only GLOBAL_POSITION_INT packets are used; other packet types are
                         // dequeued and dropped.
-                        if (m.msgtypename == "GLOBAL_POSITION_INT")
+                        if (packet.msgtypename == "GLOBAL_POSITION_INT")
                         {
-                            var globalPosition = m.ToStructure<mavlink_global_position_int_t>();
+                            var globalPosition = packet.ToStructure<mavlink_global_position_int_t>();
 
                             // Raw integers are scaled into units, e.g. lat 473977420 / 1e7 =
                             // 47.397742 degrees, alt 500000 / 1000 = 500 and hdg 9000 / 100 = 90.

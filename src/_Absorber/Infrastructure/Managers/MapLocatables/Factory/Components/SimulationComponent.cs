@@ -122,10 +122,10 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Factory.Components {
 
         private void ServerHandleAction(ulong senderClientId, FastBufferReader messagePayload) {
             messagePayload.ReadValueSafe(out long id);
-            messagePayload.ReadValueSafe(out EventType e);
+            messagePayload.ReadValueSafe(out EventType eventType);
             // Only MoveUpdate is acted on. The server re-reads the locatable's current coordinates
             // rather than taking any from the payload.
-            if (e != EventType.MoveUpdate) {
+            if (eventType != EventType.MoveUpdate) {
                 return;
             }
             try {

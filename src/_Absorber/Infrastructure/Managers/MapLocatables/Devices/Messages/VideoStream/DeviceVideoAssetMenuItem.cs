@@ -76,8 +76,8 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.Video
 
             // When the streamer sits on a GameObject that also has a VideoStreamNetworkController,
             // play and stop go through that controller rather than straight to the player.
-            if (_videoStreamer is MonoBehaviour s &&
-                s.TryGetComponent(out VideoStreamNetworkController networkController))
+            if (_videoStreamer is MonoBehaviour streamerBehaviour &&
+                streamerBehaviour.TryGetComponent(out VideoStreamNetworkController networkController))
             {
                 _networkController = networkController;
             }
