@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using _Absorber.Core;
+using _Absorber.Core.Config;
 using _Absorber.Core.Events.AbsorberUI;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Network;
@@ -22,7 +23,7 @@ namespace _Absorber.Infrastructure.Managers.Network
     [AbsLog]
     public class AbsServerMessageDispatcher : AbsorberNetworkSingleton<AbsServerMessageDispatcher>
     {
-        [SerializeField] private int port = 9890;
+        [SerializeField] private int port = PortsConventions.AbsLauncherServer;
 
         [NonSerialized] private AbsServer _server;
 

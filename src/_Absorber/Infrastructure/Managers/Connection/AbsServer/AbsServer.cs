@@ -1,4 +1,5 @@
 using Cysharp.Threading.Tasks;
+using _Absorber.Core.Config;
 using _Absorber.Core.Managers.ServerConnection;
 using UnityEngine;
 using Grpc.Core;
@@ -25,7 +26,7 @@ namespace _Absorber.Infrastructure.Managers.Connection.AbsServer
     public class AbsServer : SerializedMonoBehaviour, IAbsServer
     {
         string _address = "127.0.0.1";
-        int _port = 9890;
+        int _port = PortsConventions.AbsLauncherServer;
         
         Grpc.Core.Server _grpcServer;
         bool _isRunning;
@@ -91,7 +92,7 @@ namespace _Absorber.Infrastructure.Managers.Connection.AbsServer
         /// <summary>
         /// Must be called before StartServer, which quietly does nothing while the server is null.
         /// </summary>
-        public void Init(string address = "127.0.0.1", int port = 9890)
+        public void Init(string address = "127.0.0.1", int port = PortsConventions.AbsLauncherServer)
         {
             Logger.Information(this, "## AbsServer: Init GRPC");
             _address = address;
