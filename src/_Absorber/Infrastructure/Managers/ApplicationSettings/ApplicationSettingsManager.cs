@@ -481,11 +481,11 @@ namespace _Absorber.Infrastructure.Managers.ApplicationSettings
                 new ServerSettings()
                 {
                     ServerIP = "127.0.0.1",
-                    ServerPort = 7777,
+                    ServerPort = PortsConventions.NetCode,
                     SimulationIP = "127.0.0.1",
                     ForceOffline = false,
-                    IMessageListenPort = 12345,
-                    IMessageRequestPort = 81,
+                    IMessageListenPort = PortsConventions.IMessageListen,
+                    IMessageRequestPort = PortsConventions.IMessageRequest,
                     HttpTimeOutSeconds = 10
                 },
                 null,
