@@ -89,7 +89,7 @@ namespace _Absorber.Infrastructure.Jobs.UpdateJobs
                 
                 //This is the bootleg indexing of our array from our data's arch index.
                 //We can get away with this indexing because our generated float array is exactly 256 * arch index.
-                int indexDifference = (int)(256 * data.curveIndex + zoomFactor * 255f);
+                int indexDifference = (int)(ScaleToZoomCurves.CurveResolution * data.curveIndex + zoomFactor * 255f);
                 
                 //Multiply our curve value at this point (between 0 - 1), and multiple with our max scale.
                 //This allows us to avoid sampling the animation curve with dynamic values in the inspector.

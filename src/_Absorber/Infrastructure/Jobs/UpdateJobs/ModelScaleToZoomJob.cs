@@ -117,7 +117,7 @@ namespace _Absorber.Infrastructure.Jobs.UpdateJobs
                 // Curves are stored as consecutive blocks of 256 samples each. Curve 2 at factor
                 // 0.5 gives 512 + 127.5, truncated to 639. The factor must stay within 0..1 to
                 // remain inside the curve's block.
-                int curveIndex = (int)(256 * CurveIndex[index] + ZoomFactor * 255);
+                int curveIndex = (int)(ScaleToZoomCurves.CurveResolution * CurveIndex[index] + ZoomFactor * 255);
                 // A sample of 0 gives MinScale and a sample of 1 gives MaxScale.
                 var val = math.lerp(MinScales[index], MaxScales[index], Curves[curveIndex]);
                 transform.localScale = Vector3.one * val;
