@@ -316,7 +316,7 @@ namespace _Absorber.Infrastructure.Managers.Network.Utility
             {
                 Logger.Trace(this, $"Server requested super-ownership. It will steal the object from {OwnerClientId}");
 
-                var rpcParams2 = new RpcParams
+                var ownerRpcParams = new RpcParams
                 {
                     Send = new RpcSendParams()
                     {
@@ -327,8 +327,8 @@ namespace _Absorber.Infrastructure.Managers.Network.Utility
                 
                 OwnershipStateSingleton.Instance.RemoveSomeOwnership(OwnerClientId, NetworkObject);
                 
-                Logger.Trace(this, $"Sending OwnershipOverride event to {rpcParams2}");
-                ClientResponse_ClientRpc(false, OwnershipEventType.Override, rpcParams2);
+                Logger.Trace(this, $"Sending OwnershipOverride event to {ownerRpcParams}");
+                ClientResponse_ClientRpc(false, OwnershipEventType.Override, ownerRpcParams);
             }
             // If a client owns the object, or the server has super ownership
             else if (!IsOwnedByServer || (IsOwnedByServer && _serverSuperOwnership.Value))
@@ -399,7 +399,7 @@ namespace _Absorber.Infrastructure.Managers.Network.Utility
             // Because this object is being synced by netcode, the only appropriate way to remove ownership is by
             // calling RemoveOwnership.
             var clientId = rpcParams.Receive.SenderClientId;
-            var rpcParams2 = new RpcParams
+            var senderRpcParams = new RpcParams
                 {
                     Send = new RpcSendParams()
                     {
@@ -415,7 +415,7 @@ namespace _Absorber.Infrastructure.Managers.Network.Utility
                 // There is something wrong, because we're supposed to just have ownership here.
                 Logger.Trace(this, $"Sender does not own the object, sending Returned event to {clientId}");
                 OwnershipStateSingleton.Instance.RemoveSomeOwnership(clientId, NetworkObject);
-                ClientResponse_ClientRpc(false, OwnershipEventType.Returned, rpcParams2);
+                ClientResponse_ClientRpc(false, OwnershipEventType.Returned, senderRpcParams);
                 return;
             }
             
@@ -438,7 +438,7 @@ namespace _Absorber.Infrastructure.Managers.Network.Utility
             OwnershipStateSingleton.Instance.RemoveSomeOwnership(clientId, NetworkObject);
             OnReturnOwnership?.Invoke();
             Logger.Trace(this, $"Sending Returned event to {clientId}");
-            ClientResponse_ClientRpc(false, OwnershipEventType.Returned, rpcParams2);
+            ClientResponse_ClientRpc(false, OwnershipEventType.Returned, senderRpcParams);
         }
 
         #endregion

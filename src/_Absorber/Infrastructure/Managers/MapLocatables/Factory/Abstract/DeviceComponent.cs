@@ -28,10 +28,10 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Factory.Abstract
         /// </summary>
         public override void InitComponent(MapLocatableFactoryBlueprint blueprint, UniversalMapLocatable mapLocatable)
         {
-            if (blueprint is DeviceFactoryBlueprint deviceFactoryBlueprint1 &&
-                mapLocatable is UniversalDevice universalDevice1)
+            if (blueprint is DeviceFactoryBlueprint deviceBlueprint &&
+                mapLocatable is UniversalDevice device)
             {
-                InitComponent(deviceFactoryBlueprint1, universalDevice1);
+                InitComponent(deviceBlueprint, device);
             }
             else
             {

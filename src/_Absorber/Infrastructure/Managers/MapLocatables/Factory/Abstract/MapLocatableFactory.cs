@@ -94,11 +94,11 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Factory.Abstract
                 mapLocatable = Instantiate(prefab).GetComponent<UniversalMapLocatable>();
             }
 
-            if (mapLocatable.gameObject.TryGetComponent(out NetworkObject netObject1))
+            if (mapLocatable.gameObject.TryGetComponent(out NetworkObject networkObject))
             {
                 // The bridge carries blueprint, instance and device identity, so it must be filled
                 // before BuildFromNetwork runs and before the object is spawned.
-                if (netObject1.TryGetComponent<UniversalNetworkedMapLocatableBridge>(out var bridge))
+                if (networkObject.TryGetComponent<UniversalNetworkedMapLocatableBridge>(out var bridge))
                 {
                     bridge.SetBlueprintGuid(blueprint.BlueprintAddress);
                     bridge.SetBlueprintDynamic(blueprint.IsDynamicBlueprint);
