@@ -61,7 +61,7 @@ namespace _Absorber.Infrastructure.Viewer.InputTypes
         private Vector3? _currentPivotPoint;
         private Camera _camera;
         private Location _pivotLocation;
-        private (double item1, double item2)? _locationTarget = null;
+        private (double lon, double lat)? _locationTarget = null;
         private readonly (float Min, float Max) _zoomBounds = (4.01f, 20);
         private Vector3 _savedPosition;
         private Quaternion _savedRotation;
@@ -348,15 +348,15 @@ namespace _Absorber.Infrastructure.Viewer.InputTypes
             ActiveMap.Current.GetPosition(out var lon, out var lat);
             // Once within 1e-6 (compared as floats) of the target, it snaps to the exact target
             // and stops damping.
-            if (Mathf.Abs((float)lon - (float)_locationTarget.Value.item1) < 0.000001f &&
-                Mathf.Abs((float)lat - (float)_locationTarget.Value.item2) < 0.000001f)
+            if (Mathf.Abs((float)lon - (float)_locationTarget.Value.lon) < 0.000001f &&
+                Mathf.Abs((float)lat - (float)_locationTarget.Value.lat) < 0.000001f)
             {
-                ActiveMap.Current.SetPosition(_locationTarget.Value.item1, _locationTarget.Value.item2);
+                ActiveMap.Current.SetPosition(_locationTarget.Value.lon, _locationTarget.Value.lat);
                 _locationTarget = null;
                 return;
             }
-            double lonQ = MathUtils.SmoothDamp(lon, _locationTarget.Value.item1, ref _dLonVector, _settings.mapLerpFactor, double.PositiveInfinity, deltaTime);
-            double latQ = MathUtils.SmoothDamp(lat, _locationTarget.Value.item2, ref _dLatVector, _settings.mapLerpFactor, double.PositiveInfinity, deltaTime);
+            double lonQ = MathUtils.SmoothDamp(lon, _locationTarget.Value.lon, ref _dLonVector, _settings.mapLerpFactor, double.PositiveInfinity, deltaTime);
+            double latQ = MathUtils.SmoothDamp(lat, _locationTarget.Value.lat, ref _dLatVector, _settings.mapLerpFactor, double.PositiveInfinity, deltaTime);
 
             ActiveMap.Current.SetPosition(lonQ, latQ);
         }
