@@ -109,12 +109,11 @@ namespace _Absorber.Infrastructure.Maps.Services.Tiles.Texture.CatalogProviders
 
             foreach (var recordCapabilitiesUrl in recordUrlList)
             {
-                var client1 = client;
                 var template = new DefaultUrlTemplateFormatter(recordCapabilitiesUrl, _definition.ApiKey);
                 var recordEndpoint = template.Format();
                 // All capabilities requests share the one client and run concurrently; one
                 // faulting request faults WhenAll, and that exception escapes this method.
-                taskList.Add(client1.GetAsync(recordEndpoint, token).AsTask());
+                taskList.Add(client.GetAsync(recordEndpoint, token).AsTask());
             }
 
             var completedTasks = await Task.WhenAll(taskList);
