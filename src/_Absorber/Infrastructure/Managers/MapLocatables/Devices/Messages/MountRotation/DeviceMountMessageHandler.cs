@@ -13,14 +13,14 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.Mount
 
         protected override INetworkSerializable MessageProcessor(IMessage msg)
         {
-            var pm = (global::Absorber.Protocol.MountRotation)msg;
+            var mountRotation = (global::Absorber.Protocol.MountRotation)msg;
 
             var rot = new Quaternion()
             {
-                w = pm.Qw,
-                x = pm.Qx,
-                y = pm.Qy,
-                z = pm.Qz
+                w = mountRotation.Qw,
+                x = mountRotation.Qx,
+                y = mountRotation.Qy,
+                z = mountRotation.Qz
             };
 
             NetworkedQuaternion idM = new()

@@ -17,13 +17,13 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.Notif
 
         protected override INetworkSerializable MessageProcessor(IMessage msg)
         {
-            var m = (global::Absorber.Protocol.Notification)msg;
+            var notification = (global::Absorber.Protocol.Notification)msg;
 
             // Passes the protocol severity through as a byte, so the numeric values of both enums
             // must stay aligned.
             NetworkedSeverity nm = new()
             {
-                severity = (Severity)(byte)m.Severity
+                severity = (Severity)(byte)notification.Severity
             };
 
             return nm;

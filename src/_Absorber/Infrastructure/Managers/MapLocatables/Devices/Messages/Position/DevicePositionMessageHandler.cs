@@ -33,7 +33,7 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.Posit
 
         protected override INetworkSerializable MessageProcessor(IMessage msg)
         {
-            if (msg is not global::Absorber.Protocol.Position op)
+            if (msg is not global::Absorber.Protocol.Position position)
             {
                 Logger.ZLogWarning($"Could not parse IMessage into a Position message!");
                 // Early exit if cannot parse
@@ -47,15 +47,15 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.Posit
             {
                 // The geoid undulation at this latitude and longitude is added to the altitude,
                 // moving it between height references; for example, 100 m plus 30 m gives 130 m.
-                _sampledMsl = GeoidHeights.Undulation(op.Latitude, op.Longitude);
+                _sampledMsl = GeoidHeights.Undulation(position.Latitude, position.Longitude);
             }
 
 
             NetworkLocation idM = new()
             {
-                Latitude = op.Latitude,
-                Longitude = op.Longitude,
-                Altitude = (float)(op.Altitude + _sampledMsl)
+                Latitude = position.Latitude,
+                Longitude = position.Longitude,
+                Altitude = (float)(position.Altitude + _sampledMsl)
             };
 
             return idM;

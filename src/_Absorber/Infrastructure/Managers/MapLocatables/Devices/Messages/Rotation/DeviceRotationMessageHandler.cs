@@ -14,16 +14,16 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.Rotat
 
         protected override INetworkSerializable MessageProcessor(IMessage msg)
         {
-            var pm = (global::Absorber.Protocol.Rotation)msg;
+            var rotationMessage = (global::Absorber.Protocol.Rotation)msg;
 
             NetworkedQuaternion idM = new()
             {
                 rotation = ConversionHelper.OsprotoToUnityQuaternion(new Quaternion()
                 {
-                    w = pm.Qw,
-                    x = pm.Qx,
-                    y = pm.Qy,
-                    z = pm.Qz
+                    w = rotationMessage.Qw,
+                    x = rotationMessage.Qx,
+                    y = rotationMessage.Qy,
+                    z = rotationMessage.Qz
                 })
             };
 

@@ -18,18 +18,18 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.Rotor
         {
             // A direct cast, so a message of any other type throws here instead of returning a
             // default.
-            var pm = (global::Absorber.Protocol.MotorsRpm)msg;
+            var motorsRpm = (global::Absorber.Protocol.MotorsRpm)msg;
 
             NetworkedMotorsRpm idM = new()
             {
-                Channel1 = pm.Channel1,
-                Channel2 = pm.Channel2,
-                Channel3 = pm.Channel3,
-                Channel4 = pm.Channel4,
-                Channel5 = pm.Channel5,
-                Channel6 = pm.Channel6,
-                Channel7 = pm.Channel7,
-                Channel8 = pm.Channel8
+                Channel1 = motorsRpm.Channel1,
+                Channel2 = motorsRpm.Channel2,
+                Channel3 = motorsRpm.Channel3,
+                Channel4 = motorsRpm.Channel4,
+                Channel5 = motorsRpm.Channel5,
+                Channel6 = motorsRpm.Channel6,
+                Channel7 = motorsRpm.Channel7,
+                Channel8 = motorsRpm.Channel8
             };
 
             return idM;
