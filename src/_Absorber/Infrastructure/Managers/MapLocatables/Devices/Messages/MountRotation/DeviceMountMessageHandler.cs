@@ -23,12 +23,10 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.Mount
                 z = mountRotation.Qz
             };
 
-            NetworkedQuaternion idM = new()
+            return new NetworkedQuaternion()
             {
                 rotation = ConversionHelper.OsprotoToUnityQuaternion(rot)
             };
-
-            return idM;
         }
     }
 }

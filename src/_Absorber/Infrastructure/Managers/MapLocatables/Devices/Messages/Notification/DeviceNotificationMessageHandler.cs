@@ -21,12 +21,10 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.Notif
 
             // Passes the protocol severity through as a byte, so the numeric values of both enums
             // must stay aligned.
-            NetworkedSeverity nm = new()
+            return new NetworkedSeverity()
             {
                 severity = (Severity)(byte)notification.Severity
             };
-
-            return nm;
         }
     }
 }

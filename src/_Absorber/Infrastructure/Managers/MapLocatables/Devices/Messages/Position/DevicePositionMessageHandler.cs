@@ -37,10 +37,9 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.Posit
             {
                 Logger.ZLogWarning($"Could not parse IMessage into a Position message!");
                 // Early exit if cannot parse
-                var idMl = default(NetworkLocation);
                 // A message of the wrong type produces the default location, and the receiver
                 // ignores that value.
-                return idMl;
+                return default(NetworkLocation);
             }
 
             if (_useGeodeticOffset)
@@ -51,14 +50,12 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.Posit
             }
 
 
-            NetworkLocation idM = new()
+            return new NetworkLocation()
             {
                 Latitude = position.Latitude,
                 Longitude = position.Longitude,
                 Altitude = (float)(position.Altitude + _sampledMsl)
             };
-
-            return idM;
         }
 
         private double _sampledMsl;

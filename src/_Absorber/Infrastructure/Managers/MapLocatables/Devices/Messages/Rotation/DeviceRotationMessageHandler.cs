@@ -16,7 +16,7 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.Rotat
         {
             var rotationMessage = (global::Absorber.Protocol.Rotation)msg;
 
-            NetworkedQuaternion idM = new()
+            return new NetworkedQuaternion()
             {
                 rotation = ConversionHelper.OsprotoToUnityQuaternion(new Quaternion()
                 {
@@ -26,8 +26,6 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.Rotat
                     z = rotationMessage.Qz
                 })
             };
-
-            return idM;
         }
     }
 }

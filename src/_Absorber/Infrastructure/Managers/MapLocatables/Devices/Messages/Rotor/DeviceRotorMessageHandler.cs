@@ -20,7 +20,7 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.Rotor
             // default.
             var motorsRpm = (global::Absorber.Protocol.MotorsRpm)msg;
 
-            NetworkedMotorsRpm idM = new()
+            return new NetworkedMotorsRpm()
             {
                 Channel1 = motorsRpm.Channel1,
                 Channel2 = motorsRpm.Channel2,
@@ -31,8 +31,6 @@ namespace _Absorber.Infrastructure.Managers.MapLocatables.Devices.Messages.Rotor
                 Channel7 = motorsRpm.Channel7,
                 Channel8 = motorsRpm.Channel8
             };
-
-            return idM;
         }
     }
 }
