@@ -53,7 +53,7 @@ namespace _Absorber.Infrastructure.Jobs.LateUpdateJobs
         {
             // First pass reads setter positions and resolves offsets; the second pass depends on
             // its handle, so it only sees values written this frame.
-            var h1 = new LoadPos
+            var loadHandle = new LoadPos
             {
                 setterPos = _setterPos.AsArray(),
                 offsets = _offsets.AsArray(),
@@ -73,7 +73,7 @@ namespace _Absorber.Infrastructure.Jobs.LateUpdateJobs
                 offsets = _offsetOut.AsArray(),
                 deltaTime = Time.deltaTime,
                 isValid = _isValid.AsArray()
-            }.Schedule(_movers, h1);
+            }.Schedule(_movers, loadHandle);
         }
 
 

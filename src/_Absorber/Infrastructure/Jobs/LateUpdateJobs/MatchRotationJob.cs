@@ -95,7 +95,7 @@ namespace _Absorber.Infrastructure.Jobs.LateUpdateJobs
         /// </summary>
         protected override JobHandle ScheduleJob(JobHandle dependency = default)
         {
-            var j1 = new LoadQuaternion
+            var loadHandle = new LoadQuaternion
             {
                 IsLocal = _isRotationLocal.AsArray(),
                 ZeroedAxis = _zeroedAxes.AsArray(),
@@ -106,7 +106,7 @@ namespace _Absorber.Infrastructure.Jobs.LateUpdateJobs
                 IsLocal = _isRotationLocal.AsArray(),
 
                 Rotations = _parentRotations.AsArray()
-            }.Schedule(_childrenAccess, j1);
+            }.Schedule(_childrenAccess, loadHandle);
         }
 
 
