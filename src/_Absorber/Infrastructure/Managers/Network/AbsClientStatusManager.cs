@@ -175,10 +175,10 @@ namespace _Absorber.Infrastructure.Managers.Network
             };
 
             // Privilege search
-            var lid = NetworkManager.LocalClientId;
+            var localClientId = NetworkManager.LocalClientId;
             // If no privileges are found, currentRole keeps its default value and is sent as the role.
-            AbsorberNetworkManager.Instance.Privileges.TryGetPrivileges(lid, out var currentRole);
-            var isAdmin = AbsorberNetworkManager.Instance.Privileges.IsAdmin(lid);
+            AbsorberNetworkManager.Instance.Privileges.TryGetPrivileges(localClientId, out var currentRole);
+            var isAdmin = AbsorberNetworkManager.Instance.Privileges.IsAdmin(localClientId);
 
             CurrentStatus = new NetworkedUserStatus()
             {
@@ -187,7 +187,7 @@ namespace _Absorber.Infrastructure.Managers.Network
                 UserName = PlayerUserName(),
                 IsMuted = isMuted,
                 IsAdmin = isAdmin,
-                Color = GetColorById(lid),
+                Color = GetColorById(localClientId),
                 Role = currentRole,
             };
 
@@ -254,9 +254,9 @@ namespace _Absorber.Infrastructure.Managers.Network
                 }
             }
 
-            var lid = NetworkManager.LocalClientId;
-            AbsorberNetworkManager.Instance.Privileges.TryGetPrivileges(lid, out var currentRole);
-            var isAdmin = AbsorberNetworkManager.Instance.Privileges.IsAdmin(lid);
+            var localClientId = NetworkManager.LocalClientId;
+            AbsorberNetworkManager.Instance.Privileges.TryGetPrivileges(localClientId, out var currentRole);
+            var isAdmin = AbsorberNetworkManager.Instance.Privileges.IsAdmin(localClientId);
 
             // Platform is taken from CurrentStatus, not from _platform, so the IP refreshed just
             // above is only sent once _platform has been copied into CurrentStatus by
@@ -268,7 +268,7 @@ namespace _Absorber.Infrastructure.Managers.Network
                 UserName = PlayerUserName(),
                 IsMuted = isMuted,
                 Role = currentRole,
-                Color = GetColorById(lid),
+                Color = GetColorById(localClientId),
                 IsAdmin = isAdmin,
             };
 
