@@ -187,7 +187,7 @@ public class FocusPlaneController : BaseCalnoDexMediator
         }
     }
 
-    private void SettingsProvider_SettingsDataChanged(IParsedSettingsContainer settingsContainer, bool arg2)
+    private void SettingsProvider_SettingsDataChanged(IParsedSettingsContainer settingsContainer, bool isDirty)
     {
         if (settingsContainer.Category == ARSETTINGSCONTAINER_KEY)
         {

@@ -104,7 +104,7 @@ namespace CalriNia.ARES.Runtime.Systems
             }
         }
         
-        void SettingsService_SettingsDataChanged(IParsedSettingsContainer container, bool arg2)
+        void SettingsService_SettingsDataChanged(IParsedSettingsContainer container, bool isDirty)
         {
             // Fires for any change in the Other category, even when another key changed, so
             // listeners may receive the same value again.

@@ -117,7 +117,7 @@ namespace CalriNia.ARES.Runtime.Systems
             }
         }
         
-        void SettingsService_SettingsDataChanged(IParsedSettingsContainer container, bool arg2)
+        void SettingsService_SettingsDataChanged(IParsedSettingsContainer container, bool isDirty)
         {
             // Any change in the MxInk category re-raises every event, even when the id is
             // unchanged.

@@ -123,7 +123,7 @@ namespace CalriNia.ARES.Systems.AppWorldManager
             InitializeSettings();
         }
 
-        private void SettingsService_SettingsChanged(IParsedSettingsContainer container, bool arg2)
+        private void SettingsService_SettingsChanged(IParsedSettingsContainer container, bool isDirty)
         {
             if (container.Category == SettingsCategory.AppLifecycle.ToString())
             {

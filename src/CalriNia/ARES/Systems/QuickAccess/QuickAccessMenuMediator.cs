@@ -604,7 +604,7 @@ namespace CalriNia.ARES.Systems.QuickAccess
         /// <summary>
         /// Called when settings are updated while ARES is open.
         /// </summary>
-        private void SettingsService_SettingsDataChanged(IParsedSettingsContainer container, bool arg2)
+        private void SettingsService_SettingsDataChanged(IParsedSettingsContainer container, bool isDirty)
         {
             if (container.Category == SettingsCategory.HandAttachment.ToString())
             {

@@ -230,7 +230,7 @@ namespace CalriNia.ARES.Systems.Import.CADImport
             _importService.OnInitializationCompletedSuccessfully();
         }
 
-        private void SettingsProvider_SettingsChanged(IParsedSettingsContainer container, bool arg2)
+        private void SettingsProvider_SettingsChanged(IParsedSettingsContainer container, bool isDirty)
         {
             // Changes in other categories do not affect import settings.
             if (container.Category != SET_CATEGORY_IMPORT)

@@ -143,7 +143,7 @@ namespace CalriNia.ARES.Runtime.Systems.IsarIntegration.Audio
             return true;
         }
 
-        private void SettingsService_SettingsDataChanged(IParsedSettingsContainer container, bool arg2)
+        private void SettingsService_SettingsDataChanged(IParsedSettingsContainer container, bool isDirty)
         {
             // Only changes to the General category can change the streaming flag.
             if (container.Category == SettingsCategory.General.ToString())
