@@ -494,7 +494,7 @@ public class ObjectAnimationPanel : MonoBehaviour
     /// <summary>
     /// Remembers whether playback was running, then pauses so playback does not fight the scrub.
     /// </summary>
-    private void OnSliderInterActionStarted(SliderEventData arg0)
+    private void OnSliderInterActionStarted(SliderEventData eventData)
     {
        _isSliderGrabbed = true;
         _isPlayingWhenGrabbed = _isPlaying;
@@ -505,7 +505,7 @@ public class ObjectAnimationPanel : MonoBehaviour
     /// Playback resumes only if it was running when grabbed, and the clip then seeks to the
     /// released value.
     /// </summary>
-    private void OnSliderInteractionReleased(SliderEventData arg0)
+    private void OnSliderInteractionReleased(SliderEventData eventData)
     {
         _isSliderGrabbed = false;
 
@@ -516,7 +516,7 @@ public class ObjectAnimationPanel : MonoBehaviour
 
         if (_selectedAnimationBehaviour)
         {
-        _selectedAnimationBehaviour.SetClipTime(arg0.NewValue);
+        _selectedAnimationBehaviour.SetClipTime(eventData.NewValue);
         }
     }
 

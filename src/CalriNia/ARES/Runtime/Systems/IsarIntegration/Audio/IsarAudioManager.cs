@@ -74,9 +74,9 @@ namespace CalriNia.ARES.Runtime.Systems.IsarIntegration.Audio
             Initialization();
         }
 
-        private void IsarPreparation_SetConnectionStatus(IsarConnectionStatus obj)
+        private void IsarPreparation_SetConnectionStatus(IsarConnectionStatus connectionStatus)
         {
-            _clientConnect = obj == IsarConnectionStatus.Connected;
+            _clientConnect = connectionStatus == IsarConnectionStatus.Connected;
 
             if (_audioSource != null)
             {

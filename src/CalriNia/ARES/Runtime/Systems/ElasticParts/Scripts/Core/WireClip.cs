@@ -141,18 +141,18 @@ namespace CalriNia.ARES.Runtime.Systems.ElasticParts.Scripts.Core
             AttachToPart(parentPhysicPart);
         }
         
-        private void ClipFocusProvider_FocusExit(GameObject obj)
+        private void ClipFocusProvider_FocusExit(GameObject focusedObject)
         {
             // Focus on either the clip or its clipped part toggles the delete button.
-            if (obj == _objectManipulator.gameObject || (_clippedPart != null && obj == _clippedPart.gameObject))
+            if (focusedObject == _objectManipulator.gameObject || (_clippedPart != null && focusedObject == _clippedPart.gameObject))
             {
                 _deleteButtonBehaviour.StartHideDeleteButtonCoroutine();
             }
         }
         
-        private void ClipFocusProvider_FocusEntered(GameObject obj)
+        private void ClipFocusProvider_FocusEntered(GameObject focusedObject)
         {
-            if (obj == _objectManipulator.gameObject || (_clippedPart != null && obj == _clippedPart.gameObject))
+            if (focusedObject == _objectManipulator.gameObject || (_clippedPart != null && focusedObject == _clippedPart.gameObject))
             {
                 _deleteButtonBehaviour.ShowDeleteButton();
             }
@@ -167,7 +167,7 @@ namespace CalriNia.ARES.Runtime.Systems.ElasticParts.Scripts.Core
             Destroy(gameObject);
         }
 
-        private void ObjectManipulator_OnManipulationStarted(ManipulationEventData arg0)
+        private void ObjectManipulator_OnManipulationStarted(ManipulationEventData eventData)
         {
             OnGrabbed(this);
         }
