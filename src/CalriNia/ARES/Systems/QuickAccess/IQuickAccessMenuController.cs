@@ -15,7 +15,7 @@ namespace CalriNia.ARES.Systems.QuickAccess
         void FeedbackToSetUndoButtonState(bool value);
         QuickAccessMenu GetMenuObject();
         void PassHandConstraintTransform(Transform handConstraintTransform);
-        void SetViewDistanceButtonsOn(bool value, bool value2);
+        void SetViewDistanceButtonsOn(bool isScaleUpEnabled, bool isScaleDownEnabled);
         void UpdateActiveGeneralModes(List<string> activeGeneralModes);
         void UpdateActiveManipulationModes(List<string> activeManipulationModes);
         void UpdateActiveSelectionModes(List<string> activeSelectionModes);

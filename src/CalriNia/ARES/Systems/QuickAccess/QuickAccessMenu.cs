@@ -451,15 +451,15 @@ namespace CalriNia.ARES.Systems.QuickAccess
         }
 
         /// <summary>
-        /// The toggle button follows value, the scale-up state, not value2.
+        /// The toggle button follows isScaleUpEnabled, the scale-up state, not isScaleDownEnabled.
         /// </summary>
-        public void EnableDisableViewDistanceButtons(bool value, bool value2)
+        public void EnableDisableViewDistanceButtons(bool isScaleUpEnabled, bool isScaleDownEnabled)
         {
-            _isScaleUpViewDistanceButtonActive = value;
-            _isScaleDownViewDistanceButtonActive = value2;
-            _scaleUpViewDistanceButton.SetEnabledState(value);
-            _scaleDownViewDistanceButton.SetEnabledState(value2);
-            SetButtonToggledState(_enableDisableViewDistanceButtons, value);
+            _isScaleUpViewDistanceButtonActive = isScaleUpEnabled;
+            _isScaleDownViewDistanceButtonActive = isScaleDownEnabled;
+            _scaleUpViewDistanceButton.SetEnabledState(isScaleUpEnabled);
+            _scaleDownViewDistanceButton.SetEnabledState(isScaleDownEnabled);
+            SetButtonToggledState(_enableDisableViewDistanceButtons, isScaleUpEnabled);
         }
 
         public void EnableDisableViewDistanceSavedState()

@@ -154,12 +154,12 @@ namespace CalriNia.ARES.Systems.QuickAccess
             _quickAccessMenu.FeedbackToSetUndoButtonState = value;
         }
 
-        public void SetViewDistanceButtonsOn(bool value, bool value2)
+        public void SetViewDistanceButtonsOn(bool isScaleUpEnabled, bool isScaleDownEnabled)
         {
             // Unity's bool conversion is also false for a destroyed menu object, not just for
             // null.
             if (_quickAccessMenu)
-                _quickAccessMenu.EnableDisableViewDistanceButtons(value, value2);
+                _quickAccessMenu.EnableDisableViewDistanceButtons(isScaleUpEnabled, isScaleDownEnabled);
         }
 
         public void UpdateActiveSelectionModes(List<string> activeSelectionModes)
