@@ -441,9 +441,9 @@ namespace CalriNia.ARES.Systems.SpatialAwareness.ImageTracking
         /// Set comparison: order and repeats are ignored, so {A, B, B} equals {B, A}. Two empty
         /// sequences compare equal.
         /// </summary>
-        private bool CompareIfListsAreEqual<T>(IEnumerable<T> arg1, IEnumerable<T> arg2)
+        private bool CompareIfListsAreEqual<T>(IEnumerable<T> first, IEnumerable<T> second)
         {
-            return !arg1.Except(arg2).Any() && !arg2.Except(arg1).Any();
+            return !first.Except(second).Any() && !second.Except(first).Any();
         }
 
         private void OnRealignByQrStarted()

@@ -329,13 +329,13 @@ namespace CalriNia.ARES.Systems.Import.CADImport.Progress
         /// Compares if the element of two lists are the same. Is not dependent on order.
         /// </summary>
         /// <typeparam name="T">Type of elements</typeparam>
-        /// <param name="arg1">list 1</param>
-        /// <param name="arg2">list2</param>
+        /// <param name="first">list 1</param>
+        /// <param name="second">list2</param>
         /// <returns></returns>
-        private bool CompareIfListsAreEqual<T>(IEnumerable<T> arg1, IEnumerable<T> arg2)
+        private bool CompareIfListsAreEqual<T>(IEnumerable<T> first, IEnumerable<T> second)
         {
-            IEnumerable<T> newRoots = arg1.Except(arg2);
-            IEnumerable<T> oldRoots = arg2.Except(arg1);
+            IEnumerable<T> newRoots = first.Except(second);
+            IEnumerable<T> oldRoots = second.Except(first);
             bool areEqual = !newRoots.Any() && !oldRoots.Any();
 
             return areEqual;
