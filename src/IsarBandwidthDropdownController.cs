@@ -191,9 +191,9 @@ public class IsarBandwidthDropdownController : MonoBehaviour
     /// </summary>
     private  int LoadSavedBandwidth()
     {
-        int _bandwidth = GetBandwidthValue();
+        int savedBandwidth = GetBandwidthValue();
         
-        int bandwidth = _bandwidth==-1? _defaultBandwidthIndex: _bandwidth;
+        int bandwidth = savedBandwidth==-1? _defaultBandwidthIndex: savedBandwidth;
 
         return bandwidth;
     }

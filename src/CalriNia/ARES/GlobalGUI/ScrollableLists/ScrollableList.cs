@@ -332,39 +332,39 @@ namespace CalriNia.ARES.GlobalGUI.ScrollableLists
 
             _oldState = _newState;
 
-            Vector2 _scale = RectScale;
+            Vector2 scale = RectScale;
 
             if (ScrollbarHorizontal != null)
             {
-                _scale.y -= ScrollbarHorizontal.IsActive ? _scrollbarThickness : 0;
+                scale.y -= ScrollbarHorizontal.IsActive ? _scrollbarThickness : 0;
             }
 
             if (AbsoluteScrollbarVertical != null)
             {
-                _scale.x -= AbsoluteScrollbarVertical.IsActive ? _scrollbarThickness : 0;
+                scale.x -= AbsoluteScrollbarVertical.IsActive ? _scrollbarThickness : 0;
             }
 
             if (_isTwoColumnContentField)
             {
                 // The mask spans both columns, hence double width. The z is dropped by ScaleMask's
                 // Vector2 parameter.
-                var scaleOverride = new Vector3(_scale.x * 2, _scale.y, 1);
+                var scaleOverride = new Vector3(scale.x * 2, scale.y, 1);
 
                 ScaleMask(scaleOverride);
             }
             else
             {
-                ScaleMask(_scale);
+                ScaleMask(scale);
             }
 
-            _contentList.sizeDelta = _scale;
+            _contentList.sizeDelta = scale;
 
             // Padding is applied as a negative sizeDelta, and only on axes that scroll.
             float width = _isHorizontalSupported ? -_paddingSize : 0;
             float height = _isVerticalSupported ? -_paddingSize : 0;
             _contentField.sizeDelta = new Vector2(width, height);
 
-            _contentSize = new Vector2(_scale.x + width, _scale.y + height);
+            _contentSize = new Vector2(scale.x + width, scale.y + height);
             RefreshScale();
         }
 

@@ -249,26 +249,26 @@ namespace CalriNia.ARES.Systems.Hierarchy
         /// <param name="text">Filter string</param>
         private List<HierarchyTreeElement> UpdateElementsOnSearchbarValueChanged(string text, List<HierarchyTreeElement> allHierarchyElements)
         {
-            List<HierarchyTreeElement> _searchResultList = new List<HierarchyTreeElement>();
+            List<HierarchyTreeElement> searchResultList = new List<HierarchyTreeElement>();
 
             foreach (var element in allHierarchyElements.SelectMany(i => i.AllChildren))
             {
                 if (element.ModelNode.name.Contains(text, System.StringComparison.OrdinalIgnoreCase))
                 {
-                    _searchResultList.Add(element);
+                    searchResultList.Add(element);
                 }
             }
 
-            List<HierarchyTreeElement> _result = new List<HierarchyTreeElement>();
-            foreach (var item in _searchResultList)
+            List<HierarchyTreeElement> result = new List<HierarchyTreeElement>();
+            foreach (var item in searchResultList)
             {
-                if (!IsThereParentInList(item, _searchResultList))
+                if (!IsThereParentInList(item, searchResultList))
                 {
-                    _result.Add(item);
+                    result.Add(item);
                 }
             }
 
-            return _result;
+            return result;
         }
 
         /// <summary>

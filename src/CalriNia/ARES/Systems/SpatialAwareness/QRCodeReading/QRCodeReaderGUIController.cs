@@ -98,11 +98,11 @@ namespace CalriNia.ARES.Systems.SpatialAwareness.QRCodeReading
             // RayCast is copied only here, so it must be set before the first find.
             if (_trackingProgressVisualizer == null)
             {
-                GameObject _trackingProgressVisualizerGameObject = UnityEngine.Object.Instantiate(_GUIProfile.TrackingProgressVisualizer);
+                GameObject trackingProgressVisualizerGameObject = UnityEngine.Object.Instantiate(_GUIProfile.TrackingProgressVisualizer);
 
-                InitializeGUI(_trackingProgressVisualizerGameObject);
+                InitializeGUI(trackingProgressVisualizerGameObject);
 
-                _trackingProgressVisualizer = _trackingProgressVisualizerGameObject.GetComponent<TrackingProgressVisualizer>();
+                _trackingProgressVisualizer = trackingProgressVisualizerGameObject.GetComponent<TrackingProgressVisualizer>();
                 _trackingProgressVisualizer.RayCast = RayCast;
                 _trackingProgressVisualizer.VisualizationFinished += VisualizationFinished;
             }
@@ -134,8 +134,8 @@ namespace CalriNia.ARES.Systems.SpatialAwareness.QRCodeReading
             // Unhook before destroying so the discarded visualizer can no longer raise
             // TrackingAnimationFinished.
             _trackingProgressVisualizer.VisualizationFinished -= VisualizationFinished;
-            var _trackingProgressVisualizerToDestroy = _trackingProgressVisualizer.gameObject;
-            DestroyGui(_trackingProgressVisualizerToDestroy, true);
+            var trackingProgressVisualizerToDestroy = _trackingProgressVisualizer.gameObject;
+            DestroyGui(trackingProgressVisualizerToDestroy, true);
             // Clearing the reference makes the next ImageTargetFound build a fresh visualizer.
             _trackingProgressVisualizer = null;
         }

@@ -53,10 +53,10 @@ namespace Microsoft.MixedReality.Toolkit.Utilities.Solvers
             {
                 // Zeroing the x and z quaternion parts keeps only the turn about the vertical
                 // axis, so the object stays level. The offset is applied only with this option.
-                var _tRotation = transform.localRotation;
-                _tRotation.x = 0;
-                _tRotation.z = 0;
-                transform.localRotation = _tRotation;
+                var rotation = transform.localRotation;
+                rotation.x = 0;
+                rotation.z = 0;
+                transform.localRotation = rotation;
                 transform.localPosition = transform.localPosition + offset;
             }
 

@@ -321,8 +321,8 @@ namespace CalriNia.ARES.Systems.Import.CADImport.Progress
                 // Roots are matched as sets, so a scene container with the same roots in any order
                 // is found.
                 SceneFileContainer sceneFileContainer = _sceneManagementMediator.GetAllLoadedModelsContainers().FirstOrDefault(con => CompareIfListsAreEqual(con.Roots, container.Roots));
-                Transform _realignmentPoint = CalnoDex.AppWorldService.AppWorldTransform;
-                _realignmentMediator.RealignObjectToReference(_realignmentPoint, sceneFileContainer);
+                Transform realignmentPoint = CalnoDex.AppWorldService.AppWorldTransform;
+                _realignmentMediator.RealignObjectToReference(realignmentPoint, sceneFileContainer);
             }
         }
         /// <summary>
