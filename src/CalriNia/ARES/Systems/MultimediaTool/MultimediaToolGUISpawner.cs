@@ -156,9 +156,9 @@ namespace CalriNia.ARES.Systems.MultimediaTool
 		private Vector3 GetPositionWithOffset(Vector3 parentPosition)
 		{
 			Vector3 result = parentPosition;
-			for (int num = _multimediaToolItemsList.Count - 1; num >= 0; num--)
+			for (int i = _multimediaToolItemsList.Count - 1; i >= 0; i--)
 			{
-				MultimediaItemData multimediaItemData = _multimediaToolItemsList[num];
+				MultimediaItemData multimediaItemData = _multimediaToolItemsList[i];
 				GameObject currentMediaPlayer = multimediaItemData.CurrentMediaPlayer;
 				if (!(currentMediaPlayer == null) && !(!currentMediaPlayer.activeSelf || multimediaItemData.IsMoved))
 				{

@@ -305,8 +305,8 @@ namespace CalriNia.ARES.Systems.MultimediaTool.VidePlayer
 
 		private Vector2 SizeToParent(RawImage image, float padding = 0f)
 		{
-			float num = 0f;
-			float num2 = 0f;
+			float width = 0f;
+			float height = 0f;
 			RectTransform componentInParent = image.GetComponentInParent<RectTransform>();
 			RectTransform component = image.GetComponent<RectTransform>();
 			if (image.texture != null)
@@ -317,7 +317,7 @@ namespace CalriNia.ARES.Systems.MultimediaTool.VidePlayer
 				}
 				// padding is a fraction: 0.1 fits the image into 90% of the parent.
 				padding = 1f - padding;
-				float num3 = (float)image.texture.width / (float)image.texture.height;
+				float aspectRatio = (float)image.texture.width / (float)image.texture.height;
 				Rect rect = new Rect(0f, 0f, componentInParent.rect.width, componentInParent.rect.height);
 				// When the image is turned 90 or 270 degrees, the parent's width and height are
 				// swapped before fitting.
@@ -328,17 +328,17 @@ namespace CalriNia.ARES.Systems.MultimediaTool.VidePlayer
 				// Fits to the height first, then shrinks to the width if the image is too wide.
 				// Example: a 16:9 texture in a 400x400 parent gets 711 wide, so it is reduced to
 				// 400x225.
-				num2 = rect.height * padding;
-				num = num2 * num3;
-				if (num > rect.width * padding)
+				height = rect.height * padding;
+				width = height * aspectRatio;
+				if (width > rect.width * padding)
 				{
-					num = rect.width * padding;
-					num2 = num / num3;
+					width = rect.width * padding;
+					height = width / aspectRatio;
 				}
 			}
 			// With no texture both sizes stay 0, which collapses the image.
-			component.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, num);
-			component.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, num2);
+			component.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, width);
+			component.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, height);
 			return component.sizeDelta;
 		}
 
@@ -413,12 +413,12 @@ namespace CalriNia.ARES.Systems.MultimediaTool.VidePlayer
 			// step.
 			_videoPlayer.Play();
 			OnPauseClicked();
-			ulong num = (ulong)_videoPlayer.frame;
+			ulong currentFrame = (ulong)_videoPlayer.frame;
 			// Frames past the last index are ignored. A frame of -1 casts to a huge ulong and is
 			// ignored the same way.
-			if (num > _videoPlayer.frameCount - 1)
+			if (currentFrame > _videoPlayer.frameCount - 1)
 			{
-				Debug.Log(num + "End of video reached" + (_videoPlayer.frameCount - 1));
+				Debug.Log(currentFrame + "End of video reached" + (_videoPlayer.frameCount - 1));
 				return;
 			}
 			if (numberOfFrameToSkip == 1)
@@ -429,7 +429,7 @@ namespace CalriNia.ARES.Systems.MultimediaTool.VidePlayer
 			{
 				// Any other count, including a negative one, seeks directly. Example: -5 from
 				// frame 10 lands on frame 5.
-				long frame = (long)num + (long)numberOfFrameToSkip;
+				long frame = (long)currentFrame + (long)numberOfFrameToSkip;
 				_videoPlayer.frame = frame;
 			}
 			ShowSpeedText(_videoPlayer.playbackSpeed != 1f);
