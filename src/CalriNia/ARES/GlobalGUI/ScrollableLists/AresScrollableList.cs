@@ -851,25 +851,25 @@ namespace CalriNia.ARES.GlobalGUI.ScrollableLists
                 return hashCode;
             }
 
-            public static bool operator == (ScrollbarState obj1, ScrollbarState obj2)
+            public static bool operator == (ScrollbarState left, ScrollbarState right)
             {
-                return obj1.HorizontalbarActive==obj2.HorizontalbarActive&&obj1.RelativeVerticalbarActive==obj2.RelativeVerticalbarActive&&
-                    obj1.AbsoluteVerticalbarActive==obj2.AbsoluteVerticalbarActive;
+                return left.HorizontalbarActive==right.HorizontalbarActive&&left.RelativeVerticalbarActive==right.RelativeVerticalbarActive&&
+                    left.AbsoluteVerticalbarActive==right.AbsoluteVerticalbarActive;
             }
 
-            public static bool operator != (ScrollbarState obj1, ScrollbarState obj2)
+            public static bool operator != (ScrollbarState left, ScrollbarState right)
             {
-                return obj1.HorizontalbarActive!=obj2.HorizontalbarActive||obj1.RelativeVerticalbarActive!=obj2.RelativeVerticalbarActive||
-                    obj1.AbsoluteVerticalbarActive!=obj2.AbsoluteVerticalbarActive;
+                return left.HorizontalbarActive!=right.HorizontalbarActive||left.RelativeVerticalbarActive!=right.RelativeVerticalbarActive||
+                    left.AbsoluteVerticalbarActive!=right.AbsoluteVerticalbarActive;
             }
 
-            public static ScrollbarState operator ! (ScrollbarState obj1)
+            public static ScrollbarState operator ! (ScrollbarState state)
             {
                 return new ScrollbarState ()
                 {
-                    AbsoluteVerticalbarActive = !obj1.AbsoluteVerticalbarActive,
-                    HorizontalbarActive = !obj1.HorizontalbarActive,
-                    RelativeVerticalbarActive = !obj1.RelativeVerticalbarActive,
+                    AbsoluteVerticalbarActive = !state.AbsoluteVerticalbarActive,
+                    HorizontalbarActive = !state.HorizontalbarActive,
+                    RelativeVerticalbarActive = !state.RelativeVerticalbarActive,
 
                 };
             }

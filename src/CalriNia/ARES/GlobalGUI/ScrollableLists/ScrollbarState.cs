@@ -18,10 +18,10 @@ namespace CalriNia.ARES.GlobalGUI.ScrollableLists
         {
             if (obj is ScrollbarState)
             {
-                ScrollbarState obj2 = (ScrollbarState)obj;
-                if (IsHorizontalbarActive == obj2.IsHorizontalbarActive && IsRelativeVerticalbarActive == obj2.IsRelativeVerticalbarActive)
+                ScrollbarState other = (ScrollbarState)obj;
+                if (IsHorizontalbarActive == other.IsHorizontalbarActive && IsRelativeVerticalbarActive == other.IsRelativeVerticalbarActive)
                 {
-                    return IsAbsoluteVerticalbarActive == obj2.IsAbsoluteVerticalbarActive;
+                    return IsAbsoluteVerticalbarActive == other.IsAbsoluteVerticalbarActive;
                 }
             }
             return false;
@@ -30,37 +30,37 @@ namespace CalriNia.ARES.GlobalGUI.ScrollableLists
         public override int GetHashCode()
         {
             // Combines the same three flags Equals compares, so equal states hash equally.
-            int num = -609374049;
-            num = num * -1521134295 + IsHorizontalbarActive.GetHashCode();
-            num = num * -1521134295 + IsRelativeVerticalbarActive.GetHashCode();
-            return num * -1521134295 + IsAbsoluteVerticalbarActive.GetHashCode();
+            int hashCode = -609374049;
+            hashCode = hashCode * -1521134295 + IsHorizontalbarActive.GetHashCode();
+            hashCode = hashCode * -1521134295 + IsRelativeVerticalbarActive.GetHashCode();
+            return hashCode * -1521134295 + IsAbsoluteVerticalbarActive.GetHashCode();
         }
 
-        public static bool operator ==(ScrollbarState obj1, ScrollbarState obj2)
+        public static bool operator ==(ScrollbarState left, ScrollbarState right)
         {
-            return obj1.IsHorizontalbarActive == obj2.IsHorizontalbarActive 
-                   && obj1.IsRelativeVerticalbarActive == obj2.IsRelativeVerticalbarActive 
-                   && obj1.IsAbsoluteVerticalbarActive == obj2.IsAbsoluteVerticalbarActive;
+            return left.IsHorizontalbarActive == right.IsHorizontalbarActive 
+                   && left.IsRelativeVerticalbarActive == right.IsRelativeVerticalbarActive 
+                   && left.IsAbsoluteVerticalbarActive == right.IsAbsoluteVerticalbarActive;
         }
 
-        public static bool operator !=(ScrollbarState obj1, ScrollbarState obj2)
+        public static bool operator !=(ScrollbarState left, ScrollbarState right)
         {
-            return obj1.IsHorizontalbarActive != obj2.IsHorizontalbarActive
-                   || obj1.IsRelativeVerticalbarActive != obj2.IsRelativeVerticalbarActive
-                   || obj1.IsAbsoluteVerticalbarActive != obj2.IsAbsoluteVerticalbarActive;
+            return left.IsHorizontalbarActive != right.IsHorizontalbarActive
+                   || left.IsRelativeVerticalbarActive != right.IsRelativeVerticalbarActive
+                   || left.IsAbsoluteVerticalbarActive != right.IsAbsoluteVerticalbarActive;
         }
 
         /// <summary>
         /// Flips every flag, so the result never equals its input. ScrollableList uses this to
         /// force a rescale.
         /// </summary>
-        public static ScrollbarState operator !(ScrollbarState obj1)
+        public static ScrollbarState operator !(ScrollbarState state)
         {
             return new ScrollbarState()
             {
-                IsAbsoluteVerticalbarActive = !obj1.IsAbsoluteVerticalbarActive,
-                IsHorizontalbarActive = !obj1.IsHorizontalbarActive,
-                IsRelativeVerticalbarActive = !obj1.IsRelativeVerticalbarActive
+                IsAbsoluteVerticalbarActive = !state.IsAbsoluteVerticalbarActive,
+                IsHorizontalbarActive = !state.IsHorizontalbarActive,
+                IsRelativeVerticalbarActive = !state.IsRelativeVerticalbarActive
             };
         }
     }
