@@ -576,9 +576,9 @@ namespace CalriNia.ARES.Systems.AppWorldManager
             }
 
             var ids = new List<uint>();
-            foreach (Transform refe in models)
+            foreach (Transform model in models)
             {
-                if (_multiUserService.TryGetIdByReference(refe.gameObject, out uint id))
+                if (_multiUserService.TryGetIdByReference(model.gameObject, out uint id))
                 {
                     ids.Add(id);
                 }

@@ -249,14 +249,14 @@ namespace CalriNia.ARES.Systems.Hierarchy
                 return;
             }
 
-            var g = _guiProfile.TabGameObject;
-            var p = _spaceManagerGuiElement.TabContant;
+            var tabGameObject = _guiProfile.TabGameObject;
+            var tabContent = _spaceManagerGuiElement.TabContant;
 
             foreach (var model in _treeModels)
             {
                 if (_tabToTreeModelMap.ContainsValue(model))
                     continue;
-                var newGO = GameObject.Instantiate(g, p);
+                var newGO = GameObject.Instantiate(tabGameObject, tabContent);
                 _tabToTreeModelMap.Add(newGO, model);
                 ConfigureTab(model, newGO);
             }

@@ -457,10 +457,10 @@ namespace CalriNia.ARES.Systems.Hierarchy
         /// </summary>
         public override void OnDestroy()
         {
-            var obj = _propertyPanel.gameObject;
-            if (obj != null)
+            var propertyPanelObject = _propertyPanel.gameObject;
+            if (propertyPanelObject != null)
             {
-                Destroy(obj);
+                Destroy(propertyPanelObject);
             }
 
             _hierarchyList.VerticalScrolled -= HierarchyList_VerticalScrolled;

@@ -43,12 +43,12 @@ namespace CalriNia.ARES.Systems.MultimediaTool
             // Unity's bool check also treats an already destroyed tool as absent.
             if (_tool)
             {
-                GameObject o = _tool.gameObject;
+                GameObject toolObject = _tool.gameObject;
                 // Clearing the field first turns later UpdateContainers and SpawnNewButton calls
                 // into no-ops until the GUI is built again.
                 _tool = null;
 
-                return DestroyGui(o, true);
+                return DestroyGui(toolObject, true);
             }
             else
                 return null;

@@ -72,11 +72,11 @@ namespace CalriNia.ARES.Systems.QuickAccess
             // Unsubscribe while the menu reference is still available.
             DeregisterHandMenuEvents();
 
-            GameObject tmp = _quickAccessMenu.gameObject;
+            GameObject quickAccessMenuObject = _quickAccessMenu.gameObject;
             // Clearing the reference first makes the guarded setters ignore calls, and it lets a
             // later InitializeGUI build a new menu.
             _quickAccessMenu = null;
-            return base.DestroyGui(tmp, true);
+            return base.DestroyGui(quickAccessMenuObject, true);
         }
 
         private void RegisterHandMenuEvents()

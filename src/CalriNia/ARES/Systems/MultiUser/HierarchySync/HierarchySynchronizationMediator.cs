@@ -142,8 +142,8 @@ namespace CalriNia.ARES.Systems.MultiUser.HierarchySync
                 try
                 {
                     var hierarchyTree = _hierarchyService.SpaceRootTree.Roots[0];
-                    var refeObject = hierarchyTree.ModelNode.gameObject;
-                    UnregisterHierarchyTreeFromPropertySynchronization(refeObject);
+                    var treeRootObject = hierarchyTree.ModelNode.gameObject;
+                    UnregisterHierarchyTreeFromPropertySynchronization(treeRootObject);
                 }
                 catch (Exception e)
                 {

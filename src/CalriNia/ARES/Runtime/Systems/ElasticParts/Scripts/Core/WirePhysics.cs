@@ -24,7 +24,7 @@ namespace CalriNia.ARES.Runtime.Systems.ElasticParts.Scripts.Core
         /// </summary>
         public void GenerateParts(float diameter, IEnumerable<VertexGroup> vertexGroups, PhysicsPart physicsPartPrefab)
         {
-            var temp = vertexGroups.ToList();
+            var vertexGroupList = vertexGroups.ToList();
             spawnedParts = new List<PhysicsPart>();
 
             var trigger = 0;
@@ -33,12 +33,12 @@ namespace CalriNia.ARES.Runtime.Systems.ElasticParts.Scripts.Core
             do
             {
                 currentDensity++;
-            } while (temp.Count / currentDensity > MaxCountOfParts);
+            } while (vertexGroupList.Count / currentDensity > MaxCountOfParts);
 
-            for (int i = 0; i < temp.Count - 1; i++)
+            for (int i = 0; i < vertexGroupList.Count - 1; i++)
             {
-                var currentVertex = temp[i];
-                var nextVertex = temp[i + 1];
+                var currentVertex = vertexGroupList[i];
+                var nextVertex = vertexGroupList[i + 1];
 
                 var center = (currentVertex.Center + nextVertex.Center) / 2;
 
