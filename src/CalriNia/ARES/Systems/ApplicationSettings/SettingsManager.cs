@@ -102,8 +102,7 @@ namespace CalriNia.ARES.Systems.ApplicationSettings
                 return null;
             }
 
-            var go = SettingsBase.gameObject;
-            return DestroyGui(go, true);
+            return DestroyGui(SettingsBase.gameObject, true);
         }
 
         // Base Gui Initialization        

@@ -576,14 +576,12 @@ namespace CalriNia.ARES.Systems.Hierarchy
         {
             // The int is cast without a range check, and the list is not rebuilt, unlike filter
             // and search changes. A current model must exist.
-            var mode = (SelectionModeType)value;
-            _currentTreeModel.SelectionMode = mode;
+            _currentTreeModel.SelectionMode = (SelectionModeType)value;
         }
 
         public void Gui_FilterModeChanged(int value)
         {
-            var filter = (HierarchyFilterModeType)value;
-            _currentTreeModel.FilterMode = filter;
+            _currentTreeModel.FilterMode = (HierarchyFilterModeType)value;
             UpdateListElements();
         }
 

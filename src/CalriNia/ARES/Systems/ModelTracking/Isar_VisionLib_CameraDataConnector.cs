@@ -154,8 +154,7 @@ namespace CalriNia.ARES.Systems.ModelTracking
 
             FlipATexture(clientCameraData.ImageTexture);
 
-            nint dataPtr = ExtractPtrFromFlippedTexture(clientCameraData);
-            return dataPtr;
+            return ExtractPtrFromFlippedTexture(clientCameraData);
         }
 
         /// <summary>

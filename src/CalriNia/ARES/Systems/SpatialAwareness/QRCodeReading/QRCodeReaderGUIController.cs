@@ -134,8 +134,7 @@ namespace CalriNia.ARES.Systems.SpatialAwareness.QRCodeReading
             // Unhook before destroying so the discarded visualizer can no longer raise
             // TrackingAnimationFinished.
             _trackingProgressVisualizer.VisualizationFinished -= VisualizationFinished;
-            var trackingProgressVisualizerToDestroy = _trackingProgressVisualizer.gameObject;
-            DestroyGui(trackingProgressVisualizerToDestroy, true);
+            DestroyGui(_trackingProgressVisualizer.gameObject, true);
             // Clearing the reference makes the next ImageTargetFound build a fresh visualizer.
             _trackingProgressVisualizer = null;
         }

@@ -121,8 +121,7 @@ namespace CalriNia.ARES.Runtime.Systems.ElasticParts.Scripts.Core
         {
             for (var i = 0; i < transforms.Count; i++)
             {
-                var t = transforms[i].transform;
-                var boneTransform = t;
+                var boneTransform = transforms[i].transform;
                 bones[i] = boneTransform;
                 // This is the standard Unity bind pose: it maps mesh space on targetGo into the
                 // bone's local space.
