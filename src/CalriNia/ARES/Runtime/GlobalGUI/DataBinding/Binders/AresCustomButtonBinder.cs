@@ -32,8 +32,8 @@ namespace CalriNia.ARES.Runtime.GlobalGUI.DataBinding.Binders
         if (!BindingPath.SelectedPath.IsNullOrWhitespace())
           return this.BindingPath.SelectedPath;
         Debug.LogWarning(
-          (object)"NoBindingPath was defined in the Inspector the legacy string based Path is used. Please Change in Inspector on this Component",
-          (Object)this);
+          "NoBindingPath was defined in the Inspector the legacy string based Path is used. Please Change in Inspector on this Component",
+          this);
         return "";
       }
     }
@@ -61,7 +61,7 @@ namespace CalriNia.ARES.Runtime.GlobalGUI.DataBinding.Binders
       this._button = this.GetComponent<Interactable>();
       if ((Object) this._button == (Object) null)
       {
-        Debug.LogError((object) "Requires button component", (Object) this.gameObject);
+        Debug.LogError("Requires button component", this.gameObject);
       }
       else
       {

@@ -49,7 +49,7 @@ namespace CalriNia.ARES.Runtime.GlobalGUI.DataBinding.Binders
       this.target = this.GetComponent<CalriNiaSlider>();
       if ((Object) this.target == (Object) null)
       {
-        Debug.LogError((object) "Require Slider Component", (Object) this.gameObject);
+        Debug.LogError("Require Slider Component", this.gameObject);
       }
       else
       {

@@ -60,8 +60,8 @@ namespace CalriNia.ARES.Runtime.GlobalGUI.DataBinding.Binders
           return this._bindingPath.SelectedPath;
 
         Debug.LogError(
-          (object)string.Format("Missing Binding Path for {0}",
-          (object)this.gameObject));
+          string.Format("Missing Binding Path for {0}",
+          this.gameObject));
         return string.Empty;
       }
     }
@@ -71,13 +71,13 @@ namespace CalriNia.ARES.Runtime.GlobalGUI.DataBinding.Binders
       this._target = this.GetComponent<Interactable>();
       if ((Object) this._target == (Object) null)
       {
-        Debug.LogError((object) ("GameObject \"" + this.name + "\" requires an Interactable component."), (Object) this.gameObject);
+        Debug.LogError("GameObject \"" + this.name + "\" requires an Interactable component.", this.gameObject);
       }
       else
       {
         this.CreateBinding();
         if (_bindingPath.SelectedPath.IsNullOrWhitespace())
-          Debug.LogWarning((object) ("No Binding Path was defined for the Component '" + this.GetType().Name + "' on GameObject \"" + this.name + "\".."), (Object) this.gameObject);
+          Debug.LogWarning("No Binding Path was defined for the Component '" + this.GetType().Name + "' on GameObject \"" + this.name + "\"..", this.gameObject);
         // Raised once at start so listeners match the initial state. It is recorded afterwards, so
         // the first LateUpdate does not raise it again.
         this._stateChanged?.Invoke(this._target.IsToggled);

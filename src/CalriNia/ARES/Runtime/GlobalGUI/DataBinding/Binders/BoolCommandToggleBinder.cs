@@ -57,7 +57,7 @@ namespace CalriNia.ARES.Runtime.GlobalGUI.DataBinding.Binders
       this.buttonPressable = this.GetComponent<PressableButton>();
       if ((Object) this.targetInteractable == (Object) null)
       {
-        Debug.LogError((object) "Require Dropdown Component", (Object) this.gameObject);
+        Debug.LogError("Require Dropdown Component", this.gameObject);
       }
       else
       {
@@ -65,8 +65,8 @@ namespace CalriNia.ARES.Runtime.GlobalGUI.DataBinding.Binders
         this.targetInteractable.OnClick.AddListener(new UnityAction(this.OnButtonClicked));
         if (_bindingPath.SelectedPath.IsNullOrWhitespace())
           Debug.LogWarning(
-            (object) ("NoBindingPath was defined in the Inspector the legacy string based Path is used. Please Change in Inspector on this Component; Name of GameObject " + this.transform.gameObject.name),
-            (Object) this);
+            "NoBindingPath was defined in the Inspector the legacy string based Path is used. Please Change in Inspector on this Component; Name of GameObject " + this.transform.gameObject.name,
+            this);
       }
     }
 

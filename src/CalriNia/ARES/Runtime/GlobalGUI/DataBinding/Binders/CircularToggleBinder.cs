@@ -35,7 +35,7 @@ namespace CalriNia.ARES.Runtime.GlobalGUI.DataBinding.Binders
       this._target = this.GetComponent<ARESCircularToggle>();
       if ((Object) this._target == (Object) null)
       {
-        Debug.LogError((object) "Require Dropdown Component", (Object) this.gameObject);
+        Debug.LogError("Require Dropdown Component", this.gameObject);
       }
       else
       {

@@ -39,15 +39,15 @@ namespace CalriNia.ARES.Runtime.GlobalGUI.DataBinding.Binders
       this.target = this.GetComponent<InteractableEnabler>();
       if ((Object) this.target == (Object) null)
       {
-        Debug.LogError((object) "Require Dropdown Component", (Object) this.gameObject);
+        Debug.LogError("Require Dropdown Component", this.gameObject);
       }
       else
       {
         this.CreateBinding();
         if (BindingPath.SelectedPath.IsNullOrWhitespace())
           Debug.LogWarning(
-            (object) ("NoBindingPath was defined in the Inspector the legacy string based Path is used. Please Change in Inspector on this Component; Name of GameObject " + this.transform.gameObject.name),
-            (Object) this);
+            "NoBindingPath was defined in the Inspector the legacy string based Path is used. Please Change in Inspector on this Component; Name of GameObject " + this.transform.gameObject.name,
+            this);
       }
     }
 

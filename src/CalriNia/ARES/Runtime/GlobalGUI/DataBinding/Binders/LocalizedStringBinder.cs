@@ -55,15 +55,15 @@ namespace CalriNia.ARES.Runtime.GlobalGUI.DataBinding.Binders
       this._target = this.GetComponentInChildren<LocalizeStringEvent>(true);
       if ((Object) this._target == (Object) null)
       {
-        Debug.LogError((object) "Requires a Localized String component", (Object) this.gameObject);
+        Debug.LogError("Requires a Localized String component", this.gameObject);
       }
       else
       {
         this.CreateBinding();
         if (_bindingPath.SelectedPath.IsNullOrWhitespace())
           Debug.LogWarning(
-            (object) ("NoBindingPath was defined in the Inspector the legacy string based Path is used. Please add a View Model and Path; Name of GameObject " + this.transform.gameObject.name),
-            (Object) this);
+            "NoBindingPath was defined in the Inspector the legacy string based Path is used. Please add a View Model and Path; Name of GameObject " + this.transform.gameObject.name,
+            this);
       }
     }
 

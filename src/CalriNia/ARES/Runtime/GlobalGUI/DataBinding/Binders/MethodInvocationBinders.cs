@@ -60,8 +60,8 @@ namespace CalriNia.ARES.Runtime.GlobalGUI.DataBinding.Binders
       CreateBinding();
       if (BindingPath.SelectedPath.IsNullOrWhitespace())
         Debug.LogWarning(
-          (object)("NoBindingPath was defined in the Inspector the legacy string based Path is used. Please Change in Inspector on this Component; Name of GameObject " + this.transform.gameObject.name),
-          (UnityEngine.Object)this);
+          "NoBindingPath was defined in the Inspector the legacy string based Path is used. Please Change in Inspector on this Component; Name of GameObject " + this.transform.gameObject.name,
+          this);
     }
 
     private void OnDestroy() => BindingUtility.RemoveBinding(this.binding, this.dataContext);
@@ -115,8 +115,8 @@ namespace CalriNia.ARES.Runtime.GlobalGUI.DataBinding.Binders
       CreateBinding();
       if (BindingPath.SelectedPath.IsNullOrWhitespace())
         Debug.LogWarning(
-          (object)("NoBindingPath was defined in the Inspector the legacy string based Path is used. Please Change in Inspector on this Component; Name of GameObject " + this.transform.gameObject.name),
-          (UnityEngine.Object)this);
+          "NoBindingPath was defined in the Inspector the legacy string based Path is used. Please Change in Inspector on this Component; Name of GameObject " + this.transform.gameObject.name,
+          this);
     }
 
     private void OnDestroy() => BindingUtility.RemoveBinding(this.binding, this.dataContext);
@@ -134,7 +134,7 @@ namespace CalriNia.ARES.Runtime.GlobalGUI.DataBinding.Binders
       }
       catch (Exception ex)
       {
-        Debug.LogError((object) string.Format("Failed to create a binding on \"{0}\":\n{1}", (object) this.name, (object) ex));
+        Debug.LogError(string.Format("Failed to create a binding on \"{0}\":\n{1}", this.name, ex));
       }
     }
   }
