@@ -59,7 +59,7 @@ namespace CalriNia.ARES.Runtime.GlobalGUI.DataBinding.Binders
     private void Start()
     {
       this._button = this.GetComponent<Interactable>();
-      if ((Object) this._button == (Object) null)
+      if (this._button == null)
       {
         Debug.LogError("Requires button component", this.gameObject);
       }
@@ -72,7 +72,7 @@ namespace CalriNia.ARES.Runtime.GlobalGUI.DataBinding.Binders
 
     private void OnDestroy()
     {
-      if ((Object) this._button != (Object) null)
+      if (this._button != null)
         this._button.OnClick.RemoveListener(new UnityAction(this.Button_Clicked));
       BindingUtility.RemoveBinding((IBinding) this._binding, this._dataContext);
     }

@@ -47,7 +47,7 @@ namespace CalriNia.ARES.Runtime.GlobalGUI.DataBinding.Binders
     private void Start()
     {
       this.target = this.GetComponent<CalriNiaSlider>();
-      if ((Object) this.target == (Object) null)
+      if (this.target == null)
       {
         Debug.LogError("Require Slider Component", this.gameObject);
       }
@@ -61,7 +61,7 @@ namespace CalriNia.ARES.Runtime.GlobalGUI.DataBinding.Binders
     private void OnDestroy()
     {
       // If Start found no slider, nothing was registered, so teardown is skipped.
-      if ((Object) this.target == (Object) null)
+      if (this.target == null)
         return;
       this.target.OnValueChanged.RemoveListener(new UnityAction<float>(this.OnSliderValueChanged));
       BindingUtility.RemoveBinding(this.bindingList, this.dataContext);
@@ -70,7 +70,7 @@ namespace CalriNia.ARES.Runtime.GlobalGUI.DataBinding.Binders
     private void CreateBinding()
     {
       this.bindingList = new List<IBinding>();
-      this.valueBinding = new Binding(this.Path, (object) this.target, "SliderValue");
+      this.valueBinding = new Binding(this.Path, this.target, "SliderValue");
       this.bindingList.Add((IBinding) this.valueBinding);
       BindingUtility.AddBinding(this.bindingList, this.transform, out this.dataContext);
     }

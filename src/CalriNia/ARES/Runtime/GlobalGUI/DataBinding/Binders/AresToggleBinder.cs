@@ -69,7 +69,7 @@ namespace CalriNia.ARES.Runtime.GlobalGUI.DataBinding.Binders
     private void Start()
     {
       this._target = this.GetComponent<Interactable>();
-      if ((Object) this._target == (Object) null)
+      if (this._target == null)
       {
         Debug.LogError("GameObject \"" + this.name + "\" requires an Interactable component.", this.gameObject);
       }

@@ -55,7 +55,7 @@ namespace CalriNia.ARES.Runtime.GlobalGUI.DataBinding.Binders
     {
       this.targetInteractable = this.GetComponent<Interactable>();
       this.buttonPressable = this.GetComponent<PressableButton>();
-      if ((Object) this.targetInteractable == (Object) null)
+      if (this.targetInteractable == null)
       {
         Debug.LogError("Require Dropdown Component", this.gameObject);
       }
@@ -86,7 +86,7 @@ namespace CalriNia.ARES.Runtime.GlobalGUI.DataBinding.Binders
       if (isEnabled == canExecute)
         return;
       this.targetInteractable.IsEnabled = canExecute;
-      if ((Object) this.buttonPressable != (Object) null)
+      if (this.buttonPressable != null)
         this.buttonPressable.enabled = canExecute;
     }
 

@@ -33,7 +33,7 @@ namespace CalriNia.ARES.Runtime.GlobalGUI.DataBinding.Binders
     private void Start()
     {
       this._target = this.GetComponent<ARESCircularToggle>();
-      if ((Object) this._target == (Object) null)
+      if (this._target == null)
       {
         Debug.LogError("Require Dropdown Component", this.gameObject);
       }

@@ -37,7 +37,7 @@ namespace CalriNia.ARES.Runtime.GlobalGUI.DataBinding.Binders
     private void Start()
     {
       this.target = this.GetComponent<InteractableEnabler>();
-      if ((Object) this.target == (Object) null)
+      if (this.target == null)
       {
         Debug.LogError("Require Dropdown Component", this.gameObject);
       }

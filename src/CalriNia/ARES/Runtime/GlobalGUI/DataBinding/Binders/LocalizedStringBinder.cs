@@ -53,7 +53,7 @@ namespace CalriNia.ARES.Runtime.GlobalGUI.DataBinding.Binders
       // Looks at this object first, then its children, including inactive ones. RequireComponent
       // ensures one exists on this object.
       this._target = this.GetComponentInChildren<LocalizeStringEvent>(true);
-      if ((Object) this._target == (Object) null)
+      if (this._target == null)
       {
         Debug.LogError("Requires a Localized String component", this.gameObject);
       }
