@@ -54,7 +54,7 @@ namespace CalriNia.ARES.Systems.CommandLineArgumentParsing
         private readonly ClientHostSettings _clientHostSettings = new ClientHostSettings()
         {
             ServerIp = "127.0.0.1",
-            ServerPort = 17321,
+            ServerPort = ClientAppSettings.DEFAULT_COMMAND_LINE_SERVER_PORT,
             AutoStartLauncher = true,
             AresLauncherPath = ""
         };

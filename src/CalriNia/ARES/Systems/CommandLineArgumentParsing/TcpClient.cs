@@ -209,7 +209,7 @@ namespace CalriNia.ARES.Systems.CommandLineArgumentParsing
                         HandleMessageLoopException(ex);
                         break;
                     }
-                    Thread.Sleep(200);
+                    Thread.Sleep(ClientAppSettings.MESSAGE_LOOP_TIMEOUT_MS);
                 } //while not exit signal
             }
         }
