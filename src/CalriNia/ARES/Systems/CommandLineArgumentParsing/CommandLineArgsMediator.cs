@@ -201,8 +201,7 @@ namespace CalriNia.ARES.Systems.CommandLineArgumentParsing
 
         private void ClientHost_ReceivedCommandLineArgs(string argsContent)
         {
-            var argscontent = argsContent.Split(COMMAND_ARG_SEPARATOR);
-            AddCommandLineArgs(argscontent);
+            AddCommandLineArgs(argsContent.Split(COMMAND_ARG_SEPARATOR));
         }
 
         /// <summary>
@@ -215,8 +214,7 @@ namespace CalriNia.ARES.Systems.CommandLineArgumentParsing
                 return;
             for (var i = 0; i < args.Length; i++)
             {
-                var arg = args[i];
-                _importHandler.AddFileToImportList(arg);
+                _importHandler.AddFileToImportList(args[i]);
             }
         }
 

@@ -404,8 +404,7 @@ namespace CalriNia.ARES.Systems.Import.CADImport
         /// </summary>
         public Vector2 GetScaleByScaleIndex(int index)
         {
-            var scaletype = (ScaleType) index;
-            return GetScale(scaletype);
+            return GetScale((ScaleType) index);
         }
 
         private Vector2 GetScale(ScaleType type)

@@ -34,8 +34,7 @@ namespace CalriNia.ARES.Systems.MultiUser.SessionHandler
             var param = GuiActions.GetConnectionStateLocaID(state);
             if (param != null && _connectionStateLabel != null)
             {
-                var g = _connectionStateLabel.gameObject;
-                AddLocaIDToLocalizedContent(g, param);
+                AddLocaIDToLocalizedContent(_connectionStateLabel.gameObject, param);
             }
             var newMat = GuiActions.GetConnectionStateMaterial(state);
             if (_connectionStateIcon != null)
