@@ -64,9 +64,9 @@ namespace CalriNia.ARES.Systems.ApplicationSettings
             }
             if (SettingsBase.Blocker != null)
             {
-                var b = _currentPresentedContainer.Equals("MultiUser");
-                b = b && IsMultiuserActive;
-                SettingsBase.Blocker.gameObject.SetActive(b);
+                var isBlockerActive = _currentPresentedContainer.Equals("MultiUser");
+                isBlockerActive = isBlockerActive && IsMultiuserActive;
+                SettingsBase.Blocker.gameObject.SetActive(isBlockerActive);
             }
         }
 
