@@ -250,9 +250,9 @@ namespace CalriNia.ARES.Systems.FileBrowser
             SavePaths();
         }
 
-        private void OnOpenBookmarked(ICalriNiaFileIOBase obj)
+        private void OnOpenBookmarked(ICalriNiaFileIOBase bookmarkedItem)
         {
-            var calriNiaDirectory = (ICalriNiaDirectory)obj;
+            var calriNiaDirectory = (ICalriNiaDirectory)bookmarkedItem;
             if (calriNiaDirectory == null)
             {
                 return;
@@ -261,9 +261,9 @@ namespace CalriNia.ARES.Systems.FileBrowser
             _fileBrowserGuiElement.PickDirectory(calriNiaDirectory);
         }
         
-        private void OnRemovedBookmarked(ICalriNiaFileIOBase obj)
+        private void OnRemovedBookmarked(ICalriNiaFileIOBase bookmarkedItem)
         {
-            var directory = (ICalriNiaDirectory)obj;
+            var directory = (ICalriNiaDirectory)bookmarkedItem;
             if (directory == null)
             {
                 return;

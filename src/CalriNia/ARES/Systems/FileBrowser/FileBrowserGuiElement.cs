@@ -375,9 +375,9 @@ namespace CalriNia.ARES.Systems.FileBrowser
                 CurrentContent.Add(container);
         }
 
-        private void OnFileIOElementSelect(ICalriNiaFileIOBase obj)
+        private void OnFileIOElementSelect(ICalriNiaFileIOBase fileIOElement)
         {
-            if (obj is ICalriNiaFile file)
+            if (fileIOElement is ICalriNiaFile file)
             {
                 // Opening a single file discards any multi-selection. Entries that are neither
                 // file nor directory are ignored.
@@ -386,13 +386,13 @@ namespace CalriNia.ARES.Systems.FileBrowser
                 return;
             }
 
-            if (obj is not ICalriNiaDirectory dir) return;
+            if (fileIOElement is not ICalriNiaDirectory dir) return;
             _actionList?.PickDirectory.Invoke(dir);
         }
 
-        private void OnFileIOElementChecked(bool isChecked, ICalriNiaFileIOBase obj)
+        private void OnFileIOElementChecked(bool isChecked, ICalriNiaFileIOBase fileIOElement)
         {
-            var file = (ICalriNiaFile)obj;
+            var file = (ICalriNiaFile)fileIOElement;
             if (file == null)
                 return;
 

@@ -133,24 +133,24 @@ namespace CalriNia.ARES.Systems.MultimediaTool
         #endregion
         #region CALLBACKS
 
-        private void MultimediaButtonGUIAction_OnDeleteClicked(MultimediaItemData obj)
+        private void MultimediaButtonGUIAction_OnDeleteClicked(MultimediaItemData itemData)
         {
             // The mediator is told first, while the item is still in this list; Remove then drops
             // only the first matching reference.
-            _actions.DeleteMedia?.Invoke(obj);
-            _currentListElements.Remove(obj);
+            _actions.DeleteMedia?.Invoke(itemData);
+            _currentListElements.Remove(itemData);
 
             _list.UpdateListItems(_currentListElements.ToObjectList(), 0, _currentListElements.Count);
             _deleteAllButton.IsEnabled = _currentListElements != null &&  _currentListElements.Count != 0;
         }
 
-        private void MultimediaButtonGUIAction_OnOpenClicked(MultimediaItemData obj)
+        private void MultimediaButtonGUIAction_OnOpenClicked(MultimediaItemData itemData)
         {
-            _actions.OpenMedia?.Invoke(obj);
+            _actions.OpenMedia?.Invoke(itemData);
         }
-        private void MultimediaButtonGUIAction_OnCloseClicked(MultimediaItemData obj)
+        private void MultimediaButtonGUIAction_OnCloseClicked(MultimediaItemData itemData)
         {
-            _actions.CloseMedia?.Invoke(obj);
+            _actions.CloseMedia?.Invoke(itemData);
         }
 
         #endregion

@@ -164,7 +164,7 @@ namespace CalriNia.ARES.Systems.MultimediaTool
 
         }
 
-        private void MultimediaPanelGUIActions_OpenFileBrowser(MultimediaToolGUIElement obj)
+        private void MultimediaPanelGUIActions_OpenFileBrowser(MultimediaToolGUIElement guiElement)
         {
             OpenFileBrowser();
         }
@@ -174,33 +174,33 @@ namespace CalriNia.ARES.Systems.MultimediaTool
             DeleteAllMediaItems();
         }
 
-        private void MultimediaPanelGUIActions_MediaPlayerSpawned(MultimediaItemData obj)
+        private void MultimediaPanelGUIActions_MediaPlayerSpawned(MultimediaItemData itemData)
         {
             // ButtonReference is null until the item's list row has run UpdateItem, and this call
             // needs it set.
-            obj.ButtonReference.SetButton();
+            itemData.ButtonReference.SetButton();
         }
 
-        private void MultimediaPanelGUIActions_DeleteMedia(MultimediaItemData obj)
+        private void MultimediaPanelGUIActions_DeleteMedia(MultimediaItemData itemData)
         {
-            obj.ButtonReference.SetButton();
-            DeleteMediaItem(obj);
+            itemData.ButtonReference.SetButton();
+            DeleteMediaItem(itemData);
         }
 
-        private void MultimediaPanelGUIActions_CloseMedia(MultimediaItemData obj)
+        private void MultimediaPanelGUIActions_CloseMedia(MultimediaItemData itemData)
         {
-            obj.ButtonReference.SetButton();
+            itemData.ButtonReference.SetButton();
             // A close is reported as Update, so the saved entry keeps its pose and records the
             // player's active state.
-            OnMediaUpdated(obj, MultimediaUpdateMode.Update);
+            OnMediaUpdated(itemData, MultimediaUpdateMode.Update);
         }
 
-        private void MultimediaPanelGUIActions_OpenMedia(MultimediaItemData obj)
+        private void MultimediaPanelGUIActions_OpenMedia(MultimediaItemData itemData)
         {
             // Spawn first so the row and the saved state both see the new player.
-            SpawnMediaPlayer(obj);
-            obj.ButtonReference.SetButton();
-            OnMediaUpdated(obj, MultimediaUpdateMode.Update);
+            SpawnMediaPlayer(itemData);
+            itemData.ButtonReference.SetButton();
+            OnMediaUpdated(itemData, MultimediaUpdateMode.Update);
 
         }
 
@@ -256,9 +256,9 @@ namespace CalriNia.ARES.Systems.MultimediaTool
 
         #endregion
         #region INTERNAL FUNCTIONS
-        private void FileBrowser_DirectoryChanged(ICalriNiaDirectory obj)
+        private void FileBrowser_DirectoryChanged(ICalriNiaDirectory directory)
         {
-            _currentDirectory = obj;
+            _currentDirectory = directory;
         }
 
         // Opens the file browser to allow the user to select a multimedia file
@@ -293,11 +293,11 @@ namespace CalriNia.ARES.Systems.MultimediaTool
 }
 
 // Callback method for when a multimedia file is selected in the file browser
-private void FileBrowser_FilePicked(ICalriNiaFile obj)
+private void FileBrowser_FilePicked(ICalriNiaFile file)
         {
             MultimediaItemData itemData = new MultimediaItemData()
             {
-                CurrentCalriNiaFile = obj
+                CurrentCalriNiaFile = file
             };
 
             if (_multimediaToolItemsList != null)
@@ -315,14 +315,14 @@ private void FileBrowser_FilePicked(ICalriNiaFile obj)
                     }
                 }
             }
-            AddNewItem(obj);
+            AddNewItem(file);
         }
 // Adds a new multimedia item to the tool
- private void AddNewItem(ICalriNiaFile obj)
+ private void AddNewItem(ICalriNiaFile file)
         {
             MultimediaItemData itemData = new MultimediaItemData()
             {
-                CurrentCalriNiaFile = obj
+                CurrentCalriNiaFile = file
             };
 
             // The player is spawned before the item joins the list, so the stacking spawner is

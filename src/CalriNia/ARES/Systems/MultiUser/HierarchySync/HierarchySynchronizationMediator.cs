@@ -152,7 +152,7 @@ namespace CalriNia.ARES.Systems.MultiUser.HierarchySync
             }
         }
 
-        private void MultiUserService_SessionJoined(SessionInfo obj)
+        private void MultiUserService_SessionJoined(SessionInfo sessionInfo)
         {
             // A joining peer asks for the space root IDs so its own space root objects can be
             // mapped to the host's IDs.
@@ -199,7 +199,7 @@ namespace CalriNia.ARES.Systems.MultiUser.HierarchySync
             RegisterHierarchyTreeForPropertySynchronization(_hierarchyService.SpaceRootTree);
         }
 
-        private void MultiUserService_SessionCreated(SessionInfo obj)
+        private void MultiUserService_SessionCreated(SessionInfo sessionInfo)
         {
             var roots = _hierarchyService.SpaceRootTree.HierarchyNodes.Where(i =>
                     i.HierarchyTreeElementType != HierarchyTreeElementType.Model &&

@@ -68,9 +68,9 @@ namespace CalriNia.ARES.Systems.MultiUser.SessionHandler
 		
 		#endregion
 		
-		private bool Gui_IsSessionIdValid(string arg)
+		private bool Gui_IsSessionIdValid(string sessionId)
 		{
-			return MultiUserService.SessionHandler.IsValidSessionId(arg);
+			return MultiUserService.SessionHandler.IsValidSessionId(sessionId);
 		}
 
 		private void Gui_JoinSessionWithId(string sessionName)
