@@ -478,14 +478,14 @@ namespace CalriNia.ARES.Systems.Hierarchy
 
             foreach (var element in AllElementsIncludingCollapsedElements)
             {
-                var isSelected = element.GetProperty<ElementSelectedProperty>();
-                var isAncestor = element.GetProperty<AncestorSelectedProperty>();
+                var selectedProperty = element.GetProperty<ElementSelectedProperty>();
+                var ancestorSelectedProperty = element.GetProperty<AncestorSelectedProperty>();
 
-                if (isSelected.Value)
+                if (selectedProperty.Value)
                 {
                     tempSelected.Add(element);
                 }
-                if (isAncestor.Value)
+                if (ancestorSelectedProperty.Value)
                 {
                     tempAncester.Add(element);
                 }
