@@ -546,7 +546,7 @@ namespace CalriNia.ARES.Systems.MultiUser.HierarchySync
                 }
 
                 changedElementIndexToPropertyValue[elementNetworkID] =
-                    ((ISerializableHierarchyElementProperty)arguments.Result).ValueToBytes(_serializationProvider);
+                    arguments.Result.ValueToBytes(_serializationProvider);
             }
 
             // Live changes pass -1 as the target. Replies to a state request pass the requester's
@@ -617,7 +617,7 @@ namespace CalriNia.ARES.Systems.MultiUser.HierarchySync
                         continue;
 
                     propertyElementNetworkIdToSerializedValues[elementNetworkID] =
-                        ((ISerializableHierarchyElementProperty)propertySource).ValueToBytes(_serializationProvider);
+                        propertySource.ValueToBytes(_serializationProvider);
                 }
 
                 _hierarchySyncSubService.SendHierarchyElementPropertyChanges(treeNetworkId, propertyTypeIndex,
@@ -727,7 +727,7 @@ namespace CalriNia.ARES.Systems.MultiUser.HierarchySync
 
                 treeElementForLastPropertyChange = treeElement;
 
-                ((ISerializableHierarchyElementProperty)property).SetValueFromBytes(_serializationProvider,
+                property.SetValueFromBytes(_serializationProvider,
                     changedPropertyValues[elementNetworkID], false);
             }
 
@@ -887,7 +887,7 @@ namespace CalriNia.ARES.Systems.MultiUser.HierarchySync
                                 if (!treeElement.Properties.TryGetValue(propertyType, out property))
                                     continue;
 
-                                ((ISerializableHierarchyElementProperty)property).SetValueFromBytes(_serializationProvider, backlogValue, false);
+                                property.SetValueFromBytes(_serializationProvider, backlogValue, false);
 
                                 if (!backlogEntriesToRemove.ContainsKey(treeNetworkId))
                                     backlogEntriesToRemove[treeNetworkId] =

@@ -210,7 +210,7 @@ namespace CalriNia.ARES.Systems.Tools.HandCapture
 
         private void OnSelectionChanged(object sender, PropertyEventArgs args)
         {
-            HierarchyTreeElement element = args.Result.Reference as HierarchyTreeElement;
+            HierarchyTreeElement element = args.Result.Reference;
 
             // A snapshot counts as selected when it is picked directly or one of its ancestors is
             // picked.
