@@ -74,7 +74,7 @@ namespace CalriNia.ARES.Runtime.GlobalGUI.DataBinding.Binders
     {
       if (this._button != null)
         this._button.OnClick.RemoveListener(new UnityAction(this.Button_Clicked));
-      BindingUtility.RemoveBinding((IBinding) this._binding, this._dataContext);
+      BindingUtility.RemoveBinding(this._binding, this._dataContext);
     }
 
     /// <summary>
@@ -114,7 +114,7 @@ namespace CalriNia.ARES.Runtime.GlobalGUI.DataBinding.Binders
     {
       this._binding = new Binding(this.Path, this, BINDING_PATH);
       this._binding.SetFlags(Binding.ControlFlags.IgnoreSourceFilter);
-      BindingUtility.AddBinding((IBinding) this._binding, this.transform, out this._dataContext);
+      BindingUtility.AddBinding(this._binding, this.transform, out this._dataContext);
     }
 
     private void Button_Clicked()

@@ -71,7 +71,7 @@ namespace CalriNia.ARES.Runtime.GlobalGUI.DataBinding.Binders
     {
       this.bindingList = new List<IBinding>();
       this.valueBinding = new Binding(this.Path, this.target, "SliderValue");
-      this.bindingList.Add((IBinding) this.valueBinding);
+      this.bindingList.Add(this.valueBinding);
       BindingUtility.AddBinding(this.bindingList, this.transform, out this.dataContext);
     }
 

@@ -118,7 +118,7 @@ namespace CalriNia.ARES.Runtime.GlobalGUI.DataBinding.Binders
     }
 
     private void OnDestroy()
-      => BindingUtility.RemoveBinding((IBinding) this._binding, this._dataContext);
+      => BindingUtility.RemoveBinding(this._binding, this._dataContext);
 
 
     /// <summary>
@@ -139,7 +139,7 @@ namespace CalriNia.ARES.Runtime.GlobalGUI.DataBinding.Binders
     private void CreateBinding()
     {
       this._binding = new Binding(this.Path, this._target, "IsToggled", Binding.BindingMode.TwoWay);
-      BindingUtility.AddBinding((IBinding) this._binding, this.transform, out this._dataContext);
+      BindingUtility.AddBinding(this._binding, this.transform, out this._dataContext);
     }
 
     private void UpdateBindingSource()

@@ -93,7 +93,7 @@ namespace CalriNia.ARES.Runtime.GlobalGUI.DataBinding.Binders
     private void OnDestroy()
     {
       this.targetInteractable.OnClick.RemoveListener(new UnityAction(this.OnButtonClicked));
-      BindingUtility.RemoveBinding((IBinding) this.binding, this.dataContext);
+      BindingUtility.RemoveBinding(this.binding, this.dataContext);
     }
 
     private void OnButtonClicked()
@@ -111,7 +111,7 @@ namespace CalriNia.ARES.Runtime.GlobalGUI.DataBinding.Binders
       // BoolCommand is the setter on this component that receives the command object.
       this.binding = new Binding(this.Path, this, "BoolCommand");
       this.binding.SetFlags(Binding.ControlFlags.IgnoreSourceFilter);
-      BindingUtility.AddBinding((IBinding) this.binding, this.transform, out this.dataContext);
+      BindingUtility.AddBinding(this.binding, this.transform, out this.dataContext);
     }
   }
 }

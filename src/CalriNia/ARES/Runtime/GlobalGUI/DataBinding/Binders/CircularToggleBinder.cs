@@ -47,7 +47,7 @@ namespace CalriNia.ARES.Runtime.GlobalGUI.DataBinding.Binders
     private void OnDestroy()
     {
       this._target.ValueChanged -= Target_ValueChanged;
-      BindingUtility.RemoveBinding((IBinding) this._binding, this._dataContext);
+      BindingUtility.RemoveBinding(this._binding, this._dataContext);
     }
     /// <summary>
     /// Each frame copies the command's Index into the toggle and refreshes it, so view-model
@@ -69,7 +69,7 @@ namespace CalriNia.ARES.Runtime.GlobalGUI.DataBinding.Binders
       string Path = this.BindingPath.SelectedPath;
       this._binding = new Binding(Path, this, "Command");
       this._binding.SetFlags(Binding.ControlFlags.IgnoreSourceFilter);
-      BindingUtility.AddBinding((IBinding) this._binding, this.transform, out this._dataContext);
+      BindingUtility.AddBinding(this._binding, this.transform, out this._dataContext);
     }
 
     /// <summary>

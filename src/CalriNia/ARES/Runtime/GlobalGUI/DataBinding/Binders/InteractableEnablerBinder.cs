@@ -54,13 +54,13 @@ namespace CalriNia.ARES.Runtime.GlobalGUI.DataBinding.Binders
     private void CreateBinding()
     {
       this.valueBinding = new Binding(this.Path, this.target, "IsInteractable");
-      BindingUtility.AddBinding((IBinding) this.valueBinding, this.transform, out this.dataContext);
+      BindingUtility.AddBinding(this.valueBinding, this.transform, out this.dataContext);
       // Applied explicitly after registering, so the interactables match IsInteractable as it
       // stands now, whether that value came from the binding or the serialized default.
       this.target.EnableInteractables(this.target.IsInteractable);
     }
 
     private void OnDestroy()
-      => BindingUtility.RemoveBinding((IBinding) this.valueBinding, this.dataContext);
+      => BindingUtility.RemoveBinding(this.valueBinding, this.dataContext);
   }
 }

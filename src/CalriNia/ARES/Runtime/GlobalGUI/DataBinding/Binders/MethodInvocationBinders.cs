@@ -68,7 +68,7 @@ namespace CalriNia.ARES.Runtime.GlobalGUI.DataBinding.Binders
 
     private void CreateBinding()
     {
-      this.binding = (IBinding) new Binding(this.Path, this, nameof (IsEnabled));
+      this.binding = new Binding(this.Path, this, nameof (IsEnabled));
       BindingUtility.AddBinding(this.binding, this.transform, out this.dataContext);
     }
   }
@@ -129,7 +129,7 @@ namespace CalriNia.ARES.Runtime.GlobalGUI.DataBinding.Binders
       {
         // With a converter assigned, the binding is OneWay with custom conversion. Otherwise the
         // default Binding constructor is used.
-        this.binding = !(this._converter == null) ? (IBinding) new Binding(this.Path, this, "Target", Binding.BindingMode.OneWay, Binding.ConversionMode.Custom, (IValueConverter) this._converter) : (IBinding) new Binding(this.Path, this, "Target");
+        this.binding = !(this._converter == null) ? new Binding(this.Path, this, "Target", Binding.BindingMode.OneWay, Binding.ConversionMode.Custom, this._converter) : new Binding(this.Path, this, "Target");
         BindingUtility.AddBinding(this.binding, this.transform, out this.dataContext);
       }
       catch (Exception ex)
