@@ -147,7 +147,7 @@ namespace CalriNia.ARES.GlobalGUI.Slider
         
         private static int RoundToStep(float value, float factor)
         {
-            return (int)(Mathf.RoundToInt(value / factor));
+            return Mathf.RoundToInt(value / factor);
         }
         
         [ContextMenu("UpdateSteps")]

@@ -92,7 +92,7 @@ namespace CalriNia.ARES.Systems.ContentCreation.Measurement
 
             // Unity's bool conversion is false for an unassigned or destroyed text, so the name is
             // skipped in that case.
-            if ((bool)_measurementName)
+            if (_measurementName)
             {
                 _measurementName.text = _value.Name;
             }
