@@ -54,8 +54,8 @@ namespace CalriNia.ARES.Runtime.Systems.ElasticParts.Scripts.MeshGeneration
 
                 Array.Resize(ref oldVertices, verticesEnd);
 
-                var rad = 360f / Settings.WireVerticesPerSegment;
-                var angc = 0f;
+                var angleStepDegrees = 360f / Settings.WireVerticesPerSegment;
+                var currentAngleDegrees = 0f;
                 for (var i = verticesStart; i < verticesEnd; i++)
                 {
                     // The angle uses the global vertex index. Each ring starts at an index that is
@@ -64,7 +64,7 @@ namespace CalriNia.ARES.Runtime.Systems.ElasticParts.Scripts.MeshGeneration
                     var y = (Settings.Diameter / 2f) * Mathf.Cos(2 * Mathf.PI * i / Settings.WireVerticesPerSegment);
                     var z = lastLengthOffset;
                     oldVertices[i] = new Vector3(x, y, z);
-                    angc += rad;
+                    currentAngleDegrees += angleStepDegrees;
                     wGroup.AddVertex(oldVertices[i], i);
                 }
 
@@ -161,8 +161,8 @@ namespace CalriNia.ARES.Runtime.Systems.ElasticParts.Scripts.MeshGeneration
 
             var fPoint = Vector3.zero;
 
-            var wAng = 360f / Settings.WireVerticesPerSegment;
-            var wAngC = 0f;
+            var angleStepDegrees = 360f / Settings.WireVerticesPerSegment;
+            var currentAngleDegrees = 0f;
 
             var vertices = new Vector3[Settings.WireVerticesPerSegment + 1];
             vertices[0] = fPoint;
@@ -173,7 +173,7 @@ namespace CalriNia.ARES.Runtime.Systems.ElasticParts.Scripts.MeshGeneration
                 var y = (Settings.Diameter / 2f) * Mathf.Cos(2 * Mathf.PI * i / Settings.WireVerticesPerSegment);
                 var z = 0;
                 vertices[i] = new Vector3(x, y, z);
-                wAngC += wAng;
+                currentAngleDegrees += angleStepDegrees;
                 vertexGroup.AddVertex(vertices[i], i);
             }
 
