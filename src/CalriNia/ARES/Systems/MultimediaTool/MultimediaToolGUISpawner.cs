@@ -81,13 +81,13 @@ namespace CalriNia.ARES.Systems.MultimediaTool
 			// rather than reused.
 			if (sentItem.CurrentMediaPlayer == null)
 			{
-				GameObject gameObject = UnityEngine.Object.Instantiate(_pdfReaderPrefab, sentItem.SpawnPosition, sentItem.SpawnRotation, sentItem.ParentSpawnTransform);
-				sentItem.CurrentMediaPlayer = gameObject;
-				MultimediaPlayerBasePanelGUI component = gameObject.GetComponent<MultimediaPlayerBasePanelGUI>();
-				component.Init(sentItem);
+				GameObject mediaPlayerObject = UnityEngine.Object.Instantiate(_pdfReaderPrefab, sentItem.SpawnPosition, sentItem.SpawnRotation, sentItem.ParentSpawnTransform);
+				sentItem.CurrentMediaPlayer = mediaPlayerObject;
+				MultimediaPlayerBasePanelGUI playerPanel = mediaPlayerObject.GetComponent<MultimediaPlayerBasePanelGUI>();
+				playerPanel.Init(sentItem);
 				// Subscribed only on creation, so reopening a hidden panel never adds a second
 				// handler and each move is reported once.
-				component.PositionMoved = (Action<MultimediaItemData>)Delegate.Combine(component.PositionMoved, new Action<MultimediaItemData>(MultimediaPlayerBasePanelGUI_PositionMoved));
+				playerPanel.PositionMoved = (Action<MultimediaItemData>)Delegate.Combine(playerPanel.PositionMoved, new Action<MultimediaItemData>(MultimediaPlayerBasePanelGUI_PositionMoved));
 			}
 			else
 			{
@@ -105,11 +105,11 @@ namespace CalriNia.ARES.Systems.MultimediaTool
 		{
 			if (sentItem.CurrentMediaPlayer == null)
 			{
-				GameObject gameObject = UnityEngine.Object.Instantiate(_ImageReaderPrefab, sentItem.SpawnPosition, sentItem.SpawnRotation, sentItem.ParentSpawnTransform);
-				sentItem.CurrentMediaPlayer = gameObject;
-				MultimediaPlayerBasePanelGUI component = gameObject.GetComponent<MultimediaPlayerBasePanelGUI>();
-				component.Init(sentItem);
-				component.PositionMoved = (Action<MultimediaItemData>)Delegate.Combine(component.PositionMoved, new Action<MultimediaItemData>(MultimediaPlayerBasePanelGUI_PositionMoved));
+				GameObject mediaPlayerObject = UnityEngine.Object.Instantiate(_ImageReaderPrefab, sentItem.SpawnPosition, sentItem.SpawnRotation, sentItem.ParentSpawnTransform);
+				sentItem.CurrentMediaPlayer = mediaPlayerObject;
+				MultimediaPlayerBasePanelGUI playerPanel = mediaPlayerObject.GetComponent<MultimediaPlayerBasePanelGUI>();
+				playerPanel.Init(sentItem);
+				playerPanel.PositionMoved = (Action<MultimediaItemData>)Delegate.Combine(playerPanel.PositionMoved, new Action<MultimediaItemData>(MultimediaPlayerBasePanelGUI_PositionMoved));
 			}
 			else
 			{
@@ -126,11 +126,11 @@ namespace CalriNia.ARES.Systems.MultimediaTool
 		{
 			if (sentItem.CurrentMediaPlayer == null)
 			{
-				GameObject gameObject = UnityEngine.Object.Instantiate(_videoPlayerPrefab, sentItem.SpawnPosition, sentItem.SpawnRotation, sentItem.ParentSpawnTransform);
-				sentItem.CurrentMediaPlayer = gameObject;
-				MultimediaPlayerBasePanelGUI component = gameObject.GetComponent<MultimediaPlayerBasePanelGUI>();
-				component.Init(sentItem);
-				component.PositionMoved = (Action<MultimediaItemData>)Delegate.Combine(component.PositionMoved, new Action<MultimediaItemData>(MultimediaPlayerBasePanelGUI_PositionMoved));
+				GameObject mediaPlayerObject = UnityEngine.Object.Instantiate(_videoPlayerPrefab, sentItem.SpawnPosition, sentItem.SpawnRotation, sentItem.ParentSpawnTransform);
+				sentItem.CurrentMediaPlayer = mediaPlayerObject;
+				MultimediaPlayerBasePanelGUI playerPanel = mediaPlayerObject.GetComponent<MultimediaPlayerBasePanelGUI>();
+				playerPanel.Init(sentItem);
+				playerPanel.PositionMoved = (Action<MultimediaItemData>)Delegate.Combine(playerPanel.PositionMoved, new Action<MultimediaItemData>(MultimediaPlayerBasePanelGUI_PositionMoved));
 			}
 			else
 			{
