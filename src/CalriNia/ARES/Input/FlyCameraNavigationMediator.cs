@@ -263,16 +263,16 @@ namespace CalriNia.ARES.Input
 
             var value = eventData.InputData;
 
-            var transform = eventData.Handedness == Handedness.Left ? _handControllerInputMediator.LeftControllerObject.transform :
+            var controllerTransform = eventData.Handedness == Handedness.Left ? _handControllerInputMediator.LeftControllerObject.transform :
                 eventData.Handedness == Handedness.Right ? _handControllerInputMediator.RightControllerObject.transform : null;
 
-            if (transform == null)
+            if (controllerTransform == null)
             {
                 return;
             }
             // No frame time is applied, so each joystick event moves at most 0.05 units at full
             // deflection (y = 1), and speed depends on the event rate.
-            var flyDirection = transform.forward * _moveSpeed * value.y;
+            var flyDirection = controllerTransform.forward * _moveSpeed * value.y;
 
             if (IsHorizontalFlyEnable)
             {

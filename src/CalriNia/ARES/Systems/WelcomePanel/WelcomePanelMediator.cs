@@ -402,9 +402,9 @@ namespace CalriNia.ARES.Systems.WelcomePanel
             targetedMenu.SetAttachedState(false);
             targetedMenu.SetAnchor(null);
 
-            var transform = targetedMenu.transform;
-            transform.position = GuiAnchor.position;
-            transform.rotation = GuiAnchor.rotation;
+            var menuTransform = targetedMenu.transform;
+            menuTransform.position = GuiAnchor.position;
+            menuTransform.rotation = GuiAnchor.rotation;
         }
 
         public void OpenSceneLoader()

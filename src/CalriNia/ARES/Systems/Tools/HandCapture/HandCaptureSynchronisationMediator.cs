@@ -300,14 +300,14 @@ namespace CalriNia.ARES.Systems.Tools.HandCapture
         {
             if (_isManipulatingObject && _currentManipulatingObject != null)
             {
-                Transform transform = _currentManipulatingObject.transform;
+                Transform manipulatedTransform = _currentManipulatingObject.transform;
 
                 var transformData =
                     new Vector3[3]
                     {
-                       transform.localPosition,
-                       transform.localRotation.eulerAngles,
-                       transform.localScale
+                       manipulatedTransform.localPosition,
+                       manipulatedTransform.localRotation.eulerAngles,
+                       manipulatedTransform.localScale
                     };
                 
                 _multiUserService.RemoteMethod(this, nameof(SyncTransform), new object[]{
@@ -365,10 +365,10 @@ namespace CalriNia.ARES.Systems.Tools.HandCapture
             }
             lock (_lock)
             {
-                var transform = _currentManipulatingObject.transform;
-                transform.localPosition = transformInfo.LocalPosition;
-                transform.localRotation = transformInfo.LocalRotation;
-                transform.localScale = transformInfo.LocalScale;
+                var manipulatedTransform = _currentManipulatingObject.transform;
+                manipulatedTransform.localPosition = transformInfo.LocalPosition;
+                manipulatedTransform.localRotation = transformInfo.LocalRotation;
+                manipulatedTransform.localScale = transformInfo.LocalScale;
             }
 
         }
