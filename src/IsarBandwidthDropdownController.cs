@@ -193,9 +193,7 @@ public class IsarBandwidthDropdownController : MonoBehaviour
     {
         int savedBandwidth = GetBandwidthValue();
         
-        int bandwidth = savedBandwidth==-1? _defaultBandwidthIndex: savedBandwidth;
-
-        return bandwidth;
+        return savedBandwidth==-1? _defaultBandwidthIndex: savedBandwidth;
     }
 
     /// <summary>

@@ -137,9 +137,7 @@ namespace CalriNia.ARES.OdinSerializer
             var content = await SerializeAtomicItem(annotationsData);
             var contentLengthBytes = BitConverter.GetBytes(content.Length);
             var itemTypeBytes = BitConverter.GetBytes((int)itemType);
-            var item = CombineByteArrays(new[] { itemTypeBytes, contentLengthBytes, content });
-
-            return item;
+            return CombineByteArrays(new[] { itemTypeBytes, contentLengthBytes, content });
         }
 
         private async Task<byte[]> SerializeSpaceRootTransformDataAsync(SpaceRootsTransformData transformData)
@@ -148,9 +146,7 @@ namespace CalriNia.ARES.OdinSerializer
             var content = await SerializeAtomicItem(transformData);
             var contentLengthBytes = BitConverter.GetBytes(content.Length);
             var itemTypeBytes = BitConverter.GetBytes((int)itemType);
-            var item = CombineByteArrays(new[] { itemTypeBytes, contentLengthBytes, content });
-
-            return item;
+            return CombineByteArrays(new[] { itemTypeBytes, contentLengthBytes, content });
         }
 
         private async Task<byte[]> SerializeMultimediaDataAsync(MultimediaSaveData annotationsData)
@@ -159,9 +155,7 @@ namespace CalriNia.ARES.OdinSerializer
             var content = await SerializeAtomicItem(annotationsData);
             var contentLengthBytes = BitConverter.GetBytes(content.Length);
             var itemTypeBytes = BitConverter.GetBytes((int)itemType);
-            var item = CombineByteArrays(new[] { itemTypeBytes, contentLengthBytes, content });
-
-            return item;
+            return CombineByteArrays(new[] { itemTypeBytes, contentLengthBytes, content });
         }
 
         private async Task<byte[]> SerializeHandCaptureDataAsync(HandCaptureDataContainer handCaptureData)
@@ -170,9 +164,7 @@ namespace CalriNia.ARES.OdinSerializer
             var content = await SerializeAtomicItem(handCaptureData);
             var contentLengthBytes = BitConverter.GetBytes(content.Length);
             var itemTypeBytes = BitConverter.GetBytes((int)itemType);
-            var item = CombineByteArrays(new[] { itemTypeBytes, contentLengthBytes, content });
-
-            return item;
+            return CombineByteArrays(new[] { itemTypeBytes, contentLengthBytes, content });
         }
 
         private async Task<byte[]> SerializeCrossSectionDataAsync(CrossSectionDataContainer crossSectionDataContainer)
@@ -181,9 +173,7 @@ namespace CalriNia.ARES.OdinSerializer
             var content = await SerializeAtomicItem(crossSectionDataContainer);
             var contentLengthBytes = BitConverter.GetBytes(content.Length);
             var itemTypeBytes = BitConverter.GetBytes((int)itemType);
-            var item = CombineByteArrays(new[] { itemTypeBytes, contentLengthBytes, content });
-
-            return item;
+            return CombineByteArrays(new[] { itemTypeBytes, contentLengthBytes, content });
         }
 
         private async Task<byte[]> SerializeMetadataAsync(MetadataSaveData metadataSaveData)

@@ -257,9 +257,7 @@ namespace CalriNia.ARES.Runtime.Systems.ElasticParts.Scripts.Core
             
             var uniquePoints = GetUniquePoints(raycastHitsList, positionThreshold, typeOfFilter);
             
-            var settings = SetSettings(GetCentersList(uniquePoints));
-
-            return settings;
+            return SetSettings(GetCentersList(uniquePoints));
         }
 
         /// <summary>
@@ -321,9 +319,7 @@ namespace CalriNia.ARES.Runtime.Systems.ElasticParts.Scripts.Core
             var centeredPath = new CurvePath(centeredPoints);
 
             // Uses the diameter from the most recent CalculateDiameters call.
-            var settings = new CurveWireSettings(diameter, centeredPath, meshRenderer.sharedMaterial);
-            
-            return settings;
+            return new CurveWireSettings(diameter, centeredPath, meshRenderer.sharedMaterial);
         }
         
         /// <summary>
