@@ -98,12 +98,12 @@ namespace CalriNia.ARES.GlobalGUI.ScrollableLists
         /// </summary>
         private void UpdateDisableUi()
         {
-            GameObject o = ThumbRoot.GetComponentInChildren<MeshRenderer>().gameObject;
+            GameObject thumbObject = ThumbRoot.GetComponentInChildren<MeshRenderer>().gameObject;
 
             if (DisableThumbRoot != null)
             {
-                DisableThumbRoot.position = o.transform.position;
-                DisableThumbRoot.rotation = o.transform.rotation;
+                DisableThumbRoot.position = thumbObject.transform.position;
+                DisableThumbRoot.rotation = thumbObject.transform.rotation;
             }
 
             if (DisableSliderTrack != null)

@@ -62,12 +62,12 @@ namespace CalriNia.ARES.Systems.UserManagement
                 return null;
             }
 
-            GameObject o = ((CalriNiaGUIElement)_userAccountPanel).gameObject;
+            GameObject userAccountPanelObject = ((CalriNiaGUIElement)_userAccountPanel).gameObject;
             // Clearing the field before destroying lets the next InitializeGUI build a fresh
             // panel.
             _userAccountPanel = null;
 
-            return DestroyGui(o, true);
+            return DestroyGui(userAccountPanelObject, true);
         }
         
         private void OnNewDisplayNameRequested(string newDisplayName)

@@ -303,12 +303,12 @@ namespace CalriNia.ARES.Systems.MultiUser.SessionHandler
             await UniTask.Yield();
             await UniTask.SwitchToTaskPool();
             
-            CloudHandler ac = new CloudHandler();
+            CloudHandler cloudHandler = new CloudHandler();
             // The cloud configuration is loaded before the bucket credentials are requested.
-            await ac.LoadCloudConfigurationAsync();
+            await cloudHandler.LoadCloudConfigurationAsync();
 
-            BucketCredentials bc = new BucketCredentials();
-            await ac.GetAwsBucketCredentialsAsync(bc);
+            BucketCredentials bucketCredentials = new BucketCredentials();
+            await cloudHandler.GetAwsBucketCredentialsAsync(bucketCredentials);
 
             byte[] qrBytes = qrInfo.QrCodeBytes;
 
@@ -325,7 +325,7 @@ namespace CalriNia.ARES.Systems.MultiUser.SessionHandler
             try
             {
                 Debug.Log("Uploading object to s3bucket");
-                string bucketName = bc.BucketName;
+                string bucketName = bucketCredentials.BucketName;
                 using (var transferUtilityObj = new TransferUtility(s3Client))
                 {
                     // The key is the fixed image file name, so each upload replaces the previous
