@@ -104,9 +104,9 @@ namespace CalriNia.ARES.Systems.FileBrowser
             _rect.sizeDelta = new Vector2(width, _rect.sizeDelta.y);
             // The collider width follows the text width so the clickable area matches the visible
             // text. Only x changes; height and depth keep their values.
-            var tmp = _boxCollider.size;
-            tmp.x = width;
-            _boxCollider.size = tmp;
+            var colliderSize = _boxCollider.size;
+            colliderSize.x = width;
+            _boxCollider.size = colliderSize;
             // Set the text.
             TextObject.text = value;
         }

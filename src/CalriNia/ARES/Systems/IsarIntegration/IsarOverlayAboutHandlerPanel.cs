@@ -88,8 +88,8 @@ namespace CalriNia.ARES.Systems.IsarIntegration
             for (int i = 0; i < licenses.Length; i++)
             {
                 // No separator follows the last entry, so { "A", "B", "C" } becomes "A, B, C".
-                var con = i == licenses.Length - 1 ? "" : ", ";
-                licensesText += licenses[i] + con;
+                var separator = i == licenses.Length - 1 ? "" : ", ";
+                licensesText += licenses[i] + separator;
                 
             }
 

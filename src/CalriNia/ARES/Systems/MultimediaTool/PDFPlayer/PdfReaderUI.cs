@@ -126,11 +126,11 @@ namespace CalriNia.ARES.Systems.MultimediaTool.PDFPlayer
             _defaultResolution = _pdfDocument.GetPageSize(_currentPageIndex);
             AdjustZoomToPageFitting(PDFViewer.PageFittingType.WholePage, _defaultResolution);
             // Width and height are swapped to fit the page as it looks after a 90° turn.
-            Vector2 tmp = _defaultResolution;
-            tmp.x = _defaultResolution.y;
-            tmp.y = _defaultResolution.x;
+            Vector2 rotatedResolution = _defaultResolution;
+            rotatedResolution.x = _defaultResolution.y;
+            rotatedResolution.y = _defaultResolution.x;
             _scaleDefault = _zoomToGo;
-            AdjustZoomToPageFitting(PDFViewer.PageFittingType.ViewerHeight, tmp);
+            AdjustZoomToPageFitting(PDFViewer.PageFittingType.ViewerHeight, rotatedResolution);
             _scaleRotated = _zoomToGo;
             
             // A 1x1 placeholder. CopyTaskAsync resizes it to the current resolution on every

@@ -199,10 +199,10 @@ namespace CalriNia.ARES.Systems.Tools.BoundingBoxWidget
 
             for (int i = 0; i < transform.childCount; i++)
             {
-                Transform temp = transform.GetChild(i);
-                if (temp.name == "rigRoot")
+                Transform child = transform.GetChild(i);
+                if (child.name == "rigRoot")
                 {
-                    rigRoot = temp;
+                    rigRoot = child;
                     break;
                 }
             }
