@@ -155,13 +155,13 @@ namespace CalriNia.ARES.Systems.CollisionTools
 
             _isProcessFinish = false;
 
-            var tmpIsCollided = await CollisionTaskAsync(jointsTransformInfos);
+            var isCollided = await CollisionTaskAsync(jointsTransformInfos);
 
             _isProcessFinish = true;
 
             // The outline is updated after the flag is released, so the next waiting pass is not
             // held up by it.
-            UpdateHandModel(handObject, tmpIsCollided);
+            UpdateHandModel(handObject, isCollided);
         }
 
         void UpdateHandModel(RiggedHandObject handObject, bool isIntersect)
