@@ -173,11 +173,11 @@ namespace CalriNia.ARES.Systems.ContentCreation
 
             // Pointers are matched by their exact instantiated clone names, so renaming the
             // prefabs stops the match.
-            var pointerName1 = "Left_AR3SParabolicTeleportPointer(Clone)";
-            var pointerName2 = "Right_AR3SParabolicTeleportPointer(Clone)";
+            var leftPointerName = "Left_AR3SParabolicTeleportPointer(Clone)";
+            var rightPointerName = "Right_AR3SParabolicTeleportPointer(Clone)";
 
             var filteredPointerList = eventData.InputSource.Pointers.Where(pointer =>
-                pointer.PointerName == pointerName1 || pointer.PointerName == pointerName2).ToList();
+                pointer.PointerName == leftPointerName || pointer.PointerName == rightPointerName).ToList();
 
 
             if (isQuest)

@@ -137,12 +137,12 @@ namespace CalriNia.ARES.Systems.Hierarchy
             _undoButton.SetAction(OnUndoButtonClicked);
             _redoButton.SetAction(OnRedoButtonClicked);
 
-            var buttonScript = BrowseButtonPrevious.GetComponentInChildren<CalriNiaAction>();
-            var buttonScript2 = BrowseButtonNext.GetComponentInChildren<CalriNiaAction>();
+            var previousButtonAction = BrowseButtonPrevious.GetComponentInChildren<CalriNiaAction>();
+            var nextButtonAction = BrowseButtonNext.GetComponentInChildren<CalriNiaAction>();
 
             // -1 browses to the previous tab and +1 to the next.
-            buttonScript.SetAction(() => OnScrollTabClicked(-1));
-            buttonScript2.SetAction(() => OnScrollTabClicked(1));
+            previousButtonAction.SetAction(() => OnScrollTabClicked(-1));
+            nextButtonAction.SetAction(() => OnScrollTabClicked(1));
 
             _searchbarInputField.onValueChanged.AddListener(OnSearchbarInputFieldChanged);
 

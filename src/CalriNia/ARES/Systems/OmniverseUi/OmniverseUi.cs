@@ -145,10 +145,10 @@ namespace CalriNia.ARES.Systems.OmniverseUi
         /// <summary>
         /// The second argument is stored as the server URL.
         /// </summary>
-        public OmniverseListItemData(string userName, string property2)
+        public OmniverseListItemData(string userName, string serverUrl)
         {
             UserName = userName;
-            ServerUrl = property2;
+            ServerUrl = serverUrl;
         }
     }
 

@@ -536,9 +536,9 @@ namespace CalriNia.ARES.Systems.MultiUser.HierarchySync
             foreach (var arguments in propertyServiceChanges)
             {
                 // Elements without a network ID are skipped and not sent later.
-                var wasIdReceived2 = _multiUserService.TryGetIdByReference(arguments.Result.Reference.ModelNode.gameObject, out var elementNetworkID);
+                var wasElementIdReceived = _multiUserService.TryGetIdByReference(arguments.Result.Reference.ModelNode.gameObject, out var elementNetworkID);
 
-                if (!wasIdReceived2)
+                if (!wasElementIdReceived)
                 {
                     CalnoDex.DebugLog("Trying to find Network ID of an unregistered Hierarchy Tree " +
                                    $"Element: {arguments.Result.Reference.ModelNode.gameObject} for Property of type {propertyType}.",this);
