@@ -378,13 +378,13 @@ namespace _Absorber.App.Components.UI.Menu.Telemetry
                 this.SetId("none");
                 this.SetCurrentState("none");
                 this.SetEstimatorStatusImage("valid");
-                var temp = new global::Absorber.Protocol.GpsStatus()
+                var placeholderGpsStatus = new global::Absorber.Protocol.GpsStatus()
                 {
                     FixType = FixType.NoFix,
                     VisibleSatellites = 0
                 };
 
-                SetSatelliteStatus(temp);
+                SetSatelliteStatus(placeholderGpsStatus);
                 this.SetConnectionStatusImageAndText("3", "0");
                 this.SetBatteryStatusImageAndText("9", "0", "0");
                 CleanLog();
@@ -400,8 +400,8 @@ namespace _Absorber.App.Components.UI.Menu.Telemetry
 
             if (_owner.DeviceData.CurrentMessageDictionary.ContainsKey(MessageId.OsprotoCommunicationStatus) && _owner.DeviceData.CurrentMessageDictionary[MessageId.OsprotoCommunicationStatus] != null)
             {
-                var temp = _owner.DeviceData.CurrentMessageDictionary[MessageId.OsprotoCommunicationStatus] as global::Absorber.Protocol.CommunicationStatus;
-                SetConnectionStatus(temp.LinkQuality.ToString());
+                var communicationStatus = _owner.DeviceData.CurrentMessageDictionary[MessageId.OsprotoCommunicationStatus] as global::Absorber.Protocol.CommunicationStatus;
+                SetConnectionStatus(communicationStatus.LinkQuality.ToString());
             }
         }
 
@@ -625,24 +625,24 @@ namespace _Absorber.App.Components.UI.Menu.Telemetry
             // The label always shows the owner's DeviceId. deviceType only selects the
             // "identification" icon.
             IdIconGroup.MainLabelText = _owner.DeviceId;
-            var temp = MyDeviceInfoSettings.GetStatusImages("identification", deviceType);
-            IdIconGroup.MainIcon = temp.StatusImages;
+            var image = MyDeviceInfoSettings.GetStatusImages("identification", deviceType);
+            IdIconGroup.MainIcon = image.StatusImages;
         }
         private void MessageGPSStatusHandler(Google.Protobuf.IMessage msg)
         {
-            global::Absorber.Protocol.GpsStatus temp = msg as global::Absorber.Protocol.GpsStatus;
+            global::Absorber.Protocol.GpsStatus gpsStatus = msg as global::Absorber.Protocol.GpsStatus;
 
 
-            SetSatelliteStatus(temp);
+            SetSatelliteStatus(gpsStatus);
         }
 
 
         private void MessageNotificationHandler(Google.Protobuf.IMessage msg)
         {
-            global::Absorber.Protocol.Notification temp = msg as global::Absorber.Protocol.Notification;
+            global::Absorber.Protocol.Notification notification = msg as global::Absorber.Protocol.Notification;
 
-            SetEstimatorStatus(temp);
-            AddToLog(temp);
+            SetEstimatorStatus(notification);
+            AddToLog(notification);
         }
 
         /// <summary>
@@ -658,19 +658,19 @@ namespace _Absorber.App.Components.UI.Menu.Telemetry
             {
                 // Timestamp is formatted as a 24-hour clock time, for example "[14:05:09]: "
                 // followed by the description.
-                string temp = "[" + inputNotification.Timestamp.ToDateTime().ToString("HH:mm:ss") + "]: " + inputNotification.Description;
-                if (LogHistory.Count > 0 && (LogHistory.First.Value == temp))
+                string logEntry = "[" + inputNotification.Timestamp.ToDateTime().ToString("HH:mm:ss") + "]: " + inputNotification.Description;
+                if (LogHistory.Count > 0 && (LogHistory.First.Value == logEntry))
                 {
                     return;
                 }
                 if (LogHistory.Count > 1024)
                 {
                     LogHistory.RemoveLast();
-                    LogHistory.AddFirst(temp);
+                    LogHistory.AddFirst(logEntry);
                 }
                 else
                 {
-                    LogHistory.AddFirst(temp);
+                    LogHistory.AddFirst(logEntry);
                 }
 
                 SetupLog();
@@ -683,35 +683,35 @@ namespace _Absorber.App.Components.UI.Menu.Telemetry
 
         private void MessageSensorStateHandler(Google.Protobuf.IMessage msg)
         {
-            global::Absorber.Protocol.SensorState temp = msg as global::Absorber.Protocol.SensorState;
+            global::Absorber.Protocol.SensorState sensorState = msg as global::Absorber.Protocol.SensorState;
 
 
-            SetCurrentState(temp.Mode);
+            SetCurrentState(sensorState.Mode);
         }
 
         private void MessageBatteryStatusHandler(Google.Protobuf.IMessage msg)
         {
-            global::Absorber.Protocol.BatteryStatus temp = msg as global::Absorber.Protocol.BatteryStatus;
+            global::Absorber.Protocol.BatteryStatus batteryStatus = msg as global::Absorber.Protocol.BatteryStatus;
 
             // RemainingTime is a protobuf Timestamp that holds a duration measured from the Unix
             // epoch. Subtracting the epoch turns it into a TimeSpan. A missing value becomes zero.
-            TimeSpan remainingTime = (temp.RemainingTime?.ToDateTime() - DateTime.UnixEpoch) ?? new TimeSpan(0, 0, 0);
+            TimeSpan remainingTime = (batteryStatus.RemainingTime?.ToDateTime() - DateTime.UnixEpoch) ?? new TimeSpan(0, 0, 0);
             // "hh\\:mm" shows hours and minutes only. A remaining time of 1 h 30 min shows
             // "01:30". Whole days are not shown.
-            SetBatteryStatus(temp.RemainingPercentage.ToString(), remainingTime.ToString("hh\\:mm"));
+            SetBatteryStatus(batteryStatus.RemainingPercentage.ToString(), remainingTime.ToString("hh\\:mm"));
         }
 
         private void MessageCommunicationStatusHandler(Google.Protobuf.IMessage msg)
         {
-            global::Absorber.Protocol.CommunicationStatus temp = msg as global::Absorber.Protocol.CommunicationStatus;
+            global::Absorber.Protocol.CommunicationStatus communicationStatus = msg as global::Absorber.Protocol.CommunicationStatus;
 
-            SetConnectionStatus(temp.LinkQuality.ToString());
+            SetConnectionStatus(communicationStatus.LinkQuality.ToString());
         }
 
         public void MessageIdentificationHandler(Google.Protobuf.IMessage msg)
         {
-            global::Absorber.Protocol.Identification temp = msg as global::Absorber.Protocol.Identification;
-            SetId(temp.SensorType.ToString());
+            global::Absorber.Protocol.Identification identification = msg as global::Absorber.Protocol.Identification;
+            SetId(identification.SensorType.ToString());
         }
         #endregion
 
