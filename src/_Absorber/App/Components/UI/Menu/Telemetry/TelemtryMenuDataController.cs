@@ -171,9 +171,9 @@ namespace _Absorber.App.Components.UI.Menu.Telemetry
         {
             var solvers = GetComponentsInChildren<SolverHandler>(true);
 
-            foreach (var VARIABLE in solvers)
+            foreach (var solver in solvers)
             {
-                VARIABLE.TransformOverride = transform;
+                solver.TransformOverride = transform;
             }
         }
 
@@ -675,7 +675,7 @@ namespace _Absorber.App.Components.UI.Menu.Telemetry
 
                 SetupLog();
             }
-            catch (Exception VARIABLE)
+            catch (Exception)
             {
 
             }
