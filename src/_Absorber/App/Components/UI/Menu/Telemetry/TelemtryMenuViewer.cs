@@ -85,21 +85,21 @@ namespace _Absorber.App.Components.UI.Menu.Telemetry
                 if (receiver == null || !item.TypeBinding.BindedType.IsSubclassOf(typeof(DeviceMessageReceiver)))
                     continue;
 
-                var gameObjectReciver = receiver as DeviceMessageReceiver;
-                var iwrittableData = gameObjectReciver as IBindableData;
+                var messageReceiver = receiver as DeviceMessageReceiver;
+                var bindableData = messageReceiver as IBindableData;
 
-                item.MainLabelText = iwrittableData.Print();
+                item.MainLabelText = bindableData.Print();
 
                 // The handler captures this item so later receiver updates rewrite its label; it is
                 // added on every OnEnable and removed in OnDisable.
                 void OnReceiverValueChanged()
                 {
-                    var iwrittableData = gameObjectReciver as IBindableData;
-                    item.MainLabelText = iwrittableData.Print();
+                    var bindableData = messageReceiver as IBindableData;
+                    item.MainLabelText = bindableData.Print();
                 }
 
-                gameObjectReciver.OnValueChanged += OnReceiverValueChanged;
-                _valueChangedUnbinders.Add(() => gameObjectReciver.OnValueChanged -= OnReceiverValueChanged);
+                messageReceiver.OnValueChanged += OnReceiverValueChanged;
+                _valueChangedUnbinders.Add(() => messageReceiver.OnValueChanged -= OnReceiverValueChanged);
             }
         }
 
