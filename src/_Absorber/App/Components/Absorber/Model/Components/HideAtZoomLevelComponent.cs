@@ -24,8 +24,8 @@ namespace _Absorber.App.Components.Absorber.Model.Components
             if (PlatformUtils.IsRunningHeadless)
                 return;
 
-            HideAtZoomBehavior zalgoHideNode = mapLocatable.RenderContainer.AddComponent<HideAtZoomBehavior>();
-            zalgoHideNode.Init(mapLocatable, zoomCutoff, reversed);
+            HideAtZoomBehavior hideBehavior = mapLocatable.RenderContainer.AddComponent<HideAtZoomBehavior>();
+            hideBehavior.Init(mapLocatable, zoomCutoff, reversed);
         }
     }
 }
