@@ -142,9 +142,9 @@ namespace _Absorber.App.Components.Devices.Pip
             var position = meshParent.transform.position;
             var rot = meshParent.transform.rotation;
             
-            var cast = _activeCol.ClosestPoint(position);
+            var closestPoint = _activeCol.ClosestPoint(position);
             // The device counts as on the surface within 1 cm of the closest point.
-            bool isCollidingWithSurface = Vector3.Distance(cast, position) < .01F;
+            bool isCollidingWithSurface = Vector3.Distance(closestPoint, position) < .01F;
             
             //Deciding to swap pip state here for snappiness on UI
             if (IsPipActive && isCollidingWithSurface)
@@ -168,7 +168,7 @@ namespace _Absorber.App.Components.Devices.Pip
             var dirFromMidPointToActual = (position - midPoint).normalized;
             // The point is pushed 1 cm off the surface, away from the camera midpoint, then y is
             // kept between midPoint.y and midPoint.y + maxPipHeight.
-            var onSurfaceExtended = cast + dirFromMidPointToActual * .01F;
+            var onSurfaceExtended = closestPoint + dirFromMidPointToActual * .01F;
             float clampY = Mathf.Clamp(onSurfaceExtended.y, midPoint.y, midPoint.y + maxPipHeight);
             onSurfaceExtended.y = clampY;
             
