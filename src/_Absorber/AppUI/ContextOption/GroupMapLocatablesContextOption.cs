@@ -19,8 +19,8 @@ namespace _Absorber.AppUI.ContextOption {
 		protected override void ActivateOptionInternal(bool state) {
 			// Non-locatable selections are filtered out before the cast, so the sequence holds no
 			// nulls from the as-cast.
-			var cast = SelectionManager.Instance.GetAllSelectedItems().Where(x => x is UniversalMapLocatable).Select(x => x as UniversalMapLocatable);
-			LocatableGroupingManager.Instance.CreateNewGroup(cast);
+			var selectedLocatables = SelectionManager.Instance.GetAllSelectedItems().Where(x => x is UniversalMapLocatable).Select(x => x as UniversalMapLocatable);
+			LocatableGroupingManager.Instance.CreateNewGroup(selectedLocatables);
 		}
 	}
 }
