@@ -146,8 +146,7 @@ namespace _Absorber.App.Utility.Screenshot
             // panel stops following.
             radialView.enabled = true;
 
-            var transform1 = radialView.transform;
-            transform1.position = UnityEngine.Camera.main.transform.position;
+            radialView.transform.position = UnityEngine.Camera.main.transform.position;
 
             if (countdown)
             {
