@@ -148,8 +148,7 @@ namespace _Absorber.App.Tools.Basic
                 return;
             }
 
-            UniTaskVoid task = BakeLine();
-            task.Forget();
+            BakeLine().Forget();
         }
 
         /// <summary>
