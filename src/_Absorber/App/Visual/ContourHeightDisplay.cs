@@ -97,9 +97,7 @@ public class ContourHeightDisplay : SerializedMonoBehaviour
         // Prints at most two decimals and drops trailing zeros, e.g. 2.5 gives "2.5", 3.0 gives
         // "3".
         const string formatter = "0.##";
-        var output = number.ToString(formatter);
-        
-        return output;
+        return number.ToString(formatter);
     }
 }
 }
