@@ -68,8 +68,8 @@ namespace _Absorber.App.Components.Logger.MavUGUI
                         var globalPosMsg = message.ToStructure<mavlink_global_position_int_t>();
                         var rtcmMessage = new Position()
                         {
-                            Latitude = (double)(globalPosMsg.lat / (float)1E7),
-                            Longitude = (double)(globalPosMsg.lon / (float)1E7),
+                            Latitude = globalPosMsg.lat / (float)1E7,
+                            Longitude = globalPosMsg.lon / (float)1E7,
                             Altitude = globalPosMsg.alt / (float)1000.0,
                             Heading = globalPosMsg.hdg / (float)100.0
                         };
