@@ -9,8 +9,6 @@ namespace _Absorber.App.Components.UI.Menu
     /// Basic android menu to set all localization values.
     ///
     /// UGLY. USE AS EXAMPLE ONLY.
-    ///
-    /// Issue#28
     /// </summary>
     public class AndroidMenu : MonoBehaviour
     {

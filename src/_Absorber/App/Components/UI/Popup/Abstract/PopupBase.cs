@@ -8,8 +8,6 @@ namespace _Absorber.App.Components.UI.Popup.Abstract
 {
     /// <summary>
     /// Base class for a popup. Includes icon message and title.
-    ///
-    /// Issue#50
     /// </summary>
     public abstract class PopupBase : SerializedMonoBehaviour
     {
