@@ -51,9 +51,9 @@ namespace _Absorber.AppUI.Builder.Elements
         }
 
 
-        private void OnElementClicked(int obj)
+        private void OnElementClicked(int index)
         {
-            IndexSelected?.Invoke(obj);
+            IndexSelected?.Invoke(index);
         }
 
         /// <summary>

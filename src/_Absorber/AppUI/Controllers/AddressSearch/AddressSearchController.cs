@@ -96,9 +96,9 @@ namespace _Absorber.AppUI.Controllers.AddressSearch
             _searchBar.Changed -= OnFieldChanged;
         }
 
-        private void OnElementClicked(int obj)
+        private void OnElementClicked(int index)
         {
-            var item = _locationList[obj];
+            var item = _locationList[index];
             LocationSelected(item);
         }
 
