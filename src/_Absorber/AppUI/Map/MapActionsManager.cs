@@ -140,11 +140,11 @@ namespace _Absorber.AppUI.Map
             ReturnOwnershipAfterTimeout(500);
         }
 
-        private void ActionsOnResizeInvoked(Vector2 arg1, InputActionPhase arg2)
+        private void ActionsOnResizeInvoked(Vector2 vector, InputActionPhase phase)
         {
             if (!IsEnabled) return;
 
-            Logger.ZLogDebug($"Got resize action with value {arg1} in state {arg2}");
+            Logger.ZLogDebug($"Got resize action with value {vector} in state {phase}");
         } 
 
         private void ActionsOnMoveInvoked(Vector2 vector, InputActionPhase phase)

@@ -57,19 +57,19 @@ namespace _Absorber.AppUI.Controllers.BottomBar
             _mapZoom.DataReceived -= OnZoomData;
         }
 
-        private void OnZoomData(float obj)
+        private void OnZoomData(float zoom)
         {
-            _mapState!.MapZoom = obj;
+            _mapState!.MapZoom = zoom;
         }
 
-        private void OnPointerData(Infrastructure.Maps.Extensions.ActiveMapExtensions.MapRaycastResult obj)
+        private void OnPointerData(Infrastructure.Maps.Extensions.ActiveMapExtensions.MapRaycastResult raycastResult)
         {
             // A raycast that misses the map carries no location, so the last shown position is
             // kept instead of being cleared.
-            if(!obj.location.HasValue)
+            if(!raycastResult.location.HasValue)
                 return;
 
-            _mapState!.MapLocation = obj.location.Value;
+            _mapState!.MapLocation = raycastResult.location.Value;
         }
     }
 }

@@ -100,10 +100,10 @@ namespace _Absorber.AppUI.Controllers.Geojson {
             EditTool.UpdateFeatureProperties();
         }
 
-        private void OnColorChanged(Color obj) {
-            UserPreferenceColors.Instance.SetPreference(UserPreferenceColorKey.LineColor, obj);
+        private void OnColorChanged(Color color) {
+            UserPreferenceColors.Instance.SetPreference(UserPreferenceColorKey.LineColor, color);
             // A line passes only one colour to the property constructor.
-            OnColorPropertyUpdated(new DynamicFeatureColorProperty(obj));
+            OnColorPropertyUpdated(new DynamicFeatureColorProperty(color));
         }
 
         private void OnWidthChanged(ChangeEvent<float> evt) {

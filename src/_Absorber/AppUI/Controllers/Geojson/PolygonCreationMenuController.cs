@@ -84,10 +84,10 @@ namespace _Absorber.AppUI.Controllers.Geojson
             EditTool.UpdateFeatureProperties();
         }
 
-        private void OnPolyColorChanged(Color obj)
+        private void OnPolyColorChanged(Color color)
         {
-            UserPreferenceColors.Instance.SetPreference(UserPreferenceColorKey.PolygonColor, obj);
-            OnColorPropertyUpdated(new DynamicFeatureColorProperty(obj));
+            UserPreferenceColors.Instance.SetPreference(UserPreferenceColorKey.PolygonColor, color);
+            OnColorPropertyUpdated(new DynamicFeatureColorProperty(color));
         }
 
         private void OnShowNameChanged(ChangeEvent<bool> evt)

@@ -257,14 +257,14 @@ namespace _Absorber.AppUI.UIBuilder.Popups
         /// Handles the updated location of a locatable. If there's an active locatable with a network bridge,
         /// the locatable is teleported to the new location.
         /// </summary>
-        /// <param name="obj">The updated network location.</param>
-        private void LocatableLocationUpdated(NetworkLocation obj)
+        /// <param name="location">The updated network location.</param>
+        private void LocatableLocationUpdated(NetworkLocation location)
         {
             // Only an edited asset that is networked is moved live; while creating there is no
             // target, so location changes just stay in the menu until saving.
             if (_targetLocatable == null || !_targetLocatable.HasNetworkBridge)
                 return;
-            _targetLocatable.NetworkBridge.TeleportMapLocatable((Location)obj);
+            _targetLocatable.NetworkBridge.TeleportMapLocatable((Location)location);
         }
 
         /// <summary>

@@ -52,12 +52,12 @@ namespace _Absorber.AppUI.Builder.Elements.Fields
                 .AddChildren(_choicesView);
         }
 
-        private void BindItem(VisualElement arg1, int arg2)
+        private void BindItem(VisualElement element, int index)
         {
-            if (arg1 is not Label label)
+            if (element is not Label label)
                 return;
 
-            label.text = _choices[arg2];
+            label.text = _choices[index];
         }
 
         private VisualElement MakeItem()
@@ -163,10 +163,10 @@ namespace _Absorber.AppUI.Builder.Elements.Fields
             _focusProperty.IsFocused = false;
         }
 
-        private void OnChoiceSelected(IEnumerable<int> obj)
+        private void OnChoiceSelected(IEnumerable<int> selectedIndices)
         {
             // An empty selection maps to -1 and clears the text.
-            var selectedItem = obj.AsValueEnumerable().DefaultIfEmpty(-1).First();
+            var selectedItem = selectedIndices.AsValueEnumerable().DefaultIfEmpty(-1).First();
 
             if (selectedItem == -1)
             {

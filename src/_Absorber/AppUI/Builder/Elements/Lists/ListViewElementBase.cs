@@ -75,14 +75,14 @@ namespace _Absorber.AppUI.Builder.Elements.Lists
             this.AddManipulator(doubleClickManipulator);
         }
 
-        private void OnDoubleClicked(EventBase obj)
+        private void OnDoubleClicked(EventBase evt)
         {
-            DoubleClicked?.Invoke(obj);
+            DoubleClicked?.Invoke(evt);
         }
 
-        private void OnRightClicked(EventBase obj)
+        private void OnRightClicked(EventBase evt)
         {
-            RightClicked?.Invoke(obj);
+            RightClicked?.Invoke(evt);
         }
     }
 }

@@ -147,9 +147,9 @@ namespace _Absorber.AppUI.Controllers.Popup.MenuPopup
             UserPreferenceInts.Instance.SetPreference(UserPreferenceIntKey.AssetAffiliation, (int)evt.NewValue.Affiliation);
         }
 
-        private void OnTreeSelectionChanged(ToolBoxEntrySO obj)
+        private void OnTreeSelectionChanged(ToolBoxEntrySO entry)
         {
-            CurrentSelection = obj;
+            CurrentSelection = entry;
 
             // Cancelling before replacing makes any in-flight preview stop or discard its result.
             _cts.Cancel();
@@ -157,12 +157,12 @@ namespace _Absorber.AppUI.Controllers.Popup.MenuPopup
             _cts = new CancellationTokenSource();
             // A null selection still cancels the old preview, but its texture stays until the next
             // preview or Unbind clears it.
-            if (obj != null)
-                CreatePreview(obj, _cts.Token).Forget();
+            if (entry != null)
+                CreatePreview(entry, _cts.Token).Forget();
 
-            if (obj == null || HasCustomName) return;
+            if (entry == null || HasCustomName) return;
 
-            var blueprint = obj.GetBlueprint();
+            var blueprint = entry.GetBlueprint();
             if (blueprint == null) return;
 
             // The blueprint name is written without notification, so it does not mark the name as

@@ -60,12 +60,12 @@ namespace _Absorber.AppUI.Controllers.Popup.MenuPopup.SubControllers
 				.ApplyTreeMakeItemHack();
 		}
 
-		private void OnSelectionChanged(IEnumerable<int> obj)
+		private void OnSelectionChanged(IEnumerable<int> selectedIndices)
 		{
 			try
 			{
 				// Only the first selected index counts; an empty selection yields index 0.
-				var index   = obj.FirstOrDefault();
+				var index   = selectedIndices.FirstOrDefault();
 				var item    = View.GetItemDataForIndex<AssetTreeViewItem>(index);
 				
 				SelectionChanged?.Invoke(item.toolboxItem);
