@@ -124,10 +124,10 @@ namespace _Absorber.App.Jobs
         /// Runs the job again after the extra camera finishes, so elements are recomputed with the
         /// restored target.
         /// </summary>
-        private void OnPostRenderEvent(ScriptableRenderContext arg1, Camera arg2)
+        private void OnPostRenderEvent(ScriptableRenderContext context, Camera camera)
         {
             // Every camera raises this event; only the extra camera is handled.
-            if (arg2 != targetCam)
+            if (camera != targetCam)
                 return;
 
             // Render events also fire in edit mode; the job runs only in play mode.
@@ -145,9 +145,9 @@ namespace _Absorber.App.Jobs
             _targetJob.EndJob();
         }
 
-        void OnPreRenderEvent(ScriptableRenderContext arg1, Camera arg2)
+        void OnPreRenderEvent(ScriptableRenderContext context, Camera camera)
         {
-            if (arg2 != targetCam)
+            if (camera != targetCam)
                 return;
             
             if (!Application.isPlaying)

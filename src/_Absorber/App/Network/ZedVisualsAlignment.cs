@@ -102,14 +102,14 @@ namespace _Absorber.App.Network
             MatchRenderState().Forget();
         }
 
-        private void Singleton_OnClientDisconnectCallback(ulong obj)
+        private void Singleton_OnClientDisconnectCallback(ulong clientId)
         {
             if (!IsServer) return;
             if(ownerId == 0) return;
             
             // Only the disconnect of the recorded owner frees the claim, which lets another client
             // take ownership.
-            if (obj == ownerId)
+            if (clientId == ownerId)
             {
                 NetworkObject.RemoveOwnership();
                 ownerId = 0;

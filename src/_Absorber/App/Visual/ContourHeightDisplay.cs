@@ -70,10 +70,10 @@ public class ContourHeightDisplay : SerializedMonoBehaviour
         }
     }
 
-    private void UpdateContourLinesText(AbsorberUIEventData arg0)
+    private void UpdateContourLinesText(AbsorberUIEventData eventData)
     {
         // Ignores events whose payload is not a bool.
-        if (arg0.Data is not bool state) return;
+        if (eventData.Data is not bool state) return;
         majorLabel.gameObject.SetActive(state);
         minorLabel.gameObject.SetActive(state);
         configImage.gameObject.SetActive(state);

@@ -149,9 +149,9 @@ namespace _Absorber.App.Components.Scene
             }
         }
 
-        private async UniTaskVoid AwaitSpawn(NetworkObject obj, GameObject targetObj, CancellationToken cancelToken)
+        private async UniTaskVoid AwaitSpawn(NetworkObject networkObject, GameObject targetObj, CancellationToken cancelToken)
         {
-            await UniTask.WaitUntil(() => obj.IsSpawned, cancellationToken: cancelToken);
+            await UniTask.WaitUntil(() => networkObject.IsSpawned, cancellationToken: cancelToken);
             
             if (cancelToken.IsCancellationRequested)
             {

@@ -59,16 +59,16 @@ namespace _Absorber.App.Interactable.Network
             ObjectManipulator.OnManipulationEnded.RemoveListener(OnManipulationEnd);
         }
 
-        protected virtual void OnManipulationEnd(ManipulationEventData arg0)
+        protected virtual void OnManipulationEnd(ManipulationEventData eventData)
         {
-            OnRelease(arg0.PointerCentroid);
+            OnRelease(eventData.PointerCentroid);
         }
 
-        protected virtual void OnManipulationStart(ManipulationEventData arg0)
+        protected virtual void OnManipulationStart(ManipulationEventData eventData)
         {
             // The unit count comes from the parent toolbox data holder, which must exist when a
             // grab starts.
-            OnGrab(arg0.PointerCentroid, ToolboxDataHolder.NumberOfUnits);
+            OnGrab(eventData.PointerCentroid, ToolboxDataHolder.NumberOfUnits);
             
             // Pins the toolbox header while an item is dragged out, if a handle exists.
             ToolboxDataHolder.ToolboxHandle?.ForcePinHeader();

@@ -52,19 +52,19 @@ namespace _Absorber.App.Interactable.Network
             MonoBehaviourSingleton<MapLocatableManager>.Instance.DestroyMapLocatable(_mutexOwner);
         }
 
-        protected override void OnManipulationStart(ManipulationEventData arg0)
+        protected override void OnManipulationStart(ManipulationEventData eventData)
         {
             // While a clone exists the grab is cancelled, its release runs at once, and the user
             // is asked to replace it.
             if (_mutex)
             {
                 ObjectManipulator.ForceEndManipulation();
-                OnManipulationEnd(arg0);
+                OnManipulationEnd(eventData);
                 _popupInfo.Show();
             }
             else
             {
-                base.OnManipulationStart(arg0);
+                base.OnManipulationStart(eventData);
             }
         }
 

@@ -148,11 +148,11 @@ namespace _Absorber.App.MapLocatables.Components
             _owner.OnKill -= OwnerOnOnKill;
         }
 
-        private void HoverStart(AbsorberEventData arg0)
+        private void HoverStart(AbsorberEventData eventData)
         {
             // Network echoes are ignored so only local touch or grab drives the bar; remote peers
             // follow through the shared menu state instead.
-            if (arg0.IsNetworkEvent || _inactive || !_owner)
+            if (eventData.IsNetworkEvent || _inactive || !_owner)
                 return;
             
             // The bar is created once per open cycle and reused on later hovers until HideMenu
@@ -192,9 +192,9 @@ namespace _Absorber.App.MapLocatables.Components
             _barInstance.AddObserver(this);
         }
         
-        private void HoverEnd(AbsorberEventData arg0)
+        private void HoverEnd(AbsorberEventData eventData)
         {
-            if(arg0.IsNetworkEvent)
+            if(eventData.IsNetworkEvent)
                 return;
             
             if(_barInstance == null)
@@ -382,7 +382,7 @@ namespace _Absorber.App.MapLocatables.Components
         #endregion
         #region Removal Handling
         
-        private void SetMenusActive(AbsorberEventData arg0)
+        private void SetMenusActive(AbsorberEventData eventData)
         {
             // Restores the bar and menu only if the progress reached Show in this cycle; otherwise
             // a bare UI-visible event would pop them up.
@@ -400,7 +400,7 @@ namespace _Absorber.App.MapLocatables.Components
             }
         }
         
-        private void SetMenusInactive(AbsorberEventData arg0)
+        private void SetMenusInactive(AbsorberEventData eventData)
         {
             // Closing the UI always publishes a closed state, even if no menu was open, so peers
             // close the menu as well.

@@ -252,13 +252,13 @@ namespace _Absorber.App.Markers.LocationMarker
 
         #region Client Side
 
-        private IEnumerator UpdateMarkerTextLogic(NetworkObjectReference obj, FixedString64Bytes text)
+        private IEnumerator UpdateMarkerTextLogic(NetworkObjectReference markerOwner, FixedString64Bytes text)
         {
             // Waits one frame so the referenced object has a chance to be known locally before
             // lookup.
             yield return null;
 
-            if (obj.TryGet(out NetworkObject networkObject))
+            if (markerOwner.TryGet(out NetworkObject networkObject))
             {
                 yield return new WaitUntil(() => networkObject.IsSpawned);
                 // One more frame after spawning lets the object's components initialise before the

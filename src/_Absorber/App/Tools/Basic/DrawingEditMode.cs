@@ -153,9 +153,9 @@ namespace _Absorber.App.Tools.Basic
 
         private void BuildEditVertexPrefab(int index)
         {
-            var obj = Instantiate(EditVertexPrefab);
+            var editVertex = Instantiate(EditVertexPrefab);
 
-            if (obj.TryGetComponent(out NetworkObject netOb))
+            if (editVertex.TryGetComponent(out NetworkObject netOb))
             {
                 // The handle is spawned before being positioned and parented, since reparenting a
                 // NetworkObject requires it to be spawned.
@@ -169,16 +169,16 @@ namespace _Absorber.App.Tools.Basic
             }
             else
             {
-                obj.transform.parent = _drawnObject.mapLocatablePoint.RenderContainer.transform;
+                editVertex.transform.parent = _drawnObject.mapLocatablePoint.RenderContainer.transform;
             }
 
 
             // The loop ends when either this component or the handle is destroyed.
-            var source = CancellationTokenSource.CreateLinkedTokenSource(destroyCancellationToken, obj.GetCancellationTokenOnDestroy());
+            var source = CancellationTokenSource.CreateLinkedTokenSource(destroyCancellationToken, editVertex.GetCancellationTokenOnDestroy());
 
-            UpdateVertLocation(index, obj.transform, source.Token).Forget();
+            UpdateVertLocation(index, editVertex.transform, source.Token).Forget();
 
-            activeEditVert.Insert(index, obj);
+            activeEditVert.Insert(index, editVertex);
         }
 
         private async UniTaskVoid UpdateVertLocation(int index, Transform target, CancellationToken token)

@@ -148,9 +148,9 @@ namespace _Absorber.App.Tools.Basic
 
         private LinePoint GenerateLinePoint(Vector3 position)
         {
-            var obj = Instantiate(linePointPrefab, mapLocatablePoint.RenderContainer.transform);
-            obj.transform.localPosition = position;
-            var point = obj.AddComponent<LinePoint>();
+            var pointObject = Instantiate(linePointPrefab, mapLocatablePoint.RenderContainer.transform);
+            pointObject.transform.localPosition = position;
+            var point = pointObject.AddComponent<LinePoint>();
             point.owner = this;
 
             return point;

@@ -44,10 +44,10 @@ namespace _Absorber.App.Components.UI.SnapCamera
             fovSlider.SliderValue = (defaultFOV - minFOV) / (maxFOV - minFOV);
         }
 
-        private void UpdateFOV(SliderEventData arg0)
+        private void UpdateFOV(SliderEventData eventData)
         {
             // Inverse of the mapping above: slider 0.5 with 0 to 180 gives 90 degrees.
-            snapCam.fieldOfView = ((maxFOV - minFOV) * arg0.NewValue) + minFOV;
+            snapCam.fieldOfView = ((maxFOV - minFOV) * eventData.NewValue) + minFOV;
         }
 
         public void ResetFOV(AbsorberUIEventData arg0)

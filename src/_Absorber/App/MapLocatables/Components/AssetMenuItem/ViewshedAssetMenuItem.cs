@@ -70,7 +70,7 @@ namespace _Absorber.App.MapLocatables.Components.AssetMenuItem
         /// Acts only when the requested state differs from the current one, so repeated presses
         /// never add or remove twice.
         /// </summary>
-        private void OnButtonPressed(bool obj)
+        private void OnButtonPressed(bool state)
         {
             if (_owner == null)
             {
@@ -79,14 +79,14 @@ namespace _Absorber.App.MapLocatables.Components.AssetMenuItem
             
             if (AbsorberNetworkSingleton<ViewshedNetworkManager>.Instance.HasActiveViewshed(_owner))
             {
-                if (!obj)
+                if (!state)
                 {
                     AbsorberNetworkSingleton<ViewshedNetworkManager>.Instance.RemoveViewshedTool(_owner);
                 }
             }
             else
             {
-                if (obj)
+                if (state)
                 {
                     AbsorberNetworkSingleton<ViewshedNetworkManager>.Instance.RegisterViewshedTool(_owner);
                 }

@@ -85,17 +85,17 @@ namespace _Absorber.App.Components.Absorber.Model.Alignment
             _init = true;
         }
 
-        private void OnInsideMap(AbsorberEventData arg0) {
+        private void OnInsideMap(AbsorberEventData eventData) {
             // Only local events toggle the job; events coming from the network are ignored.
-            if (arg0.IsNetworkEvent) {
+            if (eventData.IsNetworkEvent) {
                 return;
             }
             
             OnEnable();
         }
 
-        private void OnOutsideMap(AbsorberEventData arg0) {
-            if (arg0.IsNetworkEvent) {
+        private void OnOutsideMap(AbsorberEventData eventData) {
+            if (eventData.IsNetworkEvent) {
                 return;
             }
             

@@ -39,11 +39,11 @@ namespace _Absorber.App.Components.Absorber.Model.Alignment
             AbsorberUIEventHandler.Instance.UnsubscribeToEvent(EventUIType.QRCodeTrackingUpdate, OnQRFound);
         }
 
-        private void OnQRFound(AbsorberUIEventData arg0)
+        private void OnQRFound(AbsorberUIEventData eventData)
         {
             // Only an explicit false counts as lost tracking; any other payload, including
             // non-bool data, counts as a found QR code.
-            if (arg0.Data is bool active && !active)
+            if (eventData.Data is bool active && !active)
             {
                 qrActive = false;
                 CreateStratagy();

@@ -32,22 +32,22 @@ namespace _Absorber.App.Components.UI.Menu.DrawingMenu
             AbsorberUIEventHandler.Instance.UnsubscribeToEvent(EventUIType.ChangeDrawingPointSize, SetDrawingPointSize);
         }
 
-        private void SetDrawingPointSize(AbsorberUIEventData arg0)
+        private void SetDrawingPointSize(AbsorberUIEventData eventData)
         {
-            if (arg0.Type != EventUIType.ChangeDrawingPointSize)
+            if (eventData.Type != EventUIType.ChangeDrawingPointSize)
             {
                 return;
             }
 
             // Events whose payload is not a float are ignored rather than cast.
-            if (!(arg0.Data is float))
+            if (!(eventData.Data is float))
             {
                 return;
             }
             
             // Data is treated as a fraction from 0 to 1 and mapped onto the size range; with min 0
             // and max 5, 0.4 gives a size of 2. Values outside 0 to 1 are not clamped.
-            var size = (maxPointSize - minPointSize) * (float)arg0.Data + minPointSize;
+            var size = (maxPointSize - minPointSize) * (float)eventData.Data + minPointSize;
             pointSizeValue.text = size.ToString();
             
             foreach (var drawingTool in drawingTools)
@@ -56,21 +56,21 @@ namespace _Absorber.App.Components.UI.Menu.DrawingMenu
             }
         }
 
-        private void SetDrawingColor(AbsorberUIEventData arg0)
+        private void SetDrawingColor(AbsorberUIEventData eventData)
         {
-            if (arg0.Type != EventUIType.ChangeDrawingColor)
+            if (eventData.Type != EventUIType.ChangeDrawingColor)
             {
                 return;
             }
 
-            if (!(arg0.Data is Color))
+            if (!(eventData.Data is Color))
             {
                 return;
             }
             
             foreach (var drawingTool in drawingTools)
             {
-                drawingTool.UpdateColour((Color)arg0.Data);
+                drawingTool.UpdateColour((Color)eventData.Data);
             }
         }
     }

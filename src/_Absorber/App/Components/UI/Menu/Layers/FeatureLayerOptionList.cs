@@ -41,9 +41,9 @@ namespace _Absorber.App.Components.UI.Menu.Layers
         /// <summary>
         /// The name is sent to the server as typed; the empty case is left to the server.
         /// </summary>
-        private void CreateNewCollection(string obj)
+        private void CreateNewCollection(string collectionName)
         {
-            NetworkFeatureCollectionManager.Instance.CreateEmptyFeatureCollection_ServerRpc(obj);
+            NetworkFeatureCollectionManager.Instance.CreateEmptyFeatureCollection_ServerRpc(collectionName);
         }
     }
 
@@ -69,9 +69,9 @@ namespace _Absorber.App.Components.UI.Menu.Layers
                 .Show();
         }
 
-        private void RenameCollection(string obj)
+        private void RenameCollection(string newName)
         {
-            TargetCollection.RenameFeatureCollection(obj);
+            TargetCollection.RenameFeatureCollection(newName);
         }
     }
 

@@ -217,9 +217,9 @@ namespace _Absorber.App.Components.UI.Menu.Layers
             contentPopulator.Value.RemoveFromGroup(_groupIdentifier, tileStatus.tileName.ToString());
         }
 
-        private void OnLayerChanged((string layerName, bool visible) obj)
+        private void OnLayerChanged((string layerName, bool visible) layerChange)
         {
-            var (layerName, visible) = obj;
+            var (layerName, visible) = layerChange;
             // Only single models follow render layer changes; group tiles take their state from
             // the tile list updates instead.
             if (!_singleTilesets.Contains(layerName)) return;

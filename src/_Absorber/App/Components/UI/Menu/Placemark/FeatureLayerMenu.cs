@@ -200,11 +200,11 @@ namespace _Absorber.App.Components.UI.Menu.Placemark
             }
         }
 
-        private void CreateNewCollection(string obj)
+        private void CreateNewCollection(string collectionName)
         {
             // Only the name goes to the server; the new layer shows up here once the
             // collection-added event arrives.
-            AbsorberNetworkSingleton<NetworkFeatureCollectionManager>.Instance.CreateEmptyFeatureCollection_ServerRpc(obj);
+            AbsorberNetworkSingleton<NetworkFeatureCollectionManager>.Instance.CreateEmptyFeatureCollection_ServerRpc(collectionName);
         }
         
         #endregion
@@ -419,14 +419,14 @@ namespace _Absorber.App.Components.UI.Menu.Placemark
             ContentPopulator.Refresh();
         }
         
-        private void OnCollectionUpdated(NetworkFeatureCollection obj)
+        private void OnCollectionUpdated(NetworkFeatureCollection collection)
         {
-            if (!_collectionToContentLookup.TryGetValue(obj.LayerId, out var contentItem))
+            if (!_collectionToContentLookup.TryGetValue(collection.LayerId, out var contentItem))
             {
                 return;
             }
 
-            contentItem.ItemBehavior.SetText(obj.LayerName);
+            contentItem.ItemBehavior.SetText(collection.LayerName);
         }
         
         #endregion

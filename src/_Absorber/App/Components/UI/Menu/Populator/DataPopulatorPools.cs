@@ -39,11 +39,11 @@ namespace _Absorber.App.Components.UI.Menu.Populator
             return instance;
         }
 
-        public void ReturnContentItem(GameObject obj)
+        public void ReturnContentItem(GameObject item)
         {
             // Only objects this class handed out can be returned; anything else is logged and
             // ignored, so returning the same object twice is caught here.
-            if (!_instanceToObjectLookup.TryGetValue(obj, out var objectRegistered))
+            if (!_instanceToObjectLookup.TryGetValue(item, out var objectRegistered))
             {
                 Logger.ZLogError($"Object could not be returned to pool as it was not tracked!");
                 return;
@@ -51,7 +51,7 @@ namespace _Absorber.App.Components.UI.Menu.Populator
         
             _instanceToPool[objectRegistered].ReturnInstance(objectRegistered);
             _instanceToPool.Remove(objectRegistered);
-            _instanceToObjectLookup.Remove(obj);
+            _instanceToObjectLookup.Remove(item);
         }
 
         public void Dispose()
@@ -108,21 +108,21 @@ namespace _Absorber.App.Components.UI.Menu.Populator
                 _pool.Release(behaviour);
             }
 
-            private void DestroyFunc(Behaviour obj)
+            private void DestroyFunc(Behaviour behaviour)
             {
-                UnityEngine.Object.Destroy(obj.gameObject);
+                UnityEngine.Object.Destroy(behaviour.gameObject);
             }
 
-            private void ReleaseFunc(Behaviour obj)
+            private void ReleaseFunc(Behaviour behaviour)
             {
                 // Released instances stay in the scene, only made inactive, until the pool
                 // destroys them.
-                obj.gameObject.SetActive(false);
+                behaviour.gameObject.SetActive(false);
             }
 
-            private void GetFunc(Behaviour obj)
+            private void GetFunc(Behaviour behaviour)
             {
-                obj.gameObject.SetActive(true);
+                behaviour.gameObject.SetActive(true);
             }
 
             private Behaviour CreateFunc()

@@ -167,9 +167,9 @@ namespace _Absorber.App.Components.UI.Menu.Populator
             _currentlyActiveGroup = item;
             if (!MultiGroupSelect)
             {
-                foreach (var obj in this._baseNodes.Values)
+                foreach (var node in this._baseNodes.Values)
                 {
-                    obj.Hide();
+                    node.Hide();
                 }
 
                 SetGroupToggleState(false);
@@ -192,17 +192,17 @@ namespace _Absorber.App.Components.UI.Menu.Populator
 
             // Every known filler is hidden and moved to the end of its parent. This keeps real
             // items ahead of the padding in layout order.
-            foreach (var obj in _fillerEmptyObjects)
+            foreach (var filler in _fillerEmptyObjects)
             {
                 // Unity reports a destroyed GameObject as equal to null, so such entries are
                 // skipped.
-                if (obj == null)
+                if (filler == null)
                 {
                     continue;
                 }
 
-                obj.SetActive(false);
-                obj.transform.SetAsLastSibling();
+                filler.SetActive(false);
+                filler.transform.SetAsLastSibling();
             }
 
             // This is how many slots are still empty in one view. When the group already fills the

@@ -102,11 +102,11 @@ namespace _Absorber.App.Components.UI.Menu.Settings_Menu
         /// <summary>
         /// Only the health layer drives the toggle; changes to other layers are ignored.
         /// </summary>
-        private void Instance_LayerChanged((string, bool) obj)
+        private void Instance_LayerChanged((string, bool) layerChange)
         {
-            if (obj.Item1 == HEALTH_LAYER)
+            if (layerChange.Item1 == HEALTH_LAYER)
             {
-                healthBarToggle.IsToggled = obj.Item2;
+                healthBarToggle.IsToggled = layerChange.Item2;
             }
         }
 

@@ -38,12 +38,12 @@ namespace _Absorber.App.Components.UI.Menu.Toolbox
             }
         }
 
-        private void UpdateNumberOfUnits(SliderEventData arg0)
+        private void UpdateNumberOfUnits(SliderEventData eventData)
         {
             // Maps the slider value linearly onto the min-max range, rounding to a whole number;
             // with 1 and 10, a value of 0.5 gives 4.5, which rounds to 4 because Unity rounds .5
             // to the even number.
-            NumberOfUnits = Mathf.RoundToInt((maxNumberOfUnits - minNumberOfUnits ) * arg0.NewValue + minNumberOfUnits);
+            NumberOfUnits = Mathf.RoundToInt((maxNumberOfUnits - minNumberOfUnits ) * eventData.NewValue + minNumberOfUnits);
             // Assumes the label is assigned whenever the slider is, since this runs only from the
             // slider's event.
             unitNumberSliderValue.text = NumberOfUnits.ToString();

@@ -236,17 +236,17 @@ namespace _Absorber.App.Components.Absorber.Model.Components.FieldOfView
                 return;
             }
 
-            var obj = no.GetComponent<UniversalMapLocatable>();
-            if (obj.IsFullyBuilt) {
+            var ownerLocatable = no.GetComponent<UniversalMapLocatable>();
+            if (ownerLocatable.IsFullyBuilt) {
                 // Init does not hook the build event on clients, so the built handler is called
                 // explicitly here.
-                Init(obj);
+                Init(ownerLocatable);
                 MapLocatableOnOnFullyBuilt();
             }
             else {
                 // Removed when it runs or when this container despawns; it only runs once the owner is built.
-                _pendingOwner = obj;
-                obj.OnFullyBuilt += PendingOwnerOnFullyBuilt;
+                _pendingOwner = ownerLocatable;
+                ownerLocatable.OnFullyBuilt += PendingOwnerOnFullyBuilt;
             }
         }
 
