@@ -172,11 +172,11 @@ namespace _Absorber.App.Tools
             ResetPrevewLoc();
         }
 
-        private void ToggleOff(AbsorberUIEventData arg0) {
+        private void ToggleOff(AbsorberUIEventData eventData) {
             forceOff = true;
         }
         
-        private void TogglePreview(AbsorberUIEventData arg0) {
+        private void TogglePreview(AbsorberUIEventData eventData) {
             forceOff = false;
         }
 
@@ -199,19 +199,19 @@ namespace _Absorber.App.Tools
             }
         }
 
-        private void SetPreviewColor(AbsorberUIEventData arg0)
+        private void SetPreviewColor(AbsorberUIEventData eventData)
         {
             // The handlers check the event type and payload type, so a wrong payload is ignored
             // silently.
-            if (arg0.Type != EventUIType.PreviewColorUpdated) return;
-            if (arg0.Data is not Color color) return;
+            if (eventData.Type != EventUIType.PreviewColorUpdated) return;
+            if (eventData.Data is not Color color) return;
             UpdateColor(color);
         }
         
-        private void SetPreviewPointSize(AbsorberUIEventData arg0)
+        private void SetPreviewPointSize(AbsorberUIEventData eventData)
         {
-            if (arg0.Type != EventUIType.PreviewSizeUpdated) return;
-            if (arg0.Data is not float pointSize) return;
+            if (eventData.Type != EventUIType.PreviewSizeUpdated) return;
+            if (eventData.Data is not float pointSize) return;
             UpdateSize(pointSize);
         }
         

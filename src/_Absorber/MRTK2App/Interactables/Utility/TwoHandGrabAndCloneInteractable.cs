@@ -77,8 +77,8 @@ namespace _Absorber.MRTK2App.Interactables.Utility {
             // Copies still waiting when this object is destroyed are asked to be destroyed on the
             // server, so none are left without an owner.
             foreach (NetworkObjectReference objRef in _locatableLookup.Values) {
-                if (objRef.TryGet(out NetworkObject obj)
-                    && obj.TryGetComponent(out UniversalNetworkedMapLocatableBridge bridge))
+                if (objRef.TryGet(out NetworkObject networkObject)
+                    && networkObject.TryGetComponent(out UniversalNetworkedMapLocatableBridge bridge))
                     MapLocatableFactoryNetworkBridge.Instance.DestroyGenerated_ServerRpc(bridge);
             }
         }
@@ -224,9 +224,9 @@ namespace _Absorber.MRTK2App.Interactables.Utility {
             MapLocatableFactoryNetworkBridge.Instance.DestroyGenerated_ServerRpc(locatableBridge);
         }
 
-        private void OnLocatableBuild(long guid, NetworkObjectReference obj) {
+        private void OnLocatableBuild(long guid, NetworkObjectReference locatableReference) {
             // Add throws if the same guid is built twice; each grab creates a fresh random guid.
-            _locatableLookup.Add(guid, obj);
+            _locatableLookup.Add(guid, locatableReference);
             _callbackDict[guid] = true;
         }
 

@@ -90,14 +90,14 @@ namespace _Absorber.MRTK2App.UI.Popup.Handler
             this.SetContent(messageButtonless, popupMessage.Content);
         }
 
-        private void SetButton(IGenericButton button, GameObject obj, string buttonLabel,
+        private void SetButton(IGenericButton button, GameObject buttonObject, string buttonLabel,
             bool forceDisable = false, params Action[] callbacks)
         {
             // A button is shown only when it has a label or at least one non-null callback, and
             // never when forceDisable is set; OfType drops null entries, so a lone null callback
             // still hides it.
             var permission = (!string.IsNullOrEmpty(buttonLabel) || callbacks.OfType<Action>().Any()) && !forceDisable;
-            obj.SetActive(permission);
+            buttonObject.SetActive(permission);
 
             if (!permission)
             {
