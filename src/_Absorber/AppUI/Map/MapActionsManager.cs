@@ -117,7 +117,7 @@ namespace _Absorber.AppUI.Map
                 case InputActionPhase.Waiting:
                 case InputActionPhase.Disabled:
                 case InputActionPhase.Canceled:
-                    ReturnOwnershipAfterTimeout(500);
+                    ReturnOwnershipAfterTimeout(DefaultFastReturnMs);
                     break;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(phase), phase, null);
@@ -137,7 +137,7 @@ namespace _Absorber.AppUI.Map
             // Zoom is still applied locally without write access; the second argument tells the
             // controller whether the change may be shared.
             _cameraController.Zoom(zoomVector, _ownershipManager.CanWriteData, true);
-            ReturnOwnershipAfterTimeout(500);
+            ReturnOwnershipAfterTimeout(DefaultFastReturnMs);
         }
 
         private void ActionsOnResizeInvoked(Vector2 vector, InputActionPhase phase)
@@ -180,7 +180,7 @@ namespace _Absorber.AppUI.Map
 
             _cameraController.Move(moveVector, false);
           
-            ReturnOwnershipAfterTimeout(500);
+            ReturnOwnershipAfterTimeout(DefaultFastReturnMs);
         }
 
         
@@ -234,7 +234,7 @@ namespace _Absorber.AppUI.Map
                     if (_ownershipManager.CanWriteData) MoveDrag(data);
                     // Each left-drag event pushes the return five seconds ahead, so ownership is
                     // held for the whole drag even while write access is still pending.
-                    ReturnOwnershipAfterTimeout(5000);
+                    ReturnOwnershipAfterTimeout(DefaultLongReturnMs);
                     break;
                 case PointerEventData.InputButton.Right:
                 case PointerEventData.InputButton.Middle:
@@ -260,7 +260,7 @@ namespace _Absorber.AppUI.Map
             // After a left drag, ownership is handed back after 500 ms only when this client owns
             // the map or is still filtering stale data.
             if (_ownershipManager.IsFilteringStaleData ||
-                _ownershipManager.IsTrueOwner) ReturnOwnershipAfterTimeout(500);
+                _ownershipManager.IsTrueOwner) ReturnOwnershipAfterTimeout(DefaultFastReturnMs);
         }
 
 
@@ -314,7 +314,7 @@ namespace _Absorber.AppUI.Map
             _ownershipSource = CancellationTokenSource.CreateLinkedTokenSource(_ownershipManager.GetCancellationTokenOnDespawn());
             _ownershipManager.RequestOwnership(this);
 
-            ReturnOwnershipAfterTimeout(5000);
+            ReturnOwnershipAfterTimeout(DefaultLongReturnMs);
         }
 
         private void OwnershipManagerOnOnOwnershipRPCResponse(NetworkObjectOwnershipManager.OwnershipEventType type)
@@ -332,7 +332,7 @@ namespace _Absorber.AppUI.Map
         }
 
 
-        private void ReturnOwnershipAfterTimeout(float time = 1000)
+        private void ReturnOwnershipAfterTimeout(float time = DefaultReturnMs)
         {
             _timeoutSource.Cancel();
             // The timeout source is linked to the ownership source, so a new ownership request or
