@@ -106,12 +106,11 @@ namespace _Absorber.AppUI.Controllers.AddressSearch
         {
             input = input.Trim();
 
-            var ll = Logger;
             // Any pending results win over coordinate parsing, so Enter always picks the first
             // suggestion when one exists.
             if (_locationList.Count > 0)
             {
-                ll.ZLogTrace($"Search Submitted! Sending first location in list");
+                Logger.ZLogTrace($"Search Submitted! Sending first location in list");
                 LocationSelected(_locationList[0]);
                 return;
             }
