@@ -110,9 +110,9 @@ namespace _Absorber.App.Components.Utility
                 }
             }
 
-            foreach (var gameObject1 in gameObjects)
+            foreach (var go in gameObjects)
             {
-                gameObject1.SetActive(active);
+                go.SetActive(active);
             }
         }
     }
