@@ -393,8 +393,7 @@ namespace _Absorber.App.Components.Virtual.Keyboard
                     _activeInputField.text = _activeInputField.text.Substring(0,_activeInputField.selectionFocusPosition) + _activeInputField.text.Substring(_activeInputField.selectionAnchorPosition);
                     _activeInputField.stringPosition = _activeInputField.selectionFocusPosition;
                     
-                    int _stringPosition = _activeInputField.selectionFocusPosition;
-                    _activeInputField.stringPosition = _stringPosition;
+                    _activeInputField.stringPosition = _activeInputField.selectionFocusPosition;
                     
                     return;
                 }
@@ -403,8 +402,7 @@ namespace _Absorber.App.Components.Virtual.Keyboard
                 _activeInputField.stringPosition = _activeInputField.selectionAnchorPosition;
                 
                 
-                int _stringPosition2 = _activeInputField.selectionAnchorPosition;
-                _activeInputField.stringPosition = _stringPosition2;
+                _activeInputField.stringPosition = _activeInputField.selectionAnchorPosition;
                 
                 return;
             }
