@@ -74,10 +74,10 @@ namespace _Absorber.App.Components.SeverityTe
                     _meshSmoothers.Add(gms);
                 }
 
-                var ms = renderer.GetComponent<MeshOutline>();
-                if (ms != null)
+                var meshOutline = renderer.GetComponent<MeshOutline>();
+                if (meshOutline != null)
                 {
-                    _meshOutlines.Add(ms);
+                    _meshOutlines.Add(meshOutline);
                 }
             }
 

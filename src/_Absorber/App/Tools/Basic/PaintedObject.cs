@@ -58,10 +58,10 @@ namespace _Absorber.App.Tools.Basic
                 return;
             }
 
-            GameObject sp = new GameObject("LineRenderer");
-            sp.transform.SetParent(mapLocatablePoint.RenderContainer.transform, false);
-            _paintLine = sp.AddComponent<LineRenderer>();
-            _collider = sp.AddComponent<MeshCollider>();
+            GameObject lineObject = new GameObject("LineRenderer");
+            lineObject.transform.SetParent(mapLocatablePoint.RenderContainer.transform, false);
+            _paintLine = lineObject.AddComponent<LineRenderer>();
+            _collider = lineObject.AddComponent<MeshCollider>();
             _paintLine.positionCount = 0;
 
             // Copies the material so colour changes on this stroke do not alter the shared asset.

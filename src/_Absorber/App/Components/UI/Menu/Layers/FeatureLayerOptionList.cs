@@ -140,10 +140,10 @@ namespace _Absorber.App.Components.UI.Menu.Layers
             // The collection is converted before serializing; the file holds the converted
             // collection, not the raw network one.
             var topographicFeatureCollection = TargetCollection.FeatureCollection.ToTopographicFeatureCollection();
-            var s = topographicFeatureCollection.Serialize();
+            var geoJson = topographicFeatureCollection.Serialize();
 
             // Overwrites any existing file at the chosen path, with no confirmation.
-            File.WriteAllText(path, s);
+            File.WriteAllText(path, geoJson);
         }
     }
 

@@ -60,12 +60,12 @@ namespace _Absorber.App.Components.UI.Menu.Settings_Menu
         private void SetSimulationTime(AbsorberUIEventData e)
         {
             // Expects the data as a string of the form "hours:minutes", e.g. "14:05" gives (14,
-            // 5). A value without a colon throws on s[1], and non-numeric parts make int.Parse
+            // 5). A value without a colon throws on parts[1], and non-numeric parts make int.Parse
             // throw.
-            var s = ((string)e.Data).Split(':');
+            var parts = ((string)e.Data).Split(':');
 
-            int hours = int.Parse(s[0]);
-            int minutes = int.Parse(s[1]);
+            int hours = int.Parse(parts[0]);
+            int minutes = int.Parse(parts[1]);
 
             simulationTime = (hours, minutes);
         }
