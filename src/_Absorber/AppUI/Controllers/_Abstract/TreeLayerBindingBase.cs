@@ -33,15 +33,13 @@ namespace _Absorber.AppUI.Controllers._Abstract
         
         public TreeTraversalTarget BuildChildTarget(TreeGuid childGuid)
         {
-            var tempTraversal = traversalQueue;
-            
             // A copy is made so the parent's path is never changed. For example, a parent path
             // [3,7] with child 9 gives [3,7,9], depth 2.
-            var newArray = new TreeGuid[tempTraversal.Length + 1];
+            var newArray = new TreeGuid[traversalQueue.Length + 1];
             
-            for (var i = 0; i < tempTraversal.Length; i++)
+            for (var i = 0; i < traversalQueue.Length; i++)
             {
-                newArray[i] = tempTraversal[i];
+                newArray[i] = traversalQueue[i];
             }
 
             newArray[^1] = childGuid;
