@@ -97,10 +97,10 @@ namespace _Absorber.App.Components.Logger.MavUGUI
         {
             // New bytes are appended at the end while the read position is left where the last
             // parse stopped.
-            var tempPosition = messageStream.Position;
+            var readPosition = messageStream.Position;
             messageStream.Position = messageStream.Length;
             messageStream.Write(data);
-            messageStream.Position = tempPosition;
+            messageStream.Position = readPosition;
 
             MemoryStream readStream = new MemoryStream();
             // Copying from the read position drops bytes already parsed, so the buffer holds only
