@@ -21,9 +21,9 @@ namespace _Absorber.MRTK2App.Ghost
             _mockGhost = Instantiate(mockCompoennt, mapLocatable.ComponentContainer.transform);
             // Assumes the render container has an ObjectManipulator; there is no null check, so a
             // missing one throws here.
-            var objectMaipulator = mapLocatable.RenderContainer.GetComponent<ObjectManipulator>();
-            objectMaipulator.OnManipulationStarted.AddListener(_=>StartManipulation(objectMaipulator));
-            objectMaipulator.OnManipulationEnded.AddListener(_=>EndManipulation(objectMaipulator));
+            var objectManipulator = mapLocatable.RenderContainer.GetComponent<ObjectManipulator>();
+            objectManipulator.OnManipulationStarted.AddListener(_=>StartManipulation(objectManipulator));
+            objectManipulator.OnManipulationEnded.AddListener(_=>EndManipulation(objectManipulator));
         }
 
         private void StartManipulation(ObjectManipulator objectManipulator)

@@ -224,9 +224,9 @@ namespace _Absorber.MRTK2App.Map.Controllers
         /// Records the map coordinate under the wrist as the fixed anchor; each frame the map is
         /// shifted so this coordinate stays under the hand.
         /// </summary>
-        private void InitalizeScroll(ChaserColidersStatus wrisrtChaser)
+        private void InitalizeScroll(ChaserColidersStatus wristChaser)
         {
-            var tipPosition = wrisrtChaser.transform.position;
+            var tipPosition = wristChaser.transform.position;
             ActiveMap.Current.GetCoordsByWorldPosition(tipPosition, out _initLon, out _initLat);
             _prevHandPos = tipPosition;
         }
