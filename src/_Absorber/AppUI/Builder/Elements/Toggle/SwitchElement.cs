@@ -42,8 +42,8 @@ namespace _Absorber.AppUI.Builder.Elements.Toggle
         /// so the corners finish at 350 ms, together with the slide.
         /// </summary>
         private static readonly float[] TransitionDurations = { Duration, CornerDelayAmount, CornerDelayAmount, CornerDelayAmount, CornerDelayAmount };
-        private readonly static float[] TransitionDelays = { 0, ConerDelayMs, ConerDelayMs, ConerDelayMs, ConerDelayMs };
-        private const int ConerDelayMs = 150;
+        private readonly static float[] TransitionDelays = { 0, CornerDelayMs, CornerDelayMs, CornerDelayMs, CornerDelayMs };
+        private const int CornerDelayMs = 150;
 
         private IUlinkController _controller;
         private ControllerType _controllerType;
