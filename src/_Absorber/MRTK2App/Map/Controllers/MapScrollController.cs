@@ -184,7 +184,7 @@ namespace _Absorber.MRTK2App.Map.Controllers
                 if ((_ownershipManager?.IsTrueOwner ?? true) && currentMapInteractionState != MapInteractionState.Scrolling)
                 {
                     _initialWristChaser = handedness == Handedness.Right ? rightWristChaser : leftWristChaser;
-                    InitalizeScroll(_initialWristChaser);
+                    InitializeScroll(_initialWristChaser);
                     
                     currentMapInteractionState = MapInteractionState.Scrolling;
                 }
@@ -224,7 +224,7 @@ namespace _Absorber.MRTK2App.Map.Controllers
         /// Records the map coordinate under the wrist as the fixed anchor; each frame the map is
         /// shifted so this coordinate stays under the hand.
         /// </summary>
-        private void InitalizeScroll(ChaserColidersStatus wristChaser)
+        private void InitializeScroll(ChaserColidersStatus wristChaser)
         {
             var tipPosition = wristChaser.transform.position;
             ActiveMap.Current.GetCoordsByWorldPosition(tipPosition, out _initLon, out _initLat);
@@ -270,7 +270,7 @@ namespace _Absorber.MRTK2App.Map.Controllers
                     if (_initialWristChaser != _currentWristChaser)
                     {
                         _initialWristChaser = _currentWristChaser;
-                        InitalizeScroll(_initialWristChaser);
+                        InitializeScroll(_initialWristChaser);
                         return;
                     }
                     var targetPosition = _smoothingLogic?.SmoothPosition(_prevHandPos, wristChaserPos, moveLerpTime, Time.deltaTime);

@@ -86,7 +86,7 @@ namespace _Absorber.App.Components.UI.Menu.DrawingMenu
         {
             if (isGradientDragging)
             {
-                ConstrainGraidentDragging();                
+                ConstrainGradientDragging();                
             }
         }
 
@@ -94,7 +94,7 @@ namespace _Absorber.App.Components.UI.Menu.DrawingMenu
         /// Clamps the dragger to a square of half-width gradientDragMaxDistance around its start
         /// position and maps that position to saturation and brightness.
         /// </summary>
-        private void ConstrainGraidentDragging()
+        private void ConstrainGradientDragging()
         {
             // Horizontal
             if (gradientDragger.transform.localPosition.x >= gradientDragStartPosition.x + gradientDragMaxDistance)
@@ -155,7 +155,7 @@ namespace _Absorber.App.Components.UI.Menu.DrawingMenu
             // Pointer clicks and drags on the gradient jump the dragger to the hit point, then
             // clamp it and recompute the colour.
             gradientDragger.transform.position = eventData.Pointer.Result.Details.Point;
-            ConstrainGraidentDragging();
+            ConstrainGradientDragging();
         }
 
         private void StartDragGradient(ManipulationEventData eventData)
@@ -188,7 +188,7 @@ namespace _Absorber.App.Components.UI.Menu.DrawingMenu
         public void OnTouchUpdated(HandTrackingInputEventData eventData)
         {
             gradientDragger.transform.position = new Vector3(eventData.InputData.x, eventData.InputData.y, eventData.InputData.z);
-            ConstrainGraidentDragging();
+            ConstrainGradientDragging();
         }
 
         #endregion
