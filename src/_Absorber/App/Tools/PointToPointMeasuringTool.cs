@@ -68,7 +68,7 @@ namespace _Absorber.App.Tools
         private NetworkVariable<NetworkObjectReference> _target2 = new();
         private NetworkVariable<bool> _isAssetAttached = new();
         private NetworkVariable<bool> _isGrabbed = new();
-        private CancellationTokenSource _grabedCts = new();
+        private CancellationTokenSource _grabbedCts = new();
 
         private const float TimeoutDuration = 3f;
         private double _timeoutTime;
@@ -237,9 +237,9 @@ namespace _Absorber.App.Tools
 
             // Cancels any earlier centring loop before a new one starts, so only one loop moves
             // the display at a time.
-            _grabedCts.Cancel();
-            _grabedCts = new CancellationTokenSource();
-            CenterToPin(transform.GetComponentInParent<UniversalMapLocatable>(), _grabedCts.Token).Forget();
+            _grabbedCts.Cancel();
+            _grabbedCts = new CancellationTokenSource();
+            CenterToPin(transform.GetComponentInParent<UniversalMapLocatable>(), _grabbedCts.Token).Forget();
         }
 
         private void OnGrabEnd(AbsorberEventData e)
@@ -249,7 +249,7 @@ namespace _Absorber.App.Tools
                 UpdateGrabStatus_ServerRPC(false);
             }
 
-            _grabedCts.Cancel();
+            _grabbedCts.Cancel();
         }
 
         private void OnDespawn(AbsorberEventData e)
@@ -274,19 +274,19 @@ namespace _Absorber.App.Tools
             if (locatable == null)
                 return;
 
-            UniversalMapLocatable otherLoctable = null;
+            UniversalMapLocatable otherLocatable = null;
             // With two entries this picks the pin that was not grabbed, and the display is offset
             // toward it.
             foreach (var each in MapLocatables)
             {
                 if (locatable == each) continue;
-                otherLoctable = each;
+                otherLocatable = each;
             }
 
             var matchPosition = _measuredDistanceDisplay.GetComponent<MatchPosition>();
             while (!cancelToken.IsCancellationRequested)
             {
-                var dir = otherLoctable.RenderContainer.transform.position - locatable.RenderContainer.transform.position;
+                var dir = otherLocatable.RenderContainer.transform.position - locatable.RenderContainer.transform.position;
                 // Example: with displayPadding 0.05 the display sits 0.05 units along the line
                 // from the grabbed pin to the other pin, at a fixed height of yOffset.
                 var offset = dir.normalized * displayPadding;

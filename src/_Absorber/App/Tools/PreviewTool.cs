@@ -59,7 +59,7 @@ namespace _Absorber.App.Tools
             if (PlatformUtils.IsDedicatedServer) {
                 return;
             }
-            // Joint transforms are requested once here; Update and ResetPrevewLoc read them
+            // Joint transforms are requested once here; Update and ResetPreviewLoc read them
             // whenever a hand is listed.
             _leftIndex = CoreServices.GetInputSystemDataProvider<IMixedRealityHandJointService>()
                 .RequestJointTransform(TrackedHandJoint.IndexTip, Handedness.Left);
@@ -85,7 +85,7 @@ namespace _Absorber.App.Tools
                 _usedHand = handController.ControllerHandedness;
             }
 
-            ResetPrevewLoc();
+            ResetPreviewLoc();
         }
 
         private void OnDisable() {
@@ -101,7 +101,7 @@ namespace _Absorber.App.Tools
             _possibleHands.Clear();
         }
 
-        private void ResetPrevewLoc()
+        private void ResetPreviewLoc()
         {
             // With no hand known or the preview forced off, the marker stays where it is.
             if (_possibleHands.Count > 0 && !forceOff)
@@ -135,7 +135,7 @@ namespace _Absorber.App.Tools
             {
                 _usedHand = eventData.Controller.ControllerHandedness;
                 
-                ResetPrevewLoc();
+                ResetPreviewLoc();
             }
         }
 
@@ -152,7 +152,7 @@ namespace _Absorber.App.Tools
             {
                 _usedHand = _possibleHands[0];
 
-                ResetPrevewLoc();
+                ResetPreviewLoc();
             }
         }
 
@@ -169,7 +169,7 @@ namespace _Absorber.App.Tools
         public void ForceHandUsage(UnityEngine.XR.Hands.Handedness newHand)
         {
             _usedHand = newHand.ToMrtkHandedness();
-            ResetPrevewLoc();
+            ResetPreviewLoc();
         }
 
         private void ToggleOff(AbsorberUIEventData eventData) {

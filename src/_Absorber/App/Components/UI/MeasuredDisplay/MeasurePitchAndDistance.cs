@@ -32,12 +32,12 @@ namespace _Absorber.App.Components.UI.MeasuredDisplay
         {
             var dist = ConversionHelper.GetDistanceBetweenLocationsWithAltitude(loc1, loc2);
             // Index 0 is the horizontal distance and index 1 is the signed vertical difference.
-            var ditanceHV = ConversionHelper.GetMapDistanceBetweenLocationsAsHorizontalAndVertical(loc1, loc2);
+            var distanceHV = ConversionHelper.GetMapDistanceBetweenLocationsAsHorizontalAndVertical(loc1, loc2);
 
             _textElement.text = dist.ToString("0.0") + "m";
             _textElementAngles.text = Mathf.Abs(angle).ToString("0.0") + "°";
-            _textElementHorizontalDistance.text = "H: " + ditanceHV[0].ToString("0.0") + "m";
-            var z = ditanceHV[1];
+            _textElementHorizontalDistance.text = "H: " + distanceHV[0].ToString("0.0") + "m";
+            var z = distanceHV[1];
             var localRotationDestination = new Vector3(
                 arrowIcon.transform.localRotation.x,
                 arrowIcon.transform.localRotation.x,
@@ -53,7 +53,7 @@ namespace _Absorber.App.Components.UI.MeasuredDisplay
             arrowIcon.transform.localRotation = Quaternion.Euler(localRotationDestination);
 
             // Shown as an absolute value; the arrow carries the direction.
-            _textElementVerticalDistance.text = "V: " + Math.Abs(ditanceHV[1]).ToString("0.0") + "m";
+            _textElementVerticalDistance.text = "V: " + Math.Abs(distanceHV[1]).ToString("0.0") + "m";
         }
     }
 }

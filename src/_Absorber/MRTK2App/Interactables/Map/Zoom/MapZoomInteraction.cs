@@ -86,7 +86,7 @@ namespace _Absorber.MRTK2App.Interactables.Map.Zoom
         }
 
         [SerializeField] private MapScrollController _scrollController;
-        private bool RigthPinch = false;
+        private bool RightPinch = false;
         private bool LeftPinch = false;
         private bool _zooming = false;
 
@@ -281,7 +281,7 @@ namespace _Absorber.MRTK2App.Interactables.Map.Zoom
             // EnterZoomingLogic rely on that order.
             if (data.Handedness == Handedness.Right)
             {
-                RigthPinch = true;
+                RightPinch = true;
                 _handPointers[0] = data.Pointer;
             }
             else if (data.Handedness == Handedness.Left)
@@ -290,7 +290,7 @@ namespace _Absorber.MRTK2App.Interactables.Map.Zoom
                 _handPointers[1] = data.Pointer;
             }
 
-            if (RigthPinch && LeftPinch)
+            if (RightPinch && LeftPinch)
             {
                 // Cancelling the old reset token stops a delayed ownership return from an earlier
                 // gesture, so it cannot take ownership away mid-zoom. The new tokens are linked to
@@ -326,7 +326,7 @@ namespace _Absorber.MRTK2App.Interactables.Map.Zoom
         {
             if (data.Handedness == Handedness.Right)
             {
-                RigthPinch = false;
+                RightPinch = false;
             }
             else if (data.Handedness == Handedness.Left)
             {

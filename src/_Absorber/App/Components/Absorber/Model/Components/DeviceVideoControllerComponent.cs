@@ -59,7 +59,7 @@ namespace _Absorber.App.Components.Absorber.Model.Components
             {
                 if (videoPlayerWindow == null)
                 {
-                    InstatiateVideoPlayerWindow();
+                    InstantiateVideoPlayerWindow();
                 }
                 else
                 {
@@ -67,7 +67,7 @@ namespace _Absorber.App.Components.Absorber.Model.Components
                 }
             }
             
-            private void InstatiateVideoPlayerWindow()
+            private void InstantiateVideoPlayerWindow()
             {
                  
                 videoPlayerWindow =  Instantiate(videoPlayerPrefab, transform);

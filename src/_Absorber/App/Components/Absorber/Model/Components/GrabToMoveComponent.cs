@@ -18,8 +18,8 @@ namespace _Absorber.App.Components.Absorber.Model.Components
     {
         public override void InitComponent(MapLocatableFactoryBlueprint blueprint, UniversalMapLocatable mapLocatable)
         {
-            var grabbableBehaivor = new GrabToMoveBehavior(mapLocatable, blueprint.defaultLocationAuthority );
-            mapLocatable.RegisterMapLocatableComponent(grabbableBehaivor, false);
+            var grabbableBehavior = new GrabToMoveBehavior(mapLocatable, blueprint.defaultLocationAuthority );
+            mapLocatable.RegisterMapLocatableComponent(grabbableBehavior, false);
         }
 
         /// <summary>

@@ -19,7 +19,7 @@ namespace _Absorber.App.Components.UI.HUD.Hands
 
 		private SolverHandler _fingerSolver;
 
-		private string _sovlerId;
+		private string _solverId;
 
 		bool inTrigger = false;
 
@@ -27,7 +27,7 @@ namespace _Absorber.App.Components.UI.HUD.Hands
 		{
 			_fingerSolver = GetComponent<SolverHandler>();
 			// Id such as joint plus handedness, letting listeners tell each fingertip apart.
-			_sovlerId = _fingerSolver.TrackedHandJoint.ToString()+"-"+_fingerSolver.TrackedHandedness.ToString();
+			_solverId = _fingerSolver.TrackedHandJoint.ToString()+"-"+_fingerSolver.TrackedHandedness.ToString();
 		}
 
 		void Update()
@@ -68,12 +68,12 @@ namespace _Absorber.App.Components.UI.HUD.Hands
 			if (trigger && !inTrigger)
 			{
 				inTrigger = true;
-				OnEnterEvent.Invoke(_sovlerId,this._fingerSolver);
+				OnEnterEvent.Invoke(_solverId,this._fingerSolver);
 			}
 
 			if (!trigger && inTrigger)
 			{
-				OnExitEvent.Invoke(_sovlerId,this._fingerSolver);
+				OnExitEvent.Invoke(_solverId,this._fingerSolver);
 				inTrigger = false;
 			}
 		}

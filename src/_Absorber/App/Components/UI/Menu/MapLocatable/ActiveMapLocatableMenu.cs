@@ -203,10 +203,10 @@ namespace _Absorber.App.Components.UI.Menu.MapLocatable
 
         private void MaintainEntries()
         {
-            var mapLoctables = MapLocatableManager.Instance.GetAllMapLocatables(true);
+            var mapLocatables = MapLocatableManager.Instance.GetAllMapLocatables(true);
             var builtIn = DeviceManager.Instance.GetAllDevices();
             // Union removes a locatable that both managers return, so it gets only one entry.
-            var serverState = mapLoctables.Union(builtIn).ToArray();
+            var serverState = mapLocatables.Union(builtIn).ToArray();
             var serverGUids = serverState
                 .Select(x => x.InstanceGuid);
 

@@ -546,9 +546,9 @@ namespace _Absorber.App.Components.UI.Menu.Populator
             Refresh().SuppressCancellationThrow().Forget();
         }
 
-        private bool ValidateContainerReference(GameObject refrence)
+        private bool ValidateContainerReference(GameObject reference)
         {
-            return refrence != null;
+            return reference != null;
         }
 
         static Microsoft.Extensions.Logging.ILogger Logger => _loggerLazy.Value;
