@@ -9,7 +9,7 @@ namespace _Absorber.App.Components.UI.Menu.Favorites
         /// Keeps the cards in step with the shared favourites: an added place gets a card, a
         /// removed one loses it and a changed one has its card rebuilt.
         /// </summary>
-        private void OnShardLocationUpdated(NetworkListEvent<NamedLocation> changeEvent)
+        private void OnSharedLocationUpdated(NetworkListEvent<NamedLocation> changeEvent)
         {
             switch (changeEvent.Type)
             {

@@ -116,14 +116,14 @@ namespace _Absorber.App.Components.UI.Menu.Favorites
             // OnListChanged, which is only hooked after this first build.
             InitializeFavoritePlaces();
 
-            FavoritePlacesManager.Instance.OnListChanged += OnShardLocationUpdated;
+            FavoritePlacesManager.Instance.OnListChanged += OnSharedLocationUpdated;
         }
 
         private void OnDestroy()
         {
             // This runs even when InitializeFavorites returned early or was cancelled, so it
             // removes a handler that may never have been added.
-            FavoritePlacesManager.Instance.OnListChanged -= OnShardLocationUpdated;
+            FavoritePlacesManager.Instance.OnListChanged -= OnSharedLocationUpdated;
         }
 
         #region EventCallbacks
