@@ -41,8 +41,8 @@ namespace _Absorber.AppUI.Builder.Elements.Locale
             // constructor has run.
             var sliderContainer = this.Q(className: inputUssClassName).AddClass(Style_Field.Control, Style_Slider.SliderControlRoot);
             
-            TrackElement = sliderContainer.Q(className: trackerUssClassName).AddClass(Style_Slider.Track) as VisualElement;
-            DraggerElement = sliderContainer.Q(className: draggerUssClassName).AddClass(Style_Slider.Dragger) as VisualElement;
+            TrackElement = sliderContainer.Q(className: trackerUssClassName).AddClass(Style_Slider.Track);
+            DraggerElement = sliderContainer.Q(className: draggerUssClassName).AddClass(Style_Slider.Dragger);
         }
 
         /// <summary>

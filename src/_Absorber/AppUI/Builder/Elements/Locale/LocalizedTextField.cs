@@ -35,8 +35,8 @@ namespace _Absorber.AppUI.Builder.Elements.Locale
             
             var field = this.Q(className: inputUssClassName).ApplyPseudoRtlSupport();
             // Field, control and text-control classes give this input the shared field look.
-            ControlElement = field.AddClass(Style_Field.Control,  Style_Control.ControlRoot, Style_Text.TextControlRoot) as VisualElement;
-            var label =ControlElement.Q(className: TextElement.ussClassName).AddClass(Style_Text.Content, Style_Label.LabelRoot, Style_Label.Plain) as VisualElement;
+            ControlElement = field.AddClass(Style_Field.Control,  Style_Control.ControlRoot, Style_Text.TextControlRoot);
+            var label =ControlElement.Q(className: TextElement.ussClassName).AddClass(Style_Text.Content, Style_Label.LabelRoot, Style_Label.Plain);
         }
     }
 }
