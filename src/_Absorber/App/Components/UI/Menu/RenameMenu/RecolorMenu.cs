@@ -57,7 +57,7 @@ namespace _Absorber.App.Components.UI.Menu.RenameMenu
 
             _targetLocatable = target;
             _targetLocatable.OnKill += OnKill;
-            var color = ((_Absorber.Infrastructure.Managers.MapLocatables.Locatable.MapLocatable)target).LocatableProperties?.GetValueOfProperty<MapLocatableColorProperty>()?.Color;
+            var color = target.LocatableProperties?.GetValueOfProperty<MapLocatableColorProperty>()?.Color;
             // No color property yields clear, which is then treated as "no color".
             _initColor = color ?? Color.clear;
 
@@ -92,7 +92,7 @@ namespace _Absorber.App.Components.UI.Menu.RenameMenu
                 Color = colorPicker.Color
             };
             
-            ((_Absorber.Infrastructure.Managers.MapLocatables.Locatable.MapLocatable)_targetLocatable).LocatableProperties.UpdateValueOfProperty(mapLocatablecolorProperty);
+            _targetLocatable.LocatableProperties.UpdateValueOfProperty(mapLocatablecolorProperty);
         }
 
         public void OnRecolorSubmit()
@@ -106,7 +106,7 @@ namespace _Absorber.App.Components.UI.Menu.RenameMenu
             };
             
             if (_targetLocatable != null)
-                ((_Absorber.Infrastructure.Managers.MapLocatables.Locatable.MapLocatable)_targetLocatable).LocatableProperties.UpdateValueOfProperty(mapLocatablecolorProperty);
+                _targetLocatable.LocatableProperties.UpdateValueOfProperty(mapLocatablecolorProperty);
             
             // Ends the session: clears the restore color and unhooks the kill handler before
             // closing.
@@ -131,7 +131,7 @@ namespace _Absorber.App.Components.UI.Menu.RenameMenu
             };
             
             if (_targetLocatable != null)
-                ((_Absorber.Infrastructure.Managers.MapLocatables.Locatable.MapLocatable)_targetLocatable).LocatableProperties.UpdateValueOfProperty(mapLocatablecolorProperty);
+                _targetLocatable.LocatableProperties.UpdateValueOfProperty(mapLocatablecolorProperty);
             
             _initColor = Color.clear;
             if (_targetLocatable != null) _targetLocatable.OnKill -= OnKill;
