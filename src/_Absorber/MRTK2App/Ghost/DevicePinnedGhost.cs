@@ -97,11 +97,11 @@ namespace _Absorber.MRTK2App.Ghost
         public override void Awake()
         {
             base.Awake();
-            _takeoffData = ((PopupData)new MessagePopup().SetContent("Takeoff?")).PerformOnOk(TakeoffDrone)
+            _takeoffData = new MessagePopup().SetContent("Takeoff?").PerformOnOk(TakeoffDrone)
                 .PerformOnCancel(ResetGhost).SetYesNoButtons();
-            _goToData = ((PopupData)new MessagePopup().SetContent("Go to?")).PerformOnOk(MoveToLocation)
+            _goToData = new MessagePopup().SetContent("Go to?").PerformOnOk(MoveToLocation)
                 .PerformOnCancel(ResetGhost).SetYesNoButtons();
-            _landData = ((PopupData)new MessagePopup().SetContent("Land?")).PerformOnOk(LandDrone).PerformOnCancel(ResetGhost)
+            _landData = new MessagePopup().SetContent("Land?").PerformOnOk(LandDrone).PerformOnCancel(ResetGhost)
                 .SetYesNoButtons();
             _connectionLine = GetComponentInChildren<DeviceLinkVisualController>();
         }

@@ -66,8 +66,8 @@ namespace _Absorber.MRTK2App.Tools
         [SerializeField] private UnityEvent onHold;
         public float GroundOffset = 0.0025f; //2.5mm above ground
 
-        private static readonly Lazy<IPopupData> ErrorPopup = new(() => ((PopupData)new MessagePopup()
-                .SetContent("Drawing Exceeded Max Size! Zoom In to draw"))
+        private static readonly Lazy<IPopupData> ErrorPopup = new(() => new MessagePopup()
+                .SetContent("Drawing Exceeded Max Size! Zoom In to draw")
             .SetDuration(PopupDuration.Short)
             .SetMessageType(PopupMessageType.Warning));
 

@@ -565,7 +565,7 @@ namespace _Absorber.App.Components.Virtual.Keyboard
         /// One shared popup instance is built on first use by any field.
         /// </summary>
         private static readonly Lazy<IPopupData> LazyPopInfo =
-            new(() => ((PopupData)new MessagePopup().SetContent(Locale_Warnings.CoordinatesOutOfBounds))
+            new(() => new MessagePopup().SetContent(Locale_Warnings.CoordinatesOutOfBounds)
                 .SetMessageType(PopupMessageType.Error)
                 .SetDuration(PopupDuration.Short));
 
