@@ -355,7 +355,7 @@ namespace _Absorber.App.Components.Virtual.Keyboard
                 (int)Enum.GetValues(typeof(ModifierState)).Cast<ModifierState>().Last())
             {
                 ModifierState state = ModifierState;
-                ModifierState = (ModifierState)(state + 1);
+                ModifierState = state + 1;
                 return;
             }
 
