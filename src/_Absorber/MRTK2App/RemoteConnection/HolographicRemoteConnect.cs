@@ -62,7 +62,7 @@ namespace _Absorber.MRTK2App.RemoteConnection
         bool hideUI;
         UnityTransport _transportLayer;
         string HostIP = "127.0.0.1";
-        ushort _netcodePort = 7777;
+        ushort _netcodePort = PortsConventions.NetCode;
         bool _isDeviceReady;
         private static Microsoft.Extensions.Logging.ILogger Logger => _loggerLazy.Value;
         private static System.Lazy<Microsoft.Extensions.Logging.ILogger> _loggerLazy = new(() => ZLog.GetLogger<HolographicRemoteConnect>());

@@ -1,6 +1,7 @@
 using System;
 using System.Threading;
 using _Absorber.App.Components.Virtual.Keyboard;
+using _Absorber.Core.Config;
 using _Absorber.Core.Events.AbsorberUI;
 using _Absorber.Core.Managers.Scene;
 using _Absorber.Core.Network;
@@ -65,7 +66,7 @@ namespace _Absorber.App.Network.Components
             _transportLayer.ConnectionData = new UnityTransport.ConnectionAddressData
             {
                 Address = desiredIp,
-                Port = 7777,
+                Port = PortsConventions.NetCode,
                 ServerListenAddress = desiredIp
             };
         }
