@@ -61,7 +61,7 @@ namespace _Absorber.App.Network
         /// A host that owns the object writes the flag directly, and other clients ask the server
         /// for ownership instead. A dedicated server does neither.
         /// </summary>
-        private void ActivateAndOwnZed(AbsorberUIEventData arg0)
+        private void ActivateAndOwnZed(AbsorberUIEventData eventData)
         {
             if (IsOwner && IsHost)
             {

@@ -106,8 +106,8 @@ public partial class VisibleTilesetMenuPopulator : AbsNetworkBehaviour
         // Copied to an array so the dictionary is not iterated while entries are released.
         foreach (var tileset in _activeTilesets.Values.ToArray())
         {
-            var obj = tileset;
-            ResetPooledItem(ref obj);
+            var entry = tileset;
+            ResetPooledItem(ref entry);
             _prefabPool.Release(tileset.gameObject);
         }
         _activeTilesets.Clear();

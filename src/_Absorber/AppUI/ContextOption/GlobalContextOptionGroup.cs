@@ -163,7 +163,7 @@ namespace _Absorber.AppUI.ContextOption
             AbsorberNetworkSingleton<MapLocatableFactoryNetworkBridge>.Instance.BuildLocatable(newState, OnBuildCallback);
         }
 
-        private void OnBuildCallback(long arg1, NetworkObjectReference arg2)
+        private void OnBuildCallback(long guid, NetworkObjectReference locatableReference)
         {
             StaticAudioClipLookup.PlayClip(AudioClipType.PlaceUiElement);
         }

@@ -233,12 +233,12 @@ namespace _Absorber.App.Components.Scene
         }
 
         #region Events
-        private void GrabStart(AbsorberEventData arg0)
+        private void GrabStart(AbsorberEventData eventData)
         {
             _isGrabbing = true;
         }
 
-        private void GrabEnd(AbsorberEventData arg0)
+        private void GrabEnd(AbsorberEventData eventData)
         {
             _isGrabbing = false;
         }

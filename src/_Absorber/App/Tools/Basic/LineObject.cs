@@ -225,7 +225,7 @@ namespace _Absorber.App.Tools.Basic
                 objectManip.OnManipulationStarted.RemoveListener(OnGrab);
             }
 
-            void OnGrab(ManipulationEventData arg0)
+            void OnGrab(ManipulationEventData eventData)
             {
                 owner.MidpointToPoint(this);
                 // The grab is released at once; the midpoint only triggers an insert and does not
@@ -258,7 +258,7 @@ namespace _Absorber.App.Tools.Basic
                 objectManip.OnManipulationEnded.RemoveListener(OnGrabEnd);
             }
 
-            void OnGrabEnd(ManipulationEventData arg0)
+            void OnGrabEnd(ManipulationEventData eventData)
             {
                 owner.LinePointUpdate(this);
             }

@@ -125,7 +125,7 @@ namespace _Absorber.AppUI.Builder.Manipulators
         /// Runs once per enter: it unsubscribes itself, and the stored position is cleared so a
         /// later generate does nothing.
         /// </summary>
-        private void OnFirstGenerate(MeshGenerationContext obj)
+        private void OnFirstGenerate(MeshGenerationContext context)
         {
             if (_tooltip == null)
             {

@@ -58,7 +58,7 @@ namespace _Absorber.MRTK2App.Interactables.Utility
             }
         }
 
-        private void OnManipStarted(ManipulationEventData arg0)
+        private void OnManipStarted(ManipulationEventData eventData)
         {
             if (!ownershipRequiredForManip || manipulator == null || ownershipManager == null)
             {

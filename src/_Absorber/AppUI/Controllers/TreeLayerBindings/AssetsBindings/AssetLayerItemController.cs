@@ -78,12 +78,12 @@ public class AssetLayerItemController : IDisposable
     {
     }
 
-    private void OpenContextOptions(EventBase obj)
+    private void OpenContextOptions(EventBase evt)
     {
         _contextGroup.ActivateContextOptionsGroup(_locatable, additionalOptions: _additionalContextGroup);
     }
 
-    private void NavigateToLocation(EventBase obj)
+    private void NavigateToLocation(EventBase evt)
     {
         if (_locatable == null) return;
 

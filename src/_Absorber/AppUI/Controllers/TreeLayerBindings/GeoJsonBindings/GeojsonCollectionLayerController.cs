@@ -100,7 +100,7 @@ namespace _Absorber.AppUI.Controllers.TreeLayerBindings.GeoJsonBindings
         /// <summary>
         /// Populate context options and open menu.
         /// </summary>
-        private void OpenContextOptions(EventBase obj)
+        private void OpenContextOptions(EventBase evt)
         {
             _contextOptions.ActivateContextOptionsGroup(_collection);
         }

@@ -148,7 +148,7 @@ namespace _Absorber.AppUI.Controllers.TreeLayerBindings.GeoJsonBindings
             RefreshVisuals();
         }
 
-        private void OpenContextOptions(EventBase? obj)
+        private void OpenContextOptions(EventBase? evt)
         {
             if (_collection == null) return;
             

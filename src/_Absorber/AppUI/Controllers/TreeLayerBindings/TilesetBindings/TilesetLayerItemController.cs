@@ -101,7 +101,7 @@ namespace _Absorber.AppUI.Controllers.TreeLayerBindings.TilesetBindings
         /// <summary>
         /// Populate context options and open menu.
         /// </summary>
-        private void OpenContextOptions(EventBase obj)
+        private void OpenContextOptions(EventBase evt)
         {
             if (_tileStatus is not {} status)
             {

@@ -116,12 +116,12 @@ namespace _Absorber.App.Components.UI.Menu.Settings_Menu
             ToggleOff?.Invoke();
         }
 
-        private void OnHeaderHeld(ManipulationEventData arg0)
+        private void OnHeaderHeld(ManipulationEventData eventData)
         {
             ManipulationStart?.Invoke();
         }
 
-        private void OnHeaderReleased(ManipulationEventData arg0)
+        private void OnHeaderReleased(ManipulationEventData eventData)
         {
             ManipulationEnd?.Invoke();
             OnPinned();

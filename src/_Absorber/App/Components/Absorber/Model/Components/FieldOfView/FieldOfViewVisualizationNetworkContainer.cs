@@ -306,11 +306,11 @@ namespace _Absorber.App.Components.Absorber.Model.Components.FieldOfView
             }
         }
 
-        private void OnOutsideMap(AbsorberEventData arg0) {
+        private void OnOutsideMap(AbsorberEventData eventData) {
             _providers?.ForEach(x => x.useUpdate = false);
         }
 
-        private void OnInsideMap(AbsorberEventData arg0) {
+        private void OnInsideMap(AbsorberEventData eventData) {
             _providers?.ForEach(x => x.useUpdate = true);
         }
 
