@@ -352,8 +352,7 @@ namespace _Absorber.MRTK2App.RemoteConnection
             {
                 try
                 {
-                    string localIPAddress = GetLocalIPAddress();
-                    HostIP = localIPAddress;
+                    HostIP = GetLocalIPAddress();
                 }
                 catch (Exception e)
                 {

@@ -98,8 +98,7 @@ namespace _Absorber.AppUI.Controllers.AddressSearch
 
         private void OnElementClicked(int index)
         {
-            var item = _locationList[index];
-            LocationSelected(item);
+            LocationSelected(_locationList[index]);
         }
 
         private void OnSearchSubmit(string input)
