@@ -85,8 +85,8 @@ namespace _Absorber.App.Components.UI.Menu.RenameMenu
                 return;
             }
             
-            var mapCallout = new MapLocatableNameProperty { Name = inputField.text };
-            _targetLocatable.LocatableProperties.UpdateValueOfProperty(mapCallout);
+            var nameProperty = new MapLocatableNameProperty { Name = inputField.text };
+            _targetLocatable.LocatableProperties.UpdateValueOfProperty(nameProperty);
             AbsorberUIEventHandler.Instance.InvokeEvent(EventUIType.RenameMenu, false);
             if (_targetLocatable != null)
             {
