@@ -47,10 +47,6 @@ namespace CalriNia.ARES.Runtime.Systems.ElasticParts.Scripts.MeshGeneration
                 // Rings are spaced one diameter apart, and count 0 is raised off the start cap's
                 // plane. For example, D = 0.2 with count 3 gives z = 0.8.
                 lastLengthOffset = Settings.Diameter * (count + 1);
-                if (lastLengthOffset == 0)
-                {
-                    lastLengthOffset = Settings.Diameter;
-                }
 
                 Array.Resize(ref oldVertices, verticesEnd);
 
