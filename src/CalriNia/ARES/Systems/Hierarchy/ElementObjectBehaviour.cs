@@ -318,11 +318,7 @@ namespace CalriNia.ARES.Systems.Hierarchy
                 return;
             }
 
-            // The file is matched by instance ID of its first local root against the tree's first
-            // root model node. A file with no roots yields null and never matches.
-            var sceneFile = _sceneManagementMediator.GetLocalSceneFiles()
-                 .FirstOrDefault(i => i.LocalModelData.Roots.FirstOrDefault()?.GetInstanceID() ==
-                                      _hierarchyTreeElement.HierarchyTree.Roots[0].ModelNode.GetInstanceID());
+            var sceneFile = FindLocalSceneFile();
 
             var isExistingSceneFile = sceneFile != null;
             var isSharingAllowed = SceneViewManager.IsSharingAllowed();
@@ -339,6 +335,17 @@ namespace CalriNia.ARES.Systems.Hierarchy
 
             ShareObjectAction.SetGameObjectActive(shareActionValue);
             UnshareObjectAction.SetGameObjectActive(unShareActionValue);
+        }
+
+        /// <summary>
+        /// The file is matched by instance ID of its first local root against the tree's first
+        /// root model node. A file with no roots yields null and never matches.
+        /// </summary>
+        private SceneManagement.SceneFileInfo FindLocalSceneFile()
+        {
+            return _sceneManagementMediator.GetLocalSceneFiles()
+                 .FirstOrDefault(i => i.LocalModelData.Roots.FirstOrDefault()?.GetInstanceID() ==
+                                      _hierarchyTreeElement.HierarchyTree.Roots[0].ModelNode.GetInstanceID());
         }
 
         private void DisableShareUnShareButtons()
@@ -359,20 +366,15 @@ namespace CalriNia.ARES.Systems.Hierarchy
 
         private void OnShareButtonClicked()
         {
-            // This uses the same instance-ID match as the button state. If no local file matches,
-            // null is passed on.
-            var sceneFile = _sceneManagementMediator.GetLocalSceneFiles()
-                 .FirstOrDefault(i => i.LocalModelData.Roots.FirstOrDefault()?.GetInstanceID() ==
-                                      _hierarchyTreeElement.HierarchyTree.Roots[0].ModelNode.GetInstanceID());
+            // If no local file matches, null is passed on.
+            var sceneFile = FindLocalSceneFile();
 
             SceneViewManager.Gui_ShareFileButtonClicked(sceneFile);
         }
 
         private void OnUnShareButtonClicked()
         {
-            var sceneFile = _sceneManagementMediator.GetLocalSceneFiles()
-                 .FirstOrDefault(i => i.LocalModelData.Roots.FirstOrDefault()?.GetInstanceID() ==
-                                      _hierarchyTreeElement.HierarchyTree.Roots[0].ModelNode.GetInstanceID());
+            var sceneFile = FindLocalSceneFile();
 
             SceneViewManager.Gui_StopSharingFileButtonClicked(sceneFile);
         }
