@@ -36,7 +36,6 @@ namespace CalriNia.ARES.Systems.ModelTracking
 
         private RenderTexture _renderTexture;
         [SerializeField] private Texture2D _flippedTexture;
-        private NativeArray<byte> _rawTextureData;
 
         /// <summary>
         /// The injected instance replaces whatever was assigned in the inspector.
@@ -61,10 +60,6 @@ namespace CalriNia.ARES.Systems.ModelTracking
             {
                 _webCamMetadataExampleExtended.OnFrameAvailable.RemoveListener(ProcessIsarClientCameraData);
             }
-
-
-            if (_rawTextureData.IsCreated)
-                _rawTextureData.Dispose();
         }
 
         private void Update()
@@ -200,9 +195,6 @@ namespace CalriNia.ARES.Systems.ModelTracking
 
             _textureWidth = width;
             _textureHeight = height;
-
-            _rawTextureData = new NativeArray<byte>(width * height * 4, Allocator.Persistent,
-                NativeArrayOptions.ClearMemory);
         }
 
         private Texture2D FlipATexture(Texture2D texture)
