@@ -69,13 +69,21 @@ namespace CalriNia.ARES.Systems.SpatialAwareness.ImageTracking
             _imageTarget = imageTargetTransform;
         }
         /// <summary>
-        /// Local scale is divided by the parent's lossy scale so the world size equals the given
-        /// scale. A parent axis scaled to zero yields an infinite or NaN local scale.
+        /// The scale is a world scale, applied through SetWorldScale.
         /// </summary>
         public void SetImageTargetTransform(Vector3 position, Vector3 eulerRotation,Vector3 scale)
         {
             transform.position = position;
             transform.rotation = Quaternion.Euler(eulerRotation);
+            SetWorldScale(scale);
+        }
+
+        /// <summary>
+        /// Local scale is divided by the parent's lossy scale so the world size equals the given
+        /// scale. A parent axis scaled to zero yields an infinite or NaN local scale.
+        /// </summary>
+        private void SetWorldScale(Vector3 scale)
+        {
             if (transform.parent != null)
             {
                 transform.localScale = new Vector3(
@@ -146,12 +154,7 @@ namespace CalriNia.ARES.Systems.SpatialAwareness.ImageTracking
             }
             
             transform.position = _imageTarget.transform.position;
-            transform.localScale = transform.parent != null
-                ? new Vector3(
-                    _imageTarget.lossyScale.x/transform.parent.lossyScale.x,
-                    _imageTarget.lossyScale.y/transform.parent.lossyScale.y,
-                    _imageTarget.lossyScale.z/transform.parent.lossyScale.z)
-                : _imageTarget.lossyScale;
+            SetWorldScale(_imageTarget.lossyScale);
             transform.rotation = _imageTarget.rotation;
         }
         
