@@ -1290,17 +1290,19 @@ namespace CalriNia.ARES.Systems.SceneManagement
 
         private async UniTask ValidateCurrentCadDirectoryPathAsync(Transform fileBrowserAnchor)
         {
-            if (await _cadDirectory.ExistsAsync())
+            if (!await _cadDirectory.ExistsAsync())
             {
-                await OpenBrowserAsync(fileBrowserAnchor);
+                await CheckCadDirectoryHierarchyRecursiveAsync();
             }
-            else if (await CheckCadDirectoryHierarchyRecursiveAsync())
-            {
-                await OpenBrowserAsync(fileBrowserAnchor);
-            }
+
+            await OpenBrowserAsync(fileBrowserAnchor);
         }
 
-        private async UniTask<bool> CheckCadDirectoryHierarchyRecursiveAsync()
+        /// <summary>
+        /// Moves _cadDirectory up to its nearest existing ancestor, or to the CAD start directory
+        /// when none exists.
+        /// </summary>
+        private async UniTask CheckCadDirectoryHierarchyRecursiveAsync()
         {
             var parentDir = _cadDirectory.GetParentDirectory();
             var exists = parentDir != null && await parentDir.ExistsAsync();
@@ -1312,12 +1314,11 @@ namespace CalriNia.ARES.Systems.SceneManagement
                 if (_cadDirectory == null)
                 {
                     _cadDirectory = _sceneManagementMediator.CadStartDirectory;
-                    return true;
+                    return;
                 }
             }
 
             _cadDirectory = parentDir;
-            return true;
         }
 
         /// <summary>
