@@ -39,15 +39,6 @@ internal readonly record struct QMeshVertexData(uint VertexCount)
         return (value >> 1) ^ -(value & 1);
     }
 
-    internal static int ReadFully(Stream dataStream, byte[] buffer)
-    {
-        var total = 0;
-        int read;
-        while (total < buffer.Length && (read = dataStream.Read(buffer, total, buffer.Length - total)) > 0)
-            total += read;
-        return total;
-    }
-
     /// <summary>
     /// Reads three blocks in order, U then V then Height, each VertexCount ushorts, then turns
     /// deltas into absolute values.
@@ -57,20 +48,20 @@ internal readonly record struct QMeshVertexData(uint VertexCount)
         var length = VertexCount * 2u;
         var buffer = new byte[length];
 
-        var readLength = ReadFully(dataStream, buffer);
+        var readLength = dataStream.ReadAtLeast(buffer, buffer.Length, throwOnEndOfStream: false);
         // A short read throws rather than leaving a partially filled array.
         if (readLength != length)
             throw new ArgumentOutOfRangeException(nameof(dataStream),
                 $"QMesh DataStream CRC failed loading U value array. Expected {length} elements but read {readLength}");
         Buffer.BlockCopy(buffer, 0, U, 0, (int)length);
 
-        readLength = ReadFully(dataStream, buffer);
+        readLength = dataStream.ReadAtLeast(buffer, buffer.Length, throwOnEndOfStream: false);
         if (readLength != length)
             throw new ArgumentOutOfRangeException(nameof(dataStream),
                 $"QMesh DataStream CRC failed loading V value array. Expected {length} elements but read {readLength}");
         Buffer.BlockCopy(buffer, 0, V, 0, (int)length);
 
-        readLength = ReadFully(dataStream, buffer);
+        readLength = dataStream.ReadAtLeast(buffer, buffer.Length, throwOnEndOfStream: false);
         if (readLength != length)
             throw new ArgumentOutOfRangeException(nameof(dataStream),
                 $"QMesh DataStream CRC failed loading Height value array. Expected {length} elements but read {readLength}");
@@ -141,7 +132,7 @@ internal readonly record struct QMeshIndexData16(uint TriangleCount)
         var length = TriangleCount * 3u * 2u; // sizeof(ushort) == 2
         var buffer = new byte[length];
 
-        var readLength = QMeshVertexData.ReadFully(dataStream, buffer);
+        var readLength = dataStream.ReadAtLeast(buffer, buffer.Length, throwOnEndOfStream: false);
         if (readLength != length)
             throw new ArgumentOutOfRangeException(nameof(dataStream),
                 $"QMesh DataStream CRC failed loading Indices value array. Expected {length} elements but read {readLength}");
