@@ -27,32 +27,32 @@ namespace Tests.Absorber
         }
 
         /// <summary>Waits for a UniTask the way the app does: the frame loop keeps running until it ends.</summary>
-        /// <remarks>A frame makes the engine's context the thread's own; the runner's is put back, so the runner's wait for work the
-        /// test posted to it after the last frame is not itself posted to a loop that no longer runs.</remarks>
         protected static T Await<T>(UniTask<T> task)
         {
-            var context = SynchronizationContext.Current;
             var awaiter = task.GetAwaiter();
-            for (int i = 0; i < 1000 && !awaiter.IsCompleted; i++)
-            {
-                Engine.Tick(0.01f);
-                Thread.Sleep(2);
-            }
-            SynchronizationContext.SetSynchronizationContext(context);
+            RunFramesUntil(() => awaiter.IsCompleted);
             return awaiter.GetResult();
         }
 
         protected static void Await(UniTask task)
         {
-            var context = SynchronizationContext.Current;
             var awaiter = task.GetAwaiter();
-            for (int i = 0; i < 1000 && !awaiter.IsCompleted; i++)
+            RunFramesUntil(() => awaiter.IsCompleted);
+            awaiter.GetResult();
+        }
+
+        /// <summary>Runs up to 1000 frames of 0.01 s until isCompleted holds.</summary>
+        /// <remarks>A frame makes the engine's context the thread's own; the runner's is put back, so the runner's wait for work the
+        /// test posted to it after the last frame is not itself posted to a loop that no longer runs.</remarks>
+        private static void RunFramesUntil(Func<bool> isCompleted)
+        {
+            var context = SynchronizationContext.Current;
+            for (int i = 0; i < 1000 && !isCompleted(); i++)
             {
                 Engine.Tick(0.01f);
                 Thread.Sleep(2);
             }
             SynchronizationContext.SetSynchronizationContext(context);
-            awaiter.GetResult();
         }
 
         public virtual void Dispose()
