@@ -232,8 +232,7 @@ namespace CalriNia.Assembly.Scripts.DataBinding.MVVM
         }
 
         /// <summary>
-        /// Throws InvalidCastException if the step's Data is not an ITimeMarkableStep. Removing an
-        /// entry that is not present does nothing.
+        /// Removing an entry that is not present does nothing.
         /// </summary>
         private void ModularStepSystem_StepUndo(object sender, Step step) => ActualStepInstallationOrder.Remove(step.Data);
 
