@@ -86,14 +86,47 @@ namespace Tests.CalriNiaServices
                 Join(host, guest);
                 Assert.Equal(ConnectionState.ConnectedAsHost, host.ConnectionState);
 
-                // One object under one network id on each side; the host calls a method of its component by name.
+                // One object under one network id on each side; the host calls a method of its script by name.
                 var onHost = Networked(host, "Part on host", 4242);
                 var onGuest = Networked(guest, "Part on guest", 4242);
-                host.RemoteMethod(onHost, nameof(Transform.SetPositionAndRotation), new Vector3(1, 2, 3), Quaternion.identity);
+                var script = onHost.gameObject.AddComponent<RemotelyMoved>();
+                onGuest.gameObject.AddComponent<RemotelyMoved>();
+                host.RemoteMethod(script, "RPC_MoveBy", new Vector3(1, 2, 3));
                 Assert.True(Pump(() => onGuest.position == new Vector3(1, 2, 3)));
                 Assert.Equal(Vector3.zero, onHost.position);
             }
             finally { Shutdown(); }
+        }
+
+        [Fact]
+        public void AGuestRunsNoEngineMethodThatTheHostNamesInARemoteCall()
+        {
+            var host = Peer("Host");
+            var guest = Peer("Guest");
+            try
+            {
+                Join(host, guest);
+                var onHost = Networked(host, "Part on host", 4243);
+                var onGuest = Networked(guest, "Part on guest", 4243);
+                var script = onHost.gameObject.AddComponent<RemotelyMoved>();
+                var onGuestScript = onGuest.gameObject.AddComponent<RemotelyMoved>();
+
+                // The app's peers call their own scripts' methods; the engine's methods named the same way, a transform's
+                // or one a script inherits, are not run.
+                host.RemoteMethod(onHost, nameof(Transform.SetPositionAndRotation), new Vector3(1, 2, 3), Quaternion.identity);
+                host.RemoteMethod(script, "set_enabled", false);
+                host.RemoteMethod(script, "RPC_MoveBy", new Vector3(0, 0, 1));
+                Assert.True(Pump(() => onGuest.position.z >= 1 && onGuest.position.z != 3));
+                Assert.Equal(new Vector3(0, 0, 1), onGuest.position);
+                Assert.True(onGuestScript.enabled);
+            }
+            finally { Shutdown(); }
+        }
+
+        /// <summary>A script of the app's kind whose method the peers call by name, as the app's mediators call theirs.</summary>
+        public class RemotelyMoved : MonoBehaviour
+        {
+            private void RPC_MoveBy(Vector3 offset) => transform.position += offset;
         }
 
         [Fact]

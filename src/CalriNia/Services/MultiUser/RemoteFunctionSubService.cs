@@ -134,10 +134,11 @@ namespace CalriNia.Services.MultiUser
                 return;
             }
 
+            // The app's peers call methods of their own scripts only (RemoteMethod(this, ...)), never the engine's.
             var componentType = Type.GetType(args.ComponentTypeName);
-            if (componentType == null)
+            if (componentType == null || !componentType.IsSubclassOf(typeof(MonoBehaviour)))
             {
-                CalnoDex.DebugLogError($"{Role} Could not find the type \"{args.ComponentTypeName}\"!", this);
+                CalnoDex.DebugLogError($"{Role} Could not find the script type \"{args.ComponentTypeName}\"!", this);
                 return;
             }
 
@@ -153,7 +154,8 @@ namespace CalriNia.Services.MultiUser
                 BindingFlags flags = BindingFlags.Static |
                                      BindingFlags.Instance |
                                      BindingFlags.Public |
-                                     BindingFlags.NonPublic;
+                                     BindingFlags.NonPublic |
+                                     BindingFlags.DeclaredOnly;
                 var method = componentType.GetMethod(args.MethodNameName, flags,
                     Type.DefaultBinder, args.MethodParamsTypes, null);
 
