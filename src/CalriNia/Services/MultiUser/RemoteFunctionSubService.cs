@@ -71,10 +71,11 @@ namespace CalriNia.Services.MultiUser
                 return;
             }
 
+            // The app's peers call methods of their own scripts only, never the engine's.
             var componentType = Type.GetType(remoteArgs.ComponentTypeName);
-            if (componentType == null)
+            if (componentType == null || !componentType.IsSubclassOf(typeof(MonoBehaviour)))
             {
-                CalnoDex.DebugLogError($"{Role} Could not find the type \"{remoteArgs.ComponentTypeName}\"!", this);
+                CalnoDex.DebugLogError($"{Role} Could not find the script type \"{remoteArgs.ComponentTypeName}\"!", this);
                 return;
             }
 
@@ -90,7 +91,8 @@ namespace CalriNia.Services.MultiUser
                 BindingFlags flags = BindingFlags.Static |
                                      BindingFlags.Instance |
                                      BindingFlags.Public |
-                                     BindingFlags.NonPublic;
+                                     BindingFlags.NonPublic |
+                                     BindingFlags.DeclaredOnly;
                 var method = componentType.GetMethod(remoteArgs.MethodNameName, flags, Type.DefaultBinder,
                     new [] { typeof(ArraySegment<byte>) }, null);
 
