@@ -130,6 +130,28 @@ namespace Tests.CalriNiaServices
         }
 
         [Fact]
+        public void TheHostTakesMemoryForTheJoinRequestBytesThatArriveNotForTheLengthTheyAnnounce()
+        {
+            var host = Peer("Host");
+            try
+            {
+                host.ChangeMode(MultiUserMode.Local);
+                Assert.True(Pump(() => host.ConnectionState == ConnectionState.LocalSearchingRooms));
+                host.CreateSession();
+                Assert.True(Pump(() => host.ConnectionState == ConnectionState.ConnectedAsHost));
+
+                // A client has sent the first bytes of a request whose length prefix announces 1.5 GiB.
+                using var client = new System.Net.Sockets.TcpClient();
+                client.Connect(System.Net.IPAddress.Loopback, host.LocalServerPort);
+                long allocated = GC.GetTotalAllocatedBytes(true);
+                client.GetStream().Write(BitConverter.GetBytes(1536 << 20));
+                client.GetStream().Write(new byte[16]);
+                Assert.False(Pump(() => GC.GetTotalAllocatedBytes(true) - allocated > 1L << 30, 3));
+            }
+            finally { Shutdown(); }
+        }
+
+        [Fact]
         public void EachPeerListsTheOtherUserWithAnAvatarAndFollowsANameChange()
         {
             var host = Peer("Host");
@@ -368,7 +390,7 @@ namespace Tests.CalriNiaServices
         }
 
         /// <summary>Runs the app's frames, forwarding Update/LateUpdate to the peers as CalnoDex forwards them to its services.</summary>
-        private bool Pump(Func<bool> condition) => _app.Session.TickUntil(() =>
+        private bool Pump(Func<bool> condition, double seconds = 15) => _app.Session.TickUntil(() =>
         {
             foreach (var peer in _peers)
             {
@@ -376,7 +398,7 @@ namespace Tests.CalriNiaServices
                 peer.LateUpdate();
             }
             return condition();
-        }, 15);
+        }, seconds);
 
         /// <summary>The guest leaves and the host closes before both shut down, so no connection drops while the services stop.</summary>
         private void Shutdown()

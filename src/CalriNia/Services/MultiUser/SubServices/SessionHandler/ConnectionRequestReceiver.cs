@@ -15,6 +15,7 @@ namespace CalriNia.Services.MultiUser.SubServices.SessionHandler
         private LocalServer _localServer;
         private UserRegistry _userRegistry => Service.UserRegistry;
         private LocalSessionHandler _sessionHandler => (LocalSessionHandler)Service.SessionHandler;
+        private const int RECEIVE_CHUNK_SIZE = 8192;
 
         public override string Name => "ConnectionRequestReceiver";
 
@@ -180,7 +181,8 @@ namespace CalriNia.Services.MultiUser.SubServices.SessionHandler
                 System.Threading.Thread.Sleep(50);
             }
 
-            var bytes = new ArraySegment<byte>(new byte[messageLength]);
+            // the buffer grows with the data actually received, up to the announced length
+            var data = new byte[Math.Min(messageLength, RECEIVE_CHUNK_SIZE)];
             int totalBytesRead = 0;
             while (totalBytesRead < messageLength && !IsExited)
             {
@@ -190,9 +192,13 @@ namespace CalriNia.Services.MultiUser.SubServices.SessionHandler
                     System.Threading.Thread.Sleep(50);
                     continue;
                 }
-                totalBytesRead += _stream.Read(bytes.Array, totalBytesRead, messageLength - totalBytesRead);
+                if (totalBytesRead == data.Length)
+                {
+                    Array.Resize(ref data, (int)Math.Min(messageLength, (long)data.Length * 2));
+                }
+                totalBytesRead += _stream.Read(data, totalBytesRead, data.Length - totalBytesRead);
             }
-            return bytes;
+            return new ArraySegment<byte>(data);
         }
     }
 
