@@ -1,7 +1,8 @@
-// Stand-in for Odin Serializer's Sirenix.Serialization.DeserializationContext: per-call deserialization settings (none needed here).
+// Stand-in for Odin Serializer's Sirenix.Serialization.DeserializationContext: per-call deserialization settings (the type binder).
 namespace Sirenix.Serialization
 {
     public sealed class DeserializationContext
     {
+        public TwoWaySerializationBinder Binder { get; set; } = TwoWaySerializationBinder.Default;
     }
 }

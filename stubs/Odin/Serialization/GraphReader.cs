@@ -13,10 +13,12 @@ namespace Sirenix.Serialization
     {
         readonly Dictionary<int, object> objects = new Dictionary<int, object>();
         readonly IList unityObjects;
+        readonly TwoWaySerializationBinder binder;
 
-        public GraphReader(IList unityObjects = null)
+        public GraphReader(IList unityObjects = null, TwoWaySerializationBinder binder = null)
         {
             this.unityObjects = unityObjects;
+            this.binder = binder ?? TwoWaySerializationBinder.Default;
         }
 
         public object Read(SerializationNode node, Type declaredType)
@@ -39,7 +41,7 @@ namespace Sirenix.Serialization
                         var index = Convert.ToInt32(node.Value, CultureInfo.InvariantCulture);
                         return unityObjects != null && index >= 0 && index < unityObjects.Count ? unityObjects[index] : null;
                     }
-                    return ConvertValue(node.Value, TargetType(node, declaredType));
+                    return ConvertValue(node.Value, TargetType(node, declaredType), binder);
                 case SerializationNodeKind.Sequence:
                     return ReadSequence(node, TargetType(node, declaredType));
                 case SerializationNodeKind.Object:
@@ -48,9 +50,10 @@ namespace Sirenix.Serialization
             throw new InvalidOperationException("Odin serializer: bad node kind " + node.Kind + ".");
         }
 
-        static Type TargetType(SerializationNode node, Type declaredType)
+        /// <summary>The type the binder binds the entry's name to; an entry without a name, or whose name it binds to no type, is read as the declared type.</summary>
+        Type TargetType(SerializationNode node, Type declaredType)
         {
-            var type = node.TypeName != null ? TypeNames.Resolve(node.TypeName) : declaredType ?? typeof(object);
+            var type = (node.TypeName != null ? binder.BindToType(node.TypeName) : null) ?? declaredType ?? typeof(object);
             return Nullable.GetUnderlyingType(type) ?? type;
         }
 
@@ -181,7 +184,7 @@ namespace Sirenix.Serialization
         }
 
         /// <summary>A stored value (typed from binary, text from JSON) as the asked type.</summary>
-        internal static object ConvertValue(object value, Type type)
+        internal static object ConvertValue(object value, Type type, TwoWaySerializationBinder binder)
         {
             if (value == null) return null;
             var inv = CultureInfo.InvariantCulture;
@@ -198,7 +201,7 @@ namespace Sirenix.Serialization
             if (type == typeof(DateTime)) return DateTime.Parse((string)value, inv, DateTimeStyles.RoundtripKind);
             if (type == typeof(DateTimeOffset)) return DateTimeOffset.Parse((string)value, inv, DateTimeStyles.RoundtripKind);
             if (type == typeof(TimeSpan)) return new TimeSpan(Convert.ToInt64(value, inv));
-            if (typeof(Type).IsAssignableFrom(type)) return TypeNames.Resolve((string)value);
+            if (typeof(Type).IsAssignableFrom(type)) return binder.BindToType((string)value);
             if (type == typeof(byte[])) return value is string b64 ? Convert.FromBase64String(b64) : value;
             if (type == typeof(char)) return value is string c ? c[0] : Convert.ToChar(value, inv);
             if (type == typeof(float) && value is string f) return float.Parse(f, NumberStyles.Float, inv);

@@ -50,7 +50,7 @@ namespace Sirenix.Serialization
 
         public static T DeserializeValue<T>(Stream stream, DataFormat format, DeserializationContext context = null)
         {
-            var value = Guard("deserialization of " + typeof(T).Name, () => new GraphReader().Read(ReadRoot(stream, format), typeof(T)));
+            var value = Guard("deserialization of " + typeof(T).Name, () => new GraphReader(null, context?.Binder).Read(ReadRoot(stream, format), typeof(T)));
             return value == null ? default : (T)value;
         }
 
@@ -58,14 +58,14 @@ namespace Sirenix.Serialization
             DeserializationContext context = null)
         {
             using var stream = new MemoryStream(bytes, false);
-            var value = new GraphReader(referencedUnityObjects).Read(ReadRoot(stream, format), typeof(T));
+            var value = new GraphReader(referencedUnityObjects, context?.Binder).Read(ReadRoot(stream, format), typeof(T));
             return value == null ? default : (T)value;
         }
 
         public static object DeserializeValueWeak(byte[] bytes, DataFormat format = DataFormat.Binary, DeserializationContext context = null)
         {
             using var stream = new MemoryStream(bytes, false);
-            return Guard("deserialization", () => new GraphReader().Read(ReadRoot(stream, format), typeof(object)));
+            return Guard("deserialization", () => new GraphReader(null, context?.Binder).Read(ReadRoot(stream, format), typeof(object)));
         }
 
         /// <summary>A deep copy made by a round trip through the binary format.</summary>

@@ -1,3 +1,4 @@
+using System;
 using CalriNia.ARES.GlobalGUI.MultiPanelWindow;
 using CalriNia.ARES.Systems.MultiUser.FileSharing;
 using CalriNia.ARES.Systems.MultiUser.HierarchySync;
@@ -49,6 +50,11 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.CompareTool
         public MultiUserService MultiUserService => _multiUserService;
         private ComparingTool _comparingTool => _comparingToolMediator.ComparingTool;
         private ComparingSelectionModel _selectionModel => _comparingTool.SelectionDataModel;
+
+        /// <summary>
+        ///     Received state is read with it, so the bytes of a peer bind no type but the compare data this tool sends.
+        /// </summary>
+        private static DeserializationContext ReceiveContext => new() { Binder = new CompareDataBinder() };
 
         public override void Initialize()
         {
@@ -233,7 +239,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.CompareTool
             var receivedData =
                 SerializationUtility
                     .DeserializeValue<CompareSynchronizedData>(serializedData,
-                        DataFormat.Binary);
+                        DataFormat.Binary, ReceiveContext);
             if (IsSameRPCSender(receivedData.SenderNetworkId))
             {
                 return;
@@ -330,7 +336,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.CompareTool
         {
             var receivedData =
                 SerializationUtility.DeserializeValue<CompareSynchronizedData>(
-                    serializedData, DataFormat.Binary);
+                    serializedData, DataFormat.Binary, ReceiveContext);
             if (IsSameRPCSender(receivedData.SenderNetworkId))
             {
                 return;
@@ -367,7 +373,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.CompareTool
         {
             var receivedData =
                 SerializationUtility.DeserializeValue<CompareSynchronizedData>(
-                    serializedData, DataFormat.Binary);
+                    serializedData, DataFormat.Binary, ReceiveContext);
             if (IsSameRPCSender(receivedData.SenderNetworkId))
             {
                 return;
@@ -400,7 +406,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.CompareTool
         {
             var receivedData =
                 SerializationUtility.DeserializeValue<CompareSynchronizedData>(
-                    serializedData, DataFormat.Binary);
+                    serializedData, DataFormat.Binary, ReceiveContext);
             if (IsSameRPCSender(receivedData.SenderNetworkId))
             {
                 return;
@@ -433,7 +439,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.CompareTool
         {
             var receivedData =
                 SerializationUtility.DeserializeValue<CompareSynchronizedData>(
-                    serializedData, DataFormat.Binary);
+                    serializedData, DataFormat.Binary, ReceiveContext);
             if (IsSameRPCSender(receivedData.SenderNetworkId))
             {
                 return;
@@ -466,7 +472,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.CompareTool
         {
             var receivedData =
                 SerializationUtility.DeserializeValue<CompareSynchronizedData>(
-                    serializedData, DataFormat.Binary);
+                    serializedData, DataFormat.Binary, ReceiveContext);
             if (IsSameRPCSender(receivedData.SenderNetworkId))
             {
                 return;
@@ -499,7 +505,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.CompareTool
         {
             var receivedData =
                 SerializationUtility.DeserializeValue<CompareSynchronizedData>(
-                    serializedData, DataFormat.Binary);
+                    serializedData, DataFormat.Binary, ReceiveContext);
             if (IsSameRPCSender(receivedData.SenderNetworkId))
             {
                 return;
@@ -551,7 +557,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.CompareTool
         {
             var receivedData =
                 SerializationUtility.DeserializeValue<CompareSynchronizedData>(
-                    serializedData, DataFormat.Binary);
+                    serializedData, DataFormat.Binary, ReceiveContext);
             if (IsSameRPCSender(receivedData.SenderNetworkId))
             {
                 return;
@@ -559,6 +565,22 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.CompareTool
 
             _currentSynchronizedData.CompareBoundPosition = receivedData.CompareBoundPosition;
             _currentSynchronizedData.SynchronisationTransform();
+        }
+
+        /// <summary>
+        ///     Binds the name of the compare data to its type and every other name to none.
+        /// </summary>
+        private sealed class CompareDataBinder : TwoWaySerializationBinder
+        {
+            private static readonly string CompareDataName = Default.BindToName(typeof(CompareSynchronizedData));
+
+            public override string BindToName(Type type, DebugContext debugContext = null) =>
+                Default.BindToName(type, debugContext);
+
+            public override Type BindToType(string typeName, DebugContext debugContext = null) =>
+                ContainsType(typeName) ? typeof(CompareSynchronizedData) : null;
+
+            public override bool ContainsType(string typeName) => typeName == CompareDataName;
         }
     }
 }
