@@ -209,7 +209,7 @@ namespace CalriNia.ARES.Systems.IsarIntegration
 
         private Task ProcessAwsMessage(string message)
         {
-            var strings = message.Split(new[] { "###" }, StringSplitOptions.None);
+            var strings = (message ?? string.Empty).Split(new[] { "###" }, StringSplitOptions.None);
 
             try
             {
