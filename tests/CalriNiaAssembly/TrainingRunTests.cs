@@ -1,10 +1,14 @@
 using System.IO;
 using System.Linq;
+using System.Threading;
 using CalriNia.Assembly.Attachments;
 using CalriNia.Assembly.Core;
 using CalriNia.Assembly.Core.Definitions;
+using CalriNia.Assembly.Recording.Screenshot;
 using CalriNia.Assembly.Scripts.DataBinding.MVVM;
+using Tests.AresShell;
 using Tests.CalriNiaServices;
+using UnityEngine;
 using Xunit;
 
 namespace Tests.CalriNiaAssembly
@@ -45,6 +49,30 @@ namespace Tests.CalriNiaAssembly
             Assert.True(data.AttachmentManager.AreAllAttachablesAttached);
             var workTime = Assert.Single(data.WorkTimeSystem.WorkTimeTracker.GetWorkTimes());
             Assert.Equal("Lever", ((Attachable)workTime.TimeMarker.Step).name);
+        }
+
+        [Fact]
+        public void HoldingTheVideoKey_WritesEveryFrameWholeToTheNamedScreenshot()
+        {
+            Assert.True(_app.AllServicesInitialized, _app.Session.PendingServices());
+            var recorder = UnityEngine.Object.FindObjectOfType<ScreenshotRecorder>(true);
+            Assert.NotNull(recorder);
+            string path = Path.Combine(_app.Root, "VideoFrame.ppm");
+            // A binary PPM of the 1920x1080 capture: "P6\n1920 1080\n255\n" and its RGB24 pixels.
+            long size = "P6\n1920 1080\n255\n".Length + 1920L * 1080 * 3;
+            try
+            {
+                _app.Session.InFrame(() => recorder.CaptureScreenshot(path));
+                Input.SimulateKeyDown(KeyCode.V);
+                _app.Session.Tick(60);
+            }
+            finally
+            {
+                Input.SimulateKeyUp(KeyCode.V);
+                _app.Session.Tick(1);
+            }
+            // The last frame's write ends with the whole image in the file.
+            Assert.True(SpinWait.SpinUntil(() => File.Exists(path) && new FileInfo(path).Length == size, 10000));
         }
     }
 }

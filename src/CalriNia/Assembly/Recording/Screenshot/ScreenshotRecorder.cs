@@ -47,6 +47,7 @@ namespace CalriNia.Assembly.Recording.Screenshot
         private Texture2D _screenShot;
         private bool _captureScreenshot;
         private bool _captureVideo;
+        private readonly object _fileWriteLock = new object();
 
         private bool _doAutoScreenshots;
 
@@ -188,28 +189,33 @@ namespace CalriNia.Assembly.Recording.Screenshot
                     _ => _screenShot.GetRawTextureData()
                 };
 
-                // The worker reads _filename when it runs. If the name is empty, nothing is
-                // written.
+                // The worker writes under the name set when the capture was taken. If the name is
+                // empty, nothing is written. Writes run one at a time, so captures of one name in
+                // consecutive frames replace the file in turn.
+                string filename = _filename;
                 new Thread(delegate ()
                 {
-                    if (string.IsNullOrEmpty(_filename))
+                    if (string.IsNullOrEmpty(filename))
                     {
                         return;
                     }
 
-                    FileStream file = File.Create(_filename);
-
-                    if (fileHeader != null)
+                    lock (_fileWriteLock)
                     {
-                        file.Write(fileHeader, 0, fileHeader.Length);
-                    }
+                        FileStream file = File.Create(filename);
 
-                    file.Write(fileData, 0, fileData.Length);
-                    file.Close();
+                        if (fileHeader != null)
+                        {
+                            file.Write(fileHeader, 0, fileHeader.Length);
+                        }
+
+                        file.Write(fileData, 0, fileData.Length);
+                        file.Close();
+                    }
 
                     if (_enableLogging)
                     {
-                        Debug.Log($"Wrote screenshot {_filename} of size {fileData.Length}");
+                        Debug.Log($"Wrote screenshot {filename} of size {fileData.Length}");
                     }
                 }).Start();
 
