@@ -88,5 +88,31 @@ namespace Tests.CalriNiaServices
                 Environment.SetEnvironmentVariable("AWS_ENDPOINT_URL_S3", null);
             }
         }
+
+        [Fact]
+        public void CloudDirectoryExistsAnswersItsCallbackOnceWithTheValueItReturns()
+        {
+            Assert.True(_app.AllServicesInitialized);
+            using var s3 = new LoopbackS3Server();
+            Environment.SetEnvironmentVariable("AWS_ENDPOINT_URL_S3", s3.Endpoint);
+            var cloud = CalnoDex.GetService<ICalriNiaGeneralCloudService>();
+            Assert.True(cloud.TryGetSubService<ICalriNiaAWSService>(out var aws));
+            try
+            {
+                cloud.PrefilterCustomServices();
+                aws.SetAccessData("ares-bucket", "loopback-access-key", "loopback-secret-key");
+                Assert.True(cloud.TryGetRootDirectory(PreferredCloudBackend.AWS, null, out var root, "Spaces"));
+
+                var answers = new List<bool>();
+                bool exists = Run(root.ExistsAsync((_, answer, _) => answers.Add(answer), null, false));
+                Assert.Equal(new[] { exists }, answers);
+            }
+            finally
+            {
+                // The app starts without access data (the other case sets its own).
+                aws.SetAccessData(null, null, null);
+                Environment.SetEnvironmentVariable("AWS_ENDPOINT_URL_S3", null);
+            }
+        }
     }
 }

@@ -266,6 +266,7 @@ namespace CalriNia.Services.GeneralCloudService
             if (string.IsNullOrEmpty(FullSystemPath))
             {
                 HandleActionInvoke(() => onExist?.Invoke(this, false, parameters), invokeInMainThread);
+                return false;
             }
 
             var exists = await _generalCloudService.ExistsRemoteAsync(this);
