@@ -9,6 +9,7 @@ using _Absorber.AppUI.Builder.Elements.CompoundComponents;
 using _Absorber.AppUI.Builder.Elements.Geojson;
 using _Absorber.AppUI.Components.Field.CompositeFields.AdjustmentScroller;
 using _Absorber.Core.Config;
+using _Absorber.Core.Managers.Privileges;
 using _Absorber.Core.Maps.Features.Network;
 using _Absorber.Core.Network;
 using _Absorber.Core.Services.Camera;
@@ -436,6 +437,45 @@ namespace Tests.AbsorberStart
             Assert.Equal(lat, (double)location["Latitude"]!, 6);
             Assert.Equal(lon, (double)location["Longitude"]!, 6);
             session.Quit();
+        }
+
+        [Fact]
+        public void AClientOfAnotherProcessDeletesTheHostsUnitOnlyWhileTheRoomLetsItEdit()
+        {
+            using var files = ContentFiles();
+            using var host = StartHostProcess(out var port, "-Services", files.BaseUrl + "/Services.json", "-CatalogUrl", files.BaseUrl + "/Catalog");
+            WriteSettings(false, files.BaseUrl + "/Services.json", catalogUrl: files.BaseUrl + "/Catalog", serverPort: port);
+            FreeLauncherPort();
+            var session = global::Absorber.Player.AbsorberStart.Start(new AbsorberStartOptions { RootFolder = _root });
+            ContentManager.LoadContentUri();
+            Assert.True(session.RunUntil(() => SceneTransitionManager.Instance.IsSceneReady() && ActiveMap.IsValidAndLoaded && CamHeightData.Instance.IsSetup),
+                "the client got no map");
+            var unit = PlaceUnit(session, AbsorberUnits.InfantryBlueprint, "Infantry 1");
+            bool Gone() => unit == null || !unit.GetComponent<NetworkObject>().IsSpawned;
+
+            // The launcher sets the room's roles on the host (its gRPC server, the scene's port 9890); the client gets them.
+            var launcher = new Channel("127.0.0.1", 9890, ChannelCredentials.Insecure);
+            var room = new UnityRoomService.UnityRoomServiceClient(launcher);
+            void SetRoom(RoleFlag flags)
+            {
+                var call = room.SetRoomPrivilegesAsync(new SetRoomPrivilegesRequest { Privileges = new RoomPrivilegesFlag { Flag = (int)flags } },
+                    new CallOptions(deadline: DateTime.UtcNow.AddSeconds(20)).WithWaitForReady());
+                Assert.True(session.RunUntil(() => call.ResponseAsync.IsCompleted), "no answer from the host");
+                Assert.Equal(Launcher.Protocol.Result.Ok, call.ResponseAsync.Result.Result);
+                Assert.True(session.RunUntil(() => AbsorberNetworkManager.Instance.Privileges.GetRoomFlags() == flags), "the room's roles did not come");
+            }
+
+            // In a room that lets its users see the map but not edit, the client's delete leaves the host's unit where it is.
+            SetRoom(RoleFlag.Map);
+            MapLocatableManager.Instance.DestroyMapLocatable(unit);
+            Assert.False(session.RunUntil(Gone, 3), "the host despawned the unit for a user who may not edit");
+
+            // With every role back, the same delete takes it away.
+            SetRoom(RoleFlag.AbsorberPrivileges);
+            MapLocatableManager.Instance.DestroyMapLocatable(unit);
+            Assert.True(session.RunUntil(Gone), "the host kept the unit");
+            launcher.ShutdownAsync().Wait();
+            Assert.Equal(0, session.Quit());
         }
     }
 }

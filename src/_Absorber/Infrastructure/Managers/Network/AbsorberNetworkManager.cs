@@ -178,8 +178,9 @@ namespace _Absorber.Infrastructure.Managers.Network {
         }
 
         [Rpc(SendTo.Server)]
-        public void RequestObjectDespawn_ServerRpc(NetworkObjectReference nw) {
-            if (nw.TryGet(out var networkObject))
+        public void RequestObjectDespawn_ServerRpc(NetworkObjectReference nw, RpcParams rpcParams = default) {
+            // Only a sender who may edit (not a spectator) has the object despawned.
+            if (nw.TryGet(out var networkObject) && privilegesBridge.HasPrivilege(rpcParams.Receive.SenderClientId, RoleFlag.EditMode))
                 networkObject.Despawn();
         }
 
