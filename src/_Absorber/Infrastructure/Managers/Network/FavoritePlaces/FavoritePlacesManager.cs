@@ -367,9 +367,12 @@ namespace _Absorber.Infrastructure.Managers.Network.FavoritePlaces
         private void Clear_ServerRpc()
         {
             _sharedLocations.ResetDirty();
+            // Stored entries are deleted too, so a later load does not bring the cleared places
+            // back.
+            foreach (var item in _sharedLocations)
+                _dataStore?.RemoveNetworkItem<NamedLocation>(item.Name.ToString()).Forget();
             _sharedLocations.Clear();
-            // Clearing saves an empty list, which writes nothing. Entries already stored are not
-            // deleted here, so a later load can bring them back.
+            // Clearing then saves an empty list, which writes nothing.
             SavePlaces();
         }
         
