@@ -393,6 +393,10 @@ namespace _Absorber.Infrastructure.Managers.Network.FavoritePlaces
                 
             Logger.Debug(this, $"Found entry {oldLocation} in list, replacing with {newLocation}");
             _sharedLocations.Set(index, newLocation);
+            // Places are stored under their name, so a renamed place's old entry is deleted;
+            // else a later load brings it back beside the new one.
+            if (oldLocation.Name.ToString() != newLocation.Name.ToString())
+                _dataStore?.RemoveNetworkItem<NamedLocation>(oldLocation.Name.ToString()).Forget();
             SavePlaces();
         }
 
