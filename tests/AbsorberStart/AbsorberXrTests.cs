@@ -302,5 +302,32 @@ namespace Tests.AbsorberStart
             Assert.Equal(0, LocationMarkerManager.Instance.networkMarkers.Count);
             Assert.Equal(0, session.Quit());
         }
+
+        [Fact]
+        public void ALabelThatTurnsToTheViewKeepsItsTurnWhileItStandsWhereTheCameraIs()
+        {
+            var session = StartXrWithMap();
+            var camera = Camera.main.transform;
+            var label = new GameObject("Label");
+            label.SetActive(false);
+            SetInspector(label.AddComponent<BillboardTextToTransform>(), "pivotAxis", _Absorber.Core.Jobs.Utility.PivotAxis.None);
+            var turned = Quaternion.Euler(0f, 30f, 0f);
+            label.transform.SetPositionAndRotation(camera.position, turned);
+            label.SetActive(true);
+
+            // Where it stands there is no direction to face, so it keeps the turn it has.
+            for (var frame = 0; frame < 3; frame++)
+            {
+                label.transform.position = camera.position;
+                Engine.Tick();
+            }
+            Assert.True(Quaternion.Angle(turned, label.transform.rotation) < 0.01f, "the label took " + label.transform.rotation);
+
+            // A step in front of the camera, it faces the view again.
+            label.transform.position = camera.position + camera.forward * 2f;
+            Engine.Tick();
+            Assert.True(Quaternion.Angle(Quaternion.LookRotation(camera.forward), label.transform.rotation) < 0.01f, "the label took " + label.transform.rotation);
+            Assert.Equal(0, session.Quit());
+        }
     }
 }

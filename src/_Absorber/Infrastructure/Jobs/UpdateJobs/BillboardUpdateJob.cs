@@ -191,9 +191,13 @@ namespace _Absorber.Infrastructure.Jobs.UpdateJobs
                     }
                 }
 
-                // A near-zero direction has no usable look rotation, so the slot is left
-                // unwritten; that uninitialised value is then applied by SetTransforms.
-                if (toCam.sqrMagnitude < 0.001f) return;
+                // A near-zero direction has no usable look rotation, so the billboard keeps its
+                // current rotation.
+                if (toCam.sqrMagnitude < 0.001f)
+                {
+                    RotationsToSet[index] = transform.rotation;
+                    return;
+                }
 
                 if (shouldLockUp)
                     RotationsToSet[index] = Quaternion.LookRotation(-toCam, CamUp);
