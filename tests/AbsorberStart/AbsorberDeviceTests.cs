@@ -155,6 +155,37 @@ namespace Tests.AbsorberStart
             Assert.Equal(0, session.Quit());
         }
 
+        [Fact]
+        public void TheDevicesNameLabelOnAClientOfAnotherProcessWaitsForTheIdentificationWithoutFaults()
+        {
+            var telemetry = FreeUdpPort();
+            var port = PlayerProcess.FreePort();
+            WriteSettings(isHost: true, serverPort: port, telemetryPort: telemetry, root: _root + "-host");
+            using var host = HostReady(new PlayerProcess(_root + "-host"));
+            WriteSettings(isHost: false, serverPort: port, telemetryPort: FreeUdpPort());
+            var session = global::Absorber.Player.AbsorberStart.Start(new AbsorberStartOptions { RootFolder = _root });
+            Assert.True(session.RunUntil(() => session.NetworkManager.IsConnectedClient), "the client did not join");
+            using var drone = new UdpClient(AddressFamily.InterNetwork);
+            Assert.True(session.RunUntil(() =>
+            {
+                Send(drone, telemetry, new Identification { SensorType = SensorType.Quadrotor, Name = "Drone 1" }, new Position { Latitude = 32.05, Longitude = 34.85 });
+                return Device("3:12") != null;
+            }), "the host's device did not come");
+
+            // The drone's messages reach the host only: the client's device has no identification, and its label keeps its text.
+            var label = new UnityEngine.GameObject("Name");
+            label.SetActive(false);
+            label.transform.SetParent(Device("3:12").transform, false);
+            var text = label.AddComponent<TMPro.TextMeshPro>();
+            text.text = "3:12";
+            label.AddComponent<_Absorber.App.Components.UI.Legacy.SetTextToDeviceId>();
+            label.SetActive(true);
+            for (var frame = 0; frame < 5; frame++) UnityEngine.Engine.Tick();
+            Assert.Equal("3:12", text.text);
+            Assert.DoesNotContain(Faults(), fault => fault.Contains("SetTextToDeviceId"));
+            Assert.Equal(0, session.Quit());
+        }
+
         /// <summary>The ok button of the XR question the app shows.</summary>
         static MrtkCheckboxButtonLink OkButton() => UnityEngine.GameObject.Find("PopupArea")?.GetComponentsInChildren<MrtkCheckboxButtonLink>()
             .FirstOrDefault(b => b.name == "okButton" && b.gameObject.activeInHierarchy);

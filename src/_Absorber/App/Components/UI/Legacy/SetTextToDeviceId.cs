@@ -19,11 +19,14 @@ namespace _Absorber.App.Components.UI.Legacy
         }
 
         /// <summary>
-        /// Refreshed every frame from the latest Identification message.
+        /// Refreshed every frame from the latest Identification message; until one arrives, the
+        /// text is left as it was.
         /// </summary>
         private void Update()
         {
-            var messageData = _device.DeviceData.CurrentMessageDictionary[MessageId.OsprotoIdentification] as global::Absorber.Protocol.Identification;
+            if (!_device.DeviceData.CurrentMessageDictionary.TryGetValue(MessageId.OsprotoIdentification, out var message))
+                return;
+            var messageData = message as global::Absorber.Protocol.Identification;
             // An empty name falls back to the device id.
             _textMesh.text = messageData.Name == "" ? _device.DeviceId : messageData.Name;
         }
