@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using _Absorber.App.Components.Virtual.Keyboard;
 using _Absorber.Core.Languages;
 using Microsoft.MixedReality.Toolkit.UI;
@@ -7,9 +8,10 @@ using UnityEngine;
 namespace Absorber.Player
 {
     /// <summary>
-    /// The start scene's virtual keyboard (006) with the keyboard prefab it spawns for the scene's fields (its asset is not in
-    /// the repo; the plainest layout is built here): the full keyboard (digits, English letters, '.', '-', space; no
-    /// validation) with shift, backspace, delete, enter and escape.
+    /// The start scene's virtual keyboard (006) with the keyboard prefabs it spawns for the scene's fields (their assets are not
+    /// in the repo; the plainest layouts are built here): the full keyboard (digits, English letters, '.', '-', space; no
+    /// validation) with shift, backspace, delete, enter and escape, and the numpad (digits, '.', '-') that a field with a
+    /// keyboard of its own opens, with backspace, delete, enter and escape.
     /// </summary>
     internal static class AbsorberVirtualKeyboard
     {
@@ -23,9 +25,12 @@ namespace Absorber.Player
             var full = Keyboard("Keyboard_Full", KeyboardLayouts.Full, new InputFieldValidationNone(), keys,
                 KeyFunction.Shift, KeyFunction.Backspace, KeyFunction.Delete, KeyFunction.Enter, KeyFunction.Escape);
 
+            var numpad = Keyboard("Keyboard_Numpad", KeyboardLayouts.Keyboard_Numpad, new InputFieldValidationNone(), keys.Where(key => !char.IsLetter(key[0]) && key != " ").ToList(),
+                KeyFunction.Backspace, KeyFunction.Delete, KeyFunction.Enter, KeyFunction.Escape);
+
             var keyboard = new GameObject("VirtualKeyboard");
             keyboard.SetActive(false);
-            AbsorberScenes.Set(keyboard.AddComponent<VirtualKeyboard>(), "_keyboardReferences", new[] { Reference(full) });
+            AbsorberScenes.Set(keyboard.AddComponent<VirtualKeyboard>(), "_keyboardReferences", new[] { Reference(full), Reference(numpad) });
             keyboard.SetActive(true);
         }
 

@@ -153,6 +153,30 @@ namespace Tests.AbsorberStart
         }
 
         [Fact]
+        public void AFieldWithANumpadOfItsOwnOpensThatNumpadWhenPokedAndTypesOnIt()
+        {
+            var session = StartXr();
+            for (var frame = 0; frame < 5; frame++) Engine.Tick();
+            // A field that comes with its own numpad, and so has no layout of its own.
+            var numpad = new GameObject("AltitudeNumpad");
+            numpad.SetActive(false);
+            var own = numpad.AddComponent<VirtualKeyboardInstance>();
+            own.KeyboardLayout = KeyboardLayouts.Keyboard_Numpad;
+            own.InputValidator = new InputFieldValidationNone();
+            var field = new GameObject("Altitude").AddComponent<VirtualInputField>();
+            SetInspector(field, "_openKeyboardEvent", true);
+            field.HasDedicatedKeyboard = true;
+            field.dedicatedKeyboard = own;
+
+            field.OnPointerDown(new PointerEventData(EventSystem.current));
+            Assert.Same(own, VirtualKeyboard.Instance.ActiveKeyboard);
+            Assert.True(numpad.activeSelf);
+            VirtualKeyboard.Instance.PressKey(new ButtonData { Value = "5", ShiftValue = "5" });
+            Assert.Equal("5", field.text);
+            Assert.Equal(0, session.Quit());
+        }
+
+        [Fact]
         public void TheMapsInputBindingsComeBackOnOnceTheLobbyTheUserTypedInHasSteppedAside()
         {
             var session = StartXr(s => s["HideDebugGUI"] = false);

@@ -135,13 +135,11 @@ namespace _Absorber.App.Components.Virtual.Keyboard
         }
 
         /// <summary>
-        /// Throws if the field's layout has no spawned instance, for example when its prefab
-        /// reference was null in Awake.
+        /// Shows the layout SwapKeyboardLayout picked. Throws if that layout has no spawned
+        /// instance, for example when its prefab reference was null in Awake.
         /// </summary>
         private void ShowKeyboard(VirtualInputField inputField)
         {
-            _currentKeyboardLayout = inputField.layout;
-
             // Rewiring only happens when switching keyboards; reopening the same one just reshows
             // and repositions it.
             if (ActiveKeyboard != _keyboardInstances[_currentKeyboardLayout].Item1)
