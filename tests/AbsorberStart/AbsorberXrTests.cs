@@ -329,5 +329,31 @@ namespace Tests.AbsorberStart
             Assert.True(Quaternion.Angle(Quaternion.LookRotation(camera.forward), label.transform.rotation) < 0.01f, "the label took " + label.transform.rotation);
             Assert.Equal(0, session.Quit());
         }
+
+        [Fact]
+        public void TheMapsFourWeatherPanelsStandAtTheEdgesOfTheMap()
+        {
+            var session = StartXrWithMap();
+            var prefab = Engine.CreatePrefab("WeatherDisplay");
+            prefab.AddComponent<WeatherDisplayData>();
+            var panels = new GameObject("LocalWeather");
+            panels.SetActive(false);
+            panels.transform.SetParent(ActiveMap.Current.transform, false);
+            var manager = panels.AddComponent<LocalWeatherDisplayManager>();
+            SetInspector(manager, "weatherDisplay", prefab);
+            panels.SetActive(true);
+            for (var frame = 0; frame < 3; frame++) Engine.Tick();
+
+            // One panel by each edge of the map's box, 0.16 above its base, set 0.01 out and 0.01 along the edge.
+            Assert.DoesNotContain(Faults(), fault => fault.Contains(nameof(LocalWeatherDisplayManager)));
+            var half = ActiveMap.Current.GetComponent<BoxCollider>().size / 2;
+            var shown = panels.GetComponentsInChildren<WeatherDisplayData>().Select(p => p.transform.localPosition).ToArray();
+            Assert.Equal(new[]
+            {
+                new Vector3(half.x + 0.01f, 0.16f, -half.z + 0.01f), new Vector3(-half.x + 0.01f, 0.16f, -half.z - 0.01f),
+                new Vector3(-half.x - 0.01f, 0.16f, half.z - 0.01f), new Vector3(half.x - 0.01f, 0.16f, half.z + 0.01f)
+            }, shown);
+            Assert.Equal(0, session.Quit());
+        }
     }
 }

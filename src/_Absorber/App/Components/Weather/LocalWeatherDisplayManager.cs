@@ -39,6 +39,9 @@ namespace _Absorber.App.Components.Weather
 
         private void Start()
         {
+            mapCollider = ActiveMap.Current.GetComponent<BoxCollider>();
+            for (var i = 0; i < 4; i++)
+                displays.Add(Instantiate(weatherDisplay, transform).GetComponent<WeatherDisplayData>());
             StartAsync(destroyCancellationToken).Forget();
         }
 
