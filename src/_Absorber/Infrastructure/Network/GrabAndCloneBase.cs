@@ -99,6 +99,11 @@ namespace _Absorber.Infrastructure.Network
 
         private UniversalMapLocatable _currentLocatable;
 
+        /// <summary>
+        /// Raised with the built object once the server has built a clone for this item.
+        /// </summary>
+        protected event Action<NetworkObjectReference> LocatableBuilt;
+
         private LocationAuthority _defaultAuthority;
         
         private AddressableContentLoader _loader;
@@ -394,14 +399,15 @@ namespace _Absorber.Infrastructure.Network
                 }
             }
 
-            // Runs on both the placed and the out-of-bounds path so the next grab starts without a
-            // current locatable.
+            // Runs on both the placed and the out-of-bounds path so the next grab, or a release
+            // with no grab of its own, starts without a current locatable or an earlier build.
             ClearGrabbedItem();
         }
 
         private void ClearGrabbedItem()
         {
             _currentLocatable = null;
+            _locatableBuiltSource = null;
             
             ResetVisuals();
             
@@ -464,6 +470,7 @@ namespace _Absorber.Infrastructure.Network
             }
 
             _locatableBuiltSource.TrySetResult(networkObjectReference);
+            LocatableBuilt?.Invoke(networkObjectReference);
         }
 
         private async UniTask<bool> GetMapLocatable()

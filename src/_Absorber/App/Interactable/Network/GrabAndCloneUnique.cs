@@ -42,6 +42,7 @@ namespace _Absorber.App.Interactable.Network
                         .SetCancelButton("No")
                         .SetOkButton("Yes")
                         .PerformOnOk(OnOk);
+            LocatableBuilt += OnObjectSpawned;
         }
 
         private void OnOk()
