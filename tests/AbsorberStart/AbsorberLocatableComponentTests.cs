@@ -26,6 +26,7 @@ using _Absorber.Infrastructure.Managers.MapLocatables.Factory.Abstract;
 using _Absorber.Infrastructure.Managers.MapLocatables.Locatable;
 using _Absorber.Infrastructure.Managers.MapLocatables.Match;
 using _Absorber.Infrastructure.Managers.MapLocatables.Service;
+using _Absorber.Infrastructure.Managers.Network.MapLocatable;
 using _Absorber.Infrastructure.Network;
 using _Absorber.MRTK2App.UI.Popup.Handler;
 using Absorber.Player;
@@ -255,5 +256,29 @@ namespace Tests.AbsorberStart
             Assert.Equal(0, session.Quit());
         }
 
+        [Fact]
+        public void OpenedWhileTheUnitsPovWindowIsSharedOpenWithNoViewChosenTheAssetMenuShowsItsWindowInFirstPerson()
+        {
+            using var files = ContentFiles();
+            var session = StartXrWithMap(files: files);
+            var unit = PlaceUnit(session, AbsorberUnits.InfantryBlueprint, "Infantry 1");
+            // Another member of the session has the unit's POV window open; no view has been chosen yet.
+            unit.GetOrCreateMapLocatableCachedValue<VideoWindowState>().LastKnownValue =
+                new VideoWindowState { videoWindowOpen = true, instanceGuid = unit.InstanceGuid };
+
+            // Held for more than a second, the unit opens its menu, whose video window opens at once on the first-person view.
+            var manipulator = unit.RenderContainer.GetComponent<ObjectManipulator>();
+            var hand = new GameObject("Hand").AddComponent<SpherePointer>();
+            hand.transform.position = unit.ChaserTarget.transform.position;
+            manipulator.OnPointerDown(Grab(hand));
+            Advance(2f, 0.1f);
+            Assert.True(session.RunUntil(() => unit.UIContainer.GetComponentInChildren<SingleAssetMenu>() != null), "the asset menu did not open");
+            manipulator.OnPointerUp(Grab(hand));
+            var window = unit.UIContainer.GetComponentInChildren<SingleAssetMenu>().VideoWindow.transform.Find("WindowHolder");
+            Assert.True(window.gameObject.activeSelf);
+            Assert.True(window.Find("FirstPerson").GetComponent<MrtkCheckboxButtonLink>().IsToggled, "no view was switched on");
+            Assert.True(window.Find("PovScreen").gameObject.activeSelf);
+            Assert.Equal(0, session.Quit());
+        }
     }
 }

@@ -206,14 +206,16 @@ namespace _Absorber.App.UI.VideoWindow
             }
 
             // The cached values are applied once before subscribing, so the current shared state
-            // is shown straight away. Later changes then arrive through the events.
+            // is shown straight away. Later changes then arrive through the events. The view state
+            // is followed before the menu state is applied, since opening the window with no view
+            // chosen picks one by writing the view state.
             InitializePointOfView();
             MatchRotationData(_currentRotation.LastKnownValue);
             ChangeViewStateReceived(_currentState.LastKnownValue);
+            _currentState.OnValueChanged += ChangeViewStateReceived;
             MatchMenuState(_currentMenuState.LastKnownValue);
             
             _currentData.OnValueChanged += SetStreamInformation;
-            _currentState.OnValueChanged += ChangeViewStateReceived;
             _currentRotation.OnValueChanged += MatchRotationData;
             _currentMenuState.OnValueChanged += MatchMenuState;
             
