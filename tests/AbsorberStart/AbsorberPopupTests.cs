@@ -1,6 +1,9 @@
 using System.Linq;
+using _Absorber.Core.Config;
+using _Absorber.Core.Events.AbsorberUI;
 using _Absorber.Core.Popup;
 using _Absorber.Infrastructure.Popup;
+using _Absorber.MRTK2App.UI.Popup;
 using _Absorber.MRTK2App.UI.Popup.Handler;
 using TMPro;
 using UnityEngine;
@@ -39,6 +42,26 @@ namespace Tests.AbsorberStart
             // The app closes every popup from inside a frame (as on the switch to UI-client mode).
             Engine.MainThreadContext.Post(_ => PopupExtensions.CloseAllPopups(), null);
             Assert.True(session.RunUntil(() => !notice.IsShowing && !question.IsShowing && area.childCount == 0), "the popups stayed open");
+            Assert.Equal(0, session.Quit());
+        }
+
+        [Fact]
+        public void TheXrPopupsArePutAwayWhileTheClientModeIsUsableAndComeBackWhenItLeavesIt()
+        {
+            var session = StartHostWithMap();
+            var creator = Object.FindObjectOfType<MRTKPopupCreator>().gameObject;
+
+            // The client mode turns usable: the XR popup creator is put away.
+            AbsorberUIEventHandler.Instance.InvokeEvent(EventUIType.ClientModeChanged, ApplicationMode.XRClient | ApplicationMode.Usable);
+            Assert.True(session.RunUntil(() => !creator.activeSelf), "the popup creator stayed");
+
+            // Back in the plain XR mode, it comes back and shows a popup asked for.
+            AbsorberUIEventHandler.Instance.InvokeEvent(EventUIType.ClientModeChanged, ApplicationMode.XRClient);
+            Assert.True(session.RunUntil(() => creator.activeSelf), "the popup creator did not come back");
+            var notice = new MessagePopup { Content = "Map loaded" };
+            notice.Show();
+            Assert.True(session.RunUntil(() => notice.IsShowing), "the popup did not open");
+            Assert.Single(creator.GetComponentsInChildren<MessagePopupMRTKHandler>());
             Assert.Equal(0, session.Quit());
         }
     }

@@ -30,18 +30,24 @@ namespace _Absorber.MRTK2App.UI.Popup
         {
             base.Awake();
             TryGetComponent(out EventTrigger);
+            // ClientModeStateManager.Instance has to exist before this object wakes. The handler
+            // stays attached while the object is deactivated, so it can activate it again.
+            ClientModeStateManager.Instance.ClientModeChanged += OnModeChanged;
         }
 
         protected override void OnEnable()
         {
             base.OnEnable();
-            // ClientModeStateManager.Instance has to exist before this object is enabled.
-            ClientModeStateManager.Instance.ClientModeChanged += OnModeChanged;
         }
 
         protected override void OnDisable()
         {
             base.OnDisable();
+        }
+
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
             ClientModeStateManager.Instance.ClientModeChanged -= OnModeChanged;
         }
 
