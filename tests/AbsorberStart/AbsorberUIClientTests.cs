@@ -439,6 +439,28 @@ namespace Tests.AbsorberStart
         }
 
         [Fact]
+        public void TheTopBars2D3DSwitchFollowsTheViewTiltedByARightDrag()
+        {
+            using var files = ContentFiles();
+            var (session, root) = StartUiOnTheMap(files);
+            var view = root.Q("CameraOrientation").Q<SwitchElement>();
+            Assert.False(view.IsOn);
+
+            // A right drag upwards over the map tilts the top-down view into perspective: the switch shows 3D.
+            var receiver = ActiveMap.EventReceiver;
+            var drag = new PointerEventData(EventSystem.current)
+            {
+                button = PointerEventData.InputButton.Right, position = new Vector2(Screen.width / 2f, Screen.height / 2f), delta = new Vector2(0, 300)
+            };
+            ((IBeginDragHandler)receiver).OnBeginDrag(drag);
+            ((IDragHandler)receiver).OnDrag(drag);
+            ((IEndDragHandler)receiver).OnEndDrag(drag);
+            Assert.True(session.RunUntil(() => !Camera.main.orthographic, 5), "the view stayed top-down");
+            Assert.True(session.RunUntil(() => view.IsOn, 5), "the switch stayed on 2D");
+            Assert.Equal(0, session.Quit());
+        }
+
+        [Fact]
         public void TheLayersTreeRowsSwitchTheSharedRenderLayersAndFollowThem()
         {
             using var files = ContentFiles();

@@ -45,7 +45,7 @@ namespace _Absorber.AppUI.Controllers.Topbar
 			base.Bind();
 
 			// Grab the event listener to handle the event for switching between orthographic and non-orthographic
-			if (MonoBehaviourSingleton<AbsorberUIEventHandler>.IsBuilt) MonoBehaviourSingleton<AbsorberUIEventHandler>.Instance.SubscribeToEvent(EventUIType.TagFPSStatusChanged, UpdateOrthoState);
+			if (MonoBehaviourSingleton<AbsorberUIEventHandler>.IsBuilt) MonoBehaviourSingleton<AbsorberUIEventHandler>.Instance.SubscribeToEvent(EventUIType.CHANGE_CAMERA_VIEW, UpdateOrthoState);
 		}
 
 		public override void Unbind()
@@ -53,7 +53,7 @@ namespace _Absorber.AppUI.Controllers.Topbar
 			base.Unbind();
 
 			// Grab the event listener to handle the event for switching between orthographic and non-orthographic
-			if (MonoBehaviourSingleton<AbsorberUIEventHandler>.IsBuilt) MonoBehaviourSingleton<AbsorberUIEventHandler>.Instance.UnsubscribeToEvent(EventUIType.TagFPSStatusChanged, UpdateOrthoState);
+			if (MonoBehaviourSingleton<AbsorberUIEventHandler>.IsBuilt) MonoBehaviourSingleton<AbsorberUIEventHandler>.Instance.UnsubscribeToEvent(EventUIType.CHANGE_CAMERA_VIEW, UpdateOrthoState);
 		}
 
 		/// <summary>
