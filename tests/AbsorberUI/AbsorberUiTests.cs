@@ -1,4 +1,7 @@
+using _Absorber.AppUI.Builder.Elements.Locale;
+using _Absorber.AppUI.Components.Feedbacks.Label.TimeLabels;
 using _Absorber.AppUI.Components.Property.UserPreference;
+using _Absorber.AppUI.Utility.Element;
 using Xunit;
 
 namespace Tests.AbsorberUI
@@ -19,6 +22,13 @@ namespace Tests.AbsorberUI
 
             ints.SetPreference(UserPreferenceIntKey.AssetPalletIndex, 5);
             Assert.Equal(5, ints.GetPreference(UserPreferenceIntKey.AssetPalletIndex, 7));
+        }
+
+        [Fact]
+        public void AnElapsedTimeLabelWithItsDefaultFormatShowsZeroWithoutAStopwatch()
+        {
+            var label = new LocalizedLabel().WithManipulator(new DateTimeDeltaManipulator { Stopwatch = null });
+            Assert.Equal("00:00:00", label.LocalizedText.Arguments[0]);
         }
     }
 }

@@ -26,6 +26,15 @@ namespace _Absorber.AppUI.Components.Feedbacks.Label.TimeLabels
 
         #endregion
 
+        #region Constructors
+
+        /// <summary>
+        /// The inherited default "D" is a date format, not a time-span one; "c" is TimeSpan's own.
+        /// </summary>
+        public DateTimeDeltaManipulator() => Format = "c";
+
+        #endregion
+
         #region Properties
 
         protected override LocalizedString TemplateString { get; } = Locale_Dynamic.DateTimeDelta;

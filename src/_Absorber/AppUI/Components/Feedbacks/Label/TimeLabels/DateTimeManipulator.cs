@@ -13,7 +13,7 @@ namespace _Absorber.AppUI.Components.Feedbacks.Label.TimeLabels
         #region Backing Fields
 
         /// <summary>
-        /// Default "D"; subclasses interpret it as a DateTime or TimeSpan format.
+        /// Default "D", a DateTime format; a subclass that formats a TimeSpan sets its own default.
         /// </summary>
         private string _format = "D";
 
