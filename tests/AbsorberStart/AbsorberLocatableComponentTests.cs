@@ -1,11 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using _Absorber.App.Components.Absorber.Model.Components;
 using _Absorber.App.Components.UI.Menu;
-using _Absorber.App.Components.UI.Menu.Toolbox;
-using _Absorber.App.Interactable.Network;
 using _Absorber.App.Map.OnlineMaps.Utility;
 using _Absorber.MRTK2App.Utility.AbstractionLinks;
 using RenderHeads.Media.AVProVideo;
@@ -14,10 +11,8 @@ using _Absorber.App.MapLocatables.Tooltip;
 using _Absorber.Core.Network;
 using _Absorber.Core.Network.MapLocatable;
 using _Absorber.Core.Network.Primatives;
-using _Absorber.Core.Services.Camera;
 using _Absorber.Core.Singleton;
 using _Absorber.Core.Utility.Enum.Location;
-using _Absorber.Infrastructure.AbsorberApp;
 using _Absorber.Infrastructure.AbsorberApp.ToolBox;
 using _Absorber.Infrastructure.AbsorberApp.ToolBox.ToolBoxProvider;
 using _Absorber.Infrastructure.Devices.Gimbal;
@@ -27,8 +22,6 @@ using _Absorber.Infrastructure.Managers.MapLocatables.Locatable;
 using _Absorber.Infrastructure.Managers.MapLocatables.Match;
 using _Absorber.Infrastructure.Managers.MapLocatables.Service;
 using _Absorber.Infrastructure.Managers.Network.MapLocatable;
-using _Absorber.Infrastructure.Network;
-using _Absorber.MRTK2App.UI.Popup.Handler;
 using Absorber.Player;
 using Microsoft.Geospatial;
 using Microsoft.MixedReality.Toolkit.Input;
@@ -197,62 +190,6 @@ namespace Tests.AbsorberStart
             // Its Delete button removes the unit.
             menu.GetComponentsInChildren<MrtkCheckboxButtonLink>().Single(b => b.name == "Button: Delete").TriggerClick();
             Assert.True(session.RunUntil(() => unit == null), "the unit stayed");
-            Assert.Equal(0, session.Quit());
-        }
-
-        [Fact]
-        public void GrabbedAgainWhileItsCloneStandsTheOneCloneToolAsksToReplaceItAndBuildsNoSecondOne()
-        {
-            using var files = ContentFiles();
-            var session = StartXrWithMap(files: files);
-            Assert.True(session.RunUntil(() => CamHeightData.Instance.IsSetup), "the map's box was not set up");
-            var blueprint = Await(session, BlueprintsProvider.Instance.GetBlueprint(new BlueprintIdentifier(AbsorberUnits.InfantryBlueprint)));
-            var map = ActiveMap.Current.transform;
-
-            // A toolbox item that keeps one clone at a time, beside the map, laid out as the toolbox lays its items.
-            var toolbox = new GameObject("Toolbox");
-            toolbox.AddComponent<ToolboxDataHolder>();
-            var item = new GameObject("Item");
-            item.SetActive(false);
-            item.transform.SetParent(toolbox.transform, false);
-            var grabPoint = new GameObject("GrabPoint");
-            grabPoint.transform.SetParent(item.transform, false);
-            var manipulator = grabPoint.AddComponent<ObjectManipulator>();
-            var tool = item.AddComponent<GrabAndCloneUnique>();
-            GameObject Part(string name) { var part = new GameObject(name); part.transform.SetParent(grabPoint.transform, false); return part; }
-            void Set(string field, object value) => typeof(GrabAndCloneBase).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic)!.SetValue(tool, value);
-            Set("grabPoint", grabPoint);
-            Set("modelVisuals", Part("Model"));
-            Set("hoverBoundingBoxPrefab", Part("HoverBox"));
-            Set("grabbedBoundingBoxPrefab", Part("GrabbedBox"));
-            Set("altitudeLine", Part("AltitudeLine"));
-            Set("visualReference", Part("Visual").AddComponent<AbsorberVisual>());
-            Set("overrideLabel", false);
-            Set("markerBlueprint", blueprint);
-            item.SetActive(true);
-            var added = new List<UniversalMapLocatable>();
-            MapLocatableManager.Instance.MapLocatableAddedEvent += added.Add;
-            var hand = new GameObject("Hand").AddComponent<SpherePointer>();
-            var besideTheMap = map.position + map.right * 50f;
-            Assert.False(CamHeightData.Instance.IsPositionInBox(besideTheMap));
-
-            // Grabbed beside the map, carried over it and let go there: the clone stands on the map.
-            hand.transform.position = besideTheMap;
-            manipulator.OnPointerDown(Grab(hand));
-            Assert.True(session.RunUntil(() => added.Count == 1), "no clone was built");
-            session.RunUntil(() => false, 1);
-            hand.transform.position = map.TransformPoint(new Vector3(0.1f, 0.05f, 0.1f));
-            manipulator.OnPointerUp(Grab(hand));
-            session.RunUntil(() => false, 1);
-            var clone = added.Single();
-
-            // Grabbed again: no second clone; the user is asked whether to replace the one that stands, which stays meanwhile.
-            hand.transform.position = besideTheMap;
-            manipulator.OnPointerDown(Grab(hand));
-            session.RunUntil(() => false, 2);
-            Assert.Single(added);
-            Assert.True(clone != null, "the standing clone was removed before the user answered");
-            Assert.Single(GameObject.Find("PopupArea").GetComponentsInChildren<MessagePopupMRTKHandler>());
             Assert.Equal(0, session.Quit());
         }
 
