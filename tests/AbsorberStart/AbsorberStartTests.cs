@@ -75,7 +75,7 @@ namespace Tests.AbsorberStart
         /// with the player's host flag).</summary>
         void WriteSettings(bool isHost, string servicesUrl = "http://127.0.0.1:6062/Services.json", int telemetryPort = 12345,
             string catalogUrl = "http://127.0.0.1:6062/Catalog", string fileServerPath = "http://127.0.0.1:6062",
-            string geoServerPath = "http://127.0.0.1:8080", int serverPort = 7777, string root = null, string minLogLevel = "Information")
+            string geoServerPath = "http://127.0.0.1:8080", int serverPort = 7777, string root = null, string minLogLevel = "Information", string serverIp = "127.0.0.1")
         {
             var settings = new JObject
             {
@@ -84,7 +84,7 @@ namespace Tests.AbsorberStart
                 ["PlayerSettings"] = new JObject { ["PlayerName"] = "User", ["IsHost"] = isHost, ["HololensBitRate"] = 30000, ["HololensVideoCodec"] = "H265", ["AudioPort"] = 1234 },
                 ["ServerSettings"] = new JObject
                 {
-                    ["ServerIP"] = "127.0.0.1", ["ServerPort"] = serverPort, ["SimulationIP"] = "127.0.0.1", ["ForceOffline"] = false,
+                    ["ServerIP"] = serverIp, ["ServerPort"] = serverPort, ["SimulationIP"] = "127.0.0.1", ["ForceOffline"] = false,
                     ["IMessageListenPort"] = telemetryPort, ["IMessageRequestPort"] = 81, ["HttpTimeOutSeconds"] = 10
                 },
                 ["ShareableSettings"] = new JObject

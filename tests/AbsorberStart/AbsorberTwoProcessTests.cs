@@ -443,8 +443,10 @@ namespace Tests.AbsorberStart
         public void AClientOfAnotherProcessDeletesTheHostsUnitOnlyWhileTheRoomLetsItEdit()
         {
             using var files = ContentFiles();
-            using var host = StartHostProcess(out var port, "-Services", files.BaseUrl + "/Services.json", "-CatalogUrl", files.BaseUrl + "/Catalog");
-            WriteSettings(false, files.BaseUrl + "/Services.json", catalogUrl: files.BaseUrl + "/Catalog", serverPort: port);
+            // The host serves on an address of its own, so that its launcher server, not one left on 9890 by an earlier start in
+            // this process, answers the launcher.
+            using var host = StartHostProcess(out var port, "-ServerIp", "127.0.0.2", "-Services", files.BaseUrl + "/Services.json", "-CatalogUrl", files.BaseUrl + "/Catalog");
+            WriteSettings(false, files.BaseUrl + "/Services.json", catalogUrl: files.BaseUrl + "/Catalog", serverPort: port, serverIp: "127.0.0.2");
             FreeLauncherPort();
             var session = global::Absorber.Player.AbsorberStart.Start(new AbsorberStartOptions { RootFolder = _root });
             ContentManager.LoadContentUri();
@@ -454,7 +456,7 @@ namespace Tests.AbsorberStart
             bool Gone() => unit == null || !unit.GetComponent<NetworkObject>().IsSpawned;
 
             // The launcher sets the room's roles on the host (its gRPC server, the scene's port 9890); the client gets them.
-            var launcher = new Channel("127.0.0.1", 9890, ChannelCredentials.Insecure);
+            var launcher = new Channel("127.0.0.2", 9890, ChannelCredentials.Insecure);
             var room = new UnityRoomService.UnityRoomServiceClient(launcher);
             void SetRoom(RoleFlag flags)
             {
