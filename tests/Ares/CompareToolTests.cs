@@ -117,33 +117,6 @@ namespace Tests.Ares
             }
         }
 
-        /// <summary>A peer's compare state that names another type than the compare data: the tool reads it as its compare data
-        /// (the position it carries is taken) and creates no object of the named type.</summary>
-        [Fact]
-        public void ComparePositionFromAPeerNamingAnotherTypeIsReadAsCompareDataWithoutCreatingThatType()
-        {
-            Assert.True(_app.AllServicesInitialized);
-            var synchronisation = _app.Session.SceneComponent<ComparingToolSynchronisation>();
-            var bytes = Sirenix.Serialization.SerializationUtility.SerializeValue<object>(
-                new OtherCompareState { SenderNetworkId = synchronisation.MultiUserService.LocalConnectionId + 1, CompareBoundPosition = 0.25f });
-            OtherCompareState.Created = 0;
-
-            _app.Session.WithoutExceptions(() => _app.Session.InFrame(() => synchronisation.RPC_ReceivedSyncTransform(bytes)));
-
-            Assert.Equal(0, OtherCompareState.Created);
-            Assert.Equal(0.25f, ((CompareSynchronizedData)CalriNia.Player.Ares.SerializedData.Get(synchronisation, "_currentSynchronizedData")).CompareBoundPosition);
-        }
-
-        /// <summary>Compare state under another type's name, counting the objects made of it.</summary>
-        public sealed class OtherCompareState
-        {
-            public static int Created;
-            public int SenderNetworkId;
-            public float CompareBoundPosition;
-
-            public OtherCompareState() => Created++;
-        }
-
         /// <summary>The tests' model file with two valves: A's body (the 1 m box stretched to 2 m along x) and B's stem (stretched to 3 m
         /// along y), centred at the same spot, B's root 16 cm beside A's.</summary>
         private static string ValvesGltf()

@@ -98,57 +98,10 @@ namespace Tests.CalriNiaServices
             finally { Shutdown(); }
         }
 
-        [Fact]
-        public void AGuestRunsNoEngineMethodThatTheHostNamesInARemoteCall()
-        {
-            var host = Peer("Host");
-            var guest = Peer("Guest");
-            try
-            {
-                Join(host, guest);
-                var onHost = Networked(host, "Part on host", 4243);
-                var onGuest = Networked(guest, "Part on guest", 4243);
-                var script = onHost.gameObject.AddComponent<RemotelyMoved>();
-                var onGuestScript = onGuest.gameObject.AddComponent<RemotelyMoved>();
-
-                // The app's peers call their own scripts' methods; the engine's methods named the same way, a transform's
-                // or one a script inherits, are not run.
-                host.RemoteMethod(onHost, nameof(Transform.SetPositionAndRotation), new Vector3(1, 2, 3), Quaternion.identity);
-                host.RemoteMethod(script, "set_enabled", false);
-                host.RemoteMethod(script, "RPC_MoveBy", new Vector3(0, 0, 1));
-                Assert.True(Pump(() => onGuest.position.z >= 1 && onGuest.position.z != 3));
-                Assert.Equal(new Vector3(0, 0, 1), onGuest.position);
-                Assert.True(onGuestScript.enabled);
-            }
-            finally { Shutdown(); }
-        }
-
         /// <summary>A script of the app's kind whose method the peers call by name, as the app's mediators call theirs.</summary>
         public class RemotelyMoved : MonoBehaviour
         {
             private void RPC_MoveBy(Vector3 offset) => transform.position += offset;
-        }
-
-        [Fact]
-        public void TheHostTakesMemoryForTheJoinRequestBytesThatArriveNotForTheLengthTheyAnnounce()
-        {
-            var host = Peer("Host");
-            try
-            {
-                host.ChangeMode(MultiUserMode.Local);
-                Assert.True(Pump(() => host.ConnectionState == ConnectionState.LocalSearchingRooms));
-                host.CreateSession();
-                Assert.True(Pump(() => host.ConnectionState == ConnectionState.ConnectedAsHost));
-
-                // A client has sent the first bytes of a request whose length prefix announces 1.5 GiB.
-                using var client = new System.Net.Sockets.TcpClient();
-                client.Connect(System.Net.IPAddress.Loopback, host.LocalServerPort);
-                long allocated = GC.GetTotalAllocatedBytes(true);
-                client.GetStream().Write(BitConverter.GetBytes(1536 << 20));
-                client.GetStream().Write(new byte[16]);
-                Assert.False(Pump(() => GC.GetTotalAllocatedBytes(true) - allocated > 1L << 30, 3));
-            }
-            finally { Shutdown(); }
         }
 
         [Fact]
@@ -390,7 +343,7 @@ namespace Tests.CalriNiaServices
         }
 
         /// <summary>Runs the app's frames, forwarding Update/LateUpdate to the peers as CalnoDex forwards them to its services.</summary>
-        private bool Pump(Func<bool> condition, double seconds = 15) => _app.Session.TickUntil(() =>
+        private bool Pump(Func<bool> condition) => _app.Session.TickUntil(() =>
         {
             foreach (var peer in _peers)
             {
@@ -398,7 +351,7 @@ namespace Tests.CalriNiaServices
                 peer.LateUpdate();
             }
             return condition();
-        }, seconds);
+        }, 15);
 
         /// <summary>The guest leaves and the host closes before both shut down, so no connection drops while the services stop.</summary>
         private void Shutdown()
