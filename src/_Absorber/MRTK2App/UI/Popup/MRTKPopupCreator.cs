@@ -35,16 +35,6 @@ namespace _Absorber.MRTK2App.UI.Popup
             ClientModeStateManager.Instance.ClientModeChanged += OnModeChanged;
         }
 
-        protected override void OnEnable()
-        {
-            base.OnEnable();
-        }
-
-        protected override void OnDisable()
-        {
-            base.OnDisable();
-        }
-
         protected override void OnDestroy()
         {
             base.OnDestroy();
