@@ -36,6 +36,8 @@ using _Absorber.AppUI.Builder.Elements.Feedback;
 using _Absorber.AppUI.Builder.Elements.Lists;
 using _Absorber.AppUI.Builder.Elements.Visual;
 using _Absorber.AppUI.Utility;
+using _Absorber.AppUI.Controllers.Topbar;
+using _Absorber.Core.Config;
 using _Absorber.Core.Services.Definition;
 using _Absorber.Core.User;
 using _Absorber.Infrastructure.Managers.ApplicationSettings;
@@ -413,6 +415,23 @@ namespace Tests.AbsorberStart
             Assert.True(icon.ClassListContains(Sprite_Feedback.FeedbackOnline.Class));
             session.SettingsManager.SetOnlineStatus(0);
             Assert.True(icon.ClassListContains(Sprite_Feedback.FeedbackOffline.Class));
+            Assert.Equal(0, session.Quit());
+        }
+
+        [Fact]
+        public void TheOnlineIconShowsAConnectionReportedBeforeTheDesktopUiCameUp()
+        {
+            using var files = ContentFiles();
+            var session = StartWith(files, isHost: false);
+            // The connection check reports "connected" (4) while the UI solo host is still loading.
+            session.SettingsManager.SetOnlineStatus(4);
+            session.SettingsManager.ApplicationMode = ApplicationMode.UIClient | ApplicationMode.UIServer;
+            Assert.True(session.RunUntil(UiSceneLoaded), "the UI client scene did not load");
+
+            var icon = UiRoot().Q("Online").Q<FeedbackIcon<ApplicationSettingsManager.OnlineStatus>>();
+            Assert.True(icon.ClassListContains(Sprite_Feedback.FeedbackOnline.Class));
+            session.RunUntil(() => false, 1);
+            Assert.DoesNotContain(Faults(), fault => fault.Contains(nameof(InternetIndicatorController)));
             Assert.Equal(0, session.Quit());
         }
 

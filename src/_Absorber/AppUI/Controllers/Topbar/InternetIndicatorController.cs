@@ -66,12 +66,12 @@ namespace _Absorber.AppUI.Controllers.Topbar
 		public void OnSerialize(VisualElement element) { _element = element; }
 
 		/// <summary>
-		/// A new icon is created on every Bind, starting Offline until the first status event,
-		/// because the current status is not read.
+		/// A new icon is created on every Bind, starting at the settings manager's current status
+		/// (Offline when there is none) until the next status event.
 		/// </summary>
 		public void Bind()
 		{
-			_icon = new FeedbackIcon<ApplicationSettingsManager.OnlineStatus>(_iconMapping, Locale_TooltipText.InternetIndicator, _tooltipMapping) { State = ApplicationSettingsManager.OnlineStatus.Disconnected };
+			_icon = new FeedbackIcon<ApplicationSettingsManager.OnlineStatus>(_iconMapping, Locale_TooltipText.InternetIndicator, _tooltipMapping) { State = MonoBehaviourSingleton<ApplicationSettingsManager>.IsBuilt ? MonoBehaviourSingleton<ApplicationSettingsManager>.Instance.CurrentOnlineStatus : ApplicationSettingsManager.OnlineStatus.Disconnected };
 			_element.Add(_icon);
 
 			// Subscribe to start/stop indicator
