@@ -32,6 +32,7 @@ namespace _Absorber.AppUI.UIBuilder.Popups {
 
         public void BuildPopup() {
             _menuVisuals = new MapSettingsMenuElement();
+            _currentPopup = new ElementPopup(_menuVisuals);
             _currentPopup.ClosePopup += CloseWindow;
             _currentPopup.Show();
         }
