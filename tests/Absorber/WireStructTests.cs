@@ -63,5 +63,13 @@ namespace Tests.Absorber
 
             Assert.Equal(600, RoundTrip(new NetworkedWeaponFired { rateOfFire = 600 }, out _).rateOfFire);
         }
+
+        [Fact]
+        public void ADrawnPointKeepsItsSize()
+        {
+            var read = RoundTrip(new NetworkDrawnPoint { vector = new UnityEngine.Vector3(1, 2, 3), size = 2.5f }, out _);
+            Assert.Equal(new UnityEngine.Vector3(1, 2, 3), read.vector);
+            Assert.Equal(2.5f, read.size);
+        }
     }
 }

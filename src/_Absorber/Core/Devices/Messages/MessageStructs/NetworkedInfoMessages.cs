@@ -142,9 +142,8 @@ namespace _Absorber.Core.Devices.Messages.MessageStructs
 
         public void NetworkSerialize<T>(BufferSerializer<T> serializer) where T : IReaderWriter
         {
-            // Only the position goes over the network; size is not serialized, so a received point
-            // keeps size 0.
             NetcodeTypes.SerializeVector3(serializer, ref vector);
+            NetcodeTypes.SerializeFloatAsHalf(serializer, ref size);
         }
         
         /// <summary>
