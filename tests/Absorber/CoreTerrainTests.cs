@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using System.Threading;
 using _Absorber.Core.Maps.QMesh;
 using _Absorber.Core.Utility.GeoTiff;
@@ -62,6 +63,54 @@ namespace Tests.Absorber
             public TrickleStream(byte[] data) : base(data) { }
             public override int Read(byte[] buffer, int offset, int count) => base.Read(buffer, offset, System.Math.Min(count, 4));
             public override int Read(System.Span<byte> buffer) => base.Read(buffer[..System.Math.Min(buffer.Length, 4)]);
+        }
+
+        [Theory]
+        [InlineData(200)] // 40000 vertices, 199 x 199 x 2 = 79202 triangles
+        [InlineData(256)] // 65536 vertices, the most whose indices fit 16 bits
+        public void ADenseQuantizedMeshGridTileLoadsWhole(int side)
+        {
+            // A side x side vertex grid, two triangles a cell, each new vertex first used in turn.
+            var order = new int[side * side];
+            System.Array.Fill(order, -1);
+            var triangles = new System.Collections.Generic.List<int>();
+            for (int row = 0; row < side - 1; row++)
+                for (int col = 0; col < side - 1; col++)
+                {
+                    int a = row * side + col, b = a + 1, c = a + side, d = c + 1;
+                    triangles.AddRange(new[] { a, b, c, b, d, c });
+                }
+            var grid = new System.Collections.Generic.List<int>();
+            foreach (var vertex in triangles)
+                if (order[vertex] < 0) { order[vertex] = grid.Count; grid.Add(vertex); }
+
+            var stream = new MemoryStream();
+            var w = new BinaryWriter(stream);
+            for (int i = 0; i < 3; i++) w.Write(0.0);
+            w.Write(0f); w.Write(100f);
+            for (int i = 0; i < 7; i++) w.Write(0.0);
+            w.Write((uint)grid.Count);
+            foreach (var coordinate in new System.Func<int, int>[] { v => v % side * 100, v => v / side * 100, v => 0 })
+            {
+                int last = 0;
+                foreach (var vertex in grid) { w.Write(ZigZag(coordinate(vertex) - last)); last = coordinate(vertex); }
+            }
+            w.Write((uint)(triangles.Count / 3));
+            int highest = 0;
+            foreach (var vertex in triangles)
+            {
+                w.Write((ushort)(highest - order[vertex]));
+                if (order[vertex] == highest) highest++;
+            }
+            w.Flush();
+            stream.Position = 0;
+
+            var mesh = Await(QuantizedMeshLoader.LoadMeshAsync(stream, CancellationToken.None));
+            Assert.NotNull(mesh);
+            Assert.Equal(side * side, mesh.Value.GetUnityVertexData().Length);
+            // Each triangle comes back in the grid's first-use order, its winding flipped.
+            var expected = triangles.Chunk(3).SelectMany(t => new[] { order[t[2]], order[t[1]], order[t[0]] });
+            Assert.Equal(expected, mesh.Value.GetTriangleData());
         }
 
         [Fact]

@@ -94,9 +94,9 @@ namespace _Absorber.Core.Maps.QMesh
             var vertCount = reader.ReadUInt32();
             // Vertex indices are stored as 16 bits, so larger meshes are rejected with an
             // ArgumentException instead of being read as 32-bit data.
-            if (vertCount > ushort.MaxValue)
+            if (vertCount > ushort.MaxValue + 1)
                 throw new ArgumentException(
-                    $"QMesh Data Stream had a vertex count of {vertCount}, which is larger than the max of {ushort.MaxValue}!");
+                    $"QMesh Data Stream had a vertex count of {vertCount}, which is larger than the max of {ushort.MaxValue + 1}!");
 
             _vertexData = new QMeshVertexData(vertCount);
 
@@ -105,11 +105,12 @@ namespace _Absorber.Core.Maps.QMesh
             VertexData.LoadBuffers(dataStream);
 
             var triCount = reader.ReadUInt32();
-            // Counts above 65535 are rejected because the triangle data is held as 16-bit index
-            // data.
-            if (triCount > ushort.MaxValue)
+            // The 16-bit limit is on the vertex indices (checked above), not on the triangle count;
+            // counts are rejected only when their 16-bit index bytes (six per triangle) would not
+            // fit one buffer.
+            if (triCount > int.MaxValue / 6)
                 throw new ArgumentException(
-                    $"QMesh Data Stream had a triangle count of {triCount}, which is larger than the max of {ushort.MaxValue}!");
+                    $"QMesh Data Stream had a triangle count of {triCount}, which is larger than the max of {int.MaxValue / 6}!");
 
             _indexData = new QMeshIndexData16(triCount);
 
