@@ -80,6 +80,12 @@ namespace Tests.AresShell
                 Assert.Equal(new[] { "Textures" }, models.Directories.Select(d => d.DisplayName));
                 var file = Assert.Single(models.Files);
                 Assert.Equal((server + folder + "/Valve.gltf", "Valve.gltf"), (file.FullSystemPath, file.FileName));
+                // A folder gone from the server since it was listed: its listing fails, and the failure callback the window
+                // passes hears why.
+                Directory.Delete(Path.Combine(folder, "Textures"));
+                Exception failure = null;
+                Assert.Null(Run(models.Directories.Single().GetDirectoryContentAsync(null, (_, e, _) => failure = e)));
+                Assert.NotNull(failure);
                 Assert.Empty(Run(_app.Session.Container.Resolve<OmniverseConnector>().GetAllSavedUsersPerServerAsync()));
 
                 // The model row's pick, as the browser hands it on once licensed (demo mode refuses files off its allow-list): the

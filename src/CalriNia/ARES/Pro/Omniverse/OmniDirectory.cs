@@ -119,12 +119,22 @@ namespace CalriNia.Ares.Pro.Omniverse
                 Path = _path
             };
 
-            // A non-OK listing returns null without calling either callback, so callers must
-            // handle null.
-            var list = await _omniClient.ListAsync(builder.Uri.ToString());
+            // A listing that throws or is not OK is reported to the failure callback and returns
+            // null, so callers must handle null.
+            ListResult list;
+            try
+            {
+                list = await _omniClient.ListAsync(builder.Uri.ToString());
+            }
+            catch (Exception e)
+            {
+                onDirectoryContentCreationFailed?.Invoke(this, e, parameters);
+                return null;
+            }
 
             if(!Extensions.IsOk(list.Result))
             {
+                onDirectoryContentCreationFailed?.Invoke(this, new Exception($"Could not list {builder.Uri}: {list.Result}"), parameters);
                 return null;
             }
 
