@@ -27,6 +27,34 @@ namespace Tests.CalriNiaImport
         public PeldevikRoundTripTests(AresAppFixture app) => _app = app;
 
         [Fact]
+        public void AnExportThatSucceeds_LeavesItsArgsFinishedNotCancelled()
+        {
+            Assert.True(_app.AllServicesInitialized, _app.Session.PendingServices());
+            var root = new GameObject("Plate");
+            var target = new CalriNiaDirectory(@"root\persistentpath\peldevik-export");
+            System.IO.Directory.CreateDirectory(target.FullSystemPath);
+            try
+            {
+                _app.Session.WithoutExceptions(() =>
+                {
+                    var exporter = new PeldevikExporter();
+                    PeldevikExportArgs exported = null, failed = null;
+                    exporter.Completed += a => exported = a;
+                    exporter.Failed += a => failed = a;
+                    exporter.StartProcessing(new PeldevikExportArgs(new[] { root }, new PeldevikVersion { PeldevikCompressionVersion = 9 }, 1,
+                        new SourceImportStates(Array.Empty<Transform>(), Array.Empty<Renderer>()), target, "plate"));
+                    Assert.True(_app.Session.TickUntil(() => exported != null || failed != null, 20));
+                    Assert.Null(failed);
+                    Assert.Equal(PeldevikProcessingState.Finished, exported.CurrentState);
+                });
+            }
+            finally
+            {
+                UnityEngine.Object.Destroy(root);
+            }
+        }
+
+        [Fact]
         public void ExportedTree_ImportsBackWithMeshesMaterialsTextureAndTransforms()
         {
             Assert.True(_app.AllServicesInitialized, _app.Session.PendingServices());

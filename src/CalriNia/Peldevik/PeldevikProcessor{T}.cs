@@ -82,7 +82,7 @@ namespace CalriNia.Peldevik
             // The message is logged only if exceptions were collected, which means non-fatal
             // errors occurred during a successful import.
             ShowExceptionStack("Processing succeeded with errors:");
-            ProcessingArgs.CancelProcessing();
+            ProcessingArgs.CurrentState = PeldevikProcessingState.Finished;
             CalnoDex.EnqueueActionToMainThreadQueue(() =>
             {
                 Completed?.Invoke(ProcessingArgs);
