@@ -8,6 +8,7 @@ using CalriNia.VeldeLin.Definitions.SpatialAwarenessService.BarCodeService;
 using UnityEngine;
 using UnityEngine.XR.ARSubsystems;
 using UtilityBox;
+using Tests.AresShell;
 using Xunit;
 
 namespace Tests.CalriNiaServices
@@ -66,6 +67,37 @@ namespace Tests.CalriNiaServices
             {
                 barCode.OnCodeFound -= Found;
                 barCode.OnCodeLost -= Lost;
+                manager.ApplyChanges(null, null, new[] { id });
+            }
+        }
+
+        [Fact]
+        public void TrackingStartedTwiceReportsEachUpdateOfACodeOnce()
+        {
+            Assert.True(_app.AllServicesInitialized);
+            var barCode = CalnoDex.GetService<ICalriNiaBarCodeService>();
+            var manager = Singleton2<AresArSession>.Instance.QrCodeTrackerManager;
+            var found = new List<string>();
+            void Found(object sender, BarCodeTrackingEventArgs e) => found.Add(e.DecodedString);
+            barCode.OnCodeFound += Found;
+            var id = new TrackableId(7, 34);
+            var code = new XRQrCode(id, Pose.identity, TrackingState.Tracking, 0.1f, "PART-034");
+            try
+            {
+                _app.Session.WithoutExceptions(() =>
+                {
+                    barCode.StartTracking();
+                    barCode.StartTracking();
+                    Assert.Equal(QRTrackerState.Tracking, barCode.TrackerState);
+                    manager.ApplyChanges(new[] { code }, null, null);
+                    manager.ApplyChanges(null, new[] { code }, null);
+                    Assert.Equal(new[] { "PART-034" }, found);
+                });
+            }
+            finally
+            {
+                barCode.OnCodeFound -= Found;
+                barCode.StopTracking();
                 manager.ApplyChanges(null, null, new[] { id });
             }
         }

@@ -135,8 +135,9 @@ namespace CalriNia.Services.SpatialAwarenessService.BarCodeService
             if (_aresQrCodeTrackerManager != null)
             {
                 _aresQrCodeTrackerManager.enabled = true;
-                // StopTracking removes this same handler, so tracking can be started and stopped
-                // again.
+                // Removing before adding keeps a repeated start from subscribing the handler twice;
+                // StopTracking removes it, so tracking can be started and stopped again.
+                _aresQrCodeTrackerManager.TrackedQrCodesChanged -= ARESQrCodeTrackerManager_TrackedQrCodesChanged;
                 _aresQrCodeTrackerManager.TrackedQrCodesChanged += ARESQrCodeTrackerManager_TrackedQrCodesChanged;
             }
             else
