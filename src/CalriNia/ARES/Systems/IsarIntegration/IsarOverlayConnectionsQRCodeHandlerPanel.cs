@@ -29,9 +29,12 @@ namespace CalriNia.ARES.Systems.IsarIntegration
             _ipDropDown.onValueChanged.RemoveAllListeners();
             _ipDropDown.onValueChanged.AddListener(OnValueChanged);
 
-            // If a select handler is registered, the address list must already be set, because
-            // index 0 is read from it.
-            OnValueChanged(0);
+            // Addresses may have been pushed by SetIPAddresses before Initialize ran. In that case
+            // the first one is announced so a QR code exists from the start.
+            if (!_ipAddressIdentificationContainers.IsNullOrEmpty())
+            {
+                OnValueChanged(0);
+            }
         }
 
         public void SetIPAddresses(ReadOnlyCollection<IPAddressIdentificationContainer> ipAddressIdentificationContainers, int ipAddressPort)
