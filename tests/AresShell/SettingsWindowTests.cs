@@ -166,6 +166,35 @@ namespace Tests.AresShell
         }
 
         [Fact]
+        public void AHoloLens2StreamingAsAnOpenXrDeviceIsOfferedNeitherTheArNorTheVrTab()
+        {
+            Assert.True(_app.AllServicesInitialized);
+            var settings = Object.FindObjectOfType<SettingsManager>();
+            Assert.True(_app.Session.WaitUntilInitialized(settings));
+            Assert.True(_app.Session.TickUntil(() => settings.IsSettingsInitialized));
+            var loader = (IsarXRLoader)XRGeneralSettings.Instance.Manager.activeLoader;
+            try
+            {
+                // The VR tab is offered to a Meta Quest 3 streaming as an OpenXR device, not to a HoloLens 2 streaming as one.
+                loader.AcceptRemoteClient("HoloLens 2", new IsarConnectionInfo { remoteDeviceType = IsarDeviceType.OpenXR });
+                Assert.True(_app.Session.TickUntil(() => CalnoDex.PlatformProvider.MixedRealityPlatform.RemoteDeviceType == IsarDeviceType.OpenXR, 10));
+                settings.OpenGUI();
+                var tabs = (System.Collections.Generic.List<string>)Tabs.GetValue(settings);
+                var header = Object.FindObjectOfType<SettingMenuGUIElement>().GetComponentInChildren<SettingsMenuFlatHeader>();
+                var enabled = tabs.Where(c => header.ConfigTabs[tabs.IndexOf(c)].GetComponentInChildren<Interactable>().IsEnabled).ToList();
+                Assert.Equal(tabs.Take(tabs.Count - 2), enabled);
+                _app.Session.TickUntil(() => false, 1);
+                Assert.Empty(_thrown);
+            }
+            finally
+            {
+                if (Object.FindObjectOfType<SettingMenuGUIElement>() != null) _app.Session.InFrame(settings.CloseGUI);
+                loader.AcceptRemoteClient("HoloLens 2", new IsarConnectionInfo());
+                _app.Session.TickUntil(() => CalnoDex.PlatformProvider.MixedRealityPlatform.RemoteDeviceType == IsarDeviceType.None, 10);
+            }
+        }
+
+        [Fact]
         public void TheLanguageDropDownSwitchesTheLanguageAndSaveKeepsIt()
         {
             Assert.True(_app.AllServicesInitialized);

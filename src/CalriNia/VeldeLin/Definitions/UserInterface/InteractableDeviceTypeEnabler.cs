@@ -62,7 +62,7 @@ namespace CalriNia.VeldeLin.Definitions.UserInterface
                 // the same type are never read.
                 if(streamType.StreamExtendedReality == currentStreamExtendedType)
                 {
-                    return streamType.SupportedDevices(streamType.SupportedDeviceModel);
+                    return streamType.SupportedDevices(_platformProvider.MixedRealityPlatform.ActiveXRDevice.XRDeviceModel);
                 }
             }
             return false;
