@@ -73,7 +73,7 @@ namespace CalriNia.VeldeLin.Utilities.TypeUtils
             return new Vector3(sumXElements, sumYElements, sumZElements) / 2;
         }
 
-        public static void FixNaNToZero(this Vector3 vector)
+        public static void FixNaNToZero(this ref Vector3 vector)
         {
             vector.x = vector.x.FixNaNToZero();
             vector.y = vector.y.FixNaNToZero();
