@@ -159,9 +159,8 @@
           }
 
           /// <summary>
-          /// Edits sharedMesh, so every object using this mesh is changed. The mesh is shifted by p
-          /// - c while the transform moves to c, leaving world placement the same only without
-          /// rotation or scale.
+          /// Edits sharedMesh, so every object using this mesh is changed. The mesh is shifted by -c
+          /// while the transform moves to the world position of c, leaving world placement the same.
           /// </summary>
           public static void SetMeshObjectToBoundsCenter(GameObject meshObject)
           {
@@ -170,14 +169,14 @@
 
               Vector3 c = mesh.bounds.center;  // local space center of mesh
 
-              Vector3 p = meshObject.transform.position;  // worldspace position of what was the center of the mesh
+              Vector3 p = meshObject.transform.TransformPoint(c);  // worldspace position of what was the center of the mesh
 
-              Vector3 verticesOffset = p - c;  // worldspace distance from p to c
+              Vector3 verticesOffset = -c;  // local space distance from c to the pivot
 
               Vector3[] vertices = meshFilter.sharedMesh.vertices;
               for (int i = 0; i < vertices.Length; i++)
               {
-                  vertices[i] += verticesOffset;  // Add the distance so we get the mesh vertices in worldspace
+                  vertices[i] += verticesOffset;  // Add the distance so the mesh's center lies at the pivot
               }
 
               mesh.vertices = vertices;  // set the vertices
@@ -185,7 +184,7 @@
 
               // now that we've moved the vertices to where we want them (i.e the mesh's transform.position)
               // lets move the game object to the center of the mesh
-              meshObject.transform.position = c;
+              meshObject.transform.position = p;
 
               // because we've moved the transform position of the object to the old center of the mesh
               // the mesh vertices are all out in space by the same distance as meshObject.transform.position was from c
