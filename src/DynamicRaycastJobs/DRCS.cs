@@ -467,7 +467,8 @@ namespace DynamicRaycastJobs {
 					var sg = cachedRaysSD[i];
 					if (sg.ray.Equals(ray) &&
 					    distance == cachedRaysSD[i].distance &&
-					    ignoreColliders == cachedRaysSD[i].ignoreColliders) {
+					    ignoreColliders == cachedRaysSD[i].ignoreColliders &&
+					    cachedRaysSD[i].groupdIDs == null) {
 						if (cachedRaysSD[i].hitInfos == null) {
 							//if the ray was casted and found nothing we already know that.
 							//so we just avoid potential reIterating
@@ -637,6 +638,7 @@ namespace DynamicRaycastJobs {
 					if (sg.ray.Equals(ray) &&
 					    cachedRaysSD[i].distance == distance &&
 					    cachedRaysSD[i].ignoreColliders == ignoreColliders &&
+					    cachedRaysSD[i].groupdIDs != null &&
 					    cachedRaysSD[i].groupdIDs.SequenceEqual(groupsIDs)) {
 						if (cachedRaysSD[i].hitInfos == null) {
 							return false;

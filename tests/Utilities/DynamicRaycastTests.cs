@@ -73,5 +73,31 @@ namespace Tests.Utilities
             Assert.Same(quad.gameObject, Assert.Single(touching).gameObject);
             Assert.False(DRCS.OverlapSphere(new Vector3(0, 0, 8f), 1f, ref touching, false, true));
         }
+
+        [Fact]
+        public void WithCachingOn_TheSameRayCastByLayerAndThenByGroupInOneFrame_EachGetsItsOwnResult()
+        {
+            // Caching is an inspector value, set before the system starts.
+            new GameObject("DRCS").AddComponent<DRCS>().cachingRays = true;
+            var model = CreateModel();
+            foreach (var renderer in model.GetComponentsInChildren<MeshRenderer>())
+                renderer.gameObject.AddComponent<SRCMesh>().Initialize(renderer, model.transform.root);
+            Frames(1);
+
+            // The quad is in the "default" group, so a cast limited to another group finds nothing.
+            var ray = new DRCRay(new Vector3(0.5f, -0.25f, 0), Vector3.forward);
+            var hits = new DRCHitInfo[0];
+            Assert.True(DRCS.RayCastAll(ray, 10f, ref hits, true, default(LayerMask)));
+            Assert.False(DRCS.RayCastAll(ray, 10f, ref hits, true, new[] { "other" }));
+
+            // The other order, with another ray: the group cast's miss is not the layer cast's answer.
+            ray = new DRCRay(new Vector3(-0.5f, 0.25f, 0), Vector3.forward);
+            Assert.False(DRCS.RayCastAll(ray, 10f, ref hits, true, new[] { "other" }));
+            Assert.True(DRCS.RayCastAll(ray, 10f, ref hits, true, default(LayerMask)));
+            Assert.Equal(0, Assert.Single(hits).triangleIndex);
+
+            Frames(60);
+            Assert.DoesNotContain(Log, l => l.type == LogType.Exception);
+        }
     }
 }
