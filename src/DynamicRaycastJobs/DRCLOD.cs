@@ -55,14 +55,14 @@ namespace DynamicRaycastJobs
         {
             drcmObject = _drcmObject;
 
-            Init(_drcmObject, _tagetCamera);
-
             cullDists = new List<float>();
 
             for (int i = 0; i < meshObject.MeshData.Count; i++)
             {
                 cullDists.Add(meshObject.MeshData[i].cullDist);
             }
+
+            Init(_drcmObject, _tagetCamera);
         }
 
         public void CleanUp()
