@@ -156,7 +156,7 @@ namespace DynamicRaycastJobs
         {
             return new DRCRay(origin, direction);
         }
-        public void CopyTo(DRCRay r)
+        public void CopyTo(ref DRCRay r)
         {
             r.origin = origin;
             r.direction = direction;
