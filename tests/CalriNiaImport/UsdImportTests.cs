@@ -55,5 +55,51 @@ namespace Tests.CalriNiaImport
                 importService.ImportFailed -= onFailed;
             }
         }
+
+        [Fact]
+        public void CancelingTheRunningUsdImport_StartsTheQueuedOne()
+        {
+            Assert.True(_app.AllServicesInitialized, _app.Session.PendingServices());
+            var importService = CalnoDex.GetService<ICalriNiaGeneralImportService>();
+            importService.SetSettings(".usda", new CADImportSettings(Quaternion.identity, Vector2.one, true, Vector3.one));
+
+            var canceled = new List<FileImportEventArgs>();
+            var failed = new List<FileImportEventArgs>();
+            var exceptions = new List<string>();
+            EventHandler<FileImportEventArgs> onCanceled = (_, a) => canceled.Add(a);
+            EventHandler<FileImportEventArgs> onFailed = (_, a) => failed.Add(a);
+            Application.LogCallback onLog = (message, _, type) => { if (type == LogType.Exception) lock (exceptions) exceptions.Add(message); };
+            importService.ImportCanceled += onCanceled;
+            importService.ImportFailed += onFailed;
+            Application.logMessageReceivedThreaded += onLog;
+            try
+            {
+                var first = new CalriNiaFile(@"root\persistentpath\hoist.usda");
+                var second = new CalriNiaFile(@"root\persistentpath\winch.usda");
+                File.WriteAllText(first.FullSystemPath, "#usda 1.0\n");
+                File.WriteAllText(second.FullSystemPath, "#usda 1.0\n");
+
+                Assert.True(importService.TryImport(first, out var firstArgs));
+                Assert.True(importService.TryImport(second, out var secondArgs));
+                Assert.True(importService.TryToCancelImport(firstArgs.ImportId));
+                Assert.True(_app.Session.TickUntil(() => canceled.Contains(firstArgs) && failed.Contains(secondArgs), 20));
+                _app.Session.TickUntil(() => false, 1);
+
+                Assert.Equal(new[] { firstArgs }, canceled);
+                Assert.Equal(new[] { secondArgs }, failed);
+                Assert.Equal("Loading failed", secondArgs.CurrentInternalStateIdentifier);
+                lock (exceptions) Assert.Empty(exceptions);
+            }
+            finally
+            {
+                // The canceled import's routine stops before it removes its texture cache folder.
+                var cache = Path.Combine(Application.temporaryCachePath, "Omniverse_Cache");
+                foreach (var folder in Directory.Exists(cache) ? Directory.GetDirectories(cache, "hoist_*") : Array.Empty<string>())
+                    Directory.Delete(folder, true);
+                importService.ImportCanceled -= onCanceled;
+                importService.ImportFailed -= onFailed;
+                Application.logMessageReceivedThreaded -= onLog;
+            }
+        }
     }
 }

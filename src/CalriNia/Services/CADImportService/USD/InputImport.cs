@@ -160,7 +160,8 @@ namespace CalriNia.Services.CADImportService.USD
             {
                 Debug.LogError("USD: failed in check UsdStage.IsSupportedFile");
                 args.FileImportEventArgs.CurrentInternalStateIdentifier = "Loading failed";
-                args.ImportFailedCallback?.Invoke(args.FileImportEventArgs);
+                // A canceled import has already been reported and its slot freed.
+                if (!args.IsCanceled()) args.ImportFailedCallback?.Invoke(args.FileImportEventArgs);
                 return;
             }
 

@@ -88,5 +88,15 @@ namespace CalriNia.Services.CADImportService.USD
             if (_fileImportQueue.TryDequeue(out var nextArgs))
                 StartImportProcess(nextArgs);
         }
+
+        protected override void InvokeImportCanceledCallback(FileImportEventArgs args)
+        {
+            base.InvokeImportCanceledCallback(args);
+
+            // Cancellation frees the slot too, so queued files still run after a canceled one.
+            _fileImportedCounter = _fileImportedCounter <= 0 ? 0 : _fileImportedCounter - 1;
+            if (_fileImportQueue.TryDequeue(out var nextArgs))
+                StartImportProcess(nextArgs);
+        }
     }
 }
