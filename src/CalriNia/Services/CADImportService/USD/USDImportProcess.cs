@@ -138,7 +138,7 @@ namespace CalriNia.Services.CADImportService.USD
             SceneImportOptions options = new SceneImportOptions
             {
                 importCameras = false,
-                materialImportMode = MaterialImportMode.None,
+                materialImportMode = MaterialImportMode.ImportPreviewSurface,
             };
 
             // The delegates passed here are the field values at this moment, so clearing the
