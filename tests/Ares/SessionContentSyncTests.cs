@@ -7,6 +7,8 @@ using System.Runtime.Loader;
 using CalriNia.ARES.Systems.ContentCreation.Measurement;
 using CalriNia.ARES.Systems.Hierarchy;
 using CalriNia.ARES.Systems.MultiUser.SessionHandler;
+using CalriNia.ARES.Systems.ObjectInteraction;
+using CalriNia.ARES.Systems.ObjectInteraction.CrossSection;
 using CalriNia.ARES.Systems.ObjectInteraction.Annotation;
 using CalriNia.Services.HierarchyService;
 using CalriNia.Services.MultiUser;
@@ -26,10 +28,12 @@ namespace Tests.Ares
     /// What the host of a local session draws, measures and shares reaches the guest: the host (this app) with a model loaded draws an
     /// annotation, hosts a session from the session window's local tab, and a second ARES app joins it by the host's address (as its QR
     /// code gives it); the guest asks the host's annotation mediator for what it has, and the annotation drawn next and a measurement
-    /// follow as the host makes them. The host shares its model from its hierarchy window's row and the guest, which receives shared files
-    /// automatically, gets its entry; in demo mode (the licence is refused) it refuses a model that is not a demo file: it tells its user
-    /// and imports nothing (receiving the model and its moves is past the licence gate). The synchronised mediators find each other by the
-    /// network identities the scene gives their objects (the same on every peer). Neither peer logs another error.
+    /// follow as the host makes them, as does a cross-section plane's clipping side that the host switches and undoes (here, since a
+    /// guest's quit leaves no runtime broker for a second guest to start with). The host shares its model from its hierarchy window's row
+    /// and the guest, which receives shared files automatically, gets its entry; in demo mode (the licence is refused) it refuses a model
+    /// that is not a demo file: it tells its user and imports nothing (receiving the model and its moves is past the licence gate). The
+    /// synchronised mediators find each other by the network identities the scene gives their objects (the same on every peer). Neither
+    /// peer logs another error.
     /// </summary>
     [Collection(SessionWindowCollection.Name)]
     public class SessionContentSyncTests
@@ -105,6 +109,22 @@ namespace Tests.Ares
                 Assert.Equal(measured.Id, (Guid)SecondAresApp.Get(received, "Id"));
                 Assert.Equal(measured.Length, (float)SecondAresApp.Get(received, "Length"), 4);
 
+                // The host pulls the cross-section plane onto its model, switches its clipping side and undoes that: the guest's plane
+                // follows both.
+                var plane = HandMenuBar.OpenTool(_app, ContentCreationMode.Visualization).GetComponentsInChildren<CrossSectionWidget>().Single(widget => widget.WidgetType == CrossSectionType.Plane);
+                var guestPlane = ((System.Collections.IDictionary)SecondAresApp.Get(guest.Find("CalriNia.ARES.Systems.ObjectInteraction.CrossSection.CrossSectionWidgetMediator"),
+                    "WidgetToolNetworkContainers"))[guest.EnumValue("CalriNia.ARES.Systems.ObjectInteraction.CrossSection.CrossSectionType", "Plane")];
+                string GuestSide() => SecondAresApp.Get(guestPlane, "ClippingSide").ToString();
+                hand.Drag(plane.gameObject, model.Part("Cover").ModelNode.GetComponent<Renderer>().bounds.center - plane.transform.position);
+                Assert.True(Pump(guest, () => (bool)SecondAresApp.Get(guestPlane, "IsActive")), "the guest's plane");
+                _app.Session.Click(Object.FindObjectOfType<CrossSectionPanelGUIElement>().transform.Find("PlaneGroup Clipping Side"));
+                Assert.True(Pump(guest, () => GuestSide() == "Outside"), GuestSide());
+                HandMenuBar.Press(_app, "interactionMenuAction_RightHand");
+                _app.Session.Click(Object.FindObjectOfType<ObjectInteractionPanel>().gameObject.Button("UndoButton"));
+                Assert.Equal(ClippingSide.Inside, _app.Session.SceneComponent<CrossSectionWidgetMediator>().WidgetToolNetworkContainers[CrossSectionType.Plane].ClippingSide);
+                Assert.True(Pump(guest, () => GuestSide() == "Inside"), GuestSide());
+                HandMenuBar.CloseTools(_app);
+
                 // The guest's user receives shared files automatically (what its session settings' toggle sets); the host shares its model
                 // from its row in the hierarchy window. In demo mode the guest refuses it (not a demo file): a notice, and no copy.
                 var guestView = guest.Find("CalriNia.ARES.Systems.SceneManagement.SceneViewManager");
@@ -143,6 +163,7 @@ namespace Tests.Ares
                 }
                 _app.Session.Container.Resolve<CalriNia.ARES.Systems.HandMenu.HandMenubarMediator>().CloseGUI();
                 _app.Session.InFrame(() => annotations.RemoveAllAnnotationsAsync());
+                _app.Session.InFrame(() => _app.Session.SceneComponent<CrossSectionWidgetMediator>().ClearAllActiveWidgets());
                 var removal = measurements.RemoveAllMeasurementsAsync().AsTask();
                 _app.Session.TickUntil(() => removal.IsCompleted, 5);
             }

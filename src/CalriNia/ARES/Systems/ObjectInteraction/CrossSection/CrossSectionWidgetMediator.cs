@@ -1145,9 +1145,8 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.CrossSection {
             if(_multiUserService.IsInSession) {
                 container.CurrentOwnerNetworkID = _multiUserService.LocalConnectionId;
             }
-            container.UpdateStateMultiuser();
-
             toData.ApplyTo(container);
+            container.UpdateStateMultiuser();
             UpdateShaderVisualizer(container);
             SetWidgetProperty(widget, toData);
 
