@@ -75,6 +75,12 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Manipulation
 
             foreach (ManipulationObjectInformation manipulationObjectInformation in ManipulatedObjects)
             {
+                // Position, rotation and scale are all restored from the stored originals before
+                // rotating and scaling, so each update is absolute from the start state.
+                manipulationObjectInformation.Transform.position = _originalPositions[manipulationObjectInformation] + constrainedPositionDelta;
+                manipulationObjectInformation.Transform.rotation = _originalRotations[manipulationObjectInformation];
+                manipulationObjectInformation.Transform.localScale = _originalScales[manipulationObjectInformation];
+
                 Vector3 originPoint;
                 // SingleRootObject turns and scales everything around the widget position.
                 // IndividualRigidBodies uses each object's own center or pivot. Any other value
@@ -102,12 +108,6 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Manipulation
                         throw new ArgumentOutOfRangeException();
                 }
 
-
-                // Position, rotation and scale are all restored from the stored originals before
-                // rotating and scaling, so each update is absolute from the start state.
-                manipulationObjectInformation.Transform.position = _originalPositions[manipulationObjectInformation] + constrainedPositionDelta;
-                manipulationObjectInformation.Transform.rotation = _originalRotations[manipulationObjectInformation];
-                manipulationObjectInformation.Transform.localScale = _originalScales[manipulationObjectInformation];
 
                 // Rotation is applied before scaling, and both use the same origin point.
                 manipulationObjectInformation.Transform.RotateAround(originPoint, rotationAxis, constrainedRotationAngle);
