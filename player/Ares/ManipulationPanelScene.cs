@@ -26,6 +26,9 @@ namespace CalriNia.Player.Ares
             // The step toggles show plain numbers (the panel hands them texts).
             foreach (var toggle in new[] { "_moveStepToggle", "_rotationStepToggle", "_scaleStepToggle" })
                 SerializedData.Set(SerializedData.Get(SerializedData.Get(panel, toggle), "_circularToggle"), "_localize", false);
+            // Each axis toggle's interactable calls its click (the art's persistent call).
+            foreach (var axis in panel.GetComponentsInChildren<CalriNia.ARES.GlobalGUI.Toggles.Toggle>(true))
+                UnityEditor.Events.UnityEventTools.AddVoidPersistentListener(((Microsoft.MixedReality.Toolkit.UI.Interactable)SerializedData.Get(axis, "_interactable")).OnClick, axis.ButtonClicked);
             // Each choice toggle holds its circular toggle, whose step buttons call its steps (the art's persistent calls).
             foreach (var labeled in panel.GetComponentsInChildren<LabeledCircularToggle>(true))
             {

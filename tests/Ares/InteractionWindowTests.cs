@@ -89,7 +89,32 @@ namespace Tests.Ares
                 Assert.True(_app.Session.TickUntil(() => Selected().Length == 2, 5), string.Join(",", Selected()));
             });
         }
-    
+
+        [Fact]
+        public void TheMoveTabsXLockToggleShowsTheLabelOfItsValueAsItIsClicked()
+        {
+            _app.Session.WithoutExceptions(() => WithWindow(window =>
+            {
+                _app.Session.Click(window.Button("_selectAllButton"));
+                var moveTab = window.GetComponentsInChildren<CalriNia.ARES.GlobalGUI.HeaderTabs.FlatHeader>(true)
+                    .Single(h => h.name == "_manipulationFlatHeader").Tabs[0].Tab.gameObject.Button("Button");
+                _app.Session.Click(moveTab);
+                var x = window.GetComponentInChildren<CalriNia.ARES.Systems.ObjectInteraction.Manipulation.ManipulationPanel>()
+                    .GetComponentsInChildren<CalriNia.ARES.GlobalGUI.Toggles.Toggle>(true).Single(t => t.name == "_xButton");
+                Component Part(string field) => (Component)typeof(CalriNia.ARES.GlobalGUI.Toggles.Toggle)
+                    .GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(x);
+                string Label() => Part("_text").GetComponent<UnityEngine.Localization.Components.LocalizeStringEvent>().StringReference.TableEntryReference.Key;
+                // Unlocked, its first label; clicked, it locks the axis and shows its second; clicked again, the first.
+                Assert.Equal(x.LocaIDs[0], Label());
+                _app.Session.Click(Part("_interactable"));
+                Assert.True(x.SelectedValue);
+                Assert.Equal(x.LocaIDs[1], Label());
+                _app.Session.Click(Part("_interactable"));
+                Assert.Equal(x.LocaIDs[0], Label());
+                _app.Session.Click(moveTab);
+            }));
+        }
+
         [Fact]
         public void TheMoveTabsPlusButtonMovesTheSelectedModelByTheFixedStepAlongItsAxis()
         {

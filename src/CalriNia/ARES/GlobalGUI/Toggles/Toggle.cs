@@ -4,6 +4,7 @@ using CalriNia.VeldeLin.Core.GUI;
 using Microsoft.MixedReality.Toolkit.UI;
 using TMPro;
 using UnityEngine;
+using UnityEngine.Localization.Components;
 
 namespace CalriNia.ARES.GlobalGUI.Toggles
 {
@@ -106,10 +107,15 @@ namespace CalriNia.ARES.GlobalGUI.Toggles
                 return;
             }
 
-            // The text is written only when not localizing. Otherwise it is left unchanged here.
+            // Not localizing, the label is the text itself. Otherwise it is the entry the text's
+            // localized string looks up.
             if (!Localize)
             {
                 _text.text = _locaIDs[_currentValue ? 1 : 0];
+            }
+            else
+            {
+                _text.GetComponent<LocalizeStringEvent>().SetEntry(_locaIDs[_currentValue ? 1 : 0]);
             }
         }
 
