@@ -110,12 +110,12 @@ namespace CalriNia.ARES.Systems.MultiUser.SessionHandler
 
         private void UnmuteUser()
         {
-            _actions.MuteUser?.Invoke(_sessionUser);
+            _actions.UnmuteUser?.Invoke(_sessionUser);
         }
 
         private void MuteUser()
         {
-            _actions.UnmuteUser?.Invoke(_sessionUser);
+            _actions.MuteUser?.Invoke(_sessionUser);
         }
     }
 }
