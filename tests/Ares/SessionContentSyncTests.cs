@@ -28,10 +28,11 @@ namespace Tests.Ares
     /// What the host of a local session draws, measures and shares reaches the guest: the host (this app) with a model loaded draws an
     /// annotation, hosts a session from the session window's local tab, and a second ARES app joins it by the host's address (as its QR
     /// code gives it); the guest asks the host's annotation mediator for what it has, and the annotation drawn next and a measurement
-    /// follow as the host makes them, as does a cross-section plane's clipping side that the host switches and undoes (here, since a
-    /// guest's quit leaves no runtime broker for a second guest to start with). The host shares its model from its hierarchy window's row
-    /// and the guest, which receives shared files automatically, gets its entry; in demo mode (the licence is refused) it refuses a model
-    /// that is not a demo file: it tells its user and imports nothing (receiving the model and its moves is past the licence gate). The
+    /// follow as the host makes them, as does a cross-section plane's clipping side that the host switches and undoes; streamed by an AR
+    /// head-set, the host realigns its app world and the guest (of another device kind) takes its height (both here, since a guest's quit
+    /// leaves no runtime broker for a second guest to start with). The host shares its model from its hierarchy window's row and the
+    /// guest, which receives shared files automatically, gets its entry; in demo mode (the licence is refused) it refuses a model that is
+    /// not a demo file: it tells its user and imports nothing (receiving the model and its moves is past the licence gate). The
     /// synchronised mediators find each other by the network identities the scene gives their objects (the same on every peer). Neither
     /// peer logs another error.
     /// </summary>
@@ -42,7 +43,7 @@ namespace Tests.Ares
         public SessionContentSyncTests(AresAppFixture app) => _app = app;
 
         [Fact]
-        public void AnnotationsDrawnBeforeAndAfterTheGuestJoinedAMeasurementAndASharedModelsEntryReachTheGuest()
+        public void AnnotationsDrawnBeforeAndAfterTheGuestJoinedAMeasurementTheRealignedHeightAndASharedModelsEntryReachTheGuest()
         {
             Assert.True(_app.AllServicesInitialized);
             var model = ImportedModel.Pump(_app);
@@ -55,6 +56,12 @@ namespace Tests.Ares
             Application.logMessageReceived += log;
             SecondAresApp guest = null;
             var hand = new RightHand(_app);
+            var loader = (CalriNia.Isar.IsarXRLoader)UnityEngine.XR.Management.XRGeneralSettings.Instance.Manager.activeLoader;
+            var realignment = _app.Session.Container.Resolve<CalriNia.ARES.Systems.AppWorldManager.RealignmentMediator>();
+            var realignQuestion = (CalriNia.ARES.Systems.Notifications.ARESCancelConfirmationNotificationContainer)realignment.GetType()
+                .GetField("_setAppWorldCancelConfirmationContainer", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(realignment);
+            var world = CalnoDex.AppWorldService.AppWorldTransform;
+            var start = (world.position, world.rotation);
             try
             {
                 Draw(hand, annotations, new Vector3(0, 1, 1), new Vector3(0.1f, 1.1f, 1));
@@ -125,6 +132,20 @@ namespace Tests.Ares
                 Assert.True(Pump(guest, () => GuestSide() == "Inside"), GuestSide());
                 HandMenuBar.CloseTools(_app);
 
+                // An AR head-set then streams the host, and the host realigns its app world 0.5 m higher: the guest (not AR) puts its own
+                // that high above its head.
+                loader.AcceptRemoteClient("HoloLens 2", new CalriNia.Isar.Native.IsarConnectionInfo { remoteDeviceType = CalriNia.Isar.Native.IsarDeviceType.AR });
+                Assert.True(_app.Session.TickUntil(() => CalnoDex.AppWorldService.CurrentDeviceType == CalriNia.Isar.Native.IsarDeviceType.AR, 10));
+                _app.Session.InFrame(Object.FindObjectOfType<CalriNia.ARES.Systems.AppWorldManager.AppWorldManager>().StartRealignWorldOrigin);
+                var indicator = CalnoDex.AppWorldService.AppWorld.Indicator.transform;
+                indicator.SetPositionAndRotation(start.position + new Vector3(0f, 0.5f, 2f), start.rotation);
+                _app.Session.InFrame(indicator.GetComponent<CalriNia.ARES.Systems.AppWorldManager.AppWorldIndicator>().ConfirmAlignment);
+                _app.Session.InFrame(realignQuestion.ButtonContainer[0].NotificationCallbackAction);
+                var guestWorld = SecondAresApp.Get(guestMeasurements.GetType().Assembly.GetType("CalriNia.VeldeLin.Core.Application.CalnoDex").GetProperty("AppWorldService").GetValue(null), "AppWorldTransform");
+                var guestHead = SecondAresApp.Get(guestWorld.GetType().Assembly.GetType("UnityEngine.Camera").GetProperty("main").GetValue(null), "transform");
+                float Height(object transform) => (float)SecondAresApp.Get(SecondAresApp.Get(transform, "position"), "y");
+                Assert.True(Pump(guest, () => Math.Abs(Height(guestWorld) - (Height(guestHead) + start.position.y + 0.5f)) < 1e-4f), "the realigned height");
+
                 // The guest's user receives shared files automatically (what its session settings' toggle sets); the host shares its model
                 // from its row in the hierarchy window. In demo mode the guest refuses it (not a demo file): a notice, and no copy.
                 var guestView = guest.Find("CalriNia.ARES.Systems.SceneManagement.SceneViewManager");
@@ -166,6 +187,9 @@ namespace Tests.Ares
                 _app.Session.InFrame(() => _app.Session.SceneComponent<CrossSectionWidgetMediator>().ClearAllActiveWidgets());
                 var removal = measurements.RemoveAllMeasurementsAsync().AsTask();
                 _app.Session.TickUntil(() => removal.IsCompleted, 5);
+                loader.AcceptRemoteClient("HoloLens 2", new CalriNia.Isar.Native.IsarConnectionInfo());
+                _app.Session.TickUntil(() => CalnoDex.AppWorldService.CurrentDeviceType == CalriNia.Isar.Native.IsarDeviceType.None, 10);
+                world.SetPositionAndRotation(start.position, start.rotation);
             }
         }
 

@@ -51,6 +51,7 @@ namespace CalriNia.ARES.Systems.AppWorldManager
 
             // OnDestroy unsubscribes only when the service was assigned here.
             _multiUserService.SessionJoined += MultiUserService_SessionJoined;
+            _realignmentMediator.OnReAlignedDone += RealignmentMediator_OnReAlignedDone;
         }
 
         /// <summary>
@@ -61,6 +62,7 @@ namespace CalriNia.ARES.Systems.AppWorldManager
             if (_multiUserService is not null)
             {
                 _multiUserService.SessionJoined -= MultiUserService_SessionJoined;
+                _realignmentMediator.OnReAlignedDone -= RealignmentMediator_OnReAlignedDone;
             }
         }
 
