@@ -125,14 +125,21 @@ namespace Tests.AresShell
             var loader = (IsarXRLoader)XRGeneralSettings.Instance.Manager.activeLoader;
             try
             {
-                // A HoloLens 2 streams: every tab can be clicked but the VR one (the last two, AR and VR, are offered by the streamed
-                // device's type). Each tab's rows: a label with its setting's widget.
-                loader.AcceptRemoteClient("HoloLens 2", new IsarConnectionInfo { remoteDeviceType = IsarDeviceType.HoloLens2 });
-                Assert.True(_app.Session.TickUntil(() => CalnoDex.PlatformProvider.MixedRealityPlatform.RemoteDeviceType == IsarDeviceType.HoloLens2, 10));
-                settings.OpenGUI();
+                // A HoloLens 2 streaming as an OpenXR device is offered neither the AR nor the VR tab (the last two, offered by the
+                // streamed device's type and model; the VR one is a Meta Quest 3's). Streaming as itself, every tab can be clicked but the
+                // VR one. Each tab's rows: a label with its setting's widget.
                 var tabs = (System.Collections.Generic.List<string>)Tabs.GetValue(settings);
-                var header = Object.FindObjectOfType<SettingMenuGUIElement>().GetComponentInChildren<SettingsMenuFlatHeader>();
-                var enabled = tabs.Where(c => header.ConfigTabs[tabs.IndexOf(c)].GetComponentInChildren<Interactable>().IsEnabled).ToList();
+                System.Collections.Generic.List<string> Enabled(IsarDeviceType type)
+                {
+                    loader.AcceptRemoteClient("HoloLens 2", new IsarConnectionInfo { remoteDeviceType = type });
+                    Assert.True(_app.Session.TickUntil(() => CalnoDex.PlatformProvider.MixedRealityPlatform.RemoteDeviceType == type, 10));
+                    settings.OpenGUI();
+                    var header = Object.FindObjectOfType<SettingMenuGUIElement>().GetComponentInChildren<SettingsMenuFlatHeader>();
+                    return tabs.Where(c => header.ConfigTabs[tabs.IndexOf(c)].GetComponentInChildren<Interactable>().IsEnabled).ToList();
+                }
+                Assert.Equal(tabs.Take(tabs.Count - 2), Enabled(IsarDeviceType.OpenXR));
+                _app.Session.InFrame(settings.CloseGUI);
+                var enabled = Enabled(IsarDeviceType.HoloLens2);
                 Assert.Equal(tabs.Where(c => c != Vr), enabled);
                 foreach (var category in enabled)
                 {
@@ -155,35 +162,6 @@ namespace Tests.AresShell
                 Assert.True(CalnoDex.ApplicationSettingsProvider.TryGetValueFromSettings("General", "ShowMainMenu", out bool shown) && shown);
                 Assert.Equal("HoloLens 2", Object.FindObjectsOfType<SettingsStringGUIType>().Single(w => w.Key == "StreamSignalingSetting").GetComponentInChildren<TMPro.TMP_InputField>().text);
                 _app.Session.Tick();
-                Assert.Empty(_thrown);
-            }
-            finally
-            {
-                if (Object.FindObjectOfType<SettingMenuGUIElement>() != null) _app.Session.InFrame(settings.CloseGUI);
-                loader.AcceptRemoteClient("HoloLens 2", new IsarConnectionInfo());
-                _app.Session.TickUntil(() => CalnoDex.PlatformProvider.MixedRealityPlatform.RemoteDeviceType == IsarDeviceType.None, 10);
-            }
-        }
-
-        [Fact]
-        public void AHoloLens2StreamingAsAnOpenXrDeviceIsOfferedNeitherTheArNorTheVrTab()
-        {
-            Assert.True(_app.AllServicesInitialized);
-            var settings = Object.FindObjectOfType<SettingsManager>();
-            Assert.True(_app.Session.WaitUntilInitialized(settings));
-            Assert.True(_app.Session.TickUntil(() => settings.IsSettingsInitialized));
-            var loader = (IsarXRLoader)XRGeneralSettings.Instance.Manager.activeLoader;
-            try
-            {
-                // The VR tab is offered to a Meta Quest 3 streaming as an OpenXR device, not to a HoloLens 2 streaming as one.
-                loader.AcceptRemoteClient("HoloLens 2", new IsarConnectionInfo { remoteDeviceType = IsarDeviceType.OpenXR });
-                Assert.True(_app.Session.TickUntil(() => CalnoDex.PlatformProvider.MixedRealityPlatform.RemoteDeviceType == IsarDeviceType.OpenXR, 10));
-                settings.OpenGUI();
-                var tabs = (System.Collections.Generic.List<string>)Tabs.GetValue(settings);
-                var header = Object.FindObjectOfType<SettingMenuGUIElement>().GetComponentInChildren<SettingsMenuFlatHeader>();
-                var enabled = tabs.Where(c => header.ConfigTabs[tabs.IndexOf(c)].GetComponentInChildren<Interactable>().IsEnabled).ToList();
-                Assert.Equal(tabs.Take(tabs.Count - 2), enabled);
-                _app.Session.TickUntil(() => false, 1);
                 Assert.Empty(_thrown);
             }
             finally
