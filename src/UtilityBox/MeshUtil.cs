@@ -187,8 +187,8 @@
               meshObject.transform.position = p;
 
               // because we've moved the transform position of the object to the old center of the mesh
-              // the mesh vertices are all out in space by the same distance as meshObject.transform.position was from c
-              // so we have just moved everything back to where it was before!
+              // and the mesh vertices by the same offset the other way (-c in local space)
+              // we have just moved everything back to where it was before!
           }
 
 
