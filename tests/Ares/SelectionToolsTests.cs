@@ -2,8 +2,10 @@ using System.Linq;
 using CalriNia.ARES.Systems.HandMenu;
 using CalriNia.ARES.Systems.ObjectInteraction;
 using CalriNia.ARES.Systems.ObjectInteraction.Selection;
+using CalriNia.ARES.Systems.ObjectInteraction.Visualization;
 using CalriNia.VeldeLin.Core.Application;
 using CalriNia.VeldeLin.Core.Services;
+using CalriNia.VeldeLin.Definitions.ObjectInteractionService.SelectionService;
 using Microsoft.MixedReality.Toolkit.Utilities;
 using Tests.AresShell;
 using Tests.CalriNiaServices;
@@ -40,6 +42,15 @@ namespace Tests.Ares
             handMenu.OpenGUI();
             GameObject bar = handMenu.HandMenubarController.GetMenuObject();
             var hand = new RightHand(_app);
+            // The preview primitive the model's shaders draw while a widget is dragged (their global keywords).
+            string previewDrawn = null;
+            void Drawn(object sender, SelectionPreviewEventData preview)
+            {
+                if (preview.PreviewPrimitive == SelectionPreviewPrimitive.None) return;
+                previewDrawn = string.Join(",", new[] { VisualizationModeSetup.WIDGET_PREVIEW_PRIMITIVE_SPHERE_KEYWORD,
+                    VisualizationModeSetup.WIDGET_PREVIEW_PRIMITIVE_CUBE_KEYWORD }.Where(Shader.IsKeywordEnabled));
+            }
+            CalnoDex.GetService<ICalriNiaSelectionService>().PreviewUpdatedEvent += Drawn;
             try
             {
                 _app.Session.Click(bar.Button("menubarToggleAction"));
@@ -67,12 +78,15 @@ namespace Tests.Ares
 
                 // A small box across the cover's top face, a small sphere across the housing's.
                 Assert.Equal(new[] { "Cover" }, Select(_ => cover.center + Vector3.up * (cover.extents.y - 0.02f)));
+                Assert.Equal(VisualizationModeSetup.WIDGET_PREVIEW_PRIMITIVE_CUBE_KEYWORD, previewDrawn);
                 Assert.Equal(new[] { "Housing" }, Select(_ => housing.center + Vector3.up * (housing.extents.y - 0.02f)));
+                Assert.Equal(VisualizationModeSetup.WIDGET_PREVIEW_PRIMITIVE_SPHERE_KEYWORD, previewDrawn);
                 // The cyclops 2 m before the cover, looking at it.
                 Assert.Equal(new[] { "Cover" }, Select(widget => cover.center - widget.forward * 2));
             }
             finally
             {
+                CalnoDex.GetService<ICalriNiaSelectionService>().PreviewUpdatedEvent -= Drawn;
                 hand.Dispose();
                 _app.Session.InFrame(() => _app.Session.SceneComponent<ObjectInteractionMediator>().CloseGUI());
                 handMenu.CloseGUI();

@@ -116,16 +116,16 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Visualization
                 default:
                     return;
                 case SelectionPreviewPrimitive.Sphere:
-                    Shader.DisableKeyword(WIDGET_PREVIEW_PRIMITIVE_SPHERE_KEYWORD);
-                    Shader.EnableKeyword(WIDGET_PREVIEW_PRIMITIVE_CUBE_KEYWORD);
+                    Shader.EnableKeyword(WIDGET_PREVIEW_PRIMITIVE_SPHERE_KEYWORD);
+                    Shader.DisableKeyword(WIDGET_PREVIEW_PRIMITIVE_CUBE_KEYWORD);
                     return;
                 case SelectionPreviewPrimitive.Cyclopse:
                     Shader.DisableKeyword(WIDGET_PREVIEW_PRIMITIVE_SPHERE_KEYWORD);
                     Shader.EnableKeyword(WIDGET_PREVIEW_PRIMITIVE_CUBE_KEYWORD);
                     return;
                 case SelectionPreviewPrimitive.Cube:
-                    Shader.EnableKeyword(WIDGET_PREVIEW_PRIMITIVE_SPHERE_KEYWORD);
-                    Shader.DisableKeyword(WIDGET_PREVIEW_PRIMITIVE_CUBE_KEYWORD);
+                    Shader.DisableKeyword(WIDGET_PREVIEW_PRIMITIVE_SPHERE_KEYWORD);
+                    Shader.EnableKeyword(WIDGET_PREVIEW_PRIMITIVE_CUBE_KEYWORD);
                     return;
                 case SelectionPreviewPrimitive.None:
                     Shader.DisableKeyword(WIDGET_PREVIEW_PRIMITIVE_SPHERE_KEYWORD);
