@@ -110,7 +110,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction
 
         private void FillInitializationQueue()
         {
-            if (_isStateInitialized)
+            if (_uninitializedMediators.Count > 0)
             {
                 return;
             }
