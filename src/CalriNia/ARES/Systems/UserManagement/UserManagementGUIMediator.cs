@@ -90,7 +90,7 @@ namespace CalriNia.ARES.Systems.UserManagement
                 ChangeDisplayName(displayName.Property, false);
             }
             else{
-                ChangeDisplayName(newUser.Credentials.UserName, false);
+                _GUIElementGUIController.SetDisplayName(newUser.Credentials.UserName);
             }
         }
 
