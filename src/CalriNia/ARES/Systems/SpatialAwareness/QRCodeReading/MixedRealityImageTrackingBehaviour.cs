@@ -24,6 +24,8 @@ namespace CalriNia.ARES.Systems.SpatialAwareness.QRCodeReading
 
         private QRTrackerState _state;
 
+        public QRTrackerState State => _state;
+
         public void StartTracking()
         {
             switch (_state)

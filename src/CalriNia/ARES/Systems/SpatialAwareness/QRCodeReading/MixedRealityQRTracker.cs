@@ -11,7 +11,7 @@ namespace CalriNia.ARES.Systems.SpatialAwareness.QRCodeReading
 {
     /// <summary>
     /// Instantiates one reader prefab per tracking session and forwards its found and lost events.
-    /// It keeps its own state, separate from the behaviour's.
+    /// It keeps its own state, and takes the behaviour's when a start leaves the two apart.
     /// </summary>
     public class MixedRealityQRTracker : IBarCodeTracker
     {
@@ -85,6 +85,13 @@ namespace CalriNia.ARES.Systems.SpatialAwareness.QRCodeReading
             }
 
             _mixedRealityImageTrackingBehaviour.StartTracking();
+
+            // The state the behaviour reached is reported, so a watcher that did not start
+            // (unsupported device, permission pending or denied, error) is not shown as Tracking.
+            if (State != _mixedRealityImageTrackingBehaviour.State)
+            {
+                State = _mixedRealityImageTrackingBehaviour.State;
+            }
         }
 
         public void StopTracking()
