@@ -83,7 +83,17 @@ namespace Tests.CalriNiaServices
             var guest = Peer("Guest");
             try
             {
-                Join(host, guest);
+                // An earlier client connects and drops before it sends its join request: the host lets it go and stays open.
+                bool lost = false;
+                host.LostConnectionOnPendingJoinRequest += () => lost = true;
+                host.ReceivedJoinSessionRequest += request => request.Accept().Forget();
+                var found = Discover(host, guest);
+                using (var dropped = new System.Net.Sockets.TcpClient())
+                    dropped.Connect(System.Net.IPAddress.Loopback, host.LocalServerPort);
+                Assert.True(Pump(() => lost));
+                guest.UpdateConnectionPort(FreePort());
+                guest.RequestJoinSession(found);
+                Assert.True(Pump(() => guest.ConnectionState == ConnectionState.ConnectedAsClient && host.GetAllOtherUserIds().Length == 1));
                 Assert.Equal(ConnectionState.ConnectedAsHost, host.ConnectionState);
 
                 // One object under one network id on each side; the host calls a method of its script by name.

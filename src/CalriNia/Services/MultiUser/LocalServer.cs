@@ -162,8 +162,6 @@ namespace CalriNia.Services.MultiUser
             }
 
             networkConnection.Close();
-
-            ShutDown();
         }
 
         private void ShutDown()
