@@ -24,7 +24,11 @@ namespace Tests.CalriNiaImport
             var states = new List<MetadataImportState>();
             local.ImportStateChanged += states.Add;
 
-            // Without an Id the match is made by name; the parsed dataset brings its Id and properties.
+            // Without an Id the match is made by name, from either side, and the two hash alike.
+            Assert.True(parsed.Equals(local));
+            Assert.Equal(local.GetHashCode(), parsed.GetHashCode());
+
+            // The parsed dataset brings its Id and properties.
             Assert.True(local.TryUpdateData(parsed));
             Assert.Equal(id, local.Id);
             Assert.Same(properties, local.MetadataInformation);

@@ -8,8 +8,8 @@ using Sirenix.Serialization;
 namespace CalriNia.Services.MetadataProviderService
 {
     /// <summary>
-    /// Identity rests on Id, or on Name while Id is empty. The hash uses Id alone, so every
-    /// Metadata without an Id shares one hash.
+    /// Identity rests on Id, or on Name while either Id is empty. The hash uses Name alone, as a
+    /// Name and its Id belong together.
     /// </summary>
     [Serializable]
     public class Metadata : IEquatable<Metadata>
@@ -162,7 +162,7 @@ namespace CalriNia.Services.MetadataProviderService
 
             // When the match was made by Name because this Id was empty, this object takes over
             // the other's Id.
-            Id = metadata.Id;
+            if (Id == Guid.Empty) Id = metadata.Id;
             // The dictionary is taken over, not merged, so both objects now hold the same
             // instance.
             MetadataInformation = metadata.MetadataInformation;
@@ -181,14 +181,14 @@ namespace CalriNia.Services.MetadataProviderService
         public bool Equals(Metadata other)
         {
             if (other is null) return false;
-            // When this Id is set, only Ids are compared. Name counts only while this Id is empty.
-            return Id != Guid.Empty ? Id.Equals(other.Id) : Name.Equals(other.Name);
+            // When both Ids are set, only Ids are compared. Name counts while either Id is empty.
+            return Id != Guid.Empty && other.Id != Guid.Empty ? Id.Equals(other.Id) : Name.Equals(other.Name);
         }
 
         public override bool Equals(object obj) =>
             obj != null && Equals(obj as Metadata);
 
-        public override int GetHashCode() => Id.GetHashCode();
+        public override int GetHashCode() => Name?.GetHashCode() ?? 0;
        
         /// <summary>
         /// A null left side equals only null. A null right side is handled by Equals.
