@@ -43,6 +43,7 @@ public class ContourHeightDisplay : SerializedMonoBehaviour
     private void OnDestroy()
     {
         AbsorberUIEventHandler.Instance.UnsubscribeToEvent(EventUIType.MapContourToggle, UpdateContourLinesText);
+        cts?.Cancel();
     }
 
     /// <summary>
