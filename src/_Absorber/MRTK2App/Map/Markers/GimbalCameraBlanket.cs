@@ -3,6 +3,7 @@ using System.Collections;
 using _Absorber.App.Devices.DeviceLink;
 using _Absorber.Core.Events.Absorber;
 using _Absorber.Core.Extensions.Logging;
+using _Absorber.Core.ObjectPool.Abstract;
 using _Absorber.Core.Singleton;
 using _Absorber.Core.Utility.Enum.Location;
 using _Absorber.Infrastructure.Devices.Gimbal;
@@ -17,6 +18,7 @@ using _Absorber.Infrastructure.Managers.Marker;
 using _Absorber.Infrastructure.Managers.Marker.Manager;
 using Microsoft.MixedReality.Toolkit.UI;
 using UnityEngine;
+using UnityEngine.Events;
 using EventType = _Absorber.Core.Events.EventType;
 
 #pragma warning disable CS0618 // Type or member is obsolete
@@ -142,6 +144,8 @@ namespace _Absorber.MRTK2App.Map.Markers
 		UnityDeviceData _deviceData;
 		bool locationSet;
 		bool _manipulating;
+		IKillable.KillHandler _onDeviceKill;
+		UnityAction<AbsorberEventData> _onHide, _onShow, _onHoverStart, _onHoverEnd, _onReset;
 
 		public UniversalDevice Device;
 		public Camera TargetCam;
@@ -170,14 +174,20 @@ namespace _Absorber.MRTK2App.Map.Markers
 
 		void SetDeviceEvents()
 		{
-			Device.OnKill += _ => DestroyROIMarker();
+			_onDeviceKill = _ => DestroyROIMarker();
+			Device.OnKill += _onDeviceKill;
 
+			_onHide       = _ => gameObject.SetActive(false);
+			_onShow       = _ => gameObject.SetActive(true);
+			_onHoverStart = _ => SetLinkVisualRender(true);
+			_onHoverEnd   = _ => SetLinkVisualRender(false);
+			_onReset      = _ => ResetROIToDefault();
 			var eventHandler = Device.GetComponentInParent<AbsorberEventHandler>();
-			eventHandler.SubscribeToEvent(EventType.Hide, _ => gameObject.SetActive(false));
-			eventHandler.SubscribeToEvent(EventType.Show, _ => gameObject.SetActive(true));
-			eventHandler.SubscribeToEvent(EventType.OnHoverStart, _ => SetLinkVisualRender(true));
-			eventHandler.SubscribeToEvent(EventType.OnHoverEnd, _ => SetLinkVisualRender(false));
-			eventHandler.SubscribeToEvent(EventType.Reset, _ => ResetROIToDefault());
+			eventHandler.SubscribeToEvent(EventType.Hide, _onHide);
+			eventHandler.SubscribeToEvent(EventType.Show, _onShow);
+			eventHandler.SubscribeToEvent(EventType.OnHoverStart, _onHoverStart);
+			eventHandler.SubscribeToEvent(EventType.OnHoverEnd, _onHoverEnd);
+			eventHandler.SubscribeToEvent(EventType.Reset, _onReset);
 		}
 
 		void SetObjectManipulator()
@@ -203,16 +213,17 @@ namespace _Absorber.MRTK2App.Map.Markers
 
 		public override void OnDestroy()
 		{
-			if (Device)
+			// The handlers are set in Start, so a marker destroyed before it started has none.
+			if (Device && _onHide != null)
 			{
+				Device.OnKill -= _onDeviceKill;
 				var eventHandler = Device.GetComponentInParent<AbsorberEventHandler>();
-				// These unsubscribe calls pass new lambda instances rather than the ones given in
-				// SetDeviceEvents.
-				eventHandler?.UnsubscribeToEvent(EventType.Hide, _ => gameObject.SetActive(false));
-				eventHandler?.UnsubscribeToEvent(EventType.Show, _ => gameObject.SetActive(true));
-				eventHandler?.UnsubscribeToEvent(EventType.OnHoverStart, _ => SetLinkVisualRender(true));
-				eventHandler?.UnsubscribeToEvent(EventType.OnHoverEnd, _ => SetLinkVisualRender(false));
-				eventHandler?.UnsubscribeToEvent(EventType.Reset, _ => ResetROIToDefault());
+				// The same handlers that SetDeviceEvents subscribed are removed.
+				eventHandler?.UnsubscribeToEvent(EventType.Hide, _onHide);
+				eventHandler?.UnsubscribeToEvent(EventType.Show, _onShow);
+				eventHandler?.UnsubscribeToEvent(EventType.OnHoverStart, _onHoverStart);
+				eventHandler?.UnsubscribeToEvent(EventType.OnHoverEnd, _onHoverEnd);
+				eventHandler?.UnsubscribeToEvent(EventType.Reset, _onReset);
 			}
 
 			base.OnDestroy();
