@@ -25,6 +25,8 @@ namespace _Absorber.Infrastructure.Maps.GeoJson.Abstract
 
         private MultiPoint _geometry;
 
+        private readonly List<MultiPointFeatureObjectPointVisualizer> _points = new();
+
         protected override void CreateVisualization(IFeature feature)
         {
             _geometry = feature.Geometry as MultiPoint;
@@ -39,10 +41,10 @@ namespace _Absorber.Infrastructure.Maps.GeoJson.Abstract
             for(int i = 0; i < _geometry.NumGeometries; i++)
             {
                 var curGeom = _geometry.GetGeometryN(i);
-                // The points are tied to this object's kill, so they return to the pool on
-                // KillFeature. KillVisualization does not release them, so an UpdateFeature adds a
-                // new set alongside the old one.
+                // The points are tied to this object's kill, and KillVisualization hands them back
+                // to the pool, so an UpdateFeature replaces the old set rather than adding to it.
                 var newPoint = MultiPointFeatureObjectVisualizerPools.GetInstance(this, pointPrefab);
+                _points.Add(newPoint);
                 newPoint.Init(this, i);
                 SetupPointInstance(curGeom, i, newPoint);
             }
@@ -52,6 +54,9 @@ namespace _Absorber.Infrastructure.Maps.GeoJson.Abstract
 
         protected override void KillVisualization()
         {
+            foreach (var point in _points)
+                MultiPointFeatureObjectVisualizerPools.Release(pointPrefab, point);
+            _points.Clear();
             _geometry = null;
         }
 
@@ -74,6 +79,11 @@ namespace _Absorber.Infrastructure.Maps.GeoJson.Abstract
                 }
 
                 return _pools[prefab].GetWithReleaseOnKill(owner);
+            }
+
+            public static void Release(MultiPointFeatureObjectPointVisualizer prefab, MultiPointFeatureObjectPointVisualizer instance)
+            {
+                _pools[prefab].Release(instance.gameObject);
             }
         }
 
