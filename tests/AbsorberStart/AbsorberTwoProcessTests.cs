@@ -409,9 +409,13 @@ namespace Tests.AbsorberStart
             // The toolbox opens from the hand menu, but the unlicensed app grants no module flag: the content's entry (the marker's,
             // which needs the Bronze key) is refused, and its group goes.
             var toolbox = OpenFromHandMenu(session, "Toolbox", "ToolboxMenu").GetComponent<ToolboxMenu>();
+            // The user presses its down arrow as it opens: with nothing to scroll, both arrows go off.
+            XrHand.Press(toolbox.gameObject, "Down");
             var loading = typeof(ToolboxMenuBase).GetField("IsLoadingBlueprints", BindingFlags.NonPublic | BindingFlags.Instance)!;
             Assert.True(session.RunUntil(() => !(bool)loading.GetValue(toolbox)!), "the toolbox did not load its entries");
             Assert.Empty(toolbox.GetComponentsInChildren<GrabAndClone>(true));
+            bool Off(string arrow) => !toolbox.transform.Find(arrow).GetComponent<Interactable>().IsEnabled;
+            Assert.True(session.RunUntil(() => Off("Up") && Off("Down")), "the empty toolbox kept its arrows on");
             // The infantry, built by the host as a drop from the toolbox asks it.
             var unit = PlaceUnit(session, AbsorberUnits.InfantryBlueprint, "Infantry 1");
             var hand = new GameObject("Hand").AddComponent<SpherePointer>();

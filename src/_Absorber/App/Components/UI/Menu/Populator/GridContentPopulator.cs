@@ -231,7 +231,7 @@ namespace _Absorber.App.Components.UI.Menu.Populator
         {
             // Pulls the anchor back if the list has shrunk under it, so the window never runs past
             // the end. The result is never below 0.
-            if (_gridAnchorPos > _buttonGrid.Count - gridViewSize)
+            if (_gridAnchorPos >= _buttonGrid.Count - gridViewSize)
             {
                 _gridAnchorPos = Mathf.Clamp(_buttonGrid.Count - gridViewSize, 0, int.MaxValue);
             }
