@@ -75,7 +75,7 @@ namespace _Absorber.App.Components.UI.Menu.Device_Info_Menu
             {
                 // The block is created once and seeded from the renderer. The texture already on
                 // the renderer is read back into the field.
-                if (iconTexturePropertyBlock == null)
+                if (iconTexturePropertyBlock == null && iconQuadRenderer != null)
                 {
                     iconTexturePropertyBlock = new MaterialPropertyBlock();
                     iconQuadRenderer.GetPropertyBlock(iconTexturePropertyBlock);
