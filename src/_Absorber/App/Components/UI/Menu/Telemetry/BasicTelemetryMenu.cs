@@ -30,13 +30,13 @@ namespace _Absorber.App.Components.UI.Menu.Telemetry
         }
 
         /// <summary>
-        /// Stops a pending hover coroutine during manipulation; the async HideMenu delay is not
-        /// cancelled here.
+        /// Stops a pending hover coroutine and cancels a pending hide during manipulation.
         /// </summary>
         public void OnStartManipulation()
         {
             if(activeHover != null)
                 StopCoroutine(activeHover);
+            CancelPendingHide();
         }
         
         public void OnEndManipulation()

@@ -29,7 +29,7 @@ namespace _Absorber.App.Components.UI.Menu.Telemetry
             SetMenuState(true);
         }
 
-        private void CancelPendingHide()
+        protected void CancelPendingHide()
         {
             hideCts?.Cancel();
             hideCts?.Dispose();
