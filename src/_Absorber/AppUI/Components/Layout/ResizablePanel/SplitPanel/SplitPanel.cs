@@ -61,10 +61,10 @@ public partial class SplitPanel : VisualElement
 					_primaryChild.TopCenterHitbox = true;
 					break;
 				case SplitPanelDirection.LeftToRight:
-					_primaryChild.LeftHitbox = true;
+					_primaryChild.RightHitbox = true;
 					break;
 				case SplitPanelDirection.RightToLeft:
-					_primaryChild.RightHitbox = true;
+					_primaryChild.LeftHitbox = true;
 					break;
 				case SplitPanelDirection.LineDirection:
 					// The handle sits on the edge of the primary child that faces the secondary
