@@ -590,11 +590,10 @@ namespace _Absorber.App.UI.VideoWindow
             var current = startRot;
             var elapsed = 0f;
 
-            // Loops until the Euler angles of current and target differ by no more than the
-            // threshold, or until cancelled. The threshold is squared so it can be compared with
-            // sqrMagnitude and no square root is needed. With a threshold of 0.01, the loop exits
-            // once the squared difference falls to 0.0001 or below.
-            while (!cancellationToken.IsCancellationRequested && (current.eulerAngles - target.eulerAngles).sqrMagnitude > clampThreshold * clampThreshold)
+            // Loops until current and target are no more than the threshold apart, in degrees, or
+            // until cancelled. The angle between the rotations is used, so an Euler component that
+            // wraps between 0 and 360 does not keep the loop running.
+            while (!cancellationToken.IsCancellationRequested && Quaternion.Angle(current, target) > clampThreshold)
             {
                 elapsed += Time.deltaTime;
                 // elapsed / duration can pass 1. Slerp clamps t at 1, so the rotation stops at the
