@@ -61,9 +61,9 @@ namespace UtilityBox
             }
         }
 
-        public static IEnumerator WaitIfNull<T>(T objectToNullCheck) where T : class
+        public static IEnumerator WaitIfNull<T>(Func<T> objectToNullCheck) where T : class
         {
-            while (objectToNullCheck == null)
+            while (objectToNullCheck() == null)
             {
                 yield return null;
             }
