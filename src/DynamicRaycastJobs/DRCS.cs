@@ -221,11 +221,12 @@ namespace DynamicRaycastJobs {
 			}
 
 			//if cachingRays is enabled we will first look if the current ray is already cached
-			//we look for ray and distance equality
+			//we look for ray, distance and layer mask equality
 			if (instance.cachingRays && cachedRaysSD.Count > 0) {
 				for (var i = 0; i < cachedRaysSD.Count; i++) {
 					var sg = cachedRaysSD[i];
-					if (sg.ray.Equals(ray) && distance == cachedRaysSD[i].distance) {
+					if (sg.ray.Equals(ray) && distance == cachedRaysSD[i].distance &&
+					    cachedRaysSD[i].allColliders && cachedRaysSD[i].layerMask == layerMask) {
 						if (cachedRaysSD[i].hitInfos == null) {
 							//if the ray was casted and found nothing we already know that.
 							//so we just avoid potential reIterating
@@ -316,7 +317,9 @@ namespace DynamicRaycastJobs {
 						distance,
 						false,
 						buf,
-						null));
+						null,
+						layerMask,
+						true));
 				}
 
 				return true;
@@ -330,7 +333,9 @@ namespace DynamicRaycastJobs {
 					distance,
 					false,
 					null,
-					null));
+					null,
+					layerMask,
+					true));
 			}
 
 			return false;
@@ -346,11 +351,14 @@ namespace DynamicRaycastJobs {
 			}
 
 			//if cachingRays is enabled we will first look if the current ray is already cached
-			//we look for ray and distance equality
+			//we look for ray, distance and groups equality
 			if (instance.cachingRays && cachedRaysSD.Count > 0) {
 				for (var i = 0; i < cachedRaysSD.Count; i++) {
 					var sg = cachedRaysSD[i];
-					if (sg.ray.Equals(ray) && distance == cachedRaysSD[i].distance) {
+					if (sg.ray.Equals(ray) && distance == cachedRaysSD[i].distance &&
+					    cachedRaysSD[i].allColliders &&
+					    cachedRaysSD[i].groupdIDs != null &&
+					    cachedRaysSD[i].groupdIDs.SequenceEqual(groupsIDs)) {
 						if (cachedRaysSD[i].hitInfos == null) {
 							//if the ray was casted and found nothing we already know that.
 							//so we just avoid potential reIterating
@@ -430,7 +438,9 @@ namespace DynamicRaycastJobs {
 						distance,
 						false,
 						buf,
-						groupsIDs));
+						groupsIDs,
+						default,
+						true));
 				}
 
 				return true;
@@ -443,7 +453,9 @@ namespace DynamicRaycastJobs {
 					distance,
 					false,
 					null,
-					groupsIDs));
+					groupsIDs,
+					default,
+					true));
 			}
 
 			return false;
@@ -468,7 +480,8 @@ namespace DynamicRaycastJobs {
 					if (sg.ray.Equals(ray) &&
 					    distance == cachedRaysSD[i].distance &&
 					    ignoreColliders == cachedRaysSD[i].ignoreColliders &&
-					    cachedRaysSD[i].groupdIDs == null) {
+					    !cachedRaysSD[i].allColliders &&
+					    cachedRaysSD[i].layerMask == layerMask) {
 						if (cachedRaysSD[i].hitInfos == null) {
 							//if the ray was casted and found nothing we already know that.
 							//so we just avoid potential reIterating
@@ -570,7 +583,8 @@ namespace DynamicRaycastJobs {
 						distance,
 						ignoreColliders,
 						buf,
-						null));
+						null,
+						layerMask));
 				}
 
 				return true;
@@ -601,7 +615,8 @@ namespace DynamicRaycastJobs {
 						distance,
 						ignoreColliders,
 						buf,
-						null));
+						null,
+						layerMask));
 				}
 
 				return true;
@@ -614,7 +629,8 @@ namespace DynamicRaycastJobs {
 					distance,
 					ignoreColliders,
 					null,
-					null));
+					null,
+					layerMask));
 			}
 
 			return false;
@@ -638,6 +654,7 @@ namespace DynamicRaycastJobs {
 					if (sg.ray.Equals(ray) &&
 					    cachedRaysSD[i].distance == distance &&
 					    cachedRaysSD[i].ignoreColliders == ignoreColliders &&
+					    !cachedRaysSD[i].allColliders &&
 					    cachedRaysSD[i].groupdIDs != null &&
 					    cachedRaysSD[i].groupdIDs.SequenceEqual(groupsIDs)) {
 						if (cachedRaysSD[i].hitInfos == null) {

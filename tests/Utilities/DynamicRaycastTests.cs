@@ -99,5 +99,46 @@ namespace Tests.Utilities
             Frames(60);
             Assert.DoesNotContain(Log, l => l.type == LogType.Exception);
         }
+
+        [Fact]
+        public void WithCachingOn_TheSameRayCastWithAnotherLayerMaskGroupOrColliderRuleInOneFrame_GetsItsOwnResult()
+        {
+            // Caching and the collider mask are inspector values, set before the system starts.
+            var system = new GameObject("DRCS").AddComponent<DRCS>();
+            system.cachingRays = true;
+            system.mask = ~0;
+            var model = CreateModel();
+            foreach (var renderer in model.GetComponentsInChildren<MeshRenderer>())
+                renderer.gameObject.AddComponent<SRCMesh>().Initialize(renderer, model.transform.root);
+            // A 1 m wall in front of the quad, from z = 2.5 to 3.5.
+            var wall = new GameObject("Wall");
+            wall.AddComponent<BoxCollider>().size = Vector3.one;
+            wall.transform.position = new Vector3(0, 0, 3);
+            Frames(1);
+
+            // The quad is on layer 0, so a cast limited to layer 8 misses it; a cast on every layer then hits it.
+            var ray = new DRCRay(new Vector3(0.25f, -0.25f, 0), Vector3.forward);
+            var hits = new DRCHitInfo[0];
+            Assert.False(DRCS.RayCastAll(ray, 10f, ref hits, true, (LayerMask)(1 << 8)));
+            Assert.True(DRCS.RayCastAll(ray, 10f, ref hits, true, default(LayerMask)));
+            Assert.Equal(1, Assert.Single(hits).triangleIndex);
+
+            // The nearest-collider cast stops at the wall; the cast of every collider along the ray also reports the quad behind it.
+            ray = new DRCRay(new Vector3(-0.25f, 0.25f, 0), Vector3.forward);
+            Assert.True(DRCS.RayCastAll(ray, 10f, ref hits, false, default(LayerMask)));
+            Assert.Same(wall, Assert.Single(hits).hitObject);
+            Assert.True(DRCS.RayCastAll(ray, 10f, ref hits));
+            Assert.Equal(new[] { wall, model }, hits.Select(h => h.hitObject));
+
+            // Casts of every collider for the quad's group and for another group.
+            ray = new DRCRay(new Vector3(0.25f, 0.1f, 0), Vector3.forward);
+            Assert.True(DRCS.RayCastAll(ray, 10f, ref hits, new[] { "default" }));
+            Assert.Equal(2, hits.Length);
+            Assert.True(DRCS.RayCastAll(ray, 10f, ref hits, new[] { "other" }));
+            Assert.Same(wall, Assert.Single(hits).hitObject);
+
+            Frames(60);
+            Assert.DoesNotContain(Log, l => l.type == LogType.Exception);
+        }
     }
 }
