@@ -226,7 +226,8 @@ namespace DynamicRaycastJobs {
 				for (var i = 0; i < cachedRaysSD.Count; i++) {
 					var sg = cachedRaysSD[i];
 					if (sg.ray.Equals(ray) && distance == cachedRaysSD[i].distance &&
-					    cachedRaysSD[i].allColliders && cachedRaysSD[i].layerMask == layerMask) {
+					    cachedRaysSD[i].allColliders && cachedRaysSD[i].groupdIDs == null &&
+					    cachedRaysSD[i].layerMask == layerMask) {
 						if (cachedRaysSD[i].hitInfos == null) {
 							//if the ray was casted and found nothing we already know that.
 							//so we just avoid potential reIterating
@@ -481,6 +482,7 @@ namespace DynamicRaycastJobs {
 					    distance == cachedRaysSD[i].distance &&
 					    ignoreColliders == cachedRaysSD[i].ignoreColliders &&
 					    !cachedRaysSD[i].allColliders &&
+					    cachedRaysSD[i].groupdIDs == null &&
 					    cachedRaysSD[i].layerMask == layerMask) {
 						if (cachedRaysSD[i].hitInfos == null) {
 							//if the ray was casted and found nothing we already know that.
