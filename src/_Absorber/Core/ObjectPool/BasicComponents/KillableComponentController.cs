@@ -22,15 +22,15 @@ namespace _Absorber.Core.ObjectPool.BasicComponents
 
         private void Awake()
         {
-            // Auto-discovery happens only when the serialized list is empty; a list filled in the
-            // inspector leaves _typeLookup as it was serialized.
+            // Auto-discovery happens only when the serialized list is empty; either way the type
+            // lookup is filled from the list, so a list filled in the inspector is found by type too.
             if (_components.Count == 0)
             {
                 _components = GetComponentsInChildren<IKillableComponent>().ToList();
-                foreach (var component in _components)
-                {
-                    _typeLookup.Add((component.GetType(), component));
-                }
+            }
+            foreach (var component in _components)
+            {
+                _typeLookup.Add((component.GetType(), component));
             }
         }
 
