@@ -21,10 +21,9 @@ namespace _Absorber.Infrastructure.Jobs.Utils.JobWrappers
             set
             {
                 _location = value;
-                // Only registered wrappers push the change to the job; before that the value is
-                // just stored for later use.
-                if(isRegistered)
-                    UpdateLocation();
+                // The location goes into the job data at once; UpdateJobData hands it to the job
+                // only while registered, so a later registration carries it.
+                UpdateLocation();
             } 
         }
         
