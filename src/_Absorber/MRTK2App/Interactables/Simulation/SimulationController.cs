@@ -302,7 +302,7 @@ namespace _Absorber.MRTK2App.Interactables.Simulation
                 // state that matches the value they are given.
                 playPauseButton.Value.IsToggled = AbsorberNetworkSingleton<SimulationNetworkManager>.Instance.IsPlaying;
                 // When OnTogglePlayPause is subscribed, raising the event here also runs it, which
-                // sends a play or pause request for the current state.
+                // sends nothing, as the value is the network's current state.
                 playPauseButton.Value.OnButtonClick?.Invoke(AbsorberNetworkSingleton<SimulationNetworkManager>.Instance.IsPlaying);
             }
 
@@ -341,6 +341,11 @@ namespace _Absorber.MRTK2App.Interactables.Simulation
         /// </summary>
         private void OnTogglePlayPause(bool isToggled)
         {
+            // The toggle raised again with the play mode the network already holds (a change from
+            // the network, or the buttons synced to it) sends nothing, so it is not echoed back.
+            if (isToggled == AbsorberNetworkSingleton<SimulationNetworkManager>.Instance?.IsPlaying)
+                return;
+
             if (isToggled)
             {
                 MonoBehaviourSingleton<ConnectionUnityWrapper>.Instance.SendPlayScenarioRequest(0);
