@@ -75,32 +75,6 @@ namespace Tests.Utilities
         }
 
         [Fact]
-        public void WithCachingOn_TheSameRayCastByLayerAndThenByGroupInOneFrame_EachGetsItsOwnResult()
-        {
-            // Caching is an inspector value, set before the system starts.
-            new GameObject("DRCS").AddComponent<DRCS>().cachingRays = true;
-            var model = CreateModel();
-            foreach (var renderer in model.GetComponentsInChildren<MeshRenderer>())
-                renderer.gameObject.AddComponent<SRCMesh>().Initialize(renderer, model.transform.root);
-            Frames(1);
-
-            // The quad is in the "default" group, so a cast limited to another group finds nothing.
-            var ray = new DRCRay(new Vector3(0.5f, -0.25f, 0), Vector3.forward);
-            var hits = new DRCHitInfo[0];
-            Assert.True(DRCS.RayCastAll(ray, 10f, ref hits, true, default(LayerMask)));
-            Assert.False(DRCS.RayCastAll(ray, 10f, ref hits, true, new[] { "other" }));
-
-            // The other order, with another ray: the group cast's miss is not the layer cast's answer.
-            ray = new DRCRay(new Vector3(-0.5f, 0.25f, 0), Vector3.forward);
-            Assert.False(DRCS.RayCastAll(ray, 10f, ref hits, true, new[] { "other" }));
-            Assert.True(DRCS.RayCastAll(ray, 10f, ref hits, true, default(LayerMask)));
-            Assert.Equal(0, Assert.Single(hits).triangleIndex);
-
-            Frames(60);
-            Assert.DoesNotContain(Log, l => l.type == LogType.Exception);
-        }
-
-        [Fact]
         public void WithCachingOn_TheSameRayCastWithAnotherLayerMaskGroupOrColliderRuleInOneFrame_GetsItsOwnResult()
         {
             // Caching and the collider mask are inspector values, set before the system starts.
@@ -116,9 +90,20 @@ namespace Tests.Utilities
             wall.transform.position = new Vector3(0, 0, 3);
             Frames(1);
 
-            // The quad is on layer 0, so a cast limited to layer 8 misses it; a cast on every layer then hits it.
-            var ray = new DRCRay(new Vector3(0.25f, -0.25f, 0), Vector3.forward);
+            // The quad is in the "default" group, so a cast limited to another group finds nothing.
+            var ray = new DRCRay(new Vector3(0.5f, -0.25f, 0), Vector3.forward);
             var hits = new DRCHitInfo[0];
+            Assert.True(DRCS.RayCastAll(ray, 10f, ref hits, true, default(LayerMask)));
+            Assert.False(DRCS.RayCastAll(ray, 10f, ref hits, true, new[] { "other" }));
+
+            // The other order, with another ray: the group cast's miss is not the layer cast's answer.
+            ray = new DRCRay(new Vector3(-0.5f, 0.25f, 0), Vector3.forward);
+            Assert.False(DRCS.RayCastAll(ray, 10f, ref hits, true, new[] { "other" }));
+            Assert.True(DRCS.RayCastAll(ray, 10f, ref hits, true, default(LayerMask)));
+            Assert.Equal(0, Assert.Single(hits).triangleIndex);
+
+            // The quad is on layer 0, so a cast limited to layer 8 misses it; a cast on every layer then hits it.
+            ray = new DRCRay(new Vector3(0.25f, -0.25f, 0), Vector3.forward);
             Assert.False(DRCS.RayCastAll(ray, 10f, ref hits, true, (LayerMask)(1 << 8)));
             Assert.True(DRCS.RayCastAll(ray, 10f, ref hits, true, default(LayerMask)));
             Assert.Equal(1, Assert.Single(hits).triangleIndex);
