@@ -128,15 +128,22 @@ namespace Tests.Ares
                     // The manipulation header's first tab: the move tool, whose panel opens in the window.
                     var moveTab = window.GetComponentsInChildren<CalriNia.ARES.GlobalGUI.HeaderTabs.FlatHeader>(true)
                         .Single(h => h.name == "_manipulationFlatHeader").Tabs[0].Tab.gameObject.Button("Button");
+                    var modes = _app.Session.SceneComponent<ObjectInteractionStateHandler>();
+                    var before = modes.CurrentState.State;
                     _app.Session.Click(moveTab);
+                    // The tool's state keeps the state it came from.
+                    Assert.Equal(InteractionState.ManipulationTabSelected, modes.CurrentState.State);
+                    Assert.Equal(before, modes.CurrentState.LastState);
                     var panel = window.GetComponentInChildren<CalriNia.ARES.Systems.ObjectInteraction.Manipulation.ManipulationPanel>();
                     Assert.NotNull(panel);
                     _app.Session.Click(panel.gameObject.Button("_movePlusButton"));
                     // The first fixed step (1 cm) along the first axis (x).
                     Assert.True(Vector3.Distance(start + new Vector3(0.01f, 0, 0), root.position) < 1e-5f, root.position.ToString());
-                    // The tab pressed again leaves the tool.
+                    // The tab pressed again leaves the tool, back to the selected state.
                     _app.Session.Click(moveTab);
                     Assert.Null(window.GetComponentInChildren<CalriNia.ARES.Systems.ObjectInteraction.Manipulation.ManipulationPanel>());
+                    Assert.Equal(InteractionState.Selected, modes.CurrentState.State);
+                    Assert.Equal(InteractionState.ManipulationTabSelected, modes.CurrentState.LastState);
                 });
             }
             finally

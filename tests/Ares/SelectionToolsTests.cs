@@ -57,7 +57,12 @@ namespace Tests.Ares
                 bar.GetComponent<HandMenubarGUIElement>().OpenMenubarAnimationCompleted();
                 _app.Session.Click(bar.Button("interactionMenuAction_RightHand"));
                 var window = Object.FindObjectOfType<ObjectInteractionPanel>();
+                var modes = _app.Session.SceneComponent<ObjectInteractionStateHandler>();
+                var before = modes.CurrentState.State;
                 _app.Session.Click(window.SelectionFlatHeader.Tabs[0].Tab.gameObject.Button("Button"));
+                // The mode's state keeps the state it came from.
+                Assert.Equal(InteractionState.SelectionTabSelected, modes.CurrentState.State);
+                Assert.Equal(before, modes.CurrentState.LastState);
                 var nextTool = window.GetComponentInChildren<SelectionPanel>().transform.Find("_selectionToolToggle/_nextButton");
                 // The panel's first tool, point and commit: the hand's ray from above the housing takes the first part it hits.
                 // The ray aims beside the top's centre (a ray along the edge two triangles share hits neither).

@@ -224,7 +224,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction
 
         /// <summary>
         /// The state is set silently before the selection mediator applies the mode, so code
-        /// reading CurrentState during that call already sees the new state. ChangeState then
+        /// reading CurrentState during that call already sees the new state. OnStateChanged then
         /// notifies listeners.
         /// </summary>
         public void UpdateSelectionMode(SelectionModes newSelectionMode, InteractionState newState,
@@ -233,7 +233,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction
             UpdateState(newState);
             SelectionModel.SetSelectionModeTabIndex(newSelectionMode);
             _selectionPanelMediator.SetSelectionMode(newSelectionMode, requiresGui);
-            ChangeState(newState);
+            OnStateChanged();
         }
 
         /// <summary>
@@ -252,7 +252,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction
 
                 SwitchToManipulationPanel();
                 _manipulationPanelMediator.SetManipulationMode(manipulationTabIndex, requiresGui);
-                ChangeState(state);
+                OnStateChanged();
             }
             else
             {
@@ -281,7 +281,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction
             SwitchToManipulationPanel();
             _objectInteractionMediator.ChangePanelMode(ObjectInteractionMode.Selection);
             _selectionPanelMediator.SetSelectionMode(SelectionModes.NoSelection);
-            ChangeState(state);
+            OnStateChanged();
         }
 
         /// <summary>
