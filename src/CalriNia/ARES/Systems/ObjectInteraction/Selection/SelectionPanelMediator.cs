@@ -922,7 +922,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Selection
 
             //as we are not using the normal selection startup at this point the work around reinitialize the _beforeSelection 
             //after a session has been created. We need this for logging and syncing new selections.
-            if (this.Services.MultiUserService.Role == MultiUserRole.NotInSession)
+            if (this.Services.MultiUserService.Role != MultiUserRole.Client)
             {
                 this._beforeSelection = this.Services.SelectionService.CurrentlySelectedHierarchyElements;
             }
