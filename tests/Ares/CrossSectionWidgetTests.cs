@@ -16,8 +16,9 @@ namespace Tests.Ares
     /// <summary>
     /// A cross section of the imported model from the tools window's visualization tab: the user pulls the plane widget out of the
     /// panel's widget menu onto the cover, and the plane (facing up through the widget) clips the model's materials; the widget's
-    /// delete button takes the clipping away. A box widget aligned to the model in the panel's drop-down turns with the model; with
-    /// no model in the space, the toast asks the user to import one.
+    /// delete button takes the clipping away, undo brings the widget and its clipping back and redo deletes it again. A box widget
+    /// aligned to the model in the panel's drop-down turns with the model; with no model in the space, the toast asks the user to
+    /// import one.
     /// </summary>
     [Collection(AresAppCollection.Name)]
     public class CrossSectionWidgetTests
@@ -48,14 +49,25 @@ namespace Tests.Ares
                 var ui = (CrossSectionWidgetUi)typeof(CrossSectionWidget).GetField("_crossSectionWidgetUi", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(plane);
                 _app.Session.InFrame(() => ui._deleteButton.TriggerOnClick());
                 Assert.Equal(0f, material.GetFloat("_CROSSSECTION_CLIPPING_PLANE"));
+
+                // Undo brings the deleted widget back, clipping where it did; redo deletes it again.
+                var history = CalnoDex.GetService<ICalriNiaUserActionsHistoryService>();
+                _app.Session.InFrame(history.Undo);
+                var restored = Assert.Single(Object.FindObjectsOfType<CrossSectionWidget>(), widget => widget.WidgetType == CrossSectionType.Plane && widget.IsActive);
+                Assert.Equal(1f, material.GetFloat("_CROSSSECTION_CLIPPING_PLANE"));
+                Assert.True(Vector4.Distance(new Vector4(0, 1, 0, centre.y), material.GetVector("_CrossSectionClipPlane")) < 1e-4f);
+                _app.Session.InFrame(history.Redo);
+                Assert.True(restored == null);
+                Assert.Equal(0f, material.GetFloat("_CROSSSECTION_CLIPPING_PLANE"));
             }
             finally
             {
                 hand.Dispose();
                 HandMenuBar.CloseTools(_app);
-                // The widget's steps (a deleted widget's are skipped) leave the app's shared history.
+                // The widget's steps leave the app's shared history, and the widget its undo brought back leaves the space.
                 var history = CalnoDex.GetService<ICalriNiaUserActionsHistoryService>();
                 while (history.CanUndo) _app.Session.InFrame(history.Undo);
+                _app.Session.InFrame(() => _app.Session.SceneComponent<CrossSectionWidgetMediator>().ClearAllActiveWidgets());
             }
         }
 
@@ -108,6 +120,7 @@ namespace Tests.Ares
                 HandMenuBar.CloseTools(_app);
                 var history = CalnoDex.GetService<ICalriNiaUserActionsHistoryService>();
                 while (history.CanUndo) _app.Session.InFrame(history.Undo);
+                _app.Session.InFrame(() => mediator.ClearAllActiveWidgets());
             }
         }
     }

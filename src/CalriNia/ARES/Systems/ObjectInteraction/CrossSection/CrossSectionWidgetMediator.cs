@@ -1129,9 +1129,9 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.CrossSection {
         }
 
         void HandleUndoRedo(CrossSectionToolNetworkData fromData, CrossSectionToolNetworkData toData) {
-            // Undo or redo only applies while a widget of that type is active. Otherwise the step
-            // is skipped.
-            if(!_activeCrossSectionWidgets.TryGetValue(toData.CrossSectionType, out CrossSectionWidget widget)) {
+            // Undo or redo applies to the active widget of that type, and undoing a deletion creates
+            // the widget again. Otherwise the step is skipped.
+            if(!_activeCrossSectionWidgets.TryGetValue(toData.CrossSectionType, out CrossSectionWidget widget) && (fromData.IsActive || !toData.IsActive)) {
                 return;
             }
 
@@ -1141,13 +1141,28 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.CrossSection {
                 return;
             }
 
+            bool isNewWidget = widget == null;
+            if (isNewWidget) {
+                widget = CreateWidget(toData.CrossSectionType);
+                _activeCrossSectionWidgets[toData.CrossSectionType] = widget;
+                // The deletion gave the menu's widget this id, so it takes the other id again.
+                if (SpawnedWidgetsInMenu.IsValidKeyAndValue(widget.GroupType, out CrossSectionWidget menuWidget, false) && menuWidget.WidgetType == widget.WidgetType) {
+                    SwitchMenuWidgetId(widget.GroupType);
+                }
+            }
+
             CrossSectionToolNetworkContainer container = WidgetToolNetworkContainers[toData.CrossSectionType];
             if(_multiUserService.IsInSession) {
                 container.CurrentOwnerNetworkID = _multiUserService.LocalConnectionId;
             }
             toData.ApplyTo(container);
-            container.UpdateStateMultiuser();
+            container.UpdateStateMultiuser(isNewWidget);
             UpdateShaderVisualizer(container);
+            // Redoing a deletion deletes the widget again.
+            if (fromData.IsActive && !toData.IsActive) {
+                DeleteWidgetObject(toData.CrossSectionType, false);
+                return;
+            }
             SetWidgetProperty(widget, toData);
 
             // Only the host pushes the restored transform to the other users.
