@@ -9,8 +9,9 @@ namespace CalriNia.Player.Ares
     /// <summary>
     /// The annotation mediator's objects container as its asset holds it: the drawing prefabs' shapes on their draw objects (a
     /// polyline for free draw, line and arrow, the arrow's head, a disc, a rectangle, the free 3D draw's pipe), the notation
-    /// prefabs its fields name only by their base class: the text box (its input field a UI rect, a mesh on its size dummy) and the
-    /// stamp (its picture's mesh and material); each with the bounds control and the draw object's visual shown while it is selected.
+    /// prefabs its fields name only by their base class: the text box (its input field a UI rect, a mesh on its size dummy, its delete
+    /// button) and the stamp (its picture's mesh and material); each with the bounds control and the draw object's visual shown while
+    /// it is selected.
     /// The app's own stamps ship with the player (Ares/Data/StreamingAssets/Annotations, copied at start).
     /// </summary>
     public static class AnnotationScene
@@ -29,6 +30,9 @@ namespace CalriNia.Player.Ares
             // The text box's input field is a UI rect, and the dummy object that stands for its size has a mesh.
             textbar.transform.Find("_inputField").gameObject.AddComponent<RectTransform>();
             textbar.transform.Find("_dummyRendererObject").gameObject.AddComponent<MeshFilter>().sharedMesh = new Mesh();
+            // Its buttons' delete button deletes the text box.
+            UnityEditor.Events.UnityEventTools.AddVoidPersistentListener(textbar.transform.Find("_textboxButtons").gameObject
+                .AddComponent<Microsoft.MixedReality.Toolkit.UI.Interactable>().OnClick, textbar.DeleteButtonClicked);
             Selectable(textbar);
             objects.TextbarNotationObject = textbar;
             var stamp = Prefab<StampsNotationObject>("Stamps Notation Object");

@@ -11,7 +11,7 @@ namespace Tests.Ares
     /// <summary>
     /// A text annotation on the imported model from the tools window's annotation tab: the user presses the text-box mode, picks the
     /// drawing hand and air-taps with the cursor in front of the index tip at the cover; the text box stands at the cursor, and the
-    /// typed text is what the space saves of it.
+    /// typed text is what the space saves of it; the text box's delete button deletes it.
     /// </summary>
     [Collection(AresAppCollection.Name)]
     public class TextAnnotationTests
@@ -42,6 +42,11 @@ namespace Tests.Ares
                 box.InputfieldText = "Check seal";
                 TextBoxNotationItem saved = Assert.Single(AnnotationFactory.CreateAnnotationsData(manager.AllAnnotationObjects).TextBoxNotationData);
                 Assert.Equal("Check seal", saved.Text);
+
+                _app.Session.Click(box.transform.Find("_textboxButtons"));
+                _app.Session.Tick(2);
+                Assert.Empty(manager.AllAnnotationObjects);
+                Assert.True(box == null);
             }
             finally
             {

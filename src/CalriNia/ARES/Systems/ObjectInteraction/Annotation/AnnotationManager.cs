@@ -361,6 +361,7 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Annotation
             _currentAnnotationObject = Object.Instantiate(annotationObject, _annotationRoot);
 
             _currentAnnotationObject.Initialize(CursorTransform, objCounter, AnnotationColor, AnnotationThickness);
+            _currentAnnotationObject.OnDeleteButtonClicked += CurrentAnnotationObjectOnOnDeleteButtonClicked;
             _currentAnnotationObject.ManipulationEnded += CurrentFreeDrawObject_ManipulationEnded;
             _currentAnnotationObject.ManipulationStarted += CurrentFreeDrawObject_ManipulationStarted;
 
@@ -546,8 +547,8 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.Annotation
             var objCounter = GetAnnotationObjectCounter(annotationMode);
 
             var drawingAnnotationObject = Object.Instantiate(annotationObject, _annotationRoot);
-            // Objects rebuilt from data also get the delete handler, which objects drawn through
-            // AnnotationStarted do not subscribe.
+            // Objects rebuilt from data get the same handlers as objects drawn through
+            // AnnotationStarted.
             drawingAnnotationObject.InitializeOnData(annotationItem, objCounter);
             drawingAnnotationObject.OnDeleteButtonClicked += CurrentAnnotationObjectOnOnDeleteButtonClicked;
             drawingAnnotationObject.ManipulationStarted += CurrentFreeDrawObject_ManipulationStarted;
