@@ -9,8 +9,8 @@ using Zenject;
 namespace CalriNia.Ares.Pro.Omniverse
 {
     /// <summary>
-    /// Manual login form. It reacts to connector status changes only while the login panel is
-    /// shown.
+    /// Manual login form. It reacts to connector status changes only while the login panel or the
+    /// saved-credentials list is shown.
     /// </summary>
     internal class OmniverseLoginUI : CalriNiaGUIElement
     {
@@ -49,9 +49,9 @@ namespace CalriNia.Ares.Pro.Omniverse
             {
                 // Unity's == null is also true for destroyed objects, so status changes that
                 // arrive after teardown are dropped too.
-                if (_omniverseLoginPanel == null || !_omniverseLoginPanel.activeSelf)
+                if (_omniverseLoginPanel == null || !_omniverseLoginPanel.activeSelf && !_omniverseLoginListPanel.activeSelf)
                 {
-                    // Don't care about futher updates if login element is not visible
+                    // Don't care about futher updates if neither login element is visible
                     return;
                 }
 
@@ -118,8 +118,8 @@ namespace CalriNia.Ares.Pro.Omniverse
 
         public void OnSavedCredentialsButtonClicked()
         {
-            // Hiding the login panel also makes the status handler ignore further changes until
-            // the panel is shown again.
+            // The status handler keeps reacting while the list is shown, so a login from the list
+            // closes it.
             _omniverseLoginListPanel.SetActive(true);
             _omniverseLoginPanel.SetActive(false);
         }
