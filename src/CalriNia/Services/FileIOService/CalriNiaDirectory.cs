@@ -751,9 +751,8 @@ namespace CalriNia.Services.FileIOService
             {
                 //Special behaviour...
                 ret = new CalriNiaDirectoryContent();
-                // Unlike the synchronous listing, this one does not add the persistent-data entry
-                // to ROOT.
                 FillKnownFolders(ref ret, "root\\knownfolders\\", true);
+                FillKnownFolders(ref ret, "root\\persistentpath\\");
                 FillKnownFolders(ref ret, "root\\streamingassets\\");
                 FillHardDriveFolders(ref ret);
 
@@ -842,6 +841,7 @@ namespace CalriNia.Services.FileIOService
                 //Special behaviour...
                 ret = new CalriNiaDirectoryContent();
                 FillKnownFolders(ref ret, "root\\knownfolders\\", true);
+                FillKnownFolders(ref ret, "root\\persistentpath\\");
                 FillKnownFolders(ref ret, "root\\streamingassets\\");
                 FillHardDriveFolders(ref ret);
                 result.Succeed(ret);
