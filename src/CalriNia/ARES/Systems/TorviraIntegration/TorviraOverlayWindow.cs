@@ -58,6 +58,7 @@ namespace CalriNia.ARES.Systems.TorviraIntegration
         private List<TorviraOverlayLanguageDeterminationContainer> _languageMap;
 
         private bool isWatchingStream;
+        private bool isWatchingXRStream;
 
         [SerializeField]
         private GameObject _annotationPanel;
@@ -223,6 +224,8 @@ namespace CalriNia.ARES.Systems.TorviraIntegration
                 _buttons[currentType].Select(type);
             }
 
+            isWatchingXRStream = type == TorviraOverlayTabType.LiveXRStream;
+
             // LiveStream hides content and LiveXRStream shows it; both show the annotation panel.
             // Every other tab resets fullscreen, hides the panel and turns annotation off.
             switch (type)
@@ -307,9 +310,10 @@ namespace CalriNia.ARES.Systems.TorviraIntegration
             xrStreamButton?.SetButtonActiveState(xrButtonIsActive);
 
             // && binds tighter than ||. The window falls back to ServerStatus when a watched
-            // stream loses its connection, or whenever the XR view is unavailable.
+            // stream loses its connection, or when the XR view is unavailable while the XR stream
+            // is watched.
             if (!streamIsActive && isWatchingStream ||
-                !isXRViewAvailable)
+                !isXRViewAvailable && isWatchingXRStream)
             {
                 foreach (var currentType in _buttons.Keys)
                 {
