@@ -16,7 +16,8 @@ namespace CalriNia.ARES.Systems.SpatialAwareness.ImageTracking
 
         /// <summary>
         /// Holds a single target. Each AddTrackedObject overwrites it, and the other methods act
-        /// only on the latest one. Start, Stop and Remove need a target to have been added first.
+        /// only on the latest one. Remove needs a target to have been added first and clears it;
+        /// without a target, Start and Stop only set the tracking state and no transform is returned.
         /// </summary>
         private UnityEditorImageTrackerSimulationTrackableEventHandler _imageTarget;
         private bool _trackingOn;
@@ -50,6 +51,7 @@ namespace CalriNia.ARES.Systems.SpatialAwareness.ImageTracking
             // The parameter is not used; the stored target is removed.
             EnableTarget(_imageTarget, false);
             GameObject.Destroy(_imageTarget.gameObject);
+            _imageTarget = null;
         }
 
         /// <summary>
@@ -78,7 +80,7 @@ namespace CalriNia.ARES.Systems.SpatialAwareness.ImageTracking
         public Transform GetTrackableObjectTransform(GameObject imageTarget)
         {
             // The parameter is not used; the stored target is returned.
-            return _imageTarget.transform;
+            return _imageTarget != null ? _imageTarget.transform : null;
         }
 
         /// <summary>
@@ -88,6 +90,11 @@ namespace CalriNia.ARES.Systems.SpatialAwareness.ImageTracking
         /// <param name="enable">If set to <c>true</c> enable image target behaviour.</param>
         private void EnableTarget(UnityEditorImageTrackerSimulationTrackableEventHandler imageTarget, bool enable)
         {
+            if (imageTarget == null)
+            {
+                return;
+            }
+
             // OnTrackingLost is called while this tracker's handlers are still attached and the
             // object is still active.
             if (!enable)
