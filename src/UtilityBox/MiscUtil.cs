@@ -926,16 +926,13 @@ namespace UtilityBox
                 // fully-qualified type names)
                 var assemblyName = TypeName.Substring(0, TypeName.IndexOf('.'));
 
-                // Attempt to load the indicated Assembly
-                var assembly = Assembly.Load(assemblyName);
-                // Assembly.Load throws when the assembly is missing rather than returning null.
-                // The text before the first dot must be a loadable assembly name;
-                // "UnityEngine.Rigidbody" loads "UnityEngine".
-                if (assembly == null)
-                    return null;
+                // Attempt to load the indicated Assembly. Assembly.Load throws when no assembly has
+                // that name (a namespace such as "TMPro"); the referenced assemblies are searched then.
+                Assembly assembly = null;
+                try { assembly = Assembly.Load(assemblyName); } catch (System.IO.FileNotFoundException) { }
 
                 // Ask that assembly to return the proper Type
-                type = assembly.GetType(TypeName);
+                type = assembly?.GetType(TypeName);
                 if (type != null)
                     return type;
 

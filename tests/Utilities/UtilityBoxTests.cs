@@ -139,6 +139,11 @@ namespace Tests.Utilities
             MiscUtil.InvokeMethodInScene(nameof(UIFlexibleLabel), nameof(UIFlexibleLabel.SetColorAlpha), new object[] { 0.25f });
             Assert.Equal(0.25f, text.color.a);
             Assert.Equal(0.25f, background.color.a);
+
+            // A class named with its namespace, from a library whose assembly is not named after that namespace.
+            var input = new GameObject("Input").AddComponent<TMP_InputField>();
+            MiscUtil.InvokeMethodInScene(typeof(TMP_InputField).FullName, nameof(TMP_InputField.SetTextWithoutNotify), new object[] { "42" });
+            Assert.Equal("42", input.text);
         }
 
         [Fact]
