@@ -544,7 +544,8 @@ namespace CalriNia.ARES.Systems.ModelTracking
 
                         ConstraintSource contraintSource = new ConstraintSource { sourceTransform = anchorTransform, weight = 1
                         };
-                        parent.AddSource(contraintSource);
+                        // One source: a constraint kept from an earlier initialisation is pointed anew.
+                        parent.SetSources(new List<ConstraintSource> { contraintSource });
 
                         Vector3 localPosition = modelTransform.position;
                         Quaternion localRotation = modelTransform.rotation;
@@ -572,9 +573,9 @@ namespace CalriNia.ARES.Systems.ModelTracking
 
 
                         // The world pose from before parenting is what ResetParentedModels
-                        // restores. Adding a transform that is already in the map throws.
+                        // restores. A model parented by an earlier initialisation keeps that pose.
                         Pose pose = new Pose(localPosition, localRotation);
-                        _parentedModelsPositions.Add(modelTransform, pose);
+                        _parentedModelsPositions.TryAdd(modelTransform, pose);
                         
                     }
                 }
@@ -631,7 +632,17 @@ namespace CalriNia.ARES.Systems.ModelTracking
 
         public void AddTrackingMeshesInSubTree(GameObject addMeshesGO)
         {
-            MeshFilter[] meshFilters = GetComponentsInChildrenWithValidation<MeshFilter>(addMeshesGO);
+            MeshFilter[] meshFilters;
+            try
+            {
+                meshFilters = GetComponentsInChildrenWithValidation<MeshFilter>(addMeshesGO);
+            }
+            catch (TrackingObjectHelper.InvalidTargetException ex)
+            {
+                // An inactive element or one without meshes adds no tracking mesh.
+                LogHelper.LogWarning(ex.Message, addMeshesGO);
+                return;
+            }
 
             foreach (MeshFilter meshFilter in meshFilters)
             {
@@ -691,8 +702,8 @@ namespace CalriNia.ARES.Systems.ModelTracking
 
             // Searches include inactive children, because GetComponentsInChildren is called
             // without the include-inactive argument set to false… but this search was made only
-            // after the inactive-root check above. The exceptions are not caught by
-            // AddTrackingMeshesInSubTree, so they reach its caller.
+            // after the inactive-root check above. AddTrackingMeshesInSubTree catches the
+            // exceptions and skips the element.
             ObjectType[] objects = targetGameObject.GetComponentsInChildren<ObjectType>();
 
             if (objects.Length < 1)
