@@ -68,6 +68,17 @@ namespace Tests.AbsorberStart
             pin.Location = new LatLon(32.80, 34.989);
             Assert.IsType<OnlineMapsPin>(pin);
             Assert.True((pin.transform.position - world).magnitude < 1e-3, $"pin at {pin.transform.position}, point at {world}");
+
+            // A pin handed back leaves the map for the factory's pool, and the next pin is that object on a new marker.
+            var faults = Faults().Count;
+            map.PinFactory.ReturnPin(pin);
+            Assert.False(pin.gameObject.activeSelf);
+            session.RunUntil(() => false, 1);
+            var again = map.PinFactory.BuildPin();
+            Assert.Same(pin, again);
+            again.Location = new LatLon(32.80, 34.989);
+            Assert.True((again.transform.position - world).magnitude < 1e-3, $"pin at {again.transform.position}, point at {world}");
+            Assert.DoesNotContain(Faults().Skip(faults), fault => fault.Contains("OnlineMaps"));
             Assert.Equal(0, session.Quit());
         }
 

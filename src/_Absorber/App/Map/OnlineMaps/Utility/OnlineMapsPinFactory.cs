@@ -74,10 +74,11 @@ namespace _Absorber.App.Map.OnlineMaps.Utility
 
         public override void ReturnPin(AbsorberMapPinBase pin)
         {
-            // Only the marker component is destroyed; the pin object itself is not handed back to
-            // the pool here.
+            // The marker component is destroyed and the pin object is handed back to the pool, so
+            // a later BuildPin reuses it with a new marker.
             if (pin.TryGetComponent(out OnlineMapsMarker3DInstance instance))
                 UnityEngine.Object.Destroy(instance);
+            _pinPool.Release(pin.gameObject);
         }
 
         #endregion
