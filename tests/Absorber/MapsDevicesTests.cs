@@ -205,6 +205,15 @@ namespace Tests.Absorber
                     Assert.InRange(point.Longitude, 34.0, 34.1);
                 }
                 Assert.Null(Await(MapRegion.LoadFromFile("missing.json").AsUniTask()));
+
+                // Loaded into the region, another file's points replace its area with theirs (half the square).
+                File.WriteAllText(Path.Combine(Root, "Regions", "half.json"), "{\"type\":\"FeatureCollection\",\"features\":[{\"type\":\"Feature\"," +
+                    "\"properties\":{},\"geometry\":{\"type\":\"Polygon\",\"coordinates\":[[[34.0,32.0],[34.1,32.0],[34.1,32.1],[34.0,32.0]]]}}]}");
+                var squarePoints = region.featurePoints;
+                region.LoadPointsFromFile("half.json");
+                RunFrames(() => region.featurePoints != squarePoints);
+                Assert.Equal(4, region.featurePoints.Count);
+                Assert.Equal(0.005, region.polygonArea.PolygonArea(), 6);
             }
             finally
             {

@@ -29,8 +29,9 @@ namespace _Absorber.Infrastructure.Maps.Region.Feature.Impl
             }
 
             featurePoints = result.featurePoints;
-            // The local polygon is rebuilt only when the loaded result has none. Otherwise the
-            // existing polygonArea stays unchanged.
+            // The region takes the loaded result's polygon; one is built from the points only when
+            // the result has none.
+            polygonArea = result.polygonArea;
             if (result.polygonArea == null)
             {
                 polygonArea = CreateInstance<TriangulatedPolygon>();
