@@ -56,7 +56,12 @@ namespace Tests.AbsorberStart
         [Fact]
         public void TheStreetLabelsOverlayAsksTheGeoServerForThePlacesInViewAndLabelsThem()
         {
-            var places = new JObject { ["type"] = "FeatureCollection", ["features"] = new JArray(Point("Zurich", 8.54, 47.37)) };
+            // One place with colours of its own, its fill opacity a JSON number.
+            var coloured = Point("Oerlikon", 8.545, 47.41);
+            coloured["properties"]!["stroke"] = "#0000ff";
+            coloured["properties"]!["fill"] = "#ff0000";
+            coloured["properties"]!["fill-opacity"] = 0.5;
+            var places = new JObject { ["type"] = "FeatureCollection", ["features"] = new JArray(Point("Zurich", 8.54, 47.37), coloured) };
             using var geoServer = new LoopbackFileServer(new Dictionary<string, byte[]> { ["/geoserver/wfs"] = Utf8(places.ToString()) });
             var services = new JArray(new JObject
             {
@@ -67,14 +72,26 @@ namespace Tests.AbsorberStart
             WriteSettings(isHost: true, servicesFile.BaseUrl + "/Services.json", geoServerPath: geoServer.BaseUrl);
             var session = global::Absorber.Player.AbsorberStart.Start(new AbsorberStartOptions { RootFolder = _root });
             FreshFeatureVisualPools();
-
-            // The feature window of the map's view is asked for the OSM places (the settings' GeoServerPath with the
-            // layer's path), and each place becomes a label visual.
-            static IEnumerable<string> Labels() => Object.FindObjectsByType<_Absorber.Infrastructure.Maps.GeoJson.Impl.PointFeatureObjectVisualizer>(FindObjectsSortMode.None)
-                .Where(v => v.FeatureObject != null).Select(v => v.FeatureName);
-            Assert.True(session.RunUntil(() => Labels().Any()), "no label was drawn: " + string.Join(",", geoServer.Requested));
-            Assert.Equal("Zurich", Assert.Single(Labels()));
-            Assert.Contains("/geoserver/wfs", geoServer.Requested);
+            // The labels are drawn on a machine whose culture writes a decimal comma.
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                // The feature window of the map's view is asked for the OSM places (the settings' GeoServerPath with the
+                // layer's path), and each place becomes a label visual.
+                static IEnumerable<PointFeatureObjectVisualizer> Visuals() => Object.FindObjectsByType<PointFeatureObjectVisualizer>(FindObjectsSortMode.None)
+                    .Where(v => v.FeatureObject != null);
+                Assert.True(session.RunUntil(() => Visuals().Count() == 2), "the labels were not drawn: " + string.Join(",", geoServer.Requested));
+                Assert.Equal(new[] { "Oerlikon", "Zurich" }, Visuals().Select(v => v.FeatureName).OrderBy(n => n));
+                Assert.Contains("/geoserver/wfs", geoServer.Requested);
+                // The coloured place's fill opacity reads as 0.5, so its label has a backplate.
+                var backplate = Visuals().Single(v => v.FeatureName == "Oerlikon").transform.Find("Backplate").gameObject;
+                Assert.True(session.RunUntil(() => backplate.activeSelf), "the coloured label's backplate stayed hidden");
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+            }
             Assert.Equal(0, session.Quit());
         }
 

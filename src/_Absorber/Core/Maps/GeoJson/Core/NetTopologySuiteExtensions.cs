@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Threading;
 using _Absorber.Core.Extensions.Logging;
@@ -160,8 +161,9 @@ namespace _Absorber.Core.Maps.GeoJson.Core
         }
 
         /// <summary>
-        /// Unlike GetValueOrDefault this converts through Convert.ChangeType, so a long 5 read as
-        /// int gives 5; conversion failures are logged and return false.
+        /// Unlike GetValueOrDefault this converts through Convert.ChangeType in the invariant
+        /// culture, so a long 5 read as int gives 5 and a double 0.5 read as string gives "0.5";
+        /// conversion failures are logged and return false.
         /// </summary>
         public static bool TryGetValue<T>(this IAttributesTable table, string key, out T value)
         {
@@ -185,7 +187,7 @@ namespace _Absorber.Core.Maps.GeoJson.Core
                 }
                 else
                 {
-                    value = (T)Convert.ChangeType(rawValue, targetType);
+                    value = (T)Convert.ChangeType(rawValue, targetType, CultureInfo.InvariantCulture);
                     return true;
                 }
             }

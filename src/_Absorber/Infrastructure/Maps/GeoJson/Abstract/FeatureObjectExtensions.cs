@@ -100,7 +100,7 @@ namespace _Absorber.Infrastructure.Maps.GeoJson.Abstract {
       }
 
       var strokeWidth = 1f;
-      if (propertyDict.TryGetValue<string>("stroke-width", out var localStrokeWidth) && float.TryParse(localStrokeWidth, out var intStrokeWidth)) {
+      if (propertyDict.TryGetInvariantFloat("stroke-width", out var intStrokeWidth)) {
         strokeWidth = intStrokeWidth;
       }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using _Absorber.Core.Extensions;
 using _Absorber.Core.Extensions.Logging;
 using _Absorber.Core.Maps.GeoJson.Core;
@@ -75,7 +76,7 @@ namespace _Absorber.Infrastructure.Maps.GeoJson.Impl
             {
                 try
                 {
-                    float heightAboveGround = float.Parse(altAglString);
+                    float heightAboveGround = float.Parse(altAglString, CultureInfo.InvariantCulture);
                     location.RelativeAltitude = heightAboveGround;
                 }
                 catch

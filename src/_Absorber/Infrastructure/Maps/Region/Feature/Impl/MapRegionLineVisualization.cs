@@ -1,3 +1,4 @@
+using System.Globalization;
 using _Absorber.Core.Maps.GeoJson.Core;
 using _Absorber.Core.Utility.MathUtils;
 using _Absorber.Infrastructure.Maps.ActiveMap;
@@ -40,7 +41,7 @@ namespace _Absorber.Infrastructure.Maps.Region.Feature.Impl
             {
                 // The stroke width is clamped to the range 0.0001 to 100. A value that is not a
                 // number makes float.Parse throw.
-                _initFactor = Mathf.Clamp(float.Parse(strokeWidth), 0.0001f, 100);
+                _initFactor = Mathf.Clamp(float.Parse(strokeWidth, CultureInfo.InvariantCulture), 0.0001f, 100);
             }
             else
             {
