@@ -42,6 +42,29 @@ namespace Tests.AbsorberStart
             // The app closes every popup from inside a frame (as on the switch to UI-client mode).
             Engine.MainThreadContext.Post(_ => PopupExtensions.CloseAllPopups(), null);
             Assert.True(session.RunUntil(() => !notice.IsShowing && !question.IsShowing && area.childCount == 0), "the popups stayed open");
+
+            // A timed notice closes when its time is up, and the app's UI hears that a popup closed.
+            var closed = new System.Collections.Generic.List<object>();
+            AbsorberUIEventHandler.Instance.SubscribeToEvent(EventUIType.PopupClose, e => closed.Add(e.Data));
+            var timed = new MessagePopup { Content = "Scene saved" };
+            timed.SetDuration(PopupDuration.Short);
+            timed.Show();
+            Assert.True(session.RunUntil(() => timed.IsShowing), "the timed popup did not open");
+            var timedPopup = Assert.Single(area.GetComponentsInChildren<MessagePopupMRTKHandler>());
+            Assert.True(session.RunUntil(() => area.childCount == 0, 5), "the timed popup stayed");
+            Assert.Same(timedPopup, Assert.Single(closed));
+
+            // A timed question the user answers before its time is up: the timer then finds it gone and closes nothing more.
+            var answered = new MessagePopup { Content = "Save the scene?" };
+            answered.SetOkButton("Save");
+            answered.SetDuration(PopupDuration.Short);
+            answered.Show();
+            Assert.True(session.RunUntil(() => answered.IsShowing), "the timed question did not open");
+            XrHand.Press(Assert.Single(area.GetComponentsInChildren<MessagePopupMRTKHandler>()).gameObject, "Buttons/okButton");
+            Assert.True(session.RunUntil(() => area.childCount == 0), "the answered question stayed");
+            session.RunUntil(() => false, 2);
+            Assert.Single(closed);
+            Assert.DoesNotContain(Faults(), fault => fault.Contains(nameof(MRTKPopupCreator)));
             Assert.Equal(0, session.Quit());
         }
 

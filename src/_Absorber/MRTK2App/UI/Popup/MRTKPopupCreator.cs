@@ -96,9 +96,11 @@ namespace _Absorber.MRTK2App.UI.Popup
                 timeInSeconds = PopupExtensions.GetDuration(PopupDuration.Short);
             
             // The delay is tied to this creator's destruction; when the creator is destroyed the
-            // wait is cancelled and the popup is not closed by the timer.
+            // wait is cancelled and the popup is not closed by the timer. A popup the user closed
+            // before then is gone already.
             await UniTask.Delay(TimeSpan.FromSeconds(timeInSeconds), false, PlayerLoopTiming.Update, destroyCancellationToken);
-            popup.Close();
+            if (popup != null)
+                ClosePopup(popup);
         }
 
         protected override void ClosePopup(PopupBase popup)
