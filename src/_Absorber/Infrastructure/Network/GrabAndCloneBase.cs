@@ -366,8 +366,7 @@ namespace _Absorber.Infrastructure.Network
 
 
         /// <summary>
-        /// Async void: exceptions, including the cancellation from GetMapLocatable, are not
-        /// returned to the caller.
+        /// Async void: exceptions are not returned to the caller.
         /// </summary>
         protected virtual async void OnRelease(Vector3 releasedPosition)
         {
@@ -480,8 +479,7 @@ namespace _Absorber.Infrastructure.Network
                 () => 
                 {
                     // A null source means no build result has arrived yet; the grab state is
-                    // rolled back and the wait is cancelled, which makes the awaited task throw
-                    // OperationCanceledException instead of completing.
+                    // rolled back and the wait is cancelled, which ends it without a result.
                     if (_locatableBuiltSource == null)
                     {
                         ResetVisuals();
@@ -503,7 +501,7 @@ namespace _Absorber.Infrastructure.Network
                 source.Token);
 
             // Polled once per Update frame until the build succeeds or the token is cancelled.
-            await action;
+            await action.SuppressCancellationThrow();
 
             if (_locatableBuiltSource == null)
             {
