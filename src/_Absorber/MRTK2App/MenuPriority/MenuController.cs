@@ -203,7 +203,7 @@ namespace _Absorber.MRTK2App.MenuPriority
             }
 
             LinkedListNode<MenuPriorityHandler> removed = startNode;
-            Vector3 current = startNode.Value.Position;
+            Vector3 current = startNode.Value.Position - startNode.Value.SolverOffset;
             Vector3 next = Vector3.zero;
             // Each following menu takes the position of the one before it, moving forward one
             // slot. The last one takes the position held by its predecessor before that shift.
@@ -216,7 +216,7 @@ namespace _Absorber.MRTK2App.MenuPriority
                 }
                 
                 next = current;
-                current = startNode.Value.Position;
+                current = startNode.Value.Position - startNode.Value.SolverOffset;
                 startNode.Value.SetPriorityPosition(next);
                 
                 startNode = startNode.Next;
