@@ -82,7 +82,7 @@ namespace DynamicRaycastJobs {
 		}
 
 		private void OnDestroy() {
-			if (instance != null) {
+			if (instance == this) {
 				// From here on, Add ignores objects until another DRCS wakes.
 				addedInTheScene = false;
 				instance = null;

@@ -4,6 +4,7 @@ using CalriNia.ARES.Runtime.RaycastSystem.Scripts;
 using CalriNia.VeldeLin.Definitions.ObjectInteractionService.SelectionService;
 using CalriNia.VeldeLin.Definitions.Raycast;
 using DynamicRaycastJobs;
+using Tests.AresShell;
 using Tests.CalriNiaServices;
 using UnityEngine;
 using Xunit;
@@ -54,9 +55,9 @@ namespace Tests.Ares
             Assert.True(_app.AllServicesInitialized);
             var drcs = new GameObject("DRCS").AddComponent<DRCS>();
             var model = CreateModel();
+            var rayCast = (ICalriNiaRayCast)Activator.CreateInstance(typeof(DRCSRaycast));
             try
             {
-                var rayCast = (ICalriNiaRayCast)Activator.CreateInstance(typeof(DRCSRaycast));
                 float progress = -1;
                 rayCast.InitializeColliders(new List<Transform> { model.transform }, (_, args) => progress = args.Progress);
                 Assert.True(_app.Session.TickUntil(() => progress >= 1f, 10));
@@ -82,6 +83,10 @@ namespace Tests.Ares
                 UnityEngine.Object.Destroy(drcs.gameObject);
                 _app.Session.Tick(1);
             }
+
+            // The DRCS added here is not the one the app's hand rejection made first, so destroying it leaves the system casting.
+            _app.Session.WithoutExceptions(() =>
+                Assert.False(rayCast.RayCast(new Ray(new Vector3(0.5f, 0.2f, 0), Vector3.forward), 10f, out _)));
         }
     }
 }
