@@ -25,16 +25,15 @@ namespace CalriNia.Player.Ares
                 new Material(Shader.Find("Universal Render Pipeline/Unlit")) { name = "FileIcon" });
             profile.DefaultIcon = new Texture2D(1, 1) { name = "DefaultFileIcon" };
             // The Omniverse login panel (hidden until the Omniverse toggle shows it): the login form, its server, e-mail and password
-            // fields, its failure and in-progress texts and saved-credentials list (hidden), and its login and saved-credentials buttons.
+            // fields, its failure and in-progress texts and saved-credentials list (hidden), and its login button.
             var panel = profile.BrowserBase.GetComponent<FileBrowserGuiElement>().OmniverseLoginPanel;
             panel.SetActive(false);
             var login = panel.AddComponent(AresConfigurations.ScriptType("CalriNia.Ares.Pro.Omniverse.OmniverseLoginUI"));
             SerializedData.Set(login, "_omniverseLoginPanel", panel);
             GuiScene.Fill(login, panel, 1);
             foreach (var hidden in new[] { "_loginFailedText", "_loggingInProgressText", "_omniverseLoginListPanel" }) ((GameObject)SerializedData.Get(login, hidden)).SetActive(false);
-            foreach (var (formButton, handler) in new[] { ("LoginButton", "OnLoginButtonClicked"), ("SavedCredentialsButton", "OnSavedCredentialsButtonClicked") })
-                UnityEditor.Events.UnityEventTools.AddVoidPersistentListener(SceneTools.Child(formButton, panel).AddComponent<Microsoft.MixedReality.Toolkit.UI.Interactable>().OnClick,
-                    (UnityEngine.Events.UnityAction)Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction), login, handler));
+            UnityEditor.Events.UnityEventTools.AddVoidPersistentListener(SceneTools.Child("LoginButton", panel).AddComponent<Microsoft.MixedReality.Toolkit.UI.Interactable>().OnClick,
+                (UnityEngine.Events.UnityAction)Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction), login, "OnLoginButtonClicked"));
             // The path header: a part per folder of the path (its name, a button to go there) and a separator after each.
             profile.PathText = GuiPrefabs.Prefab("FilePath", typeof(FilePathGUIBehaviour));
             var path = profile.PathText.GetComponent<FilePathGUIBehaviour>();

@@ -20,9 +20,8 @@ namespace Tests.AresShell
     /// toggle (offered once licensed: the test begins behind the gate) shows the login form; the server, e-mail and password entered
     /// and the login pressed, the form shows its in-progress text and, logged in to the server (the omniclient stand-in, serving this
     /// machine's folders), the window shows the server's root, whose folders a pick opens down to a folder of models; a model picked
-    /// there is downloaded and appears in the space; the local-drive toggle leaves the server. After a dropped connection, a login
-    /// from the form's saved-credentials list closes the list. The login's credentials are not kept off Windows (the credential
-    /// store needs DPAPI).
+    /// there is downloaded and appears in the space; the local-drive toggle leaves the server. The login's credentials are not kept
+    /// off Windows (the credential store needs DPAPI).
     /// </summary>
     [Collection(AresAppCollection.Name)]
     public class OmniverseBrowsingTests
@@ -98,29 +97,6 @@ namespace Tests.AresShell
 
                 _app.Session.Click(browser.FileBrowserGuiElement.gameObject.Button("_localDriveToggle"));
                 Assert.IsNotType<OmniDirectory>(Shown());
-
-                // The connection drops (as the client reports it), so the Omniverse toggle (offered again, as above) shows the form
-                // again; the user opens its saved-credentials list and logs in from it as the list's submit does: the list closes on
-                // the window's server root.
-                var connector = _app.Session.Container.Resolve<OmniverseConnector>();
-                var statusChanged = (CalriNia.Omniverse.ConnectionStatusCallback)typeof(OmniverseConnector).GetField(nameof(OmniverseConnector.ConnectionStatusChanged),
-                    System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(connector);
-                _app.Session.InFrame(() => statusChanged(server, CalriNia.Omniverse.ConnectionStatus.ConnectError));
-                browser.GUIElementGUIController.SetOmniverseToggleEnabled(true);
-                _app.Session.Click(browser.FileBrowserGuiElement.gameObject.Button("_omniverseToggle"));
-                Assert.True(form.activeInHierarchy);
-                _app.Session.Click(form.transform.Find("SavedCredentialsButton"));
-                var list = Part("_omniverseLoginListPanel");
-                Assert.True(list.activeSelf && !form.activeSelf);
-                _app.Session.InFrame(() =>
-                {
-                    connector.ServerUrl = server;
-                    connector.Client.Credentials = new CalriNia.Omniverse.Credentials { UserName = "ada", Password = "secret" };
-                    connector.Client.Reconnect(server);
-                });
-                Assert.True(_app.Session.TickUntil(() => Shown() is OmniDirectory, 5));
-                Assert.False(list.activeSelf);
-                _app.Session.Click(browser.FileBrowserGuiElement.gameObject.Button("_localDriveToggle"));
                 Assert.True(_app.Session.TickUntil(() => filling <= 0, 10));
             }
             finally
