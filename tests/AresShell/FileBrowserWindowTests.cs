@@ -95,9 +95,8 @@ namespace Tests.AresShell
 
                 // Up at the root, the user-data folder is listed beside the others, so the user can go back into it.
                 _app.Session.InFrame(() => actions.PickDirectory(CalriNia.Services.FileIOService.CalriNiaDirectory.ROOT));
-                Assert.True(_app.Session.TickUntil(() => filling <= 0 && !spinner.activeSelf, 10));
-                _app.Session.TickUntil(() => false, 1);
-                Assert.Contains(element.CurrentContent, row => row.FileIOElement.Equals(CalriNia.Services.FileIOService.CalriNiaDirectory.PERSISTENTDATA));
+                Assert.True(_app.Session.TickUntil(() => System.Linq.Enumerable.Any(element.CurrentContent,
+                    row => row.FileIOElement.Equals(CalriNia.Services.FileIOService.CalriNiaDirectory.PERSISTENTDATA)), 10));
             }
             finally
             {
