@@ -96,7 +96,7 @@ namespace Tests.AresShell
                 // Up at the root, the user-data folder is listed beside the others, so the user can go back into it.
                 _app.Session.InFrame(() => actions.PickDirectory(CalriNia.Services.FileIOService.CalriNiaDirectory.ROOT));
                 Assert.True(_app.Session.TickUntil(() => System.Linq.Enumerable.Any(element.CurrentContent,
-                    row => row.FileIOElement.Equals(CalriNia.Services.FileIOService.CalriNiaDirectory.PERSISTENTDATA)), 10));
+                    row => row.FileIOElement.ToString() == CalriNia.Services.FileIOService.CalriNiaDirectory.PERSISTENTDATA.ToString()), 10));
             }
             finally
             {
