@@ -56,9 +56,11 @@ namespace Tests.AbsorberStart
 
         void OnLog(string message, string stackTrace, LogType type) => _log.Enqueue((message + "\n" + stackTrace, type));
 
-        /// <summary>The errors and exceptions logged so far.</summary>
+        /// <summary>The errors and exceptions logged so far; not the ARES player's reports of tasks collected unobserved, which an
+        /// earlier ARES start in this process makes for any task of the process, whenever the collector runs.</summary>
         System.Collections.Generic.List<string> Faults() =>
-            _log.Where(e => e.Type is LogType.Error or LogType.Exception).Select(e => e.Text).ToList();
+            _log.Where(e => e.Type is LogType.Error or LogType.Exception && !e.Text.StartsWith("ARES: a background task failed: "))
+                .Select(e => e.Text).ToList();
 
         public void Dispose()
         {
