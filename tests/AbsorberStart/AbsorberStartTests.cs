@@ -59,7 +59,7 @@ namespace Tests.AbsorberStart
         /// <summary>The errors and exceptions logged so far; not the ARES player's reports of tasks collected unobserved, which an
         /// earlier ARES start in this process makes for any task of the process, whenever the collector runs.</summary>
         System.Collections.Generic.List<string> Faults() =>
-            _log.Where(e => e.Type is LogType.Error or LogType.Exception && !e.Text.StartsWith("ARES: a background task failed: "))
+            _log.Where(e => e.Type is LogType.Error or LogType.Exception && !Tests.Ares.SessionContentSyncTests.Abandoned(e.Text))
                 .Select(e => e.Text).ToList();
 
         public void Dispose()

@@ -210,7 +210,7 @@ namespace Tests.Ares
 
         /// <summary>The player's report of a task that failed unobserved: .NET raises it for the process when the task is collected, so
         /// both apps here report it, whichever app's task it was (a socket receive the session search leaves as it closes, say).</summary>
-        private static bool Abandoned(string log) => log.Contains("ARES: a background task failed: ");
+        internal static bool Abandoned(string log) => log.Contains("ARES: a background task failed: ");
 
         /// <summary>Runs both apps' frames until the condition holds.</summary>
         private bool Pump(SecondAresApp guest, Func<bool> condition) => _app.Session.TickUntil(() =>

@@ -44,14 +44,11 @@ namespace Tests.AresShell
 
                 // Back on the plain live stream, the platform reports a head-set without the XR view: the window stays on the
                 // live stream with its annotation tools, as only the XR stream needs the XR view.
-                var exceptions = new System.Collections.Concurrent.ConcurrentQueue<string>();
-                void OnLog(string message, string stackTrace, LogType type) { if (type == LogType.Exception) exceptions.Enqueue(message); }
-                Application.logMessageReceivedThreaded += OnLog;
-                _app.Session.Click(window.Buttons[IsarOverlayTabType.LiveStream].gameObject.Button("_tabClickedAction"));
-                _app.Session.InFrame(() => overlay.SetXrViewAvailable(false));
-                _app.Session.TickUntil(() => false, 1);
-                Application.logMessageReceivedThreaded -= OnLog;
-                Assert.Empty(exceptions);
+                _app.Session.WithoutExceptions(() =>
+                {
+                    _app.Session.Click(window.Buttons[IsarOverlayTabType.LiveStream].gameObject.Button("_tabClickedAction"));
+                    _app.Session.InFrame(() => overlay.SetXrViewAvailable(false));
+                });
                 Assert.True(((GameObject)CalriNia.Player.Ares.SerializedData.Get(window, "_annotationPanel")).activeSelf);
             }
             finally
