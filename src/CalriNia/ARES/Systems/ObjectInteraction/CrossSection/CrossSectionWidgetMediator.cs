@@ -1131,7 +1131,8 @@ namespace CalriNia.ARES.Systems.ObjectInteraction.CrossSection {
         void HandleUndoRedo(CrossSectionToolNetworkData fromData, CrossSectionToolNetworkData toData) {
             // Undo or redo applies to the active widget of that type, and undoing a deletion creates
             // the widget again. Otherwise the step is skipped.
-            if(!_activeCrossSectionWidgets.TryGetValue(toData.CrossSectionType, out CrossSectionWidget widget) && (fromData.IsActive || !toData.IsActive)) {
+            bool undoesDeletion = !fromData.IsActive && toData.IsActive;
+            if(!_activeCrossSectionWidgets.TryGetValue(toData.CrossSectionType, out CrossSectionWidget widget) && !undoesDeletion) {
                 return;
             }
 
